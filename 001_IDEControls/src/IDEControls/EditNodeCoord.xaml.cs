@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Objects;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Globalization;
+using ModelManagement;
+using ModelLibrary;
+
+namespace IDEcontrols
+{
+    /// <summary>
+    /// Logica di interazione per EditNodeCoord.xaml
+    /// </summary>
+    public partial class EditNodeCoord : Window
+    {
+        #region Fields
+
+        private Node _n;
+
+        #endregion
+
+        #region Constructors
+
+        public EditNodeCoord()
+        {
+            InitializeComponent();
+            Init();
+        }
+
+        #endregion
+
+        #region Methods
+
+        private void Init()
+        {
+            // The window always edits the node stored under lastKey of the selected node
+            // collection.
+            int temp = ModelSelector.CollectionsDirectSelected.Nodes.lastKey; //ultimo inserito;
+            _n = (ModelSelector.CollectionsDirectSelected.Nodes.Get(temp));
+            textBoxNodoId.Text = _n.Name;
+            // Shown with the current culture, but parsed back with the invariant one, where '.' is
+            // the decimal separator ("1.5" gives 1.5).
+            textBoxX.Text = _n.X.ToString();
+            textBoxY.Text = _n.Y.ToString();
+            textBoxZ.Text = _n.Z.ToString();
+            Icon = ResourcesManager.ImageHelper.Icon;
+        }
+
+        private void AccettaEchiudi_Click(object sender, RoutedEventArgs e)
+        {
+            // Writes straight into the node object. If a parse below throws FormatException, the
+            // name and earlier coordinates have already changed.
+            _n.Name = textBoxNodoId.Text;
+            _n.X = float.Parse(textBoxX.Text, CultureInfo.InvariantCulture.NumberFormat);
+            _n.Y = float.Parse(textBoxY.Text, CultureInfo.InvariantCulture.NumberFormat);
+            _n.Z = float.Parse(textBoxZ.Text, CultureInfo.InvariantCulture.NumberFormat);
+            Close();
+        }
+
+        /// <summary>
+        /// Nothing is assigned before Accetta, so closing here leaves the node as it was.
+        /// </summary>
+        private void AnnullaEchiudi_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+        #endregion
+    }
+
+    public class NotifyUpdateComboAnalysisEventArgs : EventArgs{
+        public int KeyAnalysis { get; set; }
+        public List<MainGridAnalysisElementItem> Analyses { get; set; }
+    }
+
+    public class MainGridGroupObjectsItem { 
+        public int ElementId { get; set; }
+        public UtilityLibrary.Tipi.ElementTypeEnum ElementType { get; set; }
+    }
+
+    public class ChildreenGridGroupObjectsItem {
+
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}

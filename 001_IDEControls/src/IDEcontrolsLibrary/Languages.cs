@@ -1,0 +1,13 @@
+namespace IDEcontrolsLibrary
+{
+    /// <summary>
+    /// Has no members beyond an empty constructor.
+    /// </summary>
+    class Languages
+    {
+        public Languages()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Plot2014
+{
+    internal sealed class ActivatorManager
+    {
+        /// <summary>
+        /// The class is sealed, so protected internal here means internal.
+        /// </summary>
+        protected internal static readonly ActivatorManager generatorDisposed;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Plot2014
+{
+    internal sealed class ActivityInfo
+    {
+        /// <summary>
+        /// Static readonly, so it can be assigned only in a static initializer.
+        /// </summary>
+        internal static readonly ActivityInfo generatorDisposed;
+    }
+}

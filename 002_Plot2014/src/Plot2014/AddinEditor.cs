@@ -1,0 +1,10 @@
+namespace Plot2014
+{
+    internal sealed class AddinEditor
+    {
+        /// <summary>
+        /// The class is sealed, so protected internal here acts as internal.
+        /// </summary>
+        protected internal static readonly AddinEditor generatorDisposed;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Plot2014
+{
+    internal static class DockingPaneService
+    {
+        /// <summary>
+        /// A new array of v nulls; a negative v throws OverflowException.
+        /// </summary>
+        internal static ActivatorType[] ProcessPane(int v) => new ActivatorType[v];
+    }
+}

@@ -1,0 +1,10 @@
+namespace Plot2014
+{
+    internal static class PackageDictionary
+    {
+        /// <summary>
+        /// A new array of v null outlines; a negative v throws.
+        /// </summary>
+        internal static OutlineResolver[] ProcessPane(int v) => new OutlineResolver[v];
+    }
+}

@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using ExcelLibrary.Excel;
+using ModelLibrary;
+using Objects.Material;
+using Objects.Section;
+using Objects.Template;
+using Objects.Templates.Section;
+using UtilityLibrary.Tipi;
+using UtilityLibrary.Units;
+
+namespace ModelManagement.Material
+{
+    /// <summary>
+    /// Builds spreadsheet rows for concrete materials. Each law has a header list, a unit-label
+    /// list and a value list, matched by position.
+    /// </summary>
+    public static class ConcreteMaterialOperations
+    {
+        /// <summary>
+        /// Column order here must match GetExcelHeadersDimensionCon1Input and the order of values
+        /// added in GetExcelCon1InputValues. Inserting or moving a header shifts every later
+        /// column.
+        /// </summary>
+        public static List<ExcelHeader> GetExcelHeadersCon1Input()
+        {
+            return new List<ExcelHeader>()
+            {
+                new ExcelHeader("Name", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Description", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("W", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ec1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ec2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ec1t", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Alpha", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Et1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Et2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft", ExcelHeaderTypeEnum.String)
+            };
+        }
+        /// <summary>
+        /// One label per header in GetExcelHeadersCon1Input, same position. Empty strings mark text
+        /// and dimensionless columns, so the count stays equal to the header count.
+        /// </summary>
+        public static List<object> GetExcelHeadersDimensionCon1Input()
+        {
+            // Unit weight is labelled in kN/m³ and stresses and moduli in N/mm², matching the unit
+            // sets used when the values are converted.
+            return new List<object>()
+            {
+                "",
+                "",
+                "kNm" + UnitSet.GetApex(-3),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "",
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2)
+            };
+        }
+
+        /// <summary>
+        /// Returns an empty list unless the template is a concrete material using CON1, so callers
+        /// can skip a row by checking Count.
+        /// </summary>
+        public static List<object> GetExcelCon1InputValues(Collections collections, TemplateBase t)
+        {
+            // Stresses and moduli are written in N/mm² while unit weight uses the kN/m³ set. A
+            // column converted with the wrong set would not match its label.
+            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.NmmApex);
+            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kNm3);
+            List<object> excel = new List<object>();
+            //MAT - Concrete
+            if (t.PurposeType == PurposeTypeEnum.Concrete)
+            {
+                // PurposeType alone does not guarantee the runtime type, so the cast is checked
+                // for null before any field is read.
+                ConcreteMaterial concreteMaterial = t as ConcreteMaterial;
+                if (concreteMaterial != null)
+                    if (concreteMaterial.ConstitutiveLaw == ConstitutiveLawConcreteEnum.CON1)
+                    {
+                        excel.Add(concreteMaterial.Name);
+                        excel.Add(concreteMaterial.Description);
+                        // Gamma goes under the "W" header and is converted as a force in the
+                        // kN-based set, giving a kN/m³ figure.
+                        excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.Force));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec2, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1t, DimensionalFigureEnum.Pressure));
+                        // Alpha is dimensionless, so the conversion is only there to keep every
+                        // column going through the same call.
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Alpha, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc1, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc2, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Et1, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Et2, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.Pressure));
+                    }
+
+            }
+            // Empty when the purpose or law does not match, never null.
+            return excel;
+        }
+
+        /// <summary>
+        /// Column order must match GetExcelHeadersDimensionCon11Input, which is kept position by
+        /// position with this list.
+        /// </summary>
+        public static List<ExcelHeader> GetExcelHeadersCon11Input()
+        {
+            return new List<ExcelHeader>()
+            {
+                new ExcelHeader("Name", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Description", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("W", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ec1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ec2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ec1t", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Alpha", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Et1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Et2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft", ExcelHeaderTypeEnum.String)
+            };
+        }
+        /// <summary>
+        /// One label per header in GetExcelHeadersCon11Input, same position. Empty strings mark
+        /// text and dimensionless columns.
+        /// </summary>
+        public static List<object> GetExcelHeadersDimensionCon11Input()
+        {
+            return new List<object>()
+            {
+                "",
+                "",
+                "kNm" + UnitSet.GetApex(-3),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "",
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2),
+                "Nmm" + UnitSet.GetApex(-2)
+            };
+        }
+
+        /// <summary>
+        /// Returns an empty list unless the template is a concrete material using CON11. Values are
+        /// added in fixed groups, so a new field must go in at the same position as its column.
+        /// </summary>
+        public static List<object> GetExcelCon11InputValues(Collections collections, TemplateBase t)
+        {
+            // N/mm² set for stiffness and stress, kN/m³ set for unit weight.
+            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.NmmApex);
+            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kNm3);
+            List<object> excel = new List<object>();
+            //MAT - Concrete
+            if (t.PurposeType == PurposeTypeEnum.Concrete)
+            {
+                // Checked cast, because PurposeType alone does not guarantee the runtime type.
+                ConcreteMaterial concreteMaterial = t as ConcreteMaterial;
+                if (concreteMaterial != null)
+                    if (concreteMaterial.ConstitutiveLaw == ConstitutiveLawConcreteEnum.CON11)
+                    {
+                        excel.Add(concreteMaterial.Name);
+                        excel.Add(concreteMaterial.Description);
+                        // Unit weight converted as a force in the kN-based set.
+                        excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.Force));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E, DimensionalFigureEnum.Pressure));                 
+
+                        // Each base property is followed by its _r2 and _T1 to _T3 companions, all
+                        // written as dimensionless. Keep each group together and in this order.
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_r2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T1, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T3, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_r2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T1, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T2, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_r2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T1, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T3, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_r2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T1, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T3, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_r2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T1, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T3, DimensionalFigureEnum.Adimensional));
+                                                                  
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_r2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T1, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T3, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Sc, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Rc, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Mc, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Bc, DimensionalFigureEnum.Adimensional));
+
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Bs, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.PhiS, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.GammaS, DimensionalFigureEnum.Adimensional));
+
+                    }
+
+            }
+            // Empty when the purpose or law does not match, never null.
+            return excel;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using TeltaZo;
+
+namespace UtilityLibrary.Tipi
+{
+    /// <summary>
+    /// Implicit values 0 and 1 are stored.
+    /// </summary>
+    public enum ConstitutiveLawDebondingEnum
+    {
+        [Serialize]
+        Elastic,
+        [Serialize]
+        ElastoPlastic
+    }
+}

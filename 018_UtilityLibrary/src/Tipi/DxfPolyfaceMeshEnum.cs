@@ -1,0 +1,12 @@
+using TeltaZo;
+namespace UtilityLibrary.Tipi
+{
+    /// <summary>
+    /// How polyface meshes are written in CAD export. Values are fixed explicitly.
+    /// </summary>
+    public enum DxfPolyfaceMeshEnum
+    {
+        [Serialize("QuadVertex", null, true, int.MaxValue, false, 0, false, false, false)] QuadVertex = 0,
+        [Serialize("Solid", null, true, int.MaxValue, false, 0, false, false, false)] Solid = 1
+    }
+}

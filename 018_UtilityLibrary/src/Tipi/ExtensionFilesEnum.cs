@@ -1,0 +1,13 @@
+namespace UtilityLibrary.Tipi
+{
+    /// <summary>
+    /// File extensions, written exactly as the member names with no Serialize labels. Renaming a
+    /// member changes the extension text.
+    /// </summary>
+    public enum ExtensionFilesEnum
+    {
+        accdb,
+        xls,
+        xlsx
+    }
+}

@@ -1,0 +1,13 @@
+using TeltaZo;
+namespace UtilityLibrary.Tipi
+{
+    /// <summary>
+    /// Section behaviour model. Elastic is 0, so a default-initialized field means Elastic.
+    /// </summary>
+    public enum FrameSectionTypeEnum
+    {
+        [Serialize("Elastic", null, true, int.MaxValue, false, 0, false, false, false)] Elastic = 0,
+        [Serialize("Plastic", null, true, int.MaxValue, false, 0, false, false, false)] Plastic = 1,
+        [Serialize("Fiber", null, true, int.MaxValue, false, 0, false, false, false)] Fiber = 2
+    }
+}

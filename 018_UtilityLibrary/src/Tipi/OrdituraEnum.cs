@@ -1,0 +1,14 @@
+using TeltaZo;
+
+namespace UtilityLibrary.Tipi
+{
+    public enum OrdituraEnum
+    {
+        [Serialize("Custom")]
+        Custom = 0,
+        [Serialize("DirX")]
+        DirX = 1,
+        [Serialize("DirY")]
+        DirY = 2,
+    }
+}

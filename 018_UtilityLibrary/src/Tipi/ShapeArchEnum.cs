@@ -1,0 +1,21 @@
+using TeltaZo;
+
+namespace UtilityLibrary.Tipi
+{
+    // sincronizzato con LorvemexShape
+    public enum ShapeArchEnum
+    {
+        /// <summary>
+        /// Numbering starts at 1, so the default value 0 is not a named shape. An unset field must
+        /// be checked before use.
+        /// </summary>
+        [Serialize("Ellipse", null)]
+        Ellipse = 1,
+        [Serialize("Parabolic", null)]
+        Parabolic = 2,
+        [Serialize("Gothic", null)]
+        Gothic = 3
+    
+
+    }
+}

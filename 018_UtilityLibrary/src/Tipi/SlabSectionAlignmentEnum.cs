@@ -1,0 +1,17 @@
+using TeltaZo;
+
+namespace UtilityLibrary.Tipi
+{
+    /// <summary>
+    /// Top is 0 and is the default. The saved strings repeat the member names exactly.
+    /// </summary>
+    public enum SlabSectionAlignmentEnum
+    {
+        [Serialize("Top", null)]
+        Top,
+        [Serialize("Midle", null)]
+        Midle,
+        [Serialize("Bottom", null)]
+        Bottom
+    }
+}

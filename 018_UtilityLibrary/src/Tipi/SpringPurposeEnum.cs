@@ -1,0 +1,38 @@
+using TeltaZo;
+
+namespace UtilityLibrary.Tipi
+{
+    /// <summary>
+    /// The values are Nothing 0, Transversal1 1, Transversal2 2, then Slid 11, SlidOutOfPlan 21,
+    /// and steps of ten from Diagonal 30 up to mat_homog 100. Gaps such as 50 are unnamed. For
+    /// steel_bars, cls_core, cls_cover and mat_homog the saved strings are capitalised unlike the
+    /// members, so the attribute, not the member name, decides the stored text.
+    /// </summary>
+    public enum SpringPurposeEnum
+    {
+        [Serialize("Nothing", null)]
+        Nothing,
+        [Serialize("Transversal1", null)]
+        Transversal1,
+        [Serialize("Transversal2", null)]
+        Transversal2,
+        [Serialize("Slid", null)]
+        Slid = 11,
+        [Serialize("SlidOutOfPlan", null)]
+        SlidOutOfPlan = 21,
+        [Serialize("Diagonal", null)]
+        Diagonal = 30,
+        [Serialize("Truss", null)]
+        Truss = 40,
+        [Serialize("PlasticFrameSection", null)]
+        PlasticFrameSection = 60,
+        [Serialize("Steel_bars", null)]
+        steel_bars = 70,
+        [Serialize("Cls_core", null)]
+        cls_core = 80,
+        [Serialize("Cls_cover", null)]
+        cls_cover = 90,
+        [Serialize("Mat_homog", null)]
+        mat_homog = 100,
+    }
+}

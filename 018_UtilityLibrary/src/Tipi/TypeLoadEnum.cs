@@ -1,0 +1,21 @@
+using TeltaZo;
+
+namespace UtilityLibrary.Tipi
+{
+    public enum TypeLoadEnum
+    {
+        /// <summary>
+        /// Values 0 to 4 are explicit. Force is 0 and is the default of an unset load kind.
+        /// </summary>
+        [Serialize("Force", null)]
+        Force = 0,    
+        [Serialize("Moment", null)]
+        Moment = 1,
+        [Serialize("Displacement", null)]
+        Displacement = 2,
+        [Serialize("Rotation", null)]
+        Rotation = 3,
+        [Serialize("Fill", null)]
+        Fill=4
+    }
+}
