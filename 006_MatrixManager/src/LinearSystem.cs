@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UtilityLibrary.Tipi;
-using SirioCommon.Tipi;
 using UtilityLibrary;
 using UtilityLibrary.CSML;
 using System.Threading.Tasks;

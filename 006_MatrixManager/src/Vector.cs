@@ -444,7 +444,7 @@ namespace MatrixManager
             }
             else
             {
-                Logger.Log("Error in Vector.Operator+: Vector v and w have not same size", DebugLevel.Severe2);
+                Logger.Log("Error in Vector.Operator+: Vector v and w have not same size", DebugLevel.Severe1);
             }
             return vRet;
         }
@@ -466,7 +466,7 @@ namespace MatrixManager
             }
             else
             {
-                Logger.Log("Error in Vector.Operator+: Vector v and w have not same size", DebugLevel.Severe2);
+                Logger.Log("Error in Vector.Operator+: Vector v and w have not same size", DebugLevel.Severe1);
             }
             return s;
         }

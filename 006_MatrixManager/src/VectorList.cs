@@ -445,7 +445,7 @@ namespace MatrixManager
                     Parallel.For(0, v.sz, i => { ret.theData[i] = v.theData[i] - w.theData[i]; });
             }
             else
-                Logger.Log("Error in Vector.Operator+: VectorList v and w have not same size", DebugLevel.Error);
+                Logger.Log("Error in Vector.Operator+: VectorList v and w have not same size", DebugLevel.Warning);
 
             return ret;
         }
@@ -466,7 +466,7 @@ namespace MatrixManager
                     ret = (Enumerable.Range(0, v.sz)).AsParallel().Sum(i => ((double)v.theData[i] * (double)w.theData[i]));
             }
             else
-                Logger.Log("Error in Vector.Operator+: VectorList v and w have not same size", DebugLevel.Error);
+                Logger.Log("Error in Vector.Operator+: VectorList v and w have not same size", DebugLevel.Warning);
 
             return ret;
         }

@@ -28,7 +28,16 @@ namespace EventLoggerAndDebug
         /// <summary>
         /// Log di errore
         /// </summary>
-        CRITICAL = 2
+        CRITICAL = 2,
+
+        // the other names the callers give the same three levels
+        Normal = NORMAL, STANDARD = NORMAL, Standard = NORMAL, Low = NORMAL, Info = NORMAL, Info1 = NORMAL, Level0 = NORMAL, Log = NORMAL, I = NORMAL,
+        Default = NORMAL, Useful = NORMAL, Debug = NORMAL, Message = NORMAL, Minimum = NORMAL, VERBOSE = NORMAL, CONSOLE = NORMAL, FileSystem_Log = NORMAL,
+        Warning = WARNING, Warn = WARNING, Medium = WARNING, Level1 = WARNING, Alert = WARNING, Important = WARNING, NonCriticalError = WARNING,
+        Warning_High = WARNING, Debug_Warning = WARNING,
+        Error = CRITICAL, Errors = CRITICAL, ERROR = CRITICAL, Exception = CRITICAL, Critical = CRITICAL, Critic = CRITICAL, Severe = CRITICAL,
+        Serious = CRITICAL, Fatal = CRITICAL, High = CRITICAL, Throws = CRITICAL, WarningsAndErrors = CRITICAL, FolderFailed = CRITICAL,
+        Errors_and_messages = CRITICAL, Severe1 = CRITICAL, Severe2 = CRITICAL, E = CRITICAL
     }
 
     public static class Logger
@@ -216,9 +225,9 @@ namespace EventLoggerAndDebug
                     // entries are then only written and raised as events, never shown, until
                     // ShowMessage is set back to true. Closing the dialog without a button returns
                     // Cancel, which also counts as No.
-                    _showMessage = MessageBoxWindow.Show(descr + Environment.NewLine + "Do you want to show other messages?", "Error",
-                        System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Hand, System.Windows.MessageBoxResult.Yes)
-                        == System.Windows.MessageBoxResult.Yes;
+                    // Where WPF is missing (Mono) no dialog can be shown, and messages are only written.
+                    try { _showMessage = AskShowMore(descr); }
+                    catch (Exception e) when (e is TypeLoadException || e is FileNotFoundException) { _showMessage = false; }
                 }
 
 
@@ -260,6 +269,14 @@ namespace EventLoggerAndDebug
             }
         }
 
+
+        // Apart from LogToPath, so that LogToPath compiles where PresentationFramework is missing.
+        private static bool AskShowMore(string descr)
+        {
+            return MessageBoxWindow.Show(descr + Environment.NewLine + "Do you want to show other messages?", "Error",
+                System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Hand, System.Windows.MessageBoxResult.Yes)
+                == System.Windows.MessageBoxResult.Yes;
+        }
 
         /// <summary>
         /// Lo aggiungo ai soli log CRITICAL come output che mi restituisce la sua descrizione e lo stato del programma

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows;
 using UtilityLibrary.Tipi;
-using static UtilityLibrary.Tipi.ReviseEnum;
 
 namespace UtilityLibrary
 {

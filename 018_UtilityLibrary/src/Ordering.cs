@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Histra.Classes;
-using WindowsRuntime;
 using EventLoggerAndDebug;
 using UtilityLibrary.Tipi;
 
@@ -775,7 +774,7 @@ namespace UtilityLibrary
             if (newLicenseKey != null && newLicenseKey.Length > 0)
             {
                 newlic.Activate(newLicenseKey, force);
-                IsActiveted = newlic._licenseStatus == CryptlexHelper.LicenseStatus.Valid;
+                IsActiveted = newlic._licenseStatus == CryptlexHelper.LicenseStatus.valid;
                 if (IsActiveted)
                 {
                     var serverCheckDelta = (DateTime.UtcNow - newlic.lastServerCheck.ToUniversalTime()).TotalMinutes;                    

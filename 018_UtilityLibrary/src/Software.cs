@@ -23,7 +23,7 @@ namespace UtilityLibrary
     /// </summary>
     public static class Software
     {
-        public const Tipi.SoftwareVersionEnum SoftwareVersion = Tipi.SoftwareVersionEnum.HistraAV;
+        public const Tipi.SoftwareVersionEnum SoftwareVersion = Tipi.SoftwareVersionEnum.LorvemexAV;
 
         private static Tipi.SolverEnum _solver = Tipi.SolverEnum.InternalUmfpack;
 

@@ -116,7 +116,7 @@ namespace UtilityLibrary
             // logo_PB
             // 
             this.logo_PB.Dock = System.Windows.Forms.DockStyle.Top;
-            this.logo_PB.Image = global::UtilityLibrary.Properties.Resources.HISTRA_BRIDGES_orizz_colore;
+            this.logo_PB.Image = global::UtilityLibrary.Properties.Resources.LORVEMEX_BRIDGES_orizz_colore;
             this.logo_PB.ImeMode = System.Windows.Forms.ImeMode.NoControl;
             this.logo_PB.Location = new System.Drawing.Point(0, 0);
             this.logo_PB.Name = "logo_PB";

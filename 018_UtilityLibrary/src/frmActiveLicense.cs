@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using EventLoggerAndDebug;
 using Histra.Classes;
 using Plot2014;
-using SirioCommon;
 
 namespace UtilityLibrary
 {

@@ -6,7 +6,7 @@ namespace Plot2014
     /// <summary>
     /// Indexed sequence of points.
     /// </summary>
-    internal struct ActivatorCollection : NetworkSite
+    internal struct ActivatorCollection : IPointSequence
     {
         /// <summary>
         /// The index.

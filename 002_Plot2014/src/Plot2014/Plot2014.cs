@@ -26,6 +26,7 @@ namespace Plot2014
     internal sealed class XmlFileEditor
     {
         internal static readonly XmlFileEditor generatorDisposed = null;
+        internal static TeltaZo.Transform3d ProcessPane(double x, double y, double z) => TeltaZo.Transform3d.Move(x, y, z);
     }
 
     internal sealed class XmlFileEventArgs

@@ -5,7 +5,7 @@ namespace Plot2014
     /// <summary>
     /// Indexed array of points.
     /// </summary>
-    internal struct SolutionDictionary : QueueStream
+    internal struct SolutionDictionary : IPointArray
     {
         /// <summary>
         /// The points.

@@ -1,12 +1,11 @@
 using System;
-using mNS;
 
 namespace TeltaZo
 {
     /// <summary>
     /// Ñëóæåáíûé êëàññ äëÿ ïîñòîèçìåíèÿäóãè îêðóæíîñòè
     /// </summary>
-    public class Arc
+    public partial class Arc
     {
         /// <summary>
         /// Öåíòð äóãè îêðóæíîñòè

@@ -9,7 +9,7 @@ namespace TeltaZo
     /// <summary>
     /// Box3d: bounding box class
     /// </summary>
-    public class Box3d : ICopyable<Box3d>, ISerializable
+    public partial class Box3d : ICopyable<Box3d>, System.Runtime.Serialization.ISerializable
     {
 		[Serialize()] public Point3d		pMin = new Point3d();
 		[Serialize()] public Point3d		pMax = new Point3d();

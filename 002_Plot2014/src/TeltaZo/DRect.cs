@@ -1,4 +1,3 @@
-using TeltaZo.Xml.Serialization;
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -12,7 +11,7 @@ namespace TeltaZo {
     [Serialize("TeltaZo.DRect", null, true, int.MaxValue, false, 0, false, false, false)]
     [AlternateNames("TeltaZo.TDRect")]
     [System.Xml.Serialization.XmlRoot(ElementName = "TeltaZo.TDRect")]
-    public class DRect : ICopyable<DRect>, ISerializable, ISerializableAsValue {
+    public partial class DRect : ICopyable<DRect>, System.Runtime.Serialization.ISerializable, ISerializableAsValue {
         [Serialize(null, null, true, int.MaxValue, false, 0, false, false, false)]
         public Point2d pMin = new Point2d();
         [Serialize(null, null, true, int.MaxValue, false, 0, false, false, false)]

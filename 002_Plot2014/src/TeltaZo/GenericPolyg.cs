@@ -8,7 +8,7 @@ namespace TeltaZo {
 	/// <summary>
 	/// Generic polygon made of outlines and holes
 	/// </summary>
-	public class GenericPolyg {
+	public partial class GenericPolyg {
 
     #region Fields
 

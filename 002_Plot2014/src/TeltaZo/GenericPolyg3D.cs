@@ -15,7 +15,7 @@ namespace TeltaZo
         /// Only sets up an empty 2D polygon; the plane and transforms are left at their defaults
         /// until a public constructor fills them.
         /// </summary>
-        GenericPolyg3D()
+        internal GenericPolyg3D()
         {
             polyg2d = new GenericPolyg();
         }

@@ -11,7 +11,7 @@ namespace TeltaZo
     /// <summary>
     /// 2D Line defined by two points.
     /// </summary>
-    public class Line2d : ICopyable<Line2d>, ICloneable<Line2d>
+    public partial class Line2d : ICopyable<Line2d>, ICloneable<Line2d>
     {
         private Point2d _p1;
         private Point2d _p2;
@@ -96,7 +96,7 @@ namespace TeltaZo
 
         public Point2d vector { get { return _p2 - _p1; } }
 
-        public Point2d normal { get { return new Point2d(_p2.y - _p1.y, _p1.x - _p2.x).Normalize(); } }
+        public Point2d normal { get { return new Point2d(_p2.y - _p1.y, _p1.x - _p2.x).Normalized(); } }
 
         public Line3d To3d(double z = 0)
         {

@@ -8,7 +8,7 @@ namespace TeltaZo
 {
     [XmlRoot(ElementName = "TeltaZo.TLine3d")]
     [AlternateNames("TeltaZo.TLine3d")]
-    public class Line3d : ICopyable<Line3d>, ICloneable<Line3d>
+    public partial class Line3d : ICopyable<Line3d>, ICloneable<Line3d>
     {
         private Point3d _p1;
         private Point3d _p2;

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 
 namespace TeltaZo {
 [Serialize("Plane", null, true, 2147483647, false, 0, false, false, false)]
-public partial class Plane: ICopyable<Plane>, ISerializable, ISerializableAsValue
+public partial class Plane: ICopyable<Plane>, System.Runtime.Serialization.ISerializable, ISerializableAsValue
 {
 	public double a;
 	public double b;
@@ -96,7 +96,7 @@ public partial class Plane: ICopyable<Plane>, ISerializable, ISerializableAsValu
 								ps = ((p3 + p1) * 2 - p2) % (p1 - p2);
 
 							if (ps.Length() > 1e-8) {
-								Point3d pm = ps.Normalized;	//pm - find normalized normal vector to a plane
+								Point3d pm = ps.Normalized();	//pm - find normalized normal vector to a plane
 
 								a = pm.x;
 								b = pm.y;
@@ -232,7 +232,7 @@ public partial class Plane: ICopyable<Plane>, ISerializable, ISerializableAsValu
 		return Project(new Point3d(p, Z(p)));
 	}
 	public Point3d Project(Point3d p) {
-		if ((p == null) || p.IsNull)
+		if ((p == null) || p.IsNull())
 			return Defs.Null;
 		// Solves for the coordinate with the largest coefficient, which avoids dividing by a small
 		// value. The point moves along that axis, not along the normal. Ties fall through to b or
@@ -376,7 +376,7 @@ public partial class Plane: ICopyable<Plane>, ISerializable, ISerializableAsValu
 	/// gives Null.
 	/// </summary>
 	public double DistanceSgn(Point3d p) {
-		if ((p == null) || p.IsNull)
+		if ((p == null) || p.IsNull())
 			return Defs.Null;
 		double A = a;
 		double B = b;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using Triangle;
 
 namespace TeltaZo
 {
@@ -1267,7 +1266,7 @@ namespace TeltaZo
 				df.Add(polyg, false);
 				List<Point3d> v;
 				List<Three<int>> t;
-				df.OutputTriangles(out v, out t);
+				df.GetTriangles(out v, out t);
 
 				var face = new List<Face>();
 				foreach (Three<int> f in t)

@@ -11,7 +11,7 @@ namespace TeltaZo
 	/// <summary>
 	/// This object can be used to draw a DXF plot on an in-memory Bitmap.
 	/// </summary>
-	public class PlotBitmap : PlotGraphics, IDisposable
+	public partial class PlotBitmap : PlotGraphics, IDisposable
 	{	Bitmap	bitmap;
 
 		/// <summary>
@@ -57,7 +57,7 @@ namespace TeltaZo
 		// Stack of layer names (the first in the stack is the basic layer).
 		Stack<string>					layerStack = new Stack<string>();
 		// Dictionary of layers. 
-		Dictionary<string,Layer>		layers = new Dictionary<string,Layer>();
+		Dictionary<string,netDxf.Tables.Layer>		layers = new Dictionary<string,netDxf.Tables.Layer>();
 		// Bounding box of the plotted elements.
 		Point3d							minPoint;
 		Point3d							maxPoint;
@@ -170,7 +170,7 @@ namespace TeltaZo
 			layerStack.Push(name);// push new layer
 			// Create separate layer, if not existing:
 			if (!layers.ContainsKey(name))
-			{	Layer l = new Layer(name);
+			{	netDxf.Tables.Layer l = new netDxf.Tables.Layer(name);
 				layers.Add(name, l);
 			}
 		}

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace TeltaZo
 {
-  public class PlotGraphics : Plot, IDisposable
+  public partial class PlotGraphics : Plot, IDisposable
   {
     protected Graphics g;
 

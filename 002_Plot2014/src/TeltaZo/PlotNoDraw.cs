@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace TeltaZo
 {
-  public class PlotNoDraw : Plot, IDisposable
+  public partial class PlotNoDraw : Plot, IDisposable
   {
     NoPenStyle penStyle = new NoPenStyle ();
     TextStyle textStyle = new TextStyle ();

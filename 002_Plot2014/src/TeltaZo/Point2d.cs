@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using SirioMisc;
 
 namespace TeltaZo
 {
@@ -12,7 +11,7 @@ namespace TeltaZo
     [XmlRoot(ElementName = "TeltaZo.TPoint2d")]
     [AlternateNames("TeltaZo.TPoint2d")]
     [Serialize("TeltaZo.Point2d")]
-    public class Point2d : ICopyable<Point2d>, ICloneable<Point2d>, ISerializable, ISerializableAsValue, IDeepCopy, System.Runtime.Serialization.ISerializable
+    public partial class Point2d : ICopyable<Point2d>, ICloneable<Point2d>, ISerializable, ISerializableAsValue, IDeepCopy, System.Runtime.Serialization.ISerializable
     {
 
         #region CostruttoriECampi
@@ -441,7 +440,7 @@ namespace TeltaZo
         /// </summary>
         public static Point2d operator *(Point2d p, Angle angle)
         {
-            return p.Rotate(new Rotation(angle));
+            return p.Rotate(angle);
         }
 
         /// <summary>
@@ -614,7 +613,7 @@ namespace TeltaZo
         /// <param name="pb">PolyBoolean</param>
         public bool IsInside(PolygBoolean.PolygBoolean pb)
         {
-            return pb.IsInside(this);
+            return pb.Contains(this);
         }
 
         /// <summary>

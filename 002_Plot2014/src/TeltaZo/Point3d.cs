@@ -15,10 +15,10 @@ namespace TeltaZo
     [Serializable]
     [AlternateNames("TeltaZo.TPoint3d")]
     [Serialize("TeltaZo.Point3d")]
-    public class Point3d : ISerializableAsValue, ICloneable<Point3d>, IDeepCopy, ISerializable
+    public partial class Point3d : ISerializableAsValue, ICloneable<Point3d>, IDeepCopy, System.Runtime.Serialization.ISerializable
     {
         #region PointFiberCore.cs
-        private double _x, _y, _z;
+        internal double _x, _y, _z;
 
         //Constructors
         //-------------------------------------------------------------------------
@@ -284,7 +284,7 @@ namespace TeltaZo
         //-------------------------------------------------------------------
         public bool IsInside(PolygBoolean.PolygBoolean3D pb)
         {
-            return pb.PointIn(this);
+            return pb.Contains(this);
         }
 
         //Normalize
@@ -821,7 +821,7 @@ namespace TeltaZo
         /// <summary>
         /// The key names must match the deserialization constructor.
         /// </summary>
-        void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
+        void System.Runtime.Serialization.ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("x", _x);
             info.AddValue("y", _y);

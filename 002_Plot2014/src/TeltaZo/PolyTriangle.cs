@@ -107,7 +107,7 @@ namespace TeltaZo
                 Point3d p2 = p.Vector(vVertex[vPolIndex[(i + 1) % vPolIndex.Count]]);
                 Point3d normal = p1.CrossProduct(p2);
                 normal.UpdateLength();
-                normal = normal * Math.Abs(p1.Angle(p2));
+                normal = normal * Math.Abs(p1.VectorAngle(p2));
                 tot = tot.Add(normal);
             }
             double ang = tot.magnitude();

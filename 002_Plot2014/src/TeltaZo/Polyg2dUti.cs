@@ -241,12 +241,13 @@ namespace TeltaZo
                 for (int i = 0; i < vPoints.Count; i++)
                 {
                     Point2d temp = vPoints[i];
-                    Angle angle = new Vector2d(current, temp).Angle - direction;
-                    if (next < 0 || angle.Radians < minAngle)
+                    if (temp.Dist(current) < 1e-8) continue;
+                    Angle angle = (new Vector2d(current, temp).Angle - direction).Normalized(Angle.NormalizationType.V0_360);
+                    if (next < 0 || angle.rad < minAngle)
                     {
                         next = i;
-                        minAngle = angle.Radians;
-                        nextDirection = angle;
+                        minAngle = angle.rad;
+                        nextDirection = angle + direction;
                     }
                 }
                 if (next == lowestIndex)
@@ -435,9 +436,9 @@ namespace TeltaZo
                 polyg2d.Add(p.x, p.y);
             // A closed region repeats its first point at the end; dropping that repeat lets
             // SetClosed close the outline without a doubled vertex. The last point is removed only
-            // when it lies farther than 1e-08 from the first.
+            // when it lies within 1e-08 of the first.
             if (polyg2d.Count > 0 &&
-                polyg2d[0].Distance(polyg2d[polyg2d.Count - 1]) > 1e-08)
+                polyg2d[0].Distance(polyg2d[polyg2d.Count - 1]) <= 1e-08)
                 polyg2d.RemoveAt(polyg2d.Count - 1);
 
             polyg2d.SetClosed(true);

@@ -9,7 +9,7 @@ namespace TeltaZo
 	/// </summary>
 	[Serialize("TeltaZo.Polyg3d", null, true, int.MaxValue, false, 0, false, false, false)]
 	[AlternateNames("TeltaZo.TPolyg3d")]
-	public class Polyg3d : List <Point3d>, ISerializable, IAssignable < Polyg3d >
+	public partial class Polyg3d : List <Point3d>, ISerializable, IAssignable < Polyg3d >
 	{
 		private bool mClosed;
 		private bool mFilled;

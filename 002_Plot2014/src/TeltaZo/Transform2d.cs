@@ -6,7 +6,7 @@ namespace TeltaZo
 {
 	[AlternateNames("Transform2d")]
 	[Serialize("TeltaZo.Transform2d", null, true, int.MaxValue, false, 0, false, false, false)]
-	public class Transform2d : Matrix, ICopyable<Transform2d>, ICloneable<Transform2d>, ISerializableAsValue
+	public partial class Transform2d : Matrix, ICopyable<Transform2d>, ICloneable<Transform2d>, ISerializableAsValue
 	{
 		/// <summary>
 		/// Create an Identity matrix

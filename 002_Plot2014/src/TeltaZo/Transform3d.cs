@@ -7,7 +7,7 @@ namespace TeltaZo
 {
     [Serialize("TeltaZo.Transform3d", null, true, int.MaxValue, false, 0, false, false, false)]
     [AlternateNames("Transform3d")]
-    public partial class Transform3d : Matrix, ICopyable<Transform3d>, ISerializable, ICloneable<Transform3d>, ISerializableAsValue
+    public partial class Transform3d : Matrix, ICopyable<Transform3d>, System.Runtime.Serialization.ISerializable, ICloneable<Transform3d>, ISerializableAsValue
     {
 
         public Transform3d(SerializationInfo info,StreamingContext context) : base(4, 4) 
@@ -209,7 +209,7 @@ namespace TeltaZo
             {
                 var q1 = new Point3d(0, 0);
                 q1 = q1 * this;
-                return ((new Point3d(1, 0))*this - q1).Length;
+                return ((new Point3d(1, 0))*this - q1).length;
             }
         }
 

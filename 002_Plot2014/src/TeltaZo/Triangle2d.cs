@@ -6,7 +6,7 @@ using TeltaZo.PolygBoolean;
 
 namespace TeltaZo
 {
-	public class Triangle2d
+	public partial class Triangle2d
 	{
 		public Point2d p1;
 		public Point2d p2;

@@ -342,7 +342,7 @@ namespace WinFormsGraphicsDevice
                         gdUC = WindowsFormsHostBottomRight.Child as GraphicsDeviceUserControl;
                         break;
                     }
-                case idGraphEnum.Default:
+                case idGraphEnum.None:
                 case idGraphEnum.TopLeft:
                 default:
                     {
@@ -448,7 +448,7 @@ namespace WinFormsGraphicsDevice
                         break;
                     }
                 // Default applies the same direction to every visible viewport, top-left last.
-                case idGraphEnum.Default:
+                case idGraphEnum.None:
                 default:
                     {
                         if (_NumOfViews > 3)

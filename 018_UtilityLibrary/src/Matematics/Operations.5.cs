@@ -1,4 +1,3 @@
-using CommonFunctions;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using System.Numerics;
+using Complex = System.Numerics.Complex;
 using UtilityLibrary.Tipi;
 
 namespace UtilityLibrary.Matematics

@@ -1,4 +1,3 @@
-using MonoGame.Framework.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

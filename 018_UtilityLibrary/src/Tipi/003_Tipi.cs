@@ -1,7 +1,3 @@
-using OpenTK.Mathematics;
-using SirioCommon;
-using SirioCommon.Utility;
-using SirioMath;
 using TeltaZo;
 using System;
 using System.Drawing.Printing;
@@ -11,10 +7,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Security.Policy;
 using System.Windows;
 using UtilityLibrary;
-using UtilityLibrary.AperturaChiusura;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Tipi.GriglieTipologie;  // Questa è la cartella dove ci saranno tutti i tipi
-using UtilityLibrary.Utility;
 using static System.Net.WebRequestMethods;
 
 namespace UtilityLibrary.Tipi
@@ -200,6 +193,8 @@ namespace UtilityLibrary.Tipi
         /// Type of load FORCE con controllo in spostamento 
         /// </summary>
         [Serialize] ForceDispMonitored = 3, // Type of load FORCE con controllo in dispalcement
+        [Serialize] Static,
+        [Serialize] Dynamic,
     }
 
 
@@ -702,7 +697,13 @@ namespace UtilityLibrary.Tipi
         NodeSigmaNtY_Ratio,             // [Stress Node Nt Y Ratio]
 
         // By range for Diagonal shear surface view
-        byMapDiagonalSigma
+        byMapDiagonalSigma,
+
+        // Interface response views (DefaultValues.ShowSlidResponse)
+        InterfaceSlid, InterfaceSlidOutOfPlan,
+        ResponseSlid, ResponseSlidPhase, ResponseSlidOutOfPlan, ResponseSlidOutOfPlanPhase,
+        ResponseTransversal1, ResponseTransversal1Phase, ResponseTransversal1StressRatio,
+        ResponseTransversal2, ResponseTransversal2Phase
     }
 
     /// <summary>

@@ -1,7 +1,3 @@
-using OpenTK.Mathematics;
-using SirioCommon;
-using SirioCommon.Utility;
-using SirioMath;
 using TeltaZo;
 using System;
 using System.Drawing.Printing;
@@ -10,10 +6,7 @@ using System.Reflection.Emit;
 using System.Runtime.Remoting.Messaging;
 using System.Security.Policy;
 using UtilityLibrary;
-using UtilityLibrary.AperturaChiusura;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Tipi.GriglieTipologie;  // Questa è la cartella dove ci saranno tutti i tipi
-using UtilityLibrary.Utility;
 using static System.Net.WebRequestMethods;
 
 namespace UtilityLibrary.Tipi

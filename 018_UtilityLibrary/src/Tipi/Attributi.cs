@@ -1,4 +1,4 @@
-using UtilityLibrary.Units.UnitsManagement;
+using static UtilityLibrary.Units.UnitsManagement;
 using Microsoft.Xna.Framework;
 using System;
 

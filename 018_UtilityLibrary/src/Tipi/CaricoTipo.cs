@@ -1,5 +1,4 @@
 using TeltaZo;
-using SirioCommon;
 
 
 namespace UtilityLibrary.Tipi

@@ -8,6 +8,7 @@ namespace UtilityLibrary.Tipi
     public enum ExcelHeaderTypeEnum
     {
         Float = 0,
-        Char = 1
+        Char = 1,
+        String = 2
     }
 }

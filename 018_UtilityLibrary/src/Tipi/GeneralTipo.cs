@@ -1,5 +1,4 @@
 using TeltaZo;
-using EventoLogger;
 namespace UtilityLibrary.Tipi
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using TeltaZo;
-using Sirio;
 
 
 namespace UtilityLibrary.Tipi

@@ -8,7 +8,7 @@ namespace UtilityLibrary.Tipi
         /// </summary>
         public static bool Is3Dview(ViewDirectionEnum ViewDirection)
         {
-            if (ViewDirection == ViewDirectionEnum.IsometricView || ViewDirection == ViewDirectionEnum.XZ || ViewDirection == ViewDirectionEnum.YZ || ViewDirection == ViewDirectionEnum.XY)
+            if (ViewDirection == ViewDirectionEnum.View3D || ViewDirection == ViewDirectionEnum.XZ || ViewDirection == ViewDirectionEnum.YZ || ViewDirection == ViewDirectionEnum.XY)
             {
                 return true;
             }

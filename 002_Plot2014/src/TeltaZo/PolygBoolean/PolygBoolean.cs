@@ -31,7 +31,7 @@ namespace TeltaZo.PolygBoolean
         
         public bool Contains(Point2d p)
         {
-            return op.DisableRegistry(p); 
+            return op.IsPointInside(p); 
         }
         private struct MeshInput
         {
@@ -166,9 +166,9 @@ namespace TeltaZo.PolygBoolean
             MeshInput a = default(MeshInput);
 
             var polys = new ActivityOptions(true, AssistantEventArgs.generatorDisposed);
-            foreach (var operand in op.JoinAction)
+            foreach (var operand in op.Operands)
             {
-                foreach (var polyg in operand.generatorDisposed)
+                foreach (var polyg in operand._polygons)
                 {
                     var region = new OutlineResolver();
                     foreach (var pt in polyg)
@@ -210,7 +210,7 @@ namespace TeltaZo.PolygBoolean
                 var tr2d = new Triangle2d(vertices[tri.P0], vertices[tri.P1], vertices[tri.P2]);
                 // The mesh covers the convex hull of the segments. Only triangles whose centre
                 // passes the same test as Contains are kept.
-                if (op.DisableRegistry(tr2d.center))
+                if (op.IsPointInside(tr2d.center))
                 {
                     var three = new Three<int>();
                     three.v1 = tri.P0;

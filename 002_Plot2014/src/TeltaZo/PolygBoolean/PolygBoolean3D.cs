@@ -80,7 +80,7 @@ namespace TeltaZo.PolygBoolean
         public static Operand ToOperand(this Polyg2d polyg)
         {
             var op = new Operand();
-            op.generatorDisposed.Add(polyg); 
+            op._polygons.Add(polyg); 
             return op;
         }
         public static Operand ToOperand(this IEnumerable<Polyg2d> polygs)
@@ -88,7 +88,7 @@ namespace TeltaZo.PolygBoolean
             var op = new Operand();
             foreach(var polyg in polygs)
             {
-                op.generatorDisposed.Add(polyg); 
+                op._polygons.Add(polyg); 
             }
             return op;
         }
@@ -105,7 +105,7 @@ namespace TeltaZo.PolygBoolean
             var op = new Operand();
             foreach (var polyg in polygs)
             {
-                op.generatorDisposed.Add((polyg * pb._transf3dto2d).tr2d());
+                op._polygons.Add((polyg * pb._transf3dto2d).tr2d());
             }
             return op;
         }

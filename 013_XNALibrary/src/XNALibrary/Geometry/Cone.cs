@@ -44,7 +44,7 @@ public static class Cone
         Color *= Alpha;
 
         float L = (Nodo2 - Nodo1).Length();
-        Matrix Mloc2glb = Operations.GetLineRotationMatrixLocalToGlobal(Nodo1, Nodo2);
+        Matrix Mloc2glb = Operations.GetLineRotationMatrixLocalToGlobal(Nodo1, Nodo2, 0);
 
         // The loop runs Np + 1 times, so the full circle is split into Np + 1 slices. With the
         // default Np = 6 that is 7 slices of about 0.898 rad (51.4°) each.
@@ -143,7 +143,7 @@ public static class Cone
         try
         {
             float L = (Nodo2 - Nodo1).Length();
-            Matrix Mloc2glb = Operations.GetLineRotationMatrixLocalToGlobal(Nodo1, Nodo2);
+            Matrix Mloc2glb = Operations.GetLineRotationMatrixLocalToGlobal(Nodo1, Nodo2, 0);
 
             _dtheta = MathHelper.TwoPi / (Np + 1);
             _theta = 0;

@@ -75,10 +75,10 @@ namespace XNALibrary.Geometry
             Single thick = 0;
             switch (ThicknessLaw)
             {
-                case ThicknessLawEnum.Costant:
+                case ThicknessLawEnum.Constant:
                     thick = ThicknessBase;
                     break;
-                case ThicknessLawEnum.LinearGradient:
+                case ThicknessLawEnum.Linear:
                     Single thicknessPoint1 = ThicknessBase;
                     Single thicknessPoint2 = ThicknessTop;
                     Single condition1 = 0;

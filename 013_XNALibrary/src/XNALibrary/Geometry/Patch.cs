@@ -312,7 +312,7 @@ namespace XNALibrary.Geometry
             // at the end of the method.
             if (!Order) 
             { 
-                Punti = Punti.Reverse().ToArray();
+                Punti = Enumerable.Reverse(Punti).ToArray();
             }
 
             int nNodes = Punti.Length;
@@ -454,7 +454,7 @@ namespace XNALibrary.Geometry
             // a draw step throws, this line is never reached.
             if (!Order)
             {
-                Punti = Punti.Reverse().ToArray();
+                Punti = Enumerable.Reverse(Punti).ToArray();
             }
         }
 
@@ -482,11 +482,11 @@ namespace XNALibrary.Geometry
                 // at least as long as Punti.
                 if (!Order)
                 {
-                    Punti = Punti.Reverse().ToArray();
-                    Colore = Colore.Reverse().ToArray();
+                    Punti = Enumerable.Reverse(Punti).ToArray();
+                    Colore = Enumerable.Reverse(Colore).ToArray();
                     if (ColorValue != null)
                     {
-                        ColorValue = ColorValue.Reverse().ToArray();
+                        ColorValue = Enumerable.Reverse(ColorValue).ToArray();
                     }
                 }
 

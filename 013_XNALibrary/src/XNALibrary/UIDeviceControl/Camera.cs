@@ -120,7 +120,7 @@ namespace XNALibrary.UIDeviceControl {
             SetView(_viewDirection, Vector3.Zero);
             _width = Viewport.Width;
 
-            _projectionType = UtilityLibrary.Tipi.ProjectionTypeEnum.Parallela;
+            _projectionType = UtilityLibrary.Tipi.ProjectionTypeEnum.ortho;
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace XNALibrary.UIDeviceControl {
 
             _mouseWheel *= -1;
 
-            if(_projectionType == UtilityLibrary.Tipi.ProjectionTypeEnum.Parallela) {
+            if(_projectionType == UtilityLibrary.Tipi.ProjectionTypeEnum.ortho) {
                 // Math.Abs keeps the width positive even when a large delta drives the factor
                 // below zero.
                 _width = Math.Abs(_width * (1 + _mouseWheel / 1000));

@@ -142,8 +142,8 @@ namespace XNALibrary.WinFormsGraphicsDevice {
     }
 
     public void SetUnits() {
-      string meterSymbol = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.LengthInMeter);
-      string radSymbol = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.AngleInDegree);
+      string meterSymbol = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
+      string radSymbol = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Angle);
       labelXunit.Text = meterSymbol;
       labelYunit.Text = meterSymbol;
       labelZunit.Text = meterSymbol;

@@ -1,0 +1,74 @@
+using MatrixManager;
+using UtilityLibrary.Tipi;
+using Xunit;
+
+namespace Histra.Tests.MatrixManager
+{
+    public class LinearSystemTests
+    {
+        // Lays out K's compressed-column pattern from the nonzeros of a (MaskMatrix is skipped:
+        // it reads DefaultValues, which Mono cannot load), then assembles the upper triangle the
+        // way the solver does: SumK with m false mirrors off-diagonal values.
+        static LinearSystem Build(double[,] a)
+        {
+            int n = a.GetLength(0), ne = 0;
+            foreach (var v in a) if (v != 0) ne++;
+            var ls = new LinearSystem { TypeAnalysis = TypeOfLoadTypeEnum.Static, K = new SparseMatrix() };
+            ls.K.Init(n, ne);
+            for (int j = 0, k = 0; j < n; j++)
+            {
+                for (int i = 0; i < n; i++)
+                    if (a[i, j] != 0) ls.K.SetAi(k++, i);
+                ls.K.SetAp(j + 1, k);
+            }
+            ls.InitVectors();
+            Assert.True(ls.SymbolicFactorization());
+            for (int i = 0; i < n; i++)
+                for (int j = i; j < n; j++)
+                    if (a[i, j] != 0) ls.SumK(i, j, a[i, j], i == j);
+            return ls;
+        }
+
+        [Fact]
+        public void Solve_SparseSystem_GivesKnownSolution()
+        {
+            var ls = Build(new double[,] { { 4, 1, 0 }, { 1, 3, 1 }, { 0, 1, 2 } });
+            ls.SetB(0, 6); ls.SetB(1, 10); ls.SetB(2, 8);
+            Assert.Equal(0, ls.numericFactorization());
+            Assert.Equal(0, ls.Solve());
+            Assert.Equal(1, ls.GetX(0), 10);
+            Assert.Equal(2, ls.GetX(1), 10);
+            Assert.Equal(3, ls.GetX(2), 10);
+        }
+
+        [Fact]
+        public void SumK_MirrorsOffDiagonal_AndSetOutsidePatternIsIgnored()
+        {
+            var ls = Build(new double[,] { { 4, 1, 0 }, { 1, 3, 1 }, { 0, 1, 2 } });
+            Assert.Equal(1, ls.ReadK(1, 0));
+            ls.Set(0, 2, 5);
+            Assert.Equal(0, ls.ReadK(0, 2));
+            Assert.Equal(-1, ls.idx(0, 2));
+        }
+
+        [Fact]
+        public void Solve_SingularMatrix_ReportsWarning()
+        {
+            var ls = Build(new double[,] { { 1, 1 }, { 1, 1 } });
+            ls.SetB(0, 1); ls.SetB(1, 1);
+            Assert.Equal(1, ls.numericFactorization());
+            Assert.Equal(1, ls.Solve());
+            Assert.Contains(ls.messages, m => m.Contains("WARNING_singular matrix"));
+        }
+
+        [Fact]
+        public void IndexGlobaltoK11_SkipsImposedDofs()
+        {
+            var ls = new LinearSystem();
+            ls.MasterGdl.Add_Gdl(2); // 1-based: global index 1 is imposed
+            Assert.Equal(0, ls.IndexGlobaltoK11(0));
+            Assert.Equal(-1, ls.IndexGlobaltoK11(1));
+            Assert.Equal(1, ls.IndexGlobaltoK11(2));
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Linq;
+using SectionBuilderCore.Objects;
+using Xunit;
+
+namespace Histra.Tests.SectionBuilderCore
+{
+    public class MeshMakerTests
+    {
+        [Fact]
+        public void Rectangle_MeshAreasAddUpToSection()
+        {
+            var p = new Polygon();
+            p.SetRectangle(10, 20, 30, 50);
+            p.doMesh(true, false, true, false, 20, 180, 100);
+            Assert.True(p.Mesh.Triangles.Count > 1);
+            Assert.Equal(1500, p.Mesh.Triangles.Sum(t => t.Area), 6);
+            Assert.Equal(1500, p.Area, 6);
+            Assert.Equal(10, p.Baricentro.X, 6);
+            Assert.Equal(20, p.Baricentro.Y, 6);
+        }
+
+        [Fact]
+        public void NonConvexOutline_IsClosedAndNotFilled()
+        {
+            // L-shape: 20x20 square without its 10x10 upper-right quarter.
+            var pts = new[] { (0, 0), (20, 0), (20, 10), (10, 10), (10, 20), (0, 20) }
+                .Select(q => new TriangleNet.Geometry.Point(q.Item1, q.Item2)).ToList();
+            var p = new Polygon();
+            p.doMesh(pts, 10);
+            Assert.Equal(300, p.Area, 6);
+        }
+    }
+}
