@@ -140,7 +140,7 @@ namespace UtilityLibrary
                 Microsoft.Xna.Framework.Color.Brown,
                 Microsoft.Xna.Framework.Color.Orange,
             };
-        public static System.Windows.FontWeight NodeFontWeight = System.Windows.FontWeights.Bold;
+        public static System.Windows.FontWeight NodeFontWeight => System.Windows.FontWeights.Bold;
 
         public static bool IsUpdated = false;
         /// <summary> Indica che c'è un aggiornamento disponibile e va suggerito al caricamento del software </summary>

@@ -6,21 +6,19 @@ namespace Histra.Tests.MatrixManager
 {
     public class LinearSystemTests
     {
-        // Lays out K's compressed-column pattern from the nonzeros of a (MaskMatrix is skipped:
-        // it reads DefaultValues, which Mono cannot load), then assembles the upper triangle the
-        // way the solver does: SumK with m false mirrors off-diagonal values.
+        // Builds K's pattern through its mask as the model's partitions do (Mask.Set, then
+        // MapSparseMatrix), then assembles the upper triangle the way the solver does: SumK with
+        // m false mirrors off-diagonal values.
         static LinearSystem Build(double[,] a)
         {
-            int n = a.GetLength(0), ne = 0;
-            foreach (var v in a) if (v != 0) ne++;
+            int n = a.GetLength(0);
             var ls = new LinearSystem { TypeAnalysis = TypeOfLoadTypeEnum.Static, K = new SparseMatrix() };
-            ls.K.Init(n, ne);
-            for (int j = 0, k = 0; j < n; j++)
-            {
-                for (int i = 0; i < n; i++)
-                    if (a[i, j] != 0) ls.K.SetAi(k++, i);
-                ls.K.SetAp(j + 1, k);
-            }
+            ls.K.Mask.SetDimension(n);
+            ls.K.Mask.SetNull();
+            for (int i = 0; i < n; i++)
+                for (int j = i; j < n; j++)
+                    if (a[i, j] != 0) ls.K.Mask.Set(i, j);
+            Assert.True(ls.K.MapSparseMatrix());
             ls.InitVectors();
             Assert.True(ls.SymbolicFactorization());
             for (int i = 0; i < n; i++)

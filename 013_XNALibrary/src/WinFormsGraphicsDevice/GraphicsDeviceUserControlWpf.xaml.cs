@@ -482,7 +482,7 @@ namespace WinFormsGraphicsDevice
             {
                 // Axonometrica and ZZ keep the camera's current orientation and leave the label
                 // unchanged; only the target and zoom are reset.
-                if (ViewDirectionEnum.Axonometrica != ViewDirection && ViewDirectionEnum.ZZ != ViewDirection)
+                if (ViewDirectionEnum.View3D != ViewDirection && ViewDirectionEnum.None != ViewDirection)
                 {
                     cameraview.SetView(ViewDirection, CenterModel);
                     SetLabel(idGraph, ViewDirection);

@@ -48,6 +48,14 @@ namespace Microsoft.Xna.Framework
             return FromArray(r);
         }
         /// <summary>Gauss-Jordan inverse with partial pivoting.</summary>
+        public float Determinant()
+        {
+            float a = M33 * M44 - M34 * M43, b = M32 * M44 - M34 * M42, c = M32 * M43 - M33 * M42;
+            float d = M31 * M44 - M34 * M41, e = M31 * M43 - M33 * M41, f = M31 * M42 - M32 * M41;
+            return M11 * (M22 * a - M23 * b + M24 * c) - M12 * (M21 * a - M23 * d + M24 * e)
+                 + M13 * (M21 * b - M22 * d + M24 * f) - M14 * (M21 * c - M22 * e + M23 * f);
+        }
+
         public static Matrix Invert(Matrix m)
         {
             float[] f = m.ToArray(); var a = new double[4, 8];

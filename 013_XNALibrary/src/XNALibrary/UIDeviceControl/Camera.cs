@@ -103,7 +103,7 @@ namespace XNALibrary.UIDeviceControl {
         }
 
 
-        public Camera(GraphicsDevice dev, Viewport viewport, UtilityLibrary.Tipi.ViewDirectionEnum ViewDirection = UtilityLibrary.Tipi.ViewDirectionEnum.Isometrica_Nord_Ovest) {
+        public Camera(GraphicsDevice dev, Viewport viewport, UtilityLibrary.Tipi.ViewDirectionEnum ViewDirection = UtilityLibrary.Tipi.ViewDirectionEnum.View3D) {
             _dev = dev;
             _viewport = viewport;
 
@@ -132,25 +132,25 @@ namespace XNALibrary.UIDeviceControl {
             float distance = 10000;
 
             switch(ViewDirection) {
-                case UtilityLibrary.Tipi.ViewDirectionEnum.Isometrica_Nord_Ovest:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.View3D:
                     _cameraPosition = G + new Vector3(-distance, -distance, distance / 2);
                     _cameraTarget = G;
                     _cameraUPvector = Vector3.UnitZ;
                     break;
 
-                case UtilityLibrary.Tipi.ViewDirectionEnum.XZ or UtilityLibrary.Tipi.ViewDirectionEnum.Dim_X_Z:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.XZ or UtilityLibrary.Tipi.ViewDirectionEnum.View3D_XZ:
                     _cameraPosition = G + new Vector3(0, 0, distance);
                     _cameraTarget = G;
                     _cameraUPvector = new Vector3(0, 1, 0);
                     break;
 
-                case UtilityLibrary.Tipi.ViewDirectionEnum.XY or UtilityLibrary.Tipi.ViewDirectionEnum.Dim_Y_X:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.XY or UtilityLibrary.Tipi.ViewDirectionEnum.View3D_XY:
                     _cameraPosition = G + new Vector3(0, -distance, 0);
                     _cameraTarget = G;
                     _cameraUPvector = new Vector3(0, 0, 1);
                     break;
 
-                case UtilityLibrary.Tipi.ViewDirectionEnum.YZ or UtilityLibrary.Tipi.ViewDirectionEnum.Dim_Z_Y:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.YZ or UtilityLibrary.Tipi.ViewDirectionEnum.View3D_YZ:
                     _cameraPosition = G + new Vector3(-distance, 0, 0);
                     _cameraTarget = G;
                     _cameraUPvector = new Vector3(0, 0, 1);
@@ -158,11 +158,11 @@ namespace XNALibrary.UIDeviceControl {
 
                 // Puts the camera behind G along the current CameraRay, so SetCameraRay must
                 // already have run; the stored direction then falls back to Isometrica_Nord_Ovest.
-                case UtilityLibrary.Tipi.ViewDirectionEnum.RayOrthogonal:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.User:
                     _cameraPosition = G - distance * CameraRay.Direction;
                     _cameraTarget = G;
                     _cameraUPvector = Vector3.UnitZ;
-                    ViewDirection = UtilityLibrary.Tipi.ViewDirectionEnum.Isometrica_Nord_Ovest;
+                    ViewDirection = UtilityLibrary.Tipi.ViewDirectionEnum.View3D;
                     break;
             }
 
@@ -177,7 +177,7 @@ namespace XNALibrary.UIDeviceControl {
         public void SetView(Vector3 CameraPosition, Vector3 CameraTarget, Vector3 CameraUpVector) {
 
 
-            _viewDirection = UtilityLibrary.Tipi.ViewDirectionEnum.RayOrthogonal;
+            _viewDirection = UtilityLibrary.Tipi.ViewDirectionEnum.User;
             _cameraPosition = CameraPosition;
             _cameraTarget = CameraTarget;
             _cameraUPvector = CameraUpVector;
