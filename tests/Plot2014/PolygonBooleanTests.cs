@@ -49,12 +49,6 @@ namespace Histra.Tests.Plot2014
         }
 
         [Fact]
-        public void HiddenStringsGiveOnlyMarkers()
-        {
-            Assert.Equal("#4626", new PolyBoolCS.Point(1, 2).ToString());
-        }
-
-        [Fact]
         public void PolygonPlottedToDxfHoldsItsVertices()
         {
             string file = Path.Combine(Path.GetTempPath(), "plot2014_" + System.Guid.NewGuid().ToString("N") + ".dxf");

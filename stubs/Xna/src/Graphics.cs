@@ -125,6 +125,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public abstract class Texture : GraphicsResource { }
 
+    public class Model { }
+
     /// <summary>Keeps the pixels set on it; saving writes nothing.</summary>
     public class Texture2D : Texture
     {
