@@ -270,7 +270,7 @@ namespace EventLoggerAndDebug
         }
 
 
-        // Apart from LogToPath, so that LogToPath compiles where PresentationFramework is missing.
+        // Apart from LogToPath, so that LogToPath still runs (is JIT-compiled) where PresentationFramework is missing.
         private static bool AskShowMore(string descr)
         {
             return MessageBoxWindow.Show(descr + Environment.NewLine + "Do you want to show other messages?", "Error",
