@@ -27,11 +27,6 @@ namespace Microsoft.Xna.Framework
             return new Matrix(x.X, y.X, z.X, 0, x.Y, y.Y, z.Y, 0, x.Z, y.Z, z.Z, 0,
                               -Vector3.Dot(x, cameraPosition), -Vector3.Dot(y, cameraPosition), -Vector3.Dot(z, cameraPosition), 1);
         }
-        public static Matrix CreatePerspectiveFieldOfView(float fieldOfView, float aspectRatio, float near, float far)
-        {
-            float ys = 1f / (float)Math.Tan(fieldOfView / 2);
-            return new Matrix(ys / aspectRatio, 0, 0, 0, 0, ys, 0, 0, 0, 0, far / (near - far), -1, 0, 0, near * far / (near - far), 0);
-        }
         public static Matrix CreateOrthographic(float width, float height, float near, float far) =>
             new Matrix(2 / width, 0, 0, 0, 0, 2 / height, 0, 0, 0, 0, 1 / (near - far), 0, 0, 0, near / (near - far), 1);
         public static Matrix Multiply(Matrix a, Matrix b) => a * b;
