@@ -851,7 +851,7 @@ namespace SolverRuntime
         /// <returns>Vero se è semdiagonale.</returns>
         private static bool IsDiagonalMassMatrix()
         {
-            return DefaultValues.MassMatrixType == MassMatrixTypeEnum.RowSummedLumped;
+            return DefaultValues.MassMatrixType == MassMatrixTypeEnum.Lumped;
         }
 
         /// <summary>
@@ -1543,7 +1543,7 @@ namespace SolverRuntime
                     // gravità per effetto Pdelta.
                     SetGravityLoads(p, Collections, An, Combination);
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearStatic)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                     {
                         if (Collections.Analyses.ContainsKey(An.InitialAnalysisKey))
                         {
@@ -1992,7 +1992,7 @@ namespace SolverRuntime
                         {
                             foreach (KeyElementTypePair slave in nodeC.SlaveElements)
                             {
-                                if (slave.Value == ElementTypeEnum.FrameElement)
+                                if (slave.Value == ElementTypeEnum.Frame)
                                 {
                                     var frame = Collections.Frames.Get(slave.Key).GetAs<Frame>();
                                     int index = Array.IndexOf(frame.NodeCKeys, nodeC.Key);
@@ -2041,7 +2041,7 @@ namespace SolverRuntime
                                             ret[2] += ff.Z;
                                     }
                                 }
-                                else if (slave.Value == ElementTypeEnum.TrussElement)
+                                else if (slave.Value == ElementTypeEnum.Truss)
                                 {
                                     var truss = Collections.Truss.Get(slave.Key).GetAs<Truss>();
                                     int index = Array.IndexOf(truss.NodeCKeys, nodeC.Key);
@@ -2116,7 +2116,7 @@ namespace SolverRuntime
             // GetResistingForce zeroes b.
             GetResistingForce(Collections, LS);
 
-            if (an.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic
+            if (an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear
                 && an.PdeltaEffect != PdeltaEffectEnum.None)
             {
                 if (DefaultValues.RunAsParallel(LS.N))

@@ -392,7 +392,7 @@ namespace SolverRuntime
             List<AnalysisState> states = model.Collections.GetAnalysisStateForSolver();
             // Model preparation needs to know in advance whether any nonlinear dynamic analysis is
             // queued.
-            bool isThereNLADAonModel = modelAn.Values.Where(an => an.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic).Count() > 0;
+            bool isThereNLADAonModel = modelAn.Values.Where(an => an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear).Count() > 0;
             ModelManager.PrepareModel_Nuovo(this, model, isThereNLADAonModel, mainPartition);
             int numAnStep;
             int i = 0;
@@ -450,7 +450,7 @@ namespace SolverRuntime
                                     continue;
                                 }
                             }
-                            else if (RestartFromAnState != AnalysisStateEnum.ExecutedAndCompleted)
+                            else if (RestartFromAnState != AnalysisStateEnum.ExecutedCompleted)
                             {
                                 // The source has not run yet but is still queued, so this
                                 // combination is skipped silently and retried on a later pass,
@@ -581,7 +581,7 @@ namespace SolverRuntime
                 {
                     nFailedExecuted++;
                 }
-                else if (state.State == AnalysisStateEnum.ExecutedAndCompleted)
+                else if (state.State == AnalysisStateEnum.ExecutedCompleted)
                 {
                     nSuccess++;
                 }
@@ -627,8 +627,8 @@ namespace SolverRuntime
 
             switch (an.AnalysisTypeEnum)
             {
-                case TypeAnalysisEnum.LinearDynamic:
-                case TypeAnalysisEnum.NonLinearDynamic:
+                case TypeAnalysisEnum.DynamicLinear:
+                case TypeAnalysisEnum.DynamicNonLinear:
                     {
                         DynamicNonLinearAnalysis dynamicAnalysis = new DynamicNonLinearAnalysis();
                         dynamicAnalysis.LogAnalysisEvent += new AnalysisProcedure.DynamicNonLinearAnalysis.LogAnalysisEventHandler(LogAnalysisEvent_RaiseEvent);
@@ -636,8 +636,8 @@ namespace SolverRuntime
                         dynamicAnalysis.Execute(this, _LS, ref _collections, an, Combination);
                         break;
                     }
-                case TypeAnalysisEnum.NonLinearStatic:
-                case TypeAnalysisEnum.LinearStatic:
+                case TypeAnalysisEnum.StaticNonLinear:
+                case TypeAnalysisEnum.StaticLinear:
                     {
                         StaticNonLinearAnalysis staticAnalysis = new StaticNonLinearAnalysis();
                         staticAnalysis.LogAnalysisEvent += new AnalysisProcedure.StaticNonLinearAnalysis.LogAnalysisEventHandler(LogAnalysisEvent_RaiseEvent);

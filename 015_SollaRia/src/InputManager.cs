@@ -302,7 +302,7 @@ namespace SollaRia
                     // In this non-partitioned writer only steel and concrete are emitted. An
                     // ElasticIsotropicMaterial keeps its previous NameBradevia, while the
                     // partitioned writer names it "beth".
-                    if (PurposeTypeManager.SamePurposeTypeGroup(g.PurposeType, PurposeTypeEnum.Material))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(g.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (g.PurposeType == PurposeTypeEnum.SteelMaterial)
                         {
@@ -322,7 +322,7 @@ namespace SollaRia
                                 sw.WriteLine(mat.NameBradevia + " stl1 " + ConvTension(mat.E) + " " + ConvTension((float)(mat.fydTraz)) + " " + ConvPure(mat.MuTraction));
                             }
                         }
-                        if (g.PurposeType == PurposeTypeEnum.Concrete)
+                        if (g.PurposeType == PurposeTypeEnum.ConcreteMaterial)
                         {
                             ConcreteMaterial mat = g as Objects.Material.ConcreteMaterial;
 
@@ -1218,15 +1218,15 @@ namespace SollaRia
                     sw.WriteLine("tolerance = " + ConvPure(An.ConvergenceTolerance));
                     switch (An.BradeviaConvergenceCriteria)
                     {
-                        case ConvegenceCriteriaEnum.Force:
+                        case ConvegenceCriteriaEnum.ForceMoment:
                             sw.WriteLine("force.ref = " + ConvPure((float)(An.ConvergenceToleranceForce)));
                             sw.WriteLine("moment.ref = " + ConvPure((float)(An.ConvergenceToleranceMoment)));
                             break;
-                        case ConvegenceCriteriaEnum.Displacement:
+                        case ConvegenceCriteriaEnum.DispRotation:
                             sw.WriteLine("displacement.ref = " + ConvPure((float)(An.ConvergenceToleranceDisplacement)));
                             sw.WriteLine("rotation.ref = " + ConvPure((float)(An.ConvergenceToleranceRotation)));
                             break;
-                        case ConvegenceCriteriaEnum.EnergyWork:
+                        case ConvegenceCriteriaEnum.Work:
                             sw.WriteLine("work.ref = " + ConvPure(An.WorkReference));
                             break;
                     }
@@ -1423,7 +1423,7 @@ namespace SollaRia
                     KeyValuePair<Int32, TemplateBase> kvp = model.Collections.Templates.ElementAt(i);
                     TemplateBase g = kvp.Value;
 
-                    if (PurposeTypeManager.SamePurposeTypeGroup(g.PurposeType, PurposeTypeEnum.Material))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(g.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (g.PurposeType == PurposeTypeEnum.SteelMaterial)
                         {
@@ -1441,7 +1441,7 @@ namespace SollaRia
                                 sw.WriteLine(mat.NameBradevia + " stl1 " + ConvTension(mat.E) + " " + ConvTension((float)(mat.fydTraz)) + " " + ConvPure(mat.MuTraction));
                             }
                         }
-                        if (g.PurposeType == PurposeTypeEnum.Concrete)
+                        if (g.PurposeType == PurposeTypeEnum.ConcreteMaterial)
                         {
                             ConcreteMaterial mat = g as Objects.Material.ConcreteMaterial;
 
@@ -1467,7 +1467,7 @@ namespace SollaRia
 
                         // The partitioned writer also emits generic elastic isotropic materials
                         // with the "beth" model, using E and Poisson only.
-                        if (g.PurposeType == PurposeTypeEnum.Material)
+                        if (g.PurposeType == PurposeTypeEnum.MasonryMaterial)
                         {
                             Objects.Material.ElasticIsotropicMaterial mat = g as Objects.Material.ElasticIsotropicMaterial;
 
@@ -2678,15 +2678,15 @@ namespace SollaRia
                     sw.WriteLine("tolerance = " + ConvPure(An.ConvergenceTolerance));
                     switch (An.BradeviaConvergenceCriteria)
                     {
-                        case ConvegenceCriteriaEnum.Force:
+                        case ConvegenceCriteriaEnum.ForceMoment:
                             sw.WriteLine("force.ref = " + ConvPure((float)(An.ConvergenceToleranceForce)));
                             sw.WriteLine("moment.ref = " + ConvPure((float)(An.ConvergenceToleranceMoment)));
                             break;
-                        case ConvegenceCriteriaEnum.Displacement:
+                        case ConvegenceCriteriaEnum.DispRotation:
                             sw.WriteLine("displacement.ref = " + ConvPure((float)(An.ConvergenceToleranceDisplacement)));
                             sw.WriteLine("rotation.ref = " + ConvPure((float)(An.ConvergenceToleranceRotation)));
                             break;
-                        case ConvegenceCriteriaEnum.EnergyWork:
+                        case ConvegenceCriteriaEnum.Work:
                             sw.WriteLine("work.ref = " + ConvPure(An.WorkReference));
                             break;
                     }
@@ -3120,7 +3120,7 @@ namespace SollaRia
             // Every converter formats with 7 digits in "F" format, except density, which uses 6 in
             // "E", and each turns a comma into a point. The solver file must be dot-decimal
             // whatever the current culture.
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.NonDimensional, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Pure, false, 7, "F").Replace(',', '.');
         }
 
         string ConvPure(double val)
@@ -3160,12 +3160,12 @@ namespace SollaRia
 
         string ConvLen(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Length, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Len, false, 7, "F").Replace(',', '.');
         }
 
         string ConvDensity(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.SpecificWeight, false, 6, "E").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.ForcePerVolume, false, 6, "E").Replace(',', '.');
         }
 
         #endregion float converter

@@ -211,12 +211,12 @@ namespace SollaRia
                 sr.WriteLine("#");
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.Static_Linear:
-                    case TypeAnalysisEnum.Static_NonLinear:
+                    case TypeAnalysisEnum.StaticLinear:
+                    case TypeAnalysisEnum.StaticNonLinear:
                         sr.WriteLine("analysis 3d.full statics");
                         break;
-                    case TypeAnalysisEnum.Dynamic_Linear:
-                    case TypeAnalysisEnum.Dynamic_NonLinear:
+                    case TypeAnalysisEnum.DynamicLinear:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         sr.WriteLine("analysis 3d.full dynamics");
                         // Must run before the restraints block, because restraint directions and
                         // the dynamic loads both depend on the Ax, Ay and Az flags set here.
@@ -247,7 +247,7 @@ namespace SollaRia
                 for (int j = 0; j < end2; j++)
                 {
                     TemplateBase t = model.Collections.Templates.ElementAt(j).Value;
-                    if (PurposeTypeManager.SamePurposeTypeGroup(t.PurposeType, PurposeTypeEnum.Material))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(t.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         #region Steel
                         if (t.PurposeType == PurposeTypeEnum.SteelMaterial)
@@ -312,7 +312,7 @@ namespace SollaRia
                         }
                         #endregion
                         #region Elastic
-                        if (t.PurposeType == PurposeTypeEnum.ElasticIsotropicMaterial)
+                        if (t.PurposeType == PurposeTypeEnum.ElasticMaterial)
                         {
                             ElasticIsotropicMaterial material = t as ElasticIsotropicMaterial;
                             id++;
@@ -455,8 +455,8 @@ namespace SollaRia
                 // analysis itself, before the mass groups read the frame loads.
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.Dynamic_Linear:
-                    case TypeAnalysisEnum.Dynamic_NonLinear:
+                    case TypeAnalysisEnum.DynamicLinear:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                     case TypeAnalysisEnum.Static_Modal:
                         if(reStartSequence.Count >0)
                         {
@@ -521,7 +521,7 @@ namespace SollaRia
                 }
                 // Linear mass elements are written only for nonlinear dynamic and modal runs.
                 // GroupNames is cleared so the GrLM numbering starts at 1.
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
                 {
                     headerTable = "grp.name   mass";
                     GroupNames.Clear();
@@ -685,7 +685,7 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(j)) / (end2) * 100);
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
                     {
                         sr.WriteLine("# ==================================");
                         sr.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -757,7 +757,7 @@ namespace SollaRia
                     }
                 }
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     sr.WriteLine("# ==================================");
                     sr.WriteLine("# INTEGRATION SCHEME");
@@ -857,7 +857,7 @@ namespace SollaRia
                         int slabLoaded = 1;
                         int nodeLoaded = 1;
 
-                        if(An.AnalysisTypeEnum == TypeAnalysisEnum.Static_NonLinear)
+                        if(An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                         {
                             if (frameLoaded + slabLoaded + nodeLoaded > 0)
                             {
@@ -873,7 +873,7 @@ namespace SollaRia
                                 }
                             }
                         }
-                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear)
+                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                         {
                             if (frameLoaded + slabLoaded + nodeLoaded > 0)
                             {
@@ -971,7 +971,7 @@ namespace SollaRia
                         stepcounter++;
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear && model.Collections.Restraints.Count > 0)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Count > 0)
                     {
                         sr.WriteLine("dynamic.loads");
                         sr.WriteLine("nod.name   direction   type   crv.name   value");
@@ -1002,7 +1002,7 @@ namespace SollaRia
                         }
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.Static_NonLinear)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                     {
                         sr.WriteLine("#");
                         sr.WriteLine("phases");
@@ -1105,15 +1105,15 @@ namespace SollaRia
                     sr.WriteLine("tolerance = " + ConvPure(An.ConvergenceTolerance));
                     switch (An.BradeviaConvergenceCriteria)
                     {
-                        case ConvegenceCriteriaEnum.force_moment:
+                        case ConvegenceCriteriaEnum.ForceMoment:
                             sr.WriteLine("force.ref = " + ConvPure((float)An.ConvergenceToleranceForce));
                             sr.WriteLine("moment.ref = " + ConvPure((float)An.ConvergenceToleranceMoment));
                             break;
-                        case ConvegenceCriteriaEnum.displacement_rotation:
+                        case ConvegenceCriteriaEnum.DispRotation:
                             sr.WriteLine("displacement.ref = " + ConvPure((float)An.ConvergenceToleranceDisplacement));
                             sr.WriteLine("rotation.ref = " + ConvPure((float)An.ConvergenceToleranceRotation));
                             break;
-                        case ConvegenceCriteriaEnum.work:
+                        case ConvegenceCriteriaEnum.Work:
                             sr.WriteLine("work.ref = " + ConvPure(An.WorkReference));
                             break;
                     }
@@ -1125,10 +1125,10 @@ namespace SollaRia
                     sr.WriteLine("output");
                     switch (An.AnalysisTypeEnum)
                     {
-                        case TypeAnalysisEnum.Static_Linear:
-                        case TypeAnalysisEnum.Static_NonLinear:
-                        case TypeAnalysisEnum.Dynamic_Linear:
-                        case TypeAnalysisEnum.Dynamic_NonLinear:
+                        case TypeAnalysisEnum.StaticLinear:
+                        case TypeAnalysisEnum.StaticNonLinear:
+                        case TypeAnalysisEnum.DynamicLinear:
+                        case TypeAnalysisEnum.DynamicNonLinear:
                             // Write, not WriteLine, so the stress and local options land on the
                             // same line. The WriteLine(" ") below ends that line.
                             sr.Write("frequency " + An.OutputFrequency);
@@ -1173,7 +1173,7 @@ namespace SollaRia
             lenX = 0;
             int lenY = 0;
             int lenZ = 0;
-            if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear)
+            if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
             {
                 #region scrive file ex
                 double start_time_temp = 0;
@@ -1185,7 +1185,7 @@ namespace SollaRia
                     {
                         DynamicLoad DL = An.DynamicLoads.Values.ElementAt(k);
                         LoadDynamicFunction LF = model.Collections.Templates[DL.LoadFunctionKey] as LoadDynamicFunction;
-                        int i_x = LF.GetDir(DirectionEnum.x);
+                        int i_x = LF.GetDir(DirectionEnum.X);
                         int len1 = LF.Values.Count;
                         for (int j = 0; j < len1; j++)
                         {
@@ -1238,7 +1238,7 @@ namespace SollaRia
                     {
                         DynamicLoad DL = An.DynamicLoads.Values.ElementAt(k);
                         LoadDynamicFunction LF = model.Collections.Templates[DL.LoadFunctionKey] as LoadDynamicFunction;
-                        int i_y = LF.GetDir(DirectionEnum.y);
+                        int i_y = LF.GetDir(DirectionEnum.Y);
                         int len1 = LF.Values.Count;
                         for (int j = 0; j < len1; j++)
                         {
@@ -1278,7 +1278,7 @@ namespace SollaRia
                     {
                         DynamicLoad DL = An.DynamicLoads.Values.ElementAt(k);
                         LoadDynamicFunction LF = model.Collections.Templates[DL.LoadFunctionKey] as LoadDynamicFunction;
-                        int i_z = LF.GetDir(DirectionEnum.z);
+                        int i_z = LF.GetDir(DirectionEnum.Z);
                         int len1 = LF.Values.Count;
                         for (int j = 0; j < len1; j++)
                         {
@@ -1420,12 +1420,12 @@ namespace SollaRia
                 sr.WriteLine("#");
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.Static_Linear:
-                    case TypeAnalysisEnum.Static_NonLinear:
+                    case TypeAnalysisEnum.StaticLinear:
+                    case TypeAnalysisEnum.StaticNonLinear:
                         sr.WriteLine("analysis 3d.full statics");
                         break;
-                    case TypeAnalysisEnum.Dynamic_Linear:
-                    case TypeAnalysisEnum.Dynamic_NonLinear:
+                    case TypeAnalysisEnum.DynamicLinear:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         sr.WriteLine("analysis 3d.full dynamics");
                         sr.WriteLine("default.parameters");
                         sr.WriteLine("mass.damping.parameter = " + ConvPure(An.BradeviaMassDampingParameter));
@@ -1459,7 +1459,7 @@ namespace SollaRia
 
                     KeyValuePair<int, TemplateBase> keyValPair = model.Collections.Templates.ElementAt(j);
                     TemplateBase t = keyValPair.Value;
-                    if (PurposeTypeManager.SamePurposeTypeGroup(t.PurposeType, PurposeTypeEnum.Material))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(t.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         #region Steel
                         if (t.PurposeType == PurposeTypeEnum.SteelMaterial)
@@ -1517,7 +1517,7 @@ namespace SollaRia
                         }
                         #endregion
                         #region Elastic
-                        if (t.PurposeType == PurposeTypeEnum.ElasticIsotropicMaterial)
+                        if (t.PurposeType == PurposeTypeEnum.ElasticMaterial)
                         {
                             ElasticIsotropicMaterial material = t as ElasticIsotropicMaterial;
                             idTemplate++;
@@ -1660,8 +1660,8 @@ namespace SollaRia
 
                     switch (An.AnalysisTypeEnum)
                     {
-                        case TypeAnalysisEnum.Dynamic_Linear:
-                        case TypeAnalysisEnum.Dynamic_NonLinear:
+                        case TypeAnalysisEnum.DynamicLinear:
+                        case TypeAnalysisEnum.DynamicNonLinear:
                         case TypeAnalysisEnum.Static_Modal:
                             int analysisKey = reStartSequence[0].AnalysisKey;
                             int combinationKey = reStartSequence[0].CombinationKey;
@@ -1732,7 +1732,7 @@ namespace SollaRia
                 }
 
                 // Mass
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
                 {
                     headerTable = "grp.name   mass";
                     GroupNames.Clear();
@@ -2103,7 +2103,7 @@ namespace SollaRia
                             }
                         }
                         sr.WriteLine("# ");
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
                         {
                             sr.WriteLine("# ==================================");
                             sr.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -2254,7 +2254,7 @@ namespace SollaRia
                 #endregion
 
                 #region DynamicLoad
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     sr.WriteLine("# ==================================");
                     sr.WriteLine("# INTEGRATION SCHEMES");
@@ -2343,7 +2343,7 @@ namespace SollaRia
                     // For nonlinear dynamic runs only the last entry of the chain is written,
                     // which is the oldest analysis. Other types write the whole chain, oldest
                     // first.
-                    int start = An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear ? countanalisi - 1 : 0;
+                    int start = An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ? countanalisi - 1 : 0;
                     for (int k = countanalisi - 1; k >= start; k--)
                     {
                         int analysisKey = reStartSequence[k].AnalysisKey;
@@ -2364,7 +2364,7 @@ namespace SollaRia
 
                         int nodeLoaded = 1;
 
-                        if(An.AnalysisTypeEnum == TypeAnalysisEnum.Static_NonLinear)
+                        if(An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                         {
                                 if (frameLoaded + slabLoaded + nodeLoaded > 0)
                                 {
@@ -2378,7 +2378,7 @@ namespace SollaRia
                                     }
                                 }
                         }
-                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear)
+                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                         {
                             if (frameLoaded + slabLoaded + nodeLoaded > 0)
                             {
@@ -2510,7 +2510,7 @@ namespace SollaRia
                     }
 
                     #region dynamic load
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic_NonLinear && model.Collections.Restraints.Count > 0)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Count > 0)
                     {
                         flag = true;
                         end2 = model.Collections.Restraints.Count;
@@ -2552,7 +2552,7 @@ namespace SollaRia
 
                     // A static nonlinear main file with no loads still needs an applied.loading
                     // block, so a zero force is put on the first structural node written.
-                    if (!AddApplyLoadingLinePrec && An.AnalysisTypeEnum == TypeAnalysisEnum.Static_NonLinear && id == 0)
+                    if (!AddApplyLoadingLinePrec && An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear && id == 0)
                     {
                         sr.WriteLine("applied.loading ");
                         sr.WriteLine("# Apply a zero fictiocious load");
@@ -2569,7 +2569,7 @@ namespace SollaRia
                     }
 
                     #region statico non lineare
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.Static_NonLinear)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                     {
                         sr.WriteLine("#------------------------------------------------");
                         sr.WriteLine("# Phases");
@@ -2660,15 +2660,15 @@ namespace SollaRia
                     sr.WriteLine("tolerance = " + ConvPure(An.ConvergenceTolerance));
                     switch (An.BradeviaConvergenceCriteria)
                     {
-                        case ConvegenceCriteriaEnum.force_moment:
+                        case ConvegenceCriteriaEnum.ForceMoment:
                             sr.WriteLine("force.ref = " + ConvPure((float)An.ConvergenceToleranceForce));
                             sr.WriteLine("moment.ref = " + ConvPure((float)An.ConvergenceToleranceMoment));
                             break;
-                        case ConvegenceCriteriaEnum.displacement_rotation:
+                        case ConvegenceCriteriaEnum.DispRotation:
                             sr.WriteLine("displacement.ref = " + ConvPure((float)An.ConvergenceToleranceDisplacement));
                             sr.WriteLine("rotation.ref = " + ConvPure((float)An.ConvergenceToleranceRotation));
                             break;
-                        case ConvegenceCriteriaEnum.work:
+                        case ConvegenceCriteriaEnum.Work:
                             sr.WriteLine("work.ref = " + ConvPure(An.WorkReference));
                             break;
                     }
@@ -2682,10 +2682,10 @@ namespace SollaRia
                     sr.WriteLine("output");
                     switch (An.AnalysisTypeEnum)
                     {
-                        case TypeAnalysisEnum.Static_Linear:
-                        case TypeAnalysisEnum.Static_NonLinear:
-                        case TypeAnalysisEnum.Dynamic_Linear:
-                        case TypeAnalysisEnum.Dynamic_NonLinear:
+                        case TypeAnalysisEnum.StaticLinear:
+                        case TypeAnalysisEnum.StaticNonLinear:
+                        case TypeAnalysisEnum.DynamicLinear:
+                        case TypeAnalysisEnum.DynamicNonLinear:
                             sr.Write("frequency " + An.OutputFrequency);
                             if (An.hasStress)
                             {
@@ -2902,7 +2902,7 @@ namespace SollaRia
         /// </summary>
         private string ConvPure(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.None, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Pure, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvPure(double val)
@@ -2913,27 +2913,27 @@ namespace SollaRia
 
         private string ConvForcePerLen(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.forcePerLength, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.ForcePerLen, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvForcePerSurface(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.forcePerSurface, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.ForcePerSurface, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvForce(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.force, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Force, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvForce(double val)
         {
-            return unit.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.force, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.Force, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvMoment(double val)
         {
-            return unit.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.moment, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.Moment, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvTension(float val)
@@ -2943,13 +2943,13 @@ namespace SollaRia
 
         private string ConvLen(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Length, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Len, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvDensity(float val)
         {
             // Density uses exponent notation with 6 digits, since its values can be very small.
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.density, false, 6, "E").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Density, false, 6, "E").Replace(',', '.');
         }
 
 

@@ -296,12 +296,12 @@ namespace SollaRia
 
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.LinearStatic:
+                    case TypeAnalysisEnum.StaticLinear:
                     case TypeAnalysisEnum.PushOverSTatic:
                         writer.WriteLine("analysis 3d.full statics");
                         break;
-                    case TypeAnalysisEnum.LinearDynamic:
-                    case TypeAnalysisEnum.NonLinearDynamic:
+                    case TypeAnalysisEnum.DynamicLinear:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         writer.WriteLine("analysis 3d.full dynamics");
 
                         writer.WriteLine("default.parameters");
@@ -314,7 +314,7 @@ namespace SollaRia
                         WriteAccelerogrammi(model,An, filename, out Ax, out Ay, out Az, out fileAccX, out fileAccY, out fileAccZ, out len, out start_time);
                         
                         break;
-                    case TypeAnalysisEnum.EigenAnalysis:
+                    case TypeAnalysisEnum.Modal:
                         writer.WriteLine("analysis 3d.full eigenvalue");
                         break;
                 }
@@ -336,7 +336,7 @@ namespace SollaRia
                 for (int i8 = 0; i8 < len4; i8++)
                 {
                     TemplateBase tmpl = model.Collections.Templates.ElementAt(i8).Value;
-                    if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.Material))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (tmpl.PurposeType == PurposeTypeEnum.SteelMaterial)
                         {
@@ -396,7 +396,7 @@ namespace SollaRia
                     switch (tmpl.PurposeType)
                     {
                         //RC
-                        case PurposeTypeEnum.RectangularSectionTemplate:
+                        case PurposeTypeEnum.RectangularSection:
                             // Section templates that no frame uses are skipped and receive no SEC
                             // number.
                             if (!FrameOperations.CatchIfTemplateIsUsed(tmpl, model.Collections))
@@ -418,7 +418,7 @@ namespace SollaRia
                             break;
                         
                         //Slab Composite
-                        case PurposeTypeEnum.SlabCompositeSectionTemplate:
+                        case PurposeTypeEnum.SlabCompositeSection:
                             {
                                 if (Slab.CatchIfTemplateIsUsed(tmpl, model.Collections))
                                 {
@@ -476,7 +476,7 @@ namespace SollaRia
                 }
 
                 //need to recalculate always move function
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.LinearDynamic || An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic || An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     var AnKey = aVettRif[0].AnalysisKey;
                     var CtsK = aVettRif[0].CombinationKey;
@@ -544,8 +544,8 @@ namespace SollaRia
 
                 // Linear mass groups exist only for nonlinear dynamic and eigen analyses. Linear
                 // dynamic writes none.
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic ||
-                    An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ||
+                    An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     headerTable = "grp.name   mass";
                     GroupNames.Clear();
@@ -775,8 +775,8 @@ namespace SollaRia
                     }
 
                     // linear mass for dynamic analysis
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic ||
-                        An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ||
+                        An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                     {
                         writer.WriteLine("# ==================================");
                         writer.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -886,7 +886,7 @@ namespace SollaRia
 
                 #region Dynamic Integration scheme
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     writer.WriteLine("# ==================================");
                     writer.WriteLine("# INTEGRATION SCHEME");
@@ -963,7 +963,7 @@ namespace SollaRia
 
                 #region applied.loading
 
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     writer.WriteLine("# ==================================");
                     writer.WriteLine("# applied.loading");
@@ -1010,7 +1010,7 @@ namespace SollaRia
                                 }
                             }
                         }
-                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic)
+                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                         {
                             if ((findNC + findSl + findF) > 0)
                             {
@@ -1148,7 +1148,7 @@ namespace SollaRia
                         il += 1;
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic && model.Collections.Restraints.Collection.Count > 0)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Collection.Count > 0)
                     {
                         writer.WriteLine("dynamic.loads");
                         writer.WriteLine("nod.name   direction   type   crv.name   value");
@@ -1318,7 +1318,7 @@ namespace SollaRia
                         writer.WriteLine("force.ref = " + ConvPure(An.ConvergenceToleranceForce));
                         writer.WriteLine("moment.ref = " + ConvPure(An.ConvergenceToleranceMoment));
                         break;
-                    case ConvegenceCriteriaEnum.DisplacementRotation:
+                    case ConvegenceCriteriaEnum.DispRotation:
                         writer.WriteLine("displacement.ref = " + ConvPure(An.ConvergenceToleranceDisplacement));
                         writer.WriteLine("rotation.ref = " + ConvPure(An.ConvergenceToleranceRotation));
                         break;
@@ -1338,10 +1338,10 @@ namespace SollaRia
 
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.LinearStatic:
+                    case TypeAnalysisEnum.StaticLinear:
                     case TypeAnalysisEnum.PushOverSTatic:
-                    case TypeAnalysisEnum.LinearDynamic:
-                    case TypeAnalysisEnum.NonLinearDynamic:
+                    case TypeAnalysisEnum.DynamicLinear:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         // Write is used without a newline, so the stress and local flags go on the
                         // same line. The following WriteLine(" ") ends that line.
                         writer.Write("frequency " + An.OutputFrequency);
@@ -1351,7 +1351,7 @@ namespace SollaRia
                         if (An.LocalDisplacement)
                             writer.Write(" local");
                         break;
-                    case TypeAnalysisEnum.EigenAnalysis:
+                    case TypeAnalysisEnum.Modal:
                         writer.WriteLine("eige " + ConvPure(An.NumberOfEigenModes));
 
                         break;
@@ -1397,7 +1397,7 @@ namespace SollaRia
             int leny = 0;
             int lenz = 0;
 
-            if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic)
+            if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
             {
                 //ex
                 double summing_px = 0;
@@ -1653,12 +1653,12 @@ namespace SollaRia
 
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.LinearStatic:
+                    case TypeAnalysisEnum.StaticLinear:
                     case TypeAnalysisEnum.PushOverSTatic:
                         writer.WriteLine("analysis 3d.full statics");
                         break;
-                    case TypeAnalysisEnum.LinearDynamic:
-                    case TypeAnalysisEnum.NonLinearDynamic:
+                    case TypeAnalysisEnum.DynamicLinear:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         writer.WriteLine("analysis 3d.full dynamics");
 
                         writer.WriteLine("default.parameters");
@@ -1667,7 +1667,7 @@ namespace SollaRia
                         writer.WriteLine("stiffness.damping.parameter = " + ConvPure(An.BradeviaStiffDampingParameter));
 
                         break;
-                    case TypeAnalysisEnum.EigenAnalysis:
+                    case TypeAnalysisEnum.Modal:
                         writer.WriteLine("analysis 3d.full eigenvalue");
                         break;
                 }
@@ -1690,7 +1690,7 @@ namespace SollaRia
                     ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i8) / len4 * 100);
                     KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(i8);
                     TemplateBase tmpl = kp.Value;
-                    if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.Material))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (tmpl.PurposeType == PurposeTypeEnum.SteelMaterial)
                         {
@@ -1729,7 +1729,7 @@ namespace SollaRia
                         // Elastic isotropic materials are numbered only in partition files. In the
                         // single-file writer they get no MAT name, so sections that point to them
                         // would print a stale or empty name.
-                        if (tmpl.PurposeType == PurposeTypeEnum.Material)
+                        if (tmpl.PurposeType == PurposeTypeEnum.MasonryMaterial)
                         {
                             var bb = tmpl as ElasticIsotropicMaterial;
                             k += 1;
@@ -1762,7 +1762,7 @@ namespace SollaRia
                     switch (tmpl.PurposeType)
                     {
                         //RC
-                        case PurposeTypeEnum.RectangularSectionTemplate:
+                        case PurposeTypeEnum.RectangularSection:
                             if (!FrameOperations.CatchIfTemplateIsUsed(tmpl, model.Collections))
                                 continue;
                             else
@@ -1778,7 +1778,7 @@ namespace SollaRia
                             }
                             break;
                         //Slab Composite
-                        case PurposeTypeEnum.SlabCompositeSectionTemplate:
+                        case PurposeTypeEnum.SlabCompositeSection:
                             {
                                 if (Slab.CatchIfTemplateIsUsed(tmpl, model.Collections))
                                 {
@@ -1816,7 +1816,7 @@ namespace SollaRia
 
                 // Eigen analyses always log the restart error, even with no chain. The loads are
                 // then regenerated from the analysis itself.
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     EventLoggerAndDebug.Logger.Log("Unable to run analysis " + An.Name + " (" + Combination.ToString() + ") because restart from more than one analysis. ", DebugLevel.NonCriticalError);
                     EventLoggerAndDebug.Logger.Log("Restart sequence of the analysis: " + An.Name + " (" + Combination.ToString() + ")", DebugLevel.Info);
@@ -1844,7 +1844,7 @@ namespace SollaRia
                     }
 
                     //need to recalculate always move function
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.LinearDynamic || An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic || An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                     {
                         var AnKey = aVettRif[0].AnalysisKey;
                         var CtsK = aVettRif[0].CombinationKey;
@@ -1915,8 +1915,8 @@ namespace SollaRia
 
                 #region Frame linear mass for dynamic analysis
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic ||
-                    An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ||
+                    An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     headerTable = "grp.name   mass";
                     GroupNames.Clear();
@@ -2422,8 +2422,8 @@ namespace SollaRia
                         writer.WriteLine("# ");
 
                         // linear mass for dynamic analysis
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic ||
-                            An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ||
+                            An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                         {
                             viniF = true;
                             for (int i = 0; i < NumFrame; i++)
@@ -2646,7 +2646,7 @@ namespace SollaRia
 
                 #region Dynamic Integration schemes
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     writer.WriteLine("# ==================================");
                     writer.WriteLine("# INTEGRATION SCHEMES");
@@ -2724,7 +2724,7 @@ namespace SollaRia
 
                 #region applied.loading
 
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     writer.WriteLine("# ==================================");
                     writer.WriteLine("# applied.loading");
@@ -2740,7 +2740,7 @@ namespace SollaRia
                     // Nonlinear dynamics only visits the oldest analysis in the restart chain (i =
                     // llr-1). Other types go through the whole chain, from the oldest back to this
                     // analysis.
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                     {
                         start = llr - 1;
                     }
@@ -2778,7 +2778,7 @@ namespace SollaRia
                                 }
                             }
                         }
-                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic)
+                        else if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                         {
                             // For nonlinear dynamics the static loads become "initial.loads" only
                             // in child partitions (id != 0). In the root file exrepload stays
@@ -2945,7 +2945,7 @@ namespace SollaRia
                         il += 1;
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonLinearDynamic && model.Collections.Restraints.Collection.Count > 0)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Collection.Count > 0)
                     {
 
                         viniloadadd = true;
@@ -3061,7 +3061,7 @@ namespace SollaRia
                 #endregion
 
                 #region Eigenvalue analysis
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.EigenAnalysis)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     writer.WriteLine("# ==================================");
                     writer.WriteLine("# EIGEN PROBLEM ");
@@ -3132,7 +3132,7 @@ namespace SollaRia
                             writer.WriteLine("force.ref = " + ConvPure(An.ConvergenceToleranceForce));
                             writer.WriteLine("moment.ref = " + ConvPure(An.ConvergenceToleranceMoment));
                             break;
-                        case ConvegenceCriteriaEnum.DisplacementRotation:
+                        case ConvegenceCriteriaEnum.DispRotation:
                             writer.WriteLine("displacement.ref = " + ConvPure(An.ConvergenceToleranceDisplacement));
                             writer.WriteLine("rotation.ref = " + ConvPure(An.ConvergenceToleranceRotation));
                             break;
@@ -3154,10 +3154,10 @@ namespace SollaRia
 
                     switch (An.AnalysisTypeEnum)
                     {
-                        case TypeAnalysisEnum.LinearStatic:
+                        case TypeAnalysisEnum.StaticLinear:
                         case TypeAnalysisEnum.PushOverSTatic:
-                        case TypeAnalysisEnum.LinearDynamic:
-                        case TypeAnalysisEnum.NonLinearDynamic:
+                        case TypeAnalysisEnum.DynamicLinear:
+                        case TypeAnalysisEnum.DynamicNonLinear:
                             writer.Write("frequency " + An.OutputFrequency);
                             if (An.hasStress)
                                 writer.Write(" stress");
@@ -3165,7 +3165,7 @@ namespace SollaRia
                             if (An.LocalDisplacement)
                                 writer.Write(" local");
                             break;
-                        case TypeAnalysisEnum.EigenAnalysis:
+                        case TypeAnalysisEnum.Modal:
                             writer.WriteLine("eige " + ConvPure(An.NumberOfEigenModes));
 
                             break;
@@ -3403,7 +3403,7 @@ namespace SollaRia
         {
             // Values go through the unit set with 7 decimals in fixed format, and commas are
             // replaced with points, so the output does not depend on the culture.
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Purpose, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Pure, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvPure(double val)
@@ -3418,7 +3418,7 @@ namespace SollaRia
         /// <returns></returns>
         private string ConvForcePerLen(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.ForcePerLength, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.ForcePerLen, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvForcePerSurface(float val)
@@ -3463,7 +3463,7 @@ namespace SollaRia
         /// <returns></returns>
         private string ConvLen(float val) 
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Length, false, 7, "F").Replace(',', '.'); ;      
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Len, false, 7, "F").Replace(',', '.'); ;      
         }
 
         private string ConvDensity(float val)
@@ -3481,7 +3481,7 @@ namespace SollaRia
         internal void PrepareModelForAnalysis(Collections Collections, Analysis An, int Combination, string PathSessionDir)
         {
             // Eigen analyses generate no loads here. Their loads are made directly by the callers.
-            if (An.AnalysisTypeEnum != TypeAnalysisEnum.EigenAnalysis)
+            if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
             {
                 // The handlers are attached only for the duration of the call, so they do not pile
                 // up on the static events.

@@ -1571,12 +1571,12 @@ namespace SollaRia
 
         private float ConvForcePerLen(float val)
         {
-            return unit.ConvertFromBase(val, DimensionalFigureEnum.ForceOverDistance);
+            return unit.ConvertFromBase(val, DimensionalFigureEnum.ForcePerLen);
         }
 
         private float ConvForcePerSurface(float val)
         {
-            return unit.ConvertFromBase(val, DimensionalFigureEnum.PressureOverArea);
+            return unit.ConvertFromBase(val, DimensionalFigureEnum.ForcePerSurface);
         }
 
         private string ConvForce(float val)
@@ -1601,7 +1601,7 @@ namespace SollaRia
 
         private string ConvLen(float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Lenght, false, 7, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Len, false, 7, "F").Replace(',', '.');
         }
 
         private string ConvDensity(float val)

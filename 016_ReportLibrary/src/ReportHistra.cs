@@ -115,7 +115,7 @@ namespace ReportLibrary
     {
       var columns = new Column[n];
       for (var i = 0; i < n; i++)
-        columns[i] = new Column { unit = DimensionalFigureEnum.NotDefined };
+        columns[i] = new Column { unit = DimensionalFigureEnum.Pure };
       return columns;
     }
 
@@ -125,8 +125,8 @@ namespace ReportLibrary
                         new Column { },
                         new Column { },
                         new Column { },
-                        new Column { unit = DimensionalFigureEnum.Slenderness },
-                        new Column { unit = DimensionalFigureEnum.TimesGravityFactor });
+                        new Column { unit = DimensionalFigureEnum.PerCent },
+                        new Column { unit = DimensionalFigureEnum.PerMill });
       t.style = "StileTab";
 
       t.legend.AddTitle("Titolo 1", Alignment.Left, "Heading1");
@@ -164,8 +164,8 @@ namespace ReportLibrary
         for (var i = 0; i < columns.Length; i++)
           columns[i] = new Column { };
         // Indexes 3 and 4 are always valid because every table here has at least 5 columns.
-        columns[3].unit = DimensionalFigureEnum.Slenderness;
-        columns[4].unit = DimensionalFigureEnum.TimesGravityFactor;
+        columns[3].unit = DimensionalFigureEnum.PerCent;
+        columns[4].unit = DimensionalFigureEnum.PerMill;
         var t = new Table(this, columns);
 
         // Only the 5- and 6-column tables are laid out in several side-by-side blocks (3 and 2).
@@ -285,7 +285,7 @@ namespace ReportLibrary
     /// Fills a second header pass over the same columns with titles and unit symbols. The header
     /// rows are appended only when the last column is reached.
     /// </summary>
-    void AddColumn(ref Table t, ref string[] colArray, ref int col, string title, ref string[] UnitsArray, DimensionalFigureEnum df = DimensionalFigureEnum.NotDefined, UnitSet UnitsSystem = null, string text = null)
+    void AddColumn(ref Table t, ref string[] colArray, ref int col, string title, ref string[] UnitsArray, DimensionalFigureEnum df = DimensionalFigureEnum.Pure, UnitSet UnitsSystem = null, string text = null)
     {
       Column c = t.columns[col];
       // The column's unit holds the factor converting 1 base unit to the display unit. The numeric
@@ -293,13 +293,13 @@ namespace ReportLibrary
       if (UnitsSystem != null)
         c.unit = UnitsManagement.ConvertFromBase(1, df);
       colArray[col] = title;
-      if( df != DimensionalFigureEnum.NotDefined)
+      if( df != DimensionalFigureEnum.Pure)
       {
         string symbol = UnitsManagement.UnitSetDefault.GetSymbol(df);
         // These two figures are shown as "%" and "‰" rather than the default unit set symbol.
-        if (df == DimensionalFigureEnum.Slenderness)
+        if (df == DimensionalFigureEnum.PerCent)
           symbol = "%";
-        if (df == DimensionalFigureEnum.TimesGravityFactor)
+        if (df == DimensionalFigureEnum.PerMill)
           symbol = "‰";
         UnitsArray[col] = symbol;
       }

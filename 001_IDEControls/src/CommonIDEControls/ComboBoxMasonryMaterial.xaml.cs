@@ -54,7 +54,7 @@ namespace CommonIDEControls
             
             // Items are appended to the list built in the constructor, so each further run of this
             // method adds the templates again.
-            foreach(var omf in Model.GetIstance().Collections.Templates.Values.Where(o => o.PurposeType == PurposeTypeEnum.Masonry))
+            foreach(var omf in Model.GetIstance().Collections.Templates.Values.Where(o => o.PurposeType == PurposeTypeEnum.MasonryMaterial))
             {
                 cFS = new ContentComboBox();
                 cFS.Key = omf.Key;

@@ -96,7 +96,7 @@ namespace CommonIDEControls
                 foreach (TemplateBase tem in _Templates.Values)
                 {
                     // Only group templates are offered; every other purpose type is skipped.
-                    if (tem.PurposeType != UtilityLibrary.Tipi.PurposeTypeEnum.Group)
+                    if (tem.PurposeType != UtilityLibrary.Tipi.PurposeTypeEnum.GroupObjects)
                     {
                         continue;
                     }

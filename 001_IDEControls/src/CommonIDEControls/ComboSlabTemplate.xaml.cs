@@ -28,11 +28,11 @@ namespace CommonIDEControls
         {
             _comboSource = new List<ContComboBox>();
             ContComboBox cont;
-            foreach (TemplateBase c in Model.GetIstance().GetTemplates(PurposeTypeEnum.Slabs).Values)
+            foreach (TemplateBase c in Model.GetIstance().GetTemplates(PurposeTypeEnum.SlabCompositeSection).Values)
             {
                 // The purpose type is checked again on each entry, so only slab templates with a
                 // non-negative key are listed.
-                if ((c.Key >= 0) && (c.PurposeType == PurposeTypeEnum.Slabs))
+                if ((c.Key >= 0) && (c.PurposeType == PurposeTypeEnum.SlabCompositeSection))
                 {
                     cont = new ContComboBox();
                     cont.Key = c.Key;

@@ -19,7 +19,7 @@ namespace CommonIDEControls
         /// <summary>
         /// Public fields read by Init; change them through SetPurpose, which rebuilds the list.
         /// </summary>
-        public UtilityLibrary.Tipi.PurposeTypeEnum PurposeType = UtilityLibrary.Tipi.PurposeTypeEnum.Material;
+        public UtilityLibrary.Tipi.PurposeTypeEnum PurposeType = UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial;
         /// <summary>
         /// True by default for the constructor, but SetPurpose defaults it to false when the caller
         /// omits it.

@@ -73,7 +73,7 @@ namespace IDEcontrols
             int indexBeamTemplate = -1;
             foreach (TemplateBase t in model.Collections.Templates.Values)
             {
-                if (UtilityLibrary.Tipi.PurposeTypeManager.SamePurposeTypeGroupForFrameSection(t.PurposeType, UtilityLibrary.Tipi.PurposeTypeEnum.SectionFrame) == true)
+                if (UtilityLibrary.Tipi.PurposeTypeManager.SamePurposeTypeGroupForFrameSection(t.PurposeType, UtilityLibrary.Tipi.PurposeTypeEnum.RectangularSection) == true)
                 {
                     indexBeamTemplate++;
 
@@ -359,7 +359,7 @@ namespace IDEcontrols
             // check max keys
             foreach (TemplateBase t in _model.Collections.Templates.Values)
             {
-                if (t.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.BEAM_COLUMN)
+                if (t.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.BeamColumn)
                 {
                     BeamColumnTemplate BeamColTmp = (BeamColumnTemplate)t;
 
@@ -370,7 +370,7 @@ namespace IDEcontrols
             }
             foreach (TemplateBase t in _templates.Values)
             {
-                if (t.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.BEAM_COLUMN)
+                if (t.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.BeamColumn)
                 {
                     BeamColumnTemplate BeamColTmp = (BeamColumnTemplate)t;
 

@@ -52,7 +52,7 @@ namespace IDEcontrols
         /// </summary>
         private void Init()
         {
-            var gruppi = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.Gruppo);
+            var gruppi = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.GroupObjects);
             {
                 var neo = new ContComboBox();
                 // The id 0 marks "no group", so a template whose Key is also 0 cannot be told

@@ -99,7 +99,7 @@ namespace IDEcontrols
         {
             // One entry per template of the Load purpose, in the order of the returned Values. Id
             // takes the template Key and LoadStringa its Name.
-            foreach(Objects.Template.TemplateBase templ in Model.GetIstance().GetTemplates(UtilityLibrary.Tipi.PurposeTypeEnum.Load).Values)
+            foreach(Objects.Template.TemplateBase templ in Model.GetIstance().GetTemplates(UtilityLibrary.Tipi.PurposeTypeEnum.LoadDynamicFunction).Values)
             {
                 ContComboBox con = new ContComboBox();
                 con.Id = templ.Key;

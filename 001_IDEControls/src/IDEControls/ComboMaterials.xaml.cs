@@ -54,7 +54,7 @@ namespace IDEcontrols
         {
             // The model instance and its collections must already exist when the control is
             // constructed.
-            SortedList<int, TemplateBase> materiali = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.Material);
+            SortedList<int, TemplateBase> materiali = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MasonryMaterial);
             foreach (var item in materiali.Values)
             {
                 ContComboBox neo = new ContComboBox();

@@ -527,7 +527,7 @@ namespace IDEcontrols
                             if (contor == 1) f -= r.Point;
                             if (contor == 2) f += r.Point;
                         }
-                        LogStatus_RaisEvent("The distance is equal to " + UnitsManagement.ConvertFromBaseToString(f.Length(), DimensionalFigureEnum.length, true, 2));
+                        LogStatus_RaisEvent("The distance is equal to " + UnitsManagement.ConvertFromBaseToString(f.Length(), DimensionalFigureEnum.Len, true, 2));
                         ModelDesigner.Nodes.Clear();
                         _modeOfUsePrevious = this._modeOfUseCurrent;
                         break;

@@ -408,7 +408,7 @@ namespace IDEcontrols
             {
                 // The suggested name counts the groups that already exist plus one. With two
                 // groups it offers "Group3", but this can match a name that is already in use.
-                int Nt = model.Collections.Templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.GroupObject).Count() + 1;
+                int Nt = model.Collections.Templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.GroupObjects).Count() + 1;
                 string newName = "Group" + Nt.ToString();
 
                 AddGroupWindow dlg = new AddGroupWindow(newName);
@@ -425,7 +425,7 @@ namespace IDEcontrols
                     // Max throws if the template dictionary is empty.
                     group.Key = model.Collections.Templates.Keys.Max() + 1;
                     group.Color = UtilityLibrary.CustomConverter.GetRandomColor();
-                    group.PurposeType = PurposeTypeEnum.GroupObject;
+                    group.PurposeType = PurposeTypeEnum.GroupObjects;
                     model.Collections.Templates.Add(group.Key, group);
                 }
             }

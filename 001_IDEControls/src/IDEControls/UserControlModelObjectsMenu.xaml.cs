@@ -325,7 +325,7 @@ namespace IDEcontrols
                     }
                 SetAreaLoadElement(A, IndiceMateriale);
             }
-            ColorAs(ViewColorElementEnum.AreaLoads);
+            ColorAs(ViewColorElementEnum.byAreaLoad);
             updateProperty_RaiseEvent();
         }
 
@@ -587,7 +587,7 @@ namespace IDEcontrols
 
                 SetAreaLoadElement(A, IndiceMateriale);
             }
-            ColorAs(ViewColorElementEnum.AreaLoads);
+            ColorAs(ViewColorElementEnum.byAreaLoad);
             updateProperty_RaiseEvent();
         }
 
@@ -856,7 +856,7 @@ namespace IDEcontrols
 
                 SetAreaLoadElement(A, IndiceMateriale);
             }
-            ColorAs(ViewColorElementEnum.AreaLoads);
+            ColorAs(ViewColorElementEnum.byAreaLoad);
             updateProperty_RaiseEvent();
         }
 

@@ -174,7 +174,7 @@ namespace IDEcontrols
                 }
             }
 
-            ColorAs(ViewColorElementEnum.LineLoad, true);
+            ColorAs(ViewColorElementEnum.byLineLoad, true);
             updateProperty_RaiseEvent();
         }
 
@@ -305,7 +305,7 @@ namespace IDEcontrols
                 // yet.
                 SetAreaLoadElement(geometryPanel, keyAreaLoad);
             }
-            ColorAs(ViewColorElementEnum.AreaLoad, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             updateProperty_RaiseEvent();
         }
 
@@ -329,7 +329,7 @@ namespace IDEcontrols
                 // The panel view is switched out of extruded display before line-load drawing
                 // begins.
                 ModelManagement.ModelDrawer.GeometryPanelSettings.IsExtruded = false;
-                ColorAs(ViewColorElementEnum.LineLoad, true);
+                ColorAs(ViewColorElementEnum.byLineLoad, true);
                 ModelManagement.ModelDrawer.SetViewExtruded(false);
 
                 NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -337,7 +337,7 @@ namespace IDEcontrols
             else
             {
                 ModelManagement.Load.LoadElementOperations.DeleteAllLineLoads(model.Collections, geometryPanelToLoad);
-                ColorAs(ViewColorElementEnum.LineLoad, true);
+                ColorAs(ViewColorElementEnum.byLineLoad, true);
                 updateProperty_RaiseEvent();
             }
         }
@@ -353,7 +353,7 @@ namespace IDEcontrols
             {
                 geometryPanel.MaterialKey = keyMaterial;
             }
-            ColorAs(ViewColorElementEnum.Materials, true);
+            ColorAs(ViewColorElementEnum.byMaterial, true);
             updateProperty_RaiseEvent();
         }
 
@@ -395,7 +395,7 @@ namespace IDEcontrols
                     {
                         // Only templates whose purpose is exactly Slab are listed. The enum values
                         // are compared as integers.
-                        if ((int)PurposeTypeEnum.Slab == (int)template.PurposeType)
+                        if ((int)PurposeTypeEnum.SlabCompositeSection == (int)template.PurposeType)
                         {
                             menuItem = new MenuItem();
                             menuItem.Header = "_" + template.Name;
@@ -537,7 +537,7 @@ namespace IDEcontrols
             }
 
             Element.SuspendEvents = false;
-            ColorAs(ViewColorElementEnum.AreaLoad, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
         }
 
         /// <summary>
@@ -612,7 +612,7 @@ namespace IDEcontrols
             {
                 dome.MaterialKey = keyMaterial;
             }
-            ColorAs(ViewColorElementEnum.Materials, true);
+            ColorAs(ViewColorElementEnum.byMaterial, true);
             updateProperty_RaiseEvent();
         }
 
@@ -781,7 +781,7 @@ namespace IDEcontrols
                 }
                 SetAreaLoadElement(drum, keyAreaLoad);
             }
-            ColorAs(ViewColorElementEnum.AreaLoad, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             updateProperty_RaiseEvent();
         }
 
@@ -795,7 +795,7 @@ namespace IDEcontrols
             {
                 drum.MaterialKey = keyMaterial;
             }
-            ColorAs(ViewColorElementEnum.Materials, true);
+            ColorAs(ViewColorElementEnum.byMaterial, true);
             updateProperty_RaiseEvent();
         }
     }

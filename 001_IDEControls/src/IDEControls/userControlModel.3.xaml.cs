@@ -30,11 +30,11 @@ namespace IDEcontrols
         /// </summary>
         public void DrawResponseInterfaceSlid()
         {
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.Selecting;
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
             // The response type is set after NewModeOfUseChangeEvent, which is passed Nothing. If
             // it were set first, listeners reacting to the mode change could see U3 before the
             // colouring below is applied.
@@ -46,11 +46,11 @@ namespace IDEcontrols
         /// </summary>
         public void DrawResponseInterfaceSlidOutOfPlane()
         {
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.Selecting;
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
             ModelDrawer.ResponseType = ResponseTypeEnum.T32;
             ColorAs(ViewColorElementEnum.ResultT32, true);
         }
@@ -70,7 +70,7 @@ namespace IDEcontrols
             ModelDrawer.LineReferenceSettings.IsVisible = true;
             SetCurrentLayer(LayerSetting.LineReference);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawLinksBy2Points()
         {
@@ -81,7 +81,7 @@ namespace IDEcontrols
             ModelDrawer.LinkSettings.IsVisible = true;
             SetCurrentLayer(LayerSetting.Link);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Node drawing forces the 3D view type, unlike the geometry tools below, which keep
@@ -95,37 +95,37 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawNode;
             SetCurrentLayer(LayerSetting.Node);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawFiber()
         {
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.DrawFiber;
             SetCurrentLayer(LayerSetting.Fiber);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawFiberByBrush()
         {
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.DrawFiberByBrush;
             SetCurrentLayer(LayerSetting.Fiber);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawCylindricalSolid()
         {
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.DrawCylindricalSolid;
             SetCurrentLayer(LayerSetting.Solid);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawGeometryPanelBy4Points()
         {
@@ -134,7 +134,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryPanel4Points;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawGeometryPanelBy2Point()
         {
@@ -143,7 +143,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryPanel2Points;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Vault, dome, arch, drum and restraint tools leave _viewTypeCurrent unchanged, so they
@@ -159,7 +159,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawVaultBarrel3Points;
             SetCurrentLayer(LayerSetting.Vault);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawDomeBy5Points()
         {
@@ -168,7 +168,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawDome5Points;
             SetCurrentLayer(LayerSetting.Dome);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawDomeBy4Points()
         {
@@ -177,7 +177,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawDome4Points;
             SetCurrentLayer(LayerSetting.Dome);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Despite the name, this sets the DrawDomeByPentagon5Points2 mode, not DrawDome4Points.
@@ -189,7 +189,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawDomeByPentagon5Points2;
             SetCurrentLayer(LayerSetting.Dome);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// The computational model is rebuilt before the tool is entered, because truss elements
@@ -199,7 +199,7 @@ namespace IDEcontrols
         public void DrawTruss()
         {
             UpdateComputationalModel();
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelDrawer.ViewType = _viewTypeCurrent;
             // Extrusion of quads and vertices is turned off, so picking truss end points works on
             // flat geometry.
@@ -213,7 +213,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawTruss;
             SetCurrentLayer(LayerSetting.Truss);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Unlike DrawTruss, this leaves the quad and vertex extrusion flags as they are.
@@ -221,7 +221,7 @@ namespace IDEcontrols
         public void DrawTrussAdvanced()
         {
             UpdateComputationalModel();
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
@@ -229,7 +229,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawTrussAdvanced;
             SetCurrentLayer(LayerSetting.Truss);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Same steps as DrawTruss, but it targets the Frame layer.
@@ -237,7 +237,7 @@ namespace IDEcontrols
         public void DrawFrame()
         {
             UpdateComputationalModel();
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelDrawer.QuadSettings.IsExtruded = false;
             ModelDrawer.VertexSettings.IsExtruded = false;
@@ -247,7 +247,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawFrame;
             SetCurrentLayer(LayerSetting.Frame);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// The model is refreshed, but _viewTypeCurrent is not forced. The drawer is re-synced to
@@ -263,7 +263,7 @@ namespace IDEcontrols
             // Steel bars go on the Link layer; no separate steel-bar layer is looked up.
             SetCurrentLayer(LayerSetting.Link);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawSlab()
         {
@@ -274,7 +274,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawSlab;
             SetCurrentLayer(LayerSetting.Slab);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Unlike DrawSlab, this does not rebuild the computational model before drawing.
@@ -287,7 +287,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawGeometrySlab;
             SetCurrentLayer(LayerSetting.Slab);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Quad, polygon-based quad and vertex tools all draw on the Panel layer inside the
@@ -296,38 +296,38 @@ namespace IDEcontrols
         public void DrawQuad()
         {
             UpdateComputationalModel();
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.DrawQuad;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawQuadByPoligonBase()
         {
             UpdateComputationalModel();
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.DrawQuadByPoligonBase;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawVertex()
         {
             UpdateComputationalModel();
-            _viewTypeCurrent = ViewTypeEnum.ViewComputational;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.DrawVertex;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawArchBy2Points()
         {
@@ -336,7 +336,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawArch2Points;
             SetCurrentLayer(LayerSetting.Arch);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawAbsideBy3Points()
         {
@@ -345,7 +345,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawAbside3Points;
             SetCurrentLayer(LayerSetting.Apse);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawDrumBy3Points()
         {
@@ -354,7 +354,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawDrum3Points;
             SetCurrentLayer(LayerSetting.Drum);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawDrumBy4Points()
         {
@@ -363,7 +363,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawDrum4Points;
             SetCurrentLayer(LayerSetting.Drum);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// Openings force the 3D view and draw on the Panel layer. Any selected elements are
@@ -380,7 +380,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawOpening2Points;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawBarrelVaultBy4Points()
         {
@@ -389,7 +389,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawVaultBarrel4Points;
             SetCurrentLayer(LayerSetting.Vault);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawBarrelVaultBy8Points()
         {
@@ -398,7 +398,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawVaultBarrel8Points;
             SetCurrentLayer(LayerSetting.Vault);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawGeometryFrameBy2Points()
         {
@@ -407,7 +407,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryFrame2Points;
             SetCurrentLayer(LayerSetting.Beam);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
         /// A single-point frame is placed on the Column layer, while the two-point frame uses Beam.
@@ -419,7 +419,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryFrame1Point;
             SetCurrentLayer(LayerSetting.Column);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawPointRestraintBy1Point()
         {
@@ -428,7 +428,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawRestraintPoint1Point;
             SetCurrentLayer(LayerSetting.Restraint);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawLineRestraintBy2Points()
         {
@@ -437,7 +437,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawRestraintLine2Points;
             SetCurrentLayer(LayerSetting.Restraint);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         public void DrawSurfaceRestraintBy4Points()
         {
@@ -446,7 +446,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.DrawRestraintSurface4Points;
             SetCurrentLayer(LayerSetting.Restraint);
             SetCurrentLevel();
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
 
         /// <summary>
@@ -518,17 +518,17 @@ namespace IDEcontrols
                         // The unit flag is false on the lower bound, so the unit appears only
                         // once, after the upper bound.
                         _textCoordinate += UtilityLibrary.Units.UnitsManagement.ConvertFromBaseToString(
-                            gridCoordinateLower.Coordinate, DimensionalFigureEnum.LenX, false, 2);
+                            gridCoordinateLower.Coordinate, DimensionalFigureEnum.Len, false, 2);
                         _textCoordinate += " < " + UtilityLibrary.Units.UnitsManagement.ConvertFromBaseToString(
-                            currentGridCoordinate.Coordinate, DimensionalFigureEnum.LenX, true, 2);
+                            currentGridCoordinate.Coordinate, DimensionalFigureEnum.Len, true, 2);
                     }
                     else
                         _textCoordinate += UtilityLibrary.Units.UnitsManagement.ConvertFromBaseToString(
-                            currentGridCoordinate.Coordinate, DimensionalFigureEnum.LenX, true, 2);
+                            currentGridCoordinate.Coordinate, DimensionalFigureEnum.Len, true, 2);
                 }
                 else
                     _textCoordinate += UtilityLibrary.Units.UnitsManagement.ConvertFromBaseToString(
-                        currentGridCoordinate.Coordinate, DimensionalFigureEnum.LenX, true, 2);
+                        currentGridCoordinate.Coordinate, DimensionalFigureEnum.Len, true, 2);
             }
             return _textCoordinate;
         }
@@ -664,13 +664,13 @@ namespace IDEcontrols
             // mode resumes moving.
             _modeOfUsePrevious = ModeOfUseEnum.TransformElementsSpecifyingReferencePoint;
             _modeOfUseCurrent = ModeOfUseEnum.Selecting;
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         private void ChangeModeOfUseInMovingBasePointItem_Click(object sender, RoutedEventArgs e)
         {
             // Moves on to choosing the reference after a point has been picked.
             _modeOfUseCurrent = ModeOfUseEnum.TransformElementsSelectReferenceAfterPoint;
-            NewModeOfUseChangeEvent(ResponseTypeEnum.Nothing);
+            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
 
         /// <summary>

@@ -116,7 +116,7 @@ namespace IDEcontrols
                 // of the new line load.
                 ModelManagement.ModelDesigner.ClearTempNodes();
                 _modeOfUseCurrent = ModeOfUseEnum.SetLineLoadFiber;
-                ColorAs(ViewColorElementEnum.LoadLines, true);
+                ColorAs(ViewColorElementEnum.byLineLoad, true);
                 NewModeOfUseChangeEvent();
             }
             else
@@ -125,7 +125,7 @@ namespace IDEcontrols
                 {
                     LoadElementOperations.DeleteAllLineLoads(model.Collections, fib);
                 }
-                ColorAs(ViewColorElementEnum.LoadLines, true);
+                ColorAs(ViewColorElementEnum.byLineLoad, true);
                 NewModeOfUseChangeEvent();
                 updateProperty_RaiseEvent();
             }
@@ -145,7 +145,7 @@ namespace IDEcontrols
                 ModelManagement.ModelSelector.TryAddFiberByClick(newFiber);
                 ModelManagement.ModelDesigner.ClearTempNodes();
                 _modeOfUseCurrent = ModeOfUseEnum.SetPonctualLoadFiber;
-                ColorAs(ViewColorElementEnum.LoadPoints, true);
+                ColorAs(ViewColorElementEnum.byPointLoad, true);
                 // The extruded view is switched off while a point is being placed.
                 ModelManagement.ModelDrawer.SetViewExtruded(false);
                 NewModeOfUseChangeEvent();
@@ -155,7 +155,7 @@ namespace IDEcontrols
                 // When the tag is not a template key, the call uses that key with a zero position
                 // on the first fiber, and no placing mode is entered.
                 SetPointLoadElement(newFiber, _loadTemplateKeyTemp, Vector3.Zero);
-                ColorAs(ViewColorElementEnum.LoadPoints, true);
+                ColorAs(ViewColorElementEnum.byPointLoad, true);
                 updateProperty_RaiseEvent();
             }
         }
@@ -451,7 +451,7 @@ namespace IDEcontrols
                 ModelManagement.ModelSelector.TryAddVertexByClick(newVertex);
                 ModelManagement.ModelDesigner.ClearTempNodes();
                 _modeOfUseCurrent = ModeOfUseEnum.SetLineLoadVertex;
-                ColorAs(ViewColorElementEnum.LoadLines, true);
+                ColorAs(ViewColorElementEnum.byLineLoad, true);
                 ModelManagement.ModelDrawer.SetViewExtruded(false);
                 NewModeOfUseChangeEvent();
             }
@@ -459,7 +459,7 @@ namespace IDEcontrols
             {
                 // In this branch, only the first selected vertex loses its line loads.
                 LoadElementOperations.DeleteAllLineLoads(model.Collections, newVertex);
-                ColorAs(ViewColorElementEnum.LoadLines, true);
+                ColorAs(ViewColorElementEnum.byLineLoad, true);
                 NewModeOfUseChangeEvent();
                 updateProperty_RaiseEvent();
             }
@@ -480,14 +480,14 @@ namespace IDEcontrols
                 // points are placed on the flat geometry.
                 ModelManagement.ModelDrawer.QuadSettings.IsExtruded = false;
                 ModelManagement.ModelDrawer.VertexSettings.IsExtruded = false;
-                ColorAs(ViewColorElementEnum.LoadPoints, true);
+                ColorAs(ViewColorElementEnum.byPointLoad, true);
                 ModelManagement.ModelDrawer.SetViewExtruded(false);
                 NewModeOfUseChangeEvent();
             }
             else
             {
                 LoadElementOperations.DeleteAllPointLoads(model.Collections, newVertex);
-                ColorAs(ViewColorElementEnum.LoadPoints, true);
+                ColorAs(ViewColorElementEnum.byPointLoad, true);
                 updateProperty_RaiseEvent();
             }
         }
@@ -539,12 +539,12 @@ namespace IDEcontrols
         {
             // The null check avoids throwing when no listener is attached to ResponseEvent.
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceTrasv1);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceTransversal1);
         }
         private void InterfaceTrasv2MenuItem_Click(object sender, RoutedEventArgs e)
         {
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceTrasv2);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceTransversal2);
         }
         private void InterfaceSlidMenuItem_Click(object sender, RoutedEventArgs e)
         {
@@ -554,12 +554,12 @@ namespace IDEcontrols
         private void InterfaceSlidOutPlaneMenuItem_Click(object sender, RoutedEventArgs e)
         {
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceSlidOutPlane);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceSlidOutOfPlan);
         }
         private void InterfaceTrasv1DebugMenuItem_Click(object sender, RoutedEventArgs e)
         {
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceTrasv1Debug);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceTransversal1Debug);
         }
         private void InterfaceSlidDebugMenuItem_Click(object sender, RoutedEventArgs e)
         {
@@ -569,7 +569,7 @@ namespace IDEcontrols
         private void InterfaceSlidOutPlaneDebugMenuItem_Click(object sender, RoutedEventArgs e)
         {
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceSlidOutPlaneDebug);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceSlidOutOfPlanDebug);
         }
 
         /// <summary>
@@ -623,7 +623,7 @@ namespace IDEcontrols
             // This raises the same response type as the interface transversal item, so listeners
             // cannot tell the two menus apart by type.
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceTrasv1);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceTransversal1);
         }
         private void InterfaceMFSlidMenuItem_Click(object sender, RoutedEventArgs e)
         {
@@ -633,7 +633,7 @@ namespace IDEcontrols
         private void InterfaceMFSlidOutPlaneMenuItem_Click(object sender, RoutedEventArgs e)
         {
             if (ResponseEvent != null)
-                ResponseEvent(sender, ResponseTypeEnum.InterfaceSlidOutPlane);
+                ResponseEvent(sender, ResponseTypeEnum.InterfaceSlidOutOfPlan);
         }
 
         /// <summary>

@@ -324,7 +324,7 @@ namespace IDEcontrols
                 SetAreaLoadElement(cv, loadtmp_key);
             }
 
-            ColorAs(ViewColorElementEnum.AreaLoad, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             updateProperty_RaiseEvent();
         }
         /// <summary>
@@ -608,7 +608,7 @@ namespace IDEcontrols
                 SetAreaLoadElement(cv, loadtmp_key);
             }
 
-            ColorAs(ViewColorElementEnum.AreaLoad, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             updateProperty_RaiseEvent();
         }
         /// <summary>
@@ -905,7 +905,7 @@ namespace IDEcontrols
                 SetAreaLoadElement(cv, loadtmp_key);
             }
 
-            ColorAs(ViewColorElementEnum.AreaLoad, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             updateProperty_RaiseEvent();
         }
         /// <summary>

@@ -47,14 +47,14 @@ namespace IDEcontrols
             // whatever ResponseType the caller set beforehand. The non-short-circuit '|' evaluates
             // every comparison, which gives the same result as '||' here because none of them has
             // side effects.
-            if (ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceTransversal_1 |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceTransversal_2 |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceSliding |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceSlidingOutOfPlane |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceTransversal1_Phase |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceTransversal2_Phase |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceSliding_Phase |
-                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.Design_InterfaceSlidingOutOfPlane_Phase
+            if (ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceTransversal1 |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceTransversal2 |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceSlid |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceSlidOutOfPlan |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceTransversal1Phase |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceTransversal2Phase |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceSlidPhase |
+                ModelManagement.ModelDrawer.ResponseType == ResponseTypeEnum.InterfaceSlidOutOfPlanPhase
                 )
             {
                 ModelManagement.ModelDrawer.QuadSettings.Alpha = 0.1f;
@@ -182,7 +182,7 @@ namespace IDEcontrols
         public void ViewYZ()
         {
             Camera camera = controlloXNA.getCamera();
-            camera.SetView(ViewDirectionEnum.PlusYZ, GetCenterModel());
+            camera.SetView(ViewDirectionEnum.YZ, GetCenterModel());
             ModelGridOperations.SetCurrentLevel(camera.ViewDirection);
             AutoZoom(camera.ViewDirection);
             Redraw();
@@ -191,7 +191,7 @@ namespace IDEcontrols
         public void ViewXZ()
         {
             Camera camera = controlloXNA.getCamera();
-            camera.SetView(ViewDirectionEnum.PlusXZ, GetCenterModel());
+            camera.SetView(ViewDirectionEnum.XZ, GetCenterModel());
             ModelGridOperations.SetCurrentLevel(camera.ViewDirection);
             AutoZoom(camera.ViewDirection);
             Redraw();
@@ -215,7 +215,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
         }
 
-        protected virtual void NewModeOfUseChangeEvent(ResponseTypeEnum ResponseType = ResponseTypeEnum.NONE)
+        protected virtual void NewModeOfUseChangeEvent(ResponseTypeEnum ResponseType = ResponseTypeEnum.None)
         {
             // With events suspended, neither the cursor nor subscribers are updated, even though
             // _modeOfUseCurrent has already been changed by the caller.
@@ -258,7 +258,7 @@ namespace IDEcontrols
 
             // Closing the solver window resets the drawn response, so SetResponse afterwards falls
             // back to the undeformed view.
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.NONE;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.None;
 
             // Rendering is resumed before AnalysisExecuted is raised, so handlers that redraw the
             // view find rendering already re-enabled.
@@ -325,7 +325,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
             // ResponseType is reset before ColorAs runs, so its interface test fails and all
             // layers return to full opacity.
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.NONE;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.None;
             // The undeformed view is coloured without raising the legend event.
             ColorAs(ViewColorElement, false);
         }
@@ -345,34 +345,34 @@ namespace IDEcontrols
             // ResponseType. The fluid cases change nothing here and only trigger the Redraw below.
             switch (ModelManagement.ModelDrawer.ResponseType)
             {
-                case ResponseTypeEnum.NONE:
+                case ResponseTypeEnum.None:
                     DrawUndeformed(_viewTypeCurrent);
                     break;
                 case ResponseTypeEnum.DeformedModel:
                     DrawResponseDisplacements();
                     break;
-                case ResponseTypeEnum.Design_InterfaceTransversal_1:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     DrawResponseInterfaceTransversal1();
                     break;
-                case ResponseTypeEnum.Design_InterfaceTransversal_2:
+                case ResponseTypeEnum.InterfaceTransversal2:
                     DrawResponseInterfaceTransversal2();
                     break;
-                case ResponseTypeEnum.Design_InterfaceSliding:
+                case ResponseTypeEnum.InterfaceSlid:
                     DrawResponseInterfaceSlid();
                     break;
-                case ResponseTypeEnum.Design_InterfaceSlidingOutOfPlane:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     DrawResponseInterfaceSlidOutOfPlane();
                     break;
-                case ResponseTypeEnum.Design_InterfaceTransversal1_Phase:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
                     DrawResponseInterfaceTransversal1Phase();
                     break;
-                case ResponseTypeEnum.Design_InterfaceTransversal2_Phase:
+                case ResponseTypeEnum.InterfaceTransversal2Phase:
                     DrawResponseInterfaceTransversal2Phase();
                     break;
-                case ResponseTypeEnum.Design_InterfaceSliding_Phase:
+                case ResponseTypeEnum.InterfaceSlidPhase:
                     DrawResponseInterfaceSlidPhase();
                     break;
-                case ResponseTypeEnum.Design_InterfaceSlidingOutOfPlane_Phase:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                     DrawResponseInterfaceSlidOutOfPlanePhase();
                     break;
                 case ResponseTypeEnum.Fluid_Output_DensityOnPoints:
@@ -452,7 +452,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
             // ResponseType has to be assigned before ColorAs, because ColorAs reads it to choose
             // the layer transparency.
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_StrainDir1;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalStrainDirX;
             ColorAs(ViewColorElementEnum.Dam_QuadStrainDir1);
         }
 
@@ -476,7 +476,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_StrainPlastic;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapPlasticStrain;
             ColorAs(ViewColorElementEnum.Dam_QuadStrainPlastic);
         }
 
@@ -487,7 +487,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_RatioStrainPlastic;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapRatioPlasticStrain;
             ColorAs(ViewColorElementEnum.Dam_QuadRatioStrainPlastic);
         }
 
@@ -498,7 +498,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_StrainDir2;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalStrainDirY;
             ColorAs(ViewColorElementEnum.Dam_QuadStrainDir2);
         }
         public void DrawResponseMapQuadStrainPlasticDir1()
@@ -508,7 +508,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_StrainPlasticDir1;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalPlasticStrainDirX;
             ColorAs(ViewColorElementEnum.Dam_QuadStrainPlasticDir1);
         }
         public void DrawResponseMapQuadStrainPlasticDir2()
@@ -518,7 +518,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_StrainPlasticDir2;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalPlasticStrainDirY;
             ColorAs(ViewColorElementEnum.Dam_QuadStrainPlasticDir2);
         }
         public void DrawResponseMapQuadRatioStrainPlasticDir1()
@@ -528,7 +528,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_RatioStrainPlasticDir1;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalRatioPlasticStrainDirX;
             ColorAs(ViewColorElementEnum.Dam_QuadRatioStrainPlasticDir1);
         }
         public void DrawResponseMapQuadRatioStrainPlasticDir2()
@@ -538,7 +538,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Quad_RatioStrainPlasticDir2;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalRatioPlasticStrainDirY;
             ColorAs(ViewColorElementEnum.Dam_QuadRatioStrainPlasticDir2);
         }
 
@@ -549,7 +549,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_QuadDiagonal;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.QuadDiagonal;
             // The diagonal response is shown with the crack mesh characteristic length colour
             // element, not with an element whose name matches the response.
             ColorAs(ViewColorElementEnum.Dam_QuadCrackMeshCharacteristicLenght);
@@ -575,7 +575,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
             // The phase interface views set a phase ResponseType, which is included in ColorAs's
             // transparency list, so the other layers are drawn at alpha 0.1.
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Design_InterfaceSlidingOutOfPlane_Phase;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlidOutOfPlanPhase;
             ColorAs(ViewColorElementEnum.Design_InterfaceSlidingOutOfPlanePhase);
         }
 
@@ -586,7 +586,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Design_InterfaceSliding_Phase;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlidPhase;
             ColorAs(ViewColorElementEnum.Design_InterfaceSlidingPhase);
         }
 
@@ -597,7 +597,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Design_InterfaceTransversal2_Phase;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal2Phase;
             ColorAs(ViewColorElementEnum.Design_InterfaceTransversal2Phase);
         }
 
@@ -608,7 +608,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Design_InterfaceTransversal1_Phase;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal1Phase;
             ColorAs(ViewColorElementEnum.Design_InterfaceTransversal1Phase);
         }
 
@@ -619,7 +619,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Truss_Stress;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussStress;
             ColorAs(ViewColorElementEnum.Dam_TrussStress);
         }
 
@@ -630,7 +630,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Truss_Strain;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussStrain;
             ColorAs(ViewColorElementEnum.Dam_TrussStrain);
         }
 
@@ -641,7 +641,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Truss_Force;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussForce;
             ColorAs(ViewColorElementEnum.Dam_TrussForce);
         }
 
@@ -652,7 +652,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Dam_Truss_Displ;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussDispl;
             ColorAs(ViewColorElementEnum.Dam_TrussDisplacement);
         }
 
@@ -663,7 +663,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Design_InterfaceTransversal_1;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal1;
             ColorAs(ViewColorElementEnum.Design_InterfaceTransversal1);
         }
 
@@ -674,7 +674,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Design_InterfaceTransversal_2;
+            ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal2;
             ColorAs(ViewColorElementEnum.Design_InterfaceTransversal2);
         }
     }

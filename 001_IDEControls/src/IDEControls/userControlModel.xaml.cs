@@ -177,7 +177,7 @@ namespace IDEcontrols
 
                         if (ModelSelector.HasOneElementSelected())
                         {
-                            if (ModelDesigner.SetElementSelected(camera, model.Collections, _modeOfUseCurrent, ElementTypeEnum.GeometryPanel_10))
+                            if (ModelDesigner.SetElementSelected(camera, model.Collections, _modeOfUseCurrent, ElementTypeEnum.GeometryPanel))
                             {
                                 DrawOpeningBy2Click(ModelDesigner.ElementSelected.GetAs<GeometryPanel>());
                             }

@@ -342,7 +342,7 @@ namespace IDEcontrols
 
                 SetAreaLoadElement(q, ID);
             }
-            ColorAs(ViewColorElementEnum.AreaLoad);
+            ColorAs(ViewColorElementEnum.byAreaLoad);
             NewModeOfUseChangeEvent(ResponseTypeEnum.NothingToStore);
             updateProperty_RaiseEvent();
         }
@@ -364,7 +364,7 @@ namespace IDEcontrols
                 // The mode is set before the change event is raised, so listeners see the new
                 // mode.
                 _modeOfUseCurrent = ModeOfUseEnum.LoadingContinue;
-                ColorAs(ViewColorElementEnum.LineLoad);
+                ColorAs(ViewColorElementEnum.byLineLoad);
                 NewModeOfUseChangeEvent(ResponseTypeEnum.NothingToStore);
             }
             else            //elimino il caricolinea dal quadrilatero
@@ -372,7 +372,7 @@ namespace IDEcontrols
                 foreach (var q1 in ModelSelector.CollectionsDirectSelected.Quads.Collection.Values)
                     LoadElementOperations.DeleteAllLineLoads(model.Collections, q1);
 
-                ColorAs(ViewColorElementEnum.LineLoad);
+                ColorAs(ViewColorElementEnum.byLineLoad);
                 NewModeOfUseChangeEvent(ResponseTypeEnum.NothingToStore);
                 updateProperty_RaiseEvent();
             }
@@ -395,7 +395,7 @@ namespace IDEcontrols
 
                 ModelDesigner.ClearTempNodes();
                 this._modeOfUseCurrent = ModeOfUseEnum.LoadingPointContinue;
-                ColorAs(ViewColorElementEnum.PointLoad);
+                ColorAs(ViewColorElementEnum.byPointLoad);
                 NewModeOfUseChangeEvent(ResponseTypeEnum.NothingToStore);
             }
             else            //elimino il caricoconcentrato dal quadrilatero
@@ -403,7 +403,7 @@ namespace IDEcontrols
                 // Only the first selected quad loses its point loads, even when several are
                 // selected.
                 LoadElementOperations.DeleteAllPointLoads(model.Collections, q);
-                ColorAs(ViewColorElementEnum.PointLoad);
+                ColorAs(ViewColorElementEnum.byPointLoad);
                 updateProperty_RaiseEvent();
             }
 
@@ -488,7 +488,7 @@ namespace IDEcontrols
                 // changed.
                 for (int id = 0; id < NElements; id++)
                 {
-                    if (AllSelectedElements[id].MasterElementType != Tipi.ElementTypeEnum.NULL)
+                    if (AllSelectedElements[id].MasterElementType != Tipi.ElementTypeEnum.None)
                     {
                         MessageBoxWindow.Show("Unable to apply constraint because " + AllSelectedElements[id].TypeElem + "(" + AllSelectedElements[id].Name + ") is already constrained. Remove constraints before to apply this one.", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         return;
@@ -528,7 +528,7 @@ namespace IDEcontrols
                 {
                     // A NULL type together with key 0 is the unconstrained state that the apply
                     // handler checks for.
-                    AllSelectedElements[id].MasterElementType = Tipi.ElementTypeEnum.NULL;
+                    AllSelectedElements[id].MasterElementType = Tipi.ElementTypeEnum.None;
                     AllSelectedElements[id].MasterElementKey = 0;
                 }
             }

@@ -204,7 +204,7 @@ namespace IDEcontrols
                         
                         // Every Escape path notifies listeners of the mode change, even when
                         // nothing was selected.
-                        NewModeOfUseChangeEvent(ResponseTypeEnum.NoResponse);
+                        NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                     }
                     break;
                 case System.Windows.Input.Key.Cancel:
@@ -219,8 +219,8 @@ namespace IDEcontrols
                                 //enabled only if model isn't locked
                                 if (MessageBoxWindow.Show("Do you want to delete selected objects?", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.OK, 0, 0) == MessageBoxResult.Yes)
                                 {
-                                    ModelManagement.ModelSelector.Delete(model.Collections, _viewTypeCurrent, ElementTypeEnum.Noelement, true, false);
-                                    NewModeOfUseChangeEvent(ResponseTypeEnum.NoResponse);
+                                    ModelManagement.ModelSelector.Delete(model.Collections, _viewTypeCurrent, ElementTypeEnum.None, true, false);
+                                    NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                                 }
                             }
                         }
@@ -300,7 +300,7 @@ namespace IDEcontrols
                                 _modeOfUseCurrent = ModeOfUseEnum.SelectNode;
                             }
                             else DrawUndeformed();
-                            NewModeOfUseChangeEvent(ResponseTypeEnum.NoResponse);
+                            NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }
                         break;
                     }

@@ -40,7 +40,7 @@ namespace IDEcontrolsLibrary
 
         private void CheckBeforeSave(SortedList<int, TemplateBase> _templates, UtilityLibrary.Tipi.PurposeTypeEnum _purposeType)
         {
-            if (_purposeType == PurposeTypeEnum.schema)
+            if (_purposeType == PurposeTypeEnum.Schema)
             {
                 foreach (TemplateBase schema in _templates.Values)
                 {
@@ -97,7 +97,7 @@ namespace IDEcontrolsLibrary
 
             // Collect the keys first and remove them afterwards, because removing entries from a
             // SortedList while enumerating its Values would invalidate the enumerator.
-            List<TemplateBase> x = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.schema && !(x as Schema).Custom).ToList();
+            List<TemplateBase> x = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.Schema && !(x as Schema).Custom).ToList();
 
             for (int i = 0; i < x.Count; i++)
             {
@@ -168,7 +168,7 @@ namespace IDEcontrolsLibrary
             BridgeDefinition bridgeDefinition = Model.wizardBridge.GetBridgeDefinition();
             if (bridgeDefinition.CountAllowVehicle() > 0)
             {
-                List<TemplateBase> x = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.schema && !(x as Schema).Custom).ToList();
+                List<TemplateBase> x = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.Schema && !(x as Schema).Custom).ToList();
 
                 for (int i = 0; i < x.Count; i++)
                 {
@@ -401,7 +401,7 @@ namespace IDEcontrolsLibrary
             Schema schema = new Schema();
             schema.Name = Name;
             schema.Color = DefaultValues.ColorBrushes[0];
-            schema.PurposeType = PurposeTypeEnum.schema;
+            schema.PurposeType = PurposeTypeEnum.Schema;
             // The new key is one more than the current maximum, so templates must not be empty.
             schema.Key = templates.Keys.Max() + 1;
             schema.Description = Description;
@@ -478,7 +478,7 @@ namespace IDEcontrolsLibrary
             Schema schema = new Schema();
             schema.Name = "Schema-"+Name;
             schema.Color = DefaultValues.ColorBrushes[0];
-            schema.PurposeType = PurposeTypeEnum.schema;
+            schema.PurposeType = PurposeTypeEnum.Schema;
             schema.Key = templates.Keys.Max() + 1;
             schema.Description = TypeLoad;
             schema.SchemaPosition = SchemaPositionEnum.all;
@@ -518,10 +518,10 @@ namespace IDEcontrolsLibrary
             // A loadVehicle template named ZeroVehicleLoadName, and one named VehicleName, must
             // both exist; otherwise First() throws. When IsVehicleLoad is false these two lookups
             // find the same template.
-            IEnumerable<TemplateBase> loads0 = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.loadVehicle && x.Name== ZeroVehicleLoadName);
-            IEnumerable<TemplateBase> loads1 = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.loadVehicle && x.Name==VehicleName);
-            IEnumerable<TemplateBase> loadsA = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.loadArea);
-            IEnumerable<TemplateBase> loadsL = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.loadLine && x.Name==LineLoadName);
+            IEnumerable<TemplateBase> loads0 = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.VehicleLoad && x.Name== ZeroVehicleLoadName);
+            IEnumerable<TemplateBase> loads1 = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.VehicleLoad && x.Name==VehicleName);
+            IEnumerable<TemplateBase> loadsA = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.AreaLoad);
+            IEnumerable<TemplateBase> loadsL = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.LineLoad && x.Name==LineLoadName);
 
             int idload0= loads0.First().Key;
             int idload1 = loads1.First().Key;
@@ -880,7 +880,7 @@ namespace IDEcontrolsLibrary
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.schema:
+                case PurposeTypeEnum.Schema:
                     if (Model.wizardBridge.GetBridgeDefinition().IsRailBridge())
                     {
                         this.SetDefaultThisSchemaTemplate_RAIL(ref templates, t);
@@ -889,11 +889,11 @@ namespace IDEcontrolsLibrary
                         this.SetDefaultThisSchemaTemplate_ROAD(ref templates, t);
                     }
                     break;
-                case PurposeTypeEnum.loadVehicle:
+                case PurposeTypeEnum.VehicleLoad:
                     this.SetDefaultVehicle(ref templates, ref t);
                     break;
-                case PurposeTypeEnum.loadArea:
-                case PurposeTypeEnum.loadLine:
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.LineLoad:
                 case PurposeTypeEnum.loadCentrifugal:
                 case PurposeTypeEnum.loadBrake:
                 case PurposeTypeEnum.loadThermic:
@@ -916,7 +916,7 @@ namespace IDEcontrolsLibrary
         private void SetDefaultVehicle(ref SortedList<int, TemplateBase> templates, ref TemplateBase t)
         {
             int key = 0;
-            foreach (LoadTemplate lt in (from x in templates.Values where PurposeTypeManager.SamePurposeTypeGroup(PurposeTypeEnum.loadVehicle, x.PurposeType) select x))
+            foreach (LoadTemplate lt in (from x in templates.Values where PurposeTypeManager.SamePurposeTypeGroup(PurposeTypeEnum.VehicleLoad, x.PurposeType) select x))
             {
                 if (lt.LoadtemplateItemList.Count > 0)
                 {
@@ -971,7 +971,7 @@ namespace IDEcontrolsLibrary
                     case LimitStateEnum.SLUstabi:
                         foreach (TemplateBase schema in Templates.Values)
                         {
-                            if (schema.PurposeType == PurposeTypeEnum.schema && (schema as ModelLibrary.Wizard.Bridge.Schema).TypeSchema != TypeSchemaEnum.NULL)
+                            if (schema.PurposeType == PurposeTypeEnum.Schema && (schema as ModelLibrary.Wizard.Bridge.Schema).TypeSchema != TypeSchemaEnum.NULL)
                             {
                                 SchemaCombinationDefinitionData datanew = new SchemaCombinationDefinitionData();
                                 datanew.Schema = schema.Key;

@@ -151,7 +151,7 @@ namespace TeltaZo
         public static V GetOrDefault<K, V>(IDictionary<K, V> d, K key) => d != null && key != null && d.TryGetValue(key, out V v) ? v : default(V);
 
         /// <summary>Name of an enum value: the [Name] or [Serialize] name when useAttribute and one is given, else the member name.</summary>
-        public static string ToName(Enum value, bool useAttribute)
+        public static string ToName(this Enum value, bool useAttribute)
         {
             FieldInfo f = value.GetType().GetField(value.ToString());
             if (useAttribute && f != null)

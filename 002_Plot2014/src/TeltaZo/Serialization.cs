@@ -127,6 +127,8 @@ namespace TeltaZo
         public abstract T Read<T>();
         /// <summary>Reads the child's content into an existing object.</summary>
         public abstract void Read(object target);
+        /// <summary>Reads the child as an object of the given type (or of the type written in the child when it derives from it).</summary>
+        public abstract object Read(Type type);
     }
 
     public interface ICopyable<T>

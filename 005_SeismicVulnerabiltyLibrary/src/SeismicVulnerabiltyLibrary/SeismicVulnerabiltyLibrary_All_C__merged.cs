@@ -37,9 +37,9 @@ namespace SeismicVulnerabiltyLibrary
         /// into a point key.
         /// </summary>
         private SortedList<int, ModelPoint> ModelPoints = [];
-        private string unit_len = UnitsManagement.UnitSetDefault.GetSymbol(UtilityLibrary.Tipi.DimensionalFigureEnum.Length);
+        private string unit_len = UnitsManagement.UnitSetDefault.GetSymbol(UtilityLibrary.Tipi.DimensionalFigureEnum.Len);
         private string unit_force = UnitsManagement.UnitSetDefault.GetSymbol(UtilityLibrary.Tipi.DimensionalFigureEnum.Force);
-        private string unit_forcePerLen = UnitsManagement.UnitSetDefault.GetSymbol(UtilityLibrary.Tipi.DimensionalFigureEnum.Force_per_Length);
+        private string unit_forcePerLen = UnitsManagement.UnitSetDefault.GetSymbol(UtilityLibrary.Tipi.DimensionalFigureEnum.ForcePerLen);
         /// <summary>
         /// Set by the constructor. It is false when the model has no points, so the caller can skip
         /// showing the window.
@@ -393,7 +393,7 @@ namespace SeismicVulnerabiltyLibrary
                 if (!normalized)
                 {
                     GrapichsUserControl1.Set(title, "d [" + unit_len + "]", "F [" + unit_force + "]", title,
-                        UtilityLibrary.Tipi.DimensionalFigureEnum.Length,
+                        UtilityLibrary.Tipi.DimensionalFigureEnum.Len,
                         UtilityLibrary.Tipi.DimensionalFigureEnum.Force,
                         false,
                         true,
@@ -409,8 +409,8 @@ namespace SeismicVulnerabiltyLibrary
                 else
                 {
                     GrapichsUserControl1.Set(title, "d [" + unit_len + "]", "λ = F/W", title,
-                        UtilityLibrary.Tipi.DimensionalFigureEnum.Length,
-                        UtilityLibrary.Tipi.DimensionalFigureEnum.Unitless,
+                        UtilityLibrary.Tipi.DimensionalFigureEnum.Len,
+                        UtilityLibrary.Tipi.DimensionalFigureEnum.Pure,
                         false,
                         true,
                         true,

@@ -92,7 +92,7 @@ namespace SolverRuntime.AnalysisProcedure
                         if (mp != null)
                         {
                             double val = 0;
-                            if (c.dir == UtilityLibrary.Tipi.DirectionEnum.RESULTANT)
+                            if (c.dir == UtilityLibrary.Tipi.DirectionEnum.Total)
                             {
                                 // This is the magnitude of the translations. For example, U of (3,
                                 // 4, 0) gives 5.
@@ -117,14 +117,14 @@ namespace SolverRuntime.AnalysisProcedure
                 xls = new ExcelLibrary.Excel.ExcelManager();
                 xls.OpenConnection(model.externalParameters.fileResponseDisplTime, UtilityLibrary.Tipi.ExtensionFilesEnum.Undefined);
                 List<ExcelLibrary.Excel.ExcelHeader> LL = new List<ExcelLibrary.Excel.ExcelHeader>();
-                LL.Add(new ExcelLibrary.Excel.ExcelHeader("Time", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.NUMBER));
+                LL.Add(new ExcelLibrary.Excel.ExcelHeader("Time", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
                 foreach (ModelLibrary.ControlPointData c in model.externalParameters.controlPoints)
                 {
                     Objects.BaseObject mp = model.Collections.ModelPoints.Get(c.id);
                     if (mp != null)
                     {
                         // The header text is the point name followed by the direction enum name.
-                        LL.Add(new ExcelLibrary.Excel.ExcelHeader(string.Format("{0}-{1}", mp.Name, c.dir), UtilityLibrary.Tipi.ExcelHeaderTypeEnum.NUMBER));
+                        LL.Add(new ExcelLibrary.Excel.ExcelHeader(string.Format("{0}-{1}", mp.Name, c.dir), UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
                     }
                 }
                 xls.NewSheet("Foglio1", LL, true);

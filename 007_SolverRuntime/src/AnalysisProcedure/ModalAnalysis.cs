@@ -366,7 +366,7 @@ namespace SolverRuntime.AnalysisProcedure
             // The default is the displacement criterion, and any value not listed keeps it.
             switch (an.ModalConvergenceCriteria)
             {
-                case Tipi.ModalConvergenceCriteriaEnum.DisplacementVector:
+                case Tipi.ModalConvergenceCriteriaEnum.EigenVector:
                     Controlla_Displacement = true;
                     Controlla_Tensions = false;
                     break;
@@ -636,15 +636,15 @@ namespace SolverRuntime.AnalysisProcedure
                 // Causes are checked in this order, so a user stop is reported even when the cap
                 // was also reached.
                 if (prog.toStop)
-                    return Tipi.AnalysisStateExitEnum.CanceledByUser; // canceled by user
+                    return Tipi.AnalysisStateExitEnum.byUser; // canceled by user
 
                 if (iter == an.MaxIterations)
-                    return Tipi.AnalysisStateExitEnum.MaxIterationReached; // MaxIterationREached
+                    return Tipi.AnalysisStateExitEnum.LargeIterations; // MaxIterationREached
 
                 if (Norm == 0)
                     return Tipi.AnalysisStateExitEnum.DivByZero; // DivByZero
 
-                return Tipi.AnalysisStateExitEnum.UnknownError; // UnknownError
+                return Tipi.AnalysisStateExitEnum.NotConvergedUnknown; // UnknownError
             }
         }
 

@@ -129,7 +129,7 @@ namespace SolverRuntime.AnalysisProcedure
                         if (mp != null)
                         {
                             double val = 0;
-                            if (data.dir == UtilityLibrary.Tipi.DirectionEnum.Abs)
+                            if (data.dir == UtilityLibrary.Tipi.DirectionEnum.Total)
                             {
                                 //combinaz delle componenti di spost in direzione assoluta
                                 val = Math.Sqrt((double)(mp.U[0] * mp.U[0] + mp.U[1] * mp.U[1] + mp.U[2] * mp.U[2]));
@@ -154,14 +154,14 @@ namespace SolverRuntime.AnalysisProcedure
                 xls = new ExcelLibrary.Excel.ExcelManager();
                 xls.OpenConnection(anModel.externalParameters.fileResponseDisplTime, UtilityLibrary.Tipi.ExtensionFilesEnum.XLSX);
                 List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-                headers.Add(new ExcelLibrary.Excel.ExcelHeader("Step", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Double));
-                headers.Add(new ExcelLibrary.Excel.ExcelHeader("F [kN]", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Double));
+                headers.Add(new ExcelLibrary.Excel.ExcelHeader("Step", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
+                headers.Add(new ExcelLibrary.Excel.ExcelHeader("F [kN]", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
                 foreach (ModelLibrary.ControlPointData data in anModel.externalParameters.controlPoints)
                 {
                     Objects.BaseObject bo = anModel.Collections.ModelPoints.Get(data.id);
                     if (bo != null)
                     {
-                        headers.Add(new ExcelLibrary.Excel.ExcelHeader(String.Format("{0}-{1} [cm]", (bo.Name), (data.dir)), UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Double));
+                        headers.Add(new ExcelLibrary.Excel.ExcelHeader(String.Format("{0}-{1} [cm]", (bo.Name), (data.dir)), UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
                     }
                 }
                 xls.NewSheet("Foglio1", headers, true);

@@ -34,7 +34,7 @@ namespace SolverRuntime.ConvergenceTest
             MaxNumIter = maxNumIter;
             CurrentIter = 0;
             factor = Factor;
-            ConvegenceCriteria = UtilityLibrary.Tipi.ConvegenceCriteriaEnum.EnergyIncrement;
+            ConvegenceCriteria = UtilityLibrary.Tipi.ConvegenceCriteriaEnum.Work;
         }
 
         internal override ConvergenceTest getCopy(int iterations)

@@ -32,7 +32,7 @@ namespace SolverRuntime.ConvergenceTest
             MaxNumIter = _maxNumIter;
             CurrentIter = 0;
             nType = normType;
-            ConvegenceCriteria = UtilityLibrary.Tipi.ConvegenceCriteriaEnum.NormDisplacementIncrement;
+            ConvegenceCriteria = UtilityLibrary.Tipi.ConvegenceCriteriaEnum.DispRotation;
         }
         internal override ConvergenceTest getCopy(int iterations)
         {

@@ -39,7 +39,7 @@ namespace SolverRuntime.ConvergenceTest
             MaxNumIter = maxNumIter;
             CurrentIter = 0;
             _nType = normType;
-            ConvegenceCriteria = UtilityLibrary.Tipi.ConvegenceCriteriaEnum.ForceUbalance_ResidualForce;
+            ConvegenceCriteria = UtilityLibrary.Tipi.ConvegenceCriteriaEnum.ForceMoment;
         }
         internal override ConvergenceTest getCopy(int iterations)
         {

@@ -149,7 +149,7 @@ namespace SolverRuntime.Integrator
 
             // For the modified-Newton and quasi-Newton style methods flagK is 0, so the stiffness
             // is rebuilt only on step 1 and later steps reuse the factorization.
-            double flagK = (an.Method == AnalysisMethodEnum.ModifiedNewton || an.Method == AnalysisMethodEnum.Crisfield || an.Method == AnalysisMethodEnum.EverettBathe || an.Method == AnalysisMethodEnum.BathePardoePorcar || an.Method == AnalysisMethodEnum.BfgsEverettBathe) ? 0 : 1; //If flagK>0 -> Assemble KT_TAN and take minus inverse
+            double flagK = (an.Method == AnalysisMethodEnum.ModifiedNewtonRaphson || an.Method == AnalysisMethodEnum.Crisfield || an.Method == AnalysisMethodEnum.EverettBathe || an.Method == AnalysisMethodEnum.BathePardoePorcar || an.Method == AnalysisMethodEnum.BfgsEverettBathe) ? 0 : 1; //If flagK>0 -> Assemble KT_TAN and take minus inverse
 
             if (flagK > 0 || step == 1)
                 UpdateK(p, Collections, ref flagK, true);

@@ -60,7 +60,7 @@ namespace SolverRuntime.Integrator
 
          switch (an.IntegrationMethod )
          {
-            case IntegratorEnum.Newmark:
+            case IntegratorEnum.NewmarkMethod:
                tr = new Newmark();
                break;
 
@@ -68,7 +68,7 @@ namespace SolverRuntime.Integrator
                tr = new HHT2();
                break;
 
-            case IntegratorEnum.Wilson:
+            case IntegratorEnum.WilsonMethod:
                tr = new Wilson();
                break;
 
@@ -315,7 +315,7 @@ namespace SolverRuntime.Integrator
       internal void GetIncrement(out double dAx, out double dAy, out double dAz, Analysis an)
       {
          double scale = 0;
-         if (an.IntegrationMethod == IntegratorEnum.Wilson)
+         if (an.IntegrationMethod == IntegratorEnum.WilsonMethod)
          {
             // For Wilson, the load is extrapolated over theta*dt, so the increment is scaled by
             // DynamicTheta as well.
@@ -514,11 +514,11 @@ namespace SolverRuntime.Integrator
       internal void GetGroundAcceleration(out double Ax, out double Ay, out double Az, out double Axprev, out double Ayprev, out double Azprev, Analysis an)
       {
          double scale = 0;
-         if (an.IntegrationMethod  == IntegratorEnum.Wilson)
+         if (an.IntegrationMethod  == IntegratorEnum.WilsonMethod)
          {
             scale = an.DynamicTheta * ScaleFactor;
          }
-         else if (an.IntegrationMethod == IntegratorEnum.Newmark)
+         else if (an.IntegrationMethod == IntegratorEnum.NewmarkMethod)
          {
             scale = ScaleFactor;
          }

@@ -59,14 +59,14 @@ namespace SolverRuntime.NumericalProcedure
             {
                 switch (an.BradeviaConvergenceCriteria)
                 {
-                    case ConvegenceCriteriaEnum.Unbalance:
+                    case ConvegenceCriteriaEnum.ForceMoment:
                         // A criterion with no matching case leaves theTest null.
                         newEquiSolnAlgo.theTest = new CTestNormUnbalance(an.ConvergenceTolerance, an.MaxIterations, an.maxU, 2, true);
                         break;
-                    case ConvegenceCriteriaEnum.Displacement:
+                    case ConvegenceCriteriaEnum.DispRotation:
                         newEquiSolnAlgo.theTest = new CTestNormDispIncr(an.ConvergenceTolerance, an.MaxIterations, an.maxU, 2);
                         break;
-                    case ConvegenceCriteriaEnum.Energy:
+                    case ConvegenceCriteriaEnum.Work:
                         newEquiSolnAlgo.theTest = new CTestEnergyIncr(an.ConvergenceTolerance, an.MaxIterations, an.maxU);
                         break;
                 }
@@ -106,13 +106,13 @@ namespace SolverRuntime.NumericalProcedure
             {
                 switch (an.BradeviaConvergenceCriteria)
                 {
-                    case ConvegenceCriteriaEnum.Unbalance:
+                    case ConvegenceCriteriaEnum.ForceMoment:
                         newEquiSolnAlgo.theTest = new CTestNormUnbalance(an.ConvergenceTolerance, an.MaxIterations, an.maxU, 2, true);
                         break;
-                    case ConvegenceCriteriaEnum.Displacement:
+                    case ConvegenceCriteriaEnum.DispRotation:
                         newEquiSolnAlgo.theTest = new CTestNormDispIncr(an.ConvergenceTolerance, an.MaxIterations, an.maxU, 2);
                         break;
-                    case ConvegenceCriteriaEnum.Energy:
+                    case ConvegenceCriteriaEnum.Work:
                         newEquiSolnAlgo.theTest = new CTestEnergyIncr(an.ConvergenceTolerance, an.MaxIterations, an.maxU);
                         break;
                 }

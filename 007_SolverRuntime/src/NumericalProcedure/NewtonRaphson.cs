@@ -50,7 +50,7 @@ namespace SolverRuntime.NumericalProcedure
                 iter++;
 
                 // check if need to update stiffness
-                if (an.Method == AnalysisMethodEnum.FullNewton ||
+                if (an.Method == AnalysisMethodEnum.StandardNewtonRaphson ||
                     an.Method == AnalysisMethodEnum.Bisection ||
                     an.Method == AnalysisMethodEnum.Bisection ||
                     an.Method == AnalysisMethodEnum.RegulaFalsi ||

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Windows.Forms;
 using XNALibrary;
 using System.Threading.Tasks;
-using UtilityLibrary.Drawing;
 using Objects;
 
 namespace CommonObjectManagement
@@ -32,7 +31,7 @@ namespace CommonObjectManagement
             // lie in the active drawing plane.
             return l.Visible && 
                 (
-                    UtilityLibrary.Tipi.ViewDirectionManager.Is3Dview(ViewDirection)  //sono in ViewDirectionEnum._3Dview
+                    UtilityLibrary.Tipi.ViewDirectionManager.Is3Dview(ViewDirection)  //sono in ViewDirectionEnum.View3D
                     ||
                     IsCurrentLevel(l)
                 );

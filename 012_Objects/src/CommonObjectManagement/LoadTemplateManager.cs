@@ -74,7 +74,7 @@ namespace CommonObjectManagement
             if (tda == System.DBNull.Value)
             {
                 EventLoggerAndDebug.Logger.Log($"LoadCombination = {combo.Name}, subKey = {subLoadCombinationKey}, LoadCondition = {lc.Name}, LoadTemplate = {Model.GetIstance().Collections.Templates[lti.IdLoadTemplate].Name}, LoadTemplateItem = {lti.Name}: value is System.DBNull",EventLoggerAndDebug.DebugLevel.ERROR);
-                tda2 = new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                tda2 = new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
 
             }
             else
@@ -90,106 +90,106 @@ namespace CommonObjectManagement
             // condition lc. A type not listed here leaves c at 0.
             switch (tda2.TypeData)
             {
-                case TypeDataEnum.CONSTANT:
+                case TypeDataEnum.Number:
                     // Value is the stored coefficient only for CONSTANT. The CHECK types use Value
                     // as the multiplier for their second stage.
                     c = (float)tda2.Value;
                     break;
-                case TypeDataEnum.PSI0:
+                case TypeDataEnum.Psi0:
                     c = lti.Psi0;
                     break;
-                case TypeDataEnum.PSI1:
+                case TypeDataEnum.Psi1:
                     c = lti.Psi1;
                     break;
-                case TypeDataEnum.PSI2:
+                case TypeDataEnum.Psi2:
                     c = lti.Psi2;
                     break;
-                case TypeDataEnum.GAMMAFAVSTR:
+                case TypeDataEnum.GammaFavSTR:
                     c = lc.GammaFavSTR;
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR:
+                case TypeDataEnum.GammaUnfavSTR:
                     c = lc.GammaUnfavSTR;
                     break;
-                case TypeDataEnum.GAMMAFAVSTR_PSI0:
+                case TypeDataEnum.GammaFavSTR_Psi0:
                     c = lc.GammaFavSTR * lti.Psi0;
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR_PSI0:
+                case TypeDataEnum.GammaUnfavSTR_Psi0:
                     c = lc.GammaUnfavSTR * lti.Psi0;
                     break;
 
-                case TypeDataEnum.GAMMAFAVGEO:
+                case TypeDataEnum.GammaFavGEO:
                     c = lc.GammaFavGEO;
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEO:
+                case TypeDataEnum.GammaUnfavGEO:
                     c = lc.GammaUnfavGEO;
                     break;
-                case TypeDataEnum.GAMMAFAVGEO_PSI0:
+                case TypeDataEnum.GammaFavGEO_Psi0:
                     c = lc.GammaFavGEO * lti.Psi0;
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEO_PSI0:
+                case TypeDataEnum.GammaUnfavGEO_Psi0:
                     c = lc.GammaUnfavGEO * lti.Psi0;
                     break;
 
                 // caso speciale COMBINAZIONE RARA 
 
-                case TypeDataEnum.CONSTANTCHECK:
+                case TypeDataEnum.GC:
                     manySecondTypeData = true;
                     // CONSTANTCHECK starts from 1, so the result is just the second factor. For
                     // example, with SecondTypeData CONSTANT and Value 0.8, c = 1 * 0.8 = 0.8.
                     c = 1.0f;
                     break;
-                case TypeDataEnum.PSI0CHECK:
+                case TypeDataEnum.Psi0_GC:
                     manySecondTypeData = true;
                     c = lti.Psi0;
                     break;
-                case TypeDataEnum.PSI1CHECK:
+                case TypeDataEnum.Psi1_GC:
                     manySecondTypeData = true;
                     c = lti.Psi1;
                     break;
-                case TypeDataEnum.PSI2CHECK:
+                case TypeDataEnum.Psi2_GC:
                     manySecondTypeData = true;
                     c = lti.Psi2;
                     break;
-                case TypeDataEnum.GAMMAFAVSTRCHECK:
+                case TypeDataEnum.GammaFavSTR_GC:
                     manySecondTypeData = true;
                     c = lc.GammaFavSTR;
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTRCHECK:
+                case TypeDataEnum.GammaUnfavSTR_GC:
                     manySecondTypeData = true;
                     c = lc.GammaUnfavSTR;
                     break;
-                case TypeDataEnum.GAMMAFAVSTR_PSI0CHECK:
+                case TypeDataEnum.GammaFavSTR_Psi0_GC:
                     manySecondTypeData = true;
                     c = lc.GammaFavSTR * lti.Psi0;
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR_PSI0CHECK:
+                case TypeDataEnum.GammaUnfavSTR_Psi0_GC:
                     manySecondTypeData = true;
                     c = lc.GammaUnfavSTR * lti.Psi0;
                     break;
 
-                case TypeDataEnum.GAMMAFAVGEOCHECK:
+                case TypeDataEnum.GammaFavGEO_GC:
                     manySecondTypeData = true;
                     c = lc.GammaFavGEO;
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEOCHECK:
+                case TypeDataEnum.GammaUnfavGEO_GC:
                     manySecondTypeData = true;
                     c = lc.GammaUnfavGEO;
                     break;
-                case TypeDataEnum.GAMMAFAVGEO_PSI0CHECK:
+                case TypeDataEnum.GammaFavGEO_Psi0_GC:
                     manySecondTypeData = true;
                     c = lc.GammaFavGEO * lti.Psi0;
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEO_PSI0CHECK:
+                case TypeDataEnum.GammaUnfavGEO_Psi0_GC:
                     manySecondTypeData = true;
                     c = lc.GammaUnfavGEO * lti.Psi0;
                     break;
 
-                case TypeDataEnum.GAMMAFAVSTR_PSI1CHECK:
+                case TypeDataEnum.GammaFavSTR_Psi1_GC:
                     manySecondTypeData = true;
                     c = lc.GammaFavSTR * lti.Psi1;
                     break;
                 // This name is spelled PSI11, but like the line above it multiplies by Psi1.
-                case TypeDataEnum.GAMMAUNFAVSTR_PSI11CHECK:
+                case TypeDataEnum.GammaUnfavSTR_Psi1_GC:
                     manySecondTypeData = true;
                     c = lc.GammaUnfavSTR * lti.Psi1;
                     break;
@@ -206,44 +206,44 @@ namespace CommonObjectManagement
                 // gives 0.9. A second type of CONSTANT with Value 0.8 then gives 0.9 * 0.8 = 0.72.
                 switch (tda2.SecondTypeData)
                 {
-                    case TypeDataEnum.CONSTANT:
+                    case TypeDataEnum.Number:
                         // In the CHECK cases Value holds the schema coefficient that
                         // SetCombinationCoefficientDataBridge_GC stored. That coefficient can be
                         // negative, so the sign carries into c.
                         c*= (float)tda2.Value;
                         break;
-                    case TypeDataEnum.PSI0:
+                    case TypeDataEnum.Psi0:
                         c *= lti.Psi0;
                         break;
-                    case TypeDataEnum.PSI1:
+                    case TypeDataEnum.Psi1:
                         c *= lti.Psi1;
                         break;
-                    case TypeDataEnum.PSI2:
+                    case TypeDataEnum.Psi2:
                         c *= lti.Psi2;
                         break;
-                    case TypeDataEnum.GAMMAFAVSTR:
+                    case TypeDataEnum.GammaFavSTR:
                         c *= lc.GammaFavSTR;
                         break;
-                    case TypeDataEnum.GAMMAUNFAVSTR:
+                    case TypeDataEnum.GammaUnfavSTR:
                         c *= lc.GammaUnfavSTR;
                         break;
-                    case TypeDataEnum.GAMMAFAVSTR_PSI0:
+                    case TypeDataEnum.GammaFavSTR_Psi0:
                         c *= lc.GammaFavSTR * lti.Psi0;
                         break;
-                    case TypeDataEnum.GAMMAUNFAVSTR_PSI0:
+                    case TypeDataEnum.GammaUnfavSTR_Psi0:
                         c *= lc.GammaUnfavSTR * lti.Psi0;
                         break;
 
-                    case TypeDataEnum.GAMMAFAVGEO:
+                    case TypeDataEnum.GammaFavGEO:
                         c *= lc.GammaFavGEO;
                         break;
-                    case TypeDataEnum.GAMMAUNFAVGEO:
+                    case TypeDataEnum.GammaUnfavGEO:
                         c *= lc.GammaUnfavGEO;
                         break;
-                    case TypeDataEnum.GAMMAFAVGEO_PSI0:
+                    case TypeDataEnum.GammaFavGEO_Psi0:
                         c *= (lc.GammaFavGEO * lti.Psi0);
                         break;
-                    case TypeDataEnum.GAMMAUNFAVGEO_PSI0:
+                    case TypeDataEnum.GammaUnfavGEO_Psi0:
                         c *= (lc.GammaUnfavGEO * lti.Psi0);
                         break;
 
@@ -268,102 +268,102 @@ namespace CommonObjectManagement
             bool manySecondTypeData = false;
             switch (cc.TypeData)
             {
-                case TypeDataEnum.CONSTANT:
+                case TypeDataEnum.Number:
                     // Only this constant has its comma replaced with a dot. The gamma values and
                     // the second-stage constant use the culture's default ToString, so they can
                     // still contain commas.
                     c = cc.Value.ToString().Replace(",",".");
                     break;
-                case TypeDataEnum.PSI0:
-                case TypeDataEnum.PSI1:
-                case TypeDataEnum.PSI2:
+                case TypeDataEnum.Psi0:
+                case TypeDataEnum.Psi1:
+                case TypeDataEnum.Psi2:
                     // The enum names PSI0, PSI1 and PSI2 appear in upper case here, while the
                     // other branches write Psi0, Psi1 and Psi2.
                     c = cc.TypeData.ToString();
                     break;
-                case TypeDataEnum.GAMMAFAVSTR:
+                case TypeDataEnum.GammaFavSTR:
                     c = LC.GammaFavSTR.ToString();
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR:
+                case TypeDataEnum.GammaUnfavSTR:
                     c = LC.GammaUnfavSTR.ToString();
                     break;
-                case TypeDataEnum.GAMMAFAVSTR_PSI0:
+                case TypeDataEnum.GammaFavSTR_Psi0:
                     c = LC.GammaFavSTR.ToString()+"*Psi0";
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR_PSI0:
+                case TypeDataEnum.GammaUnfavSTR_Psi0:
                     c = LC.GammaUnfavSTR.ToString() + "*Psi0";
                     break;
 
-                case TypeDataEnum.GAMMAFAVGEO:
+                case TypeDataEnum.GammaFavGEO:
                     c = LC.GammaFavGEO.ToString();
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEO:
+                case TypeDataEnum.GammaUnfavGEO:
                     c = LC.GammaUnfavGEO.ToString();
                     break;
-                case TypeDataEnum.GAMMAFAVGEO_PSI0:
+                case TypeDataEnum.GammaFavGEO_Psi0:
                     c = LC.GammaFavGEO.ToString() + "*Psi0";
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEO_PSI0:
+                case TypeDataEnum.GammaUnfavGEO_Psi0:
                     c = LC.GammaUnfavGEO.ToString() + "*Psi0";
                     break;
 
                 // caso speciale COMBINAZIONE RARA 
 
-                case TypeDataEnum.CONSTANTCHECK:
+                case TypeDataEnum.GC:
                     manySecondTypeData = true;
                     c = "1";
                     break;
-                case TypeDataEnum.PSI0CHECK:
+                case TypeDataEnum.Psi0_GC:
                     manySecondTypeData = true;
                     c = "Psi0";
                     break;
-                case TypeDataEnum.PSI1CHECK:
+                case TypeDataEnum.Psi1_GC:
                     manySecondTypeData = true;
                     c = "Psi1";
                     break;
-                case TypeDataEnum.PSI2CHECK:
+                case TypeDataEnum.Psi2_GC:
                     manySecondTypeData = true;
                     c = "Psi2";
                     break;
-                case TypeDataEnum.GAMMAFAVSTRCHECK:
+                case TypeDataEnum.GammaFavSTR_GC:
                     manySecondTypeData = true;
                     c = LC.GammaFavSTR.ToString();
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTRCHECK:
+                case TypeDataEnum.GammaUnfavSTR_GC:
                     manySecondTypeData = true;
                     c = LC.GammaUnfavSTR.ToString();
                     break;
-                case TypeDataEnum.GAMMAFAVSTR_PSI0CHECK:
+                case TypeDataEnum.GammaFavSTR_Psi0_GC:
                     manySecondTypeData = true;
                     c = LC.GammaFavSTR.ToString() + "*Psi0";
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR_PSI0CHECK:
+                case TypeDataEnum.GammaUnfavSTR_Psi0_GC:
                     manySecondTypeData = true;
                     c = LC.GammaUnfavSTR.ToString() + "*Psi0";
                     break;
 
-                case TypeDataEnum.GAMMAFAVGEOCHECK:
+                case TypeDataEnum.GammaFavGEO_GC:
                     manySecondTypeData = true;
                     c = LC.GammaFavGEO.ToString();
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEOCHECK:
+                case TypeDataEnum.GammaUnfavGEO_GC:
                     manySecondTypeData = true;
                     c = LC.GammaUnfavGEO.ToString();
                     break;
-                case TypeDataEnum.GAMMAFAVGEO_PSI0CHECK:
+                case TypeDataEnum.GammaFavGEO_Psi0_GC:
                     manySecondTypeData = true;
                     c = LC.GammaFavGEO.ToString() + "*Psi0";
                     break;
-                case TypeDataEnum.GAMMAUNFAVGEO_PSI0CHECK:
+                case TypeDataEnum.GammaUnfavGEO_Psi0_GC:
                     manySecondTypeData = true;
                     c = LC.GammaUnfavGEO.ToString() + "*Psi0";
                     break;
 
-                case TypeDataEnum.GAMMAFAVSTR_PSI1CHECK:
+                case TypeDataEnum.GammaFavSTR_Psi1_GC:
                     manySecondTypeData = true;
                     c = LC.GammaFavSTR.ToString() + "*Psi1";
                     break;
-                case TypeDataEnum.GAMMAUNFAVSTR_PSI11CHECK:
+                case TypeDataEnum.GammaUnfavSTR_Psi1_GC:
                     manySecondTypeData = true;
                     c = LC.GammaUnfavSTR.ToString() + "*Psi1";
                     break;
@@ -376,41 +376,41 @@ namespace CommonObjectManagement
             {
                 switch (cc.SecondTypeData)
                 {
-                    case TypeDataEnum.CONSTANT:
+                    case TypeDataEnum.Number:
                         c += "*" +cc.Value.ToString();
                         break;
-                    case TypeDataEnum.PSI0:
+                    case TypeDataEnum.Psi0:
                         c += "*Psi0";
                         break;
-                    case TypeDataEnum.PSI1:
+                    case TypeDataEnum.Psi1:
                         c += "*Psi1";
                         break;
-                    case TypeDataEnum.PSI2:
+                    case TypeDataEnum.Psi2:
                         c += "*Psi2";
                         break;
-                    case TypeDataEnum.GAMMAFAVSTR:
+                    case TypeDataEnum.GammaFavSTR:
                         c += "*" + LC.GammaFavSTR.ToString();
                         break;
-                    case TypeDataEnum.GAMMAUNFAVSTR:
+                    case TypeDataEnum.GammaUnfavSTR:
                         c += "*" + LC.GammaUnfavSTR.ToString();
                         break;
-                    case TypeDataEnum.GAMMAFAVSTR_PSI0:
+                    case TypeDataEnum.GammaFavSTR_Psi0:
                         c += "*" + LC.GammaFavSTR.ToString() + "*Psi0";
                         break;
-                    case TypeDataEnum.GAMMAUNFAVSTR_PSI0:
+                    case TypeDataEnum.GammaUnfavSTR_Psi0:
                         c += "*" + LC.GammaUnfavSTR.ToString() + "*Psi0";
                         break;
 
-                    case TypeDataEnum.GAMMAFAVGEO:
+                    case TypeDataEnum.GammaFavGEO:
                         c += "*" + LC.GammaFavGEO.ToString();
                         break;
-                    case TypeDataEnum.GAMMAUNFAVGEO:
+                    case TypeDataEnum.GammaUnfavGEO:
                         c += "*" + LC.GammaUnfavGEO.ToString();
                         break;
-                    case TypeDataEnum.GAMMAFAVGEO_PSI0:
+                    case TypeDataEnum.GammaFavGEO_Psi0:
                         c += "*" + LC.GammaFavGEO.ToString() + "*Psi0";
                         break;
-                    case TypeDataEnum.GAMMAUNFAVGEO_PSI0:
+                    case TypeDataEnum.GammaUnfavGEO_Psi0:
                         c += "*" + LC.GammaUnfavGEO.ToString() + "*Psi0";
                         break;
 
@@ -454,7 +454,7 @@ namespace CommonObjectManagement
                 var _loads = collections.LoadConditions;
                 var _actions = collections.ActionTables;
                 var _analyses = collections.Analyses;
-                var schemas = collections.GetTemplates(PurposeTypeEnum.WIZARD_TEMPLATE);
+                var schemas = collections.GetTemplates(PurposeTypeEnum.Schema);
 
                 // load condition limits
                 List<LoadCondition> mainLoadCondition, favourableLoadCondition, unfavourableLoadCondition, favAndUnfavourableLoadCondition;
@@ -496,40 +496,40 @@ namespace CommonObjectManagement
             foreach (LoadCombination lc in model.Collections.LoadCombinations.Values)
             {
                 // GENERIC combinations are user-defined and are never checked against their names.
-                if (lc.LimitState != LimitStateEnum.GENERIC)
+                if (lc.LimitState != LimitStateEnum.Custom)
                 {
                     switch (lc.Name)
                     {
                         case "SLU.STR":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLU_STR)
+                            if (lc.LimitState != LimitStateEnum.SLU_STR)
                                 return true;
                             break;
                         case "SLU.STR.BASE":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLU_BASE)
+                            if (lc.LimitState != LimitStateEnum.SLU_STR_BASE)
                                 return true;
                             break;
                         case "SLE.Rare":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLE_RARE)
+                            if (lc.LimitState != LimitStateEnum.SLE_rara)
                                 return true;
                             break;
                         case "SLE.Rare.BASE":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLE_RARE_BASE)
+                            if (lc.LimitState != LimitStateEnum.SLE_rara_BASE)
                                 return true;
                             break;
                         case "SLE.Frequent":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLE_FREQUENT)
+                            if (lc.LimitState != LimitStateEnum.SLE_frequente)
                                 return true;
                             break;
                         case "SLE.Frequent.BASE":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLE_FREQUENT_BASE)
+                            if (lc.LimitState != LimitStateEnum.SLE_frequente_BASE)
                                 return true;
                             break;
                         case "SLE.Quasi-Static":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLE_QUASI_STATIC)
+                            if (lc.LimitState != LimitStateEnum.SLE_quasi_permanente)
                                 return true;
                             break;
                         case "SLE.Quasi-Static.Base":
-                            if (lc.LimitState != LimitStateEnum.NEW_SLE_QUASI_STATIC_BASE)
+                            if (lc.LimitState != LimitStateEnum.SLE_quasi_permanente_BASE)
                                 return true;
                             break;
 
@@ -573,7 +573,7 @@ namespace CommonObjectManagement
 
                 if (schemas == null)
                 {
-                    schemas = collections.GetTemplates(PurposeTypeEnum.WIZARD_TEMPLATE);
+                    schemas = collections.GetTemplates(PurposeTypeEnum.Schema);
                 }
                 // load condition limits
 
@@ -585,34 +585,34 @@ namespace CommonObjectManagement
 
                 // The standard names force their limit state. This mapping must match the one in
                 // CheckLoadCombinations, or that method keeps reporting that an update is needed.
-                if (LoadCombo.LimitState != LimitStateEnum.GENERIC)  // nuova
+                if (LoadCombo.LimitState != LimitStateEnum.Custom)  // nuova
                     switch (LoadCombo.Name)
                     {
                         case "SLU.STR":
 
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLU_STR;
+                            LoadCombo.LimitState = LimitStateEnum.SLU_STR;
                             break;
                         case "SLU.STR.BASE":
 
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLU_BASE;
+                            LoadCombo.LimitState = LimitStateEnum.SLU_STR_BASE;
                             break;
                         case "SLE.Rare":
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLE_RARE;
+                            LoadCombo.LimitState = LimitStateEnum.SLE_rara;
                             break;
                         case "SLE.Rare.BASE":
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLE_RARE_BASE;
+                            LoadCombo.LimitState = LimitStateEnum.SLE_rara_BASE;
                             break;
                         case "SLE.Frequent":
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLE_FREQUENT;
+                            LoadCombo.LimitState = LimitStateEnum.SLE_frequente;
                             break;
                         case "SLE.Frequent.BASE":
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLE_FREQUENT_BASE;
+                            LoadCombo.LimitState = LimitStateEnum.SLE_frequente_BASE;
                             break;
                         case "SLE.Quasi-Static":
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLE_QUASI_STATIC;
+                            LoadCombo.LimitState = LimitStateEnum.SLE_quasi_permanente;
                             break;
                         case "SLE.Quasi-Static.Base":
-                            LoadCombo.LimitState = LimitStateEnum.NEW_SLE_QUASI_STATIC_BASE;
+                            LoadCombo.LimitState = LimitStateEnum.SLE_quasi_permanente_BASE;
                             break;
 
                     }
@@ -630,7 +630,7 @@ namespace CommonObjectManagement
                // produces one "NoSchema" block.
                int numSchema = isBridge ? Math.Max(1,listSchema.Count()) : 1; 
 
-                if (LoadCombo.LimitState == LimitStateEnum.GENERIC)
+                if (LoadCombo.LimitState == LimitStateEnum.Custom)
                 {
                     // The loop starts at column 1, because column 0 is taken to be SubComboName.
                     // Only columns that name no current load condition are removed. Schema,
@@ -678,7 +678,7 @@ namespace CommonObjectManagement
                             {
                                 // Existing user rows get a constant 0 for each new load, so
                                 // GetCoefficient never reads DBNull from these columns.
-                                var cc = new CombinationCoefficientData(TypeDataEnum.CONSTANT,0.0f,TypeDataEnum.CONSTANT);
+                                var cc = new CombinationCoefficientData(TypeDataEnum.Number,0.0f,TypeDataEnum.Number);
                                 dr[lc.Name] = cc;
                             }
 
@@ -709,7 +709,7 @@ namespace CommonObjectManagement
                         foreach (var lc in _loads.Values)
                         {
 
-                            var cc = new CombinationCoefficientData(TypeDataEnum.CONSTANT,0.0f,TypeDataEnum.CONSTANT);
+                            var cc = new CombinationCoefficientData(TypeDataEnum.Number,0.0f,TypeDataEnum.Number);
                             // This uses GetName() while the columns were added with Name. The two
                             // must return the same string, or this assignment throws.
                             dr[lc.GetName()] = cc;
@@ -969,7 +969,7 @@ namespace CommonObjectManagement
 
                     // Only a CONSTANT 0 counts. A gamma or psi type is never counted here, even if
                     // its factor evaluates to zero later.
-                    if (cc.TypeData == TypeDataEnum.CONSTANT && (float)cc.Value == 0.0f)
+                    if (cc.TypeData == TypeDataEnum.Number && (float)cc.Value == 0.0f)
                     {
                         // contatore di zeri
                         if (dicExclude.Where(o => o.Key == loadLoopA.Id).Count() == 0)
@@ -1144,14 +1144,14 @@ namespace CommonObjectManagement
         {
             switch (TypeCombination)
             {
-                case LimitStateEnum.NEW_SLU_STR:
-                case LimitStateEnum.NEW_SLU_GEO:
+                case LimitStateEnum.SLU_STR:
+                case LimitStateEnum.SLU_GEO:
                     // per ogni combinazione mi moltiplica per le condizioni favorevoli e sfavorevolila lunghezza
                     // con due favorevoli e uno sfavorevole fa 2*2=4 combinazioni
                     return Math.Max(1, mainLoadCount * (int)Math.Pow(2, favAndUnfavLoadCount));
 
-                case LimitStateEnum.NEW_SLE_RARE:
-                case LimitStateEnum.NEW_SLE_FREQUENT:
+                case LimitStateEnum.SLE_rara:
+                case LimitStateEnum.SLE_frequente:
                     return Math.Max(1, mainLoadCount); // se la combinazione è SLE si considera 1 combinazione per carico principale. 
 
                 default:
@@ -1214,7 +1214,7 @@ namespace CommonObjectManagement
             {
                 // search if Vehicle
 
-                TypeDataEnum _gcType = TypeDataEnum.CONSTANT;
+                TypeDataEnum _gcType = TypeDataEnum.Number;
 
                 bool _isGC = false;
                 float _GC = 0.0f;
@@ -1255,12 +1255,12 @@ namespace CommonObjectManagement
 
                 if (schema != null)
                 {
-                    if (schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS1 ||
-                    schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS2 ||
-                    schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS3 ||
-                    schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS4)
+                    if (schema.TypeSchema == TypeSchemaEnum.TS1 ||
+                    schema.TypeSchema == TypeSchemaEnum.TS2 ||
+                    schema.TypeSchema == TypeSchemaEnum.TS3 ||
+                    schema.TypeSchema == TypeSchemaEnum.TS4)
                     {
-                        if (Lcombo.LimitState == LimitStateEnum.NEW_SLU_STR)
+                        if (Lcombo.LimitState == LimitStateEnum.SLU_STR)
                         {
 
                             // In SLU STR under TS1 to TS4, a vehicle load returns here with the
@@ -1271,12 +1271,12 @@ namespace CommonObjectManagement
                                 if (isfavourable)
                                 {
 
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTRCHECK, _GC, _gcType);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_GC, _GC, _gcType);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTRCHECK, _GC, _gcType);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_GC, _GC, _gcType);
                                 }
 
                             }
@@ -1290,7 +1290,7 @@ namespace CommonObjectManagement
 
 
                         }
-                        else if (Lcombo.LimitState == LimitStateEnum.NEW_SLE_RARE) // SLE RARA
+                        else if (Lcombo.LimitState == LimitStateEnum.SLE_rara) // SLE RARA
                         {
 
                             if (lc.IsVehicle())
@@ -1303,7 +1303,7 @@ namespace CommonObjectManagement
                             }
 
                         }
-                        else if (Lcombo.LimitState == LimitStateEnum.NEW_SLE_FREQUENT)
+                        else if (Lcombo.LimitState == LimitStateEnum.SLE_frequente)
                         {
                             if (lc.IsVehicle())
                             {
@@ -1314,7 +1314,7 @@ namespace CommonObjectManagement
                                 ismain = true;
                             }
                         }
-                        else if (Lcombo.LimitState == LimitStateEnum.NEW_SLE_QUASI_STATIC)
+                        else if (Lcombo.LimitState == LimitStateEnum.SLE_quasi_permanente)
                         {
                             if (lc.IsVehicle())
                             {
@@ -1327,12 +1327,12 @@ namespace CommonObjectManagement
                         }
 
                     }
-                    else if (schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS11 ||
-                        schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS12 ||
-                        schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS13 ||
-                        schema.TypeSchema == ModelLibrary.Wizard.Bridge.BridgeWizard.TypeSchemaBridgeEnum.TS14)
+                    else if (schema.TypeSchema == TypeSchemaEnum.TS11 ||
+                        schema.TypeSchema == TypeSchemaEnum.TS12 ||
+                        schema.TypeSchema == TypeSchemaEnum.TS13 ||
+                        schema.TypeSchema == TypeSchemaEnum.TS14)
                     {
-                        if (Lcombo.LimitState == LimitStateEnum.NEW_SLU_STR)
+                        if (Lcombo.LimitState == LimitStateEnum.SLU_STR)
                         {
 
                             // TS11 to TS14 follow the same rules as TS1 to TS4, except that
@@ -1342,12 +1342,12 @@ namespace CommonObjectManagement
                                 if (isfavourable)
                                 {
 
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTRCHECK, _GC, _gcType);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_GC, _GC, _gcType);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTRCHECK, _GC, _gcType);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_GC, _GC, _gcType);
                                 }
 
                             }
@@ -1358,7 +1358,7 @@ namespace CommonObjectManagement
 
 
                         }
-                        else if (Lcombo.LimitState == LimitStateEnum.NEW_SLE_RARE) // SLE RARA
+                        else if (Lcombo.LimitState == LimitStateEnum.SLE_rara) // SLE RARA
                         {
 
                             if (lc.IsVehicle())
@@ -1371,7 +1371,7 @@ namespace CommonObjectManagement
                             }
 
                         }
-                        else if (Lcombo.LimitState == LimitStateEnum.NEW_SLE_FREQUENT)
+                        else if (Lcombo.LimitState == LimitStateEnum.SLE_frequente)
                         {
                             if (lc.IsVehicle())
                             {
@@ -1382,7 +1382,7 @@ namespace CommonObjectManagement
                                 ismain = true;
                             }
                         }
-                        else if (Lcombo.LimitState == LimitStateEnum.NEW_SLE_QUASI_STATIC)
+                        else if (Lcombo.LimitState == LimitStateEnum.SLE_quasi_permanente)
                         {
                             if (lc.IsVehicle())
                             {
@@ -1453,99 +1453,99 @@ namespace CommonObjectManagement
                     switch (typeComb)
                     {
                         //  SLE Eccezionali
-                        case LimitStateEnum.NEW_SLE_RARE_BASE:
-                        case LimitStateEnum.NEW_SLE_FREQUENT_BASE:
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC_BASE:
+                        case LimitStateEnum.SLE_rara_BASE:
+                        case LimitStateEnum.SLE_frequente_BASE:
+                        case LimitStateEnum.SLE_quasi_permanente_BASE:
                             // In the base SLE states, permanent actions count in full (1) and
                             // traffic loads are excluded (0).
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                             }
                         //  CASO SPECIALE
-                        case LimitStateEnum.NEW_SLE_RARE:
-                        case LimitStateEnum.NEW_SLE_FREQUENT:
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC:
+                        case LimitStateEnum.SLE_rara:
+                        case LimitStateEnum.SLE_frequente:
+                        case LimitStateEnum.SLE_quasi_permanente:
                             // In the non-base SLE states this is reversed: only traffic loads get
                             // 1.
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                         // combinazioni STR e GEO
-                        case LimitStateEnum.NEW_SLU_BASE:
+                        case LimitStateEnum.SLU_STR_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR, 0.0f, TypeDataEnum.Number);
                             }
 
-                        case LimitStateEnum.NEW_SLU_STR:
+                        case LimitStateEnum.SLU_STR:
 
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR, 0.0f, TypeDataEnum.Number);
                             }
 
 
-                        case LimitStateEnum.NEW_SLU_GEO_BASE:
+                        case LimitStateEnum.SLU_GEO_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO, 0.0f, TypeDataEnum.Number);
                             }
-                        case LimitStateEnum.NEW_SLU_GEO:
+                        case LimitStateEnum.SLU_GEO:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO, 0.0f, TypeDataEnum.Number);
                             }
 
                         // Limit states not listed, including GENERIC, give a factor of 1.
                         default:
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
 
                     }
 
@@ -1554,23 +1554,23 @@ namespace CommonObjectManagement
                 case "A":
                     if (typeComb == LimitStateEnum.NEW_SLE_PREST)
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                     }
                     else
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                     }
 
 
                 // dilatazioni termiche
                 case "E":
-                    if (typeComb == LimitStateEnum.NEW_SLE_ECC)
+                    if (typeComb == LimitStateEnum.Eccezionale)
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                     }
                     else
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                     }
 
 
@@ -1585,89 +1585,89 @@ namespace CommonObjectManagement
 
                     switch (typeComb)
                     {
-                        case LimitStateEnum.NEW_SLE_RARE_BASE:
+                        case LimitStateEnum.SLE_rara_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
                             // Rare base combination: every variable non-traffic load takes Psi0,
                             // including the main one.
-                            return new CombinationCoefficientData(TypeDataEnum.PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi0, 0.0f, TypeDataEnum.Number);
 
-                        case LimitStateEnum.NEW_SLE_FREQUENT_BASE:
+                        case LimitStateEnum.SLE_frequente_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             // In frequent combinations the main load takes Psi1 and the others
                             // take Psi2.
                             if (ismain)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI1, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi1, 0.0f, TypeDataEnum.Number);
                             }
 
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
 
 
 
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC_BASE:
+                        case LimitStateEnum.SLE_quasi_permanente_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
 
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
 
                         // CASO SPECIALE
 
-                        case LimitStateEnum.NEW_SLE_RARE:
+                        case LimitStateEnum.SLE_rara:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
-                            return new CombinationCoefficientData(TypeDataEnum.PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi0, 0.0f, TypeDataEnum.Number);
 
-                        case LimitStateEnum.NEW_SLE_FREQUENT:
+                        case LimitStateEnum.SLE_frequente:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI1, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi1, 0.0f, TypeDataEnum.Number);
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
 
 
 
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC:
+                        case LimitStateEnum.SLE_quasi_permanente:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
 
 
 
-                        case LimitStateEnum.NEW_SLU_BASE:
+                        case LimitStateEnum.SLU_STR_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
@@ -1675,31 +1675,31 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_Psi0, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_Psi0, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLU_STR:
+                        case LimitStateEnum.SLU_STR:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
@@ -1707,32 +1707,32 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_Psi0, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_Psi0, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLU_GEO_BASE:
+                        case LimitStateEnum.SLU_GEO_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
@@ -1740,33 +1740,33 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_Psi0, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_Psi0, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
 
 
-                        case LimitStateEnum.NEW_SLU_GEO:
+                        case LimitStateEnum.SLU_GEO:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
@@ -1774,24 +1774,24 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_Psi0, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_Psi0, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
 
                         // The eccentric and prestress states take Psi2 for variable loads whatever
                         // the flags.
-                        case LimitStateEnum.NEW_SLE_ECC:
+                        case LimitStateEnum.Eccezionale:
                         case LimitStateEnum.NEW_SLE_PREST:
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
 
                         default:
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
 
                     }
 
@@ -1801,7 +1801,7 @@ namespace CommonObjectManagement
 
                     // Actions with any other short name get 0, so they drop out of every bridge
                     // combination.
-                    return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                    return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
 
             }
         }
@@ -1816,7 +1816,7 @@ namespace CommonObjectManagement
             // azioni base dipendenti da GC ms GC ha segno
             if (GC == 0.0f)
             {
-                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
             }
 
             var typeComb = Lcombo.LimitState;
@@ -1839,86 +1839,86 @@ namespace CommonObjectManagement
                     switch (typeComb)
                     {
                         //  SLE Eccezionali
-                        case LimitStateEnum.NEW_SLE_RARE_BASE:
-                        case LimitStateEnum.NEW_SLE_FREQUENT_BASE:
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC_BASE:
+                        case LimitStateEnum.SLE_rara_BASE:
+                        case LimitStateEnum.SLE_frequente_BASE:
+                        case LimitStateEnum.SLE_quasi_permanente_BASE:
                             // In these states permanent actions get a plain 1 and ignore GC.
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
 
                         //  CASO SPECIALE
-                        case LimitStateEnum.NEW_SLE_RARE:
-                        case LimitStateEnum.NEW_SLE_FREQUENT:
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC:
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        case LimitStateEnum.SLE_rara:
+                        case LimitStateEnum.SLE_frequente:
+                        case LimitStateEnum.SLE_quasi_permanente:
+                            return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
 
 
                         // combinazioni STR E GEO
-                        case LimitStateEnum.NEW_SLU_BASE:
+                        case LimitStateEnum.SLU_STR_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
                                 // The value is 0 and the type is CONSTANT, so the result is still
                                 // 0 even though GCtype is passed as the second type.
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, GCtype);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTRCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_GC, GC, GCtype);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTRCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_GC, GC, GCtype);
                             }
 
-                        case LimitStateEnum.NEW_SLU_STR:
+                        case LimitStateEnum.SLU_STR:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTRCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_GC, GC, GCtype);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTRCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_GC, GC, GCtype);
                             }
 
 
-                        case LimitStateEnum.NEW_SLU_GEO_BASE:
+                        case LimitStateEnum.SLU_GEO_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEOCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_GC, GC, GCtype);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEOCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_GC, GC, GCtype);
                             }
-                        case LimitStateEnum.NEW_SLU_GEO:
+                        case LimitStateEnum.SLU_GEO:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEOCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_GC, GC, GCtype);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEOCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_GC, GC, GCtype);
                             }
 
                         default:
                             // States not listed give GC itself as a constant, multiplied by a
                             // second factor of type GCtype.
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, GC, GCtype);
 
                     }
 
@@ -1926,23 +1926,23 @@ namespace CommonObjectManagement
                 case "A":
                     if (typeComb == LimitStateEnum.NEW_SLE_PREST)
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, GC, GCtype);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, GC, GCtype);
                     }
                     else
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                     }
 
 
                 // dilatazioni termiche
                 case "E":
-                    if (typeComb == LimitStateEnum.NEW_SLE_ECC)
+                    if (typeComb == LimitStateEnum.Eccezionale)
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, GC, GCtype);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, GC, GCtype);
                     }
                     else
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                     }
 
 
@@ -1957,93 +1957,93 @@ namespace CommonObjectManagement
 
                     switch (typeComb)
                     {
-                        case LimitStateEnum.NEW_SLE_RARE_BASE:
+                        case LimitStateEnum.SLE_rara_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI0CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi0_GC, GC, GCtype);
 
-                        case LimitStateEnum.NEW_SLE_FREQUENT_BASE:
+                        case LimitStateEnum.SLE_frequente_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI1CHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi1_GC, GC, GCtype);
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2_GC, GC, GCtype);
 
 
 
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC_BASE:
+                        case LimitStateEnum.SLE_quasi_permanente_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
 
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2_GC, GC, GCtype);
 
 
-                        case LimitStateEnum.NEW_SLE_RARE:
+                        case LimitStateEnum.SLE_rara:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 // Rare combination with a schema coefficient: the main traffic
                                 // load is 1 * GC, and the others are Psi0 * GC.
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANTCHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.GC, GC, GCtype);
 
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI0CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi0_GC, GC, GCtype);
 
 
 
 
-                        case LimitStateEnum.NEW_SLE_FREQUENT:
+                        case LimitStateEnum.SLE_frequente:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI1CHECK, GC, GCtype);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi1_GC, GC, GCtype);
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2_GC, GC, GCtype);
 
 
 
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC:
+                        case LimitStateEnum.SLE_quasi_permanente:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2_GC, GC, GCtype);
 
 
-                        case LimitStateEnum.NEW_SLU_BASE:
+                        case LimitStateEnum.SLU_STR_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTRCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTRCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_GC, GC, GCtype);
                                 }
 
                             }
@@ -2051,32 +2051,32 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_Psi0_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_Psi0_GC, GC, GCtype);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLU_STR:
+                        case LimitStateEnum.SLU_STR:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTRCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTRCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_GC, GC, GCtype);
                                 }
 
                             }
@@ -2084,32 +2084,32 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_Psi0_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_Psi0_GC, GC, GCtype);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLU_GEO_BASE:
+                        case LimitStateEnum.SLU_GEO_BASE:
                             if (isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEOCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEOCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_GC, GC, GCtype);
                                 }
 
                             }
@@ -2117,32 +2117,32 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_Psi0_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_Psi0_GC, GC, GCtype);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLU_GEO:
+                        case LimitStateEnum.SLU_GEO:
                             if (!isVehicleOrSerpeggioOrFrenaturaOrCentrifuga)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                             }
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEOCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEOCHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_GC, GC, GCtype);
                                 }
 
                             }
@@ -2150,23 +2150,23 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_Psi0_GC, GC, GCtype);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO_PSI0CHECK, GC, GCtype);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_Psi0_GC, GC, GCtype);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLE_ECC:
+                        case LimitStateEnum.Eccezionale:
                         case LimitStateEnum.NEW_SLE_PREST:
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2CHECK, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2_GC, GC, GCtype);
 
 
                         default:
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, GC, GCtype);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, GC, GCtype);
 
                     }
 
@@ -2174,7 +2174,7 @@ namespace CommonObjectManagement
                 default:
 
 
-                    return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                    return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
 
             }
         }
@@ -2197,31 +2197,31 @@ namespace CommonObjectManagement
 
                     switch (typeComb)
                     {
-                        case LimitStateEnum.NEW_SLU_STR:
-                        case LimitStateEnum.NEW_SLU_BASE:
+                        case LimitStateEnum.SLU_STR:
+                        case LimitStateEnum.SLU_STR_BASE:
                             // Here "favourable" means flagged favourable for this row, which for a
                             // two-way load depends on the row index (see SetListForCombination).
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR, 0.0f, TypeDataEnum.Number);
                             }
 
-                        case LimitStateEnum.NEW_SLU_GEO:
-                        case LimitStateEnum.NEW_SLU_GEO_BASE:
+                        case LimitStateEnum.SLU_GEO:
+                        case LimitStateEnum.SLU_GEO_BASE:
                             if (isfavourable)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO, 0.0f, TypeDataEnum.Number);
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO, 0.0f, TypeDataEnum.Number);
                             }
                         default:
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                     }
 
 
@@ -2229,22 +2229,22 @@ namespace CommonObjectManagement
                 case "A":
                     if (typeComb == LimitStateEnum.NEW_SLE_PREST)
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                     }
                     else
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                     }
 
                 // dilatazioni termiche
                 case "E":
-                    if (typeComb == LimitStateEnum.NEW_SLE_ECC)
+                    if (typeComb == LimitStateEnum.Eccezionale)
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
                     }
                     else
                     {
-                        return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                        return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
                     }
 
                 // azioni nella corsia di progetto e altre
@@ -2252,8 +2252,8 @@ namespace CommonObjectManagement
                     switch (typeComb)
                     {
 
-                        case LimitStateEnum.NEW_SLU_STR:
-                        case LimitStateEnum.NEW_SLU_BASE:
+                        case LimitStateEnum.SLU_STR:
+                        case LimitStateEnum.SLU_STR_BASE:
                             // In SLU the main variable load takes gamma alone and the accompanying
                             // ones take gamma * Psi0. For example, with GammaUnfavSTR 1.5 and Psi0
                             // 0.7 the values are 1.5 and 1.05.
@@ -2261,12 +2261,12 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
@@ -2274,28 +2274,28 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVSTR_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavSTR_Psi0, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVSTR_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavSTR_Psi0, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
-                        case LimitStateEnum.NEW_SLU_GEO:
-                        case LimitStateEnum.NEW_SLU_GEO_BASE:
+                        case LimitStateEnum.SLU_GEO:
+                        case LimitStateEnum.SLU_GEO_BASE:
 
                             if (ismain)
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
@@ -2303,46 +2303,46 @@ namespace CommonObjectManagement
                             {
                                 if (isfavourable)
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAFAVGEO_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaFavGEO_Psi0, 0.0f, TypeDataEnum.Number);
 
                                 }
                                 else
                                 {
-                                    return new CombinationCoefficientData(TypeDataEnum.GAMMAUNFAVGEO_PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                    return new CombinationCoefficientData(TypeDataEnum.GammaUnfavGEO_Psi0, 0.0f, TypeDataEnum.Number);
                                 }
 
                             }
 
-                        case LimitStateEnum.NEW_SLE_RARE:
+                        case LimitStateEnum.SLE_rara:
                             // The rare combination takes the main variable load at 1 and the
                             // others at Psi0.
                             if (ismain)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
 
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI0, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi0, 0.0f, TypeDataEnum.Number);
 
                             }
 
-                        case LimitStateEnum.NEW_SLE_FREQUENT:
+                        case LimitStateEnum.SLE_frequente:
                             if (ismain)
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI1, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi1, 0.0f, TypeDataEnum.Number);
 
                             }
                             else
                             {
-                                return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                                return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
                             }
-                        case LimitStateEnum.NEW_SLE_QUASI_STATIC:
-                        case LimitStateEnum.NEW_SLE_ECC:
+                        case LimitStateEnum.SLE_quasi_permanente:
+                        case LimitStateEnum.Eccezionale:
                         case LimitStateEnum.NEW_SLE_PREST:
-                            return new CombinationCoefficientData(TypeDataEnum.PSI2, 0.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Psi2, 0.0f, TypeDataEnum.Number);
                         default:
-                            return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 1.0f, TypeDataEnum.CONSTANT);
+                            return new CombinationCoefficientData(TypeDataEnum.Number, 1.0f, TypeDataEnum.Number);
 
                     }
 
@@ -2351,7 +2351,7 @@ namespace CommonObjectManagement
 
 
                     // Actions with unknown short names get 0 and never contribute.
-                    return new CombinationCoefficientData(TypeDataEnum.CONSTANT, 0.0f, TypeDataEnum.CONSTANT);
+                    return new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
 
             }
         }
@@ -2382,8 +2382,8 @@ namespace CommonObjectManagement
             switch (comb.LimitState)
             {
                 // casi SLU, CASO STR e GEO
-                case LimitStateEnum.NEW_SLU_STR:
-                case LimitStateEnum.NEW_SLU_GEO:
+                case LimitStateEnum.SLU_STR:
+                case LimitStateEnum.SLU_GEO:
 
                     // SUDDIVIDO I CARICHI PRINCIPALI POSSIBILI NELLE COMBINAZIONI DA FARE
                     thistypeCombinationMoving = Math.Max(1, mainLoadCondition.Count);
@@ -2440,9 +2440,9 @@ namespace CommonObjectManagement
 
 
                 //CASO SLE RARA E FREQUENTE QUASI STATICA
-                case LimitStateEnum.NEW_SLE_RARE:
-                case LimitStateEnum.NEW_SLE_FREQUENT:
-                case LimitStateEnum.NEW_SLE_QUASI_STATIC:
+                case LimitStateEnum.SLE_rara:
+                case LimitStateEnum.SLE_frequente:
+                case LimitStateEnum.SLE_quasi_permanente:
                     // With SLE the row index is the main-load index directly. For i beyond the
                     // list, no load is main.
                     if (mainLoadCondition.Count() > (i))

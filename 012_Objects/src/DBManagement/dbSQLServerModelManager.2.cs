@@ -1,7 +1,6 @@
 using Objects;
 using Objects.GeometryElements;
 using Objects.Section;
-using Objects.SismicIsolator;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -14,8 +13,6 @@ namespace DBManagement
     #region Auxiliary Methods
     public partial class dbSQLServerModelManager
     {
-        private dbSQLserverManager _manager;
-
         #region SlabNodeKeys
 
         private Int32[] GetSlabNodeKeys(List<SlabNodeKeys> list, BaseObject bo)

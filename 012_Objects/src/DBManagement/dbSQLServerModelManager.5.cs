@@ -9,7 +9,6 @@ using Objects.GeneratedObjects.Springs;
 using System.Linq;
 using System.Windows.Documents;
 using Objects;
-using Objects.Geometry;
 
 namespace DBManagement
 {

@@ -46,9 +46,9 @@ namespace DBManagement
             // the length then matches the number of springs found, not the preset size. Trasv_2
             // (Transl2) is never requested here, so it stays as SetSprings or the constructor left
             // it.
-            SetSpringsToInterfaces(springs, coll, SpringPurposeEnum.Transl);
+            SetSpringsToInterfaces(springs, coll, SpringPurposeEnum.Transversal1);
             SetSpringsToInterfaces(springs, coll, SpringPurposeEnum.Slid);
-            SetSpringsToInterfaces(springs, coll, SpringPurposeEnum.SlidOutPlan);
+            SetSpringsToInterfaces(springs, coll, SpringPurposeEnum.SlidOutOfPlan);
             
             return coll;
         }
@@ -78,21 +78,21 @@ namespace DBManagement
                         Objects.Interface myInterface = coll[parentKey];
                         switch (springPurpose)
                         {
-                            case SpringPurposeEnum.None:
+                            case SpringPurposeEnum.Nothing:
                                 // A continue inside the switch moves on to the next group, which
                                 // has the same effect as break here because nothing follows the
                                 // switch in the loop body.
                                 continue;
-                            case SpringPurposeEnum.Transl:
+                            case SpringPurposeEnum.Transversal1:
                                 myInterface.Trasv_1 = tmp.ConvertAll(p => p);
                                 break;
-                            case SpringPurposeEnum.Transl2:
+                            case SpringPurposeEnum.Transversal2:
                                 myInterface.Trasv_2 = tmp.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.Slid:
                                 myInterface.Slid = tmp.ConvertAll(p => p);
                                 break;
-                            case SpringPurposeEnum.SlidOutPlan:
+                            case SpringPurposeEnum.SlidOutOfPlan:
                                 myInterface.SlidOutPlan = tmp.ConvertAll(p => p);
                                 break;
                             default:
@@ -119,9 +119,9 @@ namespace DBManagement
             {
                 _manager.SetSprings(coll, ListaDT_Springs, ElementTypeEnum.Interface, SessionDir);
             }
-            SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.Transl);
+            SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.Transversal1);
             SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.Slid);
-            SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.SlidOutPlan);
+            SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.SlidOutOfPlan);
             return coll;
         }
 
@@ -148,15 +148,15 @@ namespace DBManagement
                         InterfaceMF myInterface = coll[parentKey];
                         switch (springPurpose)
                         {
-                            case SpringPurposeEnum.None:
+                            case SpringPurposeEnum.Nothing:
                                 continue;
-                            case SpringPurposeEnum.Transl:
+                            case SpringPurposeEnum.Transversal1:
                                 myInterface.Trasv = tmp.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.Slid:
                                 myInterface.Slid = tmp.ConvertAll(p => p);
                                 break;
-                            case SpringPurposeEnum.SlidOutPlan:
+                            case SpringPurposeEnum.SlidOutOfPlan:
                                 myInterface.SlidOutPlan = tmp.ConvertAll(p => p);
                                 break;
                             default:
@@ -172,16 +172,16 @@ namespace DBManagement
         /// returned. Entries are keyed by template.Key, so a duplicate Key throws an
         /// ArgumentException from SortedList.Add.
         /// </summary>
-        public SortedList<int, Objects.Template.TemplateBase> GetTemplates(string SessionDir, PurposeTypeEnum PurposeType, PurposeTypeEnum PurposeTypeGroup = PurposeTypeEnum.none)
+        public SortedList<int, Objects.Template.TemplateBase> GetTemplates(string SessionDir, PurposeTypeEnum PurposeType, PurposeTypeEnum PurposeTypeGroup = PurposeTypeEnum.All)
         {
             var templatesHelper = _manager.GetSortedList<Objects.Template.TemplateBaseHelper>(SessionDir, "dbo.Templates", "Id");
             SortedList<int, Objects.Template.TemplateBase> templates = new SortedList<int, Objects.Template.TemplateBase>();
 
             if (templatesHelper.Count() > 0)
             {
-                if (PurposeType == PurposeTypeEnum.none)
+                if (PurposeType == PurposeTypeEnum.All)
                 {
-                    if (PurposeTypeGroup == PurposeTypeEnum.none)
+                    if (PurposeTypeGroup == PurposeTypeEnum.All)
                     {
                         foreach (Objects.Template.TemplateBaseHelper template in templatesHelper.Values)
                         {
@@ -221,14 +221,14 @@ namespace DBManagement
             Objects.Template.TemplateBase tag = null;
             switch (PurposeType)
             {
-                case PurposeTypeEnum.ElasticIsotropicMaterial:
+                case PurposeTypeEnum.ElasticMaterial:
                 case PurposeTypeEnum.ConcreteMaterial:
                 case PurposeTypeEnum.SteelMaterial:
                 case PurposeTypeEnum.MomentCurvature:
                 case PurposeTypeEnum.GeotecnicalMaterial:
                 case PurposeTypeEnum.FiberMaterial:
-                case PurposeTypeEnum.RectangularSectionTemplate:
-                case PurposeTypeEnum.SlabCompositeSectionTemplate:
+                case PurposeTypeEnum.RectangularSection:
+                case PurposeTypeEnum.SlabCompositeSection:
                     {
                         // The concrete type for these purposes comes from the table's attribute.
                         // The generic read is then made through CallGetTagInTemplate, so adding a
@@ -255,7 +255,7 @@ namespace DBManagement
                 case PurposeTypeEnum.Slope_RV_Load:
                     tag = GetLoadTemplate(SessionDir, Key);
                     break;
-                case PurposeTypeEnum.ModelGroupObjects:
+                case PurposeTypeEnum.GroupObjects:
                     tag = GetGroupObjects(SessionDir, Key);
                     break;
                 case PurposeTypeEnum.LoadDynamicFunction:
@@ -264,7 +264,7 @@ namespace DBManagement
                 case PurposeTypeEnum.Schema:
                     tag = GetSchema(SessionDir, Key);
                     break;
-                case PurposeTypeEnum.BeamColumnTemplate:
+                case PurposeTypeEnum.BeamColumn:
                     tag = GetBeamColumnTemplate(SessionDir, Key);
                     break;
                 default:
@@ -354,27 +354,27 @@ namespace DBManagement
             int newKey;
             switch (PurposeType)
             {
-                case PurposeTypeEnum.ModelGroupObjects:
+                case PurposeTypeEnum.GroupObjects:
                     tag = new GroupObjects();
                     break;
                 case PurposeTypeEnum.MasonryMaterial:
-                    // Masonry reads its default with isDefault true, while steel and geotechnical
-                    // pass false.
-                    tag = GetMasonryMaterial(SessionDir, isDefault: true);
+                    // Masonry reads its default existing material (IsExistent true), while steel and
+                    // geotechnical pass false.
+                    tag = GetMasonryMaterial(SessionDir, IsExistent: true);
                     break;
                 case PurposeTypeEnum.SteelMaterial:
-                    tag = GetSteelMaterial(SessionDir, isDefault: false);
+                    tag = GetSteelMaterial(SessionDir, IsExistent: false);
                     break;
-                case PurposeTypeEnum.ElasticIsotropicMaterial:
+                case PurposeTypeEnum.ElasticMaterial:
                     tag = this.GetDefaultTemplate<Objects.Material.ElasticIsotropicMaterial>(SessionDir, "dbo.MaterialsElasticIsotropic");
                     break;
                 case PurposeTypeEnum.ConcreteMaterial:
                     tag = this.GetDefaultTemplate<Objects.Material.ConcreteMaterial>(SessionDir, "dbo.MaterialsConcrete");
                     break;
-                case PurposeTypeEnum.RectangularSectionTemplate:
+                case PurposeTypeEnum.RectangularSection:
                     tag = this.GetDefaultTemplate<Objects.Section.RectangularSectionTemplate>(SessionDir, "dbo.RectangularSectionTemplate");
                     break;
-                case PurposeTypeEnum.SlabCompositeSectionTemplate:
+                case PurposeTypeEnum.SlabCompositeSection:
                     tag = this.GetDefaultTemplate<Objects.Section.SlabCompositeSectionTemplate>(SessionDir, "dbo.SlabCompositeSectionTemplate");
                     break;
                 case PurposeTypeEnum.FiberMaterial:
@@ -388,7 +388,7 @@ namespace DBManagement
                 case PurposeTypeEnum.MomentCurvature:
                     tag = this.GetDefaultTemplate<MomentCurvature>(SessionDir, "dbo.MomentCurvature");
                     break;
-                case PurposeTypeEnum.Acc_spectrum:
+                case PurposeTypeEnum.AccSpectrum:
                     tag = this.GetDefaultTemplate<Objects.Spettri.AccSpectrum>(SessionDir, "dbo.AccSpectrum");
                     if (tag == null) tag = new Objects.Spettri.AccSpectrum();
                     break;
@@ -423,9 +423,9 @@ namespace DBManagement
                     if (tag == null) tag = new Schema();
                     break;
                 case PurposeTypeEnum.GeotecnicalMaterial:
-                    tag = GetGeotecnicalMaterial(SessionDir, isDefault: false);
+                    tag = GetGeotecnicalMaterial(SessionDir, IsExistent: false);
                     break;
-                case PurposeTypeEnum.BeamColumnTemplate:
+                case PurposeTypeEnum.BeamColumn:
                     // Key -1 is passed here to read the default beam/column template, and its
                     // items are then rekeyed for the template t.
                     var beamColumnTemplate = GetBeamColumnTemplate(SessionDir, -1);

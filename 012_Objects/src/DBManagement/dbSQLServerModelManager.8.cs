@@ -308,9 +308,5 @@ namespace DBManagement
 			// The three -1 arguments are passed unchanged to ReadListOfDataTable.
 			return _manager.ReadListOfDataTable(SessionDir, TableName, -1, -1, -1);
 		}
-
-		public delegate void LogEventHandler(string val);
-
-		public delegate void ProgressEventHandler(double val);
 	}
 }

@@ -5,12 +5,10 @@ using Objects;
 using Objects.Analyses;
 using Objects.ComputationalElements;
 using Objects.Defaults;
-using Objects.GlobalUtilities;
 using Objects.Loads;
 using Objects.ModelProperty;
 using Objects.Object;
 using Objects.SeismicVulnerabilityAssessment;
-using SectionBuilder;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -88,7 +86,7 @@ namespace DBManagement
             {
                 mi
             };
-            _manager.SaveListOnCSV(mimi, dbSQLInfo.dboModelProperty, SessionDir);
+            _manager.SaveListOnCSV(mimi, DbTable.ModelProperty, SessionDir);
             mimi = null;
             mi = null;
 
@@ -97,25 +95,25 @@ namespace DBManagement
             {
                 ModelProperty.GeneralInfo
             };
-            _manager.SaveListOnCSV(gi, dbSQLInfo.dboGeneralInfo, SessionDir);
+            _manager.SaveListOnCSV(gi, DbTable.GeneralInfo, SessionDir);
             gi = null;
             var bi = new List<BuildingInfo>
             {
                 ModelProperty.BuildingInfo
             };
-            _manager.SaveListOnCSV(bi, dbSQLInfo.dboBuildingInfo, SessionDir);
+            _manager.SaveListOnCSV(bi, DbTable.BuildingInfo, SessionDir);
             bi = null;
             var soil = new List<Soil>
             {
                 ModelProperty.Soil
             };
-            _manager.SaveListOnCSV(soil, dbSQLInfo.dboSoil, SessionDir);
+            _manager.SaveListOnCSV(soil, DbTable.Soil, SessionDir);
             soil = null;
             var vu = new List<VitaUtile>
             {
                 ModelProperty.VitaUtile
             };
-            _manager.SaveListOnCSV(vu, dbSQLInfo.dboVitaUtile, SessionDir);
+            _manager.SaveListOnCSV(vu, DbTable.VitaUtile, SessionDir);
             vu = null;
         }
 
@@ -153,7 +151,7 @@ namespace DBManagement
         {
             if (!IsLocked & deleteOutputTables)
             {
-                _manager.DeleteTable(Tipi.DBtablePurposeEnum.Results);
+                _manager.DeleteTable(Tipi.DBtablePurposeEnum.Output);
             }              
         }
 
@@ -162,7 +160,7 @@ namespace DBManagement
         {
             // Defaults below apply when the file has no row: unlocked, zero GDL. The wizard
             // defaults to None before the try but to Default when the row is missing.
-            var ii = _manager.GetList<ModelInfo>(SessionDir,dbSQLInfo.dboModelProperty).FirstOrDefault();
+            var ii = _manager.GetList<ModelInfo>(SessionDir,DbTable.ModelProperty).FirstOrDefault();
             IsLocked = false;
             Gdl = 0;
             wiz = Tipi.WizardEnum.None;
@@ -196,10 +194,10 @@ namespace DBManagement
 
             // CARICO LE PROPRIETà DEL MODELLO
             ModelProperty = new ModelPropertyClass();
-            var gi = _manager.GetList<GeneralInfo>(SessionDir, dbSQLInfo.dboGeneralInfo);
-            var bi = _manager.GetList<BuildingInfo>(SessionDir, dbSQLInfo.dboBuildingInfo);
-            var soil = _manager.GetList<Soil>(SessionDir, dbSQLInfo.dboSoil);
-            var vu = _manager.GetList<VitaUtile>(SessionDir, dbSQLInfo.dboVitaUtile);
+            var gi = _manager.GetList<GeneralInfo>(SessionDir, DbTable.GeneralInfo);
+            var bi = _manager.GetList<BuildingInfo>(SessionDir, DbTable.BuildingInfo);
+            var soil = _manager.GetList<Soil>(SessionDir, DbTable.Soil);
+            var vu = _manager.GetList<VitaUtile>(SessionDir, DbTable.VitaUtile);
             // Each property keeps its default from the ModelPropertyClass constructor when its
             // table is empty; only the first row is used.
             if (gi.Count() > 0) { ModelProperty.GeneralInfo = gi.First(); }
@@ -212,13 +210,13 @@ namespace DBManagement
         {
             var o = new List<AdvancedOptionsDefault>();
             o.Add(adv);
-            _manager.SaveListOnCSV(o, dbSQLInfo.dboAdvancedOptionsDefault, SessionDir);
+            _manager.SaveListOnCSV(o, DbTable.AdvancedOptionsDefault, SessionDir);
             o.Clear();
             o = null;
         }
         public void GetAdvancedOptionsDefault(string SessionDir)
         {
-            var adv = _manager.GetList<AdvancedOptionsDefault>(SessionDir, dbSQLInfo.dboAdvancedOptionsDefault).FirstOrDefault();
+            var adv = _manager.GetList<AdvancedOptionsDefault>(SessionDir, DbTable.AdvancedOptionsDefault).FirstOrDefault();
             if (adv != null)
             {
                 // C'è il record glogale per le opzioni di default
@@ -230,35 +228,35 @@ namespace DBManagement
 
         public void SaveGroups(Dictionary<int, Layer> coll, string SessionDir)
         {
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboGroupTable, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.GroupTable, SessionDir);
         }
         public  Dictionary<int, Layer> LoadGroups(string SessionDir)
         {
             Dictionary<int, Objects.Object.Layer> coll = null;
-            _manager.GetDictionary<int, Objects.Object.Layer, Objects.Object.Layer>(SessionDir, ref coll, dbSQLInfo.dboGroupTable, "Key");
+            _manager.GetDictionary<int, Objects.Object.Layer, Objects.Object.Layer>(SessionDir, ref coll, DbTable.GroupTable, "Key");
             return coll;
         }
 
         public void SaveGridCoordinates(Dictionary<int, GridCoordinate> coll, string SessionDir)
         {
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboGridCoordinate, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.GridCoordinate, SessionDir);
         }
         public Dictionary<int, GridCoordinate> LoadGridCoordinates(string SessionDir)
         {
             Dictionary<int, Objects.Object.GridCoordinate> result = null;
-            _manager.GetDictionary<int, Objects.Object.GridCoordinate, Objects.Object.GridCoordinate>(SessionDir, ref result, dbSQLInfo.dboGridCoordinate, "Key");
+            _manager.GetDictionary<int, Objects.Object.GridCoordinate, Objects.Object.GridCoordinate>(SessionDir, ref result, DbTable.GridCoordinate, "Key");
             return result;
         }
 
 
         public void SaveLineReferences(Dictionary<int, LineReference> coll, string SessionDir)
         {
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboLineReference, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.LineReference, SessionDir);
         }
         public Dictionary<int, LineReference> LoadLineReferences(string SessionDir)
         {
             Dictionary<int, Objects.LineReference> result = null;
-            _manager.GetDictionary<int, Objects.LineReference, Objects.LineReference>(SessionDir, ref result, dbSQLInfo.dboLineReference, "Key");
+            _manager.GetDictionary<int, Objects.LineReference, Objects.LineReference>(SessionDir, ref result, DbTable.LineReference, "Key");
             return result;
         }
 
@@ -267,31 +265,31 @@ namespace DBManagement
             var t = typeof(Node);
             // Node is passed explicitly as the type so the same collection can be written to the
             // main node table and to its wall-key table.
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboNode, t, false, SessionDir);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboNodeWallKeys, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.Node, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.NodeWallKeys, t, false, SessionDir);
         }
         public Dictionary<int, Node> LoadNodes(string SessionDir)
         {
             Dictionary<int, Objects.Node> result = null;
-            _manager.GetDictionary<int, Objects.Node, Objects.Node>(SessionDir, ref result, dbSQLInfo.dboNode, "Key");
+            _manager.GetDictionary<int, Objects.Node, Objects.Node>(SessionDir, ref result, DbTable.Node, "Key");
             // The inner key tables are merged into nodes already loaded by the main table, so the
             // main table must be read first.
-            _manager.GetInnerDictionary<int, Objects.Node, Objects.Node>(SessionDir, ref result, dbSQLInfo.dboNodePanelKeys);
-            _manager.GetInnerDictionary<int, Objects.Node, Objects.Node>(SessionDir, ref result, dbSQLInfo.dboNodeWallKeys);
+            _manager.GetInnerDictionary<int, Objects.Node, Objects.Node>(SessionDir, ref result, DbTable.NodePanelKeys);
+            _manager.GetInnerDictionary<int, Objects.Node, Objects.Node>(SessionDir, ref result, DbTable.NodeWallKeys);
             return result;
         }
 
         public void SaveModelPoints(Dictionary<int, BaseObject> coll, string SessionDir)
         {
             var t = typeof(Objects.Analyses.ModelPoint);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboModelPoint, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.ModelPoint, t, false, SessionDir);
         }
         public Dictionary<int, BaseObject> LoadModelPoints(string SessionDir)
         {
            Dictionary<int, BaseObject> result = null;
             // Rows are built as ModelPoint but stored under the BaseObject value type used by the
             // model.
-            _manager.GetDictionary<int, BaseObject, ModelPoint>(SessionDir, ref result, dbSQLInfo.dboModelPoint, "Key");
+            _manager.GetDictionary<int, BaseObject, ModelPoint>(SessionDir, ref result, DbTable.ModelPoint, "Key");
             return result;
         }
 
@@ -299,16 +297,16 @@ namespace DBManagement
         {
             // Only the values are written; the sorted-list keys are rebuilt from each object's Key
             // column on load.
-            _manager.SaveListOnCSV(seismicCriterias.Values.ToList(), dbSQLInfo.dboSeismicCriteria, sessionDir);
+            _manager.SaveListOnCSV(seismicCriterias.Values.ToList(), DbTable.SeismicCriteria, sessionDir);
         }
         public SortedList<int, SeismicCriteria> LoadSeismicCriteria(string SessionDir)
         {
-            return _manager.GetSortedList<SeismicCriteria>(SessionDir, dbSQLInfo.dboSeismicCriteria, "Key");
+            return _manager.GetSortedList<SeismicCriteria>(SessionDir, DbTable.SeismicCriteria, "Key");
         }
 
         public void SaveSeismicVulnerability(SortedList<int, SeismicVulnerability> seismicVulnerability, string sessionDir)
         {
-            _manager.SaveListOnCSV(seismicVulnerability.Values.ToList(), dbSQLInfo.dboSeismicVulnerability, sessionDir);
+            _manager.SaveListOnCSV(seismicVulnerability.Values.ToList(), DbTable.SeismicVulnerability, sessionDir);
             // Items are flattened into one table; each keeps its SeismicVulnerabilityKey so
             // loading can regroup them under their parent.
             List<SeismicVulnerabilityItem> items = new List<SeismicVulnerabilityItem>();
@@ -322,15 +320,15 @@ namespace DBManagement
             }
 
             // La salvo direttamente per entity SeismicVulnerabilityItem
-            _manager.SaveListOnCSV(items, dbSQLInfo.dboSeismicVulnerabilityItem, sessionDir);
+            _manager.SaveListOnCSV(items, DbTable.SeismicVulnerabilityItem, sessionDir);
         }
         public SortedList<int, SeismicVulnerability> LoadSeismicVulnerability(string SessionDir)
         {
-            var serv = _manager.GetSortedList<SeismicVulnerability>(SessionDir, dbSQLInfo.dboSeismicVulnerability, "Key");
+            var serv = _manager.GetSortedList<SeismicVulnerability>(SessionDir, DbTable.SeismicVulnerability, "Key");
             // Carico le tabelle relative ai seismicVulnerabilityItem per effettuare la corretta distribuzione nella classe
             if (serv.Count() > 0)
             {
-                var items = _manager.GetList<SeismicVulnerabilityItem>(SessionDir, dbSQLInfo.dboSeismicVulnerabilityItem);
+                var items = _manager.GetList<SeismicVulnerabilityItem>(SessionDir, DbTable.SeismicVulnerabilityItem);
                 foreach (SeismicVulnerabilityItem svi in items)
                 {
                     // Each item is attached to its parent through SeismicVulnerabilityKey, so an
@@ -345,10 +343,10 @@ namespace DBManagement
         public void SaveGeometryFrames(Dictionary<int, GeometryFrame> coll, string SessionDir)
         {
             var t = typeof(GeometryFrame);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboGeometryFrame, t, false, SessionDir);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboGeometryFrameRigidLinkKeys, t, false, SessionDir);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboGeometryFrameFrameKeys, t, false, SessionDir);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboGeometryFrameJointKeys, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.GeometryFrame, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.GeometryFrameRigidLinkKeys, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.GeometryFrameFrameKeys, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.GeometryFrameJointKeys, t, false, SessionDir);
 
             List<FrameSegment> pp = new List<FrameSegment>();
             foreach (GeometryFrame gf in coll.Values)
@@ -361,19 +359,19 @@ namespace DBManagement
                     pp.Add(f);
                 }
             }
-            _manager.SaveListOnCSV(pp, dbSQLInfo.dboFrameSegment, SessionDir);
+            _manager.SaveListOnCSV(pp, DbTable.FrameSegment, SessionDir);
         }
         public Dictionary<int, GeometryFrame> LoadGeometryFrames(string SessionDir)
         {
             Dictionary<int, Objects.GeometryFrame> result = null;
             // Rigid link, frame and joint keys are layered onto frames created here, so this call
             // must stay first.
-            _manager.GetDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, dbSQLInfo.dboGeometryFrame, "Key");
-            _manager.GetInnerDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, dbSQLInfo.dboGeometryFrameRigidLinkKeys);
-            _manager.GetInnerDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, dbSQLInfo.dboGeometryFrameFrameKeys);
-            _manager.GetInnerDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, dbSQLInfo.dboGeometryFrameJointKeys);
+            _manager.GetDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, DbTable.GeometryFrame, "Key");
+            _manager.GetInnerDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, DbTable.GeometryFrameRigidLinkKeys);
+            _manager.GetInnerDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, DbTable.GeometryFrameFrameKeys);
+            _manager.GetInnerDictionary<int, Objects.GeometryFrame, Objects.GeometryFrame>(SessionDir, ref result, DbTable.GeometryFrameJointKeys);
 
-            var pp = _manager.GetList<FrameSegment>(SessionDir, dbSQLInfo.dboFrameSegment);
+            var pp = _manager.GetList<FrameSegment>(SessionDir, DbTable.FrameSegment);
             foreach(FrameSegment f in pp)
             {
                 // Segments are reattached by ParentKey, which SaveGeometryFrames stamps on each
@@ -387,7 +385,7 @@ namespace DBManagement
         public void SaveFrames(Dictionary<int, Frame> coll, string SessionDir)
         {
             var t = typeof(Frame);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboFrame, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.Frame, t, false, SessionDir);
           
             //ORA CREO LE LISTE DA SALVARE DIRETTAMENTE IN FORMATO DB! CON KEY, VALUE (NON PIù STRINGHE CON ; )
             List<FrameSectionTemplateKeyDBclass> sFKtpl = new List<FrameSectionTemplateKeyDBclass>();
@@ -432,12 +430,12 @@ namespace DBManagement
                 _manager.SaveListOnCSV(sFKall, "dbo.Frame_SectionKeys", SessionDir);
             }
 
-            SaveAfferenceMatrix<Frame>(coll, SessionDir,dbSQLInfo.dboAfferenceMatrixItem);
+            SaveAfferenceMatrix<Frame>(coll, SessionDir,DbTable.AfferenceMatrixItem);
         }
         public Dictionary<int, Frame> LoadFrames(string SessionDir, List<AfferenceMatrixItem> AffMatrixItems)
         {
             Dictionary<int, Frame> frames = null;
-            _manager.GetDictionary<int, Frame, Frame>(SessionDir, ref frames, dbSQLInfo.dboFrame, "Key");
+            _manager.GetDictionary<int, Frame, Frame>(SessionDir, ref frames, DbTable.Frame, "Key");
             var sfkeys = _manager.GetList<FrameSectionKeyDBclass>(SessionDir, "dbo.Frame_SectionKeys");
             var sftplkeys = _manager.GetList<FrameSectionTemplateKeyDBclass>(SessionDir, "dbo.Frame_SectionTemplateKeys");
 
@@ -480,22 +478,22 @@ namespace DBManagement
             // types is not saved. PLINQ does not keep input order, so row order in the CSV can
             // vary between saves.
             var areaLoadElements = coll.Values.AsParallel().Where(x => x is AreaLoadElement).Cast<AreaLoadElement>().Select(x => x as AreaLoadElement).ToList();
-            _manager.SaveListOnCSV(areaLoadElements, dbSQLInfo.dboAreaLoadElement, SessionDir);
+            _manager.SaveListOnCSV(areaLoadElements, DbTable.AreaLoadElement, SessionDir);
 
             var vaultLoadElements = coll.Values.AsParallel().Where(x => x is VaultLoadElement).Cast<VaultLoadElement>().Select(x => x as VaultLoadElement).ToList();
-            _manager.SaveListOnCSV(vaultLoadElements, dbSQLInfo.dboVaultLoadElement, SessionDir);
+            _manager.SaveListOnCSV(vaultLoadElements, DbTable.VaultLoadElement, SessionDir);
 
             var lineLoadElements = coll.Values.AsParallel().Where(x => x is LineLoadElement).Cast<LineLoadElement>().Select(x => x as LineLoadElement).ToList();
-            _manager.SaveListOnCSV(lineLoadElements, dbSQLInfo.dboLineLoadElement, SessionDir);
+            _manager.SaveListOnCSV(lineLoadElements, DbTable.LineLoadElement, SessionDir);
 
             var pointLoadElements = coll.Values.AsParallel().Where(x => x is PointLoadElement).Cast<PointLoadElement>().Select(x => x as PointLoadElement).ToList();
-            _manager.SaveListOnCSV(pointLoadElements, dbSQLInfo.dboPointLoadElement, SessionDir);
+            _manager.SaveListOnCSV(pointLoadElements, DbTable.PointLoadElement, SessionDir);
         }
         public Dictionary<int, LoadElement> LoadLoadElements(string SessionDir)
         {
             var result = new Dictionary<int, LoadElement>();
 
-            var areaLoadElements = _manager.GetList<AreaLoadElement>(SessionDir, dbSQLInfo.dboAreaLoadElement);
+            var areaLoadElements = _manager.GetList<AreaLoadElement>(SessionDir, DbTable.AreaLoadElement);
             foreach (AreaLoadElement al in areaLoadElements)
             {
                 // TryAdd keeps the first element for a key; since the tables are read area, vault,
@@ -503,19 +501,19 @@ namespace DBManagement
                 result.TryAdd(al.Key, al);
             }
 
-            var vaultLoadElements = _manager.GetList<VaultLoadElement>(SessionDir, dbSQLInfo.dboVaultLoadElement);
+            var vaultLoadElements = _manager.GetList<VaultLoadElement>(SessionDir, DbTable.VaultLoadElement);
             foreach (VaultLoadElement vl in vaultLoadElements)
             {
                 result.TryAdd(vl.Key, vl);
             }
             
 
-            var lineLoadElements = _manager.GetList<LineLoadElement>(SessionDir, dbSQLInfo.dboLineLoadElement);
+            var lineLoadElements = _manager.GetList<LineLoadElement>(SessionDir, DbTable.LineLoadElement);
             foreach (LineLoadElement al in lineLoadElements)
             {
                 result.TryAdd(al.Key, al);
             }
-            var pointLoadElements = _manager.GetList<PointLoadElement>(SessionDir, dbSQLInfo.dboPointLoadElement);
+            var pointLoadElements = _manager.GetList<PointLoadElement>(SessionDir, DbTable.PointLoadElement);
             foreach (PointLoadElement al in pointLoadElements)
             {
                 result.TryAdd(al.Key, al);
@@ -527,24 +525,24 @@ namespace DBManagement
         public void SaveSlabs(Dictionary<int, Slab> coll, string SessionDir)
         {
             var t = typeof(Slab);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboSlab, t, false, SessionDir);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboSlabNodeKeys, t, false, SessionDir);
-            _manager.SaveConcurrentDictionaryOnCSV(coll, dbSQLInfo.dboSlabNodeCKeys, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.Slab, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.SlabNodeKeys, t, false, SessionDir);
+            _manager.SaveConcurrentDictionaryOnCSV(coll, DbTable.SlabNodeCKeys, t, false, SessionDir);
 
             // SALVO LE MATRICI DI AFFERENZA
-            SaveAfferenceMatrix<Slab>(coll, SessionDir,dbSQLInfo.dboAfferenceMatrixItem);
+            SaveAfferenceMatrix<Slab>(coll, SessionDir,DbTable.AfferenceMatrixItem);
         }
         public Dictionary<int, Slab> LoadSlabs(string SessionDir, List<AfferenceMatrixItem> AffMatrixItems)
         {
             Dictionary<int, Slab> slabs = null;
-            _manager.GetDictionary<int, Slab, Slab>(SessionDir, ref slabs, dbSQLInfo.dboSlab, "Key");
+            _manager.GetDictionary<int, Slab, Slab>(SessionDir, ref slabs, DbTable.Slab, "Key");
             
             // Throws if GetDictionary leaves slabs null; with no slabs the key tables and
             // afference matrices are not read at all.
             if (slabs.Count()> 0)
             {
-                var slabnodeskeys = _manager.GetList<SlabNodeKeys>(SessionDir, dbSQLInfo.dboSlabNodeKeys);
-                var slabnodesCkeys = _manager.GetList<SlabNodeCKeys>(SessionDir, dbSQLInfo.dboSlabNodeCKeys);
+                var slabnodeskeys = _manager.GetList<SlabNodeKeys>(SessionDir, DbTable.SlabNodeKeys);
+                var slabnodesCkeys = _manager.GetList<SlabNodeCKeys>(SessionDir, DbTable.SlabNodeCKeys);
 
                 foreach (Slab slab in slabs.Values)
                 {

@@ -16,10 +16,8 @@ using UtilityLibrary.Tipi;
 using System.Collections.Concurrent;
 using Objects.GeneratedObjects.Springs;
 using System.Windows.Threading;
-using Objects.Quads;
 using Objects.ModelProperty;
 using Objects.GeometryElements;
-using Objects.LoadTemplateItem;
 using ModelLibrary.Wizard.Bridge;
 using Objects.Template;
 using Objects.Loads;
@@ -177,7 +175,7 @@ namespace DBManagement
         /// Deletes the CSV files of every table tagged with the chosen purpose. ALL covers
         /// everything except DoNotSave tables. A missing file is skipped silently.
         /// </summary>
-        public void DeleteTable(DBtablePurposeEnum DBtablePurpose = DBtablePurposeEnum.ALL)
+        public void DeleteTable(DBtablePurposeEnum DBtablePurpose = DBtablePurposeEnum.All)
         {
             FieldInfo[] fields = typeof(Objects.DbTable).GetFields();
             var prog = 0.0;
@@ -199,8 +197,8 @@ namespace DBManagement
                     {
                         switch (DBtablePurpose)
                         {
-                            case DBtablePurposeEnum.Data:
-                                if (attr.Purpose != DBtablePurposeEnum.Data)
+                            case DBtablePurposeEnum.Model:
+                                if (attr.Purpose != DBtablePurposeEnum.Model)
                                 {
                                     continue;
                                 }
@@ -213,15 +211,15 @@ namespace DBManagement
                                     continue;
                                 }
                                 break;
-                            case DBtablePurposeEnum.Results:
-                                if (attr.Purpose != DBtablePurposeEnum.Results)
+                            case DBtablePurposeEnum.Output:
+                                if (attr.Purpose != DBtablePurposeEnum.Output)
                                 {
                                     continue;
                                 }
 
                                 break;
 
-                            case DBtablePurposeEnum.ALL:
+                            case DBtablePurposeEnum.All:
                                 break;
                         }
 
@@ -266,7 +264,7 @@ namespace DBManagement
                         IEnumerable<object> list;
                         // Material templates are matched by purpose group so that every material
                         // subtype lands in one table. Other templates need an exact purpose match.
-                        if (PurposeTypeManager.SamePurposeTypeGroup(attr.PurposeTypeTemplate, PurposeTypeEnum.Material_401))
+                        if (PurposeTypeManager.SamePurposeTypeGroup(attr.PurposeTypeTemplate, PurposeTypeEnum.MasonryMaterial))
                         {
                             list = items.Values.Where(x => PurposeTypeManager.SamePurposeTypeGroup(x.PurposeType, attr.PurposeTypeTemplate)
                             && x.GetType() == attr.type);
@@ -770,12 +768,12 @@ namespace DBManagement
         }
 
         /// <summary>
-        /// Result folder name for analysis 3, combination 1 under session S: "S\3@1". A backslash
-        /// separator is used here, not Path.Combine.
+        /// Result folder name for analysis 3, combination 1 under session S: "S\3@1" (the
+        /// platform's separator).
         /// </summary>
         public static string GetPathFolderResultAnalysis(string _SessionDirPathAbsolute, int AnalysisKey, int Combination)
         {
-            return _SessionDirPathAbsolute + "\\" + AnalysisKey.ToString() + "@" + Combination.ToString();
+            return System.IO.Path.Combine(_SessionDirPathAbsolute, AnalysisKey.ToString() + "@" + Combination.ToString());
         }
 
         /// <summary>
@@ -794,7 +792,7 @@ namespace DBManagement
             var path = GetPathFolderResultAnalysis(_pathSessionDir, AnalysisKey, Combination);
             var fileNameAddress = GetFileNameCsv(TableName, AnalysisKey, Combination, -1, Address: true);
 
-            var fileFullPath = path + "\\" + fileNameAddress;
+            var fileFullPath = System.IO.Path.Combine(path, fileNameAddress);
             if (File.Exists(fileFullPath))
             {
                 var list = new List<Objects.ElementStates.AddressReference>();

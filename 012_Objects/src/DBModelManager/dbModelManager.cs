@@ -18,16 +18,12 @@ using UtilityLibrary.Matematics;
 using Objects;
 using Objects.Analyses;
 using Objects.Material;
-using Objects.Restraint;
-using Objects.Constraint;
 using Objects.ModelProperty;
-using Objects.InternalConstraints;
 using Objects.Template;
 
 using System.Data.SqlTypes;
 using System.Data;
 using System.Data.SqlClient;
-using System.Data.SQLite;
 using DBManagement;
 
 
@@ -185,7 +181,7 @@ namespace DBModelManager
                 double stepMax = Convert.ToDouble(55.0);
 
                 //Delete all datatables
-                _dbSQLserver.Delete(DBtablePurposeEnum.ModelData);;
+                _dbSQLserver.Delete(DBtablePurposeEnum.Model);;
                 // The ModelData tables are cleared just above, before any Save call writes into
                 // them, so that deletion has to stay ahead of every step.
                 MessageEventInvoke(("Model properties"));
@@ -507,10 +503,10 @@ namespace DBModelManager
             try
             {
                 // Templates are replaced as a whole: all are deleted, then the full list is
-                // written under PurposeTypeEnum.LOCAL. An exception is logged and not rethrown,
+                // written under PurposeTypeEnum.All. An exception is logged and not rethrown,
                 // and the end message is logged either way.
                 _dbSQLserver.DeleteAllTemplates(SessionDirPathAbsolute);
-                _dbSQLserver.SaveTemplatesOnDB(SessionDirPathAbsolute, PurposeTypeEnum.LOCAL,templates);
+                _dbSQLserver.SaveTemplatesOnDB(SessionDirPathAbsolute, PurposeTypeEnum.All,templates);
             }
             catch (Exception ex)
             {
@@ -522,7 +518,7 @@ namespace DBModelManager
             }
         }
         
-        public SortedList<int, TemplateBase> GetTemplatesFromDB(string SessionDirPathAbsolute, PurposeTypeEnum PurposeType, PurposeTypeEnum PurposeTypeGroup = PurposeTypeEnum.LOCAL)
+        public SortedList<int, TemplateBase> GetTemplatesFromDB(string SessionDirPathAbsolute, PurposeTypeEnum PurposeType, PurposeTypeEnum PurposeTypeGroup = PurposeTypeEnum.All)
         {
             return _dbSQLserver.GetTemplates(SessionDirPathAbsolute, PurposeType, PurposeTypeGroup);
         }
@@ -811,7 +807,7 @@ namespace DBModelManager
             _dbSQLserver_LogEvent(("#" + ((count += 1.0)).ToString()) + ("/" + stepMax.ToString()) + (" - Templates"));
             // Templates are loaded before both fiber thickness passes, because those passes look
             // up materials in them.
-            model.Collections.Templates = GetTemplates(model.PathSessionDir, PurposeTypeEnum.LOCAL);
+            model.Collections.Templates = GetTemplates(model.PathSessionDir, PurposeTypeEnum.All);
 
 
             //Analysis
@@ -993,7 +989,7 @@ namespace DBModelManager
             
             //Templates
             _dbSQLserver_LogEvent(("#" + ((count += 1.0)).ToString()) + ("/" + stepMax.ToString()) + (" - Templates"));
-            Collections.Templates = GetTemplates(SessionDirPathAbsolute, PurposeTypeEnum.LOCAL);
+            Collections.Templates = GetTemplates(SessionDirPathAbsolute, PurposeTypeEnum.All);
 
 
             //Analysis
@@ -1208,7 +1204,7 @@ namespace DBModelManager
                 // With allSameGroup, LOCAL is passed as the purpose type and the requested purpose
                 // as the group. Otherwise the requested purpose is the type and the group falls
                 // back to LOCAL.
-                retval = GetTemplatesFromDB(SessionDirPathAbsolute, PurposeTypeEnum.LOCAL, purpose);
+                retval = GetTemplatesFromDB(SessionDirPathAbsolute, PurposeTypeEnum.All, purpose);
             }
             else
             {

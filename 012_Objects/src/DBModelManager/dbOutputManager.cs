@@ -439,7 +439,7 @@ namespace DBModelManager
                                                  Combination,
                                                  ModelPointKey,
                                                  dof,
-                                                 WindowResponseTypeEnum.Displacements);
+                                                 WindowResponseTypeEnum.Displ);
 
                 F = GetReactionSums(AnalysisKey, Combination, dof);
             }
@@ -951,7 +951,7 @@ namespace DBModelManager
                         {
                             EventLoggerAndDebug.Logger.Log("Error 100 in dbOutputManager>UpdateSpringStates: il tipo di spring è diverso da quello previsto");
                         }
-                        spr.SetSpring(ref spring);
+                        spr.SetSpring(ref spring, false);
                     }
                     else
                     {
@@ -1003,13 +1003,13 @@ namespace DBModelManager
                             InterfaceMF interf = _collections.InterfacesMF.Get(spr.ParentKey).GetAs<InterfaceMF>();
                             switch (spr.SpringPurpose)
                             {
-                                case SpringPurposeEnum.In_Plane:
+                                case SpringPurposeEnum.Transversal1:
                                     return interf.Trasv[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_In_Plane:
+                                case SpringPurposeEnum.Slid:
                                     return interf.Slid[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_Out_Of_Plane:
+                                case SpringPurposeEnum.SlidOutOfPlan:
                                     return interf.SlidOutPlan[spr.Id];
 
                                 default:
@@ -1029,16 +1029,16 @@ namespace DBModelManager
                             Interface interf = _collections.Interfaces.Get(spr.ParentKey).GetAs<Interface>();
                             switch (spr.SpringPurpose)
                             {
-                                case SpringPurposeEnum.In_Plane:
+                                case SpringPurposeEnum.Transversal1:
                                     return interf.Trasv_1[spr.Id];
 
-                                case SpringPurposeEnum.Out_of_Plane:
+                                case SpringPurposeEnum.Transversal2:
                                     return interf.Trasv_2[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_In_Plane:
+                                case SpringPurposeEnum.Slid:
                                     return interf.Slid[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_Out_Of_Plane:
+                                case SpringPurposeEnum.SlidOutOfPlan:
                                     return interf.SlidOutPlan[spr.Id];
 
                                 default:
@@ -1146,16 +1146,16 @@ namespace DBModelManager
                             Interface interf = el as Interface;
                             switch (spr.SpringPurpose)
                             {
-                                case SpringPurposeEnum.In_Plane:
+                                case SpringPurposeEnum.Transversal1:
                                     return interf.Trasv_1[spr.Id];
 
-                                case SpringPurposeEnum.Out_of_Plane:
+                                case SpringPurposeEnum.Transversal2:
                                     return interf.Trasv_2[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_In_Plane:
+                                case SpringPurposeEnum.Slid:
                                     return interf.Slid[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_Out_Of_Plane:
+                                case SpringPurposeEnum.SlidOutOfPlan:
                                     return interf.SlidOutPlan[spr.Id];
 
                                 default:
@@ -1175,13 +1175,13 @@ namespace DBModelManager
                             InterfaceMF interf = el as InterfaceMF;
                             switch (spr.SpringPurpose)
                             {
-                                case SpringPurposeEnum.In_Plane:
+                                case SpringPurposeEnum.Transversal1:
                                     return interf.Trasv[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_In_Plane:
+                                case SpringPurposeEnum.Slid:
                                     return interf.Slid[spr.Id];
 
-                                case SpringPurposeEnum.Vertical_Out_Of_Plane:
+                                case SpringPurposeEnum.SlidOutOfPlan:
                                     return interf.SlidOutPlan[spr.Id];
 
                                 default:
@@ -1261,94 +1261,94 @@ namespace DBModelManager
                     case ResponseTypeEnum.ResultantDisplacement:
                         // Magnitude of the three translations, each converted before squaring. For
                         // example, components 3, 4, 0 give 5.
-                        vals[i] = Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[0], DimensionalFigureEnum.L), 2);
-                        vals[i] += Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[1], DimensionalFigureEnum.L), 2);
-                        vals[i] += Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[2], DimensionalFigureEnum.L), 2);
+                        vals[i] = Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[0], DimensionalFigureEnum.Len), 2);
+                        vals[i] += Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[1], DimensionalFigureEnum.Len), 2);
+                        vals[i] += Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[2], DimensionalFigureEnum.Len), 2);
                         vals[i] = Math.Pow(vals[i], 0.5);
                         break;
 
-                    case ResponseTypeEnum.TranslationX:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[0], DimensionalFigureEnum.L);
+                    case ResponseTypeEnum.FrameDisplX:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[0], DimensionalFigureEnum.Len);
                         break;
 
-                    case ResponseTypeEnum.TranslationY:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[1], DimensionalFigureEnum.L);
+                    case ResponseTypeEnum.FrameDisplY:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[1], DimensionalFigureEnum.Len);
                         break;
 
-                    case ResponseTypeEnum.TranslationZ:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[2], DimensionalFigureEnum.L);
+                    case ResponseTypeEnum.FrameDisplZ:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.DisplacementsSx[2], DimensionalFigureEnum.Len);
                         break;
 
-                    case ResponseTypeEnum.RotationX:
+                    case ResponseTypeEnum.FrameRotationsX:
                         vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.RotationsSx[0], DimensionalFigureEnum.Angle);
                         break;
 
-                    case ResponseTypeEnum.RotationY:
+                    case ResponseTypeEnum.FrameRotationsY:
                         vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.RotationsSx[1], DimensionalFigureEnum.Angle);
                         break;
 
-                    case ResponseTypeEnum.RotationZ:
+                    case ResponseTypeEnum.FrameRotationsZ:
                         vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.RotationsSx[2], DimensionalFigureEnum.Angle);
                         break;
 
-                    case ResponseTypeEnum.StrainXX:
+                    case ResponseTypeEnum.FrameAxialStrain:
                         // Deformations holds the axial strain at 0, curvature Y at 1, Z at 2 and T
                         // at 3.
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[0], DimensionalFigureEnum.NonDimensional);
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[0], DimensionalFigureEnum.Pure);
                         break;
 
-                    case ResponseTypeEnum.CurvatureY:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[1], DimensionalFigureEnum.K);
+                    case ResponseTypeEnum.FrameCurvaturesY:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[1], DimensionalFigureEnum.Curvature);
                         break;
 
-                    case ResponseTypeEnum.CurvatureZ:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[2], DimensionalFigureEnum.K);
+                    case ResponseTypeEnum.FrameCurvaturesZ:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[2], DimensionalFigureEnum.Curvature);
                         break;
 
-                    case ResponseTypeEnum.CurvatureT:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[3], DimensionalFigureEnum.K);
+                    case ResponseTypeEnum.FrameCurvaturesT:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Deformations[3], DimensionalFigureEnum.Curvature);
                         break;
 
                     case ResponseTypeEnum.AxialNormalForce:
                         // Forces holds the axial force at 0, the bending moments Y and Z at 1 and
                         // 2, and the torsional moment at 3.
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[0], DimensionalFigureEnum.F);
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[0], DimensionalFigureEnum.Force);
                         break;
 
-                    case ResponseTypeEnum.TorsionalMoment:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[3], DimensionalFigureEnum.M);
+                    case ResponseTypeEnum.FrameMt:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[3], DimensionalFigureEnum.Moment);
                         break;
 
-                    case ResponseTypeEnum.BendingMomentY:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[1], DimensionalFigureEnum.M);
+                    case ResponseTypeEnum.FrameMy:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[1], DimensionalFigureEnum.Moment);
                         break;
 
-                    case ResponseTypeEnum.BendingMomentZ:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[2], DimensionalFigureEnum.M);
+                    case ResponseTypeEnum.FrameMz:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[2], DimensionalFigureEnum.Moment);
                         break;
 
-                    case ResponseTypeEnum.BendingMomentTot:
+                    case ResponseTypeEnum.FrameM:
                         // Resultant of the two bending moments. For example, My 6 and Mz 8 give
                         // 10.
-                        vals[i] = Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[1], DimensionalFigureEnum.M), 2);
-                        vals[i] += Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[2], DimensionalFigureEnum.M), 2);
+                        vals[i] = Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[1], DimensionalFigureEnum.Moment), 2);
+                        vals[i] += Math.Pow(UnitsManagement.UnitSetDefault.ConvertFromBase(x.Forces[2], DimensionalFigureEnum.Moment), 2);
                         vals[i] = Math.Pow(vals[i], 0.5);
                         break;
 
-                    case ResponseTypeEnum.BETAX:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaX, DimensionalFigureEnum.NonDimensional);
+                    case ResponseTypeEnum.FrameBetaX:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaX, DimensionalFigureEnum.Pure);
                         break;
 
-                    case ResponseTypeEnum.BETAY:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaY, DimensionalFigureEnum.NonDimensional);
+                    case ResponseTypeEnum.FrameBetaY:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaY, DimensionalFigureEnum.Pure);
                         break;
 
-                    case ResponseTypeEnum.BETAZ:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaZ, DimensionalFigureEnum.NonDimensional);
+                    case ResponseTypeEnum.FrameBetaZ:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaZ, DimensionalFigureEnum.Pure);
                         break;
 
-                    case ResponseTypeEnum.BETAT:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaT, DimensionalFigureEnum.NonDimensional);
+                    case ResponseTypeEnum.FrameBetaT:
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.BetaT, DimensionalFigureEnum.Pure);
                         break;
 
                     // Response types not listed stay 0.
@@ -1381,21 +1381,21 @@ namespace DBModelManager
                 switch (ResponseType)
                 {
                     case ResponseTypeEnum.ResultantDisplacement:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.U, DimensionalFigureEnum.L);
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.U, DimensionalFigureEnum.Len);
                         break;
 
                     case ResponseTypeEnum.NormalStress11:
                         // NormalStress11 is plotted as strain U/L, which is why GetLabel titles it
                         // "Strain". For example, U 0.002 over L 0.5 gives 0.004.
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.U / L, DimensionalFigureEnum.NonDimensional);
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.U / L, DimensionalFigureEnum.Pure);
                         break;
 
                     case ResponseTypeEnum.Stress:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.F / s.Area, DimensionalFigureEnum.Pressure);
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.F / s.Area, DimensionalFigureEnum.ForcePerSurface);
                         break;
 
                     case ResponseTypeEnum.AxialNormalForce:
-                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.F, DimensionalFigureEnum.F);
+                        vals[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(x.F, DimensionalFigureEnum.Force);
                         break;
 
                     default:
@@ -1414,105 +1414,105 @@ namespace DBModelManager
         /// </summary>
         public static string GetLabel(ResponseTypeEnum ResponseType, out DimensionalFigureEnum df)
         {
-            df = DimensionalFigureEnum.NonDimensional;
+            df = DimensionalFigureEnum.Pure;
             // Unlisted types keep the enum name as label, with df NonDimensional.
             string label = ResponseType.ToString();
 
             switch (ResponseType)
             {
                 case ResponseTypeEnum.ResultantDisplacement:
-                case ResponseTypeEnum.TranslationX:
-                case ResponseTypeEnum.TranslationY:
-                case ResponseTypeEnum.TranslationZ:
+                case ResponseTypeEnum.FrameDisplX:
+                case ResponseTypeEnum.FrameDisplY:
+                case ResponseTypeEnum.FrameDisplZ:
                 case ResponseTypeEnum.DisplacementMode:
-                    df = DimensionalFigureEnum.L;
-                    label = "U [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.L) + "]";
+                    df = DimensionalFigureEnum.Len;
+                    label = "U [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len) + "]";
                     break;
 
-                case ResponseTypeEnum.RotationX:
-                case ResponseTypeEnum.RotationY:
-                case ResponseTypeEnum.RotationZ:
+                case ResponseTypeEnum.FrameRotationsX:
+                case ResponseTypeEnum.FrameRotationsY:
+                case ResponseTypeEnum.FrameRotationsZ:
                     df = DimensionalFigureEnum.Angle;
                     label = "Rotation [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Angle) + "]";
                     break;
 
-                case ResponseTypeEnum.StrainXX:
+                case ResponseTypeEnum.FrameAxialStrain:
                     label = "Strain";
                     break;
 
-                case ResponseTypeEnum.CurvatureY:
-                    df = DimensionalFigureEnum.K;
-                    label = "Curvature Y [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.K) + "]";
+                case ResponseTypeEnum.FrameCurvaturesY:
+                    df = DimensionalFigureEnum.Curvature;
+                    label = "Curvature Y [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Curvature) + "]";
                     break;
 
-                case ResponseTypeEnum.CurvatureZ:
-                    df = DimensionalFigureEnum.K;
-                    label = "Curvature Z [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.K) + "]";
+                case ResponseTypeEnum.FrameCurvaturesZ:
+                    df = DimensionalFigureEnum.Curvature;
+                    label = "Curvature Z [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Curvature) + "]";
                     break;
 
-                case ResponseTypeEnum.CurvatureT:
-                    df = DimensionalFigureEnum.K;
-                    label = "Curvature T [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.K) + "]";
+                case ResponseTypeEnum.FrameCurvaturesT:
+                    df = DimensionalFigureEnum.Curvature;
+                    label = "Curvature T [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Curvature) + "]";
                     break;
 
-                case ResponseTypeEnum.Curvature:
-                    df = DimensionalFigureEnum.K;
-                    label = "Curvature [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.K) + "]";
+                case ResponseTypeEnum.FrameCurvatures:
+                    df = DimensionalFigureEnum.Curvature;
+                    label = "Curvature [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Curvature) + "]";
                     break;
 
                 case ResponseTypeEnum.AxialNormalForce:
-                    df = DimensionalFigureEnum.F;
-                    label = "Axial load [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.F) + "]";
+                    df = DimensionalFigureEnum.Force;
+                    label = "Axial load [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force) + "]";
                     break;
 
-                case ResponseTypeEnum.ForceY:
-                    df = DimensionalFigureEnum.F;
-                    label = "Shear load in Y-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.F) + "]";
+                case ResponseTypeEnum.FrameShearYForces:
+                    df = DimensionalFigureEnum.Force;
+                    label = "Shear load in Y-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force) + "]";
                     break;
 
-                case ResponseTypeEnum.ForceZ:
-                    df = DimensionalFigureEnum.F;
-                    label = "Shear load in Z-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.F) + "]";
+                case ResponseTypeEnum.FrameShearZForces:
+                    df = DimensionalFigureEnum.Force;
+                    label = "Shear load in Z-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force) + "]";
                     break;
 
-                case ResponseTypeEnum.ForceT:
-                    df = DimensionalFigureEnum.F;
-                    label = "Shear load [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.F) + "]";
+                case ResponseTypeEnum.FrameShearForces:
+                    df = DimensionalFigureEnum.Force;
+                    label = "Shear load [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force) + "]";
                     break;
 
-                case ResponseTypeEnum.BendingMomentY:
-                    df = DimensionalFigureEnum.M;
-                    label = "Bending moment in Y-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.M) + "]";
+                case ResponseTypeEnum.FrameMy:
+                    df = DimensionalFigureEnum.Moment;
+                    label = "Bending moment in Y-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Moment) + "]";
                     break;
 
-                case ResponseTypeEnum.BendingMomentZ:
-                    df = DimensionalFigureEnum.M;
-                    label = "Bending moment in Z-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.M) + "]";
+                case ResponseTypeEnum.FrameMz:
+                    df = DimensionalFigureEnum.Moment;
+                    label = "Bending moment in Z-dir [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Moment) + "]";
                     break;
 
-                case ResponseTypeEnum.BendingMomentTot:
-                    df = DimensionalFigureEnum.M;
-                    label = "Bending moment [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.M) + "]";
+                case ResponseTypeEnum.FrameM:
+                    df = DimensionalFigureEnum.Moment;
+                    label = "Bending moment [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Moment) + "]";
                     break;
 
-                case ResponseTypeEnum.TorsionalMoment:
-                    df = DimensionalFigureEnum.M;
-                    label = "Torsional Moment [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.M) + "]";
+                case ResponseTypeEnum.FrameMt:
+                    df = DimensionalFigureEnum.Moment;
+                    label = "Torsional Moment [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Moment) + "]";
                     break;
 
-                case ResponseTypeEnum.BETAX:
+                case ResponseTypeEnum.FrameBetaX:
                     label = "BetaX";
                     break;
 
-                case ResponseTypeEnum.BETAY:
+                case ResponseTypeEnum.FrameBetaY:
                     label = "BetaY";
                     break;
 
-                case ResponseTypeEnum.BETAZ:
+                case ResponseTypeEnum.FrameBetaZ:
                     label = "BetaZ";
                     break;
 
-                case ResponseTypeEnum.BETAT:
+                case ResponseTypeEnum.FrameBetaT:
                     label = "BetaT";
                     break;
 
@@ -1522,8 +1522,8 @@ namespace DBModelManager
                     break;
 
                 case ResponseTypeEnum.Stress:
-                    df = DimensionalFigureEnum.Pressure;
-                    label = "Stress [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Pressure) + "]";
+                    df = DimensionalFigureEnum.ForcePerSurface;
+                    label = "Stress [" + UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.ForcePerSurface) + "]";
                     break;
 
                 default:
@@ -1956,11 +1956,11 @@ namespace DBModelManager
             {
                 switch (responseType)
                 {
-                    case WindowResponseTypeEnum.Displacements:
+                    case WindowResponseTypeEnum.Displ:
                         return modelPoints.Select(x => x.U[0] * dof.X + x.U[1] * dof.Y + x.U[2] * dof.Z).ToArray();
-                    case WindowResponseTypeEnum.Velocities:
+                    case WindowResponseTypeEnum.Velocity:
                         return modelPoints.Select(x => x.V[0] * dof.X + x.V[1] * dof.Y + x.V[2] * dof.Z).ToArray();
-                    case WindowResponseTypeEnum.Accelerations:
+                    case WindowResponseTypeEnum.Acceleration:
                         return modelPoints.Select(x => x.A[0] * dof.X + x.A[1] * dof.Y + x.A[2] * dof.Z).ToArray();
                     default:
                         break;
@@ -1970,12 +1970,12 @@ namespace DBModelManager
             {
                 switch (responseType)
                 {
-                    case WindowResponseTypeEnum.Displacements:
+                    case WindowResponseTypeEnum.Displ:
                         // Euclidean norm. For example, U = (3, 4, 0) gives 5.
                         return modelPoints.Select(x => Math.Sqrt(x.U[0] * x.U[0] + x.U[1] * x.U[1] + x.U[2] * x.U[2])).ToArray();
-                    case WindowResponseTypeEnum.Velocities:
+                    case WindowResponseTypeEnum.Velocity:
                         return modelPoints.Select(x => Math.Sqrt(x.V[0] * x.V[0] + x.V[1] * x.V[1] + x.V[2] * x.V[2])).ToArray();
-                    case WindowResponseTypeEnum.Accelerations:
+                    case WindowResponseTypeEnum.Acceleration:
                         return modelPoints.Select(x => Math.Sqrt(x.A[0] * x.A[0] + x.A[1] * x.A[1] + x.A[2] * x.A[2])).ToArray();
                     default:
                         break;

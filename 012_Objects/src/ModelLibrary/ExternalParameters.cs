@@ -18,7 +18,7 @@ namespace ModelLibrary
             }
             id = Convert.ToInt32(val[0]);
             // Only lowercase "x", "y" or "z" map to an axis; anything else becomes UNDEFINED.
-            dir = val[1] == "x" ? UtilityLibrary.Tipi.DirectionEnum.x : val[1] == "y" ? UtilityLibrary.Tipi.DirectionEnum.y : val[1] == "z" ? UtilityLibrary.Tipi.DirectionEnum.z : UtilityLibrary.Tipi.DirectionEnum.UNDEFINED;
+            dir = val[1] == "x" ? UtilityLibrary.Tipi.DirectionEnum.X : val[1] == "y" ? UtilityLibrary.Tipi.DirectionEnum.Y : val[1] == "z" ? UtilityLibrary.Tipi.DirectionEnum.Z : UtilityLibrary.Tipi.DirectionEnum.UNDEFINED;
         }
     }
     public class ExternalParameters

@@ -103,6 +103,9 @@ namespace ModelLibrary
 
         public Collections Collections;
 
+        /// <summary>Torsion model of the sliding springs of the interfaces (read by ModelOperations.CheckTorsionalModel).</summary>
+        public static UtilityLibrary.Tipi.TypeModelTorsionEnum TorsionalModel { get; set; }
+
         private List<ImageInfo> _ImageInfo;
         private List<ImageInfo> _ImageModalInfo;
         private List<ImageInfo> _ImageVehcleLoadsInfo;

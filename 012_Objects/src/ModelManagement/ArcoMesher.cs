@@ -131,7 +131,7 @@ namespace ModelManagement
                             normaliarco.Add(normtemp);
                         }
                         teta0 = angleTeta0;
-                        teta1 = (float)PI - angleTeta0;
+                        teta1 = (float)Math.PI - angleTeta0;
                         len = LArcoEllisse(teta0, teta1, LenOn2, _arco.Freccia);
                         increment = Max(1, (int)Round(len / QuadLengthMax));
                         Np = Np + (increment);
@@ -149,8 +149,8 @@ namespace ModelManagement
                             normaliarco.Add(normtemp);
                         }
 
-                        teta0 = (float)PI - angleTeta0;
-                        teta1 = (float)PI;
+                        teta0 = (float)Math.PI - angleTeta0;
+                        teta1 = (float)Math.PI;
                         len = LArcoEllisse(teta0, teta1, LenOn2, _arco.Freccia);
                         increment = Max(1, (int)Round(len / QuadLengthMax));
                         Np = Np + (increment);
@@ -169,7 +169,7 @@ namespace ModelManagement
                     {
                         float r1 = LenOn2;
                         float r2 = _arco.Freccia;
-                        float theta = _arco.Alfa * (float)(PI / 180.0);
+                        float theta = _arco.Alfa * (float)(Math.PI / 180.0);
                         float y = _arco.Freccia;
                         float h = 0;
                         // Below the angular tolerance the springing angle is treated as zero and
@@ -199,7 +199,7 @@ namespace ModelManagement
                         // springings; with theta zero, r1 equals the half-span and teta0 is 0, so
                         // the arc runs 0 to pi.
                         float teta0 = Acos(LenTot / (2 * r1), 6);
-                        float teta1 = (float)PI - teta0;
+                        float teta1 = (float)Math.PI - teta0;
                         float teta = teta0;
                         float len = LArcoEllisse(teta0, teta1, r1, r2);
                         // Segment count is the rounded length over the target size but never below
@@ -222,7 +222,7 @@ namespace ModelManagement
                         }
                     }
                     break;
-                case ShapeArchEnum.parabolicarch:
+                case ShapeArchEnum.Parabolic:
                     {
                         // Parabola z = a x^2 + b x through (0,0) and (L,0) with peak f at
                         // mid-span; e.g. L = 8, f = 2 gives a = -0.125, b = 1.
@@ -430,7 +430,7 @@ namespace ModelManagement
                             // Thickness order L1, L1, L2, L2 follows the corner order: the first
                             // two corners lie at point i, the last two at point i+1 for inclined
                             // quads.
-                            tempQuad = LorveMex.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0], tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
+                            tempQuad = HiStrA.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0], tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
                                 tempNormals[0], tempNormals[1], tempNormals[2], tempNormals[3],  L1, L1, L2, L2);
                             listTempNodes = new List<Node>();
                             tempSortedElements.TryGetValue(tempKeyNodi[0], out tempElement);
@@ -447,7 +447,7 @@ namespace ModelManagement
                             // warned but the quad is still added.
                             if (tempQuad.SetGeometry(listTempNodes, false, false))
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameLorveMex, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
                             }
 
                             tempSortedElements.Add(++lastKey, tempQuad);
@@ -604,7 +604,7 @@ namespace ModelManagement
 
                         break;
                     }
-                case ShapeArchEnum.parabolicarch:
+                case ShapeArchEnum.Parabolic:
                     {
                         for (int i = 0; i < Np; i++)
                         {
@@ -685,7 +685,7 @@ namespace ModelManagement
                             tempSortedElements.Add(lastKey, tempNode);
                             tempKeyNodi[3] = lastKey;
 
-                            tempQuad = LorveMex.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0],
+                            tempQuad = HiStrA.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0],
                                 tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
                                 tempNormals[0], tempNormals[1], tempNormals[2], tempNormals[3],
                                 L1, L1, L2, L2);
@@ -701,7 +701,7 @@ namespace ModelManagement
                       
                             if (tempQuad.SetGeometry(listTempNodes, false, false))
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameLorveMex, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
                             }
 
                             tempSortedElements.Add(++lastKey, tempQuad);
@@ -1005,7 +1005,7 @@ namespace ModelManagement
                 tempSortedElements.Add(lastKey, tempNode);
                 tempKeyNodi[3] = lastKey;
 
-                Quad tempQuad = LorveMex.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0], tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
+                Quad tempQuad = HiStrA.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0], tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
                                 tempNormals[0], tempNormals[1], tempNormals[2], tempNormals[3],  L1, L1, L2, L2);
                 listTempNodes = new List<Node>();
                 tempSortedElements.TryGetValue(tempKeyNodi[0], out tempElement);
@@ -1020,7 +1020,7 @@ namespace ModelManagement
                
                 if (tempQuad.SetGeometry(listTempNodes, false, false))
                 {
-                    EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameLorveMex, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                    EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
                 }
 
                 tempSortedElements.Add(++lastKey, tempQuad);
@@ -1135,7 +1135,7 @@ namespace ModelManagement
                 ray.Direction.Normalize();
                 ray.Position = PP;
                 Operations.FindIntersectionRayAndPlane(plane,
-                    ray, ref hit);
+                    ray, out hit);
                 PZ = hit;
                 Vector3 Lvec = (hit - P2);
                 // L1 is the distance from the intrados crown point to where the extrados line
@@ -1149,7 +1149,7 @@ namespace ModelManagement
                 ray.Direction.Normalize();
                 ray.Position = PP;
                 Operations.FindIntersectionRayAndPlane(plane,
-                    ray, ref hit);
+                    ray, out hit);
                 PZ = hit;
                 Vector3 Lvec = (hit - P2);
                 L1 = Lvec.Length();
@@ -1203,7 +1203,7 @@ namespace ModelManagement
 
             // Thickness order is swapped compared with the side quads: the crown edge takes the
             // radial thickness, the symmetry edge L1.
-            Quad tempQuad = LorveMex.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0], tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
+            Quad tempQuad = HiStrA.Plugins.Manager.Quad(_arco.Key, _arco.TypeElem, _arco.LayerKey, _arco.MaterialKey, tempKeyNodi[0], tempKeyNodi[1], tempKeyNodi[2], tempKeyNodi[3],
                             tempNormals[0], tempNormals[1], tempNormals[2], tempNormals[3],  L2, L2, L1, L1);
             listTempNodes = new List<Node>();
             tempSortedElements.TryGetValue(tempKeyNodi[0], out tempElement);
@@ -1217,7 +1217,7 @@ namespace ModelManagement
 
             if (tempQuad.SetGeometry(listTempNodes, false, false))
             {
-                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameLorveMex, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
             }
 
             tempSortedElements.Add(++lastKey, tempQuad);
@@ -1258,7 +1258,7 @@ namespace ModelManagement
                 ray.Direction.Normalize();
                 ray.Position = PP;
                 Operations.FindIntersectionRayAndPlane(plane,
-                    ray, ref hit);
+                    ray, out hit);
                 P32 = hit;
 
                 tempNormals[0] = -e2;
@@ -1274,7 +1274,7 @@ namespace ModelManagement
                 ray.Direction.Normalize();
                 ray.Position = PP;
                 Operations.FindIntersectionRayAndPlane(plane,
-                    ray, ref hit);
+                    ray, out hit);
                 P32 = hit;
 
                 tempNormals[0] = e2;
@@ -1331,14 +1331,14 @@ namespace ModelManagement
         private static float GetAngleTetaForZfixed(float Z, float r1, float r2, float t1, float t2)
         {   
             float a = 0;
-            float b = (float)(PI / 2);
+            float b = (float)(Math.PI / 2);
             float tempMed = a;
             float tempPrec;
             
             float tollPunto = 1e-6f;
             
             a = 0;
-            b = (float)(PI / 2);
+            b = (float)(Math.PI / 2);
                 tempPrec = 1f;
 
                 while (Abs(tempPrec) > tollPunto)

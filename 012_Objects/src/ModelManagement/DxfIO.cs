@@ -5,7 +5,6 @@ using ModelManagement.ComputationalElementsOperations;
 using ModelManagement.GeometryElementsOperations;
 using Objects;
 using Objects.ComputationalElements;
-using Objects.LoadCombination;
 using Objects.Material;
 using Objects.Section;
 using Objects.Template;

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using EventLoggerAndDebug;
 using Objects.Material;
 using Objects;
-using Objects.Sections;
 using System.Windows;
 using System.Text.RegularExpressions;
 using netDxf;
@@ -22,6 +21,7 @@ using ModelManagement.GeometryElementsOperations;
 using UtilityLibrary.Tipi;
 using System.Xml.Schema;
 using static UtilityLibrary.Matematics.Operations;
+using Matematics = UtilityLibrary.Matematics;
 using System.Xml.Linq;
 
 namespace ModelManagement
@@ -2205,7 +2205,7 @@ namespace ModelManagement
                 return false; // Error: duplicated points
             }
 
-            if (!UtilityLibrary.Tipi.PurposeTypeManager.SamePurposeTypeGroupForPropertyControlTruss((Collections.Templates[MaterialKey] as Objects.Material.MaterialBase).GetPurposeType(), PurposeTypeEnum.Steel))
+            if (!UtilityLibrary.Tipi.PurposeTypeManager.SamePurposeTypeGroupForPropertyControlTruss((Collections.Templates[MaterialKey] as Objects.Material.MaterialBase).GetPurposeType(), PurposeTypeEnum.SteelMaterial))
             {
                 return false;
             }
@@ -2281,7 +2281,7 @@ namespace ModelManagement
                 return false; // Error: duplicated points
             }
 
-            if (!UtilityLibrary.Tipi.PurposeTypeManager.SamePurposeTypeGroupForFrameSection((Collections.Templates[MaterialKey] as Objects.Material.MaterialBase).GetPurposeType(), PurposeTypeEnum.Steel))
+            if (!UtilityLibrary.Tipi.PurposeTypeManager.SamePurposeTypeGroupForFrameSection((Collections.Templates[MaterialKey] as Objects.Material.MaterialBase).GetPurposeType(), PurposeTypeEnum.SteelMaterial))
             {
                 return false;
             }

@@ -5,7 +5,6 @@ using ModelLibrary;
 using ModelLibrary.ComputationalElements;
 using ModelManagement.ComputationalElementsOperations;
 using ModelManagement.GeometryElementsOperations;
-using ModelMesher;
 using Objects;
 using Objects.ComputationalElements;
 using Objects.Material;
@@ -16,7 +15,8 @@ using System.Threading;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Xml;
+using Matematics = UtilityLibrary.Matematics;
+using Tipi = UtilityLibrary.Tipi;
 using XNALibrary.UIDeviceControl;
 
 namespace ModelManagement
@@ -39,7 +39,7 @@ namespace ModelManagement
         private static float _rigidOffset2 = 0;
         private static int _beamColumnTemplateKey = 26;
         private static float _GeomPanelThickness = 40;
-        private static HorizzontalAlignmentEnum _horizzontalAlignment = HorizzontalAlignmentEnum.Middle;
+        private static HorizzontalAlignmentEnum _horizzontalAlignment = HorizzontalAlignmentEnum.Center;
         private static float _RestraintB = 100;
         private static float _RestraintH = 30;
         private static double[] _RestraintK = new double[] { -1, -1, -1, -1, -1, -1 };
@@ -97,9 +97,9 @@ namespace ModelManagement
             {
                 // If the stored key is no longer a template, it falls back to the first
                 // slab-section template. This assumes at least one such template exists.
-                if (!ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_slabSectionTemplateKey))
+                if (!ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_slabSectionTemplateKey))
                 {
-                    _slabSectionTemplateKey = ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.SectionForSlab).FirstOrDefault().Value.Key;
+                    _slabSectionTemplateKey = ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.SlabCompositeSection).FirstOrDefault().Value.Key;
                 }
                 return _slabSectionTemplateKey;
             }
@@ -114,9 +114,9 @@ namespace ModelManagement
             {
                 // The stored frame section key falls back to the first frame-section template when
                 // it is missing.
-                if (!ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_sectionTemplateKey))
+                if (!ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_sectionTemplateKey))
                 {
-                    _sectionTemplateKey = ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.SectionForFrame).FirstOrDefault().Value.Key;
+                    _sectionTemplateKey = ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.RectangularSection).FirstOrDefault().Value.Key;
                 }
                 return _sectionTemplateKey;
             }
@@ -154,9 +154,9 @@ namespace ModelManagement
             get
             {
                 // The same fallback rule applies, using the first beam-column template.
-                if (!ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_beamColumnTemplateKey))
+                if (!ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_beamColumnTemplateKey))
                 {
-                    _beamColumnTemplateKey = ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.BeamColumnSection).FirstOrDefault().Value.Key;
+                    _beamColumnTemplateKey = ModelLibrary.Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.BeamColumn).FirstOrDefault().Value.Key;
                 }
                 return _beamColumnTemplateKey;
             }
@@ -249,9 +249,9 @@ namespace ModelManagement
             {
                 // The same fallback rule applies to the steel key, using the first anchor-bar
                 // material.
-                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_steelMaterialKey))
+                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_steelMaterialKey))
                 {
-                    _steelMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.AnchorBarMaterial).FirstOrDefault().Value.Key;
+                    _steelMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.SteelMaterial).FirstOrDefault().Value.Key;
                 }
                 return _steelMaterialKey;
             }
@@ -264,7 +264,7 @@ namespace ModelManagement
         {
             get
             {
-                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_concreteMaterialKey))
+                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_concreteMaterialKey))
                 {
                     _concreteMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.ConcreteMaterial).FirstOrDefault().Value.Key;
                 }
@@ -279,7 +279,7 @@ namespace ModelManagement
         {
             get
             {
-                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_geotecnicalMaterialKey))
+                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_geotecnicalMaterialKey))
                 {
                     _geotecnicalMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.GeotecnicalMaterial).FirstOrDefault().Value.Key;
                 }
@@ -295,9 +295,9 @@ namespace ModelManagement
             get
             {
                 // The masonry key falls back to the first material for geometric elements.
-                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_masonryMaterialKey))
+                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_masonryMaterialKey))
                 {
-                    _masonryMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MaterialForGeometricElements).FirstOrDefault().Value.Key;
+                    _masonryMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MasonryMaterial).FirstOrDefault().Value.Key;
                 }
                 return _masonryMaterialKey;
             }
@@ -310,9 +310,9 @@ namespace ModelManagement
         {
             get
             {
-                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_masonryMaterialVaultKey))
+                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_masonryMaterialVaultKey))
                 {
-                    _masonryMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MaterialForGeometricElements).FirstOrDefault().Value.Key;
+                    _masonryMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MasonryMaterial).FirstOrDefault().Value.Key;
                 }
                 return _masonryMaterialVaultKey;
             }
@@ -327,7 +327,7 @@ namespace ModelManagement
             get
             {
                 // The fibre key falls back to the first fibre material.
-                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.None).ContainsKey(_fiberMaterialKey))
+                if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_fiberMaterialKey))
                 {
                     _fiberMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.FiberMaterial).FirstOrDefault().Value.Key;
                 }
@@ -1485,14 +1485,14 @@ namespace ModelManagement
                                 // After the first pick, the drawing plane becomes horizontal
                                 // through that node so that the radius is picked at the same
                                 // level.
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + DefaultValues.UnitX, _nodes.Collection[1].Point + DefaultValues.UnitY);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + Vector3.UnitX, _nodes.Collection[1].Point + Vector3.UnitY);
                             }
                             else
                             {
                                 // After the second pick, the drawing plane becomes vertical
                                 // through the first two nodes so that the height can be picked
                                 // above the base.
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + DefaultValues.UnitZ);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + Vector3.UnitZ);
                             }
                         }
 
@@ -1530,17 +1530,17 @@ namespace ModelManagement
                         {
                             if (_nodes.Count < 2)
                             {
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + DefaultValues.UnitX, _nodes.Collection[1].Point + DefaultValues.UnitY);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + Vector3.UnitX, _nodes.Collection[1].Point + Vector3.UnitY);
                             }
                             else if (_nodes.Count < 3)
                             {
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + DefaultValues.UnitZ);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + Vector3.UnitZ);
                             }
                             else
                             {
                                 // In the second dome mode the fourth pick is made on a horizontal
                                 // plane through the third node, at the height of the top.
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[3].Point, _nodes.Collection[3].Point + DefaultValues.UnitX, _nodes.Collection[3].Point + DefaultValues.UnitY);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[3].Point, _nodes.Collection[3].Point + Vector3.UnitX, _nodes.Collection[3].Point + Vector3.UnitY);
                             }
                         }
                         break;
@@ -1576,11 +1576,11 @@ namespace ModelManagement
                         {
                             if (_nodes.Count < 2)
                             {
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + DefaultValues.UnitX, _nodes.Collection[1].Point + DefaultValues.UnitY);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + Vector3.UnitX, _nodes.Collection[1].Point + Vector3.UnitY);
                             }
                             else
                             {
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + DefaultValues.UnitZ);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + Vector3.UnitZ);
                             }
                         }
                         break;
@@ -1616,14 +1616,14 @@ namespace ModelManagement
                         {
                             if (_nodes.Count < 3)
                             {
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + DefaultValues.UnitX, _nodes.Collection[1].Point + DefaultValues.UnitY);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + Vector3.UnitX, _nodes.Collection[1].Point + Vector3.UnitY);
                             }
                             else
                             {
                                 // In the second drum mode the height is picked on a vertical plane
                                 // through the centre and the third pick, after both radii are
                                 // known.
-                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[3].Point, _nodes.Collection[1].Point + DefaultValues.UnitZ);
+                                DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[3].Point, _nodes.Collection[1].Point + Vector3.UnitZ);
                             }
                         }
                         break;
@@ -1709,12 +1709,12 @@ namespace ModelManagement
                         }
                         if (_nodes.Count == 4 || _nodes.Count == 5)
                         {
-                            DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + DefaultValues.UnitZ);
+                            DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[2].Point, _nodes.Collection[1].Point + Vector3.UnitZ);
                         }
 
                         if (_nodes.Count == 6 || _nodes.Count == 7)
                         {
-                            DrawingPlane.SetBottomPlane(_nodes.Collection[4].Point, _nodes.Collection[3].Point, _nodes.Collection[4].Point + DefaultValues.UnitZ);
+                            DrawingPlane.SetBottomPlane(_nodes.Collection[4].Point, _nodes.Collection[3].Point, _nodes.Collection[4].Point + Vector3.UnitZ);
                         }
 
                         break;
@@ -2706,7 +2706,7 @@ namespace ModelManagement
                     StoreyBottom = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, true);
                     StoreyTop = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, false);
                 }
-                else if(Camera.ViewDirection.Is3Dview())
+                else if(ViewDirectionManager.Is3Dview(Camera.ViewDirection))
                 {
                     StoreyBottom = ModelGridOperations.GetGridCoordinateEqualOrLowerThan(Collections, DirectionEnum.Z, n0.Z);
                     StoreyTop = ModelGridOperations.GetGridCoordinateUpperThan(Collections, DirectionEnum.Z, n0.Z);
@@ -2951,9 +2951,9 @@ namespace ModelManagement
                 // The line restraint is meshed at once. If it found no element to restrain, it is
                 // deleted and only its end node is kept for a new try.
                 SortedList<int, Element> meshedElements = GeometryLineRestraintOperations.Mesh(default(CancellationToken), Collections, rel);
-                TaskUpdateModelGeometry taskUpdate = new TaskUpdateModelGeometry();
+                ModelMesher.TaskUpdateModelGeometry taskUpdate = new ModelMesher.TaskUpdateModelGeometry();
                 taskUpdate.tempGeometryElement = rel;
-                taskUpdate.StartUpdate(Collections, meshedElements, true, false, false, false, false, false, true, false, false, false, false, false, false, false, false, false, false, false, false);
+                taskUpdate.StartUpdate(Collections, meshedElements, true, false, false, false, false, false, true, false, false, false, false, false, false, false, false, false, false);
 
                 rel.IsGeometryModified = false;
                 if (rel.RestraintKeys.Count() == 0)

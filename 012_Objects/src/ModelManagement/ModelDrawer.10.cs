@@ -3,37 +3,11 @@ using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
 using ModelManagement.ComputationalElementsOperations;
-using ModelManagement.ComputationalElementsOperations.FiniteElementsOperations;
-using ModelManagement.ComputationalElementsOperations.FiniteElementsOperations.EdgeOperations;
-using ModelManagement.ComputationalElementsOperations.FiniteElementsOperations.SteelOperations;
-using ModelManagement.ComputationalElementsOperations.GeometricalElementsOperations.FrameOperations;
-using ModelManagement.ComputationalElementsOperations.GeometricalElementsOperations.PanelOperations;
-using ModelManagement.ComputationalElementsOperations.GeometricalElementsOperations.RestraintOperations;
-using ModelManagement.ComputationalElementsOperations.GeometricalElementsOperations.NodeOperations;
-using ModelManagement.ComputationalElementsOperations.GeometricalElementsOperations.PointOperations;
-using ModelManagement.ComputationalElementsOperations.LoadsOperations;
 using ModelManagement.GeometryElementsOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.BridgeOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.DomeOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.DrumOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.OpeningOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.SurfaceRestraintOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.VaultOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.VaultOperations.BarrelVaultOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.VaultOperations.CloisterVaultOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.VaultOperations.CrossVaultOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.VaultOperations.DomicalVaultOperations;
-using ModelManagement.GeometryElementsOperations.GeometryArchiOperations.VaultOperations.SpecchioVaultOperations;
-using ModelManagement.GeometryElementsOperations.VertexOperations;
-using ModelManagement.Results;
 using Microsoft.Xna.Framework.Graphics;
 using UtilityLibrary;
-using UtilityLibrary.Drawing;
 using Plot2014;
-using PrestressManager;
 using Tipi = UtilityLibrary.Tipi;
-using ObjectOperations = Objects.Object.Operations;
 using Objects.Object;
 using EventLoggerAndDebug;
 namespace ModelManagement {
@@ -76,62 +50,62 @@ namespace ModelManagement {
         /// never alters another's, even where the arguments are identical. Nodes start with the
         /// first flag false, unlike most kinds, which start with it true.
         /// </summary>
-        static Tipi.ElementViewSettings _nodeSettings = new Tipi.ElementViewSettings(false, false, false, 0.1f, false, false, false, Color.OrangeRed, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _geometryFrameSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Brown, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _geometryPanelSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
+        static Tipi.ElementViewSettings _nodeSettings = new Tipi.ElementViewSettings(false, false, false, 0.1f, false, false, false, Color.OrangeRed, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _geometryFrameSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Brown, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _geometryPanelSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
         /// <summary>
         /// The vault, drum, dome, opening, restraint, bridge, load and architectural settings pass
         /// 0f as the fourth argument, where the node, frame and finite-element kinds pass 0.1f.
         /// </summary>
-        static Tipi.ElementViewSettings _barrelVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _crossVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _domicalVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _cloisterVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _specchioVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _drumSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _domeSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
+        static Tipi.ElementViewSettings _barrelVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _crossVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _domicalVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _cloisterVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _specchioVaultSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _drumSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _domeSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
         /// <summary>
         /// Openings are the only kind created with 0.5f after the colour; the other kinds use 1f or
         /// 0.6f.
         /// </summary>
-        static Tipi.ElementViewSettings _openingSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.White, 0.5f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _surfaceRestraintSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _bridgeSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
+        static Tipi.ElementViewSettings _openingSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.White, 0.5f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _surfaceRestraintSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _bridgeSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Silver, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
         /// <summary>
         /// The load and vehicle settings share 0.6f after the colour, where most other kinds use
         /// 1f.
         /// </summary>
-        static Tipi.ElementViewSettings _VaultLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.LightSeaGreen, 0.6f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _PointLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Red, 0.6f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _LineLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Red, 0.6f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _AreaLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.LightGray, 0.6f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _VehicleSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.DarkGray, 0.6f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _geometryLineRestraintSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _archiSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.LightGray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _linkSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _jointSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _frameSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
+        static Tipi.ElementViewSettings _VaultLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.LightSeaGreen, 0.6f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _PointLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Red, 0.6f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _LineLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Red, 0.6f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _AreaLoadSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.LightGray, 0.6f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _VehicleSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.DarkGray, 0.6f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _geometryLineRestraintSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _archiSettings = new Tipi.ElementViewSettings(true, true, false, 0f, false, false, false, Color.LightGray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _linkSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _jointSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _frameSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
         /// <summary>
         /// Panels, interfaces and restraints start with the second flag false, unlike the other
         /// kinds listed here.
         /// </summary>
-        static Tipi.ElementViewSettings _panelSettings = new Tipi.ElementViewSettings(true, false, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _quadSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _fiberSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.ForestGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _nodeBCSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _solidSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _vertexSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _trussSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _slabSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Orange, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _geometrySlabSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _plateSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _interfaceSettings = new Tipi.ElementViewSettings(true, false, false, 0.1f, false, false, false, Color.Aqua, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _restraintSettings = new Tipi.ElementViewSettings(true, false, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
+        static Tipi.ElementViewSettings _panelSettings = new Tipi.ElementViewSettings(true, false, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _quadSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _fiberSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.ForestGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _nodeBCSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _solidSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _vertexSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _trussSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _slabSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.Orange, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _geometrySlabSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _plateSettings = new Tipi.ElementViewSettings(true, true, false, 0.1f, false, false, false, Color.LimeGreen, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _interfaceSettings = new Tipi.ElementViewSettings(true, false, false, 0.1f, false, false, false, Color.Aqua, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _restraintSettings = new Tipi.ElementViewSettings(true, false, false, 0.1f, false, false, false, Color.Gray, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
         /// <summary>
         /// Reference lines and steel bar mesh lines start with the first flag false, like nodes.
         /// </summary>
-        static Tipi.ElementViewSettings _lineReferenceSettings = new Tipi.ElementViewSettings(false, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
-        static Tipi.ElementViewSettings _steelBarMeshLineSettings = new Tipi.ElementViewSettings(false, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.ByCustomColor, 1f, false,false);
+        static Tipi.ElementViewSettings _lineReferenceSettings = new Tipi.ElementViewSettings(false, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
+        static Tipi.ElementViewSettings _steelBarMeshLineSettings = new Tipi.ElementViewSettings(false, true, false, 0.1f, false, false, false, Color.Black, 1f, Tipi.ViewColorElementEnum.byObject, 1f, false,false);
 
         /// <summary>
         /// These selection and highlight colours are shared by every element kind, unlike the

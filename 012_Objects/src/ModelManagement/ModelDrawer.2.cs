@@ -8,12 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using ResourcesManager;
 using XNALibrary.Geometry;
-using SirioMaterial;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using MatrixLib;
-using EventMessageLogger;
-using XNALibrary.Tipi;
 using Objects;
 using ModelLibrary;
 
@@ -477,7 +473,7 @@ namespace ModelManagement
             Color snapColor = Color.Blue;
             Vector3 snapPoint = Vector3.Zero;
             // With no snap found, snapPoint stays at zero and no case below draws it.
-            if (ModelSnapOperations.SnapFound.SnapType != SnapTypeEnum.NoSnap)
+            if (ModelSnapOperations.SnapFound.SnapType != SnapTypeEnum.None)
             {
                 snapPoint = ModelSnapOperations.SnapFound.Point;
                 // Projecting and unprojecting at depth 0.5 moves the snap point onto the overlay
@@ -489,7 +485,7 @@ namespace ModelManagement
 
             switch (ModelSnapOperations.SnapFound.SnapType)
             {
-                case SnapTypeEnum.Endpoint:
+                case SnapTypeEnum.EndPoint:
                     {
                         // Marker half-size is 5 bold thicknesses, drawn with a line of 1 bold
                         // thickness.
@@ -497,19 +493,19 @@ namespace ModelManagement
                         break;
                     }
 
-                case SnapTypeEnum.Midpoint:
+                case SnapTypeEnum.MidlePoint:
                     {
                         DrawTriangle(snapPoint, singlePolyLineThickness * 5f, singlePolyLineThickness, snapColor, false);
                         break;
                     }
 
-                case SnapTypeEnum.Perpendicular:
+                case SnapTypeEnum.PerpendicularPoint:
                     {
                         DrawPerpendicular(snapPoint, singlePolyLineThickness * 5f, singlePolyLineThickness, snapColor, false);
                         break;
                     }
 
-                case SnapTypeEnum.Intersection:
+                case SnapTypeEnum.IntersectionPoint:
                     {
                         DrawCroce(snapPoint, singlePolyLineThickness * 5f, singlePolyLineThickness, snapColor, false);
                         // Intersection snaps show dashed guides along both crossing lines, Pt1-Pt2
@@ -532,7 +528,7 @@ namespace ModelManagement
                         DrawLineaTratteggiataSnap(snapPoint, ModelSnapOperations.SnapFound.Pt1, ModelSnapOperations.SnapFound.Pt2, singlePolyLineThickness);
                         break;
                     }
-                case SnapTypeEnum.Nearest:
+                case SnapTypeEnum.NearPoint:
                     {
                         DrawDoubleTriangle(snapPoint, singlePolyLineThickness * 5f, singlePolyLineThickness, snapColor, false);
                         break;

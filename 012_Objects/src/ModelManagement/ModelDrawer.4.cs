@@ -7,19 +7,13 @@ using XNALibrary.UIDeviceControl;
 using UtilityLibrary.Tipi;
 using Objects.ComputationalElements;
 using Objects.Loads;
-using Objects.Materials;
 using MGLibrary = RalteTra.Graphics;
 using XNALibrary.Geometry;
 using Objects;
 using CommonObjectManagement;
-using CommonObjectManagement.SectionOperations;
 using UtilityLibrary.Matematics;
-using SirioCommon.Tipi;
 using ModelManagement.GeometryElementsOperations;
 using UtilityLibrary;
-using Objects.Loads.OutPutResults;
-using StatusSolution;
-using ModelManipulation;
 using ModelManagement.Load;
 using ModelLibrary;
 
@@ -59,7 +53,7 @@ namespace ModelManagement
             if (ModelDesigner.Nodes.Count >0 )
             {
 
-                Node nodeTemp = new Node("temp", ModelManagement.ModelDesigner.Camera.MousePositionInDrawingPlane());
+                Node nodeTemp = new Node("temp", _camera.MousePositionInDrawingPlane());
                 nodeTemp.Draw(4f, _colorNodeSelected);
                 index++;
                 vertexPath[index] = nodeTemp.Point;
@@ -140,7 +134,7 @@ namespace ModelManagement
                     pointStart.X = pointStart.X - aApo / 2;
 
                     pointStart = Operations.ElipseLocalToGlobal(ModelDesigner.Nodes.Get(1).GetAs<Node>().Point, ModelDesigner.Nodes.Get(3).GetAs<Node>().Point, pointStart);
-                    Polyline.Draw(ModelDesigner.Nodes.Get(1).GetAs<Node>().Point, pointStart, _colorNodeSelected, false);
+                    Polyline.Draw(ModelDesigner.Nodes.Get(1).GetAs<Node>().Point, pointStart, _colorNodeSelected, DrawAlways: false);
                     var PathPoint = new List<Vector3>();
                     for (int i = 0; i <= segments; i++)
                     {
@@ -184,7 +178,7 @@ namespace ModelManagement
                     pointStart.X = pointStart.X - aApo / 2;
 
                     pointStart = Operations.ElipseLocalToGlobal(ModelDesigner.Nodes.Get(1).GetAs<Node>().Point, ModelDesigner.Nodes.Get(3).GetAs<Node>().Point, pointStart);
-                    Polyline.Draw(ModelDesigner.Nodes.Get(1).GetAs<Node>().Point, pointStart, _colorNodeSelected, false);
+                    Polyline.Draw(ModelDesigner.Nodes.Get(1).GetAs<Node>().Point, pointStart, _colorNodeSelected, DrawAlways: false);
                     var PathPoint = new List<Vector3>();
                     for (int i = 0; i <= segments; i++)
                     {
@@ -251,7 +245,7 @@ namespace ModelManagement
                     pointStart.X = pointStart.X - aApo / 2;
 
                     pointStart = Operations.ElipseLocalToGlobal(ModelDesigner.Nodes.Get(3).GetAs<Node>().Point, ModelDesigner.Nodes.Get(4).GetAs<Node>().Point, pointStart);
-                    Polyline.Draw(ModelDesigner.Nodes.Get(3).GetAs<Node>().Point, pointStart, _colorNodeSelected, false);
+                    Polyline.Draw(ModelDesigner.Nodes.Get(3).GetAs<Node>().Point, pointStart, _colorNodeSelected, DrawAlways: false);
                     var PathPoint = new List<Vector3>();
                     for (int i = 0; i <= segments; i++)
                     {
@@ -429,8 +423,8 @@ namespace ModelManagement
             // Keeps visible slabs on visible, unfrozen layers. When DrawOutExtruded is off, only
             // slabs drawn from extrusions are kept.
             IEnumerable<GeometrySlab> geometrySlabs = Collections.GeometrySlabs.Collection.Values.Cast<GeometrySlab>().Where(g =>
-                 (g.IsVisible == true) &&
-                 ((ModelManagement.ModelDesigner.Layers.Get(g.LayerKey).IsVisible) && (!ModelManagement.ModelDesigner.Layers.Get(g.LayerKey).FrozenLayer)) &&
+                 (g.IsVisible() == true) &&
+                 ((Collections.Layers.Get(g.LayerKey).IsVisible) && (!Collections.Layers.Get(g.LayerKey).FrozenLayer)) &&
                  ((_geometrySlabSettings.DrawOutExtruded == true) || ((_geometrySlabSettings.DrawOutExtruded == false) && (g.DrawingFromExtruded == true)))
              );
 
@@ -463,7 +457,7 @@ namespace ModelManagement
                     // In the load modes, a single load with a known template takes that template's
                     // colour. Several loads, or one load with an unknown template, take the
                     // generic colour for that load kind. No loads shows the unloaded colour.
-                    case ViewColorElementEnum.ByPointLoads:
+                    case ViewColorElementEnum.byPointLoad:
                         {
                             var list = LoadElementOperations.GetPointLoadElements(Collections, geometrySlab);
                             if ((list != null && list.Count() == 1) && Collections.Templates.ContainsKey(list[0].IdLoadTemplate))
@@ -474,7 +468,7 @@ namespace ModelManagement
                                 colorToDraw = _colorUnloadedElement;
                             break;
                         }
-                    case ViewColorElementEnum.ByLinearLoads:
+                    case ViewColorElementEnum.byLineLoad:
                         {
                             var list = LoadElementOperations.GetLineLoadElements(Collections, geometrySlab);
                             if ((list != null && list.Count() == 1) && Collections.Templates.ContainsKey(list[0].IdLoadTemplate))
@@ -498,7 +492,7 @@ namespace ModelManagement
                         }
                     // The section key is looked up in the same template dictionary as the load
                     // templates.
-                    case ViewColorElementEnum.ByPropSection:
+                    case ViewColorElementEnum.bySection:
                         {
 
                             if (Collections.Templates.ContainsKey(geometrySlab.SectionKey))
@@ -508,7 +502,7 @@ namespace ModelManagement
                             break;
                         }
 
-                    case ViewColorElementEnum.ByColor:
+                    case ViewColorElementEnum.byObject:
                         {
                             colorToDraw = _geometrySlabSettings.Color;
                             break;
@@ -545,9 +539,9 @@ namespace ModelManagement
             // layer is not physical. With it off, only frames on physical layers are kept, and
             // only while extrusion is off.
             IEnumerable<GeometryFrame> geometryFrames = Collections.GeometryFrames.Collection.Values.Cast<GeometryFrame>().Where(f =>
-                (f.IsVisible == true) &&
-                (((MGLibrary.Settings.DrawAllElements == true) && ((MGLibrary.Settings.DrawExtrusion == true) || (ModelManagement.ModelDesigner.Layers.Get(f.LayerKey).IsPhisicalLayer == false))) ||
-                ((MGLibrary.Settings.DrawAllElements == false) && ((MGLibrary.Settings.DrawExtrusion == false) && (ModelManagement.ModelDesigner.Layers.Get(f.LayerKey).IsPhisicalLayer == true)))));
+                (f.IsVisible() == true) &&
+                (((MGLibrary.Settings.DrawAllElements == true) && ((MGLibrary.Settings.DrawExtrusion == true) || (Collections.Layers.Get(f.LayerKey).IsPhisicalLayer == false))) ||
+                ((MGLibrary.Settings.DrawAllElements == false) && ((MGLibrary.Settings.DrawExtrusion == false) && (Collections.Layers.Get(f.LayerKey).IsPhisicalLayer == true)))));
 
 
             foreach (GeometryFrame _f in geometryFrames)
@@ -580,7 +574,7 @@ namespace ModelManagement
                             colorToDraw = _colorUnloadedElement;
                             break;
                         }
-                    case ViewColorElementEnum.ByLinearLoads:
+                    case ViewColorElementEnum.byLineLoad:
                         {
                             if (Collections.Templates.ContainsKey(_f.LoadTemplateLineKey))
                                 colorToDraw = Collections.Templates[_f.LoadTemplateLineKey].ColorXNA;
@@ -588,7 +582,7 @@ namespace ModelManagement
                                 colorToDraw = _colorUnloadedElement;
                             break;
                         }
-                    case ViewColorElementEnum.ByColor:
+                    case ViewColorElementEnum.byObject:
                         {
                             colorToDraw = _geometryFrameSettings.Color;
                             break;
@@ -596,7 +590,7 @@ namespace ModelManagement
                         }
                     // Texture mode draws the frame here and sets isDrawn to avoid a second draw.
                     // The selected fill override below is therefore not applied in this mode.
-                    case ViewColorElementEnum.ByTexture:
+                    case ViewColorElementEnum.byTexture:
                         {
                             if (_drawTexture)
                             {
@@ -678,7 +672,7 @@ namespace ModelManagement
 
                 switch (_archiSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ByColor:
+                    case ViewColorElementEnum.byObject:
                         {
                             colorToDraw = _archiSettings.Color;
                             break;
@@ -689,18 +683,18 @@ namespace ModelManagement
                             break;
                         }
                     case ViewColorElementEnum.ByUniformLoad:
-                    case ViewColorElementEnum.ByLinearLoads:
+                    case ViewColorElementEnum.byLineLoad:
                         { colorToDraw = _colorUnloadedElement; break; }
                     // The material key must exist in Templates, because the indexer throws on a
                     // missing key.
-                    case ViewColorElementEnum.ByMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         {
                             colorToDraw = Collections.Templates[arch.MaterialKey].ColorXNA;
                             break;
                         }
                     // When textures are drawn, this loop skips the arch entirely, so arches are
                     // not drawn here in that mode.
-                    case ViewColorElementEnum.ByTexture:
+                    case ViewColorElementEnum.byTexture:
                         {
                             if (_drawTexture)
                                 continue;

@@ -6,18 +6,13 @@ using ModelLibrary;
 using ModelManagement;
 using System.Collections.Generic;
 using System.Linq;
-using XNALibrary.GeometryObjects;
 using UtilityLibrary.Tipi;
 using Microsoft.Xna.Framework.Input;
-using UtilityLibrary.ExtentionMethods;
-using XNALibrary.Operations;
 using UtilityLibrary;
 using System;
 using ModelManagement.GeometryElementsOperations;
 using ModelManagement.Load;
-using UtilityLibrary.Tipi.Load;
 using XNALibrary;
-using ModelManagement.Geometry3DOperations;
 
 namespace ModelManagement
 {
@@ -63,7 +58,7 @@ namespace ModelManagement
                 // the first panel, that is the settings colour set before the loop.
                 switch (_geometryPanelSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                         _colorBody = _geometryPanelSettings.Color;
                         break;
                     case ViewColorElementEnum.ViewColorElementColorLayer:
@@ -73,7 +68,7 @@ namespace ModelManagement
                     // and its template exists, the template colour is used. With one load whose
                     // template is missing, or with two or more loads, the generic colour for that
                     // load type is used. A null or empty list gives the unloaded colour.
-                    case ViewColorElementEnum.ViewColorElementByLoadTypePoint:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> pointLoadElements = LoadElementOperations.GetPointLoadElements(Collections, g);
                         if (pointLoadElements != null && pointLoadElements.Count() == 1 && Collections.Templates.ContainsKey(pointLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[pointLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -82,7 +77,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeLine:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> lineLoadElements = LoadElementOperations.GetLineLoadElements(Collections, g);
                         if (lineLoadElements != null && lineLoadElements.Count() == 1 && Collections.Templates.ContainsKey(lineLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[lineLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -91,7 +86,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> areaLoadElements = LoadElementOperations.GetAreaLoadElements(Collections, g);
                         if (areaLoadElements != null && areaLoadElements.Count() == 1 && Collections.Templates.ContainsKey(areaLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[areaLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -99,12 +94,12 @@ namespace ModelManagement
                             _colorBody = _AreaLoadSettings.Color;
                         else _colorBody = _colorUnloadedElement;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         // This indexes Templates directly, so the panel's material key must be
                         // present there.
                         _colorBody = Collections.Templates[g.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
+                    case ViewColorElementEnum.byTexture:
                         // When textures are on, the panel is drawn textured with a gray tint and
                         // the loop continues. That bypasses both the selection tint and the
                         // regular draw call below.
@@ -159,13 +154,13 @@ namespace ModelManagement
 
                 switch (_geometryPanelSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                         _colorBody = _geometryPanelSettings.Color;
                         break;
                     case ViewColorElementEnum.ViewColorElementColorLayer:
                         _colorBody = Collections.Layers.Get(g.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypePoint:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> pointLoadElements = LoadElementOperations.GetPointLoadElements(Collections, g);
                         if (pointLoadElements != null && pointLoadElements.Count() == 1 && Collections.Templates.ContainsKey(pointLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[pointLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -174,7 +169,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeLine:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> lineLoadElements = LoadElementOperations.GetLineLoadElements(Collections, g);
                         if (lineLoadElements != null && lineLoadElements.Count() == 1 && Collections.Templates.ContainsKey(lineLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[lineLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -183,7 +178,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> areaLoadElements = LoadElementOperations.GetAreaLoadElements(Collections, g);
                         if (areaLoadElements != null && areaLoadElements.Count() == 1 && Collections.Templates.ContainsKey(areaLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[areaLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -193,8 +188,8 @@ namespace ModelManagement
                         break;
                     // Plan view never uses textures, so the texture mode falls through to the
                     // material template colour.
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byTexture:
+                    case ViewColorElementEnum.byMaterial:
                         _colorBody = Collections.Templates[g.MaterialKey].ColorXNA;
                         break;
                 }
@@ -240,18 +235,18 @@ namespace ModelManagement
                 // the first one.
                 switch (_drumSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                     case ViewColorElementEnum.ViewColorElementGeometryPanel:
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byAreaLoad:
                         _colorBody = _drumSettings.Color;
                         break;
                     case ViewColorElementEnum.ViewColorElementColorLayer:
                         _colorBody = Collections.Layers.Get(d.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         _colorBody = Collections.Templates[d.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
+                    case ViewColorElementEnum.byTexture:
                         // A textured drum is drawn here and the loop moves on. It skips the
                         // selection tint below, so a selected textured drum shows selection only
                         // through its perimeter colour and bold edge.
@@ -319,19 +314,19 @@ namespace ModelManagement
                 // since domes are not coloured by load.
                 switch (_domeSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                     case ViewColorElementEnum.ViewColorElementGeometryPanel:
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeLine:
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byLineLoad:
+                    case ViewColorElementEnum.byAreaLoad:
                         _colorBody = _domeSettings.Color;
                         break;
                     case ViewColorElementEnum.ViewColorElementColorLayer:
                         _colorBody = Collections.Layers.Get(d.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         _colorBody = Collections.Templates[d.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
+                    case ViewColorElementEnum.byTexture:
                         // A textured dome is drawn without a body tint and skipped past the
                         // selection step. Only the perimeter colour and edge thickness reflect
                         // selection.
@@ -384,7 +379,7 @@ namespace ModelManagement
                 _bodyAlphaFactor = _thicknessEdge;
 
                 GeometryElementsOperations.OpeningOperations.DrawInView3D(ref _dev, ref _camera, ref Collections, op, _colorBody,
-                    _colorPerimeter, _bodyAlphaFactor, _thicknessEdge, _openingSettings.Alpha);
+                    _colorPerimeter, _thicknessEdge, _openingSettings.Alpha);
             }
         }
 
@@ -415,7 +410,7 @@ namespace ModelManagement
                 _bodyAlphaFactor = _thicknessEdge;
 
                 GeometryElementsOperations.OpeningOperations.DrawInViewXY(ref _dev, ref _camera, ref Collections, op, _colorBody,
-                    _colorPerimeter, _bodyAlphaFactor, _thicknessEdge, _openingSettings.Alpha);
+                    _colorPerimeter, _thicknessEdge, _openingSettings.Alpha);
             }
         }
 
@@ -443,14 +438,14 @@ namespace ModelManagement
 
                 switch (_barrelVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                         _colorBody = _barrelVaultSettings.Color;
                         break;
                     case ViewColorElementEnum.ViewColorElementColorLayer:
                         _colorBody = Collections.Layers.Get(gv.LayerKey).Color;
                         break;
 
-                    case ViewColorElementEnum.ViewColorElementByLoadTypePoint:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> pointLoadElements = LoadElementOperations.GetPointLoadElements(Collections, gv);
                         if (pointLoadElements != null && pointLoadElements.Count() == 1 && Collections.Templates.ContainsKey(pointLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[pointLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -459,7 +454,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeLine:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> lineLoadElements = LoadElementOperations.GetLineLoadElements(Collections, gv);
                         if (lineLoadElements != null && lineLoadElements.Count() == 1 && Collections.Templates.ContainsKey(lineLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[lineLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -468,7 +463,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> areaLoadElements = LoadElementOperations.GetAreaLoadElements(Collections, gv);
                         if (areaLoadElements != null && areaLoadElements.Count() == 1 && Collections.Templates.ContainsKey(areaLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[areaLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -477,8 +472,8 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
                         break;
 
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byTexture:
+                    case ViewColorElementEnum.byMaterial:
                         _colorBody = Collections.Templates[gv.MaterialKey].ColorXNA;
                         break;
                 }
@@ -526,7 +521,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.ViewColorElementColorLayer:
                         _colorBody = Collections.Layers.Get(gv.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypePoint:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> pointLoadElements = LoadElementOperations.GetPointLoadElements(Collections, gv);
                         if (pointLoadElements != null && pointLoadElements.Count() == 1 && Collections.Templates.ContainsKey(pointLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[pointLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -535,7 +530,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeLine:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> lineLoadElements = LoadElementOperations.GetLineLoadElements(Collections, gv);
                         if (lineLoadElements != null && lineLoadElements.Count() == 1 && Collections.Templates.ContainsKey(lineLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[lineLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -544,7 +539,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> areaLoadElements = LoadElementOperations.GetAreaLoadElements(Collections, gv);
                         if (areaLoadElements != null && areaLoadElements.Count() == 1 && Collections.Templates.ContainsKey(areaLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[areaLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -552,13 +547,13 @@ namespace ModelManagement
                             _colorBody = _AreaLoadSettings.Color;
                         else _colorBody = _colorUnloadedElement;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         _colorBody = Collections.Templates[gv.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                         _colorBody = _barrelVaultSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
+                    case ViewColorElementEnum.byTexture:
                         // A textured vault is drawn with only a perimeter colour. No edge
                         // thickness is passed and the selection block is skipped.
                         if (_drawTexture)
@@ -612,14 +607,14 @@ namespace ModelManagement
 
                 switch (_barrelVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementGeometryPanelOnly:
+                    case ViewColorElementEnum.byObject:
                         _colorBody = _barrelVaultSettings.Color;
                         break;
                     case ViewColorElementEnum.ViewColorElementColorLayer:
                         _colorBody = Collections.Layers.Get(gv.LayerKey).Color;
                         break;
 
-                    case ViewColorElementEnum.ViewColorElementByLoadTypePoint:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> pointLoadElements = LoadElementOperations.GetPointLoadElements(Collections, gv);
                         if (pointLoadElements != null && pointLoadElements.Count() == 1 && Collections.Templates.ContainsKey(pointLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[pointLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -628,7 +623,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeLine:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> lineLoadElements = LoadElementOperations.GetLineLoadElements(Collections, gv);
                         if (lineLoadElements != null && lineLoadElements.Count() == 1 && Collections.Templates.ContainsKey(lineLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[lineLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -637,7 +632,7 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
 
                         break;
-                    case ViewColorElementEnum.ViewColorElementByLoadTypeArea:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> areaLoadElements = LoadElementOperations.GetAreaLoadElements(Collections, gv);
                         if (areaLoadElements != null && areaLoadElements.Count() == 1 && Collections.Templates.ContainsKey(areaLoadElements[0].IdLoadTemplate))
                             _colorBody = Collections.Templates[areaLoadElements[0].IdLoadTemplate].ColorXNA;
@@ -646,8 +641,8 @@ namespace ModelManagement
                         else _colorBody = _colorUnloadedElement;
                         break;
 
-                    case ViewColorElementEnum.ViewColorElementByStructureMaterialTexture:
-                    case ViewColorElementEnum.ViewColorElementByCoatingMaterial:
+                    case ViewColorElementEnum.byTexture:
+                    case ViewColorElementEnum.byMaterial:
                         _colorBody = Collections.Templates[gv.MaterialKey].ColorXNA;
                         break;
                 }

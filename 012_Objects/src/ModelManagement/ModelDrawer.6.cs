@@ -70,7 +70,7 @@ namespace ModelManagement
                     // template exists gives that template's colour. Several elements, or one whose
                     // template is missing, give the generic colour for that load kind. A null or
                     // empty list gives the unloaded colour.
-                    case ViewColorElementEnum.POINT_LOADS:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> _pointLoadElements = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, cv);
                         if (_pointLoadElements != null && _pointLoadElements.Count() == 1 && Collections.Templates.ContainsKey(_pointLoadElements[0].IdLoadTemplate))
                         {
@@ -85,7 +85,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.LINE_LOADS:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> _lineLoadElements = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, cv);
                         if (_lineLoadElements != null && _lineLoadElements.Count() == 1 && Collections.Templates.ContainsKey(_lineLoadElements[0].IdLoadTemplate))
                         {
@@ -100,7 +100,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.AREA_LOADS:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> _areaLoadElements = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, cv);
                         if (_areaLoadElements != null && _areaLoadElements.Count() == 1 && Collections.Templates.ContainsKey(_areaLoadElements[0].IdLoadTemplate))
                         {
@@ -115,7 +115,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.MATERIALS:
+                    case ViewColorElementEnum.byMaterial:
                         // The vault's material key must be present in Templates for this lookup.
                         color = Collections.Templates[cv.MaterialKey].ColorXNA;
                         break;
@@ -126,7 +126,7 @@ namespace ModelManagement
                     // scale factor, and the continue skips the selection colouring and the
                     // outlined draw below. A selected vault therefore shows no highlight in this
                     // mode. When textures are off, it falls back to the type colour.
-                    case ViewColorElementEnum.TEXTURE:
+                    case ViewColorElementEnum.byTexture:
                         if (_drawTexture)
                         {
                             // The material template's IdTexture must be a key of the texture
@@ -202,7 +202,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.LAYERS:
                         color = Collections.Layers.Get(g.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.POINT_LOADS:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> _pointLoadElements = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, g);
 
                         //Se esiste un elemento di carico puntuale che coinvolge nel datto elemento di carico, assegna il colore del pattern di quel carico, altrimenti
@@ -220,7 +220,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.LINE_LOADS:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> _lineLoadElements = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, g);
 
                         //Se esiste un elemento di carico lineare che coinvolge nel datto elemento di carico, assegna il colore del pattern di quel carico, altrimenti
@@ -239,7 +239,7 @@ namespace ModelManagement
                         }
                         break;
                         
-                    case ViewColorElementEnum.AREA_LOADS:
+                    case ViewColorElementEnum.byAreaLoad:
 
                         List<AreaLoadElement> _areaLoadElements = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, g);
 
@@ -259,7 +259,7 @@ namespace ModelManagement
                         }
                         break;
 
-                    case ViewColorElementEnum.MATERIALS:
+                    case ViewColorElementEnum.byMaterial:
                         color = Collections.Templates[g.MaterialKey].ColorXNA;
                         break;
                     case ViewColorElementEnum.ELEM_TYPE:
@@ -267,7 +267,7 @@ namespace ModelManagement
                         break;
                     // The textured path bypasses the selection tint and the outline, just as it
                     // does for cross vaults.
-                    case ViewColorElementEnum.TEXTURE:
+                    case ViewColorElementEnum.byTexture:
                         if (_drawTexture)
                         {
                             textureF = Collections.Textures.Collection[Collections.Templates[g.MaterialKey].IdTexture];
@@ -338,7 +338,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.LAYERS:
                         color = Collections.Layers.Get(cv.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.POINT_LOADS:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> _pointLoadElements = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, cv);
 
                         //Se esiste un elemento di carico puntuale che coinvolge nel datto elemento di carico, assegna il colore del pattern di quel carico, altrimenti
@@ -356,7 +356,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.LINE_LOADS:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> _lineLoadElements = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, cv);
 
                         //Se esiste un elemento di carico lineare che coinvolge nel datto elemento di carico, assegna il colore del pattern di quel carico, altrimenti
@@ -375,7 +375,7 @@ namespace ModelManagement
                         }
                         break;
                         
-                    case ViewColorElementEnum.AREA_LOADS:
+                    case ViewColorElementEnum.byAreaLoad:
 
                         List<AreaLoadElement> _areaLoadElements = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, cv);
 
@@ -395,7 +395,7 @@ namespace ModelManagement
                         }
                         break;
 
-                    case ViewColorElementEnum.MATERIALS:
+                    case ViewColorElementEnum.byMaterial:
                         color = Collections.Templates[cv.MaterialKey].ColorXNA;
                         break;
                     case ViewColorElementEnum.ELEM_TYPE:
@@ -403,7 +403,7 @@ namespace ModelManagement
                         break;
                     // The textured path skips the outlined draw, so a selected cloister vault
                     // shows no outline here.
-                    case ViewColorElementEnum.TEXTURE:
+                    case ViewColorElementEnum.byTexture:
                         if (_drawTexture)
                         {
                             textureF = Collections.Textures.Collection[Collections.Templates[cv.MaterialKey].IdTexture];
@@ -464,7 +464,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.LAYERS:
                         color = Collections.Layers.Get(cv.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.POINT_LOADS:
+                    case ViewColorElementEnum.byPointLoad:
                         List<PointLoadElement> _pointLoadElements = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, cv);
 
                         //Se esiste un elemento di carico puntuale che coinvolge nel datto elemento di carico, assegna il colore del pattern di quel carico, altrimenti
@@ -482,7 +482,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.LINE_LOADS:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> _lineLoadElements = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, cv);
 
                         //Se esiste un elemento di carico lineare che coinvolge nel datto elemento di carico, assegna il colore del pattern di quel carico, altrimenti
@@ -501,7 +501,7 @@ namespace ModelManagement
                         }
                         break;
                         
-                    case ViewColorElementEnum.AREA_LOADS:
+                    case ViewColorElementEnum.byAreaLoad:
 
                         List<AreaLoadElement> _areaLoadElements = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, cv);
 
@@ -521,14 +521,14 @@ namespace ModelManagement
                         }
                         break;
 
-                    case ViewColorElementEnum.MATERIALS:
+                    case ViewColorElementEnum.byMaterial:
                         color = Collections.Templates[cv.MaterialKey].ColorXNA;
                         break;
                     case ViewColorElementEnum.ELEM_TYPE:
                         color = _specchioVaultSettings.Color;
                         break;
                     // Textured drawing continues past the outlined draw, so it shows no selection.
-                    case ViewColorElementEnum.TEXTURE:
+                    case ViewColorElementEnum.byTexture:
                         if (_drawTexture)
                         {
                             textureF = Collections.Textures.Collection[Collections.Templates[cv.MaterialKey].IdTexture];
@@ -737,7 +737,7 @@ namespace ModelManagement
         /// </summary>
         private static void DrawInterfaces(Collections Collections)
         {
-            var Interfaces = from Obj in Collections.Interfaces.Collection.Values.Cast<Interface>().Secure()
+            var Interfaces = from Obj in ReflectUti.Secure(Collections.Interfaces.Collection.Values.Cast<Interface>())
                              where Obj.IsVisible()
                              select Obj;
 
@@ -767,8 +767,8 @@ namespace ModelManagement
                             break;
                         case ViewColorElementEnum.ELEM_TYPE:
                         case ViewColorElementEnum.FRONTS:
-                        case ViewColorElementEnum.MATERIALS:
-                        case ViewColorElementEnum.TEXTURE:
+                        case ViewColorElementEnum.byMaterial:
+                        case ViewColorElementEnum.byTexture:
                             I.Draw(_dev, _camera, _interfaceSettings.Color, _interfaceSettings.Alpha);
                             break;
                         default:
@@ -783,7 +783,7 @@ namespace ModelManagement
         /// </summary>
         private static void DrawInterfacesDisplacements(Collections Collections)
         {
-            var Interfaces = from Obj in Collections.Interfaces.Collection.Values.Cast<Interface>().Secure()
+            var Interfaces = from Obj in ReflectUti.Secure(Collections.Interfaces.Collection.Values.Cast<Interface>())
                              where Obj.IsVisible()
                              select Obj;
 
@@ -818,7 +818,7 @@ namespace ModelManagement
         /// </summary>
         private static void DrawInterfacesMF(Collections Collections)
         {
-            var InterfacesMF = from Obj in Collections.InterfacesMF.Collection.Values.Cast<InterfaceMF>().Secure()
+            var InterfacesMF = from Obj in ReflectUti.Secure(Collections.InterfacesMF.Collection.Values.Cast<InterfaceMF>())
                                where InterfaceMFOperations.IsVisible(Collections, _camera, Obj)
                                select Obj;
 
@@ -844,8 +844,8 @@ namespace ModelManagement
                             break;
                         case ViewColorElementEnum.ELEM_TYPE:
                         case ViewColorElementEnum.FRONTS:
-                        case ViewColorElementEnum.MATERIALS:
-                        case ViewColorElementEnum.TEXTURE:
+                        case ViewColorElementEnum.byMaterial:
+                        case ViewColorElementEnum.byTexture:
                             InterfaceMFOperations.Draw(ref _dev, ref _camera, interf, _interfaceSettings.Color, _interfaceSettings.Alpha);
                             break;
                         default:

@@ -12,10 +12,7 @@ using ModelManagement.GeometryElementsOperations;
 using ModelManagement.Load;
 using Objects;
 using Objects.ComputationalElements;
-using Objects.Geometry;
 using Objects.Loads;
-using DaltaraLibrary;
-using XNALibrary.Model;
 using XNALibrary.UIDeviceControl;
 using Extensions = UtilityLibrary.Extensions;
 using Model = ModelLibrary.Model; 
@@ -119,7 +116,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                         // template is known takes the template colour. More than one load, or a
                         // single load with an unknown template, takes the generic colour for that
                         // load kind. No loads takes the unloaded colour.
-                        case ViewColorElementEnum.PointLoad:
+                        case ViewColorElementEnum.byPointLoad:
                         var pointLoadsSlabs = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, s);
                         if (pointLoadsSlabs != null && pointLoadsSlabs.Count() == 1 && Collections.Templates.ContainsKey(pointLoadsSlabs[0].IdLoadTemplate))
                         {
@@ -135,7 +132,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                         }
                         break;
 
-                        case ViewColorElementEnum.LineLoad:
+                        case ViewColorElementEnum.byLineLoad:
                         var lineLoads1 = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, s);
                         if (lineLoads1 != null && lineLoads1.Count() == 1 && Collections.Templates.ContainsKey(lineLoads1[0].IdLoadTemplate))
                         {
@@ -151,7 +148,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                         }
                         break;
 
-                        case ViewColorElementEnum.AreaLoad:
+                        case ViewColorElementEnum.byAreaLoad:
                         var areaLoadsSlabs = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, s);
                         if (areaLoadsSlabs != null && areaLoadsSlabs.Count() == 1 && Collections.Templates.ContainsKey(areaLoadsSlabs[0].IdLoadTemplate))
                         {
@@ -204,7 +201,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                 case ViewColorElementEnum.ElementType:
                                     break;
 
-                                case ViewColorElementEnum.PointLoad:
+                                case ViewColorElementEnum.byPointLoad:
                                     var loadElementsP = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, s);
                                     if (loadElementsP != null && loadElementsP.Count() == 1 && Collections.Templates.ContainsKey(loadElementsP[0].IdLoadTemplate))
                                     {
@@ -220,7 +217,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                     }
                                     break;
 
-                                case ViewColorElementEnum.LineLoad:
+                                case ViewColorElementEnum.byLineLoad:
                                     var loadElementsL = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, s);
                                     if (loadElementsL != null && loadElementsL.Count() == 1 && Collections.Templates.ContainsKey(loadElementsL[0].IdLoadTemplate))
                                     {
@@ -235,7 +232,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                         thisColor = _colorUnloadedElement;
                                     }
                                     break;
-                                case ViewColorElementEnum.AreaLoad:
+                                case ViewColorElementEnum.byAreaLoad:
                                     var loadElementsA = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, s);
                                     if (loadElementsA != null && loadElementsA.Count() == 1 && Collections.Templates.ContainsKey(loadElementsA[0].IdLoadTemplate))
                                     {
@@ -297,7 +294,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                 // In ElementType mode, a quad tied to a master element is shown in
                                 // red. It is shown in blue when it is its own master, meaning the
                                 // key and type match its own.
-                                if (q.MasterElementType != ElementTypeEnum.Undefined)
+                                if (q.MasterElementType != ElementTypeEnum.None)
                                 {
                                     quadColor = Color.Red;
                                     if(q.MasterElementKey ==q.Key && q.MasterElementType==q.TypeElem)
@@ -311,7 +308,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                 quadColor = Collections.Layers.Get(q.LayerKey).Color;
                             break;
 
-                            case ViewColorElementEnum.PointLoad:
+                            case ViewColorElementEnum.byPointLoad:
                                 var pLoadElements = ModelManagement.Load.LoadElementOperations.GetPointLoadElements(Collections, q);
                                 if (pLoadElements != null && pLoadElements.Count() == 1 && Collections.Templates.ContainsKey(pLoadElements[0].IdLoadTemplate))
                                 {
@@ -327,7 +324,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                             }
                             break;
 
-                             case ViewColorElementEnum.LineLoad:
+                             case ViewColorElementEnum.byLineLoad:
                                 var lLoadElements = ModelManagement.Load.LoadElementOperations.GetLineLoadElements(Collections, q);
                                 if (lLoadElements != null && lLoadElements.Count() == 1 && Collections.Templates.ContainsKey(lLoadElements[0].IdLoadTemplate))
                                 {
@@ -342,7 +339,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                     quadColor = _colorUnloadedElement;
                                 }
                                 break;
-                            case ViewColorElementEnum.AreaLoad:
+                            case ViewColorElementEnum.byAreaLoad:
                                 var aLoadElements = ModelManagement.Load.LoadElementOperations.GetAreaLoadElements(Collections, q);
                                 if (aLoadElements != null && aLoadElements.Count() == 1 && Collections.Templates.ContainsKey(aLoadElements[0].IdLoadTemplate))
                                 {
@@ -358,14 +355,14 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                             }
                             break;
 
-                            case ViewColorElementEnum.Material:
+                            case ViewColorElementEnum.byMaterial:
                                 if (Collections.Templates.ContainsKey(q.MaterialKey))
                                 {
                                     quadColor = Collections.Templates[q.MaterialKey].ColorXNA;
                                 }
                                 break;
 
-                            case ViewColorElementEnum.Texture:
+                            case ViewColorElementEnum.byTexture:
                                 // Looks up the texture through the quad's material template and
                                 // its IdTexture. A quad with a texture is drawn textured and skips
                                 // the selection colour. Without a texture it falls back to the

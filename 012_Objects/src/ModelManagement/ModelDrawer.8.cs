@@ -2,18 +2,14 @@
 
 using Microsoft.Xna.Framework;
 using ModelLibrary;
-using ModelManagement.AllElements.Properties;
-using ModelManagement.ComponentElementsOperations;
 using ModelManagement.GeometryElementsOperations;
 using Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary;
-using UtilityLibrary.BaseModel;
 using UtilityLibrary.Tipi;
 using XNALibrary;
-using UtilityLibrary.Tipi.Response.Pseudo3D;
 using XNALibrary.UIDeviceControl;
 
 #endregion using
@@ -89,7 +85,7 @@ namespace ModelManagement
 
                 switch (_quadSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ByColor:
+                    case ViewColorElementEnum.byObject:
 
                         #region ByColor
 
@@ -101,7 +97,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.ByMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         #region ByMaterial
 
 
@@ -142,7 +138,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.ByAssignedLoad_Line:
+                    case ViewColorElementEnum.byLineLoad:
 
                         #region By assigned loads
                         List<Objects.Loads.LineLoadElement> element2 = Load.LoadElementOperations.GetLineLoadElements(Collections, q);
@@ -163,7 +159,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.ByAssignedLoad_Area:
+                    case ViewColorElementEnum.byAreaLoad:
 
                         #region By assigned loads
                         List<Objects.Loads.AreaLoadElement> element3 = Load.LoadElementOperations.GetAreaLoadElements(Collections, q);
@@ -268,7 +264,7 @@ namespace ModelManagement
 
                     switch (_fiberSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.ByColor:
+                        case ViewColorElementEnum.byObject:
 
                             #region ByColor
 
@@ -312,7 +308,7 @@ namespace ModelManagement
 
                             #endregion
                             break;
-                        case ViewColorElementEnum.ByAssignedLoad_Line:
+                        case ViewColorElementEnum.byLineLoad:
 
                             #region By assigned loads
                             List<Objects.Loads.LineLoadElement> element2 = Load.LoadElementOperations.GetLineLoadElements(Collections, p);
@@ -333,7 +329,7 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByAssignedLoad_Area:
+                        case ViewColorElementEnum.byAreaLoad:
 
                             #region By assigned loads
                             List<Objects.Loads.AreaLoadElement> element3 = Load.LoadElementOperations.GetAreaLoadElements(Collections, p);
@@ -354,7 +350,7 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByMaterial:
+                        case ViewColorElementEnum.byMaterial:
 
                             #region By material 
 
@@ -363,7 +359,7 @@ namespace ModelManagement
                             #endregion
 
                             break;
-                        case ViewColorElementEnum.ByTexture:
+                        case ViewColorElementEnum.byTexture:
 
                             #region By Texture
 
@@ -376,7 +372,7 @@ namespace ModelManagement
                             // thickness.
                             if (tx2d.Texture2DXNA == null)
                             {
-                                goto case ViewColorElementEnum.ByColor;
+                                goto case ViewColorElementEnum.byObject;
                             }
 
                             Objects.GeometryFiber geoCol = p;
@@ -482,7 +478,7 @@ namespace ModelManagement
                     }
                     switch (_fiberSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.ByColor:
+                        case ViewColorElementEnum.byObject:
 
                             #region ByColor
 
@@ -522,7 +518,7 @@ namespace ModelManagement
 
                             #endregion
                             break;
-                        case ViewColorElementEnum.ByAssignedLoad_Line:
+                        case ViewColorElementEnum.byLineLoad:
 
                             #region By assigned loads
                             List<Objects.Loads.LineLoadElement> element2 = Load.LoadElementOperations.GetLineLoadElements(Collections, p);
@@ -543,7 +539,7 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByAssignedLoad_Area:
+                        case ViewColorElementEnum.byAreaLoad:
 
                             #region By assigned loads
                             List<Objects.Loads.AreaLoadElement> element3 = Load.LoadElementOperations.GetAreaLoadElements(Collections, p);
@@ -564,11 +560,11 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByMaterial:
+                        case ViewColorElementEnum.byMaterial:
                             col = Collections.Templates[p.MaterialKey].ColorXNA;
 
                             break;
-                        case ViewColorElementEnum.ByTexture:
+                        case ViewColorElementEnum.byTexture:
 
                             #region By Texture
 
@@ -577,7 +573,7 @@ namespace ModelManagement
                             Objects.TextureF tx2d = Collections.Textures.Collection[Collections.Templates[p.MaterialKey].IdTexture];
                             if (tx2d.Texture2DXNA == null)
                             {
-                                goto case ViewColorElementEnum.ByColor;
+                                goto case ViewColorElementEnum.byObject;
                             }
 
                             p.Draw(tx2d.Texture2DXNA, colSelection, tx2d.ScaleFactor);
@@ -639,7 +635,7 @@ namespace ModelManagement
 
                 switch (_fiberSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ByColor:
+                    case ViewColorElementEnum.byObject:
 
                         #region ByColor
 
@@ -659,7 +655,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.ByMaterial:
+                    case ViewColorElementEnum.byMaterial:
                         aux = Collections.Templates[Fiber.MaterialKey].ColorXNA;
 
 
@@ -687,7 +683,7 @@ namespace ModelManagement
                         #endregion
                         break;
 
-                    case ViewColorElementEnum.ByAssignedLoad_Line:
+                    case ViewColorElementEnum.byLineLoad:
 
                         #region By assigned loads
                         List<Objects.Loads.LineLoadElement> element2 = Load.LoadElementOperations.GetLineLoadElements(Collections, Fiber);
@@ -708,7 +704,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.ByAssignedLoad_Area:
+                    case ViewColorElementEnum.byAreaLoad:
 
                         #region By assigned loads
                         List<Objects.Loads.AreaLoadElement> element3 = Load.LoadElementOperations.GetAreaLoadElements(Collections, Fiber);
@@ -783,11 +779,11 @@ namespace ModelManagement
                     // to the default vertex colour.
                     switch (_vertexSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.ByColor:
+                        case ViewColorElementEnum.byObject:
                             col = _vertexSettings.Color;
                             break;
 
-                        case ViewColorElementEnum.ByMaterial:
+                        case ViewColorElementEnum.byMaterial:
                             // A missing MaterialKey in Templates throws here.
                             col = Collections.Templates[v.MaterialKey].ColorXNA;
                             break;
@@ -814,7 +810,7 @@ namespace ModelManagement
 
                             #endregion
                             break;
-                        case ViewColorElementEnum.ByAssignedLoad_Line:
+                        case ViewColorElementEnum.byLineLoad:
 
                             #region By assigned loads
                             List<Objects.Loads.LineLoadElement> element2 = Load.LoadElementOperations.GetLineLoadElements(Collections, v);
@@ -835,7 +831,7 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByAssignedLoad_Area:
+                        case ViewColorElementEnum.byAreaLoad:
 
                             #region By assigned loads
                             List<Objects.Loads.AreaLoadElement> element3 = Load.LoadElementOperations.GetAreaLoadElements(Collections, v);

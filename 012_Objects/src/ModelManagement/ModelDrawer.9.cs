@@ -59,7 +59,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.Layers:
                         color = Collections.Layers.Get(v.LayerKey).Color;
                         break;
-                    case ViewColorElementEnum.PointLoad:
+                    case ViewColorElementEnum.byPointLoad:
                         // The point, line and area load branches share one rule. When there is
                         // exactly one load element and its template exists, the template colour is
                         // used. When there is more than one, or one whose template is missing, the
@@ -74,7 +74,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.LineLoad:
+                    case ViewColorElementEnum.byLineLoad:
                         List<LineLoadElement> ll = LoadElementOperations.GetLineLoadElements(Collections, v);
                         if (ll != null && ll.Count() == 1 && Collections.Templates.ContainsKey(ll[0].IdLoadTemplate)) {
                             color = Collections.Templates[ll[0].IdLoadTemplate].ColorXNA;
@@ -84,7 +84,7 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.AreaLoad:
+                    case ViewColorElementEnum.byAreaLoad:
                         List<AreaLoadElement> al = LoadElementOperations.GetAreaLoadElements(Collections, v);
                         if (al != null && al.Count() == 1 && Collections.Templates.ContainsKey(al[0].IdLoadTemplate)) {
                             color = Collections.Templates[al[0].IdLoadTemplate].ColorXNA;
@@ -94,12 +94,12 @@ namespace ModelManagement
                             color = _colorUnloadedElement;
                         }
                         break;
-                    case ViewColorElementEnum.Material:
+                    case ViewColorElementEnum.byMaterial:
                         // The indexer is used with no ContainsKey check, so the vertex's
                         // MaterialKey must be present in Templates.
                         color = Collections.Templates[v.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.Texture:
+                    case ViewColorElementEnum.byTexture:
                         // Texture mode draws through a separate overload and then skips to the
                         // next vertex. Because of that, the selection colour below is never
                         // applied to textured vertices, and alpha and extrusion are not passed.
@@ -224,16 +224,16 @@ namespace ModelManagement
                     switch (_solidSettings.ViewColorElement)
                     {
                         case ViewColorElementEnum.View3D:
-                        case ViewColorElementEnum.Texture:
-                        case ViewColorElementEnum.AreaLoad:
-                        case ViewColorElementEnum.LineLoad:
-                        case ViewColorElementEnum.PointLoad:
+                        case ViewColorElementEnum.byTexture:
+                        case ViewColorElementEnum.byAreaLoad:
+                        case ViewColorElementEnum.byLineLoad:
+                        case ViewColorElementEnum.byPointLoad:
                             color = _solidSettings.Color;
                             break;
                         case ViewColorElementEnum.Layers:
                             color = Collections.Layers.Get(s.LayerKey).Color;
                             break;
-                        case ViewColorElementEnum.Material:
+                        case ViewColorElementEnum.byMaterial:
                             color = Collections.Templates[s.MaterialKey].ColorXNA;
                             break;
                         default:
@@ -279,16 +279,16 @@ namespace ModelManagement
                     switch (_solidSettings.ViewColorElement)
                     {
                         case ViewColorElementEnum.View3D:
-                        case ViewColorElementEnum.Texture:
-                        case ViewColorElementEnum.AreaLoad:
-                        case ViewColorElementEnum.LineLoad:
-                        case ViewColorElementEnum.PointLoad:
+                        case ViewColorElementEnum.byTexture:
+                        case ViewColorElementEnum.byAreaLoad:
+                        case ViewColorElementEnum.byLineLoad:
+                        case ViewColorElementEnum.byPointLoad:
                             color = _solidSettings.Color;
                             break;
                         case ViewColorElementEnum.Layers:
                             color = Collections.Layers.Get(s.LayerKey).Color;
                             break;
-                        case ViewColorElementEnum.Material:
+                        case ViewColorElementEnum.byMaterial:
                             color = Collections.Templates[s.MaterialKey].ColorXNA;
                             break;
                         default:
@@ -328,11 +328,11 @@ namespace ModelManagement
                     switch (_steelBarMeshLineSettings.ViewColorElement)
                     {
                         case ViewColorElementEnum.View3D:
-                        case ViewColorElementEnum.Material:
-                        case ViewColorElementEnum.Texture:
-                        case ViewColorElementEnum.AreaLoad:
-                        case ViewColorElementEnum.LineLoad:
-                        case ViewColorElementEnum.PointLoad:
+                        case ViewColorElementEnum.byMaterial:
+                        case ViewColorElementEnum.byTexture:
+                        case ViewColorElementEnum.byAreaLoad:
+                        case ViewColorElementEnum.byLineLoad:
+                        case ViewColorElementEnum.byPointLoad:
                             color = _steelBarMeshLineSettings.Color;
                             break;
                         case ViewColorElementEnum.Layers:
@@ -398,11 +398,11 @@ namespace ModelManagement
                     switch (_linkSettings.ViewColorElement)
                     {
                         case ViewColorElementEnum.View3D:
-                        case ViewColorElementEnum.Material:
-                        case ViewColorElementEnum.Texture:
-                        case ViewColorElementEnum.AreaLoad:
-                        case ViewColorElementEnum.LineLoad:
-                        case ViewColorElementEnum.PointLoad:
+                        case ViewColorElementEnum.byMaterial:
+                        case ViewColorElementEnum.byTexture:
+                        case ViewColorElementEnum.byAreaLoad:
+                        case ViewColorElementEnum.byLineLoad:
+                        case ViewColorElementEnum.byPointLoad:
                             color = _linkSettings.Color;
                             break;
                         case ViewColorElementEnum.Layers:
@@ -464,16 +464,16 @@ namespace ModelManagement
                     switch (_trussSettings.ViewColorElement)
                     {
                         case ViewColorElementEnum.View3D:
-                        case ViewColorElementEnum.Texture:
-                        case ViewColorElementEnum.AreaLoad:
-                        case ViewColorElementEnum.LineLoad:
-                        case ViewColorElementEnum.PointLoad:
+                        case ViewColorElementEnum.byTexture:
+                        case ViewColorElementEnum.byAreaLoad:
+                        case ViewColorElementEnum.byLineLoad:
+                        case ViewColorElementEnum.byPointLoad:
                             color = _trussSettings.Color;
                             break;
                         case ViewColorElementEnum.Layers:
                             color = Collections.Layers.Get(t.LayerKey).Color;
                             break;
-                        case ViewColorElementEnum.Material:
+                        case ViewColorElementEnum.byMaterial:
                             // Material mode needs the truss MaterialKey to be present in
                             // Templates.
                             color = Collections.Templates[t.MaterialKey].ColorXNA;

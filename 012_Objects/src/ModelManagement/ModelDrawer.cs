@@ -374,7 +374,7 @@ namespace ModelManagement
                 _interfaceSettings.Alpha = 1f;
                 _interfaceSettings.IsVisible = true;
             }
-            else if (_responseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undeformed)
+            else if (_responseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
                 _interfaceSettings.IsVisible = false;
             else
                 _interfaceSettings.IsVisible = true;
@@ -383,7 +383,7 @@ namespace ModelManagement
         {
             // Result properties appear in the property grid of every element type only when a
             // response is shown.
-            bool browsable = _responseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undeformed;
+            bool browsable = _responseType != UtilityLibrary.Tipi.ResponseTypeEnum.None;
             Objects.Quad.SetResponseBrowsableAttribute(browsable);
             Objects.Fiber.SetResponseBrowsableAttribute(browsable);
             Objects.Vertex.SetResponseBrowsableAttribute(browsable);
@@ -575,7 +575,7 @@ namespace ModelManagement
                     drawOsnap = false;
                 }
 
-                if (ViewType == UtilityLibrary.Tipi.ViewTypeEnum.GeometricModel)
+                if (ViewType == UtilityLibrary.Tipi.ViewTypeEnum.Geometric)
                 {
                     //disegno il modello geometrico
                     DrawGeometricModel(ref Collections, ModeOfUse);
@@ -583,7 +583,7 @@ namespace ModelManagement
                 else
                 {
                     //disegno modello computazionale deformato
-                    if (_responseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undeformed)
+                    if (_responseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
                     {
                         //disegno le deformate
                         DrawResponseDisplacements(ref Collections);
@@ -609,7 +609,7 @@ namespace ModelManagement
 
                 // Stretch previews are drawn only in the undeformed state, because in a response
                 // view the geometry on screen is displaced.
-                if (_responseType == UtilityLibrary.Tipi.ResponseTypeEnum.Undeformed)
+                if (_responseType == UtilityLibrary.Tipi.ResponseTypeEnum.None)
                 {
                     //disegno gli elementi in fase di allungamento
                     DrawElementSelectedInStretching(Collections, ModeOfUse);
@@ -702,7 +702,7 @@ namespace ModelManagement
                         DrawOpeningView3D(Collections);
 
                     break;
-                case UtilityLibrary.Tipi.ViewDirectionEnum.MotionXY:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.XY:
                     if (_quadSettings.IsVisible)
                         DrawQuads(Collections);
                     
@@ -762,7 +762,7 @@ namespace ModelManagement
 
                     break;
                 case UtilityLibrary.Tipi.ViewDirectionEnum.MotionZY:
-                case UtilityLibrary.Tipi.ViewDirectionEnum.MotionXZ:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.XZ:
                     if (_quadSettings.IsVisible)
                         DrawQuads(Collections);
 
@@ -873,7 +873,7 @@ namespace ModelManagement
 
             // Interfaces are drawn only for the undeformed state, even when their visibility flag
             // is on.
-            if (_responseType == UtilityLibrary.Tipi.ResponseTypeEnum.Undeformed && _interfaceSettings.IsVisible)
+            if (_responseType == UtilityLibrary.Tipi.ResponseTypeEnum.None && _interfaceSettings.IsVisible)
             {
                 //disegno le interfacce
                 DrawInterfaces(Collections);

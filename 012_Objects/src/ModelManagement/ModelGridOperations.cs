@@ -65,7 +65,7 @@ namespace ModelManagement
                 Object.GridCoordinate currObj = new Object.GridCoordinate
                 {
                     Coordinate = 0,
-                    Direction = DirectionEnum.XPositive,
+                    Direction = DirectionEnum.X,
                     IsSeismic = false,
                     Visible = true
                 };
@@ -73,7 +73,7 @@ namespace ModelManagement
                 currObj = new Object.GridCoordinate
                 {
                     Coordinate = 400,
-                    Direction = DirectionEnum.XPositive,
+                    Direction = DirectionEnum.X,
                     IsSeismic = false,
                     Visible = true
                 };
@@ -81,7 +81,7 @@ namespace ModelManagement
                 currObj = new Object.GridCoordinate
                 {
                     Coordinate = 0,
-                    Direction = DirectionEnum.YPositive,
+                    Direction = DirectionEnum.Y,
                     IsSeismic = false,
                     Visible = true
                 };
@@ -89,7 +89,7 @@ namespace ModelManagement
                 currObj = new Object.GridCoordinate
                 {
                     Coordinate = 400,
-                    Direction = DirectionEnum.YPositive,
+                    Direction = DirectionEnum.Y,
                     IsSeismic = false,
                     Visible = true
                 };
@@ -98,7 +98,7 @@ namespace ModelManagement
                 currObj = new Object.GridCoordinate
                 {
                     Coordinate = 0,
-                    Direction = DirectionEnum.ZPositive,
+                    Direction = DirectionEnum.Z,
                     IsSeismic = true,
                     Visible = true
                 };
@@ -106,7 +106,7 @@ namespace ModelManagement
                 currObj = new Object.GridCoordinate
                 {
                     Coordinate = 300,
-                    Direction = DirectionEnum.ZPositive,
+                    Direction = DirectionEnum.Z,
                     IsSeismic = true,
                     Visible = true
                 };
@@ -115,17 +115,17 @@ namespace ModelManagement
             #endregion
             // Bottom planes must be set before the top planes, because GetGridCoordinateUpper
             // reads the bottom field through GetCurrentGridCoordinate.
-            _gridCoordinateBottomPlaneZ = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.ZPositive);
+            _gridCoordinateBottomPlaneZ = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.Z);
             // With IsInit the bottom-plane index rule is skipped, so the top is the first Z level
             // above the bottom even when only two levels exist. Example with the default box:
             // bottom 0, top 300.
-            _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.ZPositive, true, true);
-            _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.YPositive);
+            _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Z, true, true);
+            _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.Y);
             // IsBottomPlane is true here, so the top is searched above the bottom plane just set
             // for this axis rather than above a previous top.
-            _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.YPositive, true);
-            _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.XPositive);
-            _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.XPositive, true);
+            _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, true);
+            _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.X);
+            _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, true);
         }
 
         /// <summary>
@@ -161,18 +161,18 @@ namespace ModelManagement
                     // Bottom is moved before top, and each search reads the current fields, so the
                     // top is searched below the old top. On the lowest level the field keeps its
                     // value.
-                    _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.YPositive, true);
-                    _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.YPositive, false);
+                    _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.Y, true);
+                    _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.Y, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneY, _gridCoordinateTopPlaneY);
                     break;
                 case ViewDirectionEnum.WallY:
-                    _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.XPositive, true);
-                    _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.XPositive, false);
+                    _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.X, true);
+                    _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.X, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneX, _gridCoordinateTopPlaneX);
                     break;
                 default:
-                    _gridCoordinateBottomPlaneZ = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.ZPositive, true);
-                    _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.ZPositive, false);
+                    _gridCoordinateBottomPlaneZ = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.Z, true);
+                    _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.Z, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneZ, _gridCoordinateTopPlaneZ);
                     break;
             }
@@ -183,31 +183,31 @@ namespace ModelManagement
             switch (ViewDirection)
             {
                 case ViewDirectionEnum.WallX:
-                    _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.YPositive, false);
-                    _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.YPositive, false);
+                    _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, false);
+                    _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneY, _gridCoordinateTopPlaneY);
                     break;
                 case ViewDirectionEnum.WallY:
-                    _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.XPositive, false);
-                    _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.XPositive, false);
+                    _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, false);
+                    _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneX, _gridCoordinateTopPlaneX);
                     break;
                 default:
-                    var myBottom = GetGridCoordinateLowest(Collections, DirectionEnum.ZPositive);
+                    var myBottom = GetGridCoordinateLowest(Collections, DirectionEnum.Z);
                     // Reference comparison: true when the top plane is the very same object as the
                     // lowest Z level, i.e. the view sits on the ground level. Then only the top
                     // moves up and the bottom stays at the lowest level.
                     if ((object)_gridCoordinateTopPlaneZ == (object)myBottom)
                     {
-                        _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.ZPositive, false);
+                        _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Z, false);
                     }
                     else
                     {
                         // Bottom is moved before top, and each call reads the current static
                         // fields, so the top is searched above the old top, not above the new
                         // bottom.
-                        _gridCoordinateBottomPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.ZPositive, true);
-                        _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.ZPositive, false);
+                        _gridCoordinateBottomPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Z, true);
+                        _gridCoordinateTopPlaneZ = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Z, false);
                     }
                     SetDrawingPlane(_gridCoordinateBottomPlaneZ, _gridCoordinateTopPlaneZ);
                     break;
@@ -226,7 +226,7 @@ namespace ModelManagement
             // unchanged.
             switch (BottomGridObj.Direction)
             {
-                case DirectionEnum.XPositive:
+                case DirectionEnum.X:
                     // Only the coordinate on the level's own axis is set; the other two components
                     // are zero.
                     Vector3 myBottomPointX = new Vector3(BottomGridObj.Coordinate, 0, 0);
@@ -234,13 +234,13 @@ namespace ModelManagement
                     Vector3 myDrawingNormalX = Vector3.UnitX;
                     DrawingPlane.Set(myBottomPointX, myTopPointX, myDrawingNormalX);
                     break;
-                case DirectionEnum.YPositive:
+                case DirectionEnum.Y:
                     Vector3 myBottomPointY = new Vector3(0, BottomGridObj.Coordinate, 0);
                     Vector3 myTopPointY = new Vector3(0, TopGridObj.Coordinate, 0);
                     Vector3 myDrawingNormalY = Vector3.UnitY;
                     DrawingPlane.Set(myBottomPointY, myTopPointY, myDrawingNormalY);
                     break;
-                case DirectionEnum.ZPositive:
+                case DirectionEnum.Z:
                     Vector3 myBottomPointZ = new Vector3(0, 0, BottomGridObj.Coordinate);
                     Vector3 myTopPointZ = new Vector3(0, 0, TopGridObj.Coordinate);
                     Vector3 myDrawingNormalZ = Vector3.UnitZ;
@@ -364,20 +364,20 @@ namespace ModelManagement
         /// </summary>
         public static Object.GridCoordinate GetCurrentGridCoordinate(ViewDirectionEnum ViewDirection, bool IsBottomPlane)
         {
-            var myDirection = DirectionEnum.ZPositive;
+            var myDirection = DirectionEnum.Z;
             switch (ViewDirection)
             {
                 case ViewDirectionEnum.Plant:
-                    myDirection = DirectionEnum.ZPositive;
+                    myDirection = DirectionEnum.Z;
                     break;
                 case ViewDirectionEnum.WallX:
-                    myDirection = DirectionEnum.YPositive;
+                    myDirection = DirectionEnum.Y;
                     break;
                 case ViewDirectionEnum.WallY:
-                    myDirection = DirectionEnum.XPositive;
+                    myDirection = DirectionEnum.X;
                     break;
                 default:
-                    myDirection = DirectionEnum.ZPositive;
+                    myDirection = DirectionEnum.Z;
                     break;
             }
             return GetCurrentGridCoordinate(myDirection, IsBottomPlane);
@@ -394,13 +394,13 @@ namespace ModelManagement
             {
                 switch (Direction)
                 {
-                    case DirectionEnum.XPositive:
+                    case DirectionEnum.X:
                         myResult = _gridCoordinateBottomPlaneX;
                         break;
-                    case DirectionEnum.YPositive:
+                    case DirectionEnum.Y:
                         myResult = _gridCoordinateBottomPlaneY;
                         break;
-                    case DirectionEnum.ZPositive:
+                    case DirectionEnum.Z:
                         myResult = _gridCoordinateBottomPlaneZ;
                         break;
                 }
@@ -409,13 +409,13 @@ namespace ModelManagement
             {
                 switch (Direction)
                 {
-                    case DirectionEnum.XPositive:
+                    case DirectionEnum.X:
                         myResult = _gridCoordinateTopPlaneX;
                         break;
-                    case DirectionEnum.YPositive:
+                    case DirectionEnum.Y:
                         myResult = _gridCoordinateTopPlaneY;
                         break;
-                    case DirectionEnum.ZPositive:
+                    case DirectionEnum.Z:
                         myResult = _gridCoordinateTopPlaneZ;
                         break;
                 }

@@ -7,21 +7,17 @@ using System.Diagnostics;
 
 using Microsoft.Xna.Framework;
 
-using Geometry = UtilityLibrary.Matematics.Geometry;
 using KeyElementTypePair = UtilityLibrary.KeyElementTypePair;
 using ElementType = UtilityLibrary.Tipi.ElementTypeEnum;
 
 using Objects;
 using Objects.Object;
 using Objects.ComputationalElements;
-using Objects.CommandElements;
-using Objects.Calculations;
 
 using ModelLibrary;
 
 using ModelMeshers = ModelManagement.Mesher;
 
-using StackTraceElements = ModelManagement.ComputationalElementsOperations.StackTraceOperations;
 
 
 namespace ModelManagement
@@ -750,7 +746,7 @@ namespace ModelManagement
 
         private static SortedList<int, Element> MeshSurfaceRestraint(CancellationToken ct, Collections _collections, SurfaceRestraint mySurfaceRestraint)
         {
-            GeometryElementsOperations.SurfaceRestraintOperations.DeleteComputationalElements(_collections, mySurfaceRestraint);
+            GeometryElementsOperations.SurfaceRestraintOperations.DeleteComputationalElements(_collections, mySurfaceRestraint, false);
             ModelSelector.TryDeleteNode(_collections, false);
             return GeometryElementsOperations.SurfaceRestraintOperations.MeshSurfaceRestraint(ct, _collections, mySurfaceRestraint);
         }
@@ -1007,18 +1003,18 @@ namespace ModelManagement
                                     Slab slab = element as Slab;
 
                                     List<Vector3> lv = new List<Vector3>(); // verifica prima di inserire
-                                    for (int s = 0; s < slab.NumberOfSides; s++)
+                                    for (int s = 0; s < slab.NodeKeys.Length; s++)
                                     {
                                         node = order_Node[slab.NodeKeys[s]].GetAs<Node>();
                                         lv.Add(node.Point);
                                     }
 
                                     // Verifica che tutti i punti siano distinti
-                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, ref dummy) <= 0)
+                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, out dummy) <= 0)
                                     {
 
                                         _collections.Slabs.Insert(slab);
-                                        for (int s = 0; s < slab.NumberOfSides; s++)
+                                        for (int s = 0; s < slab.NodeKeys.Length; s++)
                                         {
                                             node = order_Node[slab.NodeKeys[s]].GetAs<Node>();
                                             slab.NodeKeys[s] = node.Key;
@@ -1062,17 +1058,17 @@ namespace ModelManagement
                                     List<Node> nl = new List<Node>();
 
                                     List<Vector3> lv = new List<Vector3>(); // verifica prima di inserire
-                                    for (int s = 0; s < quad.NumberOfSides; s++)
+                                    for (int s = 0; s < quad.NodeKeys.Length; s++)
                                     {
                                         node = order_Node[quad.NodeKeys[s]].GetAs<Node>();
                                         lv.Add(node.Point);
                                     }
 
                                     // Verifica che tutti i punti siano distinti
-                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, ref equalVertex) <= 0)
+                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, out equalVertex) <= 0)
                                     {
                                         _collections.Quads.Insert(quad);
-                                        for (int s = 0; s < quad.NumberOfSides; s++)
+                                        for (int s = 0; s < quad.NodeKeys.Length; s++)
                                         {
                                             node = order_Node[quad.NodeKeys[s]].GetAs<Node>();
                                             quad.NodeKeys[s] = node.Key;
@@ -1108,7 +1104,7 @@ namespace ModelManagement
 
                                     _collections.Vertices.Insert(vertex);
 
-                                    for (int s = 0; s < vertex.NumberOfSides; s++)
+                                    for (int s = 0; s < vertex.NodeKeys.Length; s++)
                                     {
                                         node = order_Node[vertex.NodeKeys[s]].GetAs<Node>();
                                         vertex.NodeKeys[s] = node.Key;
@@ -1873,7 +1869,7 @@ namespace ModelManagement
                                     }
 
                                     // Verifica che tutti i punti siano distinti
-                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, ref dummy) <= 0)
+                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, out dummy) <= 0)
                                     {
                                         _collections.Slabs.Insert(slab);
                                         for (int s = 0; s < slab.NodeKeys.Length; s++)
@@ -1920,17 +1916,17 @@ namespace ModelManagement
                                     List<Node> nl = new List<Node>();
 
                                     List<Vector3> lv = new List<Vector3>(); // verifica prima di inserire
-                                    for (int s = 0; s < quad.NumberOfSides; s++)
+                                    for (int s = 0; s < quad.NodeKeys.Length; s++)
                                     {
                                         node = orderedElement[quad.NodeKeys[s]].GetAs<Node>();
                                         lv.Add(node.Point);
                                     }
 
                                     // Verifica che tutti i punti siano distinti
-                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, ref equalVertex) <= 0)
+                                    if (UtilityLibrary.Matematics.Operations.CheckIfPointsAreDistinct(lv, UtilityLibrary.Matematics.Operations.ToleranceNode, out equalVertex) <= 0)
                                     {
                                         _collections.Quads.Insert(quad);
-                                        for (int s = 0; s < quad.NumberOfSides; s++)
+                                        for (int s = 0; s < quad.NodeKeys.Length; s++)
                                         {
                                             node = orderedElement[quad.NodeKeys[s]].GetAs<Node>();
                                             quad.NodeKeys[s] = node.Key;
@@ -1965,7 +1961,7 @@ namespace ModelManagement
 
                                     _collections.Vertices.Insert(vertex);
 
-                                    for (int s = 0; s < vertex.NumberOfSides; s++)
+                                    for (int s = 0; s < vertex.NodeKeys.Length; s++)
                                     {
                                         node = orderedElement[vertex.NodeKeys[s]].GetAs<Node>();
                                         vertex.NodeKeys[s] = node.Key;

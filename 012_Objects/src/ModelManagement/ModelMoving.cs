@@ -1,6 +1,7 @@
 using System.Linq;
 using ModelLibrary;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using XNALibrary.UIDeviceControl;
 
 namespace ModelManagement
@@ -35,7 +36,7 @@ namespace ModelManagement
                     // The picked point is taken from the last node that AddNodeInNodes put into
                     // ModelDesigner.Nodes, with snapping on, so the base point can land exactly on
                     // an existing node.
-                    ModelManagement.ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, useEnsnaping: true, ContempligAlsoEventualFreesFrames: true);
+                    ModelManagement.ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, OsnapOn: true);
                     // An empty Nodes collection means no point was picked, so the base point keeps
                     // its previous value.
                     if (ModelManagement.ModelDesigner.Nodes.Count > 0)
@@ -45,7 +46,7 @@ namespace ModelManagement
                     break;
 
                 case Tipi.ModeOfUseEnum.ModelMoveByMouseEnd:
-                    ModelManagement.ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, useEnsnaping: true, ContempligAlsoEventualFreesFrames: true);
+                    ModelManagement.ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, OsnapOn: true);
                     if (ModelManagement.ModelDesigner.Nodes.Count > 0)
                     {
                         _endPoint = ModelManagement.ModelDesigner.Nodes.Collection.Last().Value.GetAs<Objects.Node>().Point;
@@ -272,7 +273,7 @@ namespace ModelManagement
             }
 
             //Try to remove free nodes, wich gets unselected
-            ModelManagement.ModelSelector.TryDeleteNode(collections, ContempligAlsoEventualFreesFrames: true, RemoveNodesFromCollections: true);
+            ModelManagement.ModelSelector.TryDeleteNode(collections, true, true);
 
             // Deselection comes last because TryDeleteNode works from the current selection.
             ModelManagement.ModelSelector.DeSelect();

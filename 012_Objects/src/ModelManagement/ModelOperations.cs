@@ -1175,7 +1175,7 @@ namespace ModelManagement
                     // A restraint without line vertices can never be selected.
                     if (_verticiOggetto3D == null) { return false; }
                     int verNum = _verticiOggetto3D.Count();
-                    if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undefined)
+                    if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
                     { _verticiOggetto3D = DisplacementsCurrent(collections, ModelDrawer.ScaleFactorResponse, e, _verticiOggetto3D, false); }
                     List<Vector2> _verticiV2d = new List<Vector2>();
                     for (int k = 0; k < verNum; k++)
@@ -1215,7 +1215,7 @@ namespace ModelManagement
                         }
                     }
                     if (_verticiOggetto3D.Count() != verNum) { return false; }
-                    if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undefined)
+                    if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
                     { _verticiOggetto3D = DisplacementsCurrent(collections, ModelDrawer.ScaleFactorResponse, e, _verticiOggetto3D, false); }
                     if (_verticiOggetto3D.Count() != verNum) { return false; }
                     List<Vector2> _verticiV2d = new List<Vector2>();
@@ -1484,7 +1484,7 @@ namespace ModelManagement
             bool ret = false;
             PointOut = Vector3.Zero;
             Ray rayTemp = new Ray(R1, R2 - R1);
-            if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(Phi, rayTemp, ref PointOut))
+            if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(Phi, rayTemp, out PointOut))
             {
                 if (UtilityLibrary.Matematics.Operations.AlignNodes(PointOut, P1, P2, -1) > 0)
                 {
@@ -1619,7 +1619,7 @@ namespace ModelManagement
             bool ret = false;
             PointOut = Vector3.Zero;
             Ray rayTemp = new Ray(P1, P2 - P1);
-            if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(Phi, rayTemp, ref PointOut))
+            if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(Phi, rayTemp, out PointOut))
             {
                 if (UtilityLibrary.Matematics.Operations.AlignNodes(PointOut, R1, R2, -1) > 0)
                 {
@@ -2003,7 +2003,7 @@ namespace ModelManagement
                             // With participation torsion, rigid links of the selected frames are
                             // rebuilt. Selected slabs are flagged when a frame changed or when the
                             // element is not a geometry frame.
-                            if (ModelManagement.Model.TorsionalModel == UtilityLibrary.Tipi.TypeModelTorsionEnum.Participation)
+                            if (ModelLibrary.Model.TorsionalModel == UtilityLibrary.Tipi.TypeModelTorsionEnum.Participation)
                             {
                                 foreach (var item in ModelSelector.CollectionsDirectSelected.GeometryFrames.Collection.Values)
                                 {
@@ -2595,7 +2595,7 @@ namespace ModelManagement
                         }
                         // The displacement is applied after projection, so the drawn volume
                         // follows the deformed shape.
-                        if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undefined)
+                        if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
                         {
                             Patch = VertexOperations.DisplacementsCurrent(vertex, ModelDrawer.ScaleFactorResponse, Patch, false, 3);
                             Patch2 = VertexOperations.DisplacementsCurrent(vertex, ModelDrawer.ScaleFactorResponse, Patch2, false, 3);
@@ -2642,7 +2642,7 @@ namespace ModelManagement
                             }
                             Patch2[i] = Patch[i] + ScaledLoadDir;
                         }
-                        if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undefined)
+                        if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
                         {
                             Patch = q.DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, Patch, false);
                             Patch2 = q.DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, Patch2, false);
@@ -2684,7 +2684,7 @@ namespace ModelManagement
                     Vector3 LoadDir = g.GetLoadDirection((UtilityLibrary.Tipi.ElementLoadDirectionEnum)lti.IdLoadDirection, lti.DirX, lti.DirY, lti.DirZ);
                     float valLoad = lti.LoadValue * ModelDrawer.GetScaleFactorLoadLine();
                     Vector3[] linePoints;
-                    if (ModelDrawer.ResponseType == UtilityLibrary.Tipi.ResponseTypeEnum.Undefined)
+                    if (ModelDrawer.ResponseType == UtilityLibrary.Tipi.ResponseTypeEnum.None)
                     {
                         linePoints = l.Points;
                     }
@@ -2751,7 +2751,7 @@ namespace ModelManagement
             Vector3 ScaledLoadDir = LoadDir * -LoadValue;
             Vector3[] Patch = new Vector3[1];
             Patch[0] = l.Point;
-            if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.Undefined)
+            if (ModelDrawer.ResponseType != UtilityLibrary.Tipi.ResponseTypeEnum.None)
             {
                 if (q is Objects.Node && (q.GetAs<Objects.Node>()).NodecConnected.Count() == 1)
                 {
@@ -2779,7 +2779,7 @@ namespace ModelManagement
 
         internal static TypeModelTorsionEnum CheckTorsionalModel()
         {
-            return ModelManagement.Model.TorsionalModel;
+            return ModelLibrary.Model.TorsionalModel;
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
-using ModelManagement.Objects;
-using ModelManagement.Objects.Others;
+using Objects;
+using Objects.Others;
 using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary.Tipi;

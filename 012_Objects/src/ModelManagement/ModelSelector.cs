@@ -546,7 +546,7 @@ namespace ModelManagement
 
             // Geometric parents such as frames, vaults, panels and restraints can only be caught
             // by rectangle in the geometric view. Computational elements are tested in every view.
-            if (ViewType == ViewTypeEnum.GeometricView)
+            if (ViewType == ViewTypeEnum.Geometric)
             {
                 TryAddArcoByRect(ref camera, IntersectMode, Xmin, Xmax, Ymin, Ymax, Collections);
 
@@ -1201,7 +1201,7 @@ namespace ModelManagement
                     // A prompt appears only when asking is enabled and no earlier answer is "yes
                     // to all" or Nothing. Once the user answers "yes to all", the remaining
                     // elements are deleted without asking.
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     // Any answer other than Yes or Nothing keeps the element, and its Selected
                     // flag is cleared so it no longer shows as picked after the delete.
@@ -1217,7 +1217,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Link:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1282,7 +1282,7 @@ namespace ModelManagement
                     ArchOperations.Delete(Collections, (Objects.Arch)_obj);
                     break;
                 case ElementTypeEnum.Truss:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1294,7 +1294,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Slab:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1306,7 +1306,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Quad:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1318,7 +1318,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Fiber:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1330,7 +1330,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Vertex:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1342,7 +1342,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Solid:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     if (delete == MessageBoxCustomActionEnum.Yes || delete == MessageBoxCustomActionEnum.Nothing)
                     {
@@ -1354,7 +1354,7 @@ namespace ModelManagement
                         _obj.Selected = false;
                     break;
                 case ElementTypeEnum.Restraint:
-                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesAndAll && delete != MessageBoxCustomActionEnum.Nothing)
+                    if (AskIfDelete && delete != MessageBoxCustomActionEnum.YesToAll && delete != MessageBoxCustomActionEnum.Nothing)
                     {
                         delete = AskIfDeleteThisObject(Collections, _obj);
                     }

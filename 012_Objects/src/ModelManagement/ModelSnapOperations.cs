@@ -331,7 +331,7 @@ namespace ModelManagement
             {
                 if (SnapSetting.EndPoint)
                 {
-                    var end = found.Where(x => x.SnapType == SnapTypeEnum.OnEnd).OrderBy(x => x.Distance);
+                    var end = found.Where(x => x.SnapType == SnapTypeEnum.EndPoint).OrderBy(x => x.Distance);
                     if (end.Count() > 0)
                     {
                         SnapFound = end.First();
@@ -343,7 +343,7 @@ namespace ModelManagement
 
                 if (SnapSetting.MidlePoint)
                 {
-                    var mediano = found.Where(x => x.SnapType == SnapTypeEnum.OnMidle).OrderBy(x => x.Distance);
+                    var mediano = found.Where(x => x.SnapType == SnapTypeEnum.MidlePoint).OrderBy(x => x.Distance);
                     if (mediano.Count() > 0)
                     {
                         SnapFound = mediano.First();
@@ -355,7 +355,7 @@ namespace ModelManagement
 
                 if (SnapSetting.PerpendicularPoint)
                 {
-                    var verticale = found.Where(x => x.SnapType == SnapTypeEnum.OnPerpendicular).OrderBy(x => x.Distance);
+                    var verticale = found.Where(x => x.SnapType == SnapTypeEnum.PerpendicularPoint).OrderBy(x => x.Distance);
                     if (verticale.Count() > 0)
                     {
                         SnapFound = verticale.First();
@@ -368,7 +368,7 @@ namespace ModelManagement
                 if (SnapSetting.NearPoint || SnapSetting.OrthoPointX || SnapSetting.OrthoPointY || SnapSetting.OrthoPointZ || SnapSetting.Alignment || SnapSetting.OrthoAlignment || SnapSetting.IntersectionPoint)
                 {
                     //ordino a seconda della distanza di distanza
-                    List<SnapPoint> snaps = found.Where(x => x.SnapType == SnapTypeEnum.OnNear || x.SnapType == SnapTypeEnum.OnOrthoPoint || x.SnapType == SnapTypeEnum.OnAlignment || x.SnapType == SnapTypeEnum.OnOrthoAlignment).OrderBy(x => x.Distance).ToList();
+                    List<SnapPoint> snaps = found.Where(x => x.SnapType == SnapTypeEnum.NearPoint || x.SnapType == SnapTypeEnum.OrthoPoint || x.SnapType == SnapTypeEnum.AlignmentPoint || x.SnapType == SnapTypeEnum.OrthoAlignmentPoint).OrderBy(x => x.Distance).ToList();
                     if (snaps.Count() > 0)
                     {
                         //prendo il punto dell'intersezione più vicino
@@ -387,13 +387,13 @@ namespace ModelManagement
                                 // An alignment guide may take part only when alignment snapping is
                                 // on, and only as the first member of the pair. The same rule
                                 // holds for ortho alignment below.
-                                if (SnapSetting.Alignment || more.SnapType != SnapTypeEnum.OnAlignment)
+                                if (SnapSetting.Alignment || more.SnapType != SnapTypeEnum.AlignmentPoint)
                                 {
-                                    if (sp2.SnapType != SnapTypeEnum.OnAlignment)
+                                    if (sp2.SnapType != SnapTypeEnum.AlignmentPoint)
                                     {
-                                        if (SnapSetting.OrthoAlignment || more.SnapType != SnapTypeEnum.OnOrthoAlignment)
+                                        if (SnapSetting.OrthoAlignment || more.SnapType != SnapTypeEnum.OrthoAlignmentPoint)
                                         {
-                                            if (sp2.SnapType != SnapTypeEnum.OnOrthoAlignment)
+                                            if (sp2.SnapType != SnapTypeEnum.OrthoAlignmentPoint)
                                             {
                                                 if (more.Intersection(sp2, out Vector3 punto, toll))
                                                 {
@@ -417,7 +417,7 @@ namespace ModelManagement
                                                             {
                                                                 point = punto;
 
-                                                                SnapFound.SetSnap(SnapTypeEnum.Intersection, point);
+                                                                SnapFound.SetSnap(SnapTypeEnum.IntersectionPoint, point);
                                                                 // The intersection keeps both source segments in Pt1
                                                                 // to Pt4, so whatever reads SnapFound can show the
                                                                 // two lines that produced it.
@@ -464,7 +464,7 @@ namespace ModelManagement
             // ==================================
             // GEOMETRY OPERATIONS
             // ==================================
-            if (ViewType == ViewTypeEnum.GeometryView)
+            if (ViewType == ViewTypeEnum.Geometric)
             {
                 GeometryFrameOperations.FindSnap(ref found, ViewDirection, collections, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, ModeOfUse);
                 GeometryPanelOperations.FindSnap(ref found, ViewDirection, collections, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, ModeOfUse);
@@ -489,7 +489,7 @@ namespace ModelManagement
             // ==================================
             // COMPUTATIONAL OPERATIONS
             // ==================================
-            else if (ViewType == ViewTypeEnum.ComputationalView)
+            else if (ViewType == ViewTypeEnum.Computational)
             {
                 Objects.Quad.FindSnap(ref found, ViewDirection, ViewType, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true);
                 Objects.Restraint.FindSnap(ref found, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true);
@@ -519,10 +519,10 @@ namespace ModelManagement
                 // coincide the result is not a usable direction.
                 Vector3 p2 = _listTiming[tm].Pt2; p2 = p2 - p1; p2.Normalize();
 
-                if (SnapSetting.OrthoPointX) { FindSnapDir(ref found, ray, p1, Vector3.UnitX, SnapTypeEnum.OnOrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
-                if (SnapSetting.OrthoPointY) { FindSnapDir(ref found, ray, p1, Vector3.UnitY, SnapTypeEnum.OnOrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
-                if (SnapSetting.OrthoPointZ) { FindSnapDir(ref found, ray, p1, Vector3.UnitZ, SnapTypeEnum.OnOrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
-                if (SnapSetting.Alignment) { FindSnapDir(ref found, ray, p1, p2, SnapTypeEnum.OnAlignment, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.OrthoPointX) { FindSnapDir(ref found, ray, p1, Vector3.UnitX, SnapTypeEnum.OrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.OrthoPointY) { FindSnapDir(ref found, ray, p1, Vector3.UnitY, SnapTypeEnum.OrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.OrthoPointZ) { FindSnapDir(ref found, ray, p1, Vector3.UnitZ, SnapTypeEnum.OrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.Alignment) { FindSnapDir(ref found, ray, p1, p2, SnapTypeEnum.AlignmentPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
                 if (SnapSetting.OrthoAlignment)
                 {
                     // Horizontal direction perpendicular to the segment. For a segment along X,
@@ -530,7 +530,7 @@ namespace ModelManagement
                     // zero and no guide is made.
                     Vector3 p3 = Vector3.Cross(p2, Vector3.UnitZ);
                     if (p3.Length() > 0)
-                        FindSnapDir(ref found, ray, p1, p3, SnapTypeEnum.OnOrthoAlignment, PointIsInTopPlane, PointIsInBottomPlane, toll);
+                        FindSnapDir(ref found, ray, p1, p3, SnapTypeEnum.OrthoAlignmentPoint, PointIsInTopPlane, PointIsInBottomPlane, toll);
                 }
             }
 
@@ -539,9 +539,9 @@ namespace ModelManagement
             {
                 Vector3 p1 = ModelDesigner.Nodes.Collection.Last().Value.GetAs<Objects.Node>().Point;
 
-                if (SnapSetting.OrthoPointX) { FindSnapDir(ref found, ray, p1, Vector3.UnitX, SnapTypeEnum.OnOrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
-                if (SnapSetting.OrthoPointY) { FindSnapDir(ref found, ray, p1, Vector3.UnitY, SnapTypeEnum.OnOrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
-                if (SnapSetting.OrthoPointZ) { FindSnapDir(ref found, ray, p1, Vector3.UnitZ, SnapTypeEnum.OnOrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.OrthoPointX) { FindSnapDir(ref found, ray, p1, Vector3.UnitX, SnapTypeEnum.OrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.OrthoPointY) { FindSnapDir(ref found, ray, p1, Vector3.UnitY, SnapTypeEnum.OrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
+                if (SnapSetting.OrthoPointZ) { FindSnapDir(ref found, ray, p1, Vector3.UnitZ, SnapTypeEnum.OrthoPoint, PointIsInTopPlane, PointIsInBottomPlane, toll); }
             }
         }
 
@@ -650,7 +650,7 @@ namespace ModelManagement
                     if (esegui)
                     {
                         SnapPoint found2 = new SnapPoint();
-                        found2.SetSnap(SnapTypeEnum.OnEnd, p1, p1, p2);
+                        found2.SetSnap(SnapTypeEnum.EndPoint, p1, p1, p2);
                         found2.Distance = dRaintRay;
                         found.Add(found2);
                         if (!_listTiming.ContainsKey(DateTime.Now))
@@ -697,7 +697,7 @@ namespace ModelManagement
                     if (esegui)
                     {
                         SnapPoint found2 = new SnapPoint();
-                        found2.SetSnap(SnapTypeEnum.OnMidle, point, p1, p2);
+                        found2.SetSnap(SnapTypeEnum.MidlePoint, point, p1, p2);
                         found2.Distance = dRaintRay;
                         found.Add(found2);
                         if (!_listTiming.ContainsKey(DateTime.Now))
@@ -740,7 +740,7 @@ namespace ModelManagement
                             if (EseguiFoundSnap(point, PointIsInTopPlane, PointIsInBottomPlane, toll))
                             {
                                 var found2 = new SnapPoint();
-                                found2.SetSnap(SnapTypeEnum.OnNear, point, p1, p2);
+                                found2.SetSnap(SnapTypeEnum.NearPoint, point, p1, p2);
                                 // Depth along the ray, used only for ordering. This candidate is
                                 // not checked against DistanceObjectSelectable.
                                 found2.Distance = Vector3.Dot(point - Ray.Position, Ray.Direction);
@@ -780,7 +780,7 @@ namespace ModelManagement
                         if (EseguiFoundSnap(point, PointIsInTopPlane, PointIsInBottomPlane, toll))
                         {
                             var found2 = new SnapPoint();
-                            found2.SetSnap(SnapTypeEnum.OnPerpendicular, point, p1, p2);
+                            found2.SetSnap(SnapTypeEnum.PerpendicularPoint, point, p1, p2);
                             found2.Distance = Vector3.Dot(point - Ray.Position, Ray.Direction);
                             found.Add(found2);
                         }

@@ -62,7 +62,7 @@ namespace ModelManagement {
                     for (int i = 0; i <= nSi; i++) { curv[i] = i * an.StepSave; }
                     #endregion Step
                     break;
-                case WindowResponseTypeEnum.STime:
+                case WindowResponseTypeEnum.Time:
                     #region STime
                     curv = new double[nSi + 1];
                     if (an.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic) {
@@ -82,13 +82,13 @@ namespace ModelManagement {
                     }
                     #endregion STime
                     break;
-                case WindowResponseTypeEnum.Displacement:
+                case WindowResponseTypeEnum.Displ:
                 case WindowResponseTypeEnum.NodalForces:
                 case WindowResponseTypeEnum.LinearElasticForces:
                     #region Results
                     centeredOnZeroPoint = false;
                     switch (responseType) {
-                        case WindowResponseTypeEnum.Displacement:
+                        case WindowResponseTypeEnum.Displ:
                             resultOnIntervalEnd = true;
                             break;
                         case WindowResponseTypeEnum.NodalForces:
@@ -159,21 +159,21 @@ namespace ModelManagement {
                     }
                     #endregion results
                     break;
-                case WindowResponseTypeEnum.TotalInternalEnergy:
+                case WindowResponseTypeEnum.TotalEnergy:
                     resultIsEnergy = true;
                     centeredOnZeroPoint = false;
                     #region Energy
                     DBModelManager.dbOutputManager.GetTotalEnergy(st.Key, st.Combination, out curv);
                     #endregion Energy
                     break;
-                case WindowResponseTypeEnum.ElasticInternalEnergy:
+                case WindowResponseTypeEnum.ElasticEnergy:
                     resultIsEnergy = true;
                     centeredOnZeroPoint = false;
                     #region Energy
                     DBModelManager.dbOutputManager.GetElasticEnergy(st.Key, st.Combination, out curv);
                     #endregion Energy
                     break;
-                case WindowResponseTypeEnum.PlasticInternalEnergy:
+                case WindowResponseTypeEnum.PlasticEnergy:
                     resultIsEnergy = true;
                     centeredOnZeroPoint = false;
                     #region Energy
@@ -224,13 +224,13 @@ namespace ModelManagement {
             // local force, energy, force balance. Step, STime and Stiffness keep Number and skip
             // conversion.
             if (curv != null && curv.Count() > 0) {
-                DimensionalFigureEnum tipoFigura = DimensionalFigureEnum.Number;
-                if (resultOnIntervalEnd) tipoFigura = DimensionalFigureEnum.Displacement;
+                DimensionalFigureEnum tipoFigura = DimensionalFigureEnum.Pure;
+                if (resultOnIntervalEnd) tipoFigura = DimensionalFigureEnum.Len;
                 else if (resultIsGlobalMember) tipoFigura = DimensionalFigureEnum.Force;
-                else if (resultIsForce) tipoFigura = DimensionalFigureEnum.Force_Local;
-                else if (resultIsEnergy) tipoFigura = DimensionalFigureEnum.Energy;
-                else if (resultIsForceBalance) tipoFigura = DimensionalFigureEnum.ForceBalance;
-                if (tipoFigura != DimensionalFigureEnum.Number) {
+                else if (resultIsForce) tipoFigura = DimensionalFigureEnum.Force;
+                else if (resultIsEnergy) tipoFigura = DimensionalFigureEnum.Moment;
+                else if (resultIsForceBalance) tipoFigura = DimensionalFigureEnum.Force;
+                if (tipoFigura != DimensionalFigureEnum.Pure) {
                     // Each value goes through float for the conversion, so precision beyond single
                     // precision is lost here.
                     for (int i = 0; i < curv.Count(); i++) { curv[i] = UnitsManagement.UnitSetDefault.ConvertFromBase(System.Convert.ToSingle(curv[i]), tipoFigura); };
@@ -345,9 +345,9 @@ namespace ModelManagement {
                 case ElementTypeEnum.Node:
                     switch (ResponseType) {
                         case WindowResponseTypeEnum.Step:
-                        case WindowResponseTypeEnum.STime:
+                        case WindowResponseTypeEnum.Time:
                             break;
-                        case WindowResponseTypeEnum.Displacement:
+                        case WindowResponseTypeEnum.Displ:
                             NodeOperations.GetDisplacements(coll, elements, an, AnalysisKey, Combination, TotalSteps, direzione, out values);
                             break;
                         case WindowResponseTypeEnum.ZeroPointReactions:
@@ -378,7 +378,7 @@ namespace ModelManagement {
                 #region Restraint
                 case ElementTypeEnum.Restraint:
                     switch (ResponseType) {
-                        case WindowResponseTypeEnum.Displacement:
+                        case WindowResponseTypeEnum.Displ:
                             Restraint.GetDisplacements(elements, AnalysisKey, Combination, TotalSteps, direzione, out values);
                             break;
                         case WindowResponseTypeEnum.ZeroPointReactions:
@@ -407,7 +407,7 @@ namespace ModelManagement {
                 #region Quad
                 case ElementTypeEnum.Quad:
                     switch (ResponseType) {
-                        case WindowResponseTypeEnum.Displacement:
+                        case WindowResponseTypeEnum.Displ:
                             Quad.GetDisplacements(elements, AnalysisKey, Combination, TotalSteps, direzione, out values);
                             break;
                         case WindowResponseTypeEnum.ZeroPointReactions:
@@ -423,7 +423,7 @@ namespace ModelManagement {
                 #region Vertex
                 case ElementTypeEnum.Vertex:
                     switch (ResponseType) {
-                        case WindowResponseTypeEnum.Displacement:
+                        case WindowResponseTypeEnum.Displ:
                             VertexOperations.GetDisplacements(coll, elements, an, AnalysisKey, Combination, TotalSteps, direzione, out values);
                             break;
                         case WindowResponseTypeEnum.ZeroPointReactions:
@@ -439,7 +439,7 @@ namespace ModelManagement {
                 #region Truss
                 case ElementTypeEnum.Truss:
                     switch (ResponseType) {
-                        case WindowResponseTypeEnum.Displacement:
+                        case WindowResponseTypeEnum.Displ:
                             TrussOperations.GetDisplacements(coll, elements, an, AnalysisKey, Combination, TotalSteps, direzione, out values);
                             break;
                         case WindowResponseTypeEnum.ZeroPointReactions:

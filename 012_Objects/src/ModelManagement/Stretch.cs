@@ -49,7 +49,7 @@ namespace ModelManagement
             {
                 switch (_elementSelected.TypeElem)
                 {
-                    case ElementTypeEnum.Panel:
+                    case ElementTypeEnum.GeometryPanel:
                         {
 
                             exec = true;
@@ -120,7 +120,7 @@ namespace ModelManagement
                     {
                         switch (_elementSelected.TypeElem)
                         {
-                            case ElementTypeEnum.Panel:
+                            case ElementTypeEnum.GeometryPanel:
                                 {
                                     // The picked node is only accepted if it belongs to the
                                     // selected element. Otherwise the temporary node is cleared,
@@ -356,7 +356,7 @@ namespace ModelManagement
             Vector3 rel = EndPoint - BasePoint;
             switch (_elementSelected.TypeElem)
             {
-                case ElementTypeEnum.Panel:
+                case ElementTypeEnum.GeometryPanel:
                     {
                         GeometryPanel panel = _elementSelected.GetAs<GeometryPanel>();
 

@@ -1,17 +1,10 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 
-using Sirio.Miscellaneous;
 
 using UtilityLibrary;
-using SirioLibrary.Forms;
 
-using System.Data.SQLite;
-using EventLoggerAndDebugCore;
-using SQLiteThread;
-using SecureDBAccess;
 using System.Data.Common;
-using static ResourcesManager.Resources;
 using ResourcesManager;
 
 

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Objects.Geometry;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

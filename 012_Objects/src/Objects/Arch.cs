@@ -79,10 +79,10 @@ namespace Objects
             }
             SetBrowsableAttribute("TrussZLevel", _hasTruss);
             SetBrowsableAttribute("MaterialSteelKey", _hasTruss);
-            SetBrowsableAttribute("DxNode1", (_alignmentNode1 == Tipi.FrameSectionAlignmentEnum.FreeAlign) ? true : false);
-            SetBrowsableAttribute("DyNode1", (_alignmentNode1 == Tipi.FrameSectionAlignmentEnum.FreeAlign) ? true : false);
-            SetBrowsableAttribute("DxNode2", (_alignmentNode2 == Tipi.FrameSectionAlignmentEnum.FreeAlign) ? true : false);
-            SetBrowsableAttribute("DyNode2", (_alignmentNode2 == Tipi.FrameSectionAlignmentEnum.FreeAlign) ? true : false);
+            SetBrowsableAttribute("DxNode1", (_alignmentNode1 == Tipi.FrameSectionAlignmentEnum.User) ? true : false);
+            SetBrowsableAttribute("DyNode1", (_alignmentNode1 == Tipi.FrameSectionAlignmentEnum.User) ? true : false);
+            SetBrowsableAttribute("DxNode2", (_alignmentNode2 == Tipi.FrameSectionAlignmentEnum.User) ? true : false);
+            SetBrowsableAttribute("DyNode2", (_alignmentNode2 == Tipi.FrameSectionAlignmentEnum.User) ? true : false);
             SetBrowsableAttribute("HeigthVaultLoad", true);
             // Passing false updates the attributes without calling the base refresh.
             if (raisesTheEvent) base.RefreshAttributeProperty();
@@ -91,7 +91,7 @@ namespace Objects
         [DisplayName("Area")]
         [Description("AreaLoad")]
         [Browsable(false)]
-        [Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.LoadTemplate_Area)]
+        [Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad)]
         [Tipi.SavedToDb("dbo.Arch")]
         [Serialize("AreaLoadTemplateKey")]
         public int AreaLoadTemplateKey
@@ -106,7 +106,7 @@ namespace Objects
         [DisplayName("VaultLoad")]
         [Description("VaultLoad")]
         [Browsable(false)]
-        [Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.LoadTemplate_Vault)]
+        [Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.VaultLoad)]
         [Tipi.SavedToDb("dbo.Arch")]
         [Serialize("VaultLoadTemplateKey")]
         public int VaultLoadTemplateKey
@@ -120,8 +120,8 @@ namespace Objects
 
         [DisplayName("HeigthVaultLoad")]
         [Description("Height of loadtemplate vault applied")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
@@ -140,7 +140,7 @@ namespace Objects
         [Description("Material")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [UtilityLibrary.Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.Material_ConcreteIsotropic)]
+        [UtilityLibrary.Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial)]
         [UtilityLibrary.Tipi.SavedToDb("dbo.Arch")]
         [Serialize("MaterialKey")]
         public int MaterialKey
@@ -178,8 +178,8 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.PositiveOrZero)]
         [Serialize("TrussZLevel")]
         public float TrussZLevel
         {
@@ -205,7 +205,7 @@ namespace Objects
         [Description("Material")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [UtilityLibrary.Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.Material_SteelIsotropic)]
+        [UtilityLibrary.Tipi.Template(UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)]
         [UtilityLibrary.Tipi.SavedToDb("dbo.Arch")]
         [Serialize("MaterialSteelKey")]
         public int MaterialSteelKey
@@ -293,8 +293,8 @@ namespace Objects
         [Description("Length of the arch")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.PositiveOrZero)]
         [Tipi.SavedToDb("dbo.Arch")]
         [Serialize("Length")]
         public float Length
@@ -312,8 +312,8 @@ namespace Objects
         [Description("Rise of the arch")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinStrictZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [Tipi.SavedToDb("dbo.Arch")]
         [Serialize("Freccia")]
         public float Freccia
@@ -370,8 +370,8 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(false)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.PositiveOrZero)]
         [Serialize("ThicknessKey")]
         public float ThicknessKey
         {
@@ -389,8 +389,8 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.PositiveOrZero)]
         [Serialize("ThicknessBase")]
         public float ThicknessBase
         {
@@ -410,7 +410,7 @@ namespace Objects
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
         [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Angle)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinStrictZero)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [Serialize("Alfa")]
         public float Alfa
         {
@@ -517,7 +517,7 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [Serialize("DxNode1")]
         public float DxNode1
         {
@@ -536,7 +536,7 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [Serialize("DyNode1")]
         public float DyNode1
         {
@@ -555,7 +555,7 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [Serialize("DxNode2")]
         public float DxNode2
         {
@@ -574,7 +574,7 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(true)]
         [Tipi.SavedToDb("dbo.Arch")]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [Serialize("DyNode2")]
         public float DyNode2
         {
@@ -592,8 +592,8 @@ namespace Objects
         [Description("Minimum number of element for discretization")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Scalar)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.Min4)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Pure)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.IntegerPositive)]
         [Tipi.SavedToDb("dbo.Arch")]
         [Serialize("QuadNumMin")]
         public int QuadNumMin
@@ -611,8 +611,8 @@ namespace Objects
         [Description("QuadLengthMax")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.MinZero)]
+        [UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.Validation(UtilityLibrary.Tipi.ValidationTypeEnum.PositiveOrZero)]
         [Tipi.SavedToDb("dbo.Arch")]
         [Serialize("QuadLengthMax")]
         public float QuadLengthMax
@@ -825,14 +825,14 @@ namespace Objects
             Vector3 vect;
             // A FreeAlign offset is left as entered, because it is already held in global terms.
             // Rotating it again would move the end each time this runs.
-            if (_alignmentNode1 != Tipi.FrameSectionAlignmentEnum.FreeAlign)
+            if (_alignmentNode1 != Tipi.FrameSectionAlignmentEnum.User)
             {
                 vect = new Vector3(_dxNode1, _dyNode1, 0.0f);
                 vect = ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(vect);
                 _dxNode1 = vect.X;
                 _dyNode1 = vect.Y;
             }
-            if (_alignmentNode2 != Tipi.FrameSectionAlignmentEnum.FreeAlign)
+            if (_alignmentNode2 != Tipi.FrameSectionAlignmentEnum.User)
             {
                 vect = new Vector3(_dxNode2, _dyNode2, 0.0f);
                 vect = ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(vect);

@@ -64,8 +64,8 @@ namespace Objects
             // The key thickness is used only by a non-constant law, so it is shown only then. With
             // a constant law, ThicknessBase is relabelled as the single thickness of the whole
             // vault.
-            SetBrowsableAttribute("ThicknessKey", _properties.ThicknessLaw != ThicknessLawEnum.COSTANT);
-            if (_properties.ThicknessLaw == ThicknessLawEnum.COSTANT)
+            SetBrowsableAttribute("ThicknessKey", _properties.ThicknessLaw != ThicknessLawEnum.Constant);
+            if (_properties.ThicknessLaw == ThicknessLawEnum.Constant)
             {
                 SetDisplayNameAttribute("ThicknessBase", "Thickness");
                 SetDescriptionAttribute("ThicknessBase", "Thickness of barrel vault");
@@ -195,7 +195,7 @@ namespace Objects
         [Description("Material")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.MATERIAL_MODEL)]
+        [Template(PurposeTypeEnum.MasonryMaterial)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("MaterialKey")]
         public int MaterialKey
@@ -215,7 +215,7 @@ namespace Objects
         [Description("Loadtemplate area applied")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Template(PurposeTypeEnum.LOAD_AREA_APPLIED)]
+        [Template(PurposeTypeEnum.AreaLoad)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("AreaLoadTemplateKey")]
         public int AreaLoadTemplateKey
@@ -231,7 +231,7 @@ namespace Objects
         [Description("Loadtemplate vault applied")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Template(PurposeTypeEnum.LOAD_VAULT_APPLIED)]
+        [Template(PurposeTypeEnum.VaultLoad)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("VaultLoadTemplateKey")]
         public int VaultLoadTemplateKey
@@ -245,8 +245,8 @@ namespace Objects
 
         [DisplayName("HeigthTopVaultLoad")]
         [Description("Top height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONZEROPOSITIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.BarrelVault")]
@@ -263,8 +263,8 @@ namespace Objects
 
         [DisplayName("HeightBotVaultLoad")]
         [Description("Bottom height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONZEROPOSITIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.BarrelVault")]
@@ -372,8 +372,8 @@ namespace Objects
         [Description("Thickness at key section of the vault")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONZEROPOSITIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("ThicknessKey")]
         public float ThicknessKey
@@ -397,8 +397,8 @@ namespace Objects
         [Description("Thickness at base section of the vault")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONZEROPOSITIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("ThicknessBase")]
         public float ThicknessBase
@@ -424,8 +424,8 @@ namespace Objects
         [Description("Rise of the vault among nodes 1 and 2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONZEROPOSITIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("Freccia1")]
         public float Freccia1
@@ -449,8 +449,8 @@ namespace Objects
         [Description("Rise of the vault among nodes 3 and 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONZEROPOSITIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("Freccia2")]
         public float Freccia2
@@ -472,8 +472,8 @@ namespace Objects
         [Description("Angle at the base of barrel vault placed among nodes 1 e 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.ADIMENSIONAL)]
-        [Validation(ValidationTypeEnum.POSITIVEORZERO, MinValue = 0, MaxValue = 90)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.PositiveOrZero, MinValue = 0, MaxValue = 90)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("Angolo1")]
         public float Angolo1
@@ -495,8 +495,8 @@ namespace Objects
         [Description("Angle at the base of barrel vault placed among nodes 2 e 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.ADIMENSIONAL)]
-        [Validation(ValidationTypeEnum.POSITIVEORZERO, MinValue = 0, MaxValue = 90)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.PositiveOrZero, MinValue = 0, MaxValue = 90)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("Angolo2")]
         public float Angolo2
@@ -604,8 +604,8 @@ namespace Objects
         [Description("Bottom thickness of the pier placed among nodes 1 and 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [DefaultVal(50)]
         [Serialize("PierLeftTbot")]
@@ -626,8 +626,8 @@ namespace Objects
         [Description("Top thickness of the pier placed among nodes 1 and 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [DefaultVal(50)]
         [Serialize("PierLeftTtop")]
@@ -646,8 +646,8 @@ namespace Objects
         [Description("Height of pier of the pier placed among nodes 1 and 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [DefaultVal(200)]
         [Serialize("PierLeftH")]
@@ -666,8 +666,8 @@ namespace Objects
         [Description("Bottom thickness of the pier placed among nodes 2 and 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [DefaultVal(50)]
         [Serialize("PierRightTbot")]
@@ -686,8 +686,8 @@ namespace Objects
         [Description("Top thickness of the pier placed among nodes 2 and 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [DefaultVal(50)]
         [Serialize("PierRightTtop")]
@@ -706,8 +706,8 @@ namespace Objects
         [Description("Height of the pier placed among nodes 2 and 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [DefaultVal(200)]
         [Serialize("PierRightH")]
@@ -726,8 +726,8 @@ namespace Objects
         [Description("Max length of quads")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FORCE_DIVIDED_BY_PERIMETER)]
-        [Validation(ValidationTypeEnum.NONNEGATIVE)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("QuadLengthMax")]
         public float QuadLengthMax
@@ -748,8 +748,8 @@ namespace Objects
         [Description("Number of quads in length direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.INTEGER)]
-        [Validation(ValidationTypeEnum.POSITIVEINTEGER)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("QuadNumMin1")]
         public int QuadNumMin1
@@ -770,8 +770,8 @@ namespace Objects
         [Description("Number of quads in radial direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.INTEGER)]
-        [Validation(ValidationTypeEnum.POSITIVEINTEGER)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.BarrelVault")]
         [Serialize("QuadNumMin2")]
         public int QuadNumMin2

@@ -1,7 +1,6 @@
 using MatrixManager;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
-using SectionBuilder.Wing;
 using TeltaZo;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using static Objects.Object;
+using Objects.Object;
 
 namespace Objects
 {
@@ -428,6 +427,16 @@ namespace Objects
         {
             // MinValue and MaxValue default to the 0 to 1 range when not given.
             BaseObject.SetValidateAttribute(this.GetType(), PropertyName, ValidationType, MinValue, MaxValue);
+        }
+
+        public static void SetValidateAttribute(System.Type type, string PropertyName, ValidationTypeEnum ValidationType, float MinValue, float MaxValue)
+        {
+            ValidationAttribute ValidationAttr = (ValidationAttribute)(GetPropertyDescriptor(type, PropertyName).Attributes[typeof(ValidationAttribute)]);
+            // Like the Dimension setter: the fields are public, and the property must carry the
+            // attribute, or the cast result is null and this line throws.
+            ValidationAttr.ValidationType = ValidationType;
+            ValidationAttr.MinValue = MinValue;
+            ValidationAttr.MaxValue = MaxValue;
         }
 
         /// <summary>

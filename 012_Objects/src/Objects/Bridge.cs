@@ -42,8 +42,8 @@ namespace Objects
 		/// as InitFromWizard does.
 		/// </summary>
 		[Category("Geometry"), DisplayName("H"), Description("Height of the bridge from the top of the piles"),
-		 ReadOnly(true), Browsable(true), SavedToDb("dbo.Bridge"), Dimension(DimensionalFigureEnum.Length),
-		 Validation(ValidationTypeEnum.NonNegative), Serialize("H")]
+		 ReadOnly(true), Browsable(true), SavedToDb("dbo.Bridge"), Dimension(DimensionalFigureEnum.Len),
+		 Validation(ValidationTypeEnum.PositiveOrZero), Serialize("H")]
 		public float H
 		{
 			get { return _H; }
@@ -51,8 +51,8 @@ namespace Objects
 		}
 
 		[Category("Geometry"), DisplayName("B"), Description("Width of the bridge"),
-		 ReadOnly(true), Browsable(true), SavedToDb("dbo.Bridge"), Dimension(DimensionalFigureEnum.Length),
-		 Validation(ValidationTypeEnum.NonNegative), Serialize("B")]
+		 ReadOnly(true), Browsable(true), SavedToDb("dbo.Bridge"), Dimension(DimensionalFigureEnum.Len),
+		 Validation(ValidationTypeEnum.PositiveOrZero), Serialize("B")]
 		public float B
 		{
 			get { return _B; }
@@ -60,8 +60,8 @@ namespace Objects
 		}
 
 		[Category("Geometry"), DisplayName("L"), Description("Length of the bridge"),
-		 ReadOnly(true), Browsable(true), SavedToDb("dbo.Bridge"), Dimension(DimensionalFigureEnum.Length),
-		 Validation(ValidationTypeEnum.NonNegative), Serialize("L")]
+		 ReadOnly(true), Browsable(true), SavedToDb("dbo.Bridge"), Dimension(DimensionalFigureEnum.Len),
+		 Validation(ValidationTypeEnum.PositiveOrZero), Serialize("L")]
 		public float L
 		{
 			get { return _L; }

@@ -66,7 +66,7 @@ namespace Objects
         {
             IsGeometryModified = true;
 
-            TypeElem = ElementTypeEnum.Cloister;
+            TypeElem = ElementTypeEnum.CloisterVault;
 
             _nodeKeys = new int[4];
             _isRestrained = new bool[4];
@@ -109,7 +109,7 @@ namespace Objects
         /// </summary>
         public override void RefreshAttributeProperty(bool raisesTheEvent = true)
         {
-            SetBrowsableAttribute("ThicknessKey", ThicknessLaw != ThicknessLawEnum.ConstantTh);
+            SetBrowsableAttribute("ThicknessKey", ThicknessLaw != ThicknessLawEnum.Constant);
             SetReadOnlyAttribute("QuadLengthMax", !IsGeometryCustomized);
             SetReadOnlyAttribute("QuadNumMin1", !IsGeometryCustomized);
             SetReadOnlyAttribute("QuadNumMin2", !IsGeometryCustomized);
@@ -209,7 +209,7 @@ namespace Objects
         [Browsable(true)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("MaterialKey")]
-        [Template(PurposeTypeEnum.Material, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         public int MaterialKey
         {
             get { return _materialKey; }
@@ -227,7 +227,7 @@ namespace Objects
         [Browsable(true)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("MaterialVaultKey")]
-        [Template(PurposeTypeEnum.Material, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         public int MaterialVaultKey
         {
             get { return _materialVaultKey; }
@@ -248,7 +248,7 @@ namespace Objects
         [Browsable(false)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("AreaLoadTemplateKey")]
-        [Template(PurposeTypeEnum.LoadAreaSheet, false)]
+        [Template(PurposeTypeEnum.AreaLoad, false)]
         public int AreaLoadTemplateKey
         {
             get { return _areaLoadTemplateKey; }
@@ -264,7 +264,7 @@ namespace Objects
         [Browsable(false)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("VaultLoadTemplateKey")]
-        [Template(PurposeTypeEnum.LoadVaultSheet, false)]
+        [Template(PurposeTypeEnum.VaultLoad, false)]
         public int VaultLoadTemplateKey
         {
             get { return _vaultLoadTemplateKey; }
@@ -280,8 +280,8 @@ namespace Objects
         /// </summary>
         [DisplayName("HeightTopVaultLoad")]
         [Description("Top height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.CloisterVault")]
@@ -298,8 +298,8 @@ namespace Objects
 
         [DisplayName("HeightBotVaultLoad")]
         [Description("Bottom height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.CloisterVault")]
@@ -424,8 +424,8 @@ namespace Objects
         [Description("Thickness at key section")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("ThicknessKey")]
         public float ThicknessKey
@@ -444,8 +444,8 @@ namespace Objects
         [Description("Thickness at base section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("ThicknessBase")]
         public float ThicknessBase
@@ -467,8 +467,8 @@ namespace Objects
         [Description("Rise at center point of the cross vault ")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.LengthWithDefLimits)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("Freccia")]
         public float Freccia
@@ -491,8 +491,8 @@ namespace Objects
         [Description("Cross vault is on piers")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.LengthWithDefLimits)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("HasPiedritti")]
         public bool HasPiedritti
@@ -510,8 +510,8 @@ namespace Objects
         [Description("Thickness of piers")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.LengthWithDefLimits)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("PiedrittiT")]
         public float PiedrittiT
@@ -529,8 +529,8 @@ namespace Objects
         [Description("Height of piers")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.LengthWithDefLimits)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.CloisterVault")]
         [Serialize("PiedrittiH")]
         public float PiedrittiH
@@ -562,8 +562,8 @@ namespace Objects
         [System.ComponentModel.Category("Advanced")]
         [DisplayName("QuadLengthMax")]
         [Description("Max length of quads")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.LengthWithDefLimits)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.CloisterVault")]
@@ -585,8 +585,8 @@ namespace Objects
         [System.ComponentModel.Category("Advanced")]
         [DisplayName("QuadNumMin1")]
         [Description("Number of quads in local direction e1")]
-        [Dimension(DimensionalFigureEnum.Number)]
-        [Validation(ValidationTypeEnum.NumberMin0)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(false)]
         [SavedToDb("dbo.CloisterVault")]
@@ -605,8 +605,8 @@ namespace Objects
         [System.ComponentModel.Category("Advanced")]
         [DisplayName("QuadNumMin2")]
         [Description("Number of quads in local direction e2")]
-        [Dimension(DimensionalFigureEnum.Number)]
-        [Validation(ValidationTypeEnum.NumberMin0)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(false)]
         [SavedToDb("dbo.CloisterVault")]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using UtilityLibrary;
-using UtilityLibrary.Geometria;
 using UtilityLibrary.Tipi;
 
 namespace Objects
@@ -71,7 +70,7 @@ namespace Objects
         {
             // ThicknessKey is only relevant when thickness varies, so it is shown only for laws
             // other than UNIF.
-            this.SetBrowsableAttribute("ThicknessKey", ThicknessLaw != ThicknessLawEnum.UNIF);
+            this.SetBrowsableAttribute("ThicknessKey", ThicknessLaw != ThicknessLawEnum.Constant);
 
             // The mesh density controls stay read-only until the geometry is marked as customized.
             this.SetReadOnlyAttribute("QuadLengthMax", !IsGeometryCustomized);
@@ -99,7 +98,7 @@ namespace Objects
         System.ComponentModel.Description("Area load applied"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Template(PurposeTypeEnum.UDEN),
+        Template(PurposeTypeEnum.AreaLoad),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public int AreaLoadTemplateKey
@@ -112,7 +111,7 @@ namespace Objects
         System.ComponentModel.Description("Vault load applied"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Template(PurposeTypeEnum.UDENVol),
+        Template(PurposeTypeEnum.VaultLoad),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public int VaultLoadTemplateKey
@@ -123,8 +122,8 @@ namespace Objects
 
         [System.ComponentModel.DisplayName("HeightTopVaultLoad"),
         System.ComponentModel.Description("Top height of vault load applied"),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.PositiveOrZero),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
         SavedToDb("dbo.CrossVault"),
@@ -143,8 +142,8 @@ namespace Objects
 
         [System.ComponentModel.DisplayName("HeightBotVaultLoad"),
         System.ComponentModel.Description("Bottom height of vault load applied"),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.PositiveOrZero),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
         SavedToDb("dbo.CrossVault"),
@@ -193,7 +192,7 @@ namespace Objects
         System.ComponentModel.Description("Tag identifier of Node1"),
         System.ComponentModel.ReadOnly(true),
         System.ComponentModel.Browsable(true),
-        Style(1, ElementTypeEnum.ALETTA),
+        Style(1, ElementTypeEnum.Node),
         TeltaZo.Serialize()]
         public int NodeKey1
         {
@@ -208,7 +207,7 @@ namespace Objects
         System.ComponentModel.Description("Tag identifier of Node2"),
         System.ComponentModel.ReadOnly(true),
         System.ComponentModel.Browsable(true),
-        Style(2, ElementTypeEnum.ALETTA),
+        Style(2, ElementTypeEnum.Node),
         TeltaZo.Serialize()]
         public int NodeKey2
         {
@@ -221,7 +220,7 @@ namespace Objects
         System.ComponentModel.Description("Tag identifier of Node3"),
         System.ComponentModel.ReadOnly(true),
         System.ComponentModel.Browsable(true),
-        Style(3, ElementTypeEnum.ALETTA),
+        Style(3, ElementTypeEnum.Node),
         TeltaZo.Serialize()]
         public int NodeKey3
         {
@@ -234,7 +233,7 @@ namespace Objects
         System.ComponentModel.Description("Tag identifier of Node4"),
         System.ComponentModel.ReadOnly(true),
         System.ComponentModel.Browsable(true),
-        Style(4, ElementTypeEnum.ALETTA),
+        Style(4, ElementTypeEnum.Node),
         TeltaZo.Serialize()]
         public int NodeKey4
         {
@@ -276,8 +275,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at key section of vault"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.PositiveOrZero),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float ThicknessKey
@@ -296,8 +295,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at base section of vault"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.PositiveOrZero),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float ThicknessBase
@@ -317,8 +316,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at key section of diagonal arch"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickKeyArchD
         {
@@ -337,8 +336,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at base section of diagonal arch"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickBaseArchD
         {
@@ -355,8 +354,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at key section of perimetral arch betwen nodes 1 and 2"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickKeyArch1
         {
@@ -373,8 +372,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at base section of perimetral arch betwen nodes 1 and 2"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickBaseArch1
         {
@@ -391,8 +390,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at key section of perimetral arch betwen nodes 2 and 3"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickKeyArch2
         {
@@ -409,8 +408,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at base section of perimetral arch betwen nodes 2 and 3"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickBaseArch2
         {
@@ -427,8 +426,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at key section of perimetral arch betwen nodes 3 and 4"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickKeyArch3
         {
@@ -445,8 +444,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at base section of perimetral arch betwen nodes 3 and 4"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickBaseArch3
         {
@@ -463,8 +462,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at key section of perimetral arch betwen nodes 4 and 1"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickKeyArch4
         {
@@ -481,8 +480,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness at base section of perimetral arch betwen nodes 4 and 1"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ThickBaseArch4
         {
@@ -500,8 +499,8 @@ namespace Objects
         System.ComponentModel.Description("Rise at center point of the cross vault "),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float Freccia
@@ -529,8 +528,8 @@ namespace Objects
         System.ComponentModel.Description("Rise on the side of the barrel vault identified by nodes 1 and 2"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float Freccia1
@@ -549,8 +548,8 @@ namespace Objects
         System.ComponentModel.Description("Rise on the side of the cross vault identified by nodes 2 and 3"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float Freccia2
@@ -569,8 +568,8 @@ namespace Objects
         System.ComponentModel.Description("Rise on the side of the cross vault identified by nodes 3 and 4"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float Freccia3
@@ -589,8 +588,8 @@ namespace Objects
         System.ComponentModel.Description("Rise on the side of the cross vault identified by nodes 4 and 1"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float Freccia4
@@ -651,8 +650,8 @@ namespace Objects
         System.ComponentModel.Description("Thickness of piers"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float PiedrittiT
@@ -670,8 +669,8 @@ namespace Objects
         System.ComponentModel.Description("Height of piers"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float PiedrittiH
@@ -713,8 +712,8 @@ namespace Objects
         System.ComponentModel.Description("Width of diagonal arch"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ArcoDiagW
         {
@@ -743,8 +742,8 @@ namespace Objects
         System.ComponentModel.Description("Width of arch on edge1"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ArcoW1
         {
@@ -761,8 +760,8 @@ namespace Objects
         System.ComponentModel.Description("Width of arch on edge2"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ArcoW2
         {
@@ -779,8 +778,8 @@ namespace Objects
         System.ComponentModel.Description("Width of arch on edge3"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ArcoW3
         {
@@ -797,8 +796,8 @@ namespace Objects
         System.ComponentModel.Description("Width of arch on edge4"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         TeltaZo.Serialize()]
         public float ArcoW4
         {
@@ -921,8 +920,8 @@ namespace Objects
         System.ComponentModel.Description("Max length of quads"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGHT),
-        Validation(ValidationTypeEnum.NONNEG_NONZERO),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public float QuadLengthMax
@@ -945,8 +944,8 @@ namespace Objects
         System.ComponentModel.Description("Number of quads in local direction 1"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.NONE),
-        Validation(ValidationTypeEnum.INT_GREATER_THAN_ZERO),
+        Dimension(DimensionalFigureEnum.Pure),
+        Validation(ValidationTypeEnum.IntegerPositive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public int QuadNumMin1
@@ -968,8 +967,8 @@ namespace Objects
         System.ComponentModel.Description("Number of quads in local direction 2"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(false),
-        Dimension(DimensionalFigureEnum.NONE),
-        Validation(ValidationTypeEnum.INT_GREATER_THAN_ZERO),
+        Dimension(DimensionalFigureEnum.Pure),
+        Validation(ValidationTypeEnum.IntegerPositive),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public int QuadNumMin2
@@ -1057,7 +1056,7 @@ namespace Objects
         System.ComponentModel.Description("Material"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Template(PurposeTypeEnum.MAT_STEEL),
+        Template(PurposeTypeEnum.SteelMaterial),
         SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public int MaterialSteelKey
@@ -1082,7 +1081,7 @@ namespace Objects
         System.ComponentModel.Description("Material"),
         System.ComponentModel.ReadOnly(false),
         System.ComponentModel.Browsable(true),
-        Template(PurposeTypeEnum.MAT_ELEMENT), SavedToDb("dbo.CrossVault"),
+        Template(PurposeTypeEnum.MasonryMaterial), SavedToDb("dbo.CrossVault"),
         TeltaZo.Serialize()]
         public int MaterialKey
         {

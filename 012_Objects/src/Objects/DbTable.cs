@@ -20,28 +20,28 @@ namespace Objects
         #region Info
 
         [TableDb(type = typeof(ModelInfo),
-            Purpose=DBtablePurposeEnum.ModelingTable)]
+            Purpose=DBtablePurposeEnum.Model)]
         public const string ModelProperty = "dbo." + nameof(ModelProperty);
 
         [TableDb(type = typeof(Defaults.AdvancedOptionsDefault),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string AdvancedOptionsDefault= "dbo." + nameof(AdvancedOptionsDefault);
 
         [TableDb(type = typeof(ModelProperty.VitaUtile),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string VitaUtile = "dbo." + nameof(VitaUtile);
 
 
         [TableDb(type = typeof(ModelProperty.Soil),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string Soil = "dbo." + nameof(Soil);
 
         [TableDb(type = typeof(ModelProperty.GeneralInfo),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GeneralInfo = "dbo." + nameof(GeneralInfo);
 
         [TableDb(type = typeof(ModelProperty.BuildingInfo),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string BuildingInfo = "dbo." + nameof(BuildingInfo);
 
         /// <summary>
@@ -49,11 +49,11 @@ namespace Objects
         /// GetTableDbAttribute must be called with that stored value.
         /// </summary>
         [TableDb(type = typeof(ModelProperty.SpectralResponseITA2018),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string SpectralResponseITA2018 = "dbo.SpectrumResponseITA2018";
         
         [TableDb(type = typeof(ModelProperty.SpectralResponseCustom),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string SpectralResponseCustom = "dbo." + nameof(SpectralResponseCustom);
 
         /// <summary>
@@ -62,26 +62,26 @@ namespace Objects
         /// </summary>
         [TableDb(type = typeof(ModelProperty.SpectralResponseCustomT),
                 IsDynamicArray = true, 
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string SpectralResponseCustomT = "dbo." + nameof(SpectralResponseCustomT);
     
         [TableDb(type = typeof(ModelProperty.SpectralResponseCustomA),
                 IsDynamicArray = true, 
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string SpectralResponseCustomA = "dbo." + nameof(SpectralResponseCustomA);
 
         [TableDb(type = typeof(ModelProperty.SeismicCriteria),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string SeismicCriteria = "dbo." + nameof(SeismicCriteria);
         #endregion
 
         [TableDb(type = typeof(SeismicVulnerabilityAssessment.SeismicVulnerability),
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SeismicVulnerability = "dbo." + nameof(SeismicVulnerability);
 
 
         [TableDb(type = typeof(SeismicVulnerabilityAssessment.SeismicVulnerabilityItem),
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SeismicVulnerabilityItem = "dbo." + nameof(SeismicVulnerabilityItem);
 
         #region Geometry Element
@@ -94,7 +94,7 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GeometryPanel = "dbo." + nameof(GeometryPanel);
 
         /// <summary>
@@ -104,13 +104,13 @@ namespace Objects
         [TableDb(
                type = typeof(GeometryPanel),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryPanel_QuadKeys = "dbo." + nameof(GeometryPanel) + "QuadKeys";
 
         [TableDb(
                type = typeof(GeometryPanel),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryPanel_OpeningKeys = "dbo." + nameof(GeometryPanel) + "OpeningKeys";
 
         [TableDb(
@@ -118,58 +118,58 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Drum = "dbo." + nameof(Drum);
 
 
         [TableDb(
          type = typeof(Objects.GeometryElements.DrumAnglesDBclass),
          IsDynamicArray = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DrumAngles = "dbo." + nameof(DrumAngles);
 
         [TableDb(
          type = typeof(Drum),
          IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DrumVertexKeys = "dbo." + nameof(DrumVertexKeys);
 
         [TableDb(
          type = typeof(Drum),
          IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DrumRestraintKeys = "dbo." + nameof(DrumRestraintKeys);
 
         [TableDb(
            type = typeof(Drum),
            IsConcurrentDictionaryInnerTable = true,
-          Purpose = DBtablePurposeEnum.ModelingTable)]
+          Purpose = DBtablePurposeEnum.Model)]
         public const string DrumQuadKeys = "dbo." + nameof(DrumQuadKeys);
 
         [TableDb(
         type = typeof(Drum),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DrumOpeningKeys = "dbo." + nameof(DrumOpeningKeys);
 
         [TableDb(
             type = typeof(Objects.Loads.VaultLoadElement),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string VaultLoadElement = "dbo." + nameof(VaultLoadElement);
 
         [TableDb(
             type = typeof(Objects.Loads.AreaLoadElement),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string AreaLoadElement = "dbo." + nameof(AreaLoadElement);
 
         [TableDb(
             type = typeof(Objects.Loads.LineLoadElement),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string LineLoadElement = "dbo." + nameof(LineLoadElement);
 
         [TableDb(
             type = typeof(Objects.Loads.PointLoadElement),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string PointLoadElement = "dbo." + nameof(PointLoadElement);
 
 
@@ -178,57 +178,57 @@ namespace Objects
         #region Wizard
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Frame.SpanX),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string SpanX = "dbo." + nameof(SpanX);
 
         [TableDb(
            type = typeof(ModelLibrary.Wizard.Frame.SpanY),
-           Purpose = DBtablePurposeEnum.ModelingTable)]
+           Purpose = DBtablePurposeEnum.Model)]
         public const string SpanY = "dbo." + nameof(SpanY);
 
         [TableDb(
            type = typeof(ModelLibrary.Wizard.Frame.Floor),
-           Purpose = DBtablePurposeEnum.ModelingTable)]
+           Purpose = DBtablePurposeEnum.Model)]
         public const string Floor = "dbo." + nameof(Floor);
 
         [TableDb(
            type = typeof(ModelLibrary.Wizard.WizardArch),
-           Purpose = DBtablePurposeEnum.ModelingTable)]
+           Purpose = DBtablePurposeEnum.Model)]
         public const string WizardArchParameters = "dbo." + nameof(WizardArchParameters);
 
         [TableDb(
            type = typeof(ModelLibrary.Wizard.WizardDome),
-           Purpose = DBtablePurposeEnum.ModelingTable)]
+           Purpose = DBtablePurposeEnum.Model)]
         public const string WizardDomeParameters = "dbo." + nameof(WizardDomeParameters);
 
         [TableDb(
      type = typeof(ModelLibrary.Wizard.Bridge.Binary),
-     Purpose = DBtablePurposeEnum.ModelingTable)]
+     Purpose = DBtablePurposeEnum.Model)]
         public const string Binary = "dbo." + nameof(Binary);
 
         [TableDb(
      type = typeof(ModelLibrary.Wizard.Bridge.MasonryBridgeWall),
-     Purpose = DBtablePurposeEnum.ModelingTable)]
+     Purpose = DBtablePurposeEnum.Model)]
         public const string MasonryBridgeWall = "dbo." + nameof(MasonryBridgeWall);
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.BridgeDefinition),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeDefinition = "dbo." + nameof(BridgeDefinition);
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.Corsia),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string Corsia = "dbo." + nameof(Corsia);
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.Abutment),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string Abutment = "dbo." + nameof(Abutment);
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.Span),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string Span = "dbo." + nameof(Span);
 
         /// <summary>
@@ -237,44 +237,44 @@ namespace Objects
         /// </summary>
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.Pier),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string Pier = "dbo.Pile";
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.BackFill),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string BackFill = "dbo." + nameof(BackFill);
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.BridgeGeoData),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeGeoData = "dbo." + nameof(BridgeGeoData);
 
         
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.Elevation),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string ElevationData = "dbo." + nameof(ElevationData);
 
         [TableDb(
             type = typeof(ModelLibrary.Wizard.Bridge.SchemaCombinationDefinitionData),
-            Purpose = DBtablePurposeEnum.ModelingTable)]
+            Purpose = DBtablePurposeEnum.Model)]
         public const string SchemaCombinationDefinitionData = "dbo." + nameof(SchemaCombinationDefinitionData);
 
 
         [TableDb(
            type = typeof(ModelLibrary.Wizard.Bridge.Elevations),
-           Purpose = DBtablePurposeEnum.ModelingTable)]
+           Purpose = DBtablePurposeEnum.Model)]
         public const string Elevations = "dbo." + nameof(Elevations);
 
         [TableDb(
           type = typeof(ModelLibrary.Wizard.Bridge.BridgeTrunk),
-          Purpose = DBtablePurposeEnum.ModelingTable)]
+          Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeTrunk = "dbo." + nameof(BridgeTrunk);
 
         [TableDb(
          type = typeof(ModelLibrary.Wizard.Bridge.BridgeZlevel),
-         Purpose = DBtablePurposeEnum.ModelingTable)]
+         Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeZlevel = "dbo." + nameof(BridgeZlevel);
         #endregion
 
@@ -284,38 +284,38 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Bridge = "dbo." + nameof(Bridge);
 
         [TableDb(
         type = typeof(Bridge),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeVertexKeys = "dbo." + nameof(Bridge) + "VertexKeys";
 
         [TableDb(
         type = typeof(Bridge),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeQuadKeys = "dbo." + nameof(Bridge) + "QuadKeys";
 
         [TableDb(
         type = typeof(Bridge),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeQuadSpanKeys = "dbo." + nameof(Bridge) + "QuadSpanKeys";
 
 
         [TableDb(
          type = typeof(Bridge),
          IsConcurrentDictionaryInnerTable = true,
-         Purpose = DBtablePurposeEnum.ModelingTable)]
+         Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeTrussKeys = "dbo." + nameof(Bridge) + "TrussKeys";
 
         [TableDb(
         type = typeof(Bridge),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeSolidKeys = "dbo." + nameof(Bridge) + "SolidKeys";
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace Objects
         [TableDb(
         type = typeof(Bridge),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeSurfaceRestraintKeys = "dbo." + nameof(Bridge) + nameof(SurfaceRestraint) + "Keys";
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace Objects
         [TableDb(
         type = typeof(Bridge),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BridgeGeometryLineRestraintKeys = "dbo." + nameof(Bridge) + nameof(GeometryLineRestraint) + "Keys";
 
 
@@ -343,32 +343,32 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Dome = "dbo." + nameof(Dome);
 
 
         [TableDb(
          type = typeof(Objects.GeometryElements.DomeAnglesDBclass),
          IsDynamicArray = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DomeAngles = "dbo." + nameof(DomeAngles);
 
         [TableDb(
          type = typeof(Dome),
          IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DomeVertexKeys = "dbo." + nameof(DomeVertexKeys);
 
         [TableDb(
          type = typeof(Dome),
          IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DomeRestraintKeys = "dbo." + nameof(DomeRestraintKeys);
 
         [TableDb(
            type = typeof(Dome),
            IsConcurrentDictionaryInnerTable = true,
-          Purpose = DBtablePurposeEnum.ModelingTable)]
+          Purpose = DBtablePurposeEnum.Model)]
         public const string DomeQuadKeys = "dbo." + nameof(DomeQuadKeys);
 
         [TableDb(
@@ -376,7 +376,7 @@ namespace Objects
          AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-         Purpose = DBtablePurposeEnum.ModelingTable)]
+         Purpose = DBtablePurposeEnum.Model)]
         public const string Opening = "dbo." + nameof(Opening);
 
 
@@ -385,26 +385,26 @@ namespace Objects
          AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-         Purpose=DBtablePurposeEnum.ModelingTable)]
+         Purpose=DBtablePurposeEnum.Model)]
         public const string Node = "dbo." + nameof(Node);
 
 
         [TableDb(
         type = typeof(Node),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose=DBtablePurposeEnum.ModelingTable)]
+        Purpose=DBtablePurposeEnum.Model)]
         public const string NodePanelKeys = "dbo." + nameof(NodePanelKeys);
 
         [TableDb(
         type = typeof(Node),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string NodePlateKeys = "dbo." + nameof(NodePlateKeys);
 
         [TableDb(
         type = typeof(Node),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string NodeWallKeys = "dbo." + nameof(NodeWallKeys);
 
         [TableDb(
@@ -412,19 +412,19 @@ namespace Objects
          AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-         Purpose=DBtablePurposeEnum.ModelingTable)]
+         Purpose=DBtablePurposeEnum.Model)]
         public const string NodeC = "dbo." + nameof(NodeC);
 
         [TableDb(
        type = typeof(NodeC),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose=DBtablePurposeEnum.ModelingTable)]
+       Purpose=DBtablePurposeEnum.Model)]
         public const string NodeCMasterElements = "dbo." + nameof(NodeCMasterElements);
 
         [TableDb(
        type = typeof(NodeC),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose=DBtablePurposeEnum.ModelingTable)]
+       Purpose=DBtablePurposeEnum.Model)]
         public const string NodeCSlaveElements = "dbo." + nameof(NodeCSlaveElements);
 
 
@@ -435,13 +435,13 @@ namespace Objects
          AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-         Purpose = DBtablePurposeEnum.ModelingTable)]
+         Purpose = DBtablePurposeEnum.Model)]
         public const string InternalConstraint = "dbo." + nameof(InternalConstraint);
 
         [TableDb(
        type = typeof(InternalConstraint),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose=DBtablePurposeEnum.ModelingTable)]
+       Purpose=DBtablePurposeEnum.Model)]
         public const string InternalConstraintSlaveElements = "dbo." + nameof(InternalConstraintSlaveElements);
 
 
@@ -449,7 +449,7 @@ namespace Objects
         type = typeof(ModelPoint),
         AddKeyProperty = true,
                 AddNameProperty = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string ModelPoint = "dbo." + nameof(ModelPoint);
 
 
@@ -461,25 +461,25 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string BarrelVault = "dbo." + nameof(BarrelVault);
 
         [TableDb(
         type = typeof(BarrelVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BarrelVaultVertexKeys = "dbo." + nameof(BarrelVaultVertexKeys);
 
         [TableDb(
         type = typeof(BarrelVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BarrelVaultQuadKeys = "dbo." + nameof(BarrelVaultQuadKeys);
 
         [TableDb(
         type = typeof(BarrelVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string BarrelVaultRestraintKeys = "dbo." + nameof(BarrelVaultRestraintKeys);
 
 
@@ -489,31 +489,31 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string CrossVault = "dbo." + nameof(CrossVault);
 
         [TableDb(
         type = typeof(CrossVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string CrossVaultVertexKeys = "dbo." + nameof(CrossVaultVertexKeys);
 
         [TableDb(
        type = typeof(CrossVault),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose = DBtablePurposeEnum.ModelingTable)]
+       Purpose = DBtablePurposeEnum.Model)]
         public const string CrossVaultQuadKeys = "dbo." + nameof(CrossVaultQuadKeys);
 
         [TableDb(
        type = typeof(CrossVault),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose = DBtablePurposeEnum.ModelingTable)]
+       Purpose = DBtablePurposeEnum.Model)]
         public const string CrossVaultRestraintKeys = "dbo." + nameof(CrossVaultRestraintKeys);
 
         [TableDb(
       type = typeof(CrossVault),
       IsConcurrentDictionaryInnerTable = true,
-      Purpose = DBtablePurposeEnum.ModelingTable)]
+      Purpose = DBtablePurposeEnum.Model)]
         public const string CrossVaultTrussKeys = "dbo." + nameof(CrossVaultTrussKeys);
 
 
@@ -522,31 +522,31 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string DomicalVault = "dbo." + nameof(DomicalVault);
 
         [TableDb(
         type = typeof(DomicalVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DomicalVaultVertexKeys = "dbo." + nameof(DomicalVaultVertexKeys);
 
         [TableDb(
         type = typeof(DomicalVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string DomicalVaultQuadKeys = "dbo." + nameof(DomicalVaultQuadKeys);
 
         [TableDb(
        type = typeof(DomicalVault),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose = DBtablePurposeEnum.ModelingTable)]
+       Purpose = DBtablePurposeEnum.Model)]
         public const string DomicalVaultRestraintKeys = "dbo." + nameof(DomicalVaultRestraintKeys);
 
         [TableDb(
      type = typeof(DomicalVault),
      IsConcurrentDictionaryInnerTable = true,
-     Purpose = DBtablePurposeEnum.ModelingTable)]
+     Purpose = DBtablePurposeEnum.Model)]
         public const string DomicalVaultTrussKeys = "dbo." + nameof(DomicalVaultTrussKeys);
 
 
@@ -557,25 +557,25 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string CloisterVault = "dbo." + nameof(CloisterVault);
 
         [TableDb(
         type = typeof(CloisterVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string CloisterVaultVertexKeys = "dbo." + nameof(CloisterVaultVertexKeys);
 
         [TableDb(
         type = typeof(CloisterVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string CloisterVaultQuadKeys = "dbo." + nameof(CloisterVaultQuadKeys);
 
         [TableDb(
        type = typeof(CloisterVault),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose = DBtablePurposeEnum.ModelingTable)]
+       Purpose = DBtablePurposeEnum.Model)]
         public const string CloisterVaultRestraintKeys = "dbo." + nameof(CloisterVaultRestraintKeys);
 
 
@@ -586,25 +586,25 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string SpecchioVault = "dbo." + nameof(SpecchioVault);
 
         [TableDb(
         type = typeof(SpecchioVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string SpecchioVaultVertexKeys = "dbo." + nameof(SpecchioVaultVertexKeys);
 
         [TableDb(
         type = typeof(SpecchioVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string SpecchioVaultQuadKeys = "dbo." + nameof(SpecchioVaultQuadKeys);
 
         [TableDb(
        type = typeof(SpecchioVault),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose = DBtablePurposeEnum.ModelingTable)]
+       Purpose = DBtablePurposeEnum.Model)]
         public const string SpecchioVaultRestraintKeys = "dbo." + nameof(SpecchioVaultRestraintKeys);
 
 
@@ -614,32 +614,32 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string GeometrySlab = "dbo." + nameof(GeometrySlab);
 
 
         [TableDb(
          type = typeof(GeometrySlabNodeKeys),
          IsDynamicArray = true,
-        Purpose=DBtablePurposeEnum.ModelingTable)]
+        Purpose=DBtablePurposeEnum.Model)]
         public const string GeometrySlabNodeKeys = "dbo." + nameof(GeometrySlabNodeKeys);
 
         [TableDb(
         type = typeof(GeometrySlabAlfa),
         IsDynamicArray = true,
-       Purpose=DBtablePurposeEnum.ModelingTable)]
+       Purpose=DBtablePurposeEnum.Model)]
         public const string GeometrySlabAlfa = "dbo." + nameof(GeometrySlabAlfa);
 
         [TableDb(
         type = typeof(GeometrySlab),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string GeometrySlabSlabKeys = "dbo." + nameof(GeometrySlabSlabKeys);
 
         [TableDb(
         type = typeof(GeometrySlab),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string GeometrySlabLinkKeys = "dbo." + nameof(GeometrySlabLinkKeys);
 
 
@@ -649,31 +649,31 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string Arch = "dbo." + nameof(Arch);
 
         [TableDb(
         type = typeof(Arch),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string ArchQuadKeys = "dbo." + nameof(ArchQuadKeys);
 
         [TableDb(
         type = typeof(Arch),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string ArchVertexKeys = "dbo." + nameof(ArchVertexKeys);
 
         [TableDb(
        type = typeof(Arch),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose=DBtablePurposeEnum.ModelingTable)]
+       Purpose=DBtablePurposeEnum.Model)]
         public const string ArchRestraintKeys = "dbo." + nameof(ArchRestraintKeys);
 
         [TableDb(
        type = typeof(Arch),
        IsConcurrentDictionaryInnerTable = true,
-       Purpose = DBtablePurposeEnum.ModelingTable)]
+       Purpose = DBtablePurposeEnum.Model)]
         public const string ArchTrussKeys = "dbo." + nameof(ArchTrussKeys);
 
 
@@ -684,7 +684,7 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string Truss = "dbo." + nameof(Truss);
 
 
@@ -693,7 +693,7 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Links = "dbo." + nameof(Links);
 
 
@@ -702,7 +702,7 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string Joints = "dbo." + nameof(Joints);
 
 
@@ -711,7 +711,7 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Frame = "dbo." + nameof(Frame);
 
         /// <summary>
@@ -721,23 +721,23 @@ namespace Objects
         [TableDb(
                type = typeof(Frame),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FrameInterfaces = "dbo." + nameof(Frame) + nameof(Interfaces);
 
         [TableDb(
                type = typeof(FrameSectionTemplateKeyDBclass),
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string Frame_SectionTemplateKeys = "dbo." + nameof(Frame) + "_SectionTemplateKeys";
 
         [TableDb(
               type = typeof(FrameSectionKeyDBclass),
-              Purpose = DBtablePurposeEnum.ModelingTable)]
+              Purpose = DBtablePurposeEnum.Model)]
         public const string Frame_SectionKeys = "dbo." + nameof(Frame) + "_SectionKeys";
 
         [TableDb(
                 type = typeof(FrameSectionProperties),
                 IsDynamicArray = true,
-                Purpose = DBtablePurposeEnum.ModelingTable)]
+                Purpose = DBtablePurposeEnum.Model)]
         public const string FrameSectionProperties = "dbo." + nameof(FrameSectionProperties);
 
         /// <summary>
@@ -748,14 +748,14 @@ namespace Objects
                type = typeof(Objects.Section.ElasticFrameSection),
                AddKeyProperty = true,
                AddFrameSectionProperty = true,
-               Purpose=DBtablePurposeEnum.ModelingTable)]
+               Purpose=DBtablePurposeEnum.Model)]
         public const string ElasticFrameSection = "dbo." + nameof(ElasticFrameSection);
 
         [TableDb(
                type = typeof(Objects.Section.PlasticFrameSection),
                AddKeyProperty = true,
                AddFrameSectionProperty = true,
-               Purpose=DBtablePurposeEnum.ModelingTable)]
+               Purpose=DBtablePurposeEnum.Model)]
         public const string PlasticFrameSection = "dbo." + nameof(PlasticFrameSection);
 
         /// <summary>
@@ -765,14 +765,14 @@ namespace Objects
                type = typeof(Objects.Section.FiberRectangularFrameSection),
                AddKeyProperty = true,
                AddFrameSectionProperty = true,
-               Purpose=DBtablePurposeEnum.ModelingTable)]
+               Purpose=DBtablePurposeEnum.Model)]
         public const string FiberRectangularFrameSection = "dbo.FiberFrameSection";
 
         [TableDb(
                type = typeof(Objects.Section.FiberDoubleTFrameSection),
                AddKeyProperty = true,
                AddFrameSectionProperty = true,
-               Purpose=DBtablePurposeEnum.ModelingTable)]
+               Purpose=DBtablePurposeEnum.Model)]
         public const string FiberDoubleTFrameSection = "dbo." + nameof(FiberDoubleTFrameSection);
 
 
@@ -781,7 +781,7 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Vertex = "dbo." + nameof(Vertex);
 
 
@@ -792,33 +792,33 @@ namespace Objects
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfaces1 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "1";
 
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfaces2 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "2";
 
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfaces3 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "3";
 
 
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfaces5 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "5";
 
 
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfaces6 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "6";
 
         /// <summary>
@@ -828,19 +828,19 @@ namespace Objects
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfacesMF1 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "MF" + "1";
 
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfacesMF2 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "MF" + "2";
 
         [TableDb(
                type = typeof(Vertex),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string VertexInterfacesMF3 = "dbo." + nameof(Vertex) + nameof(Interfaces) + "MF" + "3";
 
 
@@ -851,96 +851,96 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Solid = "dbo." + nameof(Solid);
 
         [TableDb(
          type = typeof(SolidNodeKeysInfDBclass),
          IsDynamicArray = true,
-         Purpose= DBtablePurposeEnum.ModelingTable)]
+         Purpose= DBtablePurposeEnum.Model)]
         public const string SolidNodeKeysInf = "dbo." + nameof(Solid) + "NodeKeysInf";
 
         [TableDb(
          type = typeof(SolidNodeKeysSupDBclass),
          IsDynamicArray = true,
-         Purpose= DBtablePurposeEnum.ModelingTable)]
+         Purpose= DBtablePurposeEnum.Model)]
         public const string SolidNodeKeysSup = "dbo." + nameof(Solid) + "NodeKeysSup";
 
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfaces1 = "dbo." + nameof(Solid) + nameof(Interfaces) + "1";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfaces2 = "dbo." + nameof(Solid) + nameof(Interfaces) + "2";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfaces3 = "dbo." + nameof(Solid) + nameof(Interfaces) + "3";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfaces4 = "dbo." + nameof(Solid) + nameof(Interfaces) + "4";
 
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfaces5 = "dbo." + nameof(Solid) + nameof(Interfaces) + "5";
 
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfaces6 = "dbo." + nameof(Solid) + nameof(Interfaces) + "6";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfacesMF1 = "dbo." + nameof(Solid) + nameof(Interfaces) + "MF" + "1";
 
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfacesMF2 = "dbo." + nameof(Solid) + nameof(Interfaces) + "MF" + "2";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfacesMF3 = "dbo." + nameof(Solid) + nameof(Interfaces) + "MF" + "3";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfacesMF4 = "dbo." + nameof(Solid) + nameof(Interfaces) + "MF" + "4";
 
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfacesMF5 = "dbo." + nameof(Solid) + nameof(Interfaces) + "MF" + "5";
 
         [TableDb(
                type = typeof(Solid),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SolidInterfacesMF6 = "dbo." + nameof(Solid) + nameof(Interfaces) + "MF" + "6";
 
 
@@ -951,21 +951,21 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Quad = "dbo." + nameof(Quad);
 
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfaces1 = "dbo." + nameof(Quad) + nameof(Interfaces) + "1";
 
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfaces2 = "dbo." + nameof(Quad) + nameof(Interfaces) + "2";
 
 
@@ -973,52 +973,52 @@ namespace Objects
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfaces3 = "dbo." + nameof(Quad) + nameof(Interfaces) + "3";
 
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfaces4 = "dbo." + nameof(Quad) + nameof(Interfaces) + "4";
 
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfaces5 = "dbo." + nameof(Quad) + nameof(Interfaces) + "5";
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfaces6 = "dbo." + nameof(Quad) + nameof(Interfaces) + "6";
 
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfacesMF1 = "dbo." + nameof(Quad) + nameof(Interfaces) + "MF" + "1";
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfacesMF2 = "dbo." + nameof(Quad) + nameof(Interfaces) + "MF" + "2";
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfacesMF3 = "dbo." + nameof(Quad) + nameof(Interfaces) + "MF" + "3";
 
         [TableDb(
                type = typeof(Quad),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string QuadInterfacesMF4 = "dbo." + nameof(Quad) + nameof(Interfaces) + "MF" + "4";
 
         [TableDb(
@@ -1026,7 +1026,7 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GeometryFiber = "dbo." + nameof(GeometryFiber);
 
         /// <summary>
@@ -1035,7 +1035,7 @@ namespace Objects
         [TableDb(
         type = typeof(GeometryFiber),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryFiber_FiberKeys = "dbo." + nameof(GeometryFiber) + nameof(Fiber) + "Keys";
 
 
@@ -1045,7 +1045,7 @@ namespace Objects
         AddKeyProperty = true,
         AddNameProperty = true,
         AddElementProperty = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string FiberVault = "dbo." + nameof(FiberVault);
 
         /// <summary>
@@ -1054,7 +1054,7 @@ namespace Objects
         [TableDb(
         type = typeof(FiberVault),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string FiberVault_FiberKeys = "dbo." + nameof(FiberVault) + nameof(Fiber) + "Keys";
 
 
@@ -1063,43 +1063,43 @@ namespace Objects
         AddKeyProperty = true,
         AddNameProperty = true,
         AddElementProperty = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string Fiber = "dbo." + nameof(Fiber);
 
         [TableDb(
                type = typeof(Fiber),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FiberInterfaces1 = "dbo." + nameof(Fiber) + nameof(Interfaces) + "1";
 
         [TableDb(
                type = typeof(Fiber),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FiberInterfaces2 = "dbo." + nameof(Fiber) + nameof(Interfaces) + "2";
 
         [TableDb(
                type = typeof(Fiber),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FiberInterfaces3 = "dbo." + nameof(Fiber) + nameof(Interfaces) + "3";
 
         [TableDb(
                type = typeof(Fiber),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FiberInterfaces4 = "dbo." + nameof(Fiber) + nameof(Interfaces) + "4";
 
         [TableDb(
                type = typeof(Fiber),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FiberInterfaces5 = "dbo." + nameof(Fiber) + nameof(Interfaces) + "5";
 
         [TableDb(
                type = typeof(Fiber),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string FiberInterfaces6 = "dbo." + nameof(Fiber) + nameof(Interfaces) + "6";
 
 
@@ -1109,7 +1109,7 @@ namespace Objects
                  AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string NodeBC = "dbo." + nameof(NodeBC);
 
 
@@ -1124,7 +1124,7 @@ namespace Objects
                 AddNameProperty = true,
                 AddElementProperty = true,
 
-                 Purpose=DBtablePurposeEnum.ModelingTable)]
+                 Purpose=DBtablePurposeEnum.Model)]
         public const string Interfaces = "dbo." + nameof(Interface) + "s";
 
         [TableDb(
@@ -1133,7 +1133,7 @@ namespace Objects
          AddNameProperty = true,
          AddElementProperty = true,
 
-          Purpose = DBtablePurposeEnum.ModelingTable)]
+          Purpose = DBtablePurposeEnum.Model)]
         public const string InterfacesMF = "dbo." + nameof(Interface) + "s" + "MF";
 
         [TableDb(
@@ -1141,19 +1141,19 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string Slab = "dbo." + nameof(Slab);
 
         [TableDb(
            type = typeof(SlabNodeKeys),
            IsDynamicArray = true,
-          Purpose = DBtablePurposeEnum.ModelingTable)]
+          Purpose = DBtablePurposeEnum.Model)]
         public const string SlabNodeKeys = "dbo." + nameof(SlabNodeKeys);
 
         [TableDb(
            type = typeof(SlabNodeCKeys),
            IsDynamicArray = true,
-          Purpose = DBtablePurposeEnum.ModelingTable)]
+          Purpose = DBtablePurposeEnum.Model)]
         public const string SlabNodeCKeys = "dbo." + nameof(SlabNodeCKeys);
 
         /// <summary>
@@ -1163,81 +1163,81 @@ namespace Objects
         [TableDb(
        type = typeof(SlabNodeCKeys),
        IsDynamicArray = true,
-      Purpose = DBtablePurposeEnum.ModelingTable)]
+      Purpose = DBtablePurposeEnum.Model)]
         public const string SlabAlpha = "dbo." + nameof(Slab) + "Alpha";
 
 
         [TableDb(
          type = typeof(Objects.GeneratedObjects.Springs.SpringDBclass),
          IsDynamicArray = true,
-         Purpose= DBtablePurposeEnum.ModelingTable)]
+         Purpose= DBtablePurposeEnum.Model)]
         public const string Springs = "dbo." + nameof(Springs);
 
         [TableDb(
          type = typeof(Spring),
          IsDynamicArray = true,
-         Purpose = DBtablePurposeEnum.ModelingTable)]
+         Purpose = DBtablePurposeEnum.Model)]
         public const string Spring = "dbo." + nameof(Spring);
         
         [TableDb(
               type = typeof(SpringHysteretic),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringHysteretic = "dbo." + nameof(SpringHysteretic);
 
         [TableDb(
               type = typeof(SpringLinearElastic),
               AddSpringProperty = true,
-              Purpose = DBtablePurposeEnum.ModelingTable)]
+              Purpose = DBtablePurposeEnum.Model)]
         public const string SpringLinearElastic = "dbo." + nameof(SpringLinearElastic);
 
         [TableDb(
               type = typeof(SpringCoulomb02),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringCoulomb02 = "dbo." + nameof(SpringCoulomb02);
 
         [TableDb(
               type = typeof(SpringCoulomb03),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringCoulomb03 = "dbo." + nameof(SpringCoulomb03);
 
         [TableDb(
               type = typeof(SpringElastoPlastic),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringElastoPlastic = "dbo." + nameof(SpringElastoPlastic);
 
         [TableDb(
               type = typeof(SpringSteel02),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringSteel02 = "dbo." + nameof(SpringSteel02);
 
         [TableDb(
               type = typeof(SpringStok),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringStok = "dbo." + nameof(SpringStok);
 
         [TableDb(
               type = typeof(Objects.GeneratedObjects.Springs.SpringConcrete01),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringConcrete01 = "dbo." + nameof(SpringConcrete01);
 
         [TableDb(
               type = typeof(Objects.GeneratedObjects.Springs.SpringConcrete02),
               AddSpringProperty = true,
-              Purpose=DBtablePurposeEnum.ModelingTable)]
+              Purpose=DBtablePurposeEnum.Model)]
         public const string SpringConcrete02 = "dbo." + nameof(SpringConcrete02);
 
 
         [TableDb(
              type = typeof(Objects.GeneratedObjects.Springs.SpringConcrete04),
              AddSpringProperty = true,
-             Purpose = DBtablePurposeEnum.ModelingTable)]
+             Purpose = DBtablePurposeEnum.Model)]
         public const string SpringConcrete04 = "dbo." + nameof(SpringConcrete04);
 
         /// <summary>
@@ -1248,7 +1248,7 @@ namespace Objects
                 AddKeyProperty = true,
                 AddNameProperty = true,
                 AddElementProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string Restraint = "dbo." + nameof(Restraint) + "s";
 
         [TableDb(
@@ -1257,7 +1257,7 @@ namespace Objects
                 AddNameProperty = true,
                 AddElementProperty = true,
                 AddGeometryRestraintProperty= true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GeometryLineRestraints = "dbo." + nameof(GeometryLineRestraint) + "s";
 
         /// <summary>
@@ -1266,7 +1266,7 @@ namespace Objects
         [TableDb(
                type = typeof(GeometryLineRestraint),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryLineRestraints_RestraintKeys = "dbo." + nameof(GeometryLineRestraint) + "s" + "_" + nameof(Restraint) + "Keys";
 
         [TableDb(
@@ -1275,19 +1275,19 @@ namespace Objects
                 AddNameProperty = true,
                 AddElementProperty = true,
                 AddGeometryRestraintProperty= true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GeometryPointRestraint = "dbo." + nameof(GeometryPointRestraint);
 
         [TableDb(
                 type = typeof(PConstraint),
                 AddKeyProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string PConstraint = "dbo." + nameof(PConstraint);
 
         [TableDb(
          type = typeof(PConstraintDBclass),
          IsDynamicArray = true,
-        Purpose=DBtablePurposeEnum.ModelingTable)]
+        Purpose=DBtablePurposeEnum.Model)]
         public const string PConstraintNodeKeys = "dbo." + nameof(PConstraintNodeKeys);
 
         [TableDb(
@@ -1296,7 +1296,7 @@ namespace Objects
                 AddNameProperty = true,
                 AddElementProperty = true,
                 AddGeometryRestraintProperty= true,
-                Purpose= DBtablePurposeEnum.ModelingTable)]
+                Purpose= DBtablePurposeEnum.Model)]
         public const string SurfaceRestraints = "dbo." + nameof(SurfaceRestraint) + "s";
 
         /// <summary>
@@ -1305,7 +1305,7 @@ namespace Objects
         [TableDb(
                type = typeof(SurfaceRestraint),
                IsConcurrentDictionaryInnerTable = true,
-               Purpose = DBtablePurposeEnum.ModelingTable)]
+               Purpose = DBtablePurposeEnum.Model)]
         public const string SurfaceRestraints_RestraintKeys = "dbo." + nameof(SurfaceRestraint) + "s" + "_" + nameof(Restraint) + "Keys";
 
 
@@ -1325,31 +1325,31 @@ namespace Objects
                AddKeyProperty = true,
                AddNameProperty = true,
                AddElementProperty = true,
-               Purpose=DBtablePurposeEnum.ModelingTable)]
+               Purpose=DBtablePurposeEnum.Model)]
         public const string GeometryFrame = "dbo." + nameof(GeometryFrame);
 
         [TableDb(
              type = typeof(FrameSegment),
              AddKeyProperty = true,
-             Purpose = DBtablePurposeEnum.ModelingTable)]
+             Purpose = DBtablePurposeEnum.Model)]
         public const string FrameSegment = "dbo." + nameof(FrameSegment);
 
         [TableDb(
         type = typeof(GeometryFrame),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryFrameFrameKeys = "dbo." + nameof(GeometryFrame) + "FrameKeys";
 
         [TableDb(
         type = typeof(GeometryFrame),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryFrameRigidLinkKeys = "dbo." + nameof(GeometryFrame) + "RigidLinkKeys";
 
         [TableDb(
         type = typeof(GeometryFrame),
         IsConcurrentDictionaryInnerTable = true,
-        Purpose = DBtablePurposeEnum.ModelingTable)]
+        Purpose = DBtablePurposeEnum.Model)]
         public const string GeometryFrameJointKeys = "dbo." + nameof(GeometryFrame) + "JointKeys";
 
 
@@ -1367,14 +1367,14 @@ namespace Objects
         [TableDb(
                 type = typeof(Objects.Spettri.PointSpectrum),
                 IsDynamicArray = true,              
-                Purpose= DBtablePurposeEnum.ModelingTable)]
+                Purpose= DBtablePurposeEnum.Model)]
         public const string AccSpectrumItems = "dbo." + nameof(AccSpectrum)+"Items";
 
         [TableDb(
                 type = typeof(Objects.Section.SlabCompositeSectionTemplate),
                 AddTemplateProperty = true,
                 Purpose= DBtablePurposeEnum.Template,
-                PurposeTypeTemplate = PurposeTypeEnum.SlabCompositeSectionTemplate)]
+                PurposeTypeTemplate = PurposeTypeEnum.SlabCompositeSection)]
         public const string SlabCompositeSectionTemplate = "dbo." + nameof(SlabCompositeSectionTemplate);
 
 
@@ -1382,28 +1382,28 @@ namespace Objects
                type = typeof(Objects.Section.SlabLatCaSectionTemplate),
                AddTemplateProperty = true,
                Purpose = DBtablePurposeEnum.Template,
-               PurposeTypeTemplate = PurposeTypeEnum.SlabLatCASectionTemplate)]
+               PurposeTypeTemplate = PurposeTypeEnum.SlabLatCaSectionTemplate)]
         public const string SlabLatCaSectionTemplate = "dbo." + nameof(SlabLatCaSectionTemplate);
 
         [TableDb(
                  type = typeof(Objects.Section.RectangularSectionTemplate),
                  AddTemplateProperty = true,
                 Purpose= DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.RectangularSectionTemplate)]
+                 PurposeTypeTemplate = PurposeTypeEnum.RectangularSection)]
         public const string RectangularSectionTemplate = "dbo." + nameof(RectangularSectionTemplate);
 
         [TableDb(
             type = typeof(Objects.Section.DoubleTSectionTemplate),
             AddTemplateProperty = true,
            Purpose = DBtablePurposeEnum.Template,
-            PurposeTypeTemplate = PurposeTypeEnum.DoubleTSectionTemplate)]
+            PurposeTypeTemplate = PurposeTypeEnum.Sezioni_Asta_DoppioT)]
         public const string DoubleTSectionTemplate = "dbo." + nameof(DoubleTSectionTemplate);
 
         [TableDb(
                 type= typeof(Objects.Material.ElasticIsotropicMaterial),
                 AddTemplateProperty = true,
                 Purpose= DBtablePurposeEnum.Template,
-                PurposeTypeTemplate = PurposeTypeEnum.ElasticIsotropicMaterial)]
+                PurposeTypeTemplate = PurposeTypeEnum.ElasticMaterial)]
         public const string MaterialsElasticIsotropic = "dbo." + nameof(MaterialsElasticIsotropic);
 
         [TableDb(
@@ -1420,7 +1420,7 @@ namespace Objects
         [TableDb(
             type = typeof(Objects.Material.MomentCurvatureValue),
             IsDynamicArray = true,
-           Purpose = DBtablePurposeEnum.ModelingTable)]
+           Purpose = DBtablePurposeEnum.Model)]
         public const string MomentCurvatureValue = "dbo." + nameof(MomentCurvature) + "DBclass";
 
         [TableDb(
@@ -1485,7 +1485,7 @@ namespace Objects
                  type = typeof(Objects.Object.GroupObjects),
                  IsConcurrentDictionaryInnerTable = true,
                 Purpose = DBtablePurposeEnum.Template, 
-                PurposeTypeTemplate = PurposeTypeEnum.Group)]
+                PurposeTypeTemplate = PurposeTypeEnum.GroupObjects)]
         public const string GroupObjectsElementKeys = "dbo." + nameof(GroupObjects) + "ElementKeys";
 
 
@@ -1493,14 +1493,14 @@ namespace Objects
                  type = typeof(Objects.Object.GroupObjects),
                  IsConcurrentDictionaryInnerTable = true,
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.Group)]
+                 PurposeTypeTemplate = PurposeTypeEnum.GroupObjects)]
         public const string GroupObjectsChildrenKeys = "dbo." + nameof(GroupObjects) + "ChildrenKeys";
 
         [TableDb(
                  type = typeof(GroupObjects),
                  AddTemplateProperty = true,
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.Group)]
+                 PurposeTypeTemplate = PurposeTypeEnum.GroupObjects)]
         public const string GroupObjects = "dbo."+ nameof(GroupObjects);
 
 
@@ -1521,7 +1521,7 @@ namespace Objects
         [TableDb(
             type = typeof(Objects.Loads.StageItem),
             Purpose = DBtablePurposeEnum.Template,
-            PurposeTypeTemplate = PurposeTypeEnum.StageItem)]
+            PurposeTypeTemplate = PurposeTypeEnum.Stage)]
         public const string StageItem = "dbo." + nameof(StageItem);
 
         [TableDb(
@@ -1560,13 +1560,13 @@ namespace Objects
                  type = typeof(Objects.Loads.LoadTemplate),
                  AddTemplateProperty = true,
                 Purpose = DBtablePurposeEnum.Template, 
-                 PurposeTypeTemplate = PurposeTypeEnum.LoadTemplateLinear)]
+                 PurposeTypeTemplate = PurposeTypeEnum.LineLoad)]
         public const string LoadTemplate = "dbo." + nameof(LoadTemplate);
 
         [TableDb(
                  type = typeof(Objects.Loads.LoadTemplateItem),
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.LoadTemplateLinear)]
+                 PurposeTypeTemplate = PurposeTypeEnum.LineLoad)]
         public const string LoadTemplateItem = "dbo." + nameof(LoadTemplateItem);
 
         [TableDb(
@@ -1579,13 +1579,13 @@ namespace Objects
                  type = typeof(Objects.Section.BeamColumnTemplate),
                 AddTemplateProperty = true,
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.BeamColumnTemplate)]
+                 PurposeTypeTemplate = PurposeTypeEnum.BeamColumn)]
         public const string BeamColumnTemplate = "dbo." + nameof(BeamColumnTemplate);
 
         [TableDb(
                  type = typeof(Objects.Section.BeamColumnTemplateItem),
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.BeamColumnTemplate)]
+                 PurposeTypeTemplate = PurposeTypeEnum.BeamColumn)]
         public const string BeamColumnTemplateItem = "dbo." + nameof(BeamColumnTemplateItem);
 
 
@@ -1596,19 +1596,19 @@ namespace Objects
                  type = typeof(ModelLibrary.Wizard.Bridge.Schema),
                  AddTemplateProperty = true,
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.Vehicle)]
+                 PurposeTypeTemplate = PurposeTypeEnum.Schema)]
         public const string Schemas = "dbo." + nameof(ModelLibrary.Wizard.Bridge.Schema) + "s";
 
         [TableDb(
                  type = typeof(ModelLibrary.Wizard.Bridge.VehiclePosition),
                 Purpose = DBtablePurposeEnum.Template,
-                 PurposeTypeTemplate = PurposeTypeEnum.Vehicle)]
+                 PurposeTypeTemplate = PurposeTypeEnum.Schema)]
         public const string VehiclePosition = "dbo." + nameof(ModelLibrary.Wizard.Bridge.VehiclePosition);
 
         [TableDb(
                   type = typeof(ModelLibrary.Wizard.Bridge.VehiclePath),
                  Purpose=DBtablePurposeEnum.Template,
-                  PurposeTypeTemplate=PurposeTypeEnum.Vehicle)]
+                  PurposeTypeTemplate=PurposeTypeEnum.Schema)]
         public const string VehiclePath = "dbo." + nameof(ModelLibrary.Wizard.Bridge.VehiclePath);
 
         
@@ -1692,14 +1692,14 @@ namespace Objects
         
         [TableDb(
                 type = typeof(Objects.Object.GridCoordinate),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GridCoordinate = "dbo." + nameof(GridCoordinate);
 
         [TableDb(
                 type= typeof(LineReference),                
                 AddKeyProperty = true,
                 AddNameProperty = true,
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string LineReference = "dbo." + nameof(LineReference);
 
         #endregion
@@ -1707,7 +1707,7 @@ namespace Objects
         #region STATE
         [TableDb(
                 type = typeof(Objects.Object.Layer),
-                Purpose=DBtablePurposeEnum.ModelingTable)]
+                Purpose=DBtablePurposeEnum.Model)]
         public const string GroupTable = "dbo." + nameof(GroupTable);
 
         /// <summary>
@@ -1717,7 +1717,7 @@ namespace Objects
         [TableDb(
                 type = typeof(Objects.ElementStates.NodeBCState),
                 AddObjectStateProperty = true, // contiene ObjectState
-                Purpose=DBtablePurposeEnum.StateTable)]
+                Purpose=DBtablePurposeEnum.Output)]
         public const string NodeBCStates = "dbo." + nameof(NodeBCStates);
 
         #endregion
@@ -1743,7 +1743,7 @@ namespace Objects
         public const string BaseObjectStateDBclass = "BaseObjectStateDBclass";
 
         [TableDb(type = typeof(AfferenceMatrixItem),
-              Purpose = DBtablePurposeEnum.ModelingTable)]
+              Purpose = DBtablePurposeEnum.Model)]
         public const string AfferenceMatrixItem = "dbo." + nameof(AfferenceMatrixItem);
 
         /// <summary>
@@ -1791,7 +1791,7 @@ namespace Objects
                 case PurposeTypeEnum.FiberMaterial:
                     return FiberMaterial;
 
-                case PurposeTypeEnum.ElasticIsotropicMaterial:
+                case PurposeTypeEnum.ElasticMaterial:
                     return MaterialsElasticIsotropic;
 
                 case PurposeTypeEnum.SteelMaterial:
@@ -1806,10 +1806,10 @@ namespace Objects
                 case PurposeTypeEnum.MomentCurvature:
                     return MomentCurvature;
 
-                case PurposeTypeEnum.RectangularSectionTemplate:
+                case PurposeTypeEnum.RectangularSection:
                     return RectangularSectionTemplate;
 
-                case PurposeTypeEnum.SlabCompositeSectionTemplate:
+                case PurposeTypeEnum.SlabCompositeSection:
                     return SlabCompositeSectionTemplate;
 
                 case PurposeTypeEnum.GeotecnicalMaterial:
@@ -1817,9 +1817,9 @@ namespace Objects
 
                 // All six load template kinds share one table, so rows in LoadTemplate are told
                 // apart by something other than the table name.
-                case PurposeTypeEnum.LoadTemplateArea:
-                case PurposeTypeEnum.LoadTemplateLinear:
-                case PurposeTypeEnum.LoadTemplatePoint:
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.PointLoad:
                 case PurposeTypeEnum.LoadTemplateOrthotropic:
                 case PurposeTypeEnum.LoadTemplateRadialArea:
                 case PurposeTypeEnum.LoadTemplateSphericalArea:
@@ -1827,13 +1827,13 @@ namespace Objects
 
                 // Group returns the main group table, not its ElementKeys or ChildrenKeys inner
                 // tables, even though those carry the same template kind.
-                case PurposeTypeEnum.Group:
+                case PurposeTypeEnum.GroupObjects:
                     return GroupObjects;
 
                 case PurposeTypeEnum.AccSpectrum:
                     return AccSpectrum;
 
-                case PurposeTypeEnum.BeamColumnTemplate:
+                case PurposeTypeEnum.BeamColumn:
                     return BeamColumnTemplate;
 
                 case PurposeTypeEnum.LoadDynamicFunction:

@@ -6,18 +6,7 @@ using System.Windows.Media;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TeltaZo;
-using CSharpUtilities;
-using UtilityLibrary.Graphics;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Geometry;
-using static UtilityLibrary.Tipi.DomeUtil;
-using static UtilityLibrary.Tipi.OloGeometricMath;
-using static UtilityLibrary.Tipi.LoadTemplateUtil;
-using static UtilityLibrary.Tipi.ColorUtil;
-using static Objects.MaterialManager;
-using static Objects.Clusterer;
-using static UtilityLibrary.Snapping.OloSnapPoint;
-using static UtilityLibrary.Geometry.OloSurface3;
 
 namespace Objects
 {
@@ -54,7 +43,7 @@ namespace Objects
         /// properties.
         /// </summary>
         private List<float> _angles = new List<float> { 0, 360 };
-        private ThicknessLawEnum _thicknessLaw = ThicknessLawEnum.LinearLaw;
+        private ThicknessLawEnum _thicknessLaw = ThicknessLawEnum.Linear;
         private float _thicknessTop = 0;
         private float _thicknessBottom = 0;
         private float _quadLengthMax;
@@ -69,8 +58,8 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("Ray1"), Description("Ray1 at bottom section")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.GreatThan0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Dome")]
         [Serialize("Ray1")]
         public float Ray1
@@ -91,8 +80,8 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("Ray2"), Description("Ray2 at bottom section")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.GreatThan0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Dome")]
         [Serialize("Ray2")]
         public float Ray2
@@ -110,8 +99,8 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("Ray3"), Description("Ray3 in Z-direction")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.GreatThan0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Dome")]
         [Serialize("Ray3")]
         public float Ray3
@@ -145,8 +134,8 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("ThicknessTop"), Description("Thickness at top section")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.GreatThan0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Dome")]
         [Serialize("ThicknessTop")]
         public float ThicknessTop
@@ -161,8 +150,8 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("ThicknessBottom"), Description("Thickness at bottom section")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.GreatThan0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Dome")]
         [Serialize("ThicknessBottom")]
         public float ThicknessBottom
@@ -180,8 +169,8 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("Zsup"), Description("Z-level of top cut-section")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.DecimalNumber)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         [SavedToDb("dbo.Dome")]
         [Serialize("Zsup")]
         public float Zsup
@@ -199,8 +188,8 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("Alpha"), Description("Angle at base section")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Angle2)]
-        [Validation(ValidationTypeEnum.Limit, MinValue = 50, MaxValue = 90)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.Interval, MinValue = 50, MaxValue = 90)]
         [SavedToDb("dbo.Dome")]
         [Serialize("Alpha")]
         public float Alpha
@@ -235,8 +224,8 @@ namespace Objects
         /// </summary>
         [Category("Advanced"), DisplayName("QuadLengthMax"), Description("Get or set the maximum length of quads generated")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgLength)]
-        [Validation(ValidationTypeEnum.GreatThan0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Dome")]
         [Serialize("QuadLengthMax")]
         public float QuadLengthMax
@@ -254,7 +243,7 @@ namespace Objects
         /// </summary>
         [Category("Advanced"), DisplayName("QuadNumMinVertical"), Description("Get or set the minimum number of quads generated for each sector in the vertical direction")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgNone)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         [Validation(ValidationTypeEnum.Integer)]
         [SavedToDb("dbo.Dome")]
         [Serialize("QuadNumMinVertical")]
@@ -273,7 +262,7 @@ namespace Objects
         /// </summary>
         [Category("Advanced"), DisplayName("QuadNumMinHorizontal"), Description("Get or set the minimum number of quads generated for each sector in the horizontal direction")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.FgNone)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         [Validation(ValidationTypeEnum.Integer)]
         [SavedToDb("dbo.Dome")]
         [Serialize("QuadNumMinHorizontal")]
@@ -308,7 +297,7 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("AngleFirst"), Description("Get or set the angle which start discretization")]
         [ReadOnly(false), Browsable(true)]
-        [Validation(ValidationTypeEnum.Limit, MinValue = 0, MaxValue = 360)]
+        [Validation(ValidationTypeEnum.Interval, MinValue = 0, MaxValue = 360)]
         [Name("AngleFirst")]
         public float AngleFirst
         {
@@ -329,7 +318,7 @@ namespace Objects
                 // Keeps AngleLast validated as strictly greater than the new first angle and at
                 // most 360. It must run after the list is updated and before the property grid
                 // refresh, so the grid shows the new limit.
-                this.SetValidateAttribute("AngleLast", ValidationTypeEnum.GreatThanVal, value, 360);
+                this.SetValidateAttribute("AngleLast", ValidationTypeEnum.LargerThanMinVal, value, 360);
                 RefreshAttributeProperty();
             }
         }
@@ -339,7 +328,7 @@ namespace Objects
         /// </summary>
         [Category("Geometry"), DisplayName("AngleLast"), Description("Get or set the angle which end discretization")]
         [ReadOnly(false), Browsable(true)]
-        [Validation(ValidationTypeEnum.Limit, MinValue = 0, MaxValue = 360)]
+        [Validation(ValidationTypeEnum.Interval, MinValue = 0, MaxValue = 360)]
         [Name("AngleLast")]
         public float AngleLast
         {
@@ -358,7 +347,7 @@ namespace Objects
         /// </summary>
         [Category("Material"), DisplayName("Material"), Description("Material applied")]
         [ReadOnly(false), Browsable(true)]
-        [Template(PurposeTypeEnum.MaterialBundle)]
+        [Template(PurposeTypeEnum.MasonryMaterial)]
         [SavedToDb("dbo.Dome")]
         [Serialize("MaterialKey")]
         public int MaterialKey
@@ -487,10 +476,10 @@ namespace Objects
             this.SetReadOnlyAttribute("QuadNumMinHorizontal", !IsGeometryCustomized);
             // Only the thickness top field is toggled: it is hidden for a constant thickness and
             // shown for a linear law. Any other law value leaves its current visibility unchanged.
-            if (ThicknessLaw == ThicknessLawEnum.ConstantThick)
+            if (ThicknessLaw == ThicknessLawEnum.Constant)
                     this.SetBrowsableAttribute("ThicknessTop", false);
             else 
-                if(ThicknessLaw == ThicknessLawEnum.LinearLaw)
+                if(ThicknessLaw == ThicknessLawEnum.Linear)
                     this.SetBrowsableAttribute("ThicknessTop", true);
 
             // Passing false updates the attribute states without the base refresh, so a caller can

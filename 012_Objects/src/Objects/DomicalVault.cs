@@ -1,4 +1,3 @@
-using SirioCommon;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -60,32 +59,32 @@ namespace Objects
         }
 
         [Category("Material"), DisplayName("Material"), Description("Material"), ReadOnly(false), Browsable(true)]
-        [Template(PurposeTypeEnum.Materiale, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("MaterialKey")]
         public int MaterialKey { get { return _materialKey; } set { _materialKey = value; IsGeometryModified = true; } }
 
         [DisplayName("AreaLoad"), Description("Loadtemplate area applied"), ReadOnly(false), Browsable(false)]
-        [Template(PurposeTypeEnum.TemplateAreaLoad, false)]
+        [Template(PurposeTypeEnum.AreaLoad, false)]
         [SavedToDb("dbo.DomicalVault")]
         public int AreaLoadTemplateKey { get { return _areaLoadTemplateKey; } set { _areaLoadTemplateKey = value; } }
 
         [DisplayName("VaultLoad"), Description("Loadtemplate vault applied"), ReadOnly(false), Browsable(false)]
-        [Template(PurposeTypeEnum.TemplateVaultLoad, false)]
+        [Template(PurposeTypeEnum.VaultLoad, false)]
         [SavedToDb("dbo.DomicalVault")]
         public int VaultLoadTemplateKey { get { return _vaultLoadTemplateKey; } set { _vaultLoadTemplateKey = value; } }
 
         [DisplayName("HeightTopVaultLoad"), Description("Top height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterOrEqual_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false), Browsable(true)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("HeightTopVaultLoad")]
         public float HeightTopVaultLoad { get { return _heightTopVaultLoad; } set { _heightTopVaultLoad = value; OnRedraw(); } }
 
         [DisplayName("HeightBotVaultLoad"), Description("Bottom height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterOrEqual_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false), Browsable(true)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("HeightBotVaultLoad")]
@@ -139,91 +138,91 @@ namespace Objects
         public ThicknessLawEnum ThicknessLaw { get { return _thicknessLaw; } set { _thicknessLaw = value; IsGeometryModified = true; RefreshAttributeProperty(true); OnChangedIsGeometryCustomized(); } }
 
         [Category("Geometry"), DisplayName("ThicknessKey"), Description("Thickness at key section"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterOrEqual_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("ThicknessKey")]
         public float ThicknessKey { get { return _thicknessKey; } set { _thicknessKey = value; IsGeometryModified = true; OnChangedIsGeometryCustomized(); } }
 
         [Category("Geometry"), DisplayName("ThicknessBase"), Description("Thickness at base section"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterOrEqual_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("ThicknessBase")]
         public float ThicknessBase { get { return _thicknessBase; } set { _thicknessBase = value; IsGeometryModified = true; OnChangedIsGeometryCustomized(); } }
 
         [Category("Geometry"), DisplayName("L1"), Description("Width of base vault in direction e1"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("L1")]
         public float L1 { get { return _l1; } set { _l1 = value; } }
 
         [Category("Geometry"), DisplayName("L2"), Description("Width of base vault in e2 direction"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("L2")]
         public float L2 { get { return _l2; } set { _l2 = value; } }
 
         [Category("Geometry"), DisplayName("D1"), Description("Width of base section vault in e1 direction"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("D1")]
         public float D1 { get { return _d1; } set { _d1 = value; } }
 
         [Category("Geometry"), DisplayName("D2"), Description("Width of base section vault in e2 direction"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("D2")]
         public float D2 { get { return _d2; } set { _d2 = value; } }
 
         [Category("Geometry"), DisplayName("La"), Description("Width of perimetral archs"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("Larco")]
         public float Larco { get { return _Larco; } set { _Larco = value; IsGeometryModified = true; } }
 
         [Category("Geometry"), DisplayName("Rise"), Description("Rise at center point of the cross vault "), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("Freccia")]
         public float Freccia { get { return _freccia; } set { _freccia = value; IsGeometryModified = true; OnChangedIsGeometryCustomized(); } }
 
         [Category("Truss"),DisplayName("Truss elements on each side"), Description("Cross vault is on piers"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("HasTruss")]
         public bool HasTruss { get { return _HasTruss; } set { _HasTruss = value;} }
 
         [Category("Truss"), DisplayName("Material"), Description("Material"), ReadOnly(false), Browsable(true)]
-        [Template(PurposeTypeEnum.MaterialeSteel, false)]
+        [Template(PurposeTypeEnum.SteelMaterial, false)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("MaterialSteelKey")]
         public int MaterialSteelKey { get { return _materialSteelKey; } set { _materialSteelKey = value; IsGeometryModified = true; RefreshAttributeProperty(true); } }
 
         [Category("Geometry"), DisplayName("HasPiers"), Description("Cross vault is on piers"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("HasPiedritti")]
         public bool HasPiedritti { get { return _HasPiedritti; } set { _HasPiedritti = value; for (int i = 0; i < 4; i++) { _IsRestrained[i] = !_HasPiedritti; } RefreshAttributeProperty(true); IsGeometryModified = true; } }
 
         [Category("Geometry"), DisplayName("Ti"), Description("Thickness of piers"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("PiedrittiT")]
         public float PiedrittiT { get { if (_piedrittiThickness <= 0) { _piedrittiThickness = 30; } return _piedrittiThickness; } set { _piedrittiThickness = value; if (_piedrittiThickness <= 0) { _piedrittiThickness = 30; } IsGeometryModified = true; } }
 
         [Category("Geometry"), DisplayName("Hi"), Description("Height of piers"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("PiedrittiH")]
         public float PiedrittiH { get { if (_piedrittiH <= 0) { _piedrittiH = 300; } return _piedrittiH; } set { _piedrittiH = value; if (_piedrittiH <= 0) { _piedrittiH = 300; } IsGeometryModified = true; } }
@@ -250,22 +249,22 @@ namespace Objects
         public bool IsRestrained4 { get { return _IsRestrained[3]; } set { _IsRestrained[3] = value; IsGeometryModified = true; } }
 
         [Category("Advanced"), DisplayName("QuadLengthMax"), Description("Max length of quads"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Greater_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("QuadLengthMax")]
         public float QuadLengthMax { get { return _quadLengthMax; } set { _quadLengthMax = value; IsGeometryModified = true; InvokeGeometryCustomized(); } }
 
         [Category("Advanced"), DisplayName("QuadNumMin1"), Description("Number of quads in local direction e1"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Dimensionless)]
-        [Validation(ValidationTypeEnum.GreaterOrEqual_Custom)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("QuadNumMin1")]
         public int QuadNumMin1 { get { return _quadNumMin1; } set { _quadNumMin1 = value; IsGeometryModified = true; InvokeGeometryCustomized(); } }
 
         [Category("Advanced"), DisplayName("QuadNumMin2"), Description("Number of quads in local direction e2"), ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Dimensionless)]
-        [Validation(ValidationTypeEnum.GreaterOrEqual_Custom)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [SavedToDb("dbo.DomicalVault")]
         [TeltaZo.Serialize("QuadNumMin2")]
         public int QuadNumMin2 { get { return _quadNumMin2; } set { _quadNumMin2 = value; IsGeometryModified = true; InvokeGeometryCustomized(); } }
@@ -304,7 +303,7 @@ namespace Objects
         private void Init()
         {
             IsGeometryModified = true;
-            TypeElem = ElementTypeEnum.Domical_Vault;
+            TypeElem = ElementTypeEnum.DomicalVault;
             _nodeKeys = new int[8];
             _groupObjectsKeys = new int[4];
             _IsRestrained = new bool[4];

@@ -9,19 +9,10 @@ using ModelLibrary;
 
 using TeltaZo;
 
-using DaltaraResources = ResourcesManager.ManagResources.IntLangAvailEnum;
-using StringDaltaraRes = ResourcesManager.ManagStrings;
-using StringInfoDaltaraRes = ResourcesManager.ManagStrings.StringIds;
-using StringBuildDaltaraRes = ResourcesManager.ManagStrings.StringBuilderKeys;
 
-using MessageInfoDaltaraRes = ResourcesManager.ManagMessages.MessageIds;
-using MessageDaltaraRes = ResourcesManager.ManagMessages;
 
-using TipiConfig = UtilityLibrary.Tipi.ManagConfig.ConfigKey;
 
 using UtilityLibrary;
-using SectionMaterials;
-using MaterialGeometricalProperties;
 using UtilityLibrary.Tipi;
 
 namespace Objects
@@ -79,7 +70,7 @@ namespace Objects
         private void Init()
         {
             IsGeometryModified = true;
-            TypeElem = ElementTypeEnum.DRUM;
+            TypeElem = ElementTypeEnum.Drum;
         }
 
         #endregion Constructor
@@ -107,7 +98,7 @@ namespace Objects
             // value leaves the current visibility unchanged.
             switch (_thicknessLaw)
             {
-                case ThicknessLawEnum.LINEAR:
+                case ThicknessLawEnum.Linear:
                     this.SetBrowsableAttribute("ThicknessTop", false);
                     this.SetBrowsableAttribute("ThicknessMidle", false);
                     break;
@@ -223,8 +214,8 @@ namespace Objects
         [Description("First ray")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.LENGTH)]
-        [ValidationAttribute(ValidationTypeEnum.POSITIVEREAL)]    
+        [Dimension(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("Ray1", null, true, int.MaxValue, false, 0, false, false, false)]
         public float Ray1
@@ -243,8 +234,8 @@ namespace Objects
         [Description("Second ray")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.LENGTH)]
-        [ValidationAttribute(ValidationTypeEnum.POSITIVEREAL)]    
+        [Dimension(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("Ray2", null, true, int.MaxValue, false, 0, false, false, false)]
         public float Ray2
@@ -279,8 +270,8 @@ namespace Objects
         [Description("Thickness of drum at top section")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.LENGTH)]
-        [ValidationAttribute(ValidationTypeEnum.POSITIVEREAL)]    
+        [Dimension(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("ThicknessTop", null, true, int.MaxValue, false, 0, false, false, false)]
         public float ThicknessTop
@@ -296,8 +287,8 @@ namespace Objects
         [Description("Thickness of drum at midle height section")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.LENGTH)]
-        [ValidationAttribute(ValidationTypeEnum.POSITIVEREAL)]    
+        [Dimension(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("ThicknessMidle", null, true, int.MaxValue, false, 0, false, false, false)]
         public float ThicknessMidle
@@ -314,8 +305,8 @@ namespace Objects
         [Description("Thickness of drum at bottom section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.LENGTH)]
-        [ValidationAttribute(ValidationTypeEnum.POSITIVEREAL)]    
+        [Dimension(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("ThicknessBottom", null, true, int.MaxValue, false, 0, false, false, false)]
         public float ThicknessBottom
@@ -345,8 +336,8 @@ namespace Objects
         [Description("Get or set the angle which start discretization")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.ANGLE)]
-        [ValidationAttribute(ValidationTypeEnum.INTERVAL, MinValue = -180, MaxValue=360)]    
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [ValidationAttribute(ValidationTypeEnum.Interval, MinValue = -180, MaxValue=360)]    
         public float AngleFirst
         {
             get { return _angles[0]; }
@@ -359,7 +350,7 @@ namespace Objects
             // This is the mirror of the AngleLast rule. AngleLast gets the new AngleFirst as its
             // minimum and 360 as its maximum. For example, an AngleFirst of 30 limits AngleLast to
             // [30, 360].
-            this.SetValidateAttribute("AngleLast", ValidationTypeEnum.INTERVALMIN, value, 360);
+            this.SetValidateAttribute("AngleLast", ValidationTypeEnum.Interval, value, 360);
             RefreshAttributeProperty(); // serve per aggiornare dinamicamente le caselle abilitate nella propertygrid
             }
         }
@@ -375,8 +366,8 @@ namespace Objects
         [Description("Get or set the angle which end discretization")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.ANGLE)]
-        [ValidationAttribute(ValidationTypeEnum.INTERVALMIN, MinValue = 0, MaxValue = 360)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [ValidationAttribute(ValidationTypeEnum.Interval, MinValue = 0, MaxValue = 360)]
         public float AngleLast
         {
             get { return _angles[_angles.Count-1]; }
@@ -385,7 +376,7 @@ namespace Objects
             // Keeps the pair ordered in the grid: AngleFirst is limited to the range from -180 up
             // to the new AngleLast. For example, setting AngleLast to 270 narrows AngleFirst to
             // [-180, 270].
-            this.SetValidateAttribute("AngleFirst", ValidationTypeEnum.INTERVAL, -180, value);
+            this.SetValidateAttribute("AngleFirst", ValidationTypeEnum.Interval, -180, value);
             RefreshAttributeProperty(); // serve per aggiornare dinamicamente le caselle abilitate nella propertygrid
             }
         }
@@ -395,7 +386,7 @@ namespace Objects
         [Description("Material applied")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.MATERIAL, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         [SavedToDb("dbo.Drum")]
         [Serialize("MaterialKey", null, true, int.MaxValue, false, 0, false, false, false)]
         public int MaterialKey
@@ -411,7 +402,7 @@ namespace Objects
         [Description("LoadTemplate area applied")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Template(PurposeTypeEnum.ONEWAY, false)]
+        [Template(PurposeTypeEnum.AreaLoad, false)]
         [SavedToDb("dbo.Drum")]
         [Serialize("LoadTemplateAreaKey", null, true, int.MaxValue, false, 0, false, false, false)]
         public int LoadTemplateAreaKey
@@ -444,8 +435,8 @@ namespace Objects
         [Description("Get or set the maximum length of quads generated")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.LENGTH)]
-        [ValidationAttribute(ValidationTypeEnum.POSITIVEORZERO)]    
+        [Dimension(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.PositiveOrZero)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("QuadLengthMax", null, true, int.MaxValue, false, 0, false, false, false)]
         public float QuadLengthMax
@@ -464,8 +455,8 @@ namespace Objects
         [Description("Get or set the minimum number of quads generated for each sector in the vertical direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.COUNT)]
-        [ValidationAttribute(ValidationTypeEnum.NONNEGATIVEINT)]    
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [ValidationAttribute(ValidationTypeEnum.IntegerPositiveOrZero)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("QuadNumMinVertical", null, true, int.MaxValue, false, 0, false, false, false)]
         public int QuadNumMinVertical
@@ -481,8 +472,8 @@ namespace Objects
         [Description("Get or set the minimum number of quads generated for each sector in the horizontal direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.COUNT)]
-        [ValidationAttribute(ValidationTypeEnum.NONNEGATIVEINT)]    
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [ValidationAttribute(ValidationTypeEnum.IntegerPositiveOrZero)]    
         [SavedToDb("dbo.Drum")]
         [Serialize("QuadNumMinHorizontal", null, true, int.MaxValue, false, 0, false, false, false)]
         public int QuadNumMinHorizontal

@@ -133,7 +133,7 @@ namespace Objects
 
         //MASTER ELEMENT
         private int _MasterElementKey = 0;
-        private ElementTypeEnum _MasterElementType = ElementTypeEnum.Unset;
+        private ElementTypeEnum _MasterElementType = ElementTypeEnum.None;
 
         //REFERENCE SYSTEM
         private ReferenceSystem _referenceSystem = new ReferenceSystem();
@@ -182,7 +182,7 @@ namespace Objects
         {
             get
             {
-                if (_MasterElementType == ElementTypeEnum.Unset)
+                if (_MasterElementType == ElementTypeEnum.None)
                     return _MasterElementType.ToString();
 
                 return _MasterElementType.ToString() + " : " + _MasterElementKey.ToString();
@@ -701,7 +701,7 @@ namespace Objects
         /// </summary>
         public bool IsMaster()
         {
-            if (MasterElementType == ElementTypeEnum.Unset)
+            if (MasterElementType == ElementTypeEnum.None)
                 return false;
 
             if (MasterElementType == this.TypeElem && MasterElementKey == Key)
@@ -712,7 +712,7 @@ namespace Objects
 
         public bool IsSlave()
         {
-            if (MasterElementType == ElementTypeEnum.Unset)
+            if (MasterElementType == ElementTypeEnum.None)
                 return false;
 
             if (MasterElementType == this.TypeElem && MasterElementKey == Key)
@@ -732,28 +732,28 @@ namespace Objects
 
             switch (LoadDirEnum)
             {
-                case ElementLoadDirectionEnum.GravityAligned:
+                case ElementLoadDirectionEnum.Gravity:
                     loadDir = -Microsoft.Xna.Framework.Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.LocalAxis1:
+                case ElementLoadDirectionEnum.LocalX:
                     loadDir = _referenceSystem.e1;
                     break;
-                case ElementLoadDirectionEnum.LocalAxis2:
+                case ElementLoadDirectionEnum.LocalY:
                     loadDir = _referenceSystem.e2;
                     break;
-                case ElementLoadDirectionEnum.LocalAxis3:
+                case ElementLoadDirectionEnum.LocalZ:
                     loadDir = _referenceSystem.e3;
                     break;
-                case ElementLoadDirectionEnum.WorldX:
+                case ElementLoadDirectionEnum.GlobalX:
                     loadDir = Microsoft.Xna.Framework.Vector3.UnitX;
                     break;
-                case ElementLoadDirectionEnum.WorldY:
+                case ElementLoadDirectionEnum.GlobalY:
                     loadDir = Microsoft.Xna.Framework.Vector3.UnitY;
                     break;
-                case ElementLoadDirectionEnum.WorldZ:
+                case ElementLoadDirectionEnum.GlobalZ:
                     loadDir = Microsoft.Xna.Framework.Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.Other:
+                case ElementLoadDirectionEnum.User:
                     loadDir = new Microsoft.Xna.Framework.Vector3(UserDirX, UserDirY, UserDirZ);
                     break;
             }
@@ -816,7 +816,7 @@ namespace Objects
         { return 0; }
 
         public virtual ElementTypeEnum GetParentTypeElement()
-        { return ElementTypeEnum.Unset; }
+        { return ElementTypeEnum.None; }
 
         public virtual int GetSectionTemplateKey()
         { return 0; }

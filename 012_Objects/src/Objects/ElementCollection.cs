@@ -8,8 +8,6 @@ using System.Windows;
 using Microsoft.Xna.Framework;
 using UtilityLibrary.Tipi;
 using TeltaZo;
-using TeltaZo.Map;
-using UtilityLibrary.Colors;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using Defs = TeltaZo.Defs;
@@ -370,7 +368,7 @@ namespace Objects
             }
             else
             {
-                return ElementTypeEnum.Null;
+                return ElementTypeEnum.None;
             }
         }
 
@@ -437,5 +435,12 @@ namespace Objects
         }
 
         public override IEnumerable<Element> elements => _collection.Values;
+
+        public override Element GetElement(int key) => Get(key);
+
+        public override void InsertElement(int key, Element element, bool addEventsHandler)
+        {
+            Insert(key, (T)element, addEventsHandler);
+        }
     }
 }

@@ -129,6 +129,18 @@ namespace Objects
         public abstract IEnumerable<int> Keys { get; }
 
         /// <summary>
+        /// The element stored under key, or null; lets ModelLibrary.Collections find an element by
+        /// key without knowing the element type of the collection.
+        /// </summary>
+        public abstract Element GetElement(int key);
+
+        /// <summary>
+        /// Stores element under key, as Insert(key, element, addEventsHandler) of the typed
+        /// collection; the element must be of the collection's type.
+        /// </summary>
+        public abstract void InsertElement(int key, Element element, bool addEventsHandler);
+
+        /// <summary>
         /// Clears values of the Collection.
         /// </summary>
         public virtual void Clear()

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary;
+using Matematics = UtilityLibrary.Matematics;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 namespace Objects
@@ -290,7 +291,7 @@ namespace Objects
             Vector3 intersection = new Vector3();
             for (; i < 4; ++i)
             {
-                Operations.FindIntersectionRayAndPlane(plane_test, new Ray(punti_fibra[i], actual_dir_fiber), ref intersection); ;
+                Operations.FindIntersectionRayAndPlane(plane_test, new Ray(punti_fibra[i], actual_dir_fiber), out intersection); ;
                 // tot[i] is the distance of fibre point i from a plane through face point 0 taken
                 // along that perpendicular. This is a measure of how close the point lies to edge
                 // 0-1.
@@ -362,19 +363,19 @@ namespace Objects
             // Point order has to match the face before intrinsic coordinates are taken, or tdu/tdv
             // would pair with the wrong corners.
             bool check2 = CheckSequencePoints(VInt_Edge, ref punti_fibra);
-            Operations.GetIntrinsecCoordinates(ref tdu, ref tdv, VInt_Edge, punti_fibra, -1f);
+            Operations.GetIntrinsecCoordinates(out tdu, out tdv, VInt_Edge, punti_fibra, -1f);
             // The average of the four intrinsic coordinates gives the fibre centroid on the face.
             // Mapping it onto both faces gives D1 and D2, whose distance is lp and whose direction
             // is the fibre axis c.
             xtemp = (tdu[0] + tdu[1] + tdu[2] + tdu[3]) / 4f; ytemp = (tdv[0] + tdv[1] + tdv[2] + tdv[3]) / 4f;
             for (int f = 0; f < 4; ++f)
             {
-                Operations.GetCoordinateFromIntrinsecSystem(tdu[f], tdv[f], VInt_Edge2, ref proj_plane[f]);
+                Operations.GetCoordinateFromIntrinsecSystem(tdu[f], tdv[f], VInt_Edge2, out proj_plane[f]);
             }
             Vector3 Coord_D1 = new Vector3();
-            Operations.GetCoordinateFromIntrinsecSystem(xtemp, ytemp, VInt_Edge, ref Coord_D1);
+            Operations.GetCoordinateFromIntrinsecSystem(xtemp, ytemp, VInt_Edge, out Coord_D1);
             Vector3 Coord_D2 = new Vector3();
-            Operations.GetCoordinateFromIntrinsecSystem(xtemp, ytemp, VInt_Edge2, ref Coord_D2);
+            Operations.GetCoordinateFromIntrinsecSystem(xtemp, ytemp, VInt_Edge2, out Coord_D2);
             lp = Vector3.Distance(Coord_D1, Coord_D2);
             c = Vector3.Normalize(Coord_D2 - Coord_D1);
 
@@ -434,7 +435,7 @@ namespace Objects
             Vector3 intersection = new Vector3();
             // h is the distance along the plane normal from G to the interface plane; with UseL
             // the stiffness is divided by it, so G on the plane gives a division by zero.
-            Operations.FindIntersectionRayAndPlane(plane, new Ray(G, normal), ref intersection);
+            Operations.FindIntersectionRayAndPlane(plane, new Ray(G, normal), out intersection);
             float h = (intersection - G).Length();
 
             #region Geometrico
@@ -450,7 +451,7 @@ namespace Objects
             Vector4 plane = Operations.GetPlane(I.VInt3D[0], I.VInt3D[1], I.VInt3D[2]);
             Vector3 normal = new Vector3(plane.X, plane.Y, plane.Z);
             Vector3 intersection = new Vector3();
-            Operations.FindIntersectionRayAndPlane(plane, new Ray(G, normal), ref intersection);
+            Operations.FindIntersectionRayAndPlane(plane, new Ray(G, normal), out intersection);
             float h = (intersection - G).Length();
 
             #region Geometrico

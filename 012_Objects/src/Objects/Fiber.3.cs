@@ -8,6 +8,7 @@ using MatrixManager;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
+using Model = ModelLibrary.Model;
 using ModelManagement;
 using ModelManagement.GeometryElementsOperations;
 using Objects.Analyses;
@@ -32,7 +33,7 @@ namespace Objects
         /// and 1 and the first two rotation slots after flexional plus sliding. Any other i fills
         /// slots 3 and 2 and the next two rotation slots. The result always returns 0.
         /// </summary>
-        public override int ComputeInterfaceAfference(Model model, Interface I, Node myNode1, Node myNode2, int gdl, int i)
+        public override int ComputeInterfaceAfference(ModelLibrary.Model model, Interface I, Node myNode1, Node myNode2, int gdl, int i)
         {
             Fiber myFiber = this;
             int j = default(int);
@@ -91,9 +92,9 @@ namespace Objects
             PointAfference(model.Collections, myNode2.Point, minflag, ref m3, I, 1);
             // m3 is filled along e1 for myNode2 only. The interface DOF at spDim therefore gets
             // one in-plane component tied to the second node, not an average of both nodes.
-            I.Aff[indDown].SetThrough(myFiber.Aff, m1);
-            I.Aff[indUp].SetThrough(myFiber.Aff, m2);
-            I.Aff[spDim].SetThrough(myFiber.Aff, m3);
+            I.Aff[indDown].SetThrough(myFiber.Aff, m1, 1);
+            I.Aff[indUp].SetThrough(myFiber.Aff, m2, 1);
+            I.Aff[spDim].SetThrough(myFiber.Aff, m3, 1);
 
             // Builds CompDim as the fiber rotations projected on e1, one term per axis. Components
             // with magnitude up to 0.0001 are dropped so near-zero coefficients don't enter the
@@ -117,9 +118,9 @@ namespace Objects
             // m3 is reused here and overwritten, so the e1 matrix above must already have been
             // consumed by SetThrough. These calls pass minflag - 1 and project along e3.
             PointAfference(model.Collections, myNode1.Point, minflag - 1, ref m3, I, 3);
-            I.Aff[indRot[0]].SetThrough(myFiber.Aff, m3);
+            I.Aff[indRot[0]].SetThrough(myFiber.Aff, m3, 1);
             PointAfference(model.Collections, myNode2.Point, minflag - 1, ref m3, I, 3);
-            I.Aff[indRot[1]].SetThrough(myFiber.Aff, m3);
+            I.Aff[indRot[1]].SetThrough(myFiber.Aff, m3, 1);
             return 0;
         }
         public int ComputeAff(int gdl)
@@ -578,7 +579,7 @@ namespace Objects
                         VerticesUp[i] = Collections.Nodes.Get(myFiber.NodeKeys[i]).GetAs<Node>().Point - 0.5f * myFiber.Thickness * myFiber.Normal;
                     }
                 }
-                if (ModelDrawer.ResponseType != ResponseTypeEnum.NoResponse)
+                if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     VerticesDown = DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, VerticesDown);
                     VerticesUp = DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, VerticesUp);
@@ -659,7 +660,7 @@ namespace Objects
         {
             Fiber myFiber = this;
 
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.NoResponse)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 Alpha = ModelDrawer.AlphaUndeformed;
 
             if (myFiber.MasterElementType != ElementTypeEnum.None)

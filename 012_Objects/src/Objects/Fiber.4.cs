@@ -1,4 +1,3 @@
-using Objects.FullWaterConfiguration;
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -8,7 +7,9 @@ using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using XNALibrary.Geometry;
 using ModelManagement;
+using ComputationalElementsOperations = ModelManagement.ComputationalElementsOperations;
 using ModelLibrary;
+using Model = ModelLibrary.Model;
 
 namespace Objects
 {

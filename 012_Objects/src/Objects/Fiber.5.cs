@@ -302,7 +302,7 @@ namespace Objects
                     //the ray is piercing the segment...
                     tmpRay = new Ray(q.VInt[i, j], tmpN1);
 
-                    if (Operations.FindIntersectionRayAndPlane(tmpIntNor, tmpRay, ref tmpInt))
+                    if (Operations.FindIntersectionRayAndPlane(tmpIntNor, tmpRay, out tmpInt))
                     {
                         // Each corner is projected along tmpN1 onto the bisecting plane through
                         // node i. If the intersection fails, the unprojected corner is kept and
@@ -467,7 +467,7 @@ namespace Objects
                      
                     tmpRay = new Ray(q.VInt[k, j], tmpN1);                              //the ray is piercing the segment...
                      
-                    if (Operations.FindIntersectionRayAndPlane(tmpIntNor, tmpRay, ref tmpInt))
+                    if (Operations.FindIntersectionRayAndPlane(tmpIntNor, tmpRay, out tmpInt))
                     {
                         q.VInt[k, j] = tmpInt; //the point of intersection became the vertex of the triangle...
                     }

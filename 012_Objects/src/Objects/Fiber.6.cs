@@ -3,13 +3,8 @@ namespace Objects
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Common;
-    using Constraints;
     using Loads;
-    using Materials;
     using Microsoft.Xna.Framework;
-    using Sections;
-    using Utility; 
 
 
     public partial class Fiber : ComputationalElement

@@ -324,7 +324,7 @@ namespace Objects
                     {
                         // Only end points that did not match a corner go through the iterative
                         // inverse mapping, with tolerance 0.001.
-                        if (TestPoint[i] == 0) Operations.GetIntrinsecCoordinates(ref Epsilon[i], ref Nu[i], LocalX, LocalY, PointLoc[i], (float)0.001);
+                        if (TestPoint[i] == 0) Operations.GetIntrinsecCoordinates(out Epsilon[i], out Nu[i], LocalX, LocalY, PointLoc[i], (float)0.001);
                     }
 
                     Vector3[] SLpoint = new Vector3[2];
@@ -404,7 +404,7 @@ namespace Objects
 
                     if (Check == 0)
                     {
-                        Operations.GetIntrinsecCoordinates(ref epsilon, ref nu, LocalX, LocalY, SLPoint, (float)0.001);
+                        Operations.GetIntrinsecCoordinates(out epsilon, out nu, LocalX, LocalY, SLPoint, (float)0.001);
                     }
 
                     for (i = 0; i < 3; i++)

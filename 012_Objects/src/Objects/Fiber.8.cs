@@ -2,7 +2,6 @@ using MatrixManager;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
 using ModelManagement;
-using ModelManagement.ModelOperations;
 using Objects.ConstitutiveLaw;
 using Objects.Others;
 using Objects.Template;
@@ -13,7 +12,6 @@ using System.Linq;
 using ExcelLibrary.Excel;
 using ModelManagement.ComputationalElementsOperations;
 using ModelManagement.GeometryElementsOperations;
-using ModelManagement.ModelOperations;
 using Objects.ElementStates;
 using UtilityLibrary;
 using static UtilityLibrary.DefaultValues;
@@ -310,7 +308,7 @@ namespace Objects
 
                 // The fiber's key is taken out of its parent's fiber list, so the parent does not
                 // keep a key that points at nothing.
-                if (Fib.ParentTypeElement != ElementTypeEnum.NULL)
+                if (Fib.ParentTypeElement != ElementTypeEnum.None)
                 {
                     Element father = Cols.TryGetElement(Fib.ParentKey, Fib.ParentTypeElement);
                     if (father != null)
@@ -323,7 +321,7 @@ namespace Objects
                     }
                 }
                 foreach (Restraint rst in Cols.Restraints.Collection.Values.Cast<Restraint>().
-                    Where(r => r.RestrictedObjectType == ElementTypeEnum.FIBER && r.RestrictedObjectKey == Fib.Key))
+                    Where(r => r.ComputationalElementType == ElementTypeEnum.Fiber && r.ComputationalElementKey == Fib.Key))
                 {
                     int newKey = ModelSelector.CollectionsIndirectSelected.Restraints.newKey;
                     ModelSelector.CollectionsIndirectSelected.Restraints.Collection.TryAdd(newKey, rst);
@@ -353,7 +351,7 @@ namespace Objects
                 temp.Name = null;
                 temp.ReferenceSystem.Origin += dx;
                 temp.ParentKey = -1;
-                temp.ParentTypeElement = ElementTypeEnum.NULL;
+                temp.ParentTypeElement = ElementTypeEnum.None;
                 j = -1;
                 foreach (int k in E.NodeKeys)
                 {
@@ -392,7 +390,7 @@ namespace Objects
             {
                 // Fibers that belong to a parent element are only snapped to in the computational
                 // view. Free fibers are always candidates.
-                if (IsComputational || x.ParentTypeElement == ElementTypeEnum.NULL)
+                if (IsComputational || x.ParentTypeElement == ElementTypeEnum.None)
                 {
                     if (x.FindSnap(ref found, ViewDirection, ViewType, ray, toll,
                   PointIsInTopPlane, PointIsInBottomPlane))
@@ -475,13 +473,13 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersFiberInput1()
         {
             return new List<ExcelHeader>(){
-                new ExcelHeader("Id",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Node1",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Node2",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Node3",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Node4",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Thick",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Norm",ExcelHeaderTypeEnum.INTEGER)
+                new ExcelHeader("Id",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Node1",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Node2",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Node3",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Node4",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Thick",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Norm",ExcelHeaderTypeEnum.Float)
             };
         }
 
@@ -526,8 +524,8 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersFiberInput2()
         {
             return new List<ExcelHeader>(){
-                new ExcelHeader("Id",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Material",ExcelHeaderTypeEnum.INTEGER)
+                new ExcelHeader("Id",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Material",ExcelHeaderTypeEnum.Float)
             };
         }
 
@@ -561,14 +559,14 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersGDispl()
         {
             return new List<ExcelHeader>(){
-                new ExcelHeader("Analysis",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Fiber",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Ux",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Uy",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Uz",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Rx",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Ry",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Rz",ExcelHeaderTypeEnum.INTEGER)
+                new ExcelHeader("Analysis",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Fiber",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Ux",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Uy",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Uz",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Rx",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Ry",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Rz",ExcelHeaderTypeEnum.Float)
             };
         }
 
@@ -614,12 +612,12 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersNodeDispl()
         {
             return new List<ExcelHeader>(){
-                new ExcelHeader("Analysis",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Fiber",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Node",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Ux",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Uy",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Uz",ExcelHeaderTypeEnum.INTEGER)
+                new ExcelHeader("Analysis",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Fiber",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Node",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Ux",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Uy",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Uz",ExcelHeaderTypeEnum.Float)
             };
         }
 
@@ -661,16 +659,16 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersStressEdges()
         {
             return new List<ExcelHeader>(){
-                new ExcelHeader("Analysis",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Fiber",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Edge",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Interface",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Fx",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Fy",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Fz",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Mx",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("My",ExcelHeaderTypeEnum.INTEGER),
-                new ExcelHeader("Mz",ExcelHeaderTypeEnum.INTEGER)
+                new ExcelHeader("Analysis",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Fiber",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Edge",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Interface",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Fx",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Fy",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Fz",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Mx",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("My",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Mz",ExcelHeaderTypeEnum.Float)
             };
         }
 
@@ -732,7 +730,7 @@ namespace Objects
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.WALL:
+                case PurposeTypeEnum.FiberMaterial:
                     if (MaterialKey == t.Key)
                     {
                         return true;
@@ -788,14 +786,14 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersFiberInput()
         {
             List<ExcelHeader> toRet = new List<ExcelHeader>();
-            toRet.Add(new ExcelHeader("Id", ExcelHeaderTypeEnum.INTEGER));
-            toRet.Add(new ExcelHeader("Material", ExcelHeaderTypeEnum.INTEGER));
-            toRet.Add(new ExcelHeader("Thickness", ExcelHeaderTypeEnum.INTEGER));
+            toRet.Add(new ExcelHeader("Id", ExcelHeaderTypeEnum.Float));
+            toRet.Add(new ExcelHeader("Material", ExcelHeaderTypeEnum.Float));
+            toRet.Add(new ExcelHeader("Thickness", ExcelHeaderTypeEnum.Float));
             for (int i = 0; i < 4; i++)
             {
                 // Node headers are numbered from zero here (Node0 to Node3), unlike the Node1 to
                 // Node4 headers in GetExcelHeadersFiberInput1.
-                toRet.Add(new ExcelHeader("Node" + i.ToString(), ExcelHeaderTypeEnum.INTEGER));
+                toRet.Add(new ExcelHeader("Node" + i.ToString(), ExcelHeaderTypeEnum.Float));
             }
             return toRet;
         }

@@ -1,4 +1,5 @@
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Objects.ConstitutiveLaw;
@@ -37,7 +38,7 @@ namespace Objects
             {
                 // The T2 torsion spring with Key 1 casts eI to Interface without checking
                 // TypeElem, so it needs an Interface element.
-                if (spring.Key == 1 && typemodel == Tipi.TypeModelTorsionEnum.T2)
+                if (spring.Key == 1 && typemodel == Tipi.TypeModelTorsionEnum.TwoSprings)
 					k_tan = f.GetOutTorsiaonalSlidingStiffness((Interface)eI, kn);
                 else if (eI.TypeElem == Tipi.ElementTypeEnum.Interface)
                     k_tan = f.GetOutOfPlaneSlidingStiffness((Interface)eI, kn, typemodel, UseL);

@@ -154,7 +154,7 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("LoadTemplateLinePoints")]
         public Vector3[] LoadTemplateLinePoints
         {
             get { return _loadTemplateLinePoints; }
@@ -230,7 +230,7 @@ namespace Objects
         #region NodeKeys
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("NodeKeys")]
         public int[] NodeKeys
         {
             set { _nodeKeys = value; }
@@ -302,7 +302,7 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("Normal")]
         public Vector3 Normal
         {
             // This setter is empty on purpose in effect, so assignments coming from database
@@ -324,7 +324,7 @@ namespace Objects
         [SavedToDb("dbo.Fiber")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Lenght)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.Positive)]
         [Serialize]
         public float Thickness
@@ -347,7 +347,7 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("Length")]
         public double[] Length
         {
             // Assigning a new array changes the values NumNodes sees. The array needs at least
@@ -410,7 +410,7 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("Diago")]
         public double[] Diago
         {
             // Diago1 and Diago2 index into whatever array is assigned here, so it needs at least
@@ -456,7 +456,7 @@ namespace Objects
         /// </summary>
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("Cos")]
         public double[] Cos
         {
             // Replacing the array also changes what Cos1 to Cos4 read and write, since they index
@@ -526,7 +526,7 @@ namespace Objects
         /// </summary>
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("Sin")]
         public double[] Sin
         {
             // Replacing the array also changes what Sin1 to Sin4 read and write, since they index
@@ -589,7 +589,7 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("VInt")]
         public override Vector3[,] VInt
         {
             set { _vInt = value; }
@@ -602,7 +602,7 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("NInt")]
         public Vector3[] NInt
         {
             set { _nInt = value; }
@@ -621,7 +621,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [SavedToDb("dbo.Fiber")]
-        [Name]
+        [Name("G")]
         public Vector3 G
         {
             // A NaN G marks a fiber with no intersection, so compare with float.IsNaN rather than
@@ -642,7 +642,7 @@ namespace Objects
         [Description("Material applied")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Material)]
+        [Template(PurposeTypeEnum.FiberMaterial)]
         [SavedToDb("dbo.Fiber")]
         [Serialize]
         public int MaterialKey
@@ -708,8 +708,8 @@ namespace Objects
         [Description("Displacement U1")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Lenght)]
-        [Validation(ValidationTypeEnum.NotPositive)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.NegativeOrZero)]
         [Serialize]
         public double U1
         {
@@ -723,8 +723,8 @@ namespace Objects
         [Description("Displacement U2")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Lenght)]
-        [Validation(ValidationTypeEnum.NotPositive)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.NegativeOrZero)]
         [Serialize]
         public double U2
         {
@@ -736,8 +736,8 @@ namespace Objects
         [Description("Displacement U3")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Lenght)]
-        [Validation(ValidationTypeEnum.NotPositive)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.NegativeOrZero)]
         [Serialize]
         public double U3
         {
@@ -749,9 +749,9 @@ namespace Objects
         [Description("Rotation U4")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.RadiansSlope)]
-        [UnitSet(UnitSetEnum.RotationDisplacements)]
-        [Validation(ValidationTypeEnum.NotPositive)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Validation(ValidationTypeEnum.NegativeOrZero)]
         [Serialize]
         public double U4
         {
@@ -763,9 +763,9 @@ namespace Objects
         [Description("Rotation U5")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.RotationDisplacements)]
-        [Dimension(DimensionalFigureEnum.RadiansSlope)]
-        [Validation(ValidationTypeEnum.NotPositive)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.NegativeOrZero)]
         [Serialize]
         public double U5
         {
@@ -779,9 +779,9 @@ namespace Objects
         [Description("Rotation U6")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.RadiansSlope)]
-        [UnitSet(UnitSetEnum.RotationDisplacements)]
-        [Validation(ValidationTypeEnum.NotPositive)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Validation(ValidationTypeEnum.NegativeOrZero)]
         [Serialize]
         public double U6
         {

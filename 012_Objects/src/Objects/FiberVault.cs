@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using Microsoft.Xna.Framework.Graphics;
-using ModelLibrary.Dispatchers;
 using UtilityLibrary.Tipi;
 using XNALibrary;
 
@@ -40,8 +39,8 @@ namespace Objects
 		[Description("Maximum dimension of the mesh about local direction 1")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Dimension((int)DimensionalFigureEnum.LENGTH)]
-		[Validation((int)ValidationTypeEnum.POSITIVE_ZERO)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.PositiveOrZero)]
 		[SavedToDb("dbo.FiberVault")]
 		public float MeshLength1
 		{
@@ -61,8 +60,8 @@ namespace Objects
 		[Description("Maximum dimension of the mesh about local direction 2")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Dimension((int)DimensionalFigureEnum.LENGTH)]
-		[Validation((int)ValidationTypeEnum.POSITIVE_ZERO)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.PositiveOrZero)]
 		[SavedToDb("dbo.FiberVault")]
 		public float MeshLength2
 		{
@@ -82,7 +81,7 @@ namespace Objects
 		[Description("Material applied")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Template(PurposeTypeEnum.MATERIAL, false)]
+		[Template(PurposeTypeEnum.FiberMaterial, false)]
 		[SavedToDb("dbo.FiberVault")]
 		public int MaterialKey
 		{
@@ -99,8 +98,8 @@ namespace Objects
 		[SavedToDb("dbo.FiberVault")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Dimension((int)DimensionalFigureEnum.LENGTH)]
-		[Validation((int)ValidationTypeEnum.POSITIVE_ZERO)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.PositiveOrZero)]
 		public float Thickness { get; set; }
 		#endregion
 

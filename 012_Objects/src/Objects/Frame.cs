@@ -457,7 +457,7 @@ namespace Objects
             get
             {
                 // A null parent type shows no key.
-                if (_parentTypeElement == ElementTypeEnum.null_Type)
+                if (_parentTypeElement == ElementTypeEnum.None)
                     return _parentTypeElement.ToString();
                 return _parentTypeElement.ToString() + " : " + _parentKey.ToString();
             }
@@ -535,8 +535,8 @@ namespace Objects
         [Description("Rotating angle of the local reference system")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.Frame")]
         [Serialize]
         public float LocalAxesAngle
@@ -559,7 +559,7 @@ namespace Objects
         [Description("Section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.FrameSection)]
+        [Template(PurposeTypeEnum.RectangularSection)]
         [SavedToDb("dbo.Frame")]
         [Serialize]
         public int SectionTemplateKey
@@ -580,8 +580,8 @@ namespace Objects
         [Description("Number of the control sections")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Adimensional)]
-        [Validation(ValidationTypeEnum.NumberIntervalIncluded, MinValue = 2, MaxValue = 20)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.Interval, MinValue = 2, MaxValue = 20)]
         [SavedToDb("dbo.Frame")]
         [Serialize]
         public int NSections { get => _nSections; set => _nSections = value; }
@@ -625,7 +625,7 @@ namespace Objects
         /// </summary>
         [DisplayName("LineLoad")]
         [Description("LineLoad")]
-        [Template(PurposeTypeEnum.LoadTemplateLine)]
+        [Template(PurposeTypeEnum.LineLoad)]
         [SavedToDb("dbo.Frame")]
         [Browsable(false)]
         [Serialize]
@@ -828,8 +828,8 @@ namespace Objects
         [Description("Displacement U1 at node 1 in Local Y-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U1
         {
@@ -851,9 +851,9 @@ namespace Objects
         [Description("Rotation U2 at node 1 in Local Z-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.EngineeringInternationalMaxium)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U2
         {
@@ -877,8 +877,8 @@ namespace Objects
         [Description("Displacement U3 at node 2 in Local Y-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U3
         {
@@ -900,9 +900,9 @@ namespace Objects
         [Description("Rotation U4 at node 2 in Local Z-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.EngineeringInternationalMaxium)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U4
         {
@@ -924,8 +924,8 @@ namespace Objects
         [Description("Displacement U5 at node 1 in Local Z-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U5
         {
@@ -947,9 +947,9 @@ namespace Objects
         [Description("Rotation U6 at node 1 in Local Y-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.EngineeringInternationalMaxium)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U6
         {
@@ -971,8 +971,8 @@ namespace Objects
         [Description("Displacement U7 at node 2 in Local Z-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U7
         {
@@ -994,9 +994,9 @@ namespace Objects
         [Description("Rotation U8 at node 2 in Local Y-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.EngineeringInternationalMaxium)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U8
         {
@@ -1018,8 +1018,8 @@ namespace Objects
         [Description("Displacement U9 at node 1 in Local X-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U9
         {
@@ -1041,8 +1041,8 @@ namespace Objects
         [Description("Displacement U10 at node 2 in Local X-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U10
         {
@@ -1064,9 +1064,9 @@ namespace Objects
         [Description("Rotation U11 at node 1 in Local X-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.EngineeringInternationalMaxium)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U11
         {
@@ -1088,9 +1088,9 @@ namespace Objects
         [Description("Rotation U12 at node 2 in Local X-direction")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.EngineeringInternationalMaxium)]
-        [Dimension(DimensionalFigureEnum.AngularDisplacement)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double U12
         {
@@ -1113,7 +1113,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Force)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double F1x
         {
@@ -1138,7 +1138,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Force)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double F1y
         {
@@ -1161,7 +1161,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Force)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double F1z
         {
@@ -1184,7 +1184,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Moment)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double M1x
         {
@@ -1207,7 +1207,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Moment)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double M1y
         {
@@ -1230,7 +1230,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Moment)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double M1z
         {
@@ -1253,7 +1253,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Force)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double F2x
         {
@@ -1276,7 +1276,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Force)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double F2y
         {
@@ -1299,7 +1299,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Force)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double F2z
         {
@@ -1322,7 +1322,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Moment)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double M2x
         {
@@ -1345,7 +1345,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Moment)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double M2y
         {
@@ -1368,7 +1368,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Moment)]
-        [Validation(ValidationTypeEnum.ValueZeroIncluded)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public double M2z
         {
@@ -1390,8 +1390,8 @@ namespace Objects
         [Description("Plastic hinge length")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Longitudinal)]
-        [Validation(ValidationTypeEnum.ValueZeroExcluded)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.Frame")]
         [Serialize]
         public double Lp { get => _Lp; set => _Lp = value; }

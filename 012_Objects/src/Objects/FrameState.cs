@@ -1,19 +1,7 @@
 using MatrixManager;
-using Materials;
-using Mathematical;
-using Model;
-using ModelManager;
-using NodeXmlIO;
-using Section_Manager;
 
-using SectionBuilderCore.Material;
-using SelectionManager;
-using DaltaraCommon;
-using DaltaraDBManager;
-using daltaraSource.ModelLibrary.Enum;
 using System;
 using UtilityLibrary;
-using Sisma2DCore;
 
 namespace Objects
 {

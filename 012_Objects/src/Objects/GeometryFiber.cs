@@ -6,13 +6,12 @@ using Microsoft.Xna.Framework.Graphics;
 using System.ComponentModel;
 using UtilityLibrary.Tipi;
 using ModelLibrary;
-using ModelLibrary.Dispatchers;
-using Diagnostics;
+using Model = ModelLibrary.Model;
 using Microsoft.Xna.Framework.Input;
 using XNALibrary;
 using UtilityLibrary.Matematics;
-using ModelLibrary.ElementsCreating;
 using UtilityLibrary;
+using Matematics = UtilityLibrary.Matematics;
 
 namespace Objects
 {
@@ -98,7 +97,7 @@ namespace Objects
 		[Description("Tag identifier of Node 1")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Style((int)StyleEnum.NODE_KEY1, ElementTypeEnum.ELEMENT)]
+		[Style(1, ElementTypeEnum.Node)]
 		public int NodeKey1
 		{
 			// The NodeKey1..4 accessors index the array directly and assume it holds four entries,
@@ -111,7 +110,7 @@ namespace Objects
 		[Description("Tag identifier of Node 2")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Style((int)StyleEnum.NODE_KEY2, ElementTypeEnum.ELEMENT)]
+		[Style(2, ElementTypeEnum.Node)]
 		public int NodeKey2
 		{
 			get { return _nodeKeys[1]; }
@@ -122,7 +121,7 @@ namespace Objects
 		[Description("Tag identifier of Node 3")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Style((int)StyleEnum.NODE_KEY3, ElementTypeEnum.ELEMENT)]
+		[Style(3, ElementTypeEnum.Node)]
 		public int NodeKey3
 		{
 			get { return _nodeKeys[2]; }
@@ -133,7 +132,7 @@ namespace Objects
 		[Description("Tag identifier of Node 4")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Style((int)StyleEnum.NODE_KEY4, ElementTypeEnum.ELEMENT)]
+		[Style(4, ElementTypeEnum.Node)]
 		public int NodeKey4
 		{
 			get { return _nodeKeys[3]; }
@@ -154,8 +153,8 @@ namespace Objects
 		[SavedToDb("dbo.GeometryFiber")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Dimension((int)DimensionalFigureEnum.LENGTH)]
-		[Validation((int)ValidationTypeEnum.POSITIVE_ZERO)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.PositiveOrZero)]
 		public float Thickness
 		{
 			get { return _thickness; }
@@ -173,7 +172,7 @@ namespace Objects
 		[Description("Material applied")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Template(PurposeTypeEnum.MATERIAL, false)]
+		[Template(PurposeTypeEnum.FiberMaterial, false)]
 		[SavedToDb("dbo.GeometryFiber")]
 		public int MaterialKey
 		{
@@ -191,8 +190,8 @@ namespace Objects
 		[Description("Maximum dimension of the mesh about local direction 1")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Dimension((int)DimensionalFigureEnum.LENGTH)]
-		[Validation((int)ValidationTypeEnum.POSITIVE_ZERO)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.PositiveOrZero)]
 		[SavedToDb("dbo.GeometryFiber")]
 		public float MeshLength1
 		{
@@ -212,8 +211,8 @@ namespace Objects
 		[Description("Maximum dimension of the mesh about local direction 2")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Dimension((int)DimensionalFigureEnum.LENGTH)]
-		[Validation((int)ValidationTypeEnum.POSITIVE_ZERO)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.PositiveOrZero)]
 		[SavedToDb("dbo.GeometryFiber")]
 		public float MeshLength2
 		{
@@ -359,7 +358,7 @@ namespace Objects
 		{
 			ReferenceSystem = new ReferenceSystem();          
 			_nodeKeys = new int[4];
-			this.TypeElem = ElementTypeEnum.FIBER_GEOM;            
+			this.TypeElem = ElementTypeEnum.GeometryFiber;            
 		}
 
 		 
@@ -436,7 +435,7 @@ namespace Objects
 		/// Serialization reads and writes G through this conversion; it has no direct callers, so
 		/// it must not be removed.
 		/// </summary>
-		[SerializeAs("G")]
+		[TeltaZo.Serialize("G")]
 		private TeltaZo.Point3d _G // Warning!!!! (Used implicitly)
 		{
 			get { return G.ToPlot(); }

@@ -5,16 +5,12 @@ using System.Xml.Serialization;
 
 using Microsoft.Xna.Framework;
 
-using DaltaraLibrary.Geometry;
 
-using Plot;
 
 using TeltaZo;
 
 using UtilityLibrary;
-using UtilityLibrary.Logs;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.Reflection;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Vector3F;
 
@@ -54,7 +50,7 @@ namespace Objects
         float _InternalJointAbscissa = 0.5f;
 
         [Category("Load"), DisplayName("LineLoad"), Description("Line load template applied"), ReadOnly(false), Browsable(true)]
-        [Template(PurposeTypeEnum.SectionMechanical_Load, false)]
+        [Template(PurposeTypeEnum.LineLoad, false)]
         [SavedToDb("dbo.GeometryFrame")]
         [Serialize("LoadTemplateLineKey", IsEncrypted = true)]
         public int LoadTemplateLineKey
@@ -204,7 +200,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("RigidLink1"), Description("Length of the rigid link at node 1"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryFrame")]
         [Serialize("RigidLink1", IsEncrypted = true)]
         public float RigidLink1
@@ -238,7 +234,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("RigidLink2"), Description("Length of the rigid link at node 2"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryFrame")]
         [Serialize("RigidLink2", IsEncrypted = true)]
         public float RigidLink2
@@ -269,7 +265,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("InternalJointAbscissa"), Description("Adimensional abscissa of the internal joint"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Adimensional)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         [SavedToDb("dbo.GeometryFrame")]
         [Serialize("InternalJointAbscissa", IsEncrypted = true)]
         public float InternalJointAbscissa
@@ -329,7 +325,7 @@ namespace Objects
         public double ChordRotation2ZRatio { get { return ChordRotation2Z / LimitChordRotation2Z; } }
 
         [Category("Geometry"), DisplayName("BeamColumn"), Description("BeamColumn template applied"), ReadOnly(false), Browsable(true)]
-        [Template(PurposeTypeEnum.SectionMechanical_BeamColumn, false)]
+        [Template(PurposeTypeEnum.BeamColumn, false)]
         [SavedToDb("dbo.GeometryFrame")]
         [Serialize("BeamColumnTemplateKey", IsEncrypted = true)]
         public int BeamColumnTemplateKey
@@ -353,7 +349,7 @@ namespace Objects
         /// </summary>
         public override void RefreshAttributeProperty(bool isRaisEvent = true)
         {
-            bool notCustomAlign = _align != FrameSectionAlignmentEnum.Custom;
+            bool notCustomAlign = _align != FrameSectionAlignmentEnum.User;
 
             if (notCustomAlign)
             {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using UtilityLibrary;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
 
 namespace Objects
 {
@@ -30,14 +30,14 @@ namespace Objects
         {
             // For the other alignments Dy is computed by SetAlignment, so it is hidden from the
             // grid.
-            SetBrowsableAttribute("Dy", _alignment == HorizzontalAlignmentEnum.CUSTOM);
+            SetBrowsableAttribute("Dy", _alignment == HorizzontalAlignmentEnum.User);
 
-            SetBrowsableAttribute("K1", this.U1mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("K2", this.U2mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("K3", this.U3mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("Kr1", this.R1mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("Kr2", this.R2mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("Kr3", this.R3mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
+            SetBrowsableAttribute("K1", this.U1mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("K2", this.U2mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("K3", this.U3mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("Kr1", this.R1mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("Kr2", this.R2mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("Kr3", this.R3mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
             if (raisesTheEvent)
                 base.RefreshAttributeProperty();
 
@@ -48,8 +48,8 @@ namespace Objects
         Description("Tag identifier of Node1"),
         ReadOnly(true),
         Browsable(true),
-        Style(1, ElementTypeEnum.NODE)]
-        [TeltaZo.Serialize(name: "NodeKey1", obj: null, onlyParameterless: true)]
+        Style(1, ElementTypeEnum.Node)]
+        [TeltaZo.Serialize(name: "NodeKey1")]
         public int NodeKey1
         {
             // Throws if _nodeKeys has been replaced through NodeKeys by a shorter or null array.
@@ -62,8 +62,8 @@ namespace Objects
         Description("Tag identifier of Node2"),
         ReadOnly(true),
         Browsable(true),
-        Style(2, ElementTypeEnum.NODE)]
-        [TeltaZo.Serialize(name: "NodeKey2", obj: null, onlyParameterless: true)]
+        Style(2, ElementTypeEnum.Node)]
+        [TeltaZo.Serialize(name: "NodeKey2")]
         public int NodeKey2
         {
             get => _nodeKeys[1];
@@ -74,10 +74,10 @@ namespace Objects
         /// Hidden from the grid but still saved and serialized, so the parent link survives a
         /// reload.
         /// </summary>
-        [Browsable(false), SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "ParentKey", obj: null, onlyParameterless: true)]
+        [Browsable(false), SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "ParentKey")]
         public override int ParentKey { get => base.ParentKey; set => base.ParentKey = value; }
 
-        [Browsable(false), SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "ParentType", obj: null, onlyParameterless: true)]
+        [Browsable(false), SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "ParentType")]
         public override ElementTypeEnum ParentType { get => base.ParentType; set => base.ParentType = value; }
 
         [Category("Parent"),
@@ -91,7 +91,7 @@ namespace Objects
             get
             {
                 // With no parent only the type name is shown, since the key means nothing then.
-                if (ParentType == ElementTypeEnum.NONE)
+                if (ParentType == ElementTypeEnum.None)
                     return ParentType.ToString();
                 else
                     return ParentType.ToString() + " : " + ParentKey.ToString();
@@ -102,7 +102,7 @@ namespace Objects
         DisplayName("ParentEdge"),
         Description("Id of edge restrained of parent element"),
 
-        Browsable(false), SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "ParentEdge", obj: null, onlyParameterless: true)]
+        Browsable(false), SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "ParentEdge")]
         public override int ParentEdge { get => base.ParentEdge; set => base.ParentEdge = value; }
 
         [Category("Material"),
@@ -110,9 +110,9 @@ namespace Objects
         Description("Material applied"),
         ReadOnly(false),
         Browsable(true),
-        Template(PurposeTypeEnum.SOIL_SPRINGS_HORIZZONTAL, false) ]
+        Template(PurposeTypeEnum.GeotecnicalMaterial, false) ]
         [SavedToDb("dbo.GeometryLineRestraints")]
-        [TeltaZo.Serialize(name: "MaterialKey", obj: null, onlyParameterless: true)]
+        [TeltaZo.Serialize(name: "MaterialKey")]
         public override int MaterialKey { get => base.MaterialKey; set => base.MaterialKey = value; }
 
         [Category("Material"),
@@ -120,9 +120,9 @@ namespace Objects
         Description("Load Condition of the lateral earth pressure"),
         ReadOnly(false),
         Browsable(true),
-        Template(PurposeTypeEnum.LOAD_EARTH_PRESSURES, false) ]
+        Template(PurposeTypeEnum.EarthPressureLoad, false) ]
         [SavedToDb("dbo.GeometryLineRestraints")]
-        [TeltaZo.Serialize(name: "LoadConditionKey", obj: null, onlyParameterless: true)]
+        [TeltaZo.Serialize(name: "LoadConditionKey")]
         public override int LoadConditionKey { get => base.LoadConditionKey; set => base.LoadConditionKey = value; }
 
         [Category("Material"),
@@ -130,9 +130,9 @@ namespace Objects
         Description("Ground level for the assessment of the lateral earth pressure"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGTH) ]
+        Dimension(DimensionalFigureEnum.Len) ]
         [SavedToDb("dbo.GeometryLineRestraints")]
-        [TeltaZo.Serialize(name: "Zg", obj: null, onlyParameterless: true)]
+        [TeltaZo.Serialize(name: "Zg")]
         public override float Zg { get => base.Zg; set => base.Zg = value; }
 
         /// <summary>
@@ -145,10 +145,10 @@ namespace Objects
         Description("Width of transversal section"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGTH),
-        Validation(ValidationTypeEnum.NOTZERO) ]
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive) ]
         [SavedToDb("dbo.GeometryLineRestraints")]
-        [TeltaZo.Serialize(name: "B", obj: null, onlyParameterless: true)]
+        [TeltaZo.Serialize(name: "B")]
         public float B
         {
             get { return _b; }
@@ -166,9 +166,9 @@ namespace Objects
         Description("Height of transversal section"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.LENGTH),
-        Validation(ValidationTypeEnum.NOTZERO) ]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "H", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive) ]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "H")]
         public override float H
         {
             get { return base.H; }
@@ -178,14 +178,14 @@ namespace Objects
         /// <summary>
         /// Set to CENTERED here and again by _init, so Dy starts at 0.
         /// </summary>
-        private HorizzontalAlignmentEnum _alignment = HorizzontalAlignmentEnum.CENTERED;
+        private HorizzontalAlignmentEnum _alignment = HorizzontalAlignmentEnum.Center;
 
         [Category("Geometry"),
         DisplayName("Allignment"),
         Description("Horizzontal allignment"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "Alignment", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "Alignment")]
         public HorizzontalAlignmentEnum Alignment
         {
             get { return _alignment; }
@@ -208,7 +208,7 @@ namespace Objects
         Description("Offset distance relative nodes position"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "Dy", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "Dy")]
         public float Dy
         {
             get { return _dy;  }
@@ -295,7 +295,7 @@ namespace Objects
         Description("X-coordinate of normal versor at node 1"),
         ReadOnly(false),
         Browsable(true),
-        Style(1, ElementTypeEnum.NONE)]
+        Style(1, ElementTypeEnum.None)]
         public float Normal1X
         {
             // Shows the raw component the user typed, not the normalized one.
@@ -314,7 +314,7 @@ namespace Objects
         Description("Y-coordinate of normal versor at node 1"),
         ReadOnly(false),
         Browsable(true),
-        Style(1, ElementTypeEnum.NONE)]
+        Style(1, ElementTypeEnum.None)]
         public float Normal1Y
         {
             get { return _normalUser[0].Y; }
@@ -331,7 +331,7 @@ namespace Objects
         Description("Z-coordinate of normal versor at node 1"),
         ReadOnly(false),
         Browsable(true),
-        Style(1, ElementTypeEnum.NONE)]
+        Style(1, ElementTypeEnum.None)]
         public float Normal1Z
         {
             get { return _normalUser[0].Z; }
@@ -348,7 +348,7 @@ namespace Objects
         Description("X-coordinate of normal versor at node 2"),
         ReadOnly(false),
         Browsable(true),
-        Style(2, ElementTypeEnum.NONE)]
+        Style(2, ElementTypeEnum.None)]
         public float Normal2X
         {
             get { return _normalUser[1].X; }
@@ -365,7 +365,7 @@ namespace Objects
         Description("Y-coordinate of normal versor at node 2"),
         ReadOnly(false),
         Browsable(true),
-        Style(2, ElementTypeEnum.NONE)]
+        Style(2, ElementTypeEnum.None)]
         public float Normal2Y
         {
             get { return _normalUser[1].Y; }
@@ -382,7 +382,7 @@ namespace Objects
         Description("Z-coordinate of normal versor at node 2"),
         ReadOnly(false),
         Browsable(true),
-        Style(2, ElementTypeEnum.NONE)]
+        Style(2, ElementTypeEnum.None)]
         public float Normal2Z
         {
             get { return _normalUser[1].Z; }
@@ -407,7 +407,7 @@ namespace Objects
         Description("Translational mechanical behavior along local direction 1 of the restraint"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "U1mechBehaviourType", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "U1mechBehaviourType")]
         public override MechanicalBehaviourTypeEnum U1mechBehaviourType { get => base.U1mechBehaviourType; set => base.U1mechBehaviourType = value; }
 
         /// <summary>
@@ -418,9 +418,9 @@ namespace Objects
         Description("Translational stiffness along local direction 1 of the restraint"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.TRANSLATIONAL_STIFFNESS),
-        Validation(ValidationTypeEnum.GREATERZERO)]
-        [TeltaZo.Serialize(name: "K1", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.Stiffness),
+        Validation(ValidationTypeEnum.Positive)]
+        [TeltaZo.Serialize(name: "K1")]
         public override double K1 { get => base.K1; set => base.K1 = value; }
 
         [Category("Restraint"),
@@ -428,7 +428,7 @@ namespace Objects
         Description("Translational mechanical behavior along local direction 2 of the restraint"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "U2mechBehaviourType", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "U2mechBehaviourType")]
         public override MechanicalBehaviourTypeEnum U2mechBehaviourType { get => base.U2mechBehaviourType; set => base.U2mechBehaviourType = value; }
 
         [Category("Restraint"),
@@ -436,9 +436,9 @@ namespace Objects
         Description("Translational stiffness along local direction 2 of the restraint"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.TRANSLATIONAL_STIFFNESS),
-        Validation(ValidationTypeEnum.GREATERZERO)]
-        [TeltaZo.Serialize(name: "K2", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.Stiffness),
+        Validation(ValidationTypeEnum.Positive)]
+        [TeltaZo.Serialize(name: "K2")]
         public override double K2 { get => base.K2; set => base.K2 = value; }
 
         [Category("Restraint"),
@@ -446,7 +446,7 @@ namespace Objects
         Description("Translational mechanical behavior along local direction 3 of the restraint"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "U3mechBehaviourType", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "U3mechBehaviourType")]
         public override MechanicalBehaviourTypeEnum U3mechBehaviourType { get => base.U3mechBehaviourType; set => base.U3mechBehaviourType = value; }
 
         [Category("Restraint"),
@@ -454,9 +454,9 @@ namespace Objects
         Description("Translational stiffness along local direction 3 of the restraint"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.TRANSLATIONAL_STIFFNESS),
-        Validation(ValidationTypeEnum.GREATERZERO)]
-        [TeltaZo.Serialize(name: "K3", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.Stiffness),
+        Validation(ValidationTypeEnum.Positive)]
+        [TeltaZo.Serialize(name: "K3")]
         public override double K3 { get => base.K3; set => base.K3 = value; }
 
         [Category("Restraint"),
@@ -464,7 +464,7 @@ namespace Objects
         Description("Rotational mechanical behavior along local direction 1 of the restraint"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "R1mechBehaviourType", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "R1mechBehaviourType")]
         public override MechanicalBehaviourTypeEnum R1mechBehaviourType { get => base.R1mechBehaviourType; set => base.R1mechBehaviourType = value; }
 
         [Category("Restraint"),
@@ -472,9 +472,9 @@ namespace Objects
         Description("Rotational stiffness along local direction 1 of the restraint"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.ROTATIONAL_STIFFNESS),
-        Validation(ValidationTypeEnum.GREATERZERO)]
-        [TeltaZo.Serialize(name: "Kr1", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.RotationalStiffness),
+        Validation(ValidationTypeEnum.Positive)]
+        [TeltaZo.Serialize(name: "Kr1")]
         public override double Kr1 { get => base.Kr1; set => base.Kr1 = value; }
 
         [Category("Restraint"),
@@ -482,7 +482,7 @@ namespace Objects
         Description("Rotational mechanical behavior along local direction 2 of the restraint"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "R2mechBehaviourType", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "R2mechBehaviourType")]
         public override MechanicalBehaviourTypeEnum R2mechBehaviourType { get => base.R2mechBehaviourType; set => base.R2mechBehaviourType = value; }
 
         [Category("Restraint"),
@@ -490,9 +490,9 @@ namespace Objects
         Description("Rotational stiffness along local direction 2 of the restraint"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.ROTATIONAL_STIFFNESS),
-        Validation(ValidationTypeEnum.GREATERZERO)]
-        [TeltaZo.Serialize(name: "Kr2", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.RotationalStiffness),
+        Validation(ValidationTypeEnum.Positive)]
+        [TeltaZo.Serialize(name: "Kr2")]
         public override double Kr2 { get => base.Kr2; set => base.Kr2 = value; }
 
         [Category("Restraint"),
@@ -500,7 +500,7 @@ namespace Objects
         Description("Rotational mechanical behavior along local direction 1 of the restraint"),
         ReadOnly(false),
         Browsable(true)]
-        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "R3mechBehaviourType", obj: null, onlyParameterless: true)]
+        [SavedToDb("dbo.GeometryLineRestraints")] [TeltaZo.Serialize(name: "R3mechBehaviourType")]
         public override MechanicalBehaviourTypeEnum R3mechBehaviourType { get => base.R3mechBehaviourType; set => base.R3mechBehaviourType = value; }
 
         [Category("Restraint"),
@@ -508,9 +508,9 @@ namespace Objects
         Description("Rotational stiffness along local direction 3 of the restraint"),
         ReadOnly(false),
         Browsable(true),
-        Dimension(DimensionalFigureEnum.ROTATIONAL_STIFFNESS),
-        Validation(ValidationTypeEnum.GREATERZERO)]
-        [TeltaZo.Serialize(name: "Kr3", obj: null, onlyParameterless: true)]
+        Dimension(DimensionalFigureEnum.RotationalStiffness),
+        Validation(ValidationTypeEnum.Positive)]
+        [TeltaZo.Serialize(name: "Kr3")]
         public override double Kr3 { get => base.Kr3; set => base.Kr3 = value; }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace Objects
         /// equals p2, the cross products are zero and the normalization gives NaN.
         /// </summary>
         public GeometryLineRestraint(int ParentKey, ElementTypeEnum ParentType, int ParentEdge, Vector3 p1, Vector3 p2, int n1Key, int n2Key,
-            float B = 100, float H = 30, HorizzontalAlignmentEnum Align = HorizzontalAlignmentEnum.CENTERED) : base()
+            float B = 100, float H = 30, HorizzontalAlignmentEnum Align = HorizzontalAlignmentEnum.Center) : base()
         {
             _init();
             base.ParentKey = ParentKey;
@@ -567,12 +567,12 @@ namespace Objects
         /// </summary>
         private void _init()
         {
-            _alignment = HorizzontalAlignmentEnum.CENTERED;
+            _alignment = HorizzontalAlignmentEnum.Center;
             this.SetAlignment(_alignment);
             Init();
             _nodeKeys = new int[2];
 
-            TypeElem = ElementTypeEnum.GEOMETRYLINERESTRAINT;
+            TypeElem = ElementTypeEnum.GeometryLineRestraint;
             this.H = 50;
 
         }
@@ -586,18 +586,18 @@ namespace Objects
         {
             switch (Alignment)
             {
-                case HorizzontalAlignmentEnum.CUSTOM:
+                case HorizzontalAlignmentEnum.User:
                     break;
 
-                case HorizzontalAlignmentEnum.CENTERED:
+                case HorizzontalAlignmentEnum.Center:
                     _dy = 0;
                     break;
 
-                case HorizzontalAlignmentEnum.RIGHT:
+                case HorizzontalAlignmentEnum.Right:
                     _dy = _b / 2;
                     break;
 
-                case HorizzontalAlignmentEnum.LEFT:
+                case HorizzontalAlignmentEnum.Left:
                     _dy = -_b / 2;
                     break;
 
@@ -627,7 +627,7 @@ namespace Objects
             ret[0] = new List<int>();
             foreach (var item in RestraintKeys)
             {
-                Element element = ModelLibrary.Model.GetIstance().Collections.TryGetElement(item, ElementTypeEnum.GEOMETRYSURFACERESTRAINT);
+                Element element = ModelLibrary.Model.GetIstance().Collections.TryGetElement(item, ElementTypeEnum.SurfaceRestraint);
                 ret[0].AddRange(element.GetInterfaces().First());
             }
             return ret;

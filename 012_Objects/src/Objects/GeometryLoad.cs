@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using System;
 using System.ComponentModel;
 using UtilityLibrary;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
 
 namespace Objects
 {

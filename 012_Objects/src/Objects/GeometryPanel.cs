@@ -68,7 +68,7 @@ namespace Objects
         {
             SetBrowsableAttribute("QuadLengthMax", IsGeometryCustomized);
 
-            if (_alignmentNode1 != HorizzontalAlignmentEnum.Custom)
+            if (_alignmentNode1 != HorizzontalAlignmentEnum.User)
             {
                 SetBrowsableAttribute("DxNode1", false);
                 SetBrowsableAttribute("DyNode1", false);
@@ -79,9 +79,9 @@ namespace Objects
                 SetBrowsableAttribute("DyNode1", true);
             }
 
-            SetBrowsableAttribute("ThicknessTop", _thicknessLaw != ThicknessLawEnum.OneThickness);
+            SetBrowsableAttribute("ThicknessTop", _thicknessLaw != ThicknessLawEnum.Constant);
             SetBrowsableAttribute("Thickness", true);
-            if (_thicknessLaw == ThicknessLawEnum.OneThickness)
+            if (_thicknessLaw == ThicknessLawEnum.Constant)
             {
                 SetDisplayNameAttribute("Thickness", "Thickness");
                 SetDescriptionAttribute("Thickness", "Thickness of panel");
@@ -104,7 +104,7 @@ namespace Objects
         #region DATABASE Saved Parameters
         [Browsable(true), ReadOnly(false)]
         [Category("Material"), DisplayName("Material"), Description("Material")]
-        [Template(PurposeTypeEnum.Material)]
+        [Template(PurposeTypeEnum.MasonryMaterial)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("MaterialKey")]
         public int MaterialKey
@@ -122,7 +122,7 @@ namespace Objects
         }
         
         [DisplayName("Area"), Description("AreaLoad")]
-        [Template(PurposeTypeEnum.GeometryPanelLoadArea)]
+        [Template(PurposeTypeEnum.AreaLoad)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("LoadTemplateAreaKey")]
         public int LoadTemplateAreaKey
@@ -135,7 +135,7 @@ namespace Objects
         }
         
         [DisplayName("Line"), Description("LineLoad")]
-        [Template(PurposeTypeEnum.GeometryPanelLoadLine)]
+        [Template(PurposeTypeEnum.LineLoad)]
         [SavedToDb("dbo.GeometryPanel")]
         [Browsable(false), ReadOnly(false)]
         [Serialize("LoadTemplateLineKey")]       
@@ -191,7 +191,7 @@ namespace Objects
         
         [Category("Geometry"), DisplayName("Node1"), Description("Tag identifier of Node1")]
         [ReadOnly(true), Browsable(true)]
-        [Style(1, ElementTypeEnum.Panel)]
+        [Style(1, ElementTypeEnum.Node)]
         [Serialize("NodeKey1")]
         public int NodeKey1
         {
@@ -203,7 +203,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Node2"), Description("Tag identifier of Node2")]
         [ReadOnly(true), Browsable(true)]
-        [Style(2, ElementTypeEnum.Panel)]
+        [Style(2, ElementTypeEnum.Node)]
         [Serialize("NodeKey2")]
         public int NodeKey2
         {
@@ -213,7 +213,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Node3"), Description("Tag identifier of Node3")]
         [ReadOnly(true), Browsable(true)]
-        [Style(3, ElementTypeEnum.Panel)]
+        [Style(3, ElementTypeEnum.Node)]
         [Serialize("NodeKey3")]
         public int NodeKey3
         {
@@ -223,7 +223,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Node4"), Description("Tag identifier of Node4")]
         [ReadOnly(true), Browsable(true)]
-        [Style(4, ElementTypeEnum.Panel)]
+        [Style(4, ElementTypeEnum.Node)]
         [Serialize("NodeKey4")]
         public int NodeKey4
         {
@@ -238,8 +238,8 @@ namespace Objects
 
         [Category("Advanced"), DisplayName("QuadLengthMax"), Description("Get or set the maximum length of quads generated")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
-        [Validation(ValidationTypeEnum.FalseWhenOutRange)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("QuadLengthMax")]
         public float QuadLengthMax
@@ -256,7 +256,7 @@ namespace Objects
         [Category("Advanced"), DisplayName("NormalAngle"), Description("Get or set the angle of the normal versor relative to the plane of quads generated")]
         [ReadOnly(false), Browsable(true)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.FalseWhenOutRange)]
+        [Validation(ValidationTypeEnum.None)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("NormalAngle")]
         public float NormalAngle
@@ -309,7 +309,7 @@ namespace Objects
                 switch (_alignment)
                 {
                     case HorizzontalAlignmentEnum.Center:
-                    case HorizzontalAlignmentEnum.Custom:
+                    case HorizzontalAlignmentEnum.User:
                         res = _thicknessBottom; // restituisco thickBot
                         break;
 
@@ -354,8 +354,8 @@ namespace Objects
        
         [Category("Geometry"), DisplayName("ThickTop"), Description("Top thickness of panel")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
-        [Validation(ValidationTypeEnum.FalseWhenOutRange)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("ThicknessTop")]
         public float ThicknessTop
@@ -365,7 +365,7 @@ namespace Objects
                 // Unless the law is TwoThicknesses, the getter returns the bottom thickness. The
                 // setter still stores _thicknessTop, so a value entered under another law comes
                 // back into use when the law is switched to TwoThicknesses.
-                if (_thicknessLaw == ThicknessLawEnum.TwoThicknesses)
+                if (_thicknessLaw == ThicknessLawEnum.Linear)
                     return _thicknessTop;
                 else
                     return _thicknessBottom;
@@ -381,8 +381,8 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("ThickBot"), Description("Bottom thickness of panel")]
         [ReadOnly(false)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
-        [Validation(ValidationTypeEnum.FalseWhenOutRange)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("Thickness")]
         public float Thickness
@@ -438,7 +438,7 @@ namespace Objects
         }
         [Category("Geometry"), DisplayName("Dx1"), Description("End offset dx")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("DxNode1")]
         public float DxNode1
@@ -454,7 +454,7 @@ namespace Objects
         
         [Category("Geometry"), DisplayName("Dy1"), Description("End offset dy")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("DyNode1")]
         public float DyNode1
@@ -470,7 +470,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Dz1"), Description("End offset dz")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("DzNode1")]
         public float DzNode1
@@ -487,7 +487,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Dx2"), Description("End offset dx")]
         [ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("DxNode2")]
         public float DxNode2
@@ -504,7 +504,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Dy2"), Description("End offset dy")]
         [ReadOnly(false), Browsable(false)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("DyNode2")]
         public float DyNode2
@@ -520,7 +520,7 @@ namespace Objects
 
         [Category("Geometry"), DisplayName("Dz2"), Description("End offset dz")]
         [ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.DimensionalFigure_0)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometryPanel")]
         [Serialize("DzNode2")]
         public float DzNode2
@@ -625,7 +625,7 @@ namespace Objects
         /// </summary>
         public void SetProperties(int MaterialKey, Vector3 nodo1, Vector3 nodo2, HorizzontalAlignmentEnum AlignmentNode1, HorizzontalAlignmentEnum AlignmentNode2, float ThicknessBottom, float ThicknessTop)
         {
-            _thicknessLaw = ThicknessLawEnum.TwoThicknesses;
+            _thicknessLaw = ThicknessLawEnum.Linear;
             _alignmentNode1 = AlignmentNode1;
             // Both alignment arguments write the same field, so the AlignmentNode2 argument is the
             // one that is kept.
@@ -643,16 +643,16 @@ namespace Objects
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("Id", ExcelHeaderTypeEnum.INT),
-                new ExcelHeader("Node1", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Node2", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Node3", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Node4", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Tbot", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Ttop", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Alignment", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Dx", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Dy", ExcelHeaderTypeEnum.TEXT)
+                new ExcelHeader("Id", ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Node1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node4", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Tbot", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ttop", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Alignment", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Dx", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Dy", ExcelHeaderTypeEnum.String)
             };
         }
 
@@ -708,7 +708,7 @@ namespace Objects
             
             // rotazione del vettore (dx, dy, dz) dal riferimento locale al riferimento globale
             #region Modifica del 10/05/2018
-            if (_alignmentNode1 != HorizzontalAlignmentEnum.Custom)// se == custom il riferimento globale == riferimento locale
+            if (_alignmentNode1 != HorizzontalAlignmentEnum.User)// se == custom il riferimento globale == riferimento locale
             {
                 // The local dy goes into the local Z slot and local Y stays 0. Example: dx=0.1,
                 // dy=0.15 gives the local vector (0.1, 0, 0.15) before rotation. This rotation
@@ -779,7 +779,7 @@ namespace Objects
 
             // Only node 1 with an alignment other than Custom takes -DeltaEx1. Every other case
             // takes DeltaEx2, including node 1 with Custom alignment.
-            if (Align != HorizzontalAlignmentEnum.Custom && IsNodo1)
+            if (Align != HorizzontalAlignmentEnum.User && IsNodo1)
                 dx = -DeltaEx1; // restituisco lo spostamento sul nodo1 in caso di allineamento interno / esterno                            
             else
                 dx = DeltaEx2;// restituisco lo spostamento sul nodo2 in caso di allineamento interno / esterno

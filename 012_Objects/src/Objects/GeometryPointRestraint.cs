@@ -30,12 +30,12 @@ namespace Objects
         /// </summary>
         public override void RefreshAttributeProperty(bool raisesTheEvent = true)
         {
-            SetBrowsableAttribute("K1", U1mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("K2", U2mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("K3", U3mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("Kr1", R1mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("Kr2", R2mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute("Kr3", R3mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
+            SetBrowsableAttribute("K1", U1mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("K2", U2mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("K3", U3mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("Kr1", R1mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("Kr2", R2mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute("Kr3", R3mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
             // Pass false to update the attributes without raising the base refresh, for example
             // when several changes are being batched.
             if (raisesTheEvent) base.RefreshAttributeProperty();
@@ -99,8 +99,8 @@ namespace Objects
         DescriptionAttribute("Height of transversal section"),
         ReadOnly(false),
         Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length_L6)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.GeometryPointRestraint")]
         [Serialize]
         public override float H
@@ -144,8 +144,8 @@ namespace Objects
 		DescriptionAttribute("Translational stiffness along local direction 1 of the restraint"),
 		ReadOnly(false),
 		Browsable(true)]
-        [Dimension(DimensionalFigureEnum.SpecificForce_F4)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Stiffness)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public override double K1
 		{
@@ -186,8 +186,8 @@ namespace Objects
 		DescriptionAttribute("Translational stiffness along local direction 2 of the restraint"),
 		ReadOnly(false),
 		Browsable(true)]
-        [Dimension(DimensionalFigureEnum.SpecificForce_F4)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Stiffness)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public override double K2
 		{
@@ -227,8 +227,8 @@ namespace Objects
 		DescriptionAttribute("Translational stiffness along local direction 3 of the restraint"),
 		ReadOnly(false),
 		Browsable(true)]
-        [Dimension(DimensionalFigureEnum.SpecificForce_F4)]    // stiffness
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Stiffness)]    // stiffness
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public override double K3
 		{
@@ -268,8 +268,8 @@ namespace Objects
 		DescriptionAttribute("Rotational stiffness along local direction 1 of the restraint"),
 		ReadOnly(false),
 		Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Moment_M1)] // moment
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.RotationalStiffness)] // moment
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public override double Kr1
 		{
@@ -309,8 +309,8 @@ namespace Objects
 		DescriptionAttribute("Rotational stiffness along local direction 2 of the restraint"),
 		ReadOnly(false),
 		Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Moment_M1)] // moment
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.RotationalStiffness)] // moment
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public override double Kr2
 		{
@@ -350,8 +350,8 @@ namespace Objects
 		DescriptionAttribute("Rotational stiffness along local direction 3 of the restraint"),
 		ReadOnly(false),
 		Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Moment_M1)] // moment
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.RotationalStiffness)] // moment
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize]
         public override double Kr3
 		{
@@ -394,7 +394,7 @@ namespace Objects
 		public override void Init()
 		{
             IsGeometryModified = true;
-            TypeElem = ElementTypeEnum.GEOMETRYPOINTRESTRAINT;
+            TypeElem = ElementTypeEnum.GeometryPointRestraint;
 
 
 		}

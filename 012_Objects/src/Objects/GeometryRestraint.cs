@@ -161,16 +161,16 @@ namespace Objects
         {
             switch (m)
             {
-                case MechanicalBehaviourTypeEnum.RIGID:
+                case MechanicalBehaviourTypeEnum.Fixed:
                     // -1 marks a rigid direction in K.
                     K[i] = -1.0;
                     break;
-                case MechanicalBehaviourTypeEnum.FREE:
+                case MechanicalBehaviourTypeEnum.Free:
                     // 0 marks a free direction in K.
                     K[i] = 0.0;
                     break;
-                case MechanicalBehaviourTypeEnum.ELASTIC:
-                    m = MechanicalBehaviourTypeEnum.RIGID;
+                case MechanicalBehaviourTypeEnum.Elastic:
+                    m = MechanicalBehaviourTypeEnum.Fixed;
                     K[i] = 0.0;
                     break;
             }
@@ -345,7 +345,7 @@ namespace Objects
 		public virtual void Init()
 		{
             IsGeometryModified = true;
-			TypeElem = ElementTypeEnum.GEOMETRYRESTRAINT;
+			TypeElem = ElementTypeEnum.GeometryRestraint;
 			// All six directions start out rigid, matching the -1 encoding.
 			this.K = new double[] { -1.0, -1.0, -1.0, -1.0, -1.0, -1.0 };
 		}

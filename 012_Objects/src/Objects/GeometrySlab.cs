@@ -1,6 +1,4 @@
-using Matrix;
 using Microsoft.Xna.Framework;
-using SectionBuilder;
 using TeltaZo;
 using System;
 using System.Collections.Generic;
@@ -96,7 +94,7 @@ namespace Objects
 
                     AddDynamicProperty(nameProperty, typeof(float),
                         new BrowsableAttribute(true), new DisplayNameAttribute(nameProperty), new DescriptionAttribute($"{tipAlfa} {i + 1}"),
-                        new DimensionAttribute(DimensionalFigureEnum.Nd), new StyleAttribute(i + 1, ElementTypeEnum.Load), new CategoryAttribute("Advanced"));
+                        new DimensionAttribute(DimensionalFigureEnum.Pure), new StyleAttribute(i + 1, ElementTypeEnum.Load), new CategoryAttribute("Advanced"));
                 }
             }
 
@@ -167,13 +165,13 @@ namespace Objects
 
         [Browsable(false)]
         [SavedToDb("dbo.GeometrySlabSlabKeys")]
-        [IndexDb(isVisible: true)]
+        [IndexDb(true)]
         [SerializeList("SlabKeys", false, false, 0, "SlabKey", false, false)]
         public List<int> SlabKeys { get => _SlabKeys; set => _SlabKeys = value; }
 
         [Browsable(false)]
         [SavedToDb("dbo.GeometrySlabLinkKeys")]
-        [IndexDb(isVisible: true)]
+        [IndexDb(true)]
         [SerializeList("LinkKeys", false, false, 0, "Row", false, false, rowName = "LinkKey")]
         public List<int> LinkKeys { get => _LinkKeys; set => _LinkKeys = value; }
 
@@ -213,7 +211,7 @@ namespace Objects
         [DisplayName("Offset")]
         [Description("Offset distance in local direction 3")]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.GeometrySlab")]
         [Serialize("Offset", null, true, int.MaxValue, false, 0, false, false, false)]
         public float Offset { get => _offset; set { _offset = value; IsGeometryModified = true; } }
@@ -223,7 +221,7 @@ namespace Objects
         [Description("Slab composite section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.SlabSection)]
+        [Template(PurposeTypeEnum.SlabCompositeSection)]
         [SavedToDb("dbo.GeometrySlab")]
         [Serialize("SectionKey", null, true, int.MaxValue, false, 0, false, false, false)]
         public int SectionKey { get => _sectionKey; set {_sectionKey = value; IsGeometryModified = true; } }
@@ -328,12 +326,12 @@ namespace Objects
         private float _Value;
 
         [SavedToDb("dbo.GeometrySlabAlfa")]
-        [IndexDb(isVisible: true)]
+        [IndexDb(true)]
         [Serialize("ParentKey", null, true, int.MaxValue, false, 0, false, false, false)]
         public int ParentKey { get => _ParentKey; set => _ParentKey = value; }
 
         [SavedToDb("dbo.GeometrySlabAlfa")]
-        [IndexDb(isVisible: true)]
+        [IndexDb(true)]
         [Serialize("Key", null, true, int.MaxValue, false, 0, false, false, false)]
         public int Key { get => _Key; set => _Key = value; }
 
@@ -353,12 +351,12 @@ namespace Objects
         private int _Value;
 
         [SavedToDb("dbo.GeometrySlabNodeKeys")]
-        [IndexDb(isVisible: true)]
+        [IndexDb(true)]
         [Serialize("ParentKey", null, true, int.MaxValue, false, 0, false, false, false)]
         public int ParentKey { get => _ParentKey; set => _ParentKey = value; }
 
         [SavedToDb("dbo.GeometrySlabNodeKeys")]
-        [IndexDb(isVisible: true)]
+        [IndexDb(true)]
         [Serialize("Key", null, true, int.MaxValue, false, 0, false, false, false)]
         public int Key { get => _Key; set => _Key = value; }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Plot = SirioCommon.PlotObject;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using System.ComponentModel;
@@ -9,12 +8,11 @@ using System.Xml.Serialization;
 using MatrixManager;
 using UtilityLibrary.Tipi;
 using UtilityLibrary;
+using Matematics = UtilityLibrary.Matematics;
 using TeltaZo;
 using ModelManagement;
 using ModelLibrary;
-using SummerLibrary;
 using ExcelLibrary.Excel;
-using MasonryMaterialLibrary;
 using XNALibrary.Geometry;
 
 namespace Objects
@@ -25,7 +23,7 @@ namespace Objects
         /// <summary>
         /// Masonry Material adopted to customize the input data (e.g. Thickness, Masonry type etc) of the patches.
         /// </summary>
-        [TemplateAttribute(PurposeTypeEnum.SelectElement, true)]
+        [TemplateAttribute(PurposeTypeEnum.MasonryMaterial, true)]
         [EnabledAttribute(true)]
         [SavedToDbAttribute("dbo.Interfaces")]
         [Serialize("MaterialKey")]
@@ -165,9 +163,7 @@ namespace Objects
         #endregion
 
         #region Events
-        public new delegate void ProgressEventHandler(object sender, ProgressEventArgs e);
         public event ProgressEventHandler ProgressEvent;
-        public new delegate void LogEventHandler(object sender, LogEventArgs e);
         public event LogEventHandler LogEvent;
         #endregion
 
@@ -344,7 +340,7 @@ namespace Objects
             // punti_fibra must already hold at least four entries. They are written in place.
             for (i = 0; i < 4; i++)
             {
-                Matematics.Operations.GetValueFromIntrinsecSystem(sire[i], siri[i], vInt3DReoriented, ref punti_fibra[i]);
+                Matematics.Operations.GetValueFromIntrinsecSystem(sire[i], siri[i], vInt3DReoriented, out punti_fibra[i]);
             }
         }
         #endregion
@@ -616,20 +612,20 @@ namespace Objects
         public static List<ExcelHeader> GetExcelHeadersStressEdges()
         {
             return new List<ExcelHeader>() {
-                    new ExcelHeader("Analysis", ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("Interface", ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("Fx",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("Fy",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("Fz",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("Mx",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("My",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("Mz",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("R1",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("R2",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("R3",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("M1",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("M2",ExcelHeaderTypeEnum.HorizontalHeader),
-                    new ExcelHeader("M3",ExcelHeaderTypeEnum.HorizontalHeader),
+                    new ExcelHeader("Analysis", ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("Interface", ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("Fx",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("Fy",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("Fz",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("Mx",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("My",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("Mz",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("R1",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("R2",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("R3",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("M1",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("M2",ExcelHeaderTypeEnum.String),
+                    new ExcelHeader("M3",ExcelHeaderTypeEnum.String),
                     };
         }
 
@@ -639,7 +635,7 @@ namespace Objects
         public static List<object> GetExcelHeadersDimensionStressEdges()
         {
             string unitsF = UtilityLibrary.Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force);
-            string unitsM = UtilityLibrary.Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.BendingMoment);
+            string unitsM = UtilityLibrary.Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Moment);
             return new List<object>() { DefaultValues.Unitless,DefaultValues.Unitless,unitsF, unitsF, unitsF, unitsM, unitsM, unitsM,
                 unitsF,unitsF,unitsF,unitsM,unitsM,unitsM };
         }
@@ -654,15 +650,15 @@ namespace Objects
                     UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(forces.X, DimensionalFigureEnum.Force),
                     UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(forces.Y, DimensionalFigureEnum.Force),
                     UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(forces.Z, DimensionalFigureEnum.Force),
-                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(bmoments.X, DimensionalFigureEnum.BendingMoment),
-                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(bmoments.Y, DimensionalFigureEnum.BendingMoment),
-                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(bmoments.Z, DimensionalFigureEnum.BendingMoment),
+                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(bmoments.X, DimensionalFigureEnum.Moment),
+                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(bmoments.Y, DimensionalFigureEnum.Moment),
+                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(bmoments.Z, DimensionalFigureEnum.Moment),
                     UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.Forces.X, DimensionalFigureEnum.Force),
                     UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.Forces.Y, DimensionalFigureEnum.Force),
                     UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.Forces.Z, DimensionalFigureEnum.Force),
-                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.BendingMoments.X, DimensionalFigureEnum.BendingMoment),
-                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.BendingMoments.Y, DimensionalFigureEnum.BendingMoment),
-                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.BendingMoments.Z, DimensionalFigureEnum.BendingMoment)
+                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.BendingMoments.X, DimensionalFigureEnum.Moment),
+                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.BendingMoments.Y, DimensionalFigureEnum.Moment),
+                    UtilityLibrary.Units.UnitsManagement.UnitSetDefault.ConvertFromBase(Status.BendingMoments.Z, DimensionalFigureEnum.Moment)
             };
         }
 
@@ -759,7 +755,7 @@ namespace Objects
             Vector3 di, dj, dm, fi, fj, fm;
             // Without a response to show, all displacement vectors are zero, so both patches
             // coincide with the undeformed geometry.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.NoResponse)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 GetDisplacementVectors(out di, out dj, out dm, out fi, out fj, out fm);
             else
             {
@@ -802,7 +798,7 @@ namespace Objects
             return return_value;
         }
         #region Internal Vars
-        internal Object oLock = new Object();
+        internal object oLock = new object();
         #endregion
         #endregion
     }

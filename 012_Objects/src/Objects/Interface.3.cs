@@ -1,13 +1,12 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
-using NTSReferenceSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static DBManagement.DatabaseBase;
 using static ModelManagement.ModelDrawer;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
 using XNALibrary;
 using XNALibrary.Geometry;
 using System.Drawing;
@@ -314,7 +313,7 @@ namespace Objects
             Vector3 Ui_top, Uj_top, omega_top, Ui_bot, Uj_bot, omega_bot;
             Interface SpringSet = this;
             Vector3[] V3D = new Vector3[4];
-            if (ModelManagement.ModelDrawer.ResponseType != ResponseTypeEnum.none)
+            if (ModelManagement.ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 SpringSet.GetDisplacementVectors(out Ui_top, out Uj_top, out omega_top, out Ui_bot, out Uj_bot, out omega_bot);
             else
                 Ui_top = Uj_top = omega_top = Ui_bot = Uj_bot = omega_bot = Vector3.Zero;
@@ -326,7 +325,7 @@ namespace Objects
                 // alone, expressed in global axes.
                 if (!OnlyDispl)
                     V3D[j] = SpringSet.ReferenceSystem.GetVector3InLocalReferenceSystem(SpringSet.VInt3D[j]);
-                if (ModelManagement.ModelDrawer.ResponseType != ResponseTypeEnum.none)
+                if (ModelManagement.ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     if (Top)
                         V3D[j] += ModelManagement.ModelDrawer.ScaleFactorResponse * (Ui_top + Vector3.Cross(omega_top, V3D[j]));

@@ -8,13 +8,11 @@ using MatrixManager;
 using XNALibrary;
 using XNALibrary.UIDeviceControl;
 using XNALibrary.Geometry;
-using SectionBuilder;
 using ModelManagement;
 using ModelLibrary;
 using ModelLibrary.ComputationalElements;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Tipi.Stress;
 
 namespace Objects
 {
@@ -30,7 +28,7 @@ namespace Objects
             Vector3[] VDopo = new Vector3[4];
             // In the undeformed configuration every displacement vector is zero, so the shapes are
             // drawn at their original positions.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.undeformed_configuration)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 GetDisplacementVectors(out CenterRotation, out _, out TransRelative,
                     out CenterRotationAFTER, out _, out TransRelativeAFTER);
             else CenterRotationAFTER = TransRelativeAFTER = CenterRotation = TransRelative = Vector3.Zero;
@@ -120,7 +118,7 @@ namespace Objects
                                         Patch.SetMapValues(0);
                                     // Joints that touch a frame element do not extend the colour
                                     // map limits.
-                                    if (v.ParentTypeElement1 != ElementTypeEnum.FrameElement && v.ParentTypeElement2 != ElementTypeEnum.FrameElement)
+                                    if (v.ParentTypeElement1 != ElementTypeEnum.Frame && v.ParentTypeElement2 != ElementTypeEnum.Frame)
                                         Patch.SetMapValues(Convert.ToSingle(StressVal));
                                 }
                                 CustomColor = CustomConverter.GetXNAColorFromValue(StressVal, VMax, VMin, DefaultValues.GetColorModeEnumByResponseTypeEnum(response), 5);
@@ -362,8 +360,8 @@ namespace Objects
                         int count = item.Gdl.Count;
                         // The old lists are copied before Clear so the expansion reads the
                         // previous mapping while it writes the new one into the same item.
-                        var ListGdlIndex = item.Gdl.Clone();
-                        var ListVal = item.Alfa.Clone();
+                        var ListGdlIndex = item.Gdl.ToList();
+                        var ListVal = item.Alfa.ToList();
                         item.Clear();
                         for (int i = 0; i < count; i++)
                         {
@@ -418,8 +416,8 @@ namespace Objects
                     foreach (var item in listaInd)
                     {
                         int count = item.Gdl.Count;
-                        var ListGdlIndex = item.Gdl.Clone();
-                        var ListVal = item.Alfa.Clone();
+                        var ListGdlIndex = item.Gdl.ToList();
+                        var ListVal = item.Alfa.ToList();
                         item.Clear();
                         for (int i = 0; i < count; i++)
                         {
@@ -636,9 +634,9 @@ namespace Objects
         {
             var Int = this;
             int dimI = Int.DimAffTot;
-            int dimI1 = this.GetFlexionalGdl();
-            int dimI2 = this.GetSlidingInplaneGdl();
-            int dimI3 = this.GetSlidingOutOfplaneGdl();
+            int dimI1 = GetFlexionalGdl();
+            int dimI2 = GetSlidingInplaneGdl();
+            int dimI3 = GetSlidingOutOfplaneGdl();
             int i = 0, j = 0, a = 0, b = 0, index1, index2;
             // The mask marks the same upper-triangular pattern that the three assembly methods
             // later fill, block by block.
@@ -863,7 +861,7 @@ namespace Objects
         /// </summary>
         protected virtual void ComputeKslidOutPlan(ref Interface I, double alfa)
         {
-            if (ModelOperations.CheckTorsionalModel() == TypeModelTorsionEnum.AxialOutPlan)
+            if (ModelOperations.CheckTorsionalModel() == TypeModelTorsionEnum.TwoSprings)
                 ComputeKslidOutPlanTrasversalSpring(ref I, alfa);
             else ComputeKslidOutPlanRotationalSpring(ref I, alfa);
         }
@@ -907,8 +905,8 @@ namespace Objects
         protected virtual void ComputeDistSpring(Interface I, ref double di, ref double dj)
         {
             if (
-                (ParentTypeElement1 == ElementTypeEnum.FrameElement && ParentTypeElement2 != ElementTypeEnum.FrameElement) ||
-                (ParentTypeElement2 == ElementTypeEnum.FrameElement && ParentTypeElement1 != ElementTypeEnum.FrameElement)
+                (ParentTypeElement1 == ElementTypeEnum.Frame && ParentTypeElement2 != ElementTypeEnum.Frame) ||
+                (ParentTypeElement2 == ElementTypeEnum.Frame && ParentTypeElement1 != ElementTypeEnum.Frame)
                )
             {
                 // A joint between a frame element and a non-frame element keeps both springs at

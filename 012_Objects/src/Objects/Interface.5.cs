@@ -4,15 +4,12 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using MatrixManager;
 using UtilityLibrary;
-using FunctionClamp = UtilityLibrary.Matematics.FunctionClamp;
 using System.Xml.Linq;
 using System.Collections;
 using EventLoggerAndDebug;
 using Objects.ConstitutiveLaw;
 using UtilityLibrary.Tipi;
-using NodeArray = ModelLibrary.Objects.NodeArray;
 using SectionBuilderCore.Objects;
-using UtilityLibrary.Matematics.Plane2D;
 using UtilityLibrary.Matematics;
 
 
@@ -464,9 +461,9 @@ namespace Objects
 
             I.Faces[0] = indFace1;
             I.Faces[1] = indFace2;
-            I.DimAff[0] = I.GetFlexionalGdl();
-            I.DimAff[1] = I.GetSlidingInplaneGdl();
-            I.DimAff[2] = I.GetSlidingOutOfplaneGdl();
+            I.DimAff[0] = Interface.GetFlexionalGdl();
+            I.DimAff[1] = Interface.GetSlidingInplaneGdl();
+            I.DimAff[2] = Interface.GetSlidingOutOfplaneGdl();
             I.DimAffTot = I.DimAff[0] + I.DimAff[1] + I.DimAff[2];
             // Aff is only regrown, never shrunk, so afference matrices that are already large
             // enough are kept.
@@ -620,9 +617,9 @@ namespace Objects
 
             I.Faces[0] = indFace1;
             I.Faces[1] = indFace2;
-            I.DimAff[0] = I.GetFlexionalGdl();
-            I.DimAff[1] = I.GetSlidingInplaneGdl();
-            I.DimAff[2] = I.GetSlidingOutOfplaneGdl();
+            I.DimAff[0] = Interface.GetFlexionalGdl();
+            I.DimAff[1] = Interface.GetSlidingInplaneGdl();
+            I.DimAff[2] = Interface.GetSlidingOutOfplaneGdl();
             I.DimAffTot = I.DimAff[0] + I.DimAff[1] + I.DimAff[2];
             // Unlike the node-based Set, Aff is always rebuilt here, and the parent assignment is
             // not locked.

@@ -266,7 +266,7 @@ namespace Objects
         /// Triangle.NET meshes are planar, so Z is set to 0 and the coordinates stay in the mesh's
         /// 2D plane.
         /// </summary>
-        private Xna.Vector3 getVector3fromVertex(Vertex v)
+        private Xna.Vector3 getVector3fromVertex(TriangleNet.Data.Vertex v)
         {
             Xna.Vector3 temp = new Xna.Vector3(
                 (float)v.X,

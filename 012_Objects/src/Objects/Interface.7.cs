@@ -472,22 +472,22 @@ namespace Objects
             // order described above.
             for (int i = 0; i < Trasv_1.Count; i++)
             {
-                Trasv_1[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.translationalSpringInterface);
+                Trasv_1[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.Transversal1);
             }
             if (this.Trasv_2 != null)
             {
                 for (int i = 0; i < Trasv_2.Count; i++)
                 {
-                    Trasv_2[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.translationalSpringInterfaceQuad);
+                    Trasv_2[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.Transversal2);
                 }
             }
             for (int i = 0; i < Slid.Count; i++)
             {
-                Slid[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.slidingSpringInterface);
+                Slid[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.Slid);
             }
             for (int i = 0; i < SlidOutPlan.Count; i++)
             {
-                SlidOutPlan[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.outPlaneSpringInterface);
+                SlidOutPlan[i].SetSpringProperty(Key, this.TypeElem, i, SpringPurposeEnum.SlidOutOfPlan);
             }
         }
 

@@ -69,6 +69,16 @@ namespace Objects
 
         #endregion
 
+        /// <summary>
+        /// True when e is one of the two elements this interface joins; key and element type must
+        /// both match, as in GetOppositeElement.
+        /// </summary>
+        public bool IsElementConstrained(Element e)
+        {
+            return (this.ParentElementKey1 == e.Key && this.ParentTypeElement1 == e.TypeElem)
+                || (this.ParentElementKey2 == e.Key && this.ParentTypeElement2 == e.TypeElem);
+        }
+
         #region CSI validation parameter
         [SerializeAttribute("Csi",null, true)]
         public double csi;
@@ -215,7 +225,7 @@ namespace Objects
         Description("Tag identifier of Node 1"), //4
         ReadOnly(true), //4
         Browsable(true), //5
-        Style(1, ElementTypeEnum.NODE), //7
+        Style(1, ElementTypeEnum.Node), //7
         Serialize("NodeKey1")] //6
         public Int32 NodeKey1
         {
@@ -239,7 +249,7 @@ namespace Objects
         Description("Tag identifier of Node 2"), //4
         ReadOnly(true), //4
         Browsable(true), //5
-        Style(2, ElementTypeEnum.NODE), //7
+        Style(2, ElementTypeEnum.Node), //7
         Serialize("NodeKey2")]
         public Int32 NodeKey2
         {
@@ -444,8 +454,8 @@ namespace Objects
             Description("Number of links per each row"), //4
             ReadOnly(false), //4
             Browsable(true), //5
-            Dimension(DimensionalFigureEnum.none), //7
-            Validation(ValidationTypeEnum.IntMayBeZero), //7
+            Dimension(DimensionalFigureEnum.Pure), //7
+            Validation(ValidationTypeEnum.IntegerPositiveOrZero), //7
             Serialize("Nrow"),
             SavedToDb("dbo.Interfaces")]
         public Int32 Nrow
@@ -485,8 +495,8 @@ namespace Objects
             Description("Number of links per each column"), //4
             ReadOnly(false), //4
             Browsable(true), //5
-            Dimension(DimensionalFigureEnum.none), //7
-            Validation(ValidationTypeEnum.IntMayBeZero)] //7
+            Dimension(DimensionalFigureEnum.Pure), //7
+            Validation(ValidationTypeEnum.IntegerPositiveOrZero)] //7
         public Int32 Ncol
         {
             get
@@ -517,8 +527,8 @@ namespace Objects
             Description("Number of layer of the interface"), //4
             ReadOnly(true), //4
             Browsable(true), //5
-            Dimension(DimensionalFigureEnum.none), //7
-            Validation(ValidationTypeEnum.IntMayBeZero), //7
+            Dimension(DimensionalFigureEnum.Pure), //7
+            Validation(ValidationTypeEnum.IntegerPositiveOrZero), //7
             SavedToDb("dbo.Interfaces"),
             Serialize("Ngroup")]
         public Int32 Ngroup
@@ -540,8 +550,8 @@ namespace Objects
             Description("Length of the interface"), //4
             ReadOnly(true), //4
             Browsable(true), //5
-            Dimension(DimensionalFigureEnum.L), //7
-            Validation(ValidationTypeEnum.IsPositiveMZ), //7
+            Dimension(DimensionalFigureEnum.Len), //7
+            Validation(ValidationTypeEnum.Positive), //7
             SavedToDb("dbo.Interfaces"),
             Serialize("Length")]
         public Double Length
@@ -563,8 +573,8 @@ namespace Objects
             Description("Massima dimensione per la discretizzazione"), //4
             ReadOnly(false), //4
             Browsable(true), //5
-            Dimension(DimensionalFigureEnum.L), //7
-            Validation(ValidationTypeEnum.IsPositiveMZ),
+            Dimension(DimensionalFigureEnum.Len), //7
+            Validation(ValidationTypeEnum.Positive),
             SavedToDb("dbo.Interfaces"),
             Serialize("Imax")//7
         ]
@@ -587,8 +597,8 @@ namespace Objects
          Description("DimAffTot"), //4
          ReadOnly(true), //4
          Browsable(true), //5
-         Dimension(DimensionalFigureEnum.none), //7
-         Validation(ValidationTypeEnum.IntMayBeZero), //7
+         Dimension(DimensionalFigureEnum.Pure), //7
+         Validation(ValidationTypeEnum.IntegerPositiveOrZero), //7
          SavedToDb("dbo.Interfaces"),
          Serialize("DimAffTot")]
         public Int32 DimAffTot
@@ -760,8 +770,8 @@ namespace Objects
         Description("Displacement U1"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber),
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None),
         Name("U1")]
         public Double U1
         {
@@ -787,8 +797,8 @@ namespace Objects
         Description("Displacement U2"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U2")]
         public Double U2
         {
@@ -809,8 +819,8 @@ namespace Objects
         Description("Displacement U3"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U3")]
         public Double U3
         {
@@ -831,8 +841,8 @@ namespace Objects
         Description("Displacement U4"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U4")]
         public Double U4
         {
@@ -853,8 +863,8 @@ namespace Objects
         Description("Rotation U5"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.LL), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Angle), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U5")]
         public Double U5
         {
@@ -875,8 +885,8 @@ namespace Objects
         Description("Rotation U6"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.LL), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Angle), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U6")]
         public Double U6
         {
@@ -897,8 +907,8 @@ namespace Objects
         Description("Displacement U7"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U7")]
         public Double U7
         {
@@ -919,8 +929,8 @@ namespace Objects
         Description("Displacement U8"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U8")]
         public Double U8
         {
@@ -941,8 +951,8 @@ namespace Objects
         Description("Displacement U9"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U9")]
         public Double U9
         {
@@ -963,8 +973,8 @@ namespace Objects
         Description("Displacement U10"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U10")]
         public Double U10
         {
@@ -985,8 +995,8 @@ namespace Objects
         Description("Displacement U11"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U11")]
         public Double U11
         {
@@ -1007,8 +1017,8 @@ namespace Objects
         Description("Displacement U12"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.L), //7
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Len), //7
+        Validation(ValidationTypeEnum.None), //7
         Name("U12")]
         public Double U12
         {
@@ -1029,8 +1039,8 @@ namespace Objects
         Description("Resultant force R1 in local x-axis direction"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.F),// 8
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Force),// 8
+        Validation(ValidationTypeEnum.None), //7
         Name("R1")]
         public Single R1
         {
@@ -1050,8 +1060,8 @@ namespace Objects
         Description("Resultant force R2 in local y-axis direction"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.F), //8
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Force), //8
+        Validation(ValidationTypeEnum.None), //7
         Name("R2")]
         public Single R2
         {
@@ -1069,8 +1079,8 @@ namespace Objects
         Description("Resultant force R3 in local z-axis direction"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.F), //8
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Force), //8
+        Validation(ValidationTypeEnum.None), //7
         Name("R3")]
         public Single R3
         {
@@ -1088,8 +1098,8 @@ namespace Objects
         Description("Resultant bending moment M1 in local x-axis direction"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.FL),  //8
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Moment),  //8
+        Validation(ValidationTypeEnum.None), //7
         Name("M1")]
         public Single M1
         {
@@ -1107,8 +1117,8 @@ namespace Objects
         Description("Resultant bending moment M2 in local y-axis direction"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.FL), //8
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Moment), //8
+        Validation(ValidationTypeEnum.None), //7
         Name("M2")]
         public Single M2
         {
@@ -1126,8 +1136,8 @@ namespace Objects
         Description("Resultant bending moment M3 in local z-axis direction"), //4
         ReadOnly(true), //4
         Browsable(false), //5
-        Dimension(DimensionalFigureEnum.FL), //8
-        Validation(ValidationTypeEnum.IsNumber), //7
+        Dimension(DimensionalFigureEnum.Moment), //8
+        Validation(ValidationTypeEnum.None), //7
         Name("M3")]
         public Single M3
         {

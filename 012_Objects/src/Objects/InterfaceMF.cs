@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using UtilityLibrary.Tipi;
 using MatrixManager;
 using TeltaZo;
@@ -175,8 +176,8 @@ namespace Objects {
         [DisplayName("Nrow")]
         [Description("Number of link's rows")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(DimensionalFigureEnum.Adimensional)]
-        [Tipi.ValidationAttribute(ValidationTypeEnum.GreaterThanZero)]
+        [Tipi.Dimension(DimensionalFigureEnum.Pure)]
+        [Tipi.ValidationAttribute(ValidationTypeEnum.Positive)]
         [SavedToDbAttribute("dbo.InterfacesMF")]
         [Serialize("Nrow")]
         public int Nrow {
@@ -188,8 +189,8 @@ namespace Objects {
         [DisplayName("Nspring")]
         [Description("Number of links in each row")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(DimensionalFigureEnum.Adimensional)]
-        [Tipi.ValidationAttribute(ValidationTypeEnum.GreaterThanZero)]
+        [Tipi.Dimension(DimensionalFigureEnum.Pure)]
+        [Tipi.ValidationAttribute(ValidationTypeEnum.Positive)]
         [SavedToDbAttribute("dbo.InterfacesMF")]
         [Serialize("Nspring")]
         public int Nspring {
@@ -201,8 +202,8 @@ namespace Objects {
         [DisplayName("Length")]
         [Description("Length of the interface")]
         [ReadOnly(true), Browsable(true)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.ValidationAttribute(ValidationTypeEnum.MustbePositive)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.ValidationAttribute(ValidationTypeEnum.Positive)]
         [SavedToDbAttribute("dbo.InterfacesMF")]
         [Serialize("Length")]
         public double Length {
@@ -214,8 +215,8 @@ namespace Objects {
         [DisplayName("Imax")]
         [Description("Massima dimensione per la discretizzazione")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.ValidationAttribute(ValidationTypeEnum.MustbePositive)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.ValidationAttribute(ValidationTypeEnum.Positive)]
         [SavedToDbAttribute("dbo.InterfacesMF")]
         [Serialize("Imax")]
         public double Imax {
@@ -227,8 +228,8 @@ namespace Objects {
         [DisplayName("DimAffTot")]
         [Description("DimAffTot")]
         [ReadOnly(true), Browsable(true)]
-        [Tipi.Dimension(DimensionalFigureEnum.Adimensional)]
-        [Tipi.ValidationAttribute(ValidationTypeEnum.GreaterThanZero)]
+        [Tipi.Dimension(DimensionalFigureEnum.Pure)]
+        [Tipi.ValidationAttribute(ValidationTypeEnum.Positive)]
          [SavedToDbAttribute("dbo.InterfacesMF")]
         [Serialize("DimAffTot")]
         public int DimAffTot {
@@ -389,7 +390,7 @@ namespace Objects {
         /// </summary>
         public InterfaceMF() {
 
-            TypeElem = ElementTypeEnum.MultiFiberInterface; // attenzione
+            TypeElem = ElementTypeEnum.InterfaceMF; // attenzione
             Init();
 
             // default initialization
@@ -822,8 +823,8 @@ namespace Objects {
         [DisplayName("U1")]
         [Description("Displacement about local y-axis of the first node U1")]
         [ReadOnly(true), Browsable(false)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Serialize("U1")]
         public double U1 {
             // U1 to U6 read and write Status.U, so they throw while _status is null.
@@ -835,8 +836,8 @@ namespace Objects {
         [DisplayName("U2")]
         [Description("Displacement about local y-axis of the second node U2")]
         [ReadOnly(true), Browsable(false)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Serialize("U2")]
         public double U2 {
             get { return _status.U[1]; }
@@ -848,7 +849,7 @@ namespace Objects {
         [Description("Rotation about local x-axis U3")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Angle)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Serialize("U3")]
         public double U3 {
             get { return _status.U[2]; }
@@ -859,8 +860,8 @@ namespace Objects {
         [DisplayName("U4")]
         [Description("Displacement about local x-axis U4")]
         [ReadOnly(true), Browsable(false)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Serialize("U4")]
         public double U4 {
             get { return _status.U[3]; }
@@ -871,8 +872,8 @@ namespace Objects {
         [DisplayName("U5")]
         [Description("Displacement about local z-axis of the first node U5")]
         [ReadOnly(true), Browsable(false)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Serialize("U5")]
         public double U5 {
             get { return _status.U[4]; }
@@ -883,8 +884,8 @@ namespace Objects {
         [DisplayName("U6")]
         [Description("Displacement about local z-axis of the second node U6")]
         [ReadOnly(true), Browsable(false)]
-        [Tipi.Dimension(DimensionalFigureEnum.Length)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Dimension(DimensionalFigureEnum.Len)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Serialize("U6")]
         public double U6 {
             get { return _status.U[5]; }
@@ -896,7 +897,7 @@ namespace Objects {
         [Description("Resultant force R1 in local x-axis direction")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Force)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Name("R1")]
         public float R1 {
             get { return _status.Forces.X; }
@@ -907,7 +908,7 @@ namespace Objects {
         [Description("Resultant force R2 in local y-axis direction")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Force)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Name("R2")]
         public float R2 {
             get { return _status.Forces.Y; }
@@ -918,7 +919,7 @@ namespace Objects {
         [Description("Resultant force R3 in local z-axis direction")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Force)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Name("R3")]
         public float R3 {
             get { return _status.Forces.Z; }
@@ -929,7 +930,7 @@ namespace Objects {
         [Description("Resultant bending moment M1 in local x-axis direction")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Moment)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Name("M1")]
         public float M1 {
             get { return _status.BendingMoments.X; }
@@ -940,7 +941,7 @@ namespace Objects {
         [Description("Resultant bending moment M2 in local y-axis direction")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Moment)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Name("M2")]
         public float M2 {
             get { return _status.BendingMoments.Y; }
@@ -951,7 +952,7 @@ namespace Objects {
         [Description("Resultant bending moment M3 in local z-axis direction")]
         [ReadOnly(true), Browsable(false)]
         [Tipi.Dimension(DimensionalFigureEnum.Moment)]
-        [Tipi.Validation(ValidationTypeEnum.none)]
+        [Tipi.Validation(ValidationTypeEnum.None)]
         [Name("M3")]
         public float M3 {
             get { return _status.BendingMoments.Z; }

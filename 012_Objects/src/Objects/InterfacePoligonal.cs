@@ -153,8 +153,8 @@ namespace Objects
          Description("Number of rows where the interface is discretized"),
          ReadOnly(false),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Scalar),
-         Validation(ValidationTypeEnum.IntegerNonNegative)]
+         Dimension(DimensionalFigureEnum.Pure),
+         Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [SavedToDb("dbo.Interfaces")]
         [Serialize("Nrow")]
         public int Nrow { get => _nrow; set => _nrow = value; }
@@ -164,8 +164,8 @@ namespace Objects
          Description("Number of springs where the interface is discretized for each row"),
          ReadOnly(false),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Scalar),
-         Validation(ValidationTypeEnum.IntegerNonNegative)]
+         Dimension(DimensionalFigureEnum.Pure),
+         Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [SavedToDb("dbo.Interfaces")]
         [Serialize("Nspring")]
         public int Nspring { get => _nspring; set => _nspring = value; }
@@ -175,8 +175,8 @@ namespace Objects
          Description("Number of layer of the interface"),
          ReadOnly(true),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Scalar),
-         Validation(ValidationTypeEnum.IntegerNonNegative)]
+         Dimension(DimensionalFigureEnum.Pure),
+         Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [SavedToDb("dbo.Interfaces")]
         [Serialize("Ngroup")]
         public int Ngroup { get => _nGroup; set => _nGroup = value; }
@@ -186,8 +186,8 @@ namespace Objects
          Description("Length of the interface"),
          ReadOnly(true),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Length),
-         Validation(ValidationTypeEnum.Double)]
+         Dimension(DimensionalFigureEnum.Len),
+         Validation(ValidationTypeEnum.None)]
         [SavedToDb("dbo.Interfaces")]
         [Serialize("Length")]
         public double Length { get => _length; set => _length = value; }
@@ -222,8 +222,8 @@ namespace Objects
          Description("Massima dimensione per la discretizzazione"),
          ReadOnly(false),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Length),
-         Validation(ValidationTypeEnum.Double)]
+         Dimension(DimensionalFigureEnum.Len),
+         Validation(ValidationTypeEnum.None)]
         [SavedToDb("dbo.Interfaces")]
         [Serialize("Imax")]
         public double Imax { get => _imax; set => _imax = value; }
@@ -233,8 +233,8 @@ namespace Objects
          Description("DimAffTot"),
          ReadOnly(true),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Scalar),
-         Validation(ValidationTypeEnum.IntegerNonNegative)]
+         Dimension(DimensionalFigureEnum.Pure),
+         Validation(ValidationTypeEnum.IntegerPositiveOrZero)]
         [SavedToDb("dbo.Interfaces")]
         [Serialize("DimAffTot")]
         public int DimAffTot { get => _dimAffTot; set => _dimAffTot = value; }
@@ -253,7 +253,7 @@ namespace Objects
          Description("Chiave del frame interagente (se 0 interfaccia non interagente con un frame)"),
          ReadOnly(true),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Scalar),
+         Dimension(DimensionalFigureEnum.Pure),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public int FrameInteraction { get => _frameInteraction; set => _frameInteraction = value; }
 
@@ -265,7 +265,7 @@ namespace Objects
          Description("Chiave del diaframma interagente con l'interfaccia (se 0 interfaccia non interagente con un diaframma)"),
          ReadOnly(true),
          Browsable(true),
-         Dimension(DimensionalFigureEnum.Scalar),
+         Dimension(DimensionalFigureEnum.Pure),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public int DiafInteraction { get => _diafInteraction; set => _diafInteraction = value; }
 
@@ -300,7 +300,7 @@ namespace Objects
          Description("Displacement U1"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U1 => _status.U[0];
 
@@ -309,7 +309,7 @@ namespace Objects
          Description("Displacement U2"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U2 => _status.U[1];
 
@@ -318,7 +318,7 @@ namespace Objects
          Description("Displacement U3"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U3 => _status.U[2];
 
@@ -327,7 +327,7 @@ namespace Objects
          Description("Displacement U4"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U4 => _status.U[3];
 
@@ -355,7 +355,7 @@ namespace Objects
          Description("Displacement U7"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U7 => _status.U[6];
 
@@ -364,7 +364,7 @@ namespace Objects
          Description("Displacement U8"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U8 => _status.U[7];
 
@@ -373,7 +373,7 @@ namespace Objects
          Description("Displacement U9"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U9 => _status.U[8];
 
@@ -382,7 +382,7 @@ namespace Objects
          Description("Displacement U10"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U10 => _status.U[9];
 
@@ -391,7 +391,7 @@ namespace Objects
          Description("Displacement U11"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U11 => _status.U[10];
 
@@ -400,7 +400,7 @@ namespace Objects
          Description("Displacement U12"),
          ReadOnly(true),
          Browsable(false),
-         Dimension(DimensionalFigureEnum.Length),
+         Dimension(DimensionalFigureEnum.Len),
          Validation(ValidationTypeEnum.IntegerPositive)]
         public double U12 => _status.U[11];
 

@@ -66,7 +66,7 @@ namespace Objects
         [Description("Length of LineReference")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Length { get => (_point2 - _point1).Length(); }
 
         [Browsable(false)]

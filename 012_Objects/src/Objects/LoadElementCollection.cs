@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Colors;
 using EventLoggerAndDebug;
 
 using Objects.Loads;

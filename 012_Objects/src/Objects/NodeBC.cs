@@ -5,14 +5,13 @@ using Microsoft.Xna.Framework;
 using EventLoggerAndDebug;
 using MatrixManager;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using TeltaZo;
-using Plot2014 = TeltaZo;
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using System.Diagnostics.Eventing.Reader;
-using Objects.SQLite;
 
 namespace Objects
 {
@@ -131,7 +130,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Node1"), ReadOnly(true), Browsable(true)]
-        [Style(CornerNameEnum.Corner1, ElementTypeEnum.Node)]
+        [Style(1, ElementTypeEnum.Node)]
         [Description("Tag identifier of Node 1")]
         [Serialize("NodeKey1")]
         public int NodeKey1
@@ -141,7 +140,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Node2"), ReadOnly(true), Browsable(true)]
-        [Style(CornerNameEnum.Corner2, ElementTypeEnum.Node)]
+        [Style(2, ElementTypeEnum.Node)]
         [Description("Tag identifier of Node 2")]
         [Serialize("NodeKey2")]
         public int NodeKey2
@@ -151,7 +150,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Node3"), ReadOnly(true), Browsable(true)]
-        [Style(CornerNameEnum.Corner3, ElementTypeEnum.Node)]
+        [Style(3, ElementTypeEnum.Node)]
         [Description("Tag identifier of Node 3")]
         [Serialize("NodeKey3")]
         public int NodeKey3
@@ -161,7 +160,7 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Node4"), ReadOnly(true), Browsable(true)]
-        [Style(CornerNameEnum.Corner4, ElementTypeEnum.Node)]
+        [Style(4, ElementTypeEnum.Node)]
         [Description("Tag identifier of Node 4")]
         [Serialize("NodeKey4")]
         public int NodeKey4
@@ -259,7 +258,7 @@ namespace Objects
         }
 
         [Category("Advanced"), DisplayName("Normal1X"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner1, ElementTypeEnum.None)]
+        [Style(1, ElementTypeEnum.None)]
         [Description("X-coordinate of normal versor at node 1")]
         public float Normal1X
         {
@@ -271,7 +270,7 @@ namespace Objects
             }
         }
         [Category("Advanced"), DisplayName("Normal1Y"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner1, ElementTypeEnum.None)]
+        [Style(1, ElementTypeEnum.None)]
         [Description("Y-coordinate of normal versor at node 1")]
         public float Normal1Y
         {
@@ -284,7 +283,7 @@ namespace Objects
         }
         [Category("Advanced"), DisplayName("Normal1Z"), ReadOnly(false), Browsable(true)]
 
-        [Style(CornerNameEnum.Corner1, ElementTypeEnum.None)]
+        [Style(1, ElementTypeEnum.None)]
         [Description("Z-coordinate of normal versor at node 1")]
         public float Normal1Z
         {
@@ -297,7 +296,7 @@ namespace Objects
         }
 
         [Category("Advanced"), DisplayName("Normal2X"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner2, ElementTypeEnum.None)]
+        [Style(2, ElementTypeEnum.None)]
         [Description("X-coordinate of normal versor at node 2")]
         public float Normal2X
         {
@@ -309,7 +308,7 @@ namespace Objects
             }
         }
         [Category("Advanced"), DisplayName("Normal2Y"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner2, ElementTypeEnum.None)]
+        [Style(2, ElementTypeEnum.None)]
         [Description("Y-coordinate of normal versor at node 2")]
         public float Normal2Y
         {
@@ -322,7 +321,7 @@ namespace Objects
         }
 
         [Category("Advanced"), DisplayName("Normal2Z"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner2, ElementTypeEnum.None)]
+        [Style(2, ElementTypeEnum.None)]
         [Description("Z-coordinate of normal versor at node 2")]
         public float Normal2Z
         {
@@ -335,7 +334,7 @@ namespace Objects
         }
 
         [Category("Advanced"), DisplayName("Normal3X"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner3, ElementTypeEnum.None)]
+        [Style(3, ElementTypeEnum.None)]
         [Description("X-coordinate of normal versor at node 3")]
         public float Normal3X
         {
@@ -347,7 +346,7 @@ namespace Objects
             }
         }
         [Category("Advanced"), DisplayName("Normal3Y"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner3, ElementTypeEnum.None)]
+        [Style(3, ElementTypeEnum.None)]
         [Description("Y-coordinate of normal versor at node 3")]
         public float Normal3Y
         {
@@ -360,7 +359,7 @@ namespace Objects
         }
 
         [Category("Advanced"), DisplayName("Normal3Z"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner3, ElementTypeEnum.None)]
+        [Style(3, ElementTypeEnum.None)]
         [Description("Z-coordinate of normal versor at node 3")]
         public float Normal3Z
         {
@@ -372,7 +371,7 @@ namespace Objects
             }
         }
         [Category("Advanced"), DisplayName("Normal4X"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner4, ElementTypeEnum.None)]
+        [Style(4, ElementTypeEnum.None)]
         [Description("X-coordinate of normal versor at node 43")]
         public float Normal4X
         {
@@ -384,7 +383,7 @@ namespace Objects
             }
         }
         [Category("Advanced"), DisplayName("Normal4Y"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner4, ElementTypeEnum.None)]
+        [Style(4, ElementTypeEnum.None)]
         [Description("Y-coordinate of normal versor at node 4")]
         public float Normal4Y
         {
@@ -396,7 +395,7 @@ namespace Objects
             }
         }
         [Category("Advanced"), DisplayName("Normal4Z"), ReadOnly(false), Browsable(true)]
-        [Style(CornerNameEnum.Corner4, ElementTypeEnum.None)]
+        [Style(4, ElementTypeEnum.None)]
         [Description("Z-coordinate of normal versor at node 4")]
         public float Normal4Z
         {
@@ -418,8 +417,8 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Thickness1"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsDBValue)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Description("Thickness at node 1")]
         [Serialize("Thickness1")]
         public float Thickness1
@@ -429,8 +428,8 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Thickness2"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsDBValue)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Description("Thickness at node 2")]
         [Serialize("Thickness2")]
         public float Thickness2
@@ -440,8 +439,8 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Thickness3"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsDBValue)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Description("Thickness at node 3")]
         [Serialize("Thickness3")]
         public float Thickness3
@@ -451,8 +450,8 @@ namespace Objects
         }
 
         [Category("Geometry"), DisplayName("Thickness4"), ReadOnly(false), Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsDBValue)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Description("Thickness at node 4")]
         [Serialize("Thickness4")]
         public float Thickness4
@@ -659,7 +658,7 @@ namespace Objects
         }
 
         [Category("Material"), DisplayName("Material"), ReadOnly(false), Browsable(true)]
-        [Template(PurposeTypeEnum.Mesh, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         [Description("Material applied")]
         [SavedToDb("dbo.NodeBC")]
         [Serialize("MaterialKey")]
@@ -689,8 +688,8 @@ namespace Objects
 
         [Category("Response"), DisplayName("U1"), ReadOnly(true), Browsable(false)]
         [Description("Displacement U1")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         public double U1
         {
             get { return _status.U[0]; }
@@ -698,8 +697,8 @@ namespace Objects
 
         [Category("Response"), DisplayName("U2"), ReadOnly(true), Browsable(false)]
         [Description("Displacement U2")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
 
         public double U2
         {
@@ -708,8 +707,8 @@ namespace Objects
 
         [Category("Response"), DisplayName("U3"), ReadOnly(true), Browsable(false)]
         [Description("Displacement U3")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         public double U3
         {
             get { return _status.U[2]; }
@@ -717,9 +716,9 @@ namespace Objects
 
         [Category("Response"), DisplayName("U4"), ReadOnly(true), Browsable(false)]
         [Description("Rotation U4")]
-        [UnitSet(UnitSetEnum.Plot)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Validation(ValidationTypeEnum.None)]
         public double U4
         {
             get { return _status.U[3]; }
@@ -727,9 +726,9 @@ namespace Objects
 
         [Category("Response"), DisplayName("U5"), ReadOnly(true), Browsable(false)]
         [Description("Rotation U5")]
-        [UnitSet(UnitSetEnum.Plot)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Validation(ValidationTypeEnum.None)]
         public double U5
         {
             // U5 and U7 are converted from radians to degrees. U4 and U6 are returned as stored.
@@ -738,18 +737,18 @@ namespace Objects
 
         [Category("Response"), DisplayName("U6"), ReadOnly(true), Browsable(false)]
         [Description("Rotation U6")]
-        [UnitSet(UnitSetEnum.Plot)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Validation(ValidationTypeEnum.None)]
         public double U6
         {
             get { return _status.U[5]; }
         }
         [Category("Response"), DisplayName("U7"), ReadOnly(true), Browsable(false)]
         [Description("Rotation U7")]
-        [UnitSet(UnitSetEnum.Plot)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.ValidateAsNoChange)]
+        [Validation(ValidationTypeEnum.None)]
         public double U7
         {
             get { return _status.U[6] * MathHelper.ToDegrees(1); }
@@ -1304,7 +1303,7 @@ namespace Objects
             Vector3 P_Loc = new Vector3();
             for (int a = 0; a < 4; a++)
             {
-                UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(Plane, new Ray(punti_fibra[a], F_Z), ref P_Loc);
+                UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(Plane, new Ray(punti_fibra[a], F_Z), out P_Loc);
                 l_diag_k[a] = (P_Loc - punti_fibra[a]).Length();
             }
 
@@ -1349,7 +1348,7 @@ namespace Objects
             // The intrinsic (s,t) of each fibre corner on the first face is carried over to the
             // opposite face G2L. This gives the matching fibre corners g1L_s and the centroid G2
             // at the mean (xg, yg).
-            UtilityLibrary.Matematics.Operations.GetIntrinsecCoordinates(ref sp, ref tp, G1L, punti_fibra, -1);
+            UtilityLibrary.Matematics.Operations.GetIntrinsecCoordinates(out sp, out tp, G1L, punti_fibra, -1);
             xg = (sp[0] + sp[1] + sp[2] + sp[3]) / 4;
             yg = (tp[0] + tp[1] + tp[2] + tp[3]) / 4;
 
@@ -1376,8 +1375,8 @@ namespace Objects
             }
 
             for (int a = 0; a < 4; a++)
-                UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(sp[a], tp[a], G2L, ref g1L_s[a]);
-            UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(xg, yg, G2L, ref G2);
+                UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(sp[a], tp[a], G2L, out g1L_s[a]);
+            UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(xg, yg, G2L, out G2);
             #endregion
 
             #region Coefficienti della funzione
@@ -1443,7 +1442,7 @@ namespace Objects
             Vector4 plane = UtilityLibrary.Matematics.Operations.GetPlane(I.VInt3D[0], I.VInt3D[1], I.VInt3D[2]);
             Vector3 P_Loc = new Vector3();
             Vector3 n = new Vector3() { X = plane.X, Y = plane.Y, Z = plane.Z };
-            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Ray(G, n), ref P_Loc);
+            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Ray(G, n), out P_Loc);
             float dist = (P_Loc - G).Length();
             return E * a / dist;
         }
@@ -1455,7 +1454,7 @@ namespace Objects
             Vector4 plane = UtilityLibrary.Matematics.Operations.GetPlane(I.VInt3D[0], I.VInt3D[1], I.VInt3D[2]);
             Vector3 P_Loc = new Vector3();
             Vector3 n = new Vector3() { X = plane.X, Y = plane.Y, Z = plane.Z };
-            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Ray(G, n), ref P_Loc);
+            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Ray(G, n), out P_Loc);
             float dist = (P_Loc - G).Length();
             return E * a / dist;
         }
@@ -1575,65 +1574,65 @@ namespace Objects
         /// normal1-4 goes through the public setters, so _normalUser is refreshed too.
         /// </summary>
         [Serialize("G")]
-        Plot2014.Point3d g { get { return _g.ToPlot(); } set { _g = value.ToXNA(); } }
+        TeltaZo.Point3d g { get { return _g.ToPlot(); } set { _g = value.ToXNA(); } }
 
         ///***************************** Normal ***********************************
         [Serialize("Normal1")]
-        Plot2014.Point3d normal1 { get { return Normal1.ToPlot(); } set { Normal1 = value.ToXNA(); } }
+        TeltaZo.Point3d normal1 { get { return Normal1.ToPlot(); } set { Normal1 = value.ToXNA(); } }
         [Serialize("Normal2")]
-        Plot2014.Point3d normal2 { get { return Normal2.ToPlot(); } set { Normal2 = value.ToXNA(); } }
+        TeltaZo.Point3d normal2 { get { return Normal2.ToPlot(); } set { Normal2 = value.ToXNA(); } }
         [Serialize("Normal3")]
-        Plot2014.Point3d normal3 { get { return Normal3.ToPlot(); } set { Normal3 = value.ToXNA(); } }
+        TeltaZo.Point3d normal3 { get { return Normal3.ToPlot(); } set { Normal3 = value.ToXNA(); } }
         [Serialize("Normal4")]
-        Plot2014.Point3d normal4 { get { return Normal4.ToPlot(); } set { Normal4 = value.ToXNA(); } }
+        TeltaZo.Point3d normal4 { get { return Normal4.ToPlot(); } set { Normal4 = value.ToXNA(); } }
 
         ///*************************** VInterface ******************************
         [Serialize("VInt11")]
-        Plot2014.Point3d vInt11 { get { return _vInt[0, 0].ToPlot(); } set { _vInt[0, 0] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt11 { get { return _vInt[0, 0].ToPlot(); } set { _vInt[0, 0] = value.ToXNA(); } }
         [Serialize("VInt12")]
-        Plot2014.Point3d vInt12 { get { return _vInt[0, 1].ToPlot(); } set { _vInt[0, 1] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt12 { get { return _vInt[0, 1].ToPlot(); } set { _vInt[0, 1] = value.ToXNA(); } }
         [Serialize("VInt13")]
-        Plot2014.Point3d vInt13 { get { return _vInt[0, 2].ToPlot(); } set { _vInt[0, 2] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt13 { get { return _vInt[0, 2].ToPlot(); } set { _vInt[0, 2] = value.ToXNA(); } }
         [Serialize("VInt14")]
-        Plot2014.Point3d vInt14 { get { return _vInt[0, 3].ToPlot(); } set { _vInt[0, 3] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt14 { get { return _vInt[0, 3].ToPlot(); } set { _vInt[0, 3] = value.ToXNA(); } }
 
         [Serialize("VInt21")]
-        Plot2014.Point3d vInt21 { get { return _vInt[1, 0].ToPlot(); } set { _vInt[1, 0] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt21 { get { return _vInt[1, 0].ToPlot(); } set { _vInt[1, 0] = value.ToXNA(); } }
         [Serialize("VInt22")]
-        Plot2014.Point3d vInt22 { get { return _vInt[1, 1].ToPlot(); } set { _vInt[1, 1] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt22 { get { return _vInt[1, 1].ToPlot(); } set { _vInt[1, 1] = value.ToXNA(); } }
         [Serialize("VInt23")]
-        Plot2014.Point3d vInt23 { get { return _vInt[1, 2].ToPlot(); } set { _vInt[1, 2] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt23 { get { return _vInt[1, 2].ToPlot(); } set { _vInt[1, 2] = value.ToXNA(); } }
         [Serialize("VInt24")]
-        Plot2014.Point3d vInt24 { get { return _vInt[1, 3].ToPlot(); } set { _vInt[1, 3] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt24 { get { return _vInt[1, 3].ToPlot(); } set { _vInt[1, 3] = value.ToXNA(); } }
 
         [Serialize("VInt31")]
-        Plot2014.Point3d vInt31 { get { return _vInt[2, 0].ToPlot(); } set { _vInt[2, 0] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt31 { get { return _vInt[2, 0].ToPlot(); } set { _vInt[2, 0] = value.ToXNA(); } }
         [Serialize("VInt32")]
-        Plot2014.Point3d vInt32 { get { return _vInt[2, 1].ToPlot(); } set { _vInt[2, 1] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt32 { get { return _vInt[2, 1].ToPlot(); } set { _vInt[2, 1] = value.ToXNA(); } }
         [Serialize("VInt33")]
-        Plot2014.Point3d vInt33 { get { return _vInt[2, 2].ToPlot(); } set { _vInt[2, 2] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt33 { get { return _vInt[2, 2].ToPlot(); } set { _vInt[2, 2] = value.ToXNA(); } }
         [Serialize("VInt34")]
-        Plot2014.Point3d vInt34 { get { return _vInt[2, 3].ToPlot(); } set { _vInt[2, 3] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt34 { get { return _vInt[2, 3].ToPlot(); } set { _vInt[2, 3] = value.ToXNA(); } }
 
         [Serialize("VInt41")]
-        Plot2014.Point3d vInt41 { get { return _vInt[3, 0].ToPlot(); } set { _vInt[3, 0] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt41 { get { return _vInt[3, 0].ToPlot(); } set { _vInt[3, 0] = value.ToXNA(); } }
         [Serialize("VInt42")]
-        Plot2014.Point3d vInt42 { get { return _vInt[3, 1].ToPlot(); } set { _vInt[3, 1] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt42 { get { return _vInt[3, 1].ToPlot(); } set { _vInt[3, 1] = value.ToXNA(); } }
         [Serialize("VInt43")]
-        Plot2014.Point3d vInt43 { get { return _vInt[3, 2].ToPlot(); } set { _vInt[3, 2] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt43 { get { return _vInt[3, 2].ToPlot(); } set { _vInt[3, 2] = value.ToXNA(); } }
         [Serialize("VInt44")]
-        Plot2014.Point3d vInt44 { get { return _vInt[3, 3].ToPlot(); } set { _vInt[3, 3] = value.ToXNA(); } }
+        TeltaZo.Point3d vInt44 { get { return _vInt[3, 3].ToPlot(); } set { _vInt[3, 3] = value.ToXNA(); } }
 
         ///*************************** NInterface ******************************
 
         [Serialize("NInt1")]
-        Plot2014.Point3d nInt1 { get { return _nInt[0].ToPlot(); } set { _nInt[0] = value.ToXNA(); } }
+        TeltaZo.Point3d nInt1 { get { return _nInt[0].ToPlot(); } set { _nInt[0] = value.ToXNA(); } }
         [Serialize("NInt2")]
-        Plot2014.Point3d nInt2 { get { return _nInt[1].ToPlot(); } set { _nInt[1] = value.ToXNA(); } }
+        TeltaZo.Point3d nInt2 { get { return _nInt[1].ToPlot(); } set { _nInt[1] = value.ToXNA(); } }
         [Serialize("NInt3")]
-        Plot2014.Point3d nInt3 { get { return _nInt[2].ToPlot(); } set { _nInt[2] = value.ToXNA(); } }
+        TeltaZo.Point3d nInt3 { get { return _nInt[2].ToPlot(); } set { _nInt[2] = value.ToXNA(); } }
         [Serialize("NInt4")]
-        Plot2014.Point3d nInt4 { get { return _nInt[3].ToPlot(); } set { _nInt[3] = value.ToXNA(); } }
+        TeltaZo.Point3d nInt4 { get { return _nInt[3].ToPlot(); } set { _nInt[3] = value.ToXNA(); } }
 
         [Serialize("Interface1")]
         int interface1 { get { return _interfaces[0]; } set { _interfaces[0] = value; } }

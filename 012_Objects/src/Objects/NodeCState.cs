@@ -1,12 +1,9 @@
 using System;
 using UtilityLibrary;
 using TeltaZo;
-using UtilityLibrary.ObjectsFunctions;
 using System.Windows.Forms;
 using MatrixManager;
 using UtilityLibrary.Tipi;
-using Plot2014.Plot.Series2DLib;
-using Objects.Math3D;
 using System.Windows.Controls;
 
 namespace Objects

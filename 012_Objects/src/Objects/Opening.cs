@@ -1,9 +1,4 @@
-using CadEng;
-using Matrix;
-using PlotLibrary;
-using SectionBuilder;
 using TeltaZo;
-using Solvers;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -60,9 +55,9 @@ namespace Objects
                     // The upper bound 1.0 given to Alfa2 below is a fixed number, not the panel
                     // length named in this description.
                     SetDescriptionAttribute("Alfa2", "Abscissa X of P2 in local reference system of panel (X1 < X2 < L)");
-                    SetDimensionAttribute("Alfa1", DimensionalFigureEnum.Length);
-                    SetDimensionAttribute("Alfa2", DimensionalFigureEnum.Length);
-                    SetValidateAttribute("Alfa1", ValidationTypeEnum.GreaterThan, 0.0f, _alfa2);
+                    SetDimensionAttribute("Alfa1", DimensionalFigureEnum.Len);
+                    SetDimensionAttribute("Alfa2", DimensionalFigureEnum.Len);
+                    SetValidateAttribute("Alfa1", ValidationTypeEnum.LargerThanMinVal, 0.0f, _alfa2);
                     SetValidateAttribute("Alfa2", ValidationTypeEnum.Positive, _alfa1, 1.0f);
                     break;
                 case ElementTypeEnum.CylindricWall:
@@ -73,8 +68,8 @@ namespace Objects
                     SetDimensionAttribute("Alfa1", DimensionalFigureEnum.Angle);
                     SetDimensionAttribute("Alfa2", DimensionalFigureEnum.Angle);
                     // On a round wall Alfa1 must stay below Alfa2, and Alfa2 must stay below 360.
-                    SetValidateAttribute("Alfa1", ValidationTypeEnum.GreaterThan, 0.0f, _alfa2);
-                    SetValidateAttribute("Alfa2", ValidationTypeEnum.LessThan, _alfa1, 360f);
+                    SetValidateAttribute("Alfa1", ValidationTypeEnum.LargerThanMinVal, 0.0f, _alfa2);
+                    SetValidateAttribute("Alfa2", ValidationTypeEnum.LessThanMinVal, _alfa1, 360f);
                     break;
             }
             if (raisesTheEvent) base.RefreshAttributeProperty(true);
@@ -131,8 +126,8 @@ namespace Objects
         [Description("Zbottom")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Numeric)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         [SavedToDb("dbo.Opening")]
         [Serialize("Zbottom", null, true, int.MaxValue, false, 0, false, false, false)]
         public float Zbottom { get => _zbottom; set { _zbottom = value; IsGeometryModified = true; } }
@@ -141,8 +136,8 @@ namespace Objects
         [Description("Ztop")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Numeric)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         [SavedToDb("dbo.Opening")]
         [Serialize("Ztop", null, true, int.MaxValue, false, 0, false, false, false)]
         public float Ztop { get => _ztop; set { _ztop = value; IsGeometryModified = true; } }

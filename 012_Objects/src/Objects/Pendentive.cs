@@ -31,8 +31,8 @@ namespace Objects
         [Description("Thickness at bottom section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.LUNGHEZZA)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT_POSITIVE)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]
         public float ThicknessBottom { get => _thicknessBottom; set => _thicknessBottom = value; }
 
         [Category("Geometry")]
@@ -40,8 +40,8 @@ namespace Objects
         [Description("Thickness at top section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.LUNGHEZZA)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT_POSITIVE)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]
         public float ThicknessTop { get => _thicknessTop; set => _thicknessTop = value; }
 
         [Category("Geometry")]
@@ -49,8 +49,8 @@ namespace Objects
         [Description("Z-level of top cut-section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.LUNGHEZZA)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.None)]
         public float Zsup { get => _zsup; set => _zsup = value; }
 
         [Category("Geometry")]
@@ -58,8 +58,8 @@ namespace Objects
         [Description("Angle at base section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.ANGOLO)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT_GEQ_LEQ, MaxValue = 90, MinValue = 50)]
+        [DimensionAttribute(DimensionalFigureEnum.Angle)]
+        [ValidationAttribute(ValidationTypeEnum.Interval, MaxValue = 90, MinValue = 50)]
         public float Alpha { get => _alpha; set => _alpha = value; }
 
         [Category("Material")]
@@ -67,7 +67,7 @@ namespace Objects
         [Description("Material applied")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [TemplateAttribute(PurposeTypeEnum.MATERIAL, false)]
+        [TemplateAttribute(PurposeTypeEnum.MasonryMaterial, false)]
         public int MaterialKey { get => _materialKey; set => _materialKey = value; }
 
         [Category("Load")]
@@ -75,7 +75,7 @@ namespace Objects
         [Description("LoadTemplate area applied")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [TemplateAttribute(PurposeTypeEnum.LOAD_FACE, false)]
+        [TemplateAttribute(PurposeTypeEnum.AreaLoad, false)]
         public int LoadTemplateKey { get => _loadTemplateKey; set => _loadTemplateKey = value; }
 
 
@@ -96,8 +96,8 @@ namespace Objects
         [Description("Ray1 at bottom section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.LUNGHEZZA)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT_POSITIVE)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]
         public float Ray1 { get => _ray1; set => _ray1 = value; }
 
         [Category("Geometry")]
@@ -105,8 +105,8 @@ namespace Objects
         [Description("Ray2 at bottom section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.LUNGHEZZA)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT_POSITIVE)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]
         public float Ray2 { get => _ray2; set => _ray2 = value; }
 
         [Category("Geometry")]
@@ -114,8 +114,8 @@ namespace Objects
         [Description("Ray3 in Z-direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.LUNGHEZZA)]
-        [ValidationAttribute(ValidationTypeEnum.FLOAT_POSITIVE)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [ValidationAttribute(ValidationTypeEnum.Positive)]
         public float Ray3 { get => _ray3; set => _ray3 = value; }
         #endregion
         public Pendentive() => Init();

@@ -7,11 +7,8 @@ using System.Drawing;
 using ModelManagement;
 using ModelManagement.ComputationalElementsOperations;
 using ModelLibrary;
-using XnaGeometry;
 using UtilityLibrary.Matematics;
-using Sirio.Capacity.Model;
 using Objects;
-using Wrapper2010;
 using UtilityLibrary.Tipi;
 using System.Security.Permissions;
 
@@ -32,7 +29,7 @@ namespace Objects
             float shellMaxSpace = 0;
             if (autoMesh)
             {
-                shellMaxSpace = UtilityLibrary.DefaultValues.InterfaceImax / 2;
+                shellMaxSpace = (float)(UtilityLibrary.DefaultValues.InterfaceImax / 2);
                 // The cell spacing is at least one eighth of the shortest side, so a short side is
                 // never split into more than about eight cells in the automatic case. Example:
                 // sides of 2, 3, 4 and 5 give a lower bound of 2/8 = 0.25.
@@ -394,15 +391,15 @@ namespace Objects
             }
 
             Vector3[] t1 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.
-               GetNaturalCoordinate(coordM1, pointList: vectemp);
+               GetNaturalCoordinate(coordM1, vectemp);
             Vector3[] t2 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.
-            GetNaturalCoordinate(coordN1, pointList: vectemp);
+            GetNaturalCoordinate(coordN1, vectemp);
 
 
             Vector3[] t3 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.
-               GetNaturalCoordinate(coordM2, pointList: vectemp);
+               GetNaturalCoordinate(coordM2, vectemp);
             Vector3[] t4 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.
-            GetNaturalCoordinate(coordN2, pointList: vectemp);
+            GetNaturalCoordinate(coordN2, vectemp);
 
 
             // Only the mapped world points t1 to t4 are used from here on.

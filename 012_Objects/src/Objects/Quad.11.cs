@@ -1,12 +1,13 @@
-using Geometry3D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
+using Model = ModelLibrary.Model;
 using ModelManagement;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary;
+using Matematics = UtilityLibrary.Matematics;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 
@@ -371,6 +372,32 @@ namespace Objects
         }
 
         /// <summary>
+        /// Checks each of the four sides, 3-0 included, against line and surface restraints, as
+        /// Fiber and Slab do. A side is the rectangle through the thickness: each edge node offset
+        /// by half its own thickness along its own normal, ordered bottom-start, bottom-end,
+        /// top-end, top-start.
+        /// </summary>
+        public void FindNearRestraint()
+        {
+            Collections Collez = Model.GetIstance().Collections;
+            for (int i = 0; i < 4; i++)
+            {
+                int j = (i + 1) == 4 ? 0 : i + 1;
+                Vector3 pi = Collez.Nodes.Get(NodeKeys[i]).GetAs<Node>().Point;
+                Vector3 pj = Collez.Nodes.Get(NodeKeys[j]).GetAs<Node>().Point;
+                List<Vector3> lateral = new List<Vector3>()
+                {
+                    pi - 0.5f * Thickness[i] * Normal[i],
+                    pj - 0.5f * Thickness[j] * Normal[j],
+                    pj + 0.5f * Thickness[j] * Normal[j],
+                    pi + 0.5f * Thickness[i] * Normal[i]
+                };
+                ModelManagement.GeometryElementsOperations.GeometryLineRestraintOperations.FindNearRestraint(Collez, lateral);
+                ModelManagement.GeometryElementsOperations.SurfaceRestraintOperations.FindNearRestraint(Collez, lateral);
+            }
+        }
+
+        /// <summary>
         /// Copies the directly selected quads, shifted by dx, onto translated nodes. It returns
         /// true as soon as one copy is added, and any quads after it are then not copied.
         /// </summary>
@@ -495,8 +522,8 @@ namespace Objects
             {
                 var q = elements[i];
                 foreach(Interface inte in c.Interfaces.Collection.Values.AsParallel().Where(er=> 
-                er.NodeKeys[0] == q.NodeKeys[0] || er.NodeKeys[0] == q.NodeKeys[1]
-                || er.NodeKeys[1] == q.NodeKeys[0] || er.NodeKeys[2] == q.NodeKeys[1]))
+                er.NodeKeys[0] == q.GetNodeKeysList()[0] || er.NodeKeys[0] == q.GetNodeKeysList()[1]
+                || er.NodeKeys[1] == q.GetNodeKeysList()[0] || er.NodeKeys[2] == q.GetNodeKeysList()[1]))
                 {
                     ints.Add(inte);
                 }
@@ -565,20 +592,20 @@ namespace Objects
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>()
             {
-                new ExcelLibrary.Excel.ExcelHeader("Id",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single), 
-                new ExcelLibrary.Excel.ExcelHeader("Node1", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Node2", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Node3", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Node4", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Material", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Thick1", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Thick2", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Thick3", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Thick4", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Norm1", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Norm2", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Norm3", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Norm4",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single)};
+                new ExcelLibrary.Excel.ExcelHeader("Id",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float), 
+                new ExcelLibrary.Excel.ExcelHeader("Node1", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Node2", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Node3", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Node4", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Material", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Thick1", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Thick2", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Thick3", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Thick4", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Norm1", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Norm2", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Norm3", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Norm4",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float)};
 
             return headers;
         }
@@ -635,14 +662,14 @@ namespace Objects
             // rotations.
             return new System.Collections.Generic.List<ExcelLibrary.Excel.ExcelHeader>()
             {
-                new ExcelLibrary.Excel.ExcelHeader("Analysis",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single ),
-                new ExcelLibrary.Excel.ExcelHeader("Quad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single ),
-                new ExcelLibrary.Excel.ExcelHeader("Ux", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Uy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Uz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Rx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Ry", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single),
-                new ExcelLibrary.Excel.ExcelHeader("Rz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Single)};
+                new ExcelLibrary.Excel.ExcelHeader("Analysis",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float ),
+                new ExcelLibrary.Excel.ExcelHeader("Quad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float ),
+                new ExcelLibrary.Excel.ExcelHeader("Ux", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Uy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Uz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Rx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Ry", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Rz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float)};
         }
 
         #endregion        

@@ -14,7 +14,7 @@ using System.Linq;
 using System.Windows.Forms;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Units.UnitsManagement;
+using static UtilityLibrary.Units.UnitsManagement;
 
 namespace Objects
 {
@@ -26,7 +26,7 @@ namespace Objects
         /// </summary>
         public static List<object> GetExcelHeadersDimensionGDispl()
         {
-            string stringdim1 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Length);
+            string stringdim1 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
             string stringdim2 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Angle);
 
             List<object> ll = new List<object>()
@@ -50,9 +50,9 @@ namespace Objects
                     Analysis, n.Name,
 
 
-                    UnitSetDefault.ConvertFromBase(n.U1,DimensionalFigureEnum.Length),
-                    UnitSetDefault.ConvertFromBase(n.U2,DimensionalFigureEnum.Length),
-                    UnitSetDefault.ConvertFromBase(n.U3,DimensionalFigureEnum.Length),
+                    UnitSetDefault.ConvertFromBase(n.U1,DimensionalFigureEnum.Len),
+                    UnitSetDefault.ConvertFromBase(n.U2,DimensionalFigureEnum.Len),
+                    UnitSetDefault.ConvertFromBase(n.U3,DimensionalFigureEnum.Len),
 
                     UnitSetDefault.ConvertFromBase(n.U4,DimensionalFigureEnum.Angle),
                     UnitSetDefault.ConvertFromBase(n.U5,DimensionalFigureEnum.Angle),
@@ -89,7 +89,7 @@ namespace Objects
         /// </summary>
         public static List<object> GetExcelHeadersDimensionNodeDispl()
         {
-            string stringdim1 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Length);
+            string stringdim1 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
 
             List<object> ll = new List<object>()
             {
@@ -111,9 +111,9 @@ namespace Objects
                 var l = new List<object>()
                 {
                     Analysis, Name, i + 1,
-                    UnitSetDefault.ConvertFromBase(points[i].X, DimensionalFigureEnum.Length),
-                    UnitSetDefault.ConvertFromBase(points[i].Y, DimensionalFigureEnum.Length),
-                    UnitSetDefault.ConvertFromBase(points[i].Z, DimensionalFigureEnum.Length)
+                    UnitSetDefault.ConvertFromBase(points[i].X, DimensionalFigureEnum.Len),
+                    UnitSetDefault.ConvertFromBase(points[i].Y, DimensionalFigureEnum.Len),
+                    UnitSetDefault.ConvertFromBase(points[i].Z, DimensionalFigureEnum.Len)
 
                 };
             
@@ -233,12 +233,12 @@ namespace Objects
             // the row always has five cells to match the headers.
             switch (n.Spring.Type)
             {
-                case SpringTypeEnum.SpringCoulomb02:
+                case SpringTypeEnum.Coulomb02:
                     var spring = n.Spring as SpringCoulomb02;
                     ll.Add(UnitSetDefault.ConvertFromBase(spring.N, DimensionalFigureEnum.Force));
                     break;
 
-                case SpringTypeEnum.SpringCoulomb03:
+                case SpringTypeEnum.Coulomb03:
                     var spring2 = n.Spring as SpringCoulomb03;
                     ll.Add(UnitSetDefault.ConvertFromBase(spring2.N, DimensionalFigureEnum.Force));
                     break;
@@ -269,9 +269,9 @@ namespace Objects
         }
         public static List<object> GetExcelHeadersDimensionQuadMainCompression()
         {
-            string stringdim1 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Length);
+            string stringdim1 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
 
-            string stringdim2 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Stress);
+            string stringdim2 = UnitSetDefault.GetSymbol(DimensionalFigureEnum.Tension);
 
             List<object> ll = new List<object>()
             {
@@ -326,7 +326,7 @@ namespace Objects
             // Purposes not listed here are never reported as used by a quad.
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.MaterialQuad4node:
+                case PurposeTypeEnum.MasonryMaterial:
                     if (q.MaterialKey == t.Key) return true;
                     else break;
 
@@ -437,7 +437,7 @@ namespace Objects
                         // The same one-element array is passed to every load built in the loop and
                         // is overwritten on the next hit, so each load keeps a reference to it and
                         // not a snapshot. Every load would then show the last value written.
-                        returnValue.Add(new StaticLoad(LoadDistributionEnum.Concentrated,
+                        returnValue.Add(new StaticLoad(LoadDistributionEnum.Point,
                               ElementTypeEnum.Quad, q.Key, values, null, p0_dyn));
                     }
                 }

@@ -11,14 +11,12 @@ using ModelLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using MatrixManager;
-using StandardLoadCalculation;
 using Objects.Loads;
 using CommonObjectManagement;
 using ModelLibrary.Wizard;
 using ModelLibrary.Wizard.Bridge;
 using Objects.Analyses;
 using System.Diagnostics;
-using Objects.Geometries;
 using UtilityLibrary;
 
 namespace Objects
@@ -250,10 +248,10 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                                                         // whole footprint, RipetiCaso2 asks for a second
                                                         // call, caso 2, for the part after it.
                                                         if (q.GetPointRfiLineStaticLoad(out v, excludeLoadInVehicleArea, p1.Value, p2.Value, plane, x1, x2, y, pendx1, pendx2, vehicl, 1, out RipetiCaso2))
-                                                            ret.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
+                                                            ret.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
 
                                                         if (RipetiCaso2 && q.GetPointRfiLineStaticLoad(out v, excludeLoadInVehicleArea, p1.Value, p2.Value, plane, x1, x2, y, pendx1, pendx2, vehicl, 2, out RipetiCaso2))
-                                                            ret.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
+                                                            ret.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
                                                     }
                                                 }
                                             }
@@ -282,12 +280,12 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                                                         // A line load segment is added only if it has
                                                         // nonzero length, whatever the call returns.
                                                         if ((v[0] - v[1]).Length() > 0)
-                                                            ret.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
+                                                            ret.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
                                                         if (RipetiCaso2)
                                                         {
                                                             q.GetPointRfiLineStaticLoad(out v, excludeAreaLoadInVehicleArea, p1.Value, p2.Value, plane, x1, x2, y, L1, L2, vehicl, 2, out RipetiCaso2);
                                                             if ((v[0] - v[1]).Length() > 0)
-                                                                ret.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
+                                                                ret.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, new Vector3[2] { f, f }, null, v));
                                                         }
                                                     }
                                                 }
@@ -441,7 +439,7 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                 RipetiCaso2 = false;
                 if (!vehicle)
                 {
-                    StaticLoad.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, forces, null, v));
+                    StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, forces, null, v));
                     return;
                 }
                 // An edge that spans the whole footprint is flagged for a second pass that gives
@@ -474,14 +472,14 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (v[0].X < x)
                             {
                                 v[0].X = x;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[0], Vector3.UnitZ), ref v[0]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[0], Vector3.UnitZ), out v[0]);
                             }
                             if (excludeAreaLoadInVehicleArea && v[1].X > x1)
                             {
                                 v[1].X = x1;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[1], Vector3.UnitZ), ref v[1]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[1], Vector3.UnitZ), out v[1]);
                             }
-                            StaticLoad.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, forces, null, v));
+                            StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, forces, null, v));
                         }
                     }
                 }
@@ -500,10 +498,10 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (excludeAreaLoadInVehicleArea && v[1].X > x1)
                             {
                                 v[1].X = x1;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[1], Vector3.UnitZ), ref v[1]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[1], Vector3.UnitZ), out v[1]);
                             }
 
-                        StaticLoad.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, forces, null, v));
+                        StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, forces, null, v));
 
                     }
                 }
@@ -527,16 +525,16 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (excludeAreaLoadInVehicleArea && v[0].X < x2)
                             {
                                 v[0].X = x2;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[0], Vector3.UnitZ), ref v[0]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[0], Vector3.UnitZ), out v[0]);
                             }
                             if (v[1].X > x)
                             {
                                 v[1].X = x;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[1], Vector3.UnitZ), ref v[1]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[1], Vector3.UnitZ), out v[1]);
                             }
                         }
 
-                        StaticLoad.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, forces, null, v));
+                        StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, forces, null, v));
                     }
                 }
                 else
@@ -555,11 +553,11 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (excludeAreaLoadInVehicleArea && v[0].X < x2)
                             {
                                 v[0].X = x2;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[0], Vector3.UnitZ), ref v[0]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(v[0], Vector3.UnitZ), out v[0]);
                             }
 
                         }
-                        StaticLoad.Add(new StaticLoad(LoadDistributionEnum.LINE, q.TypeElem, q.Key, forces, null, v));
+                        StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Line, q.TypeElem, q.Key, forces, null, v));
                     }
                 }
             }
@@ -618,12 +616,12 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (p[0].X < x)
                             {
                                 p[0].X = x;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[0], Vector3.UnitZ), ref p[0]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[0], Vector3.UnitZ), out p[0]);
                             }
                             if (excludeAreaLoadInVehicleArea && p[1].X > x1)
                             {
                                 p[1].X = x1;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[1], Vector3.UnitZ), ref p[1]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[1], Vector3.UnitZ), out p[1]);
                             }
                         }
                     }
@@ -645,7 +643,7 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (excludeAreaLoadInVehicleArea && p[1].X > x1)
                             {
                                 p[1].X = x1;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[1], Vector3.UnitZ), ref p[1]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[1], Vector3.UnitZ), out p[1]);
                             }
                     }
                 }
@@ -670,12 +668,12 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (excludeAreaLoadInVehicleArea && p[0].X < x2)
                             {
                                 p[0].X = x2;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[0], Vector3.UnitZ), ref p[0]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[0], Vector3.UnitZ), out p[0]);
                             }
                             if (p[1].X > x)
                             {
                                 p[1].X = x;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[1], Vector3.UnitZ), ref p[1]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[1], Vector3.UnitZ), out p[1]);
                             }
                         }
                     }
@@ -696,7 +694,7 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
                             if (excludeAreaLoadInVehicleArea && p[0].X < x2)
                             {
                                 p[0].X = x2;
-                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[0], Vector3.UnitZ), ref p[0]);
+                                Operations.FindIntersectionRayAndPlane(plane, new Ray(p[0], Vector3.UnitZ), out p[0]);
                             }
                         }
                     }
@@ -713,7 +711,7 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
 
             // When a deformed response is shown, the points are moved by the current displacements
             // at the drawing scale, so the result depends on the display state.
-            if (ModelManagement.ModelDrawer.ResponseType != ResponseTypeEnum.NODEFORMED)
+            if (ModelManagement.ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 p = DisplacementsCurrent(ModelManagement.ModelDrawer.ScaleFactorResponse*1, p, false);
 
 

@@ -1,5 +1,4 @@
 using MatrixManager;
-using Microsoft.VisualBasic.FileIO;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 using System;
@@ -11,10 +10,8 @@ using System.Linq;
 using may = System.Windows.Forms.MessageBoxButtons;
 using mai = System.Windows.Forms.MessageBoxIcon;
 using mar = System.Windows.Forms.MessageBoxDefaultButton;
-using maa=MatrixManager.Algebra;
 using Objects.ElementStates;
 using TeltaZo;
-using Rebar1D;
 using System.Linq.Expressions;
 
 namespace Objects
@@ -251,7 +248,7 @@ namespace Objects
         Description("Material applied"),
         ReadOnly(false),
         Browsable(true),
-        Template(PurposeTypeEnum.Material, false),
+        Template(PurposeTypeEnum.MasonryMaterial, false),
         SavedToDb("dbo.Quad"),
         Serialize("MaterialKey")]
         public int MaterialKey
@@ -263,8 +260,8 @@ namespace Objects
         [ 
         DisplayName("HeightTopVaultLoad"),
         Description("Height of vault load applied"),
-        Dimension(DimensionalFigureEnum.Length),
-        Validation(ValidationTypeEnum.NonNegativeStrict),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.Positive),
         ReadOnly(false),
         Browsable(false),
         SavedToDb("dbo.Quad"),
@@ -316,8 +313,8 @@ namespace Objects
         Description("Displacement U1"),
         ReadOnly(true),
         Browsable(false),
-        Dimension(DimensionalFigureEnum.Length),
-        Validation(ValidationTypeEnum.Any),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.None),
         Serialize("U1")]
         public double U1
         {
@@ -331,8 +328,8 @@ namespace Objects
         Description("Displacement U2"),
         ReadOnly(true),
         Browsable(false),
-        Dimension(DimensionalFigureEnum.Length),
-        Validation(ValidationTypeEnum.Any),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.None),
         Serialize("U2")]
         public double U2
         {
@@ -344,8 +341,8 @@ namespace Objects
         Description("Displacement U3"),
         ReadOnly(true),
         Browsable(false),
-        Dimension(DimensionalFigureEnum.Length),
-        Validation(ValidationTypeEnum.Any),
+        Dimension(DimensionalFigureEnum.Len),
+        Validation(ValidationTypeEnum.None),
         Serialize("U3")]
         public double U3
         {
@@ -358,8 +355,8 @@ namespace Objects
         ReadOnly(true),
         Browsable(false),
         Dimension(DimensionalFigureEnum.Angle),
-        UnitSet(UnitSetEnum.DecimalDegrees),
-        Validation(ValidationTypeEnum.Any),
+        UnitSet(UnitSetEnum.kN_m_s_dec),
+        Validation(ValidationTypeEnum.None),
         Serialize("U4")]
         public double U4
         {
@@ -371,9 +368,9 @@ namespace Objects
         Description("Rotation U5"),
         ReadOnly(true),
         Browsable(false),
-        UnitSet(UnitSetEnum.DecimalDegrees),
+        UnitSet(UnitSetEnum.kN_m_s_dec),
         Dimension(DimensionalFigureEnum.Angle),
-        Validation(ValidationTypeEnum.Any),
+        Validation(ValidationTypeEnum.None),
         Serialize("U5")]
         public double U5
         {
@@ -389,8 +386,8 @@ namespace Objects
         ReadOnly(true),
         Browsable(false),
         Dimension(DimensionalFigureEnum.Angle),
-        UnitSet(UnitSetEnum.DecimalDegrees),
-        Validation(ValidationTypeEnum.Any),
+        UnitSet(UnitSetEnum.kN_m_s_dec),
+        Validation(ValidationTypeEnum.None),
         Serialize("U6")]
         public double U6
         {
@@ -402,9 +399,9 @@ namespace Objects
         Description("Rotation U7"),
         ReadOnly(true),
         Browsable(false),
-        UnitSet(UnitSetEnum.DecimalDegrees),
+        UnitSet(UnitSetEnum.kN_m_s_dec),
         Dimension(DimensionalFigureEnum.Angle),
-        Validation(ValidationTypeEnum.Any),
+        Validation(ValidationTypeEnum.None),
         Serialize("U7")]
         public double U7
         {
@@ -592,7 +589,7 @@ namespace Objects
             ReferenceSystem = new ReferenceSystem();
             _nodeKeys = new int[4];
             _normal = new Vector3[4];
-            TypeElem = ElementTypeEnum.QUAD;
+            TypeElem = ElementTypeEnum.Quad;
             // The state is built with Key as it is at construction time; Init with SolverCall
             // rebuilds it with the current Key.
             _status = new QuadState(Key);

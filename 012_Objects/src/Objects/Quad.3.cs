@@ -7,12 +7,9 @@ using System.Windows.Controls;
 using Microsoft.Xna.Framework;
 using MatrixManager;
 using UtilityLibrary;
-using UtilityLibrary.Matematics.Operations;
 using EventLoggerAndDebug;
-using SirioCommon;
-using SirioCommon.Analysis;
 using UtilityLibrary.Tipi;
-using SirioCommon.Loads;
+using UtilityLibrary.Matematics;
 
 namespace Objects
 {	
@@ -141,7 +138,7 @@ namespace Objects
 
                         // If no intersection is found, the vertex keeps its offset position and
                         // only a log entry records it.
-                        if (Operations.FindIntersectionRayAndPlane(middleplane, r, ref Eu)) VInt[i, kk] = Eu;
+                        if (Operations.FindIntersectionRayAndPlane(middleplane, r, out Eu)) VInt[i, kk] = Eu;
                         else Logger.Log("Error in QuadOperations>SetGeometry: Unable to find point on midle plane of quad's lateral face. Ray{"+r.ToString()+"}, Plane{"+middleplane.ToString()+"}", DebugLevel.Severe);
                     }
                 }
@@ -191,7 +188,7 @@ namespace Objects
                         r.Direction = middleplanenormal;
                         r.Position = VInt[i, s];
 
-                        if (Operations.FindIntersectionRayAndPlane(middleplane, r, ref Eu)) VInt[i, s] = Eu;
+                        if (Operations.FindIntersectionRayAndPlane(middleplane, r, out Eu)) VInt[i, s] = Eu;
                         else Logger.Log("Error in QuadOperations>SetGeometry: Unable to find point on midle plane of quad's lateral face. Ray{" + r.ToString() + "}, Plane{" + middleplane.ToString() + "}", DebugLevel.Severe);
                     }
                 }

@@ -336,7 +336,7 @@ namespace Objects
                 {
                     if (je[l] == 0)
                     {
-                        Operations.GetIntrinsecCoordinates(ref ja[l], ref jb[l], ax, ay, v1[l], 0.001f);
+                        Operations.GetIntrinsecCoordinates(out ja[l], out jb[l], ax, ay, v1[l], 0.001f);
                     }
                     l += 1;
                 }
@@ -378,7 +378,7 @@ namespace Objects
                 // The lever arm from that projection to the resultant adds a moment.
                 jp = Operations.GetPlane(v5[0], v5[1], v5[2]);
                 ju = new Vector3(jp.X, jp.Y, jp.Z);
-                if (Operations.FindIntersectionRayAndPlane(jp, new Microsoft.Xna.Framework.Ray(ks, ju), ref jx))
+                if (Operations.FindIntersectionRayAndPlane(jp, new Microsoft.Xna.Framework.Ray(ks, ju), out jx))
                 {
                     // The resultant is the mean intensity times the segment length measured in
                     // local coordinates.
@@ -389,7 +389,7 @@ namespace Objects
                     StaticLoad[5] += jz.Z;
                 }
             }
-            else if (SL.Distribution == LoadDistributionEnum.Concentrated)
+            else if (SL.Distribution == LoadDistributionEnum.Point)
             {
                 float kq = 0.0f;
                 float kr = 0.0f;
@@ -427,7 +427,7 @@ namespace Objects
                 }
                 if (la == 0)
                 {
-                    Operations.GetIntrinsecCoordinates(ref kq, ref kr, ax, ay, kz, 0.001f);
+                    Operations.GetIntrinsecCoordinates(out kq, out kr, ax, ay, kz, 0.001f);
                 }
                 for (int lb = 0; lb < 3; lb += 1)
                 {
@@ -443,6 +443,24 @@ namespace Objects
                 }
             }
             return StaticLoad;
+        }
+
+        /// <summary>
+        /// Normal to the quad from edges 1→2 and 1→4 of its nodes, turned to agree with v, as
+        /// Fiber.GetNormalToFiber and Slab.GetNormalToSlab do; v itself when the load is not
+        /// projected.
+        /// </summary>
+        public Vector3 GetNormalToQuad(Vector3 v, bool isProjected)
+        {
+            if (!isProjected)
+                return v;
+            Collections Cols = Model.GetIstance().Collections;
+            Vector3 p1 = Cols.Nodes.Get(NodeKeys[0]).GetAs<Node>().Point;
+            Vector3 p2 = Cols.Nodes.Get(NodeKeys[1]).GetAs<Node>().Point;
+            Vector3 p4 = Cols.Nodes.Get(NodeKeys[3]).GetAs<Node>().Point;
+            Vector3 toRet = Vector3.Normalize(Vector3.Cross(p2 - p1, p4 - p1));
+            if (Vector3.Dot(toRet, v) < 0) { toRet *= -1; }
+            return toRet;
         }
         
         /// <summary>
@@ -527,7 +545,7 @@ namespace Objects
                     {
                         foreach (var item in LoadTemplates[l.IdLoadTemplate].LoadtemplateItemList.Values)
                         {
-                            if (item.IdTypeLoad == TypeLoadEnum.Vault)
+                            if (item.IdTypeLoad == TypeLoadEnum.Fill)
                             {
                                 // Fill height from the upper face up to Zt, scaled by the ratio of
                                 // the offset area to the mid-surface area and by the item's load

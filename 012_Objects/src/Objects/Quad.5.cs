@@ -102,7 +102,7 @@ namespace Objects
             // is returned rather than an empty load.
             if (intensityI[0].Length() + intensityI[1].Length() > 0)
             {
-                load = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.QuadElem, q.Key, intensityI, null, LoadTemplateLinePoints);
+                load = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.Quad, q.Key, intensityI, null, LoadTemplateLinePoints);
             }
 
             intensityI = null;
@@ -194,7 +194,7 @@ namespace Objects
                         (pointLine0, pointLine1, geometryEdgePoint0, geometryEdgePoint1))
                 {
                     if (Operations.FindIntersectionBetweenSegments
-                            (pointLine0, pointLine1, geometryEdgePoint0, geometryEdgePoint1, ref points2D[linePointCounter])
+                            (pointLine0, pointLine1, geometryEdgePoint0, geometryEdgePoint1, out points2D[linePointCounter])
                         )
                     {
                         // A second intersection counts only if it lies more than ToleranceNode
@@ -240,7 +240,7 @@ namespace Objects
                     pointsI[ii] = q.ReferenceSystem.GetVector3InGlobalReferenceSystem(new Vector3(points2D[ii], 0));
                 }
 
-                load = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.QuadElem, q.Key, intensityI, null, pointsI);
+                load = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.Quad, q.Key, intensityI, null, pointsI);
             }
 
             points2D = null;
@@ -323,7 +323,7 @@ namespace Objects
 
             // Unlike the line variants, a point load is always created, even when the summed
             // intensity is zero.
-            return new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.QuadElem, q.Key, intensity, null, point);
+            return new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Quad, q.Key, intensity, null, point);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace Objects
 
                 #region Definisco le afferenze dalle masters alle slaves
 
-                if (master.TypeElem == ElementTypeEnum.QuadElem)
+                if (master.TypeElem == ElementTypeEnum.Quad)
                 {
                     Quad pmaster = master.GetAs<Quad>();
 
@@ -453,7 +453,7 @@ namespace Objects
                                                 q.Aff[i]);
 
                         //rotational afference
-                        q.Aff[i + 3] = q.RotationalAfference(ref pmaster, Dir);
+                        q.Aff[i + 3] = Quad.RotationalAfference(ref pmaster, Dir);
                     }
                 }
                 #endregion
@@ -851,7 +851,7 @@ namespace Objects
             Vector3 normal = new Vector3(position.X, position.Y, position.Z);
 
             Vector3 P1 = new Vector3();
-            Operations.FindIntersectionRayAndPlane(position, new Ray(n, normal), ref P1);
+            Operations.FindIntersectionRayAndPlane(position, new Ray(n, normal), out P1);
 
             // The in-plane axes are the first edge, from node 0 to node 1, and the normal crossed
             // with it, so vY is perpendicular to the edge within the plane.
@@ -925,7 +925,7 @@ namespace Objects
             // to a tolerance of 0.001, interpolate the nodal shear vectors into the result.
             Operations.GetIntrinsecCoordinates(out p1, out p2, ppp, P1, 0.001f);
 
-            Operations.GetValueFromIntrinsecSystem(p1, p2, wo, ref Ss);
+            Operations.GetValueFromIntrinsecSystem(p1, p2, wo, out Ss);
 
 
             return Ss;

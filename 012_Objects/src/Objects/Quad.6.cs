@@ -7,16 +7,11 @@ using Microsoft.Xna.Framework.Input;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Matematics;
 using MatrixManager;
-using ModelLibrary.Controllers;
-using ModelLibrary.Controllers.Elements;
 using System.Windows.Media.Media3D;
 using Objects.ElementStates;
-using static Triangle.Rendering.Rendering;
-using Hermite_curve_Interpolation;
 using System.Security.Policy;
 using System.IO;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Button;
-using ModelLibrary.ElementStates;
 
 namespace Objects
 {

@@ -1,11 +1,11 @@
 using ModelManagement;
 using ResourcesManager;
-using SentenceCutter;
 using TeltaZo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using XNALibrary;
@@ -161,17 +161,17 @@ namespace Objects
             // Fibre corners are expressed in the intrinsic (s,t) coordinates of face P1. Their
             // mean (e1,e2) is the fibre centre. The same (s,t) values mapped onto P2 give the
             // matching points P4 and OG2 on the opposite face.
-            UtilityLibrary.Matematics.Operations.GetIntrinsecCoordinates(ref ks_grande, ref kt_grande, P1, punti_fibra, -1);
+            UtilityLibrary.Matematics.Operations.GetIntrinsecCoordinates(out ks_grande, out kt_grande, P1, punti_fibra, -1);
             e1 = (ks_grande[0] + ks_grande[1] + ks_grande[2] + ks_grande[3]) / 4;
             e2 = (kt_grande[0] + kt_grande[1] + kt_grande[2] + kt_grande[3]) / 4;
 
             for (i = 0; i < 4; i++)
             {
-                UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(ks_grande[i], kt_grande[i], P2, ref P4[i]);
+                UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(ks_grande[i], kt_grande[i], P2, out P4[i]);
 
             }
-            UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(e1, e2, P1, ref OG1);
-            UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(e1, e2, P2, ref OG2);
+            UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(e1, e2, P1, out OG1);
+            UtilityLibrary.Matematics.Operations.GetCoordinateFromIntrinsecSystem(e1, e2, P2, out OG2);
 
 
 
@@ -263,7 +263,7 @@ namespace Objects
             var plane = UtilityLibrary.Matematics.Operations.GetPlane(I.VInt3D[0], I.VInt3D[1], I.VInt3D[2]);
             var n = new Microsoft.Xna.Framework.Vector3(plane.X, plane.Y, plane.Z);
             var center = new Microsoft.Xna.Framework.Vector3();
-            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Microsoft.Xna.Framework.Ray(G, n), ref center);
+            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Microsoft.Xna.Framework.Ray(G, n), out center);
 
             float h = (center - G).Length();
             return E * Area / h;
@@ -275,7 +275,7 @@ namespace Objects
             var plane = UtilityLibrary.Matematics.Operations.GetPlane(I.VInt3D[0], I.VInt3D[1], I.VInt3D[2]);
             var n = new Microsoft.Xna.Framework.Vector3(plane.X, plane.Y, plane.Z);
             var center = new Microsoft.Xna.Framework.Vector3();
-            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Microsoft.Xna.Framework.Ray(G, n), ref center);
+            UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, new Microsoft.Xna.Framework.Ray(G, n), out center);
 
             float h = (center - G).Length();
             return E * Area / h;
@@ -554,9 +554,9 @@ namespace Objects
             atemp3 = this.PointAfference(myNode2.Point, I, 1);
 
 
-            I.Aff[k1].SetThrough(element.Aff, atemp1);
-            I.Aff[k2].SetThrough(element.Aff, atemp2);
-            I.Aff[gdl].SetThrough(element.Aff, atemp3);
+            I.Aff[k1].SetThrough(element.Aff, atemp1, 1);
+            I.Aff[k2].SetThrough(element.Aff, atemp2, 1);
+            I.Aff[gdl].SetThrough(element.Aff, atemp3, 1);
 
             //muovo i punti per la rotazione attono alla normale a seconda dell'orientamento dell'asse
             if (System.Math.Abs(I.ReferenceSystem.e1.X) > 0.0001)
@@ -579,10 +579,10 @@ namespace Objects
             }
 
             atemp3 = this.PointAfference(myNode1.Point, I, 3);
-            I.Aff[j[0]].SetThrough(this.Aff, atemp3);
+            I.Aff[j[0]].SetThrough(this.Aff, atemp3, 1);
 
             atemp3 = this.PointAfference(myNode2.Point, I, 3);
-            I.Aff[j[1]].SetThrough(this.Aff, atemp3);
+            I.Aff[j[1]].SetThrough(this.Aff, atemp3, 1);
 
             return err;
         }
@@ -618,7 +618,7 @@ namespace Objects
             {
                 if (NotGenerated)
                 {
-                    checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.quad;
+                    checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.Quad;
                 }
 
                 if (item.IsVisible() && checkIfNotGenerated)
@@ -673,7 +673,7 @@ namespace Objects
                   {
                       if (NotGenerated)
                       {
-                          checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.quad;
+                          checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.Quad;
                       }
 
                       if (item.IsVisible() && checkIfNotGenerated)
@@ -726,7 +726,7 @@ namespace Objects
                 {
                     if (NotGenerated)
                     {
-                        checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.quad;
+                        checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.Quad;
                     }
 
                     if (checkIfNotGenerated)
@@ -848,7 +848,7 @@ namespace Objects
             // above decided.
             if (ViewType == ViewTypeEnum.Master)
             {
-                if (quad.ParentTypeElement !=ElementTypeEnum.quad)
+                if (quad.ParentTypeElement !=ElementTypeEnum.Quad)
                 {
                     IsVisible = false;
                 }

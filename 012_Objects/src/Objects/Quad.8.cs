@@ -7,14 +7,13 @@ using System.Collections.Generic;
 using UtilityLibrary;
 using EventLoggerAndDebug;
 using Objects.Loads;
-using Matrix = UtilityLibrary.Matematics.Matrix;
 using XNALibrary.Geometry;
 using MatrixManager;
 using UtilityLibrary.Matematics;
 using ModelLibrary;
+using Model = ModelLibrary.Model;
 using ModelManagement;
 using ModelManagement.GeometryElementsOperations;
-using UtilityLibrary.Basic.Collections;
 
 namespace Objects
 {
@@ -120,7 +119,7 @@ namespace Objects
                     }
 
                     // punti spostati
-                    if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+                    if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                     {
                         // Displacements are applied after the shrink so that picking matches the
                         // deformed shape as it is drawn.
@@ -173,7 +172,7 @@ namespace Objects
                     }
 
                     // punti spostati
-                    if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed && !IsResponseUndeformed)
+                    if (ModelDrawer.ResponseType != ResponseTypeEnum.None && !IsResponseUndeformed)
                     {
                         p = DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, p);
                         p2 = DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, p2);
@@ -361,7 +360,7 @@ namespace Objects
             p2[3] += delta[NodeKey4];
 
             // Both point sets are displaced so the arrows follow the deformed plate.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 p1 = DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, p1);
                 p2 = DisplacementsCurrent(ModelDrawer.ScaleFactorResponse, p2);
@@ -396,7 +395,7 @@ namespace Objects
             var pln = this;
 
             // While a response is shown, the undeformed plate is faded with AlphaUndeformed.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 Alpha = ModelDrawer.AlphaUndeformed;
 
             float delta = 0;

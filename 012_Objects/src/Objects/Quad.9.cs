@@ -10,7 +10,7 @@ namespace Objects
     /// <summary>
     /// Oggetto Quad costituito da quattro nodi
     /// </summary>
-    public partial class Quad : ModelLibrary.ComputationalElement
+    public partial class Quad : ComputationalElement
     {
         /// <summary>
         /// Restituisce i vertici della parte di superficie compresa fra i nodi indicati
@@ -599,10 +599,10 @@ namespace Objects
                     // The bottom face is drawn with the trailing false, as in the other bottom and
                     // side draws, unlike the top face.
                     Patch.Draw(nodesBottom, bottomColors, bottomValues, Alpha, false);
-                    this.DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 0, 1, topColors, bottomColors, values, bottomValues, Alpha);
-                    this.DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 1, 2, topColors, bottomColors, values, bottomValues, Alpha);
-                    this.DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 2, 3, topColors, bottomColors, values, bottomValues, Alpha);
-                    this.DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 3, 0, topColors, bottomColors, values, bottomValues, Alpha);
+                    DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 0, 1, topColors, bottomColors, values, bottomValues, Alpha);
+                    DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 1, 2, topColors, bottomColors, values, bottomValues, Alpha);
+                    DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 2, 3, topColors, bottomColors, values, bottomValues, Alpha);
+                    DrawDisplacementInterface(ref nodesTop, ref nodesBottom, 3, 0, topColors, bottomColors, values, bottomValues, Alpha);
 
                     if (isContourDrawable)
                     {
@@ -670,7 +670,7 @@ namespace Objects
                                 {
                                     case 0:
                                         nodesToDisplay = nodesTop;
-                                        Patch.Draw(ref nodesToDisplay, this.Textures[index]);
+                                        Patch.Draw(ref nodesToDisplay, this.Textures[index], 1F);
                                         isContourToDraw = true;
                                         break;
                                     case 1:
@@ -773,9 +773,9 @@ namespace Objects
                         if (quad.Spring.Phase == PhaseEnum.CompressionNotFailed
                                 || quad.Spring.Phase == PhaseEnum.CrackedTraction
                                 || quad.Spring.Phase == PhaseEnum.CrackedTractionNotFailed
-                                || quad.Spring.Phase == PhaseEnum.CrackedTractionFailed
+                                || quad.Spring.Phase == PhaseEnum.RuptureTraz
                                 || quad.Spring.Phase == PhaseEnum.TractionNotFailed
-                                || quad.Spring.Phase == PhaseEnum.TractionFailed)
+                                || quad.Spring.Phase == PhaseEnum.RuptureTraz)
                         {
                             // The absolute ratio is capped at 1 and used as the white-to-black
                             // blend: 0.25 gives a light grey, 1 or more gives black, and 0 draws

@@ -10,6 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using UtilityLibrary;
 using UtilityLibrary.CSML;
+using Matrix = UtilityLibrary.CSML.Matrix;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using Microsoft.Xna.Framework;
@@ -89,7 +90,7 @@ namespace Objects
 
             switch (quad.Spring.Type)
             {
-                case SpringTypeEnum.Elastic:
+                case SpringTypeEnum.LinearElastic:
                     quad.Spring.SetQuadDiagonal(fy_0, null, 0, null, 0, 0, 0, 1, 1, ShearYieldingDomainEnum.Off, false, 0);
                     // The equivalent area is chosen so that E * A / L reproduces the stiffness
                     // fy_0, that is A = fy_0 * L / E.
@@ -144,8 +145,8 @@ namespace Objects
                         //vol. 14, n. 8, 2021, doi: 10.3390/sym13081330.
                         ConstitutiveLawHysteretic LawC = StoneLaw as ConstitutiveLawHysteretic;
 
-                        ((SpringHysteretic)quad.Spring).TensileCurveType = HystereticTensileCurveTypeEnum.Linear;
-                        ((SpringHysteretic)quad.Spring).CompressiveCurveType = HystereticCompressiveCurveTypeEnum.Linear;
+                        ((SpringHysteretic)quad.Spring).TensileCurveType = HystereticTensileCurveTypeEnum.Elastic;
+                        ((SpringHysteretic)quad.Spring).CompressiveCurveType = HystereticCompressiveCurveTypeEnum.Elastic;
                         double[] fy_diag = SetNonLinearProperties(fy_0, MortarLaw.E, StoneLaw.E, LawC.Fy_t, LawC.Fy_c);
                         if (masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.FracturePlasticityActiveCompStrutGmax)
                         {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using SirioXna;
 using ModelLibrary;
 using XNALibrary;
 using UtilityLibrary;
@@ -9,12 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using TeltaZo;
 using MatrixManager;
-using MatrixAlgebra;
-using MatrixEquationSolvingMethod;
-using AttributeValue=UtilityLibrary.Tipi.AttributeValue;
 using EventLoggerAndDebug;
 using SectionBuilderCore;
-using SectionBuilderXna;
 using System.Linq.Expressions;
 
 namespace Objects
@@ -99,7 +94,7 @@ namespace Objects
         }
         [Category("ModelPoints"), DisplayName("Node1")]
         [Description("If checked Node1 is a ModelPoint")]
-        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(1, ElementTypeEnum.NotAnElement)]
+        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(1, ElementTypeEnum.None)]
         [Serialize("IsModelPoint1")]
         public bool IsModelPoint1
         {
@@ -114,7 +109,7 @@ namespace Objects
         }
         [Category("ModelPoints"), DisplayName("Node2")]
         [Description("If checked Node2 is a ModelPoint")]
-        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(2, ElementTypeEnum.NotAnElement)]
+        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(2, ElementTypeEnum.None)]
         [Serialize("IsModelPoint2")]
         public bool IsModelPoint2
         {
@@ -127,7 +122,7 @@ namespace Objects
         }
         [Category("ModelPoints"), DisplayName("Node3")]
         [Description("If checked Node3 is a ModelPoint")]
-        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(3, ElementTypeEnum.NotAnElement)]
+        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(3, ElementTypeEnum.None)]
         [Serialize("IsModelPoint3")]
         public bool IsModelPoint3
         {
@@ -140,7 +135,7 @@ namespace Objects
         }
         [Category("ModelPoints"), DisplayName("Node4")]
         [Description("If checked Node4 is a ModelPoint")]
-        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(4, ElementTypeEnum.NotAnElement)]
+        [ReadOnly(false), Browsable(true), EnabledAttribute(true), StyleAttribute(4, ElementTypeEnum.None)]
         [Serialize("IsModelPoint4")]
         public bool IsModelPoint4
         {
@@ -265,7 +260,7 @@ namespace Objects
             {
                 // With no parent, only the enum name is shown, because a key has no meaning then.
                 // Otherwise the text has the form "Type : key".
-                if (_parentTypeElement == ElementTypeEnum.NotAnElement) return _parentTypeElement.ToString();
+                if (_parentTypeElement == ElementTypeEnum.None) return _parentTypeElement.ToString();
                 else
                     return _parentTypeElement.ToString() + " : " + _parentKey;
             }
@@ -459,7 +454,7 @@ namespace Objects
         [Description("X-coordinate of normal versor at node 1")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(1, ElementTypeEnum.NotAnElement)]
+        [Style(1, ElementTypeEnum.None)]
         public float Normal1X
         {
             // The grid reads and edits the user copy, not _normal, so a typed component is shown
@@ -478,7 +473,7 @@ namespace Objects
         [Description("Y-coordinate of normal versor at node 1")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(1, ElementTypeEnum.NotAnElement)]
+        [Style(1, ElementTypeEnum.None)]
         public float Normal1Y
         {
             get { return _normalUser[0].Y; }
@@ -493,7 +488,7 @@ namespace Objects
         [Description("Z-coordinate of normal versor at node 1")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(1, ElementTypeEnum.NotAnElement)]
+        [Style(1, ElementTypeEnum.None)]
         public float Normal1Z
         {
             get { return _normalUser[0].Z; }
@@ -508,7 +503,7 @@ namespace Objects
         [Description("X-coordinate of normal versor at node 2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(2, ElementTypeEnum.NotAnElement)]
+        [Style(2, ElementTypeEnum.None)]
         public float Normal2X
         {
             get { return _normalUser[1].X; }
@@ -523,7 +518,7 @@ namespace Objects
         [Description("Y-coordinate of normal versor at node 2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(2, ElementTypeEnum.NotAnElement)]
+        [Style(2, ElementTypeEnum.None)]
         public float Normal2Y
         {
             get { return _normalUser[1].Y; }
@@ -538,7 +533,7 @@ namespace Objects
         [Description("Z-coordinate of normal versor at node 2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(2, ElementTypeEnum.NotAnElement)]
+        [Style(2, ElementTypeEnum.None)]
         public float Normal2Z
         {
             get { return _normalUser[1].Z; }
@@ -553,7 +548,7 @@ namespace Objects
         [Description("X-coordinate of normal versor at node 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(3, ElementTypeEnum.NotAnElement)]
+        [Style(3, ElementTypeEnum.None)]
         public float Normal3X
         {
             get { return _normalUser[2].X; }
@@ -568,7 +563,7 @@ namespace Objects
         [Description("Y-coordinate of normal versor at node 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(3, ElementTypeEnum.NotAnElement)]
+        [Style(3, ElementTypeEnum.None)]
         public float Normal3Y
         {
             get { return _normalUser[2].Y; }
@@ -583,7 +578,7 @@ namespace Objects
         [Description("Z-coordinate of normal versor at node 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(3, ElementTypeEnum.NotAnElement)]
+        [Style(3, ElementTypeEnum.None)]
         public float Normal3Z
         {
             get { return _normalUser[2].Z; }
@@ -598,7 +593,7 @@ namespace Objects
         [Description("X-coordinate of normal versor at node 43")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(4, ElementTypeEnum.NotAnElement)]
+        [Style(4, ElementTypeEnum.None)]
         public float Normal4X
         {
             get { return _normalUser[3].X; }
@@ -613,7 +608,7 @@ namespace Objects
         [Description("Y-coordinate of normal versor at node 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(4, ElementTypeEnum.NotAnElement)]
+        [Style(4, ElementTypeEnum.None)]
         public float Normal4Y
         {
             get { return _normalUser[3].Y; }
@@ -628,7 +623,7 @@ namespace Objects
         [Description("Z-coordinate of normal versor at node 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Style(4, ElementTypeEnum.NotAnElement)]
+        [Style(4, ElementTypeEnum.None)]
         public float Normal4Z
         {
             get { return _normalUser[3].Z; }
@@ -656,8 +651,8 @@ namespace Objects
         [Description("Thickness at node 1")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize("Thickness1")]
         public float Thickness1
         {
@@ -672,8 +667,8 @@ namespace Objects
         [Description("Thickness at node 2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize("Thickness2")]
         public float Thickness2
         {
@@ -685,8 +680,8 @@ namespace Objects
         [Description("Thickness at node 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize("Thickness3")]
         public float Thickness3
         {
@@ -698,8 +693,8 @@ namespace Objects
         [Description("Thickness at node 4")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize("Thickness4")]
         public float Thickness4
         {
@@ -823,7 +818,7 @@ namespace Objects
         {
             // Looks up the template by MaterialKey and returns null when the key is missing or
             // when the template is not a masonry material. Callers must handle null.
-            get { return ModelLibrary.Model.GetIstance().Collections.Templates.GetOrDefault(MaterialKey,null) as Material.MasonryMaterial; }
+            get { return TeltaZo.ReflectUti.GetOrDefault(ModelLibrary.Model.GetIstance().Collections.Templates, MaterialKey) as Material.MasonryMaterial; }
         }
 
         #region Cos

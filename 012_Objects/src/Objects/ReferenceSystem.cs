@@ -1,9 +1,9 @@
 using Microsoft.Xna.Framework;
+using Matrix = Microsoft.Xna.Framework.Matrix;
 using TeltaZo;
 using System;
 using UtilityLibrary.Matematics;
 using UtilityLibrary;
-using Plot2014.GraphicModels;
 
 namespace Objects
 {

@@ -7,7 +7,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary;
-using UtilityLibrary.Colors;
 using UtilityLibrary.Tipi;
 
 namespace Objects

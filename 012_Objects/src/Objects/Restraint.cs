@@ -151,12 +151,12 @@ namespace Objects {
                 SetBrowsableAttribute(nameof(NodeKey2), false);
                 SetDisplayNameAttribute(nameof(NodeKey1), "Node");
             }
-            SetBrowsableAttribute(nameof(K1), U1mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute(nameof(K2), U2mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute(nameof(K3), U3mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute(nameof(Kr1), R1mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute(nameof(Kr2), R2mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
-            SetBrowsableAttribute(nameof(Kr3), R3mechBehaviourType == MechanicalBehaviourTypeEnum.ELASTIC);
+            SetBrowsableAttribute(nameof(K1), U1mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute(nameof(K2), U2mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute(nameof(K3), U3mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute(nameof(Kr1), R1mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute(nameof(Kr2), R2mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
+            SetBrowsableAttribute(nameof(Kr3), R3mechBehaviourType == MechanicalBehaviourTypeEnum.Elastic);
 
             SetBrowsableAttribute(nameof(Zg), MaterialKey > 0);
             SetBrowsableAttribute(nameof(LoadConditionKey), MaterialKey > 0);
@@ -317,7 +317,7 @@ namespace Objects {
         [Description("Height of cross-section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.Restraints")]
         [Serialize(nullReplacement = int.MaxValue)]
@@ -335,7 +335,7 @@ namespace Objects {
         [Description("Material applied")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Geology, false)]
+        [Template(PurposeTypeEnum.GeotecnicalMaterial, false)]
         [SavedToDb("dbo.Restraints")]
         [Serialize(nullReplacement = int.MaxValue)]
         public int MaterialKey { get; set; }
@@ -345,7 +345,7 @@ namespace Objects {
         /// True only when the material is an existing geology template and the load condition
         /// exists.
         /// </summary>
-        public bool isGeo => Model.GetIstance().Collections.Templates.ContainsKey(MaterialKey) && Model.GetIstance().Collections.Templates[MaterialKey].PurposeType == PurposeTypeEnum.Geology && Model.GetIstance().Collections.LoadConditions.ContainsKey(LoadConditionKey);
+        public bool isGeo => Model.GetIstance().Collections.Templates.ContainsKey(MaterialKey) && Model.GetIstance().Collections.Templates[MaterialKey].PurposeType == PurposeTypeEnum.GeotecnicalMaterial && Model.GetIstance().Collections.LoadConditions.ContainsKey(LoadConditionKey);
 
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace Objects {
         [Description("Ground level for the assessment of the lateral earth pressure")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [SavedToDb("dbo.Restraints")]
         [Serialize(nullReplacement = int.MaxValue)]
         public float Zg {
@@ -489,14 +489,14 @@ namespace Objects {
         /// </summary>
         private void SetRestraintK(int i, ref MechanicalBehaviourTypeEnum m, bool setElasticZeroStiffness = true) {
             switch (m) {
-                case MechanicalBehaviourTypeEnum.COMPLETELY_FIXED:
+                case MechanicalBehaviourTypeEnum.Fixed:
                     K[i] = -1; //gdl fissato
                     break;
-                case MechanicalBehaviourTypeEnum.FREE:
+                case MechanicalBehaviourTypeEnum.Free:
                     K[i] = 0; //gdl libero
                     break;
-                case MechanicalBehaviourTypeEnum.ELASTIC:
-                    m = MechanicalBehaviourTypeEnum.COMPLETELY_FIXED; //devo settare un valore nonnullo di stiffness
+                case MechanicalBehaviourTypeEnum.Elastic:
+                    m = MechanicalBehaviourTypeEnum.Fixed; //devo settare un valore nonnullo di stiffness
                     break;
                 default:
                     break;
@@ -511,7 +511,7 @@ namespace Objects {
         [Description("Translational stiffness along local direction 1 of the restraint")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.StiffnessPerL)]
+        [Dimension(DimensionalFigureEnum.Stiffness)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize(nullReplacement = int.MaxValue)]
         public double K1 {
@@ -552,7 +552,7 @@ namespace Objects {
         [Description("Translational stiffness along local direction 2 of the restraint")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.StiffnessPerL)]
+        [Dimension(DimensionalFigureEnum.Stiffness)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize(nullReplacement = int.MaxValue)]
         public double K2 {
@@ -593,7 +593,7 @@ namespace Objects {
         [Description("Translational stiffness along local direction 3 of the restraint")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.StiffnessPerL)]
+        [Dimension(DimensionalFigureEnum.Stiffness)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize(nullReplacement = int.MaxValue)]
         public double K3 {
@@ -635,7 +635,7 @@ namespace Objects {
         [Description("Rotational stiffness along local direction 1 of the restraint")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.StiffnessPerR)]
+        [Dimension(DimensionalFigureEnum.RotationalStiffness)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize(nullReplacement = int.MaxValue)]
         public double Kr1 {
@@ -676,7 +676,7 @@ namespace Objects {
         [Description("Rotational stiffness along local direction 2 of the restraint")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.StiffnessPerR)]
+        [Dimension(DimensionalFigureEnum.RotationalStiffness)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize(nullReplacement = int.MaxValue)]
         public double Kr2 {
@@ -718,7 +718,7 @@ namespace Objects {
         [Description("Rotational stiffness along local direction 3 of the restraint")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.StiffnessPerR)]
+        [Dimension(DimensionalFigureEnum.RotationalStiffness)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [Serialize(nullReplacement = int.MaxValue)]
         public double Kr3 {
@@ -762,7 +762,7 @@ namespace Objects {
         [Description("Displacement U1")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(U1))]
         public double U1 {
@@ -776,7 +776,7 @@ namespace Objects {
         [Description("Displacement U2")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(U2))]
         public double U2 {
@@ -790,7 +790,7 @@ namespace Objects {
         [Description("Displacement U3")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(U3))]
         public double U3 {
@@ -804,8 +804,8 @@ namespace Objects {
         [Description("Rotation U4")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.debugUM)]
-        [Dimension(DimensionalFigureEnum.AngleResponse)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(U4))]
         public double U4 {
@@ -819,8 +819,8 @@ namespace Objects {
         [Description("Rotation U5")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.debugUM)]
-        [Dimension(DimensionalFigureEnum.AngleResponse)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(U5))]
         public double U5 {
@@ -834,8 +834,8 @@ namespace Objects {
         [Description("Rotation U6")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.debugUM)]
-        [Dimension(DimensionalFigureEnum.AngleResponse)]
+        [UnitSet(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(U6))]
         public double U6 {
@@ -887,7 +887,7 @@ namespace Objects {
         [Description("Reaction Force about local axis 1")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.TorsionalMoment)]
+        [Dimension(DimensionalFigureEnum.Moment)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(M1))]
         public double M1 {
@@ -899,7 +899,7 @@ namespace Objects {
         [Description("Reaction Force about local axis 2")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.TorsionalMoment)]
+        [Dimension(DimensionalFigureEnum.Moment)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(M2))]
         public double M2 {
@@ -911,7 +911,7 @@ namespace Objects {
         [Description("Reaction Force about local axis 3")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.TorsionalMoment)]
+        [Dimension(DimensionalFigureEnum.Moment)]
         [Validation(ValidationTypeEnum.PositiveOrZero)]
         [TeltaZo.Name(nameof(M3))]
         public double M3 {
@@ -1239,7 +1239,7 @@ namespace Objects {
         /// <returns>Type of mechanical behaviour</returns>
         public MechanicalBehaviourTypeEnum GetMechanicalBehaviourTypeEnum(int i) {
             // An index outside 0..5 falls through and reports COMPLETELY_FIXED.
-            MechanicalBehaviourTypeEnum m = MechanicalBehaviourTypeEnum.COMPLETELY_FIXED;
+            MechanicalBehaviourTypeEnum m = MechanicalBehaviourTypeEnum.Fixed;
             switch (i) {
                 case 0:
                     m = _U1mechBehaviourType;
@@ -1270,10 +1270,10 @@ namespace Objects {
         public void SetStiffness() {
             for (int i = 0; i < 6; i++) {
                 switch (GetMechanicalBehaviourTypeEnum(i)) {
-                    case MechanicalBehaviourTypeEnum.COMPLETELY_FIXED:
+                    case MechanicalBehaviourTypeEnum.Fixed:
                         K[i] = -1; //gdl fissato
                         break;
-                    case MechanicalBehaviourTypeEnum.FREE:
+                    case MechanicalBehaviourTypeEnum.Free:
                         K[i] = 0; //gdl libero
                         break;
                     default:
@@ -1360,22 +1360,22 @@ namespace Objects {
         /// </summary>
         public string restrainBradevia(bool Ax, bool Ay, bool Az) {
             string restrain = "";
-            if ((!Ax) && U1mechBehaviourType == MechanicalBehaviourTypeEnum.COMPLETELY_FIXED) {
+            if ((!Ax) && U1mechBehaviourType == MechanicalBehaviourTypeEnum.Fixed) {
                 restrain += "x";
             }
-            if (!Ay && U2mechBehaviourType == MechanicalBehaviourTypeEnum.COMPLETELY_FIXED) {
+            if (!Ay && U2mechBehaviourType == MechanicalBehaviourTypeEnum.Fixed) {
                 restrain += restrain.Length > 0 ? "+y" : "y";
             }
-            if (!Az && U3mechBehaviourType == MechanicalBehaviourTypeEnum.COMPLETELY_FIXED) {
+            if (!Az && U3mechBehaviourType == MechanicalBehaviourTypeEnum.Fixed) {
                 restrain += restrain.Length > 0 ? "+z" : "z";
             }
-            if (R1mechBehaviourType == MechanicalBehaviourTypeEnum.COMPLETELY_FIXED) {
+            if (R1mechBehaviourType == MechanicalBehaviourTypeEnum.Fixed) {
                 restrain += restrain.Length > 0 ? "+rx" : "rx";
             }
-            if (R2mechBehaviourType == MechanicalBehaviourTypeEnum.COMPLETELY_FIXED) {
+            if (R2mechBehaviourType == MechanicalBehaviourTypeEnum.Fixed) {
                 restrain += restrain.Length > 0 ? "+ry" : "ry";
             }
-            if (R3mechBehaviourType == MechanicalBehaviourTypeEnum.COMPLETELY_FIXED) {
+            if (R3mechBehaviourType == MechanicalBehaviourTypeEnum.Fixed) {
                 restrain += restrain.Length > 0 ? "+rz" : "rz";
             }
             return restrain;
@@ -1474,7 +1474,7 @@ namespace Objects {
         /// </summary>
         /// <returns>header for final table</returns>
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersPointRestraintInput() {
-            return new List<ExcelLibrary.Excel.ExcelHeader>() { new("Id", ExcelHeaderTypeEnum.Editable), new("Node", ExcelHeaderTypeEnum.Editable), new("K1", ExcelHeaderTypeEnum.Editable), new("K2", ExcelHeaderTypeEnum.Editable), new("K3", ExcelHeaderTypeEnum.Editable), new("K4", ExcelHeaderTypeEnum.Editable), new("K5", ExcelHeaderTypeEnum.Editable), new("K6", ExcelHeaderTypeEnum.Editable) };
+            return new List<ExcelLibrary.Excel.ExcelHeader>() { new("Id", ExcelHeaderTypeEnum.String), new("Node", ExcelHeaderTypeEnum.String), new("K1", ExcelHeaderTypeEnum.String), new("K2", ExcelHeaderTypeEnum.String), new("K3", ExcelHeaderTypeEnum.String), new("K4", ExcelHeaderTypeEnum.String), new("K5", ExcelHeaderTypeEnum.String), new("K6", ExcelHeaderTypeEnum.String) };
         }
 
         public static List<object> GetExcelHeadersDimensionPointRestraintInput() {
@@ -1535,7 +1535,7 @@ namespace Objects {
         /// </summary>
         /// <returns>header for final table</returns>
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersLineRestraintInput() {
-            return new List<ExcelLibrary.Excel.ExcelHeader>() { new("Id", ExcelHeaderTypeEnum.Editable), new("Node1", ExcelHeaderTypeEnum.Editable), new("Node2", ExcelHeaderTypeEnum.Editable), new("Thick1", ExcelHeaderTypeEnum.Editable), new("Thick2", ExcelHeaderTypeEnum.Editable), new("Norm1", ExcelHeaderTypeEnum.Editable), new("Norm2", ExcelHeaderTypeEnum.Editable), new("K1", ExcelHeaderTypeEnum.Editable), new("K2", ExcelHeaderTypeEnum.Editable), new("K3", ExcelHeaderTypeEnum.Editable), new("K4", ExcelHeaderTypeEnum.Editable), new("K5", ExcelHeaderTypeEnum.Editable), new("K6", ExcelHeaderTypeEnum.Editable) };
+            return new List<ExcelLibrary.Excel.ExcelHeader>() { new("Id", ExcelHeaderTypeEnum.String), new("Node1", ExcelHeaderTypeEnum.String), new("Node2", ExcelHeaderTypeEnum.String), new("Thick1", ExcelHeaderTypeEnum.String), new("Thick2", ExcelHeaderTypeEnum.String), new("Norm1", ExcelHeaderTypeEnum.String), new("Norm2", ExcelHeaderTypeEnum.String), new("K1", ExcelHeaderTypeEnum.String), new("K2", ExcelHeaderTypeEnum.String), new("K3", ExcelHeaderTypeEnum.String), new("K4", ExcelHeaderTypeEnum.String), new("K5", ExcelHeaderTypeEnum.String), new("K6", ExcelHeaderTypeEnum.String) };
         }
 
         public static List<object> GetExcelHeadersDimensionLineRestraintInput() {
@@ -1730,7 +1730,7 @@ namespace Objects {
         }
 
         private static bool CatchIfTemplateIsUsed(Template.TemplateBase t, Restraint q) {
-            return (t.PurposeType == PurposeTypeEnum.Geology && q.MaterialKey == t.Key);
+            return (t.PurposeType == PurposeTypeEnum.GeotecnicalMaterial && q.MaterialKey == t.Key);
         }
 
         #endregion Compute
@@ -1924,12 +1924,12 @@ namespace Objects {
 
         #region StressEdges
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersStressEdges() {
-            return new List<ExcelLibrary.Excel.ExcelHeader>() { new("Analysis", ExcelHeaderTypeEnum.Editable), new("Restraint", ExcelHeaderTypeEnum.Editable), new("Fx", ExcelHeaderTypeEnum.Editable), new("Fy", ExcelHeaderTypeEnum.Editable), new("Fz", ExcelHeaderTypeEnum.Editable), new("Mx", ExcelHeaderTypeEnum.Editable), new("My", ExcelHeaderTypeEnum.Editable), new("Mz", ExcelHeaderTypeEnum.Editable) };
+            return new List<ExcelLibrary.Excel.ExcelHeader>() { new("Analysis", ExcelHeaderTypeEnum.String), new("Restraint", ExcelHeaderTypeEnum.String), new("Fx", ExcelHeaderTypeEnum.String), new("Fy", ExcelHeaderTypeEnum.String), new("Fz", ExcelHeaderTypeEnum.String), new("Mx", ExcelHeaderTypeEnum.String), new("My", ExcelHeaderTypeEnum.String), new("Mz", ExcelHeaderTypeEnum.String) };
         }
 
         public static List<object> GetExcelHeadersDimensionStressEdges() {
             string forceUM = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force);
-            string momentUM = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.TorsionalMoment);
+            string momentUM = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Moment);
             return new List<object>() { DefaultValues.Unitless, DefaultValues.Unitless,
             forceUM, forceUM, forceUM,
             momentUM, momentUM, momentUM };
@@ -1949,9 +1949,9 @@ namespace Objects {
                 UnitsManagement.UnitSetDefault.ConvertFromBase(F.X, DimensionalFigureEnum.Force),
                 UnitsManagement.UnitSetDefault.ConvertFromBase(F.Y, DimensionalFigureEnum.Force),
                 UnitsManagement.UnitSetDefault.ConvertFromBase(F.Z, DimensionalFigureEnum.Force),
-                UnitsManagement.UnitSetDefault.ConvertFromBase(M.X, DimensionalFigureEnum.TorsionalMoment),
-                UnitsManagement.UnitSetDefault.ConvertFromBase(M.Y, DimensionalFigureEnum.TorsionalMoment),
-                UnitsManagement.UnitSetDefault.ConvertFromBase(M.Z, DimensionalFigureEnum.TorsionalMoment)
+                UnitsManagement.UnitSetDefault.ConvertFromBase(M.X, DimensionalFigureEnum.Moment),
+                UnitsManagement.UnitSetDefault.ConvertFromBase(M.Y, DimensionalFigureEnum.Moment),
+                UnitsManagement.UnitSetDefault.ConvertFromBase(M.Z, DimensionalFigureEnum.Moment)
             };
         }
         #endregion StressEdges
@@ -2137,7 +2137,7 @@ namespace Objects {
             bool visible = ModelDrawer.RestraintSettings.IsVisible && r.Visible;
             if (visible) {
                 int nodeNum = r.Type == TypeRestraintEnum.Line ? 1 : 2;
-                if (ViewDirection == ViewDirectionEnum.Custom || !ViewDirectionManager.Is3Dview(ViewDirection)) {
+                if (ViewDirection == ViewDirectionEnum.User || !ViewDirectionManager.Is3Dview(ViewDirection)) {
                     int outside = 0;
                     for (int i = 0; i < nodeNum; i++) {
                         // A node is counted outside when it lies beyond the top/bottom drawing
@@ -2156,7 +2156,7 @@ namespace Objects {
             }
             // In the geometry view, restraints generated from a parent element are hidden
             // regardless of the settings.
-            if (ViewType == ViewTypeEnum.Geometry && r.ParentTypeElement != ElementTypeEnum.None) {
+            if (ViewType == ViewTypeEnum.Geometric && r.ParentTypeElement != ElementTypeEnum.None) {
                 visible = false;
             }
             return visible;

@@ -5,7 +5,6 @@ using UtilityLibrary.Tipi;
 using Defs=TeltaZo.Defs;
 using Objects;
 using UtilityLibrary;
-using UtilityLibrary.Colors;
 using UtilityLibrary.Matematics;
 using Objects.ElementStates;
 
@@ -131,7 +130,7 @@ namespace Objects
 
         public override string ToString()
         {
-            return $"SpringStateDBclass {{{nameof(ParentKey)}={(_parentKey).ToString()}, {nameof(U)}={_u.ArrayToString()}}}";
+            return $"SpringStateDBclass {{{nameof(ParentKey)}={(_parentKey).ToString()}, {nameof(U)}={Operations.ArrayToString(_u)}}}";
         }
     }
 }

@@ -13,8 +13,6 @@ using Objects.Analyses;
 using UtilityLibrary.Tipi;
 using Objects.ElementStates;
 using System.ComponentModel;
-using UtilityLibrary.Estensioni;
-using Plot2014.Riferimenti;
 
 namespace Objects
 {
@@ -223,12 +221,12 @@ namespace Objects
         [Description("Element which has generated this element")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [StyleAttribute(StyleAttribute.StyleTypeEnum.COMBOBOX, ElementTypeEnum.INTERFACE)]
+        [StyleAttribute(0, ElementTypeEnum.INTERFACE)]
         public string ParentElement
         {
             get
             {
-                if (_parentTypeElement == ElementTypeEnum.NULL)
+                if (_parentTypeElement == ElementTypeEnum.None)
                 {
                     return _parentTypeElement.ToString();
                 }
@@ -276,7 +274,7 @@ namespace Objects
         public Vector3 Gsup { get { return _g_sup; } set { _g_sup = value; } }
        
         [Category("Material"), DisplayName("Material"), Description("Material applied"), ReadOnly(false), Browsable(true)]
-        [SavedToDbAttribute("dbo.Solid"), Template(PurposeTypeEnum.MATERIAL), DefaultVal(1)]
+        [SavedToDbAttribute("dbo.Solid"), Template(PurposeTypeEnum.MasonryMaterial), DefaultVal(1)]
         [TeltaZo.Serialize("MaterialKey")]
         public int MaterialKey
         { get { return _materialKey; }
@@ -301,8 +299,8 @@ namespace Objects
         [Description("Displacement U1")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.BlockInAllSamples)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         [TeltaZo.Serialize("U1")]
         public double U1
         {
@@ -315,8 +313,8 @@ namespace Objects
         [Description("Displacement U2")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.BlockInAllSamples)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         [TeltaZo.Serialize("U2")]
         public double U2
         {
@@ -329,8 +327,8 @@ namespace Objects
         [Description("Displacement U3")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.BlockInAllSamples)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         [TeltaZo.Serialize("U3")]
         public double U3
         {
@@ -343,9 +341,9 @@ namespace Objects
         [Description("Rotation U4")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.LengthNN)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.BlockInAllSamples)]
+        [Validation(ValidationTypeEnum.None)]
         [TeltaZo.Serialize("U4")]
         public double U4
         {
@@ -358,9 +356,9 @@ namespace Objects
         [Description("Rotation U5")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.LengthNN)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.BlockInAllSamples)]
+        [Validation(ValidationTypeEnum.None)]
         [TeltaZo.Serialize("U5")]
         public double U5
         {
@@ -373,9 +371,9 @@ namespace Objects
         [Description("Rotation U6")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSet(UnitSetEnum.LengthNN)]
+        [UnitSet(UnitSetEnum.Default)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.BlockInAllSamples)]
+        [Validation(ValidationTypeEnum.None)]
         [TeltaZo.Serialize("U6")]
         public double U6
         {
@@ -392,7 +390,7 @@ namespace Objects
             this._nodeKeys_inf = null;
             this._nodeKeys_sup = null;
 
-            this.TypeElem = ElementTypeEnum.SOLID;
+            this.TypeElem = ElementTypeEnum.Solid;
             // A fresh state is built here, so the U1..U6 accessors work only after Init has run.
             _status = new SolidState();
 
@@ -738,7 +736,7 @@ namespace Objects
             for (i = 0; i < 4; i++)
             {
                 Vector3 result = default;
-                Operations.FindIntersectionRayAndPlane(plane, new Ray(punti_fibra[i], axe), ref result);
+                Operations.FindIntersectionRayAndPlane(plane, new Ray(punti_fibra[i], axe), out result);
                 nd_d[i] = (result - punti_fibra[i]).Length();
             }
 
@@ -784,7 +782,7 @@ namespace Objects
                 }
             }
 
-            Operations.GetIntrinsecCoordinates(ref el, ref fl, nd, punti_fibra, + 1f);
+            Operations.GetIntrinsecCoordinates(out el, out fl, nd, punti_fibra, + 1f);
 
             e = (el[0] + el[1] + el[2] + el[3]) / 4;
             f = (fl[0] + fl[1] + fl[2] + fl[3]) / 4;
@@ -797,12 +795,12 @@ namespace Objects
                 nd[i] = VInt[oppositeEdge, i];
             for (i = 0; i < 4; i++)
             {
-                Operations.GetCoordinateFromIntrinsecSystem(el[i], fl[i], nd, ref p1_int[i]);
+                Operations.GetCoordinateFromIntrinsecSystem(el[i], fl[i], nd, out p1_int[i]);
             }
 
 
 
-            Operations.GetCoordinateFromIntrinsecSystem(e, f, nd, ref P1_ro);
+            Operations.GetCoordinateFromIntrinsecSystem(e, f, nd, out P1_ro);
 
             // lp is the fiber length, from the fiber centre on this face to the matching point on
             // the opposite face; c is the unit axis between them.
@@ -967,7 +965,7 @@ namespace Objects
         /// deprecated
         /// </summary>
         /// <returns>dimensione dei gradi di libertà totali</returns>
-        public override int ComputeInterfaceAfference(Model model, Interface I, Node myNode1, Node myNode2, int gdl, int i)
+        public override int ComputeInterfaceAfference(ModelLibrary.Model model, Interface I, Node myNode1, Node myNode2, int gdl, int i)
         {
             int affgdl = 0;
             int Asup, Ainf, A2, m;
@@ -1119,11 +1117,11 @@ namespace Objects
 
         public bool PointAfference(Node n, ref AfferenceMatrix aff, Element Int, int DirLoc)
         {
-            if (Int.TypeElem == ElementTypeEnum.INTERFACE)
+            if (Int.TypeElem == ElementTypeEnum.Interface)
             {
                 Int = (Interface)Int; 
             } 
-            else if (Int.TypeElem == ElementTypeEnum.MULTIFIBERINTERFACE)
+            else if (Int.TypeElem == ElementTypeEnum.InterfaceMF)
             {
                 Int = (InterfaceMF)Int;
             }

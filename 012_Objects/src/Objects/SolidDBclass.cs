@@ -6,7 +6,6 @@ namespace Objects {
 	using ModelManagement.ComputationalElementsOperations;
 	using ModelLibrary;
 	using TeltaZo;
-	using TeltaZo.Utils;
 
 	/// <summary>
 	/// Row of the dbo.SolidNodeKeysSup table; ParentKey and Key together form the index, Value is

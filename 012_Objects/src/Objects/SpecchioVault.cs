@@ -81,7 +81,7 @@ namespace Objects
         [Description("Material")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Material)]
+        [Template(PurposeTypeEnum.MasonryMaterial)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("MaterialKey", DefaultValue = null)]
         public int MaterialKey
@@ -104,7 +104,7 @@ namespace Objects
         [Description("Material")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Material)]
+        [Template(PurposeTypeEnum.MasonryMaterial)]
 	    [SavedToDb("dbo.SpecchioVault")]
         [Serialize("MaterialVaultKey", DefaultValue = null)]
         public int MaterialVaultKey
@@ -173,8 +173,8 @@ namespace Objects
         /// </summary>
         [DisplayName("HeightTopVaultLoad")]
         [Description("Top height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.SpecchioVault")]
@@ -197,8 +197,8 @@ namespace Objects
         /// </summary>
         [DisplayName("HeightBotVaultLoad")]
         [Description("Bottom height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         [SavedToDb("dbo.SpecchioVault")]
@@ -236,7 +236,7 @@ namespace Objects
         [Description("Tag identifier of Node1")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(1, ElementTypeEnum.IFCElement)]
+        [Style(1, ElementTypeEnum.Node)]
         [Serialize("NodeKey1", DefaultValue = null)]
         public int NodeKey1
         {
@@ -254,7 +254,7 @@ namespace Objects
         [Description("Tag identifier of Node2")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(2, ElementTypeEnum.IFCElement)]
+        [Style(2, ElementTypeEnum.Node)]
         [Serialize("NodeKey2", DefaultValue = null)]
         public int NodeKey2
         {
@@ -270,7 +270,7 @@ namespace Objects
         [Description("Tag identifier of Node3")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(3, ElementTypeEnum.IFCElement)]
+        [Style(3, ElementTypeEnum.Node)]
         [Serialize("NodeKey3", DefaultValue = null)]
         public int NodeKey3
         {
@@ -286,7 +286,7 @@ namespace Objects
         [Description("Tag identifier of Node4")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(4, ElementTypeEnum.IFCElement)]
+        [Style(4, ElementTypeEnum.Node)]
         [Serialize("NodeKey4", DefaultValue = null)]
         public int NodeKey4
         {
@@ -368,8 +368,8 @@ namespace Objects
         [Description("Thickness at key section")]
         [ReadOnly(false)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("ThicknessKey", DefaultValue = null)]
         public float ThicknessKey
@@ -392,8 +392,8 @@ namespace Objects
         [Description("Thickness at base section")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("ThicknessBase", DefaultValue = null)]
         public float ThicknessBase
@@ -414,8 +414,8 @@ namespace Objects
         [Description("Rise at center point of the Roofed cloister vault ")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("Freccia", DefaultValue = null)]
         public float Freccia
@@ -436,8 +436,8 @@ namespace Objects
         [Description("dR")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("dR", DefaultValue = null)]
         public float dR
@@ -459,7 +459,7 @@ namespace Objects
         [ReadOnly(false)]
         [Browsable(false)]
         [Dimension(DimensionalFigureEnum.Angle)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Validation(ValidationTypeEnum.Positive)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("Alfa", DefaultValue = null)]
         public float Alfa
@@ -480,8 +480,8 @@ namespace Objects
         [Description("Roofed cloister is on piers")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("HasPiedritti", DefaultValue = null)]
         public bool HasPiedritti
@@ -504,8 +504,8 @@ namespace Objects
         [Description("Thickness of piers")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("PiedrittiT", DefaultValue = null)]
         public float PiedrittiT
@@ -526,8 +526,8 @@ namespace Objects
         [Description("Height of piers")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.SpecchioVault")]
 	    [Serialize("PiedrittiH", DefaultValue = null)]
         public float PiedrittiH
@@ -593,8 +593,8 @@ namespace Objects
         [Description("Max length of quads")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.GreaterEqualZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("QuadLengthMax", DefaultValue = null)]
         public float QuadLengthMax
@@ -617,8 +617,8 @@ namespace Objects
         [Description("Number of quads in local direction e1")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Number)]
-        [Validation(ValidationTypeEnum.GreaterOrEqualToOne)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("QuadNumMin1", DefaultValue = null)]
         public int QuadNumMin1
@@ -639,8 +639,8 @@ namespace Objects
         [Description("Number of quads in local direction e2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Number)]
-        [Validation(ValidationTypeEnum.GreaterOrEqualToOne)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.SpecchioVault")]
         [Serialize("QuadNumMin2", DefaultValue = null)]
         public int QuadNumMin2

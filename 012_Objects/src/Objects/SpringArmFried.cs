@@ -54,7 +54,7 @@ namespace Objects
         }
         public void Init()
         {
-            Type = SpringTypeEnum.ArmFried;
+            Type = SpringTypeEnum.ArmstrongFriedrich;
             U = 0;
             F = 0;
             _alpha = 0;
@@ -136,7 +136,7 @@ namespace Objects
             K = k;
             // For an elastic law Fy and Ur[0] are set to MaxF; -1e20 in Ur[1] places the
             // compression limit out of reach.
-            if (law.Type == SpringTypeEnum.Elastic)
+            if (law.Type == SpringTypeEnum.LinearElastic)
             {
                 H = 0;
                 Hnl = 0;
@@ -302,6 +302,15 @@ namespace Objects
             U_BB[8] = 1.1 * Ur[0];
             F_BB[8] = 0;
         }
+        /// <summary>
+        /// This spring keeps no separate trial and committed state: the current displacement U and
+        /// force F stand for both, so the energy increment between them is zero.
+        /// </summary>
+        protected override double TrialStrain { get { return U; } }
+        protected override double CommitStrain { get { return U; } }
+        protected override double TrialStress { get { return F; } }
+        protected override double CommitStress { get { return F; } }
+
         /// <summary>
         /// set F to zero and isOn to false
         /// </summary>

@@ -605,17 +605,17 @@ namespace Objects
                 if (dStrain < 0.0)
                 {
                     if (_Tstress > 0.0)
-                    { TPhase = UtilityLibrary.Tipi.PhaseEnum.PositiveUnloading; }
+                    { TPhase = UtilityLibrary.Tipi.PhaseEnum.Unload_t; }
                     else
-                    { TPhase = UtilityLibrary.Tipi.PhaseEnum.PositiveReloading; }
+                    { TPhase = UtilityLibrary.Tipi.PhaseEnum.Reload_t; }
 
                     negativeIncrement(dStrain);
                 }
                 else if (dStrain > 0.0)
                 {
-                    if (_Tstress > 0.0) { TPhase = UtilityLibrary.Tipi.PhaseEnum.NegativeReloading; }
+                    if (_Tstress > 0.0) { TPhase = UtilityLibrary.Tipi.PhaseEnum.Reload_c; }
                     else
-                    { TPhase = UtilityLibrary.Tipi.PhaseEnum.NegativeUnloading; }
+                    { TPhase = UtilityLibrary.Tipi.PhaseEnum.Unload_c; }
                     positiveIncrement(dStrain);
                 }
             }
@@ -941,16 +941,16 @@ namespace Objects
             // Outside the positive side, a near-zero tangent is returned without setting TPhase.
             if (strain < 0)  return _E1p * 1E-9; //tg jump to very small at corners
             else if (strain <= _rot1p) { TPhase = UtilityLibrary.Tipi.PhaseEnum.FirstSlope; return _E1p; }
-            else if (strain <= _rot2p) { TPhase = UtilityLibrary.Tipi.PhaseEnum.PositiveYielding; return _E2p; }
-            else if (strain <= _rot3p || _E3p > 0) { TPhase = UtilityLibrary.Tipi.PhaseEnum.PositiveYielding; return _E3p; }
+            else if (strain <= _rot2p) { TPhase = UtilityLibrary.Tipi.PhaseEnum.Plastic_t; return _E2p; }
+            else if (strain <= _rot3p || _E3p > 0) { TPhase = UtilityLibrary.Tipi.PhaseEnum.Plastic_t; return _E3p; }
             else { TPhase = UtilityLibrary.Tipi.PhaseEnum.PositiveCrushing; return _E1p * 1E-9; }
         }
         private double negEnvlpTangent(double strain)
         {
         if (strain > 0 ) return _E1n * 1E-9; //tg jump to very small at corners
     else if (strain >= _rot1n) { TPhase = UtilityLibrary.Tipi.PhaseEnum.FirstSlope; return _E1n; }
-    else if (strain >= _rot2n) { TPhase = UtilityLibrary.Tipi.PhaseEnum.NegativeYielding; return _E2n; }
-    else if (strain >= _rot3n || _E3n > 0) { TPhase = UtilityLibrary.Tipi.PhaseEnum.NegativeYielding; return _E3n; }
+    else if (strain >= _rot2n) { TPhase = UtilityLibrary.Tipi.PhaseEnum.Plastic_c; return _E2n; }
+    else if (strain >= _rot3n || _E3n > 0) { TPhase = UtilityLibrary.Tipi.PhaseEnum.Plastic_c; return _E3n; }
     else { TPhase = UtilityLibrary.Tipi.PhaseEnum.NegativeCrushing; return _E1n * 1E-9; }
         }
         /// <summary>

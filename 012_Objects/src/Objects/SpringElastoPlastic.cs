@@ -1,6 +1,7 @@
 using System;
 using TeltaZo;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using UtilityLibrary.Tipi;
 
 namespace Objects
@@ -154,7 +155,7 @@ namespace Objects
         {
             // Beta defaults to -1, so plastic drift in the opposite direction counts against the
             // yield force in Fy_corr.
-            Type = SpringTypeEnum.ELASTO_PLASTIC;
+            Type = SpringTypeEnum.ElastoPlastic;
             
             U = 0;
             F = 0;
@@ -290,50 +291,50 @@ namespace Objects
 
         private PhaseEnum GetPhaseNew(double du)
         {
-            PhaseEnum phaseN = PhaseEnum.ELASTIC;
+            PhaseEnum phaseN = PhaseEnum.Elastic;
 
             switch (Phase)
             {
-                case PhaseEnum.ELASTIC:
+                case PhaseEnum.Elastic:
 
                     if (du > 0)
-                        phaseN = PhaseEnum.PLASTIC_REV;
+                        phaseN = PhaseEnum.Plastic_c;
                     else
-                        phaseN = PhaseEnum.PLASTIC_FWD;
+                        phaseN = PhaseEnum.Plastic_t;
                     break;
 
-                case PhaseEnum.PLASTIC_REV:
+                case PhaseEnum.Plastic_c:
 
                     if (du > 0)
                         phaseN = PhaseEnum.BREAK_STANDARD;
                     else
-                        phaseN = PhaseEnum.UNLOAD_REV;
+                        phaseN = PhaseEnum.Unload_c;
                     break;
 
-                case PhaseEnum.PLASTIC_FWD:
+                case PhaseEnum.Plastic_t:
 
                     if (du < 0)
                         phaseN = PhaseEnum.BREAK_STANDARD;
                     else
-                        phaseN = PhaseEnum.UNLOAD_FWD;
+                        phaseN = PhaseEnum.Unload_t;
                     break;
 
-                case PhaseEnum.UNLOAD_REV:
-                case PhaseEnum.RELOAD_REV:
+                case PhaseEnum.Unload_c:
+                case PhaseEnum.Reload_c:
 
                     if (du > 0)
-                        phaseN = PhaseEnum.PLASTIC_REV;
+                        phaseN = PhaseEnum.Plastic_c;
                     else
-                        phaseN = PhaseEnum.RELOAD_FWD;
+                        phaseN = PhaseEnum.Reload_t;
                     break;
 
-                case PhaseEnum.UNLOAD_FWD:
-                case PhaseEnum.RELOAD_FWD:
+                case PhaseEnum.Unload_t:
+                case PhaseEnum.Reload_t:
 
                     if (du < 0)
-                        phaseN = PhaseEnum.PLASTIC_FWD;
+                        phaseN = PhaseEnum.Plastic_t;
                     else
-                        phaseN = PhaseEnum.RELOAD_REV;
+                        phaseN = PhaseEnum.Reload_c;
                     break;
             }
             return phaseN;
@@ -345,16 +346,16 @@ namespace Objects
             // the hardened slope while plastic, zero once broken.
             switch (Phase)
             {
-                case PhaseEnum.ELASTIC: return K;
-                case PhaseEnum.PLASTIC_REV: return GetK(0);
-                case PhaseEnum.PLASTIC_FWD: return GetK(1);
+                case PhaseEnum.Elastic: return K;
+                case PhaseEnum.Plastic_c: return GetK(0);
+                case PhaseEnum.Plastic_t: return GetK(1);
 
-                case PhaseEnum.RELOAD_REV:
-                case PhaseEnum.RELOAD_FWD:
+                case PhaseEnum.Reload_c:
+                case PhaseEnum.Reload_t:
                     return K;
 
-                case PhaseEnum.UNLOAD_REV:
-                case PhaseEnum.UNLOAD_FWD:
+                case PhaseEnum.Unload_c:
+                case PhaseEnum.Unload_t:
                     return K;
                 case PhaseEnum.BREAK_STANDARD: return 0.0;
             }
@@ -385,7 +386,7 @@ namespace Objects
             K_tang = K;
             U = 0.0;
             F = 0.0;
-            Phase = PhaseEnum.ELASTIC;
+            Phase = PhaseEnum.Elastic;
 
             // Inizializzo a zero ed in modo che le molle non siano rotte o spente
             Up[0] = 0.0;

@@ -4,12 +4,9 @@ using System.Linq;
 using UtilityLibrary.Tipi;
 using UtilityLibrary;
 using Objects.ConstitutiveLaw;
-using KaMPer;
 using static System.Math;
-using Objects.UI;
 using TeltaZo;
 using Microsoft.Xna.Framework;
-using static SirioCommon.Strings;
 using System.Windows.Forms;
 
 
@@ -276,7 +273,7 @@ namespace Objects
         public override void SetTrussSpring(double k, ConstitutiveLawBase law, bool ResistsCompression)
         {
             K = k;
-            if (law.Type == SpringTypeEnum.ELASTIC)
+            if (law.Type == SpringTypeEnum.LinearElastic)
             {
                 Kt[0] = 0;
                 Kt[1] = 0;
@@ -325,72 +322,72 @@ namespace Objects
         /// </summary>
         private PhaseEnum GetPhaseNew(double du)
         {
-            PhaseEnum ret = PhaseEnum.ELASTIC;
+            PhaseEnum ret = PhaseEnum.Elastic;
 
             switch (Phase)
             {
-                case PhaseEnum.ELASTIC:
+                case PhaseEnum.Elastic:
                     if (du > 0)
                     {
-                        ret = PhaseEnum.PLAST_T;
+                        ret = PhaseEnum.Plastic_t;
                     }
                     else
                     {
-                        ret = PhaseEnum.PLAST_C;
+                        ret = PhaseEnum.Plastic_c;
                     }
                     break;
-                case PhaseEnum.PLAST_T:
+                case PhaseEnum.Plastic_t:
                     if (du > 0)
                     {
-                        ret = PhaseEnum.FAILED_T;
+                        ret = PhaseEnum.RuptureTraz;
                     }
                     else
                     {
-                        ret = PhaseEnum.UNLOAD_T;
+                        ret = PhaseEnum.Unload_t;
                     }
                     break;
-                case PhaseEnum.PLAST_C:
+                case PhaseEnum.Plastic_c:
                     if (du < 0)
                     {
-                        ret = PhaseEnum.FAILED_C;
+                        ret = PhaseEnum.RuptureComp;
                     }
                     else
                     {
-                        ret = PhaseEnum.UNLOAD_C;
+                        ret = PhaseEnum.Unload_c;
                     }
                     break;
-                case PhaseEnum.UNLOAD_T:
-                case PhaseEnum.RELOAD_T:
+                case PhaseEnum.Unload_t:
+                case PhaseEnum.Reload_t:
                     if (du > 0)
                     {
-                        ret = PhaseEnum.PLAST_T;
+                        ret = PhaseEnum.Plastic_t;
                     }
                     else
                     {
-                        ret = PhaseEnum.RELOAD_C;
+                        ret = PhaseEnum.Reload_c;
                     }
                     break;
-                case PhaseEnum.UNLOAD_C:
-                case PhaseEnum.RELOAD_C:
+                case PhaseEnum.Unload_c:
+                case PhaseEnum.Reload_c:
                     if (du < 0)
                     {
-                        ret = PhaseEnum.PLAST_C;
+                        ret = PhaseEnum.Plastic_c;
                     }
                     else if (Umax[0] > Ur[0])
                     {
-                        ret = PhaseEnum.FAILED_T;
+                        ret = PhaseEnum.RuptureTraz;
                     }
                     else
                     {
-                        ret = PhaseEnum.RELOAD_T;
+                        ret = PhaseEnum.Reload_t;
                     }
                     break;
                 // From FAILED_T a positive or zero du falls through and returns ELASTIC; FAILED_C
                 // and FAILED also return ELASTIC.
-                case PhaseEnum.FAILED_T:
+                case PhaseEnum.RuptureTraz:
                     if (du < 0)
                     {
-                        ret = PhaseEnum.RELOAD_C;
+                        ret = PhaseEnum.Reload_c;
                     }
                     break;
             }
@@ -405,25 +402,25 @@ namespace Objects
         {
             switch (Phase)
             {
-                case PhaseEnum.ELASTIC:
+                case PhaseEnum.Elastic:
                     return K;
-                case PhaseEnum.PLAST_T:
+                case PhaseEnum.Plastic_t:
                     return K_pl(0);
-                case PhaseEnum.PLAST_C:
+                case PhaseEnum.Plastic_c:
                     return K_pl(1);
-                case PhaseEnum.RELOAD_C:
+                case PhaseEnum.Reload_c:
                     return K_r(1, F, U);
-                case PhaseEnum.RELOAD_T:
+                case PhaseEnum.Reload_t:
                     return K_r(0, F, U);
-                case PhaseEnum.UNLOAD_T:
+                case PhaseEnum.Unload_t:
                     return K_u(0, U);
-                case PhaseEnum.UNLOAD_C:
+                case PhaseEnum.Unload_c:
                     return K_u(1, U);
-                case PhaseEnum.FAILED_T:
+                case PhaseEnum.RuptureTraz:
                     return 0.0;
-                case PhaseEnum.FAILED_C:
+                case PhaseEnum.RuptureComp:
                     return 0.0;
-                case PhaseEnum.FAILED:
+                case PhaseEnum.Rupture:
                     return 0.0;
                 default:
                     return -1;
@@ -486,23 +483,23 @@ namespace Objects
         {
             double errore;
 
-            if (Phase_old == PhaseEnum.ELASTIC && Phase_new == PhaseEnum.PLAST_T)
+            if (Phase_old == PhaseEnum.Elastic && Phase_new == PhaseEnum.Plastic_t)
                 errore = errore = System.Math.Abs((K_tang * duu - dFF) / Fy[0]);
 
-            else if (Phase_old == PhaseEnum.ELASTIC && Phase_new == PhaseEnum.PLAST_C)
+            else if (Phase_old == PhaseEnum.Elastic && Phase_new == PhaseEnum.Plastic_c)
                 errore = System.Math.Abs((K_tang * duu - dFF) / Fy[1]);
 
-            else if (Phase_old == PhaseEnum.PLAST_T && Phase_new == PhaseEnum.ELASTIC)
+            else if (Phase_old == PhaseEnum.Plastic_t && Phase_new == PhaseEnum.Elastic)
                 errore = -dFF / Fy[0];
 
-            else if (Phase_old == PhaseEnum.PLAST_C && Phase_new == PhaseEnum.ELASTIC)
+            else if (Phase_old == PhaseEnum.Plastic_c && Phase_new == PhaseEnum.Elastic)
                 errore = -dFF / Fy[1];
 
             // massimi e minimi
-            else if (Phase_new == PhaseEnum.FAILED_C)
+            else if (Phase_new == PhaseEnum.RuptureComp)
                 errore = System.Math.Abs(F / Fy[1]);
 
-            else if (Phase_new == PhaseEnum.FAILED_T)
+            else if (Phase_new == PhaseEnum.RuptureTraz)
                 errore = System.Math.Abs(F / Fy[0]);
 
             else if (F >= 0)
@@ -533,7 +530,7 @@ namespace Objects
             K_tang = K;
             U = 0.0;
             F = 0.0;
-            Phase = PhaseEnum.ELASTIC;
+            Phase = PhaseEnum.Elastic;
             Umax[0] = Fy[0] / K;
             Umax[1] = Fy[1] / K;
             Uy_corr[0] = Fy[0] / K;
@@ -542,6 +539,15 @@ namespace Objects
 
             revertToStart();
         }
+
+        /// <summary>
+        /// This spring keeps no separate trial and committed state: the current displacement U and
+        /// force F stand for both, so the energy increment between them is zero.
+        /// </summary>
+        protected override double TrialStrain { get { return U; } }
+        protected override double CommitStrain { get { return U; } }
+        protected override double TrialStress { get { return F; } }
+        protected override double CommitStress { get { return F; } }
 
         public override void TurnOff()
         {

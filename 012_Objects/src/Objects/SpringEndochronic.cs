@@ -2,7 +2,6 @@ using System;
 using UtilityLibrary.Tipi;
 using MatrixManager;
 using TeltaZo;
-using Objects.UI;
 
 
 namespace Objects
@@ -30,7 +29,7 @@ namespace Objects
         public double N { get { return _n; } set { _n = value; } }
         public void Init()
         {
-            Type = SpringTypeEnum.ENDOCHRONIC;
+            Type = SpringTypeEnum.Endochronic;
 
             U = 0.0;
             F = 0.0;
@@ -66,6 +65,15 @@ namespace Objects
             SetInitial();
         }
         #region Funzioni Virtuali di Spring
+
+        /// <summary>
+        /// This spring keeps no separate trial and committed state: the current displacement U and
+        /// force F stand for both, so the energy increment between them is zero.
+        /// </summary>
+        protected override double TrialStrain { get { return U; } }
+        protected override double CommitStrain { get { return U; } }
+        protected override double TrialStress { get { return F; } }
+        protected override double CommitStress { get { return F; } }
 
         public override void TurnOff()
         {

@@ -741,8 +741,8 @@ namespace Objects
 			Kt[0] = kt_1;
 			Kt[1] = kt_2;
 
-			_tensileCurveType = HystereticTensileCurveTypeEnum.LinearKinematic;
-			_compressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearKinematic;
+			_tensileCurveType = HystereticTensileCurveTypeEnum.LinearHardening;
+			_compressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearHardening;
 			initialize();
 			// The ultimate displacement is kept no closer to the origin than the yield
 			// displacement. Compression values are negative, hence the reversed test.
@@ -867,7 +867,7 @@ namespace Objects
 					Fy[0] = K * 1e8;
 					Kt[0] = K;
 					break;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 					Fy[0] = area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_t;
 					Kt[0] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEttrac;
 					break;
@@ -883,7 +883,7 @@ namespace Objects
 					Fy[1] = -K * 1e8;
 					Kt[1] = K;
 					break;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 					Fy[1] = -area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_c;
 					Kt[1] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEtcomp;
 					break;
@@ -917,7 +917,7 @@ namespace Objects
 					Fy[0] = K * 1e8;
 					Kt[0] = K;
 					break;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 					Fy[0] = area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_t;
 					Kt[0] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEttrac;
 					break;
@@ -932,7 +932,7 @@ namespace Objects
 					Fy[1] = -K * 1e8;
 					Kt[1] = K;
 					break;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 					Fy[1] = -area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_c;
 					Kt[1] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEtcomp;
 					break;
@@ -996,7 +996,7 @@ namespace Objects
 					_rot3p = _rot2p = _rot1p;
 					_mom3p = _mom2p = _mom1p;
 					break;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 				case HystereticTensileCurveTypeEnum.LinearParabolic:
 					// calcolo dell'inviluppo positivo
 					_mom1p = Fy[0];
@@ -1028,7 +1028,7 @@ namespace Objects
 					_mom1n = 1e19 * Fy[1];
 					_rot1n = _mom1n / K;
 					break;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 				case HystereticCompressiveCurveTypeEnum.LinearParabolic:
 					// calcolo dell'inviluppo negativo
 					_mom1n = Fy[1];
@@ -1078,7 +1078,7 @@ namespace Objects
 					Fy[0] = K * MaxF;
 					Kt[0] = K;
 					break;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 					Fy[0] = area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_t;
 					Kt[0] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEttrac;
 					break;
@@ -1093,7 +1093,7 @@ namespace Objects
 					Fy[1] = -K * MaxF;
 					Kt[1] = K;
 					break;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 					Fy[1] = -area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_c;
 					Kt[1] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEtcomp;
 					break;
@@ -1127,7 +1127,7 @@ namespace Objects
 					Fy[0] = K * MaxF;
 					Kt[0] = K;
 					break;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 					Fy[0] = area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_t;
 					Kt[0] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEttrac;
 					break;
@@ -1142,7 +1142,7 @@ namespace Objects
 					Fy[1] = -K * MaxF;
 					Kt[1] = K;
 					break;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 					Fy[1] = -area * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).Fy_c;
 					Kt[1] = K * ((Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)law).RatioEtcomp;
 					break;
@@ -1287,8 +1287,8 @@ namespace Objects
 			}
 			else
 			{
-				_tensileCurveType = HystereticTensileCurveTypeEnum.LinearKinematic;
-				_compressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearKinematic;
+				_tensileCurveType = HystereticTensileCurveTypeEnum.LinearHardening;
+				_compressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearHardening;
 				if (ResistsCompression)
 				{
 					Fy[0] = ConstLaw.Fu_t * Area;
@@ -1469,7 +1469,7 @@ namespace Objects
 			if (_TloadIndicator == 0)
 				_TloadIndicator = dStrainSave < 0 ? 2 : 1;
 
-			if (Phase == PhaseEnum.BROKEN || Phase == PhaseEnum.NEGATIVE_BROKEN || Phase == PhaseEnum.POSITIVE_BROKEN)
+			if (Phase == PhaseEnum.Rupture || Phase == PhaseEnum.RuptureComp || Phase == PhaseEnum.RuptureTraz)
 			{
 				_Tstress = 0.0;
 				K_tang = 0;
@@ -1507,11 +1507,11 @@ namespace Objects
 				// takes neither branch and keeps the committed force.
 				if (_Tstress > 0.0)
 				{
-					TPhase = PhaseEnum.POSITIVE_UNLOADING;
+					TPhase = PhaseEnum.Unload_t;
 				}
 				else
 				{
-					TPhase = PhaseEnum.NEGATIVE_RELOADING;
+					TPhase = PhaseEnum.Reload_c;
 				}
 				negativeIncrement(dStrainSave);
 
@@ -1520,11 +1520,11 @@ namespace Objects
 			{
 				if (_Tstress > 0.0)
 				{
-					TPhase = PhaseEnum.POSITIVE_RELOADING;
+					TPhase = PhaseEnum.Reload_t;
 				}
 				else
 				{
-					TPhase = PhaseEnum.NEGATIVE_UNLOADING;
+					TPhase = PhaseEnum.Unload_c;
 				}
 				positiveIncrement(dStrainSave);
 			}
@@ -1855,7 +1855,7 @@ namespace Objects
 				case HystereticTensileCurveTypeEnum.Rigid:
 					_E1p = _mom1p / _rot1p;
 					break;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 				case HystereticTensileCurveTypeEnum.LinearParabolic:
 					_E1p = _mom1p / _rot1p;
 					_E2p = (_mom2p - _mom1p) / (_rot2p - _rot1p);
@@ -1870,7 +1870,7 @@ namespace Objects
 				case HystereticCompressiveCurveTypeEnum.Rigid:
 					_E1n = _mom1n / _rot1n;
 					break;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 				case HystereticCompressiveCurveTypeEnum.LinearParabolic:
 					_E1n = _mom1n / _rot1n;
 					_E2n = (_mom2n - _mom1n) / (_rot2n - _rot1n);
@@ -1898,7 +1898,7 @@ namespace Objects
 			{
 				case HystereticTensileCurveTypeEnum.Rigid:
 					return (strain * K);
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 				case HystereticTensileCurveTypeEnum.LinearParabolic:
 					return posEnvlpStressLinear(strain);
 				case HystereticTensileCurveTypeEnum.Exponential:
@@ -1956,7 +1956,7 @@ namespace Objects
 			{
 				case HystereticCompressiveCurveTypeEnum.Rigid:
 					return (strain * K);
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 				case HystereticCompressiveCurveTypeEnum.LinearParabolic:
 					return negEnvlpStressLinear(strain);
 				case HystereticCompressiveCurveTypeEnum.Parabolic:
@@ -2027,7 +2027,7 @@ namespace Objects
 				case HystereticTensileCurveTypeEnum.Rigid:
 					TPhase = PhaseEnum.ELASTIC_RELOADING;
 					return _E1p;
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 				case HystereticTensileCurveTypeEnum.LinearParabolic:
 					return posEnvlpTangentLinear(strain);
 				case HystereticTensileCurveTypeEnum.Exponential:
@@ -2053,17 +2053,17 @@ namespace Objects
 			}
 			else if (strain <= _rot2p)
 			{
-				TPhase = PhaseEnum.POSITIVE_PLASTIC;
+				TPhase = PhaseEnum.Plastic_t;
 				return (_E2p);
 			}
 			else if (strain <= _rot3p || _E3p > 0.0)
 			{
-				TPhase = PhaseEnum.POSITIVE_PLASTIC;
+				TPhase = PhaseEnum.Plastic_t;
 				return (_E3p);
 			}
 			else
 			{
-				TPhase = PhaseEnum.POSITIVE_BROKEN;
+				TPhase = PhaseEnum.RuptureTraz;
 				return (_E1p * 1.0E-09);
 			}
 		}
@@ -2081,7 +2081,7 @@ namespace Objects
 			}
 			else
 			{
-				TPhase = PhaseEnum.POSITIVE_PLASTIC;
+				TPhase = PhaseEnum.Plastic_t;
 				// Secant between the committed and trial points, so the trial stress must already
 				// be set and the two strains must differ.
 				return ((_Tstress - _Cstress) / (_Tstrain - _Cstrain));
@@ -2095,7 +2095,7 @@ namespace Objects
 				case HystereticCompressiveCurveTypeEnum.Rigid:
 					TPhase = PhaseEnum.ELASTIC_RELOADING; //questo penso che vada messo qui perchè agisce su TPhase
 					return _E1n;
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 				case HystereticCompressiveCurveTypeEnum.LinearParabolic:
 					return negEnvlpTangentLinear(strain);
 				case HystereticCompressiveCurveTypeEnum.Parabolic:
@@ -2118,17 +2118,17 @@ namespace Objects
 			}
 			else if (strain >= _rot2n)
 			{
-				TPhase = PhaseEnum.NEGATIVE_PLASTIC;
+				TPhase = PhaseEnum.Plastic_c;
 				return (_E2n);
 			}
 			else if (strain >= _rot3n || _E3n > 0.0)
 			{
-				TPhase = PhaseEnum.NEGATIVE_PLASTIC;
+				TPhase = PhaseEnum.Plastic_c;
 				return (_E3n);
 			}
 			else
 			{
-				TPhase = PhaseEnum.NEGATIVE_BROKEN;
+				TPhase = PhaseEnum.RuptureComp;
 				return (_E1n * 1.0E-09);
 			}
 		}
@@ -2151,12 +2151,12 @@ namespace Objects
 			}
 			else if (strain >= _rot3n)
 			{
-				TPhase = PhaseEnum.NEGATIVE_PLASTIC;
+				TPhase = PhaseEnum.Plastic_c;
 				return ((_Tstress - _Cstress) / (_Tstrain - _Cstrain));
 			}
 			else
 			{
-				TPhase = PhaseEnum.NEGATIVE_BROKEN;
+				TPhase = PhaseEnum.RuptureComp;
 				return (_E1n * 1.0E-09);
 			}
 
@@ -2353,7 +2353,7 @@ namespace Objects
 					num_posit = ascissa_posit.Length;
 					break;
 				#endregion
-				case HystereticTensileCurveTypeEnum.LinearKinematic:
+				case HystereticTensileCurveTypeEnum.LinearHardening:
 					#region
 					ascissa_posit = new double[4];
 					forza_posit = new double[4];
@@ -2443,7 +2443,7 @@ namespace Objects
 					num_negat = ascissa_negat.Length;
 					break;
 				#endregion
-				case HystereticCompressiveCurveTypeEnum.LinearKinematic:
+				case HystereticCompressiveCurveTypeEnum.LinearHardening:
 					#region 
 					ascissa_negat = new double[4];
 					forza_negat = new double[4];

@@ -322,7 +322,7 @@ namespace Objects
             }
             else
             {
-                Phase = PhaseEnum.LinearElastic;
+                Phase = PhaseEnum.Elastic;
                 _Tstress = ST;
                 Ttangent = K;
             }
@@ -347,7 +347,7 @@ namespace Objects
         {
             K_tang = K;
             U = F = 0;
-            Phase = PhaseEnum.LinearElastic;
+            Phase = PhaseEnum.Elastic;
             isOn = true;
             revertToStart();
         }

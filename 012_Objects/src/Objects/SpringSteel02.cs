@@ -289,7 +289,7 @@ namespace Objects
             //tangent within 5 % of the elastic stiffness
             if (Math.Abs(K_tang / K - 1.0) < 0.05)
             {
-                Phase = PhaseEnum.LinearElastic;
+                Phase = PhaseEnum.Elastic;
             }
             else if (Tsig > 0.0)
             {
@@ -311,7 +311,7 @@ namespace Objects
         {
             K_tang = K;
             U = F = 0;
-            Phase = PhaseEnum.LinearElastic;
+            Phase = PhaseEnum.Elastic;
             isOn = true;
             revertToStart();
         }

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Objects.ConstitutiveLaw;
-using SirioCommonLibrary;
 using System;
 using UtilityLibrary.Tipi;
 
@@ -258,15 +257,15 @@ namespace Objects
             {
                 if (dFe > 0)
                 {
-                    if (Phase != PhaseEnum.PLASTICOplus)
+                    if (Phase != PhaseEnum.Plastic_t)
                         _CenterStrain = _Tup + _Talfa / K;
-                    Phase = PhaseEnum.PLASTICOplus;
+                    Phase = PhaseEnum.Plastic_t;
                 }
                 else
                 {
-                    if (Phase != PhaseEnum.PLASTICOmin)
+                    if (Phase != PhaseEnum.Plastic_c)
                         _CenterStrain = _Tup + _Talfa / K;
-                    Phase = PhaseEnum.PLASTICOmin;
+                    Phase = PhaseEnum.Plastic_c;
                 }
                 // sy and su are the committed and trial displacements measured from the curve
                 // centre.
@@ -309,7 +308,7 @@ namespace Objects
             }
             else
             {
-                Phase = PhaseEnum.ELASTICO;
+                Phase = PhaseEnum.Elastic;
                 _Tstress = dF_new;
                 Ttangent = K;
             }
@@ -366,14 +365,14 @@ namespace Objects
             PhaseEnum t_phase = new PhaseEnum();
             switch (Phase)
             {
-                case PhaseEnum.ELASTICO: if (du > 0) t_phase = PhaseEnum.PLASTICOplus; else t_phase = PhaseEnum.PLASTICOmin; break;
-                case PhaseEnum.PLASTICOplus:
+                case PhaseEnum.Elastic: if (du > 0) t_phase = PhaseEnum.Plastic_t; else t_phase = PhaseEnum.Plastic_c; break;
+                case PhaseEnum.Plastic_t:
                     if (du > 0)
                         t_phase = PhaseEnum.SCARICO_A;
                     else
                         t_phase = PhaseEnum.SCARICO_1;
                     break;
-                case PhaseEnum.PLASTICOmin:
+                case PhaseEnum.Plastic_c:
                     if (du < 0)
                         t_phase = PhaseEnum.SCARICO_B;
                     else
@@ -383,14 +382,14 @@ namespace Objects
                 case PhaseEnum.SCARICO_3:
 
                     if (du > 0)
-                        t_phase = PhaseEnum.PLASTICOplus;
+                        t_phase = PhaseEnum.Plastic_t;
                     else
                         t_phase = PhaseEnum.SCARICO_5;
                     break;
                 case PhaseEnum.SCARICO_2:
                 case PhaseEnum.SCARICO_5:
                     if (du < 0)
-                        t_phase = PhaseEnum.PLASTICOmin;
+                        t_phase = PhaseEnum.Plastic_c;
                     else
                         if (Tup > Ur)
                         t_phase = PhaseEnum.SCARICO_A;
@@ -414,9 +413,9 @@ namespace Objects
             switch (Phase)
             {
 
-                case PhaseEnum.ELASTICO: return K;
-                case PhaseEnum.PLASTICOplus: return K_pl(0);
-                case PhaseEnum.PLASTICOmin: return K_pl(1);
+                case PhaseEnum.Elastic: return K;
+                case PhaseEnum.Plastic_t: return K_pl(0);
+                case PhaseEnum.Plastic_c: return K_pl(1);
                 case PhaseEnum.SCARICO_3: return K_r(0, F, U);
                 case PhaseEnum.SCARICO_5: return K_r(1, F, U);
                 case PhaseEnum.SCARICO_1: return K_u(0, U);
@@ -480,7 +479,7 @@ namespace Objects
             K_tang = K;
             U = 0;
             F = 0;
-            Phase = PhaseEnum.ELASTICO;
+            Phase = PhaseEnum.Elastic;
             isOn = true;
             revertToStart();
         }

@@ -92,7 +92,7 @@ namespace Objects
             Description("Material applied"),
             ReadOnly(false),
             Browsable(true),
-            Template(PurposeTypeEnum.TerrainMaterial, false),
+            Template(PurposeTypeEnum.GeotecnicalMaterial, false),
             UtilityLibrary.Tipi.SavedToDb("dbo.SurfaceRestraints")
         ]
         public override int MaterialKey
@@ -107,8 +107,8 @@ namespace Objects
             Description("Height of transversal section"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.Length),
-            Validation(ValidationTypeEnum.GreaterOrEqualThanZeroDouble),
+            Dimension(DimensionalFigureEnum.Len),
+            Validation(ValidationTypeEnum.PositiveOrZero),
             UtilityLibrary.Tipi.SavedToDb("dbo.SurfaceRestraints")
         ]
         public override float H
@@ -138,7 +138,7 @@ namespace Objects
             Description("Ground level for the assessment of the lateral earth pressure"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.Length),
+            Dimension(DimensionalFigureEnum.Len),
             UtilityLibrary.Tipi.SavedToDb("dbo.SurfaceRestraints")
         ]
         public override float Zg
@@ -248,8 +248,8 @@ namespace Objects
             Description("Translational stiffness along local direction 1 of the restraint"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.LinearStiffnessForMesh),
-            Validation(ValidationTypeEnum.Double)
+            Dimension(DimensionalFigureEnum.Stiffness),
+            Validation(ValidationTypeEnum.None)
         ]
         public override double K1 // Kt
         {
@@ -277,8 +277,8 @@ namespace Objects
             Description("Translational stiffness along local direction 2 of the restraint"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.LinearStiffnessForMesh),
-            Validation(ValidationTypeEnum.Double)
+            Dimension(DimensionalFigureEnum.Stiffness),
+            Validation(ValidationTypeEnum.None)
         ]
         public override double K2
         {
@@ -310,8 +310,8 @@ namespace Objects
             Description("Translational stiffness along local direction 3 of the restraint"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.LinearStiffnessForMesh),
-            Validation(ValidationTypeEnum.Double)
+            Dimension(DimensionalFigureEnum.Stiffness),
+            Validation(ValidationTypeEnum.None)
         ]
         public override double K3
         {
@@ -339,8 +339,8 @@ namespace Objects
             Description("Rotational stiffness along local direction 1 of the restraint"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.RotationalStiffnessForMesh),
-            Validation(ValidationTypeEnum.Double)
+            Dimension(DimensionalFigureEnum.RotationalStiffness),
+            Validation(ValidationTypeEnum.None)
         ]
         public override double Kr1
         {
@@ -369,8 +369,8 @@ namespace Objects
             Description("Rotational stiffness along local direction 2 of the restraint"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.RotationalStiffnessForMesh),
-            Validation(ValidationTypeEnum.Double)
+            Dimension(DimensionalFigureEnum.RotationalStiffness),
+            Validation(ValidationTypeEnum.None)
         ]
         public override double Kr2
         {
@@ -398,8 +398,8 @@ namespace Objects
             Description("Rotational stiffness along local direction 3 of the restraint"),
             ReadOnly(false),
             Browsable(true),
-            Dimension(DimensionalFigureEnum.RotationalStiffnessForMesh),
-            Validation(ValidationTypeEnum.Double)
+            Dimension(DimensionalFigureEnum.RotationalStiffness),
+            Validation(ValidationTypeEnum.None)
         ]
         public override double Kr3
         {
@@ -462,7 +462,7 @@ namespace Objects
             // object is loaded without them.
             this.Init();
             this._nodeKeys = new int[4];
-            this.TypeElem = ElementTypeEnum.Surface_Restraint;
+            this.TypeElem = ElementTypeEnum.SurfaceRestraint;
         }
         #endregion Constructors
 

@@ -7,14 +7,12 @@ namespace Objects {
 	using Objects.ConstitutiveLaw;
 	using Objects.ComputationalElements;
 	using MatrixManager;
-	using ModelManagement.OperationManager;
 	using UtilityLibrary;
 	using UtilityLibrary.Tipi;
 	using EventLoggerAndDebug;
 	using ModelManagement.ComputationalElementsOperations;
 	using ModelLibrary;
 	using TeltaZo;
-	using TeltaZo.Utils;
 
 	/// <summary>
 	/// Two-node axial bar: only axial stiffness, one displacement per node along local e1.
@@ -206,7 +204,7 @@ namespace Objects {
 		[Description("Material applied")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Template(PurposeTypeEnum.SpecificMaterial, false)]
+		[Template(PurposeTypeEnum.SteelMaterial, false)]
 		[SavedToDbAttribute("dbo.Truss")]
 		[DefaultVal((int)PredefinedKeys.kConstitutiveLawElasticTraction)]
 		[Serialize("MaterialKey", IsMandatory = true)]
@@ -241,7 +239,7 @@ namespace Objects {
 		[Description("Area of cross section")]
 		[ReadOnly(false)]
 		[Browsable(true)]
-		[Dimension(DimensionalFigureEnum.sectionArea)]
+		[Dimension(DimensionalFigureEnum.Len2)]
 		[SavedToDbAttribute("dbo.Truss")]
 		[Serialize("A", IsMandatory = true)]
 		public float A {
@@ -258,7 +256,7 @@ namespace Objects {
 		[Description("Length of truss")]
 		[ReadOnly(true)]
 		[Browsable(true)]
-		[Dimension(DimensionalFigureEnum.length)]
+		[Dimension(DimensionalFigureEnum.Len)]
 		[SavedToDbAttribute("dbo.Truss")]
 		[Serialize("Length", IsMandatory = true)]
 		public float Length {
@@ -323,8 +321,8 @@ namespace Objects {
 		[Description("Displacement U1 at node 1 in Local Y-direction")]
 		[ReadOnly(true)]
 		[Browsable(false)]
-		[Dimension(DimensionalFigureEnum.length)]
-		[Validation(ValidationTypeEnum.OnlyPositive)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.Positive)]
 		[Serialize("U1", IsMandatory = true)]
 		public double U1 {
 			get {
@@ -340,8 +338,8 @@ namespace Objects {
 		[Description("Displacement U2 at node 2 in Local X-direction")]
 		[ReadOnly(true)]
 		[Browsable(false)]
-		[Dimension(DimensionalFigureEnum.length)]
-		[Validation(ValidationTypeEnum.OnlyPositive)]
+		[Dimension(DimensionalFigureEnum.Len)]
+		[Validation(ValidationTypeEnum.Positive)]
 		[Serialize("U2", IsMandatory = true)]
 		public double U2 {
 			get {
@@ -465,7 +463,7 @@ namespace Objects {
 
 			// Non-elastic laws go through the steel fiber section; the cast fails for any other
 			// law type.
-			if(constitutiveLaw.Type == SpringTypeEnum.Elastic || constitutiveLaw.Type == SpringTypeEnum.InvertedPlasticity) {
+			if(constitutiveLaw.Type == SpringTypeEnum.LinearElastic || constitutiveLaw.Type == SpringTypeEnum.InvertedPlasticity) {
 				// since constitutive law is elastic or inverted plasticity, spring must resist only to traction
 				if(!myS.ResistsCompression) {
 					// spring resists after traction
@@ -482,13 +480,13 @@ namespace Objects {
 				// if constitutive law is steel then the element resists both traction and compression
 				Spring s = null;
 				ConstitutiveLawSteel constLawSteel = (ConstitutiveLawSteel)constitutiveLaw;
-				constLawSteel.Steel.SetFiberSection((SpringPurposeEnum)TrussAuxType.Truss, 0, myS.Key, myS.TypeElem, myS.A, myS.Length, out s);
+				constLawSteel.Steel.SetFiberSection(SpringPurposeEnum.Truss, 0, myS.Key, myS.TypeElem, myS.A, myS.Length, out s);
 				myS.Spring = s;
 			}
 
 			// Applied after both branches so the spring always points back to this bar, whichever
 			// branch built it.
-			myS.Spring.SpringPurpose = (SpringPurposeEnum)TrussAuxType.Truss;
+			myS.Spring.SpringPurpose = SpringPurposeEnum.Truss;
 			myS.Spring.Area = myS.A;
 			myS.Spring.ParentKey = myS.Key;
 			myS.Spring.ParentType = myS.TypeElem;

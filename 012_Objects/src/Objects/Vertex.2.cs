@@ -8,7 +8,6 @@ using MatrixManager;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.VisualBasic;
 using UtilityLibrary.Matematics;
-using static Objects.Materials;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Drawing;
@@ -22,11 +21,9 @@ using EventLoggerAndDebug;
 using Microsoft.Xna.Framework.Input;
 using static EventLoggerAndDebug.Logger;
 using static System.Net.WebRequestMethods;
-using Objects.Constraint;
 using System.Runtime.CompilerServices;
 using UtilityLibrary.Tipi;
 using Objects.ElementStates;
-using static UtilityLibrary.Costanti;
 using System.Security.Cryptography;
 using System.IO.IsolatedStorage;
 
@@ -325,7 +322,7 @@ namespace Objects
                     // Each face point is moved along NormalInt onto plane S6. If the ray misses,
                     // the point keeps its offset position and only a log entry is written.
                     MyRay = new Ray(VInt[v, r], NormalInt);
-                    bool intersects = Operations.FindIntersectionRayAndPlane(S6, MyRay, ref CenterPoint);
+                    bool intersects = Operations.FindIntersectionRayAndPlane(S6, MyRay, out CenterPoint);
                     if (intersects)
                     {
                         VInt[v, r] = CenterPoint;

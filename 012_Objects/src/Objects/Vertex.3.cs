@@ -3,12 +3,10 @@ using Microsoft.Xna.Framework;
 using ModelLibrary;
 using Objects.Material;
 using TeltaZo;
-using TeltaZo.CArray;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary.CSML;
-using UtilityLibrary.Geometry;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using Matrix = UtilityLibrary.CSML.Matrix;
@@ -621,6 +619,32 @@ namespace Objects
             return vol * mas.w / Operations.g;
 
 
+        }
+
+        /// <summary>
+        /// Lumped mass matrix in the element's own degrees of freedom, built as for Solid
+        /// (SolidOperations.ComputeMassforMatrix): GetMass on the three translations, plus |P/g|
+        /// from the applied static loads; the rotations get no mass. Diagonal terms below 1e-5 of
+        /// the largest are zeroed. The matrix is diagonal either way, so diagonal changes nothing.
+        /// </summary>
+        public void ComputeLocalMassfromSelfWeight(out Matrix LocalMass, bool diagonal)
+        {
+            double g = Operations.g;
+            double m = GetMass();
+            LocalMass = new Matrix(Aff.Count());
+            for (int i = 0; i < Aff.Count() && i < 3; ++i)
+            {
+                LocalMass.SetReal(i, i, m);
+                if (P != null && i < P.Length)
+                    LocalMass.Incr(i, i, Math.Abs(P[i] / g));
+            }
+
+            double Dmax = LocalMass.Maximum() * 1e-5;
+            for (int i = 0; i < Aff.Count(); ++i)
+            {
+                if (Math.Abs(LocalMass.Read(i, i)) < Dmax)
+                    LocalMass.SetReal(i, i, 0);
+            }
         }
 
         /// <summary>

@@ -242,7 +242,7 @@ namespace Objects
                 for (i = 0; i < 4; i++)
                 {
                     Vector3 p23 = new Vector3();
-                    Matematics.FindIntersectionRayAndPlane(planeEdge, new Ray(punti_fibra[i], versor), ref p23);
+                    Matematics.FindIntersectionRayAndPlane(planeEdge, new Ray(punti_fibra[i], versor), out p23);
                     dist[i]=(p23 - punti_fibra[i]).Length();
                 }
                 // The consecutive pair of fibre points nearest the edge line is chosen, starting
@@ -401,7 +401,7 @@ namespace Objects
             }
 
             //INTRINSECO
-            Matematics.GetIntrinsecCoordinates(ref y, ref z, VFp, punti_fibra, -1);
+            Matematics.GetIntrinsecCoordinates(out y, out z, VFp, punti_fibra, -1);
 
             // The mean of the intrinsic coordinates is taken as the fibre centre, which is then
             // mapped onto the opposite face.
@@ -437,9 +437,9 @@ namespace Objects
 
             for (i = 0; i < 4; i++)
             {
-                Matematics.GetCoordinateFromIntrinsecSystem(y[i], z[i], VInt_Opp, ref VFpOpp[i]);
+                Matematics.GetCoordinateFromIntrinsecSystem(y[i], z[i], VInt_Opp, out VFpOpp[i]);
             }
-            Matematics.GetCoordinateFromIntrinsecSystem(dist, val_opp, VInt_Opp, ref PivOpp);
+            Matematics.GetCoordinateFromIntrinsecSystem(dist, val_opp, VInt_Opp, out PivOpp);
 
             // lp is the distance between the fibre centres on the two faces, and c is the unit
             // direction between them. Coincident centres give lp = 0 and a NaN direction.
@@ -535,18 +535,18 @@ namespace Objects
             // coordinates are taken, or the mapping onto the opposite face would be twisted.
             CheckSequencePoints(VInt_Edge, ref punti_fibra);
 
-            Matematics.GetIntrinsecCoordinates(ref y, ref z, VInt_Edge, punti_fibra, -1);
+            Matematics.GetIntrinsecCoordinates(out y, out z, VInt_Edge, punti_fibra, -1);
 
             dist = (float)(y[0] + y[1] + y[2] + y[3]) / 4;
             val_opp = (float)(z[0] + z[1] + z[2] + z[3]) / 4;
 
-            Matematics.GetCoordinateFromIntrinsecSystem(dist, val_opp, VInt_Edge, ref Piv);
+            Matematics.GetCoordinateFromIntrinsecSystem(dist, val_opp, VInt_Edge, out Piv);
 
             for (i = 0; i < 4; i++)
             {
-                Matematics.GetCoordinateFromIntrinsecSystem(y[i], z[i], VInt_Opp, ref VFpOpp[i]);
+                Matematics.GetCoordinateFromIntrinsecSystem(y[i], z[i], VInt_Opp, out VFpOpp[i]);
             }
-            Matematics.GetCoordinateFromIntrinsecSystem(dist, val_opp, VInt_Opp, ref PivOpp);
+            Matematics.GetCoordinateFromIntrinsecSystem(dist, val_opp, VInt_Opp, out PivOpp);
 
             lp = Vector3.Distance(Piv, PivOpp);
             // Normalize gives NaN components when lp is 0.

@@ -9,12 +9,9 @@ using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using TeltaZo;
 using EventLoggerAndDebug;
-using Triangle.Geometry;
 using Objects.Analyses;
 using Objects.Loads;
-using Objects.Sections;
 using Objects.ElementStates;
-using UtilityLibrary.CAE;
 
 namespace Objects
 {
@@ -207,7 +204,7 @@ namespace Objects
             for (i = 0; i < 4; i++)
             {
                 Vector3 Result_Text = new Vector3();
-                bool b = Operations.FindIntersectionRayAndPlane(myPlane1, new Ray(punti_fibra[i], n), ref Result_Text); // raggi a partire dai nodi della fibra per intersecare il piano
+                bool b = Operations.FindIntersectionRayAndPlane(myPlane1, new Ray(punti_fibra[i], n), out Result_Text); // raggi a partire dai nodi della fibra per intersecare il piano
 
                 d_temp[i] = (float)(Result_Text - punti_fibra[i]).Length();
             }
@@ -301,10 +298,10 @@ namespace Objects
 
             for (i = 0; i < 4; i++)
             {
-                Operations.GetCoordinateFromIntrinsecSystem(A[i], B[i], P, ref FT[i]); // 4 punti sulla superficie della fibra corrispondenti a P
+                Operations.GetCoordinateFromIntrinsecSystem(A[i], B[i], P, out FT[i]); // 4 punti sulla superficie della fibra corrispondenti a P
             }
 
-            Operations.GetCoordinateFromIntrinsecSystem(A_tilde, B_tilde, P, ref PI[0]); // punto interno P nella sezione della fibra
+            Operations.GetCoordinateFromIntrinsecSystem(A_tilde, B_tilde, P, out PI[0]); // punto interno P nella sezione della fibra
 
 
             // lp is the fiber length from the centroid of the fiber corners to the mapped centre.

@@ -207,7 +207,7 @@ namespace Objects
         [ReadOnly(true)]
         [Browsable(true)]
         [Style(0, ElementTypeEnum.Ground)]
-        public string ParentElement { get { if (_parentTypeElement == ElementTypeEnum.NotDefined) return _parentTypeElement.ToString(); 
+        public string ParentElement { get { if (_parentTypeElement == ElementTypeEnum.None) return _parentTypeElement.ToString(); 
                 else return _parentTypeElement.ToString() + " : " + _parentKey.ToString(); } }
 
         [Browsable(false)]
@@ -247,8 +247,8 @@ namespace Objects
         [Description("Thickness at node 1")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Thickness)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize]
         public float Thickness1 { get { return _thickness[0]; } set { _thickness[0] = value; } }
 
@@ -257,8 +257,8 @@ namespace Objects
         [Description("Thickness at node 2")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Thickness)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize]
         public float Thickness2 { get { return _thickness[1]; } set { _thickness[1] = value; } }
 
@@ -267,8 +267,8 @@ namespace Objects
         [Description("Thickness at node 3")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Thickness)]
-        [Validation(ValidationTypeEnum.GreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [Serialize]
         public float Thickness3 { get { return _thickness[2]; } set { _thickness[2] = value; } }
 
@@ -527,14 +527,14 @@ namespace Objects
         [Description("Material applied")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Material)]
+        [Template(PurposeTypeEnum.MasonryMaterial)]
         [SavedToDb("dbo.Vertex")]
         [Serialize]
         public int MaterialKey { get { return _materialKey; } set { _materialKey = value; } }
 
         [DisplayName("LoadTemplateArea")]
         [Description("LoadTemplateArea")]
-        [Template(PurposeTypeEnum.LoadTemplateArea)]
+        [Template(PurposeTypeEnum.AreaLoad)]
         [SavedToDb("dbo.Vertex")]
         [Browsable(false)]
         [Serialize]
@@ -542,7 +542,7 @@ namespace Objects
 
         [DisplayName("LoadTemplateLine")]
         [Description("LoadTemplateLine")]
-        [Template(PurposeTypeEnum.LoadTemplateLine)]
+        [Template(PurposeTypeEnum.LineLoad)]
         [SavedToDb("dbo.Vertex")]
         [Browsable(false)]
         [Serialize]
@@ -555,7 +555,7 @@ namespace Objects
 
         [DisplayName("LoadTemplatePoint")]
         [Description("LoadTemplatePoint")]
-        [Template(PurposeTypeEnum.LoadTemplatePoint)]
+        [Template(PurposeTypeEnum.PointLoad)]
         [SavedToDb("dbo.Vertex")]
         [Browsable(false)]
         [Name("LoadTemplatePointKey")]
@@ -571,8 +571,8 @@ namespace Objects
 
         [DisplayName("HeightTopVaultLoad")]
         [Description("Height of vault load applied")]
-        [Dimension(DimensionalFigureEnum.Thickness)]
-        [Validation(ValidationTypeEnum.NonNegative)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(false)]
         [SavedToDb("dbo.Vertex")]
@@ -624,7 +624,7 @@ namespace Objects
         [Description("Displacement U1")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.None)]
         [Name("U1")]
         public double U1 { get { return _status.U[0]; } }
@@ -634,7 +634,7 @@ namespace Objects
         [Description("Displacement U2")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.None)]
         [Name("U2")]
         public double U2 { get { return _status.U[1]; } }
@@ -644,7 +644,7 @@ namespace Objects
         [Description("Displacement U3")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [Dimension(DimensionalFigureEnum.Thickness)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [Validation(ValidationTypeEnum.None)]
         [Name("U3")]
         public double U3 { get { return _status.U[2]; } }
@@ -654,8 +654,8 @@ namespace Objects
         [Description("Rotation U4")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSetAttribute(UnitSetEnum.Displacement)]
-        [Dimension(DimensionalFigureEnum.Rotation)]
+        [UnitSetAttribute(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
         [Validation(ValidationTypeEnum.None)]
         [Name("U4")]
         public double U4 { get { return _status.U[3]*57.29577636718750; } }             // valori in Gradi
@@ -665,8 +665,8 @@ namespace Objects
         [Description("Rotation U5")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSetAttribute(UnitSetEnum.Displacement)]
-        [Dimension(DimensionalFigureEnum.Rotation)]
+        [UnitSetAttribute(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
         [Validation(ValidationTypeEnum.None)]
         [Name("U5")]
         public double U5 { get { return _status.U[4] * 57.29577636718750; } }             // valori in Gradi
@@ -676,8 +676,8 @@ namespace Objects
         [Description("Rotation U6")]
         [ReadOnly(true)]
         [Browsable(false)]
-        [UnitSetAttribute(UnitSetEnum.Displacement)]
-        [Dimension(DimensionalFigureEnum.Rotation)]
+        [UnitSetAttribute(UnitSetEnum.Default)]
+        [Dimension(DimensionalFigureEnum.Angle)]
         [Validation(ValidationTypeEnum.None)]
         [Name("U6")]
         public double U6 { get { return _status.U[5] * 57.29577636718750; } }             // valori in Gradi

@@ -7,17 +7,14 @@ using Microsoft.Xna.Framework;
 using XNALibrary;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using GlobalObjects;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using ModelLibrary;
 using System.Security.Cryptography;
 using Microsoft.VisualBasic;
 using ExcelLibrary.Excel;
-using DaltaraSerializer;
 using TeltaZo;
 using System.Xml.Linq;
-using ResourceManager.Resources;
 using static UtilityLibrary.Extensions;
 
 namespace Objects
@@ -351,7 +348,7 @@ namespace Objects
         [Description("Load key")]
         [ReadOnly(false), Browsable(false)]
 
-        [Template(PurposeTypeEnum.Load, false), SavedToDb("dbo.Node")]
+        [Template(PurposeTypeEnum.PointLoad, false), SavedToDb("dbo.Node")]
         [NameAttribute(nameof(LoadTemplateKey))]
         public int LoadTemplateKey
         {
@@ -379,8 +376,8 @@ namespace Objects
         [DisplayName("X")]
         [Description("X-coordinate")]
         [ReadOnly(false), Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Double)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         public float X
         {
             get
@@ -403,8 +400,8 @@ namespace Objects
         [DisplayName("Y")]
         [Description("Y-coordinate")]
         [ReadOnly(false), Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Double)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         public float Y
         {
             get
@@ -422,8 +419,8 @@ namespace Objects
         [DisplayName("Z")]
         [Description("Z-coordinate")]
         [ReadOnly(false), Browsable(true)]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
-        [Validation(ValidationTypeEnum.Double)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.None)]
         public float Z
         {
             get
@@ -536,10 +533,10 @@ namespace Objects
             // and the units from GetExcelHeadersDimensionNodeCoordinate.
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("Id",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("X",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("Y",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("Z",ExcelHeaderTypeEnum.Double)
+                new ExcelHeader("Id",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("X",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Y",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("Z",ExcelHeaderTypeEnum.Float)
             };
         }
 
@@ -572,8 +569,8 @@ namespace Objects
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("IdQuad",ExcelHeaderTypeEnum.Double),
+                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("IdQuad",ExcelHeaderTypeEnum.Float),
             };
         }
 
@@ -604,8 +601,8 @@ namespace Objects
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("IdGeometryFrame",ExcelHeaderTypeEnum.Double),
+                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("IdGeometryFrame",ExcelHeaderTypeEnum.Float),
             };
         }
 
@@ -633,8 +630,8 @@ namespace Objects
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("IdGeometryPanel",ExcelHeaderTypeEnum.Double),
+                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("IdGeometryPanel",ExcelHeaderTypeEnum.Float),
             };
         }
 
@@ -662,8 +659,8 @@ namespace Objects
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Double),
-                new ExcelHeader("IdBarrelVault",ExcelHeaderTypeEnum.Double),
+                new ExcelHeader("IdNode",ExcelHeaderTypeEnum.Float),
+                new ExcelHeader("IdBarrelVault",ExcelHeaderTypeEnum.Float),
             };
         }
 
@@ -758,7 +755,7 @@ namespace Objects
 
             foreach (var item in DrumConnected)
             {
-                chiavi.Add(new KeyElementTypePair(item, ElementTypeEnum.Tamburo));
+                chiavi.Add(new KeyElementTypePair(item, ElementTypeEnum.Drum));
             }
 
             foreach (var item in FrameConnected)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Linq;
-using System.Data.SQLite;
 using MatrixManager;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
@@ -274,7 +273,7 @@ namespace UnityServiceClasses
             zip.ProgressEvent += new ZipLibrary.Zipper.ProgressEventHandler(_ProgressEvent); 
             zip.OpenZip(FileName, _SessionDirPathAbsolute);
 
-            string fileNameInfo = _SessionDirPathAbsolute + @"\info.txt";
+            string fileNameInfo = Path.Combine(_SessionDirPathAbsolute, "info.txt");
 
             string installedVersion = UtilityLibrary.Software.ReadInstalledVersion();
             if (File.Exists(fileNameInfo))
@@ -429,7 +428,7 @@ namespace UnityServiceClasses
                     {"InterfaceStates.ForcesZ", "ForceZ"}
                 };
                 string sTableName = m.Groups[1].Value;
-                sTableName = names.GetOrDefault("Table." + sTableName, sTableName);
+                sTableName = ReflectUti.GetOrDefault(names, "Table." + sTableName) ?? sTableName;
                 if ("|address|".Contains("|" + sTableName.ToLower() + "|")) return;
                 int step = ms.Groups.Count > 1 ? StringUti.ToInt(ms.Groups[1].Value, 0) : -1;
                 try
@@ -451,7 +450,7 @@ namespace UnityServiceClasses
                                     var key = header[i];
                                     if (!"|idrecord|idmodello|".Contains("|" + key.ToLower() + "|"))
                                     {
-                                        key = names.GetOrDefault(sTableName + "." + key, key);
+                                        key = ReflectUti.GetOrDefault(names, sTableName + "." + key) ?? key;
                                         var value = fields[i].Replace(',', '.');
                                         if (key == "ElementType")
                                         {

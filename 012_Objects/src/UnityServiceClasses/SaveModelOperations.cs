@@ -62,14 +62,14 @@ namespace UnityServiceClasses
                              "HiStrA", _modello, false, false);
                         // The backup sits beside the saved file with the same base name, e.g.
                         // "C:\m\a.hsb" gives "C:\m\a.hrbk". It is overwritten on every save.
-                        string HistraBinarykFileName = System.IO.Path.GetDirectoryName(_UserFilePathAndName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(_UserFilePathAndName) + ".hrbk";
+                        string HistraBinarykFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_UserFilePathAndName), System.IO.Path.GetFileNameWithoutExtension(_UserFilePathAndName) + ".hrbk");
                         System.IO.File.Copy(_UserFilePathAndName, HistraBinarykFileName, true);
                         break;
                     case 'x':
                         ValueEventInvoke(-1);
                         TeltaZo.SerializeXmlWriter.WriteToFile(_UserFilePathAndName,
                              "HiStrA", _modello, false, false);
-                        string HistraXmlkFileName = System.IO.Path.GetDirectoryName(_UserFilePathAndName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(_UserFilePathAndName) + ".hrxk";
+                        string HistraXmlkFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_UserFilePathAndName), System.IO.Path.GetFileNameWithoutExtension(_UserFilePathAndName) + ".hrxk");
                         System.IO.File.Copy(_UserFilePathAndName, HistraXmlkFileName, true);
                         break;
                     // This is the SQLite project route. _SessionDirPathAbsolute is the working
@@ -92,7 +92,7 @@ namespace UnityServiceClasses
                             _modello.Collections.ModelProperty,
                             _SessionDirPathAbsolute);
                         // Salva il file di informazioni della versione di INSTALLAZIONE con la quale è salvato il file
-                        using (System.IO.StreamWriter outputFile = new System.IO.StreamWriter(_SessionDirPathAbsolute + "\\" + "info.txt"))
+                        using (System.IO.StreamWriter outputFile = new System.IO.StreamWriter(System.IO.Path.Combine(_SessionDirPathAbsolute, "info.txt")))
                         {
                             // scrive la versione di installazione
                             outputFile.WriteLine(UtilityLibrary.Software.ReadInstalledVersion());
@@ -110,7 +110,7 @@ namespace UnityServiceClasses
                         // Zipper log and progress are forwarded to MessageEvent and ValueEvent, so
                         // listeners see one stream of events for the whole save.
                         zip0.CreateZip(_SessionDirPathAbsolute, _UserFilePathAndName);
-                        string HistraZipFileName = System.IO.Path.GetDirectoryName(_UserFilePathAndName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(_UserFilePathAndName) + ".hbk";
+                        string HistraZipFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_UserFilePathAndName), System.IO.Path.GetFileNameWithoutExtension(_UserFilePathAndName) + ".hbk");
                         // The backup is copied only after the zip has been created, so it matches
                         // the file just written; for example "a.hsr" gives "a.hbk".
                         System.IO.File.Copy(_UserFilePathAndName, HistraZipFileName, true);

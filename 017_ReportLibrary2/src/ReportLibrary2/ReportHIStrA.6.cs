@@ -258,7 +258,7 @@ namespace ReportLibrary2
 			SetRowSpanHeader(ref t, new[] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 2 });
 			// Only Carico (acceleration) and the two displacement columns carry units; the null
 			// entries are dimensionless or text columns.
-			var unitNames = new object[] { null, null, DimensionalFigureEnum.acceleration, DimensionalFigureEnum.displacement, null, null, null, null, null, null, null, null, null, DimensionalFigureEnum.displacement, null, null };
+			var unitNames = new object[] { null, null, DimensionalFigureEnum.Acceleration, DimensionalFigureEnum.Len, null, null, null, null, null, null, null, null, null, DimensionalFigureEnum.Len, null, null };
 			var unitSetColumn = SetUnitSetColumn(UnitsKNcm, pc);
 			AddUnitsColumn(ref t, unitNames, unitSetColumn);
 			int count = 0;
@@ -300,7 +300,7 @@ namespace ReportLibrary2
 				{
 					row[6] = item.MaxIterations;
 					row[12] = item.ConvergenceTolerance;
-					row[14] = item.ModalConvergenceCriteria == ModalConvergenceCriteriaEnum.Frequency ? "Frequency" : "Eigenvector";
+					row[14] = item.ModalConvergenceCriteria == ModalConvergenceCriteriaEnum.Frquency ? "Frequency" : "Eigenvector";
 				}
 
 
@@ -357,7 +357,7 @@ namespace ReportLibrary2
 			var pc = 4; //property count
 			var t = CreateTab(pc, "Spostamenti dei Nodi", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Nodo", "Ux", "Uy", "Uz" });
-			var unitNames = new object[] { null, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement };
+			var unitNames = new object[] { null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len };
 			UnitSet[] unitSets = new[] { UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm };
 			AddUnitsColumn(ref t, unitNames, unitSets);
 			int count = 0;
@@ -387,7 +387,7 @@ namespace ReportLibrary2
 			var pc = 6; //property count
 			var t = CreateTab(pc, "Spostamenti dei Nodi", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Group", "Nodo", "Coordinate", "Ux", "Uy", "Uz" });
-			var unitNames = new object[] { null, null, DimensionalFigureEnum.Coordinate, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement };
+			var unitNames = new object[] { null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len };
 			UnitSet[] unitSets = new[] { UnitsNmm, UnitsNmm, UnitsNcm, UnitsNmm, UnitsNmm, UnitsNmm };
 
 			AddUnitsColumn(ref t, unitNames, unitSets);
@@ -439,7 +439,7 @@ namespace ReportLibrary2
 			var pc = 7; //property count
 			var t = CreateTab(pc, "Spostamenti Baricentro Quad", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Quad", "Ux", "Uy", "Uz", "Rx", "Ry", "Rz" });
-			var unitNames = new object[] { null, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.angle, DimensionalFigureEnum.angle, DimensionalFigureEnum.angle };
+			var unitNames = new object[] { null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Angle, DimensionalFigureEnum.Angle, DimensionalFigureEnum.Angle };
 			// The angle columns also use UnitsNmm.
 			UnitSet[] unitSets = new[] { UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm };
 			AddUnitsColumn(ref t, unitNames, unitSets);
@@ -475,7 +475,7 @@ namespace ReportLibrary2
 			SetColSpanHeader(ref t, new[] { 1, 4, 1, 1, 1, 4, 1, 1, 1, 4, 1, 1, 1, 4, 1, 1, 1 });
 			AddMainColumn(ref t, new[] { "", "Id", "u", "v", "w", "Id", "u", "v", "w", "Id", "u", "v", "w", "Id", "u", "v", "w" });
 			SetRowSpanHeader(ref t, new[] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
-			var unitNames = new object[] { null, null, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, null, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, null, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, null, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement, DimensionalFigureEnum.displacement };
+			var unitNames = new object[] { null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len };
 			UnitSet[] unitSets = new[] { UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm };
 			AddUnitsColumn(ref t, unitNames, unitSets);
 			int count = 0;

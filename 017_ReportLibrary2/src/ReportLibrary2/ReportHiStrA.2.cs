@@ -81,10 +81,10 @@ namespace ReportLibrary2
             // second row only.
             SetRowSpanHeader(ref table, new int[] { 2, 2, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
             // Units are given for the first eight columns only. The flag columns carry no unit.
-            AddUnitsColumn(ref table, new object[] { null, null, null, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Specific_Weight }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsKNm });
+            AddUnitsColumn(ref table, new object[] { null, null, null, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerVolume }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsKNm });
             foreach (TemplateBase masonryMaterial in _model.Collections.Templates.Values)
             {
-                if (masonryMaterial.PurposeType == PurposeTypeEnum.Material_Masonry)
+                if (masonryMaterial.PurposeType == PurposeTypeEnum.MasonryMaterial)
                 {
                     // The as cast gives null for a template that is marked Material_Masonry but is
                     // not a MasonryMaterial, and the next line would then throw.
@@ -150,10 +150,10 @@ namespace ReportLibrary2
             SetColSpanHeader(ref table, new int[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 4, 1, 1, 1 });
             AddMainColumn(ref table, new string[] { "", "", "", "", "", "", "", "", "", "Coeff_Fm", "Coeff_Tau", "Coeff_E", "Coeff_G" });
             SetRowSpanHeader(ref table, new int[] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1 });
-            AddUnitsColumn(ref table, new object[] { null, null, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Pressure, DimensionalFigureEnum.Energy_Area, DimensionalFigureEnum.Energy_Area }, new UnitSet[] { UnitsNm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm });
+            AddUnitsColumn(ref table, new object[] { null, null, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerLen, DimensionalFigureEnum.ForcePerLen }, new UnitSet[] { UnitsNm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm });
             foreach (TemplateBase masonryMaterial in _model.Collections.Templates.Values)
             {
-                if (masonryMaterial.PurposeType == PurposeTypeEnum.Material_Masonry)
+                if (masonryMaterial.PurposeType == PurposeTypeEnum.MasonryMaterial)
                 {
                     MasonryMaterial masonryMaterial2 = masonryMaterial as MasonryMaterial;
                     float num = 0f, num2 = 0f, num3 = 0f, num4 = 0f;
@@ -197,7 +197,7 @@ namespace ReportLibrary2
             AddMainColumn(ref table, new string[] { "", "", "a<sub>g</sub>/g", "F<sub>0</sub>", "T<sub>C</sub>*", "", "", "", "", "" });
             // Every column except the three Microzonazione ones spans both header rows.
             SetRowSpanHeader(ref table, new int[] { 2, 2, 1, 1, 1, 2, 2, 2, 2, 2 });
-            AddUnitsColumn(ref table, new object[] { null, "anni", DimensionalFigureEnum.Adim, DimensionalFigureEnum.Adim, DimensionalFigureEnum.Time, null, null, DimensionalFigureEnum.Time, DimensionalFigureEnum.Time, DimensionalFigureEnum.Time }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+            AddUnitsColumn(ref table, new object[] { null, "anni", DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Time, null, null, DimensionalFigureEnum.Time, DimensionalFigureEnum.Time, DimensionalFigureEnum.Time }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
             foreach (SpectralResponse value2 in _model.Collections.SpectralResponses.Values)
             {
                 // Only ITA2018 spectral responses are listed, and other response types are skipped
@@ -253,7 +253,7 @@ namespace ReportLibrary2
             // The spans total 22, three more than cols, because each of the three mass headings
             // covers its percent column.
             SetColSpanHeader(ref table, new int[] { 1, 1, 1, 1, 1, 1, 1, 2, 1, 2, 1, 2, 1, 1, 1, 1, 1, 1, 1 });
-            AddUnitsColumn(ref table, new object[] { null, DimensionalFigureEnum.Time, DimensionalFigureEnum.Frequency, "rad/s", DimensionalFigureEnum.Adim, DimensionalFigureEnum.Adim, DimensionalFigureEnum.Adim, DimensionalFigureEnum.Mass, "%", DimensionalFigureEnum.Mass, "%", DimensionalFigureEnum.Mass, "%", "%", "%", "%", DimensionalFigureEnum.Mass, DimensionalFigureEnum.Mass, DimensionalFigureEnum.Mass }, SetUnitSetColumn(UnitsNm, cols));
+            AddUnitsColumn(ref table, new object[] { null, DimensionalFigureEnum.Time, DimensionalFigureEnum.AngularFrequency, "rad/s", DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Mass, "%", DimensionalFigureEnum.Mass, "%", DimensionalFigureEnum.Mass, "%", "%", "%", "%", DimensionalFigureEnum.Mass, DimensionalFigureEnum.Mass, DimensionalFigureEnum.Mass }, SetUnitSetColumn(UnitsNm, cols));
             SortedList<int, Analysis> modalAnalysesExecuted = _model.Collections.GetModalAnalysesExecuted();
             // The same ModalValues instance is refilled for every mode. Each row copies its values
             // when it is built, before the next query overwrites them.
@@ -302,7 +302,7 @@ namespace ReportLibrary2
             int cols = 9;
             Table table = CreateTab(cols, "Verifica appartenenza al fuso di normativa della frequenza principale flessionale", "StileTab", "TitoloTab");
             AddMainColumn(ref table, new string[] { "Velocità", "N° Campate", "L" + Sub("L"), "L" + Sub("Φ"), "Frequenza inf", "Frequenza sup", "Frequenza principale", "Verifica", "φ<sub>reale</sub>" });
-            AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Velocity, null, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Frequency, DimensionalFigureEnum.Frequency, DimensionalFigureEnum.Frequency, null, DimensionalFigureEnum.Adim }, new UnitSet[] { UnitsKNkmh, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+            AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Velocity, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.AngularFrequency, DimensionalFigureEnum.AngularFrequency, DimensionalFigureEnum.AngularFrequency, null, DimensionalFigureEnum.Pure }, new UnitSet[] { UnitsKNkmh, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
             // CheckVelocity also stores its result in _CheckVelocity, so building this table has a
             // side effect that other code may read.
             _CheckVelocity = CheckVelocity(out float FrequenzaPrincipale, out string Verifica, out double FrInf, out double FrSup, out float LF, out float phi);
@@ -425,7 +425,7 @@ namespace ReportLibrary2
             int cols = 12;
             Table table = CreateTab(cols, "Parametri del convoglio", "StileTab", "TitoloTab");
             AddMainColumn(ref table, new string[] { "Item", "Condizione", "Destinazione", "Direzione", "X", "Y", "L", "W", "Valore", "Ψ" + Sub("0"), "Ψ" + Sub("1"), "Ψ" + Sub("2") });
-            AddUnitsColumn(ref table, new object[] { null, null, null, null, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Force_Area, null, null, null }, SetUnitSetColumn(UnitsKNm, cols));
+            AddUnitsColumn(ref table, new object[] { null, null, null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.ForcePerSurface, null, null, null }, SetUnitSetColumn(UnitsKNm, cols));
             int num = 0;
             // The selected vehicle load is looked up by index in the definition's list. The
             // template is then matched when its name is contained in that string, not when it is
@@ -434,7 +434,7 @@ namespace ReportLibrary2
             // First() throws when no moving-load template name is contained in the selected
             // vehicle load name. When several match, the first one in the collection's order is
             // used.
-            LoadTemplate loadTemplate = (LoadTemplate)_model.Collections.Templates.Values.Where((TemplateBase x) => x.PurposeType == PurposeTypeEnum.Load_MovingLoads && vehicleLoadName.Contains(x.Name)).First();
+            LoadTemplate loadTemplate = (LoadTemplate)_model.Collections.Templates.Values.Where((TemplateBase x) => x.PurposeType == PurposeTypeEnum.VehicleLoad && vehicleLoadName.Contains(x.Name)).First();
             // The progress bar is reset to zero here with the item count as its maximum. It is
             // then advanced once per item row.
             reportManager.OnProgressBar(true, num, loadTemplate.LoadtemplateItemList.Count(), "");

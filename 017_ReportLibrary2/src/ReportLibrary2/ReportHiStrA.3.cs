@@ -34,7 +34,7 @@ namespace ReportLibrary2
                 null,
                 null,
                 DimensionalFigureEnum.Mass,
-                DimensionalFigureEnum.Coefficent,
+                DimensionalFigureEnum.Pure,
                 DimensionalFigureEnum.Time
             };
 
@@ -98,9 +98,9 @@ namespace ReportLibrary2
                 object[] col_widths = new object[] {
                 null,
                 null,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Adimentional,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Pure,
             };
 
             UnitSet[] unitsNmm = SetUnitSetColumn(UnitsNmm, columnCount);
@@ -168,7 +168,7 @@ namespace ReportLibrary2
                 null,
                 "g",
                 "g",
-                DimensionalFigureEnum.Adimentional,
+                DimensionalFigureEnum.Pure,
             };
 
             // PGA values are labelled in units of g by the string entries, so the unit set only
@@ -238,9 +238,9 @@ namespace ReportLibrary2
             object[] col_widths = new object[] {
                 null,
                 null,
-                DimensionalFigureEnum.None,
-                DimensionalFigureEnum.None,
-                DimensionalFigureEnum.Adimentional
+                DimensionalFigureEnum.Pure,
+                DimensionalFigureEnum.Pure,
+                DimensionalFigureEnum.Pure
             };
 
             UnitSet[] unitsNmm = SetUnitSetColumn(UnitsNmm, columnCount);
@@ -372,8 +372,8 @@ namespace ReportLibrary2
 
             object[] col_widths = [
                   null,
-                  DimensionalFigureEnum.Displacement,
-                  DimensionalFigureEnum.Displacement,
+                  DimensionalFigureEnum.Len,
+                  DimensionalFigureEnum.Len,
                   null,
                   null
                 ];
@@ -445,8 +445,8 @@ namespace ReportLibrary2
             object[] col_widths = new object[] {
                   null,
                   null,
-                  DimensionalFigureEnum.Displacement,
-                  DimensionalFigureEnum.Displacement,
+                  DimensionalFigureEnum.Len,
+                  DimensionalFigureEnum.Len,
                   null,
                   null
             };
@@ -525,12 +525,12 @@ namespace ReportLibrary2
 
             object[] col_widths = new object[] {
                   null,
-                  DimensionalFigureEnum.Displacement,
-                  DimensionalFigureEnum.Displacement,
-                  DimensionalFigureEnum.Displacement,
+                  DimensionalFigureEnum.Len,
+                  DimensionalFigureEnum.Len,
+                  DimensionalFigureEnum.Len,
                   null,
-                  DimensionalFigureEnum.Displacement,
-                  DimensionalFigureEnum.Displacement,
+                  DimensionalFigureEnum.Len,
+                  DimensionalFigureEnum.Len,
                   DimensionalFigureEnum.Angle,
             };
 
@@ -606,11 +606,11 @@ namespace ReportLibrary2
             // Only the first five columns carry dimensional figures; the load, typology and
             // vehicle count columns are printed as given.
             object[] col_widths = new object[] {
-                  DimensionalFigureEnum.Displacement,
+                  DimensionalFigureEnum.Len,
                   DimensionalFigureEnum.Angle,
-                  DimensionalFigureEnum.Adimentional,
-                  DimensionalFigureEnum.Displacement,
-                  DimensionalFigureEnum.Displacement,
+                  DimensionalFigureEnum.Pure,
+                  DimensionalFigureEnum.Len,
+                  DimensionalFigureEnum.Len,
             };
 
             UnitSet[] unitsKNm = new UnitSet[]
@@ -750,20 +750,20 @@ namespace ReportLibrary2
 
             object[] col_widths = new object[] {
                 null,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
-                DimensionalFigureEnum.Displacement,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.Len,
                 null,
                 null,
-                DimensionalFigureEnum.Displacement,
+                DimensionalFigureEnum.Len,
                 null,
-                DimensionalFigureEnum.Displacement,
+                DimensionalFigureEnum.Len,
                 null
             };
 
@@ -861,11 +861,11 @@ namespace ReportLibrary2
 
             object[] col_widths = new object[] {
               null,
-              DimensionalFigureEnum.Displacement,
-              DimensionalFigureEnum.Displacement,
-              DimensionalFigureEnum.Displacement,
-              DimensionalFigureEnum.Displacement,
-              DimensionalFigureEnum.Displacement,
+              DimensionalFigureEnum.Len,
+              DimensionalFigureEnum.Len,
+              DimensionalFigureEnum.Len,
+              DimensionalFigureEnum.Len,
+              DimensionalFigureEnum.Len,
               null
             };
 
@@ -935,11 +935,11 @@ namespace ReportLibrary2
 
             object[] col_widths = new object[] {
                         null,
-                        DimensionalFigureEnum.Displacement,
-                        DimensionalFigureEnum.Displacement,
+                        DimensionalFigureEnum.Len,
+                        DimensionalFigureEnum.Len,
                         null,
-                        DimensionalFigureEnum.Displacement,
-                        DimensionalFigureEnum.Displacement,
+                        DimensionalFigureEnum.Len,
+                        DimensionalFigureEnum.Len,
                         null
         };
 

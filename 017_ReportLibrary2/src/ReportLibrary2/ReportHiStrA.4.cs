@@ -35,7 +35,7 @@ namespace ReportLibrary2
         SetRowSpanHeader(ref table, new int[] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1 });
         // Unit kinds are listed per column (16), with null for text columns. The UnitSet array has
         // 15 entries, one fewer than the columns. The other tables also use one fewer.
-        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null, null, DimensionalFigureEnum.Length, null, DimensionalFigureEnum.Length, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, null, DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Len, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
 
         var piers = wizard.GetBridgePiers();
         // With no piers only the headers and the legend are produced, and the progress bar is
@@ -110,7 +110,7 @@ namespace ReportLibrary2
 
         Table table = CreateTab(columns, "Fondazioni delle Pile", "StileTab", "TitoloTab");
         AddMainColumn(ref table, new string[] { "Pila", "Hf", "w1f", "w3f", "b1f", "b3f", "Materiale" });
-        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
 
         var piers = wizard.GetBridgePiers();
         if (piers.Count > 0)
@@ -162,7 +162,7 @@ namespace ReportLibrary2
 
         Table table = CreateTab(columns, "Rinforzi applicati alle Pile", "StileTab", "TitoloTab");
         AddMainColumn(ref table, new string[] { "Pila", "Tr1L", "Tr2L", "MaterialeL", "Tr1R", "Tr2R", "MaterialeR" });
-        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
 
         var piers = wizard.GetBridgePiers();
         if (piers.Count > 0)
@@ -217,7 +217,7 @@ namespace ReportLibrary2
 
         Table table = CreateTab(columns, "Parametri delle Campate", "StileTab", "TitoloTab");
         AddMainColumn(ref table, new string[] { "Campata", "L", "W", "f", "Tb", "Tt", "Forma", "α", "s1", "s2", "MaterialeV", "MaterialeP", "Tr", "MaterialeR" });
-        AddUnitsColumn(ref table, new object[] { null, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null, DimensionalFigureEnum.Angle, DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null, null, DimensionalFigureEnum.Length, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+        AddUnitsColumn(ref table, new object[] { null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Angle, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, null, DimensionalFigureEnum.Len, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
 
         var spans = wizard.GetBridgeSpans();
         if (spans.Count > 0)
@@ -291,7 +291,7 @@ namespace ReportLibrary2
         SetColSpanHeader(ref table, new int[] { 1, 4, 1, 1, 1, 4, 1, 1,  1, 4, 1, 1, 1 });
         AddMainColumn(ref table, new string[] { "", "H", "Materiale1", "Materiale2", "Num_M1", "H", "Materiale1", "Materiale2", "Num_M1", "H", "Materiale1", "Materiale2", "Num_M1" });
         SetRowSpanHeader(ref table, new int[] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
-        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Length, DimensionalFigureEnum.Length, null, null, null, DimensionalFigureEnum.Length, null, null, null, DimensionalFigureEnum.Length, null, null, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, null, null, DimensionalFigureEnum.Len, null, null, null, DimensionalFigureEnum.Len, null, null, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
         Elevations elevations = wizard.GetBridgeElevations();
         int i = 0;
         // Unlike the pier and span tables there is no count check. An empty elevation list still
@@ -351,7 +351,7 @@ namespace ReportLibrary2
 
         Table table = CreateTab(columns, "Sequenza dei Tratti", "StileTab", "TitoloTab");
         AddMainColumn(ref table, new string[] { "Posizione", "Tratto", "Raggio" });
-        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Length, null, DimensionalFigureEnum.Length }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm });
+        AddUnitsColumn(ref table, new object[] { DimensionalFigureEnum.Len, null, DimensionalFigureEnum.Len }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm });
 
         int i = 0;
         // Progress uses the trunk count while the loop walks the Values, so both cover the same
@@ -468,7 +468,7 @@ namespace ReportLibrary2
         SetRowSpanHeader(ref table, new int[] { 2, 2, 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
         // The second argument holds one UnitSet per column here (17), unlike the other tables
         // where it has one entry fewer than the columns.
-        AddUnitsColumn(ref table, new object[] { null, DimensionalFigureEnum.SpecificWeight, DimensionalFigureEnum.Stress, null, DimensionalFigureEnum.Stress, null, DimensionalFigureEnum.SpecificEnergy, null, null, null, null, DimensionalFigureEnum.Stress, null, DimensionalFigureEnum.SpecificEnergy, null, null, null }, new UnitSet[] { UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm });
+        AddUnitsColumn(ref table, new object[] { null, DimensionalFigureEnum.ForcePerVolume, DimensionalFigureEnum.Tension, null, DimensionalFigureEnum.Tension, null, DimensionalFigureEnum.ForcePerLen, null, null, null, null, DimensionalFigureEnum.Tension, null, DimensionalFigureEnum.ForcePerLen, null, null, null }, new UnitSet[] { UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm });
 
         int i = 0;
         // The progress total is MasonryMaterialCount, while the loop advances only on Masonry
@@ -477,7 +477,7 @@ namespace ReportLibrary2
         reportManager.OnProgressBar(true, i, MasonryMaterialCount);
         foreach (TemplateBase current in _model.Collections.Templates.Values)
         { 
-            if (current.PurposeType == PurposeTypeEnum.Masonry)
+            if (current.PurposeType == PurposeTypeEnum.MasonryMaterial)
             {
                 // Selection is by PurposeType, yet the cast uses "as", so a template marked
                 // Masonry that is not a MasonryMaterial gives null and the row construction

@@ -51,11 +51,11 @@ namespace ReportLibrary2
                     1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1]);
 
             AddUnitsColumn(ref tabellaMaterialiMuratura, new DimensionalFigureEnum[]
-            { DimensionalFigureEnum.None, DimensionalFigureEnum.SpecificWeight, DimensionalFigureEnum.Stress,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.Stress, DimensionalFigureEnum.None, DimensionalFigureEnum.Curvature,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.Stress, DimensionalFigureEnum.None, DimensionalFigureEnum.Curvature, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None
+            { DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume, DimensionalFigureEnum.Tension,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Curvature,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Curvature, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure
             },
                         new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm,
                     UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm,
@@ -69,7 +69,7 @@ namespace ReportLibrary2
 
             foreach (Objects.Template.TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Masonry)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial)
                 {
                     // PurposeType is taken as the proof of the concrete type. If the two ever
                     // disagree, `as` yields null and the next member access throws.
@@ -100,13 +100,13 @@ namespace ReportLibrary2
 
                         // When both curves are linear, the whole row is rebuilt. Only the name, W,
                         // E and the two curve types stay.
-                        if (templateMasonry.TensileCurveTypeVertical == UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Linear && templateMasonry.CompressiveCurveTypeVertical == UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Linear)
+                        if (templateMasonry.TensileCurveTypeVertical == UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic && templateMasonry.CompressiveCurveTypeVertical == UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic)
                         {
                             newRow = [templateMasonry.GetName(), templateMasonry.w, templateMasonry.Ever, templateMasonry.TensileCurveTypeVertical,
                                                     "-", "-", "-", "-", "-", "-", templateMasonry.CompressiveCurveTypeVertical, "-", "-", "-", "-", "-", "-"];
                         }
                         else
-                            if (templateMasonry.TensileCurveTypeVertical != UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Linear && templateMasonry.CompressiveCurveTypeVertical == UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Linear)
+                            if (templateMasonry.TensileCurveTypeVertical != UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic && templateMasonry.CompressiveCurveTypeVertical == UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic)
                         {
                             // The tension curve is nonlinear but the compression curve is linear,
                             // so every compression parameter (cells 11 to 16) is blanked. The
@@ -114,7 +114,7 @@ namespace ReportLibrary2
                             for (int j = 11; j <= 16; j++)
                                 newRow[j] = "-";
                         }
-                        else if (templateMasonry.TensileCurveTypeVertical == UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Linear && templateMasonry.CompressiveCurveTypeVertical != UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Linear)
+                        else if (templateMasonry.TensileCurveTypeVertical == UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic && templateMasonry.CompressiveCurveTypeVertical != UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic)
                         {
                             // The compression curve is nonlinear but the tension curve is linear,
                             // so the tension parameters in cells 4 to 9 are blanked. The tensile
@@ -154,10 +154,10 @@ namespace ReportLibrary2
 
 
             AddUnitsColumn(ref tabellaMaterialiMuratura, new DimensionalFigureEnum[]
-            { DimensionalFigureEnum.None, DimensionalFigureEnum.Stress, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.Stress, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.Stress
+            { DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension
             },
                         new UnitSet[] {UnitsKNm, UnitsKNm,UnitsKNm,
                     UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm,
@@ -170,7 +170,7 @@ namespace ReportLibrary2
 
             foreach (Objects.Template.TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Masonry)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial)
                 {
                     Objects.Material.MasonryMaterial templateMasonry = template as Objects.Material.MasonryMaterial;
 
@@ -182,7 +182,7 @@ namespace ReportLibrary2
                     object[] newRow = [templateMasonry.GetName(), templateMasonry.Gd, templateMasonry.AlfaShear, templateMasonry.ConstitutiveLawMasonryShear, templateMasonry.ShearYieldingDomain,
                                             templateMasonry.fvk0d,
                     templateMasonry.ShearYieldingDomain == UtilityLibrary.Tipi.ShearYieldingDomainEnum.Cacovic? templateMasonry.Bcacovic: "-", templateMasonry.ShearYieldingDomain == UtilityLibrary.Tipi.ShearYieldingDomainEnum.Coulomb? templateMasonry.FrictionRatioShear: "-",
-                    templateMasonry.ConstitutiveLawMasonryShear != UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.ElastoPerfectlyPlastic? templateMasonry.ShearReloadStiffnessRatio: "-", templateMasonry.ConstitutiveLawMasonryShear != UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.ElastoPerfectlyPlastic? templateMasonry.ShearMaxTensileRatio: "-", (templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.Elastoplastic || templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.Cacovic)? templateMasonry.ShearUltimateStrain: "-", templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.Cacovic? templateMasonry.ShearPlasticStrain: "-", templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.LinearSoftening? templateMasonry.FractureEnergyShear: "-"];
+                    templateMasonry.ConstitutiveLawMasonryShear != UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.ElastoPlastic? templateMasonry.ShearReloadStiffnessRatio: "-", templateMasonry.ConstitutiveLawMasonryShear != UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.ElastoPlastic? templateMasonry.ShearMaxTensileRatio: "-", (templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.ElastoPlastic || templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.Cacovic)? templateMasonry.ShearUltimateStrain: "-", templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.Cacovic? templateMasonry.ShearPlasticStrain: "-", templateMasonry.ConstitutiveLawMasonryShear == UtilityLibrary.Tipi.ConstitutiveLawMasonryShearEnum.LinearSoftening? templateMasonry.FractureEnergyShear: "-"];
 
                     // The elastic law keeps only the name, G, α and the law itself (cells 0 to 3).
                     // Everything from the domain onward is blanked, whatever the conditionals
@@ -253,9 +253,9 @@ namespace ReportLibrary2
                 [2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1]);
 
             AddUnitsColumn(ref tabellaMaterialiMuratura, new DimensionalFigureEnum[]
-            {DimensionalFigureEnum.None,DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.Stress, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.Stress, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None,DimensionalFigureEnum.None, DimensionalFigureEnum.Stress, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None},
+            {DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure},
                         new UnitSet[] { UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm,
                     UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm});
 
@@ -265,7 +265,7 @@ namespace ReportLibrary2
 
             foreach (Objects.Template.TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Masonry)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial)
                 {
                     Objects.Material.MasonryMaterial templateMasonry = template as Objects.Material.MasonryMaterial;
 
@@ -350,11 +350,11 @@ namespace ReportLibrary2
                 [2, 2, 2, 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 ,1 ,1]);
 
             AddUnitsColumn(ref tabellaMateriali, new DimensionalFigureEnum[]
-            {DimensionalFigureEnum.None,DimensionalFigureEnum.None,DimensionalFigureEnum.SpecificWeight,DimensionalFigureEnum.Stress,
-                    DimensionalFigureEnum.Stress,DimensionalFigureEnum.None,DimensionalFigureEnum.None, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.Stress,DimensionalFigureEnum.None,DimensionalFigureEnum.None, DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None,  DimensionalFigureEnum.None,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None
+            {DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure,DimensionalFigureEnum.ForcePerVolume,DimensionalFigureEnum.Tension,
+                    DimensionalFigureEnum.Tension,DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Tension,DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,  DimensionalFigureEnum.Pure,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure
             },
                         new UnitSet[] {UnitsKNm, UnitsKNm,UnitsKNm, UnitsKNm,
                     UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm,
@@ -366,7 +366,7 @@ namespace ReportLibrary2
 
             foreach (Objects.Template.TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Steel)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
                 {
                     Objects.Material.SteelMaterial templateSteel = template as Objects.Material.SteelMaterial;
 
@@ -464,9 +464,9 @@ namespace ReportLibrary2
             ["Materiale", "γ", "φ", "C", "K" + Sub("0"), "K" + Sub("1") , "κ", "OCR", "m"]);
 
             AddUnitsColumn(ref tabellaMateriali, new DimensionalFigureEnum[]
-            {DimensionalFigureEnum.None, DimensionalFigureEnum.SpecificWeight,
-                    DimensionalFigureEnum.Angles, DimensionalFigureEnum.Stress,
-                    DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None, DimensionalFigureEnum.None, }
+            {DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume,
+                    DimensionalFigureEnum.Angle, DimensionalFigureEnum.Tension,
+                    DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, }
 , new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm,UnitsKNm
             });
 
@@ -476,7 +476,7 @@ namespace ReportLibrary2
 
             foreach (Objects.Template.TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Geotecnical)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.GeotecnicalMaterial)
                 {
                     Objects.Material.GeotecnicalMaterial templateGeotecnical = template as Objects.Material.GeotecnicalMaterial;
 
@@ -528,8 +528,8 @@ namespace ReportLibrary2
 
 
             AddUnitsColumn(ref tabellaMateriali, new DimensionalFigureEnum[]
-            {DimensionalFigureEnum.None, DimensionalFigureEnum.SpecificWeight,
-                    DimensionalFigureEnum.Stress,DimensionalFigureEnum.Stress, DimensionalFigureEnum.None}
+            {DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume,
+                    DimensionalFigureEnum.Tension,DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure}
 , new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm
             });
 
@@ -539,7 +539,7 @@ namespace ReportLibrary2
 
             foreach (Objects.Template.TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ElasticIsotropic)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ElasticMaterial)
                 {
                     Objects.Material.ElasticIsotropicMaterial templateElastic = template as Objects.Material.ElasticIsotropicMaterial;
 

@@ -55,12 +55,12 @@ namespace ReportLibrary2
             SetRowSpanHeader(ref tab, 2, 1, 1, 2, 2, 2, 2, 2, 2);
 
             AddUnitsColumn(ref tab, new object[] { null, null, null,
-                     DimensionalFigureEnum.ForzaKN,
-                     DimensionalFigureEnum.ForzaKN,
-                     DimensionalFigureEnum.ForzaKN,
-                     DimensionalFigureEnum.MomentoKNm,
-                     DimensionalFigureEnum.MomentoKNm,
-                     DimensionalFigureEnum.MomentoKNm },
+                     DimensionalFigureEnum.Force,
+                     DimensionalFigureEnum.Force,
+                     DimensionalFigureEnum.Force,
+                     DimensionalFigureEnum.Moment,
+                     DimensionalFigureEnum.Moment,
+                     DimensionalFigureEnum.Moment },
                                                     new UnitSet[] { UnitsKNm, UnitsKNm, UnitsKNm,
                      UnitsKNm,
                      UnitsKNm,
@@ -138,9 +138,9 @@ namespace ReportLibrary2
                             "Quad", "Def-V", "V", "N");
 
 
-            AddUnitsColumn(ref tab, new object[] { null, DimensionalFigureEnum.MisuraAdimensionale,
-                                                   DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.ForzaKN
+            AddUnitsColumn(ref tab, new object[] { null, DimensionalFigureEnum.Pure,
+                                                   DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Force
                                                   }, new UnitSet[] { UnitsKNm, UnitsKNm,
                                                    UnitsKNm,
                                                    UnitsKNm});
@@ -226,9 +226,9 @@ namespace ReportLibrary2
                 "Catena", "ε", "σ", "σ" + Sub("Yt"), "σ" + Sub("Yc"), "ε" + Sub("Pt"), "ε" + Sub("Pc"), "ε" + Sub("Rt"), "ε" + Sub("Rc"));
 
             AddUnitsColumn(ref tab, new object[] { null, null,
-                                                 DimensionalFigureEnum.Pressione,
-                                                 DimensionalFigureEnum.Pressione,
-                                                 DimensionalFigureEnum.Pressione,
+                                                 DimensionalFigureEnum.ForcePerSurface,
+                                                 DimensionalFigureEnum.ForcePerSurface,
+                                                 DimensionalFigureEnum.ForcePerSurface,
                                                   null,null,null,null},
 
                                                     SetUnitSetColumn(UnitsKNm, ncol));
@@ -323,12 +323,12 @@ namespace ReportLibrary2
                 "Vincolo", "Fx", "Fy", "Fz", "Mx", "My", "Mz");
 
 
-            AddUnitsColumn(ref tab, new object[] { null, DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.MomentoKNm,
-                                                   DimensionalFigureEnum.MomentoKNm,
-                                                   DimensionalFigureEnum.MomentoKNm
+            AddUnitsColumn(ref tab, new object[] { null, DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Moment,
+                                                   DimensionalFigureEnum.Moment,
+                                                   DimensionalFigureEnum.Moment
                                                   }, new UnitSet[] { UnitsKNm, UnitsKNm,
                                                    UnitsKNm,
                                                    UnitsKNm,
@@ -407,12 +407,12 @@ namespace ReportLibrary2
                 "Fibra", "Fx", "Fy", "Fz", "Mx", "My", "Mz");
 
 
-            AddUnitsColumn(ref tab, new object[] { null, DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.ForzaKN,
-                                                   DimensionalFigureEnum.MomentoKNm,
-                                                   DimensionalFigureEnum.MomentoKNm,
-                                                   DimensionalFigureEnum.MomentoKNm
+            AddUnitsColumn(ref tab, new object[] { null, DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Force,
+                                                   DimensionalFigureEnum.Moment,
+                                                   DimensionalFigureEnum.Moment,
+                                                   DimensionalFigureEnum.Moment
                                                   }, new UnitSet[] { UnitsKNm, UnitsKNm,
                                                    UnitsKNm,
                                                    UnitsKNm,
@@ -485,12 +485,12 @@ namespace ReportLibrary2
 
             // Intestazione
             List<string> ColArray = new List<string> { "Passo", "λ", "F" };
-            List<object> UolArray = new List<object> { null, null, DimensionalFigureEnum.ForzaKN };
+            List<object> UolArray = new List<object> { null, null, DimensionalFigureEnum.Force };
 
             foreach (ModelPoint p in _model.Collections.ModelPoints.Collection.Values)
             {
                 ColArray.Add("U" + p.Key.ToString());
-                UolArray.Add(DimensionalFigureEnum.LunghezzaCentimetri);
+                UolArray.Add(DimensionalFigureEnum.Len);
             }
 
             AddMainColumn(ref tab, ColArray.ToArray());

@@ -203,14 +203,14 @@ namespace ReportLibrary2
             }
 
             currentAn = _currentAn;
-            UnitsNm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsNm);
-            UnitsNcm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsNcm);
-            UnitsNmm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsNmm);
-            UnitsKgm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsKgm);
-            UnitsKNm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsKNm);
-            UnitsKNcm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsKNcm);
-            UnitsKgcm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsKgcm);
-            UnitsKNkmh = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.UnitsKNkmh);
+            UnitsNm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_m_s_deg);
+            UnitsNcm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_cm_s_deg);
+            UnitsNmm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
+            UnitsKgm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kgf_m_s_deg);
+            UnitsKNm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg);
+            UnitsKNcm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg);
+            UnitsKgcm = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kgf_cm_s_deg);
+            UnitsKNkmh = UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_km_h_dec);
 
             this.reportManager = _reportManager;
 
@@ -339,7 +339,7 @@ namespace ReportLibrary2
             // counts for at most one material kind, since the kinds are exclusive.
             foreach (TemplateBase in_ in _model.Collections.Templates.Values)
             {
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Mur)
+                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial)
                 {
                     MasonryMaterialCount += 1;
                     // The cast is valid on the assumption that every Mur template is a
@@ -348,22 +348,22 @@ namespace ReportLibrary2
                     if (((MasonryMaterial)in_).ortpf) someMasonryMaterialOrto = true;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Steel)
+                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
                 {
                     SteelMaterialCount += 1;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Geo)
+                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.GeotecnicalMaterial)
                 {
                     GeotecnicalMaterialCount += 1;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Elastic)
+                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ElasticMaterial)
                 {
                     ElasticMaterialCount += 1;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Fiber)
+                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.FiberMaterial)
                 {
                     FiberMaterialCount += 1;
                 }
@@ -563,7 +563,7 @@ namespace ReportLibrary2
             SetRowSpanHeader(ref table1, new int[] { 2, 2, 1, 1, 1 });
             // The last column uses UnitsNcm, so thickness is shown in centimetres while lengths
             // use metres.
-            AddUnitsColumn(ref table1, new object[] { null, DimensionalFigureEnum.UnitsNm, DimensionalFigureEnum.UnitsNm, DimensionalFigureEnum.UnitsNm, DimensionalFigureEnum.UnitsNm }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNcm });
+            AddUnitsColumn(ref table1, new object[] { null, DimensionalFigureEnum.Moment, DimensionalFigureEnum.Moment, DimensionalFigureEnum.Moment, DimensionalFigureEnum.Moment }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNcm });
 
             //Creazione DataRow
             int ns = wizard.getNumOfSpan();
@@ -693,7 +693,7 @@ namespace ReportLibrary2
             SetColSpanHeader(ref table1, new int[] { 1, 4, 1, 1, 1 });
 
             AddMainColumn(ref table1, new String[] { "", "Condizione", "H<sub>pendio</sub>", "H<sub>edificio</sub>", "St"});
-            AddUnitsColumn(ref table1, new object[] { null, null, DimensionalFigureEnum.UnitsNm, DimensionalFigureEnum.UnitsNm, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
+            AddUnitsColumn(ref table1, new object[] { null, null, DimensionalFigureEnum.Moment, DimensionalFigureEnum.Moment, null }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
             SetRowSpanHeader(ref table1, new int[] { 2, 1, 1, 1, 1 });
 
             //Creazione DataRow

@@ -75,21 +75,21 @@ namespace ReportLibrary2
                 null,
                 null,
                 null,
-                DimensionalFigureEnum.weight,
-                DimensionalFigureEnum.stress,
-                DimensionalFigureEnum.stress,
-                DimensionalFigureEnum.stress,
+                DimensionalFigureEnum.ForcePerVolume,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
                 null,
                 null,
-                DimensionalFigureEnum.length,
-                DimensionalFigureEnum.weight,
-                DimensionalFigureEnum.stress,
-                DimensionalFigureEnum.tensione_superficiale,
-                DimensionalFigureEnum.stress,
-                DimensionalFigureEnum.tensione_superficiale,
-                DimensionalFigureEnum.tensione_superficiale,
-                DimensionalFigureEnum.stress,
-                DimensionalFigureEnum.weight,
+                DimensionalFigureEnum.Len,
+                DimensionalFigureEnum.ForcePerVolume,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.Tension,
+                DimensionalFigureEnum.ForcePerVolume,
                 null
             };
             // Each column has its own unit set. Th is shown in the N-mm set while the other
@@ -128,7 +128,7 @@ namespace ReportLibrary2
             // counter moves only on those rows, so it runs from 0 up to the number of fiber
             // materials.
             foreach (var tmp in _model.Collections.Templates.Values)
-                if (tmp.PurposeType is PurposeTypeEnum.FIBERMATERIAL)
+                if (tmp.PurposeType is PurposeTypeEnum.FiberMaterial)
                 {
                     // The PurposeType check above selects which templates become rows. The fields
                     // below are then read through this cast.
@@ -137,9 +137,9 @@ namespace ReportLibrary2
                         ref tab,
                         mat.GetName(),
                         mat.Description,
-                        mat.ConstitutiveLawFiber is ConstitutiveLawFiberEnum.ELASTIC ? "E" : "EP",
-                        mat.ConstitutiveLawDebonding is ConstitutiveLawDebondingEnum.ELASTIC ? "E" : "EP",
-                        mat.ConstitutiveLawDelamination is ConstitutiveLawDelaminationEnum.ELASTIC ? "E" : mat.ConstitutiveLawDelamination is ConstitutiveLawDelaminationEnum.ELASTICPLASTIC ? "EP" : "C",
+                        mat.ConstitutiveLawFiber is ConstitutiveLawFiberEnum.Elastic ? "E" : "EP",
+                        mat.ConstitutiveLawDebonding is ConstitutiveLawDebondingEnum.Elastic ? "E" : "EP",
+                        mat.ConstitutiveLawDelamination is ConstitutiveLawDelaminationEnum.Elastic ? "E" : mat.ConstitutiveLawDelamination is ConstitutiveLawDelaminationEnum.ElastoPlastic ? "EP" : "C",
                         mat.Gamma,
                         mat.E,
                         mat.SigmaFc,
@@ -242,7 +242,7 @@ namespace ReportLibrary2
                 "Y",
                 "Z");
 
-            var figures = new object[] { null, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length };
+            var figures = new object[] { null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len };
             // All four columns use the kN-cm set, so the coordinates print in that set's length
             // unit.
             var unitSets = new UtilityLibrary.Units.UnitSet[] { UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm };
@@ -291,7 +291,7 @@ namespace ReportLibrary2
 
             // The first six columns carry no unit. Only the four thicknesses are lengths, and the
             // normal columns carry no unit.
-            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length, null, null, null, null };
+            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, null, null, null };
             var unitSets = new UtilityLibrary.Units.UnitSet[] { UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm };
             AddUnitsColumn(ref tab, figures, unitSets);
 
@@ -355,7 +355,7 @@ namespace ReportLibrary2
 
             // Both thicknesses are lengths and the six stiffness columns use the point-stiffness
             // figure. The ids and normals have no unit.
-            var figures = new object[] { null, null, null, DimensionalFigureEnum.length, DimensionalFigureEnum.length, null, null, DimensionalFigureEnum.rigidezza_puntuale, DimensionalFigureEnum.rigidezza_puntuale, DimensionalFigureEnum.rigidezza_puntuale, DimensionalFigureEnum.rigidezza_puntuale, DimensionalFigureEnum.rigidezza_puntuale, DimensionalFigureEnum.rigidezza_puntuale };
+            var figures = new object[] { null, null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, null, DimensionalFigureEnum.Stiffness, DimensionalFigureEnum.Stiffness, DimensionalFigureEnum.Stiffness, DimensionalFigureEnum.Stiffness, DimensionalFigureEnum.Stiffness, DimensionalFigureEnum.Stiffness };
             var unitSets = new UtilityLibrary.Units.UnitSet[] { UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm, UnitsKNcm };
             AddUnitsColumn(ref tab, figures, unitSets);
 
@@ -412,7 +412,7 @@ namespace ReportLibrary2
                 "Material",
                 "Compress");
 
-            var figures = new object[] { null, null, null, DimensionalFigureEnum.area, DimensionalFigureEnum.length, null, null };
+            var figures = new object[] { null, null, null, DimensionalFigureEnum.Len2, DimensionalFigureEnum.Len, null, null };
             // A single unit set is repeated across all columns, and the figures array decides
             // which columns actually show a unit.
             var unitSets = SetUnitSetColumn(UnitsKNcm, ncolumn);
@@ -461,7 +461,7 @@ namespace ReportLibrary2
                 "Node" + Sub("3"),
                 "Node" + Sub("4"));
 
-            var figures = new object[] { null, null, DimensionalFigureEnum.length, null, null, null, null };
+            var figures = new object[] { null, null, DimensionalFigureEnum.Len, null, null, null, null };
             // Fiber element thickness uses the N-mm set, while the tie rod and quad tables use
             // kN-cm.
             var unitSets = SetUnitSetColumn(UnitsNmm, ncolumn);
@@ -533,7 +533,7 @@ namespace ReportLibrary2
                 "Ψ" + Sub("2"));
 
             // Only the value column has a unit: a load per unit area.
-            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.areal_carico, null, null, null };
+            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.ForcePerSurface, null, null, null };
             var unitSets = SetUnitSetColumn(UnitsKNm, ncolumn);
             AddUnitsColumn(ref tab, figures, unitSets);
 
@@ -597,7 +597,7 @@ namespace ReportLibrary2
                 "Ψ" + Sub("2"));
 
             // Line loads use the per-length figure (tensione_superficiale) for the value column.
-            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.tensione_superficiale, null, null, null };
+            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.Tension, null, null, null };
             var unitSets = SetUnitSetColumn(UnitsKNm, ncolumn);
             AddUnitsColumn(ref tab, figures, unitSets);
 
@@ -659,7 +659,7 @@ namespace ReportLibrary2
                 "Ψ" + Sub("2"));
 
             // Point loads use the concentrated-load figure for the value column.
-            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.carico_puntuale, null, null, null };
+            var figures = new object[] { null, null, null, null, null, null, DimensionalFigureEnum.Force, null, null, null };
             var unitSets = SetUnitSetColumn(UnitsKNm, ncolumn);
             AddUnitsColumn(ref tab, figures, unitSets);
 
@@ -730,7 +730,7 @@ namespace ReportLibrary2
 
             // The four widening values d1 to d4 and the item footprint X, Y, L, W are lengths, the
             // value is a point load, and Φ has no unit.
-            var figures = new object[] { null, null, null, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length, null, null, null, null, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.length, DimensionalFigureEnum.carico_puntuale, null, null, null };
+            var figures = new object[] { null, null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, null, null, null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Force, null, null, null };
             var unitSets = SetUnitSetColumn(UnitsKNm, ncolumn);
             AddUnitsColumn(ref tab, figures, unitSets);
 

@@ -192,18 +192,18 @@ namespace ReportLibrary2
 			// these keys stay missing from the dictionary.
 			if (backFill != null || elevations != null)
 			{
-				dict.Add("gammariemp", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportSpecificWeight).ConvertFromBase(fillMaterial.w, DimensionalFigureEnum.SpecificWeight).ToString());
-				dict.Add("gammamass", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportSpecificWeight).ConvertFromBase(ballastMaterial.w, DimensionalFigureEnum.SpecificWeight).ToString());
+				dict.Add("gammariemp", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg).ConvertFromBase(fillMaterial.w, DimensionalFigureEnum.ForcePerVolume).ToString());
+				dict.Add("gammamass", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg).ConvertFromBase(ballastMaterial.w, DimensionalFigureEnum.ForcePerVolume).ToString());
 			}
 			// When no vehicle load list is defined the text "Not Defined!" is written into the
 			// report.
 			dict.Add("catconv", _definition.VehicleLoads != null ? _definition.VehicleLoads[_definition.VehicleLoad].ToString() : "Not Defined!");
-			dict.Add("velocity", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportVelocity).ConvertFromBase(_definition.Velocity, DimensionalFigureEnum.Velocity).ToString());
+			dict.Add("velocity", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_km_h_dec).ConvertFromBase(_definition.Velocity, DimensionalFigureEnum.Velocity).ToString());
 			// The ballast thickness comes from the bridge definition when a backfill exists,
 			// otherwise from the highest layer 3 level of the elevations.
 			dict.Add("thmass", backFill != null
-				? UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportThickness).ConvertFromBase(_definition.ThicknessBallast, DimensionalFigureEnum.Length).ToString()
-				: UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportThickness).ConvertFromBase(elevations.getMaxH3(), DimensionalFigureEnum.Length).ToString());
+				? UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportThickness).ConvertFromBase(_definition.ThicknessBallast, DimensionalFigureEnum.Len).ToString()
+				: UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportThickness).ConvertFromBase(elevations.getMaxH3(), DimensionalFigureEnum.Len).ToString());
 			return dict;
 		}
 

@@ -129,8 +129,8 @@ namespace ReportLibrary2
             // Each session starts with no node groups selected and only the 3D view active, which
             // matches the designer default where only 3D is checked.
             _model.currentNodesGroup.Clear();
-            _model.ViewDirectionList = new List<ViewDirectionEnum>() { ViewDirectionEnum.ThreeD };
-            dToolStripMenuItem.Tag = ViewDirectionEnum.ThreeD;
+            _model.ViewDirectionList = new List<ViewDirectionEnum>() { ViewDirectionEnum.View3D };
+            dToolStripMenuItem.Tag = ViewDirectionEnum.View3D;
             xYToolStripMenuItem.Tag = ViewDirectionEnum.XY;
             xZToolStripMenuItem.Tag = ViewDirectionEnum.XZ;
             yZToolStripMenuItem.Tag = ViewDirectionEnum.YZ;

@@ -199,7 +199,7 @@ namespace UtilityLibrary.IO
             if (String.IsNullOrEmpty(UserFilePathAndName)) { return ""; }
             // The folder sits next to the user file and takes its name without the extension plus
             // ".Results". For example C:\p\a.ufs gives C:\p\a.Results.
-            return Path.GetDirectoryName(UserFilePathAndName) + @"\" + Path.GetFileNameWithoutExtension(UserFilePathAndName) + ".Results";
+            return Path.Combine(Path.GetDirectoryName(UserFilePathAndName), Path.GetFileNameWithoutExtension(UserFilePathAndName) + ".Results");
         }
 
         /// <summary>

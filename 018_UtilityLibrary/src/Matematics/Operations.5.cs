@@ -306,7 +306,7 @@ namespace UtilityLibrary.Matematics
             return Operations.puntoInternoAPoligono(nodes2D, rp);
         }
 
-        public static int FindIntersectionBetweenQuadrilaters(out List<Vector3> NodeListOut, List<Vector3> NodeList1, List<Vector3> NodeList2, bool IncludeExtremeNodes)
+        public static int FindIntersectionBetweenQuadrilaters(out List<Vector3> NodeListOut, List<Vector3> NodeList1, List<Vector3> NodeList2, bool IncludeExtremeNodes = false)
         {
             NodeListOut = new List<Vector3>();
             int _data = 0;

@@ -77,6 +77,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawUserPrimitives<T>(PrimitiveType type, T[] vertices, int offset, int count, VertexDeclaration decl) where T : struct { }
         public void DrawUserIndexedPrimitives<T>(PrimitiveType type, T[] vertices, int vertexOffset, int numVertices, int[] indices, int indexOffset, int primitiveCount, VertexDeclaration decl) where T : struct { }
         public void Present(Rectangle? source, Rectangle? destination, IntPtr window) { }
+        public void Reset() => Reset(PresentationParameters);
         public void Reset(PresentationParameters pp) { PresentationParameters = pp; Viewport = new Viewport(0, 0, pp.BackBufferWidth, pp.BackBufferHeight); }
         public void Dispose() { }
     }

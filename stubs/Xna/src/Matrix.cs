@@ -36,6 +36,8 @@ namespace Microsoft.Xna.Framework
             for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) for (int k = 0; k < 4; k++) r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
             return FromArray(r);
         }
+        public static Matrix operator +(Matrix a, Matrix b) { float[] x = a.ToArray(), y = b.ToArray(); for (int i = 0; i < 16; i++) x[i] += y[i]; return FromArray(x); }
+        public static Matrix operator /(Matrix a, float d) { float[] x = a.ToArray(); for (int i = 0; i < 16; i++) x[i] /= d; return FromArray(x); }
         public static Matrix Transpose(Matrix m)
         {
             float[] x = m.ToArray(), r = new float[16];

@@ -49,7 +49,7 @@ namespace CommonIDEControls.CustomStandard
         /// first to replace it.
         /// </summary>
         public void Init(string title, bool ShowRefreshButton = false, ColorModeEnum colorModeSelected = ColorModeEnum.BlueRed,
-            float? minValue = null, float? maxValue = null, DimensionalFigureEnum DimensionalFigure = DimensionalFigureEnum.innerMaxValue)
+            float? minValue = null, float? maxValue = null, DimensionalFigureEnum DimensionalFigure = DimensionalFigureEnum.Pure)
         {
             LegendItemControl it = new LegendItemControl
                 (

@@ -263,7 +263,7 @@ namespace CommonIDEControls.CustomStandard
         public LegendItemControl(string content,
             Brush foreground, FontWeight fontWeight, Brush background, int borderThickness, Brush borderBrush,
             bool ShowRefreshButton = false, ColorModeEnum colorModeSelected = ColorModeEnum.BlueRed,
-            float? minValue = null, float? maxValue = null, DimensionalFigureEnum DimensionalFigure = DimensionalFigureEnum.innerMaxValue
+            float? minValue = null, float? maxValue = null, DimensionalFigureEnum DimensionalFigure = DimensionalFigureEnum.Pure
             )
         {
             InitializeComponent();

@@ -421,8 +421,8 @@ namespace CommonIDEControls.CustomStandard
         public static readonly DependencyProperty ComboBoxUnitsWidthProperty = DependencyProperty.Register("ComboUnitsWidth", typeof(double), typeof(UnitsControl), new FrameworkPropertyMetadata((double)60));
 
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(float), typeof(UnitsControl), new FrameworkPropertyMetadata((float)0));
-        public static readonly DependencyProperty UnitSetProperty = DependencyProperty.Register("UnitSetCurrent", typeof(UnitSetEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(UnitSetEnum.None));
-        public static readonly DependencyProperty DimensionProperty = DependencyProperty.Register("Dimension", typeof(DimensionalFigureEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(DimensionalFigureEnum.None));
+        public static readonly DependencyProperty UnitSetProperty = DependencyProperty.Register("UnitSetCurrent", typeof(UnitSetEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(UnitSetEnum.Default));
+        public static readonly DependencyProperty DimensionProperty = DependencyProperty.Register("Dimension", typeof(DimensionalFigureEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(DimensionalFigureEnum.Pure));
         public static readonly DependencyProperty ValidationProperty = DependencyProperty.Register("Validation", typeof(ValidationTypeEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(ValidationTypeEnum.None));
 
         #endregion [FINE] Properties
@@ -546,9 +546,9 @@ namespace CommonIDEControls.CustomStandard
                 
                     // Space for the combo box is taken only for dimensions that show a unit
                     // selector, matching the visibility rule in UpdateValues.
-                    if (dfEnum != DimensionalFigureEnum.None &&
-                        dfEnum != DimensionalFigureEnum.UserScale &&
-                        dfEnum != DimensionalFigureEnum.Integer)
+                    if (dfEnum != DimensionalFigureEnum.Pure &&
+                        dfEnum != DimensionalFigureEnum.Pure &&
+                        dfEnum != DimensionalFigureEnum.Pure)
                     {   
                         comboBox1.Width = (double)GetValue(ComboBoxUnitsWidthProperty);
                         val -= (double)GetValue(ComboBoxUnitsWidthProperty);                                     
@@ -617,9 +617,9 @@ namespace CommonIDEControls.CustomStandard
                 }
                 // Plain numbers, user scales and integers have no unit choice, so the selector is
                 // hidden.
-                if (dfEnum == DimensionalFigureEnum.None || 
-                    dfEnum==DimensionalFigureEnum.UserScale || 
-                    dfEnum == DimensionalFigureEnum.Integer)
+                if (dfEnum == DimensionalFigureEnum.Pure || 
+                    dfEnum==DimensionalFigureEnum.Pure || 
+                    dfEnum == DimensionalFigureEnum.Pure)
                 {
                     comboBox1.Visibility = Visibility.Collapsed;
                 }
@@ -638,7 +638,7 @@ namespace CommonIDEControls.CustomStandard
                         for (int i = 0; i < names.Length; i++)
                         {
                             UnitSetEnum unitsetEnum = CustomConverter.StringToEnum<UnitSetEnum>(names[i]);
-                            if (unitsetEnum != UnitSetEnum.None)
+                            if (unitsetEnum != UnitSetEnum.Default)
                             {
                                 UnitSet unitset = UnitsManagement.GetUnitSetByUnitSetEnum(unitsetEnum);
                                 string c = unitset.GetSymbol(df);
@@ -689,10 +689,10 @@ namespace CommonIDEControls.CustomStandard
                     }
                     float min = (float)GetValue(MinValueProperty);
                     float max = (float)GetValue(MaxValueProperty);
-                    if (validation == ValidationTypeEnum.OpenBetween ||
-                     validation == ValidationTypeEnum.ClosedBetween ||
-                     validation == ValidationTypeEnum.LeftOpenBetween ||
-                     validation == ValidationTypeEnum.RightOpenBetween)
+                    if (validation == ValidationTypeEnum.OpenInterval ||
+                     validation == ValidationTypeEnum.Interval ||
+                     validation == ValidationTypeEnum.IntervalLOpen ||
+                     validation == ValidationTypeEnum.IntervalROpen)
                     {
                         // min and max are swapped only for the between rules. The one-sided rules
                         // compare against MinValue alone and never read MaxValue.
@@ -722,39 +722,39 @@ namespace CommonIDEControls.CustomStandard
                                 VisualizzaAlertValidazione("value has to be negative");
                             }
                             break;
-                        case ValidationTypeEnum.NotNegative:
+                        case ValidationTypeEnum.PositiveOrZero:
                             if (val < 0)
                             {
                                 VisualizzaAlertValidazione("value has to be not negative");
                             }
                             break;
-                        case ValidationTypeEnum.NotPositive:
+                        case ValidationTypeEnum.NegativeOrZero:
                             if (val > 0)
                             {
                                 VisualizzaAlertValidazione("value has to be not positive");
                             }
                             break;
-                        case ValidationTypeEnum.ClosedBetween:
+                        case ValidationTypeEnum.Interval:
                             if (val < min || val > max)
                             {
                                 VisualizzaAlertValidazione("value has to be beetwen " + n1.ToString() + unitSetSymbol + " and " + n2.ToString() + unitSetSymbol);
                             }
                             break;
-                        case ValidationTypeEnum.OpenBetween:
+                        case ValidationTypeEnum.OpenInterval:
                             if (val <= min || val >= max)
                             {
                                 VisualizzaAlertValidazione("value has to be beetwen " + n1.ToString() + unitSetSymbol + " and " + n2.ToString() + unitSetSymbol +
                                     ", excluded " + n1.ToString() + unitSetSymbol + " and " + n2.ToString() + unitSetSymbol);
                             }
                             break;
-                        case ValidationTypeEnum.RightOpenBetween:
+                        case ValidationTypeEnum.IntervalROpen:
                             if (val < min || val >= max)
                             {
                                 VisualizzaAlertValidazione("value has to be beetwen " + n1.ToString() + unitSetSymbol + " and " + n2.ToString() + unitSetSymbol +
                                     ", excluded " + n2.ToString() + unitSetSymbol);
                             }
                             break;
-                        case ValidationTypeEnum.LeftOpenBetween:
+                        case ValidationTypeEnum.IntervalLOpen:
                             if (val <= min || val > max)
                             {
                                 VisualizzaAlertValidazione("value has to be beetwen " + n1.ToString() + unitSetSymbol + " and " + n2.ToString() + unitSetSymbol +
@@ -762,25 +762,25 @@ namespace CommonIDEControls.CustomStandard
                             }
                             break;
                         // The four one-sided rules below all compare against MinValue.
-                        case ValidationTypeEnum.LargerThan:
+                        case ValidationTypeEnum.LargerThanMinVal:
                             if (val <= min)
                             {
                                 VisualizzaAlertValidazione("value has to be larger than " + n1.ToString() + unitSetSymbol);
                             }
                             break;
-                        case ValidationTypeEnum.LessThan:
+                        case ValidationTypeEnum.LessThanMinVal:
                             if (val >= min)
                             {
                                 VisualizzaAlertValidazione("value has to be less than " + n1.ToString() + unitSetSymbol);
                             }
                             break;
-                        case ValidationTypeEnum.LargerOrEqualThan:
+                        case ValidationTypeEnum.LargerOrEqualThanMinVal:
                             if (val < min)
                             {
                                 VisualizzaAlertValidazione("value has to be larger or equal than " + n1.ToString() + unitSetSymbol);
                             }
                             break;
-                        case ValidationTypeEnum.LessOrEqualThan:
+                        case ValidationTypeEnum.LessOrEqualThanMinVal:
                             if (val > min)
                             {
                                 VisualizzaAlertValidazione("value has to be less or equal than " + n1.ToString() + unitSetSymbol);
@@ -798,7 +798,7 @@ namespace CommonIDEControls.CustomStandard
                                 }
                             }
                             break;
-                        case ValidationTypeEnum.IntegerNotNegative:
+                        case ValidationTypeEnum.IntegerPositiveOrZero:
                             {
                                 int itemp = -1;
                                 if (!int.TryParse(val.ToString(), out itemp) || itemp < 0)
@@ -816,7 +816,7 @@ namespace CommonIDEControls.CustomStandard
                                 }
                             }
                             break;
-                        case ValidationTypeEnum.IntegerNotPositive:
+                        case ValidationTypeEnum.IntegerNegativeOrZero:
                             {
                                 int itemp = -1;
                                 if (!int.TryParse(val.ToString(), out itemp) || itemp > 0)
@@ -921,7 +921,7 @@ namespace CommonIDEControls.CustomStandard
                 catch (Exception ex)
                 {
                     Logger.Log(ex, DebugLevel.Errors);
-                    return UnitSetEnum.None;
+                    return UnitSetEnum.Default;
                 }
             }
             set
@@ -951,7 +951,7 @@ namespace CommonIDEControls.CustomStandard
                 catch (Exception ex)
                 {
                     Logger.Log(ex, DebugLevel.Errors);
-                    return DimensionalFigureEnum.None;
+                    return DimensionalFigureEnum.Pure;
                 }
             }
             set

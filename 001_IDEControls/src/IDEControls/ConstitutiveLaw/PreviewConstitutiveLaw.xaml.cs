@@ -77,7 +77,7 @@ namespace IDEcontrols.ConstitutiveLaw
         /// </summary>
         public void UpdateGraphStressStrain(double[] strain, double[] stress)
         {
-            Graphic1.Set("", "Strain" , "Stress " + UnitSetDefault.GetSymbol (DimensionalFigureEnum.DefaultStress)   , "", DimensionalFigureEnum.Adimensional , DimensionalFigureEnum.DefaultStress , false  , false  , false  , false  , false, ZedGraph.AxisType.Linear, ZedGraph.AxisType.Linear );
+            Graphic1.Set("", "Strain" , "Stress " + UnitSetDefault.GetSymbol (DimensionalFigureEnum.Tension)   , "", DimensionalFigureEnum.Pure , DimensionalFigureEnum.Tension , false  , false  , false  , false  , false, ZedGraph.AxisType.Linear, ZedGraph.AxisType.Linear );
 
             Graphic1.Clear();
             Graphic1.AddCurve(strain, stress, System.Drawing.Color.Red , "", ZedGraph.SymbolType.None, null, true,2,7,false,false,1, System.Drawing.Drawing2D.DashStyle.Solid);
@@ -105,7 +105,7 @@ namespace IDEcontrols.ConstitutiveLaw
             e.Tag = "";
             Graphic1.ToolTipInMouseClick = "{Step = " + e.PointIndex.ToString() + ",  Strain = " + 
                 e.MousePosition.X.ToString() + ", Stress = " + 
-                e.MousePosition.Y.ToString() + " " + UnitSetDefault.GetSymbol(DimensionalFigureEnum.DefaultStress) + "}";
+                e.MousePosition.Y.ToString() + " " + UnitSetDefault.GetSymbol(DimensionalFigureEnum.Tension) + "}";
         }
     }
 }

@@ -274,8 +274,8 @@ namespace IDEcontrols.CustomStandard
             _title = "";
             _CurveTitle = "";
             _isYaxisAtXzero = false;
-            _dimX = DimensionalFigureEnum.ADIM;
-            _dimY = DimensionalFigureEnum.ADIM;
+            _dimX = DimensionalFigureEnum.Pure;
+            _dimY = DimensionalFigureEnum.Pure;
 
             InitializeComponent();
 
@@ -360,7 +360,7 @@ namespace IDEcontrols.CustomStandard
         /// <param name="Ylabel">Etichetta dell'asse Y</param>
         /// <param name="DimX">Dimensional figure dell'asse (v. UtilityLibrary.Tipi.DimensionalFigureEnum)</param>
         /// <param name="DimY">Dimensional figure dell'asse (v. UtilityLibrary.Tipi.DimensionalFigureEnum)</param>
-        public void SetAxisLabels(string Xlabel, string Ylabel, DimensionalFigureEnum DimX = DimensionalFigureEnum.ADIM, DimensionalFigureEnum DimY = DimensionalFigureEnum.ADIM)
+        public void SetAxisLabels(string Xlabel, string Ylabel, DimensionalFigureEnum DimX = DimensionalFigureEnum.Pure, DimensionalFigureEnum DimY = DimensionalFigureEnum.Pure)
         {
             // DimX and DimY are later used by the axis limits dialog to convert between display
             // and base units.
@@ -379,7 +379,7 @@ namespace IDEcontrols.CustomStandard
         /// </summary>
         /// <param name="Xlabel">Etichetta dell'asse X</param>
         /// <param name="DimX">Dimensional figure dell'asse (v. UtilityLibrary.Tipi.DimensionalFigureEnum)</param>
-        public void SetXLabel(string Xlabel, DimensionalFigureEnum DimX = DimensionalFigureEnum.ADIM)
+        public void SetXLabel(string Xlabel, DimensionalFigureEnum DimX = DimensionalFigureEnum.Pure)
         {
             _Xlabel = Xlabel;
             _dimX = DimX;
@@ -391,7 +391,7 @@ namespace IDEcontrols.CustomStandard
         /// </summary>
         /// <param name="Ylabel">Etichetta dell'asse Y</param>
         /// <param name="DimY">Dimensional figure dell'asse (v. UtilityLibrary.Tipi.DimensionalFigureEnum)</param>
-        public void SetYLabel(string Ylabel, DimensionalFigureEnum DimY = DimensionalFigureEnum.ADIM)
+        public void SetYLabel(string Ylabel, DimensionalFigureEnum DimY = DimensionalFigureEnum.Pure)
         {
             _Ylabel = Ylabel;
             _dimY = DimY;

@@ -22,7 +22,7 @@ namespace IDEcontrols.CustomStandard {
                 if (Step != -1) Step /= SelectedAnalysis.StepSave;
                 int i;
                 int num = SelectedAnalysis.GetControlPoint();
-                string s = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Distance);
+                string s = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
                 
                 // Falls back to the first model point when the control point is not found.
                 var mainNode = _collections.ModelPoints.Get(num) as ModelPoint 
@@ -51,13 +51,13 @@ namespace IDEcontrols.CustomStandard {
                         W = 0f;
                         GrapichsUserControl1.IsCb = false;
                     }
-                    W = UnitsManagement.UnitSetDefault.ConvertFromBase((float)W, DimensionalFigureEnum.AppliedForceOnBeam);
+                    W = UnitsManagement.UnitSetDefault.ConvertFromBase((float)W, DimensionalFigureEnum.Force);
                     System.Drawing.Color color = System.Drawing.Color.Black;
                     // Tag acts as a flag: once it is set, the axes are not configured again.
                     if (GrapichsUserControl1.Tag != null) {
                         GrapichsUserControl1.Clear();
                     } else {
-                        GrapichsUserControl1.Set(string.Empty, "U [" + s + "]", "λ", "", DimensionalFigureEnum.Distance, DimensionalFigureEnum.None, isFixedArea: false, isLogX: true, isY2: false, isSecondaryCurves: false, isAbsoluteX: false, AxisType.Linear, AxisType.Linear, (double)W > 0.0, GrapichsUserControl1.IsCb);
+                        GrapichsUserControl1.Set(string.Empty, "U [" + s + "]", "λ", "", DimensionalFigureEnum.Len, DimensionalFigureEnum.Pure, isFixedArea: false, isLogX: true, isY2: false, isSecondaryCurves: false, isAbsoluteX: false, AxisType.Linear, AxisType.Linear, (double)W > 0.0, GrapichsUserControl1.IsCb);
                         GrapichsUserControl1.Tag = true;
                     }
                     if (defaultSettings) {
@@ -78,8 +78,8 @@ namespace IDEcontrols.CustomStandard {
                         for (int l = 0; l < i; l++) {
                             yData[l] -= bY;
                             xData[l] -= bX;
-                            xData[l] = UnitsManagement.UnitSetDefault.ConvertFromBase(System.Convert.ToSingle(xData[l]), DimensionalFigureEnum.Distance);
-                            yData[l] = UnitsManagement.UnitSetDefault.ConvertFromBase(System.Convert.ToSingle(yData[l]), DimensionalFigureEnum.AppliedForceOnBeam);
+                            xData[l] = UnitsManagement.UnitSetDefault.ConvertFromBase(System.Convert.ToSingle(xData[l]), DimensionalFigureEnum.Len);
+                            yData[l] = UnitsManagement.UnitSetDefault.ConvertFromBase(System.Convert.ToSingle(yData[l]), DimensionalFigureEnum.Force);
                         }
 
                         // A step past the saved data is clamped to the last point.

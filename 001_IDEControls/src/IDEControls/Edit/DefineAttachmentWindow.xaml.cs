@@ -162,7 +162,7 @@ namespace IDEcontrols.Edit
             suspendEvents = true;
             // Null is the fallback if SelectedIndex is outside 0 to 3 (for example -1). In that
             // case the text commit does nothing.
-            _type1 = ElementTypeEnum.Null;
+            _type1 = ElementTypeEnum.None;
             switch (ComboBoxTypeElementNode1.SelectedIndex)
             {
                 case 0:
@@ -182,7 +182,7 @@ namespace IDEcontrols.Edit
             // not picked from a collection. Other types default to the first element of their
             // collection, shown in the text box, but the NodeC is not changed until the name is
             // committed.
-            if (_type1 != ElementTypeEnum.Null && _type1 != ElementTypeEnum.Node && _collections.GetCollection(_type1).Count > 0)
+            if (_type1 != ElementTypeEnum.None && _type1 != ElementTypeEnum.Node && _collections.GetCollection(_type1).Count > 0)
             {
                 el1 = _collections.GetCollection(_type1).elements.First();
                 TextBoxNameElementNode1.Text = el1.Name;
@@ -217,7 +217,7 @@ namespace IDEcontrols.Edit
         {
             if (suspendEvents) return;
             suspendEvents = true;
-            _type2 = ElementTypeEnum.Null;
+            _type2 = ElementTypeEnum.None;
             switch (ComboBoxTypeElementNode2.SelectedIndex)
             {
                 case 0:
@@ -235,7 +235,7 @@ namespace IDEcontrols.Edit
                     _type2 = ElementTypeEnum.IdealDiode;
                     break;
             }
-            if (_type2 != ElementTypeEnum.Null && _type2 != ElementTypeEnum.Node && _collections.GetCollection(_type2).Count > 0)
+            if (_type2 != ElementTypeEnum.None && _type2 != ElementTypeEnum.Node && _collections.GetCollection(_type2).Count > 0)
             {
                 el2 = _collections.GetCollection(_type2).elements.First();
                 TextBoxNameElementNode2.Text = el2.Name;
@@ -373,7 +373,7 @@ namespace IDEcontrols.Edit
         private void TextBoxNameElementNode1_TextChanged()
         {
             if (suspendEvents) return;
-            if (_type1 == ElementTypeEnum.Null) return;
+            if (_type1 == ElementTypeEnum.None) return;
             // Without an edit since the last commit, leaving the box does nothing, so tabbing
             // through does not show the not-found warning again.
             if (!_text1modified) return;
@@ -412,7 +412,7 @@ namespace IDEcontrols.Edit
         private void TextBoxNameElementNode2_TextChanged()
         {
             if (suspendEvents) return;
-            if (_type2 == ElementTypeEnum.Null) return;
+            if (_type2 == ElementTypeEnum.None) return;
             if (!_text2modified) return;
             _text2modified = false;
             SetAttachmentNode2();

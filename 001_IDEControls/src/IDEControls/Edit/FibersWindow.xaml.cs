@@ -108,7 +108,7 @@ namespace IDEcontrols.Edit
             // Only templates whose purpose is FIBER are listed, in the order the collection yields
             // them.
             var l = this._model.Collections.Templates
-                        .Where(x => x.Value.PurposeType == PurposeTypeEnum.FIBER)
+                        .Where(x => x.Value.PurposeType == PurposeTypeEnum.FiberMaterial)
                         .Select(x => x.Value).ToList();
 
             for(int i = 0; i < l.Count; i++)

@@ -43,12 +43,12 @@ namespace IDEcontrols.Edit
 
             // Each bound depends on the other field: Zbot lies in [0, Ztop] and Ztop lies in
             // [Zbottom, h].
-            this.unitsControlZbot.Validation = ValidationTypeEnum.DOUBLE_0_slim_MAX;
+            this.unitsControlZbot.Validation = ValidationTypeEnum.IntervalROpen;
             this.unitsControlZbot.MinValue = 0;
             this.unitsControlZbot.MaxValue = this.Ztop;
             this.unitsControlZbot.Value = this.Zbottom;
 
-            this.unitsControlZtop.Validation = ValidationTypeEnum.DOUBLE_slim_0_MAX;
+            this.unitsControlZtop.Validation = ValidationTypeEnum.IntervalLOpen;
             this.unitsControlZtop.MinValue = this.Zbottom;
             this.unitsControlZtop.MaxValue = h;
             this.unitsControlZtop.Value = this.Ztop;
@@ -98,7 +98,7 @@ namespace IDEcontrols.Edit
 
             // Only Ztop's limits follow the new bottom. Ztop's value is not re-set here, unlike in
             // InsertOpeningInDrum.
-            this.unitsControlZtop.Validation = ValidationTypeEnum.DOUBLE_slim_0_MAX;
+            this.unitsControlZtop.Validation = ValidationTypeEnum.IntervalLOpen;
             this.unitsControlZtop.MinValue = this.Zbottom;
             this.unitsControlZtop.MaxValue = this._h;
         }
@@ -109,7 +109,7 @@ namespace IDEcontrols.Edit
 
             this.Ztop = u.Value;
 
-            this.unitsControlZbot.Validation = ValidationTypeEnum.DOUBLE_0_slim_MAX;
+            this.unitsControlZbot.Validation = ValidationTypeEnum.IntervalROpen;
             this.unitsControlZbot.MinValue = 0;
             this.unitsControlZbot.MaxValue = this.Ztop;
 

@@ -42,21 +42,21 @@ namespace IDEcontrols.Edit
 
             // The angle pair stays ordered: Alfa1 lies in [0, Alfa2] and Alfa2 lies in [Alfa1,
             // 360]. The same pattern applies to the Z pair, bounded by 0 and h.
-            this.unitsControlTeta1.Validation = ValidationTypeEnum.DOUBLE_0_slim_MAX;
+            this.unitsControlTeta1.Validation = ValidationTypeEnum.IntervalROpen;
             this.unitsControlTeta1.MinValue = 0;
             this.unitsControlTeta1.MaxValue = opening.Alfa2;
             this.unitsControlTeta1.Value = opening.Alfa1;
-            this.unitsControlTeta2.Validation = ValidationTypeEnum.DOUBLE_slim_0_MAX;
+            this.unitsControlTeta2.Validation = ValidationTypeEnum.IntervalLOpen;
             this.unitsControlTeta2.MinValue = opening.Alfa1;
             this.unitsControlTeta2.MaxValue = 360;
             this.unitsControlTeta2.Value = opening.Alfa2;
 
-            this.unitsControlZbot.Validation = ValidationTypeEnum.DOUBLE_0_slim_MAX;
+            this.unitsControlZbot.Validation = ValidationTypeEnum.IntervalROpen;
             this.unitsControlZbot.MinValue = 0;
             this.unitsControlZbot.MaxValue = opening.Ztop;
             this.unitsControlZbot.Value = opening.Zbottom;
 
-            this.unitsControlZtop.Validation = ValidationTypeEnum.DOUBLE_slim_0_MAX;
+            this.unitsControlZtop.Validation = ValidationTypeEnum.IntervalLOpen;
             this.unitsControlZtop.MinValue = opening.Zbottom;
             this.unitsControlZtop.MaxValue = h;
             this.unitsControlZtop.Value = opening.Ztop;
@@ -80,7 +80,7 @@ namespace IDEcontrols.Edit
 
             this.opening.Alfa1 = u.Value;
 
-            this.unitsControlTeta2.Validation = ValidationTypeEnum.DOUBLE_slim_0_MAX;
+            this.unitsControlTeta2.Validation = ValidationTypeEnum.IntervalLOpen;
             this.unitsControlTeta2.MinValue = opening.Alfa1;
             this.unitsControlTeta2.MaxValue = 360;
             // Re-setting the partner's value may raise its ValueChanged handler, which writes back
@@ -95,7 +95,7 @@ namespace IDEcontrols.Edit
 
             this.opening.Alfa2 = u.Value;
 
-            this.unitsControlTeta1.Validation = ValidationTypeEnum.DOUBLE_0_slim_MAX;
+            this.unitsControlTeta1.Validation = ValidationTypeEnum.IntervalROpen;
             this.unitsControlTeta1.MinValue = 0;
             this.unitsControlTeta1.MaxValue = opening.Alfa2;
             this.unitsControlTeta1.Value = opening.Alfa1;
@@ -110,7 +110,7 @@ namespace IDEcontrols.Edit
             // re-assigned against it.
             this.opening.Zbottom = u.Value;
 
-            this.unitsControlZtop.Validation = ValidationTypeEnum.DOUBLE_slim_0_MAX;
+            this.unitsControlZtop.Validation = ValidationTypeEnum.IntervalLOpen;
             this.unitsControlZtop.MinValue = opening.Zbottom;
             this.unitsControlZtop.MaxValue = this._h;
             this.unitsControlZtop.Value = opening.Ztop;
@@ -123,7 +123,7 @@ namespace IDEcontrols.Edit
 
             this.opening.Ztop = u.Value;
 
-            this.unitsControlZbot.Validation = ValidationTypeEnum.DOUBLE_0_slim_MAX;
+            this.unitsControlZbot.Validation = ValidationTypeEnum.IntervalROpen;
             this.unitsControlZbot.MinValue = 0;
             this.unitsControlZbot.MaxValue = opening.Ztop;
             this.unitsControlZbot.Value = opening.Zbottom;

@@ -170,7 +170,7 @@ namespace IDEcontrols.Load
                 LoadDirection = CustomConverter.ConvertLoadDirectionToString((ElementLoadDirectionEnum)it.IdLoadDirection),
                 IdTypeLoad = (int)it.IdTypeLoad,
                 TypeLoad = CustomConverter.ConvertTypeLoadToString(it.IdTypeLoad),
-                currentUnitSet = UnitSetEnum.International,
+                currentUnitSet = UnitSetEnum.Default,
                 Dimension = _dimension,
                 DirX = it.DirX,
                 DirY = it.DirY,
@@ -592,13 +592,13 @@ namespace IDEcontrols.Load
 
             switch (PurposeType)
             {
-                case PurposeTypeEnum.AreaPurpose:
+                case PurposeTypeEnum.AreaLoad:
                     LoadValue = _CombinationCoefficients[IdUseDestination].LoadAreaValue;
                     break;
-                case PurposeTypeEnum.LinePurpose:
+                case PurposeTypeEnum.LineLoad:
                     LoadValue = _CombinationCoefficients[IdUseDestination].LoadLineValue;
                     break;
-                case PurposeTypeEnum.PointPurpose:
+                case PurposeTypeEnum.PointLoad:
                     LoadValue = _CombinationCoefficients[IdUseDestination].LoadPointValue;
                     break;
                 default:

@@ -196,35 +196,35 @@ namespace IDEcontrols.Load
         {
             // The default is point. For PuntualLoad with an IdTypeLoad that is neither Force nor
             // Moment, this default is returned.
-            DimensionalFigureEnum _dimension = DimensionalFigureEnum.point;
+            DimensionalFigureEnum _dimension = DimensionalFigureEnum.Force;
 
             switch (_loadTemplate.PurposeType)
             {
                 case PurposeTypeEnum.Gamma:
-                    _dimension = DimensionalFigureEnum.volume;
+                    _dimension = DimensionalFigureEnum.ForcePerVolume;
                     break;
                 case PurposeTypeEnum.Variab:
                 case PurposeTypeEnum.Permanen:
-                    _dimension = DimensionalFigureEnum.area;
+                    _dimension = DimensionalFigureEnum.ForcePerSurface;
                     break;
                 case PurposeTypeEnum.PuntualLoad:
 
                     switch (item.IdTypeLoad)
                     {
                         case TypeLoadEnum.Force:
-                            _dimension = DimensionalFigureEnum.point;
+                            _dimension = DimensionalFigureEnum.Force;
                             break;
                         case TypeLoadEnum.Moment:
-                            _dimension = DimensionalFigureEnum.moment;
+                            _dimension = DimensionalFigureEnum.Moment;
                             break;
                     }
 
                     break;
                 case PurposeTypeEnum.Strip:
-                    _dimension = DimensionalFigureEnum.line;
+                    _dimension = DimensionalFigureEnum.ForcePerLen;
                     break;
                 default:
-                    _dimension = DimensionalFigureEnum.None;
+                    _dimension = DimensionalFigureEnum.Pure;
                     break;
             }
             return _dimension;
@@ -1062,7 +1062,7 @@ namespace IDEcontrols.Load
                 IdLoadCondition = _lc.Id,
                 IdTypeLoad = TypeLoadEnum.Load,
                 IdUseDestination = currentUseDestination,//defalt for variable load
-                IdLoadDirection = (int)ElementLoadDirectionEnum.parallel_to_gravity,//default
+                IdLoadDirection = (int)ElementLoadDirectionEnum.Gravity,//default
 
                 DirX = 0f,
                 DirY = 0f,

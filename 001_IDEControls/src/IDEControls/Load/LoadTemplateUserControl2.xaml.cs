@@ -222,19 +222,19 @@ namespace IDEcontrols.Load
         /// </summary>
         private DimensionalFigureEnum GetDimension(LoadTemplateItem item)
         {
-            DimensionalFigureEnum dim = DimensionalFigureEnum.Forza;
+            DimensionalFigureEnum dim = DimensionalFigureEnum.Force;
 
             switch (_loadTemplate.PurposeType)
             {
                 case PurposeTypeEnum.SpecificWeight:
                     {
-                        dim = DimensionalFigureEnum.Pressione3;
+                        dim = DimensionalFigureEnum.ForcePerSurface;
                         break;
                     }
                 case PurposeTypeEnum.AreaLoad:
                 case PurposeTypeEnum.LumpedloadOnSlab:
                     {
-                        dim = DimensionalFigureEnum.Pressione2;
+                        dim = DimensionalFigureEnum.ForcePerSurface;
                         break;
                     }
                 case PurposeTypeEnum.PointLoad:
@@ -243,12 +243,12 @@ namespace IDEcontrols.Load
                         {
                             case TypeLoadEnum.Force:
                                 {
-                                    dim = DimensionalFigureEnum.Forza;
+                                    dim = DimensionalFigureEnum.Force;
                                     break;
                                 }
                             case TypeLoadEnum.Moment:
                                 {
-                                    dim = DimensionalFigureEnum.Momento;
+                                    dim = DimensionalFigureEnum.Moment;
                                     break;
                                 }
                         }
@@ -256,12 +256,12 @@ namespace IDEcontrols.Load
                     }
                 case PurposeTypeEnum.Line:
                     {
-                        dim = DimensionalFigureEnum.Pressione1;
+                        dim = DimensionalFigureEnum.ForcePerSurface;
                         break;
                     }
                 default:
                     {
-                        dim = DimensionalFigureEnum.Undefinedfigure;
+                        dim = DimensionalFigureEnum.Pure;
                         break;
                     }
             }
@@ -305,7 +305,7 @@ namespace IDEcontrols.Load
                 DirY = it.DirY,
                 DirZ = it.DirZ,
                 IsProjected = it.IsProjected,
-                IsProjectedEditable = (!(it.IdTypeLoad == TypeLoadEnum.FilledArea))
+                IsProjectedEditable = (!(it.IdTypeLoad == TypeLoadEnum.Fill))
             };
             // Load condition id 5 is the only one that shows a use destination and enables its
             // combo; for every other condition the destination resets to Undefined and the Psi
@@ -848,8 +848,8 @@ namespace IDEcontrols.Load
                         _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].Psi2 = -1;
                         if (_loadTemplate.PurposeType == PurposeTypeEnum.SpecificWeight)
                         {
-                            _sortedElementSource[_currentGridItemEditing.Chiave].IdTypeLoad = (int)TypeLoadEnum.FilledArea;
-                            _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.FilledArea;
+                            _sortedElementSource[_currentGridItemEditing.Chiave].IdTypeLoad = (int)TypeLoadEnum.Fill;
+                            _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.Fill;
                         }
                         else
                         {

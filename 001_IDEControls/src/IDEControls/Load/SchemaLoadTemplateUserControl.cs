@@ -176,10 +176,10 @@ namespace IDEcontrols.Load
             _schema.VehicleCoeffTypeData = getTypeData((System.Windows.Controls.ComboBox)sender);
 
             // Only enable manual input if "UserDefined"
-            UnitsControlVehicleCoeff.IsEnabled = (_schema.VehicleCoeffTypeData == TypeDataEnum.UserDefined);
+            UnitsControlVehicleCoeff.IsEnabled = (_schema.VehicleCoeffTypeData == TypeDataEnum.Number);
             // Any type other than UserDefined forces the coefficient to 1, overwriting the manual
             // value in both the control and the schema.
-            if (_schema.VehicleCoeffTypeData != TypeDataEnum.UserDefined)
+            if (_schema.VehicleCoeffTypeData != TypeDataEnum.Number)
             {
                 UnitsControlVehicleCoeff.Value = 1.0f;
                 _schema.VehicleCoeff = 1.0f;
@@ -193,8 +193,8 @@ namespace IDEcontrols.Load
         {
             _schema.FrenaturaCoeffTypeData = getTypeData((System.Windows.Controls.ComboBox)sender);
 
-            UnitsControlFrenaturaCoeff.IsEnabled = (_schema.FrenaturaCoeffTypeData == TypeDataEnum.UserDefined);
-            if (_schema.FrenaturaCoeffTypeData != TypeDataEnum.UserDefined)
+            UnitsControlFrenaturaCoeff.IsEnabled = (_schema.FrenaturaCoeffTypeData == TypeDataEnum.Number);
+            if (_schema.FrenaturaCoeffTypeData != TypeDataEnum.Number)
             {
                 UnitsControlFrenaturaCoeff.Value = 1.0f;
                 _schema.FrenaturaCoeff = 1.0f;
@@ -208,8 +208,8 @@ namespace IDEcontrols.Load
         {
             _schema.SerpeggioCoeffTypeData = getTypeData((System.Windows.Controls.ComboBox)sender);
 
-            UnitsControlSerpeggioCoeff.IsEnabled = (_schema.SerpeggioCoeffTypeData == TypeDataEnum.UserDefined);
-            if (_schema.SerpeggioCoeffTypeData != TypeDataEnum.UserDefined)
+            UnitsControlSerpeggioCoeff.IsEnabled = (_schema.SerpeggioCoeffTypeData == TypeDataEnum.Number);
+            if (_schema.SerpeggioCoeffTypeData != TypeDataEnum.Number)
             {
                 UnitsControlSerpeggioCoeff.Value = 1.0f;
                 _schema.SerpeggioCoeff = 1.0f;
@@ -223,8 +223,8 @@ namespace IDEcontrols.Load
         {
             _schema.CentrifugaCoeffTypeData = getTypeData((System.Windows.Controls.ComboBox)sender);
 
-            UnitsControlCentrifugaCoeff.IsEnabled = (_schema.CentrifugaCoeffTypeData == TypeDataEnum.UserDefined);
-            if (_schema.CentrifugaCoeffTypeData != TypeDataEnum.UserDefined)
+            UnitsControlCentrifugaCoeff.IsEnabled = (_schema.CentrifugaCoeffTypeData == TypeDataEnum.Number);
+            if (_schema.CentrifugaCoeffTypeData != TypeDataEnum.Number)
             {
                 UnitsControlCentrifugaCoeff.Value = 1.0f;
                 _schema.CentrifugaCoeff = 1.0f;
@@ -740,25 +740,25 @@ namespace IDEcontrols.Load
             _schema.VehicleCoeff = ((CommonIDEControls.CustomStandard.UnitsControl)sender).Value;
 
             // A manually entered value switches the combo to "User Defined"
-            InitComboBoxCoeff(ComboBoxVehicleLoads, TypeDataEnum.UserDefined);
+            InitComboBoxCoeff(ComboBoxVehicleLoads, TypeDataEnum.Number);
         }
 
         private void UnitsControlSerpeggioCoeff_ValueChanged(object sender, CommonIDEControls.CustomStandard.UnitsControl.ValueChangedEventArgs e)
         {
             _schema.SerpeggioCoeff = ((CommonIDEControls.CustomStandard.UnitsControl)sender).Value;
-            InitComboBoxCoeff(ComboBoxSwayingMotion, TypeDataEnum.UserDefined);
+            InitComboBoxCoeff(ComboBoxSwayingMotion, TypeDataEnum.Number);
         }
 
         private void UnitsControlFrenaturaCoeff_ValueChanged(object sender, CommonIDEControls.CustomStandard.UnitsControl.ValueChangedEventArgs e)
         {
             _schema.FrenaturaCoeff = ((CommonIDEControls.CustomStandard.UnitsControl)sender).Value;
-            InitComboBoxCoeff(ComboBoxBreakingAction, TypeDataEnum.UserDefined);
+            InitComboBoxCoeff(ComboBoxBreakingAction, TypeDataEnum.Number);
         }
 
         private void UnitsControlCentrifugaCoeff_ValueChanged(object sender, CommonIDEControls.CustomStandard.UnitsControl.ValueChangedEventArgs e)
         {
             _schema.CentrifugaCoeff = ((CommonIDEControls.CustomStandard.UnitsControl)sender).Value;
-            InitComboBoxCoeff(ComboBoxCentrifugalAction, TypeDataEnum.UserDefined);
+            InitComboBoxCoeff(ComboBoxCentrifugalAction, TypeDataEnum.Number);
         }
         #endregion
 

@@ -103,10 +103,10 @@ namespace IDEcontrols.Material
                 ComboBoxConstitutiveLaw.Items.Add(new ComboBoxItem() { Content = "Con11" });
                 switch (_conc.ConstitutiveLaw)
                 {
-                    case ConstitutiveLawConcreteEnum.Con1:
+                    case ConstitutiveLawConcreteEnum.BradeviaCon1:
                         ComboBoxConstitutiveLaw.SelectedIndex = 0;
                         break;
-                    case ConstitutiveLawConcreteEnum.Con11:
+                    case ConstitutiveLawConcreteEnum.BradeviaCon11:
                         ComboBoxConstitutiveLaw.SelectedIndex = 1;
                         break;
                 }
@@ -390,7 +390,7 @@ namespace IDEcontrols.Material
                     ret &= UnitsControlCon4Beta.IsValidated;
                     ret &= UnitsControlCon4W.IsValidated;
                     break;
-                case ConstitutiveLawConcreteEnum.Con1:
+                case ConstitutiveLawConcreteEnum.BradeviaCon1:
                     ret &= UnitsControlBradeviaCon1Ec1.IsValidated;
                     ret &= UnitsControlBradeviaCon1fc1.IsValidated;
                     ret &= UnitsControlBradeviaCon1Ec2.IsValidated;
@@ -401,7 +401,7 @@ namespace IDEcontrols.Material
                     ret &= UnitsControlBradeviaCon1Alpha.IsValidated;
                     ret &= UnitsControlBradeviaCon1W.IsValidated;
                     break;
-                case ConstitutiveLawConcreteEnum.Con11:
+                case ConstitutiveLawConcreteEnum.BradeviaCon11:
                     ret &= UnitsControlW_Con11.IsValidated;
                     ret &= UnitsControlE_Con11.IsValidated;
                     ret &= UnitsControlE_r2_Con11.IsValidated;
@@ -629,10 +629,10 @@ namespace IDEcontrols.Material
                 switch (this.ComboBoxConstitutiveLaw.SelectedIndex)
                 {
                     case 0:
-                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Con1;
+                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.BradeviaCon1;
                         break;
                     case 1:
-                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Con11;
+                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.BradeviaCon11;
                         break;
                 }
             }

@@ -42,7 +42,7 @@ namespace IDEcontrols.Material
             unitsControlGamma.Value = mat.Gamma;
             unitsControlE.Value = mat.E;
             unitsControlPoisson.Value = mat.Poisson;
-            unitsControlG.Validation = UtilityLibrary.Tipi.ValidationTypeEnum.RANGE;
+            unitsControlG.Validation = UtilityLibrary.Tipi.ValidationTypeEnum.Interval;
             // G is bounded by the isotropic relation G = E / (2(1 + Poisson)): Poisson 0 gives E/2
             // and Poisson 0.5 gives E/3, e.g. E = 210000 allows G from 70000 to 105000.
             unitsControlG.MaxValue = mat.E / 2;

@@ -72,14 +72,14 @@ namespace IDEcontrols.Material
                     this.InitAdvanced();
                     this.ComboBoxRinforzo.SelectedIndex = 1;
                     break;
-                case RinforzoEnum.FRP:
+                case RinforzoEnum.DalterenFRP:
                     DalterenFRP.Visibility =       Visibility.Visible;
                     // The FRP and CNR methods share one initialiser. The CNR grid holds only a
                     // splitter, so for CNR this fills controls that sit in the hidden FRP grid.
                     this.InitFRP_CNR();
                     this.ComboBoxRinforzo.SelectedIndex = 2;
                     break;
-                case RinforzoEnum.CNR:
+                case RinforzoEnum.FRP_CNR:
                     FRP_CNR.Visibility =           Visibility.Visible;
                     this.InitFRP_CNR();
 
@@ -204,9 +204,9 @@ namespace IDEcontrols.Material
         public void InitAdvanced()
         {
             _suspendEvents = true;
-            _fiber.ConstitutiveLawDebonding =   ConstitutiveLawDebondingEnum.Linear;
+            _fiber.ConstitutiveLawDebonding =   ConstitutiveLawDebondingEnum.Elastic;
             _fiber.ConstitutiveLawDelamination =ConstitutiveLawDelaminationEnum.Bilinear;
-            _fiber.ConstitutiveLawFiber =       ConstitutiveLawFiberEnum.Linear;
+            _fiber.ConstitutiveLawFiber =       ConstitutiveLawFiberEnum.Elastic;
 
             UnitsControlW.Value =               _fiber.Gamma;
             UnitsControlE.Value =               _fiber.E;
@@ -512,8 +512,8 @@ namespace IDEcontrols.Material
                 {
                     case "AdvancedMode":                rinforzoType = RinforzoEnum.AdvancedMode; break;
                     case "DalterenRistruttura":         rinforzoType = RinforzoEnum.DalterenRistruttura; break;
-                    case "DalterenFRP":                 rinforzoType = RinforzoEnum.FRP; break;
-                    case "FRP_CNR":                     rinforzoType = RinforzoEnum.CNR; break;
+                    case "DalterenFRP":                 rinforzoType = RinforzoEnum.DalterenFRP; break;
+                    case "FRP_CNR":                     rinforzoType = RinforzoEnum.FRP_CNR; break;
                 }
                 // The new method is stored before InitRinforzo, because the Init methods and the
                 // later edit handling read _fiber.Rinforzo.
@@ -613,8 +613,8 @@ namespace IDEcontrols.Material
                 case RinforzoEnum.AdvancedMode:
                     // Niente di particolare.
                     break;
-                case RinforzoEnum.CNR:
-                case RinforzoEnum.FRP:
+                case RinforzoEnum.FRP_CNR:
+                case RinforzoEnum.DalterenFRP:
                     break;
 
             }

@@ -245,7 +245,7 @@ namespace IDEcontrols.Material
                 case ValueSettingEnum.Min:
                     RadioButtonMinProperties.IsChecked = true;
                     break;
-                case ValueSettingEnum.Avg:
+                case ValueSettingEnum.Med:
                     RadioButtonAverageProperties.IsChecked = true;
                     break;
                 case ValueSettingEnum.Max:
@@ -260,7 +260,7 @@ namespace IDEcontrols.Material
                 case ValueSettingEnum.Min:
                     RadioButtonMinPropertiesStrength.IsChecked = true;
                     break;
-                case ValueSettingEnum.Avg:
+                case ValueSettingEnum.Med:
                     RadioButtonAveragePropertiesStrength.IsChecked = true;
                     break;
                 case ValueSettingEnum.Max:
@@ -457,7 +457,7 @@ namespace IDEcontrols.Material
         {
             if (_suspendEvents) return;
 
-            _masonry.ValueSetting = ValueSettingEnum.Avg;
+            _masonry.ValueSetting = ValueSettingEnum.Med;
             _masonry.SetValuesInSimpleMode();
 
             InitSimpleMode();
@@ -487,7 +487,7 @@ namespace IDEcontrols.Material
         {
             if (_suspendEvents) return;
 
-            _masonry.ValueSettingStrength = ValueSettingEnum.Avg;
+            _masonry.ValueSettingStrength = ValueSettingEnum.Med;
             _masonry.SetValuesInSimpleMode();
 
             InitSimpleMode();
@@ -642,10 +642,10 @@ namespace IDEcontrols.Material
 
             // Design values are read from the same fields the advanced tabs edit (FmHor, fvk0d,
             // Ehor, Gd), so simple mode and advanced mode share one set of values.
-            liv.Add(new ListViewItemSimpleMode() { Parameter = "fm", UnitSetParameter = UnitSetEnum.PressioneL, BaseValue = _masonry.GetFm_base(), CorrectiveCoeff = KC1, DesignValue = _masonry.FmHor, FC = FC_VALUE });
-            liv.Add(new ListViewItemSimpleMode() { Parameter = "τ0", UnitSetParameter = UnitSetEnum.PressioneL, BaseValue = _masonry.GetTau0_base(), CorrectiveCoeff = KC2, DesignValue = _masonry.fvk0d, FC = FC_VALUE });
-            liv.Add(new ListViewItemSimpleMode() { Parameter = "E", UnitSetParameter = UnitSetEnum.PressioneL, BaseValue = _masonry.GetE_base(), CorrectiveCoeff = KC3, DesignValue = _masonry.Ehor, FC = FC_VALUE });
-            liv.Add(new ListViewItemSimpleMode() { Parameter = "G", UnitSetParameter = UnitSetEnum.PressioneL, BaseValue = _masonry.GetG_base(), CorrectiveCoeff = KC4, DesignValue = _masonry.Gd, FC = FC_VALUE });
+            liv.Add(new ListViewItemSimpleMode() { Parameter = "fm", UnitSetParameter = UnitSetEnum.N_mm_s_deg, BaseValue = _masonry.GetFm_base(), CorrectiveCoeff = KC1, DesignValue = _masonry.FmHor, FC = FC_VALUE });
+            liv.Add(new ListViewItemSimpleMode() { Parameter = "τ0", UnitSetParameter = UnitSetEnum.N_mm_s_deg, BaseValue = _masonry.GetTau0_base(), CorrectiveCoeff = KC2, DesignValue = _masonry.fvk0d, FC = FC_VALUE });
+            liv.Add(new ListViewItemSimpleMode() { Parameter = "E", UnitSetParameter = UnitSetEnum.N_mm_s_deg, BaseValue = _masonry.GetE_base(), CorrectiveCoeff = KC3, DesignValue = _masonry.Ehor, FC = FC_VALUE });
+            liv.Add(new ListViewItemSimpleMode() { Parameter = "G", UnitSetParameter = UnitSetEnum.N_mm_s_deg, BaseValue = _masonry.GetG_base(), CorrectiveCoeff = KC4, DesignValue = _masonry.Gd, FC = FC_VALUE });
 
             // The rows are a plain List without change notification, so the view is refreshed by
             // replacing ItemsSource instead of editing items in place.
@@ -757,13 +757,13 @@ namespace IDEcontrols.Material
                 case ConstitutiveLawMasonryShearEnum.Elastic:
                     ComboBoxShearConstitutiveLaw.SelectedIndex = 0;
                     break;
-                case ConstitutiveLawMasonryShearEnum.Elastoplastic:
+                case ConstitutiveLawMasonryShearEnum.ElastoPlastic:
                     ComboBoxShearConstitutiveLaw.SelectedIndex = 1;
                     break;
                 case ConstitutiveLawMasonryShearEnum.Bilinear:
                     ComboBoxShearConstitutiveLaw.SelectedIndex = 2;
                     break;
-                case ConstitutiveLawMasonryShearEnum.ElastoplasticFractureEnergyDrivenLinearSoftening:
+                case ConstitutiveLawMasonryShearEnum.ElastoPlasticFractureEnergyFixed:
                     ComboBoxShearConstitutiveLaw.SelectedIndex = 3;
                     break;
                 case ConstitutiveLawMasonryShearEnum.ElastoplasticKinematic:
@@ -1206,10 +1206,10 @@ namespace IDEcontrols.Material
                 case HystereticTensileCurveTypeEnum.ElastoPlastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_linear_hardening.png", UriKind.Relative);
                     break;
-                case HystereticTensileCurveTypeEnum.ElastoPlasticSoftening:
+                case HystereticTensileCurveTypeEnum.LinearSoftening:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_linear_softening.png", UriKind.Relative);
                     break;
-                case HystereticTensileCurveTypeEnum.ElastoPlasticSofteningExponentialFracturalEnergyFixed:
+                case HystereticTensileCurveTypeEnum.Exponential:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_exponential_softening.png", UriKind.Relative);
                     break;
             }
@@ -1229,10 +1229,10 @@ namespace IDEcontrols.Material
                 case HystereticCompressiveCurveTypeEnum.ElastoPlastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_linear_hardening.png", UriKind.Relative);
                     break;
-                case HystereticCompressiveCurveTypeEnum.ElastoPlasticSoftening:
+                case HystereticCompressiveCurveTypeEnum.LinearSoftening:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_linear_softening.png", UriKind.Relative);
                     break;
-                case HystereticCompressiveCurveTypeEnum.ElastoPlasticParabolic:
+                case HystereticCompressiveCurveTypeEnum.Parabolic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_parabolic.png", UriKind.Relative);
                     break;
             }
@@ -1263,10 +1263,10 @@ namespace IDEcontrols.Material
                     case HystereticTensileCurveTypeEnum.ElastoPlastic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_linear_hardening.png", UriKind.Relative);
                         break;
-                    case HystereticTensileCurveTypeEnum.ElastoPlasticSoftening:
+                    case HystereticTensileCurveTypeEnum.LinearSoftening:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_linear_softening.png", UriKind.Relative);
                         break;
-                    case HystereticTensileCurveTypeEnum.ElastoPlasticSofteningExponentialFracturalEnergyFixed:
+                    case HystereticTensileCurveTypeEnum.Exponential:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_exponential_softening.png", UriKind.Relative);
                         break;
                 }
@@ -1286,10 +1286,10 @@ namespace IDEcontrols.Material
                     case HystereticCompressiveCurveTypeEnum.ElastoPlastic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_linear_hardening.png", UriKind.Relative);
                         break;
-                    case HystereticCompressiveCurveTypeEnum.ElastoPlasticSoftening:
+                    case HystereticCompressiveCurveTypeEnum.LinearSoftening:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_linear_softening.png", UriKind.Relative);
                         break;
-                    case HystereticCompressiveCurveTypeEnum.ElastoPlasticParabolic:
+                    case HystereticCompressiveCurveTypeEnum.Parabolic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_parabolic.png", UriKind.Relative);
                         break;
                 }
@@ -1349,8 +1349,8 @@ namespace IDEcontrols.Material
                     ey_limit = ey_min * 3;
                     if (_masonry.IsDuctTraz) ey_limit = ey_temp + ey_min * _masonry.DuctTrazRockingHor * 1.2f;
                     break;
-                case HystereticTensileCurveTypeEnum.ElastoPlasticSoftening:
-                case HystereticTensileCurveTypeEnum.ElastoPlasticSofteningExponentialFracturalEnergyFixed:
+                case HystereticTensileCurveTypeEnum.LinearSoftening:
+                case HystereticTensileCurveTypeEnum.Exponential:
                     // Operator precedence applies 1.2 to the fracture-energy term alone. With Gt =
                     // 0.02 this gives 0.0001 + 2 × 0.02 / 100 / 0.1 × 1.2 = 0.0049.
                     ey_limit = ey_min + 2 * _masonry.Gt / 100 / _masonry.FtmHor * 1.2f;
@@ -1370,8 +1370,8 @@ namespace IDEcontrols.Material
                     if (_masonry.IsDuctCompr) ey_compression = ey_max + ey_max * _masonry.DuctComprRockingHor * 1.2f;
                     ey_limit = Math.Max(ey_limit, ey_compression);
                     break;
-                case HystereticCompressiveCurveTypeEnum.ElastoPlasticSoftening:
-                case HystereticCompressiveCurveTypeEnum.ElastoPlasticParabolic:
+                case HystereticCompressiveCurveTypeEnum.LinearSoftening:
+                case HystereticCompressiveCurveTypeEnum.Parabolic:
                     ey_limit = Math.Max(ey_limit, (ey_max + 2 * _masonry.Gc / 100 / _masonry.FmHor) * 1.2f);
                     break;
             }
@@ -1701,10 +1701,10 @@ namespace IDEcontrols.Material
                     _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.ElastoPlastic;
                     break;
                 case 2:
-                    _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.ElastoPlasticSoftening;
+                    _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.LinearSoftening;
                     break;
                 case 3:
-                    _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.ElastoPlasticSofteningExponentialFracturalEnergyFixed;
+                    _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.Exponential;
                     break;
             }
             // This syncs the material only. The local setIsotropic, which also rewrites the
@@ -1725,10 +1725,10 @@ namespace IDEcontrols.Material
                     _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.ElastoPlastic;
                     break;
                 case 2:
-                    _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.ElastoPlasticSoftening;
+                    _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.LinearSoftening;
                     break;
                 case 3:
-                    _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.ElastoPlasticSofteningExponentialFracturalEnergyFixed;
+                    _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.Exponential;
                     break;
             }
             _masonry.SetIsotropic();
@@ -1747,10 +1747,10 @@ namespace IDEcontrols.Material
                     _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.ElastoPlastic;
                     break;
                 case 2:
-                    _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.ElastoPlasticSoftening;
+                    _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearSoftening;
                     break;
                 case 3:
-                    _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.ElastoPlasticParabolic;
+                    _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.Parabolic;
                     break;
             }
             _masonry.SetIsotropic();
@@ -1769,10 +1769,10 @@ namespace IDEcontrols.Material
                     _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.ElastoPlastic;
                     break;
                 case 2:
-                    _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.ElastoPlasticSoftening;
+                    _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.LinearSoftening;
                     break;
                 case 3:
-                    _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.ElastoPlasticParabolic;
+                    _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.Parabolic;
                     break;
             }
             _masonry.SetIsotropic();
@@ -2223,10 +2223,10 @@ namespace IDEcontrols.Material
                 case ConstitutiveLawMasonryShearEnum.Elastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/shear_elastic.png", UriKind.Relative);
                     break;
-                case ConstitutiveLawMasonryShearEnum.Elastoplastic:
+                case ConstitutiveLawMasonryShearEnum.ElastoPlastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/shear_plastic.png", UriKind.Relative);
                     break;
-                case ConstitutiveLawMasonryShearEnum.ElastoplasticFractureEnergyDrivenLinearSoftening:
+                case ConstitutiveLawMasonryShearEnum.ElastoPlasticFractureEnergyFixed:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/shear_linear_softening.png", UriKind.Relative);
                     break;
                 case ConstitutiveLawMasonryShearEnum.ElastoplasticKinematic:
@@ -2268,11 +2268,11 @@ namespace IDEcontrols.Material
                 // For Elastic and Elastoplastic the range is three times the yield strain: 3 ×
                 // 0.0002 = 0.0006.
                 case ConstitutiveLawMasonryShearEnum.Elastic:
-                case ConstitutiveLawMasonryShearEnum.Elastoplastic:
+                case ConstitutiveLawMasonryShearEnum.ElastoPlastic:
                     ex_min = ex_max * 3;
                     break;
                 case ConstitutiveLawMasonryShearEnum.Bilinear:
-                case ConstitutiveLawMasonryShearEnum.ElastoplasticFractureEnergyDrivenLinearSoftening:
+                case ConstitutiveLawMasonryShearEnum.ElastoPlasticFractureEnergyFixed:
                     ex_min = (float)Math.Max(_masonry.DuctilityShear, ex_max) * 1.2f;
                     break;
                 // Kinematic adds the fracture-energy strain. With FractureEnergyShear = 0.02 this
@@ -2348,23 +2348,23 @@ namespace IDEcontrols.Material
 
             // Reload stiffness and max tensile ratio apply to every yielding law except plain
             // Elastoplastic.
-            labelReloadStiffnessRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.Elastoplastic);
-            unitsControlShearReloadStiffnessRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.Elastoplastic);
+            labelReloadStiffnessRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.ElastoPlastic);
+            unitsControlShearReloadStiffnessRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.ElastoPlastic);
             unitsControlShearReloadStiffnessRatio.IsEnabled = !_IsReadOnly;
 
-            labelMaxTensileRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.Elastoplastic);
-            unitsControlMaxTensileRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.Elastoplastic);
+            labelMaxTensileRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.ElastoPlastic);
+            unitsControlMaxTensileRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.ElastoPlastic);
             unitsControlMaxTensileRatio.IsEnabled = !_IsReadOnly;
 
 
 
             // Plastic strain is shown only for linear softening; ultimate strain is shown for
             // linear softening and Bilinear.
-            labelShearPlasticStrainRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.ElastoplasticFractureEnergyDrivenLinearSoftening);
+            labelShearPlasticStrainRatio.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.ElastoPlasticFractureEnergyFixed);
             unitsControlShearPlasticStrain.Visibility = labelShearPlasticStrainRatio.Visibility;
             unitsControlShearPlasticStrain.IsEnabled = !_IsReadOnly;
 
-            bool isElastoplasticFractureEnergyDrivenOrBilinear = _masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.ElastoplasticFractureEnergyDrivenLinearSoftening || _masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.Bilinear;
+            bool isElastoplasticFractureEnergyDrivenOrBilinear = _masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.ElastoPlasticFractureEnergyFixed || _masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.Bilinear;
 
             labelDuctility.Visibility = Visibility(isElastoPlasticOrHigher & isElastoplasticFractureEnergyDrivenOrBilinear);
             unitsControlShearUltimateStrain.Visibility = Visibility(isElastoPlasticOrHigher & isElastoplasticFractureEnergyDrivenOrBilinear);
@@ -2404,7 +2404,7 @@ namespace IDEcontrols.Material
                     _masonry.ShearPlasticStiffnessRatio2 = 1;
                     break;
                 case 1:
-                    _masonry.ConstitutiveLawMasonryShear = ConstitutiveLawMasonryShearEnum.Elastoplastic;
+                    _masonry.ConstitutiveLawMasonryShear = ConstitutiveLawMasonryShearEnum.ElastoPlastic;
                     // Elastoplastic keeps plastic strain equal to ultimate strain, and the control
                     // shows the copied value.
                     _masonry.ShearPlasticStrain = _masonry.ShearUltimateStrain;
@@ -2416,7 +2416,7 @@ namespace IDEcontrols.Material
                     _masonry.ShearPlasticStiffnessRatio2 = -1;
                     break;
                 case 3:
-                    _masonry.ConstitutiveLawMasonryShear = ConstitutiveLawMasonryShearEnum.ElastoplasticFractureEnergyDrivenLinearSoftening;
+                    _masonry.ConstitutiveLawMasonryShear = ConstitutiveLawMasonryShearEnum.ElastoPlasticFractureEnergyFixed;
                     _masonry.ShearPlasticStiffnessRatio2 = -1;
                     break;
                 case 4:
@@ -2903,10 +2903,10 @@ namespace IDEcontrols.Material
                 return;
             }
 
-            if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.ElastoPlasticSoftening
-                || _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.ElastoPlasticSofteningExponentialFracturalEnergyFixed ||
-                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.ElastoPlasticSoftening
-                || _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.ElastoPlasticParabolic)
+            if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.LinearSoftening
+                || _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Exponential ||
+                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.LinearSoftening
+                || _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Parabolic)
             {
                 // Only the horizontal values are passed, so the vertical values of an orthotropic
                 // material are not previewed.
@@ -2919,7 +2919,7 @@ namespace IDEcontrols.Material
             double eu_temp = 100;
 
             // apre la finestra
-            PreviewConstitutiveLawWindow temp = new PreviewConstitutiveLawWindow("Fractural energy fixed constitutive law", "Displacement [cm]", "Stress [kN/cmq]", DimensionalFigureEnum.Displacement, DimensionalFigureEnum.Stress, System.Drawing.Color.Black);
+            PreviewConstitutiveLawWindow temp = new PreviewConstitutiveLawWindow("Fractural energy fixed constitutive law", "Displacement [cm]", "Stress [kN/cmq]", DimensionalFigureEnum.Len, DimensionalFigureEnum.Tension, System.Drawing.Color.Black);
             temp.SetMasonryMaterialPropertiesElastoPlasticFracturalEnergyFixed(fyt, fyc, E, Gt, Gc, eu_temp);
             // ShowDialog blocks until the window closes.
             temp.ShowDialog();

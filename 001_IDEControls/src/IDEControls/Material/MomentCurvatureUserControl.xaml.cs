@@ -58,9 +58,9 @@ namespace IDEcontrols.Material
             checkBoxSymmetric.IsChecked = _mc.IsSymmetric;
             // The stiffness controls are set to the moment–curvature dimension before their values
             // are assigned.
-            unitsControlEio.Dimension = DimensionalFigureEnum.MomentumCurvature;
-            unitsControlEIyTraz.Dimension = DimensionalFigureEnum.MomentumCurvature;
-            unitsControlEIyCompr.Dimension = DimensionalFigureEnum.MomentumCurvature;
+            unitsControlEio.Dimension = DimensionalFigureEnum.FlexuralStiffness;
+            unitsControlEIyTraz.Dimension = DimensionalFigureEnum.FlexuralStiffness;
+            unitsControlEIyCompr.Dimension = DimensionalFigureEnum.FlexuralStiffness;
             unitsControlEio.Value = _mc.EIo;
             unitsControlEIyTraz.Value = _mc.EIyt;
             unitsControlEIyCompr.Value = _mc.EIyc;

@@ -223,9 +223,9 @@ namespace IDEcontrols.PropertyControl
 
                     AddUnitsControlInGrid(ref grid, pd, element.GetTopHeightVaultLoad(),
                                             "Htop",
-                                            new DimensionAttribute(DimensionalFigureEnum.Length),
-                                            new ValidationAttribute(ValidationTypeEnum.ValidateWithMinMax),
-                                            new UnitSetAttribute(UnitSetEnum.International),
+                                            new DimensionAttribute(DimensionalFigureEnum.Len),
+                                            new ValidationAttribute(ValidationTypeEnum.Interval),
+                                            new UnitSetAttribute(UnitSetEnum.Default),
                                             rowIndex, 4, false, true);
 
 
@@ -249,9 +249,9 @@ namespace IDEcontrols.PropertyControl
 
                         AddUnitsControlInGrid(ref grid, pdc["HeightBotVaultLoad"], element.GetBotHeightVaultLoad(),
                                                 "Hbot",
-                                                new DimensionAttribute(DimensionalFigureEnum.Length),
-                                                new ValidationAttribute(ValidationTypeEnum.ValidateWithMinMax),
-                                                new UnitSetAttribute(UnitSetEnum.International),
+                                                new DimensionAttribute(DimensionalFigureEnum.Len),
+                                                new ValidationAttribute(ValidationTypeEnum.Interval),
+                                                new UnitSetAttribute(UnitSetEnum.Default),
                                                 rowIndex, 4, false, true);
                     }
 
@@ -630,7 +630,7 @@ namespace IDEcontrols.PropertyControl
             escludiNameAttribute = (EscludiNameAttribute)pd.Attributes[typeof(EscludiNameAttribute)];
 
             if (unitsetAttribute == null)
-                unitsetAttribute = new UnitSetAttribute(UnitSetEnum.International);
+                unitsetAttribute = new UnitSetAttribute(UnitSetEnum.Default);
 
         }
 
@@ -669,7 +669,7 @@ namespace IDEcontrols.PropertyControl
             if (descriptionAttribute == null)
                 descriptionAttribute = new DescriptionAttribute();
             if (styleAttribute == null)
-                styleAttribute = new StyleAttribute(0, ElementTypeEnum.Undefined);
+                styleAttribute = new StyleAttribute(0, ElementTypeEnum.None);
             if (enabledAttribute == null)
                 enabledAttribute = new EnabledAttribute(false);
 
@@ -705,7 +705,7 @@ namespace IDEcontrols.PropertyControl
 
                 // Template-backed properties store an int key, so the value is unboxed as int.
                 // Layer and load-condition purposes get dedicated lists.
-                if (templateAttribute != null && templateAttribute.PurposeType != PurposeTypeEnum.None)
+                if (templateAttribute != null && templateAttribute.PurposeType != PurposeTypeEnum.All)
                 {
                     if (templateAttribute.PurposeType == PurposeTypeEnum.Layer)
                         AddComboBoxInGrid(ref Mygrid, pdc[i], _model.Collections.Layers, (int)myValue, descriptionAttribute.Description, rowIndex, 2, readOnlyAttribute.IsReadOnly, sameValue);
@@ -715,7 +715,7 @@ namespace IDEcontrols.PropertyControl
                     {
 
                         // verifico la compatibilità tra il tipo di templata e il tipo di elemento selezionato.
-                        ElementTypeEnum selectedElemType = ElementTypeEnum.Undefined;
+                        ElementTypeEnum selectedElemType = ElementTypeEnum.None;
 
                         if (SelectedObject is BaseObject)
                             selectedElemType = ((BaseObject)SelectedObject).TypeElem;
@@ -758,11 +758,11 @@ namespace IDEcontrols.PropertyControl
                 else if (myValue is int || myValue is Int32 || myValue is float || myValue is double)
                 {
                     if (dimensionAttribute == null)
-                        dimensionAttribute = new DimensionAttribute(DimensionalFigureEnum.none);
+                        dimensionAttribute = new DimensionAttribute(DimensionalFigureEnum.Pure);
                     if (validationAttribute == null)
-                        validationAttribute = new ValidationAttribute(ValidationTypeEnum.notValidated);
+                        validationAttribute = new ValidationAttribute(ValidationTypeEnum.None);
                     if (unitsetAttribute == null)
-                        unitsetAttribute = new UnitSetAttribute(UnitSetEnum.International);
+                        unitsetAttribute = new UnitSetAttribute(UnitSetEnum.Default);
                     ElementTypeEnum eltype = styleAttribute.ElementType;
 
                     AddUnitsControlInGrid(ref Mygrid, pdc[i], Convert.ToSingle(myValue), descriptionAttribute.Description, dimensionAttribute, validationAttribute, unitsetAttribute, rowIndex, 2, readOnlyAttribute.IsReadOnly, sameValue, elemType: eltype, EnabledIfIsLocked: enabledAttribute.EnabledIfIsLocked);
@@ -1224,7 +1224,7 @@ namespace IDEcontrols.PropertyControl
             }
         }
 
-        TextBox AddTextBoxInGrid(ref Grid myGrid, object tag, string content, string toolTip, int row, int col, bool isReadOnly, bool SameValue, Brush brush, FontWeight weight, bool EnabledIfIsLocked = false, HorizontalAlignment horAlign = HorizontalAlignment.Center, VerticalAlignment verAlign = VerticalAlignment.Center, Brush backgroundBrush = null, int key = 0, ElementTypeEnum eltype = ElementTypeEnum.Undefined)
+        TextBox AddTextBoxInGrid(ref Grid myGrid, object tag, string content, string toolTip, int row, int col, bool isReadOnly, bool SameValue, Brush brush, FontWeight weight, bool EnabledIfIsLocked = false, HorizontalAlignment horAlign = HorizontalAlignment.Center, VerticalAlignment verAlign = VerticalAlignment.Center, Brush backgroundBrush = null, int key = 0, ElementTypeEnum eltype = ElementTypeEnum.None)
         {
             if (backgroundBrush == null)
                 backgroundBrush = Brushes.White;
@@ -1255,7 +1255,7 @@ namespace IDEcontrols.PropertyControl
             // This overwrites any PropertyDescriptor tag with the key/type pair. The LostFocus
             // handler then finds no descriptor, so edits to element-link fields are not written
             // back.
-            if (eltype!=ElementTypeEnum.Undefined)
+            if (eltype!=ElementTypeEnum.None)
             {
                 textbox.Tag = new KeyElementTypePair(key, eltype);
                 textbox.PreviewMouseDown += new MouseButtonEventHandler(textBox_MouseLeftButtonDown);
@@ -1292,7 +1292,7 @@ namespace IDEcontrols.PropertyControl
             }
         }
 
-        void AddUnitsControlInGrid(ref Grid myGrid, object tag, float value, string toolTip, DimensionAttribute dimension, ValidationAttribute validation, UnitSetAttribute unitset, int row, int col, bool isReadOnly, bool SameValue, HorizontalAlignment horAlign = HorizontalAlignment.Center, VerticalAlignment verAlign = VerticalAlignment.Center, ElementTypeEnum elemType = ElementTypeEnum.Undefined, bool EnabledIfIsLocked = false)
+        void AddUnitsControlInGrid(ref Grid myGrid, object tag, float value, string toolTip, DimensionAttribute dimension, ValidationAttribute validation, UnitSetAttribute unitset, int row, int col, bool isReadOnly, bool SameValue, HorizontalAlignment horAlign = HorizontalAlignment.Center, VerticalAlignment verAlign = VerticalAlignment.Center, ElementTypeEnum elemType = ElementTypeEnum.None, bool EnabledIfIsLocked = false)
         {
 
             CommonIDEControls.CustomStandard.UnitsControl unit = new CommonIDEControls.CustomStandard.UnitsControl()
@@ -1319,7 +1319,7 @@ namespace IDEcontrols.PropertyControl
             if (tag != null)
                 unit.ValueChanged += new CommonIDEControls.CustomStandard.UnitsControl.ValueChangedEventHandler(units_ValueChanged);
 
-            if (elemType != ElementTypeEnum.Undefined)
+            if (elemType != ElementTypeEnum.None)
                 unit.MouseDown += new MouseButtonEventHandler(units_MouseDown);
 
             Grid.SetRow(unit, row);

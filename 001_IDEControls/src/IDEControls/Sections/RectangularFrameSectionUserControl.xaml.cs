@@ -218,7 +218,7 @@ namespace IDEcontrols.Sections
 
                 // The same moment-curvature templates fill both planes with separate ComboBoxItem
                 // instances, because one WPF item cannot belong to two ItemsControls.
-                foreach (var temp in model.Collections.Templates.Values.Where(x => (x.PurposeType == PurposeTypeEnum.PlasticMomentCurvature)))
+                foreach (var temp in model.Collections.Templates.Values.Where(x => (x.PurposeType == PurposeTypeEnum.MomentCurvature)))
                 {
                     item = new System.Windows.Controls.ComboBoxItem();
 

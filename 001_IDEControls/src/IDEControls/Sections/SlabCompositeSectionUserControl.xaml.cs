@@ -23,10 +23,10 @@ namespace IDEcontrols.Sections
 
       // Only the four slab and deck dimensions get Dimension validation. The reinforcement count,
       // diameter and depth controls keep the control's default.
-      unitsControlT.Validation = ValidationTypeEnum.Dimension;
-      unitsControlH.Validation = ValidationTypeEnum.Dimension;
-      UnitsControlR.Validation = ValidationTypeEnum.Dimension;
-      UnitsControlTd.Validation = ValidationTypeEnum.Dimension;
+      unitsControlT.Validation = ValidationTypeEnum.Positive;
+      unitsControlH.Validation = ValidationTypeEnum.Positive;
+      UnitsControlR.Validation = ValidationTypeEnum.Positive;
+      UnitsControlTd.Validation = ValidationTypeEnum.Positive;
     }
 
     public void Init()

@@ -38,7 +38,7 @@ namespace IDEcontrols.Template
             // ChangeNameTemplate, IsValidated or Update.
             switch (TemplateSelected.PurposeType)
             {
-                case PurposeTypeEnum.AccelerationSpectrum:
+                case PurposeTypeEnum.AccSpectrum:
                     uc = GetAccSpectrumUserControl(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
@@ -46,19 +46,19 @@ namespace IDEcontrols.Template
                     uc = GetGroupObjectsUserControl(ref TemplateSelected, ref model, PathSessionDir, ref Templates);
                     break;
 
-                case PurposeTypeEnum.Masonry:
+                case PurposeTypeEnum.MasonryMaterial:
                     uc = GetMasonryMaterialsUserControl(ref TemplateSelected, ref model, PathSessionDir, idScheda, showPreview);
                     break;
 
-                case PurposeTypeEnum.Steel:
+                case PurposeTypeEnum.SteelMaterial:
                     uc = GetSteelMaterialsUserControl(ref TemplateSelected, ref model, PathSessionDir,showPreview);
                     break;
 
-                case PurposeTypeEnum.FRP:
+                case PurposeTypeEnum.FiberMaterial:
                     uc = GetFiberMaterialsUserControl(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.Elastic_Isotropic:
+                case PurposeTypeEnum.ElasticMaterial:
                     uc = GetElasticIsotropicMaterialUserControl(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
@@ -75,11 +75,11 @@ namespace IDEcontrols.Template
                     uc = GetDefineLoadTemplateForArea(ref TemplateSelected, ref Templates, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.LoadVehicle:
+                case PurposeTypeEnum.VehicleLoad:
                     uc = GetDefineLoadTemplateForVehicle(ref TemplateSelected, ref Templates, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.RectSection:
+                case PurposeTypeEnum.RectangularSection:
                     uc = GetRectangularFrameSectionUserControl(ref TemplateSelected, ref model);
                     break;
 
@@ -91,7 +91,7 @@ namespace IDEcontrols.Template
                     uc = GetLoadDynamicFunctionUserControl(ref TemplateSelected, ref Templates, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.WizardBridgeSchema:
+                case PurposeTypeEnum.Schema:
                     uc = GetDefineSchemaForVehicle(ref TemplateSelected, ref Templates, ref model, PathSessionDir);
                     break;
 
@@ -99,11 +99,11 @@ namespace IDEcontrols.Template
                     uc = GetDefineGeotecnicalMaterial(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.Concrete:
+                case PurposeTypeEnum.ConcreteMaterial:
                     uc = GetDefineConcreteMaterial(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.BeamColumnDetailed:
+                case PurposeTypeEnum.BeamColumn:
                     uc = GetBeamColumnDetailedUserControl(ref TemplateSelected, ref Templates, ref model);
                     break;
 
@@ -132,16 +132,16 @@ namespace IDEcontrols.Template
                 // control of another type throws an InvalidCastException.
                 switch ((PurposeTypeEnum)uc.Tag)
                 {
-                    case PurposeTypeEnum.Masonry:
+                    case PurposeTypeEnum.MasonryMaterial:
                         ((MasonryMaterialUserControl)uc).ChangeNameTemplate(name);
                         break;
-                    case PurposeTypeEnum.Steel:
+                    case PurposeTypeEnum.SteelMaterial:
                         ((SteelMaterialAdvancedUserControl)uc).ChangeNameTemplate(name);
                         break;
-                    case PurposeTypeEnum.FRP:
+                    case PurposeTypeEnum.FiberMaterial:
                         ((FiberMaterialsUserControl)uc).ChangeNameTemplate(name);
                         break;
-                    case PurposeTypeEnum.Elastic_Isotropic:
+                    case PurposeTypeEnum.ElasticMaterial:
                         ((ElasticIsotropicMaterialsUserControl)uc).ChangeNameTemplate(name);
                         break;
 
@@ -161,11 +161,11 @@ namespace IDEcontrols.Template
                         ((MomentCurvatureUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.LoadVehicle:
+                    case PurposeTypeEnum.VehicleLoad:
                         ((VehicleLoadTemplateUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.WizardBridgeSchema:
+                    case PurposeTypeEnum.Schema:
                         ((SchemaLoadTemplateUserControl)uc).ChangeNameTemplate(name);
                         break;
 
@@ -173,11 +173,11 @@ namespace IDEcontrols.Template
                         ((GeotecnicalMaterialsUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.Concrete:
+                    case PurposeTypeEnum.ConcreteMaterial:
                         ((ConcreteMaterialsUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.RectSection:
+                    case PurposeTypeEnum.RectangularSection:
                         ((RectangularFrameSectionUserControl)uc).ChangeNameTemplate(name);
                         break;
 
@@ -185,7 +185,7 @@ namespace IDEcontrols.Template
                         ((SlabCompositeSectionUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.BeamColumnDetailed:
+                    case PurposeTypeEnum.BeamColumn:
                         ((BeamTemplateDetailedUserControl)uc).ChangeNameTemplate(name);
                         break;
 
@@ -213,16 +213,16 @@ namespace IDEcontrols.Template
             {
                 switch ((PurposeTypeEnum)uc.Tag)
                 {
-                    case PurposeTypeEnum.Masonry:
+                    case PurposeTypeEnum.MasonryMaterial:
                         ret = ((MasonryMaterialUserControl)uc).IsValidated();
                         break;
-                    case PurposeTypeEnum.Steel:
+                    case PurposeTypeEnum.SteelMaterial:
                         ret = ((SteelMaterialAdvancedUserControl)uc).IsValidated();
                         break;
-                    case PurposeTypeEnum.FRP:
+                    case PurposeTypeEnum.FiberMaterial:
                         ret = ((FiberMaterialsUserControl)uc).IsValidated();
                         break;
-                    case PurposeTypeEnum.Elastic_Isotropic:
+                    case PurposeTypeEnum.ElasticMaterial:
                         ret = ((ElasticIsotropicMaterialsUserControl)uc).IsValidated();
                         break;
 
@@ -234,7 +234,7 @@ namespace IDEcontrols.Template
                         ret = ((LoadTemplateUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.LoadVehicle:
+                    case PurposeTypeEnum.VehicleLoad:
                         ret = ((VehicleLoadTemplateUserControl)uc).IsValidated();
                         break;
 
@@ -242,7 +242,7 @@ namespace IDEcontrols.Template
                         ret = ((GroupObjectsUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.RectSection:
+                    case PurposeTypeEnum.RectangularSection:
                         ret = ((RectangularFrameSectionUserControl)uc).IsValidated();
                         break;
 
@@ -254,7 +254,7 @@ namespace IDEcontrols.Template
                         ret = ((MomentCurvatureUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.WizardBridgeSchema:
+                    case PurposeTypeEnum.Schema:
                         ret = ((SchemaLoadTemplateUserControl)uc).IsValidated();
                         break;
 
@@ -262,11 +262,11 @@ namespace IDEcontrols.Template
                         ((GeotecnicalMaterialsUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.Concrete:
+                    case PurposeTypeEnum.ConcreteMaterial:
                         ((ConcreteMaterialsUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.BeamColumnDetailed:
+                    case PurposeTypeEnum.BeamColumn:
                         ((BeamTemplateDetailedUserControl)uc).IsValidated();
                         break;
 
@@ -309,11 +309,11 @@ namespace IDEcontrols.Template
                         ((LoadDynamicFunctionUserControl)uc).RefreshBinding();
                         break;
 
-                    case PurposeTypeEnum.LoadVehicle:
+                    case PurposeTypeEnum.VehicleLoad:
                         ((VehicleLoadTemplateUserControl)uc).RefreshBinding();
                         break;
 
-                    case PurposeTypeEnum.WizardBridgeSchema:
+                    case PurposeTypeEnum.Schema:
                         ((SchemaLoadTemplateUserControl)uc).Refresh_DataGridPaths();
                         break;
 
@@ -335,16 +335,16 @@ namespace IDEcontrols.Template
             {
                 switch ((PurposeTypeEnum)uc.Tag)
                 {
-                    case PurposeTypeEnum.Masonry:
+                    case PurposeTypeEnum.MasonryMaterial:
                         ((MasonryMaterialUserControl)uc).Init();
                         break;
-                    case PurposeTypeEnum.Steel:
+                    case PurposeTypeEnum.SteelMaterial:
                         ((SteelMaterialAdvancedUserControl)uc).Init();
                         break;
-                    case PurposeTypeEnum.FRP:
+                    case PurposeTypeEnum.FiberMaterial:
                         ((FiberMaterialsUserControl)uc).Init();
                         break;
-                    case PurposeTypeEnum.Elastic_Isotropic:
+                    case PurposeTypeEnum.ElasticMaterial:
                         ((ElasticIsotropicMaterialsUserControl)uc).Init();
                         break;
 
@@ -356,11 +356,11 @@ namespace IDEcontrols.Template
                         ((LoadTemplateUserControl)uc).Init();
                         break;
 
-                    case PurposeTypeEnum.LoadVehicle:
+                    case PurposeTypeEnum.VehicleLoad:
                         ((VehicleLoadTemplateUserControl)uc).Init();
                         break;
 
-                    case PurposeTypeEnum.RectSection:
+                    case PurposeTypeEnum.RectangularSection:
                         ((RectangularFrameSectionUserControl)uc).Init();
                         break;
 
@@ -372,7 +372,7 @@ namespace IDEcontrols.Template
                         ((MomentCurvatureUserControl)uc).Init();
                         break;
 
-                    case PurposeTypeEnum.WizardBridgeSchema:
+                    case PurposeTypeEnum.Schema:
                         ((SchemaLoadTemplateUserControl)uc).Init();
                         break;
 
@@ -380,7 +380,7 @@ namespace IDEcontrols.Template
                         ((GeotecnicalMaterialsUserControl)uc).Init();
                         break;
 
-                    case PurposeTypeEnum.Concrete:
+                    case PurposeTypeEnum.ConcreteMaterial:
                         ((ConcreteMaterialsUserControl)uc).Init();
                         break;
 
@@ -407,10 +407,10 @@ namespace IDEcontrols.Template
             if (uc != null && uc.Tag != null)
                 switch ((PurposeTypeEnum)uc.Tag)
                 {
-                    case PurposeTypeEnum.Masonry:
+                    case PurposeTypeEnum.MasonryMaterial:
                         return ((MasonryMaterialUserControl)uc).GetIdScheda();
 
-                    case PurposeTypeEnum.RectSection:
+                    case PurposeTypeEnum.RectangularSection:
                         return ((RectangularFrameSectionUserControl)uc).GetIdScheda();
 
                     default:

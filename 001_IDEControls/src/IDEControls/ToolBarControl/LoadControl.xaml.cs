@@ -50,7 +50,7 @@ namespace IDEcontrols.ToolBarControl {
             lItem = null;
 
             SortedList<int, LoadCondition> LoadConditions = Collections.LoadConditions;
-            SortedList<int, TemplateBase> Schemas = Collections.GetTemplates(PurposeTypeEnum.Wizard_Bridge_Schema);
+            SortedList<int, TemplateBase> Schemas = Collections.GetTemplates(PurposeTypeEnum.Schema);
 
             if (LoadConditions.Count > 0) {
                 foreach (LoadCondition item in LoadConditions.Values) {

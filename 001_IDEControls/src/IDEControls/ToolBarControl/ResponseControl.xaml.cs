@@ -273,7 +273,7 @@ namespace IDEcontrols.ToolBarControl
                     {
                         //if selected analysis is linear or nonlinear static, 
                         //set Step to end and get the available response
-                        case TypeAnalysisEnum.LinearStatic:
+                        case TypeAnalysisEnum.StaticLinear:
                         case TypeAnalysisEnum.StaticIMK:
                             // Static analyses open at their last step, or at the step given by the
                             // report.
@@ -523,14 +523,14 @@ namespace IDEcontrols.ToolBarControl
         private void graphichsUserControl1_SetAxisLabelEvent(object sender, EventArgs e)
         {
             //reset labels
-            string dimU = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Length);
+            string dimU = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
             string dimF = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Force);
 
             if (graphichsUserControl1.IsCb == false)            
-                graphichsUserControl1.SetAxisLabels("U [" + dimU + "]", "F [" + dimF + "]", DimensionalFigureEnum.Length, DimensionalFigureEnum.Force);
+                graphichsUserControl1.SetAxisLabels("U [" + dimU + "]", "F [" + dimF + "]", DimensionalFigureEnum.Len, DimensionalFigureEnum.Force);
             
             else
-                graphichsUserControl1.SetAxisLabels("U [" + dimU + "]", "λ", DimensionalFigureEnum.Length, DimensionalFigureEnum.Dimensionless);
+                graphichsUserControl1.SetAxisLabels("U [" + dimU + "]", "λ", DimensionalFigureEnum.Len, DimensionalFigureEnum.Pure);
         }
         
         public void UpdateGUI()
@@ -779,7 +779,7 @@ namespace IDEcontrols.ToolBarControl
             {
                 mousePosition.X.ToString("E");
             }
-            string dimU = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Length);
+            string dimU = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
 
             //get curvetype
             PushOverCurveType pushOverCurve = (PushOverCurveType)graphichsUserControl1.Tag;
@@ -882,7 +882,7 @@ namespace IDEcontrols.ToolBarControl
                 int finalDelay = -1;
                 switch (_analysesExecuted[_selectedAnalysisState.Key].AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.LinearStatic:
+                    case TypeAnalysisEnum.StaticLinear:
                     case TypeAnalysisEnum.StaticIMK:
                         delay = 150;
                         finalDelay = 3 * delay;

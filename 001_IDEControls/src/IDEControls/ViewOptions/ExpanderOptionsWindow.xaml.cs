@@ -717,7 +717,7 @@ namespace IDEcontrols.ViewOptions
                     // longer contains that text drops the Section option without any error.
                     if (this.Name.Contains("GeometryFrame") == true)
                     {
-                        ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.Section));
+                        ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.bySection));
                     }
                 }
             }

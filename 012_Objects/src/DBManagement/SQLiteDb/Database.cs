@@ -128,7 +128,7 @@ namespace DBManagement.SQLiteDb
             {
                 try
                 {
-                    SqlUti.ExecuteCommand(connection, string.Format("DELETE FROM {0} WHERE AnalysisKey={1} AND Combination={2}", table.ToName(true), analysisKey, combination));
+                    SqlUti.ExecuteCommand(connection, string.Format("DELETE FROM {0} WHERE AnalysisKey={1} AND Combination={2}", ReflectUti.ToName(table, true), analysisKey, combination));
                 }
                 catch
                 {
@@ -295,7 +295,7 @@ namespace DBManagement.SQLiteDb
         {
             if (!hasLock)
             {
-                SqlUti.Insert(connection, table.ToName(true), obj);
+                SqlUti.Insert(connection, ReflectUti.ToName(table, true), obj);
                 return;
             }
             if (!_toInsert.ContainsKey(table))
@@ -311,7 +311,7 @@ namespace DBManagement.SQLiteDb
         {
             if (!hasLock)
             {
-                SqlUti.Insert(connection, table.ToName(true), d);
+                SqlUti.Insert(connection, ReflectUti.ToName(table, true), d);
                 return;
             }
             if (!_toInsert.ContainsKey(table))
@@ -342,7 +342,7 @@ namespace DBManagement.SQLiteDb
         {
             if (filter == null || filter.Count == 0)
             {
-                return EnumRecords<T>(table.ToName(true), null);
+                return EnumRecords<T>(ReflectUti.ToName(table, true), null);
             }
             var sb = new System.Text.StringBuilder();
             foreach (var val in filter)
@@ -370,35 +370,35 @@ namespace DBManagement.SQLiteDb
                     sb.Append(string.Format("='{0}'", v));
                 }
             }
-            return EnumRecords<T>(table.ToName(true), sb.ToString());
+            return EnumRecords<T>(ReflectUti.ToName(table, true), sb.ToString());
         }
         public override IEnumerable<T> GetByAnalysisKey<T>(Tables table, int analysisKey)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0}", analysisKey));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0}", analysisKey));
         }
         public override IEnumerable<T> GetByCombination<T>(Tables table, int analysisKey, int combination)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0} AND Combination={1}", analysisKey, combination));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0} AND Combination={1}", analysisKey, combination));
         }
         public override IEnumerable<T> GetByCombinationKey<T>(Tables table, int analysisKey, int combination, int key)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0} AND Combination={1} AND ParentKey={2}", analysisKey, combination, key));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0} AND Combination={1} AND ParentKey={2}", analysisKey, combination, key));
         }
         public override IEnumerable<T> GetByCombinationParent<T>(Tables table, int analysisKey, int combination, int parentKey)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0} AND Combination={1} AND ParentKey={2}", analysisKey, combination, parentKey));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0} AND Combination={1} AND ParentKey={2}", analysisKey, combination, parentKey));
         }
         public override IEnumerable<T> GetByStep<T>(Tables table, int analysisKey, int combination, int step)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0} AND Combination={1} AND Step={2}", analysisKey, combination, step));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0} AND Combination={1} AND Step={2}", analysisKey, combination, step));
         }
         public override IEnumerable<T> GetByStepParent<T>(Tables table, int analysisKey, int combination, int step, int parentKey)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0} AND Combination={1} AND Step={2} AND ParentKey={3}", analysisKey, combination, step, parentKey));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0} AND Combination={1} AND Step={2} AND ParentKey={3}", analysisKey, combination, step, parentKey));
         }
         public override IEnumerable<T> GetByParent<T>(Tables table, int analysisKey, int combination, int parentKey)
         {
-            return EnumRecords<T>(table.ToName(true), string.Format("AnalysisKey={0} AND Combination={1} AND ParentKey={2}", analysisKey, combination, parentKey));
+            return EnumRecords<T>(ReflectUti.ToName(table, true), string.Format("AnalysisKey={0} AND Combination={1} AND ParentKey={2}", analysisKey, combination, parentKey));
         }
 
         class QueueData
@@ -436,7 +436,7 @@ namespace DBManagement.SQLiteDb
                 try
                 {
                     SqlUti.ExecuteCommand(connection, "begin");
-                    using (var bi = SqlUti.BeginInsert(connection, writeTo.table.ToName(true)))
+                    using (var bi = SqlUti.BeginInsert(connection, ReflectUti.ToName(writeTo.table, true)))
                     {
                         foreach (var o in writeTo.objects)
                         {

@@ -1,14 +1,12 @@
-using ModelLibrary.Objects;
-using ModelLibrary.Objects.Analyses;
-using ModelLibrary.Objects.Section;
+using Objects;
+using Objects.Analyses;
+using Objects.Section;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utility;
 
 using EventLoggerAndDebug;
 using MatrixManager;
-using GenericTable;
 
 namespace ModelLibrary.ComputationalElements
 {

@@ -11,12 +11,8 @@ using System.Threading.Tasks;
 using ModelManagement.ComputationalElementsOperations;
 using ModelManagement.Load;
 using UtilityLibrary;
-using static Objects.Loads.BaseLoadEnums;
-using static UtilityLibrary.Tipi;
-using static MatrixManager.GMRES_Thread.NumberRepresentation;
-using static MatrixManager.Sparse;
+using UtilityLibrary.Tipi;
 using MatrixManager;
-using static MatrixManager.Solver;
 
 namespace ModelLibrary.ComputationalElements
 {
@@ -370,7 +366,7 @@ namespace ModelLibrary.ComputationalElements
 
         private static Boolean IsDiagonalMassMatrix()
         {
-            return DefaultValues.MassMatrixType == MassMatrixTypeEnum.Diagonal;
+            return DefaultValues.MassMatrixType == MassMatrixTypeEnum.Lumped;
         }
         private Boolean ComputeMassMaskMatrix()
         {
@@ -546,7 +542,7 @@ namespace ModelLibrary.ComputationalElements
         {
             boundaryElementsParent.Clear();
             innerElements.Clear();
-            foreach (ComputationalElement item in collections.GetComputationalElements(ComputationalElementsFlags.Interface))
+            foreach (ComputationalElement item in collections.GetComputationalElements(ComputationalElementsFlags.Interfaces))
             {
                 bool found = false;
                 foreach (var l1 in item.GetInterfaces())

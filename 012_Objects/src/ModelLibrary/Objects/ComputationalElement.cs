@@ -1,11 +1,10 @@
 using MatrixManager;
 using Microsoft.Xna.Framework;
+using ModelLibrary;
 using ModelLibrary.ComputationalElements;
-using ModelLibrary.Links;
-using ModelLibrary.ModelManagement;
-using ModelLibrary.Objects.Analyses;
-using ModelLibrary.Objects.Loads;
-using ModelLibrary.Utilities;
+using ModelManagement;
+using Objects.Analyses;
+using Objects.Loads;
 using ResourcesManager;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,7 @@ using System.Linq;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 
-namespace ModelLibrary.Objects
+namespace Objects
 {
     /// <summary>
     /// classe astratta di oggetto dotato di matrice di rigidezza
@@ -227,10 +226,10 @@ namespace ModelLibrary.Objects
                 case SpringPurposeEnum.Trasversal:
                     sprs = GetTrasv();
                     break;
-                case SpringPurposeEnum.Longitudinal:
+                case SpringPurposeEnum.Slid:
                     sprs = GetSlid();
                     break;
-                case SpringPurposeEnum.OutOfPlane:
+                case SpringPurposeEnum.SlidOutOfPlan:
                     sprs = GetSlidOutPlan();
                     break;
                 case SpringPurposeEnum.TrasversalForce1:
@@ -243,10 +242,10 @@ namespace ModelLibrary.Objects
                     if (spring != null)
                         sprs = new Spring[] { spring };
                     break;
-                case SpringPurposeEnum.TrasversalForceSectionCore:
+                case SpringPurposeEnum.cls_core:
                     sprs = GetFiberClsCore();
                     break;
-                case SpringPurposeEnum.TrasversalForceSectionCover:
+                case SpringPurposeEnum.cls_cover:
                     sprs = GetFiberClsCover();
                     break;
                 case SpringPurposeEnum.TrasversalForceSectionRebar:
@@ -492,7 +491,7 @@ namespace ModelLibrary.Objects
                     // This maps grid indices onto natural coordinates in [-1, 1]. With M = 5 and j
                     // = 1: 1 * 2 / 4 - 1 = -0.5. N and M must both be at least 2, otherwise the
                     // division by (M - 1) or (N - 1) is by zero.
-                    Vector3 point = ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(new Vector2((float)j * 2 / (M - 1) - 1, (float)i * 2 / (N - 1) - 1), vectemp);
+                    Vector3 point = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(new Vector2((float)j * 2 / (M - 1) - 1, (float)i * 2 / (N - 1) - 1), vectemp);
                     if (i5 != null)
                     {
                         p5[0] = point;
@@ -623,10 +622,10 @@ namespace ModelLibrary.Objects
                 P4[1].X = -1; P4[1].Y = P2[1].Y;
             }
             //Trasformo le coordinate in coordinate globali
-            p1 = ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P1, vectemp);
-            p2 = ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P2, vectemp);
-            p3 = ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P3, vectemp);
-            p4 = ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P4, vectemp);
+            p1 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P1, vectemp);
+            p2 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P2, vectemp);
+            p3 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P3, vectemp);
+            p4 = ModelManagement.ComputationalElementsOperations.IntrinsicOperations.GetNaturalCoordinate(P4, vectemp);
             P1 = null; P2 = null; P3 = null; P4 = null;
             i4 = null;
             i5 = i4 = i3 = i2 = i1 = null;

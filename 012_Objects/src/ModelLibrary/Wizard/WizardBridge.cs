@@ -49,7 +49,7 @@ namespace ModelLibrary.Wizard
             DataList.Clear();
 
             Bridge.BridgeDefinition BridgeDefinition = new Bridge.BridgeDefinition(Wizard);
-            ModelLibrary.Wizard.Bridge.Abutment LeftAbutment = new ModelLibrary.Wizard.Bridge.Abutment(UtilityLibrary.Tipi.kindOfAbutment.LEFT);
+            ModelLibrary.Wizard.Bridge.Abutment LeftAbutment = new ModelLibrary.Wizard.Bridge.Abutment(UtilityLibrary.Tipi.kindOfAbutment.Sinistra);
             ModelLibrary.Wizard.Bridge.Span FirstSpan = new ModelLibrary.Wizard.Bridge.Span(BridgeDefinition.Width);
 
             DataList.Add(BridgeDefinition);
@@ -80,7 +80,7 @@ namespace ModelLibrary.Wizard
         private bool AddBackFill()
         {
             if ((DataList[DataList.Count - 1] is ModelLibrary.Wizard.Bridge.Abutment) &&
-               ((ModelLibrary.Wizard.Bridge.Abutment)DataList[DataList.Count - 1]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+               ((ModelLibrary.Wizard.Bridge.Abutment)DataList[DataList.Count - 1]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 ModelLibrary.Wizard.Bridge.BackFill BackFill = new ModelLibrary.Wizard.Bridge.BackFill();
 
@@ -201,7 +201,7 @@ namespace ModelLibrary.Wizard
         public ModelLibrary.Wizard.Bridge.Abutment GetBridgeRigthAbutment()
         {
             if ((DataList[DataList.Count - 2] is ModelLibrary.Wizard.Bridge.Abutment) &&
-                ((ModelLibrary.Wizard.Bridge.Abutment)DataList[DataList.Count - 2]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                ((ModelLibrary.Wizard.Bridge.Abutment)DataList[DataList.Count - 2]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 return DataList[DataList.Count - 2] as ModelLibrary.Wizard.Bridge.Abutment;
             }
@@ -215,7 +215,7 @@ namespace ModelLibrary.Wizard
         public ModelLibrary.Wizard.Bridge.Abutment GetBridgeLeftAbutment()
         {
             if ((DataList[1] is ModelLibrary.Wizard.Bridge.Abutment) &&
-                ((ModelLibrary.Wizard.Bridge.Abutment)DataList[1]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                ((ModelLibrary.Wizard.Bridge.Abutment)DataList[1]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
             {
                 return DataList[1] as ModelLibrary.Wizard.Bridge.Abutment;
             }
@@ -340,7 +340,7 @@ namespace ModelLibrary.Wizard
 
             if (DataList[DataList.Count - 1] is ModelLibrary.Wizard.Bridge.Span)
             {
-                ModelLibrary.Wizard.Bridge.Abutment RightAbutment = new ModelLibrary.Wizard.Bridge.Abutment(UtilityLibrary.Tipi.kindOfAbutment.RIGTH);
+                ModelLibrary.Wizard.Bridge.Abutment RightAbutment = new ModelLibrary.Wizard.Bridge.Abutment(UtilityLibrary.Tipi.kindOfAbutment.Destra);
                 DataList.Add(RightAbutment);
                 res = true;
             }
@@ -351,7 +351,7 @@ namespace ModelLibrary.Wizard
         public bool AddElevations()
         {
             if ((DataList[DataList.Count - 1] is ModelLibrary.Wizard.Bridge.Abutment) &&
-               ((ModelLibrary.Wizard.Bridge.Abutment)DataList[DataList.Count - 1]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+               ((ModelLibrary.Wizard.Bridge.Abutment)DataList[DataList.Count - 1]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 // The three layers get fixed material ids.
                 ModelLibrary.Wizard.Bridge.Elevations Ele = new ModelLibrary.Wizard.Bridge.Elevations(new Bridge.Elevation());
@@ -424,7 +424,7 @@ namespace ModelLibrary.Wizard
                 if (DataList[index - 1] is ModelLibrary.Wizard.Bridge.Abutment)
                 {
                     ModelLibrary.Wizard.Bridge.Abutment LeftAbutment = DataList[index - 1] as ModelLibrary.Wizard.Bridge.Abutment;
-                    if (LeftAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    if (LeftAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                         b2SX = LeftAbutment.b2;
                 }
 
@@ -440,7 +440,7 @@ namespace ModelLibrary.Wizard
                     {
                         ModelLibrary.Wizard.Bridge.Abutment RightAbutment = DataList[index + 1] as ModelLibrary.Wizard.Bridge.Abutment;
 
-                        if (RightAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                        if (RightAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                             b2DX = RightAbutment.b2;
                     }
 
@@ -476,7 +476,7 @@ namespace ModelLibrary.Wizard
                 if (DataList[index - 1] is ModelLibrary.Wizard.Bridge.Abutment)
                 {
                     ModelLibrary.Wizard.Bridge.Abutment LeftAbutment = DataList[index - 1] as ModelLibrary.Wizard.Bridge.Abutment;
-                    if (LeftAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    if (LeftAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                         b2SX = LeftAbutment.b2;
                 }
 
@@ -506,7 +506,7 @@ namespace ModelLibrary.Wizard
                     {
                         ModelLibrary.Wizard.Bridge.Abutment RightAbutment = DataList[index + 1] as ModelLibrary.Wizard.Bridge.Abutment;
 
-                        if (RightAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                        if (RightAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                             b2DX = RightAbutment.b2;
                     }
             }
@@ -528,7 +528,7 @@ namespace ModelLibrary.Wizard
             if (Ab != null && index > 1)
             {
 
-                if (Ab.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                if (Ab.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                 {
                     Parametro = (DataList[index + 1] as ModelLibrary.Wizard.Bridge.Span).Tb;
                 }
@@ -1044,7 +1044,7 @@ namespace ModelLibrary.Wizard
                             ModelLibrary.Wizard.Bridge.Abutment ab1 = DataList[index - 1] as ModelLibrary.Wizard.Bridge.Abutment;
                             ModelLibrary.Wizard.Bridge.Abutment ab2 = DataList[index + 1] as ModelLibrary.Wizard.Bridge.Abutment;
 
-                            if (ab1.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                            if (ab1.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                                 return "0<S1<b2(Left Abutment) - Tb -->";
                         }
 
@@ -1076,7 +1076,7 @@ namespace ModelLibrary.Wizard
                 {
                     ModelLibrary.Wizard.Bridge.Abutment LeftAbutment = DataList[index - 1] as ModelLibrary.Wizard.Bridge.Abutment;
 
-                    if (LeftAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    if (LeftAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                         Parametro = LeftAbutment.b2 - s.Tb;
                 }
 
@@ -1094,7 +1094,7 @@ namespace ModelLibrary.Wizard
             if (DataList[index] is ModelLibrary.Wizard.Bridge.Span && index > 1)
             {
                 if (DataList[index - 1] is ModelLibrary.Wizard.Bridge.Abutment
-                    && (DataList[index - 1] as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    && (DataList[index - 1] as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                     return "0<S1<b2(Left Abutment) - Tb -->";
 
                 if (DataList[index - 1] is ModelLibrary.Wizard.Bridge.Pier)
@@ -1126,7 +1126,7 @@ namespace ModelLibrary.Wizard
                 {
                     ModelLibrary.Wizard.Bridge.Abutment RigthAbutment = DataList[index + 1] as ModelLibrary.Wizard.Bridge.Abutment;
 
-                    if (RigthAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    if (RigthAbutment.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                         Parametro = RigthAbutment.b2 - s.Tb;
                 }
 
@@ -1148,7 +1148,7 @@ namespace ModelLibrary.Wizard
             if (s != null && index > 1)
             {
                 if (DataList[index + 1] is ModelLibrary.Wizard.Bridge.Abutment
-                    && (DataList[index + 1] as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    && (DataList[index + 1] as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                     return "0<S2<b2(Rigth Abutment) - Tb -->";
 
                 if (DataList[index + 1] is ModelLibrary.Wizard.Bridge.Pier)
@@ -1442,7 +1442,7 @@ namespace ModelLibrary.Wizard
                     ModelLibrary.Wizard.Bridge.BridgeElement be = o as ModelLibrary.Wizard.Bridge.BridgeElement;
                     maxLenght += be.b2;
 
-                    if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                     {
                         maxLenght += be.b1;
                         maxLenght += be.B1f;
@@ -1463,7 +1463,7 @@ namespace ModelLibrary.Wizard
                         }
                     }
 
-                    if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                     {
                         maxLenght += be.b3;
                         maxLenght += be.B3f;
@@ -1638,12 +1638,12 @@ namespace ModelLibrary.Wizard
                     offset = 0;
                 }
 
-                if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                 {
                     ModelLibrary.Wizard.Bridge.BridgeElement br = o as ModelLibrary.Wizard.Bridge.BridgeElement;
                     v += br.b2;
                 }
-                else if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                else if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                 {
                     offset = ((ModelLibrary.Wizard.Bridge.Abutment)o).b2;
                 }
@@ -1683,7 +1683,7 @@ namespace ModelLibrary.Wizard
             {
                 ModelLibrary.Wizard.Bridge.BridgeElement be = b as ModelLibrary.Wizard.Bridge.BridgeElement;
 
-                if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                 {
                     Lenght = be.b1 + be.B1f; 
 
@@ -1706,7 +1706,7 @@ namespace ModelLibrary.Wizard
                 }
 
 
-                if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                 {
                     Lenght += be.b3 + be.B3f;
 
@@ -1761,12 +1761,12 @@ namespace ModelLibrary.Wizard
             {
                 ModelLibrary.Wizard.Bridge.BridgeElement be = b as ModelLibrary.Wizard.Bridge.BridgeElement;
 
-                if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                 {
                     maxHeigthAbutmentAndPile = (be.H + be.Hf);
                     Height = (DataList.ElementAt(ix + 1) as ModelLibrary.Wizard.Bridge.Span).f + Bd.ThicknessRiempimento + Bd.ThicknessBallast;
                 }
-                else if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                else if (be is Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)be).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                 {
                     maxHeigthAbutmentAndPile = (be.H + be.Hf);
                     Height = (DataList.ElementAt(ix - 1) as ModelLibrary.Wizard.Bridge.Span).f + Bd.ThicknessRiempimento + Bd.ThicknessBallast;
@@ -1855,12 +1855,12 @@ namespace ModelLibrary.Wizard
                         offset = 0;
                     }
 
-                    if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                     {
                         ModelLibrary.Wizard.Bridge.BridgeElement br = o as ModelLibrary.Wizard.Bridge.BridgeElement;
                         v += br.b2;
                     }
-                    else if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    else if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                     {
                         offset = ((ModelLibrary.Wizard.Bridge.Abutment)o).b2;
                     }
@@ -1912,12 +1912,12 @@ namespace ModelLibrary.Wizard
                         offset = 0;
                     }
 
-                    if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                     {
                         ModelLibrary.Wizard.Bridge.BridgeElement br = o as ModelLibrary.Wizard.Bridge.BridgeElement;
                         v += br.b2;
                     }
-                    else if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+                    else if (o is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)o).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                     {
                         offset = ((ModelLibrary.Wizard.Bridge.Abutment)o).b2;
                     }
@@ -1952,7 +1952,7 @@ namespace ModelLibrary.Wizard
         {
             int ix = getIndexOfElement(b);
 
-            if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+            if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
             {
                 if (DataList[ix + 1] is ModelLibrary.Wizard.Bridge.Span)
                 {
@@ -1960,7 +1960,7 @@ namespace ModelLibrary.Wizard
                     b.ReferenceSystem.Origin = new Vector3(getOriginXElement2(ix), getAppoggioZSpanSX(s), 0);
                 }
             }
-            else if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+            else if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 if (DataList[ix - 1] is ModelLibrary.Wizard.Bridge.Span)
                 {
@@ -1996,13 +1996,13 @@ namespace ModelLibrary.Wizard
         {
             int ix = getIndexOfElement(b);
 
-            if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+            if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
             {
                 ModelLibrary.Wizard.Bridge.Span s = DataList[ix + 1] as ModelLibrary.Wizard.Bridge.Span;
                 float z = getAppoggioZSpanSX(s);
                 return new Vector3(getOriginXElement2(ix), z, 0);
             }
-            else if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+            else if (b is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)b).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 ModelLibrary.Wizard.Bridge.Span s = DataList[ix - 1] as ModelLibrary.Wizard.Bridge.Span;
                 float z = getAppoggioZSpanDX(s);
@@ -2163,7 +2163,7 @@ namespace ModelLibrary.Wizard
             List<Vector3> Cord = new List<Vector3>();
             int ix = getIndexOfElement(ab);
 
-            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 ModelLibrary.Wizard.Bridge.Span s = DataList[ix - 1] as ModelLibrary.Wizard.Bridge.Span;
                 float Tb = s.Tb2;
@@ -2190,7 +2190,7 @@ namespace ModelLibrary.Wizard
                 Cord.Add(P3);
             }
 
-            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
             {
                 ModelLibrary.Wizard.Bridge.Span s = DataList[ix + 1] as ModelLibrary.Wizard.Bridge.Span;
                 float Tb = s.Tb1;
@@ -2356,7 +2356,7 @@ namespace ModelLibrary.Wizard
                 {
                     ModelLibrary.Wizard.Bridge.Abutment ab = o as ModelLibrary.Wizard.Bridge.Abutment;
 
-                    if (ab.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    if (ab.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                     {
                         ModelLibrary.Wizard.Bridge.Span s = DataList[ixE - 1] as ModelLibrary.Wizard.Bridge.Span;
 
@@ -2424,7 +2424,7 @@ namespace ModelLibrary.Wizard
                 {
                     ModelLibrary.Wizard.Bridge.Abutment ab = o as ModelLibrary.Wizard.Bridge.Abutment;
 
-                    if (ab.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+                    if (ab.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                     {
                         P += ab.b2;
                         X.Add(P);
@@ -2685,7 +2685,7 @@ namespace ModelLibrary.Wizard
 
             int ix = getIndexOfElement(ab);
 
-            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
             {
                 ModelLibrary.Wizard.Bridge.Span s = DataList[ix + 1] as ModelLibrary.Wizard.Bridge.Span;
                 bool isOnLeft = true;
@@ -2710,7 +2710,7 @@ namespace ModelLibrary.Wizard
                 res.Add(a);
             }
 
-            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+            if (ab is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)ab).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 ModelLibrary.Wizard.Bridge.Span s = DataList[ix - 1] as ModelLibrary.Wizard.Bridge.Span;
                 bool isOnLeft = false;
@@ -2912,7 +2912,7 @@ namespace ModelLibrary.Wizard
             // isLeft means the support on the left of s; otherwise the one on its right is used.
             int ix2 = isLeft ? ix - 1 : ix + 1;
             ModelLibrary.Wizard.Bridge.BridgeElement band = DataList[ix2] as ModelLibrary.Wizard.Bridge.BridgeElement;
-            if (band is ModelLibrary.Wizard.Bridge.Abutment && (band as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.LEFT)
+            if (band is ModelLibrary.Wizard.Bridge.Abutment && (band as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
             {
 
                 bool isOnLeft = true;
@@ -2936,7 +2936,7 @@ namespace ModelLibrary.Wizard
                 pta = new Vector3(a.X, 0, a.Y);
                 return;
             }
-            if (band is ModelLibrary.Wizard.Bridge.Abutment && (band as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.RIGTH)
+            if (band is ModelLibrary.Wizard.Bridge.Abutment && (band as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 bool isOnLeft = false;
                 // ix - 1 must be a span here, since band is a right abutment to the right of s.

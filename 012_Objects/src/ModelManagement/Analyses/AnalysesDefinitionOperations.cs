@@ -115,13 +115,13 @@ namespace ModelManagement.Analyses
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Name", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Description", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Start_Analysis", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Load_Combination", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Seismic", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Direction", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Distribution", ExcelHeaderTypeEnum.TEXT)
+                new ExcelHeader("Name", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Description", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Start_Analysis", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Load_Combination", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Seismic", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Direction", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Distribution", ExcelHeaderTypeEnum.String)
             };
         }
 

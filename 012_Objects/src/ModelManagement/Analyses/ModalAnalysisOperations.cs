@@ -18,25 +18,25 @@ namespace ModelManagement.Analyses
         public static List<ExcelHeader> GetExcelHeadersResponse()
         {
             List<ExcelHeader> li = new List<ExcelHeader>();
-            li.Add(new ExcelHeader("Analysis", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("Tn", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("fn", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("Wn", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("GammaX", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("GammaY", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("GammaZ", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassTotX", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassTotY", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassTotZ", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassX", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassY", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassZ", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassX", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassY", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("MassZ", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("SumMassX", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("SumMassY", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("SumMassZ", ExcelHeaderTypeEnum.TEXT));
+            li.Add(new ExcelHeader("Analysis", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("Tn", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("fn", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("Wn", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("GammaX", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("GammaY", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("GammaZ", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassTotX", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassTotY", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassTotZ", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassX", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassY", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassZ", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassX", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassY", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("MassZ", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("SumMassX", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("SumMassY", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("SumMassZ", ExcelHeaderTypeEnum.String));
             return li;
         }
 

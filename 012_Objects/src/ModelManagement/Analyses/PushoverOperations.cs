@@ -15,13 +15,13 @@ namespace ModelManagement.Analyses
         public static List<ExcelHeader> GetExcelHeadersResponse(ModelLibrary.Collections collections)
         {
             List<ExcelHeader> li = new List<ExcelHeader>();
-            li.Add(new ExcelHeader("Analysis", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("λ", ExcelHeaderTypeEnum.TEXT));
-            li.Add(new ExcelHeader("F", ExcelHeaderTypeEnum.TEXT));
+            li.Add(new ExcelHeader("Analysis", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("λ", ExcelHeaderTypeEnum.String));
+            li.Add(new ExcelHeader("F", ExcelHeaderTypeEnum.String));
 
             foreach (Objects.Analyses.ModelPoint mp in collections.ModelPoints.Collection.Values)
             {
-                li.Add(new ExcelHeader("U" + mp.Key.ToString(), ExcelHeaderTypeEnum.TEXT));
+                li.Add(new ExcelHeader("U" + mp.Key.ToString(), ExcelHeaderTypeEnum.String));
             }
 
             return li;
@@ -33,7 +33,7 @@ namespace ModelManagement.Analyses
                 .GetSymbol(DimensionalFigureEnum.Force);
 
             string sL = UnitSetDefault
-                .GetSymbol(DimensionalFigureEnum.Length);
+                .GetSymbol(DimensionalFigureEnum.Len);
 
             List<object> li = new List<object>();
             li.Add(DefaultValues.Unitless);
@@ -79,7 +79,7 @@ namespace ModelManagement.Analyses
             for (int j = 0; j < U.GetLength(1); j++)
             {
                 li.Add(UnitSetDefault.ConvertFromBase(U[i, j],
-                    DimensionalFigureEnum.Length));
+                    DimensionalFigureEnum.Len));
             }
 
             return li;

@@ -16,16 +16,16 @@ namespace ModelManagement.Analyses
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Name", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Load_Control", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Rate_of_Load", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Target_Displacement", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Control_Point", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Convergence_Tolerance", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Max_Iteration", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Max_Iteration_LineSearch", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Solution_Method", ExcelHeaderTypeEnum.TEXT),
-                new ExcelHeader("Load_Function", ExcelHeaderTypeEnum.TEXT)
+                new ExcelHeader("Name", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Load_Control", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Rate_of_Load", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Target_Displacement", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Control_Point", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Convergence_Tolerance", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Max_Iteration", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Max_Iteration_LineSearch", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Solution_Method", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Load_Function", ExcelHeaderTypeEnum.String)
             };
         }
 

@@ -34,7 +34,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                     case PurposeTypeEnum.Soil:
                         SetFlexionalConstitutiveLaw((GeotecnicalMaterial) Material, ref Collections);
                         break;
-                    case PurposeTypeEnum.Masonry:
+                    case PurposeTypeEnum.MasonryMaterial:
                         // The masonry values are finalised here, either by the simple-mode setup
                         // or by the isotropic setup, before any law reads them, so this call must
                         // stay ahead of the four Set calls below.
@@ -49,17 +49,17 @@ namespace ModelManagement.ComputationalElementsOperations {
                         SetOutOfPlaneSlidingConstitutiveLaw((MasonryMaterial) Material, ref Collections);
                         SetShearConstitutiveLaw((MasonryMaterial) Material, ref Collections);
                         break;
-                    case PurposeTypeEnum.Steel:
+                    case PurposeTypeEnum.SteelMaterial:
                         SetSteelConstitutiveLaw((SteelMaterial) Material, ref Collections);
                         break;
-                    case PurposeTypeEnum.Concrete:
+                    case PurposeTypeEnum.ConcreteMaterial:
                         SetElasticIsotropicConstitutiveLaw((ElasticIsotropicMaterial) Material, ref Collections);
                         break;
-                    case PurposeTypeEnum.Fiber: {
+                    case PurposeTypeEnum.FiberMaterial: {
                             FiberMaterial fiberMat = (FiberMaterial) Material;
                             // Only the Ristruttura reinforcement type recomputes its fibre values,
                             // and it does so before the six fibre laws read the material.
-                            if (fiberMat.Rinforzo == RinforzoEnum.Ristruttura) {
+                            if (fiberMat.Rinforzo == RinforzoEnum.DalterenRistruttura) {
                                 fiberMat.SetRistruttura();
                             }
 
@@ -81,7 +81,7 @@ namespace ModelManagement.ComputationalElementsOperations {
         private static void SetFlexuralFiberConstitutiveLaw(FiberMaterial m, ref Collections Collections) {
             // switch su tipo legge costitutiva fessurazione fiocchi
             switch (m.ConstitutiveLawFiber) {
-                case ConstitutiveLawFiberEnum.Linear: {
+                case ConstitutiveLawFiberEnum.Elastic: {
                         ConstitutiveLawElastic ConstitutiveLaw =
                             new ConstitutiveLawElastic(m.Key, m.E);
                         ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.FiberSpring_SigmaLoc;
@@ -91,7 +91,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                         Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                         break;
                     }
-                case ConstitutiveLawFiberEnum.NonLinear: {
+                case ConstitutiveLawFiberEnum.ElastoPlastic: {
                         ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.E,
                             m.SigmaFc, m.SigmaF, m.DuctilityC, m.Ductility, true, false, 1, 1, 1, 1, 0, 0, false, 0, 0,
                             HystereticTensileCurveTypeEnum.Simmetric, HystereticCompressiveCurveTypeEnum.Simmetric);
@@ -138,7 +138,7 @@ namespace ModelManagement.ComputationalElementsOperations {
         private static void SetInPlaneDelaminationConstitutiveLaw(FiberMaterial m, ref Collections Collections) {
             // A delamination type other than Linear, NonLinear or Coulomb adds no law for this
             // collocation.
-            if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Linear) {
+            if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Elastic) {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Ks);
                 ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauPianoLoc;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -172,7 +172,7 @@ namespace ModelManagement.ComputationalElementsOperations {
         /// <param name="m">Materiale fiocchi</param>
         /// <param name="Collections">Collezioni</param>
         private static void SetOutOfPlaneDelaminationConstitutiveLaw(FiberMaterial m, ref Collections Collections) {
-            if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Linear) {
+            if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Elastic) {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Ks);
                 ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauOrtoLoc;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -203,7 +203,7 @@ namespace ModelManagement.ComputationalElementsOperations {
         /// <param name="m">Materiale fiocchi</param>
         /// <param name="Collections">Collezioni</param>
         private static void SetDebondingConstitutiveLaw(FiberMaterial m, ref Collections Collections) {
-            if (m.ConstitutiveLawDebonding == ConstitutiveLawDebondingEnum.Linear) {
+            if (m.ConstitutiveLawDebonding == ConstitutiveLawDebondingEnum.Elastic) {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Kn);
                 ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_NormLoc;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -211,7 +211,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                 // used for the tangential delamination laws.
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
-            else if (m.ConstitutiveLawDebonding == ConstitutiveLawDebondingEnum.NonLinear) {
+            else if (m.ConstitutiveLawDebonding == ConstitutiveLawDebondingEnum.ElastoPlastic) {
                 ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.Kn, m.SigmaC,
                     m.SigmaT, 1, 1, true, true, 1, 1, 1, 1, 0, 0, false, m.Gt, m.Gc, HystereticTensileCurveTypeEnum.Bilinear,
                     HystereticCompressiveCurveTypeEnum.Bilinear);
@@ -271,7 +271,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                         // symmetric curves.
                         ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.E, m.fydCompr,
                             m.fydTraz, m.DuctCompr, m.DuctTraz, true, true, 0, 0, 1, 1, m.MuCompression, m.MuTraction,
-                            false, 0, 0, HystereticTensileCurveTypeEnum.Linear, HystereticCompressiveCurveTypeEnum.Linear);
+                            false, 0, 0, HystereticTensileCurveTypeEnum.Elastic, HystereticCompressiveCurveTypeEnum.Elastic);
                         ConstitutiveLaw.Eps_u_c = m.DuctCompr;
                         ConstitutiveLaw.Eps_u_t = m.DuctTraz;
                         ConstitutiveLaw.Behaviour = (BehaviourType) (-1);
@@ -289,8 +289,8 @@ namespace ModelManagement.ComputationalElementsOperations {
         /// <param name="Collections">Collezioni</param>
         private static void SetFlexionalConstitutiveLaw(MasonryMaterial m, ref Collections Collections) {
             // orizzontale
-            if (m.TensileCurveType == HystereticTensileCurveTypeEnum.Linear &&
-                m.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Linear
+            if (m.TensileCurveType == HystereticTensileCurveTypeEnum.Elastic &&
+                m.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastic
                ) { // elastica
                 ConstitutiveLawElastic ConstitutiveLaw1 = new ConstitutiveLawElastic(m.Key, m.Ehor);
                 ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Flexional_Ehor;
@@ -306,8 +306,8 @@ namespace ModelManagement.ComputationalElementsOperations {
             }
 
             // verticale
-            if (m.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Linear &&
-                m.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Linear
+            if (m.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastic &&
+                m.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastic
                ) { // elastica
                 ConstitutiveLawElastic ConstitutiveLaw1 = new ConstitutiveLawElastic(m.Key, m.Ever);
                 ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Flexional_Every;

@@ -103,7 +103,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             // This test runs after the band test. A generated frame is hidden in Shell view
             // whatever its position.
-            if (viewType == ViewTypeEnum.Shell && t.ParentTypeElement != ElementTypeEnum.Undefined)
+            if (viewType == ViewTypeEnum.Shell && t.ParentTypeElement != ElementTypeEnum.None)
                 res = false;
             return res;
         }
@@ -377,103 +377,103 @@ namespace ModelManagement.ComputationalElementsOperations
             bool isNone = false;
             switch (ResponseType)
             {
-                case ResponseTypeEnum.DisplacementX:
+                case ResponseTypeEnum.FrameDisplX:
                     values[0] = values[1] = Uo1.X;
                     values[2] = values[3] = Uo2.X;
                     break;
-                case ResponseTypeEnum.DisplacementY:
+                case ResponseTypeEnum.FrameDisplY:
                     values[0] = values[1] = Uo1.Y;
                     values[2] = values[3] = Uo2.Y;
                     break;
-                case ResponseTypeEnum.DisplacementZ:
+                case ResponseTypeEnum.FrameDisplZ:
                     values[0] = values[1] = Uo1.Z;
                     values[2] = values[3] = Uo2.Z;
                     break;
-                case ResponseTypeEnum.TotalDisplacement:
+                case ResponseTypeEnum.FrameDispl:
                     values[0] = values[1] = Uo1.Length();
                     values[2] = values[3] = Uo2.Length();
                     break;
-                case ResponseTypeEnum.RotationX:
+                case ResponseTypeEnum.FrameRotationsX:
                     values[0] = values[1] = Ro1.X;
                     values[2] = values[3] = Ro2.X;
                     break;
-                case ResponseTypeEnum.RotationY:
+                case ResponseTypeEnum.FrameRotationsY:
                     values[0] = values[1] = Ro1.Y;
                     values[2] = values[3] = Ro2.Y;
                     break;
-                case ResponseTypeEnum.RotationZ:
+                case ResponseTypeEnum.FrameRotationsZ:
                     values[0] = values[1] = Ro1.Z;
                     values[2] = values[3] = Ro2.Z;
                     break;
                 // Section results come from each section's status. Displacement cases use the
                 // passed vectors as they are.
-                case ResponseTypeEnum.Epsilon:
+                case ResponseTypeEnum.FrameAxialStrain:
                     values[0] = values[1] = fs1.Status.GetEps();
                     values[2] = values[3] = fs2.Status.GetEps();
                     break;
-                case ResponseTypeEnum.CurvatureY:
+                case ResponseTypeEnum.FrameCurvaturesY:
                     values[0] = values[1] = fs1.Status.GetCurvY();
                     values[2] = values[3] = fs2.Status.GetCurvY();
                     break;
-                case ResponseTypeEnum.CurvatureZ:
+                case ResponseTypeEnum.FrameCurvaturesZ:
                     values[0] = values[1] = fs1.Status.GetCurvZ();
                     values[2] = values[3] = fs2.Status.GetCurvZ();
                     break;
-                case ResponseTypeEnum.DeltaTeta:
+                case ResponseTypeEnum.FrameCurvaturesT:
                     values[0] = values[1] = fs1.Status.GetCurvT();
                     values[2] = values[3] = fs2.Status.GetCurvT();
                     break;
-                case ResponseTypeEnum.Curvature:
+                case ResponseTypeEnum.FrameCurvatures:
                     values[0] = values[1] = fs1.Status.GetCurv();
                     values[2] = values[3] = fs2.Status.GetCurv();
                     break;
-                case ResponseTypeEnum.N:
+                case ResponseTypeEnum.FrameAxialForces:
                     values[0] = values[1] = fs1.Status.GetN();
                     values[2] = values[3] = fs2.Status.GetN();
                     break;
                 // Beta arrays are indexed by section position, not by section key. When an array
                 // is null the earlier values in the buffer are left unchanged.
-                case ResponseTypeEnum.Beta_X:
+                case ResponseTypeEnum.FrameBetaX:
                     if (f.TbetaX != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaX[IndFs1]);
                         values[2] = values[3] = Convert.ToSingle(f.TbetaX[IndFs2]);
                     }
                     break;
-                case ResponseTypeEnum.Beta_Y:
+                case ResponseTypeEnum.FrameBetaY:
                     if (f.TbetaY != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaY[IndFs1]);
                         values[2] = values[3] = Convert.ToSingle(f.TbetaY[IndFs2]);
                     }
                     break;
-                case ResponseTypeEnum.Beta_Z:
+                case ResponseTypeEnum.FrameBetaZ:
                     if (f.TbetaZ != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaZ[IndFs1]);
                         values[2] = values[3] = Convert.ToSingle(f.TbetaZ[IndFs2]);
                     }
                     break;
-                case ResponseTypeEnum.Beta_Teta:
+                case ResponseTypeEnum.FrameBetaT:
                     if (f.TbetaT != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaT[IndFs1]);
                         values[2] = values[3] = Convert.ToSingle(f.TbetaT[IndFs2]);
                     }
                     break;
-                case ResponseTypeEnum.My:
+                case ResponseTypeEnum.FrameMy:
                     values[0] = values[1] = fs1.Status.GetMy();
                     values[2] = values[3] = fs2.Status.GetMy();
                     break;
-                case ResponseTypeEnum.Mz:
+                case ResponseTypeEnum.FrameMz:
                     values[0] = values[1] = fs1.Status.GetMz();
                     values[2] = values[3] = fs2.Status.GetMz();
                     break;
-                case ResponseTypeEnum.M:
+                case ResponseTypeEnum.FrameM:
                     values[0] = values[1] = fs1.Status.GetM();
                     values[2] = values[3] = fs2.Status.GetM();
                     break;
-                case ResponseTypeEnum.Teta:
+                case ResponseTypeEnum.FrameMt:
                     values[0] = values[1] = fs1.Status.GetMt();
                     values[2] = values[3] = fs2.Status.GetMt();
                     break;
@@ -498,27 +498,27 @@ namespace ModelManagement.ComputationalElementsOperations
                     values[2] = values[3] = Uo2.Length();
                     break;
 
-                case ResponseTypeEnum.Vy:
+                case ResponseTypeEnum.FrameShearYForces:
                     values[0] = values[1] = fs1.Status.GetVy();
                     values[2] = values[3] = fs2.Status.GetVy();
                     break;
-                case ResponseTypeEnum.Vz:
+                case ResponseTypeEnum.FrameShearZForces:
                     values[0] = values[1] = fs1.Status.GetVz();
                     values[2] = values[3] = fs2.Status.GetVz();
                     break;
-                case ResponseTypeEnum.QuotaVyRd:
+                case ResponseTypeEnum.FrameShearYForcesRd:
                     values[0] = values[1] = fs1.Status.GetVyRd();
                     values[2] = values[3] = fs2.Status.GetVyRd();
                     break;
-                case ResponseTypeEnum.QuotaVzRd:
+                case ResponseTypeEnum.FrameShearZForcesRd:
                     values[0] = values[1] = fs1.Status.GetVzRd();
                     values[2] = values[3] = fs2.Status.GetVzRd();
                     break;
-                case ResponseTypeEnum.QuotaVyRdRatio:
+                case ResponseTypeEnum.FrameShearYForcesRdRatio:
                     values[0] = values[1] = fs1.Status.GetVyRdRatio();
                     values[2] = values[3] = fs2.Status.GetVyRdRatio();
                     break;
-                case ResponseTypeEnum.QuotaVzRdRatio:
+                case ResponseTypeEnum.FrameShearZForcesRdRatio:
                     values[0] = values[1] = fs1.Status.GetVzRdRatio();
                     values[2] = values[3] = fs2.Status.GetVzRdRatio();
                     break;
@@ -922,11 +922,11 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     switch (ModelDrawer.ResponseType)
                     {
-                        case ResponseTypeEnum.ChordRotation1_Y:
+                        case ResponseTypeEnum.FrameChordRotationY:
                             valore = gFrame.ChordRotation1Y;
                             draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_Z:
+                        case ResponseTypeEnum.FrameChordRotationZ:
                             valore = gFrame.ChordRotation1Z;
                             // At the first end, every case except Y needs the value above the map
                             // minimum. At the last end every case draws, subject to the range
@@ -934,17 +934,17 @@ namespace ModelManagement.ComputationalElementsOperations
                             if (valore > Patch.MapMinValue)
                                 draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_Y_Ratio:
+                        case ResponseTypeEnum.FrameChordRotationYRatio:
                             valore = gFrame.ChordRotation1YRatio;
                             if (valore > Patch.MapMinValue)
                                 draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_Z_Ratio:
+                        case ResponseTypeEnum.FrameChordRotationZRatio:
                             valore = gFrame.ChordRotation1ZRatio;
                             if (valore > Patch.MapMinValue)
                                 draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_AB:
+                        case ResponseTypeEnum.FrameChordRotation:
                             // The _AB cases use the vector magnitude of the Y and Z chord
                             // rotations. Example: Y = 0.003 and Z = 0.004 give 0.005.
                             valore = Math.Pow(gFrame.ChordRotation1Y, 2);
@@ -953,7 +953,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             if (valore > Patch.MapMinValue)
                                 draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_AB_Ratio:
+                        case ResponseTypeEnum.FrameChordRotationRatio:
                             valore = Math.Pow(gFrame.ChordRotation1YRatio, 2);
                             valore += Math.Pow(gFrame.ChordRotation1ZRatio, 2);
                             valore = Math.Sqrt(valore);
@@ -969,29 +969,29 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     switch (ModelDrawer.ResponseType)
                     {
-                        case ResponseTypeEnum.ChordRotation1_Y:
+                        case ResponseTypeEnum.FrameChordRotationY:
                             valore = gFrame.ChordRotation2Y;
                             draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_Z:
+                        case ResponseTypeEnum.FrameChordRotationZ:
                             valore = gFrame.ChordRotation2Z;
                             draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_Y_Ratio:
+                        case ResponseTypeEnum.FrameChordRotationYRatio:
                             valore = gFrame.ChordRotation2YRatio;
                             draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_Z_Ratio:
+                        case ResponseTypeEnum.FrameChordRotationZRatio:
                             valore = gFrame.ChordRotation2ZRatio;
                             draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_AB:
+                        case ResponseTypeEnum.FrameChordRotation:
                             valore = Math.Pow(gFrame.ChordRotation2Y, 2);
                             valore += Math.Pow(gFrame.ChordRotation2Z, 2);
                             valore = Math.Sqrt(valore);
                             draw = true;
                             break;
-                        case ResponseTypeEnum.ChordRotation1_AB_Ratio:
+                        case ResponseTypeEnum.FrameChordRotationRatio:
                             valore = Math.Pow(gFrame.ChordRotation2YRatio, 2);
                             valore += Math.Pow(gFrame.ChordRotation2ZRatio, 2);
                             valore = Math.Sqrt(valore);
@@ -1329,7 +1329,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 #endregion
 
                 #region Aggiorno Travagliata
-                if (_obj.ParentTypeElement != ElementTypeEnum.Undefined)
+                if (_obj.ParentTypeElement != ElementTypeEnum.None)
                 {
                     Element el = collections.TryGetElement(_obj.ParentKey, _obj.ParentTypeElement);
                     if (el != null)
@@ -1442,7 +1442,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             F = f.ReferenceSystem.GetVector3RotatedToLocalReferenceSystem(F);
                             break;
                         }
-                    case LoadDistributionEnum.PointForce:
+                    case LoadDistributionEnum.Point:
                         {
                             F = SL.F[0];
                             Fo += F * f.L;
@@ -1453,7 +1453,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         break;
                 }
 
-                if (Software.Solver == SolverEnum.Histra)
+                if (Software.Solver == SolverEnum.InternalUmfpack)
                 {
                     FrameSection f1 = collections.FrameSections.Get(Enumerable.First(f.SectionKeys)) as FrameSection;
                     double EAo, EJyo, EJzo;
@@ -1561,14 +1561,14 @@ namespace ModelManagement.ComputationalElementsOperations
                             {
                                 // Each section's flexibility term adds lambda times ((1 - xi) L)^2
                                 // to the elastic L^3/3.
-                                inte += f.GetLambda(DirectionEnum.DY, k) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
+                                inte += f.GetLambda(DirectionEnum.Y, k) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
                             }
                             //Integrale sulla lunghezza di m4y^2,m3y^2, m2y^2,m1y^2
                             inte = Math.Pow(Lungh, 3) / 3 + inte;
 
                             for (int k = 0; k < f.NSections; k++)
                             {
-                                inte1 += f.GetLambda(DirectionEnum.DY, k) * (f.Xi_beta[k] * Lungh) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
+                                inte1 += f.GetLambda(DirectionEnum.Y, k) * (f.Xi_beta[k] * Lungh) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
                             }
                             //Integrale sulla lunghezza di m4y*x^2,m3y*x^2, m2y*x^2,m1y*x^2
                             inte1 = Math.Pow(Lungh, 4) / 4 + 3 * (inte1);
@@ -1589,7 +1589,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             inte = 0;
                             for (int k = 0; k < f.NSections; k++)
                             {
-                                inte += f.GetLambda(DirectionEnum.DZ, k) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
+                                inte += f.GetLambda(DirectionEnum.Z, k) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
                             }
                             //Integrale sulla lunghezza di m4z^2,m3z^2, m2z^2,m1z^2
                             inte = Math.Pow(Lungh, 3) / 3 + (inte * f.EIyo);
@@ -1597,7 +1597,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             inte1 = 0;
                             for (int k = 0; k < f.NSections; k++)
                             {
-                                inte1 += f.GetLambda(DirectionEnum.DZ, k) * (f.Xi_beta[k] * Lungh) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
+                                inte1 += f.GetLambda(DirectionEnum.Z, k) * (f.Xi_beta[k] * Lungh) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
                             }
                             //Integrale sulla lunghezza di m4z*x^2,m3z*x^2, m2z*x^2,m1z*x^2
                             inte1 = Math.Pow(Lungh, 4) / 4 + 3 * (f.EIyo * inte1);
@@ -1614,7 +1614,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             double Integ = 0;
                             for (int k = 0; k < f.NSections; k++)
                             {
-                                Integ += f.GetLambda(DirectionEnum.Dx, k) * (1 - f.Xi_beta[k]) * Lungh;
+                                Integ += f.GetLambda(DirectionEnum.X, k) * (1 - f.Xi_beta[k]) * Lungh;
                             }
                             Integ = Lungh + (Integ * f.EAo);
 
@@ -1700,7 +1700,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 LoadTemplateManager.ComputeMassNodalForce(ref temp, an, lc);
                 F[0] += temp;
             }
-            StaticLoad sload = new StaticLoad(LoadDistributionEnum.PointForce, ElementTypeEnum.Frame, f.Key, F, null, null);
+            StaticLoad sload = new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Frame, f.Key, F, null, null);
             F = null;
             return sload;
         }
@@ -2302,7 +2302,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 FrameSectionTemplateBase fs = collections.Templates[idSectionTemplate] as FrameSectionTemplateBase;
                 TemplateBase tempMat = collections.Templates[fs.GetMaterialKey()];
 
-                if (tempMat.PurposeType.SamePurposeTypeGroup(PurposeTypeEnum.Material))
+                if (tempMat.PurposeType.SamePurposeTypeGroup(PurposeTypeEnum.MasonryMaterial))
                 {
                     MaterialBase mat = tempMat as MaterialBase;
 
@@ -3044,7 +3044,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                     TemplateBase tempMat = collections.Templates[fs.GetMaterialKey()];
 
-                    if (tempMat.PurposeType.SamePurposeTypeGroup(PurposeTypeEnum.Material))
+                    if (tempMat.PurposeType.SamePurposeTypeGroup(PurposeTypeEnum.MasonryMaterial))
                     {
                         f.FrameType = fs.GetFrameType();
                         TemplateBase tempMatDx = null;
@@ -3102,7 +3102,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     Frame currentE = _obj;
                     if (NotGenerated)
-                        checkIfNotGenerated = (currentE.ParentTypeElement == ElementTypeEnum.Undefined);
+                        checkIfNotGenerated = (currentE.ParentTypeElement == ElementTypeEnum.None);
                     if (IsVisible(currentE) && checkIfNotGenerated &&
                         IsRayIntersect(Collections, currentE, ray, ModelDrawer.FrameSettings.IsExtruded, ModelDrawer.FrameSettings.IsShrink, out DistanceCurrent)
                             )
@@ -3483,7 +3483,7 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             switch(t.PurposeType)
             {
-                case PurposeTypeEnum.SectionFrameTemplate:
+                case PurposeTypeEnum.RectangularSection:
                     return f.SectionTemplateKey == t.Key;
                 case PurposeTypeEnum.FrameLoadTemplate:
                 case PurposeTypeEnum.SurfaceLoadTemplate:
@@ -3590,7 +3590,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
                 else
                 {
-                    if (f.ParentTypeElement == ElementTypeEnum.Undefined)
+                    if (f.ParentTypeElement == ElementTypeEnum.None)
                     {
                         if (FindSnap(ref found, ViewDirection, ViewType, collections, f, ray, toll, PointIsInTopPlane, PointIsInBottomPlane))
                             return true;
@@ -3629,7 +3629,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 _nc.IsGeometryModified = true;
                 _nc.ReferenceSystem.Origin = _nc.ReferenceSystem.Origin + dx;
                 _nc.ParentKey = -1;
-                _nc.ParentTypeElement = ElementTypeEnum.Undefined;
+                _nc.ParentTypeElement = ElementTypeEnum.None;
                 _nc.NSections = _obj.Value.NSections;
                 _nc.SectionTemplateKey = _obj.Value.SectionTemplateKey;
 

@@ -359,7 +359,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 ElasticFrameSection sere;
                 mt_conf = null;
                 mt_rein = null;
-                if (PurposeTypeManager.SamePurposeTypeGroup(mt.PurposeType, PurposeTypeEnum.Material))
+                if (PurposeTypeManager.SamePurposeTypeGroup(mt.PurposeType, PurposeTypeEnum.MasonryMaterial))
                 {
                     MaterialBase matb = mt as MaterialBase;
                     f.FrameType = sectemp.GetFrameType();
@@ -385,7 +385,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             sere.Status.ParentKey = sere.Key;
                             f.SectionKeys[berIndex] = sere.Key;
                             sere.ParentKey = f.Key;
-                            sere.ParentType = ElementTypeEnum.FrameSectionPlastic;
+                            sere.ParentType = ElementTypeEnum.PlasticFrameSection;
                             break;
                         case FrameSectionTypeEnum.Plastic:
                             PlasticFrameSection sepl = new PlasticFrameSection();
@@ -446,7 +446,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                         matb, M_chi_y));
 
                                     }
-                                    sepl.Springs[0].SpringPurpose = SpringPurposeEnum.BilinearSpringInPlasticBeamColumnElement;
+                                    sepl.Springs[0].SpringPurpose = SpringPurposeEnum.PlasticFrameSection;
                                     sepl.Springs[0].Key = 0;
                                     if (sectemp.GetMaterialTypeXZ() == FrameSectionTemplateMaterialTypeEnum.MomentCurvaure_MultilinearPlasticEllipticINT)
                                     {
@@ -463,7 +463,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                             matb, M_chi_z), sectemp.GetAlfaUzt(
                                             matb, M_chi_z));
                                     }
-                                    sepl.Springs[1].SpringPurpose = SpringPurposeEnum.BilinearSpringInPlasticBeamColumnElement;
+                                    sepl.Springs[1].SpringPurpose = SpringPurposeEnum.PlasticFrameSection;
                                     sepl.Springs[1].Key = 1;
                                     break;
                                 case FrameTypeEnum.ForceBasedBeamColumn:
@@ -478,7 +478,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
                             f.SectionKeys[berIndex] = sepl.Key;
                             sepl.ParentKey = f.Key;
-                            sepl.ParentType = ElementTypeEnum.FrameSectionPlastic;
+                            sepl.ParentType = ElementTypeEnum.PlasticFrameSection;
                             break;
                         case FrameSectionTypeEnum.FiberRectangular:
                             mt_conf = null;
@@ -518,7 +518,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             sefi.FrameSectionType = FrameSectionTypeEnum.FiberRectangular;
                             f.SectionKeys[berIndex] = sefi.Key;
                             sefi.ParentKey = f.Key;
-                            sefi.ParentType = ElementTypeEnum.FrameSectionPlastic;
+                            sefi.ParentType = ElementTypeEnum.PlasticFrameSection;
                             if (mt_conf != null)
                             {
                                 MaterialBase matbc = mt_conf as MaterialBase;

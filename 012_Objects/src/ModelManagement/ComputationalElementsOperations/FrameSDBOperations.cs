@@ -108,7 +108,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // the checks above passed.
             if (ViewType == ViewTypeEnum.ModelView)
             {
-                if (t.ParentTypeElement != ElementTypeEnum.UNDEFINED)
+                if (t.ParentTypeElement != ElementTypeEnum.None)
                 {
                     isVisible = false;
                 }
@@ -145,7 +145,7 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 // While a response is shown, the undeformed shape is drawn faded with the
                 // undeformed alpha.
-                if (ModelDrawer.ResponseType != ResponseTypeEnum.UNDEFINED)
+                if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     Alpha = ModelDrawer.AlphaUndeformed;
                     Color = Color * Alpha;
@@ -165,7 +165,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         // alpha.
                         Color = Collections.Templates[f.SectionTemplateKey].ColorXNA * (float)Alpha;
                         break;
-                    case ViewColorElementEnum.BY_MATERIAL:
+                    case ViewColorElementEnum.byMaterial:
                         var Fs = Collections.Templates[f.SectionTemplateKey] as FrameSectionTemplateBase;
                         // The colour is read from the material template that the section template
                         // points to.
@@ -334,7 +334,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         {
                             switch (masteritem.Value)
                             {
-                                case ElementTypeEnum.QUAD:
+                                case ElementTypeEnum.Quad:
                                     if (ModelDrawer.QuadSettings.IsVisible)
                                     {
                                         var master = Collections.Quads.Get(masteritem.Key).GetAs<Quad>();
@@ -345,7 +345,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                     }
 
                                     break;
-                                case ElementTypeEnum.VERTEX:
+                                case ElementTypeEnum.Vertex:
                                     if (ModelDrawer.VertexSettings.IsVisible)
                                     {
                                         var master = Collections.Vertices.Get(masteritem.Key).GetAs<Vertex>();
@@ -358,7 +358,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                                     break;
 
-                                case ElementTypeEnum.SOLID:
+                                case ElementTypeEnum.Solid:
                                     if (ModelDrawer.SolidSettings.IsVisible)
                                     {
                                         var master = Collections.Solids.Get(masteritem.Key).GetAs<Solid>();
@@ -401,59 +401,59 @@ namespace ModelManagement.ComputationalElementsOperations
             var patchNotExistig = false;
             switch (ResponseType)
             {
-                case ResponseTypeEnum.DELTA_X:
+                case ResponseTypeEnum.FrameDisplX:
                     values[0] = values[1] = Uo1.X;
                     values[2] = values[3] = Uo2.X;
                     break;
-                case ResponseTypeEnum.DELTA_Y:
+                case ResponseTypeEnum.FrameDisplY:
                     values[0] = values[1] = Uo1.Y;
                     values[2] = values[3] = Uo2.Y;
                     break;
-                case ResponseTypeEnum.DELTA_Z:
+                case ResponseTypeEnum.FrameDisplZ:
                     values[0] = values[1] = Uo1.Z;
                     values[2] = values[3] = Uo2.Z;
                     break;
-                case ResponseTypeEnum.DELTA_XYZ:
+                case ResponseTypeEnum.FrameDispl:
                     values[0] = values[1] = Uo1.Length();
                     values[2] = values[3] = Uo2.Length();
                     break;
-                case ResponseTypeEnum.THETA_X:
+                case ResponseTypeEnum.FrameRotationsX:
                     values[0] = values[1] = Ro1.X;
                     values[2] = values[3] = Ro2.X;
                     break;
-                case ResponseTypeEnum.THETA_Y:
+                case ResponseTypeEnum.FrameRotationsY:
                     values[0] = values[1] = Ro1.Y;
                     values[2] = values[3] = Ro2.Y;
                     break;
-                case ResponseTypeEnum.THETA_Z:
+                case ResponseTypeEnum.FrameRotationsZ:
                     values[0] = values[1] = Ro1.Z;
                     values[2] = values[3] = Ro2.Z;
                     break;
-                case ResponseTypeEnum.EPS:
+                case ResponseTypeEnum.FrameAxialStrain:
                     values[0] = values[1] = fs1.Status.GetEps();
                     values[2] = values[3] = fs2.Status.GetEps();
                     break;
-                case ResponseTypeEnum.CURV_Y:
+                case ResponseTypeEnum.FrameCurvaturesY:
                     values[0] = values[1] = fs1.Status.GetCurvY();
                     values[2] = values[3] = fs2.Status.GetCurvY();
                     break;
-                case ResponseTypeEnum.CURV_Z:
+                case ResponseTypeEnum.FrameCurvaturesZ:
                     values[0] = values[1] = fs1.Status.GetCurvZ();
                     values[2] = values[3] = fs2.Status.GetCurvZ();
                     break;
-                case ResponseTypeEnum.CURV_T:
+                case ResponseTypeEnum.FrameCurvaturesT:
                     values[0] = values[1] = fs1.Status.GetCurvT();
                     values[2] = values[3] = fs2.Status.GetCurvT();
                     break;
-                case ResponseTypeEnum.CURV_XYZ:
+                case ResponseTypeEnum.FrameCurvatures:
                     values[0] = values[1] = fs1.Status.GetCurv();
                     values[2] = values[3] = fs2.Status.GetCurv();
                     break;
-                case ResponseTypeEnum.FORCE_X:
+                case ResponseTypeEnum.FrameAxialForces:
                     values[0] = values[1] = fs1.Status.GetN();
                     values[2] = values[3] = fs2.Status.GetN();
                     break;
-                case ResponseTypeEnum.BETA_X:
+                case ResponseTypeEnum.FrameBetaX:
                     // The beta tables are indexed by section position. If a table is null, values
                     // keep what the last call left in them.
                     if (f.TbetaX != null)
@@ -463,7 +463,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
 
                     break;
-                case ResponseTypeEnum.BETA_Y:
+                case ResponseTypeEnum.FrameBetaY:
                     if (f.TbetaY != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaY[IndFs1]);
@@ -471,7 +471,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
 
                     break;
-                case ResponseTypeEnum.BETA_Z:
+                case ResponseTypeEnum.FrameBetaZ:
                     if (f.TbetaZ != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaZ[IndFs1]);
@@ -479,26 +479,26 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
 
                     break;
-                case ResponseTypeEnum.BETA_T:
+                case ResponseTypeEnum.FrameBetaT:
                     if (f.TbetaT != null)
                     {
                         values[0] = values[1] = Convert.ToSingle(f.TbetaT[IndFs1]);
                         values[2] = values[3] = Convert.ToSingle(f.TbetaT[IndFs2]);
                     }
                     break;
-                case ResponseTypeEnum.MOMENT_Y:
+                case ResponseTypeEnum.FrameMy:
                     values[0] = values[1] = fs1.Status.GetMy();
                     values[2] = values[3] = fs2.Status.GetMy();
                     break;
-                case ResponseTypeEnum.MOMENT_Z:
+                case ResponseTypeEnum.FrameMz:
                     values[0] = values[1] = fs1.Status.GetMz();
                     values[2] = values[3] = fs2.Status.GetMz();
                     break;
-                case ResponseTypeEnum.MOMENT_XYZ:
+                case ResponseTypeEnum.FrameM:
                     values[0] = values[1] = fs1.Status.GetM();
                     values[2] = values[3] = fs2.Status.GetM();
                     break;
-                case ResponseTypeEnum.MOMENT_T:
+                case ResponseTypeEnum.FrameMt:
                     values[0] = values[1] = fs1.Status.GetMt();
                     values[2] = values[3] = fs2.Status.GetMt();
                     break;
@@ -520,27 +520,27 @@ namespace ModelManagement.ComputationalElementsOperations
                     values[0] = values[1] = Uo1.Length();
                     values[2] = values[3] = Uo2.Length();
                     break;
-                case ResponseTypeEnum.SHEAR_Y:
+                case ResponseTypeEnum.FrameShearYForces:
                     values[0] = values[1] = fs1.Status.GetVy();
                     values[2] = values[3] = fs2.Status.GetVy();
                     break;
-                case ResponseTypeEnum.SHEAR_Z:
+                case ResponseTypeEnum.FrameShearZForces:
                     values[0] = values[1] = fs1.Status.GetVz();
                     values[2] = values[3] = fs2.Status.GetVz();
                     break;
-                case ResponseTypeEnum.SHEAR_RD_Y:
+                case ResponseTypeEnum.FrameShearYForcesRd:
                     values[0] = values[1] = fs1.Status.GetVyRd();
                     values[2] = values[3] = fs2.Status.GetVyRd();
                     break;
-                case ResponseTypeEnum.SHEAR_RD_Z:
+                case ResponseTypeEnum.FrameShearZForcesRd:
                     values[0] = values[1] = fs1.Status.GetVzRd();
                     values[2] = values[3] = fs2.Status.GetVzRd();
                     break;
-                case ResponseTypeEnum.SHEAR_RD_Y_RATIO:
+                case ResponseTypeEnum.FrameShearYForcesRdRatio:
                     values[0] = values[1] = fs1.Status.GetVyRdRatio();
                     values[2] = values[3] = fs2.Status.GetVyRdRatio();
                     break;
-                case ResponseTypeEnum.SHEAR_RD_Z_RATIO:
+                case ResponseTypeEnum.FrameShearZForcesRdRatio:
                     values[0] = values[1] = fs1.Status.GetVzRdRatio();
                     values[2] = values[3] = fs2.Status.GetVzRdRatio();
                     break;
@@ -912,11 +912,11 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     switch (ModelDrawer.ResponseType)
                     {
-                        case ResponseTypeEnum.CHORD_ROTATION_YISO:
+                        case ResponseTypeEnum.FrameChordRotationY:
                             cr = GeomFrame.ChordRotation1Y;
                             colorfound = true;
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_1Z:
+                        case ResponseTypeEnum.FrameChordRotationZ:
                             cr = GeomFrame.ChordRotation1Z;
                             if (cr > Patch.MapMinValue)
                             {
@@ -924,7 +924,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
 
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_1Y_RATIO:
+                        case ResponseTypeEnum.FrameChordRotationYRatio:
                             cr = GeomFrame.ChordRotation1YRatio;
                             if (cr > Patch.MapMinValue)
                             {
@@ -932,7 +932,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
 
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_1Z_RATIO:
+                        case ResponseTypeEnum.FrameChordRotationZRatio:
                             cr = GeomFrame.ChordRotation1ZRatio;
                             if (cr > Patch.MapMinValue)
                             {
@@ -940,7 +940,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
 
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_XYZ:
+                        case ResponseTypeEnum.FrameChordRotation:
                             // The combined value is the square root of the sum of the squared Y
                             // and Z components, e.g. 0.003 and 0.004 give 0.005.
                             cr = Math.Pow(GeomFrame.ChordRotation1Y, 2);
@@ -952,7 +952,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
 
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_XYZ_RATIO:
+                        case ResponseTypeEnum.FrameChordRotationRatio:
                             cr = Math.Pow(GeomFrame.ChordRotation1YRatio, 2);
                             cr += Math.Pow(GeomFrame.ChordRotation1ZRatio, 2);
                             cr = Math.Sqrt(cr);
@@ -968,29 +968,29 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     switch (ModelDrawer.ResponseType)
                     {
-                        case ResponseTypeEnum.CHORD_ROTATION_YISO:
+                        case ResponseTypeEnum.FrameChordRotationY:
                             cr = GeomFrame.ChordRotation2Y;
                             colorfound = true;
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_1Z:
+                        case ResponseTypeEnum.FrameChordRotationZ:
                             cr = GeomFrame.ChordRotation2Z;
                             colorfound = true;
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_1Y_RATIO:
+                        case ResponseTypeEnum.FrameChordRotationYRatio:
                             cr = GeomFrame.ChordRotation2YRatio;
                             colorfound = true;
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_1Z_RATIO:
+                        case ResponseTypeEnum.FrameChordRotationZRatio:
                             cr = GeomFrame.ChordRotation2ZRatio;
                             colorfound = true;
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_XYZ:
+                        case ResponseTypeEnum.FrameChordRotation:
                             cr = Math.Pow(GeomFrame.ChordRotation2Y, 2);
                             cr += Math.Pow(GeomFrame.ChordRotation2Z, 2);
                             cr = Math.Sqrt(cr);
                             colorfound = true;
                             break;
-                        case ResponseTypeEnum.CHORD_ROTATION_XYZ_RATIO:
+                        case ResponseTypeEnum.FrameChordRotationRatio:
                             cr = Math.Pow(GeomFrame.ChordRotation2YRatio, 2);
                             cr += Math.Pow(GeomFrame.ChordRotation2ZRatio, 2);
                             cr = Math.Sqrt(cr);
@@ -1280,7 +1280,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
 
 
-                if (_obj.ParentTypeElement != ElementTypeEnum.UNDEFINED)
+                if (_obj.ParentTypeElement != ElementTypeEnum.None)
                 {
                     var father = collections.TryGetElement(_obj.ParentKey, _obj.ParentTypeElement);
                     if (father != null)
@@ -1332,7 +1332,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // The new array element starts at zero, so += here is the same as assigning.
                 Qp[0] += (float)gamma * dir;
 
-                ret = new StaticLoad(LoadDistributionEnum.Line_distributed_load, ElementTypeEnum.FRAME,
+                ret = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.Frame,
                     f.Key, Qp);
             }
 
@@ -1353,11 +1353,11 @@ namespace ModelManagement.ComputationalElementsOperations
                 var P = new Vector3();
                 switch (SL.Distribution)
                 {
-                    case LoadDistributionEnum.Point_load:
+                    case LoadDistributionEnum.Point:
                         P = SL.F[0];
                         P = f.ReferenceSystem.GetVector3RotatedToLocalReferenceSystem(P);
                         break;
-                    case LoadDistributionEnum.Line_distributed_load:
+                    case LoadDistributionEnum.Line:
                         // A line load is given per unit volume, so it is multiplied by the section
                         // area to get force per unit length.
                         P = Convert.ToSingle(GetArea(Collections, f)) * SL.F[0];
@@ -1504,7 +1504,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 qp[0] += pn;
             }
 
-            var sl = new StaticLoad(LoadDistributionEnum.Point_load, ElementTypeEnum.FRAME, f.Key, qp);
+            var sl = new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Frame, f.Key, qp);
             qp = null;
             return sl;
         }
@@ -3435,7 +3435,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     // checkIfNotGenerated is shared and is not reset for each item, but with
                     // NotGenerated it is reassigned on every pass.
-                    checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.UNDEFINED;
+                    checkIfNotGenerated = item.ParentTypeElement == ElementTypeEnum.None;
                 }
 
                 if (IsVisible(Collections, _camera, ViewType, item) && checkIfNotGenerated)
@@ -3507,7 +3507,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 P[i] = collections.Nodes.Get(f.NodeKeys[i]).GetAs<Node>().Point;
             }
 
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.UNDEFINED)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 P = DisplacementsCurrent(collections, f, ModelDrawer.ScaleFactorResponse, P);
             }
@@ -3676,7 +3676,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 P[i] = collections.Nodes.Get(f.NodeKeys[i]).GetAs<Node>().Point;
             }
 
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.UNDEFINED)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 P = DisplacementsCurrent(collections, f, ModelDrawer.ScaleFactorResponse, P);
             }
@@ -3799,7 +3799,7 @@ namespace ModelManagement.ComputationalElementsOperations
             bool IsShrink,
             out float? Distance)
         {
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.UNDEFINED)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 return IsRayIntersectDisplacements(collections, f, ray, IsExtruded, IsShrink, out Distance);
             }
@@ -4353,7 +4353,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             foreach (var _obj in collections.Frames.Collection.Values)
             {
-                if (IsComputational || _obj.ParentTypeElement == ElementTypeEnum.UNDEFINED)
+                if (IsComputational || _obj.ParentTypeElement == ElementTypeEnum.None)
                 {
                     if (FindSnap(ref found, ViewDirection, ViewType, collections, _obj, ray, toll, PointIsInTopPlane, PointIsInBottomPlane))
                     {
@@ -4458,12 +4458,12 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("Id",ExcelHeaderTypeEnum.Mandatory),
-                new ExcelHeader("Node1", ExcelHeaderTypeEnum.Mandatory),
-                new ExcelHeader("Node2", ExcelHeaderTypeEnum.Mandatory),
-                new ExcelHeader("Length", ExcelHeaderTypeEnum.Mandatory),
-                new ExcelHeader("Section",ExcelHeaderTypeEnum.Mandatory),
-                new ExcelHeader("Type",ExcelHeaderTypeEnum.Mandatory)
+                new ExcelHeader("Id",ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Length", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Section",ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Type",ExcelHeaderTypeEnum.String)
             };
         }
 

@@ -37,7 +37,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // unlisted types through default.
                 switch (elem.TypeElem)
                 {
-                    case ElementTypeEnum.No_type:
+                    case ElementTypeEnum.None:
                     case ElementTypeEnum.Any:
                     case ElementTypeEnum.Point:
                     case ElementTypeEnum.Line:
@@ -63,15 +63,15 @@ namespace ModelManagement.ComputationalElementsOperations
                     case ElementTypeEnum.Infinite:
                     case ElementTypeEnum.PrestressedTendon:
                     case ElementTypeEnum.GeometryPanel:
-                    case ElementTypeEnum.GeometryArch:
-                    case ElementTypeEnum.GeometryBarrelVault:
-                    case ElementTypeEnum.GeometryCrossVault:
-                    case ElementTypeEnum.GeometryCloisterVault:
-                    case ElementTypeEnum.GeometryDomicalVault:
-                    case ElementTypeEnum.GeometrySpecchioVault:
-                    case ElementTypeEnum.GeometryDome:
-                    case ElementTypeEnum.GeometryDrum:
-                    case ElementTypeEnum.GeometryBridge:
+                    case ElementTypeEnum.Arch:
+                    case ElementTypeEnum.BarrelVault:
+                    case ElementTypeEnum.CrossVault:
+                    case ElementTypeEnum.CloisterVault:
+                    case ElementTypeEnum.DomicalVault:
+                    case ElementTypeEnum.SpecchioVault:
+                    case ElementTypeEnum.Dome:
+                    case ElementTypeEnum.Drum:
+                    case ElementTypeEnum.Bridge:
                     case ElementTypeEnum.GeometryMemb:
                     case ElementTypeEnum.GeometryQuadMesh:
                         {
@@ -176,7 +176,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // the key of the last group visited.
             foreach (TemplateBase v in collections.Templates.Values)
             {
-                if (v.PurposeType == PurposeTypeEnum.GroupObjects_FromGroupObjects)
+                if (v.PurposeType == PurposeTypeEnum.GroupObjects)
                 {
                     SetElementGroupKey(v as GroupObjects, collections);
                 }
@@ -366,7 +366,7 @@ namespace ModelManagement.ComputationalElementsOperations
             int IdColor = -1,
             bool saveOnDB = false)
         {
-            if (collections.Templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.GroupObjects_FromGroupObjects &&
+            if (collections.Templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.GroupObjects &&
                 string.Compare(x.Name, _groupObjs.Name) == 0).Count() > 0)
             {
                 return;
@@ -375,7 +375,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // New key is one past the largest template key, e.g. keys 1, 4, 7 give 8; Max throws
             // if there are no templates yet.
             _groupObjs.Key = collections.Templates.Keys.Max() + 1;
-            _groupObjs.PurposeType = PurposeTypeEnum.GroupObjects_FromGroupObjects;
+            _groupObjs.PurposeType = PurposeTypeEnum.GroupObjects;
 
             // A negative IdColor picks a random color; otherwise it indexes the default brushes
             // and must be in range.
@@ -398,7 +398,7 @@ namespace ModelManagement.ComputationalElementsOperations
         public static void AddInGroupObjects(Collections collections, int GroupKey, int ParentKey, ElementTypeEnum TypeElem)
         {
             if (collections.Templates.ContainsKey(GroupKey) &&
-                collections.Templates[GroupKey].PurposeType == PurposeTypeEnum.GroupObjects_FromGroupObjects)
+                collections.Templates[GroupKey].PurposeType == PurposeTypeEnum.GroupObjects)
             {
                 KeyElementTypePair chiave = new KeyElementTypePair(ParentKey, TypeElem);
                 // Match is on both key and element type, so the same key with another type counts

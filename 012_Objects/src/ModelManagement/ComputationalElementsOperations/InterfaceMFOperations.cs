@@ -73,7 +73,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3[] VDraw = new Vector3[4];
 
             // get generalized nodal displacements
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 GetDisplacementVectors(I, out ui, out uj, out omega);
             }
@@ -95,7 +95,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 }
 
-                if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+                if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     // Rigid-body field u + ω × r, scaled for display.
                     VDraw[i] = VDraw[i] + ModelDrawer.ScaleFactorResponse *
@@ -142,10 +142,10 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 switch (response)
                 {
-                    case ResponseTypeEnum.Trasv:
+                    case ResponseTypeEnum.InterfaceTransversal1:
                     case ResponseTypeEnum.Gmax:
-                    case ResponseTypeEnum.Slid:
-                    case ResponseTypeEnum.SlidOutPlan:
+                    case ResponseTypeEnum.InterfaceSlid:
+                    case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                         sigma = springProperties.GetStress();
                         break;
                 }
@@ -166,19 +166,19 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3[] VDraw = new Vector3[4];
 
             // get generalized nodal displacements
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 GetDisplacementVectors(I, out Ui, out Uj, out omega);
             else
                 Ui = Uj = omega = Vector3.Zero;
 
             switch (response)
             {
-                case ResponseTypeEnum.Trasv:
-                case ResponseTypeEnum.Slid:
-                case ResponseTypeEnum.SlidOutPlan:
-                case ResponseTypeEnum.Phase:
-                case ResponseTypeEnum.PhaseSlid:
-                case ResponseTypeEnum.PhaseSlidOutPlan:
+                case ResponseTypeEnum.InterfaceTransversal1:
+                case ResponseTypeEnum.InterfaceSlid:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
+                case ResponseTypeEnum.InterfaceSlidPhase:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
 
                     saveValue = true;
                     break;
@@ -211,17 +211,17 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                     switch (response)
                     {
-                        case ResponseTypeEnum.Trasv:
-                        case ResponseTypeEnum.Slid:
-                        case ResponseTypeEnum.SlidOutPlan:
+                        case ResponseTypeEnum.InterfaceTransversal1:
+                        case ResponseTypeEnum.InterfaceSlid:
+                        case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                             if (ValMax != ValMin)
                             {
                                 value = ValMin;
                                 switch (response)
                                 {
-                                    case ResponseTypeEnum.Trasv: value = I.Trasv[k].GetStress(); break;
-                                    case ResponseTypeEnum.Slid: value = I.Slid[k].GetStress(); break;
-                                    case ResponseTypeEnum.SlidOutPlan: value = I.SlidOutPlan[k].GetStress(); break;
+                                    case ResponseTypeEnum.InterfaceTransversal1: value = I.Trasv[k].GetStress(); break;
+                                    case ResponseTypeEnum.InterfaceSlid: value = I.Slid[k].GetStress(); break;
+                                    case ResponseTypeEnum.InterfaceSlidOutOfPlan: value = I.SlidOutPlan[k].GetStress(); break;
                                 }
                                 // Tie-beam interfaces are left out when updating the colour-map
                                 // limits, so they do not stretch the range.
@@ -236,13 +236,13 @@ namespace ModelManagement.ComputationalElementsOperations
                                 c = ModelDrawer.InterfaceSettings.Color;
                             }
                             break;
-                        case ResponseTypeEnum.Phase:
+                        case ResponseTypeEnum.InterfaceTransversal1Phase:
                             c = UtilityLibrary.CustomConverter.GetXNAcolorFromSpringPhaseEnum(I.Trasv[k].Phase, response);
                             break;
-                        case ResponseTypeEnum.PhaseSlid:
+                        case ResponseTypeEnum.InterfaceSlidPhase:
                             c = UtilityLibrary.CustomConverter.GetXNAcolorFromSpringPhaseEnum(I.Slid[k].Phase, response);
                             break;
-                        case ResponseTypeEnum.PhaseSlidOutPlan:
+                        case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                             c = UtilityLibrary.CustomConverter.GetXNAcolorFromSpringPhaseEnum(I.SlidOutPlan[k].Phase, response);
                             break;
                         default:
@@ -477,7 +477,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3[] VDraw = new Vector3[4];
 
             // get generalized nodal displacements
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 Vector3 Ui, Uj, omega;
                 GetDisplacementVectors(I, out Ui, out Uj, out omega);
@@ -906,9 +906,9 @@ namespace ModelManagement.ComputationalElementsOperations
             Forze = default(Vector3);
             Momenti = default(Vector3);
 
-            CalcolaRisultanti(I, ResponseTypeEnum.Trasv, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.Slid, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.SlidOutPlan, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTransversal1, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlid, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlidOutOfPlan, ref Forze, ref Momenti);
         }
 
         public static void CalcolaRisultanti(Objects.InterfaceMF I, ResponseTypeEnum response, ref Vector3 Forze, ref Vector3 Momenti)
@@ -922,15 +922,15 @@ namespace ModelManagement.ComputationalElementsOperations
             int m;
             switch (response)
             {
-                case ResponseTypeEnum.Trasv:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     m = 0;
                     if (I.Trasv != null) m = I.Trasv.Count;
                     break;
-                case ResponseTypeEnum.Slid:
+                case ResponseTypeEnum.InterfaceSlid:
                     m = 0;
                     if (I.Slid != null) m = I.Slid.Count;
                     break;
-                case ResponseTypeEnum.SlidOutPlan:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     m = 0;
                     if (I.SlidOutPlan != null) m = I.SlidOutPlan.Count;
                     break;
@@ -945,7 +945,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 //Calcolo dello spostamento del nodo p nel sistema di riferimento locale dell'asta
                 var localVert = GetAreaTrasvSpringIntrinsicCoordinates(i, I, response);
 
-                if (response == ResponseTypeEnum.Trasv || response == ResponseTypeEnum.Gmax)
+                if (response == ResponseTypeEnum.InterfaceTransversal1 || response == ResponseTypeEnum.Gmax)
                 {
                     pos3D.X = 0;
                     pos3D.Y = 0;
@@ -960,7 +960,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 }
                 else
-                    if (response == ResponseTypeEnum.SlidOutPlan)
+                    if (response == ResponseTypeEnum.InterfaceSlidOutOfPlan)
                 {
                     // Out-of-plane sliding springs are treated as sitting at the two ends,
                     // ±Length/2. Only indices 0 and 1 get a position.
@@ -974,7 +974,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 var val = 0f;
                 switch (response)
                 {
-                    case ResponseTypeEnum.Trasv:
+                    case ResponseTypeEnum.InterfaceTransversal1:
                         val = Convert.ToSingle(I.Trasv[i].F);
                         Forze.Y += val;
 
@@ -983,14 +983,14 @@ namespace ModelManagement.ComputationalElementsOperations
 
                         break;
 
-                    case ResponseTypeEnum.Slid:
+                    case ResponseTypeEnum.InterfaceSlid:
                         // Sliding forces are sign-reversed relative to the normal force
                         // convention.
                         val = -Convert.ToSingle(I.Slid[i].F);
                         Forze.X += val;
                         break;
 
-                    case ResponseTypeEnum.SlidOutPlan:
+                    case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                         val = -Convert.ToSingle(I.SlidOutPlan[i].F);
                         Forze.Z += val;
                         Momenti.Y += (val * pos3D.X);
@@ -1376,15 +1376,15 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             for (var j = 0; j < I.Trasv.Count; j++)
             {
-                I.Trasv[j].SetSpringProperty(I.Key, I.TypeElem, j, SpringPurposeEnum.Mfs_Trasv);
+                I.Trasv[j].SetSpringProperty(I.Key, I.TypeElem, j, SpringPurposeEnum.Transversal1);
             }
             for (var j = 0; j < I.Slid.Count; j++)
             {
-                I.Slid[j].SetSpringProperty(I.Key, I.TypeElem, j, SpringPurposeEnum.Mfs_Slid);
+                I.Slid[j].SetSpringProperty(I.Key, I.TypeElem, j, SpringPurposeEnum.Slid);
             }
             for (var j = 0; j < I.SlidOutPlan.Count; j++)
             {
-                I.SlidOutPlan[j].SetSpringProperty(I.Key, I.TypeElem, j, SpringPurposeEnum.Mfs_SlidOutOfPlane);
+                I.SlidOutPlan[j].SetSpringProperty(I.Key, I.TypeElem, j, SpringPurposeEnum.SlidOutOfPlan);
             }
         }
 
@@ -1434,9 +1434,9 @@ namespace ModelManagement.ComputationalElementsOperations
             int idRow, idCol;
             switch (response)
             {
-                case ResponseTypeEnum.Trasv:
+                case ResponseTypeEnum.InterfaceTransversal1:
                 case ResponseTypeEnum.Gmax:
-                case ResponseTypeEnum.Phase:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
                 case ResponseTypeEnum.Stif_Gmax:
                     // p is a 0-based flat index over rows of Nspring springs. Example: Nspring =
                     // 5, p = 7 gives idRow = 2 and idCol = 3, both 1-based as the overload below
@@ -1446,14 +1446,14 @@ namespace ModelManagement.ComputationalElementsOperations
                     ret = GetAreaTrasvSpringIntrinsicCoordinates(idRow, idCol, I.Nspring, I.Nrow);
                     break;
 
-                case ResponseTypeEnum.Slid:
-                case ResponseTypeEnum.PhaseSlid:
+                case ResponseTypeEnum.InterfaceSlid:
+                case ResponseTypeEnum.InterfaceSlidPhase:
                     idRow = 1;
                     idCol = (p + 1);
                     ret = GetAreaTrasvSpringIntrinsicCoordinates(idRow, idCol, I.Slid.Count, 1);
                     break;
-                case ResponseTypeEnum.SlidOutPlan:
-                case ResponseTypeEnum.PhaseSlidOutPlan:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                     idRow = 1;
                     idCol = (p + 1);
                     // Out-of-plane springs are laid out over I.Slid.Count columns, so this relies

@@ -138,7 +138,7 @@ namespace ModelManagement.ComputationalElementsOperations
         /// </summary>
         internal static IEnumerable<object> FindElementSelectableByName(Dictionary<int, Objects.Element> myColl, ElementTypeEnum TypeElem, string name)
         {
-            if (TypeElem == ElementTypeEnum.interf)
+            if (TypeElem == ElementTypeEnum.Interface)
             {
                 var nameSplitted = name.Split('_');
                 if (nameSplitted.Length == 3)
@@ -382,21 +382,21 @@ namespace ModelManagement.ComputationalElementsOperations
                 // the following ones.
                 switch (I.ParentTypeElement[i])
                 {
-                    case ElementTypeEnum.quad:
+                    case ElementTypeEnum.Quad:
                         // The quad overload without a NodeList is used here, and NodeList1 and
                         // NodeList2 are ignored for quads.
                         result += ComputeAff(ref Collections, ref I, gdl, e.GetAs<Objects.Quad>(), n1, n2, i);
                         break;
 
-                    case ElementTypeEnum.vertex:
+                    case ElementTypeEnum.Vertex:
                         result += ComputeAff(ref Collections, ref I, gdl, e.GetAs<Objects.Vertex>(), n1, n2, NodeList, i);
                         break;
 
-                    case ElementTypeEnum.solid:
+                    case ElementTypeEnum.Solid:
                         result += ComputeAff(ref Collections, ref I, gdl, e.GetAs<Objects.Solid>(), n1, n2, NodeList, i);
                         break;
 
-                    case ElementTypeEnum.restraint:
+                    case ElementTypeEnum.Restraint:
                         result += ComputeAff(ref I, i, gdl, e.GetAs<Objects.Restraint>());
                         break;
                 }
@@ -686,7 +686,7 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             K_old.SetZero();
 
-            if (typeK == SubInterfaceK.Flex)
+            if (typeK == SubInterfaceK.fless)
             {
                 for (var i = 0; i < I.DimAff[0]; i++)
                 {
@@ -696,7 +696,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                 }
             }
-            else if (typeK == SubInterfaceK.InPlane)
+            else if (typeK == SubInterfaceK.slid)
             {
                 for (var i = 0; i < I.DimAff[1]; i++)
                 {
@@ -706,7 +706,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                 }
             }
-            else if (typeK == SubInterfaceK.OutPlane)
+            else if (typeK == SubInterfaceK.slidOutPlan)
             {
                 for (var i = 0; i < I.DimAff[2]; i++)
                 {
@@ -718,27 +718,27 @@ namespace ModelManagement.ComputationalElementsOperations
             }
 
             // Computa Kelem
-            if (typeK == SubInterfaceK.Total)
+            if (typeK == SubInterfaceK.all)
             {
                 ComputeKfless(ref I);
                 ComputeKslid(ref I);
                 ComputeKslidOutPlan(ref I);
             }
-            else if (typeK == SubInterfaceK.Flex)
+            else if (typeK == SubInterfaceK.fless)
             {
                 ComputeKfless(ref I);
             }
-            else if (typeK == SubInterfaceK.InPlane)
+            else if (typeK == SubInterfaceK.slid)
             {
                 ComputeKslid(ref I);
             }
-            else if (typeK == SubInterfaceK.OutPlane)
+            else if (typeK == SubInterfaceK.slidOutPlan)
             {
                 ComputeKslidOutPlan(ref I);
             }
 
             // Computa Kglobale nel sistema relativo di Kelem (imponendo W=0)
-            if (typeK == SubInterfaceK.Flex)
+            if (typeK == SubInterfaceK.fless)
             {
                 for (var i = 0; i < I.DimAff[0]; i++)
                 {
@@ -751,7 +751,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                 }
             }
-            else if (typeK == SubInterfaceK.InPlane)
+            else if (typeK == SubInterfaceK.slid)
             {
                 for (var i = 0; i < I.DimAff[1]; i++)
                 {
@@ -761,7 +761,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                 }
             }
-            else if (typeK == SubInterfaceK.OutPlane)
+            else if (typeK == SubInterfaceK.slidOutPlan)
             {
                 for (var i = 0; i < I.DimAff[2]; i++)
                 {
@@ -1074,7 +1074,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             switch (position)
             {
-                case SubInterfaceK.Flex:
+                case SubInterfaceK.fless:
                     myMS = I.Trasv_1[id];
 
                     int Get_i1, Get_j1, j;
@@ -1119,14 +1119,14 @@ namespace ModelManagement.ComputationalElementsOperations
 
                     break;
 
-                case SubInterfaceK.InPlane:
+                case SubInterfaceK.slid:
                     myMS = I.Slid[id];
                     F[7] = myMS.F;
                     F[6] = -myMS.F;
                     myMS.F = 0;
                     break;
 
-                case SubInterfaceK.OutPlane:
+                case SubInterfaceK.slidOutPlan:
                     myMS = I.SlidOutPlan[id];
                     // Springs are told apart by Key, not by id. Any spring other than the first is
                     // mapped onto degrees of freedom 9 and 11.
@@ -1289,7 +1289,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
         private static bool IsRestrained(ref Objects.Interface I)
         {
-            if (I.ParentTypeElement1 == ElementTypeEnum.restraint || I.ParentTypeElement2 == ElementTypeEnum.restraint)
+            if (I.ParentTypeElement1 == ElementTypeEnum.Restraint || I.ParentTypeElement2 == ElementTypeEnum.Restraint)
             {
                 return true;
             }
@@ -1316,12 +1316,12 @@ namespace ModelManagement.ComputationalElementsOperations
 
             for (var i = 0; i < I.Slid.Count; i++)
             {
-                I.Slid[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.SlidInPlane);
+                I.Slid[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.Slid);
             }
 
             for (var i = 0; i < I.SlidOutPlan.Count; i++)
             {
-                I.SlidOutPlan[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.SlidOutOfPlane);
+                I.SlidOutPlan[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.SlidOutOfPlan);
             }
         }
 

@@ -28,7 +28,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         fless.SetQuadTrasvSpring(AreaRif, x_cel, y_cel, law);
                     }
                     break;
-                case UtilityLibrary.Tipi.ElementTypeEnum.GeoFiber:
+                case UtilityLibrary.Tipi.ElementTypeEnum.GeometryFiber:
                     {
                         //esempio: un muro si appoggia su uno dei due impalcati: l'impalcato avrà in ultima coordinata z 1.0 (una unità?) della deformabilità del muro 
                         e.GetAs<Objects.Fiber>().GetFiberStiffness(I, punti_fibra, law, UseL, out AreaRif, out x_cel, out y_cel);//restituisce l'area reale del quad e il centro in coordinate locali del quad dela molla corrispondente all'interfaccia
@@ -39,7 +39,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         fless.SetFiberTrasvSpring(AreaRif, x_cel, y_cel, punti_fibra, law, UseL);
                     }
                     break;
-                case UtilityLibrary.Tipi.ElementTypeEnum.GeoVertex:
+                case UtilityLibrary.Tipi.ElementTypeEnum.Vertex:
                     {
                         //esempio: vertical beam su fondazione: la fondazione avrà in ultima coordinata z 1.0 (una unità?) della deformabilità della beam 
                         e.GetAs<Objects.Vertex>().GetFiberStiffness(I, punti_fibra, law, out AreaRif, out x_cel, out y_cel, indFace);//restituisce l'area reale del vertex e il centro in cordinate locali del quad dela molla corrispondente all'interfaccia
@@ -108,7 +108,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         }
                     }
                     break;
-                case UtilityLibrary.Tipi.ElementTypeEnum.GeoSolid:
+                case UtilityLibrary.Tipi.ElementTypeEnum.Solid:
                     {
                         SolidOperations.GetFiberStiffness(e.GetAs<Objects.Solid>(), I, punti_fibra, law, out AreaRif, out x_cel, out y_cel);
                         fless.SetSolidTrasvSpring(AreaRif, x_cel, y_cel, punti_fibra, law);
@@ -134,11 +134,11 @@ namespace ModelManagement.ComputationalElementsOperations
                     AreaRif = e.GetAs<Objects.Quad>().GetSlidingStiffness((Objects.Element)eI, Law, spring, typemodel);
                     spring.SetQuadSlidSpring(ReferenceSystem, AreaRif, n1Key, n2Key, n1, n2, eI, Law, spring.Key, typemodel);
                     break;
-                case UtilityLibrary.Tipi.ElementTypeEnum.GeoFiber:
+                case UtilityLibrary.Tipi.ElementTypeEnum.GeometryFiber:
                     AreaRif = e.GetAs<Objects.Fiber>().GetSlidingStiffness((Objects.Element)eI, Law, spring, typemodel, Usel);
                     spring.SetFiberSlidSpring(ReferenceSystem, AreaRif, n1Key, n2Key, n1, n2, eI, Law, spring.Key, typemodel, Usel);
                     break;
-                case UtilityLibrary.Tipi.ElementTypeEnum.GeoVertex:
+                case UtilityLibrary.Tipi.ElementTypeEnum.Vertex:
                     AreaRif = e.GetAs<Objects.Vertex>().GetSlidingStiffness(eI, Law, spring, typemodel, indFace);
                     spring.SetVertexSlidSpring(ReferenceSystem, AreaRif, n1Key, n2Key, n1, n2, eI, Law);
                     break;
@@ -149,7 +149,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         spring.K = -1.0;
                     }
                     break;
-                case UtilityLibrary.Tipi.ElementTypeEnum.GeoSolid:
+                case UtilityLibrary.Tipi.ElementTypeEnum.Solid:
                     AreaRif = SolidOperations.GetSlidingStiffness(e.GetAs<Objects.Solid>(), eI, Law, spring, typemodel);
                     spring.SetSolidSlidSpring(ReferenceSystem, AreaRif, n1Key, n2Key, n1, n2, eI, Law, spring.Key, typemodel);
                     break;
@@ -181,10 +181,10 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     // Coulomb springs need the initial axial force before the first step. Later
                     // steps pass only the increment DN.
-                    case UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02:
+                    case UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02:
                         ((Objects.SpringCoulomb02)spr).N = N[0];
                         break;
-                    case UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03:
+                    case UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03:
                         (spr as Objects.SpringCoulomb03).N = N[0];
                         break;
                 }
@@ -192,7 +192,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // The initial state is recorded before any step, so the list has one entry per
                 // element of U. U[0] itself is never applied.
                 drl = new Objects.ElementStates.SpringStateDBclass();
-                drl.SetFromSpring(spr, 0, 0, UtilityLibrary.Tipi.ElementTypeEnum.UnDef);
+                drl.SetFromSpring(spr, 0, 0, UtilityLibrary.Tipi.ElementTypeEnum.None);
                 dsl.Add(drl);
 
                 // N is indexed alongside U, so for Coulomb types it must be at least as long as U.
@@ -200,10 +200,10 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     switch (ct)
                     {
-                        case UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02:
+                        case UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02:
                             ((Objects.SpringCoulomb02)spr).DN = N[i] - N[i - 1];
                             break;
-                        case UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03:
+                        case UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03:
                             (spr as Objects.SpringCoulomb03).DN = N[i] - N[i - 1];
                             break;
                     }
@@ -213,7 +213,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     spr.setTrialStrain(U[i]);
                     spr.Commit();
                     drl = new Objects.ElementStates.SpringStateDBclass();
-                    drl.SetFromSpring(spr, 0, 0, UtilityLibrary.Tipi.ElementTypeEnum.UnDef);
+                    drl.SetFromSpring(spr, 0, 0, UtilityLibrary.Tipi.ElementTypeEnum.None);
                     dsl.Add(drl);
                 }
             }
@@ -228,13 +228,13 @@ namespace ModelManagement.ComputationalElementsOperations
         public static Objects.Spring NewSpring(UtilityLibrary.Tipi.SpringTypeEnum type)
         {
             //Spring must be set with other specific routines
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC) return new Objects.SpringLinearElastic();
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST) return new Objects.SpringElastoPlastic();
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC) return new Objects.SpringHysteretic();
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA) return new Objects.SpringElastoPlasticTakeda();
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02) return new Objects.SpringCoulomb02();
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03) return new Objects.SpringCoulomb03();
-            if (type == UtilityLibrary.Tipi.SpringTypeEnum.ARMFRIED) return new Objects.SpringArmFried();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic) return new Objects.SpringLinearElastic();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic) return new Objects.SpringElastoPlastic();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic) return new Objects.SpringHysteretic();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda) return new Objects.SpringElastoPlasticTakeda();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02) return new Objects.SpringCoulomb02();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03) return new Objects.SpringCoulomb03();
+            if (type == UtilityLibrary.Tipi.SpringTypeEnum.ArmstrongFriedrich) return new Objects.SpringArmFried();
             // Types not listed return null. The new spring carries default values until other
             // routines set it up.
             return null;
@@ -256,8 +256,8 @@ namespace ModelManagement.ComputationalElementsOperations
             switch (ct)
             {
                 // ELASTIC yields no spring from this factory; NewSpring creates that type.
-                case UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC: return null;
-                case UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST:
+                case UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic: return null;
+                case UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic:
                     // For EL_PLAST, p[0] selects the model, and the numeric values start at p[1].
                     switch ((UtilityLibrary.Tipi.HystereticTypeEnum)p[0])
                     {
@@ -274,38 +274,38 @@ namespace ModelManagement.ComputationalElementsOperations
                         default: return null;
                     }
 
-                case UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02:
                     return new Objects.SpringCoulomb02(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]),
                         (UtilityLibrary.Tipi.ShearYieldingDomainEnum)p[5], (UtilityLibrary.Tipi.HystereticTypeEnum)p[6]);
 
-                case UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03:
                     return new Objects.SpringCoulomb03(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]),
                         Convert.ToDouble(p[5]), Convert.ToDouble(p[6]), (UtilityLibrary.Tipi.ShearYieldingDomainEnum)p[7], (UtilityLibrary.Tipi.HystereticTypeEnum)p[8]);
 
-                case UtilityLibrary.Tipi.SpringTypeEnum.ARMFRIED:
+                case UtilityLibrary.Tipi.SpringTypeEnum.ArmstrongFriedrich:
                     return new Objects.SpringArmFried(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]), Convert.ToDouble(p[5]));
-                case UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic:
                     return new Objects.SpringHysteretic(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]), Convert.ToDouble(p[5]),
                         Convert.ToDouble(p[6]), Convert.ToDouble(p[7]), Convert.ToDouble(p[8]), Convert.ToDouble(p[9]), Convert.ToDouble(p[10]), Convert.ToDouble(p[11]), Convert.ToDouble(p[12]),
                         Convert.ToDouble(p[13]), Convert.ToDouble(p[14]), Convert.ToDouble(p[15]), Convert.ToDouble(p[16]), Convert.ToDouble(p[17]), Convert.ToDouble(p[18]), Convert.ToDouble(p[19]),
                         Convert.ToDouble(p[20]), Convert.ToDouble(p[21]), (UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum)p[22], (UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum)p[23]);
 
-                case UtilityLibrary.Tipi.SpringTypeEnum.STOK:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Stok:
                     return new Objects.SpringStok(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]), Convert.ToDouble(p[5]));
-                case UtilityLibrary.Tipi.SpringTypeEnum.STEEL02:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Steel02:
                     return new Objects.SpringSteel02(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]), Convert.ToDouble(p[5]),
                         Convert.ToDouble(p[6]), Convert.ToDouble(p[7]), Convert.ToDouble(p[8]), Convert.ToDouble(p[9]), Convert.ToDouble(p[10]));
-                case UtilityLibrary.Tipi.SpringTypeEnum.CONCRETE01:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Concrete01:
                     Objects.GeneratedObjects.Springs.SpringConcrete01 sc1=new Objects.GeneratedObjects.Springs.SpringConcrete01();
                     sc1.Init(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]));
                     return sc1;
-                case UtilityLibrary.Tipi.SpringTypeEnum.CONCRETE02:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Concrete02:
                     Objects.GeneratedObjects.Springs.SpringConcrete02 sc2 = new Objects.GeneratedObjects.Springs.SpringConcrete02();
                     // The last two arguments are fixed at the extremes of double rather than taken
                     // from p.
                     sc2.Init(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]), Convert.ToDouble(p[5]), Convert.ToDouble(p[6]), double.MaxValue, double.MinValue);
                     return sc2;
-                case UtilityLibrary.Tipi.SpringTypeEnum.CONCRETE04:
+                case UtilityLibrary.Tipi.SpringTypeEnum.Concrete04:
                     Objects.GeneratedObjects.Springs.SpringConcrete04 sc4 = new Objects.GeneratedObjects.Springs.SpringConcrete04();
                     sc4.Init(Convert.ToDouble(p[0]), Convert.ToDouble(p[1]), Convert.ToDouble(p[2]), Convert.ToDouble(p[3]), Convert.ToDouble(p[4]), Convert.ToDouble(p[5]), Convert.ToDouble(p[6]));
                     return sc4;
@@ -378,7 +378,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // Kt is in series with the elastic spring.
             switch (sp.TensileCurveType)
             {
-                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
+                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                     sp.Kt[0] = sp.K;
                     break;
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
@@ -389,7 +389,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             switch (sp.CompressiveCurveType)
             {
-                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
+                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                     sp.Kt[1] = sp.K;
                     break;
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
@@ -418,11 +418,11 @@ namespace ModelManagement.ComputationalElementsOperations
             // lower Fy. An elastic partner never changes the type of the other spring.
             switch (sp1.TensileCurveType)
             {
-                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
+                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                     switch (sp2.TensileCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
-                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC;
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
+                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
@@ -438,7 +438,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
                     switch (sp2.TensileCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
@@ -457,7 +457,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     switch (sp2.TensileCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
@@ -476,7 +476,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     switch (sp2.TensileCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
@@ -496,11 +496,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             switch (sp1.CompressiveCurveType)
             {
-                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
+                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                     switch (sp2.CompressiveCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
-                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC;
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
+                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
@@ -516,7 +516,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
                     switch (sp2.CompressiveCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
@@ -535,7 +535,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     switch (sp2.CompressiveCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
@@ -554,7 +554,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     switch (sp2.CompressiveCurveType)
                     {
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
@@ -576,7 +576,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // stiffnesses are in series.
             switch (sp.TensileCurveType)
             {
-                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC:
+                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                     sp.Kt[0] = sp.K;
                     break;
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
@@ -587,7 +587,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             switch (sp.CompressiveCurveType)
             {
-                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC:
+                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                     sp.Kt[1] = sp.K;
                     break;
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
@@ -897,83 +897,83 @@ namespace ModelManagement.ComputationalElementsOperations
         public static Objects.Spring CombinationSpring(Objects.Spring sp1, Objects.Spring sp2, bool restraint)
         {
             Objects.Spring sp = null;
-            if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC)
+            if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringLinearElastic)sp2, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringElastoPlastic)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp2, (Objects.SpringElastoPlastic)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic)
             {
                 sp = CombinationSpring((Objects.SpringElastoPlastic)sp1, (Objects.SpringElastoPlastic)sp2, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringHysteretic)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp2, (Objects.SpringHysteretic)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic)
             {
                 sp = CombinationSpring((Objects.SpringHysteretic)sp1, (Objects.SpringHysteretic)sp2, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringElastoPlasticTakeda)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp2, (Objects.SpringElastoPlasticTakeda)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda)
             {
                 sp = CombinationSpring((Objects.SpringElastoPlastic)sp1, (Objects.SpringElastoPlasticTakeda)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda)
             {
                 sp = CombinationSpring((Objects.SpringElastoPlastic)sp2, (Objects.SpringElastoPlasticTakeda)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda)
             {
                 sp = CombinationSpring((Objects.SpringElastoPlasticTakeda)sp1, (Objects.SpringElastoPlasticTakeda)sp2, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringCoulomb02)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp2, (Objects.SpringCoulomb02)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringCoulomb03)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp2, (Objects.SpringCoulomb03)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp1, (Objects.SpringHysteretic)sp2, restraint);
             }
-            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC)
+            else if (sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic && sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic)
             {
                 sp = CombinationSpring((Objects.SpringLinearElastic)sp2, (Objects.SpringHysteretic)sp1, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02 && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02 && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02)
             {
                 sp = CombinationSpring((Objects.SpringCoulomb02)sp1, (Objects.SpringCoulomb02)sp2, restraint);
             }
-            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03 && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03)
+            else if (sp1.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03 && sp2.Type == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03)
             {
                 sp = CombinationSpring((Objects.SpringCoulomb03)sp1, (Objects.SpringCoulomb03)sp2, restraint);
             }
@@ -988,17 +988,17 @@ namespace ModelManagement.ComputationalElementsOperations
             // Priority when types differ: COULOMB02, then COULOMB03, then Takeda, then
             // elasto-plastic, then hysteretic, else elastic. The combined spring takes the most
             // complex type.
-            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02 || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02)
-                return UtilityLibrary.Tipi.SpringTypeEnum.COULOMB02;
-            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03 || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03)
-                return UtilityLibrary.Tipi.SpringTypeEnum.COULOMB03;
-            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA)
-                return UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST_TAKEDA;
-            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST)
-                return UtilityLibrary.Tipi.SpringTypeEnum.EL_PLAST;
-            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC)
-                return UtilityLibrary.Tipi.SpringTypeEnum.HYSTERETIC;
-            return UtilityLibrary.Tipi.SpringTypeEnum.ELASTIC;
+            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02 || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02)
+                return UtilityLibrary.Tipi.SpringTypeEnum.Coulomb02;
+            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03 || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03)
+                return UtilityLibrary.Tipi.SpringTypeEnum.Coulomb03;
+            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda)
+                return UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda;
+            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic)
+                return UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlastic;
+            if (springType1 == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic || springType2 == UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic)
+                return UtilityLibrary.Tipi.SpringTypeEnum.Hysteretic;
+            return UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic;
         }
         //====================================================================================================
     }

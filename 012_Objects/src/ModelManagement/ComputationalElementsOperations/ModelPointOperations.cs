@@ -31,15 +31,15 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             switch (el.TypeElem)
             {
-                case Tipi.ElementTypeEnum.NODE:
+                case Tipi.ElementTypeEnum.Node:
                     Objects.Node n = el.GetAs<Node>();
                     NewModelPoint_Node(ref Collections, n, IsLocked, resultsDirectory);
                     break;
-                case Tipi.ElementTypeEnum.QUAD:
+                case Tipi.ElementTypeEnum.Quad:
                     Objects.Quad q = el.GetAs<Objects.Quad>();
                     NewModelPoint_Quad(ref Collections, q, ev.IdVertex, IsLocked, resultsDirectory);
                     break;
-                case Tipi.ElementTypeEnum.VERTEX:
+                case Tipi.ElementTypeEnum.Vertex:
                     Objects.Vertex v = el.GetAs<Objects.Vertex>();
                     NewModelPoint_Vertex(ref Collections, v, ev.IdVertex, IsLocked, resultsDirectory);
                     break;
@@ -67,7 +67,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             // Lettura delle risposte degli elementi di ciascun analisi
                             string _Title;
                             Vector3? Posizioni;
-                            double[] Valori = ResponseOperations.GetValues(Collections, an, Analysis, an.GetDirectionEnum(), resultsDirectory, null, Tipi.WindowResponseTypeEnum.DISPLACEMENT, Tipi.ElementTypeEnum.MODELPOINT, mp, out Posizioni, out _Title);
+                            double[] Valori = ResponseOperations.GetValues(Collections, an, Analysis, an.GetDirectionEnum(), resultsDirectory, null, Tipi.WindowResponseTypeEnum.Displ, Tipi.ElementTypeEnum.ModelPoint, mp, out Posizioni, out _Title);
                             // A complete displacement history holds Step+1 values (steps 0 to
                             // Step). A missing or shorter history is rebuilt from the stored
                             // element states.
@@ -141,7 +141,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         }
                     }
                 }
-                else if (collections.ModelPoints.Collection.Values.Cast<Objects.Analyses.ModelPoint>().Where(x => x.ElementType == Tipi.ElementTypeEnum.NODE && x.ElementKey == n.Key).Count() == 0)
+                else if (collections.ModelPoints.Collection.Values.Cast<Objects.Analyses.ModelPoint>().Where(x => x.ElementType == Tipi.ElementTypeEnum.Node && x.ElementKey == n.Key).Count() == 0)
                 {
                     Objects.Analyses.ModelPoint mn = new Objects.Analyses.ModelPoint
                     {
@@ -168,7 +168,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     {
                         Objects.Quad q = collections.Quads.Get(key).GetAs<Objects.Quad>();
                         int idVertex = Array.IndexOf(q.NodeKeys, n.Key);
-                        var mmpnew = collections.ModelPoints.Collection.Values.Cast<Objects.Analyses.ModelPoint>().Where(x => x.ParentElementType == Tipi.ElementTypeEnum.NODE && x.ParentElementKey == n.Key && x.ElementType == q.TypeElem && x.ElementKey == q.Key && x.IdVertex == idVertex).ToList();
+                        var mmpnew = collections.ModelPoints.Collection.Values.Cast<Objects.Analyses.ModelPoint>().Where(x => x.ParentElementType == Tipi.ElementTypeEnum.Node && x.ParentElementKey == n.Key && x.ElementType == q.TypeElem && x.ElementKey == q.Key && x.IdVertex == idVertex).ToList();
                         if (mmpnew.Count() > 0)
                         {
                             foreach(Objects.Analyses.ModelPoint item in mmpnew)
@@ -182,7 +182,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     {
                         Objects.Vertex v = collections.Vertices.Get(key).GetAs<Objects.Vertex>();
                         int idVertex = Array.IndexOf(v.NodeKeys, n.Key);
-                        var mmpnew = collections.ModelPoints.Collection.Values.Cast<Objects.Analyses.ModelPoint>().Where(x => x.ParentElementType == Tipi.ElementTypeEnum.NODE && x.ParentElementKey == n.Key && x.ElementType == v.TypeElem && x.ElementKey == v.Key && x.IdVertex == idVertex).ToList();
+                        var mmpnew = collections.ModelPoints.Collection.Values.Cast<Objects.Analyses.ModelPoint>().Where(x => x.ParentElementType == Tipi.ElementTypeEnum.Node && x.ParentElementKey == n.Key && x.ElementType == v.TypeElem && x.ElementKey == v.Key && x.IdVertex == idVertex).ToList();
                         if (mmpnew.Count() > 0)
                         {
                             foreach(Objects.Analyses.ModelPoint item in mmpnew)
@@ -323,7 +323,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     // Aggiorna la posizione del MP
                     switch (mp.ElementType)
                     {
-                        case Tipi.ElementTypeEnum.NODE:
+                        case Tipi.ElementTypeEnum.Node:
                             Objects.Node n = pp.GetAs<Objects.Node>();
                             // Node points follow the node's current position. Non-computational
                             // nodes are dropped.
@@ -333,7 +333,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                 _toBeRemoved.Add(mp.Key);
                             }
                             break;
-                        case Tipi.ElementTypeEnum.QUAD:
+                        case Tipi.ElementTypeEnum.Quad:
                             Objects.Quad q = pp.GetAs<Objects.Quad>();
                             if (mp.IdVertex == 0)
                             {
@@ -346,7 +346,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                 mp.Point = _collections.Nodes.Get(q.NodeKeys[mp.IdVertex - 1]).GetAs<Node>().Point;
                             }
                             break;
-                        case Tipi.ElementTypeEnum.VERTEX:
+                        case Tipi.ElementTypeEnum.Vertex:
                             Objects.Vertex v = pp.GetAs<Objects.Vertex>();
                             if (mp.IdVertex == 0)
                             {
@@ -402,7 +402,7 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 // Nodes are shared by several elements, so Distinct removes repeats. They are then
                 // sorted by Z, which puts the highest node last.
-                var _model = Collections.GetComputationalElements(Tipi.ComputationalElementsFlags.ALL).AsParallel().Where(o=>o.GetNodeKeysList()!=null).SelectMany(o => o.getNodes(null)).Distinct().OrderBy(o => o.Z);
+                var _model = Collections.GetComputationalElements(Tipi.ComputationalElementsFlags.All).AsParallel().Where(o=>o.GetNodeKeysList()!=null).SelectMany(o => o.getNodes(null)).Distinct().OrderBy(o => o.Z);
 
                 // Se esiste almeno un nodo tra quelli computazionali
                 if (_model.Count() > 0)
@@ -518,7 +518,7 @@ namespace ModelManagement.ComputationalElementsOperations
             if (mp == null) return;
             switch (mp.ElementType)
             {
-                case Tipi.ElementTypeEnum.NODE:
+                case Tipi.ElementTypeEnum.Node:
 
                     Objects.Node n = collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
                     // A node point gathers one dof per active direction from every connected
@@ -606,7 +606,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         }
                     }
                     break;
-                case Tipi.ElementTypeEnum.QUAD:
+                case Tipi.ElementTypeEnum.Quad:
 
                     Objects.Quad q = collections.Quads.Get(mp.ElementKey).GetAs<Quad>();
                     // Centre and vertex points read the same element dofs: the first dof of each
@@ -642,7 +642,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         }
                     }
                     break;
-                case Tipi.ElementTypeEnum.VERTEX:
+                case Tipi.ElementTypeEnum.Vertex:
 
                     Objects.Vertex v = collections.Vertices.Get(mp.ElementKey).GetAs<Objects.Vertex>();
                     if (mp.IdVertex == 0)
@@ -771,12 +771,12 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Analysis",Tipi.ExcelHeaderTypeEnum.STRING),
-                new ExcelHeader("Active",Tipi.ExcelHeaderTypeEnum.STRING),
-                new ExcelHeader("Id",Tipi.ExcelHeaderTypeEnum.STRING),
-                new ExcelHeader("Element",Tipi.ExcelHeaderTypeEnum.STRING),
-                new ExcelHeader("Position_",Tipi.ExcelHeaderTypeEnum.STRING),
-                new ExcelHeader("Description",Tipi.ExcelHeaderTypeEnum.STRING),
+                new ExcelHeader("Analysis",Tipi.ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Active",Tipi.ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Id",Tipi.ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Element",Tipi.ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Position_",Tipi.ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Description",Tipi.ExcelHeaderTypeEnum.String),
             };
         }
 
@@ -821,7 +821,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 _mp.CopyFrom(mp, true, false);
                 switch (mp.ElementType)
                 {
-                    case Tipi.ElementTypeEnum.QUAD:
+                    case Tipi.ElementTypeEnum.Quad:
                         {
                             Objects.Quad q = collections.Quads.Get(mp.ElementKey).GetAs<Quad>();
                             // IdVertex 0 means the element centre. Its values come straight from
@@ -884,7 +884,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
                             break;
                         }
-                    case Tipi.ElementTypeEnum.VERTEX:
+                    case Tipi.ElementTypeEnum.Vertex:
                         {
                             Objects.Vertex v = collections.Vertices.Get(mp.ElementKey).GetAs<Vertex>();
                             if (mp.IdVertex == 0)
@@ -942,7 +942,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             }
                             break;
                         }
-                    case Tipi.ElementTypeEnum.NODE:
+                    case Tipi.ElementTypeEnum.Node:
                         {
                             Objects.Node n = collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
                             int count = n.QuadConnected.Count() +
@@ -1118,7 +1118,7 @@ namespace ModelManagement.ComputationalElementsOperations
             _mp.CopyFrom(mp, true, false);
             switch (mp.ElementType)
             {
-                case Tipi.ElementTypeEnum.QUAD:
+                case Tipi.ElementTypeEnum.Quad:
                     {
                         Objects.Quad q = collections.Quads.Get(mp.ElementKey).GetAs<Quad>();
                         List<QuadState> qss = DatabaseManager.database.GetByCombinationParent<QuadState>(DatabaseBase.Tables.QuadStates, AnalysisKey, Combination, q.Key).ToList();
@@ -1144,7 +1144,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         }
                         break;
                     }
-                case Tipi.ElementTypeEnum.VERTEX:
+                case Tipi.ElementTypeEnum.Vertex:
                     {
                         Objects.Vertex v = collections.Vertices.Get(mp.ElementKey).GetAs<Vertex>();
                         List<VertexState> qss = DatabaseManager.database.GetByCombinationKey<VertexState>(DatabaseBase.Tables.VertexStates, AnalysisKey, Combination, v.Key).ToList();
@@ -1170,7 +1170,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         }
                         break;
                     }
-                case Tipi.ElementTypeEnum.NODE:
+                case Tipi.ElementTypeEnum.Node:
                     {
                         Objects.Node n = collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
                         Microsoft.Xna.Framework.Vector3 _ret = new Microsoft.Xna.Framework.Vector3() ;

@@ -399,7 +399,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     FOut[1] = FOut[1] + Fcur;
                 }
             }
-            return new StaticLoad(LoadDistributionEnum.OnPoint, nc.TypeElem, nc.Key, FOut);
+            return new StaticLoad(LoadDistributionEnum.Point, nc.TypeElem, nc.Key, FOut);
         }
 
         /// <summary>

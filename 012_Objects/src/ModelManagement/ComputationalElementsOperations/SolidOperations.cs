@@ -17,7 +17,7 @@ using UtilityLibrary;
 using XNALibrary.Geometry;
 using XNALibrary.UIDeviceControl;
 using static UtilityLibrary.Matematics.Operations;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
 using Color = Microsoft.Xna.Framework.Color;
 using Solid = Objects.Solid;
 using Vector = MatrixManager.Vector;
@@ -98,7 +98,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             // In the Structure view, solids that belong to a parent element are hidden, so only
             // standalone solids show.
-            if (ViewType == ViewTypeEnum.Structure && s.ParentTypeElement != ElementTypeEnum.Undefined)
+            if (ViewType == ViewTypeEnum.Structure && s.ParentTypeElement != ElementTypeEnum.None)
                 IsVisibleSolid = false;
             return IsVisibleSolid;
         }
@@ -156,11 +156,11 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             var Collections = Model.GetIstance().Collections;
             // While results are shown, the undeformed body uses the fixed AlphaUndeformed.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Null)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 Alpha = ModelDrawer.AlphaUndeformed;
 
             // Solids in a master–slave group are drawn red, and the master itself is drawn blue.
-            if (q.MasterElementType != ElementTypeEnum.Undefined)
+            if (q.MasterElementType != ElementTypeEnum.None)
             {
                 BodyColor = Microsoft.Xna.Framework.Color.Red;
                 if (q.MasterElementKey == q.Key && q.MasterElementType == q.TypeElem)
@@ -322,7 +322,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             // Displacing happens after the colour values are computed, so the colour map is
             // sampled on the undeformed geometry.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Null)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 vectemp = DisplacementsCurrent(s, ModelDrawer.ScaleFactorResponse, vectemp);
 
             if (ModelDrawer.SolidSettings.IsExtruded)
@@ -875,7 +875,7 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 // Outside computational mode, only solids without a parent element offer snap
                 // points.
-                if (IsComputational || s.ParentTypeElement == ElementTypeEnum.Undefined)
+                if (IsComputational || s.ParentTypeElement == ElementTypeEnum.None)
                     if (FindSnap(ref found, ViewDirection, ViewType, collections, s, ray, toll, PointIsInTopPlane, PointIsInBottomPlane))
                     {
                         return true;
@@ -1094,7 +1094,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
 
                 // REMOVE SOLID KEYS FROM PARENT ELEMENT, IF IS NOT UNDEFINED
-                if (_obj.ParentTypeElement != ElementTypeEnum.Undefined)
+                if (_obj.ParentTypeElement != ElementTypeEnum.None)
                 {
                     var Parent = collections.TryGetElement(_obj.ParentKey, _obj.ParentTypeElement);
 
@@ -1348,9 +1348,9 @@ namespace ModelManagement.ComputationalElementsOperations
 
         public static bool PointAfference(Solid s, Node n, ref AfferenceMatrix aff, Element Int, Int32 DirLoc)
         {
-            if (Int.TypeElem == ElementTypeEnum.SirioInterface)
+            if (Int.TypeElem == ElementTypeEnum.Interface)
                 Int = Int as Interface;
-            else if (Int.TypeElem == ElementTypeEnum.SirioInterfaceMF)
+            else if (Int.TypeElem == ElementTypeEnum.InterfaceMF)
                 Int = Int as InterfaceMF;
             Double[] Coefficients = new Double[6];
             if (DirLoc == 2)
@@ -1375,7 +1375,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // Only the Z component of e3 scales the weight vector. A solid with its local e3
                 // vertical takes the full weight w along dir.
                 f[0] += w * (dir * s.ReferenceSystemE3.Z);
-                result = new StaticLoad(LoadDistributionEnum.Cubic, ElementTypeEnum.SirioSolid, s.Key, f, null, m);
+                result = new StaticLoad(LoadDistributionEnum.Cubic, ElementTypeEnum.Solid, s.Key, f, null, m);
             }
             return result;
         }
@@ -1472,7 +1472,7 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.Material:
+                case PurposeTypeEnum.MasonryMaterial:
                     {
                         if (s.MaterialKey == t.Key) return true;
                         break;
@@ -1497,7 +1497,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 newsolid.ReferenceSystem.Origin += dx;
                 // The copy is detached from any parent, so it is treated as a standalone solid.
                 newsolid.ParentKey = -1;
-                newsolid.ParentTypeElement = ElementTypeEnum.Undefined;
+                newsolid.ParentTypeElement = ElementTypeEnum.None;
 
                 Node WDNode;
                 int count;
@@ -1540,7 +1540,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Boolean ResultInter = false;
 
             var query = from x in collections.Interfaces.Collection.Values.Cast<Interface>()
-                        where (x.ParentTypeElement1 == ElementTypeEnum.SirioSolid && x.ParentElementKey1 == s.Key) || (x.ParentTypeElement2 == ElementTypeEnum.SirioSolid && x.ParentElementKey2 == s.Key)
+                        where (x.ParentTypeElement1 == ElementTypeEnum.Solid && x.ParentElementKey1 == s.Key) || (x.ParentTypeElement2 == ElementTypeEnum.Solid && x.ParentElementKey2 == s.Key)
                         select x;
 
             foreach (var sInt in query.ToList())
@@ -1737,15 +1737,15 @@ namespace ModelManagement.ComputationalElementsOperations
         public static List<ExcelHeader> GetExcelHeadersSolidInput()
         {
             List<ExcelHeader> headers = new List<ExcelHeader>();
-            headers.Add(new ExcelHeader("Id", ExcelHeaderTypeEnum.Text));
-            headers.Add(new ExcelHeader("Material", ExcelHeaderTypeEnum.Text));
+            headers.Add(new ExcelHeader("Id", ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelHeader("Material", ExcelHeaderTypeEnum.String));
             for (int i = 0; i < 4; i++)
             {
-                headers.Add(new ExcelHeader("NodeInf" + i.ToString(), ExcelHeaderTypeEnum.Text));
+                headers.Add(new ExcelHeader("NodeInf" + i.ToString(), ExcelHeaderTypeEnum.String));
             }
             for (int i = 0; i < 4; i++)
             {
-                headers.Add(new ExcelHeader("NodeSup" + i.ToString(), ExcelHeaderTypeEnum.Text));
+                headers.Add(new ExcelHeader("NodeSup" + i.ToString(), ExcelHeaderTypeEnum.String));
             }
 
             return headers;
@@ -1797,14 +1797,14 @@ namespace ModelManagement.ComputationalElementsOperations
                 Law.Collocation == ConstitutiveLawCollocation.Horizontalellipsoidalshearstiffness)
             {
 
-                if (eI.TypeElem == ElementTypeEnum.SirioInterface)
+                if (eI.TypeElem == ElementTypeEnum.Interface)
                     WS = s.GetSlidingStiffness(eI as Interface, E);
-                else if (eI.TypeElem == ElementTypeEnum.SirioInterfaceMF)
+                else if (eI.TypeElem == ElementTypeEnum.InterfaceMF)
                     WS = s.GetSlidingStiffness(eI as InterfaceMF, E);
             }
             else
             {
-                if (spring.Key == 1 && typemodel == TypeModelTorsionEnum.TMSolid2015)
+                if (spring.Key == 1 && typemodel == TypeModelTorsionEnum.TwoSprings)
                 {
                     //Torsional stiffness
                     WS = s.GetOutTorsiaonalSlidingStiffness(eI as Interface, E);
@@ -1812,9 +1812,9 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
                 else
                 {
-                    if (eI.TypeElem == ElementTypeEnum.SirioInterface)
+                    if (eI.TypeElem == ElementTypeEnum.Interface)
                         WS = s.GetOutOfPlaneSlidingStiffness(eI as Interface, E, typemodel);
-                    else if (eI.TypeElem == ElementTypeEnum.SirioInterfaceMF)
+                    else if (eI.TypeElem == ElementTypeEnum.InterfaceMF)
                         WS = s.GetOutOfPlaneSlidingStiffness(eI as InterfaceMF, E, typemodel);
                 }
             }

@@ -403,13 +403,13 @@ true)
         public static List<ExcelHeader> GetExcelHeadersSteelBarMeshLineInput() =>
              new List<ExcelHeader>
              {
-                 new ExcelHeader ("Id",  ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Node1", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Node2", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Area", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Length", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Material", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Compress", ExcelHeaderTypeEnum.Value),
+                 new ExcelHeader ("Id",  ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Node1", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Node2", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Area", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Length", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Material", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Compress", ExcelHeaderTypeEnum.Float),
              };
         /// <summary>
         /// The entries match GetExcelHeadersSteelBarMeshLineInput by position, seven each. Adding
@@ -429,16 +429,16 @@ true)
         public static List<ExcelHeader> GetExcelHeadersResponse() =>
                         new List<ExcelHeader>
                         {
-                 new ExcelHeader ("Analysis", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("SteelBarMeshLine", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("U", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("F", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Fyt", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Fyc", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Upt", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Upc", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Urt", ExcelHeaderTypeEnum.Value),
-                 new ExcelHeader ("Urc", ExcelHeaderTypeEnum.Value),
+                 new ExcelHeader ("Analysis", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("SteelBarMeshLine", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("U", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("F", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Fyt", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Fyc", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Upt", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Upc", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Urt", ExcelHeaderTypeEnum.Float),
+                 new ExcelHeader ("Urc", ExcelHeaderTypeEnum.Float),
                         };
         /// <summary>
         /// The entries match GetExcelHeadersResponse by position, ten each.

@@ -195,7 +195,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 // A generated truss is also listed in its parent element. The key is removed there
                 // so the parent does not point at a deleted truss.
-                if (_obj.ParentTypeElement != ElementTypeEnum.Undefined)
+                if (_obj.ParentTypeElement != ElementTypeEnum.None)
                 {
                     Element e = collections.TryGetElement(_obj.ParentKey, _obj.ParentTypeElement);
                     if (e != null)
@@ -257,7 +257,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     Truss _t = _obj;
                     if (NotGenerated)
                     {
-                        checkIfNotGenerated = _t.ParentTypeElement == ElementTypeEnum.Undefined;
+                        checkIfNotGenerated = _t.ParentTypeElement == ElementTypeEnum.None;
                     }
                     if (IsVisible(Collections, _camera, ViewType, _t) &&checkIfNotGenerated)
                     {
@@ -621,7 +621,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             foreach (Truss t in collections.Truss.Collection.Values)
             {
-                if (IsComputational || t.ParentTypeElement == ElementTypeEnum.Undefined)
+                if (IsComputational || t.ParentTypeElement == ElementTypeEnum.None)
                 {
                     if (FindSnap(ref found, ViewDirection, ViewType, collections, t, ray, toll, PointIsInTopPlane,
                             PointIsInBottomPlane))
@@ -675,13 +675,13 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             return new List<ExcelLibrary.Excel.ExcelHeader>()
             {
-                new ExcelLibrary.Excel.ExcelHeader("Id", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Node1", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Node2", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Area", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Length", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Material", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Compress", ExcelHeaderTypeEnum.Dimensionless),
+                new ExcelLibrary.Excel.ExcelHeader("Id", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Node1", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Node2", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Area", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Length", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Material", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Compress", ExcelHeaderTypeEnum.Float),
             };
         }
         /// <summary>
@@ -691,9 +691,9 @@ namespace ModelManagement.ComputationalElementsOperations
         public static List<object> GetExcelHeadersDimensionTrussInput()
         {
             string UnitLength = Units.UnitsManagement.UnitSetDefault.GetSymbol(
-                DimensionalFigureEnum.Length);
+                DimensionalFigureEnum.Len);
             string UnitArea =
-                Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Section);
+                Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len2);
                 return new List<object>()
             {
                 DefaultValues.Unitless,
@@ -733,18 +733,18 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             return new List<ExcelLibrary.Excel.ExcelHeader>()
             {
-                new ExcelLibrary.Excel.ExcelHeader("Analysis", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Truss", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Eps", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("Sigma", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("SigmaYt", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("SigmaYc", ExcelHeaderTypeEnum.Dimensionless),
+                new ExcelLibrary.Excel.ExcelHeader("Analysis", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Truss", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Eps", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("Sigma", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("SigmaYt", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("SigmaYc", ExcelHeaderTypeEnum.Float),
 
-                new ExcelLibrary.Excel.ExcelHeader("EpsPt", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("EpsPc", ExcelHeaderTypeEnum.Dimensionless),
+                new ExcelLibrary.Excel.ExcelHeader("EpsPt", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("EpsPc", ExcelHeaderTypeEnum.Float),
 
-                new ExcelLibrary.Excel.ExcelHeader("EpsRt", ExcelHeaderTypeEnum.Dimensionless),
-                new ExcelLibrary.Excel.ExcelHeader("EpsRc", ExcelHeaderTypeEnum.Dimensionless),
+                new ExcelLibrary.Excel.ExcelHeader("EpsRt", ExcelHeaderTypeEnum.Float),
+                new ExcelLibrary.Excel.ExcelHeader("EpsRc", ExcelHeaderTypeEnum.Float),
             };
         }
         /// <summary>
@@ -753,7 +753,7 @@ namespace ModelManagement.ComputationalElementsOperations
         public static List<object> GetExcelHeadersDimensionResponse()
         {
             string UnitStress = Units.UnitsManagement.UnitSetDefault.GetSymbol(
-                                        DimensionalFigureEnum.Stress);
+                                        DimensionalFigureEnum.Tension);
             string UnitStrain = Units.UnitsManagement.UnitSetDefault.Pure;
 
             return new List<object>()
@@ -791,7 +791,7 @@ namespace ModelManagement.ComputationalElementsOperations
             l.Add(q.Spring.GetStrain());
            
             l.Add(Units.UnitsManagement.UnitSetDefault.ConvertFromBase(q.Spring.GetStress(),
-                DimensionalFigureEnum.Stress));
+                DimensionalFigureEnum.Tension));
 
             switch (q.Spring.Type)
             {
@@ -802,9 +802,9 @@ namespace ModelManagement.ComputationalElementsOperations
                     // Yield stress is yield force divided by the area. Index 0 goes in the tension
                     // column and index 1 in the compression column, following the header order.
                     l.Add(Units.UnitsManagement.UnitSetDefault.ConvertFromBase(cS.Fy[0] /q.A,
-                        DimensionalFigureEnum.Stress));
+                        DimensionalFigureEnum.Tension));
                     l.Add(Units.UnitsManagement.UnitSetDefault.ConvertFromBase(cS.Fy[1] /q.A,
-                        DimensionalFigureEnum.Stress));
+                        DimensionalFigureEnum.Tension));
 
                     l.Add((cS.Up[0] / q.Spring.Length));
                     l.Add((cS.Up[1] / q.Spring.Length));
@@ -886,7 +886,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 int n = 1;
                 // The divisor n is at least 1, so a node with no slave elements does not cause a
                 // division by zero.
-                if (nc.MasterElementType == ElementTypeEnum.Beam || nc.MasterElementType == ElementTypeEnum.Undefined)
+                if (nc.MasterElementType == ElementTypeEnum.Beam || nc.MasterElementType == ElementTypeEnum.None)
                 {
                     n =Math.Max(n, nc.SlaveElements.Count());
                 }
@@ -1052,7 +1052,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 
                 q.ReferenceSystem.Origin = q.ReferenceSystem.Origin + dx;
                 q.ParentKey = -1;
-                q.ParentTypeElement = ElementTypeEnum.Undefined;
+                q.ParentTypeElement = ElementTypeEnum.None;
                 List<List<ComputationalElement>> nc = new List<List<ComputationalElement>>();
                 int i = -1;
                 Node n;

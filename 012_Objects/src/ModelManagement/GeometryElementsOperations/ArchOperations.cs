@@ -24,6 +24,7 @@ using System.Threading.Tasks;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Windows;
+using Matematics = UtilityLibrary.Matematics;
 
 namespace ModelManagement.GeometryElementsOperations
 {
@@ -237,7 +238,7 @@ namespace ModelManagement.GeometryElementsOperations
                 {
                     // Planar views test only the nodes, and more than one node must fall outside
                     // before the arch is hidden. Other 3D views skip the plane test altogether.
-                    if (!ViewDirection.Is3Dview())
+                    if (!ViewDirectionManager.Is3Dview(ViewDirection))
                     {
                         bool Patch0PointsAllOfInVisibleArea = true;
                         int pointsOutOfDrawingPlane = 0;
@@ -807,7 +808,8 @@ namespace ModelManagement.GeometryElementsOperations
 
 
                     #region PickingPatch
-                    if (PickingEngine.RayIntersectsPath(ray, points.ToArray(), out Distance2))
+                    Vector3[] path = points.ToArray();
+                    if (Polyline.RayIntersect(ref ray, ref path, 2 * ModelDrawer.ThicknessFine(), false, ref Distance2))
                     {
                         return true;
                     }
@@ -1483,7 +1485,7 @@ namespace ModelManagement.GeometryElementsOperations
                     foreach (var item in LoadTemplates[l.IdLoadTemplate].LoadtemplateItemList.Values)
                     {
                         // verifico che il carico sia stato registrato come vaultload
-                        if (item.IdTypeLoad == TypeLoadEnum.Vault)
+                        if (item.IdTypeLoad == TypeLoadEnum.Fill)
                         {
 
                             //va in elemento
@@ -1633,8 +1635,8 @@ namespace ModelManagement.GeometryElementsOperations
                         return true;
                     }
                     break;
-                case PurposeTypeEnum.MaterialConcrete:
-                case PurposeTypeEnum.MaterialSteel:
+                case PurposeTypeEnum.ConcreteMaterial:
+                case PurposeTypeEnum.SteelMaterial:
                 case PurposeTypeEnum.SectionGeneral:
                 case PurposeTypeEnum.Section1D:
                 case PurposeTypeEnum.Section2D:

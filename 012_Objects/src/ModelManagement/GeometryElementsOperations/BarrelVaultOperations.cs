@@ -11,10 +11,10 @@ using Objects;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Tipi.Extensions;
 using XNALibrary.Geometry;
 using XNALibrary.UIDeviceControl;
 using static UtilityLibrary.Extensions;
+using Matematics = UtilityLibrary.Matematics;
 
 namespace ModelManagement.GeometryElementsOperations
 {
@@ -103,6 +103,8 @@ namespace ModelManagement.GeometryElementsOperations
             Microsoft.Xna.Framework.Vector3[] vectemp = new Microsoft.Xna.Framework.Vector3[numNodes];
             Microsoft.Xna.Framework.Vector3 centroid = new Microsoft.Xna.Framework.Vector3();
             bool verified = true;
+            // A ref parameter cannot be read inside the local functions below, so they use this copy.
+            var camera = Camera;
 
             void calculateCentroid(BarrelVault myVault)
             {
@@ -119,7 +121,7 @@ namespace ModelManagement.GeometryElementsOperations
                 verified = false;
                 for (int i = 0; i < numNodes; i++)
                 {
-                    Microsoft.Xna.Framework.Vector3 proj = Camera.Project(vectemp[i]);
+                    Microsoft.Xna.Framework.Vector3 proj = camera.Project(vectemp[i]);
                     verified = proj.X >= xmin && proj.X <= xmax && proj.Y >= ymin && proj.Y <= ymax;
                     // Stops at the first projected node inside the rectangle; verified then stays
                     // true for this vault.
@@ -147,13 +149,13 @@ namespace ModelManagement.GeometryElementsOperations
                         // outline.
                         if (i == numNodes - 1)
                         {
-                            pi1 = Camera.Project(Collections.Nodes.Get(Qua.NodeKeys[i]).Point);
-                            pi2 = Camera.Project(Collections.Nodes.Get(Qua.NodeKeys[0]).Point);
+                            pi1 = camera.Project(Collections.Nodes.Get(Qua.NodeKeys[i]).Point);
+                            pi2 = camera.Project(Collections.Nodes.Get(Qua.NodeKeys[0]).Point);
                         }
                         else
                         {
-                            pi1 = Camera.Project(Collections.Nodes.Get(Qua.NodeKeys[i]).Point);
-                            pi2 = Camera.Project(Collections.Nodes.Get(Qua.NodeKeys[i + 1]).Point);
+                            pi1 = camera.Project(Collections.Nodes.Get(Qua.NodeKeys[i]).Point);
+                            pi2 = camera.Project(Collections.Nodes.Get(Qua.NodeKeys[i + 1]).Point);
                         }
 
                         verified = ModelOperations.CheckIfLineIntersectRectangleSelection(pi1, pi2, xmin, xmax, ymin, ymax);
@@ -170,7 +172,7 @@ namespace ModelManagement.GeometryElementsOperations
                 verified = true;
                 for (int i = 0; i < numNodes; i++)
                 {
-                    Microsoft.Xna.Framework.Vector3 p = Camera.Project(vectemp[i]);
+                    Microsoft.Xna.Framework.Vector3 p = camera.Project(vectemp[i]);
                     verified = verified && p.X >= xmin && p.X <= xmax && p.Y >= ymin && p.Y <= ymax;
                 }
             }
@@ -267,7 +269,7 @@ namespace ModelManagement.GeometryElementsOperations
                 // The full 3D view and the other 3D views take different paths: the 3D view checks
                 // the range with the third flag set to true, the plan views with it set to false.
                 // Any other 3D view keeps the visibility it already has.
-                if (ViewDirection == ViewDirectionEnum._3D)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     bool passa = true;
                     int i = 0;
@@ -769,7 +771,7 @@ namespace ModelManagement.GeometryElementsOperations
             return false;
         }
 
-        public static bool CatchIfTemplateIsUsed(Template.TemplateBase t, ModelLibrary.Collections collections)
+        public static bool CatchIfTemplateIsUsed(Objects.Template.TemplateBase t, ModelLibrary.Collections collections)
         {
             // Checks every vault in parallel; the template counts as used if at least one vault
             // matches.
@@ -780,14 +782,14 @@ namespace ModelManagement.GeometryElementsOperations
             return v;
         }
 
-        private static bool CatchIfTemplateIsUsed(Collections coll, Template.TemplateBase t, BarrelVault a)
+        private static bool CatchIfTemplateIsUsed(Collections coll, Objects.Template.TemplateBase t, BarrelVault a)
         {
             switch (t.PurposeType)
             {
                 case PurposeTypeEnum.Material_None:
                 case PurposeTypeEnum.Material_OtherGeneric:
-                case PurposeTypeEnum.Material_Concrete:
-                case PurposeTypeEnum.Material_Steel:
+                case PurposeTypeEnum.ConcreteMaterial:
+                case PurposeTypeEnum.SteelMaterial:
                 case PurposeTypeEnum.Material_Dummy:
                 case PurposeTypeEnum.Material_CarbonFiber:
                 case PurposeTypeEnum.Material_Wood:
@@ -796,7 +798,7 @@ namespace ModelManagement.GeometryElementsOperations
                     break;
                 // Masonry templates are matched through the vault's MaterialKey; the other
                 // material and section purposes never match here.
-                case PurposeTypeEnum.Masonry:
+                case PurposeTypeEnum.MasonryMaterial:
                     if (a.MaterialKey == t.Key) return true;
                     break;
                 case PurposeTypeEnum.Section_Shell:

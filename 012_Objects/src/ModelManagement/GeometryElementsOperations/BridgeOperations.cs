@@ -16,8 +16,8 @@ using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using XNALibrary;
 using XNALibrary.Geometry;
-using XNALibrary.Model;
 using XNALibrary.UIDeviceControl;
+using Model = ModelLibrary.Model;
 namespace ModelManagement.GeometryElementsOperations
 {
     public static class BridgeOperations
@@ -548,7 +548,7 @@ namespace ModelManagement.GeometryElementsOperations
                 {
 
                     TemplateBase VehicleTemplateBase = Collections.Templates[vp.Vehicle];
-                    if (VehicleTemplateBase.PurposeType == PurposeTypeEnum.Veicolo)
+                    if (VehicleTemplateBase.PurposeType == PurposeTypeEnum.VehicleLoad)
                     {
                         ipath++;
                         LoadTemplate VehicleLoadTemplate = VehicleTemplateBase as LoadTemplate;
@@ -620,7 +620,7 @@ namespace ModelManagement.GeometryElementsOperations
                 {
 
                     TemplateBase VehicleTemplateBase = Collections.Templates[vp.Vehicle];
-                    if (VehicleTemplateBase.PurposeType == PurposeTypeEnum.Veicolo)
+                    if (VehicleTemplateBase.PurposeType == PurposeTypeEnum.VehicleLoad)
                     {
                         ipath++;
                         LoadTemplate VehicleLoadTemplate = VehicleTemplateBase as LoadTemplate;
@@ -1188,7 +1188,7 @@ namespace ModelManagement.GeometryElementsOperations
                 {
 
                     TemplateBase VehicleTemplateBase = Collections.Templates[vp.Vehicle];
-                    if (VehicleTemplateBase.PurposeType == PurposeTypeEnum.Veicolo)
+                    if (VehicleTemplateBase.PurposeType == PurposeTypeEnum.VehicleLoad)
                     {
                         ipath++;
                         LoadTemplate VehicleLoadTemplate = VehicleTemplateBase as LoadTemplate;
@@ -1306,7 +1306,7 @@ namespace ModelManagement.GeometryElementsOperations
                             if (pointLoad[0].Length() > 0)
                             {
                                 CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref pointLoad[0], an, LoadConditions[ltiv.IdLoadCondition]);
-                                StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Concentrato, ElementTypeEnum.Quad, q.Key, pointLoad, null, PuntiVer));
+                                StaticLoad.Add(new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Quad, q.Key, pointLoad, null, PuntiVer));
                             }
                         }
                     }
@@ -1350,7 +1350,7 @@ namespace ModelManagement.GeometryElementsOperations
                 {
 
                     TemplateBase tBase = Collections.Templates[vp.Vehicle];
-                    if (tBase.PurposeType == PurposeTypeEnum.Veicolo)
+                    if (tBase.PurposeType == PurposeTypeEnum.VehicleLoad)
                     {
                         ipath++;
                         LoadTemplate Veicolo = tBase as LoadTemplate;
@@ -1446,7 +1446,7 @@ namespace ModelManagement.GeometryElementsOperations
                 {
 
                     TemplateBase tBase = Collections.Templates[vp.Vehicle];
-                    if (tBase.PurposeType == PurposeTypeEnum.Veicolo)
+                    if (tBase.PurposeType == PurposeTypeEnum.VehicleLoad)
                     {
                         ipath++;
                         LoadTemplate Veicolo = tBase as LoadTemplate;
@@ -1681,7 +1681,7 @@ namespace ModelManagement.GeometryElementsOperations
         /// </summary>
         public static bool CatchIfTemplateIsUsed(TemplateBase t,Collections collections)
         {
-            if (t.PurposeType == PurposeTypeEnum.SchemaDiCarico)
+            if (t.PurposeType == PurposeTypeEnum.Schema)
             {
                 foreach (SchemaCombinationDefinitionData S in Model.wizardBridge.SchemaCombinationDataList)
                 {
@@ -1695,7 +1695,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 foreach (KeyValuePair<int, TemplateBase> Ta in collections.Templates)
                 {
-                    if (Ta.Value.PurposeType == PurposeTypeEnum.SchemaDiCarico)
+                    if (Ta.Value.PurposeType == PurposeTypeEnum.Schema)
                     {
                         foreach (KeyValuePair<int, VehiclePath> Y in (Ta.Value as Schema).Paths)
                         {

@@ -12,6 +12,8 @@ using System.Windows;
 using UtilityLibrary;
 using XNALibrary.Geometry;
 using XNALibrary.UIDeviceControl;
+using Matematics = UtilityLibrary.Matematics;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace ModelManagement.GeometryElementsOperations
 {
@@ -319,7 +321,7 @@ namespace ModelManagement.GeometryElementsOperations
                     // Edge j runs to j+1, and edge 3 wraps back to node 0.
                     int NodeKeyJ = j + 1 == 4 ? 0 : j + 1;
                     myQuad.DrawPatch(gray, colorBorder, j, NodeKeyJ, false, 0.0f,
-                        drawPatch: false, ThicknessBorder, drawNode: false);
+                        false, ThicknessBorder, false);
                 }
             }
             foreach (int k in g.VertexKeys)
@@ -379,7 +381,7 @@ namespace ModelManagement.GeometryElementsOperations
                 myVec3Temp2[i] = Matematics.Operations.FramePolygonLocalToGlobal(vectemp[NodeKeyI], vectemp[NodeKeyJ], vTemp, 0);
             }
 
-            XNALibrary.Geometry.Polyline.Draw(ref myVec3Temp1);
+            XNALibrary.Geometry.Polyline.Draw(ref myVec3Temp1, false, Color.Black);
             // Each strip joins the base line to the curve between two neighbouring samples,
             // filling the lunette face with 100 quads.
             for (int i = 0; i < nSub; i++)

@@ -281,7 +281,7 @@ namespace ModelManagement.GeometryElementsOperations
         /// </summary>
         public static bool IsVisible(Collections Collections, UtilityLibrary.Tipi.ViewDirectionEnum ViewDirection, CrossVault GV)
         {
-            bool isVisible = Drawer.DrawSettings.CrossVaultSettings.IsVisible && GV.Visible;
+            bool isVisible = ModelDrawer.CrossVaultSettings.IsVisible && GV.Visible;
 
             if (isVisible)
             {

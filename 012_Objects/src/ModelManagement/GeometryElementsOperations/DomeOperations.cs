@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using ModelLibrary;
 using ModelManagement;
 using ModelManagement.ComputationalElementsOperations;
-using ModelManagement.GeometryElementsManagement;
 using Objects;
 using Objects.Template;
 using System.Windows;
@@ -407,10 +406,10 @@ namespace ModelManagement.GeometryElementsOperations {
                     // key.
                     if(a.MaterialKey == t.Key) return true;
                     break;
-                case PurposeTypeEnum.LoadArea:
+                case PurposeTypeEnum.AreaLoad:
                     if(a.LoadTemplateAreaKey == t.Key) return true;
                     break;
-                case PurposeTypeEnum.LoadLine:
+                case PurposeTypeEnum.LineLoad:
                     // Line, shell-gas and weight load templates are checked against the whole load
                     // collection and not against this dome. Any one dome therefore gives the
                     // answer for all of them.

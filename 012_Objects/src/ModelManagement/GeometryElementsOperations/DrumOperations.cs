@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using XNALibrary;
 using ModelManagement.Mesher;
 using ModelManagement.ComputationalElementsOperations;
+using Matematics = UtilityLibrary.Matematics;
 
 namespace ModelManagement.GeometryElementsOperations
 {
@@ -502,7 +503,7 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.MATERIAL:
+                case PurposeTypeEnum.MasonryMaterial:
                 case PurposeTypeEnum.LAYER:
                 case PurposeTypeEnum.THICKNESS:
                 case PurposeTypeEnum.ECCENTRICITY:
@@ -540,7 +541,7 @@ namespace ModelManagement.GeometryElementsOperations
                     }
 
 
-                case PurposeTypeEnum.NONE:
+                case PurposeTypeEnum.All:
                 case PurposeTypeEnum.MATRIX_PROJECT_SETTINGS:
                 case PurposeTypeEnum.MESH:
                 default:

@@ -59,7 +59,7 @@ namespace ModelManagement.GeometryElementsOperations
                             MeshFiber(ref tempSortedElements, ref lastKey, collections, fv, VertexQ);
                             break;
 
-                        case ElementTypeEnum.ChiostroVault:
+                        case ElementTypeEnum.CloisterVault:
                             VertexQ = CloisterVaultOperations.GetPatchVertices(ref collections, quad, 0, 1, 2, 3, true);
                             MeshFiber(ref tempSortedElements, ref lastKey, collections, fv, VertexQ);
                             VertexQ = CloisterVaultOperations.GetPatchVertices(ref collections, quad, 3, 2, 1, 0, true);
@@ -168,10 +168,10 @@ namespace ModelManagement.GeometryElementsOperations
                     for (int j = 0; j < numQuad_LeftRight; j++)
                     {
 
-                        Operations.GetCoordinateFromIntrinsecSystem(j, numQuad_LeftRight, i, numQuad_BottomTop, Vertici, ref npoint);
-                        Operations.GetCoordinateFromIntrinsecSystem(j + 1, numQuad_LeftRight, i, numQuad_BottomTop, Vertici, ref npoint1);
-                        Operations.GetCoordinateFromIntrinsecSystem(j + 1, numQuad_LeftRight, i + 1, numQuad_BottomTop, Vertici, ref npoint2);
-                        Operations.GetCoordinateFromIntrinsecSystem(j, numQuad_LeftRight, i + 1, numQuad_BottomTop, Vertici, ref npoint3);
+                        Operations.GetCoordinateFromIntrinsecSystem(j, numQuad_LeftRight, i, numQuad_BottomTop, Vertici, out npoint);
+                        Operations.GetCoordinateFromIntrinsecSystem(j + 1, numQuad_LeftRight, i, numQuad_BottomTop, Vertici, out npoint1);
+                        Operations.GetCoordinateFromIntrinsecSystem(j + 1, numQuad_LeftRight, i + 1, numQuad_BottomTop, Vertici, out npoint2);
+                        Operations.GetCoordinateFromIntrinsecSystem(j, numQuad_LeftRight, i + 1, numQuad_BottomTop, Vertici, out npoint3);
 
                         // Pre-increment means keys start at 1 and every node and fibre takes a
                         // unique, increasing key.

@@ -13,13 +13,13 @@ namespace ModelManagement.GeometryElementsOperations
 
         public static List<ExcelHeader> GetExcelHeadersFiberInput1()
         {
-            return new List<ExcelHeader>() { new ExcelHeader("Id", ExcelHeaderTypeEnum.Int),
-                                      new ExcelHeader("Node1", ExcelHeaderTypeEnum.Int),
-                                      new ExcelHeader("Node2", ExcelHeaderTypeEnum.Int),
-                                      new ExcelHeader("Node3", ExcelHeaderTypeEnum.Int),
-                                      new ExcelHeader("Node4", ExcelHeaderTypeEnum.Int),
-                                      new ExcelHeader("Thick", ExcelHeaderTypeEnum.Int),
-                                      new ExcelHeader("Norm", ExcelHeaderTypeEnum.Int) };
+            return new List<ExcelHeader>() { new ExcelHeader("Id", ExcelHeaderTypeEnum.Float),
+                                      new ExcelHeader("Node1", ExcelHeaderTypeEnum.Float),
+                                      new ExcelHeader("Node2", ExcelHeaderTypeEnum.Float),
+                                      new ExcelHeader("Node3", ExcelHeaderTypeEnum.Float),
+                                      new ExcelHeader("Node4", ExcelHeaderTypeEnum.Float),
+                                      new ExcelHeader("Thick", ExcelHeaderTypeEnum.Float),
+                                      new ExcelHeader("Norm", ExcelHeaderTypeEnum.Float) };
         }
 
         public static List<object> GetExcelHeadersDimensionFiberInput1()
@@ -45,8 +45,8 @@ namespace ModelManagement.GeometryElementsOperations
 
         public static List<ExcelHeader> GetExcelHeadersFiberInput2()
         {
-            return new List<ExcelHeader>() {  new ExcelHeader("Id", ExcelHeaderTypeEnum.Int),
-                                              new ExcelHeader("Material", ExcelHeaderTypeEnum.Int)
+            return new List<ExcelHeader>() {  new ExcelHeader("Id", ExcelHeaderTypeEnum.Float),
+                                              new ExcelHeader("Material", ExcelHeaderTypeEnum.Float)
             };
         }
 

@@ -40,7 +40,7 @@ namespace ModelManagement.GeometryElementsOperations
                 case PurposeTypeEnum.SpringDynamicDisplacementEquivalent:
                 case PurposeTypeEnum.SpringDynamicGapHookBilinear:
                 case PurposeTypeEnum.FiberMaterial:
-                case PurposeTypeEnum.MaterialMasonry:
+                case PurposeTypeEnum.MasonryMaterial:
                 case PurposeTypeEnum.SectionMassSlab:
                 case PurposeTypeEnum.SectionMassWall:
                 case PurposeTypeEnum.SectionMassFiber:
@@ -75,12 +75,12 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelHeader> GetExcelHeadersFiberInput()
         {
             List<ExcelHeader> t = new List<ExcelHeader>();
-            t.Add(new ExcelHeader("Id", ExcelHeaderTypeEnum.Int));
-            t.Add(new ExcelHeader("Material", ExcelHeaderTypeEnum.Int));
-            t.Add(new ExcelHeader("Thickness", ExcelHeaderTypeEnum.Int));
+            t.Add(new ExcelHeader("Id", ExcelHeaderTypeEnum.Float));
+            t.Add(new ExcelHeader("Material", ExcelHeaderTypeEnum.Float));
+            t.Add(new ExcelHeader("Thickness", ExcelHeaderTypeEnum.Float));
 
             for (int i = 0; i < 4;i++)
-                t.Add(new ExcelHeader("Node" + i.ToString(), ExcelHeaderTypeEnum.Int));
+                t.Add(new ExcelHeader("Node" + i.ToString(), ExcelHeaderTypeEnum.Float));
             return t;
         }
 

@@ -92,10 +92,10 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 for (int Xfor = 0; Xfor < Divisioni_U; Xfor++)
                 {
-                    Operations.GetCoordinateFromIntrinsecSystem(Xfor, Divisioni_U, Yfor, Divisioni_V, temp_vertices_fiber, ref nodo1);
-                    Operations.GetCoordinateFromIntrinsecSystem(Xfor, Divisioni_U, Yfor + 1, Divisioni_V, temp_vertices_fiber, ref nodo2);
-                    Operations.GetCoordinateFromIntrinsecSystem(Xfor + 1, Divisioni_U, Yfor + 1, Divisioni_V, temp_vertices_fiber, ref nodo3);
-                    Operations.GetCoordinateFromIntrinsecSystem(Xfor + 1, Divisioni_U, Yfor, Divisioni_V, temp_vertices_fiber, ref nodo4);
+                    Operations.GetCoordinateFromIntrinsecSystem(Xfor, Divisioni_U, Yfor, Divisioni_V, temp_vertices_fiber, out nodo1);
+                    Operations.GetCoordinateFromIntrinsecSystem(Xfor, Divisioni_U, Yfor + 1, Divisioni_V, temp_vertices_fiber, out nodo2);
+                    Operations.GetCoordinateFromIntrinsecSystem(Xfor + 1, Divisioni_U, Yfor + 1, Divisioni_V, temp_vertices_fiber, out nodo3);
+                    Operations.GetCoordinateFromIntrinsecSystem(Xfor + 1, Divisioni_U, Yfor, Divisioni_V, temp_vertices_fiber, out nodo4);
 
                     o1 = new Node(++newKey, nodo1);
                     temp_collection.Add(o1.Key, o1);

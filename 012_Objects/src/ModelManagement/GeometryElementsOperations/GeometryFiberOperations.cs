@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
 using ModelManagement.ComputationalElementsOperations;
 using ModelManagement.GeometryElementsOperations;
-using ModelManagement.UIModelElementsOperations;
 using Objects;
 using Objects.Material;
 using Objects.Object;
@@ -126,7 +125,7 @@ namespace ModelManagement.GeometryElementsOperations
                 // checkIfNotGenerated is captured and overwritten for every fiber while
                 // NotGenerated is set; otherwise it stays true and every fiber passes.
                 if (NotGenerated)
-                    checkIfNotGenerated = f.ParentTypeElement == ElementTypeEnum.Undefined ? true : false;
+                    checkIfNotGenerated = f.ParentTypeElement == ElementTypeEnum.None ? true : false;
 
                 if (IsVisible(Collections, _viewdiretion, ViewType, f) && checkIfNotGenerated && IsRayIntersect(Collections, f, ray, ModelDrawer.FiberSettings.IsExtruded, ModelDrawer.FiberSettings.IsShrink, out DistanceCurrent))
                 {
@@ -177,7 +176,7 @@ namespace ModelManagement.GeometryElementsOperations
                     GeometryFiber f = _obj;
 
                     if (NotGenerated)
-                        checkIfNotGenerated = f.ParentTypeElement == ElementTypeEnum.Undefined ? true : false;
+                        checkIfNotGenerated = f.ParentTypeElement == ElementTypeEnum.None ? true : false;
 
                     if (IsVisible(Collections, _viewdiretion, ViewType, f) && checkIfNotGenerated && IsRayIntersect(Collections, f, ray,true,false, out DistanceCurrent, true))
                     {
@@ -261,7 +260,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             // The computational view hides fibers that belong to a parent element, even when every
             // other test passed.
-            if (ViewType == ViewTypeEnum.ComputationalModel && fiber.ParentTypeElement != ElementTypeEnum.Undefined)
+            if (ViewType == ViewTypeEnum.Computational && fiber.ParentTypeElement != ElementTypeEnum.None)
                 res = false;
 
             return res;
@@ -326,10 +325,10 @@ namespace ModelManagement.GeometryElementsOperations
                 {
                     // Both faces are tested, and CheckDistance keeps the smaller valid distance,
                     // so the front face wins over the back one.
-                    PickingEngine.RayIntersectsPatch(ref ray, ref vertices[0], ref vertices[1], ref vertices[2], ref vertices[3], out DistanceCurrent);
+                    PickingEngine.RayIntersectsPatch(ref ray, ref vertices[0], ref vertices[1], ref vertices[2], ref vertices[3], ref DistanceCurrent);
                     ModelOperations.CheckDistance(ref Distance, DistanceCurrent);
 
-                    PickingEngine.RayIntersectsPatch(ref ray, ref vertices2[0], ref vertices2[1], ref vertices2[2], ref vertices2[3], out DistanceCurrent);
+                    PickingEngine.RayIntersectsPatch(ref ray, ref vertices2[0], ref vertices2[1], ref vertices2[2], ref vertices2[3], ref DistanceCurrent);
                     ModelOperations.CheckDistance(ref Distance, DistanceCurrent);
 
                  
@@ -395,7 +394,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             // Fibers linked to a master element are drawn red, and the master itself is drawn
             // blue.
-            if (f.MasterElementType != ElementTypeEnum.Undefined)
+            if (f.MasterElementType != ElementTypeEnum.None)
             {
                 BodyColor = Color.Red;
 
@@ -834,7 +833,7 @@ namespace ModelManagement.GeometryElementsOperations
                 newObj.Name = null;
                 newObj.ReferenceSystem.Origin = newObj.ReferenceSystem.Origin + dx;
                 newObj.ParentKey = -1;
-                newObj.ParentTypeElement = ElementTypeEnum.Undefined;
+                newObj.ParentTypeElement = ElementTypeEnum.None;
                 count = -1;
                 foreach (int nodekey in geometriefiber.NodeKeys)
                 {
@@ -862,7 +861,7 @@ namespace ModelManagement.GeometryElementsOperations
             foreach (GeometryFiber item in collections.GeometryFibers.Collection.Values)
             {
                 // Fibers generated from a parent element snap only in the computational model.
-                if (IsComputational || item.ParentTypeElement == ElementTypeEnum.Undefined)
+                if (IsComputational || item.ParentTypeElement == ElementTypeEnum.None)
                 {
                     if (FindSnap(ref found, ViewDirection, ViewType, collections, item, ray, toll, PointIsInTopPlane, PointIsInBottomPlane))
                         return true;

@@ -173,7 +173,7 @@ namespace ModelManagement.GeometryElementsOperations
             double Ag = rst.GetA() * 100;
             double fc = 1;
             double fus = 1;
-            if (concrete.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Concrete_4)
+            if (concrete.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial)
             {
                 ConcreteMaterial cm = concrete as ConcreteMaterial;
                 if (cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Mansour_Concrete_Law_1)
@@ -181,7 +181,7 @@ namespace ModelManagement.GeometryElementsOperations
                 else if(cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Concrete02_11)
                     fc = cm.fc;
             }
-            if (rebbar.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Steel_3)
+            if (rebbar.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
                 fus = (rebbar as SteelMaterial).fydTraz;
             fc *= 10;
             fus *= 10;
@@ -281,7 +281,7 @@ namespace ModelManagement.GeometryElementsOperations
             double Ag = rst.GetA() * 100;
             double fc = 1;
             double fus = 1;
-            if (concrete.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Concrete_4)
+            if (concrete.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial)
             {
                 ConcreteMaterial cm = concrete as ConcreteMaterial;
                 if (cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Mander_Concrete_Law_10)
@@ -289,7 +289,7 @@ namespace ModelManagement.GeometryElementsOperations
                 else if(cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Concrete02_11)
                     fc = cm.fc;
             }
-            if (rebbar.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.Steel_3)
+            if (rebbar.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
                 fus = (rebbar as SteelMaterial).fydTraz;
             fc *= 10;
             fus *= 10;
@@ -538,7 +538,7 @@ namespace ModelManagement.GeometryElementsOperations
                     // The crossing point must lie on the new member (AlignNodes of 1). It must
                     // also lie inside the existing member (1) or on it in some other positive
                     // relation, and these cases are recorded as different intersection types.
-                    if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, ray, ref inersectionPoint))
+                    if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(plane, ray, out inersectionPoint))
                     {
                         AlgnNodes[0] = UtilityLibrary.Matematics.Operations.AlignNodes(inersectionPoint, Collections.Nodes.Get(geometryFrame.NodeKeys[0]).GetAs<Node>().Point, Collections.Nodes.Get(geometryFrame.NodeKeys[1]).GetAs<Node>().Point);
                         AlgnNodes[1] = UtilityLibrary.Matematics.Operations.AlignNodes(inersectionPoint, Collections.Nodes.Get(gf.NodeKeys[0]).GetAs<Node>().Point, Collections.Nodes.Get(gf.NodeKeys[1]).GetAs<Node>().Point);
@@ -947,7 +947,7 @@ namespace ModelManagement.GeometryElementsOperations
                     }
                 }
                 Vector3 IntersectionPoint = new Vector3();
-                if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(new Vector4(v.X, v.Y, v.Z, -v.X * n.X - v.Y * n.Y - v.Z * n.Z), Ray, ref IntersectionPoint))
+                if (UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(new Vector4(v.X, v.Y, v.Z, -v.X * n.X - v.Y * n.Y - v.Z * n.Z), Ray, out IntersectionPoint))
                 {
                     /*controllo distanza*/
                     Vector3 Dist;

@@ -1,47 +1,26 @@
-using Matrix_Manager.Matrix;
-using Matrix_Manager.ModelVariables;
-using Matrix_Manager.TypesAndConstantNames;
-using Matrix_Manager.Working_Variables;
-using Sirio_Variable_Handler;
-using SirioDynamicLibrary;
-using SirioLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using XNALibrary.CollectionElements;
 using XNALibrary.UIDeviceControl;
-using static SirioLibrary.ElementsSelectorClass;
 using Microsoft.Xna.Framework;
-using static XNA_Library.Sections.D0Section;
-using XNALibrary.Sections;
 using static UtilityLibrary.Software;
 using UtilityLibrary;
-using ModelAndSection.Tipi;
-using static Sirio_Svgcs.ConcentratedOnElement.DataDynamicClass;
 using Objects;
-using Objects.Container;
 using Microsoft.Xna.Framework.Graphics;
 using XNALibrary.Geometry;
 using System.Diagnostics.Eventing.Reader;
 using System.Xml.Linq;
 using Objects.Others;
-using MatrixManager.EquationSolversf;
-using Matrix_Manager.Elemento_Link;
 using ModelManagement.Mesher;
 using UtilityLibrary.Matematics;
 using System.Threading;
-using Plot;
 using EventLoggerAndDebug;
 using Objects.Object;
 using static ModelManagement.GeometryElementsOperations.GeometryLineRestraintOperations;
-using static Matrix_Manager.Matrix.MembershipMatrixSolver;
 using System.Windows;
 using Objects.Template;
-using Objects.Design_Parameters;
-using ModelManagement.CreatorComputationalElements;
 using ModelLibrary;
 using UtilityLibrary.Tipi;
-using Object = ModelAndSection.Object;
 using System.Collections.Concurrent;
 
 namespace ModelManagement.GeometryElementsOperations
@@ -477,7 +456,7 @@ namespace ModelManagement.GeometryElementsOperations
                                         - NormalCombo_to_Plane.Y * Node1.Y
                                         - NormalCombo_to_Plane.Z * Node1.Z),
                                         Ray,
-                                        ref hitPointPlane))
+                                        out hitPointPlane))
                 {
                     Vector3 hitPoint = new Vector3();
                     Vector3 miacrosssz = Vector3.Cross(hitPointPlane - Node1.Point, Direzione);
@@ -810,7 +789,7 @@ namespace ModelManagement.GeometryElementsOperations
                         NodeOperations.AddNodeInCollectionsIndirectSelected(collections, node);
                     }
                 }
-                if (_obj.ParentType != ElementTypeEnum.none)
+                if (_obj.ParentType != ElementTypeEnum.None)
                 {
                     // A missing parent, or a parent without a key list, is tolerated by the
                     // null-conditional chain.
@@ -944,7 +923,7 @@ namespace ModelManagement.GeometryElementsOperations
                 case PurposeTypeEnum.BridgeSurfaceLoadTemplatedApplicationType:
                 case PurposeTypeEnum.TrafficRouteTemplatedApplicationType:
                     return (coll.LoadElements.CatchIfTemplateIsUsed(t));
-                case PurposeTypeEnum.None:
+                case PurposeTypeEnum.All:
                 case PurposeTypeEnum.LOD:
                 case PurposeTypeEnum.GeometryLineRestraintsTemplatedApplicationType:
 
@@ -974,7 +953,7 @@ namespace ModelManagement.GeometryElementsOperations
                 new_GeometryLineRestraint.Name = null;
                 new_GeometryLineRestraint.ReferenceSystem.Origin = new_GeometryLineRestraint.ReferenceSystem.Origin + dx;
                 new_GeometryLineRestraint.ParentKey = -1;
-                new_GeometryLineRestraint.ParentType = ElementTypeEnum.none;
+                new_GeometryLineRestraint.ParentType = ElementTypeEnum.None;
 
                 int index = -1;
                 Node node;

@@ -15,6 +15,8 @@ using UtilityLibrary;
 using XNALibrary;
 using XNALibrary.Geometry;
 using XNALibrary.UIDeviceControl;
+using Matematics = UtilityLibrary.Matematics;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace ModelManagement.GeometryElementsOperations
 {

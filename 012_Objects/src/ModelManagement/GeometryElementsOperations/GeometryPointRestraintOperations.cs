@@ -8,7 +8,6 @@ using ModelElement = Objects.Element;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Objects.Others;
-using Objects.Clone;
 using UtilityLibrary.Tipi;
 using System.Collections.Generic;
 using Objects;
@@ -17,7 +16,6 @@ using System;
 using Objects.ComputationalElements;
 using System.Windows;
 using Objects.Object;
-using XNALibrary.Tools;
 using ModelManagement.ComputationalElementsOperations;
 
 namespace ModelManagement.GeometryElementsOperations

@@ -1699,7 +1699,7 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoadTemplateWind:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.WindLoad:
                     if (q.LoadTemplateKey == t.Key)
                         return true;
                     break;

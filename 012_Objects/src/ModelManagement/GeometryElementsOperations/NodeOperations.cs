@@ -2,9 +2,7 @@ using DBManagement;
 using ExcelLibrary.Excel;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
-using ModelLibrary.ElementManagement;
 using ModelManagement.ComputationalElementsOperations;
-using ModelManagement.Helpers;
 using Objects;
 using Objects.Analyses;
 using Objects.ComputationalElements;
@@ -16,10 +14,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.Matematics.ExtensionMethods;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
-using XNALibrary.CustomVertexStructures;
 using XNALibrary.UIDeviceControl;
 
 namespace ModelManagement.GeometryElementsOperations
@@ -172,7 +168,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             // Picking is disabled while a result response is shown, and the method returns false
             // with null outputs.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.NotDefined)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 return result;
             }
@@ -514,7 +510,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (Collections.GeometryPanels.Collection.ContainsKey(k))
                 {
-                    GeometryPanels c = Collections.GeometryPanels.Get(k);
+                    GeometryPanel c = Collections.GeometryPanels.Get(k);
                     c.IsGeometryModified = true;
                 }
             }
@@ -546,7 +542,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (Collections.Archs.Collection.ContainsKey(k))
                 {
-                    Arc c = Collections.Archs.Get(k);
+                    Arch c = Collections.Archs.Get(k);
                     c.IsGeometryModified = true;
                 }
             }
@@ -659,7 +655,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (Collections.GeometryPointRestraints.Collection.ContainsKey(k))
                 {
-                    GeometryPointRestraints c = Collections.GeometryPointRestraints.Get(k);
+                    GeometryPointRestraint c = Collections.GeometryPointRestraints.Get(k);
                     c.IsGeometryModified = true;
                 }
             }
@@ -802,7 +798,7 @@ namespace ModelManagement.GeometryElementsOperations
                     {
                         if (coll.Quads.Collection.ContainsKey(k))
                         {
-                            Quad q = coll.Quads.Collection[k].GetAs<Quad>().Clone();
+                            Quad q = (Quad)coll.Quads.Collection[k].GetAs<Quad>().Clone();
                             List<Objects.ElementStates.QuadState> qmss = DatabaseManager.database.GetByCombinationParent<Objects.ElementStates.QuadState>
                                 (DatabaseBase.Tables.QuadStates, AnalysisKey, Combination, q.Key).ToList();
                             if (singleDisplacement)
@@ -848,7 +844,7 @@ namespace ModelManagement.GeometryElementsOperations
                     {
                         if (coll.Vertices.Collection.ContainsKey(k))
                         {
-                            Vertex q = coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
+                            Vertex q = (Vertex)coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
                             List<Objects.ElementStates.VertexState> vertstates = DatabaseManager.database.GetByCombinationParent<Objects.ElementStates.VertexState>
                                 (DatabaseBase.Tables.VertexStates, AnalysisKey, Combination, q.Key).ToList();
 
@@ -887,7 +883,7 @@ namespace ModelManagement.GeometryElementsOperations
                     {
                         if (coll.Fibers.Collection.ContainsKey(k))
                         {
-                            Fiber q = coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
+                            Fiber q = (Fiber)coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
                             List<Objects.ElementStates.FiberState> vertstates = DatabaseManager.database.GetByCombinationKey<Objects.ElementStates.FiberState>
                                 (DatabaseBase.Tables.FiberStates, AnalysisKey, Combination, q.Key).ToList();
                             if (singleDisplacement)
@@ -925,7 +921,7 @@ namespace ModelManagement.GeometryElementsOperations
                     {
                         if (coll.Solids.Collection.ContainsKey(k))
                         {
-                            Solid q = coll.Solids.Collection[k].GetAs<Solid>().Clone();
+                            Solid q = (Solid)coll.Solids.Collection[k].GetAs<Solid>().Clone();
                             List<Objects.SolidState> vertstates = DatabaseManager.database.GetByCombinationKey<Objects.SolidState>
                                 (DatabaseBase.Tables.SolidStates, AnalysisKey, Combination, q.Key).ToList();
                             if (singleDisplacement)
@@ -1051,7 +1047,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Quads.Collection.ContainsKey(k))
                 {
-                    Quad q = coll.Quads.Collection[k].GetAs<Quad>().Clone();
+                    Quad q = (Quad)coll.Quads.Collection[k].GetAs<Quad>().Clone();
                     List<Objects.ElementStates.QuadState> qmss = DatabaseManager.database.GetByCombinationParent<Objects.ElementStates.QuadState>
                         (DatabaseBase.Tables.QuadStates, AnalysisKey, Combination, q.Key).ToList();
 
@@ -1076,7 +1072,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Vertices.Collection.ContainsKey(k))
                 {
-                    Vertex q = coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
+                    Vertex q = (Vertex)coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
                     List<Objects.ElementStates.VertexState> vertstates = DatabaseManager.database.GetByCombinationParent<Objects.ElementStates.VertexState>
                         (DatabaseBase.Tables.VertexStates, AnalysisKey, Combination, q.Key).ToList();
                     if (values == null)
@@ -1098,7 +1094,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Fibers.Collection.ContainsKey(k))
                 {
-                    Fiber q = coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
+                    Fiber q = (Fiber)coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
                     List<Objects.ElementStates.FiberState> vertstates = DatabaseManager.database.GetByCombinationKey<Objects.ElementStates.FiberState>
                         (DatabaseBase.Tables.FiberStates, AnalysisKey, Combination, q.Key).ToList();
                     if (values == null)
@@ -1120,7 +1116,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Solids.Collection.ContainsKey(k))
                 {
-                    Solid q = coll.Solids.Collection[k].GetAs<Solid>().Clone();
+                    Solid q = (Solid)coll.Solids.Collection[k].GetAs<Solid>().Clone();
                     List<Objects.SolidState> vertstates = DatabaseManager.database.GetByCombinationKey<Objects.SolidState>
                         (DatabaseBase.Tables.SolidStates, AnalysisKey, Combination, q.Key).ToList();
                     if (values == null)
@@ -1187,7 +1183,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Quads.Collection.ContainsKey(k))
                 {
-                    Quad q = coll.Quads.Collection[k].GetAs<Quad>().Clone();
+                    Quad q = (Quad)coll.Quads.Collection[k].GetAs<Quad>().Clone();
                     List<Objects.ElementStates.QuadState> qmss = DatabaseManager.database.GetByStepParent<Objects.ElementStates.QuadState>
                         (DatabaseBase.Tables.QuadStates, AnalysisKey, Combination, Step, q.Key).ToList();
 
@@ -1210,7 +1206,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Vertices.Collection.ContainsKey(k))
                 {
-                    Vertex q = coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
+                    Vertex q = (Vertex)coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
                     List<Objects.ElementStates.VertexState> vertstates = DatabaseManager.database.GetByStepParent<Objects.ElementStates.VertexState>
                         (DatabaseBase.Tables.VertexStates, AnalysisKey, Combination, Step, q.Key).ToList();
                     if (values == null)
@@ -1232,7 +1228,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Fibers.Collection.ContainsKey(k))
                 {
-                    Fiber q = coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
+                    Fiber q = (Fiber)coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
                     List<Objects.ElementStates.FiberState> vertstates = DatabaseManager.database.GetByStepParent<Objects.ElementStates.FiberState>
                         (DatabaseBase.Tables.FiberStates, AnalysisKey, Combination, Step, q.Key).ToList();
                     if (values == null)
@@ -1254,7 +1250,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Solids.Collection.ContainsKey(k))
                 {
-                    Solid q = coll.Solids.Collection[k].GetAs<Solid>().Clone();
+                    Solid q = (Solid)coll.Solids.Collection[k].GetAs<Solid>().Clone();
                     List<Objects.SolidState> vertstates = DatabaseManager.database.GetByStepParent<Objects.SolidState>
                         (DatabaseBase.Tables.SolidStates, AnalysisKey, Combination, Step, q.Key).ToList();
                     if (values == null)
@@ -1323,7 +1319,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Quads.Collection.ContainsKey(k))
                 {
-                    Quad q = coll.Quads.Collection[k].GetAs<Quad>().Clone();
+                    Quad q = (Quad)coll.Quads.Collection[k].GetAs<Quad>().Clone();
 
                     Vector3 v = q.DisplacementsCurrent(q.Status, 1, n.Point, Array.IndexOf(q.NodeKeys, n.Key), true);
                     values.X += v.X;
@@ -1336,7 +1332,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Vertices.Collection.ContainsKey(k))
                 {
-                    Vertex q = coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
+                    Vertex q = (Vertex)coll.Vertices.Collection[k].GetAs<Vertex>().Clone();
 
                     Vector3 v = VertexOperations.DisplacementsCurrent(q, q.Status, 1, n.Point, true);
                     values.X += v.X;
@@ -1349,7 +1345,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Fibers.Collection.ContainsKey(k))
                 {
-                    Fiber q = coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
+                    Fiber q = (Fiber)coll.Fibers.Collection[k].GetAs<Fiber>().Clone();
 
                     Vector3 v = q.DisplacementsCurrent(q.Status, 1, n.Point, true);
                     values.X += v.X;
@@ -1363,7 +1359,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (coll.Solids.Collection.ContainsKey(k))
                 {
-                    Solid q = coll.Solids.Collection[k].GetAs<Solid>().Clone();
+                    Solid q = (Solid)coll.Solids.Collection[k].GetAs<Solid>().Clone();
 
                     Vector3 v = SolidOperations.DisplacementsCurrent(q, q.Status, 1, n.Point, true);
                     values.X += v.X;
@@ -1408,7 +1404,7 @@ namespace ModelManagement.GeometryElementsOperations
         /// </summary>
         public static List<Object> GetExcelHeadersDimensionDispl()
         {
-            string _U = UtilityLibrary.Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Displacement);
+            string _U = UtilityLibrary.Units.UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
 
             List<Object> list = new List<Object>() 
         { UtilityLibrary.DefaultValues.Unitless, UtilityLibrary.DefaultValues.Unitless,_U,_U,_U};
@@ -1437,9 +1433,9 @@ namespace ModelManagement.GeometryElementsOperations
             List<Object> list = new List<Object>()
             {Analysis,
             n.Name,
-            UnitsManagement.UnitSetDefault.ConvertFromBase(u.X, DimensionalFigureEnum.Displacement),
-            UnitsManagement.UnitSetDefault.ConvertFromBase(u.Y, DimensionalFigureEnum.Displacement),
-            UnitsManagement.UnitSetDefault.ConvertFromBase(u.Z, DimensionalFigureEnum.Displacement),};
+            UnitsManagement.UnitSetDefault.ConvertFromBase(u.X, DimensionalFigureEnum.Len),
+            UnitsManagement.UnitSetDefault.ConvertFromBase(u.Y, DimensionalFigureEnum.Len),
+            UnitsManagement.UnitSetDefault.ConvertFromBase(u.Z, DimensionalFigureEnum.Len),};
 
             return list;
         }

@@ -36,7 +36,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 switch (_obj.ParentTypeElement)
                 {
-                    case ElementTypeEnum.GEOMETRYPANEL:
+                    case ElementTypeEnum.GeometryPanel:
                         {
                             GeometryPanel geopanel = collections.GeometryPanels.Get(_obj.ParentKey).GetAs<GeometryPanel>();
                             // The parent is cloned into the undo element before it is changed, and
@@ -53,7 +53,7 @@ namespace ModelManagement.GeometryElementsOperations
                             break;
                         }
 
-                    case ElementTypeEnum.DRUM:
+                    case ElementTypeEnum.Drum:
                         {
                             Drum drum = collections.Drums.Get(_obj.ParentKey).GetAs<Drum>();
                             if ((!(undoEl is null)) && (!Objects.Object.UndoElement.ChildrenContainElement(undoEl.Children, drum.Key, drum.TypeElem)))
@@ -97,7 +97,7 @@ namespace ModelManagement.GeometryElementsOperations
             ModelSelector.CollectionsIndirectSelected.Openings.Collection.TryAdd(indKeySel, op);
             //** Aggiornamento Collection Indirectly Selected
 
-            if (op.ParentTypeElement == ElementTypeEnum.GEOMETRYPANEL)
+            if (op.ParentTypeElement == ElementTypeEnum.GeometryPanel)
             {
                 GeometryPanel gp = collections.GeometryPanels.Collection[op.ParentKey].GetAs<GeometryPanel>();
                 gp.OpeningKeys.Add(op.Key);
@@ -151,12 +151,12 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 // A drum parent is checked only when it exists. A missing drum leaves the opening
                 // visible on its own flags.
-                if ((op.ParentTypeElement == ElementTypeEnum.DRUM) && Collections.Drums.Collection.ContainsKey(op.ParentKey))
+                if ((op.ParentTypeElement == ElementTypeEnum.Drum) && Collections.Drums.Collection.ContainsKey(op.ParentKey))
                 {
                     Drum dr = Collections.Drums.Get(op.ParentKey).GetAs<Drum>();
                     iss = DrumOperations.IsVisible(Collections, ViewDirection, dr);
                 }
-                else if (op.ParentTypeElement == ElementTypeEnum.GEOMETRYPANEL)
+                else if (op.ParentTypeElement == ElementTypeEnum.GeometryPanel)
                 {
                     GeometryPanel gp = Collections.GeometryPanels.Get(op.ParentKey).GetAs<GeometryPanel>();
                     iss = GeometryPanelOperations.IsVisible(Collections, ViewDirection, gp);
@@ -203,7 +203,7 @@ namespace ModelManagement.GeometryElementsOperations
             colorBody *= Alpha; // Apply the alpha to the color
             switch (op.ParentTypeElement)
             {
-                case ElementTypeEnum.GEOMETRYPANEL:
+                case ElementTypeEnum.GeometryPanel:
                     {
                         GeometryPanel gp = Collections.GeometryPanels.Get(op.ParentKey).GetAs<GeometryPanel>();
                         // Both faces of the panel opening are drawn. Reversing the vertex order
@@ -212,7 +212,7 @@ namespace ModelManagement.GeometryElementsOperations
                         DrawPatch(ref _dev, ref _camera, ref Collections, op, gp, colorBody, colorBorder, ThicknessBorder, 3, 2, 1, 0);
                         break;
                     }
-                case ElementTypeEnum.DRUM:
+                case ElementTypeEnum.Drum:
                     {
                         Drum dr = Collections.Drums.Get(op.ParentKey).GetAs<Drum>();
                         // The drum opening is drawn with 6 angular and 6 longitudinal divisions.
@@ -243,13 +243,13 @@ namespace ModelManagement.GeometryElementsOperations
 
             switch (op.ParentTypeElement)
             {
-                case ElementTypeEnum.GEOMETRYPANEL:
+                case ElementTypeEnum.GeometryPanel:
                     {
                         GeometryPanel gp = Collections.GeometryPanels.Get(op.ParentKey).GetAs<GeometryPanel>();
                         DrawPatchXY(ref _dev, ref _camera, ref Collections, op, gp, colorBody, colorBorder, ThicknessBorder);
                         break;
                     }
-                case ElementTypeEnum.DRUM:
+                case ElementTypeEnum.Drum:
                     {
                         Drum dr = Collections.Drums.Get(op.ParentKey).GetAs<Drum>();
                         DrumDraw.DrawOpening(ref _dev, ref _camera, Collections.Nodes.Get(dr.NodeKeys[0]).GetAs<Node>().Point, Collections.Nodes.Get(dr.NodeKeys[1]).GetAs<Node>().Point, dr.ReferenceSystem.e1, dr.ReferenceSystem.e2, dr.ReferenceSystem.e3, dr.ReferenceSystem.Origin, dr.Ray1, dr.Ray2, //Origin, R1, R2,
@@ -318,10 +318,10 @@ namespace ModelManagement.GeometryElementsOperations
                 // Each top corner is pushed half the top thickness to one side of the mid-plane
                 // and projected vertically onto the section plane. Corners 0 and 1 go to +normal,
                 // corners 2 and 3 to -normal, so the quad spans the wall thickness.
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[0] + gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), ref P[0]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[1] + gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), ref P[1]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[2] - gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), ref P[2]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[3] - gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), ref P[3]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[0] + gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), out P[0]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[1] + gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), out P[1]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[2] - gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), out P[2]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[3] - gp.Normal * gp.ThicknessTop / 2, Vector3.UnitZ), out P[3]);
 
                 Patch.Draw(
                     ref P,
@@ -366,10 +366,10 @@ namespace ModelManagement.GeometryElementsOperations
                 P[3] = gp.ReferenceSystemAlignment.GetVector3InGlobalReferenceSystem(NodeLocalPoints[NodeKey4]);
                 Vector3[] pp = GeometryPanelOperations.GetPatchVertices(ref Collections, gp, NodeKey1, NodeKey2, NodeKey3, NodeKey4, ModeOfUseEnum.NON_NURBS); //Calcolo del piano di sezione dei punti della geometry panel
                 Vector4 sP = Operations.GetPlane(pp[0], pp[1], pp[2]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[0], gp.Normal), ref P[0]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[1], gp.Normal), ref P[1]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[2], gp.Normal), ref P[2]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[3], gp.Normal), ref P[3]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[0], gp.Normal), out P[0]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[1], gp.Normal), out P[1]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[2], gp.Normal), out P[2]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[3], gp.Normal), out P[3]);
                 pp = null;
             }
             else
@@ -419,10 +419,10 @@ namespace ModelManagement.GeometryElementsOperations
                 P[3] = gp.ReferenceSystemAlignment.GetVector3InGlobalReferenceSystem(NodeLocalPoints[NodeKey4]);
                 Vector3[] pp = GeometryPanelOperations.GetPatchVertices(ref Collections, gp, NodeKey1, NodeKey2, NodeKey3, NodeKey4, ModeOfUseEnum.NON_NURBS); //Calcolo del piano di sezione dei punti della geometry panel
                 Vector4 sP = Operations.GetPlane(pp[0], pp[1], pp[2]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[0], gp.Normal), ref P[0]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[1], gp.Normal), ref P[1]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[2], gp.Normal), ref P[2]);
-                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[3], gp.Normal), ref P[3]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[0], gp.Normal), out P[0]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[1], gp.Normal), out P[1]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[2], gp.Normal), out P[2]);
+                Operations.FindIntersectionRayAndPlane(sP, new Ray(P[3], gp.Normal), out P[3]);
                 pp = null;
             }
             else
@@ -564,9 +564,9 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (opening.ParentTypeElement)
             {
-                case ElementTypeEnum.GEOMETRYPANEL:
+                case ElementTypeEnum.GeometryPanel:
                     return IsRayIntersectInGeometryPanel(Collections, opening, ray, out Distance);
-                case ElementTypeEnum.DRUM:
+                case ElementTypeEnum.Drum:
                     return IsRayIntersectInDrum(Collections, opening, ray, out Distance);
                 default:
                     Distance = null;
@@ -630,7 +630,7 @@ namespace ModelManagement.GeometryElementsOperations
                 return false;
             switch (op.ParentTypeElement)
             {
-                case ElementTypeEnum.GEOMETRYPANEL:
+                case ElementTypeEnum.GeometryPanel:
                     {
                         GeometryPanel gp = Collections.GeometryPanels.Get(op.ParentKey).GetAs<GeometryPanel>();
 
@@ -650,7 +650,7 @@ namespace ModelManagement.GeometryElementsOperations
                     }
 
 
-                case ElementTypeEnum.DRUM:
+                case ElementTypeEnum.Drum:
                     {
                         Drum dr = Collections.Drums.Get(op.ParentKey).GetAs<Drum>();
 

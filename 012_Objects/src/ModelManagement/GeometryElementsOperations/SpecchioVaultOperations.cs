@@ -15,10 +15,8 @@ using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using XNALibrary;
 using XNALibrary.Geometry;
-using XNALibrary.Graphics;
 using XNALibrary.UIDeviceControl;
-using static ModelLibrary.ModelSelector;
-using static XNALibrary.EffectsShaders.DiffuseLightingShader;
+using Matematics = UtilityLibrary.Matematics;
 
 namespace ModelManagement.GeometryElementsOperations
 {
@@ -681,7 +679,7 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.Material: { return a.MaterialKey == t.Key; }
+                case PurposeTypeEnum.MasonryMaterial: { return a.MaterialKey == t.Key; }
                 case PurposeTypeEnum.LoadPattern: { return coll.LoadElements.CatchIfTemplateIsUsed(t); }
                 case PurposeTypeEnum.LoadCombination: { return coll.LoadElements.CatchIfTemplateIsUsed(t); }
                 default: { return false; }

@@ -11,7 +11,6 @@ using XNALibrary;
 using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
 using UtilityLibrary;
-using UtilityLibrary.Enumerativi;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 using Objects;
@@ -362,7 +361,7 @@ namespace ModelManagement.GeometryElementsOperations
                     continue;
                 if (Matematics.FindIntersectionRayAndPlane(
                     new Vector4(myVector.X, myVector.Y, myVector.Z, -myVector.X * Nodo1.X - myVector.Y * Nodo1.Y - myVector.Z * Nodo1.Z),
-                    Ray, ref Det))
+                    Ray, out Det))
                 {
                     Vector3 myPoint = new Vector3();
                     float myDistance;

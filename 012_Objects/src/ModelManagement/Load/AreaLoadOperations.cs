@@ -68,7 +68,7 @@ namespace ModelManagement.Load {
         public static List<object> GetExcelInputValues(Collections collections, LoadTemplate lt, LoadTemplateItem item, SortedList<int, Objects.Loads.CombinationCoefficient> CombCoeffList, SortedList<int, LoadCondition> LoadConditions) {
             // The load value goes through the Stress dimension (force per area) and is written as
             // a formatted string.
-            UnitSet unitSetLoad = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIngDCIS);
+            UnitSet unitSetLoad = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg);
 
             List<object> CompleteList = new List<object>();
             CompleteList.Add(lt.Name);
@@ -86,7 +86,7 @@ namespace ModelManagement.Load {
             }
 
             CompleteList.Add(item.LoadDirection.ToString());
-            CompleteList.Add(unitSetLoad.ConvertFromBaseToString(item.LoadValue, DimensionalFigureEnum.Stress));
+            CompleteList.Add(unitSetLoad.ConvertFromBaseToString(item.LoadValue, DimensionalFigureEnum.Tension));
 
             // A negative psi means the coefficient is not set and is written as "-"; zero counts
             // as set and is written as a number.

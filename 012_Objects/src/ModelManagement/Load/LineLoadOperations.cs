@@ -67,7 +67,7 @@ namespace ModelManagement.Load {
         /// <returns>Lista di parole associate alle proprietapi dell'oggetto in input</returns>
         public static List<object> GetExcelInputValues(Collections collections, LoadTemplate lt, LoadTemplateItem item, SortedList<int, Objects.Loads.CombinationCoefficient> CombCoeffList, SortedList<int, LoadCondition> LoadConditions) {
             // Unlike area loads, the value is converted with the ForceOverLenght dimension.
-            UnitSet unitSetLoad = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIngDCIS);
+            UnitSet unitSetLoad = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg);
 
             List<object> CompleteList = new List<object>();
             CompleteList.Add(lt.Name);
@@ -84,7 +84,7 @@ namespace ModelManagement.Load {
                 CompleteList.Add("Custom");
             }
             CompleteList.Add(item.LoadDirection.ToString());
-            CompleteList.Add(unitSetLoad.ConvertFromBaseToString(item.LoadValue, DimensionalFigureEnum.ForceOverLenght));
+            CompleteList.Add(unitSetLoad.ConvertFromBaseToString(item.LoadValue, DimensionalFigureEnum.ForcePerLen));
             // A negative psi means the coefficient is not set and is written as "-"; zero is
             // written as a number.
             if (item.Psi0 >= 0) {

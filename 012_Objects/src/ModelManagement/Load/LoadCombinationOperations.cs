@@ -63,9 +63,9 @@ namespace ModelManagement.Load
                     if (combo.Coefficient.Columns.Contains(lc.Name))
                         combCoef = (CombinationCoefficientData)combo.Coefficient.Rows[ii][lc.Name];
                     else
-                        combCoef = new CombinationCoefficientData(TypeDataEnum.Numeric, 0, TypeDataEnum.Numeric);
+                        combCoef = new CombinationCoefficientData(TypeDataEnum.Number, 0, TypeDataEnum.Number);
 
-                    if (combCoef.TypeData == TypeDataEnum.Numeric)
+                    if (combCoef.TypeData == TypeDataEnum.Number)
                         CompleteList.Add(combCoef.Value);
                     else {
                         // Non-numeric coefficients are resolved per load condition rather than
@@ -113,11 +113,11 @@ namespace ModelManagement.Load
                         if (combo.Coefficient.Columns.Contains(item.Name))
                             combCoef = (CombinationCoefficientData)combo.Coefficient.Rows[i][item.Name];
                         else
-                            combCoef = new CombinationCoefficientData(TypeDataEnum.Numeric, 0, TypeDataEnum.Numeric);
+                            combCoef = new CombinationCoefficientData(TypeDataEnum.Number, 0, TypeDataEnum.Number);
                         dr[item.Name] = combCoef.TypeData.ToString();
                         // Commas become dots so the stored text does not depend on the culture's
                         // decimal separator, e.g. "1,35" becomes "1.35".
-                        if (combCoef.TypeData == TypeDataEnum.Numeric)
+                        if (combCoef.TypeData == TypeDataEnum.Number)
                             dr[item.Name + "_Value"] = combCoef.Value.ToString().Replace(",", ".");
                         else {
                             dr[item.Name + "_Value"] = CommonObjectManagement.LoadTemplateManager.GetCoefficient(item, combCoef);

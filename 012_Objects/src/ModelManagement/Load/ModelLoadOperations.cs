@@ -129,7 +129,7 @@ namespace ModelManagement.Load
             // sections below skip gravity for them.
             if (CheckAnalysisDynamic)
             {
-                if (an.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.DynamicModal
+                if (an.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.Modal
                     || an.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.DynamicSeismic)
                 {
                     cmbCoeffGravity = new CombinationCoefficientData(TypeDataEnum.Undefined, 0, TypeDataEnum.Undefined);
@@ -657,7 +657,7 @@ namespace ModelManagement.Load
 
                 AnSt = an.States[subKey];
                 AnSt.Fo = 0;
-                if (an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicModal || an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicSeismic)
+                if (an.AnalysisTypeEnum == TypeAnalysisEnum.Modal || an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicSeismic)
                 {
                     // This solver forces seismic mode with a (1,1,1) direction, so
                     // direction-dependent loads are produced in all three axes.
@@ -901,7 +901,7 @@ namespace ModelManagement.Load
                                     }
                                 }
                                 break;
-                            case ElementTypeEnum.GeometricPanel:
+                            case ElementTypeEnum.GeometryPanel:
                                 {
                                     Element el = Collections.TryGetElement(Q.ParentKey, Q.ParentTypeElement);
 
@@ -1275,7 +1275,7 @@ namespace ModelManagement.Load
                                     }
                                 }
                                 break;
-                            case ElementTypeEnum.GeometricPanel:
+                            case ElementTypeEnum.GeometryPanel:
                                 {
                                     Element el = Collections.TryGetElement(Q.ParentKey, Q.ParentTypeElement);
                                     if (el != null)
@@ -1938,7 +1938,7 @@ namespace ModelManagement.Load
                 // Modal dynamic analyses take |Fo.X| as the reference force; all others take the
                 // resultant projected on the analysis direction. A zero result only triggers a
                 // warning.
-                if (an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicModal)
+                if (an.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     AnSt.Fo = Math.Abs(Fo.X);
                 }

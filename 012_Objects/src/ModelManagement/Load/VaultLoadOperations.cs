@@ -17,16 +17,16 @@ namespace ModelManagement.Load
         {
             return new List<ExcelHeader>()
             {
-                new ExcelHeader("Name", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Description", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Item", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Condition", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Destination", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Direction", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Val", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Psi0", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Psi1", ExcelHeaderTypeEnum.Input),
-                new ExcelHeader("Psi2", ExcelHeaderTypeEnum.Input),
+                new ExcelHeader("Name", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Description", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Item", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Condition", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Destination", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Direction", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Val", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Psi0", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Psi1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Psi2", ExcelHeaderTypeEnum.String),
             };
         }
 

@@ -73,34 +73,34 @@ namespace ModelManagement.Material
         {
             // Stresses and moduli are written in N/mm² while unit weight uses the kN/m³ set. A
             // column converted with the wrong set would not match its label.
-            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.NmmApex);
-            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kNm3);
+            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
+            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg);
             List<object> excel = new List<object>();
             //MAT - Concrete
-            if (t.PurposeType == PurposeTypeEnum.Concrete)
+            if (t.PurposeType == PurposeTypeEnum.ConcreteMaterial)
             {
                 // PurposeType alone does not guarantee the runtime type, so the cast is checked
                 // for null before any field is read.
                 ConcreteMaterial concreteMaterial = t as ConcreteMaterial;
                 if (concreteMaterial != null)
-                    if (concreteMaterial.ConstitutiveLaw == ConstitutiveLawConcreteEnum.CON1)
+                    if (concreteMaterial.ConstitutiveLaw == ConstitutiveLawConcreteEnum.BradeviaCon1)
                     {
                         excel.Add(concreteMaterial.Name);
                         excel.Add(concreteMaterial.Description);
                         // Gamma goes under the "W" header and is converted as a force in the
                         // kN-based set, giving a kN/m³ figure.
                         excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.Force));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec2, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1t, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec2, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1t, DimensionalFigureEnum.ForcePerSurface));
                         // Alpha is dimensionless, so the conversion is only there to keep every
                         // column going through the same call.
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Alpha, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc1, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc2, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Et1, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Et2, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.Pressure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Alpha, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc1, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc2, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Et1, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Et2, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.ForcePerSurface));
                     }
 
             }
@@ -160,70 +160,70 @@ namespace ModelManagement.Material
         public static List<object> GetExcelCon11InputValues(Collections collections, TemplateBase t)
         {
             // N/mm² set for stiffness and stress, kN/m³ set for unit weight.
-            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.NmmApex);
-            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kNm3);
+            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
+            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg);
             List<object> excel = new List<object>();
             //MAT - Concrete
-            if (t.PurposeType == PurposeTypeEnum.Concrete)
+            if (t.PurposeType == PurposeTypeEnum.ConcreteMaterial)
             {
                 // Checked cast, because PurposeType alone does not guarantee the runtime type.
                 ConcreteMaterial concreteMaterial = t as ConcreteMaterial;
                 if (concreteMaterial != null)
-                    if (concreteMaterial.ConstitutiveLaw == ConstitutiveLawConcreteEnum.CON11)
+                    if (concreteMaterial.ConstitutiveLaw == ConstitutiveLawConcreteEnum.BradeviaCon11)
                     {
                         excel.Add(concreteMaterial.Name);
                         excel.Add(concreteMaterial.Description);
                         // Unit weight converted as a force in the kN-based set.
                         excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.Force));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E, DimensionalFigureEnum.Pressure));                 
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E, DimensionalFigureEnum.ForcePerSurface));                 
 
                         // Each base property is followed by its _r2 and _T1 to _T3 companions, all
                         // written as dimensionless. Keep each group together and in this order.
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_r2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T1, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T3, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_r2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T1, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.E_T3, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_r2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T1, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T2, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_r2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T1, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T2, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.Pressure));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_r2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T1, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T3, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.ForcePerSurface));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_r2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T1, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T3, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_r2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T1, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T3, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_r2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T1, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T3, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_r2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T1, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T3, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_r2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T1, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T3, DimensionalFigureEnum.Pure));
                                                                   
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_r2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T1, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T2, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T3, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_r2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T1, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T2, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T3, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Sc, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Rc, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Mc, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Bc, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Sc, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Rc, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Mc, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Bc, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Bs, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.PhiS, DimensionalFigureEnum.Adimensional));
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.GammaS, DimensionalFigureEnum.Adimensional));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Bs, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.PhiS, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.GammaS, DimensionalFigureEnum.Pure));
 
                     }
 

@@ -122,13 +122,13 @@ namespace ModelManagement.Material
         /// </summary>
         public static List<object> GetExcelInputValues(Collections collections, TemplateBase t)
         {
-            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kNm3);
-            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.NmmApex);
+            UnitSet usFo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg);
+            UnitSet usOn = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
             // usLo is fetched but no value below is converted with it.
-            UnitSet usLo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.mkNs);
+            UnitSet usLo = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg);
             List<object> excel = new List<object>();
             //MAT - Fiber
-            if (t.PurposeType == PurposeTypeEnum.Fiber)
+            if (t.PurposeType == PurposeTypeEnum.FiberMaterial)
             {
                 // Checked cast, because PurposeType alone does not guarantee the runtime type.
                 FiberMaterial fiberMaterial = t as FiberMaterial;
@@ -141,19 +141,19 @@ namespace ModelManagement.Material
                     excel.Add(fiberMaterial.ConstitutiveLawDebonding);
                     excel.Add(fiberMaterial.ConstitutiveLawDelamination);
                     excel.Add(usFo.ConvertFromBase(fiberMaterial.Gamma, DimensionalFigureEnum.Force));
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.E, DimensionalFigureEnum.Pressure));
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaF, DimensionalFigureEnum.Pressure));
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.Ductility, DimensionalFigureEnum.Adimensional));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.E, DimensionalFigureEnum.ForcePerSurface));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaF, DimensionalFigureEnum.ForcePerSurface));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.Ductility, DimensionalFigureEnum.Pure));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.Kn, DimensionalFigureEnum.Force));
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaT, DimensionalFigureEnum.Pressure));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaT, DimensionalFigureEnum.ForcePerSurface));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.Gt, DimensionalFigureEnum.Moment));
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaC, DimensionalFigureEnum.Pressure));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaC, DimensionalFigureEnum.ForcePerSurface));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.Gc, DimensionalFigureEnum.Moment));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.Gs, DimensionalFigureEnum.Moment));
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.c, DimensionalFigureEnum.Pressure));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.c, DimensionalFigureEnum.ForcePerSurface));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.Ks, DimensionalFigureEnum.Force));
                     // Mu goes under the "FrictionRatio" header.
-                    excel.Add(usOn.ConvertFromBase(fiberMaterial.Mu, DimensionalFigureEnum.Adimensional));
+                    excel.Add(usOn.ConvertFromBase(fiberMaterial.Mu, DimensionalFigureEnum.Pure));
                 }
             }//MAT - Fiber
             return excel;

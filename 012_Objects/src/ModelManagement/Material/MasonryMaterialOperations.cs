@@ -137,28 +137,28 @@ namespace ModelManagement.Material {
         public static List<object> GetExcelInputValues(Collections collections, TemplateBase t) {
             // Weight, the modulus values and the strength values are each converted with a
             // different unit set, so the converted numbers match the label row.
-            UnitSet unitSetBase = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIngDCIS);
-            UnitSet unitSetStress = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIkNNmm);
-            UnitSet unitSetForceLenght = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIkNcm);
+            UnitSet unitSetBase = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg);
+            UnitSet unitSetStress = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
+            UnitSet unitSetForceLenght = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg);
 
             List<object> CompleteList = new List<object>();
 
             // Anything that is not a masonry material, or fails the cast, yields an empty row.
-            if (t.PurposeType == PurposeTypeEnum.Masonry) {
+            if (t.PurposeType == PurposeTypeEnum.MasonryMaterial) {
                 //Se è una muratura
                 Objects.Material.MasonryMaterial m = t as MasonryMaterial;
                 if (m != null) {
                     CompleteList.Add(m.Name);
                     CompleteList.Add(m.Description);
-                    CompleteList.Add(unitSetBase.ConvertFromBase(m.w, DimensionalFigureEnum.Weight));
-                    CompleteList.Add(unitSetStress.ConvertFromBase(m.Ehor, DimensionalFigureEnum.Stress));
-                    CompleteList.Add(unitSetStress.ConvertFromBase(m.Gd, DimensionalFigureEnum.Stress));
+                    CompleteList.Add(unitSetBase.ConvertFromBase(m.w, DimensionalFigureEnum.ForcePerVolume));
+                    CompleteList.Add(unitSetStress.ConvertFromBase(m.Ehor, DimensionalFigureEnum.Tension));
+                    CompleteList.Add(unitSetStress.ConvertFromBase(m.Gd, DimensionalFigureEnum.Tension));
                     CompleteList.Add(m.nnlinpf.ToString());
                     // Both branches add exactly 9 cells, so the shear and sliding columns keep
                     // their positions whether or not rocking is nonlinear.
                     if (m.nnlinpf) {
-                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.FmHor,DimensionalFigureEnum.Stress));
-                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.FtmHor, DimensionalFigureEnum.Stress));
+                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.FmHor,DimensionalFigureEnum.Tension));
+                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.FtmHor, DimensionalFigureEnum.Tension));
                         CompleteList.Add(m.RotationLimitRockingHor);
                         // A ductility flagged as unbounded is written as the text "Infinity"
                         // instead of its numeric value.
@@ -190,7 +190,7 @@ namespace ModelManagement.Material {
                     CompleteList.Add(m.ShearYieldingDomain.ToString());
                     // Both branches add 6 cells, keeping the sliding columns aligned.
                     if (m.ShearYieldingDomain != ShearYieldingDomainEnum.Elastic) {
-                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.fvk0d, DimensionalFigureEnum.Stress));
+                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.fvk0d, DimensionalFigureEnum.Tension));
                         CompleteList.Add(m.CriterioSnervamento);
                         if (m.IsDuctilityShear()) {
                             CompleteList.Add("Infinity");
@@ -220,7 +220,7 @@ namespace ModelManagement.Material {
                     CompleteList.Add(m.scorrhor.ToString());
                     // Both branches add 2 cells, closing the row at 25 values.
                     if (m.scorrhor) {
-                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.CohesionSlidingHor, DimensionalFigureEnum.Stress));
+                        CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.CohesionSlidingHor, DimensionalFigureEnum.Tension));
                         CompleteList.Add(m.FrictionRatioSlidingHor);
                     } else {
                         CompleteList.Add(0);

@@ -63,23 +63,23 @@ namespace ModelManagement.Material {
         /// <param name="t">Oggetto del quale restituire</param>
         /// <returns>Lista di parole associate alle proprietapi dell'oggetto in input</returns>
         public static List<object> GetExcelInputValues(Collections collections, TemplateBase t) {
-            UnitSet unitSetStress = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIkNNmm);
-            UnitSet unitSetBase = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SIngDCIS);
+            UnitSet unitSetStress = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
+            UnitSet unitSetBase = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg);
 
             List<object> CompleteList = new List<object>();
             // Anything that is not steel, or fails the cast, yields an empty row. The two
             // ductility values are written unconverted because they are dimensionless.
-            if (t.PurposeType == PurposeTypeEnum.Steel) {
+            if (t.PurposeType == PurposeTypeEnum.SteelMaterial) {
                 //Se è un acciaio
                 Objects.Material.SteelMaterial m = t as SteelMaterial;
                 if (m != null) {
                     CompleteList.Add(m.Name);
                     CompleteList.Add(m.Description);
-                    CompleteList.Add(unitSetBase.ConvertFromBase(m.Gamma, DimensionalFigureEnum.Weight));
-                    CompleteList.Add(unitSetStress.ConvertFromBase(m.E, DimensionalFigureEnum.Stress));
-                    CompleteList.Add(unitSetStress.ConvertFromBase(m.fydTraz, DimensionalFigureEnum.Stress));
+                    CompleteList.Add(unitSetBase.ConvertFromBase(m.Gamma, DimensionalFigureEnum.ForcePerVolume));
+                    CompleteList.Add(unitSetStress.ConvertFromBase(m.E, DimensionalFigureEnum.Tension));
+                    CompleteList.Add(unitSetStress.ConvertFromBase(m.fydTraz, DimensionalFigureEnum.Tension));
                     CompleteList.Add(m.DuctTraz);
-                    CompleteList.Add(unitSetStress.ConvertFromBase(m.fydCompr, DimensionalFigureEnum.Stress));
+                    CompleteList.Add(unitSetStress.ConvertFromBase(m.fydCompr, DimensionalFigureEnum.Tension));
                     CompleteList.Add(m.DuctCompr);
                 }
             }

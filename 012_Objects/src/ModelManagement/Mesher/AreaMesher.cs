@@ -444,10 +444,10 @@ namespace ModelManagement.Mesher
             { //V
                 for (int v = 0; v < N; v++)
                 { // U
-                    Operations.GetCoordinateFromIntrinsecSystem(v, N, u, M, ns, ref Nodex1);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, N, u, M, ns, ref Nodex2);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, N, u + 1, M, ns, ref Nodex3);
-                    Operations.GetCoordinateFromIntrinsecSystem(v, N, u + 1, M, ns, ref Nodex4);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, N, u, M, ns, out Nodex1);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, N, u, M, ns, out Nodex2);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, N, u + 1, M, ns, out Nodex3);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, N, u + 1, M, ns, out Nodex4);
 
                     node0 = new Node(++lastKey, Nodex1);
                     tempSortedElements.Add(node0.Key, node0);
@@ -637,10 +637,10 @@ namespace ModelManagement.Mesher
             { //V
                 for (int v = 0; v < m; v++)
                 { // U
-                    Operations.GetCoordinateFromIntrinsecSystem(v, m, q, n, ns, ref Nodex1);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, m, q, n, ns, ref Nodex2);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, m, q + 1, n, ns, ref Nodex3);
-                    Operations.GetCoordinateFromIntrinsecSystem(v, m, q + 1, n, ns, ref Nodex4);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, m, q, n, ns, out Nodex1);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, m, q, n, ns, out Nodex2);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, m, q + 1, n, ns, out Nodex3);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, m, q + 1, n, ns, out Nodex4);
 
                     node0 = new Node(++lastKey, Nodex1);
                     tempSortedElements.Add(node0.Key, node0);
@@ -807,7 +807,7 @@ namespace ModelManagement.Mesher
             // ParentKey and parentTypeElem are accepted but not stored. The triangle is always
             // given parent 0 and type undefined.
             ve.ParentKey = 0;
-            ve.ParentTypeElement = ElementTypeEnum.undefined;
+            ve.ParentTypeElement = ElementTypeEnum.None;
             ve.MaterialKey = materialKey;
             ve.LayerKey = keyGroup;
             ve.Key = ++lastKey;
@@ -889,10 +889,10 @@ namespace ModelManagement.Mesher
                                     // panel plane to give the node's height. The names pr, pb, pt
                                     // and pl do not match the nodes they come from; the order nb,
                                     // nr, nt, nl is what fixes the quad's winding.
-                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nb.Point, Normal), ref pr);
-                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nr.Point, Normal), ref pb);
-                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nt.Point, Normal), ref pt);
-                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nl.Point, Normal), ref pl);
+                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nb.Point, Normal), out pr);
+                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nr.Point, Normal), out pb);
+                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nt.Point, Normal), out pt);
+                                    Operations.FindIntersectionRayAndPlane(Phi, new Microsoft.Xna.Framework.Ray(nl.Point, Normal), out pl);
 
                                     // Starting from the current count keeps key equal to position,
                                     // and each call appends n×m cells.
@@ -1337,7 +1337,7 @@ namespace ModelManagement.Mesher
             {
                 p31 = new Vector3(o.Alfa1, o.Zbottom, 0);
                 p32 = new Vector3(o.Alfa2, o.Zbottom, 0);
-                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, ref p3))
+                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, out p3))
                 {
                     return false;
                 }
@@ -1345,7 +1345,7 @@ namespace ModelManagement.Mesher
                 p31 = new Vector3(o.Alfa2, o.Zbottom, 0);
                 p32 = new Vector3(o.Alfa2, o.Ztop, 0);
 
-                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, ref p3))
+                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, out p3))
                 {
                     return false;
                 }
@@ -1353,14 +1353,14 @@ namespace ModelManagement.Mesher
                 p31 = new Vector3(o.Alfa2, o.Ztop, 0);
                 p32 = new Vector3(o.Alfa1, o.Ztop, 0);
 
-                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, ref p3))
+                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, out p3))
                 {
                     return false;
                 }
 
                 p31 = new Vector3(o.Alfa1, o.Ztop, 0);
                 p32 = new Vector3(o.Alfa1, o.Zbottom, 0);
-                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, ref p3))
+                if (Operations.FindIntersectionTwoLines(p0, p1, p31, p32, out p3))
                 {
                     return false;
                 }
@@ -1391,7 +1391,7 @@ namespace ModelManagement.Mesher
                 Nodeo1 = nodi[t.NodeJ].Point;
                 // Only the first crossing found is reported. Its point and segment are what
                 // PreferenceAlgorithm splits.
-                if (Operations.FindIntersectionTwoLines(p0, p1, Nodeo0, Nodeo1, ref pOut))
+                if (Operations.FindIntersectionTwoLines(p0, p1, Nodeo0, Nodeo1, out pOut))
                 {
                     TrattoDaSpezzare = t;
                     return false;

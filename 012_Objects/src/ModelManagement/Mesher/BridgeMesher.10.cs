@@ -196,7 +196,7 @@ namespace ModelManagement.Mesher
                     p1 = Vector3.Lerp(PointC, Points1.Last(), Convert.ToSingle(i) / np1);
                     // The triangle is built only when the two lines cross strictly inside both
                     // segments (OpenOpen). If they do not, segment i produces no elements at all.
-                    if (Operations.FindIntersectionTwoLines(points2[1], p1, Points1[i + 1], points2[3], ref points2[2], IntervalEnum.OpenOpen, IntervalEnum.OpenOpen))
+                    if (Operations.FindIntersectionTwoLines(points2[1], p1, Points1[i + 1], points2[3], out points2[2], IntervalEnum.NotIncluded, IntervalEnum.NotIncluded))
                     {
                         // For row i, the quads between rows 0..i-1 and the current band are
                         // created before the triangle, so the band is filled out toward PointC.
@@ -210,13 +210,13 @@ namespace ModelManagement.Mesher
                             {
                                 // p1 segue il movimento di P sul segmento orizzontale partendo da PointC e arrivando verso Points[0]
                                 p1 = Vector3.Lerp(PointC, Points1.Last(), Convert.ToSingle(ii) / np1);
-                                Operations.FindIntersectionTwoLines(Points1[ii], p1, points2[0], points2[1], ref pointsQuad[0], IntervalEnum.OpenOpen, IntervalEnum.OpenOpen);
+                                Operations.FindIntersectionTwoLines(Points1[ii], p1, points2[0], points2[1], out pointsQuad[0], IntervalEnum.NotIncluded, IntervalEnum.NotIncluded);
                                 p1 = Vector3.Lerp(PointC, Points1.Last(), Convert.ToSingle(ii + 1) / np1);
-                                Operations.FindIntersectionTwoLines(Points1[ii + 1], p1, points2[0], points2[1], ref pointsQuad[1], IntervalEnum.OpenOpen, IntervalEnum.OpenOpen);
+                                Operations.FindIntersectionTwoLines(Points1[ii + 1], p1, points2[0], points2[1], out pointsQuad[1], IntervalEnum.NotIncluded, IntervalEnum.NotIncluded);
 
-                                Operations.FindIntersectionTwoLines(Points1[ii + 1], p1, points2[2], points2[3], ref pointsQuad[2], IntervalEnum.OpenOpen, IntervalEnum.OpenOpen);
+                                Operations.FindIntersectionTwoLines(Points1[ii + 1], p1, points2[2], points2[3], out pointsQuad[2], IntervalEnum.NotIncluded, IntervalEnum.NotIncluded);
                                 p1 = Vector3.Lerp(PointC, Points1.Last(), Convert.ToSingle(ii) / np1);
-                                Operations.FindIntersectionTwoLines(Points1[ii], p1, points2[2], points2[3], ref pointsQuad[3], IntervalEnum.OpenOpen, IntervalEnum.OpenOpen);
+                                Operations.FindIntersectionTwoLines(Points1[ii], p1, points2[2], points2[3], out pointsQuad[3], IntervalEnum.NotIncluded, IntervalEnum.NotIncluded);
 
                                 // Keys continue from the current element count, with nodes first
                                 // and then the element. This assumes the keys already in

@@ -15,7 +15,6 @@ using System.Security.Cryptography;
 using Objects.Template;
 using ModelLibrary;
 using Objects.Object;
-using VectorOperations = XNALibrary.VectorOperations;
 
 namespace ModelManagement.Mesher
 {
@@ -77,7 +76,7 @@ namespace ModelManagement.Mesher
                     // refHeight tracks the lateral centre of the top strip and refHeightBis tracks
                     // the centre of the bottom strip. Both start at the left edge for the chosen
                     // alignment and decrease lane by lane.
-                    if (pila.VerticalAllignment == Tipi.VerticalAlignmentEnum.centred)
+                    if (pila.VerticalAllignment == Tipi.VerticalAlignmentEnum.Center)
                     {
                         TimpanoSxWidth = (pila.w2 * ScaleFactorInclinationAngle - WidthBottomInclinationDir) / 2f;
                         TimpanoDxWidth = (pila.w2 * ScaleFactorInclinationAngle - WidthBottomInclinationDir) / 2f;
@@ -150,7 +149,7 @@ namespace ModelManagement.Mesher
                     {
                         switch (pila.VerticalAllignment)
                         {
-                            case Tipi.VerticalAlignmentEnum.centred:
+                            case Tipi.VerticalAlignmentEnum.Center:
                                 // For centred alignment, refHeight is W1f/2 + w1 + w2/2. Example:
                                 // W1f = 2, w1 = 0.5, w2 = 4 gives 3.5.
                                 refHeight = pila.W1f / 2.0f + pila.w1 + pila.w2 / 2.0f;
@@ -179,7 +178,7 @@ namespace ModelManagement.Mesher
                     {
                         switch (pila.VerticalAllignment)
                         {
-                            case Tipi.VerticalAlignmentEnum.centred:
+                            case Tipi.VerticalAlignmentEnum.Center:
                                 refHeight = -pila.W3f / 2.0f - pila.w3 - pila.w2 / 2.0f;
                                 break;
                             case Tipi.VerticalAlignmentEnum.right:
@@ -386,7 +385,7 @@ namespace ModelManagement.Mesher
                 }
                 #region intero travo
                 AddMesh3(ct, ref Collections, ref tempSortedElements, Pos, Nz, Nx, bridge.Key, bridge.TypeElem, refz, refHeightFond, WidthTop,
-                    WidthBottom, pila.MaterialKey, pila.MaterialKey, -1, flagSurfaceTemp: true);
+                    WidthBottom, pila.MaterialKey, pila.MaterialKey, -1, true);
                 #endregion
             }
             #endregion
@@ -421,7 +420,7 @@ namespace ModelManagement.Mesher
                 group = new Objects.Object.GroupObjects();
                 group.Name = GroupName;
                 group.Description = GroupName;
-                GroupObjectOperations.AddInCollection(UtilityLibrary.DefaultValues.PathSessionDir, ref Collections, group, executeUnDo: true);
+                GroupObjectOperations.AddInCollection(UtilityLibrary.DefaultValues.PathSessionDir, ref Collections, group);
             }
             #endregion
             List<float> xBottom = ModelLibrary.Model.wizardBridge.DiscretizeBottomFondazionePileb2(index);
@@ -476,7 +475,7 @@ namespace ModelManagement.Mesher
                 // order. Both end normals are set to the same vector, so the restraint has no
                 // twist along its length.
                 GeometryLineRestraint NewLin = new GeometryLineRestraint(bridge.Key, bridge.TypeElem, 0, Pos[1], Pos[0], inOut[1], inOut[0],
-                    WidthBottom, 30, Tipi.HorizzontalAlignmentEnum.centred);
+                    WidthBottom, 30, Tipi.HorizzontalAlignmentEnum.Center);
                 NewLin.SetNormal(0, normale);
                 NewLin.SetNormal(1, normale);
 
@@ -484,17 +483,17 @@ namespace ModelManagement.Mesher
                 // A free horizontal direction becomes unilateral in compression, while a free
                 // vertical direction (Z) is elastic in both senses with stiffness K2.
                 if (pila.IsFixDirX)
-                    NewLin.U1mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.fixed_value;
+                    NewLin.U1mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                     NewLin.U1mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.linear_elastic_unilateral_in_compression;
 
                 if (pila.IsFixDirY)
-                    NewLin.U3mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.fixed_value;
+                    NewLin.U3mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                     NewLin.U3mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.linear_elastic_unilateral_in_compression;
 
                 if (pila.IsFixDirZ)
-                    NewLin.U2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.fixed_value;
+                    NewLin.U2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                 {
                     NewLin.U2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.linear_elastic_bilateral;
@@ -510,17 +509,17 @@ namespace ModelManagement.Mesher
                 // Rotations follow the same pairing: R1 with X, R3 with Y and R2 with Z. Any free
                 // rotation uses flat_cracking behaviour.
                 if (pila.IsFixRotDirX)
-                    NewLin.R1mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.fixed_value;
+                    NewLin.R1mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                     NewLin.R1mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.flat_cracking;
 
                 if (pila.IsFixRotDirY)
-                    NewLin.R3mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.fixed_value;
+                    NewLin.R3mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                     NewLin.R3mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.flat_cracking;
 
                 if (pila.IsFixRotDirZ)
-                    NewLin.R2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.fixed_value;
+                    NewLin.R2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                     NewLin.R2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.flat_cracking;
 

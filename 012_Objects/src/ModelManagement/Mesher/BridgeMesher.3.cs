@@ -84,7 +84,7 @@ namespace ModelManagement.Mesher
                 // Destro and 0 when centred.
                 switch (bw.VerticalAllignment)
                 {
-                    case VerticalAlignmentEnum.Centrato:
+                    case VerticalAlignmentEnum.Center:
                         Z = 0;
                         break;
                     case VerticalAlignmentEnum.Sinistro:
@@ -174,8 +174,8 @@ namespace ModelManagement.Mesher
                             // the wall face. It works only if node 0 and node 1 are set before
                             // node 3 and node 2 are replaced.
                             Vector4 plane = Operations.GetPlane(new Vector3(0, 0, H_empty), Vector3.UnitZ);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), ref node[3]);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), ref node[2]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), out node[3]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), out node[2]);
 
                             nodiPolygon.Clear();
                             insertedNodeKey = tempSortedElements.Count;
@@ -276,8 +276,8 @@ namespace ModelManagement.Mesher
                             // The top corners are moved along the side edges onto the plane z =
                             // H_empty, as in the abutment wall case.
                             Vector4 plane = Operations.GetPlane(new Vector3(0, 0, H_empty), Vector3.UnitZ);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), ref node[3]);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), ref node[2]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), out node[3]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), out node[2]);
 
                             nodiPolygon.Clear();
                             insertedNodeKey = tempSortedElements.Count;
@@ -346,8 +346,8 @@ namespace ModelManagement.Mesher
                                 + normale * ((bw.w2 / 2f) + Z) / cosa;
                             // The top corners are trimmed to z = H_empty along the side edges.
                             Vector4 plane = Operations.GetPlane(new Vector3(0, 0, H_empty), Vector3.UnitZ);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), ref node[3]);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), ref node[2]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), out node[3]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), out node[2]);
 
                             nodiPolygon.Clear();
                             insertedNodeKey = tempSortedElements.Count;
@@ -431,8 +431,8 @@ namespace ModelManagement.Mesher
                             // The top corners are moved along the side edges onto the plane z =
                             // H_empty.
                             Vector4 plane = Operations.GetPlane(new Vector3(0, 0, H_empty), Vector3.UnitZ);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), ref node[3]);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), ref node[2]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), out node[3]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), out node[2]);
 
                             nodiPolygon.Clear();
                             insertedNodeKey = tempSortedElements.Count;
@@ -503,8 +503,8 @@ namespace ModelManagement.Mesher
 
                             // The top corners are trimmed to z = H_empty along the side edges.
                             Vector4 plane = Operations.GetPlane(new Vector3(0, 0, H_empty), Vector3.UnitZ);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), ref node[3]);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), ref node[2]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), out node[3]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), out node[2]);
 
                             nodiPolygon.Clear();
                             insertedNodeKey = tempSortedElements.Count;
@@ -579,8 +579,8 @@ namespace ModelManagement.Mesher
 
                             // The top corners are trimmed to z = H_empty along the side edges.
                             Vector4 plane = Operations.GetPlane(new Vector3(0, 0, H_empty), Vector3.UnitZ);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), ref node[3]);
-                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), ref node[2]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[0], node[3] - node[0]), out node[3]);
+                            Operations.FindIntersectionRayAndPlane(plane, new Ray(node[1], node[2] - node[1]), out node[2]);
 
                             nodiPolygon.Clear();
                             insertedNodeKey = tempSortedElements.Count;

@@ -1,8 +1,4 @@
-using I18nResourceManager.ResourceManager;
 using ModelLibrary;
-using ModelLibrary.Mesher;
-using ModelLibrary.Utility;
-using ModelManagement.Calculator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +6,6 @@ using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Xml;
-using Sirio;
 using ModelLibrary.Wizard.Bridge;
 using static System.Math;
 
@@ -145,11 +140,11 @@ namespace ModelManagement.Mesher
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[0], points[3] - points[0]),
-                                    ref points[3]);
+                                    out points[3]);
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[1], points[2] - points[1]),
-                                    ref points[2]);
+                                    out points[2]);
 
                                 tempy.Clear();
                                 lastKey = tempSortedElements.Count;
@@ -247,11 +242,11 @@ namespace ModelManagement.Mesher
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[0], points[3] - points[0]),
-                                    ref points[3]);
+                                    out points[3]);
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[1], points[2] - points[1]),
-                                    ref points[2]);
+                                    out points[2]);
 
                                 tempy.Clear();
                                 lastKey = tempSortedElements.Count;
@@ -320,11 +315,11 @@ namespace ModelManagement.Mesher
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[0], points[3] - points[0]),
-                                    ref points[3]);
+                                    out points[3]);
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[1], points[2] - points[1]),
-                                    ref points[2]);
+                                    out points[2]);
 
                                 tempy.Clear();
                                 lastKey = tempSortedElements.Count;
@@ -401,11 +396,11 @@ namespace ModelManagement.Mesher
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[0], points[3] - points[0]),
-                                    ref points[3]);
+                                    out points[3]);
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[1], points[2] - points[1]),
-                                    ref points[2]);
+                                    out points[2]);
 
                                 tempy.Clear();
                                 lastKey = tempSortedElements.Count;
@@ -473,11 +468,11 @@ namespace ModelManagement.Mesher
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[0], points[3] - points[0]),
-                                    ref points[3]);
+                                    out points[3]);
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[1], points[2] - points[1]),
-                                    ref points[2]);
+                                    out points[2]);
 
                                 tempy.Clear();
                                 lastKey = tempSortedElements.Count;
@@ -554,11 +549,11 @@ namespace ModelManagement.Mesher
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[0], points[3] - points[0]),
-                                    ref points[3]);
+                                    out points[3]);
                                 Operations.FindIntersectionRayAndPlane(
                                     plane,
                                     new Microsoft.Xna.Framework.Ray(points[1], points[2] - points[1]),
-                                    ref points[2]);
+                                    out points[2]);
 
                                 tempy.Clear();
                                 lastKey = tempSortedElements.Count;
@@ -633,12 +628,12 @@ namespace ModelManagement.Mesher
                 Key = ++lastKey,
                 H = ModelDesigner.RestraintH,
 
-                U1mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.rigidtype,
-                U2mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Elastotype,
-                U3mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.rigidtype,
-                R1mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Elastotype,
-                R2mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.rigidtype,
-                R3mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Elastotype,
+                U1mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Fixed,
+                U2mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Elastic,
+                U3mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Fixed,
+                R1mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Elastic,
+                R2mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Fixed,
+                R3mechBehaviourType = UtilityLibrary.Tipi.MechanicalBehaviourTypeEnum.Elastic,
                 MaterialKey = GeotecnicalMaterialKey,
                 LoadConditionKey = loadConditionKey,
                 Zg = Zg

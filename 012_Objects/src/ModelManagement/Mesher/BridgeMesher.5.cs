@@ -4,16 +4,11 @@ using ModelLibrary.Wizard.Bridge;
 using Objects;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.DataCopy;
-using ModelLibrary.MatrixManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ModelLibrary.DBAccess;
 using System.Windows.Media.TextFormatting;
 using System.Xml.Linq;
-using ModelLibrary.Debugger;
-using Sirio.Mesher;
 
 namespace ModelManagement.Mesher
 {
@@ -158,7 +153,7 @@ namespace ModelManagement.Mesher
                 if (PuntiEstradossoSpan.Last().Z < tempPointFarArch.Z)
                 {
                     Operations.GetPointsInEllipseEquiSpaced(PuntiEstradossoSpan.Last(), tempPointFarArch, RxEstradosso, RzEstradosso, centroEllisseEstradosso
-                        , Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref HAlfArc);
+                        , Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out HAlfArc);
                     // Union also drops repeated points, such as the shared end point of the two
                     // point lists.
                     PuntiEstradossoSpan = PuntiEstradossoSpan.Union(HAlfArc).ToList();
@@ -278,9 +273,9 @@ namespace ModelManagement.Mesher
                         Vector4 vettorePiano = Operations.GetPlane(new Vector3(X2, centroEllisseIntradosso.Y, 0), Vector3.UnitX);
                         param.points[3] = param.points[1];
                         Ray intersezione = new Ray(param.points[3], Vector3.UnitX);
-                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, ref param.points[2]);
+                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, out param.points[2]);
                         intersezione = new Ray(param.points[0], Vector3.UnitX);
-                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, ref param.points[1]);
+                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, out param.points[1]);
                     }
                     else
                     {
@@ -288,9 +283,9 @@ namespace ModelManagement.Mesher
                         Vector4 vettorePiano = Operations.GetPlane(new Vector3(X1, centroEllisseIntradosso.Y, 0), Vector3.UnitX);
                         param.points[2] = param.points[0];
                         Ray intersezione = new Ray(param.points[2], Vector3.UnitX);
-                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, ref param.points[3]);
+                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, out param.points[3]);
                         intersezione = new Ray(param.points[1], Vector3.UnitX);
-                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, ref param.points[0]);
+                        Operations.FindIntersectionRayAndPlane(vettorePiano, intersezione, out param.points[0]);
                     }
                     // The block's vertical divisions come from its height over QuadLengthMax, and
                     // its horizontal divisions match the first column so the nodes line up.

@@ -2,27 +2,17 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
 using SectionBuilderCore;
-using Daltara.MatrixManagers;
-using Daltara.Models.Elementi.Base;
-using Daltara.Section;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using UtilityLibrary.Drawings;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
-using static ModelLibrary.CommonUtility;
 
 namespace ModelManagement.Mesher
 {
-    public static class BridgeMesher
+    public static partial class BridgeMesher
     {
-        /// <summary>
-        /// This is the target element length and is used as a divisor when counting subdivisions,
-        /// so it must be positive.
-        /// </summary>
-        public static float QuadLengthMax { get; set; }
         /// <summary>
         /// This meshes one half of the spandrel, layer by layer. Rows and columns found in earlier
         /// layers are stored in Righe and Colonne so later layers connect to them. Arch points are
@@ -79,7 +69,7 @@ namespace ModelManagement.Mesher
                 var PuntoX1EstradossoTeta = new Vector3(X1, centroEllisseEstradosso.Y, zX1);//PuntoX1 che sta sulla retta parallale all'asse orizzontale
                 PuntoX2EstradossoTeta = new Vector3(X2, centroEllisseEstradosso.Y, zX2);
                 //Recupero le intersezioni tra la semiretta che poggia su X1X2 e l'arco di ellisse
-                var numInter = Operations.FindIntersectionLineAndEllipse(PuntoX1EstradossoTeta, PuntoX2EstradossoTeta, centroEllisseEstradosso, RxEstradosso, RzEstradosso, ref intersection1, ref intersection2);
+                var numInter = Operations.FindIntersectionLineAndEllipse(PuntoX1EstradossoTeta, PuntoX2EstradossoTeta, centroEllisseEstradosso, RxEstradosso, RzEstradosso, out intersection1, out intersection2);
                 // A crossing means the layer line still meets the arch, so this layer has a curved
                 // stretch. With no crossing, the layer edge runs straight down to X1.
                 if (numInter > 0) // se il risultato è maggiore di 0 allora ho trovato almeno un'intersezione tra retta ed ellisse
@@ -118,7 +108,7 @@ namespace ModelManagement.Mesher
                         {
                             if (trattocurvo)
                             {
-                                Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], Punti_1[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref Punti_2);
+                                Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], Punti_1[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out Punti_2);
 
                                 // salvo PuntiEstradosso
                                 PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Punti_2).ToList();
@@ -159,7 +149,7 @@ namespace ModelManagement.Mesher
 
                                 // On a straight first layer, the arch is meshed from the current
                                 // point up to the keystone.
-                                Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref PuntiEstradosso_RettoPrec);
+                                Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out PuntiEstradosso_RettoPrec);
 
                                 // salvo PuntiEstradosso
                                 PuntiEstradossoSpan = PuntiEstradossoSpan.Union(PuntiEstradosso_RettoPrec).ToList();
@@ -235,7 +225,7 @@ namespace ModelManagement.Mesher
                         //seconda iterazione se le condizioni sono vere prendo il valore precedente e rigenero il poligono fermandomi alla x(asimttota)
                         else if ((trattocurvo & trattocurvoPrec))
                         {
-                            Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], Punti_1[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref Punti_1Estradosso_TrattoCurvo);
+                            Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], Punti_1[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out Punti_1Estradosso_TrattoCurvo);
 
                             // salvo PuntiEstradosso
                             PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Punti_1Estradosso_TrattoCurvo).ToList();
@@ -301,7 +291,7 @@ namespace ModelManagement.Mesher
                         //terza iterazione se le condizioni sono vere prendo il valore precedente e rigenero il poligono fermandomi al punto chiave di volta
                         else if ((!trattocurvo & trattocurvoPrec))
                         {
-                            Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref Punti_2EstradossoRetto_Prec);
+                            Operations.GetPointsInEllipseEquiSpaced(Punti_1[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out Punti_2EstradossoRetto_Prec);
 
                             // salvo PuntiEstradosso
                             PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Punti_2EstradossoRetto_Prec).ToList();

@@ -62,7 +62,7 @@ namespace ModelManagement.Mesher
                 Microsoft.Xna.Framework.Vector3 medioEsterno = new Microsoft.Xna.Framework.Vector3(X1, centroEllisseEstradosso.Y, z1);
                 Microsoft.Xna.Framework.Vector3 estremoIntradosso = new Microsoft.Xna.Framework.Vector3(X2, centroEllisseEstradosso.Y, z2);
                 Microsoft.Xna.Framework.Vector3 intersection1 = default, intersection2 = default;
-                if (Operations.FindIntersectionLineAndEllipse(medioEsterno, estremoIntradosso, centroEllisseEstradosso, RxEstradosso, RzEstradosso, ref intersection1, ref intersection2) > 0)
+                if (Operations.FindIntersectionLineAndEllipse(medioEsterno, estremoIntradosso, centroEllisseEstradosso, RxEstradosso, RzEstradosso, out intersection1, out intersection2) > 0)
                 {
                     trattocurvo = true;
                     // The intersection kept is the one with the lower X, and only if it lies
@@ -110,7 +110,7 @@ namespace ModelManagement.Mesher
                         // The first layer over a curved stretch follows the extrados from
                         // contorno[1] to the crossing point. These points are also gathered into
                         // the span's extrados set.
-                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], contorno[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref P1);
+                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], contorno[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out P1);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(P1).ToList();
 
                         List<Microsoft.Xna.Framework.Vector3> punti2 = new List<Microsoft.Xna.Framework.Vector3>();
@@ -139,7 +139,7 @@ namespace ModelManagement.Mesher
                         // When the layer top misses the ellipse, the arch is followed all the way
                         // to the key point and a separate quad fills the area above it.
                         P1 = new List<Microsoft.Xna.Framework.Vector3>();
-                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref P1);
+                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out P1);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(P1).ToList();
 
                         List<Microsoft.Xna.Framework.Vector3> punti2 = new List<Microsoft.Xna.Framework.Vector3>();
@@ -199,7 +199,7 @@ namespace ModelManagement.Mesher
                     // column's N.
                     if (trattocurvo && trattocurvoPrec)   // strato arco
                     {
-                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], contorno[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref P2);
+                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], contorno[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out P2);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(P2).ToList();
                         Microsoft.Xna.Framework.Vector3 KMesh2 = contorno[1];
                         KMesh2.Z = elevations.GetZ(contorno[1].X, strato, Hmuro);
@@ -235,7 +235,7 @@ namespace ModelManagement.Mesher
                     }
                     else if (!trattocurvo && trattocurvoPrec)
                     {
-                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref P3);
+                        Operations.GetPointsInEllipseEquiSpaced(contorno[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out P3);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(P3).ToList();
 
                         List<Microsoft.Xna.Framework.Vector3> punti2 = new List<Microsoft.Xna.Framework.Vector3>();
@@ -379,7 +379,7 @@ namespace ModelManagement.Mesher
                 // extended up to the centre so the arch ring is closed.
                 if (PuntiEstradossoSpan.Last().Z < centroEllisseEstradosso.Z)  // Punto finale dell'arco non simmetrico
                 {
-                    Operations.GetPointsInEllipseEquiSpaced(PuntiEstradossoSpan.Last(), centroEllisseEstradosso, Rxi, Rzi, centroEsterno, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref PuntiMesh1rigaCommon);
+                    Operations.GetPointsInEllipseEquiSpaced(PuntiEstradossoSpan.Last(), centroEllisseEstradosso, Rxi, Rzi, centroEsterno, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out PuntiMesh1rigaCommon);
                     PuntiEstradossoSpan = PuntiEstradossoSpan.Union(PuntiMesh1rigaCommon).ToList();
                 }
 

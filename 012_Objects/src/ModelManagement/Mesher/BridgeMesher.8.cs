@@ -104,15 +104,15 @@ namespace ModelManagement.Mesher
                         {
                             planeIntradossoConcio = Operations.GetPlane(new Vector3(X2, centroEllisseIntradosso.Y, 0f), Vector3.UnitX);
                             npe[3] = npe[1];
-                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[3], Vector3.UnitX), ref npe[2]);
-                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[0], Vector3.UnitX), ref npe[1]);
+                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[3], Vector3.UnitX), out npe[2]);
+                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[0], Vector3.UnitX), out npe[1]);
                         }
                         else
                         {
                             planeIntradossoConcio = Operations.GetPlane(new Vector3(X1, centroEllisseIntradosso.Y, 0f), Vector3.UnitX);
                             npe[2] = npe[0];
-                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[2], Vector3.UnitX), ref npe[3]);
-                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[1], Vector3.UnitX), ref npe[0]);
+                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[2], Vector3.UnitX), out npe[3]);
+                            Operations.FindIntersectionRayAndPlane(planeIntradossoConcio, new Ray(npe[1], Vector3.UnitX), out npe[0]);
                         }
                         // The longitudinal divisions come from the vertical height of the block.
                         // The transverse count is taken from the first column, so it matches the
@@ -240,7 +240,7 @@ namespace ModelManagement.Mesher
                     if (trattocurvo == true)
                     {
                         List<Vector3> puntiEstradossoStrato = new List<Vector3>();
-                        Operations.GetPointsInEllipseEquiSpaced(punti[0], punti[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref puntiEstradossoStrato);
+                        Operations.GetPointsInEllipseEquiSpaced(punti[0], punti[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out puntiEstradossoStrato);
                         // Union merges the new extrados points into the span list and drops exact
                         // duplicates. Points that differ only by rounding are both kept.
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(puntiEstradossoStrato).ToList();
@@ -278,7 +278,7 @@ namespace ModelManagement.Mesher
                     else if (trattocurvo == false)
                     {
                         List<Vector3> puntiEstradossoStrato = new List<Vector3>();
-                        Operations.GetPointsInEllipseEquiSpaced(punti[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref puntiEstradossoStrato);
+                        Operations.GetPointsInEllipseEquiSpaced(punti[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out puntiEstradossoStrato);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(puntiEstradossoStrato).ToList();
 
                         List<Vector3> PuntiCurvaDestra = new List<Vector3>();
@@ -357,7 +357,7 @@ namespace ModelManagement.Mesher
                 else if (trattocurvo == true & trattocurvoPrec == true)
                 {
                     List<Vector3> puntiEstradossoStrato = new List<Vector3>();
-                    Operations.GetPointsInEllipseEquiSpaced(punti[0], punti[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref puntiEstradossoStrato);
+                    Operations.GetPointsInEllipseEquiSpaced(punti[0], punti[3], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out puntiEstradossoStrato);
                     PuntiEstradossoSpan = PuntiEstradossoSpan.Union(puntiEstradossoStrato).ToList();
 
                     var curvaDx = punti[0];
@@ -419,7 +419,7 @@ namespace ModelManagement.Mesher
 
 
                     List<Vector3> puntiEstradossoStrato = new List<Vector3>();
-                    Operations.GetPointsInEllipseEquiSpaced(punti[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, ref puntiEstradossoStrato);
+                    Operations.GetPointsInEllipseEquiSpaced(punti[0], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, QuadLengthMax, out puntiEstradossoStrato);
                     PuntiEstradossoSpan = PuntiEstradossoSpan.Union(puntiEstradossoStrato).ToList();
 
                     List<Vector3> puntiCurvaDx = new List<Vector3>();

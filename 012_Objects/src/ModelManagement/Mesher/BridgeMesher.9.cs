@@ -130,7 +130,7 @@ namespace ModelManagement.Mesher
                     {
                         //Fill the list with all points needed to draw the area
                         System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3> Points1 = null;
-                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], Ptot[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ,  QuadLengthMax, ref Points1);
+                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], Ptot[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ,  QuadLengthMax, out Points1);
                         // Union removes duplicate points, so the arch node shared by adjacent
                         // layers is stored once.
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Points1).ToList();
@@ -155,7 +155,7 @@ namespace ModelManagement.Mesher
                     else
                     {
                         System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3> Points1 = new System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3>();
-                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref Points1);
+                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out Points1);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Points1).ToList();
 
                         System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3> Points2 = new System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3>();
@@ -220,7 +220,7 @@ namespace ModelManagement.Mesher
                     {
                         //Fill the list with all points needed to draw the area
                         List<Microsoft.Xna.Framework.Vector3> Points1 = null;
-                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], Ptot[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref Points1);
+                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], Ptot[2], RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out Points1);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Points1).ToList();
 
                         //Allarga i millimetri sul bordo della foglia di sotto, quindi questa mesh cresce a partire dal basso
@@ -268,7 +268,7 @@ namespace ModelManagement.Mesher
 
                         //Fill the list with all points needed to draw the area
                         List<Microsoft.Xna.Framework.Vector3> Points1 = null;
-                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, ref Points1);
+                        Operations.GetPointsInEllipseEquiSpaced(Ptot[1], pointChiaveEstradosso, RxEstradosso, RzEstradosso, centroEllisseEstradosso, Microsoft.Xna.Framework.Vector3.UnitX, Microsoft.Xna.Framework.Vector3.UnitY, Microsoft.Xna.Framework.Vector3.UnitZ, QuadLengthMax, out Points1);
                         PuntiEstradossoSpan = PuntiEstradossoSpan.Union(Points1).ToList();
 
                         List<Microsoft.Xna.Framework.Vector3> Points2 = new List<Microsoft.Xna.Framework.Vector3>();

@@ -10,6 +10,7 @@ using System.Threading;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using static System.Math;
+using UtilityLibrary.Tipi;
 
 namespace ModelManagement.Mesher
 {
@@ -594,7 +595,7 @@ namespace ModelManagement.Mesher
 
 							Ray RayDirezioneGiaceFilaConci = new Ray(node.Point, normale);
 							Vector3 nodo = new Vector3();
-							Operations.FindIntersectionRayAndPlane(PianoInt, RayDirezioneGiaceFilaConci, ref nodo);
+							Operations.FindIntersectionRayAndPlane(PianoInt, RayDirezioneGiaceFilaConci, out nodo);
 							// The skew shear shifts X by Y times tan of the angle. Example: 30° at
 							// Y = 2 adds about 1.155.
 							float DeltaY = nodo.Y * Pendenza;

@@ -699,7 +699,7 @@ namespace ModelManagement.Mesher
             Vector3 q1 = new Vector3();
             // q1 is the highest point where the plane meets the ellipsoid. Its elevation sets lt,
             // the meridian parameter where the cut band ends.
-            UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointAtZmax(nn, p1, tt, P1, P2, P3, ref q1);
+            UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointAtZmax(nn, p1, tt, P1, P2, P3, out q1);
 
             float ALPHA = (float)Math.Atan(q1.Z / Math.Sqrt(Math.Pow(q1.X, 2) + Math.Pow(q1.Y, 2)));
             float lt = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromAlfaAngle(tt, nn, ALPHA);
@@ -779,7 +779,7 @@ namespace ModelManagement.Mesher
                 // At each row height the plane cuts the ellipsoid in two points. Their ring angles
                 // become keys, so the angles come out sorted. Two nearly equal angles (within
                 // 0.001) are merged into one, and keys already present are skipped.
-                UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(nn, p1, tt, P1, P2, P3, zz, ref I_1, ref I_2);
+                UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(nn, p1, tt, P1, P2, P3, zz, out I_1, out I_2);
                 float aa = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(nn, p1, I_1, PlaneEnum.XY);
                 float bb = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(nn, p1, I_2, PlaneEnum.XY);
                 if (Math.Abs(aa - bb) < 0.001f) { aa = (aa + bb) / 2; bb = aa; }
@@ -1055,7 +1055,7 @@ namespace ModelManagement.Mesher
             float phi_ell = (float)Math.Atan((a1 + h) / ray1top * Math.Sqrt(ray1 / (a1 * (float)Math.Tan(alpha))));
 
             Vector3 q1 = new Vector3();
-            UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointAtZmax(nn, p1, tt, P1, P2, P3, ref q1);
+            UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointAtZmax(nn, p1, tt, P1, P2, P3, out q1);
 
             float ALPHA = (float)Math.Atan(q1.Z / Math.Sqrt(Math.Pow(q1.X, 2) + Math.Pow(q1.Y, 2)));
             float lt = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromAlfaAngle(tt, nn, ALPHA);
@@ -1128,7 +1128,7 @@ namespace ModelManagement.Mesher
             {
                 float teta_ball = (float)teta_all[itheta];
                 float zz = tt * (float)Math.Sin(teta_ball);
-                UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(nn, p1, tt, P1, P2, P3, zz, ref I_1, ref I_2);
+                UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(nn, p1, tt, P1, P2, P3, zz, out I_1, out I_2);
                 float aa = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(p1, nn, I_1, PlaneEnum.XY);
                 float bb = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(p1, nn, I_2, PlaneEnum.XY);
                 if (Math.Abs(aa - bb) < 0.001f) { aa = (aa + bb) / 2; bb = aa; }

@@ -931,11 +931,11 @@ namespace ModelManagement.Mesher
             float reslt = 0;
             switch (ThicknessLaw)
             {
-                case ThicknessLawEnum.UniformLaw:
+                case ThicknessLawEnum.Constant:
                     reslt = ThicknessBase;
                     break;
 
-                case ThicknessLawEnum.LinearLaw:
+                case ThicknessLawEnum.Linear:
 
                     float _base = ThicknessBase;
                     float _top = ThicknessTop;

@@ -56,7 +56,7 @@ namespace ModelManagement.Mesher
             P3 = P2 + Vector3.Normalize(P3 - P2) * R;
             P4 = P1 + Vector3.Normalize(P4 - P1) * R;
 
-            if (Operations.FindIntersectionTwoCircles(P3.X, P3.Y, R, P1.X, P1.Y, R, ref Int0.X, ref Int0.Y, ref Int1.X, ref Int1.Y))
+            if (Operations.FindIntersectionTwoCircles(P3.X, P3.Y, R, P1.X, P1.Y, R, out Int0.X, out Int0.Y, out Int1.X, out Int1.Y))
             {
                 // The circle intersection works in XY only, so Z is copied from P1. The panel base
                 // is taken as horizontal.
@@ -73,7 +73,7 @@ namespace ModelManagement.Mesher
                     Logger.Log(msg, DebugLevel.Critical);
                 }
 
-                if (Operations.FindIntersectionTwoCircles(P4.X, P4.Y, R, P2.X, P2.Y, R, ref Int0.X, ref Int0.Y, ref Int1.X, ref Int1.Y))
+                if (Operations.FindIntersectionTwoCircles(P4.X, P4.Y, R, P2.X, P2.Y, R, out Int0.X, out Int0.Y, out Int1.X, out Int1.Y))
                 {
                     Int0.Z = Int1.Z = P1.Z;
 
@@ -89,7 +89,7 @@ namespace ModelManagement.Mesher
                     // Cprimo is where the lines P1-Cprimo1 and P2-Cprimo0 cross. If no circle or
                     // line intersection is found, Cprimo stays at zero after the error is
                     // reported, so the caller's axes become meaningless.
-                    if (!Operations.FindIntersectionTwoLines(P1, Cprimo1, P2, Cprimo0, ref Cprimo))
+                    if (!Operations.FindIntersectionTwoLines(P1, Cprimo1, P2, Cprimo0, out Cprimo))
                     {
                         //NEL CASO DI VUOTO POLIGONALE ALLORA -1 O 1
                         string msg = "Error 300 in VaultMesher>GetSpecchioCprimoPoint: Unable to find Cprimo";
@@ -155,12 +155,12 @@ namespace ModelManagement.Mesher
             Vector3 TopU = Vector3.Zero;
 
             plane = Operations.GetPlane(P1, Cprimo, P1 + uf);
-            Operations.FindIntersectionRayAndPlane(plane, ray, ref TopU);
+            Operations.FindIntersectionRayAndPlane(plane, ray, out TopU);
 
             Vector3 TopD = Vector3.Zero;
 
             plane = Operations.GetPlane(P2, Cprimo, P2 + uf);
-            Operations.FindIntersectionRayAndPlane(plane, ray, ref TopD);
+            Operations.FindIntersectionRayAndPlane(plane, ray, out TopD);
 
             ReferenceSystem rsU = GetReferenceSystemInArchCloisterVault(P1, P2, TopU, uf, true, out float distU1);
 
@@ -231,11 +231,11 @@ namespace ModelManagement.Mesher
 
             plane = Operations.GetPlane(P1, Cprimo, P1 + uf);
             Vector3 TopU = Vector3.Zero;
-            Operations.FindIntersectionRayAndPlane(plane, ray, ref TopU);
+            Operations.FindIntersectionRayAndPlane(plane, ray, out TopU);
 
             plane = Operations.GetPlane(P2, Cprimo, P2 + uf);
             Vector3 TopD = Vector3.Zero;
-            Operations.FindIntersectionRayAndPlane(plane, ray, ref TopD);
+            Operations.FindIntersectionRayAndPlane(plane, ray, out TopD);
 
             // When both side planes meet the centre ray at the same point, the two halves share
             // one crown and the panel is a cloister. Otherwise a flat crown segment lies between
@@ -362,7 +362,7 @@ namespace ModelManagement.Mesher
                     ray = SortedRay[k0];
 
                     //NORMALI
-                    Operations.FindIntersectionRayAndPlane(plane, ray, ref vt0);
+                    Operations.FindIntersectionRayAndPlane(plane, ray, out vt0);
                     normInNodes[0] = GetNormalCloisterCilindrica(R1, R3, vt0, rayCentro, plane, rs);
                     thicknessInNodes[0] = GetThicknessVault(ThicknessBase, ThicknessKey, normInNodes[0], ThicknessLaw);
 
@@ -382,7 +382,7 @@ namespace ModelManagement.Mesher
                     //_2 
                     plane = SortedPlane[i + 1];
 
-                    Operations.FindIntersectionRayAndPlane(plane, ray, ref vt1);
+                    Operations.FindIntersectionRayAndPlane(plane, ray, out vt1);
                     normInNodes[1] = GetNormalCloisterCilindrica(R1, R3, vt1, rayCentro, plane, rs);
                     thicknessInNodes[1] = GetThicknessVault(ThicknessBase, ThicknessKey, normInNodes[1], ThicknessLaw);
 
@@ -396,7 +396,7 @@ namespace ModelManagement.Mesher
                     //3
                     ray = SortedRay[k0 + 1];
 
-                    Operations.FindIntersectionRayAndPlane(plane, ray, ref vt2);
+                    Operations.FindIntersectionRayAndPlane(plane, ray, out vt2);
                     normInNodes[2] = i == kN1 - 1 ? GetNormalCrossCilindrica(distD, R3, vt2, rsD) : GetNormalCloisterCilindrica(R1, R3, vt2, rayCentro, plane, rs);
                     thicknessInNodes[2] = GetThicknessVault(ThicknessBase, ThicknessKey, normInNodes[2], ThicknessLaw);
 
@@ -410,7 +410,7 @@ namespace ModelManagement.Mesher
                     //_4
                     plane = SortedPlane[i];
 
-                    Operations.FindIntersectionRayAndPlane(plane, ray, ref vt3);
+                    Operations.FindIntersectionRayAndPlane(plane, ray, out vt3);
                     normInNodes[3] = i == kN0 ? GetNormalCrossCilindrica(distU, R3, vt3, rsU) : GetNormalCloisterCilindrica(R1, R3, vt3, rayCentro, plane, rs);
                     thicknessInNodes[3] = GetThicknessVault(ThicknessBase, ThicknessKey, normInNodes[3], ThicknessLaw);
 
@@ -491,7 +491,7 @@ namespace ModelManagement.Mesher
                             iS = ParentEdge2;
                         }
 
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref vt0);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out vt0);
                         normInNodes[0] = j == 0 ? GetNormalCrossCilindrica(distU, R3, vt0, rsU) : GetNormalCloisterCilindrica(R1, R3, vt0, rayCentro, plane, rs);
                         thicknessInNodes[0] = GetThicknessVault(ThicknessBase, ThicknessKey, normInNodes[0], ThicknessLaw);
 
@@ -505,7 +505,7 @@ namespace ModelManagement.Mesher
                         //_2 
                         plane = j == 0 ? SortedPlane[kN0] : SortedPlane[kN1 + 1];
 
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref vt1);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out vt1);
                         normInNodes[1] = j == 0 ? GetNormalCloisterCilindrica(R1, R3, vt1, rayCentro, plane, rs) : GetNormalCrossCilindrica(distD, R3, vt1, rsD);
                         thicknessInNodes[1] = GetThicknessVault(ThicknessBase, ThicknessKey, normInNodes[1], ThicknessLaw);
 
@@ -522,7 +522,7 @@ namespace ModelManagement.Mesher
 
                         ray = SortedRay[k0 + 1];
 
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref vt2);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out vt2);
                         // In the top band the third vertex is the crown, and its normal is forced
                         // to uf.
                         if (j == 0) normInNodes[2] = k0 == iUp - 1 ? uf : GetNormalCrossCilindrica(distU, R3, vt2, rsU);

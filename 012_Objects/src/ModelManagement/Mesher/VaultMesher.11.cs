@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using EventLoggerAndDebug;
 using static EventLoggerAndDebug.Logger;
-using UtilityLibrary.DataMethods;
 using Microsoft.Xna.Framework;
 using UtilityLibrary;
 using XNALibrary;
 using Microsoft.Xna.Framework.Graphics;
 using UtilityLibrary.Matematics;
-using XNALibrary.Drawing;
 using UtilityLibrary.Tipi;
 using System.Threading;
 
@@ -121,7 +119,7 @@ namespace ModelManagement.Mesher
         static Vector3 GetNormalCrossCilindrica(float r1, float s1, Vector3 point, Ray rC, Vector4 gamma, Objects.ReferenceSystem rsC)
         {
             Vector3 startpoint = default;
-            Operations.FindIntersectionRayAndPlane(gamma, rC, ref startpoint);
+            Operations.FindIntersectionRayAndPlane(gamma, rC, out startpoint);
             rsC.Origin = startpoint;
             point = rsC.GetVector3InLocalReferenceSystem(point);
 
@@ -140,7 +138,7 @@ namespace ModelManagement.Mesher
         static Vector3 GetNormalCloisterCilindrica(float r1, float s1, Vector3 point, Ray rC, Vector4 gamma, Objects.ReferenceSystem rsC)
         {
             Vector3 startpoint = default;
-            Operations.FindIntersectionRayAndPlane(gamma, rC, ref startpoint);
+            Operations.FindIntersectionRayAndPlane(gamma, rC, out startpoint);
             rsC.Origin = startpoint;
             point = rsC.GetVector3InLocalReferenceSystem(point);
 
@@ -180,7 +178,7 @@ namespace ModelManagement.Mesher
             // instead.
             if (Normal.Equals(Vector3.UnitZ))
             {
-                if (ThicknessLaw == ThicknessLawEnum.Const)
+                if (ThicknessLaw == ThicknessLawEnum.Constant)
                     return ThicknessBase;
                 else
                     return ThicknessKey;
@@ -222,7 +220,7 @@ namespace ModelManagement.Mesher
             float thick = 0;
             switch (ThicknessLaw)
             {
-                case ThicknessLawEnum.Const:
+                case ThicknessLawEnum.Constant:
                     thick = ThicknessBase;
                     break;
                 case ThicknessLawEnum.Linear:
@@ -247,7 +245,7 @@ namespace ModelManagement.Mesher
             float thick = 0;
             if (Normal.Equals(Vector3.UnitZ))
             {
-                if (ThicknessLaw == ThicknessLawEnum.Const)
+                if (ThicknessLaw == ThicknessLawEnum.Constant)
                     return ThicknessBase;
                 else
                     return ThicknessKey;
@@ -268,7 +266,7 @@ namespace ModelManagement.Mesher
             float Alfa0 = 0;
             switch (ThicknessLaw)
             {
-                case ThicknessLawEnum.Const:
+                case ThicknessLawEnum.Constant:
                     thick = ThicknessBase;
                     break;
                 case ThicknessLawEnum.Linear:

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UtilityLibrary;
-using UtilityLibrary.ExtensionMethods;
 using UtilityLibrary.Tipi;
 using static System.Decimal;
 using static UtilityLibrary.Matematics.Operations;
@@ -472,7 +471,7 @@ namespace ModelManagement.Mesher
             CprimoUnghia = Vector3.Zero;
 
             //Trovo le coordinate del punto CprimoVolta
-            if (!FindIntersectionTwoLines(P[i1], P[i3], P[i2], P[i4], ref CprimoVolta, IntervalEnum.Internal, IntervalEnum.Internal))
+            if (!FindIntersectionTwoLines(P[i1], P[i3], P[i2], P[i4], out CprimoVolta, IntervalEnum.Internal, IntervalEnum.Internal))
             {
                 string errString = "Error 100 in VaultMesher>GetZlevelListUnghia: Unable to find CprimoVolta";
                 MessageBoxWindow.Show(errString, UtilityLibrary.Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -485,7 +484,7 @@ namespace ModelManagement.Mesher
 
                 ///Simulo che i 4 punti P originali non si intersechino, per riuscire a trovare il punto CprimoUnghia. Mi servirà per calcolare fc2
                 Q = GetPointsShiftedInCrossVaultWithDiagonalArchs(P, uF, W, i1, i2, i3, i4, out Vector3 w1, out Vector3 w2);
-                if (!FindIntersectionTwoLines(Q[i1], Q[i3], Q[i2], Q[i4], ref CprimoUnghia, IntervalEnum.Internal, IntervalEnum.Internal))
+                if (!FindIntersectionTwoLines(Q[i1], Q[i3], Q[i2], Q[i4], out CprimoUnghia, IntervalEnum.Internal, IntervalEnum.Internal))
                 {
                     string errString = "Error 200 in VaultMesher>GetZlevelListUnghia: Unable to find CprimoUnghia";
 
@@ -508,7 +507,7 @@ namespace ModelManagement.Mesher
 
                 /// questo devo estenderlo per raggiungere P[i1] in modo che sto raggio sia sicuro di intersecare l'altro
                 Vector3 CprimoSx = Vector3.Zero;
-                if (!FindIntersectionTwoLines(NUOVO[i1], NUOVO[i3], Q[i2], Q[i4], ref CprimoSx, IntervalEnum.Internal, IntervalEnum.Internal))
+                if (!FindIntersectionTwoLines(NUOVO[i1], NUOVO[i3], Q[i2], Q[i4], out CprimoSx, IntervalEnum.Internal, IntervalEnum.Internal))
                 {
                     string errString = "Error 300 in VaultMesher>GetZlevelListUnghia: Unable to find CprimoSx";
 
@@ -520,7 +519,7 @@ namespace ModelManagement.Mesher
                 CprimoUnghiaSx = CprimoSx + 2 * w1;
                 /// questo devo estenderlo per raggiungere P[i2] in modo che sto raggio sia sicuro di intersecare l'altro
                 Vector3 CprimoDx = Vector3.Zero;
-                if (!FindIntersectionTwoLines(NUOVO[i2], NUOVO[i4], Q[i1], Q[i3], ref CprimoDx, IntervalEnum.Internal, IntervalEnum.Internal))
+                if (!FindIntersectionTwoLines(NUOVO[i2], NUOVO[i4], Q[i1], Q[i3], out CprimoDx, IntervalEnum.Internal, IntervalEnum.Internal))
                 {
                     string errString = "Error 400 in VaultMesher>GetZlevelListUnghia: Unable to find CprimoDx";
 
@@ -576,7 +575,7 @@ namespace ModelManagement.Mesher
             {
                 //trovo CprimoUnghia come intersezioni RETTE, come se i punti non fossero traslati
                 Q = GetPointsShiftedInCrossVaultWithDiagonalArchs(P, uF, W, i1, i2, i3, i4, out Vector3 w1, out Vector3 w2);
-                if (!FindIntersectionTwoLines(Q[i1], Q[i3], Q[i2], Q[i4], ref CprimoUnghia, IntervalEnum.Internal, IntervalEnum.Internal))
+                if (!FindIntersectionTwoLines(Q[i1], Q[i3], Q[i2], Q[i4], out CprimoUnghia, IntervalEnum.Internal, IntervalEnum.Internal))
                 {
                     string errString = "Error 500 in VaultMesher>GetDatiUnghia: Unable to find CprimoUnghia";
 

@@ -4,13 +4,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using System.Threading;
 using UtilityLibrary.Tipi;
-using ModelManagement.GeoLib;
 using HiStrA.Plugins;
-using ModelManagement.Mesher.Rettangolo.ConfElements;
 using System.Security;
 using System.Security.AccessControl;
-using ModelManagement.Mesher.Tunnels;
-using UtilityLibrary.Escalator;
 using System.Windows;
 namespace ModelManagement.Mesher
 {
@@ -77,7 +73,7 @@ namespace ModelManagement.Mesher
                 // Without diagonal arches every web rises to the full crown height fc.
                 var zLim = new float[] { fc, fc, fc, fc, fc, fc, fc, fc };
                 // Salvo i punti radiali Cprimo
-                if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], ref Cprimo))
+                if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], out Cprimo))
                 {
                     string message = @"Error 100 in VaultMesher>GetCrossZlevelList: Unable to find Cprimo";
                     EventLoggerAndDebug.MessageBoxWindow.Show(message, UtilityLibrary.Software.NameHiStrA,
@@ -161,7 +157,7 @@ namespace ModelManagement.Mesher
         /// y axis points from the midpoint of the shifted springing line toward the vault centre,
         /// with z along uf.
         /// </summary>
-        private static void AddUnghia(CancellationToken ct, ref SortedList<int, HiStrA.Objects.Element> tempSortedElements, int parentKey, ElementTypeEnum parentTypeElem, int keyGroup, int materialKey
+        private static void AddUnghia(CancellationToken ct, ref SortedList<int, Objects.Element> tempSortedElements, int parentKey, ElementTypeEnum parentTypeElem, int keyGroup, int materialKey
             , int i1, int i2, int i3, int i4, Vector3[] P, Vector3 uf, float fc, float fq, float quadLengthMax, List<float> Zlevels, ThicknessLawEnum ThicknessLaw, float ThicknessBase, float ThicknessKey, bool HasPiedritti, float PiedrittiH, float PiedrittiT, float arcoDiagW, float arcoW, float arcoTbase, float arcoTchiave, bool arcoIsRestrainedAtNode1, bool arcoIsRestrainedAtNode2, int ParentEdge1, int ParentEdge2, bool ArcoIsIntradossato, bool HasTruss, int MaterialSteelKey)
         {
             // PDA holds the corners moved in by the diagonal arch width, so the web stops at the
@@ -169,7 +165,7 @@ namespace ModelManagement.Mesher
             var PDA = GetPointsShiftedInCrossVaultWithDiagonalArchs(P, uf, arcoDiagW, i1, i2, i3, i4, out var DirectionEdgeUnghia1, out var DirectionEdgeUnghia2);
 
             var CprimoVolta = new Vector3();
-            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], ref CprimoVolta))
+            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], out CprimoVolta))
             {
                 string message = @"Error in VaultMesher>AddUnghia: Unable to find CprimoVolta";
                 EventLoggerAndDebug.MessageBoxWindow.Show(message, UtilityLibrary.Software.NameHiStrA,
@@ -180,7 +176,7 @@ namespace ModelManagement.Mesher
             var P0volta = (PDA[i1] + PDA[i2]) / 2;
 
 
-            var rsUnghia = new HiStrA.Objects.ReferenceSystem();
+            var rsUnghia = new Objects.ReferenceSystem();
             {
                 var iDApare = Vector3.Normalize(CprimoVolta - P0volta);
                 var k = uf;
@@ -209,7 +205,7 @@ namespace ModelManagement.Mesher
         /// Meshes the diagonal rib at corner IndArco as quads strung between the edge of the web
         /// before it and the edge of the web after it, each side in its own local frame.
         /// </summary>
-        private static void AddArcoDiagonale(CancellationToken ct, ref SortedList<int, HiStrA.Objects.Element> tempSortedElements, int parentKey, ElementTypeEnum parentTypeElem, int keyGroup, int materialKey
+        private static void AddArcoDiagonale(CancellationToken ct, ref SortedList<int, Objects.Element> tempSortedElements, int parentKey, ElementTypeEnum parentTypeElem, int keyGroup, int materialKey
             , int IndArco, Vector3[] P, Vector3 uf, float fc, float quadLengthMax, List<float> Zlevels, ThicknessLawEnum ThicknessLaw, float ThicknessBase, float ThicknessKey, bool HasPiedritti, float PiedrittiH, float PiedrittiT, float arcoW, float arcoTbase, float arcoTkey, bool arcoIsRestrained, bool ArcoIsIntradossato, int ParentEdge)
         {
             int i1 = IndArco;
@@ -221,7 +217,7 @@ namespace ModelManagement.Mesher
             var PDA = GetPointsShiftedInCrossVaultWithDiagonalArchs(P, uf, arcoW, i1, i2, i3, i4, out var DirectionEdgeUnghia1, out var DirectionEdgeUnghia2);
 
             var CprimoVolta = new Vector3();
-            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], ref CprimoVolta))
+            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], out CprimoVolta))
             {
                 string message = @"Error in VaultMesher>AddArco: Unable to find CprimoVolta";
                 EventLoggerAndDebug.MessageBoxWindow.Show(message, UtilityLibrary.Software.NameHiStrA,
@@ -234,7 +230,7 @@ namespace ModelManagement.Mesher
 
             var P0volta = (PDA[i1] + PDA[i2]) / 2;
 
-            var rsUnghia = new HiStrA.Objects.ReferenceSystem();
+            var rsUnghia = new Objects.ReferenceSystem();
             {
                 var iDApare = Vector3.Normalize(CprimoVolta - P0volta);
                 var k = uf;
@@ -257,7 +253,7 @@ namespace ModelManagement.Mesher
             var CprimoVoltaLoc = rsUnghia.GetVector3InLocalReferenceSystem(CprimoVolta);
 
             // Salvo reference systems
-            var rsCil = new HiStrA.Objects.ReferenceSystem();
+            var rsCil = new Objects.ReferenceSystem();
             {
                 var iDApare = PUnghia[i2] - CprimoVoltaLoc;
                 iDApare.Normalize();
@@ -280,7 +276,7 @@ namespace ModelManagement.Mesher
 
             PDA = GetPointsShiftedInCrossVaultWithDiagonalArchs(P, uf, arcoW, i1, i2, i3, i4, out DirectionEdgeUnghia1, out DirectionEdgeUnghia2);
 
-            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], ref CprimoVolta))
+            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], out CprimoVolta))
             {
                 string message = @"Error in VaultMesher>AddArco: Unable to find CprimoVolta";
                 EventLoggerAndDebug.MessageBoxWindow.Show(message, UtilityLibrary.Software.NameHiStrA,
@@ -290,7 +286,7 @@ namespace ModelManagement.Mesher
 
             P0volta = (PDA[i1] + PDA[i2]) / 2;
 
-            var rsUnghia2 = new HiStrA.Objects.ReferenceSystem();
+            var rsUnghia2 = new Objects.ReferenceSystem();
             {
                 var iDApare = Vector3.Normalize(CprimoVolta - P0volta);
                 var k = uf;
@@ -313,7 +309,7 @@ namespace ModelManagement.Mesher
             CprimoVoltaLoc = rsUnghia2.GetVector3InLocalReferenceSystem(CprimoVolta);
 
             // Salvo reference systems
-            var rsDif = new HiStrA.Objects.ReferenceSystem();
+            var rsDif = new Objects.ReferenceSystem();
             {
                 var iDApare = PUnghia[i1] - CprimoVoltaLoc;
                 iDApare.Normalize();
@@ -361,7 +357,7 @@ namespace ModelManagement.Mesher
                 // Node keys come from the running count of tempSortedElements, so each Add must
                 // use the next key; reordering the increments and Adds would give duplicate keys
                 // and SortedList.Add would throw.
-                var node = new HiStrA.Objects.Node(++nElementi0, Pgen);
+                var node = new Objects.Node(++nElementi0, Pgen);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[0] = nElementi0;
 
@@ -375,7 +371,7 @@ namespace ModelManagement.Mesher
 
                 P1 = rsUnghia2.GetVector3InGlobalReferenceSystem(P1);
                 PNodes[1] = rsUnghia2.GetVector3RotatedToGlobalReferenceSystem(PNodes[1]);
-                node = new HiStrA.Objects.Node(++nElementi0, P1);
+                node = new Objects.Node(++nElementi0, P1);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[1] = nElementi0;
 
@@ -396,7 +392,7 @@ namespace ModelManagement.Mesher
 
                 P2 = rsUnghia2.GetVector3InGlobalReferenceSystem(P2);
                 PNodes[2] = rsUnghia2.GetVector3RotatedToGlobalReferenceSystem(PNodes[2]);
-                node = new HiStrA.Objects.Node(++nElementi0, P2);
+                node = new Objects.Node(++nElementi0, P2);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[2] = nElementi0;
 
@@ -415,22 +411,22 @@ namespace ModelManagement.Mesher
 
                 P3 = rsUnghia.GetVector3InGlobalReferenceSystem(P3);
                 PNodes[3] = rsUnghia.GetVector3RotatedToGlobalReferenceSystem(PNodes[3]);
-                node = new HiStrA.Objects.Node(++nElementi0, P3);
+                node = new Objects.Node(++nElementi0, P3);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[3] = nElementi0;
                 var quad = HiStrA.Plugins.Manager.Quad(parentKey, parentTypeElem, keyGroup, materialKey
                     , INodes[0], INodes[1], INodes[2], INodes[3]
                     , PNodes[0], PNodes[1], PNodes[2], PNodes[3]
                     , tNode[0], tNode[1], tNode[2], tNode[3]);
-                var nodeList = new List<HiStrA.Objects.Node>();
+                var nodeList = new List<Objects.Node>();
                 tempSortedElements.TryGetValue(INodes[0], out var oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[1], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[2], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[3], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 // SetGeometry returning true is taken as a degenerate quad; the user is warned but
                 // the quad is still added.
                 if (quad.SetGeometry(nodeList, false, false))
@@ -449,7 +445,7 @@ namespace ModelManagement.Mesher
                         // The restraint depth is 1.2 times the thicker of the two edge
                         // thicknesses, and its normals point opposite the shell normals at those
                         // nodes.
-                        var restrain = new HiStrA.Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge, nodeList[0].Point, nodeList[1].Point, INodes[0], INodes[1], Math.Max(quad.Thickness[0], quad.Thickness[1]) * 1.2f, 30, HorizzontalAlignmentEnum.Centre);
+                        var restrain = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge, nodeList[0].Point, nodeList[1].Point, INodes[0], INodes[1], Math.Max(quad.Thickness[0], quad.Thickness[1]) * 1.2f, 30, HorizzontalAlignmentEnum.Center);
                         restrain.SetNormal(0, -PNodes[0]);
                         restrain.SetNormal(1, -PNodes[1]);
                         tempSortedElements.Add(++nElementi0, restrain);
@@ -475,7 +471,7 @@ namespace ModelManagement.Mesher
 
                 Pgen = rsUnghia.GetVector3InGlobalReferenceSystem(Pgen);
                 PNodes[0] = rsUnghia.GetVector3RotatedToGlobalReferenceSystem(PNodes[0]);
-                var node = new HiStrA.Objects.Node(++nElementi0, Pgen);
+                var node = new Objects.Node(++nElementi0, Pgen);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[0] = nElementi0;
 
@@ -489,7 +485,7 @@ namespace ModelManagement.Mesher
 
                 P1 = rsUnghia2.GetVector3InGlobalReferenceSystem(P1);
                 PNodes[1] = rsUnghia2.GetVector3RotatedToGlobalReferenceSystem(PNodes[1]);
-                node = new HiStrA.Objects.Node(++nElementi0, P1);
+                node = new Objects.Node(++nElementi0, P1);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[1] = nElementi0;
 
@@ -503,18 +499,18 @@ namespace ModelManagement.Mesher
                 // P2 has no rotation of PNodes[2] here, so the normal stays uf as given in the
                 // local system.
                 P2 = rsUnghia.GetVector3InGlobalReferenceSystem(P2);
-                node = new HiStrA.Objects.Node(++nElementi0, P2);
+                node = new Objects.Node(++nElementi0, P2);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[2] = nElementi0;
 
-                var vertex = new HiStrA.Objects.Vertex(parentKey, parentTypeElem, materialKey, INodes, PNodes, tNode);
-                var nodeList = new List<HiStrA.Objects.Node>();
+                var vertex = new Objects.Vertex(parentKey, parentTypeElem, materialKey, INodes, PNodes, tNode);
+                var nodeList = new List<Objects.Node>();
                 tempSortedElements.TryGetValue(INodes[0], out var oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[1], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[2], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 vertex.SetGeometry(nodeList, true, false);
                 tempSortedElements.Add(++nElementi0, vertex);
 
@@ -534,7 +530,7 @@ namespace ModelManagement.Mesher
 
                 Pgen = rsUnghia.GetVector3InGlobalReferenceSystem(Pgen);
                 PNodes[0] = rsUnghia.GetVector3RotatedToGlobalReferenceSystem(PNodes[0]);
-                var node = new HiStrA.Objects.Node(++nElementi0, Pgen);
+                var node = new Objects.Node(++nElementi0, Pgen);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[0] = nElementi0;
 
@@ -548,7 +544,7 @@ namespace ModelManagement.Mesher
 
                 P1 = rsUnghia2.GetVector3InGlobalReferenceSystem(P1);
                 PNodes[1] = rsUnghia2.GetVector3RotatedToGlobalReferenceSystem(PNodes[1]);
-                node = new HiStrA.Objects.Node(++nElementi0, P1);
+                node = new Objects.Node(++nElementi0, P1);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[1] = nElementi0;
 
@@ -560,18 +556,18 @@ namespace ModelManagement.Mesher
                     P2 -= (tNode[2] - GetThicknessVault(ThicknessBase, ThicknessKey, PNodes[2], ThicknessLaw)) / 2 * PNodes[2];
 
                 P2 = rsUnghia2.GetVector3InGlobalReferenceSystem(P2);
-                node = new HiStrA.Objects.Node(++nElementi0, P2);
+                node = new Objects.Node(++nElementi0, P2);
                 tempSortedElements.Add(nElementi0, node);
                 INodes[2] = nElementi0;
 
-                var vertex = new HiStrA.Objects.Vertex(parentKey, parentTypeElem, materialKey, INodes, PNodes, tNode);
-                var nodeList = new List<HiStrA.Objects.Node>();
+                var vertex = new Objects.Vertex(parentKey, parentTypeElem, materialKey, INodes, PNodes, tNode);
+                var nodeList = new List<Objects.Node>();
                 tempSortedElements.TryGetValue(INodes[0], out var oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[1], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 tempSortedElements.TryGetValue(INodes[2], out oNode);
-                nodeList.Add(oNode.GetAs<HiStrA.Objects.Node>());
+                nodeList.Add(oNode.GetAs<Objects.Node>());
                 vertex.SetGeometry(nodeList, true, false);
                 tempSortedElements.Add(++nElementi0, vertex);
 
@@ -587,7 +583,7 @@ namespace ModelManagement.Mesher
                 Pgen2 -= (tNode[0] - GetThicknessVault(ThicknessBase, ThicknessKey, PNodes[0], ThicknessLaw)) / 2 * PNodes[0];
 
             Pgen2 = rsUnghia.GetVector3InGlobalReferenceSystem(Pgen2);
-            var node2 = new HiStrA.Objects.Node(++nElementi0, Pgen2);
+            var node2 = new Objects.Node(++nElementi0, Pgen2);
             tempSortedElements.Add(nElementi0, node2);
             INodes[0] = nElementi0;
 
@@ -599,7 +595,7 @@ namespace ModelManagement.Mesher
                 P12 -= (tNode[1] - GetThicknessVault(ThicknessBase, ThicknessKey, PNodes[1], ThicknessLaw)) / 2 * PNodes[1];
 
             P12 = rsUnghia2.GetVector3InGlobalReferenceSystem(P12);
-            node2 = new HiStrA.Objects.Node(++nElementi0, P12);
+            node2 = new Objects.Node(++nElementi0, P12);
             tempSortedElements.Add(nElementi0, node2);
             INodes[1] = nElementi0;
 
@@ -612,18 +608,18 @@ namespace ModelManagement.Mesher
             if (ArcoIsIntradossato)
                 P22 -= (tNode[2] - GetThicknessVault(ThicknessBase, ThicknessKey, PNodes[2], ThicknessLaw)) / 2 * PNodes[2];
 
-            node2 = new HiStrA.Objects.Node(++nElementi0, P22);
+            node2 = new Objects.Node(++nElementi0, P22);
             tempSortedElements.Add(nElementi0, node2);
             INodes[2] = nElementi0;
 
-            var vertex2 = new HiStrA.Objects.Vertex(parentKey, parentTypeElem, materialKey, INodes, PNodes, tNode);
-            var nodeList2 = new List<HiStrA.Objects.Node>();
+            var vertex2 = new Objects.Vertex(parentKey, parentTypeElem, materialKey, INodes, PNodes, tNode);
+            var nodeList2 = new List<Objects.Node>();
             tempSortedElements.TryGetValue(INodes[0], out var oNode2);
-            nodeList2.Add(oNode2.GetAs<HiStrA.Objects.Node>());
+            nodeList2.Add(oNode2.GetAs<Objects.Node>());
             tempSortedElements.TryGetValue(INodes[1], out oNode2);
-            nodeList2.Add(oNode2.GetAs<HiStrA.Objects.Node>());
+            nodeList2.Add(oNode2.GetAs<Objects.Node>());
             tempSortedElements.TryGetValue(INodes[2], out oNode2);
-            nodeList2.Add(oNode2.GetAs<HiStrA.Objects.Node>());
+            nodeList2.Add(oNode2.GetAs<Objects.Node>());
             vertex2.SetGeometry(nodeList2, true, false);
             tempSortedElements.Add(++nElementi0, vertex2);
         }

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using MatrixManager;
 using ModelManagement;
 using HiStrA.Plugins;
-using Objects.Mesh;
 using UtilityLibrary;
 using System.Windows;
 using System.Runtime.CompilerServices;
@@ -32,7 +31,7 @@ namespace ModelManagement.Mesher
         {
             var w = (Q1 + Q2) / 2;
             Vector3 cprimoUnghia = default;
-            if (!Operations.FindIntersectionTwoLines(P1, P3, P2, P4, ref cprimoUnghia))
+            if (!Operations.FindIntersectionTwoLines(P1, P3, P2, P4, out cprimoUnghia))
             {
                 string msg = "Error in VaultMesher>AddUnghia1: Unable to find CprimoUnghia";
                 MessageBoxWindow.Show(msg, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
@@ -40,7 +39,7 @@ namespace ModelManagement.Mesher
             }
 
             Vector3 ClastUnghia = default;
-            if (!Operations.FindIntersectionTwoLines(Q1, Q3, Q2, Q4, ref ClastUnghia))
+            if (!Operations.FindIntersectionTwoLines(Q1, Q3, Q2, Q4, out ClastUnghia))
             {
                 string msg = "Error in VaultMesher>AddUnghia1: Unable to find CprimoUnghia";
                 MessageBoxWindow.Show(msg, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
@@ -175,7 +174,7 @@ namespace ModelManagement.Mesher
                     {
                         var plane = PlanesAtIntradosso[i];
                         var ray = Rays[k1];
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref p);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out p);
 
                         // The normal and thickness are computed in the local frame before the
                         // point and normal are moved to global. The helper functions expect local
@@ -193,7 +192,7 @@ namespace ModelManagement.Mesher
                         verticesKeys[0] = index;
 
                         ray = Rays[k1 + 1];
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref p1);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out p1);
 
                         normals[1] = GetNormalCrossCilindrica(w1Max, fq, p1, planarArchRay, plane, refcross);
                         thicknesses[1] = GetThicknessVault(ThicknessBase, ThicknessKey, normals[1], ThicknessLaw);
@@ -209,7 +208,7 @@ namespace ModelManagement.Mesher
                         else
                             plane = PlanesAtIntradosso[i - 1];
 
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref p2);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out p2);
                         // The corner that lies on the arch profile takes the cylindrical normal of
                         // radius r2 (or r1 below) about ref2 (or ref1). Interior corners take the
                         // lunette normal, so thickness follows the vault surface at each corner.
@@ -231,7 +230,7 @@ namespace ModelManagement.Mesher
                         verticesKeys[2] = index;
 
                         ray = Rays[k1];
-                        Operations.FindIntersectionRayAndPlane(plane, ray, ref p3);
+                        Operations.FindIntersectionRayAndPlane(plane, ray, out p3);
                         if (k1 < pointsAtIntradossoCount && i == endForPlane - 1)
                         {
                             normals[3] = GetNormalCrossCilindrica(r1, fc, p3, ref1);
@@ -268,7 +267,7 @@ namespace ModelManagement.Mesher
 
                         // A true result from SetGeometry is reported as a degenerate quad. The
                         // quad is still added to the mesh after the warning.
-                        if (quad.SetGeometry(nodes, isthisStructuralModel: false, false))
+                        if (quad.SetGeometry(nodes, false, false))
                         {
                             MessageBoxWindow.Show($"Warning: Quad is degenerated! Check geometry of cross vault {parentKey}.", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
                         }
@@ -308,7 +307,7 @@ namespace ModelManagement.Mesher
                                 ray = Rays[k1];
                             }
 
-                            Operations.FindIntersectionRayAndPlane(plane, ray, ref p);
+                            Operations.FindIntersectionRayAndPlane(plane, ray, out p);
                             if (k1 < pointsAtIntradossoCount)
                                 normals[0] = GetNormalCrossCilindrica(r1, fc, p, ref1);
                             else
@@ -324,7 +323,7 @@ namespace ModelManagement.Mesher
 
                             ray = Rays[k1 + 1];
 
-                            Operations.FindIntersectionRayAndPlane(plane, ray, ref p1);
+                            Operations.FindIntersectionRayAndPlane(plane, ray, out p1);
                             // At the crown the normal is forced to uf. The other branches choose
                             // between the profile cylinder and the lunette normal in the same way
                             // as for quads.
@@ -351,7 +350,7 @@ namespace ModelManagement.Mesher
                                 ray = Rays[k1];
                             }
 
-                            Operations.FindIntersectionRayAndPlane(plane, ray, ref p2);
+                            Operations.FindIntersectionRayAndPlane(plane, ray, out p2);
                             if (k1 < pointsAtIntradossoCount)
                             {
                                 if (k1 == pointsAtIntradossoCount - 1)
@@ -383,9 +382,9 @@ namespace ModelManagement.Mesher
                             tempSortedElements.TryGetValue(verticesKeys[2], out temp);
                             nodes.Add(temp.GetAs<Node>());
 
-                            // Unlike the quads, the vertex element's geometry is set as
-                            // structural.
-                            vertex.SetGeometry(nodes, isStructural: true);
+                            // Unlike the quads, the vertex element's geometry is set with alerts
+                            // shown.
+                            vertex.SetGeometry(nodes, true);
                             tempSortedElements.Add(++index, vertex);
                             // The key is assigned after insertion so that the element and its list
                             // key agree. The constraints below read it through slave.Key.

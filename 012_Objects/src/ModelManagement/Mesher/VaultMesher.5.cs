@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using HiStrA.ViewsModels;
 using Microsoft.Xna.Framework;
 using Objects;
 using Objects.ComputationalElements;
@@ -40,7 +39,7 @@ namespace ModelManagement.Mesher
                 Ray rC1 = ListRay[i];
 
                 //find point
-                Operations.FindIntersectionRayAndPlane(g, rC1, ref P2);
+                Operations.FindIntersectionRayAndPlane(g, rC1, out P2);
                 // Normals are computed in the vault's local frame, where the cylinder geometry is
                 // defined, and are rotated to global only after the point has been offset along
                 // them.
@@ -58,7 +57,7 @@ namespace ModelManagement.Mesher
                 idNode[0] = lastKey;
 
                 Ray rC2 = ListRay[i + 1];
-                Operations.FindIntersectionRayAndPlane(g, rC2, ref P1);
+                Operations.FindIntersectionRayAndPlane(g, rC2, out P1);
                 Normale[1] = GetNormalCrossCilindrica(r1, fq, P1, rC, g, rsC);
                 Thicknesses[1] = GetThicknessVault(arcoThicknessBase, arcoThicknessKey, Normale[1], ThicknessLaw);
                 if (ArcoIsIntradossato)
@@ -73,7 +72,7 @@ namespace ModelManagement.Mesher
                 // g moves to the upper plane here; the two remaining corners, P3 and P4, lie on
                 // plane j+1 and not on plane j.
                 g = ListGamma[j + 1];
-                Operations.FindIntersectionRayAndPlane(g, rC2, ref P3);
+                Operations.FindIntersectionRayAndPlane(g, rC2, out P3);
                 // The last corner of the last strip at the top plane uses the normal of the arch
                 // on side b, so the mesh meets the adjacent arch with a matching normal.
                 if (i == Nsegments - 1 && j == Nls - 1)
@@ -91,7 +90,7 @@ namespace ModelManagement.Mesher
                 idNode[2] = lastKey;
 
                 rC1 = ListRay[i];
-                Operations.FindIntersectionRayAndPlane(g, rC1, ref P4);
+                Operations.FindIntersectionRayAndPlane(g, rC1, out P4);
                 // The same switch applies on side a: the first strip's top corner takes its normal
                 // from Ref_a.
                 if (i == 0 && j == Nls - 1)
@@ -134,7 +133,7 @@ namespace ModelManagement.Mesher
                     // nodes.
                     if (arcoIsRestrainedAtNode1)
                     {
-                        Objects.GeometryLineRestraint gR = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge1, nodesLocal[0].Point, nodesLocal[3].Point, idNode[0], idNode[3], Math.Max(quadAdded.Thickness[0], quadAdded.Thickness[3]) * 1.2f, 30, HorizzontalAlignmentEnum.Central);
+                        Objects.GeometryLineRestraint gR = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge1, nodesLocal[0].Point, nodesLocal[3].Point, idNode[0], idNode[3], Math.Max(quadAdded.Thickness[0], quadAdded.Thickness[3]) * 1.2f, 30, HorizzontalAlignmentEnum.Center);
                         gR.SetNormal(0, Normale[0]);
                         gR.SetNormal(1, Normale[3]);
                         tempSortedElements.Add(++lastKey, gR);
@@ -160,7 +159,7 @@ namespace ModelManagement.Mesher
                     {
                         // On edge 2 the normals are negated, so the restraint faces the opposite
                         // way from the one on edge 1.
-                        Objects.GeometryLineRestraint gR = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge2, nodesLocal[1].Point, nodesLocal[2].Point, idNode[1], idNode[2], Math.Max(quadAdded.Thickness[1], quadAdded.Thickness[2]) * 1.2f, 30, HorizzontalAlignmentEnum.Central);
+                        Objects.GeometryLineRestraint gR = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge2, nodesLocal[1].Point, nodesLocal[2].Point, idNode[1], idNode[2], Math.Max(quadAdded.Thickness[1], quadAdded.Thickness[2]) * 1.2f, 30, HorizzontalAlignmentEnum.Center);
                         gR.SetNormal(0, -Normale[1]);
                         gR.SetNormal(1, -Normale[2]);
                         tempSortedElements.Add(++lastKey, gR);
@@ -213,7 +212,7 @@ namespace ModelManagement.Mesher
         /// PiedrittiH along -uf, optionally shifted by offset along the normals, meshed with the
         /// thickness PiedrittiT and fixed along its bottom edge.
         /// </summary>
-        private static void AddPiedritto(ref SortedList<int, Objects.Element> tempSortedElements, ref int lastKey, int parentKey, ElementTypeEnum parentTypeElem, int layer, int materialKey, Vector3 uf, int NodeKey4, int NodeKey3, Vector3 Normale1, Vector3 Normale2, float PiedrittiT, float PiedrittiH, float quadLengthMax, int ParentEdge, FaceEnum face = FaceEnum.Top_FaceZ, float offset = 0.0f)
+        private static void AddPiedritto(ref SortedList<int, Objects.Element> tempSortedElements, ref int lastKey, int parentKey, ElementTypeEnum parentTypeElem, int layer, int materialKey, Vector3 uf, int NodeKey4, int NodeKey3, Vector3 Normale1, Vector3 Normale2, float PiedrittiT, float PiedrittiH, float quadLengthMax, int ParentEdge, FaceEnum face = FaceEnum.Top, float offset = 0.0f)
         {
             // Aggiunger nodi
             Node node1, node2, node3, node4;
@@ -241,10 +240,10 @@ namespace ModelManagement.Mesher
             }
             WallMesher.AddQuadMesh(ref tempSortedElements, ref lastKey, parentKey, parentTypeElem, layer, materialKey, node1.Point, node2.Point, node3.Point, node4.Point, 
                 Normale1, Normale2, Normale2, Normale1, PiedrittiT, PiedrittiT, PiedrittiT, PiedrittiT, quadLengthMax, true, true, true,
-                PiedrittoConstraint: PiedrittoConstraint, face: face);
+                pconstr: PiedrittoConstraint, face: face);
 
             // AGGIUNTA VINCOLO SU PIEDRITTO
-            Objects.GeometryLineRestraint gR = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge, node1.Point, node2.Point, node1.Key, node2.Key, PiedrittiT * 1.2f, 30, HorizzontalAlignmentEnum.Central);
+            Objects.GeometryLineRestraint gR = new Objects.GeometryLineRestraint(parentKey, parentTypeElem, ParentEdge, node1.Point, node2.Point, node1.Key, node2.Key, PiedrittiT * 1.2f, 30, HorizzontalAlignmentEnum.Center);
             gR.SetNormal(0, -Normale1);
             gR.SetNormal(1, -Normale2);
 
@@ -278,14 +277,14 @@ namespace ModelManagement.Mesher
         {
             //Find intersection of diagonals
             Vector3 CprimoVolta = default;
-            if (!Operations.FindIntersectionTwoLines(P1, P3, P2, P4, ref CprimoVolta))
+            if (!Operations.FindIntersectionTwoLines(P1, P3, P2, P4, out CprimoVolta))
             {
                 string str = "Error in VaultMesher>GetPointsInArchCrossVault: Unable to find CprimoVolta";
                 EventLoggerAndDebug.MessageBoxWindow.Show(str, Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, System.Windows.MessageBoxResult.OK);
                 EventLoggerAndDebug.Logger.Log(str);
             }
             Vector3 CprimoUnghia = default;
-            if (!Operations.FindIntersectionTwoLines(Q1, Q3, Q2, Q4, ref CprimoUnghia))
+            if (!Operations.FindIntersectionTwoLines(Q1, Q3, Q2, Q4, out CprimoUnghia))
             {
                 string str = "Error in VaultMesher>GetPointsInArchCrossVault: Unable to find CprimoUnghia";
                 EventLoggerAndDebug.MessageBoxWindow.Show(str, Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, System.Windows.MessageBoxResult.OK);
@@ -357,7 +356,7 @@ namespace ModelManagement.Mesher
 
             //find Cprimo
             Vector3 Cprimo = default;
-            if (!Operations.FindIntersectionTwoLines(P[i1], P[i3], P[i2], P[i4], ref Cprimo))
+            if (!Operations.FindIntersectionTwoLines(P[i1], P[i3], P[i2], P[i4], out Cprimo))
             {
                 string str = "Error in VaultMesher>AddCross2: Unable to find Cprimo";
                 EventLoggerAndDebug.MessageBoxWindow.Show(str, Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, System.Windows.MessageBoxResult.OK);

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using ModelLibrary;
 using Objects;
 using Objects.ComputationalElements;
-using Objects.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,7 +53,7 @@ namespace ModelManagement.Mesher
             Vector3 C2primo = new Vector3();
             // C2primo is where the diagonals P1-P3 and P2-P4 cross. If no crossing is found,
             // C2primo stays at the origin and the code carries on from there.
-            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P1, P3, P2, P4, ref C2primo))
+            if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P1, P3, P2, P4, out C2primo))
             {
                 string strMessage = "Error in VaultMesher>AddCross1: Unable to find Cprimo";
                 MessageBoxWindow.Show(strMessage, UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
@@ -269,7 +268,7 @@ namespace ModelManagement.Mesher
                         // Each corner is the generatrix ray cut by a plane. Corners are found in
                         // order P0 (ray j, plane k), P1 (ray j+1, plane k), P2 (ray j+1, next
                         // plane) and P3 (ray j, next plane).
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP0);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP0);
 
                         // The normal and thickness are evaluated in the local frame before the
                         // point is moved to global coordinates. GetThicknessVault therefore sees
@@ -292,7 +291,7 @@ namespace ModelManagement.Mesher
 
                         tempRay = pC2C3GeneratrixProgetto.Values[j + 1];
 
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP1);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP1);
 
                         normalOutput[1] = GetNormalCrossCilindrica(bx, fq, pointP1, generatrixUfMidPoint,  tempPlane, P2ProgettoPrimoNew);
 
@@ -316,7 +315,7 @@ namespace ModelManagement.Mesher
                             tempPlane = pC2C3GeneratrixPlanes.Values[k - 1];
                         }
 
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP2);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP2);
 
                         // The last quad of a P2-side strip touches the diagonal groin. There the
                         // normal comes from the P2-side elliptical profile rather than from the
@@ -342,7 +341,7 @@ namespace ModelManagement.Mesher
                         quadKeySlave[2] = nodeKey;
 
                         tempRay = pC2C3GeneratrixProgetto.Values[j];
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP3);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP3);
 
                         // The same applies on the P1 side, for the corner that touches the
                         // diagonal.
@@ -420,7 +419,7 @@ namespace ModelManagement.Mesher
                             tempRay = pC2C3GeneratrixProgetto[j];
                         }
 
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP0);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP0);
 
                         if (j < pCnumber)
                         {
@@ -446,7 +445,7 @@ namespace ModelManagement.Mesher
 
                         tempRay = pC2C3GeneratrixProgetto[j + 1];
 
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP1);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP1);
 
                         if (j < pCnumber)
                         {
@@ -479,7 +478,7 @@ namespace ModelManagement.Mesher
                             tempRay = pC2C3GeneratrixProgetto[j];
                         }
 
-                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, ref pointP2);
+                        UtilityLibrary.Matematics.Operations.FindIntersectionRayAndPlane(tempPlane, tempRay, out pointP2);
 
                         if (j < pCnumber)
                         {

@@ -1,20 +1,15 @@
 using EventLoggerAndDebug;
 using Microsoft.Xna.Framework;
 using ModelManagement.Mesher;
-using ModelManagement.Objects;
-using ModelManagement.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UtilityLibrary;
-using UtilityLibrary.Geometry;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.ResourcesInfo;
 using UtilityLibrary.Tipi;
-using static ModelManagement.Tools.VaultMaker;
 using static UtilityLibrary.Matematics.Operations;
-using static XNALibrary.PointExtension;
+using Objects;
 
 namespace ModelManagement.Mesher
 {
@@ -40,7 +35,7 @@ namespace ModelManagement.Mesher
             {
                 R1 = Operations.sqrt(Operations.sq(P[0].X) + Operations.sq(P[0].Y * myVault.L2 / myVault.L1));
                 R2 = myVault.L1 / myVault.L2 * R1;
-                if (!FindIntersectionTwoLines(P[0], P[4], P[2], P[6], ref Cprimo))
+                if (!FindIntersectionTwoLines(P[0], P[4], P[2], P[6], out Cprimo))
                 {
                     string msg = $"Error 100 in VaultMesher>GetDomicalZlevelList: Unable to find Cprimo";
                     MessageBoxWindow.Show(msg, Software.NameHiStrA); Logger.Log(msg, DebugLevel.Error);
@@ -50,7 +45,7 @@ namespace ModelManagement.Mesher
             {
                 R1 = Operations.sqrt((Operations.sq(P[0].X) * Operations.sq(P[1].Y) - Operations.sq(P[1].X) * Operations.sq(P[0].Y)) / (Operations.sq(P[1].Y) - Operations.sq(P[0].Y)));
                 R2 = Operations.sqrt((Operations.sq(P[0].X) * Operations.sq(P[1].Y) - Operations.sq(P[1].X) * Operations.sq(P[0].Y)) / (Operations.sq(P[0].X) - Operations.sq(P[1].X)));
-                if (!FindIntersectionTwoLines(P[0], P[4], P[1], P[5], ref Cprimo))
+                if (!FindIntersectionTwoLines(P[0], P[4], P[1], P[5], out Cprimo))
                 {
                     string msg = $"Error 100 in VaultMesher>GetDomicalZlevelList: Unable to find Cprimo";
                     MessageBoxWindow.Show(msg, Software.NameHiStrA); Logger.Log(msg, DebugLevel.Error);
@@ -201,7 +196,7 @@ namespace ModelManagement.Mesher
             // arco
             Vector3 Q1 = new Vector3(ray1 * cos(teta0), ray2 * sin(teta0), 0); Vector3 Q2 = new Vector3(ray1 * cos(teta1), ray2 * sin(teta1), 0); Vector3 Qz = Q1 + Vector3.UnitZ;
             lx = 0; lyy = ray1; rpp = ray2; rp1 = h;
-            Vector3 Pmax = new Vector3(); FindIntersectionEllipsoidAndPlane_GetPointAtZmax(lyy, rpp, rp1, Q1, Q2, Qz, ref Pmax);
+            Vector3 Pmax = new Vector3(); FindIntersectionEllipsoidAndPlane_GetPointAtZmax(lyy, rpp, rp1, Q1, Q2, Qz, out Pmax);
             float teta2 = atan(Pmax.Z / sqrt(sq(Pmax.X) + sq(Pmax.Y))); GetTetaAngleEllipseFromAlfaAngle(lyy, rp1, teta2);
             int nZlevels0ok = 0; float[] tetaLevels = new float[Zlevels.Count];
             for (int i = 0; i < Zlevels.Count; i++)
@@ -223,7 +218,7 @@ namespace ModelManagement.Mesher
             {
                 ty1 = rp1 * sin(tetaLevels[j]);
 
-                FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(lyy, rpp, rp1, Q1, Q2, Qz, ty1, ref l1, ref l2);
+                FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(lyy, rpp, rp1, Q1, Q2, Qz, ty1, out l1, out l2);
                 ty = GetTetaAngleEllipseFromPoint(lyy, rpp, l1, PlaneEnum.XY); ty1 = GetTetaAngleEllipseFromPoint(lyy, rpp, l2, PlaneEnum.XY);
                 if (Math.Abs(l1.Z - Pmax.Z) < 0.1f && Math.Abs(l2.Z - Pmax.Z) < 0.1f)
                 { // caso particolare
@@ -291,7 +286,7 @@ namespace ModelManagement.Mesher
             // arco
             Vector3 Q1 = new Vector3(ray1 * cos(teta0), ray2 * sin(teta0), 0); Vector3 Q2 = new Vector3(ray1 * cos(teta1), ray2 * sin(teta1), 0); Vector3 Qz = Q1 + Vector3.UnitZ;
             lx = 0; lyy = ray1; fc2 = ray2; fc3 = h;
-            Vector3 Pmax = new Vector3(); FindIntersectionEllipsoidAndPlane_GetPointAtZmax(lyy, fc2, fc3, Q1, Q2, Qz, ref Pmax);
+            Vector3 Pmax = new Vector3(); FindIntersectionEllipsoidAndPlane_GetPointAtZmax(lyy, fc2, fc3, Q1, Q2, Qz, out Pmax);
             float teta2 = atan(Pmax.Z / sqrt(sq(Pmax.X) + sq(Pmax.Y))); fc1 = GetTetaAngleEllipseFromAlfaAngle(lyy, fc3, teta2);
 
             int nZlevels0ok = 0;
@@ -326,7 +321,7 @@ namespace ModelManagement.Mesher
                 ty = fc3 * sin(tetaLevels[j]);
 
                 Vector3 p1 = Q1;  Vector3 p2 = Q2; Vector3 p3 = Q1 + Vector3.UnitZ;
-                if (FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(lyy, fc2, fc3, p1, p2, p3, ty, ref ray1Points1, ref ray1Points2))
+                if (FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(lyy, fc2, fc3, p1, p2, p3, ty, out ray1Points1, out ray1Points2))
                 {
                     ty1 = GetTetaAngleEllipseFromPoint(lyy, fc2, ray1Points1, PlaneEnum.XY);
                     ty2 = GetTetaAngleEllipseFromPoint(lyy, fc2, ray1Points2, PlaneEnum.XY);

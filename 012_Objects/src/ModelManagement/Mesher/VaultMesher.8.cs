@@ -1,7 +1,6 @@
 using EventLoggerAndDebug;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
-using ModelManagement.Mesher.ScioltaController;
 using Objects;
 using Objects.ComputationalElements;
 using System;
@@ -9,9 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UtilityLibrary;
 using static EventLoggerAndDebug.Logger;
-using static ModelManagement.Mesher.ScioltaController.LoadCollectorMesherSetting;
 using static UtilityLibrary.Matematics.Operations;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
+using Matematics = UtilityLibrary.Matematics;
 
 namespace  ModelManagement.Mesher
 {
@@ -76,7 +75,7 @@ namespace  ModelManagement.Mesher
                 }
                 DomeMesher.GetCoordinate
                     (ReferenceSystem, a1, b1, c1, p, gam, tpf,
-                    Jrig: IndZ, Jcol: ind_tet, out Px[0], out Nx[0]);
+                    IndZ, ind_tet, out Px[0], out Nx[0]);
                 // Every radial ray shares direction n2, which is horizontal and perpendicular to
                 // the chord Px[0]->Px[1], so intersections with the slicing planes below sweep
                 // each profile point along the barrel axis.
@@ -101,11 +100,11 @@ namespace  ModelManagement.Mesher
             // with e1 opposite the slicing direction and e2 opposite the chord, so the cylindrical
             // normals below are measured from the centre of the springing line.
             ReferenceSystem _ReferenceSystemPiedritti = new ReferenceSystem
-                (
-                e3: Vector3.UnitZ,
-                origin: ((myRays.First().Value.Position + myRays.Last().Value.Position) / 2),
-                e1: -n2,
-                e2: -p1);
+                {
+                e3 = Vector3.UnitZ,
+                Origin = ((myRays.First().Value.Position + myRays.Last().Value.Position) / 2),
+                e1 = -n2,
+                e2 = -p1};
             var rayPiedritti = new Ray(_ReferenceSystemPiedritti.Origin, n2);
             //Per lo shell dei piedritti
             float Larco2 = System.Linq.Enumerable.Max(myRays, (x) => x.Value.Position.Z) - _ReferenceSystemPiedritti.Origin.Z;
@@ -129,10 +128,10 @@ namespace  ModelManagement.Mesher
                     // Corner order 0-1-2-3 is (plane j, ray i), (plane j, ray i+1), (plane j-1,
                     // ray i+1), (plane j-1, ray i); the restraints and piers below pick edges 0-3
                     // and 1-2 by that order.
-                    FindIntersectionRayAndPlane(myPlanes[j], myRays[i], ref Px[0]);
-                    FindIntersectionRayAndPlane(myPlanes[j], myRays[i + 1], ref Px[1]);
-                    FindIntersectionRayAndPlane(myPlanes[j - 1], myRays[i + 1], ref Px[2]);
-                    FindIntersectionRayAndPlane(myPlanes[j - 1], myRays[i], ref Px[3]);
+                    FindIntersectionRayAndPlane(myPlanes[j], myRays[i], out Px[0]);
+                    FindIntersectionRayAndPlane(myPlanes[j], myRays[i + 1], out Px[1]);
+                    FindIntersectionRayAndPlane(myPlanes[j - 1], myRays[i + 1], out Px[2]);
+                    FindIntersectionRayAndPlane(myPlanes[j - 1], myRays[i], out Px[3]);
                     Nx[0] = GetNormalCloisterCilindrica
                         (H2C, Larco2, Px[0], rayPiedritti, myPlanes[j], _ReferenceSystemPiedritti);
                     Nx[1] = GetNormalCloisterCilindrica
@@ -157,10 +156,10 @@ namespace  ModelManagement.Mesher
                     // The node objects must already be in tempSortedElements because SetGeometry
                     // below reads them back by key.
                     newVault = HiStrA.Plugins.Manager.Quad
-                        (parentKey: parentKey, parentType: parentTypeElem,
-                                                   layer: parentKeyGroup, materialKey: MaterialKey,
-                                                   Key1: keys[0], Key2: keys[1], Key3: keys[2], Key4: keys[3],
-                                                   normal1: Nx[0], normal2: Nx[1], normal3: Nx[2], normal4: Nx[3],
+                        (parentKey: parentKey, parentTypeElem: parentTypeElem,
+                                                   keyGroup: parentKeyGroup, materialKey: MaterialKey,
+                                                   chiave1: keys[0], chiave2: keys[1], chiave3: keys[2], chiave4: keys[3],
+                                                   normale1: Nx[0], normale2: Nx[1], normale3: Nx[2], normale4: Nx[3],
                                                    thickness1: thicks[0], thickness2: thicks[1], thickness3: thicks[2], thickness4: thicks[3]);
                     nodes = new List<Node>();
                     tempSortedElements.TryGetValue(keys[0], out myel1);
@@ -186,10 +185,10 @@ namespace  ModelManagement.Mesher
                         {
                             GeometryLineRestraint myRes1 = new GeometryLineRestraint
                                 (ParentKey: parentKey, ParentType: parentTypeElem, ParentEdge: ParentEdge1,
-                                Point1: nodes[0].Point, Point2: nodes[3].Point,
-                                key1: keys[0], key2: keys[3],
-                                thickness: System.Math.Max(newVault.Thickness[0], newVault.Thickness[3]) * 1.2f, angle: 30.0f,
-                                Slave: HorizzontalAlignmentEnum.DESTRA);
+                                p1: nodes[0].Point, p2: nodes[3].Point,
+                                n1Key: keys[0], n2Key: keys[3],
+                                B: System.Math.Max(newVault.Thickness[0], newVault.Thickness[3]) * 1.2f, H: 30.0f,
+                                Align: HorizzontalAlignmentEnum.Right);
                             myRes1.SetNormal(0, newVault.Normal[0]);
                             myRes1.SetNormal(1, newVault.Normal[3]);
                             tempSortedElements.Add(++lastKey, myRes1);
@@ -218,13 +217,13 @@ namespace  ModelManagement.Mesher
                             AddPiedritto
                                 (tempSortedElements: ref tempSortedElements,
                                     lastKey: ref lastKey,
-                                    parentKey: parentKey, parentKeyElement: parentTypeElem,
-                                    keyGroup: parentKeyGroup, materialKey: MaterialKey,
-                                    vd_verso_facciata: Vector3.UnitZ,
-                                    key1: keys[0], key2: keys[3],
-                                    N1: -newVault.Normal[0], N2: -newVault.Normal[3],
-                                    tpiedritti: PiedrittiT, hpiedritti: PiedrittiH, LQmax: quadLengthMax,
-                                    parentEdge: ParentEdge1, CurrentFace: myFace);
+                                    parentKey: parentKey, parentTypeElem: parentTypeElem,
+                                    layer: parentKeyGroup, materialKey: MaterialKey,
+                                    uf: Vector3.UnitZ,
+                                    NodeKey4: keys[0], NodeKey3: keys[3],
+                                    Normale1: -newVault.Normal[0], Normale2: -newVault.Normal[3],
+                                    PiedrittiT: PiedrittiT, PiedrittiH: PiedrittiH, quadLengthMax: quadLengthMax,
+                                    ParentEdge: ParentEdge1, face: myFace);
                         }
 
                         #endregion Piedritti
@@ -237,10 +236,10 @@ namespace  ModelManagement.Mesher
                         {
                             GeometryLineRestraint myRes2 = new GeometryLineRestraint
                                 (ParentKey: parentKey, ParentType: parentTypeElem, ParentEdge: ParentEdge2,
-                                Point1: nodes[1].Point, Point2: nodes[2].Point,
-                                key1: keys[1], key2: keys[2],
-                                thickness: System.Math.Max(newVault.Thickness[1], newVault.Thickness[2]) * 1.2f, angle: 30.0f,
-                                Slave: HorizzontalAlignmentEnum.DESTRA);
+                                p1: nodes[1].Point, p2: nodes[2].Point,
+                                n1Key: keys[1], n2Key: keys[2],
+                                B: System.Math.Max(newVault.Thickness[1], newVault.Thickness[2]) * 1.2f, H: 30.0f,
+                                Align: HorizzontalAlignmentEnum.Right);
                             myRes2.SetNormal(0, -newVault.Normal[1]);
                             myRes2.SetNormal(1, -newVault.Normal[2]);
                             tempSortedElements.Add(++lastKey, myRes2);
@@ -267,13 +266,13 @@ namespace  ModelManagement.Mesher
                             AddPiedritto
                                 (tempSortedElements: ref tempSortedElements,
                                     lastKey: ref lastKey,
-                                    parentKey: parentKey, parentKeyElement: parentTypeElem,
-                                    keyGroup: parentKeyGroup, materialKey: MaterialKey,
-                                    vd_verso_facciata: Vector3.UnitZ,
-                                    key1: keys[1], key2: keys[2],
-                                    N1: newVault.Normal[1], N2: newVault.Normal[2],
-                                    tpiedritti: PiedrittiT, hpiedritti: PiedrittiH, LQmax: quadLengthMax,
-                                    parentEdge: ParentEdge2, CurrentFace: myFace);
+                                    parentKey: parentKey, parentTypeElem: parentTypeElem,
+                                    layer: parentKeyGroup, materialKey: MaterialKey,
+                                    uf: Vector3.UnitZ,
+                                    NodeKey4: keys[1], NodeKey3: keys[2],
+                                    Normale1: newVault.Normal[1], Normale2: newVault.Normal[2],
+                                    PiedrittiT: PiedrittiT, PiedrittiH: PiedrittiH, quadLengthMax: quadLengthMax,
+                                    ParentEdge: ParentEdge2, face: myFace);
                         }
 
                         #endregion Piedritti
@@ -314,11 +313,11 @@ namespace  ModelManagement.Mesher
                 // Each tie end gets a NodeC that makes the truss a slave of the quads collected on
                 // that springing.
                 NodeC _NC1 = new NodeC { NodeKey = newTruss.NodeKey1 };
-                _NC1.SlaveElements.Add(new UtilityLibrary.KeyElementTypePair(key: newTruss.Key, type: newTruss.TypeElem));
+                _NC1.SlaveElements.Add(new UtilityLibrary.KeyElementTypePair(Key: newTruss.Key, Value: newTruss.TypeElem));
                 foreach (var qq in _QuadL_1) { _NC1.MasterElements.Add(new UtilityLibrary.KeyElementTypePair(qq.Key, qq.TypeElem)); }
                 tempSortedElements.Add(++lastKey, _NC1);
                 NodeC _NC2 = new NodeC { NodeKey = newTruss.NodeKey2 };
-                _NC2.SlaveElements.Add(new UtilityLibrary.KeyElementTypePair(key: newTruss.Key, type: newTruss.TypeElem));
+                _NC2.SlaveElements.Add(new UtilityLibrary.KeyElementTypePair(Key: newTruss.Key, Value: newTruss.TypeElem));
                 foreach (var qq in _QuadL_2) { _NC2.MasterElements.Add(new UtilityLibrary.KeyElementTypePair(qq.Key, qq.TypeElem)); }
                 tempSortedElements.Add(++lastKey, _NC2);
                 #endregion Handler
@@ -489,10 +488,10 @@ namespace  ModelManagement.Mesher
                 else
                 {
                     newQuad = HiStrA.Plugins.Manager.Quad
-                        (parentKey: parentKey, parentType: parentTypeElem,
-                                                   layer: keyGroup, materialKey: MaterialKey,
-                                                   Key1: keys[0], Key2: keys[1], Key3: keys[2], Key4: keys[3],
-                                                   normal1: Nx[0], normal2: Nx[1], normal3: Nx[2], normal4: Nx[3],
+                        (parentKey: parentKey, parentTypeElem: parentTypeElem,
+                                                   keyGroup: keyGroup, materialKey: MaterialKey,
+                                                   chiave1: keys[0], chiave2: keys[1], chiave3: keys[2], chiave4: keys[3],
+                                                   normale1: Nx[0], normale2: Nx[1], normale3: Nx[2], normale4: Nx[3],
                                                    thickness1: thicks[0], thickness2: thicks[1], thickness3: thicks[2], thickness4: thicks[3]);
                     nodes = new List<Node>();
                     tempSortedElements.TryGetValue(keys[0], out myel1);
@@ -514,10 +513,10 @@ namespace  ModelManagement.Mesher
                     {
                         GeometryLineRestraint myRes1 = new GeometryLineRestraint
                             (ParentKey: parentKey, ParentType: parentTypeElem, ParentEdge: ParentEdge,
-                            Point1: nodes[0].Point, Point2: nodes[1].Point,
-                            key1: keys[0], key2: keys[1],
-                            thickness: System.Math.Max(thicks[0], thicks[1]) * 1.2f, angle: 30.0f,
-                            Slave: HorizzontalAlignmentEnum.DESTRA);
+                            p1: nodes[0].Point, p2: nodes[1].Point,
+                            n1Key: keys[0], n2Key: keys[1],
+                            B: System.Math.Max(thicks[0], thicks[1]) * 1.2f, H: 30.0f,
+                            Align: HorizzontalAlignmentEnum.Right);
                         myRes1.SetNormal(0, -Nx[0]);
                         myRes1.SetNormal(1, -Nx[1]);
                         tempSortedElements.Add(++lastKey, myRes1);
@@ -529,13 +528,13 @@ namespace  ModelManagement.Mesher
                         AddPiedritto
                             (tempSortedElements: ref tempSortedElements,
                                 lastKey: ref lastKey,
-                                parentKey: parentKey, parentKeyElement: parentTypeElem,
-                                keyGroup: keyGroup, materialKey: MaterialKey,
-                                vd_verso_facciata: Vector3.UnitZ,
-                                key1: keys[0], key2: keys[1],
-                                N1: Nx[0], N2: Nx[1],
-                                tpiedritti: PiedrittiT * sqrt(2), hpiedritti: PiedrittiH, LQmax: quadLengthMax,
-                                parentEdge: ParentEdge);
+                                parentKey: parentKey, parentTypeElem: parentTypeElem,
+                                layer: keyGroup, materialKey: MaterialKey,
+                                uf: Vector3.UnitZ,
+                                NodeKey4: keys[0], NodeKey3: keys[1],
+                                Normale1: Nx[0], Normale2: Nx[1],
+                                PiedrittiT: PiedrittiT * sqrt(2), PiedrittiH: PiedrittiH, quadLengthMax: quadLengthMax,
+                                ParentEdge: ParentEdge);
                     }
                     #endregion Piedritto
                 }
@@ -570,68 +569,68 @@ namespace  ModelManagement.Mesher
                 var L_z = GetCloisterZlevelList(P, n_def, ZSec, myVault.Freccia, _LQMax, out Cprimo);
                 AddCloisterFuso
                                 (ct, ref L, ref AllCollections,
-                                parentKey: myVault.Key, parentType: myVault.TypeElem,
-                                parentLayerKey: myVault.LayerKey, materialVaultKey: myVault.MaterialVaultKey,
-                                materialpiedrittiKey: myVault.MaterialKey,
-                                P1: P[0], P2: P[1], C: Cprimo,
-                                referenceSystem: myVault.ReferenceSystem,
-                                freccia: myVault.Freccia, UF: n_def,
-                                laws: L_z, thicknessLaw: myVault.ThicknessLaw,
-                                thickness_base: myVault.ThicknessBase, thickness_key: myVault.ThicknessKey,
-                                orlature: !myVault.HasPiedritti,
-                                hasPiedritti: myVault.HasPiedritti,
-                                tpiedritti: myVault.PiedrittiT,
-                                hpiedritti: myVault.PiedrittiH,
-                                maxMagleLenght: _LQMax,
-                                rigsP1: 0, rigsP2: 1);
+                                parentKey: myVault.Key, parentTypeElem: myVault.TypeElem,
+                                KeyGroup: myVault.LayerKey, MaterialVaultKey: myVault.MaterialVaultKey,
+                                MaterialKey: myVault.MaterialKey,
+                                P1: P[0], P2: P[1], Cprimo: Cprimo,
+                                ReferenceSystem: myVault.ReferenceSystem,
+                                fc: myVault.Freccia, uf: n_def,
+                                Zlevels: L_z, ThicknessLaw: myVault.ThicknessLaw,
+                                ThicknessBase: myVault.ThicknessBase, ThicknessKey: myVault.ThicknessKey,
+                                IsRestrained: !myVault.HasPiedritti,
+                                HasPiedritti: myVault.HasPiedritti,
+                                PiedrittiT: myVault.PiedrittiT,
+                                PiedrittiH: myVault.PiedrittiH,
+                                quadLengthMax: _LQMax,
+                                ParentEdge1: 0, ParentEdge2: 1);
                 AddCloisterFuso
                                 (ct, ref L, ref AllCollections,
-                                parentKey: myVault.Key, parentType: myVault.TypeElem,
-                                parentLayerKey: myVault.LayerKey, materialVaultKey: myVault.MaterialVaultKey,
-                                materialpiedrittiKey: myVault.MaterialKey,
-                                P1: P[1], P2: P[2], C: Cprimo,
-                                referenceSystem: myVault.ReferenceSystem,
-                                freccia: myVault.Freccia, UF: n_def,
-                                laws: L_z, thicknessLaw: myVault.ThicknessLaw,
-                                thickness_base: myVault.ThicknessBase, thickness_key: myVault.ThicknessKey,
-                                orlature: !myVault.HasPiedritti,
-                                hasPiedritti: myVault.HasPiedritti,
-                                tpiedritti: myVault.PiedrittiT,
-                                hpiedritti: myVault.PiedrittiH,
-                                maxMagleLenght: _LQMax,
-                                rigsP1: 1, rigsP2: 2);
+                                parentKey: myVault.Key, parentTypeElem: myVault.TypeElem,
+                                KeyGroup: myVault.LayerKey, MaterialVaultKey: myVault.MaterialVaultKey,
+                                MaterialKey: myVault.MaterialKey,
+                                P1: P[1], P2: P[2], Cprimo: Cprimo,
+                                ReferenceSystem: myVault.ReferenceSystem,
+                                fc: myVault.Freccia, uf: n_def,
+                                Zlevels: L_z, ThicknessLaw: myVault.ThicknessLaw,
+                                ThicknessBase: myVault.ThicknessBase, ThicknessKey: myVault.ThicknessKey,
+                                IsRestrained: !myVault.HasPiedritti,
+                                HasPiedritti: myVault.HasPiedritti,
+                                PiedrittiT: myVault.PiedrittiT,
+                                PiedrittiH: myVault.PiedrittiH,
+                                quadLengthMax: _LQMax,
+                                ParentEdge1: 1, ParentEdge2: 2);
                 AddCloisterFuso
                                 (ct, ref L, ref AllCollections,
-                                parentKey: myVault.Key, parentType: myVault.TypeElem,
-                                parentLayerKey: myVault.LayerKey, materialVaultKey: myVault.MaterialVaultKey,
-                                materialpiedrittiKey: myVault.MaterialKey,
-                                P1: P[2], P2: P[3], C: Cprimo,
-                                referenceSystem: myVault.ReferenceSystem,
-                                freccia: myVault.Freccia, UF: n_def,
-                                laws: L_z, thicknessLaw: myVault.ThicknessLaw,
-                                thickness_base: myVault.ThicknessBase, thickness_key: myVault.ThicknessKey,
-                                orlature: !myVault.HasPiedritti,
-                                hasPiedritti: myVault.HasPiedritti,
-                                tpiedritti: myVault.PiedrittiT,
-                                hpiedritti: myVault.PiedrittiH,
-                                maxMagleLenght: _LQMax,
-                                rigsP1: 2, rigsP2: 3);
+                                parentKey: myVault.Key, parentTypeElem: myVault.TypeElem,
+                                KeyGroup: myVault.LayerKey, MaterialVaultKey: myVault.MaterialVaultKey,
+                                MaterialKey: myVault.MaterialKey,
+                                P1: P[2], P2: P[3], Cprimo: Cprimo,
+                                ReferenceSystem: myVault.ReferenceSystem,
+                                fc: myVault.Freccia, uf: n_def,
+                                Zlevels: L_z, ThicknessLaw: myVault.ThicknessLaw,
+                                ThicknessBase: myVault.ThicknessBase, ThicknessKey: myVault.ThicknessKey,
+                                IsRestrained: !myVault.HasPiedritti,
+                                HasPiedritti: myVault.HasPiedritti,
+                                PiedrittiT: myVault.PiedrittiT,
+                                PiedrittiH: myVault.PiedrittiH,
+                                quadLengthMax: _LQMax,
+                                ParentEdge1: 2, ParentEdge2: 3);
                 AddCloisterFuso
                     (ct, ref L, ref AllCollections,
-                    parentKey: myVault.Key, parentType: myVault.TypeElem,
-                    parentLayerKey: myVault.LayerKey, materialVaultKey: myVault.MaterialVaultKey,
-                    materialpiedrittiKey: myVault.MaterialKey,
-                    P1: P[3], P2: P[0], C: Cprimo,
-                    referenceSystem: myVault.ReferenceSystem,
-                    freccia: myVault.Freccia, UF: n_def,
-                    laws: L_z, thicknessLaw: myVault.ThicknessLaw,
-                    thickness_base: myVault.ThicknessBase, thickness_key: myVault.ThicknessKey,
-                    orlature: !myVault.HasPiedritti,
-                    hasPiedritti: myVault.HasPiedritti,
-                    tpiedritti: myVault.PiedrittiT,
-                    hpiedritti: myVault.PiedrittiH,
-                    maxMagleLenght: _LQMax,
-                    rigsP1: 3, rigsP2: 0);
+                    parentKey: myVault.Key, parentTypeElem: myVault.TypeElem,
+                    KeyGroup: myVault.LayerKey, MaterialVaultKey: myVault.MaterialVaultKey,
+                    MaterialKey: myVault.MaterialKey,
+                    P1: P[3], P2: P[0], Cprimo: Cprimo,
+                    ReferenceSystem: myVault.ReferenceSystem,
+                    fc: myVault.Freccia, uf: n_def,
+                    Zlevels: L_z, ThicknessLaw: myVault.ThicknessLaw,
+                    ThicknessBase: myVault.ThicknessBase, ThicknessKey: myVault.ThicknessKey,
+                    IsRestrained: !myVault.HasPiedritti,
+                    HasPiedritti: myVault.HasPiedritti,
+                    PiedrittiT: myVault.PiedrittiT,
+                    PiedrittiH: myVault.PiedrittiH,
+                    quadLengthMax: _LQMax,
+                    ParentEdge1: 3, ParentEdge2: 0);
             }
             catch (Exception ex)
             {
@@ -656,7 +655,7 @@ namespace  ModelManagement.Mesher
             Cprimo = Vector3.Zero;
             // Cprimo is where the diagonals P0-P2 and P1-P3 cross. If they do not meet, the error
             // is shown and logged but execution continues with Cprimo left at Vector3.Zero.
-            if (!Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], ref Cprimo))
+            if (!Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3], out Cprimo))
             {
                 string msg = "Error 100 in VaultMesher>GetCloisterZlevelList: Unable to find Cprimo";
                 EventLoggerAndDebug.MessageBoxWindow.Show(
@@ -673,7 +672,7 @@ namespace  ModelManagement.Mesher
             {
                 //La lista restituita è di punti dai shiftati di distance+ m*dx_x con m numero naturale e dx_x larghezza
                 //dell'elemento in cui suddivido la risalita dei piedritti.
-                var ll_new33 = GetPointsInEllipseEquiSpaced(P[i], Cprimo, uf, fc, quadLengthMax, 0, Pi / 2);
+                var ll_new33 = GetPointsInEllipseEquiSpaced(P[i], Cprimo, uf, fc, quadLengthMax, 0, MathHelper.Pi / 2);
                 if (ll_new33.Count > nn_max)
                 {
                     nn_max = ll_new33.Count;
@@ -683,7 +682,7 @@ namespace  ModelManagement.Mesher
 
             #region Punti da utilizzare per le sezioni rigide
 
-            var new_pp = GetPointsInEllipseEquiSpaced(P[i_max], Cprimo, uf, fc, quadLengthMax, 0, Pi / 2);
+            var new_pp = GetPointsInEllipseEquiSpaced(P[i_max], Cprimo, uf, fc, quadLengthMax, 0, MathHelper.Pi / 2);
             //L viene bonificato dai punti doppi nel punto iniziale.
             for (int p = 0; p < new_pp.Count; p++)
                 if (!x.Contains(new_pp[p])) { x.Add(new_pp[p]); }

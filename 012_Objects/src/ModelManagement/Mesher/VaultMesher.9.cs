@@ -10,7 +10,6 @@ using Objects;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
-using static ModelLibrary.Commands.Calculations;
 using static System.Math;
 using static UtilityLibrary.Matematics.Operations;
 
@@ -80,14 +79,14 @@ namespace ModelManagement.Mesher
                 // Each corner's bisector is crossed with the bisectors of the next and previous
                 // corners; the nearer crossing becomes the arch centre Cb[i].
                 if (!FindIntersectionTwoLines(P[i], C[i], P[cntP], C[cntP],
-                    out Cprimo, IntervalEnum.OpenOpen, IntervalEnum.OpenOpen, -1))
+                    out Cprimo, IntervalEnum.NotIncluded, IntervalEnum.NotIncluded, -1))
                 {
                     string error_message = "Error 100 in VaultMesher>GetBarrelWithCloisterZlevelList: Unable to find CprimoNext";
                     EventLoggerAndDebug.MessageBoxWindow.Show(error_message, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
                     EventLoggerAndDebug.Logger.Log(error_message, EventLoggerAndDebug.DebugLevel.Critical);
                 }
                 if (!FindIntersectionTwoLines(P[i], C[i], P[cnt], C[cnt],
-                    out Cprimo2, IntervalEnum.OpenOpen, IntervalEnum.OpenOpen, -1))
+                    out Cprimo2, IntervalEnum.NotIncluded, IntervalEnum.NotIncluded, -1))
                 {
                     string error_message = "Error 200 in VaultMesher>GetBarrelWithCloisterZlevelList: Unable to find CprimoNext";
                     EventLoggerAndDebug.MessageBoxWindow.Show(error_message, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
@@ -400,7 +399,7 @@ namespace ModelManagement.Mesher
                     {
                         // The pier is offset by half of the difference between pier thickness and
                         // base thickness.
-                        _ = AddPiedritto(
+                        AddPiedritto(
                             ref tempSortedElements, ref nodekeyTemp,
                             parentKey, parentTypeElem,
                             keyGroup, materialPiedrittiKey,
@@ -567,7 +566,7 @@ namespace ModelManagement.Mesher
 
                         if ((i == 0) && (HasPiedritti))
                         {
-                            _ = AddPiedritto(
+                            AddPiedritto(
                             ref tempSortedElements, ref nodekeyTemp,
                             parentKey, parentTypeElem,
                             keyGroup, materialPiedrittiKey,
@@ -746,7 +745,7 @@ namespace ModelManagement.Mesher
         {
             List<float> zlevelList = [];
             if (!UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(P[0], P[2], P[1], P[3],
-                out Cprimo, IntervalEnum.OpenOpen, IntervalEnum.OpenOpen, -1))
+                out Cprimo, IntervalEnum.NotIncluded, IntervalEnum.NotIncluded, -1))
             {
                 string error_message = "Error 100 in VaultMesher>GetSpecchioZlevelList: Unable to find Cprimo";
 

@@ -294,7 +294,7 @@ namespace ModelManagement.Mesher
             switch (GP.AlignmentNode1)
             {
                 case HorizzontalAlignmentEnum.Interno:
-                case HorizzontalAlignmentEnum.Centrale:
+                case HorizzontalAlignmentEnum.Center:
                     dz = 0f;
                     break;
                 case HorizzontalAlignmentEnum.Superiore:
@@ -460,9 +460,9 @@ namespace ModelManagement.Mesher
                                 quad.SetNormal(i, normalOut);
                             }
                         }
-                        // keepNode keeps the existing node objects, and the modify flag is left
-                        // alone.
-                        quad.SetGeometry(newNodes, keepNode: true, resetModifyFlag: false);
+                        // The geometry is rebuilt from the rotated nodes, with alerts shown and
+                        // outside a solver call.
+                        quad.SetGeometry(newNodes, true, false);
                         newNodes = null;
                     }
                 }
@@ -568,10 +568,10 @@ namespace ModelManagement.Mesher
                 for (int v = 0; v < NumV; v++)
                 {
 
-                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u, NumU, nodes, ref nt1);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u, NumU, nodes, ref nt2);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u + 1, NumU, nodes, ref nt3);
-                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u + 1, NumU, nodes, ref nt4);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u, NumU, nodes, out nt1);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u, NumU, nodes, out nt2);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u + 1, NumU, nodes, out nt3);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u + 1, NumU, nodes, out nt4);
 
                     Objects.Node p1 = new Objects.Node(++lastKey, nt1);
                     tempSortedElements.Add(p1.Key, (Objects.Element)p1);
@@ -593,7 +593,7 @@ namespace ModelManagement.Mesher
                         }
                         else
                         {
-                            N1 = Vector3.Normalize(Operations.WeightAverage(Normal1, Normal4));
+                            N1 = Vector3.Normalize((Normal1 + Normal4) / 2);
                         }
                         if (v + 1 < NumV)
                         {
@@ -601,7 +601,7 @@ namespace ModelManagement.Mesher
                         }
                         else
                         {
-                            N2 = Vector3.Normalize(Operations.WeightAverage(Normal2, Normal3));
+                            N2 = Vector3.Normalize((Normal2 + Normal3) / 2);
                         }
                     }
                     else
@@ -631,7 +631,7 @@ namespace ModelManagement.Mesher
                         }
                         else
                         {
-                            N3 = Vector3.Normalize(Operations.WeightAverage(Normal2, Normal3));
+                            N3 = Vector3.Normalize((Normal2 + Normal3) / 2);
                         }
                         if (v > 0)
                         {
@@ -639,7 +639,7 @@ namespace ModelManagement.Mesher
                         }
                         else
                         {
-                            N4 = Vector3.Normalize(Operations.WeightAverage(Normal1, Normal4));
+                            N4 = Vector3.Normalize((Normal1 + Normal4) / 2);
                         }
                     }
                     else
@@ -783,10 +783,10 @@ namespace ModelManagement.Mesher
             {
                 for (int v = 0; v < NumV; v++)
                 {
-                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u, NumU, nodes, ref nt1);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u, NumU, nodes, ref nt2);
-                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u + 1, NumU, nodes, ref nt3);
-                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u + 1, NumU, nodes, ref nt4);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u, NumU, nodes, out nt1);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u, NumU, nodes, out nt2);
+                    Operations.GetCoordinateFromIntrinsecSystem(v + 1, NumV, u + 1, NumU, nodes, out nt3);
+                    Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u + 1, NumU, nodes, out nt4);
 
                     Objects.Node p1 = new Objects.Node(++lastKey, nt1);
                     tempSortedElements.Add(p1.Key, p1);
@@ -943,10 +943,10 @@ namespace ModelManagement.Mesher
                                         Vector3 nt1 = Vector3.Zero, nt2 = Vector3.Zero, nt3 = Vector3.Zero, nt4 = Vector3.Zero;
                                         // Corners are projected along the panel normal onto the
                                         // plane Phi, so the quad sits on the plane offset by dz.
-                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node5.Point, normal), ref nt1);
-                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node2.Point, normal), ref nt2);
-                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node3.Point, normal), ref nt3);
-                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node4.Point, normal), ref nt4);
+                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node5.Point, normal), out nt1);
+                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node2.Point, normal), out nt2);
+                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node3.Point, normal), out nt3);
+                                        Operations.FindIntersectionRayAndPlane(Phi, new Ray(node4.Point, normal), out nt4);
 
                                         // New keys continue from the element count. This matches
                                         // the last key only because every key so far was assigned
@@ -1506,7 +1506,7 @@ namespace ModelManagement.Mesher
                 //BOTTOM
                 var min1_1 = new Vector3(tmp1.Alfa1, tmp1.Zbottom, 0f);
                 var max1_1 = new Vector3(tmp1.Alfa2, tmp1.Zbottom, 0f);
-                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, ref pOut))
+                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
@@ -1514,7 +1514,7 @@ namespace ModelManagement.Mesher
                 //RIGHT
                 min1_1 = new Vector3(tmp1.Alfa2, tmp1.Zbottom, 0f);
                 max1_1 = new Vector3(tmp1.Alfa2, tmp1.Ztop, 0f);
-                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, ref pOut))
+                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
@@ -1522,7 +1522,7 @@ namespace ModelManagement.Mesher
                 //TOP
                 min1_1 = new Vector3(tmp1.Alfa2, tmp1.Ztop, 0f);
                 max1_1 = new Vector3(tmp1.Alfa1, tmp1.Ztop, 0f);
-                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, ref pOut))
+                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
@@ -1530,7 +1530,7 @@ namespace ModelManagement.Mesher
                 //LEFT
                 min1_1 = new Vector3(tmp1.Alfa1, tmp1.Ztop, 0f);
                 max1_1 = new Vector3(tmp1.Alfa1, tmp1.Zbottom, 0f);
-                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, ref pOut))
+                if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
@@ -1556,7 +1556,7 @@ namespace ModelManagement.Mesher
             {
                 var A1 = nodi[tmp1.NodeI];
                 var B1 = nodi[tmp1.NodeJ];
-                if (UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(n1, n2, A1.Point, B1.Point, ref pOut))
+                if (UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(n1, n2, A1.Point, B1.Point, out pOut))
                 {
                     TrattoDaSpezzare = tmp1;
                     return false;

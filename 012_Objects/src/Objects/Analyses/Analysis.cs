@@ -611,7 +611,7 @@ namespace Objects.Analyses
 
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal(AnalysisMethodEnum.LinearValueIncrement)]
+        [DefaultVal(AnalysisMethodEnum.LinearStep)]
         [Serialize()]
         public AnalysisMethodEnum Method
         {
@@ -768,7 +768,7 @@ namespace Objects.Analyses
         public float LineSearchMinEta { get; set; } = 0.1f;
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal(IntegratorEnum.Standard)]
+        [DefaultVal(IntegratorEnum.LoadControl)]
         [Serialize()]
         public IntegratorEnum IntegrationMethod
         {
@@ -789,17 +789,17 @@ namespace Objects.Analyses
 
             if (opt == 0)
             {
-                if ((int)IntegrationMethod >= (int)IntegratorEnum.Newmark && (int)IntegrationMethod <= (int)IntegratorEnum.WBZ)
+                if ((int)IntegrationMethod >= (int)IntegratorEnum.NewmarkMethod && (int)IntegrationMethod <= (int)IntegratorEnum.WBZ)
                 {
-                    IntegrationMethod = IntegratorEnum.Standard;
+                    IntegrationMethod = IntegratorEnum.LoadControl;
                 }
 
             }
             else
             {
-                if ((int)IntegrationMethod >= (int)IntegratorEnum.Standard && (int)IntegrationMethod <= (int)IntegratorEnum.FixedTimeStep)
+                if ((int)IntegrationMethod >= (int)IntegratorEnum.LoadControl && (int)IntegrationMethod <= (int)IntegratorEnum.FixedTimeStep)
                 {
-                    IntegrationMethod = IntegratorEnum.Newmark;
+                    IntegrationMethod = IntegratorEnum.NewmarkMethod;
                     Method = AnalysisMethodEnum.Modified;
                     // This must follow the change of integrator, because SetDynamicParameters
                     // picks its coefficients from IntegrationMethod.
@@ -826,13 +826,13 @@ namespace Objects.Analyses
 
             if (DynamicTheta < 1) DynamicTheta = 1.42f;
 
-            if (IntegrationMethod == IntegratorEnum.Newmark)
+            if (IntegrationMethod == IntegratorEnum.NewmarkMethod)
             {
                 DynamicGamma = 0.5f;
                 DynamicBeta = 0.25f;
             }
 
-            if (IntegrationMethod == IntegratorEnum.HHT)
+            if (IntegrationMethod == IntegratorEnum.HHTmethod)
             {
                 // Worked example with the default alfa -0.33: gamma = 1.5 + 0.33 = 1.83 and beta =
                 // (2.33)^2 / 4 ≈ 1.357. Alfa is clamped first, so it is always within [-1, 1]
@@ -920,7 +920,7 @@ namespace Objects.Analyses
 
         [SavedToDb("dbo.Analysis")]
         [Serialize()]
-        [DefaultVal(DampingCriterionEnum.MassAndStiffness)]
+        [DefaultVal(DampingCriterionEnum.Rayleigh)]
         public DampingCriterionEnum DampingCriterion { get; set; }
 
 
@@ -1565,7 +1565,7 @@ namespace Objects.Analyses
             }
 
             // Don't serialize a null object, simply return the default for that object
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return default(T);
             }
@@ -1726,7 +1726,7 @@ namespace Objects.Analyses
             }
             else
             {
-                return DirectionEnum.XYZ;
+                return DirectionEnum.Total;
             }
 
         }
@@ -1864,14 +1864,14 @@ namespace Objects.Analyses
                 // In a Standard analysis Newmark is not kept. Non-seismic runs fall back to force
                 // control with the standard integrator, and seismic runs switch to displacement
                 // control with fixed time steps.
-                if (IntegrationMethod == IntegratorEnum.Newmark)
+                if (IntegrationMethod == IntegratorEnum.NewmarkMethod)
                 {
                     if (IsSeismic == false)
                     {
                         // The backing field is written directly, so setting force control here has
                         // no side effects.
                         _ForceControl = true;
-                        IntegrationMethod = IntegratorEnum.Standard;
+                        IntegrationMethod = IntegratorEnum.LoadControl;
                     }
                     else
                     {
@@ -1887,7 +1887,7 @@ namespace Objects.Analyses
                     if (_IsSeismic == true)
                     {
                         _ForceControl = false;
-                        Method = AnalysisMethodEnum.LinearValueIncrement;
+                        Method = AnalysisMethodEnum.LinearStep;
                         IntegrationMethod = IntegratorEnum.FixedTimeStep;
                         // Seismic records get 1000 iterations and Dr2 = 0.0002, so dr =
                         // sqrt(0.0002) ≈ 0.01414.
@@ -1898,7 +1898,7 @@ namespace Objects.Analyses
                     {
                         _ForceControl = true;
                         Method = AnalysisMethodEnum.Modified;
-                        IntegrationMethod = IntegratorEnum.Standard;
+                        IntegrationMethod = IntegratorEnum.LoadControl;
                         // The non-seismic branch leaves Dr2 as it was loaded. Only the iteration
                         // limit is raised.
                         _MaxIterations = 10000;
@@ -1906,7 +1906,7 @@ namespace Objects.Analyses
                 }
                 else if (Method == AnalysisMethodEnum.ControlledX2)
                 {
-                    Method = AnalysisMethodEnum.LinearValueIncrement;
+                    Method = AnalysisMethodEnum.LinearStep;
                     IntegrationMethod = IntegratorEnum.FixedTimeStep;
                 }
                 else if (Method == AnalysisMethodEnum.LinearFinalReduction)
@@ -1921,11 +1921,11 @@ namespace Objects.Analyses
                 // 2 is WBZ. Any other value falls back to Newmark.
                 if (DynamicMethod == 0)
                 {
-                    IntegrationMethod = IntegratorEnum.Newmark;
+                    IntegrationMethod = IntegratorEnum.NewmarkMethod;
                 }
                 else if (DynamicMethod == 1)
                 {
-                    IntegrationMethod = IntegratorEnum.HHT;
+                    IntegrationMethod = IntegratorEnum.HHTmethod;
                 }
                 else if (DynamicMethod == 2)
                 {
@@ -1933,7 +1933,7 @@ namespace Objects.Analyses
                 }
                 else
                 {
-                    IntegrationMethod = IntegratorEnum.Newmark;
+                    IntegrationMethod = IntegratorEnum.NewmarkMethod;
                 }
             }
 
@@ -2004,11 +2004,11 @@ namespace Objects.Analyses
             {
                 case AnalysisMethodEnum.Standard:
                     return "Linear Step";
-                case AnalysisMethodEnum.Imposed:
+                case AnalysisMethodEnum.DisplacementImposed:
                     return "Displacement Imposed";
                 case AnalysisMethodEnum.Controlled:
                     return "Indirect Displacement Control";
-                case AnalysisMethodEnum.LinearValueIncrement:
+                case AnalysisMethodEnum.LinearStep:
                     return "Standard Newton Raphson";
                 case AnalysisMethodEnum.Modified:
                     return "Modified Newton Raphson";
@@ -2044,7 +2044,7 @@ namespace Objects.Analyses
 
                 case AnalysisMethodEnum.KrylovNewton:
                     return "Krylov Newton";
-                case AnalysisMethodEnum.BroydenMethod:
+                case AnalysisMethodEnum.Broyden:
                     return "Broyden";
                 case AnalysisMethodEnum.BFGS:
                     return "BFGS";
@@ -2062,11 +2062,11 @@ namespace Objects.Analyses
         }
 
         /// <summary>
-        /// Counts the states that have actually run, meaning any exit status other than None.
+        /// Counts the states that have actually run, meaning any exit status other than NotExecuted.
         /// </summary>
         public int GetNumExecuteStates()
         {
-            return States.Values.Where(x => x.Exit != AnalysisStatusEnum.None).Count();
+            return States.Values.Where(x => x.Exit != AnalysisStateExitEnum.NotExecuted).Count();
         }
 
         #endregion FUNZIONI DI VISUALIZZAZIONE

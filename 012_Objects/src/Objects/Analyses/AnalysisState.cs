@@ -25,10 +25,10 @@ namespace Objects.Analyses
             switch (_Exit)
             {
                 case AnalysisStateExitEnum.Enumerator_NotExecuted_Not_To_be_Executed:
-                case AnalysisStateExitEnum.Enumerator_NotExecuted_To_be_Executed:
+                case AnalysisStateExitEnum.NotExecuted:
                     retOut= "Analysis not executed";
                     break;
-                case AnalysisStateExitEnum.Enumerator_Executed:
+                case AnalysisStateExitEnum.Converged:
                     // Executed means completed, unless the caller says the run is still in
                     // progress.
                     if (isOnRunning)
@@ -40,7 +40,7 @@ namespace Objects.Analyses
                         retOut = "Analysis executed and completed";
                     }
                     break;
-                case AnalysisStateExitEnum.Enumerator_Stopped_by_user:
+                case AnalysisStateExitEnum.byUser:
                     retOut = "Analysis stopped by user";
                     break;
                 // Every other exit code, such as an iteration error or large displacement, falls
@@ -172,17 +172,17 @@ namespace Objects.Analyses
 
         public bool IsExecuted()
         {
-            return (_state == AnalysisStateEnum.Enumerator_Executed_Completed || _state == AnalysisStateEnum.Enumerator_Executed_Not_Completed);
+            return (_state == AnalysisStateEnum.ExecutedCompleted || _state == AnalysisStateEnum.ExecutedNotCompleted);
         }
         /// <summary>
         /// Resets the results of a run so it will be run again. Key and Combination are kept.
         /// </summary>
         public void SetNotExecutedToBeExecute()
         {
-            State = AnalysisStateEnum.Enumerator_NotExecuted_To_be_Executed;
+            State = AnalysisStateEnum.NotExecutedToBeExecute;
             // Exit gets the "not to be executed" value even though State says "to be executed";
             // GetExitDescription shows both as "Analysis not executed".
-            Exit = AnalysisStateExitEnum.Enumerator_NotExecuted_Not_To_be_Executed;
+            Exit = AnalysisStateExitEnum.NotExecuted;
             ExitDescription = "";
             Step = 0;
             Fo = 0;
@@ -190,8 +190,8 @@ namespace Objects.Analyses
         }
         public void SetNotExecutedNotToBeExecuted()
         {
-            State = AnalysisStateEnum.Enumerator_NotExecuted_Not_To_be_Executed;
-            Exit = AnalysisStateExitEnum.Enumerator_NotExecuted_Not_To_be_Executed;
+            State = AnalysisStateEnum.NotExecutedNotToBeExecuted;
+            Exit = AnalysisStateExitEnum.NotExecuted;
             ExitDescription = "";
             Step = 0;
             Fo = 0;
@@ -236,15 +236,15 @@ namespace Objects.Analyses
             List<string> ret = new List<string>();
             if (nm == nev)
             {
-                State = AnalysisStateEnum.Enumerator_Executed_Completed;
-                Exit = AnalysisStateExitEnum.Enumerator_Executed;
+                State = AnalysisStateEnum.ExecutedCompleted;
+                Exit = AnalysisStateExitEnum.Converged;
                 ret.Add(string.Format("Modal analysis completed: {0} frequencies evaluated", nm));
             }
             else
             {
                 if (nm > 0)
                 {
-                    State = AnalysisStateEnum.Enumerator_Executed_Not_Completed;
+                    State = AnalysisStateEnum.ExecutedNotCompleted;
                     // Exit must be set by the solver before this call. Any other Exit value adds
                     // no message, so the description stays empty.
                     switch (Exit)
@@ -252,13 +252,13 @@ namespace Objects.Analyses
                         case AnalysisStateExitEnum.Enumerator_Executed_Not_Completed_IterationError:
                             ret.Add(string.Format("Modal analysis not completed due to large iterations: {0} frequencies evaluated", nm));
                             break;
-                        case AnalysisStateExitEnum.Enumerator_NotExecuted_NoMass:
+                        case AnalysisStateExitEnum.MassEqualZero:
                             ret.Add(string.Format("Modal analysis not executed because no mass defined"));
                             break;
-                        case AnalysisStateExitEnum.Enumerator_Stopped_by_user:
+                        case AnalysisStateExitEnum.byUser:
                             ret.Add(string.Format("Modal analysis stopped by user: {0} frequencies evaluated", nm));
                             break;
-                        case AnalysisStateExitEnum.Enumerator_Executed_Not_Completed_LimitIterations:
+                        case AnalysisStateExitEnum.LargeIterations:
                             ret.Add(string.Format("Modal analysis not completed: {0} frequencies evaluated", nm));
                             break;
                     }
@@ -266,8 +266,8 @@ namespace Objects.Analyses
                 }
                 else
                 {
-                    State = AnalysisStateEnum.Enumerator_NotExecuted_To_be_Executed;
-                    Exit = AnalysisStateExitEnum.Enumerator_NotExecuted_Not_To_be_Executed;
+                    State = AnalysisStateEnum.NotExecutedToBeExecute;
+                    Exit = AnalysisStateExitEnum.NotExecuted;
                 }
             }
             SetExitDescription(ret);
@@ -328,7 +328,7 @@ namespace Objects.Analyses
             }
             else if (iterations == -3)
             {
-                Exit = AnalysisStateExitEnum.Enumerator_Executed_Not_Completed_LargeDisplacement;
+                Exit = AnalysisStateExitEnum.LargeDisplacement;
                 // The element is looked up before the message is built; its Name is read with no
                 // null check.
                 var elem = collections.TryGetElement(ElemMaxUKey, ElemMaxUType);
@@ -349,14 +349,14 @@ namespace Objects.Analyses
             }
             else if (iterations == -4)
             {
-                Exit = AnalysisStateExitEnum.Enumerator_Stopped_by_user;
+                Exit = AnalysisStateExitEnum.byUser;
                 ret.Add(String.Format("Analysis stopped at step {0} by user.", Step));
                 ret.Add(String.Format(" > Iterations={0} < Max Iterations={1}, error={2}, toll={3}", CurrentIter,
                 an.MaxIterations, arr(error), arr(an.ConvergenceTolerance)));
             }
             else if (iterations == -10)
             {
-                Exit = AnalysisStateExitEnum.Enumerator_NotExecuted_To_be_Executed;
+                Exit = AnalysisStateExitEnum.NotExecuted;
                 ret.Add("Analysis not executed because zero reference load.");
                 if (an.TypeLoadDistribution == TypeOfLoadDistribution.Load_Combination )
                 {
@@ -412,7 +412,7 @@ namespace Objects.Analyses
             }
             else if (iterations == -11)
             {
-                Exit = AnalysisStateExitEnum.Enumerator_NotExecuted_ArcLength_ImaginaryRoots;
+                Exit = AnalysisStateExitEnum.ErrorArcLengthImmaginaryRoots;
                 ret.Add(string.Format("Analysis interrupted because the arcLength quadratic equation returns imaginary roots"));
                 ret.Add(" > Unable to get real roots from the arcLength quadratic equation.");
                 ret.Add(" >");
@@ -428,7 +428,7 @@ namespace Objects.Analyses
              }
             else
             {
-                Exit = AnalysisStateExitEnum.Enumerator_Executed;
+                Exit = AnalysisStateExitEnum.Converged;
                 ret.Add(String.Format("Step {0} converged at iteration {1}, error = {2} < tol = {3}", 
                     _step, CurrentIter, arr(error, 7), arr(an.ConvergenceTolerance, 7)));
                 if (an.AnalysisTypeEnum == TypeAnalysisEnum.Displacement_Control || an.AnalysisTypeEnum == TypeAnalysisEnum.Arc_Length)
@@ -470,7 +470,7 @@ namespace Objects.Analyses
             // The full text is saved first. For a converged step, only the headline line is
             // returned after that, while the saved description keeps every line.
             SetExitDescription(ret);
-            if (Exit == AnalysisStateExitEnum.Enumerator_Executed && ret.Count > 1)
+            if (Exit == AnalysisStateExitEnum.Converged && ret.Count > 1)
             {
                 ret.RemoveRange(1, ret.Count - 1);
             }
@@ -483,7 +483,7 @@ namespace Objects.Analyses
         public static AnalysisState Clone(AnalysisState source)
         {
             // Don't copy a null object, simply return null
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return null;
             }
@@ -501,19 +501,19 @@ namespace Objects.Analyses
             string ret = "";
             switch (State)
             {
-                case AnalysisStateEnum.Enumerator_Executed_Completed:
+                case AnalysisStateEnum.ExecutedCompleted:
                     ret = simple ? "E" : "Executed and completed";
                     break;
-                case AnalysisStateEnum.Enumerator_Executed_Not_Completed:
+                case AnalysisStateEnum.ExecutedNotCompleted:
                     ret = simple ? "I" : "Executed and not completed";
                     break;
-                case AnalysisStateEnum.Enumerator_Executed_Not_Started:
+                case AnalysisStateEnum.ExecutedNotStarted:
                     ret = simple ? "NS" : "Executed and not started";
                     break;
-                case AnalysisStateEnum.Enumerator_NotExecuted_Not_To_be_Executed:
+                case AnalysisStateEnum.NotExecutedNotToBeExecuted:
                     ret = simple ? "NR" : "Not executed and not to be executed";
                     break;
-                case AnalysisStateEnum.Enumerator_NotExecuted_To_be_Executed:
+                case AnalysisStateEnum.NotExecutedToBeExecute:
                     ret = simple ? "NE" : "Not Executed";
                     break;
             }

@@ -14,17 +14,17 @@ namespace Objects.Analyses
     [Serializable()]
     public class BradeviaPhaseItem
     {
-        [IndexDb(Index = true)]
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [IndexDb(true)]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "Key")]
         public int Key { get; set; }
 
-        [IndexDb(Index = true)]
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [IndexDb(true)]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "ParentKey")]
         public int ParentKey { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "Phase")]
         public BradeviaPhaseTypeEnum Phase { get; set; }
 
@@ -32,42 +32,42 @@ namespace Objects.Analyses
         /// PhaseName, DirectionName and PathName are stored text next to their enums and are not
         /// updated when the enums change.
         /// </summary>
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "PhaseName")]
         public string PhaseName { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "ModelPointKey")]
         public int ModelPointKey { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "ModelPointName")]
         public string ModelPointName { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "Direction")]
         public BradeviaDirectionEnum Direction { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "DirectionName")]
         public string DirectionName { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "Increment")]
         public float Increment { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "Path")]
         public BradeviaPathEnum Path { get; set; }
 
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "PathName")]
         public string PathName { get; set; }
 
         /// <summary>
         /// Float although it holds a count; the default is 10.
         /// </summary>
-        [SavedToDb(TableName = "dbo.BradeviaPhases")]
+        [SavedToDb("dbo.BradeviaPhases")]
         [Serialize(Name = "Steps")]
         public float Steps { get; set; }
 
@@ -122,7 +122,7 @@ namespace Objects.Analyses
             }
 
             // A null object simply returns the default for that object
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return default(T);
             }

@@ -41,7 +41,7 @@ namespace Objects.Analyses
         public static DynamicLoad Clone(DynamicLoad source)
         {
             // Don't copy a null object, simply return null
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return null;
             }

@@ -1,6 +1,5 @@
 using System;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.XML;
 using UtilityLibrary.Tipi;
 using TeltaZo;
 
@@ -27,7 +26,7 @@ namespace Objects.Analyses
         public static LoadFunction Clone(LoadFunction source)
         {
             // Don't copy a null object, simply return null
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return null;
             }

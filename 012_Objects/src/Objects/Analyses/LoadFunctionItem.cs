@@ -1,6 +1,5 @@
 using System;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.XML;
 using UtilityLibrary.Tipi;
 using TeltaZo;
 
@@ -32,7 +31,7 @@ namespace Objects.Analyses
         public static LoadFunctionItem Clone(LoadFunctionItem source)
         {
             // Don't copy a null object, simply return null
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return null;
             }

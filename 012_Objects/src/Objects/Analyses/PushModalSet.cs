@@ -60,7 +60,7 @@ namespace Objects.Analyses
         public static PushModalSet Clone(PushModalSet source)
         {
             // Don't clone a null object, simply return null
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 // A null source gives back null instead of throwing.
                 return null;

@@ -31,9 +31,9 @@ namespace Objects.Analyses
         {
             return new List<ExcelHeader>()
             {
-                    new ExcelHeader("U_cm",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Double),
-                    new ExcelHeader("F_kN",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Double),
-                    new ExcelHeader("λ",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Double),
+                    new ExcelHeader("U_cm",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                    new ExcelHeader("F_kN",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
+                    new ExcelHeader("λ",UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float),
             };
         }
         /// <summary>

@@ -71,7 +71,7 @@ namespace Objects.Analyses
                 case DimensionalFigureEnum.Force:
                     if (Math.Abs(Val) < DefaultValues.TollZeroForce) Val = 0;
                     break;
-                case DimensionalFigureEnum.AxialStrain:
+                case DimensionalFigureEnum.Tension:
                     if (Math.Abs(Val) < DefaultValues.TollZeroTension) Val = 0;
                     break;
             }

@@ -2,7 +2,6 @@ using System;
 
 using TeltaZo;
 using UtilityLibrary.Tipi;
-using ModelLibrary.Serialization;
 using UtilityLibrary;
 
 using ModelLibrary;
@@ -44,7 +43,7 @@ namespace Objects.Analyses
         /// negative: referred to interfaces
         /// positive: referred to macroelements
         /// </summary>
-        [SavedToDb(TableName = "dbo.StageDefinitions")]
+        [SavedToDb("dbo.StageDefinitions")]
         [Serialize(Name = "GroupKey1")]
         public int GroupKey1 { get; set; }
 
@@ -53,7 +52,7 @@ namespace Objects.Analyses
         /// negative: referred to interfaces
         /// positive: referred to macroelements
         /// </summary>
-        [SavedToDb(TableName = "dbo.StageDefinitions")]
+        [SavedToDb("dbo.StageDefinitions")]
         [Serialize(Name = "GroupKey2")]
         public int GroupKey2 { get; set; } = -1;
 
@@ -101,12 +100,12 @@ namespace Objects.Analyses
         /// <summary>
         /// Time instant
         /// </summary>
-        [SavedToDb(TableName = "dbo.StageDefinitions")]
+        [SavedToDb("dbo.StageDefinitions")]
         [Serialize(Name = "Time")]
         public float Time { get; set; }
 
 
-        [SavedToDb(TableName = "dbo.StageDefinitions")]
+        [SavedToDb("dbo.StageDefinitions")]
         [Serialize(Name = "TypeObject")]
         public StageDefinition.TypeObjectEnum TypeObject { get; set; }
 
@@ -118,7 +117,7 @@ namespace Objects.Analyses
         /// initial parameter's configuration
         /// 2: the material of the element specified by the parameter GroupKey is set. No initial material is needed.
         /// </summary>
-        [SavedToDb(TableName = "dbo.StageDefinitions")]
+        [SavedToDb("dbo.StageDefinitions")]
         [Serialize(Name = "Operation")]
         public StageDefinition.OperationEnum Operation { get; set; } = OperationEnum.ChangeMaterial;
 
@@ -126,7 +125,7 @@ namespace Objects.Analyses
         /// <summary>
         /// Template key of the material used by the operation; it is shown through Material.
         /// </summary>
-        [SavedToDb(TableName = "dbo.StageDefinitions")]
+        [SavedToDb("dbo.StageDefinitions")]
         [Serialize(Name = "MaterialKey")]
         public int MaterialKey { get; set; }
 
@@ -154,7 +153,7 @@ namespace Objects.Analyses
             }
 
             // A null object simply returns the default for that object
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 // A null source returns null rather than throwing.
                 return default(T);

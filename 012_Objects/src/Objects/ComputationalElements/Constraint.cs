@@ -275,7 +275,7 @@ namespace Objects.ComputationalElements
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         [Dimension(DimensionalFigureEnum.Angle)]
-			[Validation(ValidationTypeEnum.Acute)]
+			[Validation(ValidationTypeEnum.None)]
 		[SavedToDb("dbo.Joints")]
                     [Serialize("LocalAxesAngle")]
         public float LocalAxesAngle { get { return _localAxesAngle; }

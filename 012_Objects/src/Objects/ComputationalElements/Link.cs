@@ -1,14 +1,11 @@
-using Drawing;
 using MatrixManager;
 using Objects.Analyses;
 using Objects.ElementStates;
-using SectionBuilder;
 using TeltaZo;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using UtilityLibrary;
-using UtilityLibrary.Notifications;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
 
@@ -96,7 +93,7 @@ namespace Objects.ComputationalElements
       }
 
       [Category("Geometry"), DisplayName("Node1"), Description("Tag identifier of Node 1"), ReadOnly(true), Browsable(true)]
-      [Style(1, ElementTypeEnum.Node_)]
+      [Style(1, ElementTypeEnum.Node)]
       [Serialize("NodeKey1", null, true, int.MaxValue, false, 0, false, false, false)]
       public int NodeKey1
       {
@@ -105,7 +102,7 @@ namespace Objects.ComputationalElements
       }
 
       [Category("Geometry"), DisplayName("Node2"), Description("Tag identifier of Node 2"), ReadOnly(true), Browsable(true)]
-      [Style(2, ElementTypeEnum.Node_)]
+      [Style(2, ElementTypeEnum.Node)]
       [Serialize("NodeKey2", null, true, int.MaxValue, false, 0, false, false, false)]
       public int NodeKey2
       {
@@ -123,7 +120,7 @@ namespace Objects.ComputationalElements
       }
 
       [Category("Geometry"), DisplayName("NodeC1"), Description("Key of computational node 1"), ReadOnly(true), Browsable(true)]
-      [Style(1, ElementTypeEnum.Node_)]
+      [Style(1, ElementTypeEnum.NodeC)]
       [Serialize("NodeCKey1", null, true, int.MaxValue, false, 0, false, false, false)]
       public int NodeCKey1
       {
@@ -132,7 +129,7 @@ namespace Objects.ComputationalElements
       }
 
       [Category("Geometry"), DisplayName("NodeC2"), Description("Key of computational node 2"), ReadOnly(true), Browsable(true)]
-      [Style(2, ElementTypeEnum.Node_)]
+      [Style(2, ElementTypeEnum.NodeC)]
       [Serialize("NodeCKey2", null, true, int.MaxValue, false, 0, false, false, false)]
       public int NodeCKey2
       {
@@ -308,7 +305,7 @@ namespace Objects.ComputationalElements
       }
 
       [Category("Material"), DisplayName("kΔ"), Description("Stiffness5"), ReadOnly(false), Browsable(true)]
-      [Dimension(DimensionalFigureEnum.AxialStiffness)]
+      [Dimension(DimensionalFigureEnum.Stiffness)]
       [Serialize("Stiffness5", null, true, int.MaxValue, false, 0, false, false, false)]
       public float Stiffness5
       {
@@ -349,7 +346,7 @@ namespace Objects.ComputationalElements
 
       public Link()
       {
-        TypeElem = ElementTypeEnum.Link_;
+        TypeElem = ElementTypeEnum.Link;
       }
 
       /// <summary>
@@ -434,9 +431,9 @@ namespace Objects.ComputationalElements
       /// </summary>
       private string ConvStiffness(int i, double val)
       {
-        UnitSet unitSet = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm);
+        UnitSet unitSet = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_deg);
         if (i == 4)
-          return unitSet.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.AxialStiffness, false, 2, "F").Replace(',', '.');
+          return unitSet.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.Stiffness, false, 2, "F").Replace(',', '.');
         return unitSet.ConvertFromBaseToString(Convert.ToSingle(val), DimensionalFigureEnum.RotationalStiffness, false, 2, "F").Replace(',', '.');
       }
 

@@ -1,4 +1,3 @@
-using Drawing;
 using MatrixManager;
 using Objects.Analyses;
 using Objects.ElementStates;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using UtilityLibrary;
-using UtilityLibrary.Managment;
 using UtilityLibrary.Tipi;
 
 namespace Objects.ComputationalElements
@@ -106,7 +104,7 @@ namespace Objects.ComputationalElements
     /// </summary>
     public void Init()
     {
-      TypeElem = ElementTypeEnum.NodeC_;
+      TypeElem = ElementTypeEnum.NodeC;
       _status = new NodeCState();
       _masterElements = new List<KeyElementTypePair>();
       _slaveElements  = new List<KeyElementTypePair>();
@@ -120,7 +118,7 @@ namespace Objects.ComputationalElements
       // Any restraint in the slave list is enough.
       foreach (KeyElementTypePair elem in _slaveElements)
       {
-        if (elem.Value == ElementTypeEnum.Restraint_)
+        if (elem.Value == ElementTypeEnum.Restraint)
           return true;
       }
       return false;
@@ -132,7 +130,7 @@ namespace Objects.ComputationalElements
     {
       foreach (KeyElementTypePair elem in _slaveElements)
       {
-        if (elem.Value == ElementTypeEnum.FrameElement_)
+        if (elem.Value == ElementTypeEnum.Frame)
           return true;
         
       }
@@ -145,7 +143,7 @@ namespace Objects.ComputationalElements
     {
       foreach (KeyElementTypePair elem in _slaveElements)
       {
-        if (elem.Value == ElementTypeEnum.TrussElement_)
+        if (elem.Value == ElementTypeEnum.Truss)
           return true;
       }
       return false;

@@ -3,7 +3,6 @@ using TeltaZo;
 using System;
 using System.Collections.Generic;
 using System.Security.Permissions;
-using UtilityLibrary.Notifications;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
 
@@ -43,7 +42,7 @@ namespace Objects.ComputationalElements
     #endregion
     private void Init()
     {
-      TypeElem = ElementTypeEnum.PConstraint_;
+      TypeElem = ElementTypeEnum.PConstraint;
     }
 
   }

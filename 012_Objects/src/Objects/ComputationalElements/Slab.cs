@@ -22,6 +22,7 @@ using XNALibrary.Geometry;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Matrix = UtilityLibrary.CSML.Matrix;
+using Model = ModelLibrary.Model;
 //
 using static ModelManagement.ModelOperations;
 //
@@ -115,7 +116,7 @@ namespace Objects.ComputationalElements
         public override void RefreshAttributeProperty(bool raisesTheEvent = true)
         {
             // The cross-section, type and Gauss fields are shown only with the Histra solver.
-            if (UtilityLibrary.Software.Solver != SolverEnum.Histra)
+            if (UtilityLibrary.Software.Solver != SolverEnum.InternalUmfpack)
             {
                 SetBrowsableAttribute("CrossSection", false);
                 SetBrowsableAttribute("BradeviaType", false);
@@ -173,8 +174,8 @@ namespace Objects.ComputationalElements
                             new BrowsableAttribute(true),
                             new DisplayNameAttribute(propname),
                             new DescriptionAttribute(alphatag + " " + (i + 1).ToString()),
-                            new DimensionAttribute(DimensionalFigureEnum.Unitless),
-                            new StyleAttribute(i + 1, ElementTypeEnum.Undefined),
+                            new DimensionAttribute(DimensionalFigureEnum.Pure),
+                            new StyleAttribute(i + 1, ElementTypeEnum.None),
                             new CategoryAttribute("Advanced")});
                 }
             }
@@ -253,7 +254,7 @@ namespace Objects.ComputationalElements
         [Description("Section of the slab")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Slab, false)]
+        [Template(PurposeTypeEnum.SlabCompositeSection, false)]
         [SavedToDb("dbo.Slab")]
         [Serialize]
         public int SectionKey
@@ -319,8 +320,8 @@ namespace Objects.ComputationalElements
         [Description("Number of Gauss points in X-direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Undefined)]
-        [Validation(ValidationTypeEnum.IntPictureGreater0)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.Slab")]
         [Serialize]
         public int GaussX
@@ -333,8 +334,8 @@ namespace Objects.ComputationalElements
         [Description("Number of Gauss points in Y-direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Undefined)]
-        [Validation(ValidationTypeEnum.IntPictureGreater0)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.Slab")]
         [Serialize]
         public int GaussY
@@ -347,8 +348,8 @@ namespace Objects.ComputationalElements
         [Description("Number of Gauss points in Z-direction")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Undefined)]
-        [Validation(ValidationTypeEnum.IntPictureGreater0)]
+        [Dimension(DimensionalFigureEnum.Pure)]
+        [Validation(ValidationTypeEnum.IntegerPositive)]
         [SavedToDb("dbo.Slab")]
         [Serialize]
         public int GaussZ
@@ -377,7 +378,7 @@ namespace Objects.ComputationalElements
         [Description("Area")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.Area)]
+        [Dimension(DimensionalFigureEnum.Len2)]
         [SavedToDb("dbo.Slab")]
         [Serialize]
         public float Area { get; set; }
@@ -1155,7 +1156,7 @@ namespace Objects.ComputationalElements
             G = ReferenceSystemOrigin;//Default value G=C of Reference System
             Vector2[] V = new Vector2[NodiSlab.Count()];
             for (int i = 0; i < NodiSlab.Count(); i++)
-                V[i] = Operations.GetVector2FromVector3(ReferenceSystem.GetVector3InLocalReferenceSystem(NodiSlab[i]), ViewDirectionEnum.ThreeD);
+                V[i] = Operations.GetVector2FromVector3(ReferenceSystem.GetVector3InLocalReferenceSystem(NodiSlab[i]), ViewDirectionEnum.View3D);
             Area = (float)Operations.Area(V, true);
         }
         #endregion "Get Physical Characteristic (Mass, Area, Volume)"
@@ -1232,7 +1233,7 @@ namespace Objects.ComputationalElements
             {
                 Slab q = _obj;
                 if (NotGenerated)
-                    checkIfNotGenerated = q.ParentTypeElement == ElementTypeEnum.Undefined;
+                    checkIfNotGenerated = q.ParentTypeElement == ElementTypeEnum.None;
                 // The single & still evaluates both sides. Since IsVisible has no side effects,
                 // this behaves like &&.
                 if (q.IsVisible(_viewdiretion, ViewType) & (checkIfNotGenerated) && q.IsRayIntersect(Collections, ray,
@@ -1272,7 +1273,7 @@ namespace Objects.ComputationalElements
             {
                 Slab q = _obj;
                 if (NotGenerated)
-                    checkIfNotGenerated = q.ParentTypeElement == ElementTypeEnum.Undefined;
+                    checkIfNotGenerated = q.ParentTypeElement == ElementTypeEnum.None;
                 if (q.IsVisible(_viewdiretion, ViewType) & (checkIfNotGenerated) && q.IsRayIntersect(Collections, ray, true, false, out DistanceCurrent, true))
                 {
                     found = true;
@@ -1305,7 +1306,7 @@ namespace Objects.ComputationalElements
             //
             if (add)
             {
-                if (ViewDirection == ViewDirectionEnum.ThreeD)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     bool add2010 = true;
                     int count = 0;
@@ -1336,7 +1337,7 @@ namespace Objects.ComputationalElements
                 }
             }
             // The envelope view shows only slabs that no parent element generated.
-            if (ViewType == ViewTypeEnum.ENVELOPE && ParentTypeElement != ElementTypeEnum.Undefined) add = false;
+            if (ViewType == ViewTypeEnum.ENVELOPE && ParentTypeElement != ElementTypeEnum.None) add = false;
             return add;
         }
         /// <summary>
@@ -1469,11 +1470,11 @@ namespace Objects.ComputationalElements
         public void Draw(Color BodyColor, Color BorderColor, float ThicknessBorder, float Alpha)
         {
             Slab slabTemp = this;
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 Alpha = ModelDrawer.AlphaUndeformed;
             Draw(BodyColor, BorderColor, ThicknessBorder, Alpha, ModelDrawer.SlabSettings.IsExtruded, ModelDrawer.SlabSettings.IsShrink, ModelDrawer.SlabSettings.ShrinkDistance);
             if (ModelSelector.NumOfElementsSelected == 1)
-                GeometryElementsOperations.NodeOperations.Draw(slabTemp.NodeKeys, slabTemp.Selected);
+                ModelManagement.GeometryElementsOperations.NodeOperations.Draw(slabTemp.NodeKeys, slabTemp.Selected);
         }
         public void Draw(Color BodyColor, Color BorderColor, float ThicknessBorder, float Alpha, bool IsExtruded, bool IsShrink,
           float ShrinkDistance)
@@ -1677,7 +1678,7 @@ namespace Objects.ComputationalElements
                       ModelDrawer.SlabSettings.IsShrink, ModelDrawer.SlabSettings.ShrinkDistance, ShowContour: true,
                       ShowOnlyTopBottomContour: true);
             }
-            GeometryElementsOperations.NodeOperations.Draw(slabTemp.NodeKeys);
+            ModelManagement.GeometryElementsOperations.NodeOperations.Draw(slabTemp.NodeKeys);
         }
 
         /// <summary>
@@ -1768,7 +1769,7 @@ namespace Objects.ComputationalElements
                 for (int i = 0; i < a.Count(); i++)
                     a[i] = Operations.ProjectVector3ToPlane(plane.Value, a[i]);
             if (!TopFace)
-                a = a.Reverse().ToArray();
+                a = Enumerable.Reverse(a).ToArray();
             //
             Patch.Draw(ref a, BodyColor, ModelDrawer.SlabSettings.Alpha, true);
             if (ShowPatchContour)
@@ -1820,7 +1821,7 @@ namespace Objects.ComputationalElements
             pptemp[0] = pptemp[1];
             // Whenever a response is shown, the returned points are already displaced by the
             // scaled NodeC displacements.
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Undeformed)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 pptemp = DisplacementsCurrent(Collections, ModelDrawer.ScaleFactorResponse, pptemp, false);
             return pptemp;
         }
@@ -2200,7 +2201,7 @@ namespace Objects.ComputationalElements
                     // NodeCs missing from the collection are skipped, but the force was already
                     // divided by the full count, so part of the load is lost.
                     if (Collections.NodeC.ContainsKey(q.NodeCKeys[j]))
-                        ComputationalElementsOperations.NodeCOperations.ComputeStaticLoad(Collections.NodeC.Get(q.NodeCKeys[j]).GetAs<NodeC>(), nodalLoad, ref nodalFo);
+                        ModelManagement.ComputationalElementsOperations.NodeCOperations.ComputeStaticLoad(Collections.NodeC.Get(q.NodeCKeys[j]).GetAs<NodeC>(), nodalLoad, ref nodalFo);
                 }
             }
         }
@@ -2338,7 +2339,7 @@ namespace Objects.ComputationalElements
                 lp2 = new Vector2(pNext.X, pNext.Y);
                 //Find Intersection
                 if (ii < 2 && Operations.TestIntersectionBetweenSegments(p1, p2, lp1, lp2))
-                    if (Operations.FindIntersectionBetweenSegments(p1, p2, lp1, lp2, ref pp[ii]))
+                    if (Operations.FindIntersectionBetweenSegments(p1, p2, lp1, lp2, out pp[ii]))
                         if ((pp[1] - pp[0]).Length() > Operations.ToleranceNode || ii == 0)
                             ii++;
             }
@@ -2429,7 +2430,7 @@ namespace Objects.ComputationalElements
             }
             //
             vertex[0] = LoadTemplatePointPoint;
-            return new StaticLoad(LoadDistributionEnum.OnPoint, ElementTypeEnum.Slab, q.Key, NodalForces, null, vertex);
+            return new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Slab, q.Key, NodalForces, null, vertex);
         }
         #endregion
         #region ComputeAff
@@ -2812,8 +2813,8 @@ namespace Objects.ComputationalElements
             for (int i = 0; i < 4; i++)
             {
                 lateral = q.GetVerticesLateral(Collections, i, i + 1 == 4 ? 0 : i + 1);
-                GeometryElementsOperations.GeometryLineRestraintOperations.FindNearRestraint(Collections, lateral);
-                GeometryElementsOperations.SurfaceRestraintOperations.FindNearRestraint(Collections, lateral);
+                ModelManagement.GeometryElementsOperations.GeometryLineRestraintOperations.FindNearRestraint(Collections, lateral);
+                ModelManagement.GeometryElementsOperations.SurfaceRestraintOperations.FindNearRestraint(Collections, lateral);
                 lateral = null;
             }
         }
@@ -2852,7 +2853,7 @@ namespace Objects.ComputationalElements
                         if (undoEl != null)
                             if (!UndoElement.ChildrenContainElement(undoEl.Children, node.Key, node.TypeElem))
                                 undoEl.Children.Add(node.Clone());
-                        GeometryElementsOperations.NodeOperations.AddNodeInCollectionsIndirectSelected(collections, node);
+                        ModelManagement.GeometryElementsOperations.NodeOperations.AddNodeInCollectionsIndirectSelected(collections, node);
                     }
                 }
                 foreach (int key in q.NodeCKeys)
@@ -2870,11 +2871,11 @@ namespace Objects.ComputationalElements
                                 node.SlaveElements.RemoveAt(i);
                             }
                         }
-                        ComputationalElementsOperations.NodeCOperations.AddNodeCInCollectionsIndirectSelected(collections, node, q.TypeElem);
+                        ModelManagement.ComputationalElementsOperations.NodeCOperations.AddNodeCInCollectionsIndirectSelected(collections, node, q.TypeElem);
                     }
                 }
 
-                if (q.ParentTypeElement != ElementTypeEnum.Undefined)
+                if (q.ParentTypeElement != ElementTypeEnum.None)
                 {
                     Element e = collections.TryGetElement(q.ParentKey, q.ParentTypeElement);
                     if (e != null)
@@ -2910,7 +2911,7 @@ namespace Objects.ComputationalElements
                 // leaves them unchanged.
                 q.ReferenceSystem.Origin += dx;
                 q.ParentKey = -1;
-                q.ParentTypeElement = ElementTypeEnum.Undefined;
+                q.ParentTypeElement = ElementTypeEnum.None;
                 r = -1;
                 foreach (int key in t.NodeKeys)
                 {
@@ -2918,7 +2919,7 @@ namespace Objects.ComputationalElements
                     SlabNode = collections.Nodes.Get(key).GetAs<Node>();
                     // Node keys are replaced by those of the translated nodes, so the copy never
                     // shares nodes with the source.
-                    SlabNode = GeometryElementsOperations.NodeOperations.TranslateNode(ref collections, SlabNode, dx);
+                    SlabNode = ModelManagement.GeometryElementsOperations.NodeOperations.TranslateNode(ref collections, SlabNode, dx);
                     q.NodeKeys[r] = SlabNode.Key;
                 }
                 error = q.AddInCollection(collections);
@@ -2981,7 +2982,7 @@ namespace Objects.ComputationalElements
                 Node r = collections.Nodes.Get(q.NodeKeys[i]).GetAs<Node>();
                 nv.Add(i, r);
                 NodeC nkt = null;
-                if (ComputationalElementsOperations.NodeCOperations.IsSame(collections, r, ModelDesigner.ElementsSelected, out nkt))
+                if (ModelManagement.ComputationalElementsOperations.NodeCOperations.IsSame(collections, r, ModelDesigner.ElementsSelected, out nkt))
                 {
                     q.NodeCKeys[i] = nkt.Key;
                 }
@@ -3032,7 +3033,7 @@ namespace Objects.ComputationalElements
                 a++;
             }
             //
-            ComputationalElementsOperations.GroupObjectOperations.AddInGroupObjects
+            ModelManagement.ComputationalElementsOperations.GroupObjectOperations.AddInGroupObjects
                 (collections, q.KeyGroupObjects, q.Key, q.TypeElem);
             return false;
         }
@@ -3051,7 +3052,7 @@ namespace Objects.ComputationalElements
             if (!ModelDrawer.SlabSettings.IsVisible)
                 return false;
             foreach (Slab q in collections.Slabs.Collection.Values)
-                if ((IsComputational || q.ParentTypeElement == ElementTypeEnum.Undefined) && q.FindSnap(ref found, ViewDirection, ViewType, collections,
+                if ((IsComputational || q.ParentTypeElement == ElementTypeEnum.None) && q.FindSnap(ref found, ViewDirection, ViewType, collections,
                   ray, toll, PointIsInTopPlane, PointIsInBottomPlane))
                     return true;
             return false;
@@ -3129,19 +3130,19 @@ namespace Objects.ComputationalElements
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Id", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Node1", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Node2", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Node3", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Node4", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Thick1", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Thick2", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Thick3", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Thick4", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Norm1", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Norm2", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Norm3", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Norm4", ExcelHeaderTypeEnum.NonRefreshableColoumn)
+                new ExcelHeader("Id", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Node4", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Thick1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Thick2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Thick3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Thick4", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Norm1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Norm2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Norm3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Norm4", ExcelHeaderTypeEnum.String)
             };
         }
         /// <summary>
@@ -3166,13 +3167,13 @@ namespace Objects.ComputationalElements
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Id", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Section", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("AreaLoad", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("LineLoad", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("LineLoadPoints", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("PointLoad", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("PointLoadPoint", ExcelHeaderTypeEnum.NonRefreshableColoumn)
+                new ExcelHeader("Id", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Section", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("AreaLoad", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("LineLoad", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("LineLoadPoints", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("PointLoad", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("PointLoadPoint", ExcelHeaderTypeEnum.String)
             };
         }
         public static List<object> GetExcelHeadersDimensionSlabInput2()
@@ -3206,14 +3207,14 @@ namespace Objects.ComputationalElements
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Analysis", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Slab", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Ux", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Uy", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Uz", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Rx", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Ry", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Rz", ExcelHeaderTypeEnum.NonRefreshableColoumn)
+                new ExcelHeader("Analysis", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Slab", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ux", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Uy", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Uz", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Rx", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ry", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Rz", ExcelHeaderTypeEnum.String)
             };
         }
         public static List<object> GetExcelHeadersDimensionGDispl()
@@ -3239,12 +3240,12 @@ namespace Objects.ComputationalElements
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Analysis", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Slab", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader(nodeTag, ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Ux", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Uy", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Uz", ExcelHeaderTypeEnum.NonRefreshableColoumn)
+                new ExcelHeader("Analysis", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Slab", ExcelHeaderTypeEnum.String),
+                new ExcelHeader(nodeTag, ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Ux", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Uy", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Uz", ExcelHeaderTypeEnum.String)
             };
         }
         public static List<object> GetExcelHeadersDimensionNodeDispl()
@@ -3276,16 +3277,16 @@ namespace Objects.ComputationalElements
         {
             return new List<ExcelHeader>
             {
-                new ExcelHeader("Analysis", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Slab", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Edge", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Interface", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Fx", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Fy", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Fz", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Mx", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("My", ExcelHeaderTypeEnum.NonRefreshableColoumn),
-                new ExcelHeader("Mz", ExcelHeaderTypeEnum.NonRefreshableColoumn)
+                new ExcelHeader("Analysis", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Slab", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Edge", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Interface", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Fx", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Fy", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Fz", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Mx", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("My", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Mz", ExcelHeaderTypeEnum.String)
             };
         }
         public static List<object> GetExcelHeadersDimensionStressEdges()
@@ -3337,7 +3338,7 @@ namespace Objects.ComputationalElements
             Slab q = this;
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.Slab:
+                case PurposeTypeEnum.SlabCompositeSection:
                     if (q.SectionKey == t.Key)
                         return true;
                     break;

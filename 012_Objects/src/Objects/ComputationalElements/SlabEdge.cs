@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DaltaraMath;
-using DaltaraMath.V3D;
 using TeltaZo;
 using UtilityLibrary;
 using ModelLibrary;

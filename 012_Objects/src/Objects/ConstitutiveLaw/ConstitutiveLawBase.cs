@@ -59,7 +59,7 @@ namespace Objects.ConstitutiveLaw
         /// <summary>
         /// Base laws report None; derived laws override to give their spring type.
         /// </summary>
-        public virtual SpringTypeEnum GetTypeSpring() { return SpringTypeEnum.None; }
+        public virtual SpringTypeEnum GetTypeSpring() { return SpringTypeEnum.Nothing; }
 
         /// <summary>
         /// Does nothing in the base; derived laws apply the direction cosines c1 and c2.

@@ -210,7 +210,7 @@ namespace Objects.ConstitutiveLaw
         {
             switch (law.Type)
             {
-                case SpringTypeEnum.ElasticSpring:
+                case SpringTypeEnum.LinearElastic:
                     {
                         ConstitutiveLawElastic law2 = (ConstitutiveLawElastic)law;
                         E = E * c1 * c1 + law2.E * c2 * c2;

@@ -15,7 +15,7 @@ namespace Objects.ConstitutiveLaw
         {
             E = _E;
             MaterialKey = matKey;
-            Type = SpringTypeEnum.ElasticSpring;
+            Type = SpringTypeEnum.LinearElastic;
         }
 
         public ConstitutiveLawElastic()
@@ -24,7 +24,7 @@ namespace Objects.ConstitutiveLaw
 
         public override SpringTypeEnum GetTypeSpring()
         {
-            return SpringTypeEnum.ElasticSpring;
+            return SpringTypeEnum.LinearElastic;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Objects.ConstitutiveLaw
                     return UtilityLibrary.Tipi.SpringTypeEnum.AutoElasticTakedaSteelSpring;
                 case UtilityLibrary.Tipi.SteelTypeEnum.Elastic:
                 default:
-                    return UtilityLibrary.Tipi.SpringTypeEnum.ElasticSpring;
+                    return UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic;
             }
         }
         /// <summary>

@@ -201,7 +201,7 @@ namespace Objects.Defaults
         }
 
         [SavedToDb("dbo.AdvancedOptionsDefault")]
-        [DefaultVal(MassMatrixTypeEnum.LUMPED)]
+        [DefaultVal(MassMatrixTypeEnum.Lumped)]
         [Serialize]
         public MassMatrixTypeEnum MassMatrixType
         {

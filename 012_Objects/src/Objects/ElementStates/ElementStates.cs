@@ -1,11 +1,7 @@
 using System;
 using EventLoggerAndDebug;
 using MatrixManager;
-using Objects.Loadings;
 using TeltaZo;
-using UtilityLibrary.CoordinateSystems;
-using UtilityLibrary.FrictionModels;
-using UtilityLibrary.LUTables;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
 
@@ -134,7 +130,7 @@ namespace Objects.ElementStates
 
          public ModalShapeValues() : base()
          {
-             this.Init(ElementTypeEnum.ModShapeValues);
+             this.Init(ElementTypeEnum.ModalShapeValues);
          }
 
          public override bool IsValid()

@@ -2,6 +2,7 @@ using System;
 using Objects.ComputationalElements;
 using TeltaZo;
 using UtilityLibrary.CSML;
+using Matrix = UtilityLibrary.CSML.Matrix;
 using UtilityLibrary.Tipi;
 
 namespace Objects.ElementStates

@@ -598,7 +598,7 @@ namespace Objects.ElementStates
                     break;
                 // ArmFried has a single Up. It is mirrored into index 1 so both slots hold the
                 // same value.
-                case SpringTypeEnum.ArmFried:
+                case SpringTypeEnum.ArmstrongFriedrich:
                     _up[0] = ((SpringArmFried)spring).Up;
                     _up[1] = _up[0];
                     break;
@@ -823,7 +823,7 @@ namespace Objects.ElementStates
 
                             break;
                         }
-                        case SpringTypeEnum.ArmFried:
+                        case SpringTypeEnum.ArmstrongFriedrich:
                         {
                             var spr = s as SpringArmFried;
                             spr.Up = _up[0];
@@ -1012,7 +1012,7 @@ namespace Objects.ElementStates
                             spr.F0 = _f0;
                             break;
                         }
-                        case SpringTypeEnum.ArmFried:
+                        case SpringTypeEnum.ArmstrongFriedrich:
                         {
                             var spr = s as SpringArmFried;
                             spr.Up = _up[0];

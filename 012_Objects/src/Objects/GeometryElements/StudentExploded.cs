@@ -1,11 +1,8 @@
 using Microsoft.Xna.Framework;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
+using TeltaZo;
 
-using SirioAuthentication;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using ModelLibrary.ModelDB;
 
 using System.Runtime.Serialization.Formatters.Binary;
 

@@ -1,6 +1,5 @@
 using UtilityLibrary.Units;
 using UtilityLibrary;
-using UtilityLibrary.DLL;
 using UtilityLibrary.Tipi;
 using System.ComponentModel;
 

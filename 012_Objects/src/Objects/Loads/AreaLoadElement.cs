@@ -1,7 +1,5 @@
 using TeltaZo;
 using UtilityLibrary;
-using UtilityLibrary.DLL;
-using UtilityLibrary.Math.Geometry;
 using UtilityLibrary.Tipi;
 
 namespace Objects.Loads

@@ -1,4 +1,3 @@
-using UtilityLibrary.DLL;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 

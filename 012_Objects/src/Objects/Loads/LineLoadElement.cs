@@ -1,7 +1,5 @@
 using EventLoggerAndDebug;
-using EventLoggerAndDebug.Exceptions;
 using Microsoft.Xna.Framework;
-using SectionBuilderCore.Section;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 
 using UtilityLibrary;
-using SirioAuthentication;
 using UtilityLibrary.Tipi;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using ModelLibrary.ModelDB;
+using TeltaZo;
 
 using Microsoft.Xna.Framework;
 

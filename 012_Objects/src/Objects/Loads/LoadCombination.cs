@@ -1,5 +1,4 @@
 using EventLoggerAndDebug;
-using Objects.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -143,7 +142,7 @@ namespace Objects.Loads
             }
 
             // Don't serialize a null object, simply return the default for that object
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return default(T);
             }

@@ -1,5 +1,4 @@
 using EventLoggerAndDebug;
-using EventLoggerAndDebug.Exceptions;
 using Objects.Loads;
 using System;
 
@@ -172,11 +171,11 @@ namespace Objects.Loads
             : base()
         {
             // The default mapping is identity: slot 0 is x, slot 1 is y and slot 2 is z.
-            DirValue1 = (int)DirectionEnum.x;
-            DirValue2 = (int)DirectionEnum.y;
-            DirValue3 = (int)DirectionEnum.z;
+            DirValue1 = (int)DirectionEnum.X;
+            DirValue2 = (int)DirectionEnum.Y;
+            DirValue3 = (int)DirectionEnum.Z;
             // Set after base() so it replaces any PurposeType the base constructor assigns.
-            PurposeType = PurposeTypeEnum.NonlinearAnalysisDynamicPBDAloadConditions;
+            PurposeType = PurposeTypeEnum.LoadDynamicFunction;
         }
         /// <summary>
         /// Restituisce la direzione in cui è stato eseguito il time History
@@ -189,9 +188,9 @@ namespace Objects.Loads
             // holding a value other than x, y or z returns an empty string.
             switch (new int[] { DirValue1, DirValue2, DirValue3 }[i])
             {
-                case ((int)DirectionEnum.x): return "x";
-                case ((int)DirectionEnum.y): return "y";
-                case ((int)DirectionEnum.z): return "z";
+                case ((int)DirectionEnum.X): return "x";
+                case ((int)DirectionEnum.Y): return "y";
+                case ((int)DirectionEnum.Z): return "z";
                 default: return "";
             }
         }
@@ -217,7 +216,7 @@ namespace Objects.Loads
         /// <summary>
         /// Reverse of GetDir(int). Returns the slot holding the direction, the first match if two
         /// slots share it, and -1 if none does. Example: DirValue1 = y and DirValue2 = x give
-        /// GetDir(DirectionEnum.x) = 1 and GetDir(1) = "x".
+        /// GetDir(DirectionEnum.X) = 1 and GetDir(1) = "x".
         /// </summary>
         public int GetDir(DirectionEnum directionEnum)
         {

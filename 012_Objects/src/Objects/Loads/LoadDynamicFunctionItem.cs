@@ -14,7 +14,7 @@ namespace Objects.Loads
     public class LoadDynamicFunctionItem 
     {
         #region Proprieta'
-        [SavedToDb(TableName.LoadDynamicFunctionItem)]
+        [SavedToDb(DbTable.LoadDynamicFunctionItem)]
         [IndexDb(true)]
         [Serialize]
         public int Key
@@ -22,7 +22,7 @@ namespace Objects.Loads
             get;
             set;
         }
-        [SavedToDb(TableName.LoadDynamicFunctionItem)]
+        [SavedToDb(DbTable.LoadDynamicFunctionItem)]
         [IndexDb(true)]
         [Serialize]
         public int ParentKey
@@ -30,28 +30,28 @@ namespace Objects.Loads
             get;
             set;
         }
-        [SavedToDb(TableName.LoadDynamicFunctionItem)]
+        [SavedToDb(DbTable.LoadDynamicFunctionItem)]
         [Serialize]
         public float Time
         {
             get;
             set;
         }
-        [SavedToDb(TableName.LoadDynamicFunctionItem)]
+        [SavedToDb(DbTable.LoadDynamicFunctionItem)]
         [Serialize]
         public float Value1
         {
             get;
             set;
         }
-        [SavedToDb(TableName.LoadDynamicFunctionItem)]
+        [SavedToDb(DbTable.LoadDynamicFunctionItem)]
         [Serialize]
         public float Value2
         {
             get;
             set;
         }
-        [SavedToDb(TableName.LoadDynamicFunctionItem)]
+        [SavedToDb(DbTable.LoadDynamicFunctionItem)]
         [Serialize]
         public float Value3
         {
@@ -67,8 +67,8 @@ namespace Objects.Loads
             // The getter converts the stored base-unit Value1 to interface units and the setter
             // converts back, so Value1 always holds base units and V1 only exists for display and
             // input.
-            get { return UnitsManagement.ConvertFromBase(Value1, DimensionalFigureEnum.ForceByLenght); }
-            set { Value1 = UnitsManagement.ConvertToBase(value, DimensionalFigureEnum.ForceByLenght); }
+            get { return UnitsManagement.ConvertFromBase(Value1, DimensionalFigureEnum.ForcePerLen); }
+            set { Value1 = UnitsManagement.ConvertToBase(value, DimensionalFigureEnum.ForcePerLen); }
         }
 
         /// <summary>
@@ -76,8 +76,8 @@ namespace Objects.Loads
         /// </summary>
         public float V2 //valore in unità di misura dell'interfaccia
         {
-            get { return UnitsManagement.ConvertFromBase(Value2, DimensionalFigureEnum.ForceByLenght); }
-            set { Value2 = UnitsManagement.ConvertToBase(value, DimensionalFigureEnum.ForceByLenght); }
+            get { return UnitsManagement.ConvertFromBase(Value2, DimensionalFigureEnum.ForcePerLen); }
+            set { Value2 = UnitsManagement.ConvertToBase(value, DimensionalFigureEnum.ForcePerLen); }
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace Objects.Loads
         /// </summary>
         public float V3 //valore in unità di misura dell'interfaccia
         {
-            get { return UnitsManagement.ConvertFromBase(Value3, DimensionalFigureEnum.ForceByLenght); }
-            set { Value3 = UnitsManagement.ConvertToBase(value, DimensionalFigureEnum.ForceByLenght); }
+            get { return UnitsManagement.ConvertFromBase(Value3, DimensionalFigureEnum.ForcePerLen); }
+            set { Value3 = UnitsManagement.ConvertToBase(value, DimensionalFigureEnum.ForcePerLen); }
         }
         #endregion
 

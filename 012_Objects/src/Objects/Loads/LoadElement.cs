@@ -104,23 +104,23 @@ namespace Objects.Loads
         public static List<ExcelHeader> GetExcelHeaders()
         {
             return new List<ExcelHeader>() {
-                 new ExcelHeader("TypeLoad", ExcelHeaderTypeEnum.Text),
-                 new ExcelHeader("LoadName", ExcelHeaderTypeEnum.Text),
-                 new ExcelHeader("IdElement", ExcelHeaderTypeEnum.Text),
-                 new ExcelHeader("TypeElement", ExcelHeaderTypeEnum.Text),
-                 new ExcelHeader("Point1", ExcelHeaderTypeEnum.Text),
-                 new ExcelHeader("Point2", ExcelHeaderTypeEnum.Text)
+                 new ExcelHeader("TypeLoad", ExcelHeaderTypeEnum.String),
+                 new ExcelHeader("LoadName", ExcelHeaderTypeEnum.String),
+                 new ExcelHeader("IdElement", ExcelHeaderTypeEnum.String),
+                 new ExcelHeader("TypeElement", ExcelHeaderTypeEnum.String),
+                 new ExcelHeader("Point1", ExcelHeaderTypeEnum.String),
+                 new ExcelHeader("Point2", ExcelHeaderTypeEnum.String)
             };
         }
 
-        public static List<Object> GetExcelHeadersDimension()
+        public static List<object> GetExcelHeadersDimension()
         {
-            return new List<Object> { DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless };
+            return new List<object> { DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless, DefaultValues.Unitless };
         }
 
-        public List<Object> GetExcelValues(string nameTemplate)
+        public List<object> GetExcelValues(string nameTemplate)
         {
-            List<Object> ret = new List<Object>();
+            List<object> ret = new List<object>();
             ret.Add(GetTipoCarico());
             ret.Add(nameTemplate);
             ret.Add(ElementKey.ToString());

@@ -7,6 +7,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using ModelLibrary;
 using Objects.Template;
 using UtilityLibrary;
+using UtilityLibrary.Tipi;
 using TeltaZo;
 using Microsoft.Xna.Framework;
 
@@ -18,7 +19,7 @@ namespace Objects.Loads
     public class LoadTemplate : TemplateBase, ICloneable
     {
         #region Proprieta'
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [SerializeDictionary("LoadTemplateItem","Id")]
         public SortedList<int, LoadTemplateItem> LoadtemplateItemList
         {
@@ -26,7 +27,7 @@ namespace Objects.Loads
             set;
         }
 
-        [SavedToDb(TableName.LoadTemplate)]
+        [SavedToDb(DbTable.LoadTemplate)]
         [Serialize]
         public bool SelfWeight
         {
@@ -36,7 +37,7 @@ namespace Objects.Loads
         /// <summary>
         /// Serve come filtro per mostrare i carichi in apposita tabella
         /// </summary>
-        [SavedToDb(TableName.LoadTemplate)]
+        [SavedToDb(DbTable.LoadTemplate)]
         [Serialize]
         public int IdTemplateType
         {
@@ -48,7 +49,7 @@ namespace Objects.Loads
         [DisplayName("Schema")]
         [Description("Default Vehicle for schema")]
         [Browsable(true)]
-        [SavedToDb(TableName.LoadTemplate)]
+        [SavedToDb(DbTable.LoadTemplate)]
         [Serialize]
         public int Schema
         {
@@ -65,7 +66,7 @@ namespace Objects.Loads
         /// Dimensioni relative al veicolo descritto da questo template
         /// nel verso [1 = avanti X, 2 = sinistra Y, 3 = dietro X, 4 = destra Y]
         /// </summary>
-        [SavedToDb(TableName.LoadTemplate)]
+        [SavedToDb(DbTable.LoadTemplate)]
         [Name("D")]
         public float[] D
         {
@@ -146,7 +147,7 @@ namespace Objects.Loads
         /// <summary>
         /// Coefficiente dinamico
         /// </summary>
-        [SavedToDb(TableName.LoadTemplate)]
+        [SavedToDb(DbTable.LoadTemplate)]
         [Serialize]
         public float DynamicCoefficient
         {

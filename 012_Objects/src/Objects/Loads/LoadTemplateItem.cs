@@ -43,7 +43,7 @@ namespace Objects.Loads
         private bool _isProjected;
 
         #region Proprieta'
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [IndexDb(true)]
         [Serialize]
         public int Key
@@ -51,7 +51,7 @@ namespace Objects.Loads
             get { return _key; }
             set { _key = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [IndexDb(true)]
         [Serialize]
         public int IdLoadTemplate
@@ -60,7 +60,7 @@ namespace Objects.Loads
             set { _idLoadTemplate = value; }
         }
 
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [IndexDb(true)]
         [Serialize]
         public int Chiave
@@ -73,7 +73,7 @@ namespace Objects.Loads
         /// LoadAbscissa and X share the backing field _x, so setting either changes both; only
         /// LoadAbscissa carries the SavedToDb attribute.
         /// </summary>
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float LoadAbscissa
         {
@@ -83,7 +83,7 @@ namespace Objects.Loads
         /// <summary>
         /// Vuol dire che ascissa è in realtà tra 0 e 1
         /// </summary>
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public bool IsLoadAbscissaNormalized
         {
@@ -97,49 +97,49 @@ namespace Objects.Loads
             get { return _x; }
             set { _x = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float Y
         {
             get { return _y; }
             set { _y = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float Width
         {
             get { return _w; }
             set { _w = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float Length
         {
             get { return _l; }
             set { _l = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float DirX
         {
             get { return _dirX; }
             set { _dirX = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float DirY
         {
             get { return _dirY; }
             set { _dirY = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float DirZ
         {
             get { return _dirZ; }
             set { _dirZ = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public TypeLoadEnum IdTypeLoad
         {
@@ -148,7 +148,7 @@ namespace Objects.Loads
                 _idTypeLoad = value; 
             }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public int IdLoadDirection
         {
@@ -165,7 +165,7 @@ namespace Objects.Loads
             get { return (ElementLoadDirectionEnum)_idLoadDirection; }
             set { _idLoadDirection = Convert.ToInt32(value); }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public int IdLoadCondition
         {
@@ -178,28 +178,28 @@ namespace Objects.Loads
             // id is not in the collection.
             get {return ((Model.GetIstance().Collections.LoadConditions.ContainsKey(IdLoadCondition))? Model.GetIstance().Collections.LoadConditions[IdLoadCondition]: null); }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float LoadValue
         {
             get { return _loadValue; }
             set { _loadValue = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public string Name
         {
             get { return _name; }
             set { _name = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public string Description
         {
             get { return _description; }
             set { _description = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public int IdUseDestination
         {
@@ -211,28 +211,28 @@ namespace Objects.Loads
             get { return (DestinazioneUsoEnum)_idUseDestination; }
             set { _idUseDestination = Convert.ToInt32(value); }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float Psi0
         {
             get { return _psi0; }
             set { _psi0 = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float Psi1
         {
             get { return _psi1; }
             set { _psi1 = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [Serialize]
         public float Psi2
         {
             get { return _psi2; }
             set { _psi2 = value; }
         }
-        [SavedToDb(TableName.LoadTemplateItem)]
+        [SavedToDb(DbTable.LoadTemplateItem)]
         [DefaultVal(true)]
         [Serialize]
         public bool IsProjected
@@ -259,31 +259,31 @@ namespace Objects.Loads
             Vector3 directionLoad = new Vector3();
             switch ((ElementLoadDirectionEnum)IdLoadDirection)
             {
-                case ElementLoadDirectionEnum.Grav:
+                case ElementLoadDirectionEnum.Gravity:
                     directionLoad = -Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.GlobX:
+                case ElementLoadDirectionEnum.GlobalX:
                     directionLoad = Vector3.UnitX;
                     break;
-                case ElementLoadDirectionEnum.GlobY:
+                case ElementLoadDirectionEnum.GlobalY:
                     directionLoad = Vector3.UnitY;
                     break;
-                case ElementLoadDirectionEnum.GlobZ:
+                case ElementLoadDirectionEnum.GlobalZ:
                     directionLoad = Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.Loc1:
+                case ElementLoadDirectionEnum.LocalX:
                     if(el!=null)
                         directionLoad = el.ReferenceSystem.e1;
                     break;
-                case ElementLoadDirectionEnum.Loc2:
+                case ElementLoadDirectionEnum.LocalY:
                     if (el != null)
                         directionLoad = el.ReferenceSystem.e2;
                     break;
-                case ElementLoadDirectionEnum.Loc3:
+                case ElementLoadDirectionEnum.LocalZ:
                     if (el!=null)
                         directionLoad = el.ReferenceSystem.e3;
                     break;
-                case ElementLoadDirectionEnum.Other:
+                case ElementLoadDirectionEnum.User:
                     directionLoad.X = DirX;
                     directionLoad.Y = DirY;
                     directionLoad.Z = DirZ;
@@ -307,22 +307,22 @@ namespace Objects.Loads
             Vector3 directionLoad = new Vector3();
             switch ((ElementLoadDirectionEnum)IdLoadDirection)
             {
-                case ElementLoadDirectionEnum.Grav:
+                case ElementLoadDirectionEnum.Gravity:
                     directionLoad = -Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.GlobX:
+                case ElementLoadDirectionEnum.GlobalX:
                     directionLoad = Vector3.UnitX;
                     break;
-                case ElementLoadDirectionEnum.GlobY:
+                case ElementLoadDirectionEnum.GlobalY:
                     directionLoad = Vector3.UnitY;
                     break;
-                case ElementLoadDirectionEnum.GlobZ:
+                case ElementLoadDirectionEnum.GlobalZ:
                     directionLoad = Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.Loc3:
+                case ElementLoadDirectionEnum.LocalZ:
                     directionLoad = Vector3.UnitZ;
                     break;
-                case ElementLoadDirectionEnum.Loc1: //Force in direction Ay(x) - R(x)/(R(x)+A/2)
+                case ElementLoadDirectionEnum.LocalX: //Force in direction Ay(x) - R(x)/(R(x)+A/2)
                     // An infinite R means a straight path, so the lateral force keeps the fixed
                     // side; otherwise the sign of R flips it toward the curve's outside, and R
                     // equal to 0 gives a zero vector.
@@ -331,11 +331,11 @@ namespace Objects.Loads
                     else
                         directionLoad = -1 * Math.Sign(R) * Vector3.Cross(normal, Vector3.UnitZ);
                     break;
-                case ElementLoadDirectionEnum.Loc2:
+                case ElementLoadDirectionEnum.LocalY:
                     // Loc2 points against the supplied normal.
                     directionLoad = -normal;
                     break;
-                case ElementLoadDirectionEnum.Other:
+                case ElementLoadDirectionEnum.User:
                     directionLoad.X = DirX;
                     directionLoad.Y = DirY;
                     directionLoad.Z = DirZ;

@@ -16,42 +16,42 @@ namespace Objects.Loads
         private Vector3 _point;
 
         [IndexDb(true)]
-        [SavedToDb(TableName.PointLoadElement)]
+        [SavedToDb(DbTable.PointLoadElement)]
         [Serialize]
         public override int Key
         {
             get { return base.Key; }
             set { base.Key = value; }
         }
-        [SavedToDb(TableName.PointLoadElement)]
+        [SavedToDb(DbTable.PointLoadElement)]
         [Serialize]
         public override int ParentKey
         {
             get { return base.ParentKey; }
             set { base.ParentKey = value; }
         }
-        [SavedToDb(TableName.PointLoadElement)]
+        [SavedToDb(DbTable.PointLoadElement)]
         [Serialize]
         public override int ElementKey
         {
             get { return base.ElementKey; }
             set { base.ElementKey = value; }
         }
-        [SavedToDb(TableName.PointLoadElement)]
+        [SavedToDb(DbTable.PointLoadElement)]
         [Serialize]
         public override ElementTypeEnum ElementType
         {
             get { return base.ElementType; }
             set { base.ElementType = value; }
         }
-        [SavedToDb(TableName.PointLoadElement)]
+        [SavedToDb(DbTable.PointLoadElement)]
         [Serialize]
         public override int IdLoadTemplate
         {
             get { return base.IdLoadTemplate; }
             set { base.IdLoadTemplate = value; }
         }
-        [SavedToDb(TableName.PointLoadElement)]
+        [SavedToDb(DbTable.PointLoadElement)]
         [Name("Point")]
         public Vector3 Point
         {

@@ -3,12 +3,8 @@ using System;
 using TeltaZo;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using SirioAuthentication;
 using System.IO;
 using System.Runtime.Serialization;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using ModelLibrary.ModelDB;
 using Microsoft.Win32;
 using Microsoft.Xna.Framework;
 
@@ -60,7 +56,7 @@ namespace Objects.Loads
             }
 
             // Don't serialize a null object, simply return the default for that object
-            if (Object.ReferenceEquals(source, null))
+            if (object.ReferenceEquals(source, null))
             {
                 return default(T);
             }

@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using UtilityLibrary;
-using SirioAuthentication;
 using UtilityLibrary.Tipi;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using ModelLibrary.ModelDB;
 
 namespace Objects.Loads
 {

@@ -2,12 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using Microsoft.Xna.Framework;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using SirioAuthentication;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using ModelLibrary.ModelDB;
 using Microsoft.Win32;
 
 

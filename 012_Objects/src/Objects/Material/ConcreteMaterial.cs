@@ -188,7 +188,7 @@ namespace Objects.Material
     public ConcreteMaterial()
         : base()
     {
-        PurposeType = UtilityLibrary.Tipi.PurposeTypeEnum.Concrete;
+        PurposeType = UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial;
     }
 
     #endregion

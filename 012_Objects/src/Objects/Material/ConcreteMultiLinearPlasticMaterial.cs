@@ -108,7 +108,7 @@ namespace Objects.Material
     public ConcreteMultiLinearPlasticMaterial()
         : base()
     {
-        PurposeType = UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMultiLinearPlastic;
+        PurposeType = UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMultiLinearPlasticMaterial;
     }
 
     #endregion

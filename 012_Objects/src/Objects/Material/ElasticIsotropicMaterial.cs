@@ -160,7 +160,7 @@ namespace Objects.Material
             // keep the three values consistent, so the constructor uses one of them to start from
             // a consistent triple.
             SetEandPoisson(21000, 0.2f);
-            PurposeType = PurposeTypeEnum.SezioneSpecifica;
+            PurposeType = PurposeTypeEnum.ElasticMaterial;
         }
     }
 }

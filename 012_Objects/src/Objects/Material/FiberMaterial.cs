@@ -18,7 +18,7 @@ namespace Objects.Material
         ///     Tipo di rinforzo FRP
         /// </summary>
         [SavedToDb("dbo.FiberMaterial")]
-        [DefaultVal(RinforzoEnum.Ristruttura)]
+        [DefaultVal(RinforzoEnum.DalterenRistruttura)]
         [Serialize("Rinforzo", null, true, int.MaxValue, false, 0, false, false, false)]
         public RinforzoEnum Rinforzo
         {
@@ -114,7 +114,7 @@ namespace Objects.Material
         public bool RistrutturaCustomAdvancedParameters { get; set; }
 
         [SavedToDb("dbo.FiberMaterial")]
-        [DefaultVal(RistrutturaNetTypeEnum.L33)]
+        [DefaultVal(RistrutturaNetTypeEnum.FBMESH33x33T96)]
         [Serialize("RistrutturaNetType", null, true, int.MaxValue, false, 0, false, false, false)]
         public RistrutturaNetTypeEnum RistrutturaNetType { get; set; }
 
@@ -169,7 +169,7 @@ namespace Objects.Material
         public float DalterenMortarSafetyFactor { get; set; }
 
         [SavedToDb("dbo.FiberMaterial")]
-        [DefaultVal(DalterenMortarExpositionEnum.NoAggressive)]
+        [DefaultVal(DalterenMortarExpositionEnum.Dry)]
         [Serialize("DalterenMortarExposition", null, true, int.MaxValue, false, 0, false, false, false)]
         public DalterenMortarExpositionEnum DalterenMortarExposition { get; set; }
 
@@ -263,7 +263,7 @@ namespace Objects.Material
 
         public FiberMaterial()
         {
-            PurposeType = PurposeTypeEnum.RinforzoFRP;
+            PurposeType = PurposeTypeEnum.FiberMaterial;
         }
 
         /// <summary>
@@ -421,7 +421,7 @@ namespace Objects.Material
 
             switch (RistrutturaNetType)
             {
-                case RistrutturaNetTypeEnum.L33:
+                case RistrutturaNetTypeEnum.FBMESH33x33T96:
                     RistrutturaAf = 0.1f;
                     RistrutturaNetSize = 3.3f;
                     RistrutturaNetTensileStrength = 3.5f;
@@ -431,7 +431,7 @@ namespace Objects.Material
                     Ks = 23.93f;
                     break;
 
-                case RistrutturaNetTypeEnum.Q66:
+                case RistrutturaNetTypeEnum.FBMESH66x66T96:
                     RistrutturaAf = 0.1f;
                     RistrutturaNetSize = 6.6f;
                     RistrutturaNetTensileStrength = 3.5f;
@@ -521,7 +521,7 @@ namespace Objects.Material
             {
                 etaA = 0.7f;
             }
-            else if (DalterenMortarExposition == DalterenMortarExpositionEnum.NoAggressive)
+            else if (DalterenMortarExposition == DalterenMortarExpositionEnum.Dry)
             {
                 etaA = 0.8f;
             }

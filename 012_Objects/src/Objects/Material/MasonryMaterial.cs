@@ -35,7 +35,7 @@ namespace Objects.Material
         /// <summary>
         /// Specifica le impostazioni predefinite delle caratteristiche geometriche e meccaniche
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(UtilityLibrary.Tipi.ValueSettingEnum.Average)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(UtilityLibrary.Tipi.ValueSettingEnum.Med)]
         [Serialize("ValueSetting")]
         public UtilityLibrary.Tipi.ValueSettingEnum ValueSetting
         {
@@ -46,7 +46,7 @@ namespace Objects.Material
         /// <summary>
         /// Specifica le impostazioni predefinite della resistenza meccanica
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(UtilityLibrary.Tipi.ValueSettingEnum.Average)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(UtilityLibrary.Tipi.ValueSettingEnum.Med)]
         [Serialize("ValueSettingStrength")]
         public UtilityLibrary.Tipi.ValueSettingEnum ValueSettingStrength
         {
@@ -160,7 +160,7 @@ namespace Objects.Material
             DuctTrazRockingHor = 1.5f;
             IsDuctCompr = false;
             IsDuctTraz = true;
-            UnloadTractionRockingHor = HystereticTypeEnum.Degrading;
+            UnloadTractionRockingHor = HystereticTypeEnum.Takeda;
             BetaUnloadTractionRockingHor = 1f;
             UnloadCompressionRockingHor = HystereticTypeEnum.Standard;
             BetaUnloadCompressionRockingHor = 0f;
@@ -795,13 +795,13 @@ namespace Objects.Material
             float fm = 0;
             switch (ValueSettingStrength)
             {
-                case UtilityLibrary.Tipi.ValueSettingEnum.Minimum:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Min:
                     fm = this.fm_min;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Average:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Med:
                     fm = this.fm_med;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Maximus:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Max:
                     fm = this.fm_max;
                     break;
             }
@@ -818,13 +818,13 @@ namespace Objects.Material
 
             switch (ValueSettingStrength)
             {
-                case UtilityLibrary.Tipi.ValueSettingEnum.Minimum:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Min:
                     tau0 = this.fvk0_min;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Average:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Med:
                     tau0 = this.fvk0_med;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Maximus:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Max:
                     tau0 = this.fvk0_max;
                     break;
             }
@@ -842,13 +842,13 @@ namespace Objects.Material
             float E = 0;
             switch (ValueSetting)
             {
-                case UtilityLibrary.Tipi.ValueSettingEnum.Minimum:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Min:
                     E = this.E_min;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Average:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Med:
                     E = this.E_med;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Maximus:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Max:
                     E = this.E_max;
                     break;
             }
@@ -866,13 +866,13 @@ namespace Objects.Material
 
             switch (ValueSetting)
             {
-                case UtilityLibrary.Tipi.ValueSettingEnum.Minimum:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Min:
                     G = this.G_min;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Average:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Med:
                     G = this.G_med;
                     break;
-                case UtilityLibrary.Tipi.ValueSettingEnum.Maximus:
+                case UtilityLibrary.Tipi.ValueSettingEnum.Max:
                     G = this.G_max;
                     break;
             }
@@ -1688,7 +1688,7 @@ namespace Objects.Material
         /// <summary>
         /// Regola di scarico in trazione per flessione longitudinale
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Degrading)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Takeda)]
         [Serialize("UnloadTractionRockingHor")]
         public HystereticTypeEnum UnloadTractionRockingHor
         {
@@ -1710,7 +1710,7 @@ namespace Objects.Material
         /// <summary>
         /// Regola di scarico in trazione per flessione verticale
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Degrading)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Takeda)]
         [Serialize("UnloadTractionRockingVer")]
         public HystereticTypeEnum UnloadTractionRockingVer
         {
@@ -1733,7 +1733,7 @@ namespace Objects.Material
         /// <summary>
         /// Regola di scarico in cmpressione per flessione longitudinale
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Degrading)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Takeda)]
         [Serialize("UnloadCompressionRockingHor")]
         public HystereticTypeEnum UnloadCompressionRockingHor
         {
@@ -1755,7 +1755,7 @@ namespace Objects.Material
         /// <summary>
         /// Regola di scarico in compressione per flessione verticale
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Degrading)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(HystereticTypeEnum.Takeda)]
         [Serialize("UnloadCompressionRockingVer")]
         public HystereticTypeEnum UnloadCompressionRockingVer
         {
@@ -2385,7 +2385,7 @@ namespace Objects.Material
         public MasonryMaterial()
             : base()
         {
-            PurposeType = PurposeTypeEnum.NonLinearFibers;
+            PurposeType = PurposeTypeEnum.MasonryMaterial;
 
 
             shearEnergyList.Clear();
@@ -2536,7 +2536,7 @@ namespace Objects.Material
             // stiffness E·A/L.
             if (TensileCurveType != HystereticTensileCurveTypeEnum.Elastic &&
                  TensileCurveType != HystereticTensileCurveTypeEnum.Elastoplastic &&
-                 TensileCurveType != HystereticTensileCurveTypeEnum.Hardening)
+                 TensileCurveType != HystereticTensileCurveTypeEnum.LinearHardening)
             {
                 spring = new SpringLinearElastic();
                 spring.Area = A;
@@ -2596,7 +2596,7 @@ namespace Objects.Material
                 case SpringTypeEnum.Coulomb03Diagonal:
                     spring = new SpringCoulomb03();
                     break;
-                case SpringTypeEnum.Elastic:
+                case SpringTypeEnum.LinearElastic:
                 default:
                     spring = new SpringLinearElastic();
                     break;
@@ -2645,7 +2645,7 @@ namespace Objects.Material
                     }
                     break;
 
-                case SpringTypeEnum.Elastic:
+                case SpringTypeEnum.LinearElastic:
                     spring.SetQuadSlidSpring(null,
                         tau, 0, 0,
                         Microsoft.Xna.Framework.Vector3.Zero,
@@ -2729,7 +2729,7 @@ namespace Objects.Material
                 case SpringTypeEnum.Coulomb03Diagonal:
                     spring = new SpringCoulomb03();
                     break;
-                case SpringTypeEnum.Elastic:
+                case SpringTypeEnum.LinearElastic:
                 default:
                     spring = new SpringLinearElastic();
                     break;
@@ -2747,7 +2747,7 @@ namespace Objects.Material
 
             switch (spring.Type)
             {
-                case SpringTypeEnum.Elastic:
+                case SpringTypeEnum.LinearElastic:
                     spring.SetQuadDiagonal(tau, null, 0, null, 0, 0, 0, 1, 1, ShearYieldingDomainEnum.Elastic, false, 0);
 
                     break;
@@ -2955,7 +2955,7 @@ namespace Objects.Material
                 {
                     spring.setTrialStrain(strain[i]);
                     spring.Commit();
-                    stress[i] = UtilityLibrary.Units.UnitsManagement.ConvertFromBase(Convert.ToSingle(spring.GetStress()), DimensionalFigureEnum.Stress);
+                    stress[i] = UtilityLibrary.Units.UnitsManagement.ConvertFromBase(Convert.ToSingle(spring.GetStress()), DimensionalFigureEnum.Tension);
                 }
             }
 
@@ -2984,7 +2984,7 @@ namespace Objects.Material
                 {
                     spring.setTrialStrain(strain[i]);
                     spring.Commit();
-                    stress[i] = UtilityLibrary.Units.UnitsManagement.ConvertFromBase(Convert.ToSingle(spring.GetStress()), DimensionalFigureEnum.Stress);
+                    stress[i] = UtilityLibrary.Units.UnitsManagement.ConvertFromBase(Convert.ToSingle(spring.GetStress()), DimensionalFigureEnum.Tension);
                 }
             }
 

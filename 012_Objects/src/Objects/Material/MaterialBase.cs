@@ -170,7 +170,7 @@ public class MaterialBase : Template.TemplateBase, ICloneable
                 // The stress is narrowed to float before unit conversion, so the returned values
                 // carry single precision.
                 _stress[i] = UtilityLibrary.Units.UnitsManagement.ConvertFromBase(
-                    System.Convert.ToSingle(spring.GetStress()), DimensionalFigureEnum.Stress);
+                    System.Convert.ToSingle(spring.GetStress()), DimensionalFigureEnum.Tension);
             }
         }
 

@@ -167,7 +167,7 @@ public class MomentCurvature : MaterialBase
         _momentCurvatureValues.Add(_momVal);
         // PurposeType is what marks this material as a curvature law rather than a stress–strain
         // law.
-        this.PurposeType = PurposeTypeEnum.curvatures;
+        this.PurposeType = PurposeTypeEnum.MomentCurvature;
     }
 }
 

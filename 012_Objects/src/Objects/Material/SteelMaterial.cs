@@ -32,7 +32,7 @@ public class SteelMaterial : MaterialBase
 
     public SteelMaterial()
     {
-        this.PurposeType = PurposeTypeEnum.behaviorLaw;
+        this.PurposeType = PurposeTypeEnum.SteelMaterial;
     }
 
     private bool _IsSymmetric;
@@ -45,7 +45,7 @@ public class SteelMaterial : MaterialBase
     private SteelTypeEnum _SteelType;
 
     [SavedToDb("dbo.MaterialsSteel")]
-    [DefaultVal(SteelTypeEnum.hysteretic)]
+    [DefaultVal(SteelTypeEnum.Hysteretic)]
     [Serialize]
     public SteelTypeEnum SteelType
     { get { return _SteelType; } set { _SteelType = value; } }
@@ -288,7 +288,7 @@ public class SteelMaterial : MaterialBase
                 spring.Area = A;
                 spring.Length = L;
                 break;
-            case SteelTypeEnum.hysteretic:
+            case SteelTypeEnum.Hysteretic:
             default:
                 // The arguments are, in order: elastic stiffness, hardening stiffnesses (Mu times
                 // the elastic stiffness), yield forces and ultimate displacements. Compression
@@ -317,7 +317,7 @@ public class SteelMaterial : MaterialBase
                 spring.Area = A;
                 spring.Length = L;
                 break;
-            case SteelTypeEnum.steel02:
+            case SteelTypeEnum.Steel02:
                 spring = new SpringSteel02(
                     this.GetStressYt() * A,
                     this.GetE() * A / L,

@@ -1,4 +1,4 @@
-using SpectralResponseITA2018;
+using static Objects.ModelProperty.SpectralResponseITA2018;
 using System;
 using UtilityLibrary.Tipi;
 
@@ -13,11 +13,11 @@ namespace Objects.ModelProperty
     public class BuildingInfo
     {
         #region generalInfo
-        [SavedToDb, DefaultVal(true)] public bool ExistingBuilding { get => _existingBuilding; set => _existingBuilding = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(true)] public bool ExistingBuilding { get => _existingBuilding; set => _existingBuilding = value; }
 
-        [SavedToDb, DefaultVal("Via Esempio, 1")] public string Address { get => _address; set => _address = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal("Via Esempio, 1")] public string Address { get => _address; set => _address = value; }
 
-        [SavedToDb, DefaultVal(StructureTypologyEnum.Muratura)] public StructureTypologyEnum StructureTypology { get => _StructureTypology; set => _StructureTypology = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(StructureTypologyEnum.Masonry)] public StructureTypologyEnum StructureTypology { get => _StructureTypology; set => _StructureTypology = value; }
 
         /// <summary>
         /// Display text derived from the stored enum. It has no SavedToDb, so only
@@ -25,23 +25,23 @@ namespace Objects.ModelProperty
         /// </summary>
         public string StructureTypologyToString { get => _StructureTypology.ToString(); }
 
-        [SavedToDb, DefaultVal(RegulationEnum.ST2018)]
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(RegulationEnum.ITA_NTC2018)]
         public RegulationEnum Regulation { get => _regulation; set { _regulation = value; } }
         /// <summary>
         /// Values other than the three listed map to "Custom".
         /// </summary>
-        public string RegulationToString { get { string res = ""; switch (_regulation) { case RegulationEnum.ST2018: res = "DM. 17.01.2018"; break; case RegulationEnum.Eurocodici: res = "Eurocode"; break; case RegulationEnum.DM2008: res = "FEMA"; break; default: res = "Custom"; break; } return res; } }
+        public string RegulationToString { get { string res = ""; switch (_regulation) { case RegulationEnum.ITA_NTC2018: res = "DM. 17.01.2018"; break; case RegulationEnum.EU_EUROCODE_CEN: res = "Eurocode"; break; case RegulationEnum.DM2008: res = "FEMA"; break; default: res = "Custom"; break; } return res; } }
         #endregion
 
         #region regulation info
-        [SavedToDb, DefaultVal(false)] public bool RegulationSpectralResponseCustom { get => _RegulationSpectralResponseCustom; set => _RegulationSpectralResponseCustom = value; }
-        [SavedToDb, DefaultVal(true)] public bool SeismicCriteriaDefault { get => _seismicCriteriaDefault; set => _seismicCriteriaDefault = value; }
-        [SavedToDb, DefaultVal(false)] public bool RegulationCheckCustom { get => _RegulationCheckCustom; set => _RegulationCheckCustom = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(false)] public bool RegulationSpectralResponseCustom { get => _RegulationSpectralResponseCustom; set => _RegulationSpectralResponseCustom = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(true)] public bool SeismicCriteriaDefault { get => _seismicCriteriaDefault; set => _seismicCriteriaDefault = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(false)] public bool RegulationCheckCustom { get => _RegulationCheckCustom; set => _RegulationCheckCustom = value; }
         #endregion
 
         #region knowledgeInfo
-        [SavedToDb, DefaultVal(LivelloConoscenza.LC2)] public LivelloConoscenza LC { get => _lC; set => _lC = value; }
-        [SavedToDb, DefaultVal(0.05f)] public float Damping { get => _Damping; set => _Damping = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(LivelloConoscenza.LC2)] public LivelloConoscenza LC { get => _lC; set => _lC = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(0.05f)] public float Damping { get => _Damping; set => _Damping = value; }
         /// <summary>
         /// Damping is a ratio and is scaled by 100 here. Example: 0.05 gives sqrt(10/10) = 1, and
         /// 0.10 gives sqrt(10/15) ≈ 0.816. The floor of 0.55 applies once damping exceeds about
@@ -54,33 +54,33 @@ namespace Objects.ModelProperty
         /// <summary>
         /// Name, Owner and Notes have no DefaultVal, so they start as null.
         /// </summary>
-        [SavedToDb] public string Name { get; set; }
-        [SavedToDb] public string Owner { get; set; }
-        [SavedToDb,DefaultVal("Italy")] public string Country { get; set; }
-        [SavedToDb, DefaultVal("Sicilia")] public string Region { get; set; }
-        [SavedToDb, DefaultVal("CT")] public string Province { get; set; }
-        [SavedToDb, DefaultVal("Catania")] public string City { get; set; }
-        [SavedToDb, DefaultVal("95100")] public string CAP { get; set; }
+        [SavedToDb(DbTable.BuildingInfo)] public string Name { get; set; }
+        [SavedToDb(DbTable.BuildingInfo)] public string Owner { get; set; }
+        [SavedToDb(DbTable.BuildingInfo),DefaultVal("Italy")] public string Country { get; set; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal("Sicilia")] public string Region { get; set; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal("CT")] public string Province { get; set; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal("Catania")] public string City { get; set; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal("95100")] public string CAP { get; set; }
         /// <summary>
         /// Latitude and Longitude carry no DefaultVal and start at 0.
         /// </summary>
-        [SavedToDb] public float Latitude { get; set; }
-        [SavedToDb] public float Longitude { get; set; }
-        [SavedToDb] public string Notes { get; set; }
+        [SavedToDb(DbTable.BuildingInfo)] public float Latitude { get; set; }
+        [SavedToDb(DbTable.BuildingInfo)] public float Longitude { get; set; }
+        [SavedToDb(DbTable.BuildingInfo)] public string Notes { get; set; }
         /// <summary>
         /// Determina le coordinate partendo dalla posizione
         /// </summary>
-        [SavedToDb, DefaultVal(false)] public bool AutoCoordinates { get => false; set => _AutoCoordinates = false; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(false)] public bool AutoCoordinates { get => false; set => _AutoCoordinates = false; }
 
         /// <summary>
         /// Determina il risultato ottenuto dalla risposta sismica secondo il criterio scelto
         /// </summary>
-        [SavedToDb, DefaultVal(LocationITA18Enum.ByCoordinates)] public LocationITA18Enum Location { get => _Location; set => _Location = value; }
-        [SavedToDb, DefaultVal(0)] public int LocationIndex { get; set; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(LocationITA18Enum.ByCoordinates)] public LocationITA18Enum Location { get => _Location; set => _Location = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(0)] public int LocationIndex { get; set; }
         /// <summary>
         /// Datum in Etir/Eref. In caso di struttura esistente allora datum muratura.
         /// </summary>
-        [SavedToDb, DefaultVal(DatumEnum.MassimaQuotaElevazione)] public DatumEnum Datum { get; set; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(DatumEnum.MassimaQuotaElevazione)] public DatumEnum Datum { get; set; }
         #endregion
 
         #region per analizi lineari (elastico, dinamico, pushover)
@@ -88,9 +88,9 @@ namespace Objects.ModelProperty
         /// Fattore di struttura in CdL. 
         /// Per analisi Elastiche e Pushover deve essere 1. Per analisi dinamiche varia tra 1.5 a 5.
         /// </summary>
-        [SavedToDb, DefaultVal(1)] public float q { get => _q; set { if (value == 0) _q = 1f; else _q = value; } }
-        [SavedToDb, DefaultVal(1)] public CapacitaDissipativaEnum CapacitaDissipativa { get => _capacitaDissipativa; set => _capacitaDissipativa = value; }
-        [SavedToDb, DefaultVal(1)] public double CapacitaDissipativa_k { get; set; } = 1;
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(1)] public float q { get => _q; set { if (value == 0) _q = 1f; else _q = value; } }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(1)] public CapacitaDissipativaEnum CapacitaDissipativa { get => _capacitaDissipativa; set => _capacitaDissipativa = value; }
+        [SavedToDb(DbTable.BuildingInfo), DefaultVal(1)] public double CapacitaDissipativa_k { get; set; } = 1;
         #endregion
 
         private StructureTypologyEnum _StructureTypology;
@@ -100,7 +100,7 @@ namespace Objects.ModelProperty
         private bool _RegulationCheckCustom;
         private bool _existingBuilding = true;
         private string _address = "Via Aurelia, 2";
-        private RegulationEnum _regulation = RegulationEnum.ST2018;
+        private RegulationEnum _regulation = RegulationEnum.ITA_NTC2018;
         private LivelloConoscenza _lC = LivelloConoscenza.LC2;
         private float _Damping = 0.05f;
         private float _q = 1;

@@ -10,28 +10,28 @@ namespace Objects.ModelProperty
     [Serializable, SqlClassTypeAttribute(typeof(SqlClassiAttribute_ModelProperty))]
     public class GeneralInfo
     {
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Author { get => _autore; set => _autore = value; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Society { get => _societa; set => _societa = value; }
 
         //indirizzo
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Country { get; set; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Region { get; set; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Province { get; set; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string City { get; set; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Address { get; set; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string CAP { get; set; }
 
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Email { get; set; }
-        [SavedToDb]
+        [SavedToDb(DbTable.GeneralInfo)]
         public string Tel { get; set; }
         private string _nome;
         private string _autore;

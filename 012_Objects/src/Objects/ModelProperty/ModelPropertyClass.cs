@@ -137,7 +137,7 @@ namespace Objects.ModelProperty
             if (SetDefault) {
                 // Only NTC2018 is handled. For any other regulation, or when SetDefault is false,
                 // the list is left untouched.
-                if (BuildingInfo.Regulation == RegulationEnum.NTC2018) UpdateSpectralResponsesITA2018(ref _spectralResponses);
+                if (BuildingInfo.Regulation == RegulationEnum.ITA_NTC2018) UpdateSpectralResponsesITA2018(ref _spectralResponses);
             }
             Element.SuspendEvents = false;
         }
@@ -245,7 +245,7 @@ namespace Objects.ModelProperty
                 _spectralResponses.Add(customResponse.Key, customResponse);
                 Add = true;
             } else {
-                if (BuildingInfo.Regulation == RegulationEnum.NTC2018) {
+                if (BuildingInfo.Regulation == RegulationEnum.ITA_NTC2018) {
                     SpectralResponseITA2018 Response = new SpectralResponseITA2018();
                     Response.Key = key;
                     Response.Name = name;
@@ -310,7 +310,7 @@ namespace Objects.ModelProperty
                 s.init(SpectralResponses);
 
                 if (SeismicCriteriaDefault){
-                    if (BuildingInfo.Regulation == RegulationEnum.NTC2018) {
+                    if (BuildingInfo.Regulation == RegulationEnum.ITA_NTC2018) {
                         s.ShearReductionEnabled = false;
                         s.ShearReduction = 0.0f;
                         s.DisplRatioEnabled = false;
@@ -372,7 +372,7 @@ namespace Objects.ModelProperty
                 // Force checks scale with the severity of the limit state, with a maximum of 4 for
                 // SLC and 3 for SLV. SLD and SLO have none.
                 if (!RegulationCheckCustom) {
-                    if (BuildingInfo.Regulation == RegulationEnum.NTC2018) {
+                    if (BuildingInfo.Regulation == RegulationEnum.ITA_NTC2018) {
                         s.PgaCheckEnabled = true;
                         s.DisplCheckEnabled = true;
 

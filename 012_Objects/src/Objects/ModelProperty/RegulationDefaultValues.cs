@@ -11,7 +11,7 @@ namespace Objects.ModelProperty
         public static decimal GetFCvalueByLC(RegulationEnum Regulation, LivelloConoscenza LC)
         {
             decimal res = 1;
-            if (Regulation == RegulationEnum.ST2018)
+            if (Regulation == RegulationEnum.ITA_NTC2018)
             {
                 switch (LC)
                 {

@@ -17,7 +17,7 @@ namespace Objects.ModelProperty
         /// <summary>
         /// Se true usa il criterio per la verifica degli elementi
         /// </summary>
-        [Browsable(false), SavedToDb] public bool Custom { get => _custom; set => _custom = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool Custom { get => _custom; set => _custom = value; }
         /// <summary>
         /// Requires a Name of at least three characters; Substring throws on a shorter or null
         /// name.
@@ -32,15 +32,15 @@ namespace Objects.ModelProperty
         /// <summary>
         /// riferimento allo spettro del criterio
         /// </summary>
-        [Browsable(false), SavedToDb] public int SpectrumResponseKey { get => _SpectrumResponseKey; set => _SpectrumResponseKey = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public int SpectrumResponseKey { get => _SpectrumResponseKey; set => _SpectrumResponseKey = value; }
         //DISPLACEMENT RATIO
-        [Browsable(false), SavedToDb] public bool DisplRatioEnabled { get => _DisplRatioEnabled; set => _DisplRatioEnabled = value; }
-        [Browsable(false), SavedToDb] public float DisplRatio { get => _DisplRatio; set => _DisplRatio = value; } //DISPLACEMENT RATIO
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool DisplRatioEnabled { get => _DisplRatioEnabled; set => _DisplRatioEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public float DisplRatio { get => _DisplRatio; set => _DisplRatio = value; } //DISPLACEMENT RATIO
         /// <summary>
         /// Only this setter and ComboBoxDisplRatioLimitStates raise PropertyChanged; changes to the
         /// other properties are not notified.
         /// </summary>
-        [Browsable(false), SavedToDb] public string DisplRatioLimitState { get => _DisplRatioLimitState; set { _DisplRatioLimitState = value; NotifyPropertyChanged("DisplRatioLimitState"); } }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public string DisplRatioLimitState { get => _DisplRatioLimitState; set { _DisplRatioLimitState = value; NotifyPropertyChanged("DisplRatioLimitState"); } }
         /// <summary>
         /// Throws if Name is null.
         /// </summary>
@@ -49,8 +49,8 @@ namespace Objects.ModelProperty
         /// Proprietà notificata al db
         /// </summary>
         #region proprietà notificate al db e con eventi
-        [Browsable(false), SavedToDb, IndexDbAttribute(true)] public int Key { get => _key; set => _key = value; }
-        [Browsable(false), SavedToDb] public string Name { get => _name; set => _name = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria), IndexDbAttribute(true)] public int Key { get => _key; set => _key = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public string Name { get => _name; set => _name = value; }
 
         /// <summary>
         /// Lo spettro va ricalcolato
@@ -86,20 +86,20 @@ namespace Objects.ModelProperty
         /// <summary>
         /// Attiva o meno la verifica dello spostamento
         /// </summary>
-        [Browsable(true), SavedToDb] public bool DisplCheckEnabled { get => _DisplCheckEnabled; set => _DisplCheckEnabled = value; }
+        [Browsable(true), SavedToDb(DbTable.SeismicCriteria)] public bool DisplCheckEnabled { get => _DisplCheckEnabled; set => _DisplCheckEnabled = value; }
 
         /// <summary>
         /// Attiva o meno la verifica dello PGA
         /// </summary>
-        [Browsable(true), SavedToDb] public bool PgaCheckEnabled { get => _PgaCheckEnabled; set => _PgaCheckEnabled = value; }
+        [Browsable(true), SavedToDb(DbTable.SeismicCriteria)] public bool PgaCheckEnabled { get => _PgaCheckEnabled; set => _PgaCheckEnabled = value; }
 
         private bool _DisplCheckEnabled = true;
         private bool _PgaCheckEnabled = true;
 
         //SHAR REDUCTION
-        [Browsable(false), SavedToDb] public bool ShearReductionEnabled { get => _ShearReductionEnabled; set => _ShearReductionEnabled = value; }
-        [Browsable(false), SavedToDb] public float ShearReduction { get => _ShearReduction; set => _ShearReduction = value; } //SHEAR REDUCTION
-        [Browsable(false), SavedToDb] public float ShearReductionForBilinearSystem { get => _ShearReductionForBilinearSystem; set => _ShearReductionForBilinearSystem = value; } //SHEAR REDUCTION PER SISTEMI BILINEARI
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool ShearReductionEnabled { get => _ShearReductionEnabled; set => _ShearReductionEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public float ShearReduction { get => _ShearReduction; set => _ShearReduction = value; } //SHEAR REDUCTION
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public float ShearReductionForBilinearSystem { get => _ShearReductionForBilinearSystem; set => _ShearReductionForBilinearSystem = value; } //SHEAR REDUCTION PER SISTEMI BILINEARI
 
         /// <summary>
         /// Starts at 0.85; the other thresholds and flags start at 0 or false.
@@ -107,27 +107,27 @@ namespace Objects.ModelProperty
         private float _ShearReductionForBilinearSystem = 0.85f;
 
         //DRIFT
-        [Browsable(false), SavedToDb] public bool DriftEnabled { get => _DriftEnabled; set => _DriftEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool DriftEnabled { get => _DriftEnabled; set => _DriftEnabled = value; }
         /// <summary>
         /// Exposes the same readonly list, so callers edit its contents in place. It carries no
         /// SavedToDb.
         /// </summary>
         public List<KeyValuePair<int, bool>> DriftGroupObjects => _DriftGroupObjects;
-        [Browsable(false), SavedToDb] public float Drift { get => _Drift; set => _Drift = value; } //DRIFT
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public float Drift { get => _Drift; set => _Drift = value; } //DRIFT
 
         //ROTATION
-        [Browsable(false), SavedToDb] public bool RotationEnabled { get => _RotationEnabled; set => _RotationEnabled = value; }
-        [Browsable(false), SavedToDb] public float Rotation { get => _Rotation; set => _Rotation = value; } //ROTATION
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool RotationEnabled { get => _RotationEnabled; set => _RotationEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public float Rotation { get => _Rotation; set => _Rotation = value; } //ROTATION
 
         //MAX CHECK FORCE
-        [Browsable(false), SavedToDb] public bool ForceCheckEnabled { get => _ForceCheckEnabled; set => _ForceCheckEnabled = value; }
-        [Browsable(false), SavedToDb] public float MaxForceCheck { get => _MaxForceCheck; set => _MaxForceCheck = value; } //MaxForceCheck
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool ForceCheckEnabled { get => _ForceCheckEnabled; set => _ForceCheckEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public float MaxForceCheck { get => _MaxForceCheck; set => _MaxForceCheck = value; } //MaxForceCheck
 
         //YIELD POINT
-        [Browsable(false), SavedToDb] public bool YieldingPointEnabled { get => _YieldingPointEnabled; set => _YieldingPointEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool YieldingPointEnabled { get => _YieldingPointEnabled; set => _YieldingPointEnabled = value; }
 
         //MAX SHEAR FORCE
-        [Browsable(false), SavedToDb] public bool MaxShearForceEnabled { get => _MaxShearForceEnabled; set => _MaxShearForceEnabled = value; }
+        [Browsable(false), SavedToDb(DbTable.SeismicCriteria)] public bool MaxShearForceEnabled { get => _MaxShearForceEnabled; set => _MaxShearForceEnabled = value; }
 
         private readonly List<KeyValuePair<int, bool>> _DriftGroupObjects = new List<KeyValuePair<int, bool>>();
         private List<KeyValuePair<int, bool>> _RotationGroupObjects = new List<KeyValuePair<int, bool>>();

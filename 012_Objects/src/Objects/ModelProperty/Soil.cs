@@ -9,10 +9,10 @@ namespace Objects.ModelProperty
     [Serializable, SqlClassTypeAttribute(typeof(SqlClassiAttribute_ModelProperty))]
     public class Soil
     {
-        [SavedToDb] public CatSuoloIta18Enum CatSuolo { get => _categoriaSuolo; set => _categoriaSuolo = value; }
+        [SavedToDb(DbTable.Soil)] public CatSuoloIta18Enum CatSuolo { get => _categoriaSuolo; set => _categoriaSuolo = value; }
 
         //condizione topografica
-        [SavedToDb]
+        [SavedToDb(DbTable.Soil)]
         public CatTopoIta18Enum CatTopo { get => _condizTopografica; set => _condizTopografica = value; }
 
         /// <summary>
@@ -34,13 +34,13 @@ namespace Objects.ModelProperty
             }
         }
 
-        [SavedToDb, DefaultVal(AreaContextEnum.tratteggio)]
+        [SavedToDb(DbTable.Soil), DefaultVal(AreaContextEnum.tratteggio)]
         public AreaContextEnum AreaContext { get; set; }
 
-        [SavedToDb]
+        [SavedToDb(DbTable.Soil)]
         public float SlopeHeight { get; set; }
 
-        [SavedToDb]
+        [SavedToDb(DbTable.Soil)]
         public float SlopeLevel { get; set; }
 
         private CatSuoloIta18Enum _categoriaSuolo;

@@ -1,4 +1,3 @@
-using Objects.Exceptions;
 using TeltaZo;
 using System;
 using UtilityLibrary.Tipi;
@@ -18,7 +17,7 @@ namespace Objects.ModelProperty
         /// Handlers receive the sender and a flag telling whether the spectrum itself must be
         /// recomputed or only the data changed.
         /// </summary>
-        public delegate void IsGeometryModifiedEventHandler(Object sender, bool e);
+        public delegate void IsGeometryModifiedEventHandler(object sender, bool e);
         public event IsGeometryModifiedEventHandler IsModifiedEvent;
 
 
@@ -127,8 +126,8 @@ namespace Objects.ModelProperty
                         ValD[i] *= Operations.g;
                         if(unitset != null)
                         {
-                            ValA[i] = unitset.ConvertFromBase(ValA[i], DimensionalFigureEnum.ACCELERATION);
-                            ValD[i] = unitset.ConvertFromBase(ValD[i], DimensionalFigureEnum.SPOSTAMENTO);
+                            ValA[i] = unitset.ConvertFromBase(ValA[i], DimensionalFigureEnum.Acceleration);
+                            ValD[i] = unitset.ConvertFromBase(ValD[i], DimensionalFigureEnum.Len);
                         }
                     }
                 }

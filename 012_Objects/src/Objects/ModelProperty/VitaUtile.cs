@@ -10,7 +10,7 @@ namespace Objects.ModelProperty
         private TipoDiCostruzioneEnum _tipoDiCostruzione;
 
         [SavedToDb("dbo.VitaUtile")]
-        [DefaultVal(TipoDiCostruzioneEnum.NORMALE)]
+        [DefaultVal(TipoDiCostruzioneEnum.OpereOrdinarie)]
         [Serialize("TipoDiCostruzione", null, true, int.MaxValue, false, 0, false, false, false)]
         public TipoDiCostruzioneEnum TipoDiCostruzione
         {
@@ -28,7 +28,7 @@ namespace Objects.ModelProperty
         private ClasseDiUsoEnum _classeDiUso;
 
         [SavedToDb("dbo.VitaUtile")]
-        [DefaultVal(ClasseDiUsoEnum.NORMAL)]
+        [DefaultVal(ClasseDiUsoEnum.II)]
         [Serialize("ClasseDiUso", null, true, int.MaxValue, false, 0, false, false, false)]
         public ClasseDiUsoEnum ClasseDiUso
         {
@@ -125,8 +125,8 @@ namespace Objects.ModelProperty
         /// </summary>
         public VitaUtile()
         {
-            _tipoDiCostruzione = TipoDiCostruzioneEnum.NORMALE;
-            _classeDiUso = ClasseDiUsoEnum.NORMAL;
+            _tipoDiCostruzione = TipoDiCostruzioneEnum.OpereOrdinarie;
+            _classeDiUso = ClasseDiUsoEnum.II;
             // The default exceedance probabilities per limit state run from 0.81 for SLO to 0.05
             // for SLC. The less demanding the state, the higher the probability.
             _PvrSLO = 81f / 100;
@@ -152,7 +152,7 @@ namespace Objects.ModelProperty
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni con presenza solo occasionale di persone, edifici agricoli";
                     CoefficienteUso = 0.7f;
                     break;
-                case ClasseDiUsoEnum.NORMAL:
+                case ClasseDiUsoEnum.II:
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni il cui uso preveda normali affollamenti, senza contenuti pericolosi per l'ambiente e senza funzioni pubbliche e sociali essenziali. Industrie con attività non pericolose per l’ambiente. Ponti, opere infrastrutturali, reti viarie non ricadenti in Classe d'uso III o in Classe d’uso IV, reti ferroviarie la cui interruzione non provochi situazioni di emergenza. Dighe il cui collasso non provochi conseguenze rilevanti.";
                     CoefficienteUso = 1;
                     break;
@@ -160,7 +160,7 @@ namespace Objects.ModelProperty
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni il cui uso preveda affollamenti significativi. Industrie con attività pericolose per l'ambiente. Reti viarie extraurbane non ricadenti in Classe d’uso IV. Ponti e reti ferroviarie la cui interruzione provochi situazioni di emergenza. Dighe rilevanti per le conseguenze di un loro eventuale collasso.";
                     CoefficienteUso = 1.5f;
                     break;
-                case ClasseDiUsoEnum.IMPORTANTE:
+                case ClasseDiUsoEnum.III:
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni con funzioni pubbliche o strategiche importanti, anche con riferimento alla gestione della protezione civile in caso di calamità. Industrie con attività particolarmente pericolose per l’ambiente. Reti viarie di tipo A o B, di cui al D.M. 5 novembre 2001, n. 6792, Norme funzionali e geometriche per la costruzione delle strade, e di tipo C quando appartenenti ad itinerari di collegamento tra capoluoghi di provincia non altresì serviti da strade di tipo A o B. Ponti e reti ferroviarie di importanza critica per il mantenimento delle vie di comunicazione, particolarmente dopo un evento sismico. Dighe connesse al funzionamento di acquedotti e a impianti di produzione di energia elettrica.";
                     CoefficienteUso = 2;
                     break;
@@ -171,7 +171,7 @@ namespace Objects.ModelProperty
             switch (_tipoDiCostruzione)
             {
 
-                case TipoDiCostruzioneEnum.PROVVISORIA:
+                case TipoDiCostruzioneEnum.OpereProvvisorie:
                     DescrizioneTipoDiCostruzione = "Tab. 2.4.I - Vita nominale VN per diversi tipi di opere - Opere provvisorie - Opere provvisionali - Strutture in fase costruttiva";
                     //sistemo anche la vita nominale se non è coerente
                     if (defaultValues || VitaNominale < 0 || VitaNominale > 10)
@@ -179,7 +179,7 @@ namespace Objects.ModelProperty
                         VitaNominale = 10;
                     }
                     break;
-                case TipoDiCostruzioneEnum.NORMALE:
+                case TipoDiCostruzioneEnum.OpereOrdinarie:
                     DescrizioneTipoDiCostruzione = "Tab. 2.4.I - Vita nominale VN per diversi tipi di opere - Opere ordinarie, ponti, opere infrastrutturali e dighe di dimensioni contenute o di importanza normale";
                     //sistemo anche la vita nominale se non è coerente
                     if (defaultValues || VitaNominale < 50)
@@ -187,7 +187,7 @@ namespace Objects.ModelProperty
                         VitaNominale = 50;
                     }
                     break;
-                case TipoDiCostruzioneEnum.GRANDE:
+                case TipoDiCostruzioneEnum.GrandiOpere:
                     DescrizioneTipoDiCostruzione = "Tab. 2.4.I - Vita nominale VN per diversi tipi di opere - Grandi opere, ponti, opere infrastrutturali e dighe di grandi dimensioni o di importanza strategica";
                     //sistemo anche la vita nominale se non è coerente
                     if (defaultValues || VitaNominale < 100)

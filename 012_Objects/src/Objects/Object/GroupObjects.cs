@@ -44,7 +44,7 @@ namespace Objects.Object
                 return false;
             // In fast mode, repeated calls for the same parent return the cached answer without
             // scanning; call SetNone before asking a different group about the same parent.
-            if(fastProcedure && ParentTypeElement!= UtilityLibrary.Tipi.ElementTypeEnum.NULL && ParentKey > 0)
+            if(fastProcedure && ParentTypeElement!= UtilityLibrary.Tipi.ElementTypeEnum.None && ParentKey > 0)
             {
                 if(ParentTypeEle == ParentTypeElement && ParentEleKey == ParentKey)
                 {
@@ -61,7 +61,7 @@ namespace Objects.Object
             if (this.N > DefaultValues.SolverParallelismDegree)
             {
                 isInElementKeys = false;
-                if (ParentTypeElement != ElementTypeEnum.NULL)
+                if (ParentTypeElement != ElementTypeEnum.None)
                 {
                     KeyElementTypePair ret = this.ElementKeys.AsParallel().WithDegreeOfParallelism(DefaultValues.SolverParallelismDegree).FirstOrDefault(x => x.Value == par1.Value && x.Key == par1.Key);
                     isInElementKeys=(par1.Key == ret.Key && par1.Value == ret.Value);
@@ -76,7 +76,7 @@ namespace Objects.Object
             else
             {
                 // Small lists: the parent pair is tried first, then the element's own pair.
-                isInElementKeys = ((ParentTypeElement != ElementTypeEnum.NULL && ElementKeys.Contains(par1)) || ElementKeys.Contains(par2));
+                isInElementKeys = ((ParentTypeElement != ElementTypeEnum.None && ElementKeys.Contains(par1)) || ElementKeys.Contains(par2));
             }
             return isInElementKeys;
         }
@@ -86,7 +86,7 @@ namespace Objects.Object
         public static void SetNone()
         {
             ParentEleKey = 0;
-            ParentTypeEle = ElementTypeEnum.NULL;
+            ParentTypeEle = ElementTypeEnum.None;
             isInElementKeys = false;
         }
         /// <summary>

@@ -74,7 +74,7 @@ namespace Objects.Section
         {
             this.ItemList = new System.Collections.Generic.SortedList<int, BeamColumnTemplateItem>();
             // Every new beam/column template starts with the BeamColumn purpose.
-            this.PurposeType= Tipi.PurposeTypeEnum.BeamColumn;
+            this.PurposeType= PurposeTypeEnum.BeamColumn;
         }
         #endregion
         #region Metodi

@@ -6,7 +6,6 @@ using UtilityLibrary.Tipi;
 using UtilityLibrary.Vector3F;
 using Objects.Material;
 using Objects.Section;
-using UtilityLibrary.Shapes;
 using UtilityLibrary.Units;
 
 namespace Objects.Section
@@ -121,67 +120,67 @@ namespace Objects.Section
         public Int32 MomentCurvatureXZKey { get => _MomentCurvatureXZKey; set => _MomentCurvatureXZKey = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.FullNumber)]
+        [DimensionAttribute(DimensionalFigureEnum.Pure)]
         [Serialize()]
         public Int32 NyBinf { get => _NyBinf; set => _NyBinf = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.FullNumber)]
+        [DimensionAttribute(DimensionalFigureEnum.Pure)]
         [Serialize()]
         public Int32 NzBinf { get => _NzBinf; set => _NzBinf = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.FullNumber)]
+        [DimensionAttribute(DimensionalFigureEnum.Pure)]
         [Serialize()]
         public Int32 NyBsup { get => _NyBsup; set => _NyBsup = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.FullNumber)]
+        [DimensionAttribute(DimensionalFigureEnum.Pure)]
         [Serialize()]
         public Int32 NzBsup { get => _NzBsup; set => _NzBsup = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.FullNumber)]
+        [DimensionAttribute(DimensionalFigureEnum.Pure)]
         [Serialize()]
         public Int32 Nylat { get => _Nylat; set => _Nylat = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.FullNumber)]
+        [DimensionAttribute(DimensionalFigureEnum.Pure)]
         [Serialize()]
         public Int32 Nzlat { get => _Nzlat; set => _Nzlat = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float Binf { get => _binf; set => _binf = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float Bsup { get => _bsup; set => _bsup = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float Blat { get => _blat; set => _blat = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float Hinf { get => _hinf; set => _hinf = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float Hsup { get => _hsup; set => _hsup = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float Hlat { get => _hlat; set => _hlat = value; }
 
         [SavedToDb("dbo.DoubleTSectionTemplate")]
-        [DimensionAttribute(DimensionalFigureEnum.Length)]
+        [DimensionAttribute(DimensionalFigureEnum.Len)]
         [Serialize()]
         public float R { get => _R; set => _R = value; }
 
@@ -225,7 +224,7 @@ namespace Objects.Section
 
         public DoubleTSectionTemplate()
         {
-            this.PurposeType = PurposeTypeEnum.RCSection;
+            this.PurposeType = PurposeTypeEnum.Sezioni_Asta_DoppioT;
         }
 
         /// <summary>
@@ -259,7 +258,7 @@ namespace Objects.Section
             this.Hlat = h_w;
 
             // PurposeType is set again here even though this() has already set it to RCSection.
-            this.PurposeType = PurposeTypeEnum.RCSection;
+            this.PurposeType = PurposeTypeEnum.Sezioni_Asta_DoppioT;
 
             this.MaterialKey = materialKey;
             this.NyBinf = nyBinf;
@@ -801,17 +800,17 @@ namespace Objects.Section
             switch (Align)
             {
                 case FrameSectionAlignmentEnum.TopLeft:
-                case FrameSectionAlignmentEnum.MiddleLeft:
+                case FrameSectionAlignmentEnum.MidleLeft:
                 case FrameSectionAlignmentEnum.BottomLeft:
                     dy = 0;
                     break;
                 case FrameSectionAlignmentEnum.TopCenter:
-                case FrameSectionAlignmentEnum.MiddleCenter:
+                case FrameSectionAlignmentEnum.MidleCenter:
                 case FrameSectionAlignmentEnum.BottomCenter:
                     dy = -this.GetH() / 2;
                     break;
                 case FrameSectionAlignmentEnum.TopRight:
-                case FrameSectionAlignmentEnum.MiddleRight:
+                case FrameSectionAlignmentEnum.MidleRight:
                 case FrameSectionAlignmentEnum.BottomRight:
                     dy = +this.GetH() / 2;
                     break;
@@ -819,9 +818,9 @@ namespace Objects.Section
 
             switch (Align)
             {
-                case FrameSectionAlignmentEnum.MiddleLeft:
-                case FrameSectionAlignmentEnum.MiddleCenter:
-                case FrameSectionAlignmentEnum.MiddleRight:
+                case FrameSectionAlignmentEnum.MidleLeft:
+                case FrameSectionAlignmentEnum.MidleCenter:
+                case FrameSectionAlignmentEnum.MidleRight:
                     dz = 0;
                     break;
                 case FrameSectionAlignmentEnum.TopLeft:

@@ -141,11 +141,11 @@ namespace Objects.Section
         /// </summary>
         /// <param name="_def"> variazione degli spostamenti (def[0]=delta_epsilon; def[1]=delta_phi...)</param>
         /// <param name="err"> errore relativo ai calcoli effettuati</param>
-        /// <param name="f"> classe <see cref="UtilityLibrary.Tipi.Frame">frame</see> sul quale si sta operano</param>
+        /// <param name="f"> classe <see cref="Objects.Frame">frame</see> sul quale si sta operano</param>
         /// <param name="m"> misura per trovare matrice di cedevolezza dovuta a rilassamento friesson dei materiali</param>
         /// <param name="phase_new"> fase strutturale della sezione</param>
         /// <returns> sempre true</returns>
-        public override bool Incr(double[] _def, ref UtilityLibrary.Tipi.Frame f,
+        public override bool Incr(double[] _def, ref Frame f,
             ref double err, ref double m, out PhaseEnum phase_new,
             ref EventList eventList, AnalysisMethodEnum method)
         {
@@ -167,11 +167,11 @@ namespace Objects.Section
         }
 
         /// <summary>
-        /// aggiorna il valore delle forze appartenenti alla sezione del classe UtilityLibrary.Tipi.Frame
+        /// aggiorna il valore delle forze appartenenti alla sezione del classe Objects.Frame
         /// </summary>
-        /// <param name="f"> classe <see cref="UtilityLibrary.Tipi.Frame">frame</see> sul quale si sta operano</param>
+        /// <param name="f"> classe <see cref="Objects.Frame">frame</see> sul quale si sta operano</param>
         /// <param name="m"> misura per trovare matrice di cedevolezza dovuta a rilassamento friesson dei materiali</param>
-        public override void Update(ref UtilityLibrary.Tipi.Frame f, double m, AnalysisMethodEnum method)
+        public override void Update(ref Frame f, double m, AnalysisMethodEnum method)
         {
         }
 
@@ -266,8 +266,8 @@ namespace Objects.Section
         /// <summary>
         /// Aggiorna gli incrementi di sforzo e somma gli sforzi nello status della sezione.
         /// </summary>
-        /// <param name="f">classe UtilityLibrary.Tipi.Frame</param>
-        public override void updateDomain(ref UtilityLibrary.Tipi.Frame f)
+        /// <param name="f">classe Objects.Frame</param>
+        public override void updateDomain(ref Frame f)
         {
             // Works the increments out again the same way as Incr, so they match even if Incr did
             // not run.

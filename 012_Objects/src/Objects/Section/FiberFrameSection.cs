@@ -21,11 +21,11 @@ namespace Objects.Section
         /// BaricentricFiber(int, int) relies on that order to map a list index to a position, so
         /// the three counts must match the list.
         /// </summary>
-        private List<Objects.Section.Spring> _FiberX;
+        private List<Objects.Spring> _FiberX;
 
         [Browsable(false)]
         [TeltaZo.SerializeList("FiberX", true, false, 0, "Spring", false, false)]
-        public virtual List<Objects.Section.Spring> FiberX
+        public virtual List<Objects.Spring> FiberX
         {
             get { return _FiberX; }
             set { _FiberX = value; }
@@ -77,16 +77,16 @@ namespace Objects.Section
         /// Returns null, not an empty array, when no fibre has this purpose. Callers must check for
         /// null. The same holds for ClsCore and ClsCover.
         /// </summary>
-        public Objects.Section.Spring[] FiberSteel
+        public Objects.Spring[] FiberSteel
         {
             get
             {
                 // Count() followed by ToArray() runs the Where filter twice over the whole list on
                 // every property read.
-                IEnumerable<Objects.Section.Spring> fiberX = _FiberX.Where(x => x.SpringPurpose == SpringPurposeEnum.Steel);
+                IEnumerable<Objects.Spring> fiberX = _FiberX.Where(x => x.SpringPurpose == SpringPurposeEnum.steel_bars);
                 if (fiberX.Count() > 0)
                 {
-                    return fiberX.ToArray<Objects.Section.Spring>();
+                    return fiberX.ToArray<Objects.Spring>();
                 }
                 else
                 {
@@ -95,16 +95,16 @@ namespace Objects.Section
             }
         }
 
-        public Objects.Section.Spring[] ClsCore
+        public Objects.Spring[] ClsCore
         {
             get
             {
-                // Fibres created with SpringPurposeEnum.Cls (unreinforced sections) do not match
+                // Fibres created with SpringPurposeEnum.mat_homog (unreinforced sections) do not match
                 // here, so ClsCore is null for those sections.
-                IEnumerable<Objects.Section.Spring> fiberX = _FiberX.Where(x => x.SpringPurpose == SpringPurposeEnum.ClsCore);
+                IEnumerable<Objects.Spring> fiberX = _FiberX.Where(x => x.SpringPurpose == SpringPurposeEnum.cls_core);
                 if (fiberX.Count() > 0)
                 {
-                    return fiberX.ToArray<Objects.Section.Spring>();
+                    return fiberX.ToArray<Objects.Spring>();
                 }
                 else
                 {
@@ -113,14 +113,14 @@ namespace Objects.Section
             }
         }
 
-        public Objects.Section.Spring[] ClsCover
+        public Objects.Spring[] ClsCover
         {
             get
             {
-                IEnumerable<Objects.Section.Spring> fiberX = _FiberX.Where(x => x.SpringPurpose == SpringPurposeEnum.ClsCover);
+                IEnumerable<Objects.Spring> fiberX = _FiberX.Where(x => x.SpringPurpose == SpringPurposeEnum.cls_cover);
                 if (fiberX.Count() > 0)
                 {
-                    return fiberX.ToArray<Objects.Section.Spring>();
+                    return fiberX.ToArray<Objects.Spring>();
                 }
                 else
                 {
@@ -136,17 +136,17 @@ namespace Objects.Section
 
         }
 
-        public override Objects.Section.Spring[] GetFiberClsCore()
+        public override Objects.Spring[] GetFiberClsCore()
         {
             return ClsCore;
         }
 
-        public override Objects.Section.Spring[] GetFiberClsCover()
+        public override Objects.Spring[] GetFiberClsCover()
         {
             return ClsCover;
         }
 
-        public override Objects.Section.Spring[] GetFiberSteel()
+        public override Objects.Spring[] GetFiberSteel()
         {
             return FiberSteel;
         }

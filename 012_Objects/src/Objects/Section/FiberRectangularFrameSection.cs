@@ -57,7 +57,7 @@ namespace Objects.Section
 
         [Browsable(false)]
         [SavedToDb("dbo.Springs")]
-        public override List<Objects.Section.Spring> FiberX
+        public override List<Objects.Spring> FiberX
         {
             get { return base.FiberX; }
             set { base.FiberX = value; }
@@ -364,7 +364,7 @@ namespace Objects.Section
         /// </summary>
         public override void BaricentricFiber(int i, UtilityLibrary.Tipi.SpringPurposeEnum Purpose, ref double y_g, ref double z_g)
         {
-            if (Purpose == SpringPurposeEnum.ClsCore)
+            if (Purpose == SpringPurposeEnum.cls_core)
             {
                 double dz = (_H - _Cinf - _Csup) / _Nz;
                 double dy = (_Base - 2 * _Clat) / _Ny;
@@ -373,7 +373,7 @@ namespace Objects.Section
                 z_g = -0.5 * _H + _Cinf + 0.5 * dz + idx_i * dz;
                 y_g = 0.5 * _Base - _Clat - 0.5 * dy - idx_j * dy;
             }
-            else if (Purpose == SpringPurposeEnum.ClsCover)
+            else if (Purpose == SpringPurposeEnum.cls_cover)
             {
                 if (i < _Ny)
                 {
@@ -425,7 +425,7 @@ namespace Objects.Section
                     z_g = -1000;
                 }
             }
-            else if (Purpose == SpringPurposeEnum.Steel)
+            else if (Purpose == SpringPurposeEnum.steel_bars)
             {
                 if (i < _Ninf)
                 {
@@ -472,16 +472,16 @@ namespace Objects.Section
                 _H = sec_temp.H;
                 _Base = sec_temp.B;
                 // The list is pre-filled with nulls so that slots can be assigned by index.
-                FiberX = new List<Objects.Section.Spring>(Enumerable.Repeat<Objects.Section.Spring>(null, NfibreCore));
+                FiberX = new List<Objects.Spring>(Enumerable.Repeat<Objects.Spring>(null, NfibreCore));
                 int ii = 0;
-                Objects.Section.Spring fibre_X;
+                Objects.Spring fibre_X;
                 double dz = sec_temp.H / sec_temp.Nz;
                 double dy = sec_temp.B / sec_temp.Ny;
                 double dA = dz * dy;
                 SumDarea = SumDarea + dA;
                 for (int j = 0; j < NfibreCore; j++)
                 {
-                    Cls.SetFiberSection(SpringPurposeEnum.Cls, ii, Key, TypeElem, dA, Length, out fibre_X);
+                    Cls.SetFiberSection(SpringPurposeEnum.mat_homog, ii, Key, TypeElem, dA, Length, out fibre_X);
                     FiberX[ii] = fibre_X;
                     ii++;
                 }
@@ -518,9 +518,9 @@ namespace Objects.Section
                 _Ninf = sec_temp.Ninf;
                 _Nsup = sec_temp.Nsup;
                 _Nlat = sec_temp.Nlat;
-                FiberX = new List<Objects.Section.Spring>(Enumerable.Repeat<Objects.Section.Spring>(null, NfibreTot));
+                FiberX = new List<Objects.Spring>(Enumerable.Repeat<Objects.Spring>(null, NfibreTot));
                 int ii = 0;
-                Objects.Section.Spring fibre_X;
+                Objects.Spring fibre_X;
                 // Core fibres cover only the area inside the cover: (H-Cinf-Csup) by (B-2*Clat),
                 // split into Nz by Ny equal cells.
                 double dz = (sec_temp.H - sec_temp.Cinf - sec_temp.Csup) / sec_temp.Nz;
@@ -529,7 +529,7 @@ namespace Objects.Section
                 SumDarea = SumDarea + dA;
                 for (int j = 0; j < NfibreCore; j++)
                 {
-                    Cls.SetFiberSection(SpringPurposeEnum.ClsCore, ii, Key, TypeElem, dA, Length, out fibre_X);
+                    Cls.SetFiberSection(SpringPurposeEnum.cls_core, ii, Key, TypeElem, dA, Length, out fibre_X);
                     FiberX[ii] = fibre_X;
                     ii++;
                 }
@@ -552,8 +552,8 @@ namespace Objects.Section
                     // A zero-thickness cover creates no fibre and does not advance ii.
                     if (dA > 0)
                     {
-                        Objects.Section.Spring fibre_X_Cls_Cover;
-                        ClsCover.SetFiberSection(SpringPurposeEnum.ClsCover, ii, Key, TypeElem, dA, Length, out fibre_X_Cls_Cover);
+                        Objects.Spring fibre_X_Cls_Cover;
+                        ClsCover.SetFiberSection(SpringPurposeEnum.cls_cover, ii, Key, TypeElem, dA, Length, out fibre_X_Cls_Cover);
                         FiberX[ii] = fibre_X_Cls_Cover;
                         ii++;
                     }
@@ -567,8 +567,8 @@ namespace Objects.Section
                     SumDarea = SumDarea + dA;
                     if (dA > 0)
                     {
-                        Objects.Section.Spring fibre_X_Cls_Cover = null;
-                        ClsCover.SetFiberSection(SpringPurposeEnum.ClsCover, ii, Key, TypeElem, dA, Length, out fibre_X_Cls_Cover);
+                        Objects.Spring fibre_X_Cls_Cover = null;
+                        ClsCover.SetFiberSection(SpringPurposeEnum.cls_cover, ii, Key, TypeElem, dA, Length, out fibre_X_Cls_Cover);
                         FiberX[ii] = fibre_X_Cls_Cover;
                         ii++;
                     }
@@ -588,8 +588,8 @@ namespace Objects.Section
                     }
                     if (dA > 0)
                     {
-                        Objects.Section.Spring fibre_X_Cls_Cover;
-                        ClsCover.SetFiberSection(SpringPurposeEnum.ClsCover, ii, Key, TypeElem, dA, Length, out fibre_X_Cls_Cover);
+                        Objects.Spring fibre_X_Cls_Cover;
+                        ClsCover.SetFiberSection(SpringPurposeEnum.cls_cover, ii, Key, TypeElem, dA, Length, out fibre_X_Cls_Cover);
                         FiberX[ii] = fibre_X_Cls_Cover;
                         ii++;
                     }
@@ -599,16 +599,16 @@ namespace Objects.Section
                     // Bar area is pi*D^2/4, with pi written as 3.14159. For D=20 this gives
                     // 314.159.
                     dA = sec_temp.Dinf * sec_temp.Dinf * 3.14159 / 4;
-                    Objects.Section.Spring fibre_X_Steel;
-                    Steel.SetFiberSection(SpringPurposeEnum.Steel, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
+                    Objects.Spring fibre_X_Steel;
+                    Steel.SetFiberSection(SpringPurposeEnum.steel_bars, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
                     FiberX[ii] = fibre_X_Steel;
                     ii++;
                 }
                 for (int j = 0; j < sec_temp.Nsup; j++)
                 {
                     dA = sec_temp.Dsup * sec_temp.Dsup * 3.14159 / 4;
-                    Objects.Section.Spring fibre_X_Steel = null;
-                    Steel.SetFiberSection(SpringPurposeEnum.Steel, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
+                    Objects.Spring fibre_X_Steel = null;
+                    Steel.SetFiberSection(SpringPurposeEnum.steel_bars, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
                     FiberX[ii] = fibre_X_Steel;
                     ii++;
                 }
@@ -617,12 +617,12 @@ namespace Objects.Section
                 for (int j = 0; j < sec_temp.Nlat; j++)
                 {
                     dA = sec_temp.Dlat * sec_temp.Dlat * 3.14159 / 4;
-                    Objects.Section.Spring fibre_X_Steel = null;
-                    Steel.SetFiberSection(SpringPurposeEnum.Steel, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
+                    Objects.Spring fibre_X_Steel = null;
+                    Steel.SetFiberSection(SpringPurposeEnum.steel_bars, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
                     FiberX[ii] = fibre_X_Steel;
                     ii++;
                     fibre_X_Steel = null;
-                    Steel.SetFiberSection(SpringPurposeEnum.Steel, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
+                    Steel.SetFiberSection(SpringPurposeEnum.steel_bars, ii, Key, TypeElem, dA, Length, out fibre_X_Steel);
 
                     FiberX[ii] = fibre_X_Steel;
                     ii++;

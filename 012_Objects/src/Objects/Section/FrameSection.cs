@@ -1,13 +1,13 @@
 using System;
 using System.Windows.Forms;
 using UtilityLibrary.CSML;
+using Matrix = UtilityLibrary.CSML.Matrix;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using Objects.Material;
 using TeltaZo;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using Objects.Degree;
 
 namespace Objects.Section
 {

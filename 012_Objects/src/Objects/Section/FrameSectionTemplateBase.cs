@@ -117,7 +117,7 @@ namespace Objects.Section
         /// Returns null in the base, so callers must handle a null outline for sections that define
         /// no geometry.
         /// </summary>
-        public virtual Vector3FCollection Polygon(FrameSectionAlignmentEnum Align = FrameSectionAlignmentEnum.YCZC, float dy = 0f, float dz = 0f)
+        public virtual Vector3FCollection Polygon(FrameSectionAlignmentEnum Align = FrameSectionAlignmentEnum.MidleCenter, float dy = 0f, float dz = 0f)
         {
             return null;
         }
@@ -336,7 +336,7 @@ namespace Objects.Section
         /// </summary>
         public string ConvPure(UnitSet unit, float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.NotDimensional, false, 2, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Pure, false, 2, "F").Replace(',', '.');
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace Objects.Section
         /// </summary>
         public string ConvLen(UnitSet unit, float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Length, false, 3, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Len, false, 3, "F").Replace(',', '.');
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace Objects.Section
         /// </summary>
         public string ConvLen2(UnitSet unit, float val)
         {
-            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.LengthSquared, false, 3, "F").Replace(',', '.');
+            return unit.ConvertFromBaseToString(val, DimensionalFigureEnum.Len2, false, 3, "F").Replace(',', '.');
         }
     }
 

@@ -3,7 +3,6 @@ using System.Windows.Documents;
 using Objects.Material;
 using ResourcesManager;
 using TeltaZo;
-using UtilityLibrary.DLL;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
 using UtilityLibrary.Vector3F;
@@ -41,62 +40,62 @@ namespace Objects.Section
         /// </summary>
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Nx1")]
-        [Dimension(DimensionalFigureEnum.NotDimensional)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         public float Nx1 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Fx1")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Fx1 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Dx1")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Dx1 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Nx2")]
-        [Dimension(DimensionalFigureEnum.NotDimensional)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         public float Nx2 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Fx2")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Fx2 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Dx2")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Dx2 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Ny1")]
-        [Dimension(DimensionalFigureEnum.NotDimensional)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         public float Ny1 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Fy1")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Fy1 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Dy1")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Dy1 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Ny2")]
-        [Dimension(DimensionalFigureEnum.NotDimensional)]
+        [Dimension(DimensionalFigureEnum.Pure)]
         public float Ny2 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Fy2")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Fy2 { get; set; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Dy2")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Dy2 { get; set; }
 
         #region Properties
@@ -119,28 +118,28 @@ namespace Objects.Section
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("W")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float W { get => _w; set => _w = value; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("T")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float T { get => _t; set => _t = value; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("H")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float H { get => _h; set => _h = value; }
 
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("R")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float R { get => _r; set => _r = value; }
 
         [SavedToDb("dbo.SlabCompositeSectionTemplate")]
         [Serialize("Td")]
-        [Dimension(DimensionalFigureEnum.Length)]
+        [Dimension(DimensionalFigureEnum.Len)]
         public float Td { get => _Td; set => _Td = value; }
 
 
@@ -260,6 +259,16 @@ namespace Objects.Section
             Nixy = coha.Poisson;
         }
 
+        /// <summary>
+        /// Concrete weight per unit area: Gamma times the same equivalent thickness as t, the slab
+        /// T plus the rib trapezoid of Polygon spread over the width.
+        /// </summary>
+        public override double SelfWeightArea()
+        {
+            ConcreteMaterial coha = ModelLibrary.Model.GetIstance().Collections.Templates[_materialKey] as ConcreteMaterial;
+
+            return coha.Gamma * (_t + (1f + _r) * _h * 0.5);
+        }
        
     }
 

@@ -60,7 +60,7 @@ namespace Objects.Section
         /// <summary>
         /// spessore della cappa in cemento
         /// </summary>
-        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length), Serialize("Hc", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
+        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len), Serialize("Hc", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
         public float LaCe_hc
         {
             get { return _LaCe_hc; }
@@ -70,7 +70,7 @@ namespace Objects.Section
         /// <summary>
         /// spessore complessivo
         /// </summary>
-        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length), Serialize("Hs", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
+        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len), Serialize("Hs", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
         public float LaCe_hs
         {
             get { return _LaCe_hs; }
@@ -80,7 +80,7 @@ namespace Objects.Section
         /// <summary>
         /// spessore della travetto
         /// </summary>
-        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length), Serialize("Lt", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
+        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len), Serialize("Lt", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
         public float LaCe_lt
         {
             get { return _LaCe_lt; }
@@ -90,7 +90,7 @@ namespace Objects.Section
         /// <summary>
         /// interasse del travetto
         /// </summary>
-        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length), Serialize("It", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
+        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len), Serialize("It", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
         public float LaCe_it
         {
             get { return _LaCe_it; }
@@ -100,7 +100,7 @@ namespace Objects.Section
         /// <summary>
         /// peso da assegnare alla sezione
         /// </summary>
-        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Length), Serialize("Pignatte", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
+        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len), Serialize("Pignatte", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
         public float LaCe_pignatte
         {
             get { return _LaCe_pignatte; }
@@ -154,7 +154,7 @@ namespace Objects.Section
                     dz = this.LaCe_hs - this.LaCe_hc / 2;
                     break;
 
-                case UtilityLibrary.Tipi.SlabSectionAlignmentEnum.CenteredCap:
+                case UtilityLibrary.Tipi.SlabSectionAlignmentEnum.Midle:
                 default:
                     // Example with defaults: -4/2 = -2.
                     dz = -this.LaCe_hc / 2;

@@ -49,7 +49,7 @@ namespace Objects.Section
             dz = 0;
         }
 
-        public virtual Vector3FCollection Polygon(SlabSectionAlignmentEnum Align = SlabSectionAlignmentEnum.CenteredCap, float dz = 0)
+        public virtual Vector3FCollection Polygon(SlabSectionAlignmentEnum Align = SlabSectionAlignmentEnum.Midle, float dz = 0)
         {
             // Default has no outline; callers must allow for null.
             return null;

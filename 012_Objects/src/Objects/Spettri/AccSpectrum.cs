@@ -38,7 +38,7 @@ namespace Objects.Spettri
         {
             // Marks the template as an acceleration spectrum so it is offered where that purpose
             // is requested.
-            this.PurposeType = PurposeTypeEnum.AccelerationSpectrum;
+            this.PurposeType = PurposeTypeEnum.AccSpectrum;
         }
         #endregion Constructors
     }

@@ -206,15 +206,15 @@ namespace Objects.Template
                     // All non-material purposes, and any value not listed, keep the plain name.
                     break;
 
-                case PurposeTypeEnum.Elastic_Isotropic:
+                case PurposeTypeEnum.ElasticMaterial:
                     output = (this.Tag as Objects.Material.ElasticIsotropicMaterial).NameBradevia;
                     break;
 
-                case PurposeTypeEnum.Steel:
+                case PurposeTypeEnum.SteelMaterial:
                     output = (this.Tag as Objects.Material.SteelMaterial).NameBradevia;
                     break;
 
-                case PurposeTypeEnum.Concrete:
+                case PurposeTypeEnum.ConcreteMaterial:
                     output = (this.Tag as Objects.Material.ConcreteMaterial).NameBradevia;
                     break;
 

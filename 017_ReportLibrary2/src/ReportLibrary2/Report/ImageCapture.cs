@@ -257,7 +257,7 @@ namespace ReportLibrary2.Report
             Single ScaleFactorLoad = ModelManagement.ModelDrawer.ScaleFactorLoad;
 
             // Vista
-            ViewDirectionEnum[] viewDirection = { ViewDirectionEnum.ISO, ViewDirectionEnum._3D, ViewDirectionEnum.XY, ViewDirectionEnum.XZ };
+            ViewDirectionEnum[] viewDirection = { ViewDirectionEnum.ISO, ViewDirectionEnum.View3D, ViewDirectionEnum.XY, ViewDirectionEnum.XZ };
 
             // Inizializzo lista immagini
             model.ImageInfo = new List<ImageInfo>();
@@ -265,7 +265,7 @@ namespace ReportLibrary2.Report
             List<ImageInfo> ReturnValue = model.ImageInfo;
 
             // Imposto le tipologie di immagine da esportare
-            ResponseTypeEnum[] responseType = { ResponseTypeEnum.Undefined};
+            ResponseTypeEnum[] responseType = { ResponseTypeEnum.None};
 
             if (!Directory.Exists(path))
             {
@@ -310,7 +310,7 @@ namespace ReportLibrary2.Report
             SortedList<int, LoadCondition> loads = model.Collections.LoadConditions;
             // Only templates of vehicle scheme purpose are considered; each is cast to Schema
             // below.
-            SortedList<int, TemplateBase> schemes = model.Collections.GetTemplates(PurposeTypeEnum.VehicleSc);
+            SortedList<int, TemplateBase> schemes = model.Collections.GetTemplates(PurposeTypeEnum.VehicleLoad);
             /// Dimensione globale dei carichi veicolari
             var ScaleFactorLoad = 50;
 
@@ -354,7 +354,7 @@ namespace ReportLibrary2.Report
                                 // 12.5 m.
                                 info.Caption = "Condizione di carico " + load.Name + " - " + scheme.Name + " - pos " + vPos.Position.ToString() + " (x = " + (vPos.Abscissa / 100.0).ToString() + " m)";
                                 info.filePath = path + value + value2 + value3 + ".png";
-                                SaveImage(model, null, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, ResponseTypeEnum.Undefined, ViewDirectionEnum.ISO, true);
+                                SaveImage(model, null, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, ResponseTypeEnum.None, ViewDirectionEnum.ISO, true);
                                 ReturnValue.Add(info);
                                 // The scheme number in the message is its 1-based index in the
                                 // sorted scheme list.
@@ -386,7 +386,7 @@ namespace ReportLibrary2.Report
                 G = model.GetCenterModel();
             }
             /// Preparazione immagine e estrusione parti non estruse
-            if (responseType != ResponseTypeEnum.Undefined && analysisState != null)
+            if (responseType != ResponseTypeEnum.None && analysisState != null)
             {
                 bool compute = true;
                 if ( _analysisStatePrev!= null && _analysisStatePrev.Equals(analysisState))
@@ -403,12 +403,12 @@ namespace ReportLibrary2.Report
 
 
             Single ScaleFactorResponse = 0;
-            if (responseType != ResponseTypeEnum.Undefined)
+            if (responseType != ResponseTypeEnum.None)
             {
 
                 // Set to Undefined and then to CartoonMode, presumably so the drawer reacts to the
                 // change and refreshes the patch map range read just below.
-                ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Undefined;
+                ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.None;
                 ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.CartoonMode;
 
 

@@ -26,8 +26,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Description("Thickness at section base of Barrel Vault")]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         public float ThicknessVaultBase
         {
             get => ModelManagement.ModelDesigner.VaultThicknessBase;
@@ -40,8 +40,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Description("Thickness at section key of Barrel Vault")]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         public float ThicknessVaultKey
         {
             get => ModelManagement.ModelDesigner.VaultThicknessKey;
@@ -59,7 +59,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Angle)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Range, MinValue = 0, MaxValue = 90)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Interval, MinValue = 0, MaxValue = 90)]
         public float BaseAngle1Vault
         {
             get => ModelManagement.ModelDesigner.VaultBaseAngle1;
@@ -77,7 +77,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Angle)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Range, MinValue =0, MaxValue =90)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Interval, MinValue =0, MaxValue =90)]
         public float BaseAngle2Vault
         {
             get => ModelManagement.ModelDesigner.VaultBaseAngle2;
@@ -91,7 +91,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Description("Material")]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
-        [UtilityLibrary.Tipi.TemplateAttribute(UtilityLibrary.Tipi.PurposeTypeEnum.Material, false)]
+        [UtilityLibrary.Tipi.TemplateAttribute(UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial, false)]
         public int Material
         {
             // This is the same MasonryMaterialKey used by the vertex and quad grids, so the

@@ -25,7 +25,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("Material")]
         [Description("Material")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Template(Tipi.PurposeTypeEnum.Fiber)]
+        [Tipi.Template(Tipi.PurposeTypeEnum.FiberMaterial)]
         public int Material
         {
             get { return ModelDesigner.FiberMaterialKey; }

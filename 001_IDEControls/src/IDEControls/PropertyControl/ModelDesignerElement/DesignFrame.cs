@@ -25,7 +25,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("Section")]
         [Description("FrameSection")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Template(Tipi.PurposeTypeEnum.FrameSection)]
+        [Tipi.Template(Tipi.PurposeTypeEnum.RectangularSection)]
         public int SectionTemplate
         {
             get { return ModelDesigner.SectionTemplateKey; }
@@ -36,7 +36,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
             , Description("Rotating angle of local axis")
             , ReadOnly(false), Browsable(true)]
         [Tipi.Dimension(Tipi.DimensionalFigureEnum.Angle)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Range, MinValue = 0, MaxValue = 360)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.Interval, MinValue = 0, MaxValue = 360)]
         public float FrameLocalAxis
         {
             get { return ModelDesigner.FrameLocalAxis; }

@@ -40,7 +40,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Angle)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Range, MinValue =0, MaxValue =360)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Interval, MinValue =0, MaxValue =360)]
         public float FrameLocalAxis
         {
             // The Range validation limits the value to 0 to 360 degrees. The setter stores

@@ -23,8 +23,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("H")]
         [Description("Heigth of beam")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
-        [Validation(ValidationTypeEnum.DoubleGreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float H
@@ -48,8 +48,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("K1")]
         [Description("Translational stiffness aint local direction 1 of the restraint")]
-        [Dimension(DimensionalFigureEnum.BendingStiffness)]
-        [Validation(ValidationTypeEnum.DoubleMaybeZero)]
+        [Dimension(DimensionalFigureEnum.FlexuralStiffness)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         public double K1
@@ -63,8 +63,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("K2")]
         [Description("Translational stiffness aint local direction 2 of the restraint")]
-        [Dimension(DimensionalFigureEnum.BendingStiffness)]
-        [Validation(ValidationTypeEnum.DoubleMaybeZero)]
+        [Dimension(DimensionalFigureEnum.FlexuralStiffness)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         public double K2
@@ -75,8 +75,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("K3")]
         [Description("Translational stiffness aint local direction 3 of the restraint")]
-        [Dimension(DimensionalFigureEnum.BendingStiffness)]
-        [Validation(ValidationTypeEnum.DoubleMaybeZero)]
+        [Dimension(DimensionalFigureEnum.FlexuralStiffness)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         public double K3
@@ -88,7 +88,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K4")]
         [Description("Rotational stiffness aint local direction 1 of the restraint")]
         [Dimension(DimensionalFigureEnum.RotationalStiffness)]
-        [Validation(ValidationTypeEnum.DoubleMaybeZero)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         public double K4
@@ -102,7 +102,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K5")]
         [Description("Rotational stiffness aint local direction 2 of the restraint")]
         [Dimension(DimensionalFigureEnum.RotationalStiffness)]
-        [Validation(ValidationTypeEnum.DoubleMaybeZero)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         public double K5
@@ -114,7 +114,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K6")]
         [Description("Rotational stiffness aint local direction 3 of the restraint")]
         [Dimension(DimensionalFigureEnum.RotationalStiffness)]
-        [Validation(ValidationTypeEnum.DoubleMaybeZero)]
+        [Validation(ValidationTypeEnum.PositiveOrZero)]
         [ReadOnly(false)]
         [Browsable(true)]
         public double K6

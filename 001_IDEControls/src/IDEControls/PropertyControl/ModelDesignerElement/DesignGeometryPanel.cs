@@ -30,8 +30,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Description("Thickness of the GeometryPanel")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Dimension(DimensionalFigureEnum.ModelSurfaceAreaThickness)]
-        [Validation(ValidationTypeEnum.PositiveValues)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         public float ThicknessBottom
         {
             // No backing field: the value lives in the shared ModelDesigner state, so every
@@ -65,7 +65,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Description("Material of the GeometryPanel")]
         [ReadOnly(false)]
         [Browsable(true)]
-        [Template(PurposeTypeEnum.Material, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         public int Material
         {
             // The material is stored as an integer key in ModelDesigner.MasonryMaterialKey, not as

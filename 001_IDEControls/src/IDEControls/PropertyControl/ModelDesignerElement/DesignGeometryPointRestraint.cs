@@ -24,8 +24,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("H")]
         [Description("Heigth of beam")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Height)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Len)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.Positive)]
         public float H
         {
             get { return ModelDesigner.RestraintH; }
@@ -48,8 +48,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K1")]
         [Description("Translational stiffness aint local direction 1 of the restraint")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Translational_stiffness)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater_Equal)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Stiffness)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.PositiveOrZero)]
         public double K1
         {
             // Index 0 is local direction 1 translation; keep the index and description aligned if
@@ -61,8 +61,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K2")]
         [Description("Translational stiffness aint local direction 2 of the restraint")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Translational_stiffness)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater_Equal)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Stiffness)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.PositiveOrZero)]
         public double K2
         {
             get { return ModelDesigner.RestraintK[1]; }
@@ -72,8 +72,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K3")]
         [Description("Translational stiffness aint local direction 3 of the restraint")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Translational_stiffness)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater_Equal)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Stiffness)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.PositiveOrZero)]
         public double K3
         {
             get { return ModelDesigner.RestraintK[2]; }
@@ -83,8 +83,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K4")]
         [Description("Rotational stiffness aint local direction 1 of the restraint")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater_Equal)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.PositiveOrZero)]
         public double K4
         {
             get { return ModelDesigner.RestraintK[3]; }
@@ -94,8 +94,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K5")]
         [Description("Rotational stiffness aint local direction 2 of the restraint")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater_Equal)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.PositiveOrZero)]
         public double K5
         {
             get { return ModelDesigner.RestraintK[4]; }
@@ -105,8 +105,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("K6")]
         [Description("Rotational stiffness aint local direction 3 of the restraint")]
         [ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Greater_Equal)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.PositiveOrZero)]
         public double K6
         {
             get { return ModelDesigner.RestraintK[5]; }

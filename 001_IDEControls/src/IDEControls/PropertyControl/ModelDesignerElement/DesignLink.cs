@@ -61,7 +61,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
            , Description("Rotating angle of local axis")
            , ReadOnly(false), Browsable(true)]
         [Tipi.Dimension(Tipi.DimensionalFigureEnum.Angle)]
-        [Tipi.Validation(Tipi.ValidationTypeEnum.Range, MinValue = 0, MaxValue = 360)]
+        [Tipi.Validation(Tipi.ValidationTypeEnum.Interval, MinValue = 0, MaxValue = 360)]
         public float FrameLocalAxis
         {
             get { return ModelDesigner.FrameLocalAxis; }
@@ -99,7 +99,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("kθy1")
            , Description("Stiffness1")]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
         public float Stiffness1
         {
             get { return ModelDesigner.Stiffness1; }
@@ -120,7 +120,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("kθz1")
             , Description("Stiffness2")]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
         public float Stiffness2
         {
             get { return ModelDesigner.Stiffness2; }
@@ -142,7 +142,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("kθy2")
             , Description("Stiffness3")
             , ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
         public float Stiffness3
         {
             get { return ModelDesigner.Stiffness3; }
@@ -165,7 +165,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("kθz2")
             , Description("Stiffness4")
             , ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
         public float Stiffness4
         {
             get { return ModelDesigner.Stiffness4; }
@@ -188,7 +188,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("kΔ")
             , Description("Stiffness5")
             , ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Axial_stiffness)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Stiffness)]
         public float Stiffness5
         {
             get { return ModelDesigner.Stiffness5; }
@@ -211,7 +211,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [DisplayName("kθt")
             , Description("Stiffness6")
             , ReadOnly(false), Browsable(true)]
-        [Tipi.Dimension(Tipi.DimensionalFigureEnum.Rotational_stiffness)]
+        [Tipi.Dimension(Tipi.DimensionalFigureEnum.RotationalStiffness)]
         public float Stiffness6
         {
             get { return ModelDesigner.Stiffness6; }

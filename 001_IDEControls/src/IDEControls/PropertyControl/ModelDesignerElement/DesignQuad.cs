@@ -108,8 +108,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness1")]
         [System.ComponentModel.Description("Thickness at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness1
@@ -121,8 +121,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness2")]
         [System.ComponentModel.Description("Thickness at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness2
@@ -134,8 +134,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness3")]
         [System.ComponentModel.Description("Thickness at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness3
@@ -147,8 +147,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness4")]
         [System.ComponentModel.Description("Thickness at fourth node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness4
@@ -162,7 +162,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal1X")]
         [System.ComponentModel.Description("X-coordinate normal versor at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal1X
@@ -174,7 +174,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal1Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal1Y
@@ -186,7 +186,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal1Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal1Z
@@ -198,7 +198,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal2X")]
         [System.ComponentModel.Description("X-coordinate normal versor at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal2X
@@ -210,7 +210,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal2Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal2Y
@@ -222,7 +222,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal2Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal2Z
@@ -234,7 +234,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal3X")]
         [System.ComponentModel.Description("X-coordinate normal versor at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal3X
@@ -246,7 +246,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal3Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal3Y
@@ -258,7 +258,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal3Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal3Z
@@ -270,7 +270,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal4X")]
         [System.ComponentModel.Description("X-coordinate normal versor at fourth node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal4X
@@ -284,7 +284,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal4Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at fourth node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal4Y
@@ -296,7 +296,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal4Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at fourth node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal4Z
@@ -310,7 +310,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Material")]
         [System.ComponentModel.DisplayName("Material")]
         [System.ComponentModel.Description("Material")]
-        [UtilityLibrary.Tipi.TemplateAttribute(UtilityLibrary.Tipi.PurposeTypeEnum.Material, false)]
+        [UtilityLibrary.Tipi.TemplateAttribute(UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial, false)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public int Material

@@ -32,7 +32,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("Material")]
         [Description("Material")]
-        [Template(PurposeTypeEnum.Masonry, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         [ReadOnly(false)]
         [Browsable(true)]
         public int Material
@@ -71,8 +71,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Area")]
         [Description("Area of Truss Cross Section")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
-        [Validation(ValidationTypeEnum.DoubleGreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float TrussArea
@@ -86,8 +86,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Thickness2")]
         [Description("Thickness at second node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
-        [Validation(ValidationTypeEnum.DoubleGreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Thickness2
@@ -101,8 +101,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Thickness3")]
         [Description("Thickness at third node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
-        [Validation(ValidationTypeEnum.DoubleGreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Thickness3
@@ -114,8 +114,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Thickness4")]
         [Description("Thickness at fourth node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
-        [Validation(ValidationTypeEnum.DoubleGreaterThanZero)]
+        [Dimension(DimensionalFigureEnum.Len)]
+        [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Thickness4
@@ -127,7 +127,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal1X")]
         [Description("X-coordinate normal versor at first node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal1X
@@ -141,7 +141,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal1Y")]
         [Description("Y-coordinate normal versor at first node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal1Y
@@ -153,7 +153,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal1Z")]
         [Description("Y-coordinate normal versor at first node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal1Z
@@ -167,7 +167,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal2X")]
         [Description("X-coordinate normal versor at second node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal2X
@@ -179,7 +179,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal2Y")]
         [Description("Y-coordinate normal versor at second node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal2Y
@@ -191,7 +191,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal2Z")]
         [Description("Y-coordinate normal versor at second node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal2Z
@@ -203,7 +203,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal3X")]
         [Description("X-coordinate normal versor at third node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal3X
@@ -215,7 +215,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal3Y")]
         [Description("Y-coordinate normal versor at third node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal3Y
@@ -227,7 +227,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal3Z")]
         [Description("Y-coordinate normal versor at third node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal3Z
@@ -239,7 +239,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal4X")]
         [Description("X-coordinate normal versor at fourth node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal4X
@@ -251,7 +251,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal4Y")]
         [Description("Y-coordinate normal versor at fourth node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal4Y
@@ -263,7 +263,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Normal4Z")]
         [Description("Y-coordinate normal versor at fourth node")]
-        [Dimension(DimensionalFigureEnum.LinearDimension)]
+        [Dimension(DimensionalFigureEnum.Len)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float Normal4Z
@@ -275,7 +275,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("Material")]
         [Description("Material")]
-        [Template(PurposeTypeEnum.Masonry, false)]
+        [Template(PurposeTypeEnum.MasonryMaterial, false)]
         [ReadOnly(false)]
         [Browsable(true)]
         public int Material
@@ -322,7 +322,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Area")]
         [Description("Area of transversal section")]
-        [Dimension(DimensionalFigureEnum.Surface)]
+        [Dimension(DimensionalFigureEnum.Len2)]
         [ReadOnly(false)]
         [Browsable(true)]
         public float TrussArea
@@ -337,7 +337,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Material")]
         [DisplayName("Material")]
         [Description("Material")]
-        [Template(PurposeTypeEnum.Steel, false)]
+        [Template(PurposeTypeEnum.SteelMaterial, false)]
         [ReadOnly(false)]
         [Browsable(true)]
         public int Material

@@ -87,8 +87,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness1")]
         [System.ComponentModel.Description("Thickness at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness1
@@ -102,8 +102,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness2")]
         [System.ComponentModel.Description("Thickness at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness2
@@ -115,8 +115,8 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Thickness3")]
         [System.ComponentModel.Description("Thickness at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
-        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.GreaterThanZero)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
+        [UtilityLibrary.Tipi.ValidationAttribute(UtilityLibrary.Tipi.ValidationTypeEnum.Positive)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Thickness3
@@ -128,7 +128,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal1X")]
         [System.ComponentModel.Description("X-coordinate normal versor at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal1X
@@ -140,7 +140,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal1Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal1Y
@@ -152,7 +152,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal1Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at first node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal1Z
@@ -164,7 +164,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal2X")]
         [System.ComponentModel.Description("X-coordinate normal versor at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal2X
@@ -176,7 +176,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal2Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal2Y
@@ -188,7 +188,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal2Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at second node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal2Z
@@ -200,7 +200,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal3X")]
         [System.ComponentModel.Description("X-coordinate normal versor at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal3X
@@ -212,7 +212,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal3Y")]
         [System.ComponentModel.Description("Y-coordinate normal versor at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal3Y
@@ -224,7 +224,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Geometry")]
         [System.ComponentModel.DisplayName("Normal3Z")]
         [System.ComponentModel.Description("Y-coordinate normal versor at third node")]
-        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Length)]
+        [UtilityLibrary.Tipi.DimensionAttribute(UtilityLibrary.Tipi.DimensionalFigureEnum.Len)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public float Normal3Z
@@ -235,7 +235,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [System.ComponentModel.Category("Material")]
         [System.ComponentModel.DisplayName("Material")]
         [System.ComponentModel.Description("Material")]
-        [UtilityLibrary.Tipi.TemplateAttribute(UtilityLibrary.Tipi.PurposeTypeEnum.Material, false)]
+        [UtilityLibrary.Tipi.TemplateAttribute(UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial, false)]
         [System.ComponentModel.ReadOnly(false)]
         [System.ComponentModel.Browsable(true)]
         public int Material

@@ -79,7 +79,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		private bool SymbolicFactorization()
 		{
 			ClearSymbolic();
-			int num = NativeMethods.umfpack_di_symbolic(N, N, Ap, Ai, Ax, ref symbolic, Control, Info);
+			int num = NativeMethods.umfpack_di_symbolic(N, N, Ap, Ai, Ax, out symbolic, Control, Info);
 			return num == 0;
 		}
 
@@ -99,7 +99,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		private int NumericFactorization()
 		{
 			ClearNumeric();
-			NativeMethods.umfpack_di_numeric(Ap, Ai, Ax, symbolic, ref numeric, Control, Info);
+			NativeMethods.umfpack_di_numeric(Ap, Ai, Ax, symbolic, out numeric, Control, Info);
 			// Info[0] carries UMFPACK's status for the numeric step.
 			return (int)Info[0];
 		}
@@ -844,7 +844,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 			}
 			return ret;
 		}
-		public void AddToVector(Vector v)
+		public void AddToVector(MatrixManager.Vector v)
 		{
 			for (int i = 0; i < R; i++)
 				v[i] += M[i, 0];

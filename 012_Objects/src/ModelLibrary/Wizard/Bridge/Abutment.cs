@@ -2,7 +2,7 @@ using System;
 using UtilityLibrary.Tipi;
 using Microsoft.Xna.Framework;
 using TeltaZo;
-using ModelLibrary.Objects;
+using Objects;
 
 namespace ModelLibrary.Wizard.Bridge
 {
@@ -327,14 +327,14 @@ namespace ModelLibrary.Wizard.Bridge
             get
             {
                 // Only sinistra is tested, so any kind other than left falls to beta1.
-                if (AbutmentKind == kindOfAbutment.sinistra)
+                if (AbutmentKind == kindOfAbutment.Sinistra)
                     return beta2;
                 else
                     return beta1;
             }
             set
             {
-                if (AbutmentKind == kindOfAbutment.sinistra)
+                if (AbutmentKind == kindOfAbutment.Sinistra)
                     beta2 = value;
                 else
                     beta1 = value;
@@ -351,14 +351,14 @@ namespace ModelLibrary.Wizard.Bridge
             // other kinds the beta1 checkbox.
             get
             {
-                if (AbutmentKind == kindOfAbutment.sinistra)
+                if (AbutmentKind == kindOfAbutment.Sinistra)
                     return IsCheckBoxBeta2;
                 else
                     return IsCheckBoxBeta1;
             }
             set
             {
-                if (AbutmentKind == kindOfAbutment.sinistra)
+                if (AbutmentKind == kindOfAbutment.Sinistra)
                     IsCheckBoxBeta2 = value;
                 else
                     IsCheckBoxBeta1 = value;
@@ -802,7 +802,7 @@ namespace ModelLibrary.Wizard.Bridge
             // Init runs first so the values below overwrite whatever it sets. Moving it after them
             // would reset the defaults.
             Init();
-            if (kind == kindOfAbutment.sinistra)
+            if (kind == kindOfAbutment.Sinistra)
             {
                 H = 500f;
                 w1 = 0f;
@@ -956,8 +956,8 @@ namespace ModelLibrary.Wizard.Bridge
             }
             else
             {
-                // Same result as new Abutment(kindOfAbutment.sinistra).
-                Inizializza(kindOfAbutment.sinistra);
+                // Same result as new Abutment(kindOfAbutment.Sinistra).
+                Inizializza(kindOfAbutment.Sinistra);
             }
         }
         #endregion Costruttori
@@ -989,7 +989,7 @@ namespace ModelLibrary.Wizard.Bridge
                         // Only the left abutment adds the deck level on its own (left) side.
                         // Example: deck Z 120, H 500, Hf 80 gives Hsp1 = 700. A right abutment
                         // with thrust from the left gets H + Hf = 580.
-                        if (AbutmentKind == kindOfAbutment.sinistra)
+                        if (AbutmentKind == kindOfAbutment.Sinistra)
                             Hsp1 = elevations.GetZ(0f, 3, 0f, false) + H + Hf;
                         else
                             Hsp1 = H + Hf;
@@ -1003,7 +1003,7 @@ namespace ModelLibrary.Wizard.Bridge
                     {
                         // Same rule as with elevations, but the deck level comes from the bridge
                         // definition's Zlevel.
-                        if (AbutmentKind == kindOfAbutment.sinistra)
+                        if (AbutmentKind == kindOfAbutment.Sinistra)
                             Hsp1 = wizardData.GetBridgeDefinition().Zlevel + H + Hf;
                         else
                             Hsp1 = H + Hf;
@@ -1026,7 +1026,7 @@ namespace ModelLibrary.Wizard.Bridge
                     {
                         // Only destra adds the deck level here, so a left abutment with thrust
                         // from the right gets H + Hf.
-                        if (AbutmentKind == kindOfAbutment.destra)
+                        if (AbutmentKind == kindOfAbutment.Destra)
                             Hsp2 = elevations.GetZ(0f, 3, 0f, false) + H + Hf;
                         else
                             Hsp2 = H + Hf;
@@ -1038,7 +1038,7 @@ namespace ModelLibrary.Wizard.Bridge
                     {
                         // Zlevel is used because no elevations exist. Example: Zlevel 50, H 500,
                         // Hf 0 gives Hsp2 = 550.
-                        if (AbutmentKind == kindOfAbutment.destra)
+                        if (AbutmentKind == kindOfAbutment.Destra)
                             Hsp2 = wizardData.GetBridgeDefinition().Zlevel + H + Hf;
                         else
                             Hsp2 = H + Hf;

@@ -1,6 +1,5 @@
 using TeltaZo;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.Miscellaneous;
 using UtilityLibrary.Tipi;
 
 namespace ModelLibrary.Wizard.Bridge

@@ -1,7 +1,5 @@
 using System;
-using UtilityLibrary.FEM;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.Miscellaneous;
 using UtilityLibrary.Tipi;
 using TeltaZo;
 

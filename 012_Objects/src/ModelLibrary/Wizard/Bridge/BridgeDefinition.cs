@@ -31,7 +31,7 @@ namespace ModelLibrary.Wizard.Bridge
             {
                 // For non-masonry bridges the width is always the sum of the lane widths, and any
                 // value set here is overwritten on the next read.
-                if (Wizard != WizardEnum.Masonry)
+                if (Wizard != WizardEnum.RailBridge2)
                     _width = calculateWidth();
                 return (_width);
             }
@@ -222,9 +222,9 @@ namespace ModelLibrary.Wizard.Bridge
         /// Every wizard gets one straight trunk. Masonry adds one binary and two 30 cm walls,
         /// ballast adds five rail lanes (40+150+150+150+40), and road adds seven lanes of 100 cm.
         /// </summary>
-        public BridgeDefinition(WizardEnum Wizard = WizardEnum.Ballast)
+        public BridgeDefinition(WizardEnum Wizard = WizardEnum.RailBridge)
         {
-            if (Wizard == WizardEnum.Masonry)
+            if (Wizard == WizardEnum.RailBridge2)
             {
                 BridgeTrunk trunk = new BridgeTrunk();
                 Trunks.Add(trunk.Key, trunk);
@@ -241,7 +241,7 @@ namespace ModelLibrary.Wizard.Bridge
                 //Weather we need the left impost in the 2d section
                 AsLeftWall = true;
             }
-            else if (Wizard == WizardEnum.Ballast)
+            else if (Wizard == WizardEnum.RailBridge)
             {
                 BridgeTrunk trunk = new BridgeTrunk();
                 Trunks.Add(trunk.Key, trunk);
@@ -289,7 +289,7 @@ namespace ModelLibrary.Wizard.Bridge
 
         public bool IsRailBridge()
         {
-            return this.Wizard == WizardEnum.Ballast || this.Wizard == WizardEnum.Masonry;
+            return this.Wizard == WizardEnum.RailBridge || this.Wizard == WizardEnum.RailBridge2;
         }
 
         public int NumberBinaries { get { return Binaries.Count; } }
@@ -383,7 +383,7 @@ namespace ModelLibrary.Wizard.Bridge
         /// </summary>
         public void ReorderId()
         {
-            if (this.Wizard == WizardEnum.Ballast)
+            if (this.Wizard == WizardEnum.RailBridge)
             {
                 for (int index = 0; index < wn.Count; index++)
                 {
@@ -391,7 +391,7 @@ namespace ModelLibrary.Wizard.Bridge
                     wn[index].Key = index;
                 }
             }
-            else if (this.Wizard == WizardEnum.Masonry)
+            else if (this.Wizard == WizardEnum.RailBridge2)
             {
                 for (int index = 0; index < Binaries.Count; index++)
                 {
@@ -436,11 +436,11 @@ namespace ModelLibrary.Wizard.Bridge
             var retValue = 0f;
             switch (Wizard)
             {
-                case WizardEnum.Ballast:
+                case WizardEnum.RailBridge:
                 case WizardEnum.GeneneriCircinferenceArc:
                     retValue = wn[i].Width;
                     break;
-                case WizardEnum.Masonry:
+                case WizardEnum.RailBridge2:
                     switch (i)
                     {
                         case 0:
@@ -464,11 +464,11 @@ namespace ModelLibrary.Wizard.Bridge
             var retValue = 0f;
             switch (Wizard)
             {
-                case WizardEnum.Ballast:
+                case WizardEnum.RailBridge:
                 case WizardEnum.GeneneriCircinferenceArc:
                     retValue = wn[i].Height;
                     break;
-                case WizardEnum.Masonry:
+                case WizardEnum.RailBridge2:
                     // Heights use indices 1 and 3, while widths use 0 to 2. Index 0 and the middle
                     // strip always give 0.
                     switch (i)
@@ -510,12 +510,12 @@ namespace ModelLibrary.Wizard.Bridge
             var retValue = 0f;
             switch (this.Wizard)
             {
-                case WizardEnum.Ballast:
+                case WizardEnum.RailBridge:
                 case WizardEnum.GeneneriCircinferenceArc:
                     for (int i = 0; i < index; i++)
                         retValue += wn[i].Width;
                     break;
-                case WizardEnum.Masonry:
+                case WizardEnum.RailBridge2:
                     // Masonry has four edge coordinates, 0 to 3, measured from the left edge.
                     // Index 0 gives 0.
                     switch (index)
@@ -578,13 +578,13 @@ namespace ModelLibrary.Wizard.Bridge
             var retValue = 0;
             switch (Wizard)
             {
-                case WizardEnum.Ballast:
+                case WizardEnum.RailBridge:
                 case WizardEnum.GeneneriCircinferenceArc:
                     for (int i = 0; i < wn.Count; i++)
                         if (wn[i].AllowVehicle)
                             retValue++;
                     break;
-                case WizardEnum.Masonry:
+                case WizardEnum.RailBridge2:
                     retValue = Binaries.Count;
                     break;
             }
@@ -638,7 +638,7 @@ namespace ModelLibrary.Wizard.Bridge
             double xk;
             switch (Wizard)
             {
-                case WizardEnum.Ballast:
+                case WizardEnum.RailBridge:
                 case WizardEnum.GeneneriCircinferenceArc:
                     xk = 0;
                     x.Add(xk);
@@ -648,7 +648,7 @@ namespace ModelLibrary.Wizard.Bridge
                         x.Add(xk);
                     }
                     break;
-                case WizardEnum.Masonry:
+                case WizardEnum.RailBridge2:
                     xk = 0;
                     x.Add(xk);
                     xk = MasonryBridgeWalls[0].Width;
@@ -816,7 +816,7 @@ namespace ModelLibrary.Wizard.Bridge
                     left_ph -= ctr;
                     right_ph -= ctr;
                     Ro = Math.Abs(trunk.Ro);
-                    if (Operations.FindIntersectionLineAndEllipse(left_ph, right_ph, Ro, Ro, ref i1, ref i2) > 0)
+                    if (Operations.FindIntersectionLineAndEllipse(left_ph, right_ph, Ro, Ro, out i1, out i2) > 0)
                     {
                         left_ph += ctr;
                         right_ph += ctr;
@@ -1321,7 +1321,7 @@ namespace ModelLibrary.Wizard.Bridge
             if (IsRailBridge()) // sul ponte ferroviario
             {
                 var newTemplates = new List<string>();
-                var _PurposeType = PurposeTypeEnum.VehicleLoadsConvoi;
+                var _PurposeType = PurposeTypeEnum.VehicleLoad;
                 if (!IsVehicleLoad)  //la rete variabile da traffico 
                     _PurposeType = PurposeTypeEnum.VariableLoadOnNetwork;
                 // A VehicleLoad of -1 marks data without a chosen load, and the template-based

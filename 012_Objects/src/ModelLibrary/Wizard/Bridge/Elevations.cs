@@ -227,6 +227,9 @@ namespace ModelLibrary.Wizard.Bridge
             return Operations.Interpola(x, y, X1);
         }
 
+        /// <summary>Level of the deck (boundary 3, the top) at X1.</summary>
+        public float GetZ(float X1) => GetZ(X1, 3, 0);
+
         /// <summary>
         /// GetMaxZ
         /// </summary>

@@ -2,26 +2,11 @@ using System;
 using UtilityLibrary.Tipi;
 using MatrixManager;
 using TeltaZo;
-using UtilityLibrary.NtsLib.Geometry;
 using ZipLibrary;
-using ModelLibrary.Geometrie;
 using System.Windows.Media.Media3D;
-using ModelLibrary.Layout.Natural;
-using ModelLibrary.Modelli;
-using SirioCommon.Natural.Geo.Data.Common;
-using SirioCommon.Natural.Geo.Renamer;
-using SirioCommon.Natural.History;
-using SirioCommon.Natural.P3dManager;
-using SirioCommon.Natural.P3dWriter;
-using SirioCommon.Objects;
-using SirioCommon.Reflection;
 using System.Resources;
-using ModelLibrary.Objects;
-using SirioCommon.Data;
+using Objects;
 using Microsoft.Xna.Framework;
-using ModelLibrary.Context.Kloth;
-using ModelLibrary.GroupMembers.Kloth;
-using SirioCommon.Settings;
 using ModelLibrary.Wizard.Bridge;
 
 namespace ModelLibrary.Wizard.Bridge

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ModelLibrary.Objects.Template;
+using Objects.Template;
 using UtilityLibrary.Tipi;
 using UtilityLibrary;
 

@@ -1,11 +1,7 @@
 using System;
 using UtilityLibrary;
-using SirioAuthentication;
 using UtilityLibrary.Tipi;
-using ModelLibrary.ModelDB;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using MatrixLibrary;
+using TeltaZo;
 using System.Xml.Serialization;
 
 namespace Objects.GeneratedObjects.Springs
@@ -183,7 +179,7 @@ namespace Objects.GeneratedObjects.Springs
         /// </summary>
         public void Init(double fc, double epsc0, double fcu, double epscu)
         {
-            Type = SpringTypeEnum.CONCRETE_01;
+            Type = SpringTypeEnum.Concrete01;
 
             U = 0.0;
             F = 0.0;
@@ -219,7 +215,7 @@ namespace Objects.GeneratedObjects.Springs
         public SpringConcrete01()
             : base()
         {
-            Type = SpringTypeEnum.CONCRETE_01;
+            Type = SpringTypeEnum.Concrete01;
 
             U = 0.0;
             F = 0.0;

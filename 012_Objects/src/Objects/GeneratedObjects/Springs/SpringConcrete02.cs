@@ -1,11 +1,7 @@
 using System;
 using UtilityLibrary;
-using SirioAuthentication;
 using UtilityLibrary.Tipi;
-using ModelLibrary.ModelDB;
-using SirioAuthentication.Configuration;
-using SirioAuthentication.Security;
-using MatrixLibrary;
+using TeltaZo;
 
 namespace Objects.GeneratedObjects.Springs
 {
@@ -257,7 +253,7 @@ namespace Objects.GeneratedObjects.Springs
         public void Init(double fc, double epsc0, double fcu, double epscu, double rat, double ft, double Ets,
                          double Urt, double Urc)
         {
-            Type           = SpringTypeEnum.CONCRETE_02;
+            Type           = SpringTypeEnum.Concrete02;
 
             U              = 0;
             F              = 0;
@@ -308,7 +304,7 @@ namespace Objects.GeneratedObjects.Springs
          public SpringConcrete02()
             : base()
         {
-            Type = SpringTypeEnum.CONCRETE_02;
+            Type = SpringTypeEnum.Concrete02;
 
             U = 0;
             F = 0;

@@ -493,7 +493,7 @@ namespace Objects.GeneratedObjects.Springs
                 // type, or a saved spring reloads with values in the wrong fields.
                 switch (sp.SpringType)
                 {
-                    case SpringTypeEnum.Elastic:
+                    case SpringTypeEnum.LinearElastic:
                     case SpringTypeEnum.Rigid:
                         // Elastic and Rigid both load as a linear elastic spring; only the common
                         // fields, including K, distinguish them.
@@ -715,7 +715,7 @@ namespace Objects.GeneratedObjects.Springs
             {
                 switch (mySpring.Type)
                 {
-                    case SpringTypeEnum.Elastic:
+                    case SpringTypeEnum.LinearElastic:
                         // An elastic spring needs only the common fields copied after the switch,
                         // so an empty record is enough.
                         myspdb = new SpringDBclass();

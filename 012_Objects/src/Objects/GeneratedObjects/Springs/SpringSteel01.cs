@@ -1,7 +1,7 @@
 using System;
-using HiStrA.InterfaceLibrary.Common.Objects.Springs;
 using TeltaZo;
 using UtilityLibrary;
+using UtilityLibrary.Tipi;
 
 namespace Objects.GeneratedObjects.Springs
 {
