@@ -33,7 +33,7 @@ namespace SolverRuntime
                     msv.Dof = dof;
                     msv.Val = LS.GetX(dof);
                     msv.Set(AnalysisKey, 1, IdModo);
-                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.ModalValuesSaved, msv);
+                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.ModalShapeValues, msv);
 
                 }
 
@@ -56,7 +56,7 @@ namespace SolverRuntime
                     if (rsum == null)
                         rsum = new Objects.Analyses.ReactionSum() { R = ModelManagement.ModelManager.ComputeVb(collections) };
                     rsum.Set(AnalysisKey, Combination, Step);
-                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.ReactionSum, rsum);
+                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.ReactionSumStates, rsum);
                 }
                 ModelPointOperations.AddStateModelPoints(collections, AnalysisKey, Combination, Step, V, A, save);
 
@@ -80,7 +80,7 @@ namespace SolverRuntime
                     };
                     // Vector rows use combination 1 whatever the Combination argument is.
                     dv.Set(AnalysisKey, 1, Step);
-                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.Dynamic_Vectors, dv);
+                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.DynamicVectorsState, dv);
                 }
 
             }
@@ -109,7 +109,7 @@ namespace SolverRuntime
                         Objects.ElementStates.QuadState QuadStatus = new Objects.ElementStates.QuadState();
                         QuadStatus.CopyFrom(Quad);
                         QuadStatus.Set(AnalysisKey, Combination, Step);
-                        DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.QuadState, QuadStatus);
+                        DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.QuadStates, QuadStatus);
 
                     }
                     if (saveSpringStatus)
@@ -127,7 +127,7 @@ namespace SolverRuntime
                     Objects.ElementStates.FiberState FiberStatus = new Objects.ElementStates.FiberState();
                     FiberStatus.CopyFrom(Fiber);
                     FiberStatus.Set(AnalysisKey, Combination, Step);
-                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.FiberState, FiberStatus);
+                    DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.FiberStates, FiberStatus);
                 }
             }
             if (collections.Vertices.Count > 0 && !LastStep)
@@ -138,7 +138,7 @@ namespace SolverRuntime
                     Objects.ElementStates.VertexState VertexStatus = new Objects.ElementStates.VertexState();
                     VertexStatus.CopyFrom(Vertex);
 VertexStatus.Set(AnalysisKey, Combination, Step); 
-DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.VertexState, VertexStatus); 
+DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.VertexStates, VertexStatus); 
 } 
 } 
 
@@ -147,7 +147,7 @@ if (collections.Restraints.Count > 0 && !LastStep) {
           Objects.RestraintState RestraintStatus = new Objects.RestraintState(); 
           RestraintStatus.CopyFrom(Restraint); 
           RestraintStatus.Set(AnalysisKey, Combination, Step); 
-          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.RestraintState, RestraintStatus); 
+          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.RestraintStates, RestraintStatus); 
     } 
 } 
 
@@ -156,7 +156,7 @@ if (collections.Solids.Count > 0 && !LastStep) {
 	          Objects.SolidState SolidStatus = new Objects.SolidState();
 	          SolidStatus.CopyFrom(Solid);
 	          SolidStatus.Set(AnalysisKey, Combination, Step);
-	          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.SolidState,SolidStatus);
+	          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.SolidStates,SolidStatus);
          } 
 } 
 
@@ -178,7 +178,7 @@ if (collections.Interfaces.Count > 0) {
 	                    Objects.InterfaceState InterfaceStatus = new Objects.InterfaceState();
 	                    InterfaceStatus.CopyFrom(CurrentInterface.Status);
 	                    InterfaceStatus.Set(AnalysisKey, Combination, Step);
-	                    lock (olock) { DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.NonLinearInterfaceState, InterfaceStatus); }
+	                    lock (olock) { DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.InterfaceStates, InterfaceStatus); }
 	               }
 	               if (saveSpringStatus) {
 	                    // Springs are gathered into a per-iteration list so the shared database is
@@ -189,7 +189,7 @@ if (collections.Interfaces.Count > 0) {
 	                    // interface's springs reach the database together and inserts never
 	                    // overlap across parallel iterations. The table is chosen from the static
 	                    // lastStep, not the captured LastStep parameter.
-	                    lock (olock) { foreach (var spring in listSprings) { DBManagement.DatabaseManager.database.Insert(lastStep ? DBManagement.DatabaseBase.Tables.SpringStateVertical : DBManagement.DatabaseBase.Tables.SpringState, spring); } }
+	                    lock (olock) { foreach (var spring in listSprings) { DBManagement.DatabaseManager.database.Insert(lastStep ? DBManagement.DatabaseBase.Tables.SpringStateVertical : DBManagement.DatabaseBase.Tables.SpringStates, spring); } }
 	               }
 	           });
 }
@@ -208,7 +208,7 @@ if (collections.InterfacesMF.Count > 0) {
 	                     Objects.InterfaceStateMF InterfaceStatus = new Objects.InterfaceStateMF();
 	                     InterfaceStatus.CopyFrom(ifMF);
 	                     InterfaceStatus.Set(AnalysisKey, Combination, Step);
-	                     DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.NonLinearInterfacesMF, InterfaceStatus);
+	                     DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.InterfaceStatesMF, InterfaceStatus);
 	                }
 	                // Unlike the other element types, interface MF springs are saved on every
 	                // call, whether or not saveSpringStatus is set.
@@ -222,7 +222,7 @@ if (collections.Truss.Count > 0) {
                           Objects.TrussState TrussStatus = new Objects.TrussState();
                           TrussStatus.CopyFrom(Truss);
                           TrussStatus.Set(AnalysisKey, Combination, Step);
-                          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.TrussState, TrussStatus);                 
+                          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.TrussStates, TrussStatus);                 
                     }
                     if (saveSpringStatus)
                             AddStateTrussSpring(AnalysisKey, Combination, Step, Truss);
@@ -236,7 +236,7 @@ if (collections.Frames.Count>0) {
 	                          Objects.FrameState FrameStatus = new Objects.FrameState();
 	                          FrameStatus = Frame.Status.Clone() as Objects.FrameState;
 	                          FrameStatus.Set(AnalysisKey, Combination, Step);
-	                          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.FrameState,FrameStatus);
+	                          DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.FrameStates,FrameStatus);
 	                    }
 	             } 
 }
@@ -255,7 +255,7 @@ if (collections.Frames.Count>0)
                                 // Frame.Status.
                                 FrameStatus = Frame.Status.Clone() as Objects.Section.FrameSectionState;
                                 FrameStatus.Set(AnalysisKey, Combination, Step);
-                                DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.FrameSectionState, FrameStatus);
+                                DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.FrameSectionStates, FrameStatus);
 	                        }
 	                        if (saveSpringStatus==true)
                         {
@@ -269,13 +269,13 @@ if (collections.NodeC.Count > 0 && !LastStep) {
            Objects.NodeCState NodeCState = new Objects.NodeCState();
            NodeCState.CopyFrom(NodeC);
            NodeCState.Set(AnalysisKey, Combination, Step);
-           DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.NodeCState, NodeCState);
+           DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.NodeCStates, NodeCState);
     } 
     } 
 } 
 
          static void AddStateQuadDiagSpring(int AnalysisKey, int Combination, int Step, Objects.Quad q) {
-             AddStateSpring(AnalysisKey, Combination, Step, q.Spring, 0, q.Key, UtilityLibrary.Tipi.ElementTypeEnum.QuadNL);
+             AddStateSpring(AnalysisKey, Combination, Step, q.Spring, 0, q.Key, UtilityLibrary.Tipi.ElementTypeEnum.Quad);
          } 
          static void AddStateTrussSpring(int AnalysisKey, int Combination, int Step, Objects.Truss t) {
               AddStateSpring(AnalysisKey, Combination, Step, t.Spring, 0, t.Key, UtilityLibrary.Tipi.ElementTypeEnum.Truss);
@@ -369,7 +369,7 @@ if (collections.NodeC.Count > 0 && !LastStep) {
 	             listSprings.Add(SpringStatus); 
 	         } 
 	         else { 
-	             DBManagement.DatabaseManager.database.Insert(lastStep ? DBManagement.DatabaseBase.Tables.SpringStateVertical : DBManagement.DatabaseBase.Tables.SpringState, SpringStatus); 
+	             DBManagement.DatabaseManager.database.Insert(lastStep ? DBManagement.DatabaseBase.Tables.SpringStateVertical : DBManagement.DatabaseBase.Tables.SpringStates, SpringStatus); 
 	         } 
 	} 
 

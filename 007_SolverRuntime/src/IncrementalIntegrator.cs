@@ -76,7 +76,7 @@ namespace SolverRuntime
 
                 // Pushover loads are regenerated only when GDB frames or force-controlled
                 // restraints exist, since only these change the load pattern.
-                if (an.AnalysisTypeEnum == Tipi.TypeAnalysisEnum.StaticPushOver)
+                if (an.AnalysisTypeEnum == Tipi.TypeAnalysisEnum.StaticNonLinear)
                 {
                     if (an.TypeLoadDistribution != Tipi.TypeOfLoadDistribution.Secant)
                         modified_stiff = true;
@@ -108,7 +108,7 @@ namespace SolverRuntime
 
                 // Dynamic analyses also add inertia and damping moments on quads; ti comes from a
                 // cast and so depends on this being a transient integrator.
-                if (an.AnalysisTypeEnum == Tipi.TypeAnalysisEnum.Dynamic && modified_add_viscous)
+                if (an.AnalysisTypeEnum == Tipi.TypeAnalysisEnum.DynamicNonLinear && modified_add_viscous)
                 {
                     TransientIntegrator ti = this as TransientIntegrator;
                     Vector CV = p.LS.C.MultiplyVector(V);

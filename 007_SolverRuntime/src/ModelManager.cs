@@ -150,7 +150,7 @@ namespace SolverRuntime
                 AffElements.Add(new List<ComputationalElement>());
             }
 
-            foreach (ComputationalElement e in Model.GetIstance().GetComputationalElements(ComputationalElementsFlags.ComputationalElements | ComputationalElementsFlags.DynamicOrStatic))
+            foreach (ComputationalElement e in Model.GetIstance().GetComputationalElements(ComputationalElementsFlags.All | ComputationalElementsFlags.DynamicOrStatic))
             {
                 //Verifica iniziale sull'afference effettuata sperimentalmente
                 //Non è noto il motivo (input del programma)
@@ -1495,7 +1495,7 @@ namespace SolverRuntime
                 // The alfa passed is 1 for pushover and 0 otherwise, and it scales the stiffness.
                 // A nonzero result means the factorization or the check solve failed, and then no
                 // loads are generated.
-                p.IndexFactK = PrepareK(p, Collections, An.AnalysisTypeEnum == TypeAnalysisEnum.Pushover ? 1 : 0);
+                p.IndexFactK = PrepareK(p, Collections, An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear ? 1 : 0);
 
                 // Ptarget and Fext are recreated at p.Gdl for each analysis, so no values are left
                 // from an earlier run.
@@ -1565,7 +1565,7 @@ namespace SolverRuntime
                         if (An.DampingMode)
                         {
                             string messageError;
-                            if (Collections.Analyses[An.Damping_ModalAnalysisKey].States[1].State != AnalysisStateEnum.Completed)
+                            if (Collections.Analyses[An.Damping_ModalAnalysisKey].States[1].State != AnalysisStateEnum.ExecutedCompleted)
                             {
                                 messageError = "Unable to set damping frequencies from the analysis named " + Collections.Analyses[An.Damping_ModalAnalysisKey].Name + " because it is not executed and completed";
                                 LogAnalysisEvent_RaiseEvent("Warning: " + messageError);
@@ -1748,7 +1748,7 @@ namespace SolverRuntime
             foreach (Frame elem in Collections.Frames.Collection.Values)
             {
                 // Frames using the Timoshenko theories add no loads here.
-                if (elem.BeamTheory != TypeBeamEnum.Timoshenko && elem.BeamTheory != TypeBeamEnum.TimoshenkoJalbeliaDebug
+                if (elem.BeamTheory != TypeBeamEnum.Timoshenko_Beam && elem.BeamTheory != TypeBeamEnum.TimoshenkoJalbeliaDebug
                     && elem.BeamTheory != TypeBeamEnum.TimoshenkoJalbeliaV2)
                 {
                     for (j = 0; j < 12; j++)
@@ -1843,8 +1843,8 @@ namespace SolverRuntime
 
                 // The response is loaded only from a state that is Completed or CompletedQS.
                 // Otherwise a message is logged and the elements keep their current state.
-                if (initialAnalysis.States[indexOfInitialState].State == AnalysisStateEnum.Completed ||
-                    initialAnalysis.States[indexOfInitialState].State == AnalysisStateEnum.CompletedQS)
+                if (initialAnalysis.States[indexOfInitialState].State == AnalysisStateEnum.ExecutedCompleted ||
+                    initialAnalysis.States[indexOfInitialState].State == AnalysisStateEnum.ExecutedCompleted)
                 {
                     DBModelManager.dbOutputManager.InitDynamicVectors(ref U, ref V);
                     DBModelManager.dbOutputManager.GetObjectStatus(an.InitialAnalysisKey, indexOfInitialState,
@@ -1874,7 +1874,7 @@ namespace SolverRuntime
             // The reference state is found only by the analysis name "Vert". If that analysis is
             // absent or its first state is not Completed, Pvert stays null.
             var vertAnalysis = model.Collections.Analyses.Values.FirstOrDefault(a => a.Name == "Vert");
-            if (vertAnalysis == null || vertAnalysis.States.Values.First().State != AnalysisStateEnum.Completed)
+            if (vertAnalysis == null || vertAnalysis.States.Values.First().State != AnalysisStateEnum.ExecutedCompleted)
             {
                 EventLoggerAndDebug.Logger.Log("ModelManager.SetPvert(): non è stata eseguita l'analisi Vert", EventLoggerAndDebug.DebugLevel.Error);
                 return;
@@ -1909,7 +1909,7 @@ namespace SolverRuntime
             p.MaxU = 0;
             double maxu_temp = 0;
 
-            foreach (ComputationalElement element in Model.GetIstance().GetComputationalElements(ComputationalElementsFlags.ComputationalElements | ComputationalElementsFlags.Fiber))
+            foreach (ComputationalElement element in Model.GetIstance().GetComputationalElements(ComputationalElementsFlags.All | ComputationalElementsFlags.Fiber))
             {
                 maxu_temp = element.MaxU();
 
@@ -1998,7 +1998,7 @@ namespace SolverRuntime
                                     int index = Array.IndexOf(frame.NodeCKeys, nodeC.Key);
                                     // Every beam theory other than Euler-Bernoulli also adds the
                                     // Fq terms.
-                                    bool rigidBeam = !(frame.BeamTheory == TypeBeamEnum.EulerBernoulli);
+                                    bool rigidBeam = !(frame.BeamTheory == TypeBeamEnum.Euler_Bernoulli_Beam);
                                     // Index 0 is the first node of the frame. Other positions read
                                     // the other set of end-force entries, and the sign is inverted
                                     // to give the force acting on the support.

@@ -479,7 +479,7 @@ namespace SolverRuntime
                         // queued until a pass without progress ends the loop.
                         if (stop)
                         {
-                            An.States[Combination].State = AnalysisStateEnum.NotExecuted;
+                            An.States[Combination].State = AnalysisStateEnum.NotExecutedToBeExecute;
                         }
                         else
                         {
@@ -546,8 +546,8 @@ namespace SolverRuntime
                                     // A labile combination is recorded as a failed, not executed
                                     // combination. The summary below then counts it under "not
                                     // executed".
-                                    An.States[Combination].State = AnalysisStateEnum.NotExecuted;
-                                    An.States[Combination].Exit = AnalysisStateExitEnum.Fail;
+                                    An.States[Combination].State = AnalysisStateEnum.NotExecutedToBeExecute;
+                                    An.States[Combination].Exit = AnalysisStateExitEnum.NotConvergedUnknown;
                                     An.States[Combination].ExitDescription = "Labile structure";
                                 }
                                 measure = DateTime.Now.Subtract(start);
@@ -779,7 +779,7 @@ namespace SolverRuntime
                         Objects.Section.FrameSection fs = Collections.FrameSections.Get(f.SectionKeys[i]) as Objects.Section.FrameSection;
                         switch (fs.FrameSectionType)
                         {
-                            case FrameSectionTypeEnum.Linear:
+                            case FrameSectionTypeEnum.Elastic:
                                 break;
                             case FrameSectionTypeEnum.Plastic:
                                 // Plastic sections add one value per spring and fiber sections add

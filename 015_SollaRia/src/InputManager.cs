@@ -179,7 +179,7 @@ namespace SollaRia
 
                         // Ripulisce lo stato dell'elemento STATS
                         An.States[Combination].Step = 0;
-                        An.States[Combination].State = AnalysisStateEnum.NotAnalyzed;
+                        An.States[Combination].State = AnalysisStateEnum.NotExecutedToBeExecute;
 
                         TimeSpan Elapsed = DateTime.Now.Subtract(Inizio);
 
@@ -842,7 +842,7 @@ namespace SollaRia
                             sw.WriteLine("beta = " + ConvPure(An.DynamicBeta));
                             sw.WriteLine("gamma = " + ConvPure(An.DynamicGamma));
                             break;
-                        case BradeviaIntegrationSchemeEnum.HilberHughesTaylor:
+                        case BradeviaIntegrationSchemeEnum.HHT:
                             sw.WriteLine("scheme = hilber.hughes.taylor");
                             sw.WriteLine("alpha = " + ConvPure(An.DynamicAlfa));
                             break;
@@ -1117,7 +1117,7 @@ namespace SollaRia
                             {
                                 switch (currPhase.Phase)
                                 {
-                                    case BradeviaPhaseTypeEnum.LoadControl:
+                                    case BradeviaPhaseTypeEnum.Force:
                                         if (switchLoadControl)
                                         {
                                             switchDisplacementControl = true;
@@ -1127,7 +1127,7 @@ namespace SollaRia
                                         }
                                         sw.WriteLine(ConvPure(currPhase.Increment) + " " + currPhase.GetPath() + " " + currPhase.Steps);
                                         break;
-                                    case BradeviaPhaseTypeEnum.DisplacementControl:
+                                    case BradeviaPhaseTypeEnum.Displacement:
                                         if (switchDisplacementControl)
                                         {
                                             switchLoadControl = true;
@@ -2264,7 +2264,7 @@ namespace SollaRia
                             sw.WriteLine("beta = " + ConvPure(An.DynamicBeta));
                             sw.WriteLine("gamma = " + ConvPure(An.DynamicGamma));
                             break;
-                        case BradeviaIntegrationSchemeEnum.HilberHughesTaylor:
+                        case BradeviaIntegrationSchemeEnum.HHT:
                             sw.WriteLine("scheme = hilber.hughes.taylor");
                             sw.WriteLine("alpha = " + ConvPure(An.DynamicAlfa));
                             break;
@@ -2593,7 +2593,7 @@ namespace SollaRia
                             {
                                 switch (currPhase.Phase)
                                 {
-                                    case BradeviaPhaseTypeEnum.LoadControl:
+                                    case BradeviaPhaseTypeEnum.Force:
                                         if (switchLoadControl)
                                         {
                                             switchDisplacementControl = true;
@@ -2603,7 +2603,7 @@ namespace SollaRia
                                         }
                                         sw.WriteLine(ConvPure(currPhase.Increment) + " " + currPhase.GetPath() + " " + currPhase.Steps);
                                         break;
-                                    case BradeviaPhaseTypeEnum.DisplacementControl:
+                                    case BradeviaPhaseTypeEnum.Displacement:
                                         if (switchDisplacementControl)
                                         {
                                             switchLoadControl = true;
@@ -2770,7 +2770,7 @@ namespace SollaRia
                         DynamicLoad load = An.DynamicLoads.Values.ElementAt(x);
                         LoadDynamicFunction accs = model.Collections.Templates[load.LoadFunctionKey] as LoadDynamicFunction;
 
-                        int index = accs.GetDir(DirectionEnum.X1);
+                        int index = accs.GetDir(DirectionEnum.X);
 
                         for (int y = 0; y < accs.Values.Count; y++)
                         {
@@ -2822,7 +2822,7 @@ namespace SollaRia
                         DynamicLoad load = An.DynamicLoads.Values.ElementAt(x);
                         LoadDynamicFunction accs = model.Collections.Templates[load.LoadFunctionKey] as LoadDynamicFunction;
 
-                        int index = accs.GetDir(DirectionEnum.X2);
+                        int index = accs.GetDir(DirectionEnum.Y);
 
                         for (int y = 0; y < accs.Values.Count; y++)
                         {
@@ -2862,7 +2862,7 @@ namespace SollaRia
                         DynamicLoad load = An.DynamicLoads.Values.ElementAt(x);
                         LoadDynamicFunction accs = model.Collections.Templates[load.LoadFunctionKey] as LoadDynamicFunction;
 
-                        int index = accs.GetDir(DirectionEnum.X3);
+                        int index = accs.GetDir(DirectionEnum.Z);
 
                         for (int y = 0; y < accs.Values.Count; y++)
                         {

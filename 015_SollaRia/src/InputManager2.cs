@@ -140,7 +140,7 @@ namespace SollaRia
                         // The state is set to solved as soon as the input file has been written.
                         // Nothing here waits for the solver.
                         an.States[Combination].Step = 0;
-                        an.States[Combination].State = AnalysisStateEnum.solved;
+                        an.States[Combination].State = AnalysisStateEnum.ExecutedCompleted;
                         TimeSpan timetodoanalysis = DateTime.Now.Subtract(start);
                         LogAnalysisEvent_RaiseEvent("Analysis [" + an.Name + ", combination " + Combination.ToString() + "] executed in " + timetodoanalysis.Minutes.ToString() + " min " + timetodoanalysis.Seconds.ToString() + " sec");
                         AnalysesExecuted = true;
@@ -772,7 +772,7 @@ namespace SollaRia
                             sr.WriteLine("beta = " + ConvPure(An.DynamicBeta));
                             sr.WriteLine("gamma = " + ConvPure(An.DynamicGamma));
                             break;
-                        case BradeviaIntegrationSchemeEnum.Hilber_Hughes_Taylor:
+                        case BradeviaIntegrationSchemeEnum.HHT:
                             sr.WriteLine("scheme = hilber.hughes.taylor");
                             sr.WriteLine("alpha = " + ConvPure(An.DynamicAlfa));
                             break;
@@ -1014,7 +1014,7 @@ namespace SollaRia
                         {
                             switch (Phase.Phase)
                             {
-                                case BradeviaPhaseTypeEnum.LoadControl:
+                                case BradeviaPhaseTypeEnum.Force:
                                     if (PrintAtLeastAnPhaseLoad)
                                     {
                                         PrintAtLeastAnPhasePath = true;
@@ -1024,7 +1024,7 @@ namespace SollaRia
                                     }
                                     sr.WriteLine(ConvPure(Phase.Increment) + " " + Phase.GetPath() + " "  + Phase.Steps);
                                     break;
-                                case BradeviaPhaseTypeEnum.DisplacementControl:
+                                case BradeviaPhaseTypeEnum.Displacement:
                                     if (PrintAtLeastAnPhasePath)
                                     {
                                         PrintAtLeastAnPhaseLoad = true;
@@ -2269,7 +2269,7 @@ namespace SollaRia
                             sr.WriteLine("beta = " + ConvPure(An.DynamicBeta));
                             sr.WriteLine("gamma = " + ConvPure(An.DynamicGamma));
                             break;
-                        case BradeviaIntegrationSchemeEnum.Hilber_Hughes_Taylor:
+                        case BradeviaIntegrationSchemeEnum.HHT:
                             sr.WriteLine("scheme = hilber.hughes.taylor");
                             sr.WriteLine("alpha = " + ConvPure(An.DynamicAlfa));
                             break;
@@ -2581,7 +2581,7 @@ namespace SollaRia
                         {
                             switch (Phase.Phase)
                             {
-                                case BradeviaPhaseTypeEnum.LoadControl:
+                                case BradeviaPhaseTypeEnum.Force:
                                     if (PrintAtLeastAnPhaseLoad)
                                     {
                                         PrintAtLeastAnPhasePath = true;
@@ -2591,7 +2591,7 @@ namespace SollaRia
                                     }
                                     sr.WriteLine(ConvPure(Phase.Increment) + " " + Phase.GetPath() + " " + Phase.Steps);
                                     break;
-                                case BradeviaPhaseTypeEnum.DisplacementControl:
+                                case BradeviaPhaseTypeEnum.Displacement:
                                     if (PrintAtLeastAnPhasePath)
                                     {
                                         PrintAtLeastAnPhaseLoad = true;

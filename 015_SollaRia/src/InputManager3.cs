@@ -191,7 +191,7 @@ namespace SollaRia
 
                         //Reset results and set as to be executed
                         An.States[Combination].Step = 0;
-                        An.States[Combination].State = AnalysisStateEnum.ToBeExe;
+                        An.States[Combination].State = AnalysisStateEnum.NotExecutedToBeExecute;
 
                         TimeSpan timeruned = DateTime.Now.Subtract(timerun);
 
@@ -297,7 +297,7 @@ namespace SollaRia
                 switch (An.AnalysisTypeEnum)
                 {
                     case TypeAnalysisEnum.StaticLinear:
-                    case TypeAnalysisEnum.PushOverSTatic:
+                    case TypeAnalysisEnum.StaticNonLinear:
                         writer.WriteLine("analysis 3d.full statics");
                         break;
                     case TypeAnalysisEnum.DynamicLinear:
@@ -900,7 +900,7 @@ namespace SollaRia
                             writer.WriteLine("beta = " + ConvPure(An.DynamicBeta));
                             writer.WriteLine("gamma = " + ConvPure(An.DynamicGamma));
                             break;
-                        case BradeviaIntegrationSchemeEnum.HilberHughesTaylor:
+                        case BradeviaIntegrationSchemeEnum.HHT:
                             writer.WriteLine("scheme = hilber.hughes.taylor");
                             writer.WriteLine("alpha = " + ConvPure(An.DynamicAlfa));
                             break;
@@ -993,7 +993,7 @@ namespace SollaRia
                         int findF = 1;
                         int findSl = 1;
                         int findNC = 1;
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.PushOverSTatic)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                         {
                             if ((findNC + findSl + findF) > 0)
                             {
@@ -1183,7 +1183,7 @@ namespace SollaRia
                         }
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.PushOverSTatic)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                     {
                         writer.WriteLine("#");
                         writer.WriteLine("phases");
@@ -1197,7 +1197,7 @@ namespace SollaRia
                         {
                             switch (item.Phase)
                             {
-                                case BradeviaPhaseTypeEnum.LoadControl:
+                                case BradeviaPhaseTypeEnum.Force:
                                     if (first1)
                                     {
                                         first2 = true;
@@ -1208,7 +1208,7 @@ namespace SollaRia
                                     writer.WriteLine(ConvPure(item.Increment) + " " + item.GetPath() + " " + item.Steps.ToString());
 
                                     break;
-                                case BradeviaPhaseTypeEnum.DisplacementControl:
+                                case BradeviaPhaseTypeEnum.Displacement:
                                     if (first2)
                                     {
                                         first1 = true;
@@ -1219,7 +1219,7 @@ namespace SollaRia
 
                                     ModelPoint mp = model.Collections.ModelPoints.Get(item.ModelPointKey) as ModelPoint;
 
-                                    if (mp.ElementType == ElementTypeEnum.NodeCollection)
+                                    if (mp.ElementType == ElementTypeEnum.Node)
                                     {
                                         Node nd = model.Collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
                                         int ncKey = -1;
@@ -1339,7 +1339,7 @@ namespace SollaRia
                 switch (An.AnalysisTypeEnum)
                 {
                     case TypeAnalysisEnum.StaticLinear:
-                    case TypeAnalysisEnum.PushOverSTatic:
+                    case TypeAnalysisEnum.StaticNonLinear:
                     case TypeAnalysisEnum.DynamicLinear:
                     case TypeAnalysisEnum.DynamicNonLinear:
                         // Write is used without a newline, so the stress and local flags go on the
@@ -1654,7 +1654,7 @@ namespace SollaRia
                 switch (An.AnalysisTypeEnum)
                 {
                     case TypeAnalysisEnum.StaticLinear:
-                    case TypeAnalysisEnum.PushOverSTatic:
+                    case TypeAnalysisEnum.StaticNonLinear:
                         writer.WriteLine("analysis 3d.full statics");
                         break;
                     case TypeAnalysisEnum.DynamicLinear:
@@ -2660,7 +2660,7 @@ namespace SollaRia
                             writer.WriteLine("beta = " + ConvPure(An.DynamicBeta));
                             writer.WriteLine("gamma = " + ConvPure(An.DynamicGamma));
                             break;
-                        case BradeviaIntegrationSchemeEnum.HilberHughesTaylor:
+                        case BradeviaIntegrationSchemeEnum.HHT:
                             writer.WriteLine("scheme = hilber.hughes.taylor");
                             writer.WriteLine("alpha = " + ConvPure(An.DynamicAlfa));
                             break;
@@ -2764,7 +2764,7 @@ namespace SollaRia
                         int findF = 1;
                         int findSl = 1;
                         int findNC = 1;
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.PushOverSTatic)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                         {
                             if ((findNC + findSl + findF) > 0)
                             {
@@ -2991,7 +2991,7 @@ namespace SollaRia
                     }
 
                     //Se non ci sono carichi e l'analiside e a spinta incrementale aggiunge un carico in maniera fittizia
-                    if (jn == false && An.AnalysisTypeEnum == TypeAnalysisEnum.PushOverSTatic && id == 0)
+                    if (jn == false && An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear && id == 0)
                     {
                         writer.WriteLine("applied.loading ");
                         writer.WriteLine("# Apply a zero fictiocious load");
@@ -3008,7 +3008,7 @@ namespace SollaRia
                             LogAnalysisEvent_RaiseEvent("Error100 in applied.loading definition: unable to find a structural node in order to apply a zero ficticious load");
                         }
                     }
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.PushOverSTatic)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                     {
                         writer.WriteLine("#------------------------------------------------");
                         writer.WriteLine("# Phases");
@@ -3022,7 +3022,7 @@ namespace SollaRia
                         {
                             switch (item.Phase)
                             {
-                                case BradeviaPhaseTypeEnum.LoadControl:
+                                case BradeviaPhaseTypeEnum.Force:
                                     if (first1)
                                     {
                                         first2 = true;
@@ -3033,7 +3033,7 @@ namespace SollaRia
                                     writer.WriteLine(ConvPure(item.Increment) + " " + item.GetPath() + " " + item.Steps.ToString());
 
                                     break;
-                                case BradeviaPhaseTypeEnum.DisplacementControl:
+                                case BradeviaPhaseTypeEnum.Displacement:
                                     if (first2)
                                     {
                                         first1 = true;
@@ -3044,7 +3044,7 @@ namespace SollaRia
 
                                     ModelPoint mp = model.Collections.ModelPoints.Get(item.ModelPointKey) as ModelPoint;
 
-                                    if (mp.ElementType == ElementTypeEnum.NodeCollection)
+                                    if (mp.ElementType == ElementTypeEnum.Node)
                                     {
                                         Node nd = model.Collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
                                         // Unlike the single-file writer, this takes the first
@@ -3155,7 +3155,7 @@ namespace SollaRia
                     switch (An.AnalysisTypeEnum)
                     {
                         case TypeAnalysisEnum.StaticLinear:
-                        case TypeAnalysisEnum.PushOverSTatic:
+                        case TypeAnalysisEnum.StaticNonLinear:
                         case TypeAnalysisEnum.DynamicLinear:
                         case TypeAnalysisEnum.DynamicNonLinear:
                             writer.Write("frequency " + An.OutputFrequency);

@@ -292,7 +292,7 @@ namespace SollaRia
                 LogAnalysisEvent_RaiseEvent("Unable to find file in " + filename);
                 LogAnalysisEvent_RaiseEvent("Analysis " + An.Name + " not executed!");
                 An.States[Combination].Step = 0;
-                An.States[Combination].State = AnalysisStateEnum.notExecuted;
+                An.States[Combination].State = AnalysisStateEnum.ExecutedNotStarted;
                 return;
             }
 
@@ -319,18 +319,18 @@ namespace SollaRia
                         // with '#' closes it, and i restarts at 0 on each header.
                         if (line == "#io1")
                         {
-                            fnEnum = FileNumEnum.IO1;
+                            fnEnum = FileNumEnum.io1;
                             i = 0;
                         }
                         else
                             if (line.FirstOrDefault() == '#')
                             {
-                                fnEnum = FileNumEnum.Null;
+                                fnEnum = FileNumEnum.none;
                                 i = 0;
                             }
                         // The third line of an "#io1" block (header is i = 0) carries the step as
                         // its first token; the last such block in the file wins.
-                        if (fnEnum == FileNumEnum.IO1 && i == 2)
+                        if (fnEnum == FileNumEnum.io1 && i == 2)
                         {
                             temporanea = int.Parse(line.Trim().Split(' ')[0]);
 
@@ -346,7 +346,7 @@ namespace SollaRia
             // Converged is set whenever the file exists, even if no "#io1" block was found, in
             // which case the step stays 0.
             An.States[Combination].Step = temporanea;
-            An.States[Combination].State = AnalysisStateEnum.conv;
+            An.States[Combination].State = AnalysisStateEnum.ExecutedCompleted;
 
         }
 
@@ -541,22 +541,22 @@ namespace SollaRia
                         // test.
                         if (line == "#io1")
                         {
-                            fnEnum = FileNumEnum.IO1;
+                            fnEnum = FileNumEnum.io1;
                             i = 0;
                         }
                         else if (line == "#in1")
                         {
-                            fnEnum = FileNumEnum.IN1;
+                            fnEnum = FileNumEnum.in1;
                             i = 0;
                         }
                         else if (line == "#in2")
                         {
-                            fnEnum = FileNumEnum.IN2;
+                            fnEnum = FileNumEnum.in2;
                             i = 0;
                         }
                         else if (line == "#in3")
                         {
-                            fnEnum = FileNumEnum.IN3;
+                            fnEnum = FileNumEnum.in3;
                             i = 0;
 
                             // Runs when the velocity block starts, after the displacement block of
@@ -601,32 +601,32 @@ namespace SollaRia
                         }
                         else if (line == "#in4")
                         {
-                            fnEnum = FileNumEnum.IN4;
+                            fnEnum = FileNumEnum.in4;
                             i = 0;
                         }
                         else if (line == "#ie31")
                         {
-                            fnEnum = FileNumEnum.FrameInternalForces1;
+                            fnEnum = FileNumEnum.ie31;
                             i = 0;
                         }
                         else if (line == "#ie31d1")
                         {
-                            fnEnum = FileNumEnum.FrameInternalForces2;
+                            fnEnum = FileNumEnum.ie31d1;
                             i = 0;
                         }
                         else if (line == "#ie31d2")
                         {
-                            fnEnum = FileNumEnum.FrameInternalForces3;
+                            fnEnum = FileNumEnum.ie31d2;
                             i = 0;
                         }
                         else if (line == "#ie50d1")
                         {
-                            fnEnum = FileNumEnum.QuadInternalForces;
+                            fnEnum = FileNumEnum.ie50d1;
                             i = 0;
                         }
                         else  if (line == "#ie51")
                         {
-                            fnEnum = FileNumEnum.TensionContrina;
+                            fnEnum = FileNumEnum.ie51;
                             i = 0;
                         }
 
@@ -635,7 +635,7 @@ namespace SollaRia
                             // The step number sits on the third line of each "#io1" block; only
                             // blocks after a matching step line are read, and ok stays false until
                             // one matches.
-                            if (fnEnum == FileNumEnum.IO1 && i == 2)
+                            if (fnEnum == FileNumEnum.io1 && i == 2)
                             {
                                 lineSplitted = GetArray(line);
                                 if (int.Parse(lineSplitted[0]) == step)
@@ -646,9 +646,9 @@ namespace SollaRia
                             {
                                 switch (fnEnum)
                                 {
-                                    case FileNumEnum.IN1:
+                                    case FileNumEnum.in1:
                                         break;
-                                    case FileNumEnum.IN2:
+                                    case FileNumEnum.in2:
                                         switch (optionToRead)
                                         {
                                             case readingOptionEnum.Old:
@@ -749,7 +749,7 @@ namespace SollaRia
                                                 break;
                                         }
                                         break;
-                                    case FileNumEnum.IN3:
+                                    case FileNumEnum.in3:
                                         switch (optionToRead)
                                         {
                                             case readingOptionEnum.Old:
@@ -826,7 +826,7 @@ namespace SollaRia
                                                 break;
                                         }
                                         break;
-                                    case FileNumEnum.IN4:
+                                    case FileNumEnum.in4:
                                         switch (optionToRead)
                                         {
                                             case readingOptionEnum.Old:
@@ -904,7 +904,7 @@ namespace SollaRia
                                                 break;
                                         }
                                         break;
-                                    case FileNumEnum.FrameInternalForces1:
+                                    case FileNumEnum.ie31:
                                         switch (optionToRead)
                                         {
                                             case readingOptionEnum.New:
@@ -960,7 +960,7 @@ namespace SollaRia
                                                 break;
                                         }
                                         break;
-                                    case FileNumEnum.FrameInternalForces2:
+                                    case FileNumEnum.ie31d1:
                                         if (i > 2)
                                         {
                                             lineSplitted = GetArray(line);
@@ -983,11 +983,11 @@ namespace SollaRia
                                             }
                                         }
                                         break;
-                                    case FileNumEnum.FrameInternalForces3:
+                                    case FileNumEnum.ie31d2:
                                         break;
-                                    case FileNumEnum.QuadInternalForces:
+                                    case FileNumEnum.ie50d1:
                                         break;
-                                    case FileNumEnum.TensionContrina:
+                                    case FileNumEnum.ie51:
                                         break;
                                     default:
                                         break;

@@ -275,14 +275,14 @@ namespace SollaRia
                 // A missing file is not an error: the combination is marked AS1 with step 0 and
                 // the caller still counts it as completed.
                 An.States[Combination].Step = 0;
-                An.States[Combination].State = AnalysisStateEnum.AS1;
+                An.States[Combination].State = AnalysisStateEnum.ExecutedNotStarted;
                 return;
             }
             FileInfo NumFile = new FileInfo(filename);
             long NumFileLength = NumFile.Length;
             float ProgressStep = 0;
 
-            FileNumEnum FileBlockType = FileNumEnum.NONE;
+            FileNumEnum FileBlockType = FileNumEnum.none;
             string Line;
             int LineId = 0;
             int step = 0;
@@ -305,15 +305,15 @@ namespace SollaRia
                     {
                         if (Line == "#io1")
                         {
-                            FileBlockType = FileNumEnum.INFORMAZIONI_GENERALI;
+                            FileBlockType = FileNumEnum.io1;
                             LineId = 0;
                         }
                         else if (Line.FirstOrDefault() == '#')
                         {
-                            FileBlockType = FileNumEnum.NONE;
+                            FileBlockType = FileNumEnum.none;
                             LineId = 0;
                         }
-                        if (FileBlockType == FileNumEnum.INFORMAZIONI_GENERALI)
+                        if (FileBlockType == FileNumEnum.io1)
                         {
                             if (LineId == 2)
                             {
@@ -332,7 +332,7 @@ namespace SollaRia
             // Only the last #io1 block found decides the stored step; a file without #io1 leaves
             // the step at 0 but still marks the state AS3.
             An.States[Combination].Step = step;
-            An.States[Combination].State = AnalysisStateEnum.AS3;
+            An.States[Combination].State = AnalysisStateEnum.ExecutedCompleted;
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace SollaRia
                 _UserFilePathAndName = _UserFilePathAndName + ".num";
             }
 
-            FileNumEnum FileBlockType = FileNumEnum.NONE;
+            FileNumEnum FileBlockType = FileNumEnum.none;
             int LineId = 0;
             string Line;
             string[] mystr;
@@ -481,19 +481,19 @@ namespace SollaRia
                         switch (Line)
                         {
                             case "#io1":
-                                FileBlockType = FileNumEnum.INFORMAZIONI_GENERALI;
+                                FileBlockType = FileNumEnum.io1;
                                 LineId = 0;
                                 break;
                             case "#in1":
-                                FileBlockType = FileNumEnum.SPOSTAMENTI_NODI_3D;
+                                FileBlockType = FileNumEnum.in1;
                                 LineId = 0;
                                 break;
                             case "#in2":
-                                FileBlockType = FileNumEnum.SPOSTAMENTI_NODI_2D;
+                                FileBlockType = FileNumEnum.in2;
                                 LineId = 0;
                                 break;
                             case "#in3":
-                                FileBlockType = FileNumEnum.SPOSTAMENTI_NODO_VELOCITA;
+                                FileBlockType = FileNumEnum.in3;
                                 LineId = 0;
                                 if(elementCaseNumberOK) {
                                     // The offset is taken from the first restraint whose node was
@@ -543,27 +543,27 @@ namespace SollaRia
                                 }
                                 break;
                             case "#in4":
-                                FileBlockType = FileNumEnum.SPOSTAMENTI_NODO_ACCELERAZIONI;
+                                FileBlockType = FileNumEnum.in4;
                                 LineId = 0;
                                 break;
                             case "#ie31":
-                                FileBlockType = FileNumEnum.FORZE_INTERNE_TRAVE;
+                                FileBlockType = FileNumEnum.ie31;
                                 LineId = 0;
                                 break;
                             case "#ie31d1":
-                                FileBlockType = FileNumEnum.ROTAZIONI_DIAMETRALI;
+                                FileBlockType = FileNumEnum.ie31d1;
                                 LineId = 0;
                                 break;
                                 case "#ie31d2":
-                                FileBlockType = FileNumEnum.TENSIONI_DEFORMAZIONI;
+                                FileBlockType = FileNumEnum.ie31d2;
                                 LineId = 0;
                                 break;
                             case "#ie50d1":
-                                FileBlockType = FileNumEnum.APERTURA_CRIEFICA_ELEMENTO;
+                                FileBlockType = FileNumEnum.ie50d1;
                                 LineId = 0;
                                 break;
                             case "#ie51":
-                                FileBlockType = FileNumEnum.MASS_PARTICIPATION_RATIOS;
+                                FileBlockType = FileNumEnum.ie51;
                                 LineId = 0;
                                 break;
                         }
@@ -573,7 +573,7 @@ namespace SollaRia
                         // 3.
                         if (LineId > 0)
                         {
-                            if (FileBlockType == FileNumEnum.INFORMAZIONI_GENERALI)
+                            if (FileBlockType == FileNumEnum.io1)
                             {
                                 if (LineId == 2)
                                 {
@@ -592,7 +592,7 @@ namespace SollaRia
                             {
                                 switch (FileBlockType)
                                 {
-                                    case FileNumEnum.SPOSTAMENTI_NODI_2D: //spostamenti nodi
+                                    case FileNumEnum.in2: //spostamenti nodi
                                         // Only the 2D-named block fills displacements; the #in1
                                         // block is recognised but its data is not read.
                                         if (LineId > 2)
@@ -630,7 +630,7 @@ namespace SollaRia
                                         }
                                         break;
 
-                                    case FileNumEnum.SPOSTAMENTI_NODO_VELOCITA: //velocita dei nodi
+                                    case FileNumEnum.in3: //velocita dei nodi
                                         if (LineId > 2)
                                         {
                                             mystr = GetArray(Line); //Stringa in righe
@@ -663,7 +663,7 @@ namespace SollaRia
                                         }
                                         break;
 
-                                    case FileNumEnum.SPOSTAMENTI_NODO_ACCELERAZIONI: //accelerazioni dei nodi
+                                    case FileNumEnum.in4: //accelerazioni dei nodi
                                         if (LineId > 2)
                                         {
                                             mystr = GetArray(Line); //Stringa in righe
@@ -694,7 +694,7 @@ namespace SollaRia
                                         }
                                         break;
 
-                                    case FileNumEnum.FORZE_INTERNE_TRAVE: //forze interne nere traverso le rigidezze (solo momenti)
+                                    case FileNumEnum.ie31: //forze interne nere traverso le rigidezze (solo momenti)
                                         if (LineId > 2)
                                         {
                                             mystr = GetArray(Line); //Stringa in righe
@@ -807,7 +807,7 @@ namespace SollaRia
                                         }
                                         break;
 
-                                    case FileNumEnum.ROTAZIONI_DIAMETRALI:
+                                    case FileNumEnum.ie31d1:
 
                                         if (LineId > 2)
                                         {

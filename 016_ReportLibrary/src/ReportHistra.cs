@@ -39,7 +39,7 @@ namespace ReportLibrary
       switch (model.Wizard)
       {
         case WizardEnum.RailBridge:
-        case WizardEnum.NoWizard:
+        case WizardEnum.None:
         {
           fullPath = "res\\rep\\RawTemplateRailBridge.docx";
             break;
@@ -511,26 +511,26 @@ namespace ReportLibrary
     Image ImageModel()
     {
       // First needs the capture to return at least one image.
-      return AddCapturedImgAndCapModelDefinition(new ViewDirectionEnum[] { ViewDirectionEnum.X }).First();
+      return AddCapturedImgAndCapModelDefinition(new ViewDirectionEnum[] { ViewDirectionEnum.YZ }).First();
     }
 
     IEnumerable<Image> ImagesModel()
     {
-      return AddCapturedImgAndCapModelDefinition(new ViewDirectionEnum[] { ViewDirectionEnum.X, ViewDirectionEnum.Y, ViewDirectionEnum.Z, ViewDirectionEnum.Axonometry });
+      return AddCapturedImgAndCapModelDefinition(new ViewDirectionEnum[] { ViewDirectionEnum.YZ, ViewDirectionEnum.XZ, ViewDirectionEnum.XY, ViewDirectionEnum.View3D });
     }
 
     IEnumerable<Image> ImagesModes()
     {
-      return AddCapturedImgAndCap(new ResponseTypeEnum[] { ResponseTypeEnum.DisplacementGlobal },
-                                  new ViewDirectionEnum[] { ViewDirectionEnum.X, ViewDirectionEnum.Y, ViewDirectionEnum.Axonometry, ViewDirectionEnum.Z },
+      return AddCapturedImgAndCap(new ResponseTypeEnum[] { ResponseTypeEnum.Displacements },
+                                  new ViewDirectionEnum[] { ViewDirectionEnum.YZ, ViewDirectionEnum.XZ, ViewDirectionEnum.View3D, ViewDirectionEnum.XY },
                                   TypeAnalysisEnum.Modal);
     }
 
     IEnumerable<Image> ImagesDisplacements()
     {
-      return AddCapturedImgAndCap(new ResponseTypeEnum[] { ResponseTypeEnum.DisplacementGlobal },
-                                  new ViewDirectionEnum[] { ViewDirectionEnum.X, ViewDirectionEnum.Y, ViewDirectionEnum.Axonometry, ViewDirectionEnum.Z },
-                                  TypeAnalysisEnum.Static);
+      return AddCapturedImgAndCap(new ResponseTypeEnum[] { ResponseTypeEnum.Displacements },
+                                  new ViewDirectionEnum[] { ViewDirectionEnum.YZ, ViewDirectionEnum.XZ, ViewDirectionEnum.View3D, ViewDirectionEnum.XY },
+                                  TypeAnalysisEnum.StaticNonLinear);
     }
 
     float ScaleFactorLoad
@@ -566,8 +566,8 @@ namespace ReportLibrary
       // the mode shapes, without the load scale factor.
       switch (typeAnalysis)
       {
-        case TypeAnalysisEnum.Static:
-        case TypeAnalysisEnum.Dynamic:
+        case TypeAnalysisEnum.StaticNonLinear:
+        case TypeAnalysisEnum.DynamicNonLinear:
           list = screen.SaveImageLastStepAnalysis(model, ScaleFactorLoad, responseType, viewDirection);
           break;
         case TypeAnalysisEnum.Modal:

@@ -90,7 +90,7 @@ namespace ReportLibrary {
                 return;
             }
             ReportBase.ReportBase.OutputType tableType = ReportBase.ReportBase.OutputType.Word;
-            if (tabsSelected.Contains(ReportTableEnum.Report_PdfOutput)) {
+            if (tabsSelected.Contains(ReportTableEnum.PDF)) {
                 tableType = ReportBase.ReportBase.OutputType.PDF;
             } else if (tabsSelected.Contains(ReportTableEnum.Report_WordOutput)) {
                 tableType = ReportBase.ReportBase.OutputType.Word;
@@ -106,7 +106,7 @@ namespace ReportLibrary {
                     System.Windows.MessageBox.Show("File docx not found in " + FileName, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
-            if (tabsSelected.Contains(ReportTableEnum.Report_PdfOutput)) {
+            if (tabsSelected.Contains(ReportTableEnum.PDF)) {
                 report.SavePdf(Path.ChangeExtension(FileName, "pdf"));
             }
         }

@@ -216,7 +216,7 @@ namespace ReportLibrary {
                     Children =
                     {
                         new IDEcontrols.CustomStandard.FooViewModel(ReportTableEnum.Report_Output, true),
-                        new IDEcontrols.CustomStandard.FooViewModel(ReportTableEnum.Report_PdfOutput, true)
+                        new IDEcontrols.CustomStandard.FooViewModel(ReportTableEnum.PDF, true)
                     }
                 },
 

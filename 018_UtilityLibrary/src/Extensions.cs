@@ -65,6 +65,13 @@ namespace UtilityLibrary
             }
         }
 
+        /// <summary>True when the vector lies along one of the global axes (the other two components are zero).</summary>
+        public static bool IsRectangular(this Microsoft.Xna.Framework.Vector3 v)
+        {
+            int zeros = (MathUti.IsZero(v.X) ? 1 : 0) + (MathUti.IsZero(v.Y) ? 1 : 0) + (MathUti.IsZero(v.Z) ? 1 : 0);
+            return zeros == 2;
+        }
+
         /// <summary>
         /// Add a new key-value pair if doesn't exist yet
         /// </summary>

@@ -64,7 +64,7 @@ namespace IDEcontrols
             _comboSource = new List<ContentComboBox>();
             {
                 ContentComboBox content=new ComboTypeAnalisys.ContentComboBox();
-                content.TypeAnalysis=TypeAnalysisEnum.NonLinear;
+                content.TypeAnalysis=TypeAnalysisEnum.StaticNonLinear;
                 content.StringaAnalisi=content.TypeAnalysis.ToString();
                 _comboSource.Add(content);
                 content=null;
@@ -81,7 +81,7 @@ namespace IDEcontrols
             if (UtilityLibrary.Ordering.Ad || UtilityLibrary.Ordering.D)
             {
                 ContentComboBox content = new ComboTypeAnalisys.ContentComboBox();
-                content.TypeAnalysis = TypeAnalysisEnum.Dynamic;
+                content.TypeAnalysis = TypeAnalysisEnum.DynamicNonLinear;
                 content.StringaAnalisi = content.TypeAnalysis.ToString();
                 _comboSource.Add(content);
                 content=null;

@@ -232,7 +232,7 @@ namespace IDEcontrols
         {
             if (ResponseEvent != null)
             {//raise the event
-                ResponseEvent.Invoke(sender, UtilityLibrary.Tipi.ResponseTypeEnum.TrussAxialForce);
+                ResponseEvent.Invoke(sender, UtilityLibrary.Tipi.ResponseTypeEnum.TrussForce);
             }
         }
         #endregion
@@ -262,38 +262,38 @@ namespace IDEcontrols
                             itemXML3.Header = "Show chord rotations";
                             // Here the Tag holds a ResponseTypeEnum rather than an element type,
                             // which FrameResponseMenuItem_Click relies on.
-                            itemXML3.Tag = ResponseTypeEnum.F_ChordRotations;
+                            itemXML3.Tag = ResponseTypeEnum.FrameChordRotation;
                             itemXML3.Click += FrameResponseMenuItem_Click;
                             itemXML1.Items.Add(itemXML3); itemXML3 = null;
                         }
 
                         var itemXML2 = new MenuItem();
                         itemXML2.Header = "Axial force X-direction";
-                        itemXML2.Tag = ResponseTypeEnum.F_Axial;
+                        itemXML2.Tag = ResponseTypeEnum.FrameAxialForces;
                         itemXML2.Click += FrameResponseMenuItem_Click;
                         itemXML1.Items.Add(itemXML2); itemXML2 = null;
 
                         itemXML2 = new MenuItem();
                         itemXML2.Header = "M-Curvature Y-direction";
-                        itemXML2.Tag = ResponseTypeEnum.F_M2;
+                        itemXML2.Tag = ResponseTypeEnum.FrameMy;
                         itemXML2.Click += FrameResponseMenuItem_Click;
                         itemXML1.Items.Add(itemXML2); itemXML2 = null;
 
                         itemXML2 = new MenuItem();
                         itemXML2.Header = "M-Curvature Z-direction";
-                        itemXML2.Tag = ResponseTypeEnum.F_M3;
+                        itemXML2.Tag = ResponseTypeEnum.FrameMz;
                         itemXML2.Click += FrameResponseMenuItem_Click;
                         itemXML1.Items.Add(itemXML2); itemXML2 = null;
 
                         itemXML2 = new MenuItem();
                         itemXML2.Header = "Beta-Step Y-direction";
-                        itemXML2.Tag = ResponseTypeEnum.F_Beta2;
+                        itemXML2.Tag = ResponseTypeEnum.FrameBetaY;
                         itemXML2.Click += FrameResponseMenuItem_Click;
                         itemXML1.Items.Add(itemXML2); itemXML2 = null;
 
                         itemXML2 = new MenuItem();
                         itemXML2.Header = "Beta-Step Z-direction";
-                        itemXML2.Tag = ResponseTypeEnum.F_Beta3;
+                        itemXML2.Tag = ResponseTypeEnum.FrameBetaZ;
                         itemXML2.Click += FrameResponseMenuItem_Click;
                         itemXML1.Items.Add(itemXML2); itemXML2 = null;
                     }
@@ -470,7 +470,7 @@ namespace IDEcontrols
                     ModelManagement.ModelSelector.TryAddFrameByClick(frame);
                     ModelManagement.ModelDesigner.ClearTempNodes();
                     _modeOfUseCurrent = ModeOfUseEnum.MouseClick_AssignLoad;
-                    ColorAs(ViewColorElementEnum.Colored_PointLoad_PerTemplate, true);
+                    ColorAs(ViewColorElementEnum.byPointLoad, true);
                     // The extruded view is turned off while picking the load position.
                     ModelManagement.ModelDrawer.SetViewExtruded(false);
                     NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
@@ -481,7 +481,7 @@ namespace IDEcontrols
                     // Without a matching template the load is set at Vector3.Zero directly,
                     // without entering click mode.
                     SetPointLoadElement(frame, _loadTemplateKeyTemp, Vector3.Zero);
-                    ColorAs(ViewColorElementEnum.Colored_PointLoad_PerTemplate, true);
+                    ColorAs(ViewColorElementEnum.byPointLoad, true);
                     updateProperty_RaiseEvent();
                 }
 
@@ -693,7 +693,7 @@ namespace IDEcontrols
                     // Reached for Yes, for Cancel and for slabs with no existing area load.
                     SetAreaLoadElement(slab, _loadTemplateKeyTemp);
                 }
-                ColorAs(ViewColorElementEnum.Colored_AreaLoad_PerTemplate, true);
+                ColorAs(ViewColorElementEnum.byAreaLoad, true);
                 NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
                 updateProperty_RaiseEvent();
             }

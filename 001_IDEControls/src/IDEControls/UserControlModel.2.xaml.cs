@@ -112,26 +112,26 @@ namespace IDEcontrols
             ModelDrawer.UpdateColorMap = UpdateColorMap;
             ModelDrawer.UpdateLimits = UpdateLimits;
 
-            if (controlloXNA.IsVisible(idGraphEnum.one))
+            if (controlloXNA.IsVisible(idGraphEnum.TopLeft))
             {
                 // The drawer has a single Camera, so it is switched to each visible view before
                 // that view is drawn.
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.one);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.TopLeft);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
-            if (controlloXNA.IsVisible(idGraphEnum.two))
+            if (controlloXNA.IsVisible(idGraphEnum.TopRight))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.two);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.TopRight);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
-            if (controlloXNA.IsVisible(idGraphEnum.three))
+            if (controlloXNA.IsVisible(idGraphEnum.BottomLeft))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.three);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.BottomLeft);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
-            if (controlloXNA.IsVisible(idGraphEnum.four))
+            if (controlloXNA.IsVisible(idGraphEnum.BottomRight))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.four);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.BottomRight);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
             ModelDrawer.UpdateColorMap = false;
@@ -144,24 +144,24 @@ namespace IDEcontrols
             // afterwards, as in UpdateColorMap.
             ModelDrawer.BuildTextureColorMap = true;
 
-            if (controlloXNA.IsVisible(idGraphEnum.one))
+            if (controlloXNA.IsVisible(idGraphEnum.TopLeft))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.one);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.TopLeft);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
-            if (controlloXNA.IsVisible(idGraphEnum.two))
+            if (controlloXNA.IsVisible(idGraphEnum.TopRight))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.two);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.TopRight);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
-            if (controlloXNA.IsVisible(idGraphEnum.three))
+            if (controlloXNA.IsVisible(idGraphEnum.BottomLeft))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.three);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.BottomLeft);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
-            if (controlloXNA.IsVisible(idGraphEnum.four))
+            if (controlloXNA.IsVisible(idGraphEnum.BottomRight))
             {
-                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.four);
+                ModelDrawer.Camera = controlloXNA.getCamera(idGraphEnum.BottomRight);
                 ModelDrawer.DrawResponseDisplacements(ref model.Collections);
             }
             ModelDrawer.BuildTextureColorMap = false;
@@ -292,7 +292,7 @@ namespace IDEcontrols
                         // AlignNodes judges it, and on the given plane. A point closer than
                         // ToleranceNode to one already in punti is dropped, so a corner shared by
                         // two edges yields a single point.
-                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.compreso, IntervalEnum.compreso) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
+                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
                             if (punti.Where(x => (x - puntoIntersezione).Length() < Operations.ToleranceNode).Count() == 0) punti.Add(puntoIntersezione);
                     }
 
@@ -304,7 +304,7 @@ namespace IDEcontrols
                         var p1nn = model.Collections.Nodes.Get(ln[nn]).GetAs<Node>().Point - normals[nn] * thickness[nn] / 2;
                         var p2nn = model.Collections.Nodes.Get(ln[kn]).GetAs<Node>().Point - normals[kn] * thickness[kn] / 2;
 
-                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.compreso, IntervalEnum.compreso) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
+                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
                             if (punti.Where(x => (x - puntoIntersezione).Length() < Operations.ToleranceNode).Count() == 0) punti.Add(puntoIntersezione);
                     }
 
@@ -317,7 +317,7 @@ namespace IDEcontrols
                         var p1nn = model.Collections.Nodes.Get(ln[nn]).GetAs<Node>().Point + normals[nn] * thickness[nn] / 2;
                         var p2nn = model.Collections.Nodes.Get(ln[kn]).GetAs<Node>().Point - normals[kn] * thickness[kn] / 2;
 
-                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.compreso, IntervalEnum.compreso) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
+                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
                             if (punti.Where(x => (x - puntoIntersezione).Length() < Operations.ToleranceNode).Count() == 0) punti.Add(puntoIntersezione);
                     }
                 }
@@ -540,7 +540,7 @@ namespace IDEcontrols
                         // The area comes from all design nodes in enumeration order, so their
                         // order defines the polygon.
                         float area = Operations.Area(points.ToArray(), true);
-                        LogStatus_RaisEvent("The area is equal to " + UnitsManagement.ConvertFromBaseToString(area, DimensionalFigureEnum.area, true, -1));
+                        LogStatus_RaisEvent("The area is equal to " + UnitsManagement.ConvertFromBaseToString(area, DimensionalFigureEnum.Len2, true, -1));
                         ModelDesigner.Nodes.Clear();
                         _modeOfUsePrevious = this._modeOfUseCurrent;
                         break;

@@ -362,7 +362,7 @@ namespace IDEcontrols
                     menuItem = new MenuItem();
                     // The Tag carries the element type to delete. This entry passes alltype, and
                     // the delete handler casts the Tag back to ElementTypeEnum.
-                    menuItem.Tag = ElementTypeEnum.alltype;
+                    menuItem.Tag = ElementTypeEnum.All;
                     menuItem.Click += CancellaElementiSelezionatiItem_Click;
                     menuItem.Header = "_Delete all selected objects";
                     context.Items.Add(menuItem);

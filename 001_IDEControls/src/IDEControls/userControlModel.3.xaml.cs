@@ -64,7 +64,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawLineReference2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignLineReferenceBy2Points;
             // Reference lines are made visible before drawing starts, so lines placed with this
             // tool show at once even if the layer was hidden.
             ModelDrawer.LineReferenceSettings.IsVisible = true;
@@ -76,7 +76,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawLinks2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignLinkBy2Points;
             // Links are forced visible for the same reason as reference lines.
             ModelDrawer.LinkSettings.IsVisible = true;
             SetCurrentLayer(LayerSetting.Link);
@@ -92,7 +92,7 @@ namespace IDEcontrols
             _viewTypeCurrent = ViewTypeEnum.View3D;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawNode;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignNode;
             SetCurrentLayer(LayerSetting.Node);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -102,7 +102,7 @@ namespace IDEcontrols
             _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawFiber;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignFiber;
             SetCurrentLayer(LayerSetting.Fiber);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -112,7 +112,7 @@ namespace IDEcontrols
             _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawFiberByBrush;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignFiberByBrush;
             SetCurrentLayer(LayerSetting.Fiber);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -122,7 +122,7 @@ namespace IDEcontrols
             _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawCylindricalSolid;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignCylindricalSolid;
             SetCurrentLayer(LayerSetting.Solid);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -131,7 +131,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryPanel4Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryPanelBy4Points;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -140,7 +140,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryPanel2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryPanelBy2Points;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -156,7 +156,7 @@ namespace IDEcontrols
             // is nothing.
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawVaultBarrel3Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignBarrelVaultBy3Points;
             SetCurrentLayer(LayerSetting.Vault);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -165,7 +165,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawDome5Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignDomeBy5Points;
             SetCurrentLayer(LayerSetting.Dome);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -174,7 +174,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawDome4Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignDomeBy4Points;
             SetCurrentLayer(LayerSetting.Dome);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -210,7 +210,7 @@ namespace IDEcontrols
             // ElementsSelected is cleared as well as DeSelect being called, so no elements are
             // left queued in the designer.
             ModelDesigner.ElementsSelected.Clear();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawTruss;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignTruss;
             SetCurrentLayer(LayerSetting.Truss);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -226,7 +226,7 @@ namespace IDEcontrols
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             ModelDesigner.ElementsSelected.Clear();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawTrussAdvanced;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignTrussAdvanced;
             SetCurrentLayer(LayerSetting.Truss);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -244,7 +244,7 @@ namespace IDEcontrols
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             ModelDesigner.ElementsSelected.Clear();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawFrame;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignFrame;
             SetCurrentLayer(LayerSetting.Frame);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -259,7 +259,7 @@ namespace IDEcontrols
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawSteelBar;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignSteelBar;
             // Steel bars go on the Link layer; no separate steel-bar layer is looked up.
             SetCurrentLayer(LayerSetting.Link);
             SetCurrentLevel();
@@ -271,7 +271,7 @@ namespace IDEcontrols
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawSlab;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignSlab;
             SetCurrentLayer(LayerSetting.Slab);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -284,7 +284,7 @@ namespace IDEcontrols
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawGeometrySlab;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometrySlab;
             SetCurrentLayer(LayerSetting.Slab);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -300,7 +300,7 @@ namespace IDEcontrols
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawQuad;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignQuad;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -312,7 +312,7 @@ namespace IDEcontrols
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawQuadByPoligonBase;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignQuadByPolygonBase;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -324,7 +324,7 @@ namespace IDEcontrols
             ModelDrawer.ViewType = _viewTypeCurrent;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawVertex;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignVertex;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -333,7 +333,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawArch2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignArchBy2Points;
             SetCurrentLayer(LayerSetting.Arch);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -342,7 +342,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawAbside3Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignAbsideBy3Points;
             SetCurrentLayer(LayerSetting.Apse);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -351,7 +351,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawDrum3Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignDrumBy3Points;
             SetCurrentLayer(LayerSetting.Drum);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -360,7 +360,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawDrum4Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignDrumBy4Points;
             SetCurrentLayer(LayerSetting.Drum);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -377,7 +377,7 @@ namespace IDEcontrols
             // The returned camera is discarded. SetCurrentLevel below fetches it again.
             controlloXNA.getCamera();
             ModelDesigner.ElementsSelected.Clear();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawOpening2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignOpeningBy2Points;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -386,7 +386,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawVaultBarrel4Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignBarrelVaultBy4Points;
             SetCurrentLayer(LayerSetting.Vault);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -395,7 +395,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawVaultBarrel8Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignBarrelVaultBy8Points;
             SetCurrentLayer(LayerSetting.Vault);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -404,7 +404,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryFrame2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryFrameBy2Points;
             SetCurrentLayer(LayerSetting.Beam);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -416,7 +416,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawGeometryFrame1Point;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryFrameBy1Point;
             SetCurrentLayer(LayerSetting.Column);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -425,7 +425,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawRestraintPoint1Point;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryPointRestraintBy1Point;
             SetCurrentLayer(LayerSetting.Restraint);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -434,7 +434,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawRestraintLine2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryLineRestraintBy2Points;
             SetCurrentLayer(LayerSetting.Restraint);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -443,7 +443,7 @@ namespace IDEcontrols
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawRestraintSurface4Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignSurfaceRestraintBy4Points;
             SetCurrentLayer(LayerSetting.Restraint);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -508,7 +508,7 @@ namespace IDEcontrols
                 Objects.Object.GridCoordinate gridCoordinateLower =
                     ModelGridOperations.GetGridCoordinateLower(model.Collections, currentGridCoordinate.Direction, false);
                 _textCoordinate = "Current level " + currentGridCoordinate.Direction.ToString() + ": ";
-                if (currentCamera.ViewDirection == ViewDirectionEnum.Iso || ViewDirectionManager.Is3Dview(currentCamera.ViewDirection))
+                if (currentCamera.ViewDirection == ViewDirectionEnum.View3D || ViewDirectionManager.Is3Dview(currentCamera.ViewDirection))
                 {
                     // If the lower coordinate is not strictly below the current one, only the
                     // current value is shown. This covers the case where no lower level exists and

@@ -110,8 +110,8 @@ namespace IDEcontrols
             {
                 // The extremes are recomputed for each pane, because each pane may look along a
                 // different direction.
-                GetExtremeCoordsModel(out maxima, out minima, idGraphEnum.Top);
-                controlloXNA.AutoZoom(ViewDirectionTopLeft, GetCenterModel(), maxima, minima, idGraphEnum.Top);
+                GetExtremeCoordsModel(out maxima, out minima, idGraphEnum.TopLeft);
+                controlloXNA.AutoZoom(ViewDirectionTopLeft, GetCenterModel(), maxima, minima, idGraphEnum.TopLeft);
             }
             if (controlloXNA.NumOfViews > 1)
             {
@@ -136,7 +136,7 @@ namespace IDEcontrols
             // The view is set first, then the grid level is taken from the camera's resulting
             // direction, then the zoom fits that direction. The zoom relies on SetView having
             // already updated ViewDirection.
-            camera.SetView(ViewDirectionEnum.XYZ, GetCenterModel());
+            camera.SetView(ViewDirectionEnum.View3D, GetCenterModel());
             ModelGridOperations.SetCurrentLevel(camera.ViewDirection);
             AutoZoom(camera.ViewDirection);
             Redraw();
@@ -412,7 +412,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
             // The displacement maps do not assign ResponseType, so the layer alpha in ColorAs
             // depends on whichever response was set before.
-            ColorAs(ViewColorElementEnum.DisplacementX);
+            ColorAs(ViewColorElementEnum.byMapDisplacementsX);
         }
         public void DrawResponseMapDisplacementsY()
         {
@@ -421,7 +421,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ColorAs(ViewColorElementEnum.DisplacementY);
+            ColorAs(ViewColorElementEnum.byMapDisplacementsY);
         }
         public void DrawResponseMapDisplacementsZ()
         {
@@ -431,7 +431,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ColorAs(ViewColorElementEnum.DisplacementZ);
+            ColorAs(ViewColorElementEnum.byMapDisplacementsZ);
         }
         public void DrawResponseMapDisplacementsAbsolute()
         {
@@ -440,7 +440,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            ColorAs(ViewColorElementEnum.DisplacementAbsolute);
+            ColorAs(ViewColorElementEnum.byMapDisplacementsAbsolute);
         }
 
         public void DrawResponseMapQuadStrainDir1()
@@ -453,7 +453,7 @@ namespace IDEcontrols
             // ResponseType has to be assigned before ColorAs, because ColorAs reads it to choose
             // the layer transparency.
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalStrainDirX;
-            ColorAs(ViewColorElementEnum.Dam_QuadStrainDir1);
+            ColorAs(ViewColorElementEnum.byMapLocalStrainDirX);
         }
 
         public void DrawResponseMap(ResponseTypeEnum ResponseType, ViewColorElementEnum ViewColorElement)
@@ -477,7 +477,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapPlasticStrain;
-            ColorAs(ViewColorElementEnum.Dam_QuadStrainPlastic);
+            ColorAs(ViewColorElementEnum.byMapPlasticStrain);
         }
 
         public void DrawResponseMapQuadRatioStrainPlastic()
@@ -488,7 +488,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapRatioPlasticStrain;
-            ColorAs(ViewColorElementEnum.Dam_QuadRatioStrainPlastic);
+            ColorAs(ViewColorElementEnum.byMapRatioPlasticStrain);
         }
 
         public void DrawResponseMapQuadStrainDir2()
@@ -499,7 +499,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalStrainDirY;
-            ColorAs(ViewColorElementEnum.Dam_QuadStrainDir2);
+            ColorAs(ViewColorElementEnum.byMapLocalStrainDirY);
         }
         public void DrawResponseMapQuadStrainPlasticDir1()
         {
@@ -509,7 +509,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalPlasticStrainDirX;
-            ColorAs(ViewColorElementEnum.Dam_QuadStrainPlasticDir1);
+            ColorAs(ViewColorElementEnum.byMapLocalPlasticStrainDirX);
         }
         public void DrawResponseMapQuadStrainPlasticDir2()
         {
@@ -519,7 +519,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalPlasticStrainDirY;
-            ColorAs(ViewColorElementEnum.Dam_QuadStrainPlasticDir2);
+            ColorAs(ViewColorElementEnum.byMapLocalPlasticStrainDirY);
         }
         public void DrawResponseMapQuadRatioStrainPlasticDir1()
         {
@@ -529,7 +529,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalRatioPlasticStrainDirX;
-            ColorAs(ViewColorElementEnum.Dam_QuadRatioStrainPlasticDir1);
+            ColorAs(ViewColorElementEnum.byMapLocalRatioPlasticStrainDirX);
         }
         public void DrawResponseMapQuadRatioStrainPlasticDir2()
         {
@@ -539,7 +539,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.MapLocalRatioPlasticStrainDirY;
-            ColorAs(ViewColorElementEnum.Dam_QuadRatioStrainPlasticDir2);
+            ColorAs(ViewColorElementEnum.byMapLocalRatioPlasticStrainDirY);
         }
 
         public void DrawResponseQuadDiagonal()
@@ -576,7 +576,7 @@ namespace IDEcontrols
             // The phase interface views set a phase ResponseType, which is included in ColorAs's
             // transparency list, so the other layers are drawn at alpha 0.1.
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlidOutOfPlanPhase;
-            ColorAs(ViewColorElementEnum.Design_InterfaceSlidingOutOfPlanePhase);
+            ColorAs(ViewColorElementEnum.byInterfaceSlidOutOfPlanePhase);
         }
 
         public void DrawResponseInterfaceSlidPhase()
@@ -587,7 +587,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlidPhase;
-            ColorAs(ViewColorElementEnum.Design_InterfaceSlidingPhase);
+            ColorAs(ViewColorElementEnum.byInterfaceSlidPhase);
         }
 
         public void DrawResponseInterfaceTransversal2Phase()
@@ -598,7 +598,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal2Phase;
-            ColorAs(ViewColorElementEnum.Design_InterfaceTransversal2Phase);
+            ColorAs(ViewColorElementEnum.byInterfaceTransversal2Phase);
         }
 
         public void DrawResponseInterfaceTransversal1Phase()
@@ -609,7 +609,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal1Phase;
-            ColorAs(ViewColorElementEnum.Design_InterfaceTransversal1Phase);
+            ColorAs(ViewColorElementEnum.byInterfaceTransversal1Phase);
         }
 
         public void DrawResponseTrussStress()
@@ -620,7 +620,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussStress;
-            ColorAs(ViewColorElementEnum.Dam_TrussStress);
+            ColorAs(ViewColorElementEnum.byTrussStress);
         }
 
         public void DrawResponseTrussStrain()
@@ -631,7 +631,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussStrain;
-            ColorAs(ViewColorElementEnum.Dam_TrussStrain);
+            ColorAs(ViewColorElementEnum.byTrussStrain);
         }
 
         public void DrawResponseTrussForce()
@@ -642,7 +642,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussForce;
-            ColorAs(ViewColorElementEnum.Dam_TrussForce);
+            ColorAs(ViewColorElementEnum.byTrussForce);
         }
 
         public void DrawResponseTrussDispl()
@@ -653,7 +653,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.TrussDispl;
-            ColorAs(ViewColorElementEnum.Dam_TrussDisplacement);
+            ColorAs(ViewColorElementEnum.byTrussDispl);
         }
 
         public void DrawResponseInterfaceTransversal1()
@@ -664,7 +664,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal1;
-            ColorAs(ViewColorElementEnum.Design_InterfaceTransversal1);
+            ColorAs(ViewColorElementEnum.byInterfaceTransversal1);
         }
 
         public void DrawResponseInterfaceTransversal2()
@@ -675,7 +675,7 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
             ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceTransversal2;
-            ColorAs(ViewColorElementEnum.Design_InterfaceTransversal2);
+            ColorAs(ViewColorElementEnum.byInterfaceTransversal2);
         }
     }
 }

@@ -199,7 +199,7 @@ namespace IDEcontrols
                             // enter the first stretching step; otherwise the selection is cleared.
                             if (ModelStretching.PrepareStretching(ref this.model.Collections))
                             {
-                                _modeOfUseCurrent = ModeOfUseEnum.Stretching23;
+                                _modeOfUseCurrent = ModeOfUseEnum.StretchingSelectingBasePoint;
                             }
                             else
                             {
@@ -210,17 +210,17 @@ namespace IDEcontrols
 
                         break;
 
-                    case ModeOfUseEnum.Stretching23:
+                    case ModeOfUseEnum.StretchingSelectingBasePoint:
 
                         // The mode moves to the next step only when DoStretching reports success,
                         // so a failed click can be repeated in the same step.
                         if (ModelStretching.DoStretching(ref camera, ref this.model.Collections, _sessionDirPathAbsolute, _modeOfUseCurrent))
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.Stretching24;
+                            _modeOfUseCurrent = ModeOfUseEnum.StretchingSelectingEndPoint;
                         }
                         break;
 
-                    case ModeOfUseEnum.Stretching24:
+                    case ModeOfUseEnum.StretchingSelectingEndPoint:
 
                         if (ModelStretching.DoStretching(ref camera, ref this.model.Collections, _sessionDirPathAbsolute, _modeOfUseCurrent))
                         {
@@ -229,43 +229,43 @@ namespace IDEcontrols
                         }
                         break;
 
-                    case ModeOfUseEnum.Copying33:
+                    case ModeOfUseEnum.CopyingSelectingBasePoint:
 
                         // Copying moves to the second step whatever DoCopying returns; in
                         // Copying34 the mode is never changed here, so copies can be repeated.
                         ModelCopying.DoCopying(ref camera, ref this.model.Collections, this._sessionDirPathAbsolute, _modeOfUseCurrent);
-                        _modeOfUseCurrent = ModeOfUseEnum.Copying34;
+                        _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingEndPoint;
 
                         break;
 
-                    case ModeOfUseEnum.Copying34:
+                    case ModeOfUseEnum.CopyingSelectingEndPoint:
 
                         ModelCopying.DoCopying(ref camera, ref this.model.Collections, this._sessionDirPathAbsolute, _modeOfUseCurrent);
                         break;
 
-                    case ModeOfUseEnum.Moving13:
+                    case ModeOfUseEnum.MovingSelectingBasePoint:
                         ModelMoving.DoMoving(ref camera, ref this.model.Collections, this._sessionDirPathAbsolute, _modeOfUseCurrent);
-                        _modeOfUseCurrent = ModeOfUseEnum.Moving14;
+                        _modeOfUseCurrent = ModeOfUseEnum.MovingSelectingEndPoint;
                         break;
 
-                    case ModeOfUseEnum.Moving14:
+                    case ModeOfUseEnum.MovingSelectingEndPoint:
                         ModelMoving.DoMoving(ref camera, ref this.model.Collections, this._sessionDirPathAbsolute, _modeOfUseCurrent);
                         _modeOfUseCurrent = ModeOfUseEnum.Selecting;
                         break;
 
-                    case ModeOfUseEnum.AddingPoint124:
+                    case ModeOfUseEnum.DesignCylindricalSolid:
                         ModelDesigner.AddNodeInNodes(ref camera, _modeOfUseCurrent, ref this.model.Collections, true, true);
                         // Four nodes are needed before the mode moves on to AddingPoint125.
                         if (ModelDesigner.Nodes.Count == 4)
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.AddingPoint125;
+                            _modeOfUseCurrent = ModeOfUseEnum.DesignCylindricalSolidEnding;
                         }
                         break;
 
-                    case ModeOfUseEnum.AddingPoint201:
-                    case ModeOfUseEnum.AddingArc203:
-                    case ModeOfUseEnum.AddingLine206:
-                    case ModeOfUseEnum.AddingLine1_8_211:
+                    case ModeOfUseEnum.DesignGeometryPanelLineLoadFirstPoint:
+                    case ModeOfUseEnum.DesignQuadLineLoadFirstPoint:
+                    case ModeOfUseEnum.DesignVertexLineLoadFirstPoint:
+                    case ModeOfUseEnum.DesignFiberLineLoadFirstPoint:
 
                         Element selectable = null;
 
@@ -300,15 +300,15 @@ namespace IDEcontrols
                         // goes through the two-node line load branch.
                         if (ModelDesigner.Nodes.Count == 1)
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.AddingPoint204;
+                            _modeOfUseCurrent = ModeOfUseEnum.DesignQuadLineLoadSecondPoint;
                         }
 
                         break;
 
-                    case ModeOfUseEnum.AddingPoint202:
-                    case ModeOfUseEnum.AddingPoint204:
-                    case ModeOfUseEnum.AddingPoint207:
-                    case ModeOfUseEnum.AddingPoint212:
+                    case ModeOfUseEnum.DesignGeometryPanelLineLoadSecondPoint:
+                    case ModeOfUseEnum.DesignQuadLineLoadSecondPoint:
+                    case ModeOfUseEnum.DesignVertexLineLoadSecondPoint:
+                    case ModeOfUseEnum.DesignFiberLineLoadSecondPoint:
 
                         ModelDesigner.AddNodeInNodes(ref camera, _modeOfUseCurrent, ref this.model.Collections, true, true);
 
@@ -396,7 +396,7 @@ namespace IDEcontrols
                             // In AddingPoint204 the second point is accepted without the plane
                             // test; in the other modes it must lie in the plane built from the two
                             // nodes.
-                            if (_modeOfUseCurrent == ModeOfUseEnum.AddingPoint204 || UtilityLibrary.Matematics.Operations.IsPointInPlane(planeOfSetted, node2Point))
+                            if (_modeOfUseCurrent == ModeOfUseEnum.DesignQuadLineLoadSecondPoint || UtilityLibrary.Matematics.Operations.IsPointInPlane(planeOfSetted, node2Point))
                             {
                                 SetLineLoads(ModelSelector.CollectionsDirectSelected.Quads.elements, planeOfSetted, node1Point, node2Point);
                                 SetLineLoads(ModelSelector.CollectionsDirectSelected.Vertices.elements, planeOfSetted, node1Point, node2Point);
@@ -423,10 +423,10 @@ namespace IDEcontrols
                         }
                         break;
 
-                    case ModeOfUseEnum.AddingPoint205:
-                    case ModeOfUseEnum.AddingPoint208:
-                    case ModeOfUseEnum.AddingPoint210:
-                    case ModeOfUseEnum.AddingPoint213:
+                    case ModeOfUseEnum.DesignQuadPointLoadFirstPoint:
+                    case ModeOfUseEnum.DesignVertexPointLoadFirstPoint:
+                    case ModeOfUseEnum.DesignFramePointLoad:
+                    case ModeOfUseEnum.DesignFiberPointLoadFirstPoint:
 
                         ModelDesigner.ViewType = _viewTypeCurrent;
                         ModelDesigner.AddNodeInNodes(ref camera, _modeOfUseCurrent, ref this.model.Collections, true, true);
@@ -524,8 +524,8 @@ namespace IDEcontrols
 
                 switch (_modeOfUseCurrent)
                 {
-                    case ModeOfUseEnum.Moving14:
-                    case ModeOfUseEnum.Copying34:
+                    case ModeOfUseEnum.MovingSelectingEndPoint:
+                    case ModeOfUseEnum.CopyingSelectingEndPoint:
                         // While the second step of a move or copy is active, the indirectly
                         // selected nodes are drawn again as a preview.
                         if (ModelSelector.CollectionsIndirectSelected.Nodes.Count > 0)
@@ -566,7 +566,7 @@ namespace IDEcontrols
             controlloXNA_LoadContent(sender, null);
 
             // The starting zoom uses these view directions before the first redraw.
-            AutoZoom(ViewDirectionEnum.None, ViewDirectionEnum.AxisX, ViewDirectionEnum.AxisZ_Normal, ViewDirectionEnum.AxisY);
+            AutoZoom(ViewDirectionEnum.None, ViewDirectionEnum.YZ, ViewDirectionEnum.XY, ViewDirectionEnum.XZ);
 
             // Bridge models start coloured by resistance class.
             if (this.model.IsBridge)

@@ -280,7 +280,7 @@ namespace IDEcontrols
                 int FaceID;
                 float? distance = null;
                 Camera camera = ModelDrawer.Camera;
-                ModelOperations.FindFaceOfElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selection, ViewTypeEnum._3D, ref distance, out FaceID);
+                ModelOperations.FindFaceOfElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selection, ViewTypeEnum.D3, ref distance, out FaceID);
                 // FaceID -1 means no face of a selectable element was hit, so the request is
                 // dropped after the prompt.
                 if (FaceID == -1)

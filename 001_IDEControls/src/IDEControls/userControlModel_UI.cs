@@ -185,9 +185,9 @@ namespace IDEcontrols
                                 break;
                             // Both quad design states are set back to QuadDesign with extrusion
                             // switched on before the design exit runs.
-                            case ModeOfUseEnum.QuadDesign:
+                            case ModeOfUseEnum.DesignQuad:
                             case ModeOfUseEnum.QuadDesignPicking:
-                                _modeOfUseCurrent = ModeOfUseEnum.QuadDesign;
+                                _modeOfUseCurrent = ModeOfUseEnum.DesignQuad;
                                 ModelDrawer.GeometryPanelSettings.IsExtruded = true;
                                 this.ExitInDesignModeItem_Click(sender, e);
                                 break;
@@ -415,7 +415,7 @@ namespace IDEcontrols
             var cur = this.controlloXNA.NumOfViews;
             this.controlloXNA.SetNumberOfView(NumOfViews);
             //primo frame iso, poi plan e infine axo e pro
-            this.AutoZoom(ViewDirectionEnum.IsometricView, ViewDirectionEnum.PlanView, ViewDirectionEnum.LeftAxoView, ViewDirectionEnum.AxonometricView);
+            this.AutoZoom(ViewDirectionEnum.View3D, ViewDirectionEnum.XY, ViewDirectionEnum.LeftAxoView, ViewDirectionEnum.AxonometricView);
 
         }
 

@@ -971,7 +971,7 @@ namespace IDEcontrolsLibrary
                     case LimitStateEnum.SLUstabi:
                         foreach (TemplateBase schema in Templates.Values)
                         {
-                            if (schema.PurposeType == PurposeTypeEnum.Schema && (schema as ModelLibrary.Wizard.Bridge.Schema).TypeSchema != TypeSchemaEnum.NULL)
+                            if (schema.PurposeType == PurposeTypeEnum.Schema && (schema as ModelLibrary.Wizard.Bridge.Schema).TypeSchema != TypeSchemaEnum.None)
                             {
                                 SchemaCombinationDefinitionData datanew = new SchemaCombinationDefinitionData();
                                 datanew.Schema = schema.Key;

@@ -312,7 +312,7 @@ namespace SolverRuntime.AnalysisProcedure
                     theIntegrator.U_commited.CopyFrom(theIntegrator.U);
                     CommonOperations.AddStateNonLinearAnalysis(_collections, an.Key, Combination, step, p.U, p.V, theIntegrator.A, reactSum, true, true);
                     LogAnalysisEvent_RaiseEvent("Analysis executed and completed");
-                    an.States[Combination].State = UtilityLibrary.Tipi.AnalysisStateEnum.ANALYSIS_DONE;
+                    an.States[Combination].State = UtilityLibrary.Tipi.AnalysisStateEnum.ExecutedCompleted;
                 }
                 else
                 {
@@ -328,7 +328,7 @@ namespace SolverRuntime.AnalysisProcedure
                         an.States[Combination].Step = 0;
                     an.States[Combination].Step = (an.States[Combination].Step / an.StepSave) * an.StepSave;
                     LogAnalysisEvent_RaiseEvent("Analysis executed but not completed, Step saved: " + an.States[Combination].Step);
-                    an.States[Combination].State = UtilityLibrary.Tipi.AnalysisStateEnum.ANALYSIS_DONE_EXITED;
+                    an.States[Combination].State = UtilityLibrary.Tipi.AnalysisStateEnum.ExecutedNotCompleted;
                 }
                 LogAnalysisEvent_RaiseEvent("Saving results to database... ");
                 // Results are flushed to the database before the completion message, so the stored

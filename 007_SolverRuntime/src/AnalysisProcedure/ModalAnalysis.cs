@@ -177,7 +177,7 @@ namespace SolverRuntime.AnalysisProcedure
                     // number of modes returned. EigenVal[1] holds the matching vectors column by
                     // column.
                     nModiCalcolati = EigenVal[0].R;
-                    ExitState = Tipi.AnalysisStateExitEnum.Ok;
+                    ExitState = Tipi.AnalysisStateExitEnum.Converged;
 
                     LogAnalysisEvent_RaiseEvent("Compute modal parameters..");
                     an.States[1].Exit = ExitState;
@@ -330,7 +330,7 @@ namespace SolverRuntime.AnalysisProcedure
             for (i = 0; i < nev; i++)
             {
                 state = InverseIteration(prog, Collections, LS, an, ref EigVect, ref EigValR, ref nModiCalcolati);
-                if (state != Tipi.AnalysisStateExitEnum.Ok)
+                if (state != Tipi.AnalysisStateExitEnum.Converged)
                     break;
             }
 
@@ -623,7 +623,7 @@ namespace SolverRuntime.AnalysisProcedure
                 LogAnalysisEvent_RaiseEvent(str);
                 Logger.Log("Analysis: " + an.Name + ", " + str);
 
-                return Tipi.AnalysisStateExitEnum.Ok;
+                return Tipi.AnalysisStateExitEnum.Converged;
             }
             else
             {

@@ -63,14 +63,14 @@ namespace SolverRuntime.AnalysisProcedure
             bool breakAnalysis = false;
             int step = 0;
             // The exit reason is reset so that an earlier run's value is never reported.
-            an.States[Combination].Exit = AnalysisStateExitEnum.Undefined;
+            an.States[Combination].Exit = AnalysisStateExitEnum.NotExecuted;
             double[] lastValue = new double[2];
             double maxSpostRatio0 = 0;
 
             // The Modified method variants always start from the initial stiffness (0). The others
             // start from the current stiffness (1).
             double selectivePseudoForce = 1;
-            if ((an.Method == AnalysisMethodEnum.Modified) ||
+            if ((an.Method == AnalysisMethodEnum.ModifiedNewtonRaphson) ||
                 (an.Method == AnalysisMethodEnum.ModArcLength) ||
                 (an.Method == AnalysisMethodEnum.ModArcLengthContact) ||
                 (an.Method == AnalysisMethodEnum.ModContact) ||
@@ -152,7 +152,7 @@ namespace SolverRuntime.AnalysisProcedure
             if (anModel.externalParameters != null)
             {
                 xls = new ExcelLibrary.Excel.ExcelManager();
-                xls.OpenConnection(anModel.externalParameters.fileResponseDisplTime, UtilityLibrary.Tipi.ExtensionFilesEnum.XLSX);
+                xls.OpenConnection(anModel.externalParameters.fileResponseDisplTime, UtilityLibrary.Tipi.ExtensionFilesEnum.xlsx);
                 List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
                 headers.Add(new ExcelLibrary.Excel.ExcelHeader("Step", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
                 headers.Add(new ExcelLibrary.Excel.ExcelHeader("F [kN]", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.Float));
@@ -420,7 +420,7 @@ namespace SolverRuntime.AnalysisProcedure
                         // The secant stiffness check runs only for load-controlled analyses whose
                         // method is not a Modified variant, and only when CheckSecantStiffness is
                         // set.
-                        if (!an.Method.ToString().Contains("Modified") && an.IntegrationMethod == IntegratorEnum.Load && an.CheckSecantStiffness)
+                        if (!an.Method.ToString().Contains("Modified") && an.IntegrationMethod == IntegratorEnum.LoadControl && an.CheckSecantStiffness)
                         {
                             if (step == 1)
                             {
@@ -575,12 +575,12 @@ namespace SolverRuntime.AnalysisProcedure
                     if (step > 0)
                     {
                         LogAnalysisEvent_RaiseEvent("Analysis executed and completed");
-                        an.States[Combination].State = AnalysisStateEnum.Success;
+                        an.States[Combination].State = AnalysisStateEnum.ExecutedCompleted;
                     }
                     else
                     {
                         LogAnalysisEvent_RaiseEvent("Analysis not executed");
-                        an.States[Combination].State = AnalysisStateEnum.NotExecuted;
+                        an.States[Combination].State = AnalysisStateEnum.NotExecutedToBeExecute;
                     }
                 }
                 else
@@ -591,7 +591,7 @@ namespace SolverRuntime.AnalysisProcedure
                     // below zero.
                     an.States[Combination].Step = Math.Max(0, an.States[Combination].Step - 1) / an.StepSave * an.StepSave;
                     LogAnalysisEvent_RaiseEvent("Analysis executed but not completed, Step saved: " + an.States[Combination].Step);
-                    an.States[Combination].State = AnalysisStateEnum.Fail;
+                    an.States[Combination].State = AnalysisStateEnum.ExecutedNotCompleted;
                 }
                 LogAnalysisEvent_RaiseEvent("Saving results to database...");
                 Logger.Log("Analysis: " + an.Name + ", Status: " + an.States[Combination].State + ", Step saved: " + an.States[Combination].Step, DebugLevel.Debug);

@@ -23,19 +23,19 @@ namespace SolverRuntime.LineSearch
             LineSearch method = null;
             switch (an.Method)
             {
-                case AnalysisMethodEnum.ArcLengthSecantNewton:
+                case AnalysisMethodEnum.StandardSecantLineSearch:
                 case AnalysisMethodEnum.ArcLengthWithLineSearchSecantNewton:
                     method = new SecantLineSearch();
                     break;
-                case AnalysisMethodEnum.RegulaFalsi:
+                case AnalysisMethodEnum.StandardRegulaFalsiLineSearch:
                 case AnalysisMethodEnum.ArcLengthWithLineSearchRegulaFalsi:
                     method = new RegulaFalsiLineSearch();
                     break;
-                case AnalysisMethodEnum.Bisection:
+                case AnalysisMethodEnum.StandardBisectionLineSearch:
                 case AnalysisMethodEnum.ArcLengthWithLineSearchBisection:
                     method = new BisectionLineSearch();
                     break;
-                case AnalysisMethodEnum.InitialInterpolated:
+                case AnalysisMethodEnum.StandardInitialInterpolatedLineSearch:
                 case AnalysisMethodEnum.ArcLengthWithLineSearchInitialInterpolated:
                     method = new InitialInterpolatedSearch();
                     break;

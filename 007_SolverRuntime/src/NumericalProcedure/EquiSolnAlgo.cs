@@ -32,7 +32,7 @@ namespace SolverRuntime.NumericalProcedure
 
             switch (an.Method)
             {
-                case AnalysisMethodEnum.Static:
+                case AnalysisMethodEnum.StandardNewtonRaphson:
                 case AnalysisMethodEnum.XPost_Static:
                     // Plain Newton-Raphson takes no line search, so theLineSearch stays null for
                     // these methods.
@@ -84,7 +84,7 @@ namespace SolverRuntime.NumericalProcedure
 
             switch (an.Method)
             {
-                case AnalysisMethodEnum.Static:
+                case AnalysisMethodEnum.StandardNewtonRaphson:
                 case AnalysisMethodEnum.XPost_Static:
                     newEquiSolnAlgo = new NewtonRaphson();
                     break;

@@ -51,7 +51,7 @@ namespace SolverRuntime.NumericalProcedure
 
                 // K is rebuilt each iteration only for these methods and only when alfa is
                 // nonzero.
-                if ((an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.Static ||
+                if ((an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.StandardNewtonRaphson ||
                    an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.Donors_Seismic ||
                    an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.Donors_Non_Seismic ||
                    an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.Limit_Analysis_Fixed_SF) && alfa != 0)

@@ -51,10 +51,10 @@ namespace SolverRuntime.NumericalProcedure
 
                 // check if need to update stiffness
                 if (an.Method == AnalysisMethodEnum.StandardNewtonRaphson ||
-                    an.Method == AnalysisMethodEnum.Bisection ||
-                    an.Method == AnalysisMethodEnum.Bisection ||
-                    an.Method == AnalysisMethodEnum.RegulaFalsi ||
-                    an.Method == AnalysisMethodEnum.ArcLengthSecantNewton)
+                    an.Method == AnalysisMethodEnum.StandardBisectionLineSearch ||
+                    an.Method == AnalysisMethodEnum.StandardBisectionLineSearch ||
+                    an.Method == AnalysisMethodEnum.StandardRegulaFalsiLineSearch ||
+                    an.Method == AnalysisMethodEnum.StandardSecantLineSearch)
                 {
                     // Only the listed methods refresh the tangent each iteration; other methods
                     // keep the factorised matrix from earlier.

@@ -27,7 +27,7 @@ namespace CommonObjectManagement
             // eventuali modifiche alla forza in base alla masse inserite dall'utente
             // per analisi dinamica ad esempio
             // che dipendono dal tipo di analisi. permette di ridefinirle
-            if (an.AnalysisTypeEnum == TypeAnalysisEnum.STRUCT_DYNAMIC)
+            if (an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
             {
                 // A gravity condition gives a zero nodal force in a dynamic analysis, and the
                 // method returns before the mass scaling is applied.

@@ -135,6 +135,17 @@ namespace DBManagement
             InterfaceStatesMF = 18,
             [Name("InverseTriangularValues")]
             InverseTriangularValues = 19,
+            /// <summary>
+            /// The output file's Info table, which holds no AnalysisKey or Combination columns.
+            /// </summary>
+            [Name("Info")]
+            Info = 20,
+
+            /// <summary>
+            /// Spring states of the last (vertical) step.
+            /// </summary>
+            [Name("SpringStateVertical")]
+            SpringStateVertical = 21
         }
     }
 }

@@ -187,11 +187,11 @@ namespace DBManagement
             // The enum tag and the runtime type must agree. A section tagged Elastico whose object
             // is not an ElasticFrameSection is not written to any table. The cast to FrameSection
             // assumes every value in coll is a FrameSection, otherwise this throws.
-            List<ElasticFrameSection> _frmList = coll.Where(x => (x.Value as FrameSection).FrameSectionType == UtilityLibrary.Tipi.FrameSectionTypeEnum.Elastico && x.Value is ElasticFrameSection)
+            List<ElasticFrameSection> _frmList = coll.Where(x => (x.Value as FrameSection).FrameSectionType == UtilityLibrary.Tipi.FrameSectionTypeEnum.Elastic && x.Value is ElasticFrameSection)
                                                      .Select(x => x.Value as ElasticFrameSection).ToList();
             _manager.SaveListOnCSV(_frmList, "dbo.ElasticFrameSection", SessionDir);
 
-            List<PlasticFrameSection> _plsList = coll.Where(x => (x.Value as FrameSection).FrameSectionType == UtilityLibrary.Tipi.FrameSectionTypeEnum.Plastico && x.Value is PlasticFrameSection)
+            List<PlasticFrameSection> _plsList = coll.Where(x => (x.Value as FrameSection).FrameSectionType == UtilityLibrary.Tipi.FrameSectionTypeEnum.Plastic && x.Value is PlasticFrameSection)
                                                      .Select(x => x.Value as PlasticFrameSection).ToList();
             _manager.SaveListOnCSV(_plsList, "dbo.PlasticFrameSection", SessionDir);
             // Springs are written only when the model is locked. SaveSprings is called once per
@@ -284,7 +284,7 @@ namespace DBManagement
                 {
                     // This runs over the whole merged dictionary, so elastic and plastic sections
                     // are passed to SetSprings too, not only the fibre ones just added.
-                    _manager.SetSprings(items, ListaDT_Springs, UtilityLibrary.Tipi.ElementTypeEnum.Shell, SessionDir);
+                    _manager.SetSprings(items, ListaDT_Springs, UtilityLibrary.Tipi.ElementTypeEnum.FiberFrameSection, SessionDir);
                 }
             }
             items1 = null;
@@ -305,7 +305,7 @@ namespace DBManagement
                 {
                     // SetSprings runs again on the full dictionary, which now also holds the
                     // rectangular fibre sections already processed above.
-                    _manager.SetSprings(items, ListaDT_Springs, UtilityLibrary.Tipi.ElementTypeEnum.Shell, SessionDir);
+                    _manager.SetSprings(items, ListaDT_Springs, UtilityLibrary.Tipi.ElementTypeEnum.FiberFrameSection, SessionDir);
                 }
             }
             // The springs list is enumerated here, so a null springs argument throws when any
@@ -315,7 +315,7 @@ namespace DBManagement
                 // Only shell-typed springs are grouped by ParentKey, so each group holds all fibre
                 // springs of one section. A section with no springs keeps whatever FiberX it
                 // already had.
-                var _ss = (from springGroup in springs.Where(x => x.ParentType == UtilityLibrary.Tipi.ElementTypeEnum.Shell)
+                var _ss = (from springGroup in springs.Where(x => x.ParentType == UtilityLibrary.Tipi.ElementTypeEnum.FiberFrameSection)
                            group springGroup by springGroup.ParentKey into mygroup
                            select mygroup).ToList();
                 for (int i = 0; i < _ss.Count; i++)

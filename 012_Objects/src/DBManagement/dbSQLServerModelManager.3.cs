@@ -267,7 +267,7 @@ public partial class dbSQLServerModelManager
                     model.WizardData = l.First();
                 }
                 break;
-            case WizardEnum.Cupola:
+            case WizardEnum.Dome:
                 var l2 = this._manager.GetList<WizardDome>(model.PathSessionDir, "dbo.WizardDomeParameters");
                 if (l2.Count() > 0)
                 {
@@ -279,7 +279,7 @@ public partial class dbSQLServerModelManager
             case WizardEnum.BridgeDeck:
                 this.LoadWizardBridge(model.PathSessionDir);
                 break;
-            case WizardEnum.NoWizard:
+            case WizardEnum.None:
             default:
                 break;
         }

@@ -73,7 +73,7 @@ namespace DBManagement
             // one after them, so the abutments end up at the two ends of DataList.
             if (abutmentList != null && abutmentList.Count == 2)
             {
-                IEnumerable<ModelLibrary.Wizard.Bridge.Abutment> source = abutmentList.Cast<ModelLibrary.Wizard.Bridge.Abutment>().Where(x => x.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Initial);
+                IEnumerable<ModelLibrary.Wizard.Bridge.Abutment> source = abutmentList.Cast<ModelLibrary.Wizard.Bridge.Abutment>().Where(x => x.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra);
                 if (source.Count() == 1)
                     WizBridge.DataList.Add(source.First());
             }
@@ -111,7 +111,7 @@ namespace DBManagement
             // exactly one Final abutment is among the two rows.
             if (abutmentList != null && abutmentList.Count == 2)
             {
-                IEnumerable<ModelLibrary.Wizard.Bridge.Abutment> source = abutmentList.Cast<ModelLibrary.Wizard.Bridge.Abutment>().Where(x => x.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Final);
+                IEnumerable<ModelLibrary.Wizard.Bridge.Abutment> source = abutmentList.Cast<ModelLibrary.Wizard.Bridge.Abutment>().Where(x => x.AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra);
                 if (source.Count() == 1)
                     WizBridge.DataList.Add(source.First());
             }

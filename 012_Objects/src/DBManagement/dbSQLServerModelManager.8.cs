@@ -94,7 +94,7 @@ namespace DBManagement
 			List<AnalysisState> stateCheck = _manager.GetList<AnalysisState>(SessionDir, "dbo.AnalysisStates");
 
 			foreach (var item in stateCheck)
-				if (item.State == AnalysisStateEnum.Finished || item.State == AnalysisStateEnum.InProgress)
+				if (item.State == AnalysisStateEnum.ExecutedCompleted || item.State == AnalysisStateEnum.ExecutedNotCompleted)
 					if (!res.ContainsKey(item.Key))
 						res.Add(item.Key, l[item.Key]);
 

@@ -2992,15 +2992,15 @@ namespace DBManagement
                     {
                         switch (_myObj.SpringPurpose)
                         {
-                            case SpringPurposeEnum.StiffnessConcrete:
+                            case SpringPurposeEnum.Transversal1:
                                 (coll[_myObj.ParentKey] as Interface).Trasv_1[_myObj.Key] = SpringDBclass.GetSpringFromSpringDBclass(_myObj);
                                 break;
 
-                            case SpringPurposeEnum.StiffnessConcreteAxialY:
+                            case SpringPurposeEnum.Slid:
                                 (coll[_myObj.ParentKey] as Interface).Slid[_myObj.Key] = SpringDBclass.GetSpringFromSpringDBclass(_myObj);
                                 break;
 
-                            case SpringPurposeEnum.StiffnessConcreteAxialX:
+                            case SpringPurposeEnum.SlidOutOfPlan:
                                 (coll[_myObj.ParentKey] as Interface).SlidOutPlan[_myObj.Key] = SpringDBclass.GetSpringFromSpringDBclass(_myObj);
                                 break;
 
@@ -3009,7 +3009,7 @@ namespace DBManagement
                         }
                         break;
                     }
-                case ElementTypeEnum.FiberFrameElement:
+                case ElementTypeEnum.FiberFrameSection:
                     {
                         switch (_myObj.SpringPurpose)
                         {
@@ -3025,11 +3025,11 @@ namespace DBManagement
                         break;
                     }
 
-                case ElementTypeEnum.PlasticFrameElement:
+                case ElementTypeEnum.PlasticFrameSection:
                     {
                         switch (_myObj.SpringPurpose)
                         {
-                            case SpringPurposeEnum.MC_PFFE_FS:
+                            case SpringPurposeEnum.PlasticFrameSection:
                                 (coll[_myObj.ParentKey] as PlasticFrameSection).Springs[_myObj.Key] = SpringDBclass.GetSpringFromSpringDBclass(_myObj);
                                 break;
 
@@ -3043,7 +3043,7 @@ namespace DBManagement
                     {
                         switch (_myObj.SpringPurpose)
                         {
-                            case SpringPurposeEnum.SmearedRebarShearStiffness:
+                            case SpringPurposeEnum.Diagonal:
                                 (coll[_myObj.ParentKey] as Quad).Spring = SpringDBclass.GetSpringFromSpringDBclass(_myObj);
                                 break;
 
@@ -3057,7 +3057,7 @@ namespace DBManagement
                     {
                         switch (_myObj.SpringPurpose)
                         {
-                            case SpringPurposeEnum.MechanicalBehaviourSpring:
+                            case SpringPurposeEnum.Truss:
                                 (coll[_myObj.ParentKey] as Objects.Truss).Spring = SpringDBclass.GetSpringFromSpringDBclass(_myObj);
                                 break;
 

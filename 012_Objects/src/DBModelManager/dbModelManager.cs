@@ -1166,7 +1166,7 @@ namespace DBModelManager
                 // whether W is computed.
                 KeyValuePair<int, AnalysisState> state = an.States.First();
 
-                if (state.Value.State == AnalysisStateEnum.COMPLETE4 || an.States.First().Value.State == AnalysisStateEnum.ABORTED)
+                if (state.Value.State == AnalysisStateEnum.ExecutedCompleted || an.States.First().Value.State == AnalysisStateEnum.ExecutedNotCompleted)
                 {
                     // The dof passed on is one-based and capped at 3. A direction enum value of 0
                     // gives dof 1, 1 gives 2, and any value of 2 or more gives 3.

@@ -1063,9 +1063,9 @@ namespace DBModelManager
                             {
                                 // Reinforcement and both concrete fibre purposes share the FiberX
                                 // list, so Id alone tells them apart.
-                                case SpringPurposeEnum.ElasticReinforcement_FibreX:
-                                case SpringPurposeEnum.Concrete_FibreX:
-                                case SpringPurposeEnum.ConcreteConfined_FibreX:
+                                case SpringPurposeEnum.steel_bars:
+                                case SpringPurposeEnum.cls_cover:
+                                case SpringPurposeEnum.cls_core:
                                     return section.FiberX[spr.Id];
 
                                 default:

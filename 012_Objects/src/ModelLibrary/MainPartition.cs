@@ -36,14 +36,14 @@ namespace ModelLibrary
             // Caso di partizione di singolo template
             if (Model.GetIstance().Collections.Templates.ContainsKey(Model.GetIstance().ParentGroupKey) == true)
             {
-                ComputationalElement[] Elements = Model.GetIstance().Collections.GetComputationalElements(ComputationalElementsFlags.Any).ToArray();
+                ComputationalElement[] Elements = Model.GetIstance().Collections.GetComputationalElements(ComputationalElementsFlags.All).ToArray();
 
                 for (int i = 0; i < Elements.Length; i++)
                     Elements[i].partition = null;
 
                 SetPartition(Model.GetIstance().ParentGroupKey);
 
-                Elements = Model.GetIstance().Collections.GetComputationalElements(ComputationalElementsFlags.Any).Where(_e => _e.partition == null).ToArray();
+                Elements = Model.GetIstance().Collections.GetComputationalElements(ComputationalElementsFlags.All).Where(_e => _e.partition == null).ToArray();
 
                 for (int i = 0; i < Elements.Length; i++)
                 {
@@ -58,7 +58,7 @@ namespace ModelLibrary
                 // element belongs to it.
                 collections = Model.GetIstance().Collections;
 
-                ComputationalElement[] Elements = Model.GetIstance().Collections.GetComputationalElements(ComputationalElementsFlags.Any).ToArray();
+                ComputationalElement[] Elements = Model.GetIstance().Collections.GetComputationalElements(ComputationalElementsFlags.All).ToArray();
 
                 for (int i = 0; i < Elements.Length; i++)
                 {
@@ -120,8 +120,8 @@ namespace ModelLibrary
                 Analysis finalAn = analysisCollections.Analyses[an.InitialAnalysisKey];
                 int finalC = finalAn.States.ContainsKey(Combination) == true ? Combination : finalAn.States.First().Key;
 
-                if (finalAn.States[finalC].State == AnalysisStateEnum.Completed ||
-                    finalAn.States[finalC].State == AnalysisStateEnum.TerminatedByConstraints)
+                if (finalAn.States[finalC].State == AnalysisStateEnum.ExecutedCompleted ||
+                    finalAn.States[finalC].State == AnalysisStateEnum.ExecutedNotCompleted)
                 {
                     DBModelManager.dbOutputManager.InitDynamicVectors(ref U, ref V);
                     DBModelManager.dbOutputManager.GetObjectStatus(an.InitialAnalysisKey, finalC, finalAn.States[finalC].Step,
@@ -191,7 +191,7 @@ namespace ModelLibrary
 
                         // Modal results are read from combination 1 only; Step is the number of
                         // modes stored, so a requested mode above it cannot be read.
-                        if (localCollections.Analyses[An.Damping_ModalAnalysisKey].States[1].State != AnalysisStateEnum.Completed)
+                        if (localCollections.Analyses[An.Damping_ModalAnalysisKey].States[1].State != AnalysisStateEnum.ExecutedCompleted)
                         {
                             string Is = "Unable to set damping frequencies from the analysis named " + localCollections.Analyses[An.Damping_ModalAnalysisKey].Name +
                                         " because it is not executed and completed";

@@ -149,7 +149,7 @@ namespace ModelLibrary
 
         #region serialized
         [Serialize("WizardType", isFrozenOnLock: true)]
-        private WizardEnum _wizard = WizardEnum.GENERIC;
+        private WizardEnum _wizard = WizardEnum.Empty;
         /// <summary>versione del software</summary>
         [Serialize("version", isFrozenOnLock: true)]
         public string version = "0.0.0";
@@ -218,12 +218,12 @@ namespace ModelLibrary
             _wizard = wiz;
             switch (_wizard)
             {
-                case WizardEnum.GENERIC: // Modellazione Generica
+                case WizardEnum.Empty: // Modellazione Generica
                     {
                         WizardData = new WizardArch();
                         break;
                     }
-                case WizardEnum.DOME:    // Cupola Sferica
+                case WizardEnum.Dome:    // Cupola Sferica
                     {
                         WizardData = new WizardDome();
                         break;

@@ -90,7 +90,7 @@ namespace ModelManagement
             List<Vector3> normaliarco = new List<Vector3>();
             switch (_arco.ShapeArch)
             {
-                case ShapeArchEnum.circulararc:
+                case ShapeArchEnum.CircularArc:
                     if (_arco.HasTruss)
                     {
                         float Zfixed = _arco.TrussZLevel;
@@ -336,7 +336,7 @@ namespace ModelManagement
 
             switch (_arco.ShapeArch)
             {
-                case ShapeArchEnum.circulararc:
+                case ShapeArchEnum.CircularArc:
                     {
                         for (int i = 0; i < Np; i++)
                         {

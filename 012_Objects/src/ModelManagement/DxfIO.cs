@@ -903,11 +903,11 @@ namespace ModelManagement
                     // value it is skipped.
                     switch (mylayer.Dxf3DFacePolygon)
                     {
-                        case Dxf3DFaceEnum.Panel:
+                        case Dxf3DFaceEnum.GeometryPanel:
                             AddGeometryPanelConstantThickness(collections, r, f.FirstVertex, f.SecondVertex, f.ThirdVertex, f.FourthVertex, Scale, mylayer,
                                                               ref countGeometryPanel, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages, true);
                             break;
-                        case Dxf3DFaceEnum.Quad:
+                        case Dxf3DFaceEnum.QuadVertex:
                             AddQuadOrVertex(collections, r, f.FirstVertex, f.SecondVertex, f.ThirdVertex, f.FourthVertex, Scale, mylayer,
                                                                    ref countVertex, ref countQuad, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages, true);
                             break;
@@ -920,7 +920,7 @@ namespace ModelManagement
                             AddSurfaceRestraint(collections, r, f.FirstVertex, f.SecondVertex, f.ThirdVertex, f.FourthVertex, Scale, mylayer,
                                                 ref countSurfaceRestraint, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages);
                             break;
-                        case Dxf3DFaceEnum.Slab:
+                        case Dxf3DFaceEnum.GeometrySlab:
                             AddGeometrySlab(collections, r, f.FirstVertex, f.SecondVertex, f.ThirdVertex, f.FourthVertex, Scale, mylayer,
                                 ref countGeometrySlab, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages);
                             break;
@@ -963,7 +963,7 @@ namespace ModelManagement
             SendProgress(50);
 
 
-            if (_NormalAs == DxfNormalEnum.Perpendicular)
+            if (_NormalAs == DxfNormalEnum.OrthogonalDirection)
             {
                 // Recomputes normals from the first touched node to the last node key in the
                 // collection.
@@ -1839,7 +1839,7 @@ namespace ModelManagement
 
             // Imported elements have no parent, marked with key 0 and the Generic type.
             srestraint.ParentKey = 0;
-            srestraint.ParentType = ElementTypeEnum.Generic;
+            srestraint.ParentType = ElementTypeEnum.None;
 
             // Set the material key
             srestraint.MaterialKey = MaterialKey;
@@ -2009,7 +2009,7 @@ namespace ModelManagement
             fiber.ReferenceSystem.Set(n2, n3, n1, origin);
 
             fiber.ParentKey = 0;
-            fiber.ParentTypeElement = ElementTypeEnum.Generic;
+            fiber.ParentTypeElement = ElementTypeEnum.None;
             fiber.MaterialKey = MaterialKey;
             // Fiber thickness always comes from its material, not from the layer.
             fiber.Thickness = _mat.Thickness;
@@ -2238,7 +2238,7 @@ namespace ModelManagement
             quad.SetNormalUser();
 
             quad.ParentKey = 0;
-            quad.ParentTypeElement = ElementTypeEnum.Generic;
+            quad.ParentTypeElement = ElementTypeEnum.None;
             quad.MaterialKey = MaterialKey;
             quad.LayerKey = _ElementLayerKey;
 
@@ -2356,7 +2356,7 @@ namespace ModelManagement
             quad.SetNormalUser();
 
             quad.ParentKey = 0;
-            quad.ParentTypeElement = ElementTypeEnum.Generic;
+            quad.ParentTypeElement = ElementTypeEnum.None;
             quad.MaterialKey = MaterialKey;
             quad.LayerKey = _ElementLayerKey;
 
@@ -2455,7 +2455,7 @@ namespace ModelManagement
             _v.SetNormalUser();
 
             _v.ParentKey = 0;
-            _v.ParentTypeElement = ElementTypeEnum.Generic;
+            _v.ParentTypeElement = ElementTypeEnum.None;
             _v.MaterialKey = MaterialKey;
             _v.LayerKey = _ElementLayerKey;
 
@@ -2545,7 +2545,7 @@ namespace ModelManagement
             vertex.SetNormalUser();
 
             vertex.ParentKey = 0;
-            vertex.ParentTypeElement = ElementTypeEnum.Generic;
+            vertex.ParentTypeElement = ElementTypeEnum.None;
             vertex.MaterialKey = MaterialKey;
             vertex.LayerKey = _ElementLayerKey;
 
@@ -2730,7 +2730,7 @@ namespace ModelManagement
             l.K = new double[] { -1, -1, -1, -1, -1, -1 };//ROtazioni assolute invece di quelle riferite all'elemento
 
             l.ParentKey = 0;
-            l.ParentType = ElementTypeEnum.Generic;
+            l.ParentType = ElementTypeEnum.None;
             l.LayerKey = _ElementLayerKey;
 
             // Check if add method was correct
@@ -2809,7 +2809,7 @@ namespace ModelManagement
             Truss.ReferenceSystem.Set(n2, n3, n1, origin);
 
             Truss.ParentKey = 0;
-            Truss.ParentTypeElement = ElementTypeEnum.Generic;
+            Truss.ParentTypeElement = ElementTypeEnum.None;
             Truss.MaterialKey = MaterialKey;
             Truss.A = Area;
             // Compression behaviour follows the global designer setting, not the layer.
@@ -2891,7 +2891,7 @@ namespace ModelManagement
 
             f.LocalAxesAngle = 0;
             f.ParentKey = 0;
-            f.ParentTypeElement = ElementTypeEnum.Generic;
+            f.ParentTypeElement = ElementTypeEnum.None;
             // Fixed number of stations along the member.
             f.NSections = 5;
             f.SectionTemplateKey = ModelDesigner.SectionTemplateKey;

@@ -62,9 +62,9 @@ namespace ModelManagement
         private static float _arcoThicknessBase = 40;
         private static float _arcoThicknessChiave = 40;
         private static float _arcoLength = 40;
-        private static ShapeArchEnum _arcoShape = ShapeArchEnum.CircularArch;
-        private static FrameSectionAlignmentEnum _arcoAlignmentNodo1 = FrameSectionAlignmentEnum.Middle;
-        private static FrameSectionAlignmentEnum _arcoAlignmentNodo2 = FrameSectionAlignmentEnum.Middle;
+        private static ShapeArchEnum _arcoShape = ShapeArchEnum.CircularArc;
+        private static FrameSectionAlignmentEnum _arcoAlignmentNodo1 = FrameSectionAlignmentEnum.MidleCenter;
+        private static FrameSectionAlignmentEnum _arcoAlignmentNodo2 = FrameSectionAlignmentEnum.MidleCenter;
         private static float _VaultThicknessBase = 40;
         private static float _vaultThicknessChiave = 40;
         private static float _vaultBaseAngle1 = 90;
@@ -73,8 +73,8 @@ namespace ModelManagement
         private static float _domeThickness = 40;
         private static List<Element> _elementsSelected = new List<Element>();
         public static float FrameLocalAxis = 0;
-        public static FrameSectionAlignmentEnum FrameEndIAlignment = FrameSectionAlignmentEnum.Middle;
-        public static FrameSectionAlignmentEnum FrameEndJAlignment = FrameSectionAlignmentEnum.Middle;
+        public static FrameSectionAlignmentEnum FrameEndIAlignment = FrameSectionAlignmentEnum.MidleCenter;
+        public static FrameSectionAlignmentEnum FrameEndJAlignment = FrameSectionAlignmentEnum.MidleCenter;
         public static LinkTypeBradeviaEnum LinkType = LinkTypeBradeviaEnum.NonLinearOpenSees;
         public static StiffnessLinkTypeEnum StiffnessType1 = StiffnessLinkTypeEnum.ElasticWithDamper;
         public static float Stiffness1 = 0;
@@ -1036,7 +1036,7 @@ namespace ModelManagement
             bool EntityIsAdded = false;
             switch (ModeOfUse)
             {
-                case ModeOfUseEnum.ReferenceLine:
+                case ModeOfUseEnum.DesignLineReferenceBy2Points:
                     {
                         if (byCoordinate)
                         {
@@ -1050,7 +1050,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddLineReferenceBy2Points(ref camera, ref collections);
                         break;
                     }
-                case ModeOfUseEnum.Link:
+                case ModeOfUseEnum.DesignLinkBy2Points:
                     {
                         if (byCoordinate)
                         {
@@ -1065,7 +1065,7 @@ namespace ModelManagement
                         break;
                     }
 
-                case ModeOfUseEnum.Node:
+                case ModeOfUseEnum.DesignNode:
                     {
                         if (byCoordinate)
                         {
@@ -1079,7 +1079,7 @@ namespace ModelManagement
                         TryAddNode(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.Frame:
+                case ModeOfUseEnum.DesignFrame:
                     {
                         if (byCoordinate)
                         {
@@ -1138,7 +1138,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddFrame(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.Truss:
+                case ModeOfUseEnum.DesignTruss:
                 case ModeOfUseEnum.TrussCantilever:
                     {
                         List<int> kNodsincom = NodeKeysInComune_ElementsSelected();
@@ -1178,7 +1178,7 @@ namespace ModelManagement
 
                         break;
                     }
-                case ModeOfUseEnum.CylindricalSolid:
+                case ModeOfUseEnum.DesignCylindricalSolid:
                     {
                         if (byCoordinate)
                         {
@@ -1207,7 +1207,7 @@ namespace ModelManagement
 
                         break;
                     }
-                case ModeOfUseEnum.Fiber:
+                case ModeOfUseEnum.DesignFiber:
                     {
                         if (byCoordinate)
                         {
@@ -1234,7 +1234,7 @@ namespace ModelManagement
                         break;
                     }
 
-                case ModeOfUseEnum.Slab:
+                case ModeOfUseEnum.DesignSlab:
                     {
                         if (byCoordinate)
                         {
@@ -1250,7 +1250,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddGeometrySlab(ref collections, _slabSectionTemplateKey, true);
                         break;
                     }
-                case ModeOfUseEnum.Quad:
+                case ModeOfUseEnum.DesignQuad:
                     {
                         if (byCoordinate)
                         {
@@ -1265,7 +1265,7 @@ namespace ModelManagement
                         break;
                     }
 
-                case ModeOfUseEnum.Vertex:
+                case ModeOfUseEnum.DesignVertex:
                     {
                         if (byCoordinate)
                         {
@@ -1343,7 +1343,7 @@ namespace ModelManagement
                         TryAddGeometryPanelBy2Points(ref camera, ref collections);
                         break;
                     }
-                case ModeOfUseEnum.Abside:
+                case ModeOfUseEnum.DesignAbsideBy3Points:
                     {
                         if (StoreyBottom.Direction != DirectionEnum.Z)
                         {
@@ -1406,7 +1406,7 @@ namespace ModelManagement
                         TryAddGeometryFrameBy1Point(ref camera, ref collections);
                         break;
                     }
-                case ModeOfUseEnum.RestraintPoint:
+                case ModeOfUseEnum.DesignGeometryPointRestraintBy1Point:
                     {
                         if (byCoordinate)
                         {
@@ -1420,7 +1420,7 @@ namespace ModelManagement
                         TryAddGeometryPointRestraintBy1Point(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.RestraintLine:
+                case ModeOfUseEnum.DesignGeometryLineRestraintBy2Points:
                     {
                         if (byCoordinate)
                         {
@@ -1434,7 +1434,7 @@ namespace ModelManagement
                         TryAddGeometryLineRestraintBy2Points(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.RestraintSurface:
+                case ModeOfUseEnum.DesignSurfaceRestraintBy4Points:
                     {
                         if (byCoordinate)
                         {
@@ -1904,7 +1904,7 @@ namespace ModelManagement
                 Objects.Object.GridCoordinate StoreyTop = new Objects.Object.GridCoordinate();
                 // In the axonometric view the storey is the current grid level. In other views it
                 // is the pair of grid levels that bracket the picked Z.
-                if (Camera.ViewDirection == ViewDirectionEnum.Axonometric)
+                if (Camera.ViewDirection == ViewDirectionEnum.View3D)
                 {
                     StoreyBottom = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, true);
                     StoreyTop = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, false);
@@ -2104,7 +2104,7 @@ namespace ModelManagement
 
                 Objects.Object.GridCoordinate StoreyBottom = new Objects.Object.GridCoordinate();
                 Objects.Object.GridCoordinate StoreyTop = new Objects.Object.GridCoordinate();
-                if (Camera.ViewDirection == ViewDirectionEnum.Axonometric)
+                if (Camera.ViewDirection == ViewDirectionEnum.View3D)
                 {
                     StoreyBottom = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, true);
                     StoreyTop = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, false);
@@ -2701,7 +2701,7 @@ namespace ModelManagement
                 Node n0 = _nodes.LastNode();
                 Objects.Object.GridCoordinate StoreyBottom = new Objects.Object.GridCoordinate();
                 Objects.Object.GridCoordinate StoreyTop = new Objects.Object.GridCoordinate();
-                if (Camera.ViewDirection == ViewDirectionEnum.Axonometric)
+                if (Camera.ViewDirection == ViewDirectionEnum.View3D)
                 {
                     StoreyBottom = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, true);
                     StoreyTop = ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, false);

@@ -22,25 +22,25 @@ namespace ModelManagement
             // Dispatch depends on the drawing mode only. Modes not listed draw no preview.
             switch (ModeOfUse)
             {
-                case ModeOfUseEnum.DomeBy4Points:
+                case ModeOfUseEnum.DesignDomeBy4Points:
                     DrawDomeBy4PointsInDrawing(ref collections, ModeOfUse);
                     break;
 
-                case ModeOfUseEnum.DomeByRadius:
+                case ModeOfUseEnum.DesignDomeBy4Points2:
                     DrawDomeBy4Points2InDrawing(ref collections, ModeOfUse);
                     break;
 
-                case ModeOfUseEnum.DrumBy4Points:
+                case ModeOfUseEnum.DesignDrumBy4Points:
                     DrawDrumBy4PointsInDrawing(ref collections, ModeOfUse);
                     break;
 
-                case ModeOfUseEnum.DrumBy3Points:
+                case ModeOfUseEnum.DesignDrumBy3Points:
                     DrawDrumBy3PointsInDrawing(ref collections, ModeOfUse);
                     break;
 
                 // This mode is handed to GeometryPanelOperations with the shared device and
                 // camera.
-                case ModeOfUseEnum.GeometryPanelBy2Points:
+                case ModeOfUseEnum.DesignGeometryPanelBy2Points:
                     ModelManagement.GeometryElementsOperations.GeometryPanelOperations.DrawGeometryPanelBy2Points(ref _dev, ref _camera, ref collections);
                     break;
 
@@ -49,7 +49,7 @@ namespace ModelManagement
                 case ModeOfUseEnum.PackageBy2Points:
                 case ModeOfUseEnum.PackageByNPoints:
                 case ModeOfUseEnum.GeometryPolylineByNPoints:
-                case ModeOfUseEnum.GeometryArchBy2Points:
+                case ModeOfUseEnum.DesignArchBy2Points:
                 case ModeOfUseEnum.GeometryArchBy3Points:
                 case ModeOfUseEnum.GeometryCircleBy2Points:
                 case ModeOfUseEnum.GeometryRibBy2Points:
@@ -59,7 +59,7 @@ namespace ModelManagement
                 case ModeOfUseEnum.LoadLineBy2Points:
                 case ModeOfUseEnum.LoadLineByNPoints:
                 case ModeOfUseEnum.ConstraintLineByNPoints:
-                case ModeOfUseEnum.MeasureBy2Points:
+                case ModeOfUseEnum.LinearMeasurement:
                     DrawPolylineInDrawing();
                     break;
 
@@ -77,7 +77,7 @@ namespace ModelManagement
                 case ModeOfUseEnum.GeometryAreaByRectangular:
                 case ModeOfUseEnum.OpeningBy4Points:
                 case ModeOfUseEnum.OpeningByRadius:
-                case ModeOfUseEnum.OpeningBy2Points:
+                case ModeOfUseEnum.DesignOpeningBy2Points:
                 case ModeOfUseEnum.GeometryAreaByNPoints:
                 case ModeOfUseEnum.OpeningByNPoints:
                 case ModeOfUseEnum.OpeningByRectangular:

@@ -449,7 +449,7 @@ namespace ModelManagement
 
                 switch (_geometrySlabSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ByLayers:
+                    case ViewColorElementEnum.byLayer:
                         {
                             colorToDraw = Collections.Layers.Get(geometrySlab.LayerKey).Color;
                             break;
@@ -479,7 +479,7 @@ namespace ModelManagement
                                 colorToDraw = _colorUnloadedElement;
                             break;
                         }
-                    case ViewColorElementEnum.ByUniformLoad:
+                    case ViewColorElementEnum.byAreaLoad:
                         {
                             var list = LoadElementOperations.GetAreaLoadElements(Collections, geometrySlab);
                             if ((list != null && list.Count() == 1) && Collections.Templates.ContainsKey(list[0].IdLoadTemplate))
@@ -564,12 +564,12 @@ namespace ModelManagement
 
                 switch (_geometryFrameSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ByLayers:
+                    case ViewColorElementEnum.byLayer:
                         {
                             colorToDraw = Collections.Layers.Get(_f.LayerKey).Color;
                             break;
                         }
-                    case ViewColorElementEnum.ByUniformLoad:
+                    case ViewColorElementEnum.byAreaLoad:
                         {
                             colorToDraw = _colorUnloadedElement;
                             break;
@@ -677,12 +677,12 @@ namespace ModelManagement
                             colorToDraw = _archiSettings.Color;
                             break;
                         }
-                    case ViewColorElementEnum.ByLayers:
+                    case ViewColorElementEnum.byLayer:
                         {
                             colorToDraw = Collections.Layers.Get(arch.LayerKey).Color;
                             break;
                         }
-                    case ViewColorElementEnum.ByUniformLoad:
+                    case ViewColorElementEnum.byAreaLoad:
                     case ViewColorElementEnum.byLineLoad:
                         { colorToDraw = _colorUnloadedElement; break; }
                     // The material key must exist in Templates, because the indexer throws on a

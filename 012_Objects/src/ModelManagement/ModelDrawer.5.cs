@@ -61,7 +61,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byObject:
                         _colorBody = _geometryPanelSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(g.LayerKey).Color;
                         break;
                     // Load colouring rule, shared by all elements. When there is exactly one load
@@ -157,7 +157,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byObject:
                         _colorBody = _geometryPanelSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(g.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byPointLoad:
@@ -236,11 +236,11 @@ namespace ModelManagement
                 switch (_drumSettings.ViewColorElement)
                 {
                     case ViewColorElementEnum.byObject:
-                    case ViewColorElementEnum.ViewColorElementGeometryPanel:
+                    case ViewColorElementEnum.byGeometryPanel:
                     case ViewColorElementEnum.byAreaLoad:
                         _colorBody = _drumSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(d.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byMaterial:
@@ -315,12 +315,12 @@ namespace ModelManagement
                 switch (_domeSettings.ViewColorElement)
                 {
                     case ViewColorElementEnum.byObject:
-                    case ViewColorElementEnum.ViewColorElementGeometryPanel:
+                    case ViewColorElementEnum.byGeometryPanel:
                     case ViewColorElementEnum.byLineLoad:
                     case ViewColorElementEnum.byAreaLoad:
                         _colorBody = _domeSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(d.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byMaterial:
@@ -441,7 +441,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byObject:
                         _colorBody = _barrelVaultSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(gv.LayerKey).Color;
                         break;
 
@@ -518,7 +518,7 @@ namespace ModelManagement
                 // from the previous vault.
                 switch (_barrelVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(gv.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byPointLoad:
@@ -610,7 +610,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byObject:
                         _colorBody = _barrelVaultSettings.Color;
                         break;
-                    case ViewColorElementEnum.ViewColorElementColorLayer:
+                    case ViewColorElementEnum.byLayer:
                         _colorBody = Collections.Layers.Get(gv.LayerKey).Color;
                         break;
 

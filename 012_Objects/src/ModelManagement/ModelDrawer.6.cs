@@ -63,7 +63,7 @@ namespace ModelManagement
                 // The view mode decides only the body colour. The outline is already fixed above.
                 switch (_crossVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.LAYERS:
+                    case ViewColorElementEnum.byLayer:
                         color = Collections.Layers.Get(cv.LayerKey).Color;
                         break;
                     // Load colouring applies to every load mode. Exactly one load element whose
@@ -119,7 +119,7 @@ namespace ModelManagement
                         // The vault's material key must be present in Templates for this lookup.
                         color = Collections.Templates[cv.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ELEM_TYPE:
+                    case ViewColorElementEnum.byElementType:
                         color = _crossVaultSettings.Color;
                         break;
                     // When textures are on, the vault is drawn with the material's texture and its
@@ -199,7 +199,7 @@ namespace ModelManagement
                 // or none rule.
                 switch (_domicalVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.LAYERS:
+                    case ViewColorElementEnum.byLayer:
                         color = Collections.Layers.Get(g.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byPointLoad:
@@ -262,7 +262,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byMaterial:
                         color = Collections.Templates[g.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ELEM_TYPE:
+                    case ViewColorElementEnum.byElementType:
                         color = _domicalVaultSettings.Color;
                         break;
                     // The textured path bypasses the selection tint and the outline, just as it
@@ -335,7 +335,7 @@ namespace ModelManagement
                 // for loads.
                 switch (_cloisterVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.LAYERS:
+                    case ViewColorElementEnum.byLayer:
                         color = Collections.Layers.Get(cv.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byPointLoad:
@@ -398,7 +398,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byMaterial:
                         color = Collections.Templates[cv.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ELEM_TYPE:
+                    case ViewColorElementEnum.byElementType:
                         color = _cloisterVaultSettings.Color;
                         break;
                     // The textured path skips the outlined draw, so a selected cloister vault
@@ -461,7 +461,7 @@ namespace ModelManagement
                 // The load modes use the one, many or none rule shared with the other vaults.
                 switch (_specchioVaultSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.LAYERS:
+                    case ViewColorElementEnum.byLayer:
                         color = Collections.Layers.Get(cv.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byPointLoad:
@@ -524,7 +524,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.byMaterial:
                         color = Collections.Templates[cv.MaterialKey].ColorXNA;
                         break;
-                    case ViewColorElementEnum.ELEM_TYPE:
+                    case ViewColorElementEnum.byElementType:
                         color = _specchioVaultSettings.Color;
                         break;
                     // Textured drawing continues past the outlined draw, so it shows no selection.
@@ -590,7 +590,7 @@ namespace ModelManagement
 
                 // Any mode other than LAYERS, including the load and material modes, uses the type
                 // colour.
-                if (_surfaceRestraintSettings.ViewColorElement == ViewColorElementEnum.LAYERS)
+                if (_surfaceRestraintSettings.ViewColorElement == ViewColorElementEnum.byLayer)
                 {
                     color = Collections.Layers.Get(r.LayerKey).Color;
                 }
@@ -655,7 +655,7 @@ namespace ModelManagement
                     // drawn with an outline width.
                     _thick = 0f;
                     // Only LAYERS changes the colour, and every other mode uses the type colour.
-                    if (_geometryLineRestraintSettings.ViewColorElement == ViewColorElementEnum.LAYERS)
+                    if (_geometryLineRestraintSettings.ViewColorElement == ViewColorElementEnum.byLayer)
                     {
                         color = Collections.Layers.Get(r.LayerKey).Color;
                     }
@@ -714,10 +714,10 @@ namespace ModelManagement
                 // Colori
                 switch (_geometryPointRestraintSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.ELEM_TYPE:
+                    case ViewColorElementEnum.byElementType:
                         color = _geometryPointRestraintSettings.Color;
                         break;
-                    case ViewColorElementEnum.LAYERS:
+                    case ViewColorElementEnum.byLayer:
                         color = Collections.Layers.Get(r.LayerKey).Color;
                         break;
                     // Modes not handled here fall back to the type colour, so a colour is always
@@ -762,11 +762,11 @@ namespace ModelManagement
                     // all.
                     switch (_interfaceSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.LAYERS:
+                        case ViewColorElementEnum.byLayer:
                             I.Draw(_dev, _camera, Collections.Layers.Get(I.LayerKey).Color, _interfaceSettings.Alpha);
                             break;
-                        case ViewColorElementEnum.ELEM_TYPE:
-                        case ViewColorElementEnum.FRONTS:
+                        case ViewColorElementEnum.byElementType:
+                        case ViewColorElementEnum.byFront:
                         case ViewColorElementEnum.byMaterial:
                         case ViewColorElementEnum.byTexture:
                             I.Draw(_dev, _camera, _interfaceSettings.Color, _interfaceSettings.Alpha);
@@ -839,11 +839,11 @@ namespace ModelManagement
                     // Modes outside the listed cases leave unselected MF interfaces undrawn.
                     switch (_interfaceSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.LAYERS:
+                        case ViewColorElementEnum.byLayer:
                             InterfaceMFOperations.Draw(ref _dev, ref _camera, interf, Collections.Layers.Get(interf.LayerKey).Color, _interfaceSettings.Alpha);
                             break;
-                        case ViewColorElementEnum.ELEM_TYPE:
-                        case ViewColorElementEnum.FRONTS:
+                        case ViewColorElementEnum.byElementType:
+                        case ViewColorElementEnum.byFront:
                         case ViewColorElementEnum.byMaterial:
                         case ViewColorElementEnum.byTexture:
                             InterfaceMFOperations.Draw(ref _dev, ref _camera, interf, _interfaceSettings.Color, _interfaceSettings.Alpha);

@@ -104,11 +104,11 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                     }
                     switch (_slabSettings.ViewColorElement)
                         {
-                        case ViewColorElementEnum.ElementType:
+                        case ViewColorElementEnum.byElementType:
                             thisColor = _slabSettings.Color;
                             break;
 
-                        case ViewColorElementEnum.LayerColor:
+                        case ViewColorElementEnum.byLayer:
                         thisColor = Collections.Layers.Get(s.LayerKey).Color;
                         break;
 
@@ -198,7 +198,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                             thisColor = _slabSettings.Color;
                             switch (_slabSettings.ViewColorElement)
                             {
-                                case ViewColorElementEnum.ElementType:
+                                case ViewColorElementEnum.byElementType:
                                     break;
 
                                 case ViewColorElementEnum.byPointLoad:
@@ -289,7 +289,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                     float thicknessBold = 0;
                     switch (_quadSettings.ViewColorElement)
                         {
-                            case ViewColorElementEnum.ElementType:
+                            case ViewColorElementEnum.byElementType:
                                 quadColor = _quadSettings.Color;
                                 // In ElementType mode, a quad tied to a master element is shown in
                                 // red. It is shown in blue when it is its own master, meaning the
@@ -304,7 +304,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                 }
                             break;
 
-                            case ViewColorElementEnum.LayerColor:
+                            case ViewColorElementEnum.byLayer:
                                 quadColor = Collections.Layers.Get(q.LayerKey).Color;
                             break;
 
@@ -375,7 +375,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                             }
                             else
                             {
-                                goto case ViewColorElementEnum.ElementType;
+                                goto case ViewColorElementEnum.byElementType;
                             }
                       }
                         // Selection overrides every colour mode except a drawn texture.
@@ -471,7 +471,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                 }
                 else if (le is AreaLoadElement)
                 {
-                    if (_AreaLoadSettings.ViewColorElement == ViewColorElementEnum.ElementType)
+                    if (_AreaLoadSettings.ViewColorElement == ViewColorElementEnum.byElementType)
                     {
                         loadColor = _AreaLoadSettings.Color;
                     }
@@ -500,7 +500,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                 }
                 else if (le is LineLoadElement)
                 {
-                    if (_LineLoadSettings.ViewColorElement == ViewColorElementEnum.ElementType)
+                    if (_LineLoadSettings.ViewColorElement == ViewColorElementEnum.byElementType)
                     {
                         loadColor = _LineLoadSettings.Color;
                     }
@@ -508,7 +508,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                 }
                 else if (le is PointLoadElement)
                 {
-                    if (_PointLoadSettings.ViewColorElement == ViewColorElementEnum.ElementType)
+                    if (_PointLoadSettings.ViewColorElement == ViewColorElementEnum.byElementType)
                     {
                         loadColor = _PointLoadSettings.Color;
                     }
@@ -516,7 +516,7 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                 }
                 else if (le is VehicleLoadElement)
                 {
-                    if (_VehicleSettings.ViewColorElement == ViewColorElementEnum.ElementType)
+                    if (_VehicleSettings.ViewColorElement == ViewColorElementEnum.byElementType)
                     {
                         loadColor = _VehicleSettings.Color;
                     }

@@ -110,7 +110,7 @@ namespace ModelManagement
                         #endregion
                         break;
 
-                    case ViewColorElementEnum.ByAssignedLoad:
+                    case ViewColorElementEnum.byPointLoad:
                         #region By assigned loads
 
 
@@ -180,7 +180,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.BySpringPhase:
+                    case ViewColorElementEnum.bySpringPhase:
                         // Only quads take their colour from their own spring phase in the
                         // displaced view. Fibres in this mode get the unloaded colour.
                         colX = CustomConverter.GetXNAcolorFromSpringPhaseEnum(q.Spring.Phase, ResponseTypeEnum.SpringPhase);
@@ -275,7 +275,7 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByLayer:
+                        case ViewColorElementEnum.byLayer:
 
                             #region ByColorLayer
 
@@ -287,7 +287,7 @@ namespace ModelManagement
 
                             break;
 
-                        case ViewColorElementEnum.ByAssignedLoad:
+                        case ViewColorElementEnum.byPointLoad:
 
                             #region by assigned load
 
@@ -488,7 +488,7 @@ namespace ModelManagement
                             #endregion
 
                             break;
-                        case ViewColorElementEnum.ByLayer:
+                        case ViewColorElementEnum.byLayer:
 
                             #region ByColorLayer
                             col = Collections.Layers.Get(p.LayerKey).Color;
@@ -496,7 +496,7 @@ namespace ModelManagement
                             #endregion
 
                             break;
-                        case ViewColorElementEnum.ByAssignedLoad:
+                        case ViewColorElementEnum.byPointLoad:
 
                             #region By assigned loads
 
@@ -647,7 +647,7 @@ namespace ModelManagement
 
 
                         break;
-                    case ViewColorElementEnum.ByLayer:
+                    case ViewColorElementEnum.byLayer:
 
                         // ByLayer is not applied in the displaced view. Fibres get the plain fibre
                         // colour instead of their layer colour.
@@ -660,7 +660,7 @@ namespace ModelManagement
 
 
                         break;
-                    case ViewColorElementEnum.ByAssignedLoad:
+                    case ViewColorElementEnum.byPointLoad:
 
                         #region By assigned loads
 
@@ -725,7 +725,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.BySpringPhase:
+                    case ViewColorElementEnum.bySpringPhase:
                         // Fibres carry no spring phase here, so in this mode they all show the
                         // unloaded colour.
                         aux = _colorUnloadedElement;
@@ -788,7 +788,7 @@ namespace ModelManagement
                             col = Collections.Templates[v.MaterialKey].ColorXNA;
                             break;
 
-                        case ViewColorElementEnum.ByAssignedLoad:
+                        case ViewColorElementEnum.byPointLoad:
 
                             #region By assigned loads
 

@@ -43,7 +43,7 @@ namespace ModelManagement
                 // below.
                 switch (_vertexSettings.ViewColorElement)
                 {
-                    case ViewColorElementEnum.View3D:
+                    case ViewColorElementEnum.byObject:
                         color = _vertexSettings.Color;
                         // A vertex that belongs to a master element is red. It is blue when it is
                         // the master itself, meaning its key and type match the master key and
@@ -56,7 +56,7 @@ namespace ModelManagement
                             if (v.MasterElementKey ==v.Key && v.MasterElementType == v.TypeElem) color = Color.Blue;
                         }
                         break;
-                    case ViewColorElementEnum.Layers:
+                    case ViewColorElementEnum.byLayer:
                         color = Collections.Layers.Get(v.LayerKey).Color;
                         break;
                     case ViewColorElementEnum.byPointLoad:
@@ -223,14 +223,14 @@ namespace ModelManagement
                     // Templates.
                     switch (_solidSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.View3D:
+                        case ViewColorElementEnum.byObject:
                         case ViewColorElementEnum.byTexture:
                         case ViewColorElementEnum.byAreaLoad:
                         case ViewColorElementEnum.byLineLoad:
                         case ViewColorElementEnum.byPointLoad:
                             color = _solidSettings.Color;
                             break;
-                        case ViewColorElementEnum.Layers:
+                        case ViewColorElementEnum.byLayer:
                             color = Collections.Layers.Get(s.LayerKey).Color;
                             break;
                         case ViewColorElementEnum.byMaterial:
@@ -278,14 +278,14 @@ namespace ModelManagement
 
                     switch (_solidSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.View3D:
+                        case ViewColorElementEnum.byObject:
                         case ViewColorElementEnum.byTexture:
                         case ViewColorElementEnum.byAreaLoad:
                         case ViewColorElementEnum.byLineLoad:
                         case ViewColorElementEnum.byPointLoad:
                             color = _solidSettings.Color;
                             break;
-                        case ViewColorElementEnum.Layers:
+                        case ViewColorElementEnum.byLayer:
                             color = Collections.Layers.Get(s.LayerKey).Color;
                             break;
                         case ViewColorElementEnum.byMaterial:
@@ -327,7 +327,7 @@ namespace ModelManagement
                     // plain setting colour.
                     switch (_steelBarMeshLineSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.View3D:
+                        case ViewColorElementEnum.byObject:
                         case ViewColorElementEnum.byMaterial:
                         case ViewColorElementEnum.byTexture:
                         case ViewColorElementEnum.byAreaLoad:
@@ -335,7 +335,7 @@ namespace ModelManagement
                         case ViewColorElementEnum.byPointLoad:
                             color = _steelBarMeshLineSettings.Color;
                             break;
-                        case ViewColorElementEnum.Layers:
+                        case ViewColorElementEnum.byLayer:
                             color = Collections.Layers.Get(l.LayerKey).Color;
                             break;
                         default:
@@ -397,7 +397,7 @@ namespace ModelManagement
                     // instead.
                     switch (_linkSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.View3D:
+                        case ViewColorElementEnum.byObject:
                         case ViewColorElementEnum.byMaterial:
                         case ViewColorElementEnum.byTexture:
                         case ViewColorElementEnum.byAreaLoad:
@@ -405,7 +405,7 @@ namespace ModelManagement
                         case ViewColorElementEnum.byPointLoad:
                             color = _linkSettings.Color;
                             break;
-                        case ViewColorElementEnum.Layers:
+                        case ViewColorElementEnum.byLayer:
                             color = Collections.Layers.Get(l.LayerKey).Color;
                             break;
                         default:
@@ -463,14 +463,14 @@ namespace ModelManagement
 
                     switch (_trussSettings.ViewColorElement)
                     {
-                        case ViewColorElementEnum.View3D:
+                        case ViewColorElementEnum.byObject:
                         case ViewColorElementEnum.byTexture:
                         case ViewColorElementEnum.byAreaLoad:
                         case ViewColorElementEnum.byLineLoad:
                         case ViewColorElementEnum.byPointLoad:
                             color = _trussSettings.Color;
                             break;
-                        case ViewColorElementEnum.Layers:
+                        case ViewColorElementEnum.byLayer:
                             color = Collections.Layers.Get(t.LayerKey).Color;
                             break;
                         case ViewColorElementEnum.byMaterial:

@@ -761,7 +761,7 @@ namespace ModelManagement
                         DrawOpeningViewXY(Collections);
 
                     break;
-                case UtilityLibrary.Tipi.ViewDirectionEnum.MotionZY:
+                case UtilityLibrary.Tipi.ViewDirectionEnum.YZ:
                 case UtilityLibrary.Tipi.ViewDirectionEnum.XZ:
                     if (_quadSettings.IsVisible)
                         DrawQuads(Collections);

@@ -139,11 +139,11 @@ namespace ModelManagement
                 // Section wall views share the level of their wall view, but SetLowerLevel and
                 // SetUpperLevel only handle the plain WallX and WallY cases, so sections fall to
                 // the Z branch there.
-                case ViewDirectionEnum.WallX:
+                case ViewDirectionEnum.XZ:
                 case ViewDirectionEnum.Section_WallX:
                     SetDrawingPlane(_gridCoordinateBottomPlaneY, _gridCoordinateTopPlaneY);
                     break;
-                case ViewDirectionEnum.WallY:
+                case ViewDirectionEnum.YZ:
                 case ViewDirectionEnum.Section_WallY:
                     SetDrawingPlane(_gridCoordinateBottomPlaneX, _gridCoordinateTopPlaneX);
                     break;
@@ -157,7 +157,7 @@ namespace ModelManagement
         {
             switch (ViewDirection)
             {
-                case ViewDirectionEnum.WallX:
+                case ViewDirectionEnum.XZ:
                     // Bottom is moved before top, and each search reads the current fields, so the
                     // top is searched below the old top. On the lowest level the field keeps its
                     // value.
@@ -165,7 +165,7 @@ namespace ModelManagement
                     _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.Y, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneY, _gridCoordinateTopPlaneY);
                     break;
-                case ViewDirectionEnum.WallY:
+                case ViewDirectionEnum.YZ:
                     _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.X, true);
                     _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateLower(Collections, DirectionEnum.X, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneX, _gridCoordinateTopPlaneX);
@@ -182,12 +182,12 @@ namespace ModelManagement
         {
             switch (ViewDirection)
             {
-                case ViewDirectionEnum.WallX:
+                case ViewDirectionEnum.XZ:
                     _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, false);
                     _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneY, _gridCoordinateTopPlaneY);
                     break;
-                case ViewDirectionEnum.WallY:
+                case ViewDirectionEnum.YZ:
                     _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, false);
                     _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneX, _gridCoordinateTopPlaneX);
@@ -367,13 +367,13 @@ namespace ModelManagement
             var myDirection = DirectionEnum.Z;
             switch (ViewDirection)
             {
-                case ViewDirectionEnum.Plant:
+                case ViewDirectionEnum.XY:
                     myDirection = DirectionEnum.Z;
                     break;
-                case ViewDirectionEnum.WallX:
+                case ViewDirectionEnum.XZ:
                     myDirection = DirectionEnum.Y;
                     break;
-                case ViewDirectionEnum.WallY:
+                case ViewDirectionEnum.YZ:
                     myDirection = DirectionEnum.X;
                     break;
                 default:

@@ -429,7 +429,7 @@ namespace ModelManagement
                 SortedList<float, object> _elementsSelectable = new SortedList<float, object>();
                 // Original-geometry view tests geometric elements. Any other view tests
                 // interfaces, nodes and computational elements.
-                if (ViewType == UtilityLibrary.Tipi.ViewTypeEnum.OriginalGeometry)
+                if (ViewType == UtilityLibrary.Tipi.ViewTypeEnum.Geometric)
                 {
                     Opening temp_op;
                     GeometryFiber temp_gf;
@@ -622,7 +622,7 @@ namespace ModelManagement
                                 // vertices are offered only when they are standalone (parent type
                                 // ND). Ones generated from a parent are reached through that
                                 // parent instead.
-                                if (temp_tr.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.ND)
+                                if (temp_tr.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                                 {
                                     ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_tr);
                                 }
@@ -635,7 +635,7 @@ namespace ModelManagement
                         {
                             if (tmp.HasValue)
                             {
-                                if (temp_frame.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.ND)
+                                if (temp_frame.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                                 {
                                     ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_frame);
                                 }
@@ -655,7 +655,7 @@ namespace ModelManagement
                     temp_fb = null;
                     if (Fiber.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, true, out temp_fb, out tmp))
                     {
-                        if (tmp.HasValue && temp_fb.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.ND)
+                        if (tmp.HasValue && temp_fb.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                         {
                             ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_fb);
                         }
@@ -664,7 +664,7 @@ namespace ModelManagement
                     {
                         if (Objects.Quad.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, true, out temp_q, out tmp))
                         {
-                            if (tmp.HasValue && temp_q.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.ND)
+                            if (tmp.HasValue && temp_q.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                             {
                                 ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_q);
                             }
@@ -674,7 +674,7 @@ namespace ModelManagement
                     {
                         if (VertexOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_v, out tmp))
                         {
-                            if (tmp.HasValue && temp_v.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.ND)
+                            if (tmp.HasValue && temp_v.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                             {
                                 ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_v);
                             }
@@ -1798,7 +1798,7 @@ namespace ModelManagement
                 EventLoggerAndDebug.MessageBoxWindow.Show("Unable to apply internal constraint for " + q.TypeElem.ToString() + " element "
                     + q.Name + " because it's missing master element: " + q.MasterElementType.ToString() + " " + q.MasterElementKey + ". The internal constraint will be deleted",
                     UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, 0d, 0d);
-                q.MasterElementType = UtilityLibrary.Tipi.ElementTypeEnum.ND; q.MasterElementKey = 0;
+                q.MasterElementType = UtilityLibrary.Tipi.ElementTypeEnum.None; q.MasterElementKey = 0;
             }
         }
 

@@ -60,11 +60,11 @@ namespace ModelManagement
                     case SnapOptionEnum.Auto:
                         GetOsnapSettingsAuto(ViewDirection, ModeOfUse, out PointIsInTopPlane, out PointIsInBottomPlane);
                         return;
-                    case SnapOptionEnum.Top:
+                    case SnapOptionEnum.TopPlane:
                         PointIsInTopPlane = false;
                         PointIsInBottomPlane = false;
                         return;
-                    case SnapOptionEnum.Bottom:
+                    case SnapOptionEnum.BottomPlane:
                         PointIsInTopPlane = false;
                         PointIsInBottomPlane = true;
                         return;
@@ -223,7 +223,7 @@ namespace ModelManagement
                 case ModeOfUseEnum.SelectFrameBeam2:
                 case ModeOfUseEnum.AddGeometryLineSelected:
                 case ModeOfUseEnum.AddGeometryLineSelected2:
-                case ModeOfUseEnum.Vertex:
+                case ModeOfUseEnum.DesignVertex:
                 case ModeOfUseEnum.Beam:
                 case ModeOfUseEnum.GeometryBeam:
                 case ModeOfUseEnum.Edit_BW_Foundation:
@@ -716,7 +716,7 @@ namespace ModelManagement
         {
             Vector3 near = default;
 
-            if (Operations.FindIntersectionTwoLines(p1, p2, _near, _far, ref near, IntervalEnum.Limited_punti, IntervalEnum.Limited_punti, toll))
+            if (Operations.FindIntersectionTwoLines(p1, p2, _near, _far, out near, IntervalEnum.Closed, IntervalEnum.Closed, toll))
             {
                 Vector3 direction = Vector3.Normalize(p2 - p1);
                 // Two cross products with the unit direction d give near + (a·d)d − a, where a =
@@ -798,7 +798,7 @@ namespace ModelManagement
             Vector3 p2 = p1 + 2 * toll * dir;
 
 
-            if (Operations.FindIntersectionTwoLines(p1, p2, _near, _far, ref near, IntervalEnum.Limited_punti, IntervalEnum.Limited_punti, toll))
+            if (Operations.FindIntersectionTwoLines(p1, p2, _near, _far, out near, IntervalEnum.Closed, IntervalEnum.Closed, toll))
             {
                 Vector3 direction = Vector3.Normalize(p2 - p1);
                 Vector3 ortho = Vector3.Cross(near - p1, direction);

@@ -65,14 +65,14 @@ namespace ModelManagement {
                 case WindowResponseTypeEnum.Time:
                     #region STime
                     curv = new double[nSi + 1];
-                    if (an.AnalysisTypeEnum == TypeAnalysisEnum.Dynamic) {
+                    if (an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear) {
                         // Dynamic analyses scale by the step size, e.g. StepSave 2 and step size
                         // 0.01 give 0, 0.02, 0.04. The value is read back by parsing its string
                         // form.
                         double AnSS = System.Convert.ToDouble(an.AnalysisStepSize.ToString());
                         for (int i = 0; i <= nSi; i++) { curv[i] = i * an.StepSave * AnSS; }
                     }
-                    else if (an.AnalysisTypeEnum == TypeAnalysisEnum.Static && an.ForceControl) {
+                    else if (an.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear && an.ForceControl) {
                         // Force-controlled static analyses scale by the load function's DiscrVal.
                         double maxT = collections.LoadFunctions[an.LoadFunctionKey].DiscrVal;
                         for (int i = 0; i <= nSi; i++) { curv[i] = i * an.StepSave * maxT; }

@@ -61,7 +61,7 @@ namespace ModelManagement
                             exec = true;
                             break;
                         }
-                    case ElementTypeEnum.ArcoVolta:
+                    case ElementTypeEnum.Arch:
                         {
                             // Builds two temporary crown points so the user can pick them like
                             // nodes. Each sits above the midpoint of one edge, raised by that
@@ -205,7 +205,7 @@ namespace ModelManagement
                                     }
                                     break;
                                 }
-                            case ElementTypeEnum.ArcoVolta:
+                            case ElementTypeEnum.Arch:
                                 {
                                     // A barrel can be grabbed by a corner node or by one of its
                                     // two crown points. Corners are tried first, then crown 1,
@@ -320,7 +320,7 @@ namespace ModelManagement
                         // base pick stays and the user can try another end point.
                         if (StartStretch)
                         {
-                            if (_elementSelected.TypeElem == ElementTypeEnum.ArcoVolta)
+                            if (_elementSelected.TypeElem == ElementTypeEnum.Arch)
                             {
                                 BarrelVault arco = _elementSelected.GetAs<BarrelVault>();
                                 arco.NodeInKey1 = null;
@@ -487,7 +487,7 @@ namespace ModelManagement
                         array.IsGeometryModified = true;
                         break;
                     }
-                case ElementTypeEnum.ArcoVolta:
+                case ElementTypeEnum.Arch:
                     {
                         BarrelVault arco = _elementSelected.GetAs<BarrelVault>();
 

@@ -76,7 +76,7 @@ namespace ModelManagement
                 switch (el.Arg.ActionOnModel)
                 {
                     
-                    case ActionOnModelEnum.Add: //Elementi aggiunti degli Undo vengono cancellati e inserite nel Redo
+                    case ActionOnModelEnum.Insert: //Elementi aggiunti degli Undo vengono cancellati e inserite nel Redo
                         if (el.Source is BaseObject)
                         {
                             Objects.BaseObject TempBaseObject = el.Source as Objects.BaseObject;
@@ -95,7 +95,7 @@ namespace ModelManagement
                            
                         }
                         break;
-                    case ActionOnModelEnum.Modify:
+                    case ActionOnModelEnum.Edit:
                         if (el.Source is BaseObject)
                         {
                             Objects.BaseObject TempBaseObject = el.Source as Objects.BaseObject;
@@ -164,7 +164,7 @@ namespace ModelManagement
 
                                 // Flipped so that executing the entry again removes the element
                                 // re-added here.
-                                el.Arg.ActionOnModel = ActionOnModelEnum.Add;
+                                el.Arg.ActionOnModel = ActionOnModelEnum.Insert;
 
                             }
                         }
@@ -188,10 +188,10 @@ namespace ModelManagement
             switch (el.Arg.ActionOnModel)
             {
                 
-                case ActionOnModelEnum.Add: //Elementi aggiunti degli Undo vengono cancellati e inserite nel Redo
+                case ActionOnModelEnum.Insert: //Elementi aggiunti degli Undo vengono cancellati e inserite nel Redo
                     s = "Add element " + el.Source.GetType().ToString();
                     break;
-                case ActionOnModelEnum.Modify:
+                case ActionOnModelEnum.Edit:
                     s = "Editing value " + el.Arg.DisplayName;
                     break;
                 case ActionOnModelEnum.Delete: //Elementi eliminati degli Undo vengono riaggiunti e inserite nel Redo

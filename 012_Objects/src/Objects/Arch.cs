@@ -154,6 +154,14 @@ namespace Objects
         }
 
 
+        /// <summary>
+        /// When true the arch is picked as its extruded solid (thickness and width), otherwise as
+        /// its curve (ArchOperations.IsRayIntersect).
+        /// </summary>
+        [Browsable(false)]
+        [Serialize("ExtrudedShape")]
+        public bool ExtrudedShape { get; set; } = true;
+
         [Category("Truss")]
         [DisplayName("Has tie")]
         [Description("If checked add a truss")]

@@ -123,7 +123,7 @@ namespace Objects
         {
             _properties = new VaultProperties();
             IsGeometryModified = true;
-            TypeElem = ElementTypeEnum.VOLTA;
+            TypeElem = ElementTypeEnum.BarrelVault;
 
             // There are always four corner nodes, indexed 0 to 3 to match NodeKey1 to NodeKey4.
             // ToString and CopyFrom rely on this length.

@@ -1109,7 +1109,7 @@ namespace Objects
             // A new vault starts flagged as modified, so its mesh is generated the first time it
             // is used.
             IsGeometryModified = true;
-            TypeElem = ElementTypeEnum.VOLTA;
+            TypeElem = ElementTypeEnum.CrossVault;
 
             // The four corner node keys. NodeKey1..NodeKey4, ToString and CopyFrom all assume
             // there are exactly four entries.

@@ -44,7 +44,7 @@ namespace Objects
                 SuspendEvents = false;
 
                 var displayName = GetDisplayNameAttribute(propertyName.Remove(0, 4));
-                IsModelModifiedEvent(dummy, new IsModelModifiedEventArgs() { ActionOnModel = ActionOnModelEnum.Update, DisplayName = displayName });
+                IsModelModifiedEvent(dummy, new IsModelModifiedEventArgs() { ActionOnModel = ActionOnModelEnum.Edit, DisplayName = displayName });
 
             }
         }
@@ -177,7 +177,7 @@ namespace Objects
         /// example "Frame : 12".
         /// </summary>
         [Category("Parent"), DisplayName("MasterElement"), Description("Element which is rigidly connected by this element"),
-        ReadOnly(true), Browsable(true), StyleAttribute(0, ElementTypeEnum.Model | ElementTypeEnum.Element)]
+        ReadOnly(true), Browsable(true), StyleAttribute(0, ElementTypeEnum.ElementFromTextbox)]
         public string MasterElement
         {
             get

@@ -124,7 +124,7 @@ namespace Objects
                     // The clone is taken after the key is assigned, so the undo state carries the
                     // new key.
                     BaseObject oldStatus = Element.Clone();
-                    OnChangedIsModelModified(oldStatus, ActionOnModelEnum.ElementAdded);
+                    OnChangedIsModelModified(oldStatus, ActionOnModelEnum.Insert);
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace Objects
                     if (!(ret is Node))
                     {
                         BaseObject oldStatus = ret.Clone();
-                        OnChangedIsModelModified(oldStatus, ActionOnModelEnum.ElementDeleted);
+                        OnChangedIsModelModified(oldStatus, ActionOnModelEnum.Delete);
                     }
                 }
                 return state;

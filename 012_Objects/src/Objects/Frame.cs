@@ -451,7 +451,7 @@ namespace Objects
         [Description("Element which has generated this element")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(0, ElementTypeEnum.Finite_Element)]
+        [Style(0, ElementTypeEnum.ElementFromTextbox)]
         public string ParentElement
         {
             get
@@ -4098,9 +4098,9 @@ namespace Objects
         {
             if ((beamTheory == TypeBeamEnum.Timoshenko_Beam) || (beamTheory == TypeBeamEnum.Reddy__Bickford_Beam) || (beamTheory == TypeBeamEnum.Zapata_Beam))
             {
-                return IntegrationMethodEnum.SimpsonMethod;
+                return IntegrationMethodEnum.NewtonCotes;
             }
-            return IntegrationMethodEnum.GaussianQuadrature;
+            return IntegrationMethodEnum.Gauss;
         }
         /// <summary>
         /// Allocates every discontinuity array with NSections entries, so NSections must be set

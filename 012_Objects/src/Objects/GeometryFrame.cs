@@ -28,7 +28,7 @@ namespace Objects
     {
         int[] _nodeKeys = new int[2];
         FrameSegmentCollection _frameSegments = new FrameSegmentCollection();
-        FrameSectionAlignmentEnum _align = FrameSectionAlignmentEnum.Centro;
+        FrameSectionAlignmentEnum _align = FrameSectionAlignmentEnum.MidleCenter;
         float _dy = 0;
         float _dz = 0;
         float _localAxesAngle = 0;

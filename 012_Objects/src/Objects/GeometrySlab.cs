@@ -33,7 +33,7 @@ namespace Objects
         private List<int> _nodeKeys = new List<int>(Enumerable.Repeat(0, 4));
         private List<float> _alfa = new List<float>(Enumerable.Repeat(0f, 4));
         private bool _autoOffset = true;
-        private OrdituraEnum _orditura = OrdituraEnum.Dir_E1;
+        private OrdituraEnum _orditura = OrdituraEnum.DirX;
 
         private List<int> _SlabKeys = new List<int>();
         private List<int> _LinkKeys = new List<int>();
@@ -94,7 +94,7 @@ namespace Objects
 
                     AddDynamicProperty(nameProperty, typeof(float),
                         new BrowsableAttribute(true), new DisplayNameAttribute(nameProperty), new DescriptionAttribute($"{tipAlfa} {i + 1}"),
-                        new DimensionAttribute(DimensionalFigureEnum.Pure), new StyleAttribute(i + 1, ElementTypeEnum.Load), new CategoryAttribute("Advanced"));
+                        new DimensionAttribute(DimensionalFigureEnum.Pure), new StyleAttribute(i + 1, ElementTypeEnum.None), new CategoryAttribute("Advanced"));
                 }
             }
 
@@ -197,6 +197,14 @@ namespace Objects
         [Serialize("LoadTemplateKey", null, true, int.MaxValue, false, 0, false, false, false)]
         public int LoadTemplateKey { get => _loadTemplateKey; set { _loadTemplateKey = value; IsGeometryModified = true; } }
 
+        /// <summary>
+        /// True for a slab drawn from an extrusion; with the drawing setting DrawOutExtruded off
+        /// only these slabs are drawn (ModelDrawer).
+        /// </summary>
+        [Browsable(false)]
+        [Serialize("DrawingFromExtruded")]
+        public bool DrawingFromExtruded { get; set; }
+
         [Category("Geometry")]
         [DisplayName("AutoOffset")]
         [Description("If checked set offset distance automatically")]
@@ -297,12 +305,12 @@ namespace Objects
             dir = Vector3.Zero;
             switch (_orditura)
             {
-                case OrdituraEnum.Dir_E1:
+                case OrdituraEnum.DirX:
                     dir = ReferenceSystemE1;
                     isSetted = true;
                     break;
 
-                case OrdituraEnum.Dir_E2:
+                case OrdituraEnum.DirY:
                     dir = ReferenceSystemE2;
                     isSetted = true;
                     break;

@@ -333,7 +333,7 @@ namespace Objects
         Description("Element 1 connected by this interface"), //4
         ReadOnly(true), //4
         Browsable(true), //5
-        Style(1, ElementTypeEnum.ELEMENT)  //7
+        Style(1, ElementTypeEnum.ElementFromTextbox)  //7
         ]
         public String ParentElement1
         {
@@ -352,7 +352,7 @@ namespace Objects
         Description("Element 2 connected by this interface"), //4
         ReadOnly(true), //4
         Browsable(true), //5
-        Style(2, ElementTypeEnum.ELEMENT)  //7
+        Style(2, ElementTypeEnum.ElementFromTextbox)  //7
         ]
         public String ParentElement2
         {

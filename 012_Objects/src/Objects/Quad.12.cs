@@ -330,8 +330,8 @@ namespace Objects
                     if (q.MaterialKey == t.Key) return true;
                     else break;
 
-                case PurposeTypeEnum.BarLoad:
-                case PurposeTypeEnum.JointLoad:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.PointLoad:
                 case PurposeTypeEnum.AreaLoad:
                     return modelManager.LoadElements.CatchIfTemplateIsUsed(t);
             }
@@ -415,7 +415,7 @@ namespace Objects
                 // the deck is found even when the centre lies a little under the surface. A
                 // vehicle whose ray misses every quad adds no load but still advances the index.
                 if (CatchNearRayIntersectedBridge(
-                    ViewDirectionEnum.TopDown, ViewTypeEnum.Prospecting,
+                    ViewDirectionEnum.XY, ViewTypeEnum.Prospecting,
                     new Ray(p0_dyn[0] + 100f * Microsoft.Xna.Framework.Vector3.UnitZ,
                     -Microsoft.Xna.Framework.Vector3.UnitZ), false,
 

@@ -381,7 +381,7 @@ lt.DynamicCoefficient * q.Thickness[nh] * x3.Dir(q);
             vehicle = false;
             // In this overload only uniform-load actions count as vehicle loads; any other action
             // leaves both outputs false.
-            if (cond.Action == (int)LoadActionEnum.UniformLoad)
+            if (cond.Action == (int)ActionLoadEnum.VEHICLE)
             {
                 vehicle = true;
                 if (excludeLoadInVehicleArea)

@@ -177,7 +177,7 @@ namespace Objects
             Vector3 ju, jx = default;
             // The corners map to intrinsic coordinates in the order 0 (-1,-1), 1 (1,-1), 2 (1,1),
             // 3 (-1,1). Every bilinear weight below follows this order.
-            if (SL.Distribution == LoadDistributionEnum.Distribuited)
+            if (SL.Distribution == LoadDistributionEnum.Area)
             {
                 k = 0;
                 while (k < 2)
@@ -446,6 +446,26 @@ namespace Objects
         }
 
         /// <summary>
+        /// Adds to P the seven generalized loads equivalent to the static load SL
+        /// (ComputeStaticLoadInternal), and its three force components to Fo, as Vertex and Fiber
+        /// do with theirs. Locking P serialises concurrent calls on this quad.
+        /// </summary>
+        public void ComputeStaticLoad(List<Node> nodes, StaticLoad SL, ref Vector3 Fo)
+        {
+            lock (this.P)
+            {
+                double[] Peq = ComputeStaticLoadInternal(nodes, SL);
+                for (int m = 0; m < Peq.Length && m < this.P.Length; m++)
+                {
+                    this.P[m] += Peq[m];
+                }
+                Fo.X += (float)Peq[0];
+                Fo.Y += (float)Peq[1];
+                Fo.Z += (float)Peq[2];
+            }
+        }
+
+        /// <summary>
         /// Normal to the quad from edges 1→2 and 1→4 of its nodes, turned to agree with v, as
         /// Fiber.GetNormalToFiber and Slab.GetNormalToSlab do; v itself when the load is not
         /// projected.
@@ -483,7 +503,7 @@ namespace Objects
                     nElementPoints[i] = collection.Nodes.Get(obj.NodeKeys[i]).GetAs<Node>().Point;
                     SLF[i] += obj.Thickness[i] * w * dir;
                 }
-                finalResult = new StaticLoad(LoadDistributionEnum.Distribuited, ElementTypeEnum.Quad, obj.Key, SLF, null, nElementPoints);
+                finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, SLF, null, nElementPoints);
             }
             return finalResult;
         }
@@ -573,7 +593,7 @@ namespace Objects
                 // load.
                 if (t)
                 {
-                    finalResult = new StaticLoad(LoadDistributionEnum.Distribuited, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
+                    finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
                 }
             }
             return finalResult;
@@ -653,7 +673,7 @@ namespace Objects
                         staticLoad[k] = staticLoad[0];
                         k += 1;
                     }
-                    finalResult = new StaticLoad(LoadDistributionEnum.Distribuited, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
+                    finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
                 }
             }
             return finalResult;
@@ -702,7 +722,7 @@ namespace Objects
                 var nElementPoints = new Vector3[4];
                 for (var i = 0; i < 4; i++)
                     nElementPoints[i] = collection.Nodes.Get(obj.NodeKeys[i]).GetAs<Node>().Point;
-                finalResult = new StaticLoad(LoadDistributionEnum.Distribuited, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
+                finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
             }
             return finalResult;
         }

@@ -736,7 +736,7 @@ namespace Objects
                 // A hysteretic type other than these two sets no trial strain on the spring.
                 switch (spring03.HystereticType)
                 {
-                    case HystereticTypeEnum.Original:
+                    case HystereticTypeEnum.Origin:
                         spring03.DN = dN;
                         spring03.setTrialStrainInitial(U);
                         break;

@@ -796,7 +796,7 @@ namespace Objects
             if (IsVisible)
             {
 
-                if (ViewDirection == ViewDirectionEnum.generic)
+                if (ViewDirection == ViewDirectionEnum.User)
                 {
                     bool r = true;
                     int countPointnotInPlane = 0;
@@ -854,6 +854,92 @@ namespace Objects
                 }
             }
             return IsVisible;
+        }
+
+        /// <summary>
+        /// Sliding stiffness of an interface spring on this quad, chosen as in
+        /// SolidOperations.GetSlidingStiffness: the horizontal collocation laws give the in-plane
+        /// sliding stiffness, spring 1 of the two-spring torsion model the torsional one, the
+        /// others the out-of-plane sliding stiffness.
+        /// </summary>
+        public double GetSlidingStiffness(Element eI, Objects.ConstitutiveLaw.ConstitutiveLawBase Law, Spring spring, TypeModelTorsionEnum typemodel)
+        {
+            double WS = 0.0;
+            double E = Law.E;
+            if (Law.Collocation == ConstitutiveLawCollocation.Horizontal ||
+                Law.Collocation == ConstitutiveLawCollocation.HorizontalVertical ||
+                Law.Collocation == ConstitutiveLawCollocation.Horizontalellipsoidalshearstiffness)
+            {
+                if (eI.TypeElem == ElementTypeEnum.Interface)
+                    WS = GetSlidingStiffness(eI as Interface, E);
+                else if (eI.TypeElem == ElementTypeEnum.InterfaceMF)
+                    WS = GetSlidingStiffness(eI as InterfaceMF, E);
+            }
+            else
+            {
+                if (spring.Key == 1 && typemodel == TypeModelTorsionEnum.TwoSprings)
+                    WS = GetOutTorsiaonalSlidingStiffness(eI as Interface, E);
+                else if (eI.TypeElem == ElementTypeEnum.Interface)
+                    WS = GetOutOfPlaneSlidingStiffness(eI as Interface, E, typemodel);
+                else if (eI.TypeElem == ElementTypeEnum.InterfaceMF)
+                    WS = GetOutOfPlaneSlidingStiffness(eI as InterfaceMF, E, typemodel);
+            }
+            return WS;
+        }
+
+        /// <summary>
+        /// Forwards to the Interface overload with the elastic modulus of the law (as Vertex).
+        /// </summary>
+        public void GetFiberStiffness(Interface I, Microsoft.Xna.Framework.Vector3[] punti_fibra, Objects.ConstitutiveLaw.ConstitutiveLawBase law,
+          out double k, out double area, out double length, int indFace)
+        {
+            k = GetFiberStiffness(ref I, punti_fibra, law.E, out area, out length, indFace);
+        }
+
+        /// <summary>
+        /// Stiffness of the fibre running from face indFace to the opposite face, as
+        /// Vertex.GetFiberStiffness: E over the compliance ∫ dx / A(x) of the fibre, whose section
+        /// A(x) = Coeff[0]x² + Coeff[1]x + Coeff[2] comes from GetFiberProperties, integrated over
+        /// half the fibre length; only the component of the fibre axis along e2 of the interface
+        /// frame counts. Area is the smaller of the sections at the two integration limits.
+        /// </summary>
+        public double GetFiberStiffness(ref Interface Interface, Microsoft.Xna.Framework.Vector3[] punti_fibra, double E, out double Area, out double lp, int IndFace)
+        {
+            double[] d = new double[3];
+            double[] Pa = new double[4];
+            Microsoft.Xna.Framework.Vector3 Normale = default;
+            lp = 0; Area = 0;
+
+            GetFiberProperties(punti_fibra, ref Interface, VInt, ref lp, ref Normale, ref d, ref Area, ref Pa, false, IndFace);
+
+            double Ac;
+            double x3_ints = 0.5d;
+            double disc = Math.Pow(d[1], 2) - 4.0 * d[0] * d[2];
+            if (d[0] <= 0.00001)
+            {
+                if (Math.Abs(d[1]) <= 0.00001)
+                    Ac = x3_ints / d[2];
+                else
+                    Ac = (Math.Log(Math.Abs(x3_ints + d[2] / d[1])) - Math.Log(Math.Abs(d[2] / d[1]))) / d[1];
+            }
+            else if (disc > 0)
+            {
+                double r1 = (-d[1] + Math.Sqrt(disc)) / (2.0 * d[0]);
+                double r2 = (-d[1] - Math.Sqrt(disc)) / (2.0 * d[0]);
+                Ac = (Math.Log(Math.Abs((x3_ints - r1) / (x3_ints - r2))) - Math.Log(Math.Abs(-r1 / -r2))) / Math.Sqrt(disc);
+            }
+            else if (disc < 0)
+            {
+                Ac = 2.0 * (Math.Atan((2.0 * d[0] * x3_ints + d[1]) / Math.Sqrt(-disc)) - Math.Atan(d[1] / Math.Sqrt(-disc))) / Math.Sqrt(-disc);
+            }
+            else
+            {
+                Ac = -(1.0 / (x3_ints + d[1] / (2.0 * d[0])) - 2.0 * d[0] / d[1]) / d[0];
+            }
+            Ac = lp * Ac;
+            Area = Math.Min(Math.Abs(d[0] * Math.Pow(x3_ints, 2) + d[1] * x3_ints + d[2]), Math.Abs(d[2]));
+
+            return Math.Abs(E / Ac * Microsoft.Xna.Framework.Vector3.Dot(Normale, Interface.ReferenceSystem.e2));
         }
     }
 

@@ -376,7 +376,7 @@ namespace Objects
                             aBottom = null;
                             break;
 
-                        case ResponseTypeEnum.DisplacementsX:
+                        case ResponseTypeEnum.MapDisplacementsX:
 
                             values = new float[4];
                             bottomValues = new float[4];
@@ -390,7 +390,7 @@ namespace Objects
                             aTopX = null;
                             aBottomX = null;
                             break;
-                        case ResponseTypeEnum.DisplacementsY:
+                        case ResponseTypeEnum.MapDisplacementsY:
 
                             values = new float[4];
                             bottomValues = new float[4];
@@ -404,7 +404,7 @@ namespace Objects
                             aTopY = null;
                             aBottomY = null;
                             break;
-                        case ResponseTypeEnum.DisplacementsZ:
+                        case ResponseTypeEnum.MapDisplacementsZ:
 
                             values = new float[4];
                             bottomValues = new float[4];

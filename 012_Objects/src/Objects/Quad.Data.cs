@@ -91,12 +91,12 @@ namespace Objects
             switch (quad.Spring.Type)
             {
                 case SpringTypeEnum.LinearElastic:
-                    quad.Spring.SetQuadDiagonal(fy_0, null, 0, null, 0, 0, 0, 1, 1, ShearYieldingDomainEnum.Off, false, 0);
+                    quad.Spring.SetQuadDiagonal(fy_0, null, 0, null, 0, 0, 0, 1, 1, ShearYieldingDomainEnum.Linear, false, 0);
                     // The equivalent area is chosen so that E * A / L reproduces the stiffness
                     // fy_0, that is A = fy_0 * L / E.
                     quad.Spring.Area = fy_0 * quad.Spring.Length / StoneLaw.E;
                     break;
-                case SpringTypeEnum.Coulomb:
+                case SpringTypeEnum.Coulomb02:
                 case SpringTypeEnum.ElasticTensionSurface:
                     // When the stone law is not Coulomb, the spring is left without diagonal
                     // properties and with no area.
@@ -163,7 +163,7 @@ namespace Objects
                             eps[0] = fy / fy_0 + L * (2 / Length4) * (Sin3 / (Sin4 * Sin2 + Sin1 * Sin3)) * (masonry.FractureEnergyShear) / masonry.fvk0d;
                             eps[1] = -eps[0];
                         }
-                        quad.Spring.SetQuadDiagonal(fy_0, fy_diag, 0, eps, 0, 1, 0, 1, 1, ShearYieldingDomainEnum.Off, false, 0);
+                        quad.Spring.SetQuadDiagonal(fy_0, fy_diag, 0, eps, 0, 1, 0, 1, 1, ShearYieldingDomainEnum.Linear, false, 0);
                         quad.Spring.Area = fy_0 * quad.Spring.Length / StoneLaw.E;
                     }
                     break;
@@ -172,13 +172,41 @@ namespace Objects
             }
 
             //set the spring property
-            quad.Spring.SetSpringProperty(quad.Key, quad.TypeElem, 0, SpringPurposeEnum.Quad);
+            quad.Spring.SetSpringProperty(quad.Key, quad.TypeElem, 0, SpringPurposeEnum.Diagonal);
+        }
+        // Axial stiffness of the equivalent diagonal: k_d = G * Volume / c^2, with c = DAlfa2DDiag()
+        // (diagonal elongation per unit shear strain), i.e. the panel shear stiffness G*t*l/h over
+        // cos^2(alfa) for an l x h panel (cos(alfa) = l/d). The shear laws hold their modulus in E
+        // (as MasonryMaterial's shear laws do); stone and mortar act in series in equal shares,
+        // G = 2*Es*Em/(Es+Em), the plain modulus when they are equal or one law is missing (E = 0).
+        private double GetDiagonalStiffness(double Emortar, double Estone)
+        {
+            double G;
+            if (Emortar <= 0 || Emortar == Estone)
+                G = Estone;
+            else if (Estone <= 0)
+                G = Emortar;
+            else
+                G = 2 * Estone * Emortar / (Estone + Emortar);
+
+            double c = DAlfa2DDiag();
+            return G * Volume / (c * c);
+        }
+
+        // Yield forces of the diagonal: strength times the diagonal's resisting section, the shear
+        // section t*l projected on the diagonal (t*l/cos(alfa) = t*d for a rectangle), here
+        // Volume / DAlfa2DDiag(); they reach fy_0 * c * f / G, the diagonal force at the yield shear
+        // strain f / G. Tension positive, compression negative.
+        private double[] SetNonLinearProperties(double fy_0, double Emortar, double Estone, double fy_t, double fy_c)
+        {
+            double A_diag = Volume / DAlfa2DDiag();
+            return new double[] { Math.Abs(fy_t) * A_diag, -Math.Abs(fy_c) * A_diag };
         }
         private double TauLimite(ShearYieldingDomainEnum _SubLaw, double _cohesion, double _mu, double Bcacovic, double n)
         {
             double _Limite = 0;
             double lc = _cohesion;
-            if (_SubLaw == ShearYieldingDomainEnum.MohrCoulomb)
+            if (_SubLaw == ShearYieldingDomainEnum.Coulomb)
             {
                 // Mohr–Coulomb limit: cohesion + mu * n, never negative.
                 _Limite = Math.Max(0, lc + _mu * n);
@@ -530,6 +558,96 @@ namespace Objects
                 ret = Convert.ToDouble(mat.w) * ((4 * (V10 * V7 + V12 * V6 + V11 * V14) * V4) / 9 + (4 * (V10 * V8 + V11 * V13) * V4) / 3 + (4 * (V11 * V8 + V10 * V16) * V2) / 3 + (4 * (V11 * V9 + V12 * V16) * V3) / 3 + (4 * (V12 * V9 + V11 * V15) * V4) / 3 + (4 * (V10 * V5 + V11 * V6 + V12 * V13) * V3) / 9 + (4 * (V12 * V5 + V11 * V7 + V10 * V15) * V2) / 9 + (4 * V10 * V1 * V6) / 15 + (4 * V10 * V1 * V9) / 9 + (4 * V12 * V1 * V8) / 9 + (4 * V12 * V1 * V7) / 15 + (4 * V10 * V13 * V2) / 5 + (4 * V10 * V14 * V2) / 15 + 4 * V11 * V16 * V4 + (4 * V12 * V14 * V3) / 15 + (4 * V12 * V15 * V3) / 5 + (4 * V11 * V1 * V5) / 9);
                 return ret;
             }
+        }
+        /// <summary>
+        /// Marks, for the mask matrix, every pair of global dofs coupled through this quad's
+        /// afference rows. Only pairs with j &gt;= i are visited, as for Slab and Truss.
+        /// </summary>
+        public void ComputeMaskK(MaskMatrix MaskK)
+        {
+            int RowCount = Aff.Count;
+            for (int i = 0; i < RowCount; i++)
+                for (int j = i; j < RowCount; j++)
+                    if (Aff[i] != null && Aff[j] != null && Aff[i].N > 0 && Aff[j].N > 0)
+                        for (int k = 0; k < Aff[i].N; k++)
+                            for (int w = 0; w < Aff[j].N; w++)
+                                MaskK.Set(Aff[i].Read_Gdl(k) - 1, Aff[j].Read_Gdl(w) - 1);
+        }
+
+        /// <summary>
+        /// Mask of the mass matrix: every pair of global dofs that AssembleM writes (same loop).
+        /// </summary>
+        public void ComputeMaskM(MaskMatrix Mask, bool diagonal)
+        {
+            Matrix m;
+            _ComputeLocalMassfromSelfWeight(out m, diagonal);
+            for (int i = 0; i < Aff.Count; i++)
+                for (int j = 0; j < Aff.Count; j++)
+                    if (Aff[i] != null && Aff[j] != null && Aff[i].N > 0 && Aff[j].N > 0 && m.Read(i, j) != 0)
+                        for (int k = 0; k < Aff[i].N; k++)
+                            for (int s = 0; s < Aff[j].N; s++)
+                                Mask.Set(Aff[i].Read_Gdl(k) - 1, Aff[j].Read_Gdl(s) - 1);
+        }
+
+        /// <summary>
+        /// Adds the local mass matrix (_ComputeLocalMassfromSelfWeight) to the global one through
+        /// the afference rows, each term weighted by the afference coefficients of its two dofs.
+        /// </summary>
+        public void AssembleM(SparseMatrix Mass, bool diagonal)
+        {
+            Matrix m;
+            _ComputeLocalMassfromSelfWeight(out m, diagonal);
+            for (int i = 0; i < Aff.Count; i++)
+                for (int j = 0; j < Aff.Count; j++)
+                    if (Aff[i] != null && Aff[j] != null && Aff[i].N > 0 && Aff[j].N > 0 && m.Read(i, j) != 0)
+                        for (int k = 0; k < Aff[i].N; k++)
+                            for (int s = 0; s < Aff[j].N; s++)
+                                Mass.Sum(Aff[i].Read_Gdl(k) - 1, Aff[j].Read_Gdl(s) - 1, m.Read(i, j) * Aff[i].Read_Alfa(k) * Aff[j].Read_Alfa(s));
+        }
+
+        /// <summary>
+        /// Removes the quad, as Fiber.Delete: its nodes and the restraints attached to it are
+        /// queued in the indirect selection (nodes cloned once into undoEl), its key is taken out
+        /// of its parent's quad list, and the quad is removed last.
+        /// </summary>
+        internal void Delete(Objects.Object.UndoElement undoEl = null)
+        {
+            Collections Cols = Model.GetIstance().Collections;
+            Quad Q = this;
+            if (!Cols.Quads.Collection.ContainsKey(Q.Key)) return;
+
+            foreach (int NKey in Q.NodeKeys)
+            {
+                if (Cols.Nodes.Collection.ContainsKey(NKey))
+                {
+                    Node nd = Cols.Nodes.Get(NKey).GetAs<Node>();
+                    if (undoEl != null && !Objects.Object.UndoElement.ChildrenContainElement(undoEl.Children, nd.Key, nd.TypeElem))
+                    {
+                        undoEl.Children.Add(nd.Clone());
+                    }
+                    ModelManagement.GeometryElementsOperations.NodeOperations.AddNodeInCollectionsIndirectSelected(Cols, nd);
+                }
+            }
+
+            if (Q.ParentTypeElement != ElementTypeEnum.None)
+            {
+                Element father = Cols.TryGetElement(Q.ParentKey, Q.ParentTypeElement);
+                if (father != null)
+                {
+                    List<int> QuadKeys = father.GetQuadKeysList();
+                    if (QuadKeys != null)
+                    {
+                        _ = QuadKeys.Remove(Q.Key);
+                    }
+                }
+            }
+            foreach (Restraint rst in Cols.Restraints.Collection.Values.Cast<Restraint>().
+                Where(r => r.ComputationalElementType == Q.TypeElem && r.ComputationalElementKey == Q.Key))
+            {
+                int newKey = ModelSelector.CollectionsIndirectSelected.Restraints.newKey;
+                ModelSelector.CollectionsIndirectSelected.Restraints.Collection.TryAdd(newKey, rst);
+            }
+            Cols.Quads.RemoveByKey(Q.Key);
         }
     }
 }

@@ -253,7 +253,7 @@ namespace Objects
         [Description("Element which has generated this element")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(0, ElementTypeEnum.Surface)]
+        [Style(0, ElementTypeEnum.ElementFromTextbox)]
         public string ParentElement
         {
             get

@@ -221,7 +221,7 @@ namespace Objects
         [Description("Element which has generated this element")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [StyleAttribute(0, ElementTypeEnum.INTERFACE)]
+        [StyleAttribute(0, ElementTypeEnum.ElementFromTextbox)]
         public string ParentElement
         {
             get

@@ -67,7 +67,7 @@ namespace Objects
 
         public void Init()
         {
-            Type = SpringTypeEnum.TAKEDA;
+            Type = SpringTypeEnum.ElastoPlasticTakeda;
             U = 0.0;
             F = 0.0;
         }

@@ -711,7 +711,7 @@ namespace Objects
 		#region Metodi
 		public void Init()
 		{
-			Type = SpringTypeEnum.SPRING_HYSTERETIC;
+			Type = SpringTypeEnum.Hysteretic;
 			U = 0;
 			F = 0;
 		}
@@ -1273,7 +1273,7 @@ namespace Objects
 		{
 			K = k;
 			ConstitutiveLaw.ConstitutiveLawHysteretic ConstLaw = (ConstitutiveLaw.ConstitutiveLawHysteretic)law;
-			if (ConstLaw.Type == SpringTypeEnum.SPRING_RIGID)
+			if (ConstLaw.Type == SpringTypeEnum.Rigid)
 			{
 				_tensileCurveType = HystereticTensileCurveTypeEnum.Rigid;
 				_compressiveCurveType = HystereticCompressiveCurveTypeEnum.Rigid;

@@ -84,7 +84,7 @@ namespace Objects
         #region Constructors
         public void Init()
         {
-            Type = SpringTypeEnum.MRLT;
+            Type = SpringTypeEnum.MultiLinearPlastic;
             U = 0;
             F = 0;
             _Tup = 0;

@@ -85,7 +85,7 @@ namespace Objects
         {
             // Fields not reset here keep their values. The parameterised constructor then calls
             // initialize to reset the force and displacement state.
-            Type = SpringTypeEnum.STOKOE;
+            Type = SpringTypeEnum.Stok;
             U = 0;
             F = 0;
             _Tup = 0;

@@ -436,5 +436,240 @@ namespace Objects
                 Fo.Z += (float)Peq[2];
             }
         }
+        #region loads (as Quad.ComputeSelfWeightLoad / ComputeVaultLoad / ComputeAreaLoad / ComputeLineLoad / ComputePointLoad, on the three nodes)
+        /// <summary>
+        /// Points of the three nodes.
+        /// </summary>
+        private Vector3[] GetLoadNodePoints()
+        {
+            ModelLibrary.Collections collection = ModelLibrary.Model.GetIstance().Collections;
+            Vector3[] points = new Vector3[3];
+            for (int i = 0; i < 3; i++)
+                points[i] = collection.Nodes.Get(NodeKeys[i]).GetAs<Node>().Point;
+            return points;
+        }
+
+        /// <summary>
+        /// v itself, or, for a projected load, the normal of the vertex plane turned towards v.
+        /// </summary>
+        private Vector3 GetNormalToVertex(Vector3 v, bool isProjected)
+        {
+            if (!isProjected)
+                return v;
+            Vector3[] p = GetLoadNodePoints();
+            Vector3 toRet = Vector3.Normalize(Vector3.Cross(p[1] - p[0], p[2] - p[0]));
+            if (Vector3.Dot(toRet, v) < 0) { toRet *= -1; }
+            return toRet;
+        }
+
+        /// <summary>
+        /// Self weight: Thickness·w·dir at each node (w of the masonry material); null when w is 0.
+        /// </summary>
+        public Element ComputeSelfWeightLoad(Vector3 dir)
+        {
+            ModelLibrary.Collections collection = ModelLibrary.Model.GetIstance().Collections;
+            float w = ((Material.MasonryMaterial)(object)collection.Templates[MaterialKey]).w;
+            if (w == 0)
+                return null;
+            Vector3[] SLF = new Vector3[3];
+            for (int i = 0; i < 3; i++)
+                SLF[i] = Thickness[i] * w * dir;
+            return new StaticLoad(LoadDistributionEnum.Area, TypeElem, Key, SLF, null, GetLoadNodePoints());
+        }
+
+        /// <summary>
+        /// Fill load of a vault on the vertex: at each node the fill height from the upper face up
+        /// to the top of the vault GE, scaled as in Quad.ComputeVaultLoad. null when a node lies
+        /// outside the vault height, the template or combination is missing, or the load is zero.
+        /// </summary>
+        public Element ComputeVaultLoad(Element GE, VaultLoadElement l, Analyses.Analysis an, int LoadCombinationKey, int subLoadCombinationKey,
+            SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates,
+            bool IsSeismic, Vector3 DirAnalysis)
+        {
+            ModelLibrary.Collections collection = ModelLibrary.Model.GetIstance().Collections;
+            if (!LoadTemplates.ContainsKey(l.IdLoadTemplate))
+                return null;
+            if (!LoadCombinations.ContainsKey(LoadCombinationKey))
+            {
+                EventLoggerAndDebug.Logger.Log("Warning 100 in Vertex>ComputeVaultLoad: LoadCombination not found", EventLoggerAndDebug.DebugLevel.Medium);
+                return null;
+            }
+            LoadCombination loadCombination = LoadCombinations[LoadCombinationKey];
+            float Zt = ModelManagement.ModelOperations.GetZtopVaultLoad(collection, GE);
+            float Zb = ModelManagement.ModelOperations.GetZbotVaultLoad(collection, GE);
+            Vector3[] nElementPoints = GetLoadNodePoints();
+            Vector3[] nElementPointsProj = new Vector3[3];
+            Vector3[] staticLoad = new Vector3[3];
+            bool b = true;
+            for (int k = 0; k < 3; k++)
+            {
+                nElementPointsProj[k] = nElementPoints[k] + Vector3.Multiply(Normal[k], Math.Sign(Normal[k].Z) * 0.5f * Thickness[k]);
+                b &= Zb - UtilityLibrary.Matematics.Operations.ToleranceNode <= nElementPoints[k].Z &&
+                     nElementPoints[k].Z <= Zt + UtilityLibrary.Matematics.Operations.ToleranceNode;
+            }
+            if (!b)
+                return null;
+            float area = UtilityLibrary.Matematics.Operations.Area(nElementPointsProj, true);
+            float areaProiettata = UtilityLibrary.Matematics.Operations.Area(nElementPoints, true);
+            bool t = false;
+            for (int k = 0; k < 3; k++)
+            {
+                foreach (LoadTemplateItem item in LoadTemplates[l.IdLoadTemplate].LoadtemplateItemList.Values)
+                {
+                    if (item.IdTypeLoad != TypeLoadEnum.Fill)
+                        continue;
+                    float j = (Zt - nElementPointsProj[k].Z) * area / areaProiettata * (float)item.LoadValue;
+                    LoadCondition q = LoadConditions[item.IdLoadCondition];
+                    Vector3 DirT = item.Dir(this);
+                    if (!IsSeismic)
+                        DirAnalysis = DirT;
+                    Vector3 V = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * j * DirAnalysis * Vector3.Dot(DirT, GetNormalToVertex(DirT, item.IsProjected));
+                    CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref V, an, q);
+                    staticLoad[k] += V;
+                    if (V.Length() > 0)
+                        t = true;
+                }
+            }
+            return t ? new StaticLoad(LoadDistributionEnum.Area, TypeElem, Key, staticLoad, null, nElementPoints) : null;
+        }
+
+        /// <summary>
+        /// Uniform area load (force items) of the element GE on the vertex, when the three nodes
+        /// lie within the height of GE (as Quad.ComputeAreaLoad).
+        /// </summary>
+        public Element ComputeAreaLoad(Element GE, AreaLoadElement l, Analyses.Analysis an, int LoadCombinationKey, int subLoadCombinationKey,
+            SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates,
+            bool IsSeismic, Vector3 DirAnalysis)
+        {
+            ModelLibrary.Collections collection = ModelLibrary.Model.GetIstance().Collections;
+            if (!LoadTemplates.ContainsKey(l.IdLoadTemplate))
+                return null;
+            float Zt = ModelManagement.ModelOperations.GetZtopVaultLoad(collection, GE);
+            float Zb = ModelManagement.ModelOperations.GetZbotVaultLoad(collection, GE);
+            Vector3[] nElementPoints = GetLoadNodePoints();
+            for (int k = 0; k < 3; k++)
+            {
+                if (!(Zb - UtilityLibrary.Matematics.Operations.ToleranceNode <= nElementPoints[k].Z &&
+                      nElementPoints[k].Z <= Zt + UtilityLibrary.Matematics.Operations.ToleranceNode))
+                    return null;
+            }
+            return UniformAreaLoad(l.IdLoadTemplate, an, LoadCombinationKey, subLoadCombinationKey, LoadCombinations, LoadConditions, LoadTemplates, IsSeismic, DirAnalysis, true);
+        }
+
+        /// <summary>
+        /// Uniform area load of a template on the vertex: the sum over the template's items, the
+        /// same at the three nodes; null when the combination is missing or the load is zero.
+        /// </summary>
+        public Element ComputeAreaLoad(int LoadTemplateAreaKey, Analyses.Analysis an, int LoadCombinationKey, int subLoadCombinationKey,
+            SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates,
+            bool isSeismicAnalysis, Vector3 DirAnalisi)
+        {
+            return UniformAreaLoad(LoadTemplateAreaKey, an, LoadCombinationKey, subLoadCombinationKey, LoadCombinations, LoadConditions, LoadTemplates, isSeismicAnalysis, DirAnalisi, false);
+        }
+
+        /// <summary>
+        /// Sum of the template's items (only the force items when onlyForces) as a load equal at
+        /// the three nodes.
+        /// </summary>
+        private Element UniformAreaLoad(int LoadTemplateAreaKey, Analyses.Analysis an, int LoadCombinationKey, int subLoadCombinationKey,
+            SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates,
+            bool isSeismicAnalysis, Vector3 DirAnalisi, bool onlyForces)
+        {
+            if (!LoadCombinations.ContainsKey(LoadCombinationKey))
+            {
+                EventLoggerAndDebug.Logger.Log("Warning 200 in Vertex>ComputeAreaLoad: LoadCombination not found", EventLoggerAndDebug.DebugLevel.Medium);
+                return null;
+            }
+            if (!LoadTemplates.ContainsKey(LoadTemplateAreaKey))
+                return null;
+            LoadCombination loadCombination = LoadCombinations[LoadCombinationKey];
+            Vector3 load = Vector3.Zero;
+            foreach (LoadTemplateItem item in LoadTemplates[LoadTemplateAreaKey].LoadtemplateItemList.Values)
+            {
+                if (onlyForces && item.IdTypeLoad != TypeLoadEnum.Force)
+                    continue;
+                LoadCondition q = LoadConditions[item.IdLoadCondition];
+                Vector3 DirT = item.Dir(this);
+                if (!isSeismicAnalysis)
+                    DirAnalisi = DirT;
+                Vector3 V = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * (float)item.LoadValue * DirAnalisi * Vector3.Dot(DirT, GetNormalToVertex(DirT, item.IsProjected));
+                CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref V, an, q);
+                load += V;
+            }
+            if (load.Length() == 0)
+                return null;
+            return new StaticLoad(LoadDistributionEnum.Area, TypeElem, Key, new Vector3[] { load, load, load }, null, GetLoadNodePoints());
+        }
+
+        /// <summary>
+        /// Uniform line load of a template between the two line points; null when the template or
+        /// combination is missing or the load is zero.
+        /// </summary>
+        public Element ComputeLineLoad(int LoadTemplateLineKey, Vector3[] LoadTemplateLinePoints, List<Node> NodeListVertex, Analyses.Analysis an,
+            int LoadCombinationKey, int subLoadCombinationKey,
+            SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates,
+            bool isSeismicAnalysis, Vector3 dirAnalisi)
+        {
+            if (!LoadTemplates.ContainsKey(LoadTemplateLineKey))
+            {
+                EventLoggerAndDebug.Logger.Log("Warning 100 in Vertex>ComputeLineLoad: LoadTemplate not found", EventLoggerAndDebug.DebugLevel.Medium);
+                return null;
+            }
+            if (!LoadCombinations.ContainsKey(LoadCombinationKey))
+            {
+                EventLoggerAndDebug.Logger.Log("Warning 200 in Vertex>ComputeLineLoad: LoadCombination not found", EventLoggerAndDebug.DebugLevel.Medium);
+                return null;
+            }
+            LoadCombination loadComb = LoadCombinations[LoadCombinationKey];
+            Vector3 load = Vector3.Zero;
+            foreach (LoadTemplateItem item in LoadTemplates[LoadTemplateLineKey].LoadtemplateItemList.Values)
+            {
+                LoadCondition lc = LoadConditions[item.IdLoadCondition];
+                Vector3 dir = item.Dir(this);
+                if (!isSeismicAnalysis)
+                    dirAnalisi = dir;
+                Vector3 v = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadComb, subLoadCombinationKey, lc, item) * item.LoadValue * dirAnalisi;
+                CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref v, an, lc);
+                load += v;
+            }
+            if (load.Length() == 0)
+                return null;
+            return new StaticLoad(LoadDistributionEnum.Line, TypeElem, Key, new Vector3[] { load, load }, null, LoadTemplateLinePoints);
+        }
+
+        /// <summary>
+        /// Point load of a template at the given point; null when the template or combination is
+        /// missing.
+        /// </summary>
+        public Element ComputePointLoad(int LoadTemplatePointKey, Vector3 LoadTemplatePointPoint, List<Node> NodeListVertex, Analyses.Analysis an,
+            int LoadCombinationKey, int subKey,
+            SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates,
+            bool isSeismicAnalysis, Vector3 dirAnalisi)
+        {
+            if (!LoadCombinations.ContainsKey(LoadCombinationKey))
+            {
+                EventLoggerAndDebug.Logger.Log("Warning 100 in Vertex>ComputePointLoad: LoadCombinationKey not found", EventLoggerAndDebug.DebugLevel.Medium);
+                return null;
+            }
+            if (!LoadTemplates.ContainsKey(LoadTemplatePointKey))
+            {
+                EventLoggerAndDebug.Logger.Log("Warning 200 in Vertex>ComputePointLoad: LoadTemplate not found", EventLoggerAndDebug.DebugLevel.Medium);
+                return null;
+            }
+            LoadCombination loadCombination = LoadCombinations[LoadCombinationKey];
+            Vector3 load = Vector3.Zero;
+            foreach (LoadTemplateItem item in LoadTemplates[LoadTemplatePointKey].LoadtemplateItemList.Values)
+            {
+                LoadCondition lc = LoadConditions[item.IdLoadCondition];
+                Vector3 dir = item.Dir(this);
+                if (!isSeismicAnalysis)
+                    dirAnalisi = dir;
+                Vector3 v = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadCombination, subKey, lc, item) * item.LoadValue * dirAnalisi;
+                CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref v, an, lc);
+                load += v;
+            }
+            return new StaticLoad(LoadDistributionEnum.Point, TypeElem, Key, new Vector3[] { load }, null, new Vector3[] { LoadTemplatePointPoint });
+        }
+        #endregion
     }
 }

@@ -206,7 +206,7 @@ namespace Objects
         [Description("Element which has generated this element")]
         [ReadOnly(true)]
         [Browsable(true)]
-        [Style(0, ElementTypeEnum.Ground)]
+        [Style(0, ElementTypeEnum.ElementFromTextbox)]
         public string ParentElement { get { if (_parentTypeElement == ElementTypeEnum.None) return _parentTypeElement.ToString(); 
                 else return _parentTypeElement.ToString() + " : " + _parentKey.ToString(); } }
 

@@ -750,7 +750,7 @@ namespace Objects
 
             foreach (var item in DomeConnected)
             {
-                chiavi.Add(new KeyElementTypePair(item, ElementTypeEnum.CupolaSottile));
+                chiavi.Add(new KeyElementTypePair(item, ElementTypeEnum.Dome));
             }
 
             foreach (var item in DrumConnected)

@@ -329,11 +329,11 @@ namespace UnityServiceClasses
                                             UtilityLibrary.Tipi.PermissionEnum permissionEnum = (UtilityLibrary.Tipi.PermissionEnum)Convert.ToInt32(splitted[j]);
                                             switch (permissionEnum)
                                             {
-                                                case UtilityLibrary.Tipi.PermissionEnum.ForAllVersion:
+                                                case UtilityLibrary.Tipi.PermissionEnum.All:
                                                     versions.Add(version);
                                                     break;
-                                                case UtilityLibrary.Tipi.PermissionEnum.ForOneOfUs:
-                                                case UtilityLibrary.Tipi.PermissionEnum.ForOneOfUsIfRequested:
+                                                case UtilityLibrary.Tipi.PermissionEnum.OnlyDeveloper:
+                                                case UtilityLibrary.Tipi.PermissionEnum.OnlyTester:
                                                     // Both "one of us" permissions behave the same here;
                                                     // the version is offered only when
                                                     // Ordering.OneOfUs() is true.

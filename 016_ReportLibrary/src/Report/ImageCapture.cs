@@ -33,7 +33,7 @@ namespace ReportLibrary.Report
         /// are rendered. Infos with a null seismicCriteria get no picture. When several items
         /// match, the last one's step, path and size remain.
         /// </summary>
-        public void SaveImages(Model model,ref List<ImageInfo> infos, float ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.Displacement, ViewDirectionEnum viewDirection = ViewDirectionEnum.Prospective)
+        public void SaveImages(Model model,ref List<ImageInfo> infos, float ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.Displacements, ViewDirectionEnum viewDirection = ViewDirectionEnum.Prospective)
         {
 
             string filePath = Model.GetIstance().PathSessionDir + @"\Images\Report";
@@ -223,7 +223,7 @@ namespace ReportLibrary.Report
             out double width,
             out double heigth,
             float ScaleFactorLoad,
-            ResponseTypeEnum responseType = ResponseTypeEnum.Displacement,
+            ResponseTypeEnum responseType = ResponseTypeEnum.Displacements,
             ViewDirectionEnum viewDirection = ViewDirectionEnum.Prospective)
         {
             // Any existing file at the path is removed before the new picture is saved.

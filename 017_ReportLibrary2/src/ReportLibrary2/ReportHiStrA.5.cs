@@ -381,14 +381,14 @@ namespace ReportLibrary2
                     // A law type not listed below leaves all 19 cells filled.
                     switch (templateSteel.SteelType)
                     {
-                        case UtilityLibrary.Tipi.SteelTypeEnum.Elastic:
+                        case UtilityLibrary.Tipi.SteelTypeEnum.LinearElastic:
 
                             // The elastic law keeps only the name, law, W and E (cells 0 to 3).
                             for (int j = 4; j < 19; j++)
                                 newRow[j] = "-";
 
                             break;
-                        case UtilityLibrary.Tipi.SteelTypeEnum.Elastoplastic:
+                        case UtilityLibrary.Tipi.SteelTypeEnum.Steel01:
 
                             // The elastoplastic law keeps the traction and compression groups but
                             // blanks all the curve parameters (cells 12 to 18).
@@ -399,7 +399,7 @@ namespace ReportLibrary2
                         // Menegotto_Pinto blanks εu and Unload on both sides. The range from 10 to
                         // 14 also covers R, cR1 and cR2, which leaves only a1 to a4 among the
                         // curve parameters.
-                        case UtilityLibrary.Tipi.SteelTypeEnum.Menegotto_Pinto:
+                        case UtilityLibrary.Tipi.SteelTypeEnum.menegottoPinto:
                             newRow[6] = "-";
                             newRow[7] = "-";
                             for (int j = 10; j <= 14; j++)

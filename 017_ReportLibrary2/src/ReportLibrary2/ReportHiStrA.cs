@@ -384,7 +384,7 @@ namespace ReportLibrary2
             AnalysisCount = _model.Collections.Analyses.Count();
             ModeljointCount = _model.Collections.ModelPoints.Count;
 
-            AnalysisPOCount = _model.Collections.Analyses.Values.Where(x => x.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.PushOver).Count();
+            AnalysisPOCount = _model.Collections.Analyses.Values.Where(x => x.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.StaticNonLinear).Count();
             AnalysisModalCount = _model.Collections.Analyses.Values.Where(x => x.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.Modal).Count();
 
 

@@ -72,11 +72,11 @@ namespace ReportLibrary2
 			switch (_model.Wizard)
 			{
 				case WizardEnum.Bridge:
-				case WizardEnum.BridgeRoad:
+				case WizardEnum.RoadBridge:
 					dictionary = GetDictionaryAV("Bridges");
 					GetDictionaryRFI(ref dictionary);
 					break;
-				case WizardEnum.BridgeRFI:
+				case WizardEnum.RailBridge:
 					dictionary = GetDictionaryAV("Bridges");
 					GetDictionaryRFI(ref dictionary);
 					break;
@@ -253,9 +253,9 @@ namespace ReportLibrary2
 			{
 				case WizardEnum.Bridge:
 					return GetFileNameBR(t);
-				case WizardEnum.BridgeRFI:
+				case WizardEnum.RailBridge:
 					return GetFileNameBR(t);
-				case WizardEnum.BridgeRoad:
+				case WizardEnum.RoadBridge:
 					return GetFileNameBR(t);
 				default:
 					return GetFileNameAV(t);
@@ -544,7 +544,7 @@ namespace ReportLibrary2
 						AnalysisState analysisState = (AnalysisState)analysisData[0];
 						SeismicVulnerabilityItem vulnerabilityItem = (SeismicVulnerabilityItem)analysisData[1];
 						int step = (int)analysisData[2];
-						ResponseTypeEnum responseType = ResponseTypeEnum.Displacement;
+						ResponseTypeEnum responseType = ResponseTypeEnum.Displacements;
 						foreach (ReportTableEnum table in tabsSelected)
 						{
 							// If any selected table is QuadShear or TrussResponce the whole

@@ -112,6 +112,18 @@ namespace UtilityLibrary.Tipi
         [Serialize] Adaptive,               // The load distribution is given by the Adapted mode
         [Serialize] ShearFloor,             // Load every time distributes that it is read by the shears of floor.
         [Serialize] LoadCombination,        // Load Combination
+
+        /// <summary>
+        /// 6 on, explicit: modal load combination and user-defined distribution.
+        /// </summary>
+        [Serialize] Load_Modal_Combination = 6,
+        [Serialize] UserDefinedloadDistribution = 7,
+
+        /// <summary>
+        /// Secant and uniform-acceleration multimodal distributions (007).
+        /// </summary>
+        [Serialize] Secant = 8,
+        [Serialize] uniformAccelerationMultiModalDistrib = 9
     }
 
 
@@ -209,6 +221,18 @@ namespace UtilityLibrary.Tipi
         [Serialize] Line,
         [Serialize] Point,
 
+        /// <summary>
+        /// 2 on, explicit: frame, global and collapse restraints.
+        /// </summary>
+        [Serialize] Frame = 2,
+        [Serialize] Global = 3,
+        [Serialize] Collapse = 4,
+
+        /// <summary>
+        /// Fixed and node restraints (015).
+        /// </summary>
+        [Serialize] Fixed = 5,
+        [Serialize] Node = 6
     }
 
     /// <summary>
@@ -251,7 +275,45 @@ namespace UtilityLibrary.Tipi
         [Serialize] Gr3Schema5 = 300,
 
         // 4rd gruop of closed bonds with variable bonds
-        [Serialize] Gr4Schema5 = 400
+        [Serialize] Gr4Schema5 = 400,
+
+        // Bridge load schemes (Schema.TypeSchema): TS 1 to 4 from 1001, TS 11 to 14 from 1011,
+        // vertical-load groups from 1101 and braking groups from 1201
+        [Serialize] TS1 = 1001,
+        [Serialize] TS2 = 1002,
+        [Serialize] TS3 = 1003,
+        [Serialize] TS4 = 1004,
+        [Serialize] TS11 = 1011,
+        [Serialize] TS12 = 1012,
+        [Serialize] TS13 = 1013,
+        [Serialize] TS14 = 1014,
+        [Serialize] VerticalLoad_Group1 = 1101,
+        [Serialize] VerticalLoad_Group2 = 1102,
+        [Serialize] VerticalLoad_Group3 = 1103,
+        [Serialize] VerticalLoad_Group4 = 1104,
+        [Serialize] Brake_Group1 = 1201,
+        [Serialize] Brake_Group2 = 1202,
+        [Serialize] Brake_Group3 = 1203,
+        [Serialize] Brake_Group4 = 1204,
+
+        /// <summary>
+        /// Load schemes of the template editor (001): schemes 1 to 5 with permanent and eccentric
+        /// variants, and the road-bridge scheme.
+        /// </summary>
+        [Serialize] TresponteROAD = 1205,
+        [Serialize] schema1 = 1206,
+        [Serialize] schema1Ecc = 1207,
+        [Serialize] schema1Perm = 1208,
+        [Serialize] schema2 = 1209,
+        [Serialize] schema2Ecc = 1210,
+        [Serialize] schema2Perm = 1211,
+        [Serialize] schema3 = 1212,
+        [Serialize] schema3Ecc = 1213,
+        [Serialize] schema3Perm = 1214,
+        [Serialize] schema4 = 1215,
+        [Serialize] schema4Ecc = 1216,
+        [Serialize] schema4Perm = 1217,
+        [Serialize] schema5 = 1218
     }
 
     /// <summary>
@@ -509,6 +571,17 @@ namespace UtilityLibrary.Tipi
         /// Version StartUp
         /// </summary>
         StartUp = 19,
+
+        /// <summary>
+        /// 20: maintenance version (the update-date check is skipped only for it).
+        /// </summary>
+        Maintenance = 20,
+
+        /// <summary>
+        /// Report product versions (017); nothing sets them.
+        /// </summary>
+        HiStrA_SSL = 21,
+        HiStrA_SSC = 22
     }
 
     /// <summary>
@@ -536,6 +609,13 @@ namespace UtilityLibrary.Tipi
         [Serialize] Top,
         [Serialize] Bottom,
         [Serialize] User,
+
+        /// <summary>
+        /// 5 on: pier alignments the bridge code names (left, right, top-west).
+        /// </summary>
+        [Serialize] Sinistro = 5,
+        [Serialize] Destro = 6,
+        [Serialize] TopWest = 7
     }
 
     /// <summary>
@@ -703,11 +783,40 @@ namespace UtilityLibrary.Tipi
         InterfaceSlid, InterfaceSlidOutOfPlan,
         ResponseSlid, ResponseSlidPhase, ResponseSlidOutOfPlan, ResponseSlidOutOfPlanPhase,
         ResponseTransversal1, ResponseTransversal1Phase, ResponseTransversal1StressRatio,
-        ResponseTransversal2, ResponseTransversal2Phase
+        ResponseTransversal2, ResponseTransversal2Phase,
+
+        // Colour by the element's layer, by its element type, by the phase of its spring, by front,
+        // by template, the unloaded-reference colour, and the geometry panel colour
+        byLayer,
+        byElementType,
+        bySpringPhase,
+        byFront,
+        byTemplate,
+        byElementReference,
+        byGeometryPanel,
+
+        /// <summary>
+        /// Colour modes of the 001 IDE controls (base, measure, loads, resistance class, click evidence,
+        /// crack length, results U3/T32).
+        /// </summary>
+        Base = 113,
+        ByClassOfResistance = 114,
+        ByEvidenceClick = 115,
+        ByEvidenceClickAndLoading = 116,
+        Colored_StructuralLoad_PerTemplate = 117,
+        Dam_QuadCrackMeshCharacteristicLenght = 118,
+        Default = 119,
+        LoadCurves = 120,
+        Loads = 121,
+        Measure = 122,
+        ResultT32 = 123,
+        ResultU3 = 124,
+        VaultLoad = 125
     }
 
     /// <summary>
-    /// 3D views take 0 to 3, 2D views 100 to 102, User 200 and None 300. The hundreds therefore
+    /// 3D views take 0 to 3 (and 4 on), 2D views 100 to 102 (and 103 on), User 200 (and 201 on)
+    /// and None 300 (other selectors 301 on). The hundreds therefore
     /// separate the kinds of view, and new members of one kind can be added without colliding with
     /// another.
     /// </summary>
@@ -756,7 +865,67 @@ namespace UtilityLibrary.Tipi
         /// <summary>
         /// In questo caso si ripristinano le normali originali del piano e non dipendenti dagli assi
         /// </summary>
-        None = 300
+        None = 300,
+
+        /// <summary>
+        /// 3D views from 4: the free-motion and render views of the model drawer, and the back view.
+        /// </summary>
+        MouseMotion = 4,
+        DirectView = 5,
+        PlaceView = 6,
+        RotateView = 7,
+        OrbitView = 8,
+        Render = 9,
+        Back = 10,
+
+        /// <summary>
+        /// 2D views from 103: wall sections, section, and views in or parallel to the drawing plane.
+        /// </summary>
+        Section_WallX = 103,
+        Section_WallY = 104,
+        Section = 105,
+        In_Plane = 106,
+        Planar = 107,
+        Plane = 108,
+        ParallelToDrawingPlane = 109,
+        DrawingPlane01 = 110,
+
+        /// <summary>
+        /// User views from 201.
+        /// </summary>
+        User_View_100 = 201,
+
+        /// <summary>
+        /// From 301: other view selectors named by the model code (current view, bridge net, and
+        /// the element-specific views).
+        /// </summary>
+        _Current = 301,
+        Net = 302,
+        Carrello = 303,
+        FEP = 304,
+        Mode7 = 305,
+        Twin = 306,
+
+        /// <summary>
+        /// Perspective view (016 report capture), a 3D view: 11.
+        /// </summary>
+        Prospective = 11,
+
+        /// <summary>
+        /// 3D views from 12 named by the IDE (left axonometric, axonometric, auto view).
+        /// </summary>
+        LeftAxoView = 12,
+        AxonometricView = 13,
+        AutoView = 14,
+
+        /// <summary>
+        /// Other selectors of the IDE from 310: current plane, selection, show all, unknown, +X-Z.
+        /// </summary>
+        CurrentPlane = 310,
+        Selection = 311,
+        ShowAll = 312,
+        Unknow = 313,
+        PlusXMinusZ = 314
     }
 
     /// <summary>
@@ -769,6 +938,32 @@ namespace UtilityLibrary.Tipi
         /// </summary>
         Geometric = 0,                  // Geometric view
         Computational = 1,              // Computational view
+
+        /// <summary>
+        /// 2 on: other view kinds the model code tests (results, structure, envelope, master and the
+        /// projection kinds passed as a view type).
+        /// </summary>
+        Shell = 2,
+        Structure = 3,
+        D3 = 4,
+        Perspective = 5,
+        Results = 6,
+        Visible = 7,
+        Axonometric = 8,
+        View3D = 9,
+        ENVELOPE = 10,
+        Prospecting = 11,
+        Master = 12,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        Deformed = 13,
+        Inactive = 14,
+        ShowResult = 15,
+        Undeformed = 16,
+        XYView = 17,
+        ZXView = 18
     }
 
     /// <summary>
@@ -824,6 +1019,16 @@ namespace UtilityLibrary.Tipi
 
         [Name("Acceleration")]
         Acceleration,
+
+        /// <summary>
+        /// 15 on, explicit (the first fifteen are implicit 0 to 14): force-balance, stiffness and
+        /// reaction curves of the response window.
+        /// </summary>
+        [Name("NodalForces")] NodalForces = 15,
+        [Name("LinearElasticForces")] LinearElasticForces = 16,
+        [Name("ZeroPointReactions")] ZeroPointReactions = 17,
+        [Name("Stiffness")] Stiffness = 18,
+        [Name("ForceBalance")] ForceBalance = 19
     }
 
     /// <summary>
@@ -853,6 +1058,35 @@ namespace UtilityLibrary.Tipi
         [Serialize] RoadBridge,
         [Serialize] RailBridge2,
 
+        /// <summary>
+        /// 17 on, explicit: no-wizard states (None, Default, Building) and the bridge wizards the
+        /// model, mesher and database code dispatch on.
+        /// </summary>
+        [Serialize] None = 17,
+        [Serialize] Default = 18,
+        [Serialize] Building = 19,
+        [Serialize] WizardBridge = 20,
+        [Serialize] BridgeMasonry = 21,
+        [Serialize] BridgeDeck = 22,
+        [Serialize] ARCH_BRIDGE = 23,
+        [Serialize] MASONRY_BRIDGE = 24,
+        [Serialize] REINFORCED_CONCRETE_BRIDGE = 25,
+        [Serialize] BridgeMurPietrame = 26,
+        [Serialize] BridgeArmatoChiave = 27,
+        [Serialize] BridgeArmatoZona = 28,
+        [Serialize] BridgeRestauro = 29,
+        [Serialize] GeneneriCircinferenceArc = 30,
+        [Serialize] WIZ_CASSEFORMA = 31,
+
+        /// <summary>
+        /// Wizards named by the reports (016/017).
+        /// </summary>
+        [Serialize] Bridge = 32,
+        [Serialize] BridgeConcrete = 33,
+        [Serialize] SYMEDOR = 34,
+        [Serialize] Bridges = 35,
+        [Serialize] MasonryBridges = 36,
+        [Serialize] WaterDams = 37
     }
 
 

@@ -25,7 +25,10 @@ namespace UtilityLibrary.Tipi
         [Serialize("CbDisp")]
         CbDisp = 1,
 
-
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("Result")] Result = 2
     }
 
 
@@ -38,6 +41,10 @@ namespace UtilityLibrary.Tipi
         [Serialize("Custom")]
         Custom = 2,
 
+        /// <summary>
+        /// 3: the elastic push-modal default.
+        /// </summary>
+        [Serialize("Elastic")] Elastic = 3
     }
 
     /// <summary>
@@ -51,5 +58,12 @@ namespace UtilityLibrary.Tipi
         IntersezioneVerticale = 2,
         [Serialize("dZ")]
         dZ = 3,
+
+        /// <summary>
+        /// 4 on: perpendicular forms and the Kottisch criterion.
+        /// </summary>
+        [Serialize("FORM_TO_PERPENDICULAR")] FORM_TO_PERPENDICULAR = 4,
+        [Serialize("FORM_TO_ORIZONTAL_PERPENDICULAR")] FORM_TO_ORIZONTAL_PERPENDICULAR = 5,
+        [Serialize("Kottisch")] Kottisch = 6
     }
 }

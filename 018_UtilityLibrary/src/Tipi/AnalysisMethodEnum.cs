@@ -56,6 +56,37 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         AcceleratedNewton = 400,
         [Serialize]
-        PeriodicNewton = 500
+        PeriodicNewton = 500,
+
+        /// <summary>
+        /// Further methods the solver runtime (007) dispatches on: arc-length with line search, donors and
+        /// limit-analysis schemes, dynamic integration schemes, quasi-Newton variants.
+        /// </summary>
+        [Serialize] ArcLengthWithLineSearchBisection = 501,
+        [Serialize] ArcLengthWithLineSearchInitialInterpolated = 502,
+        [Serialize] ArcLengthWithLineSearchRegulaFalsi = 503,
+        [Serialize] ArcLengthWithLineSearchSecantNewton = 504,
+        [Serialize] Arc_Length_control = 505,
+        [Serialize] BETA_NEWMARK = 506,
+        [Serialize] BathePardoePorcar = 507,
+        [Serialize] BfgsEverettBathe = 508,
+        [Serialize] CENTRAL_DIFFERENCE = 509,
+        [Serialize] Crisfield = 510,
+        [Serialize] Donors_Non_Seismic = 511,
+        [Serialize] Donors_Seismic = 512,
+        [Serialize] EverettBathe = 513,
+        [Serialize] GAMMA_METHOD = 514,
+        [Serialize] HHT_load_control = 515,
+        [Serialize] HILBER_HUGHES_TAYLOR = 516,
+        [Serialize] Limit_Analysis_Adaptive_From_Top_SF = 517,
+        [Serialize] Limit_Analysis_Fixed_SF = 518,
+        [Serialize] Limit_Analysis_Forced_Roof_SF = 519,
+        [Serialize] ModArcLength = 520,
+        [Serialize] ModArcLengthContact = 521,
+        [Serialize] ModContact = 522,
+        [Serialize] ModDisplacement = 523,
+        [Serialize] WILSON_THETA = 524,
+        [Serialize] XPost_Roof_Collapse = 525,
+        [Serialize] XPost_Static = 526
     }
 }

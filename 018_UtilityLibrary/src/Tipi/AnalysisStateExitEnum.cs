@@ -31,6 +31,17 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         ErrorArcLengthZeroReferenceLoad = 10,
         [Serialize]
-        ErrorArcLengthImmaginaryRoots = 11
+        ErrorArcLengthImmaginaryRoots = 11,
+
+        /// <summary>
+        /// 12 on: exit states named by AnalysisState.
+        /// </summary>
+        [Serialize] Enumerator_NotExecuted_Not_To_be_Executed = 12,
+        [Serialize] Enumerator_Executed_Not_Completed_IterationError = 13,
+
+        /// <summary>
+        /// Division by zero in the modal analysis.
+        /// </summary>
+        [Serialize] DivByZero = 14
     }
 }

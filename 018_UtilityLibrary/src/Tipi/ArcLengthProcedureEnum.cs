@@ -12,6 +12,13 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         OnlyModelPointsSelected,
         [Serialize]
-        AllDegreesOfFreedom
+        AllDegreesOfFreedom,
+
+        /// <summary>
+        /// Arc-length variants of the solver runtime (classic, method, Bhattacharyya).
+        /// </summary>
+        [Serialize] ArcLengthMethod = 3,
+        [Serialize] Bhattacharyya = 4,
+        [Serialize] Classic = 5
     }
 }

@@ -10,6 +10,11 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         IsolatedBuilding,
         [Serialize]
-        AggregateBuilding
+        AggregateBuilding,
+
+        /// <summary>
+        /// 2: the hatched (tratteggio) context, Soil's default.
+        /// </summary>
+        [Serialize] tratteggio = 2
     }
 }

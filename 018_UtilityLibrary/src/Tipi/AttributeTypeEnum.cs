@@ -14,6 +14,11 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         Confinement,
         [Serialize]
-        Arch
+        Arch,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize] NONE = 4
     }
 }

@@ -59,6 +59,22 @@ namespace UtilityLibrary.Tipi
         Area = 3,
         [TeltaZo.Serialize("Volume")]
         Volume = 4,
+
+        /// <summary>
+        /// 5 on: distributions of the static loads built by the model code (global, aligned, on element,
+        /// user-defined fibre loads, perimetral, axis, vault beam).
+        /// </summary>
+        [TeltaZo.Serialize("Beam2")] Beam2 = 5,
+        [TeltaZo.Serialize("Global")] Global = 6,
+        [TeltaZo.Serialize("GlobalAligned")] GlobalAligned = 7,
+        [TeltaZo.Serialize("OnElementByDir")] OnElementByDir = 8,
+        [TeltaZo.Serialize("OnElementByAccel")] OnElementByAccel = 9,
+        [TeltaZo.Serialize("OnLineByLoadProjection")] OnLineByLoadProjection = 10,
+        [TeltaZo.Serialize("Trapezoidal_UserDefined")] Trapezoidal_UserDefined = 11,
+        [TeltaZo.Serialize("Linear_UserDefined")] Linear_UserDefined = 12,
+        [TeltaZo.Serialize("Punctual_UserDefined")] Punctual_UserDefined = 13,
+        [TeltaZo.Serialize("Perimetral")] Perimetral = 14,
+        [TeltaZo.Serialize("Axis")] Axis = 15
     }
 
 
@@ -74,6 +90,11 @@ namespace UtilityLibrary.Tipi
         FromTemplate = 0,
         [TeltaZo.Serialize("Custom")]
         Custom = 1,
+
+        /// <summary>
+        /// 2: vertical direction.
+        /// </summary>
+        [TeltaZo.Serialize("Vertical")] Vertical = 2
     }
 
 }

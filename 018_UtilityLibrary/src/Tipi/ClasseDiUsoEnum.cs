@@ -14,6 +14,12 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         III,
         [Serialize]
-        IV
+        IV,
+
+        /// <summary>
+        /// 4 on, explicit: prevalent and significant use (VitaUtile).
+        /// </summary>
+        [Serialize] PREVALENTE = 4,
+        [Serialize] SIGNIFICANTE = 5
     }
 }

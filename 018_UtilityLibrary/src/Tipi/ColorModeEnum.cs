@@ -8,6 +8,21 @@ namespace UtilityLibrary.Tipi
         ThreeColors = 0,
         MultiColors = 1,
         GrayColors = 2,
-        DiscreteColors = 3
+        DiscreteColors = 3,
+
+        /// <summary>
+        /// 4 on: RGB, XYZ, Von Mises stress/strain and the old custom scale.
+        /// </summary>
+        RGB = 4,
+        XYZ = 5,
+        StressStrainVonMisesArgb = 6,
+        CustomOldSIRIO = 7,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        BlueRed = 8,
+        GreenRed = 9,
+        GreenYellowRed = 10
     }
 }

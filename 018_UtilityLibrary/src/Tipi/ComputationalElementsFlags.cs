@@ -3,8 +3,7 @@ using System;
 namespace UtilityLibrary.Tipi
 {
 	/// <summary>
-	/// All is 65535, every bit of the low 16, and so covers the six defined flags and any added
-	/// below bit 16.
+	/// All is 65535, every bit of the low 16, and so covers every flag defined here, all below bit 16.
 	/// </summary>
 	[Flags]
 	public enum ComputationalElementsFlags
@@ -15,6 +14,21 @@ namespace UtilityLibrary.Tipi
 		WithoutStiffness = 4,
 		MacroElements = 8,
 		FEM = 16,
-		Interfaces = 32
+		Interfaces = 32,
+
+		/// <summary>
+		/// Further bits (64 on, inside All): the selections of Model.GetComputationalElements (Link,
+		/// Plasticizable, GeographicCoordinates, Constraints, Node) and the partition's Internal and
+		/// External elements, and the solver runtime's DynamicOrStatic and Fiber selections.
+		/// </summary>
+		Link = 64,
+		Plasticizable = 128,
+		GeographicCoordinates = 256,
+		Constraints = 512,
+		Node = 1024,
+		Internal = 2048,
+		External = 4096,
+		DynamicOrStatic = 8192,
+		Fiber = 16384
 	}
 }

@@ -45,6 +45,61 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         InplaneSlidingDir3 = 14,
         [Serialize]
-        OutOfplaneSlidingDir3
+        OutOfplaneSlidingDir3,
+
+        /// <summary>
+        /// 16 on: collocations read by the solid, fibre-bond, interface, micro-model (arch, bed,
+        /// joints), spring and vertex code.
+        /// </summary>
+        [Serialize]
+        Horizontal = 16,
+        [Serialize]
+        HorizontalVertical = 17,
+        [Serialize]
+        Horizontalellipsoidalshearstiffness = 18,
+        [Serialize]
+        Bilinear_CBOND200 = 19,
+        [Serialize]
+        Trilinear_CBOND220 = 20,
+        [Serialize]
+        Bilinear_bond_fib_2D = 21,
+        [Serialize]
+        Bilinear_CFKN_Link = 22,
+        [Serialize]
+        Greenspon_Hognestad_CFKN_Link = 23,
+        [Serialize]
+        TideInterface = 24,
+        [Serialize]
+        InterfaceInPlane = 25,
+        [Serialize]
+        InterfaceOutOfPlane = 26,
+        [Serialize]
+        Arch = 27,
+        [Serialize]
+        Bed = 28,
+        [Serialize]
+        Joints = 29,
+        [Serialize]
+        IsUniDir = 30,
+        [Serialize]
+        IsPinUniDir = 31,
+        [Serialize]
+        IsGap = 32,
+        [Serialize]
+        CENTER = 33,
+        [Serialize]
+        BASIC_FIBER_WITH_STEEL = 34,
+        [Serialize]
+        FIBER_WITH_STEEL_REBAR = 35,
+        [Serialize]
+        SOLID_SECTION = 36,
+        [Serialize]
+        RECTANGULAR_SECTION = 37,
+        [Serialize]
+        Common = 38,
+        [Serialize]
+        Additional = 39,
+        [Serialize]
+        Intermediate = 40
     }
 }

@@ -10,6 +10,11 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         Elastic,
         [Serialize]
-        ElastoPlastic
+        ElastoPlastic,
+
+        /// <summary>
+        /// 2: Ostergren-Saenz law.
+        /// </summary>
+        [Serialize] OstergrenSaenz = 2
     }
 }

@@ -12,6 +12,17 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         ElastoPlastic,
         [Serialize]
-        Coulomb
+        Coulomb,
+
+        /// <summary>
+        /// 3 on, explicit: nonlinear and Saenz laws.
+        /// </summary>
+        [Serialize] NonLinear = 3,
+        [Serialize] Saenz = 4,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize] Bilinear = 5
     }
 }

@@ -10,6 +10,11 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         Elastic,
         [Serialize]
-        ElastoPlastic
+        ElastoPlastic,
+
+        /// <summary>
+        /// 2: fine-fibre law.
+        /// </summary>
+        [Serialize] FineFibre = 2
     }
 }

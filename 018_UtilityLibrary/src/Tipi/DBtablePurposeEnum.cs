@@ -20,6 +20,11 @@ namespace UtilityLibrary.Tipi
         Template = 3,
 
         [Serialize]
-        UnderConstruction = 4
+        UnderConstruction = 4,
+
+        /// <summary>
+        /// 5: tables that are never saved.
+        /// </summary>
+        [Serialize] DoNotSave = 5
     }
 }

@@ -12,6 +12,23 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         Stiffness,
         [Serialize]
-        Caughey
+        Caughey,
+
+        /// <summary>
+        /// 3 on, explicit: the IfaFa and first-and-second-mode criteria.
+        /// </summary>
+        [Serialize] IfaFa = 3,
+        [Serialize] FirstAndSecond = 4,
+
+        /// <summary>
+        /// Damping criteria of the solver runtime integrators.
+        /// </summary>
+        [Serialize] Classical = 5,
+        [Serialize] FirstFrequency = 6,
+        [Serialize] Newmark = 7,
+        [Serialize] Newton = 8,
+        [Serialize] UserDefined = 9,
+        [Serialize] damping_constants = 10,
+        [Serialize] modal_damping = 11
     }
 }

@@ -10,6 +10,11 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         ED50,
         [Serialize]
-        WGS84
+        WGS84,
+
+        /// <summary>
+        /// 2: maximum elevation, the default BuildingInfo names.
+        /// </summary>
+        [Serialize] MassimaQuotaElevazione = 2
     }
 }

@@ -81,6 +81,13 @@ namespace UtilityLibrary.Tipi
         Variazionitermiche = 19,
 
         [Serialize]
-        User = 20
+        User = 20,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize] Altro = 21,
+        [Serialize] Area = 22,
+        [Serialize] Undefined = 23
     }
 }

@@ -5,7 +5,8 @@ namespace UtilityLibrary.Tipi
     /// <summary>
     /// Kinds of model element. Numbers are grouped in bands: below 100 geometry, 100 and up
     /// analysis elements, 200 springs, 300 result states. The gaps are unassigned, and InterfaceMF
-    /// and InterfaceBC sit far outside their band at 1021 and 1022.
+    /// and InterfaceBC sit far outside their band at 1021 and 1022. Group, All and ElementFromTextbox
+    /// are negative.
     /// </summary>
     public enum ElementTypeEnum
     {
@@ -92,6 +93,106 @@ namespace UtilityLibrary.Tipi
         [Serialize("DynamicVectorsState", null, true, int.MaxValue, false, 0, false, false, false)] DynamicVectorsState = 313,
         [Serialize("FiberState", null, true, int.MaxValue, false, 0, false, false, false)] FiberState = 314,
         [Serialize("NodeBCState", null, true, int.MaxValue, false, 0, false, false, false)] NodeBCState = 315,
-        [Serialize("PlateState", null, true, int.MaxValue, false, 0, false, false, false)] PlateState = 316
+        [Serialize("PlateState", null, true, int.MaxValue, false, 0, false, false, false)] PlateState = 316,
+
+        /// <summary>
+        /// All is a filter meaning every element type; negative like Group, so a greater-than-zero
+        /// test excludes it. ElementFromTextbox marks a string property of the form "Type : key"
+        /// that the property grid turns into a link to that element.
+        /// </summary>
+        [Serialize("All", null, true, int.MaxValue, false, 0, false, false, false)] All = -2,
+        [Serialize("ElementFromTextbox", null, true, int.MaxValue, false, 0, false, false, false)] ElementFromTextbox = -3,
+
+        /// <summary>
+        /// Geometry and load-cell kinds named by the model code, in the geometry band from 36.
+        /// </summary>
+        [Serialize("Abside", null, true, int.MaxValue, false, 0, false, false, false)] Abside = 36,
+        [Serialize("CylindricWall", null, true, int.MaxValue, false, 0, false, false, false)] CylindricWall = 37,
+        [Serialize("WallPanel", null, true, int.MaxValue, false, 0, false, false, false)] WallPanel = 38,
+        [Serialize("SpicchioVault", null, true, int.MaxValue, false, 0, false, false, false)] SpicchioVault = 39,
+        [Serialize("Tunnel", null, true, int.MaxValue, false, 0, false, false, false)] Tunnel = 40,
+        [Serialize("OpeningFrame", null, true, int.MaxValue, false, 0, false, false, false)] OpeningFrame = 41,
+        [Serialize("LineRestraintFrame", null, true, int.MaxValue, false, 0, false, false, false)] LineRestraintFrame = 42,
+        [Serialize("GeometryLineVaultLoad", null, true, int.MaxValue, false, 0, false, false, false)] GeometryLineVaultLoad = 43,
+        [Serialize("GeometryMemb", null, true, int.MaxValue, false, 0, false, false, false)] GeometryMemb = 44,
+        [Serialize("GeometryQuadMesh", null, true, int.MaxValue, false, 0, false, false, false)] GeometryQuadMesh = 45,
+        [Serialize("GeometryPoint", null, true, int.MaxValue, false, 0, false, false, false)] GeometryPoint = 46,
+        [Serialize("GeometryCurve", null, true, int.MaxValue, false, 0, false, false, false)] GeometryCurve = 47,
+        [Serialize("Drawing", null, true, int.MaxValue, false, 0, false, false, false)] Drawing = 48,
+        [Serialize("Cell", null, true, int.MaxValue, false, 0, false, false, false)] Cell = 49,
+        [Serialize("CellStairs", null, true, int.MaxValue, false, 0, false, false, false)] CellStairs = 50,
+        [Serialize("CellRamp", null, true, int.MaxValue, false, 0, false, false, false)] CellRamp = 51,
+        [Serialize("CellPlatform", null, true, int.MaxValue, false, 0, false, false, false)] CellPlatform = 52,
+        [Serialize("CellWinder", null, true, int.MaxValue, false, 0, false, false, false)] CellWinder = 53,
+        [Serialize("VaultCell", null, true, int.MaxValue, false, 0, false, false, false)] VaultCell = 54,
+        [Serialize("Point", null, true, int.MaxValue, false, 0, false, false, false)] Point = 55,
+        [Serialize("Line", null, true, int.MaxValue, false, 0, false, false, false)] Line = 56,
+        [Serialize("Cloud", null, true, int.MaxValue, false, 0, false, false, false)] Cloud = 57,
+        [Serialize("Fragment", null, true, int.MaxValue, false, 0, false, false, false)] Fragment = 58,
+
+        /// <summary>
+        /// Analysis element and interface-parent kinds named by the model code, from 127.
+        /// </summary>
+        [Serialize("Column", null, true, int.MaxValue, false, 0, false, false, false)] Column = 127,
+        [Serialize("BeamEnd", null, true, int.MaxValue, false, 0, false, false, false)] BeamEnd = 128,
+        [Serialize("Beam_Ext", null, true, int.MaxValue, false, 0, false, false, false)] Beam_Ext = 129,
+        [Serialize("Bar", null, true, int.MaxValue, false, 0, false, false, false)] Bar = 130,
+        [Serialize("WallElement", null, true, int.MaxValue, false, 0, false, false, false)] WallElement = 131,
+        [Serialize("Wall_3nodes", null, true, int.MaxValue, false, 0, false, false, false)] Wall_3nodes = 132,
+        [Serialize("RigidConnection", null, true, int.MaxValue, false, 0, false, false, false)] RigidConnection = 133,
+        [Serialize("RigidPlane", null, true, int.MaxValue, false, 0, false, false, false)] RigidPlane = 134,
+        [Serialize("Rigid", null, true, int.MaxValue, false, 0, false, false, false)] Rigid = 135,
+        [Serialize("RigidMasonry", null, true, int.MaxValue, false, 0, false, false, false)] RigidMasonry = 136,
+        [Serialize("MasonryReinforcement", null, true, int.MaxValue, false, 0, false, false, false)] MasonryReinforcement = 137,
+        [Serialize("LineReinforcement", null, true, int.MaxValue, false, 0, false, false, false)] LineReinforcement = 138,
+        [Serialize("TieBeam", null, true, int.MaxValue, false, 0, false, false, false)] TieBeam = 139,
+        [Serialize("OrtoMacroElement", null, true, int.MaxValue, false, 0, false, false, false)] OrtoMacroElement = 140,
+        [Serialize("FEM", null, true, int.MaxValue, false, 0, false, false, false)] FEM = 141,
+        [Serialize("QuadlyticL2R0", null, true, int.MaxValue, false, 0, false, false, false)] QuadlyticL2R0 = 142,
+        [Serialize("InterfacePl1r", null, true, int.MaxValue, false, 0, false, false, false)] InterfacePl1r = 143,
+        [Serialize("InterfaceNonLocal", null, true, int.MaxValue, false, 0, false, false, false)] InterfaceNonLocal = 144,
+        [Serialize("InterfaceNonLocalMF", null, true, int.MaxValue, false, 0, false, false, false)] InterfaceNonLocalMF = 145,
+        [Serialize("DummyElement", null, true, int.MaxValue, false, 0, false, false, false)] DummyElement = 146,
+        [Serialize("Plane2D", null, true, int.MaxValue, false, 0, false, false, false)] Plane2D = 147,
+        [Serialize("MonoC2D", null, true, int.MaxValue, false, 0, false, false, false)] MonoC2D = 148,
+        [Serialize("MonoP2D", null, true, int.MaxValue, false, 0, false, false, false)] MonoP2D = 149,
+        [Serialize("BiC2D", null, true, int.MaxValue, false, 0, false, false, false)] BiC2D = 150,
+        [Serialize("BiP2D", null, true, int.MaxValue, false, 0, false, false, false)] BiP2D = 151,
+        [Serialize("VolumeC3D", null, true, int.MaxValue, false, 0, false, false, false)] VolumeC3D = 152,
+        [Serialize("OrthotropicVolumeC3D", null, true, int.MaxValue, false, 0, false, false, false)] OrthotropicVolumeC3D = 153,
+        [Serialize("VolumeP3D", null, true, int.MaxValue, false, 0, false, false, false)] VolumeP3D = 154,
+        [Serialize("OrthotropicVolumeP3D", null, true, int.MaxValue, false, 0, false, false, false)] OrthotropicVolumeP3D = 155,
+        [Serialize("Section1D", null, true, int.MaxValue, false, 0, false, false, false)] Section1D = 156,
+        [Serialize("Section2DMurivaultCircle", null, true, int.MaxValue, false, 0, false, false, false)] Section2DMurivaultCircle = 157,
+        [Serialize("Section2DMurivaultSquare", null, true, int.MaxValue, false, 0, false, false, false)] Section2DMurivaultSquare = 158,
+        [Serialize("Section2DQuad", null, true, int.MaxValue, false, 0, false, false, false)] Section2DQuad = 159,
+        [Serialize("Infinite", null, true, int.MaxValue, false, 0, false, false, false)] Infinite = 160,
+        [Serialize("PrestressedTendon", null, true, int.MaxValue, false, 0, false, false, false)] PrestressedTendon = 161,
+        [Serialize("QuadVaultLoad", null, true, int.MaxValue, false, 0, false, false, false)] QuadVaultLoad = 162,
+        [Serialize("GeoMass", null, true, int.MaxValue, false, 0, false, false, false)] GeoMass = 163,
+        [Serialize("GeoQuadLagrangian", null, true, int.MaxValue, false, 0, false, false, false)] GeoQuadLagrangian = 164,
+
+        /// <summary>
+        /// Spring, mass and link kinds named by the group code, in the spring band from 204.
+        /// </summary>
+        [Serialize("MassMKS", null, true, int.MaxValue, false, 0, false, false, false)] MassMKS = 204,
+        [Serialize("MassWF", null, true, int.MaxValue, false, 0, false, false, false)] MassWF = 205,
+        [Serialize("Damper", null, true, int.MaxValue, false, 0, false, false, false)] Damper = 206,
+        [Serialize("Snake", null, true, int.MaxValue, false, 0, false, false, false)] Snake = 207,
+        [Serialize("API261Canvas", null, true, int.MaxValue, false, 0, false, false, false)] API261Canvas = 208,
+        [Serialize("PlasticLink", null, true, int.MaxValue, false, 0, false, false, false)] PlasticLink = 209,
+        [Serialize("Baffle", null, true, int.MaxValue, false, 0, false, false, false)] Baffle = 210,
+        [Serialize("SpringTWF", null, true, int.MaxValue, false, 0, false, false, false)] SpringTWF = 211,
+        [Serialize("Gap", null, true, int.MaxValue, false, 0, false, false, false)] Gap = 212,
+        [Serialize("Hook", null, true, int.MaxValue, false, 0, false, false, false)] Hook = 213,
+
+        /// <summary>
+        /// Attachment kinds of the IDE (block, diode, ideal diode) in the geometry band, and the
+        /// solid-element delete tag in the analysis band.
+        /// </summary>
+        [Serialize("Block", null, true, int.MaxValue, false, 0, false, false, false)] Block = 60,
+        [Serialize("Diode", null, true, int.MaxValue, false, 0, false, false, false)] Diode = 61,
+        [Serialize("IdealDiode", null, true, int.MaxValue, false, 0, false, false, false)] IdealDiode = 62,
+        [Serialize("SolidElement", null, true, int.MaxValue, false, 0, false, false, false)] SolidElement = 165
     };
 }

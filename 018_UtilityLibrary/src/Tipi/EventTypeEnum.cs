@@ -13,6 +13,11 @@ namespace UtilityLibrary.Tipi
         [Serialize("Rot", null, true, int.MaxValue, false, 0, false, false, false)] ROT = 3,
         [Serialize("Rupture", null, true, int.MaxValue, false, 0, false, false, false)] RUPTURE = 4,
         [Serialize("Elastic", null, true, int.MaxValue, false, 0, false, false, false)] Elastic = 5,
-        [Serialize("Err", null, true, int.MaxValue, false, 0, false, false, false)] ERR = 7
+        [Serialize("Err", null, true, int.MaxValue, false, 0, false, false, false)] ERR = 7,
+
+        /// <summary>
+        /// Saturation event.
+        /// </summary>
+        [Serialize("Satur", null, true, int.MaxValue, false, 0, false, false, false)] Satur = 8
     }
 }

@@ -8,6 +8,11 @@ namespace UtilityLibrary.Tipi
     {
         accdb,
         xls,
-        xlsx
+        xlsx,
+
+        /// <summary>
+        /// No extension given.
+        /// </summary>
+        Undefined = 3
     }
 }

@@ -14,6 +14,28 @@ namespace UtilityLibrary.Tipi
         [Serialize("Betontex_FB_GV620U_HT_RC02", null, true, int.MaxValue, false, 0, false, false, false)] Betontex_FB_GV620U_HT_RC02 = 4,
         [Serialize("Betontex_FB_GV320U_HM_RC02", null, true, int.MaxValue, false, 0, false, false, false)] Betontex_FB_GV320U_HM_RC02 = 5,
         [Serialize("Betontex_FB_GV420U_HM_RC02", null, true, int.MaxValue, false, 0, false, false, false)] Betontex_FB_GV420U_HM_RC02 = 6,
-        [Serialize("FB_RC225_TH12_RC02", null, true, int.MaxValue, false, 0, false, false, false)] FB_RC225_TH12_RC02 = 7
+        [Serialize("FB_RC225_TH12_RC02", null, true, int.MaxValue, false, 0, false, false, false)] FB_RC225_TH12_RC02 = 7,
+
+        /// <summary>
+        /// Further products named by FiberMaterial (Mapei/Sika, Ruredil, generic carbon).
+        /// </summary>
+        [Serialize("Mapei_SikaWrapMbrace_Self_Masterbrace230", null, true, int.MaxValue, false, 0, false, false, false)] Mapei_SikaWrapMbrace_Self_Masterbrace230 = 8,
+        [Serialize("Mapei_SikaWrapMbrace_Self_Wrap370CMbrace2120_C", null, true, int.MaxValue, false, 0, false, false, false)] Mapei_SikaWrapMbrace_Self_Wrap370CMbrace2120_C = 9,
+        [Serialize("Ruredil_RurePlate150_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RurePlate150_K = 10,
+        [Serialize("Ruredil_RurePlate200_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RurePlate200_K = 11,
+        [Serialize("Ruredil_RureTex_110_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RureTex_110_K = 12,
+        [Serialize("Ruredil_RureTex_210_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RureTex_210_K = 13,
+        [Serialize("Generic_C", null, true, int.MaxValue, false, 0, false, false, false)] Generic_C = 14,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("BIAX_MAT_GF100_04", null, true, int.MaxValue, false, 0, false, false, false)] BIAX_MAT_GF100_04 = 15,
+        [Serialize("BIAX_MAT_GF200_04", null, true, int.MaxValue, false, 0, false, false, false)] BIAX_MAT_GF200_04 = 16,
+        [Serialize("MESH_G75_04", null, true, int.MaxValue, false, 0, false, false, false)] MESH_G75_04 = 17,
+        [Serialize("UNIAX_MAT_GF100_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF100_04 = 18,
+        [Serialize("UNIAX_MAT_GF200_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF200_04 = 19,
+        [Serialize("UNIAX_MAT_GF225_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF225_04 = 20,
+        [Serialize("UNIAX_MAT_GF230_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF230_04 = 21
     }
 }

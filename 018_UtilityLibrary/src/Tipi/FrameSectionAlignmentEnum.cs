@@ -24,6 +24,20 @@ namespace UtilityLibrary.Tipi
         [Serialize("BottomCenter", null, true, int.MaxValue, false, 0, false, false, false)] BottomCenter = 6,
         [Serialize("BottomLeft", null, true, int.MaxValue, false, 0, false, false, false)] BottomLeft = 7,
         [Serialize("BottomRight", null, true, int.MaxValue, false, 0, false, false, false)] BottomRight = 8,
-        [Serialize("User", null, true, int.MaxValue, false, 0, false, false, false)] User = 9
+        [Serialize("User", null, true, int.MaxValue, false, 0, false, false, false)] User = 9,
+
+        /// <summary>
+        /// 10 on: arch section alignments, reference line (top, centred, bottom) by vertical or free
+        /// horizontal alignment.
+        /// </summary>
+        [Serialize("TopReference_FreeHorizontalAlign", null, true, int.MaxValue, false, 0, false, false, false)] TopReference_FreeHorizontalAlign = 10,
+        [Serialize("Centered_FreeHorizontalAlign", null, true, int.MaxValue, false, 0, false, false, false)] Centered_FreeHorizontalAlign = 11,
+        [Serialize("BottomReference_FreeHorizontalAlign", null, true, int.MaxValue, false, 0, false, false, false)] BottomReference_FreeHorizontalAlign = 12,
+        [Serialize("TopReference_CenteredVerticalAlign", null, true, int.MaxValue, false, 0, false, false, false)] TopReference_CenteredVerticalAlign = 13,
+        [Serialize("Centered_VerticalAlign", null, true, int.MaxValue, false, 0, false, false, false)] Centered_VerticalAlign = 14,
+        [Serialize("BottomReference_CenteredVerticalAlign", null, true, int.MaxValue, false, 0, false, false, false)] BottomReference_CenteredVerticalAlign = 15,
+        [Serialize("TopReference_BottomVerticalAlign", null, true, int.MaxValue, false, 0, false, false, false)] TopReference_BottomVerticalAlign = 16,
+        [Serialize("Centered_BottomVerticalAlign", null, true, int.MaxValue, false, 0, false, false, false)] Centered_BottomVerticalAlign = 17,
+        [Serialize("BottomReference_BottomVerticalAlign", null, true, int.MaxValue, false, 0, false, false, false)] BottomReference_BottomVerticalAlign = 18
     }
 }

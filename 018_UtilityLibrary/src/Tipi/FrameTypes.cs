@@ -22,7 +22,22 @@ namespace UtilityLibrary.Tipi
         [Serialize("ry")]
         ry,
         [Serialize("rz")]
-        rz
+        rz,
+
+        /// <summary>
+        /// 6: collapse direction.
+        /// </summary>
+        [Serialize("Collapse")] Collapse = 6,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("Arbitrary")] Arbitrary = 7,
+        [Serialize("Centerline")] Centerline = 8,
+        [Serialize("Left_Base")] Left_Base = 9,
+        [Serialize("Left_Top")] Left_Top = 10,
+        [Serialize("Right_Base")] Right_Base = 11,
+        [Serialize("Right_Top")] Right_Top = 12
     }
 
     /// <summary>
@@ -43,7 +58,21 @@ namespace UtilityLibrary.Tipi
         [Serialize("Reverse")]
         Reverse,
         [Serialize("Keep")]
-        Keep
+        Keep,
+
+        /// <summary>
+        /// 3 on, explicit: elastic, strengthening and weakening plastic paths.
+        /// </summary>
+        [Serialize("Elastic")] Elastic = 3,
+        [Serialize("PlasticStrengthen")] PlasticStrengthen = 4,
+        [Serialize("PlasticWeaken")] PlasticWeaken = 5,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("Arbitrary")] Arbitrary = 6,
+        [Serialize("Circular")] Circular = 7,
+        [Serialize("Linear")] Linear = 8
     }
 
     /// <summary>
@@ -54,6 +83,17 @@ namespace UtilityLibrary.Tipi
         [Serialize("Force")]
         Force,
         [Serialize("Displacement")]
-        Displacement
+        Displacement,
+
+        /// <summary>
+        /// 2: plastification phase.
+        /// </summary>
+        [Serialize("Plastification")] Plastification = 2,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("PUSHOVER")] PUSHOVER = 3,
+        [Serialize("TIMEHISTORY")] TIMEHISTORY = 4
     }
 }

@@ -25,6 +25,19 @@ namespace UtilityLibrary.Tipi
         lnk3 = 0,
         [Serialize("lnks")]
         lnks = 2,
+
+        /// <summary>
+        /// 3 on: horizontal, vertical, axisymmetric and nonlinear (OpenSees) links.
+        /// </summary>
+        [Serialize("Horizontal")] Horizontal = 3,
+        [Serialize("Vertical")] Vertical = 4,
+        [Serialize("Axisymmetric")] Axisymmetric = 5,
+        [Serialize("NonLinearOpenSees")] NonLinearOpenSees = 6,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("Tip")] Tip = 7
     }
 
     public enum MechanicalBehaviourTypeEnum
@@ -34,7 +47,18 @@ namespace UtilityLibrary.Tipi
         [Serialize("Free")]
         Free = 1,
         [Serialize("Elastic")]
-        Elastic = 2
+        Elastic = 2,
+
+        /// <summary>
+        /// 3 on: unilateral elastic and flat-cracking behaviours.
+        /// </summary>
+        [Serialize("linear_elastic_unilateral_in_compression")] linear_elastic_unilateral_in_compression = 3,
+        [Serialize("flat_cracking")] flat_cracking = 4,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("ElastoPlasticFragile")] ElastoPlasticFragile = 5
     }
 
     public enum MechanicalTypeEnum

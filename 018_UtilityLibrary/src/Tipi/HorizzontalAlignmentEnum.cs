@@ -12,5 +12,13 @@ namespace UtilityLibrary.Tipi
         [Serialize("Right", null, true, int.MaxValue, false, 0, false, false, false)] Right = 3,
         [Serialize("User", null, true, int.MaxValue, false, 0, false, false, false)] User = 4,
 
+        /// <summary>
+        /// 5 on: alignments the wall, arch and vault meshers name.
+        /// </summary>
+        [Serialize("Interno", null, true, int.MaxValue, false, 0, false, false, false)] Interno = 5,
+        [Serialize("Superiore", null, true, int.MaxValue, false, 0, false, false, false)] Superiore = 6,
+        [Serialize("Inferiore", null, true, int.MaxValue, false, 0, false, false, false)] Inferiore = 7,
+        [Serialize("AldineL", null, true, int.MaxValue, false, 0, false, false, false)] AldineL = 8,
+        [Serialize("Up", null, true, int.MaxValue, false, 0, false, false, false)] Up = 9
     }
 }

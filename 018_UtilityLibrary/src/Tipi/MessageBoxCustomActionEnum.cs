@@ -11,5 +11,10 @@ namespace UtilityLibrary.Tipi
         No = 2,
         YesToAll = 3,
         NoToAll = 4,
+
+        /// <summary>
+        /// 0: no action chosen.
+        /// </summary>
+        Nothing = 0
     }
 }

@@ -58,7 +58,27 @@ namespace UtilityLibrary.Tipi
         Ch9,
         QuadColorMapMainCompression,
         VertexColorMapMainCompression,
-       
+
+        /// <summary>
+        /// Report tables and outputs of the 016 report window (appended, implicit).
+        /// </summary>
+        ReportX_Displacements = 52,
+        ReportY_Displacements = 53,
+        ReportZ_Displacements = 54,
+        Report_Cables = 55,
+        Report_Fibers = 56,
+        Report_Frames = 57,
+        Report_Layers = 58,
+        Report_Links = 59,
+        Report_ModalSumm = 60,
+        Report_Modelling = 61,
+        Report_Nodes = 62,
+        Report_Output = 63,
+        Report_Shells = 64,
+        Report_Solids = 65,
+        Report_StageStage = 66,
+        Report_Tendons = 67,
+        Report_WordOutput = 68
     }
 
 

@@ -10,5 +10,10 @@ namespace UtilityLibrary.Tipi
         DirX = 1,
         [Serialize("DirY")]
         DirY = 2,
+
+        /// <summary>
+        /// 3: no span direction.
+        /// </summary>
+        [Serialize("None")] None = 3
     }
 }

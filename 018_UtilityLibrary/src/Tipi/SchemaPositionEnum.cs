@@ -10,6 +10,17 @@ namespace UtilityLibrary.Tipi
         [Serialize("EquallySpaced", null)]
         EquallySpaced,
         [Serialize("WorthSections", null)]
-        WorthSections
+        WorthSections,
+
+        /// <summary>
+        /// 2 on, explicit: customized and global positions.
+        /// </summary>
+        [Serialize("Customized", null)] Customized = 2,
+        [Serialize("GLOBAL", null)] GLOBAL = 3,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("all", null)] all = 4
     }
 }

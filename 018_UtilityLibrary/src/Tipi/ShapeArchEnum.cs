@@ -14,8 +14,14 @@ namespace UtilityLibrary.Tipi
         [Serialize("Parabolic", null)]
         Parabolic = 2,
         [Serialize("Gothic", null)]
-        Gothic = 3
-    
+        Gothic = 3,
 
+        /// <summary>
+        /// 4 on: circular, basket-handle, shaped and broken arches.
+        /// </summary>
+        [Serialize("CircularArc", null)] CircularArc = 4,
+        [Serialize("basketball", null)] basketball = 5,
+        [Serialize("Sagomata", null)] Sagomata = 6,
+        [Serialize("Spezzata", null)] Spezzata = 7
     }
 }

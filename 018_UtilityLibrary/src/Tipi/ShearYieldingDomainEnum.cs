@@ -12,6 +12,20 @@ namespace UtilityLibrary.Tipi
         [Serialize("Coulomb", null)]
         Coulomb,
         [Serialize("Cacovic", null)]
-        Cacovic
+        Cacovic,
+
+        /// <summary>
+        /// 3 on, explicit: further shear domains (elastoplastic, Von Mises, vertical).
+        /// </summary>
+        [Serialize("Elastoplastic", null)] Elastoplastic = 3,
+        [Serialize("VonMises", null)] VonMises = 4,
+        [Serialize("Vertical", null)] Vertical = 5,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("Fixed", null)] Fixed = 6,
+        [Serialize("Horizontal", null)] Horizontal = 7,
+        [Serialize("NotDefined", null)] NotDefined = 8
     }
 }

@@ -12,6 +12,12 @@ namespace UtilityLibrary.Tipi
         [Serialize("Midle", null)]
         Midle,
         [Serialize("Bottom", null)]
-        Bottom
+        Bottom,
+
+        /// <summary>
+        /// 3 on, explicit: centred by major stiffness and centred on the roof.
+        /// </summary>
+        [Serialize("CenteredMajorStiffness", null)] CenteredMajorStiffness = 3,
+        [Serialize("CenteredRoof", null)] CenteredRoof = 4
     }
 }

@@ -9,6 +9,11 @@ namespace UtilityLibrary.Tipi
         All,
         BottomPlane,
         TopPlane,
+
+        /// <summary>
+        /// 4, explicit: snap on the drawing plane.
+        /// </summary>
+        Drawing = 4
     }
 
     /// <summary>
@@ -42,6 +47,13 @@ namespace UtilityLibrary.Tipi
         PerpendicularPoint,
         OrthoPoint,
         AlignmentPoint,
-        OrthoAlignmentPoint
+        OrthoAlignmentPoint,
+
+        /// <summary>
+        /// 9 on, explicit: projections on a line or arc and tangent points.
+        /// </summary>
+        ProjectionPointToLine = 9,
+        ProjectionPointToArc = 10,
+        Tangent = 11
     }
 }

@@ -14,6 +14,25 @@ namespace UtilityLibrary.Tipi
         [Serialize("Bradevia", null)]
         Bradevia = 1,
         [Serialize("ExternalUmfpack", null)]
-        ExternalUmfpack = 5
+        ExternalUmfpack = 5,
+
+        /// <summary>
+        /// 6 on: further solvers the code names (band static, mixed, MVC, OpenSees).
+        /// </summary>
+        [Serialize("BandStatic", null)] BandStatic = 6,
+        [Serialize("MIXED", null)] MIXED = 7,
+        [Serialize("MVCsolver", null)] MVCsolver = 8,
+        [Serialize("OpenSees", null)] OpenSees = 9,
+
+        /// <summary>
+        /// Mistral TMD solver.
+        /// </summary>
+        [Serialize("MistralTMD", null)] MistralTMD = 10,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("VelsaVel", null)] VelsaVel = 11,
+        [Serialize("alrera2016", null)] alrera2016 = 12
     }
 }

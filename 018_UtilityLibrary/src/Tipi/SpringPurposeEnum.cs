@@ -34,5 +34,30 @@ namespace UtilityLibrary.Tipi
         cls_cover = 90,
         [Serialize("Mat_homog", null)]
         mat_homog = 100,
+
+        /// <summary>
+        /// 110 on, steps of ten: double-T concrete fibres, moment-curvature fibre springs, single
+        /// force and torsional springs, material test springs, and springs never saved.
+        /// </summary>
+        [Serialize("Concrete", null)]
+        Concrete = 110,
+        [Serialize("MC_FF_X", null)]
+        MC_FF_X = 120,
+        [Serialize("MC_FF_Y", null)]
+        MC_FF_Y = 130,
+        [Serialize("MC_TS_FS", null)]
+        MC_TS_FS = 140,
+        [Serialize("TrasversalForce1", null)]
+        TrasversalForce1 = 150,
+        [Serialize("TrasversalForce2", null)]
+        TrasversalForce2 = 160,
+        [Serialize("Torsional", null)]
+        Torsional = 170,
+        [Serialize("Shear", null)]
+        Shear = 180,
+        [Serialize("Test", null)]
+        Test = 190,
+        [Serialize("DoNotSave", null)]
+        DoNotSave = 200,
     }
 }

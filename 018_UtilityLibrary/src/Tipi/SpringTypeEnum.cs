@@ -41,6 +41,55 @@ namespace UtilityLibrary.Tipi
         [Serialize("Concrete01", null)]
         Concrete01,
         [Serialize("Concrete04", null)]
-        Concrete04
+        Concrete04,
+
+        /// <summary>
+        /// 17 on, explicit: spring kinds the interface, truss, masonry, geotechnical and state code
+        /// name (rigid, one-sided, Coulomb variants, other programs' spring states).
+        /// </summary>
+        [Serialize("Interf_tesi", null)]
+        Interf_tesi = 17,
+        [Serialize("CompressionTension", null)]
+        CompressionTension = 18,
+        [Serialize("CompressionOnly", null)]
+        CompressionOnly = 19,
+        [Serialize("TensionOnly", null)]
+        TensionOnly = 20,
+        [Serialize("GeotechSpring", null)]
+        GeotechSpring = 21,
+        [Serialize("Lusas", null)]
+        Lusas = 22,
+        [Serialize("Sap2000", null)]
+        Sap2000 = 23,
+        [Serialize("Midas", null)]
+        Midas = 24,
+        [Serialize("Rigid", null)]
+        Rigid = 25,
+        [Serialize("ConcreteTensionStiff", null)]
+        ConcreteTensionStiff = 26,
+        [Serialize("ModMohr", null)]
+        ModMohr = 27,
+        [Serialize("UserSteel", null)]
+        UserSteel = 28,
+        [Serialize("Coulomb03Diagonal", null)]
+        Coulomb03Diagonal = 29,
+        [Serialize("Coulomb03Sliding", null)]
+        Coulomb03Sliding = 30,
+        [Serialize("ElasticTensionSurface", null)]
+        ElasticTensionSurface = 31,
+        [Serialize("ConcreteMaterial", null)]
+        ConcreteMaterial = 32,
+        [Serialize("MAX_FORCE", null)]
+        MAX_FORCE = 33,
+        [Serialize("InvertedPlasticity", null)]
+        InvertedPlasticity = 34,
+
+        /// <summary>
+        /// Spring kinds named by the 017 report.
+        /// </summary>
+        [Serialize("AD_Bilinear", null)] AD_Bilinear = 35,
+        [Serialize("AD_Steel", null)] AD_Steel = 36,
+        [Serialize("ANIna2d2Coulomb", null)] ANIna2d2Coulomb = 37,
+        [Serialize("ANIna3dCoulomb", null)] ANIna3dCoulomb = 38
     }
 }

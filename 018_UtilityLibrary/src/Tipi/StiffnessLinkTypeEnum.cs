@@ -22,5 +22,15 @@ namespace UtilityLibrary.Tipi
         /// </summary>
         [Serialize("Deformable", null)]
         Deformable,
+
+        /// <summary>
+        /// 2, explicit: elastic with damper.
+        /// </summary>
+        [Serialize("ElasticWithDamper", null)] ElasticWithDamper = 2,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("User", null)] User = 3
     }
 }

@@ -14,6 +14,13 @@ namespace UtilityLibrary.Tipi
         [Serialize("slid", null)]
         slid,
         [Serialize("slidOutPlan", null)]
-        slidOutPlan
+        slidOutPlan,
+
+        /// <summary>
+        /// 4 on, explicit: the three transversal blocks L1 to L3 of the MF interface.
+        /// </summary>
+        [Serialize("L1", null)] L1 = 4,
+        [Serialize("L2", null)] L2 = 5,
+        [Serialize("L3", null)] L3 = 6
     }
 }

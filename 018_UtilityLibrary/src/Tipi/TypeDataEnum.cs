@@ -62,6 +62,18 @@ namespace UtilityLibrary.Tipi
         [Serialize("GammaUnfavSTR_Psi1_GC", null)]
         GammaUnfavSTR_Psi1_GC,
         [Serialize("GC", null)]
-        GC
+        GC,
+
+        /// <summary>
+        /// 100 on: structural-combination (Str) and undefined coefficients.
+        /// </summary>
+        [Serialize("Str", null)] Str = 100,
+        [Serialize("Undefined", null)] Undefined = 101,
+
+        /// <summary>
+        /// Values named by the 001 IDE controls.
+        /// </summary>
+        [Serialize("none", null)] none = 102,
+        [Serialize("percentage", null)] percentage = 103
     }
 }

@@ -10,7 +10,14 @@ namespace UtilityLibrary.Tipi
         IntersectionOnlyElementExistent = 1,// interseca gli esistenti, vuoi anche quelli solo da fare
         IntersectionElementExistentAndNew = 2,// interseca gli esistenti e vuoi anche quelli solo da fare)
         IntersectionSegment = 3,
-        IntersectionOnlyElementNew = 4// supponiamo che i nuovi mi intersecano 
+        IntersectionOnlyElementNew = 4,// supponiamo che i nuovi mi intersecano
+
+        /// <summary>
+        /// 5 on: node/edge intersections of geometry frames (node on frame, node off frame, edge).
+        /// </summary>
+        Node_NODEInGeometryFrame_1 = 5,
+        Node_NESSUNONODEInGeometryFrame_2 = 6,
+        EdgeGeometryFrame_NESSUNONODEInGeometryFrame_4 = 7
     }
 
 }

@@ -11,6 +11,12 @@ namespace UtilityLibrary.Tipi
         [Serialize("TwoSprings", null)]
         TwoSprings = 1, // cinematica connessioni a torre
         [Serialize("RotationalSpring", null)]
-        RotationalSpring // ril-ass in testa
+        RotationalSpring, // ril-ass in testa
+
+        /// <summary>
+        /// 3 on: no torsional model and the participation model.
+        /// </summary>
+        [Serialize("NoTorsion", null)] NoTorsion = 3,
+        [Serialize("Participation", null)] Participation = 4
     }
 }

@@ -37,6 +37,7 @@ namespace Microsoft.Xna.Framework
             return FromArray(r);
         }
         public static Matrix operator +(Matrix a, Matrix b) { float[] x = a.ToArray(), y = b.ToArray(); for (int i = 0; i < 16; i++) x[i] += y[i]; return FromArray(x); }
+        public static Matrix operator *(Matrix a, float k) { float[] x = a.ToArray(); for (int i = 0; i < 16; i++) x[i] *= k; return FromArray(x); }
         public static Matrix operator /(Matrix a, float d) { float[] x = a.ToArray(); for (int i = 0; i < 16; i++) x[i] /= d; return FromArray(x); }
         public static Matrix Transpose(Matrix m)
         {

@@ -80,7 +80,7 @@ namespace IDEcontrols.ConstitutiveLaw
                     case ShapeFunctionEnum.Linear:
                         n = Operations.GenerateLinear(cicli, steps, ni, nf);
                         break;
-                    case ShapeFunctionEnum.Cyclic:
+                    case ShapeFunctionEnum.Cycles:
                         n = Operations.GenerateCycles(cicli, steps, ni, nf);
                         break;
                 }
@@ -157,7 +157,7 @@ namespace IDEcontrols.ConstitutiveLaw
                     unitsControlNf.Visibility = Visibility.Visible;
                     break;
                 case 2:
-                    _shapeFunctionN = ShapeFunctionEnum.Cyclic;
+                    _shapeFunctionN = ShapeFunctionEnum.Cycles;
                     labelNi.Content = "Ni = ";
                     labelNf.Visibility = Visibility.Visible;
                     unitsControlNf.Visibility = Visibility.Visible;
@@ -342,7 +342,7 @@ namespace IDEcontrols.ConstitutiveLaw
                     case ShapeFunctionEnum.Linear:
                         n = Operations.GenerateLinear(cicli, steps, ni, nf);
                         break;
-                    case ShapeFunctionEnum.Cyclic:
+                    case ShapeFunctionEnum.Cycles:
                         n = Operations.GenerateCycles(cicli, steps, ni, nf);
                         break;
                 }

@@ -122,7 +122,7 @@ namespace IDEcontrols.ConstitutiveLaw
                     case ShapeFunctionEnum.Linear:
                         NormalStressl = Operations.GenerateLinear(cicli, num_pass, vn0, vn1);
                         break;
-                    case ShapeFunctionEnum.Cyclic:
+                    case ShapeFunctionEnum.Cycles:
                         NormalStressl = Operations.GenerateCycles(cicli, num_pass, vn0, vn1);
                         break;
                 }
@@ -287,7 +287,7 @@ namespace IDEcontrols.ConstitutiveLaw
                     this.unitsControlNf.Visibility = Visibility.Visible;
                     break;
                 case 2:
-                    _shapeFunctionN = ShapeFunctionEnum.Cyclic;
+                    _shapeFunctionN = ShapeFunctionEnum.Cycles;
                     this.labelNi.Content = "Ni = ";
                     this.labelNf.Visibility = Visibility.Visible;
                     this.unitsControlNf.Visibility = Visibility.Visible;

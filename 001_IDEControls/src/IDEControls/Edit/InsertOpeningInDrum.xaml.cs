@@ -29,7 +29,7 @@ namespace IDEcontrols.Edit
 
             opening = new Objects.Opening();
             opening.ParentKey = drumKey ;
-            opening.ParentTypeElement = ElementTypeEnum.IDRUM3;
+            opening.ParentTypeElement = ElementTypeEnum.Drum;
             opening.AttributeType = AttributeTypeEnum.NONE;
 
 

@@ -176,7 +176,7 @@ namespace IDEcontrols.Load
                 DirY = it.DirY,
                 DirZ = it.DirZ,
                 IsProjected = it.IsProjected,
-                IsProjectedEditable = (it.IdTypeLoad != TypeLoadEnum.AreaLoad)
+                IsProjectedEditable = (it.IdTypeLoad != TypeLoadEnum.Area)
             };
 
             // Every row gets this fixed destination id and an empty destination label, whatever
@@ -643,9 +643,9 @@ namespace IDEcontrols.Load
                 Description = "Load N." + No.ToString(),
                 IdLoadTemplate = _loadTemplate.Key,
                 IdLoadCondition = 5,
-                IdTypeLoad = TypeLoadEnum.PointLoad,
+                IdTypeLoad = TypeLoadEnum.Force,
                 IdUseDestination = (int)(DefaultLoadUsage),
-                IdLoadDirection = (int)ElementLoadDirectionEnum.HorizzontalForceX,//default
+                IdLoadDirection = (int)ElementLoadDirectionEnum.GlobalX,//default
                 DirX = 0,
                 DirY = 0,
                 DirZ = -1,
@@ -1174,7 +1174,7 @@ namespace IDEcontrols.Load
                                     Name = tplName,
                                     IdLoadTemplate = _loadTemplate.Key,
                                     IdLoadCondition = LC.Id,
-                                    IdTypeLoad = TypeLoadEnum.PointLoad,
+                                    IdTypeLoad = TypeLoadEnum.Force,
                                     IdUseDestination = (int)DestinazioneUsoEnum.Area,
                                     IdLoadDirection = (int)DirType,
                                     IsLoadAbscissaNormalized = false,

@@ -175,7 +175,7 @@ namespace IDEcontrols.Load
                 case PurposeTypeEnum.Permanen:                    
                     TypeLoadColumn.Visibility = Visibility.Collapsed;
                     break;
-                case PurposeTypeEnum.PuntualLoad:
+                case PurposeTypeEnum.PointLoad:
                     checkBoxSelfWeight.Visibility = Visibility.Collapsed;
                     IsProjectedColumn.Visibility = Visibility.Collapsed;
                     break;
@@ -207,7 +207,7 @@ namespace IDEcontrols.Load
                 case PurposeTypeEnum.Permanen:
                     _dimension = DimensionalFigureEnum.ForcePerSurface;
                     break;
-                case PurposeTypeEnum.PuntualLoad:
+                case PurposeTypeEnum.PointLoad:
 
                     switch (item.IdTypeLoad)
                     {
@@ -446,7 +446,7 @@ namespace IDEcontrols.Load
                 }
                 else if (cell == 3)
                 {
-                    if (_loadTemplate.PurposeType != PurposeTypeEnum.PuntualLoad)
+                    if (_loadTemplate.PurposeType != PurposeTypeEnum.PointLoad)
                     {
                         EventLoggerAndDebug.MessageBoxWindow.Show("Unable to modify the type load because this is not a point load.",
                                                                 Software.NameHiStrA,
@@ -605,7 +605,7 @@ namespace IDEcontrols.Load
                 case PurposeTypeEnum.Strip:
                     LoadValue_Current = _CombinationCoefficients[IdUseDestination].LoadLineValue;
                     break;
-                case PurposeTypeEnum.PuntualLoad:
+                case PurposeTypeEnum.PointLoad:
                     LoadValue_Current = _CombinationCoefficients[IdUseDestination].LoadPointValue;
                     break;
             }
@@ -675,7 +675,7 @@ namespace IDEcontrols.Load
                     //Gestione uso destinazione beta4
                     if (_lc.Action == 3)
                     {
-                        DestinazioneUsoEnum UseDestinationEnum = DestinazioneUsoEnum.Residential_Areas_Category_A;//default
+                        DestinazioneUsoEnum UseDestinationEnum = DestinazioneUsoEnum.AmbienteUsoResidenziale;//default
 
                         Objects.Loads.CombinationCoefficient _combcoeff = _CombinationCoefficients[(int)UseDestinationEnum];
 
@@ -1033,7 +1033,7 @@ namespace IDEcontrols.Load
             // the coefficient table.
             if (_lc.Action == 3)
             {
-                currentUseDestination = (int)DestinazioneUsoEnum.Residential_Areas_Category_A;
+                currentUseDestination = (int)DestinazioneUsoEnum.AmbienteUsoResidenziale;
 
                 psi0_var = _CombinationCoefficients[currentUseDestination].Psi0;
                 psi1_var = _CombinationCoefficients[currentUseDestination].Psi1;
@@ -1288,7 +1288,7 @@ namespace IDEcontrols.Load
                         row.Add("Use Destination");
                         row.Add("Direction");
 
-                        if (_loadTemplate.PurposeType == PurposeTypeEnum.PuntualLoad)
+                        if (_loadTemplate.PurposeType == PurposeTypeEnum.PointLoad)
                         {
                             row.Add("Value [kN]");
                         }
@@ -1339,7 +1339,7 @@ namespace IDEcontrols.Load
 
                             row.Add(item.LoadDirection.ToString());
 
-                            if (_loadTemplate.PurposeType == PurposeTypeEnum.PuntualLoad)
+                            if (_loadTemplate.PurposeType == PurposeTypeEnum.PointLoad)
                             {
                                 row.Add(item.LoadValue);
                             }

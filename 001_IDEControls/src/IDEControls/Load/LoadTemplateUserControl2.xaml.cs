@@ -198,7 +198,7 @@ namespace IDEcontrols.Load
                         IsProjectedColumn.Visibility = Visibility.Hidden;
                         break;
                     }
-                case PurposeTypeEnum.Line:
+                case PurposeTypeEnum.LineLoad:
                     {    // /!\ carico lineare
                         checkBoxSelfWeight.Visibility = Visibility.Hidden;
                         IsProjectedColumn.Visibility = Visibility.Hidden;
@@ -254,7 +254,7 @@ namespace IDEcontrols.Load
                         }
                         break;
                     }
-                case PurposeTypeEnum.Line:
+                case PurposeTypeEnum.LineLoad:
                     {
                         dim = DimensionalFigureEnum.ForcePerSurface;
                         break;
@@ -505,7 +505,7 @@ namespace IDEcontrols.Load
                 {
                     // Use destination is editable only when the row's load condition has the
                     // UseDestination action; the edit is cancelled otherwise.
-                    if (_loadconditions[_currentGridItemEditing.IdLoadCondition].Action != (int)LoadActionEnum.UseDestination)
+                    if (_loadconditions[_currentGridItemEditing.IdLoadCondition].Action != (int)ActionLoadEnum.UseDestination)
                     {
                         MessageBoxWindow.Show("Unable to modify use destination because load condition is not variable. Check load condition definition.",
                             Software.NameHiStrA,
@@ -670,7 +670,7 @@ namespace IDEcontrols.Load
                         d = _CombinationCoefficients[IdUseDestination].LoadAreaValue;
                         break;
                     }
-                case PurposeTypeEnum.Line:
+                case PurposeTypeEnum.LineLoad:
                     {
                         d = _CombinationCoefficients[IdUseDestination].LoadLineValue;
                         break;
@@ -745,10 +745,10 @@ namespace IDEcontrols.Load
                     _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdLoadCondition = e.NuovoValore.IdLoadCond;
 
                     LoadCondition loadcond = _loadconditions[e.NuovoValore.IdLoadCond];
-                    if (loadcond.Action == (int)LoadActionEnum.UseDestination)
+                    if (loadcond.Action == (int)ActionLoadEnum.UseDestination)
                     {
                         // from CONSTANT CONDITION TO UTILIZATION DESTINATION
-                        DestinazioneUsoEnum di = DestinazioneUsoEnum.Residenze_aree_suscettibili_di_affollamento;
+                        DestinazioneUsoEnum di = DestinazioneUsoEnum.AmbientiSuscettibiliDiAffollamento;
                         CombinationCoefficient C = _CombinationCoefficients[(int)di];
 
                         _sortedElementSource[_currentGridItemEditing.Chiave].IsComboDestinationEnable = true;
@@ -795,7 +795,7 @@ namespace IDEcontrols.Load
                         _sortedElementSource[_currentGridItemEditing.Chiave].IdTypeLoad = 0;
                         _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.Force;
                     }
-                    else if (loadcond.Action > (int)LoadActionEnum.UseDestination)
+                    else if (loadcond.Action > (int)ActionLoadEnum.UseDestination)
                     {
                         // from VARIABLE CONDITION TO UTILIZATION DESTINATION WITH PSI
                         DestinazioneUsoEnum di = DestinazioneUsoEnum.Undefined;
@@ -1064,10 +1064,10 @@ namespace IDEcontrols.Load
             float Psi0, Psi1, Psi2, loadValue;
             // The default variable condition decides whether the item starts on the fixed use
             // destination or on Undefined; both entries must exist in _CombinationCoefficients.
-            if (loadcond.Action == (int)LoadActionEnum.UseDestination)
+            if (loadcond.Action == (int)ActionLoadEnum.UseDestination)
             {
                 // from CONSTANT (variable) CONDITION TO UTILIZATION DESTINATION
-                initialIdUseDest = (int)DestinazioneUsoEnum.Residenze_aree_suscettibili_di_affollamento;
+                initialIdUseDest = (int)DestinazioneUsoEnum.AmbientiSuscettibiliDiAffollamento;
                 Psi0 = _CombinationCoefficients[initialIdUseDest].Psi0;
                 Psi1 = _CombinationCoefficients[initialIdUseDest].Psi1;
                 Psi2 = _CombinationCoefficients[initialIdUseDest].Psi2;

@@ -101,10 +101,10 @@ namespace IDEcontrols.Load
             // Radio button for uniform or worth-sections
             switch (this._schema.SchemaPosition)
             {
-                case SchemaPositionEnum.Uniform:
+                case SchemaPositionEnum.EquallySpaced:
                     this.RadioButtonEquallySpaced.IsChecked = true;
                     break;
-                case SchemaPositionEnum.AtWorthSections:
+                case SchemaPositionEnum.WorthSections:
                     this.RadioButtonWorthSections.IsChecked = true;
                     break;
             }
@@ -659,7 +659,7 @@ namespace IDEcontrols.Load
         private void RadioButtonEquallySpaced_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
             if (_suspendEvents) return;
-            _schema.SchemaPosition = SchemaPositionEnum.Uniform;
+            _schema.SchemaPosition = SchemaPositionEnum.EquallySpaced;
             UpdatePositions();
 
             // After recomputation, an empty positions grid means no positions were produced, so
@@ -681,7 +681,7 @@ namespace IDEcontrols.Load
         private void RadioButtonWorthSections_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
             if (_suspendEvents) return;
-            _schema.SchemaPosition = SchemaPositionEnum.AtWorthSections;
+            _schema.SchemaPosition = SchemaPositionEnum.WorthSections;
             UpdatePositions();
 
             // In this mode the number is added on top of the worth sections rather than being the

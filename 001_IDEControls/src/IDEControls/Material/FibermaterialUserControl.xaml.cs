@@ -97,7 +97,7 @@ namespace IDEcontrols.Material
             // is therefore what the fields show.
             _fiber.SetFRP(1f, 1f, 1f, 1f, 1f, 1f, 1f);
 
-            if (_fiber.FRP_Product == FRP_ProductEnum.CUSTOM)
+            if (_fiber.FRP_Product == FRP_ProductEnum.Custom)
             {
                 this.ComboBoxFrp_Product.SelectedIndex = 7;
             }
@@ -336,7 +336,7 @@ namespace IDEcontrols.Material
                 UnitsControlRistrutturaGs.IsReadOnly =                             advanced;
 
                 //net
-                advanced=   isLocked || (_fiber.RistrutturaNetType != RistrutturaNetTypeEnum.CUSTOM);
+                advanced=   isLocked || (_fiber.RistrutturaNetType != RistrutturaNetTypeEnum.Custom);
 
 
                 ComboBoxRistrutturaNetType.IsEnabled =                            !isLocked;
@@ -346,7 +346,7 @@ namespace IDEcontrols.Material
                 UnitsControlRistrutturaAf.IsReadOnly =                                 advanced;
 
                 //mortar
-                advanced = isLocked || (_fiber.DalterenMortarType != DalterenMortarTypeEnum.CUSTOM);
+                advanced = isLocked || (_fiber.DalterenMortarType != DalterenMortarTypeEnum.Custom);
                 ComboBoxRistrutturaMortarType.IsEnabled =                                        !isLocked;
                 ComboBoxRistrutturaMortarExpositionCondition.IsEnabled =                         !isLocked;
                 // EtaA is editable only for exposure class B or C. For every other exposure it
@@ -378,7 +378,7 @@ namespace IDEcontrols.Material
 
             // Tensile strength and Ef are editable only for a CUSTOM product. A catalogue product
             // always keeps them read-only, even when unlocked.
-            if (_fiber.FRP_Product == FRP_ProductEnum.CUSTOM)
+            if (_fiber.FRP_Product == FRP_ProductEnum.Custom)
             {
                 UnitsControlFrp_TensileStrength.IsReadOnly =    isLocked;
                 UnitsControlFrp_Ef.IsReadOnly =                 isLocked;
@@ -689,7 +689,7 @@ namespace IDEcontrols.Material
             }
             if(this.ComboBoxFrp_Product.SelectedIndex==7)
             {
-                _fiber.FRP_Product = FRP_ProductEnum.CUSTOM;
+                _fiber.FRP_Product = FRP_ProductEnum.Custom;
             }
             else
             {
@@ -746,7 +746,7 @@ namespace IDEcontrols.Material
 
                 // CUSTOM has no data sheet, so the click does nothing. Values missing from the
                 // switch behave the same.
-                case FRP_ProductEnum.CUSTOM:              uriToLaunch = null;     break;
+                case FRP_ProductEnum.Custom:              uriToLaunch = null;     break;
             }
 
             if (uriToLaunch != null)
@@ -808,12 +808,12 @@ namespace IDEcontrols.Material
             // Mortar types without a case, CUSTOM included, open nothing.
             switch (_fiber.DalterenMortarType)
             {
-                case DalterenMortarTypeEnum.CALCEMENT_10MPa   : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBCALCEM10MPa.pdf");   break;
-                case DalterenMortarTypeEnum.CALCEMENT_15MPa   : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBCALCEM15MPa.pdf");   break;
-                case DalterenMortarTypeEnum.CALCEMENT_20MPa   : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBCALCEM20MPa-1.pdf");   break;
-                case DalterenMortarTypeEnum.NHL_5MPa          : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBNHL5MPa.pdf");   break;
-                case DalterenMortarTypeEnum.NHL_10MPa         : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBNHL10MPa.pdf");   break;
-                case DalterenMortarTypeEnum.NHL_15MPa         : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBNHL15MPa.pdf");   break;
+                case DalterenMortarTypeEnum.FBCALCEM10MPa   : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBCALCEM10MPa.pdf");   break;
+                case DalterenMortarTypeEnum.FBCALCEM15MPa   : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBCALCEM15MPa.pdf");   break;
+                case DalterenMortarTypeEnum.FBCALCEM20MPa   : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBCALCEM20MPa-1.pdf");   break;
+                case DalterenMortarTypeEnum.FBNHL5MPa          : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBNHL5MPa.pdf");   break;
+                case DalterenMortarTypeEnum.FBNHL10MPa         : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBNHL10MPa.pdf");   break;
+                case DalterenMortarTypeEnum.FBNHL15MPa         : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBNHL15MPa.pdf");   break;
             }
 
             if (uriToLaunch != null)

@@ -142,79 +142,79 @@ namespace IDEcontrols.Material
             // and description unchanged.
             switch (tmaterial)
             {
-                case ExistentMasonryTypology.Stone:
+                case ExistentMasonryTypology.MuraturaPietrameDisordinataNTC08:
                     ComboBoxTypology.SelectedIndex = 0;
                     TextBlockDescription.Text = "Muratura in pietrame disordinata (ciottoli, pietre erratiche e irregolari)";
                     break;
-                case ExistentMasonryTypology.StoneAshlar:
+                case ExistentMasonryTypology.MuraturaConciSbozzatiNTC08:
                     ComboBoxTypology.SelectedIndex = 1;
                     TextBlockDescription.Text = "Muratura a conci sbozzati, con paramento di limitato spessore e nucleo interno";
                     break;
-                case ExistentMasonryTypology.StoneRegular:
+                case ExistentMasonryTypology.MuraturaPietraSpaccoNTC08:
                     ComboBoxTypology.SelectedIndex = 2;
                     TextBlockDescription.Text = "Muratura in pietre a spacco con buona tessitura";
                     break;
-                case ExistentMasonryTypology.StoneSoft:
+                case ExistentMasonryTypology.MuraturaConciPietraTeneraNTC08:
                     ComboBoxTypology.SelectedIndex = 3;
                     TextBlockDescription.Text = "Muratura a conci di pietra tenera (tufo, calcarenite, ecc.)";
                     break;
-                case ExistentMasonryTypology.StoneSquared:
+                case ExistentMasonryTypology.MuraturaBlocchiLapideiNTC08:
                     ComboBoxTypology.SelectedIndex = 4;
                     TextBlockDescription.Text = "Muratura a blocchi lapidei squadrati";
                     break;
-                case ExistentMasonryTypology.Brick:
+                case ExistentMasonryTypology.MuraturaMattoniPieniNTC08:
                     ComboBoxTypology.SelectedIndex = 5;
                     TextBlockDescription.Text = "Muratura in mattoni pieni e malta di calce ";
                     break;
-                case ExistentMasonryTypology.BrickPorous:
+                case ExistentMasonryTypology.MuraturaMattoniSemipieniNTC08:
                     ComboBoxTypology.SelectedIndex = 6;
                     TextBlockDescription.Text = "Muratura in mattoni semipieni con malta cementizia (es.: doppio UNI foratura \u0011< 40%)";
                     break;
-                case ExistentMasonryTypology.BrickBlockClayTwoHoleVertical:
+                case ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniNTC08:
                     ComboBoxTypology.SelectedIndex = 7;
                     TextBlockDescription.Text = "Muratura in blocchi laterizi semipieni (perc. foratura < 45%)";
                     break;
-                case ExistentMasonryTypology.BrickBlockClayThreeHoleVertical:
+                case ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniGiuntiSeccoNTC08:
                     ComboBoxTypology.SelectedIndex = 8;
                     TextBlockDescription.Text = "Muratura in blocchi laterizi semipieni, con giunti verticali a secco (perc. foratura < 45%) ";
                     break;
-                case ExistentMasonryTypology.BrickBlockLightweightEightHole:
+                case ExistentMasonryTypology.MuraturaBlocchiCalcestruzzoNTC08:
                     ComboBoxTypology.SelectedIndex = 9;
                     TextBlockDescription.Text = "Muratura in blocchi di calcestruzzo o argilla espansa (perc. foratura tra 45% e 65%)";
                     break;
-                case ExistentMasonryTypology.BrickBlockLightweightTwelveHole:
+                case ExistentMasonryTypology.MuraturaBlcocchiCalcestruzzoSemipieniNTC08:
                     ComboBoxTypology.SelectedIndex = 10;
                     TextBlockDescription.Text = "Muratura in blocchi di calcestruzzo semipieni (foratura < 45%)";
                     break;
-                case ExistentMasonryTypology.Stone_New:
+                case ExistentMasonryTypology.MuraturaPietrameDisordinataNTC18:
                     ComboBoxTypology.SelectedIndex = 11;
                     TextBlockDescription.Text = "Muratura in pietrame disordinata (ciottoli, pietre erratiche e irregolari)";
                     break;
-                case ExistentMasonryTypology.StoneAshlar_New:
+                case ExistentMasonryTypology.MuraturaConciSbozzatiNTC18:
                     ComboBoxTypology.SelectedIndex = 12;
                     TextBlockDescription.Text = "Muratura a conci sbozzati, con paramenti di spessore disomogeneo";
                     break;
-                case ExistentMasonryTypology.StoneRegular_New:
+                case ExistentMasonryTypology.MuraturaPietraSpaccoNTC18:
                     ComboBoxTypology.SelectedIndex = 13;
                     TextBlockDescription.Text = "Muratura in pietre a spacco con buona tessitura";
                     break;
-                case ExistentMasonryTypology.StoneSoft_New:
+                case ExistentMasonryTypology.MuraturaIrregolarePietraTeneraNTC18:
                     ComboBoxTypology.SelectedIndex = 14;
                     TextBlockDescription.Text = "Muratura irregolare di pietra tenera (tufo, calcarenite, ecc.)";
                     break;
-                case ExistentMasonryTypology.StoneSquared_New:
+                case ExistentMasonryTypology.MuraturaConciRegolariPietraTeneraNTC18:
                     ComboBoxTypology.SelectedIndex = 15;
                     TextBlockDescription.Text = "Muratura a conci regolari di pietra tenera (tufo, calcarenite, ecc.)";
                     break;
-                case ExistentMasonryTypology.Brick_New:
+                case ExistentMasonryTypology.MuraturaBlocchiLapideiNTC18:
                     ComboBoxTypology.SelectedIndex = 16;
                     TextBlockDescription.Text = "Muratura a blocchi lapidei squadrati";
                     break;
-                case ExistentMasonryTypology.BrickPorous_New:
+                case ExistentMasonryTypology.MuraturaMattoniPieniNTC18:
                     ComboBoxTypology.SelectedIndex = 17;
                     TextBlockDescription.Text = "Muratura in mattoni pieni e malta di calce ";
                     break;
-                case ExistentMasonryTypology.BrickBlockClayTwoHoleVertical_New:
+                case ExistentMasonryTypology.MuraturaMattoniSemipieniNTC18:
                     ComboBoxTypology.SelectedIndex = 18;
                     TextBlockDescription.Text = "Muratura in mattoni semipieni con malta cementizia (es.: doppio UNI foratura \u0011< 40%)";
                     break;
@@ -226,13 +226,13 @@ namespace IDEcontrols.Material
             // ComboBoxLC_SelectionChanged.
             switch (lc)
             {
-                case LivelloConoscenza.DatiParzialmenteDesunti:
+                case LivelloConoscenza.LC1:
                     ComboBoxLC.SelectedIndex = 0;
                     break;
-                case LivelloConoscenza.DatiPienamenteDesunti:
+                case LivelloConoscenza.LC2:
                     ComboBoxLC.SelectedIndex = 1;
                     break;
-                case LivelloConoscenza.DatiDiProgetto:
+                case LivelloConoscenza.LC3:
                     ComboBoxLC.SelectedIndex = 2;
                     break;
             }
@@ -352,61 +352,61 @@ namespace IDEcontrols.Material
             switch (index)
             {
                 case 0:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.Stone;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaPietrameDisordinataNTC08;
                     break;
                 case 1:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneAshlar;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaConciSbozzatiNTC08;
                     break;
                 case 2:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneRegular;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaPietraSpaccoNTC08;
                     break;
                 case 3:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneSoft;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaConciPietraTeneraNTC08;
                     break;
                 case 4:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneSquared;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaBlocchiLapideiNTC08;
                     break;
                 case 5:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.Brick;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaMattoniPieniNTC08;
                     break;
                 case 6:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickPorous;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaMattoniSemipieniNTC08;
                     break;
                 case 7:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickBlockClayTwoHoleVertical;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniNTC08;
                     break;
                 case 8:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickBlockClayThreeHoleVertical;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniGiuntiSeccoNTC08;
                     break;
                 case 9:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickBlockLightweightEightHole;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaBlocchiCalcestruzzoNTC08;
                     break;
                 case 10:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickBlockLightweightTwelveHole;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaBlcocchiCalcestruzzoSemipieniNTC08;
                     break;
                 case 11:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.Stone_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaPietrameDisordinataNTC18;
                     break;
                 case 12:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneAshlar_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaConciSbozzatiNTC18;
                     break;
                 case 13:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneRegular_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaPietraSpaccoNTC18;
                     break;
                 case 14:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneSoft_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaIrregolarePietraTeneraNTC18;
                     break;
                 case 15:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.StoneSquared_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaConciRegolariPietraTeneraNTC18;
                     break;
                 case 16:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.Brick_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaBlocchiLapideiNTC18;
                     break;
                 case 17:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickPorous_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaMattoniPieniNTC18;
                     break;
                 case 18:
-                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.BrickBlockClayTwoHoleVertical_New;
+                    _masonry.existentMasonryMaterial = ExistentMasonryTypology.MuraturaMattoniSemipieniNTC18;
                     break;
             }
 
@@ -415,11 +415,11 @@ namespace IDEcontrols.Material
             // ones. The label names the table the corrective coefficients come from. A typology
             // added to the older group must be listed in this condition, otherwise it gets the
             // newer label.
-            if ((tmaterial == ExistentMasonryTypology.Stone) || (tmaterial == ExistentMasonryTypology.StoneAshlar) || (tmaterial == ExistentMasonryTypology.StoneRegular)
-                || (tmaterial == ExistentMasonryTypology.StoneSoft) || (tmaterial == ExistentMasonryTypology.StoneSquared) || (tmaterial == ExistentMasonryTypology.Brick)
-                || (tmaterial == ExistentMasonryTypology.BrickPorous) || (tmaterial == ExistentMasonryTypology.BrickBlockClayTwoHoleVertical)
-                || (tmaterial == ExistentMasonryTypology.BrickBlockClayThreeHoleVertical) || (tmaterial == ExistentMasonryTypology.BrickBlockLightweightEightHole)
-                || (tmaterial == ExistentMasonryTypology.BrickBlockLightweightTwelveHole))
+            if ((tmaterial == ExistentMasonryTypology.MuraturaPietrameDisordinataNTC08) || (tmaterial == ExistentMasonryTypology.MuraturaConciSbozzatiNTC08) || (tmaterial == ExistentMasonryTypology.MuraturaPietraSpaccoNTC08)
+                || (tmaterial == ExistentMasonryTypology.MuraturaConciPietraTeneraNTC08) || (tmaterial == ExistentMasonryTypology.MuraturaBlocchiLapideiNTC08) || (tmaterial == ExistentMasonryTypology.MuraturaMattoniPieniNTC08)
+                || (tmaterial == ExistentMasonryTypology.MuraturaMattoniSemipieniNTC08) || (tmaterial == ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniNTC08)
+                || (tmaterial == ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniGiuntiSeccoNTC08) || (tmaterial == ExistentMasonryTypology.MuraturaBlocchiCalcestruzzoNTC08)
+                || (tmaterial == ExistentMasonryTypology.MuraturaBlcocchiCalcestruzzoSemipieniNTC08))
             {
                 LabelCode.Content = "Corrective coefficients of mechanical properties(Circ. 2 / 2 / 2009 n. 617 C.S.LL.PP.)";
             }
@@ -514,13 +514,13 @@ namespace IDEcontrols.Material
             {
 
                 case 0:
-                    _masonry.LC = LivelloConoscenza.DatiParzialmenteDesunti;
+                    _masonry.LC = LivelloConoscenza.LC1;
                     break;
                 case 1:
-                    _masonry.LC = LivelloConoscenza.DatiPienamenteDesunti;
+                    _masonry.LC = LivelloConoscenza.LC2;
                     break;
                 case 2:
-                    _masonry.LC = LivelloConoscenza.DatiDiProgetto;
+                    _masonry.LC = LivelloConoscenza.LC3;
                     break;
             }
 
@@ -743,7 +743,7 @@ namespace IDEcontrols.Material
                 case ShearYieldingDomainEnum.Fixed:
                     ComboBoxShearYieldingDomain.SelectedIndex = 0;
                     break;
-                case ShearYieldingDomainEnum.VariableWithCoulombCriterion:
+                case ShearYieldingDomainEnum.Coulomb:
                     ComboBoxShearYieldingDomain.SelectedIndex = 1;
                     break;
             }
@@ -820,7 +820,7 @@ namespace IDEcontrols.Material
                 case ShearYieldingDomainEnum.Fixed:
                     ComboBoxYieldingSlidingHor.SelectedIndex = 0;
                     break;
-                case ShearYieldingDomainEnum.VariableWithCoulombCriterion:
+                case ShearYieldingDomainEnum.Coulomb:
                     ComboBoxYieldingSlidingHor.SelectedIndex = 1;
                     break;
             }
@@ -829,7 +829,7 @@ namespace IDEcontrols.Material
                 case ShearYieldingDomainEnum.Fixed:
                     ComboBoxYieldingSlidingDir2.SelectedIndex = 0;
                     break;
-                case ShearYieldingDomainEnum.VariableWithCoulombCriterion:
+                case ShearYieldingDomainEnum.Coulomb:
                     ComboBoxYieldingSlidingDir2.SelectedIndex = 1;
                     break;
             }
@@ -838,7 +838,7 @@ namespace IDEcontrols.Material
                 case ShearYieldingDomainEnum.Fixed:
                     ComboBoxYieldingSlidingDir3.SelectedIndex = 0;
                     break;
-                case ShearYieldingDomainEnum.VariableWithCoulombCriterion:
+                case ShearYieldingDomainEnum.Coulomb:
                     ComboBoxYieldingSlidingDir3.SelectedIndex = 1;
                     break;
             }
@@ -1203,7 +1203,7 @@ namespace IDEcontrols.Material
                 case HystereticTensileCurveTypeEnum.Elastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_elastic.png", UriKind.Relative);
                     break;
-                case HystereticTensileCurveTypeEnum.ElastoPlastic:
+                case HystereticTensileCurveTypeEnum.Elastoplastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_linear_hardening.png", UriKind.Relative);
                     break;
                 case HystereticTensileCurveTypeEnum.LinearSoftening:
@@ -1226,7 +1226,7 @@ namespace IDEcontrols.Material
                 case HystereticCompressiveCurveTypeEnum.Elastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_elastic.png", UriKind.Relative);
                     break;
-                case HystereticCompressiveCurveTypeEnum.ElastoPlastic:
+                case HystereticCompressiveCurveTypeEnum.Elastoplastic:
                     DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_linear_hardening.png", UriKind.Relative);
                     break;
                 case HystereticCompressiveCurveTypeEnum.LinearSoftening:
@@ -1260,7 +1260,7 @@ namespace IDEcontrols.Material
                     case HystereticTensileCurveTypeEnum.Elastic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_elastic.png", UriKind.Relative);
                         break;
-                    case HystereticTensileCurveTypeEnum.ElastoPlastic:
+                    case HystereticTensileCurveTypeEnum.Elastoplastic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/tensile_linear_hardening.png", UriKind.Relative);
                         break;
                     case HystereticTensileCurveTypeEnum.LinearSoftening:
@@ -1283,7 +1283,7 @@ namespace IDEcontrols.Material
                     case HystereticCompressiveCurveTypeEnum.Elastic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_elastic.png", UriKind.Relative);
                         break;
-                    case HystereticCompressiveCurveTypeEnum.ElastoPlastic:
+                    case HystereticCompressiveCurveTypeEnum.Elastoplastic:
                         DialogBoxImage.UriSource = new Uri(@"/WpfStyle;component/Images/compressive_linear_hardening.png", UriKind.Relative);
                         break;
                     case HystereticCompressiveCurveTypeEnum.LinearSoftening:
@@ -1345,7 +1345,7 @@ namespace IDEcontrols.Material
                 case HystereticTensileCurveTypeEnum.Elastic:
                     ey_limit = ey_temp * 3;
                     break;
-                case HystereticTensileCurveTypeEnum.ElastoPlastic:
+                case HystereticTensileCurveTypeEnum.Elastoplastic:
                     ey_limit = ey_min * 3;
                     if (_masonry.IsDuctTraz) ey_limit = ey_temp + ey_min * _masonry.DuctTrazRockingHor * 1.2f;
                     break;
@@ -1365,7 +1365,7 @@ namespace IDEcontrols.Material
                 case HystereticCompressiveCurveTypeEnum.Elastic:
                     ey_limit = Math.Max(ey_limit, ey_temp * 3);
                     break;
-                case HystereticCompressiveCurveTypeEnum.ElastoPlastic:
+                case HystereticCompressiveCurveTypeEnum.Elastoplastic:
                     float ey_compression = ey_max * 3;
                     if (_masonry.IsDuctCompr) ey_compression = ey_max + ey_max * _masonry.DuctComprRockingHor * 1.2f;
                     ey_limit = Math.Max(ey_limit, ey_compression);
@@ -1513,9 +1513,9 @@ namespace IDEcontrols.Material
             }
 
             if ((((_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastic) ||
-                (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.ElastoPlastic)) &&
+                (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastoplastic)) &&
                 _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastic) ||
-                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.ElastoPlastic)
+                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastoplastic)
             {
                 labelGt.Visibility = Visibility.Collapsed;
                 unitsControlGt.Visibility = Visibility.Collapsed;
@@ -1527,17 +1527,17 @@ namespace IDEcontrols.Material
                 // Gt is shown per direction only for the two softening laws; Elastic and
                 // ElastoPlastic do not use it.
                 if ((_masonry.TensileCurveType != HystereticTensileCurveTypeEnum.Elastic) &&
-                  (_masonry.TensileCurveType != HystereticTensileCurveTypeEnum.ElastoPlastic)) unitsControlGt.Visibility = Visibility.Visible;
+                  (_masonry.TensileCurveType != HystereticTensileCurveTypeEnum.Elastoplastic)) unitsControlGt.Visibility = Visibility.Visible;
                 else unitsControlGt.Visibility = Visibility.Collapsed;
 
                 if ((_masonry.ortpf) && (_masonry.TensileCurveTypeVertical != HystereticTensileCurveTypeEnum.Elastic) &&
-                  (_masonry.TensileCurveTypeVertical != HystereticTensileCurveTypeEnum.ElastoPlastic)) unitsControlGtVertical.Visibility = Visibility.Visible;
+                  (_masonry.TensileCurveTypeVertical != HystereticTensileCurveTypeEnum.Elastoplastic)) unitsControlGtVertical.Visibility = Visibility.Visible;
                 else unitsControlGtVertical.Visibility = Visibility.Collapsed;
             }
 
             // The plastic stiffness ratio and ductility apply only to the ElastoPlastic law.
-            if ((_masonry.TensileCurveTypeVertical != HystereticTensileCurveTypeEnum.ElastoPlastic) &&
-                _masonry.TensileCurveType != HystereticTensileCurveTypeEnum.ElastoPlastic)
+            if ((_masonry.TensileCurveTypeVertical != HystereticTensileCurveTypeEnum.Elastoplastic) &&
+                _masonry.TensileCurveType != HystereticTensileCurveTypeEnum.Elastoplastic)
             {
                 labelRatioEtTraction.Visibility = Visibility.Collapsed;
                 unitsControlRatioEtTraction.Visibility = Visibility.Collapsed;
@@ -1555,16 +1555,16 @@ namespace IDEcontrols.Material
                 LabelTractionDuctility.Visibility = Visibility.Visible;
                 CheckBoxTractionDuctility.Visibility = Visibility.Visible;
 
-                if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.ElastoPlastic) unitsControlRatioEtTraction.Visibility = Visibility.Visible;
+                if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastoplastic) unitsControlRatioEtTraction.Visibility = Visibility.Visible;
                 else unitsControlRatioEtTraction.Visibility = Visibility.Collapsed;
 
-                if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.ElastoPlastic) unitsControlTractionDuctilityHor.Visibility = Visibility.Visible;
+                if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastoplastic) unitsControlTractionDuctilityHor.Visibility = Visibility.Visible;
                 else unitsControlTractionDuctilityHor.Visibility = Visibility.Collapsed;
 
-                if (_masonry.ortpf && (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.ElastoPlastic)) unitsControlRatioEtTractionVertical.Visibility = Visibility.Visible;
+                if (_masonry.ortpf && (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastoplastic)) unitsControlRatioEtTractionVertical.Visibility = Visibility.Visible;
                 else unitsControlRatioEtTractionVertical.Visibility = Visibility.Collapsed;
 
-                if (_masonry.ortpf && (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.ElastoPlastic)) unitsControlTractionDuctilityVer.Visibility = Visibility.Visible;
+                if (_masonry.ortpf && (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastoplastic)) unitsControlTractionDuctilityVer.Visibility = Visibility.Visible;
                 else unitsControlTractionDuctilityVer.Visibility = Visibility.Collapsed;
             }
 
@@ -1633,9 +1633,9 @@ namespace IDEcontrols.Material
             }
 
             if ((((_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastic) ||
-                (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.ElastoPlastic)) &&
+                (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastoplastic)) &&
                 _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastic) ||
-                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.ElastoPlastic)
+                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastoplastic)
             {
                 labelGc.Visibility = Visibility.Collapsed;
                 unitsControlGc.Visibility = Visibility.Collapsed;
@@ -1645,16 +1645,16 @@ namespace IDEcontrols.Material
             {
                 labelGc.Visibility = Visibility.Visible;
                 if ((_masonry.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.Elastic) &&
-                  (_masonry.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.ElastoPlastic)) unitsControlGc.Visibility = Visibility.Visible;
+                  (_masonry.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.Elastoplastic)) unitsControlGc.Visibility = Visibility.Visible;
                 else unitsControlGc.Visibility = Visibility.Collapsed;
 
                 if ((_masonry.ortpf) && (_masonry.CompressiveCurveTypeVertical != HystereticCompressiveCurveTypeEnum.Elastic) &&
-                  (_masonry.CompressiveCurveTypeVertical != HystereticCompressiveCurveTypeEnum.ElastoPlastic)) unitsControlGcVertical.Visibility = Visibility.Visible;
+                  (_masonry.CompressiveCurveTypeVertical != HystereticCompressiveCurveTypeEnum.Elastoplastic)) unitsControlGcVertical.Visibility = Visibility.Visible;
                 else unitsControlGcVertical.Visibility = Visibility.Collapsed;
             }
 
-            if ((_masonry.CompressiveCurveTypeVertical != HystereticCompressiveCurveTypeEnum.ElastoPlastic) &&
-                _masonry.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.ElastoPlastic)
+            if ((_masonry.CompressiveCurveTypeVertical != HystereticCompressiveCurveTypeEnum.Elastoplastic) &&
+                _masonry.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.Elastoplastic)
             {
                 labelRatioEtCompression.Visibility = Visibility.Collapsed;
                 unitsControlRatioEtCompression.Visibility = Visibility.Collapsed;
@@ -1672,16 +1672,16 @@ namespace IDEcontrols.Material
                 LabelCompressionDuctility.Visibility = Visibility.Visible;
                 CheckBoxCompressionDuctility.Visibility = Visibility.Visible;
 
-                if (_masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.ElastoPlastic) unitsControlRatioEtCompression.Visibility = Visibility.Visible;
+                if (_masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastoplastic) unitsControlRatioEtCompression.Visibility = Visibility.Visible;
                 else unitsControlRatioEtCompression.Visibility = Visibility.Collapsed;
 
-                if (_masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.ElastoPlastic) unitsControlCompressionDuctilityHor.Visibility = Visibility.Visible;
+                if (_masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastoplastic) unitsControlCompressionDuctilityHor.Visibility = Visibility.Visible;
                 else unitsControlCompressionDuctilityHor.Visibility = Visibility.Collapsed;
 
-                if (_masonry.ortpf && (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.ElastoPlastic)) unitsControlRatioEtCompressionVertical.Visibility = Visibility.Visible;
+                if (_masonry.ortpf && (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastoplastic)) unitsControlRatioEtCompressionVertical.Visibility = Visibility.Visible;
                 else unitsControlRatioEtCompressionVertical.Visibility = Visibility.Collapsed;
 
-                if (_masonry.ortpf && (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.ElastoPlastic)) unitsControlCompressionDuctilityVer.Visibility = Visibility.Visible;
+                if (_masonry.ortpf && (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastoplastic)) unitsControlCompressionDuctilityVer.Visibility = Visibility.Visible;
                 else unitsControlCompressionDuctilityVer.Visibility = Visibility.Collapsed;
             }
         }
@@ -1698,7 +1698,7 @@ namespace IDEcontrols.Material
                     _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.Elastic;
                     break;
                 case 1:
-                    _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.ElastoPlastic;
+                    _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.Elastoplastic;
                     break;
                 case 2:
                     _masonry.TensileCurveType = HystereticTensileCurveTypeEnum.LinearSoftening;
@@ -1722,7 +1722,7 @@ namespace IDEcontrols.Material
                     _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.Elastic;
                     break;
                 case 1:
-                    _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.ElastoPlastic;
+                    _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.Elastoplastic;
                     break;
                 case 2:
                     _masonry.TensileCurveTypeVertical = HystereticTensileCurveTypeEnum.LinearSoftening;
@@ -1744,7 +1744,7 @@ namespace IDEcontrols.Material
                     _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.Elastic;
                     break;
                 case 1:
-                    _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.ElastoPlastic;
+                    _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.Elastoplastic;
                     break;
                 case 2:
                     _masonry.CompressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearSoftening;
@@ -1766,7 +1766,7 @@ namespace IDEcontrols.Material
                     _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.Elastic;
                     break;
                 case 1:
-                    _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.ElastoPlastic;
+                    _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.Elastoplastic;
                     break;
                 case 2:
                     _masonry.CompressiveCurveTypeVertical = HystereticCompressiveCurveTypeEnum.LinearSoftening;
@@ -2370,8 +2370,8 @@ namespace IDEcontrols.Material
             unitsControlShearUltimateStrain.Visibility = Visibility(isElastoPlasticOrHigher & isElastoplasticFractureEnergyDrivenOrBilinear);
             unitsControlShearUltimateStrain.IsEnabled = !_IsReadOnly;
 
-            labelShearBcacovic.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ShearYieldingDomain == ShearYieldingDomainEnum.VariableWithCoulombCriterion);
-            unitsControlShearBcacovic.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ShearYieldingDomain == ShearYieldingDomainEnum.VariableWithCoulombCriterion);
+            labelShearBcacovic.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ShearYieldingDomain == ShearYieldingDomainEnum.Coulomb);
+            unitsControlShearBcacovic.Visibility = Visibility(isElastoPlasticOrHigher && _masonry.ShearYieldingDomain == ShearYieldingDomainEnum.Coulomb);
             unitsControlShearBcacovic.IsEnabled = !_IsReadOnly;
         }
 
@@ -2383,7 +2383,7 @@ namespace IDEcontrols.Material
                     _masonry.ShearYieldingDomain = ShearYieldingDomainEnum.Fixed;
                     break;
                 case 1:
-                    _masonry.ShearYieldingDomain = ShearYieldingDomainEnum.VariableWithCoulombCriterion;
+                    _masonry.ShearYieldingDomain = ShearYieldingDomainEnum.Coulomb;
                     break;
             }
             SetControlsShearEnabled();
@@ -2433,7 +2433,7 @@ namespace IDEcontrols.Material
             // while a domain the user chose is kept. Elastic always falls back to NotDefined.
             if (_masonry.ConstitutiveLawMasonryShear != ConstitutiveLawMasonryShearEnum.Elastic && _masonry.ShearYieldingDomain == ShearYieldingDomainEnum.NotDefined)
             {
-                _masonry.ShearYieldingDomain = ShearYieldingDomainEnum.VariableWithCoulombCriterion;
+                _masonry.ShearYieldingDomain = ShearYieldingDomainEnum.Coulomb;
             }
             else if (_masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.Elastic)
             {
@@ -2450,7 +2450,7 @@ namespace IDEcontrols.Material
                 case ShearYieldingDomainEnum.Fixed:
                     ComboBoxShearYieldingDomain.SelectedIndex = 0;
                     break;
-                case ShearYieldingDomainEnum.VariableWithCoulombCriterion:
+                case ShearYieldingDomainEnum.Coulomb:
                     ComboBoxShearYieldingDomain.SelectedIndex = 1;
                     break;
             }
@@ -2829,7 +2829,7 @@ namespace IDEcontrols.Material
                     _masonry.SlidingYieldingDomainHor = ShearYieldingDomainEnum.Fixed;
                     break;
                 case 1:
-                    _masonry.SlidingYieldingDomainHor = ShearYieldingDomainEnum.VariableWithCoulombCriterion;
+                    _masonry.SlidingYieldingDomainHor = ShearYieldingDomainEnum.Coulomb;
                     break;
             }
             SetControlsSlidingEnabled();
@@ -2843,7 +2843,7 @@ namespace IDEcontrols.Material
                     _masonry.SlidingYieldingDomainVert = ShearYieldingDomainEnum.Fixed;
                     break;
                 case 1:
-                    _masonry.SlidingYieldingDomainVert = ShearYieldingDomainEnum.VariableWithCoulombCriterion;
+                    _masonry.SlidingYieldingDomainVert = ShearYieldingDomainEnum.Coulomb;
                     break;
             }
             SetControlsSlidingEnabled();
@@ -2857,7 +2857,7 @@ namespace IDEcontrols.Material
                     _masonry.SlidingYieldingDomainDir3 = ShearYieldingDomainEnum.Fixed;
                     break;
                 case 1:
-                    _masonry.SlidingYieldingDomainDir3 = ShearYieldingDomainEnum.VariableWithCoulombCriterion;
+                    _masonry.SlidingYieldingDomainDir3 = ShearYieldingDomainEnum.Coulomb;
                     break;
             }
             SetControlsSlidingEnabled();
@@ -2894,9 +2894,9 @@ namespace IDEcontrols.Material
             // The preview window opens only when neither horizontal law is Elastic or
             // ElastoPlastic. Past this check, the condition below always holds.
             if (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastic ||
-                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.ElastoPlastic ||
+                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastoplastic ||
                 _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastic ||
-                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.ElastoPlastic)
+                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastoplastic)
             {
                 MessageBoxWindow.Show("Command available when constitutive law is elasto-plastic with fractural energy fixed.",
                     Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);

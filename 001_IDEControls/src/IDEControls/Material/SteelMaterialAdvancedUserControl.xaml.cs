@@ -57,7 +57,7 @@ namespace IDEcontrols.Material
             // perfectly plastic, 1 elastic, 2 Steel01, 3 Steel02.
             switch (_steel.SteelType)
             {
-                case SteelTypeEnum.Elastic:
+                case SteelTypeEnum.LinearElastic:
                     ComboBoxSteelType.SelectedIndex = 1;
                     break;
                 case SteelTypeEnum.Steel01:
@@ -66,7 +66,7 @@ namespace IDEcontrols.Material
                 case SteelTypeEnum.Steel02:
                     ComboBoxSteelType.SelectedIndex = 3;
                     break;
-                case SteelTypeEnum.ElasticPerfectlyPlastic:
+                case SteelTypeEnum.PerfectlyPlastic:
                     ComboBoxSteelType.SelectedIndex = 0;
                     break;
             }
@@ -208,7 +208,7 @@ namespace IDEcontrols.Material
 
             switch (_steel.SteelType)
             {
-                case SteelTypeEnum.ElasticPerfectlyPlastic:
+                case SteelTypeEnum.PerfectlyPlastic:
                     Steel01AdditionalParametersGrid.Visibility = Visibility.Collapsed;
                     Steel02AdditionalParametersGrid.Visibility = Visibility.Collapsed;
                     TrazioneGrid.Visibility = Visibility.Collapsed;
@@ -219,7 +219,7 @@ namespace IDEcontrols.Material
                     UnloadCompressionCbx.Visibility = Visibility.Collapsed;
                     UnloadTractionCbx.Visibility = Visibility.Collapsed;
                     break;
-                case SteelTypeEnum.Elastic:
+                case SteelTypeEnum.LinearElastic:
                     TrazioneGrid.Visibility = Visibility.Visible;
                     CompressioneGrid.Visibility = Visibility.Visible;
                     Steel01AdditionalParametersGrid.Visibility = Visibility.Collapsed;
@@ -296,7 +296,7 @@ namespace IDEcontrols.Material
             ret &= unitsControlmuTraction.IsValidated;
             switch (_steel.SteelType)
             {
-                case SteelTypeEnum.Elastic:
+                case SteelTypeEnum.LinearElastic:
                     ret &= unitsControlDuctCompr.IsValidated;
                     ret &= unitsControlDuctTraz.IsValidated;
                     break;
@@ -559,9 +559,9 @@ namespace IDEcontrols.Material
                 return;
 
             if (ComboBoxSteelType.SelectedIndex == 0)
-                _steel.SteelType = SteelTypeEnum.ElasticPerfectlyPlastic;
+                _steel.SteelType = SteelTypeEnum.PerfectlyPlastic;
             else if (ComboBoxSteelType.SelectedIndex == 1)
-                _steel.SteelType = SteelTypeEnum.Elastic;
+                _steel.SteelType = SteelTypeEnum.LinearElastic;
             else if (ComboBoxSteelType.SelectedIndex == 2)
             {
                 _steel.SteelType = SteelTypeEnum.Steel01;

@@ -82,11 +82,11 @@ namespace IDEcontrols.PropertyControl
 
                 switch (_modeOfUse)
                 {
-                    case ModeOfUseEnum.GeometryFrameDesign:
+                    case ModeOfUseEnum.DesignGeometryFrameBy2Points:
                     case ModeOfUseEnum.GeometryFrameChainDesign:
                         RefreshInGeometryFrameDesignMode();
                         break;
-                    case ModeOfUseEnum.TrussDesign:
+                    case ModeOfUseEnum.DesignTruss:
                     case ModeOfUseEnum.TrussChainDesign:
                         RefreshInTrussDesignMode();
                         break;
@@ -94,13 +94,13 @@ namespace IDEcontrols.PropertyControl
                     case ModeOfUseEnum.SolidExtrusionDesign:
                         RefreshInSolidDesignMode();
                         break;
-                    case ModeOfUseEnum.VertexDesign:
+                    case ModeOfUseEnum.DesignVertex:
                         RefreshInVertexDesignMode();
                         break;
-                    case ModeOfUseEnum.QuadDesign:
+                    case ModeOfUseEnum.DesignQuad:
                         RefreshInQuadDesignMode();
                         break;
-                    case ModeOfUseEnum.FiberDesign:
+                    case ModeOfUseEnum.DesignFiber:
                     case ModeOfUseEnum.GeometryFiberDesign:
                         RefreshInFiberDesignMode();
                         break;
@@ -111,22 +111,22 @@ namespace IDEcontrols.PropertyControl
                         RefreshInBarrelVaultDesignMode(ref this._model.Collections);
                         break;
                     case ModeOfUseEnum.GeometryPanelDesign:
-                    case ModeOfUseEnum.GeometrySlabDesign:
+                    case ModeOfUseEnum.DesignGeometrySlab:
                         RefreshInGeometryPanelDesignMode();
                         break;
-                    case ModeOfUseEnum.GeometryLineRestraintDesign:
+                    case ModeOfUseEnum.DesignGeometryLineRestraintBy2Points:
                         RefreshInGeometryLineRestraintDesignMode();
                         break;
-                    case ModeOfUseEnum.GeometryPointRestraintDesign:
+                    case ModeOfUseEnum.DesignGeometryPointRestraintBy1Point:
                         RefreshInGeometryPointRestraintDesignMode();
                         break;
-                    case ModeOfUseEnum.SurfaceRestraintDesign:
+                    case ModeOfUseEnum.DesignSurfaceRestraintBy4Points:
                         RefreshInSurfaceRestraintDesignMode();
                         break;
-                    case ModeOfUseEnum.FrameDesign:
+                    case ModeOfUseEnum.DesignFrame:
                         RefreshInFrameDesignMode();
                         break;
-                    case ModeOfUseEnum.LinkDesign:
+                    case ModeOfUseEnum.DesignLinkBy2Points:
                         RefreshInLinkDesignMode();
                         break;
                     // Any mode without its own design template falls back to selecting mode, which
@@ -162,7 +162,7 @@ namespace IDEcontrols.PropertyControl
 
             // The Empty tag stands for "no filter". RefreshInElementSelectingMode treats it as
             // "show everything selected, or the model when nothing is".
-            var item = new ComboBoxItem() { Content = "All elements", Tag = ElementTypeEnum.Empty };
+            var item = new ComboBoxItem() { Content = "All elements", Tag = ElementTypeEnum.All };
             comboBox1.Items.Add(item);
             item = null;
             int numero;
@@ -443,7 +443,7 @@ namespace IDEcontrols.PropertyControl
             _selectedObject = null;
             _selectedObjects = null;
 
-            if (_typeElement == ElementTypeEnum.Empty)
+            if (_typeElement == ElementTypeEnum.All)
             {
                 // The count covers all directly selected elements, whatever their visibility. 0
                 // shows the model report, 1 shows that element, and more than 1 shows a multi-edit

@@ -870,13 +870,13 @@ namespace IDEcontrols.PropertyControl
         private void SetLoadDirectionFromTemplateItem_Click(object sender, RoutedEventArgs e)
         {
             var loadElement = (sender as MenuItem).Tag as LoadElement;
-            loadElement.LoadElementDirection = LoadElementDirectionEnum.templateDirection;
+            loadElement.LoadElementDirection = LoadElementDirectionEnum.FromTemplate;
         }
 
         private void SetLoadDirectionCustomItem_Click(object sender, RoutedEventArgs e)
         {
             var loadElement = (sender as MenuItem).Tag as LoadElement;
-            loadElement.LoadElementDirection = LoadElementDirectionEnum.customDirection;
+            loadElement.LoadElementDirection = LoadElementDirectionEnum.Custom;
         }
 
         private void DeleteLoadElementItem_Click(object sender, RoutedEventArgs e)

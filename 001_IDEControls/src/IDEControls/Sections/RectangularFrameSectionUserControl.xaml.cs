@@ -154,7 +154,7 @@ namespace IDEcontrols.Sections
 
                         break;
 
-                    case FrameSectionTypeEnum.PlasticHinge:
+                    case FrameSectionTypeEnum.Plastic:
 
                         comboBoxComputationalModel.SelectedIndex = 1;
 
@@ -195,7 +195,7 @@ namespace IDEcontrols.Sections
                 // These radio buttons fire Checked without a suspend check, so each writes back
                 // the same material type and refreshes the panels through SetEnabledAdvanced.
                 if (sec.IsNonLinearMomentCurvatureXY) CheckBoxMomentCurvetureXY.IsChecked = true;
-                if (sec.MaterialTypeXY == FrameSectionTemplateMaterialTypeEnum.material)
+                if (sec.MaterialTypeXY == FrameSectionTemplateMaterialTypeEnum.Material)
                 {
                     RadioButtonMaterialXY.IsChecked = true;
                 }
@@ -204,7 +204,7 @@ namespace IDEcontrols.Sections
                     RadioButtonMomentCurvatureXY.IsChecked = true;
                 }
 
-                if (sec.MaterialTypeXZ == FrameSectionTemplateMaterialTypeEnum.material)
+                if (sec.MaterialTypeXZ == FrameSectionTemplateMaterialTypeEnum.Material)
                 {
                     RadioButtonMaterialXZ.IsChecked = true;
                 }
@@ -246,7 +246,7 @@ namespace IDEcontrols.Sections
                 // Nothing here reads _suspendEvents, so each Checked handler still runs.
                 switch (sec.MaterialTypeXY)
                 {
-                    case FrameSectionTemplateMaterialTypeEnum.material:
+                    case FrameSectionTemplateMaterialTypeEnum.Material:
 
                         RadioButtonMaterialXY.IsChecked = true;
                         break;
@@ -259,7 +259,7 @@ namespace IDEcontrols.Sections
 
                 switch (sec.MaterialTypeXZ)
                 {
-                    case FrameSectionTemplateMaterialTypeEnum.material:
+                    case FrameSectionTemplateMaterialTypeEnum.Material:
 
                         RadioButtonMaterialXZ.IsChecked = true;
                         break;
@@ -414,7 +414,7 @@ namespace IDEcontrols.Sections
 
         private void RadioButtonPlastic_Checked(object sender, RoutedEventArgs e)
         {
-            _sec.FrameSectionType = FrameSectionTypeEnum.PlasticHinge;
+            _sec.FrameSectionType = FrameSectionTypeEnum.Plastic;
             SetEnabledAdvanced();
         }
 
@@ -458,7 +458,7 @@ namespace IDEcontrols.Sections
 
         private void RadioButtonMaterialXY_Checked(object sender, RoutedEventArgs e)
         {
-            _sec.MaterialTypeXY = FrameSectionTemplateMaterialTypeEnum.material;
+            _sec.MaterialTypeXY = FrameSectionTemplateMaterialTypeEnum.Material;
             SetEnabledAdvanced();
         }
 
@@ -470,7 +470,7 @@ namespace IDEcontrols.Sections
 
         private void RadioButtonMaterialXZ_Checked(object sender, RoutedEventArgs e)
         {
-            _sec.MaterialTypeXZ = FrameSectionTemplateMaterialTypeEnum.material;
+            _sec.MaterialTypeXZ = FrameSectionTemplateMaterialTypeEnum.Material;
             SetEnabledAdvanced();
         }
 
@@ -493,7 +493,7 @@ namespace IDEcontrols.Sections
                     borderFiber.Visibility = Visibility.Hidden;
                     borderPlasticHinge.Visibility = Visibility.Hidden;
                     return;
-                case FrameSectionTypeEnum.PlasticHinge:
+                case FrameSectionTypeEnum.Plastic:
                     borderFiber.Visibility = Visibility.Hidden;
                     borderPlasticHinge.Visibility = Visibility.Visible;
 
@@ -514,7 +514,7 @@ namespace IDEcontrols.Sections
                             {
                                 RadioButtonMaterialXY.IsEnabled = true;
                                 RadioButtonMomentCurvatureXY.IsEnabled = true;
-                                if (_sec.MaterialTypeXY == FrameSectionTemplateMaterialTypeEnum.material)
+                                if (_sec.MaterialTypeXY == FrameSectionTemplateMaterialTypeEnum.Material)
                                 {
                                     // Checking a radio button that is not yet checked raises
                                     // Checked. That handler stores the same type and calls this
@@ -540,7 +540,7 @@ namespace IDEcontrols.Sections
                             {
                                 RadioButtonMaterialXZ.IsEnabled = true;
                                 RadioButtonMomentCurvatureXZ.IsEnabled = true;
-                                if (_sec.MaterialTypeXZ == FrameSectionTemplateMaterialTypeEnum.material)
+                                if (_sec.MaterialTypeXZ == FrameSectionTemplateMaterialTypeEnum.Material)
                                 {
                                     RadioButtonMaterialXZ.IsChecked = true;
                                     comboBoxMomentCurvatureXZ.IsEnabled = false;
@@ -592,7 +592,7 @@ namespace IDEcontrols.Sections
                     break;
 
                 case 1:
-                    _sec.FrameSectionType = FrameSectionTypeEnum.PlasticHinge;
+                    _sec.FrameSectionType = FrameSectionTypeEnum.Plastic;
                     if (!_suspendEvents) _sec.FrameType = FrameTypeEnum.M;
                     break;
 

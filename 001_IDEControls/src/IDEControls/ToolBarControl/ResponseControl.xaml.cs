@@ -54,7 +54,7 @@ namespace IDEcontrols.ToolBarControl
             graphichsUserControl1.UserControl_Loaded(sender, e);
             // The Tag marks the curve type. init clears it, so the legend is updated again when
             // the curve source changes.
-            graphichsUserControl1.Tag = PushOverCurveType.Force;
+            graphichsUserControl1.Tag = PushOverCurveType.ForceDisp;
 
             if (_hasResponse == true && graphichsUserControl1.CurveList.Count == 0)
                 return;

@@ -44,7 +44,7 @@ namespace IDEcontrols.ToolBarControl {
             if (checkBox1.IsChecked.Value) {
                 ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Force;
             } else {
-                ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Displacement;
+                ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.Displacements;
 
             }
 

@@ -174,7 +174,7 @@ namespace DBManagement.SQLiteDb
                     }
                 }
                 // Keeps the Windows Forms message loop running while the UI thread waits.
-                Application.DoEvents();
+                DoEvents();
                 Thread.Sleep(1000);
             }
         }
@@ -193,6 +193,31 @@ namespace DBManagement.SQLiteDb
             _connection = null;
         }
 
+        /// <summary>
+        /// True once Windows Forms found no message queue to pump (no display, as under Mono
+        /// without X); waits then only sleep.
+        /// </summary>
+        static bool noMessageQueue = false;
+
+        /// <summary>
+        /// Keeps the caller's message loop running while it waits for the worker.
+        /// </summary>
+        static void DoEvents()
+        {
+            if (noMessageQueue)
+            {
+                return;
+            }
+            try
+            {
+                Application.DoEvents();
+            }
+            catch (TypeInitializationException)
+            {
+                noMessageQueue = true;
+            }
+        }
+
         void TerminateSaver()
         {
             if (bw == null)
@@ -204,7 +229,7 @@ namespace DBManagement.SQLiteDb
             // only sees cancellation between blocks.
             while (bw != null && bw.IsBusy && !elapsed)
             {
-                Application.DoEvents();
+                DoEvents();
                 System.Threading.Thread.Sleep(100);
             }
             bw?.Dispose();
@@ -252,7 +277,7 @@ namespace DBManagement.SQLiteDb
             // before adding another block.
             while (queue.Count >= queueSize)
             {
-                Application.DoEvents();
+                DoEvents();
                 Thread.Sleep(500);
             }
             lock (oLock)
@@ -422,16 +447,19 @@ namespace DBManagement.SQLiteDb
                 QueueData writeTo = null;
                 lock (oLock)
                 {
-                    if (queue.Count == 0)
+                    if (queue.Count > 0)
                     {
-                        Thread.Sleep(100);
-                        continue;
+                        writeTo = queue.Dequeue();
+                        // Set under the same lock as the dequeue so FlushAndWait never sees an
+                        // empty queue while a block is still in flight.
+                        parallelSaving = true;
                     }
-
-                    writeTo = queue.Dequeue();
-                    // Set under the same lock as the dequeue so FlushAndWait never sees an empty
-                    // queue while a block is still in flight.
-                    parallelSaving = true;
+                }
+                if (writeTo == null)
+                {
+                    // Sleeps outside the lock, so Flush and FlushAndWait can take it meanwhile.
+                    Thread.Sleep(100);
+                    continue;
                 }
                 try
                 {

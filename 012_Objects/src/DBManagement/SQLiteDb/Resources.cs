@@ -449,6 +449,50 @@ CREATE TABLE InverseTriangularValues (
     Massa REAL
 );
 CREATE INDEX IX_InverseTriangularValues_Step ON InverseTriangularValues (AnalysisKey, Combination, Step);
+-- SpringStateVertical rows (Objects.ElementStates.SpringStateDBclass)
+CREATE TABLE SpringStateVertical (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    AnalysisKey INTEGER,
+    Combination INTEGER,
+    Step INTEGER,
+    ParentKey INTEGER,
+    ParentType INTEGER,
+    SpringPurpose INTEGER,
+    IdLocal INTEGER,
+    SpringType INTEGER,
+    U REAL,
+    F REAL,
+    K_tang REAL,
+    Phase INTEGER,
+    N REAL,
+    LoadIndicator INTEGER,
+    ContactArea REAL,
+    F0 REAL,
+    CmomMin REAL,
+    CmomMax REAL,
+    CrotLimNu REAL,
+    CrotLimPu REAL,
+    CrotYn REAL,
+    CrotYp REAL,
+    CPhaseUnload_t INTEGER,
+    CPhaseUnload_c INTEGER,
+    TangentReload_c REAL,
+    TangentReload_t REAL,
+    CplasticTensionIndicator INTEGER,
+    CplasticCompressionIndicator INTEGER,
+    Fy1 REAL,
+    Fy2 REAL,
+    Up1 REAL,
+    Up2 REAL,
+    Uy1 REAL,
+    Uy2 REAL,
+    Umax1 REAL,
+    Umax2 REAL,
+    Uu1 REAL,
+    Uu2 REAL
+);
+CREATE INDEX IX_SpringStateVertical_Step ON SpringStateVertical (AnalysisKey, Combination, Step);
+CREATE INDEX IX_SpringStateVertical_ParentKey ON SpringStateVertical (AnalysisKey, Combination, ParentKey, Step);
 ";
     }
 }

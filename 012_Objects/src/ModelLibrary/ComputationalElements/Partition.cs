@@ -767,7 +767,7 @@ namespace ModelLibrary.ComputationalElements
             Gdl += BoundaryGdlChild;
             // Evaluation-only elements are numbered from the final Gdl, so they never shift the
             // solved numbering.
-            foreach (var item in collections.GetComputationalElements(ComputationalElementsFlags.InternalWithEvaluation))
+            foreach (var item in collections.GetComputationalElements(ComputationalElementsFlags.WithoutStiffness))
             {
                 item.ComputeAff(Gdl);
             }
@@ -775,7 +775,7 @@ namespace ModelLibrary.ComputationalElements
         }
         public override void ResetAff()
         {
-            foreach (var item in collections.GetComputationalElements(ComputationalElementsFlags.InternalWithEvaluation))
+            foreach (var item in collections.GetComputationalElements(ComputationalElementsFlags.WithoutStiffness))
             {
                 item.ResetAff();
             }
@@ -914,7 +914,7 @@ namespace ModelLibrary.ComputationalElements
             LS.SetZeroLoad();
             if (DefaultValues.RunAsParallel(LS.N))
             {
-                Parallel.ForEach((collections.GetComputationalElements(ComputationalElementsFlags.CalculateResistingForce)), element =>
+                Parallel.ForEach((collections.GetComputationalElements(ComputationalElementsFlags.WithStiffness)), element =>
                 {
                     element.SetResistingForce();
                 });
@@ -936,7 +936,7 @@ namespace ModelLibrary.ComputationalElements
                 return;
             }
 
-            foreach (ComputationalElement element in collections.GetComputationalElements(ComputationalElementsFlags.CalculateResistingForce))
+            foreach (ComputationalElement element in collections.GetComputationalElements(ComputationalElementsFlags.WithStiffness))
             {
                 element.SetResistingForce();
             }
@@ -1013,14 +1013,14 @@ namespace ModelLibrary.ComputationalElements
 
             if (DefaultValues.SolverParallel)
             {
-                Parallel.ForEach((collections.GetComputationalElements(ComputationalElementsFlags.AssembleK)), element =>
+                Parallel.ForEach((collections.GetComputationalElements(ComputationalElementsFlags.WithStiffness)), element =>
                 {
                     element.ComputeK(alfa);
                 });
                 return;
             }
 
-            foreach (ComputationalElement element in collections.GetComputationalElements(ComputationalElementsFlags.AssembleK))
+            foreach (ComputationalElement element in collections.GetComputationalElements(ComputationalElementsFlags.WithStiffness))
             {
                 element.ComputeK(alfa);
                 element.AssembleK(LS);
@@ -1107,7 +1107,7 @@ namespace ModelLibrary.ComputationalElements
         /// </summary>
         protected void SetGravityLoads(Analysis an, int combination)
         {
-            if (an.PdeltaEffect == PdeltaEffectEnum.False) return;
+            if (an.PdeltaEffect == PdeltaEffectEnum.None) return;
             var GravityLoad = ModelLoadOperations.GetCombCoeffGravity(collections, an, combination, false);
             foreach (ComputationalElement el in collections.GetComputationalElements(ComputationalElementsFlags.All))
             {

@@ -223,7 +223,7 @@ namespace Objects
             // the purpose is not handled.
             switch (purpose)
             {
-                case SpringPurposeEnum.Trasversal:
+                case SpringPurposeEnum.Transversal1:
                     sprs = GetTrasv();
                     break;
                 case SpringPurposeEnum.Slid:
@@ -248,7 +248,7 @@ namespace Objects
                 case SpringPurposeEnum.cls_cover:
                     sprs = GetFiberClsCover();
                     break;
-                case SpringPurposeEnum.TrasversalForceSectionRebar:
+                case SpringPurposeEnum.steel_bars:
                     sprs = GetFiberSteel();
                     break;
                 case SpringPurposeEnum.Torsional:

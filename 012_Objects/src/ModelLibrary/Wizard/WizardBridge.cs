@@ -2737,7 +2737,7 @@ namespace ModelLibrary.Wizard
 
                 switch (p.PierRimpimentoCriterion)
                 {
-                    case UtilityLibrary.Tipi.PierRimpimentoEnum.FORM_IN_ANGLE:
+                    case UtilityLibrary.Tipi.PierRimpimentoEnum.TangenteInclinata:
                         {
                             ModelLibrary.Wizard.Bridge.Span sLeft = DataList[ix - 1] as ModelLibrary.Wizard.Bridge.Span;
                             ModelLibrary.Wizard.Bridge.Span sRigth = DataList[ix + 1] as ModelLibrary.Wizard.Bridge.Span;
@@ -2963,7 +2963,7 @@ namespace ModelLibrary.Wizard
 
                 switch (p.PierRimpimentoCriterion)
                 {
-                    case UtilityLibrary.Tipi.PierRimpimentoEnum.FORM_IN_ANGLE:
+                    case UtilityLibrary.Tipi.PierRimpimentoEnum.TangenteInclinata:
                         {
                             // With isLeft the pier is left of s, so the span before it is two
                             // positions back. Otherwise s is the left span and the next one is two

@@ -4,7 +4,7 @@ using Objects.Others;
 using System.Collections.Generic;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Units.UnitsManagement;
+using static UtilityLibrary.Units.UnitsManagement;
 
 namespace ModelManagement.Analyses
 {

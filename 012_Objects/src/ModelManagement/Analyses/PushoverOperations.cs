@@ -2,7 +2,7 @@ using ExcelLibrary.Excel;
 using System.Collections.Generic;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Units.UnitsManagement;
+using static UtilityLibrary.Units.UnitsManagement;
 
 namespace ModelManagement.Analyses
 {

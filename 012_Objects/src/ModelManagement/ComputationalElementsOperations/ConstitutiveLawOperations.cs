@@ -21,7 +21,7 @@ namespace ModelManagement.ComputationalElementsOperations {
             // The default law has key -1 and a Null collocation, so every model gets a linear
             // elastic law even when it has no materials; it is inserted right after the clear so
             // it always precedes the material laws.
-            ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Null;
+            ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Other;
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
 
             // assegno le leggi costitutive
@@ -84,7 +84,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                 case ConstitutiveLawFiberEnum.Elastic: {
                         ConstitutiveLawElastic ConstitutiveLaw =
                             new ConstitutiveLawElastic(m.Key, m.E);
-                        ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.FiberSpring_SigmaLoc;
+                        ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Fiber;
                         Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                         // The same instance is inserted twice, once for each slot of this
                         // collocation; the other fibre methods repeat their insert three times.
@@ -95,7 +95,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                         ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.E,
                             m.SigmaFc, m.SigmaF, m.DuctilityC, m.Ductility, true, false, 1, 1, 1, 1, 0, 0, false, 0, 0,
                             HystereticTensileCurveTypeEnum.Simmetric, HystereticCompressiveCurveTypeEnum.Simmetric);
-                        ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.FiberSpring_SigmaLoc;
+                        ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Fiber;
                         Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                         Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                         break;
@@ -111,7 +111,7 @@ namespace ModelManagement.ComputationalElementsOperations {
             // stiffness of 210; the same law instance is inserted three times under the tauLoc
             // collocation.
             ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.E / 1000);
-            ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.FiberSpring_tauLoc;
+            ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InPlaneFiber;
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -124,7 +124,7 @@ namespace ModelManagement.ComputationalElementsOperations {
             // Same stiffness reduction as the in-plane case: E / 1000, e.g. E = 30000 gives 30,
             // inserted three times for the tau-orthogonal collocation.
             ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.E / 1000);
-            ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.FiberSpring_tauorto;
+            ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfPlaneFiber;
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -140,7 +140,7 @@ namespace ModelManagement.ComputationalElementsOperations {
             // collocation.
             if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Elastic) {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Ks);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauPianoLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InPlaneDelamination;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -151,17 +151,17 @@ namespace ModelManagement.ComputationalElementsOperations {
                 // the same in either sign.
                 ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.Ks, m.c, m.c,
                     1, 1, true, true, 1, 1, 1, 1, 0, 0, false, m.Gs, m.Gs,
-                    HystereticTensileCurveTypeEnum.Bilinear, HystereticCompressiveCurveTypeEnum.Bilinear);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauPianoLoc;
+                    HystereticTensileCurveTypeEnum.LinearHardening, HystereticCompressiveCurveTypeEnum.LinearHardening);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InPlaneDelamination;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Coulomb) {
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, m.Ks,
-                    ShearYieldingDomainEnum.LimitedStrength, m.c, m.Mu, false, 1, 1.0, true, m.Gs, false, 1, 1.0E-4, 1,
+                    ShearYieldingDomainEnum.Coulomb, m.c, m.Mu, false, 1, 1.0, true, m.Gs, false, 1, 1.0E-4, 1,
                     1, 1, 0);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauPianoLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InPlaneDelamination;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -174,7 +174,7 @@ namespace ModelManagement.ComputationalElementsOperations {
         private static void SetOutOfPlaneDelaminationConstitutiveLaw(FiberMaterial m, ref Collections Collections) {
             if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Elastic) {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Ks);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauOrtoLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfPlaneDelamination;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -182,17 +182,17 @@ namespace ModelManagement.ComputationalElementsOperations {
             else if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.NonLinear) {
                 ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.Ks, m.c, m.c,
                     1, 1, true, true, 1, 1, 1, 1, 0, 0, false, m.Gs, m.Gs,
-                    HystereticTensileCurveTypeEnum.Bilinear, HystereticCompressiveCurveTypeEnum.Bilinear);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauOrtoLoc;
+                    HystereticTensileCurveTypeEnum.LinearHardening, HystereticCompressiveCurveTypeEnum.LinearHardening);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfPlaneDelamination;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else if (m.ConstitutiveLawDelamination == ConstitutiveLawDelaminationEnum.Coulomb) {
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, m.Ks,
-                    ShearYieldingDomainEnum.LimitedStrength, m.c, m.Mu, false, 1.0, 1.0, true, m.Gs, false, 1.0, 1e-4,
+                    ShearYieldingDomainEnum.Coulomb, m.c, m.Mu, false, 1.0, 1.0, true, m.Gs, false, 1.0, 1e-4,
                     1.0, 1.0, 1.0, 0.0);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_TauOrtoLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfPlaneDelamination;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
@@ -205,7 +205,7 @@ namespace ModelManagement.ComputationalElementsOperations {
         private static void SetDebondingConstitutiveLaw(FiberMaterial m, ref Collections Collections) {
             if (m.ConstitutiveLawDebonding == ConstitutiveLawDebondingEnum.Elastic) {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Kn);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_NormLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Debonding;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 // Debonding uses the normal stiffness Kn and takes two inserts, unlike the three
                 // used for the tangential delamination laws.
@@ -213,9 +213,9 @@ namespace ModelManagement.ComputationalElementsOperations {
             }
             else if (m.ConstitutiveLawDebonding == ConstitutiveLawDebondingEnum.ElastoPlastic) {
                 ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.Kn, m.SigmaC,
-                    m.SigmaT, 1, 1, true, true, 1, 1, 1, 1, 0, 0, false, m.Gt, m.Gc, HystereticTensileCurveTypeEnum.Bilinear,
-                    HystereticCompressiveCurveTypeEnum.Bilinear);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.LegatureFiberMuratura_NormLoc;
+                    m.SigmaT, 1, 1, true, true, 1, 1, 1, 1, 0, 0, false, m.Gt, m.Gc, HystereticTensileCurveTypeEnum.LinearHardening,
+                    HystereticCompressiveCurveTypeEnum.LinearHardening);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Debonding;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
@@ -243,7 +243,7 @@ namespace ModelManagement.ComputationalElementsOperations {
             // Every steel law gets Behaviour and Collocation set to -1 like concrete; a steel type
             // with no case here adds no law.
             switch (m.SteelType) {
-                case SteelTypeEnum.Elastoplastic: {
+                case SteelTypeEnum.Steel01: {
                         ConstitutiveLawHysteretic ConstitutiveLaw = new ConstitutiveLawHysteretic(m.Key, m.E, m.fydCompr,
                             m.fydTraz, m.DuctCompr, m.DuctTraz, true, true, m.betaUnloadTraction, m.betaUnloadCompression, 1, 1,
                             m.MuCompression, m.MuTraction, false, 0, 0, HystereticTensileCurveTypeEnum.Simmetric,
@@ -293,7 +293,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                 m.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastic
                ) { // elastica
                 ConstitutiveLawElastic ConstitutiveLaw1 = new ConstitutiveLawElastic(m.Key, m.Ehor);
-                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Flexional_Ehor;
+                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.HorizontalFlexional;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw1);
             }
             else {
@@ -301,7 +301,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                     m.FtmHor, m.DuctComprRockingHor, m.DuctTrazRockingHor, m.IsDuctCompr, m.IsDuctTraz,
                     m.BetaUnloadTractionRockingHor, m.BetaUnloadCompressionRockingHor, 1, 1, m.RatioEtCompression,
                     m.RatioEtTraction, false, m.Gt, m.Gc, m.TensileCurveType, m.CompressiveCurveType);
-                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Flexional_Ehor;
+                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.HorizontalFlexional;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw1);
             }
 
@@ -310,7 +310,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                 m.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastic
                ) { // elastica
                 ConstitutiveLawElastic ConstitutiveLaw1 = new ConstitutiveLawElastic(m.Key, m.Ever);
-                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Flexional_Every;
+                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.VerticalFlexional;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw1);
             }
             else {
@@ -318,7 +318,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                     m.FtmVer, m.DuctComprRockingVer, m.DuctTrazRockingVer, m.IsDuctCompr, m.IsDuctTraz,
                     m.BetaUnloadTractionRockingVer, m.BetaUnloadCompressionRockingVer, 1, 1, m.RatioEtCompression,
                     m.RatioEtTraction, false, m.GtVer, m.GcVer, m.TensileCurveTypeVertical, m.CompressiveCurveTypeVertical);
-                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Flexional_Every;
+                ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.VerticalFlexional;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw1);
             }
         }
@@ -331,14 +331,14 @@ namespace ModelManagement.ComputationalElementsOperations {
             // calcolo gtau
             float gt = m.Gd / m.AlfaShear;
             switch (m.CriterioSnervamento) {
-                case ShearYieldingDomainEnum.LimitedStrength: {
+                case ShearYieldingDomainEnum.Coulomb: {
                         ConstitutiveLawCoulomb ConstitutiveLaw;
                         // A zero friction ratio switches from the Coulomb domain to a bilinear
                         // hysteretic law that takes FmHor and fvk0d as strengths and
                         // ShearUltimateStrain as the ultimate strain on both sides.
                         if (m.FrictionRatioShear != 0) { // curva di coulomb
                             ConstitutiveLaw =
-                                new ConstitutiveLawCoulomb(m.Key, gt, ShearYieldingDomainEnum.LimitedStrength, m.fvk0d,
+                                new ConstitutiveLawCoulomb(m.Key, gt, ShearYieldingDomainEnum.Coulomb, m.fvk0d,
                                     m.FrictionRatioShear,
                                     m.IsDuctilityShear(), m.DuctilityShear, m.BetaUnloadShear,
                                     m.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.Coulomb, m.FractureEnergyShear,
@@ -352,19 +352,19 @@ namespace ModelManagement.ComputationalElementsOperations {
                             ConstitutiveLawHysteretic ConstitutiveLaw1 = new ConstitutiveLawHysteretic(m.Key, gt,
                                 m.FmHor, m.fvk0d, m.ShearUltimateStrain, m.ShearUltimateStrain, false,
                                 false, 0, 0, 1, 1, m.RatioEtCompression, m.RatioEtTraction, true, 0, 0,
-                                HystereticTensileCurveTypeEnum.Bilinear, HystereticCompressiveCurveTypeEnum.Bilinear);
+                                HystereticTensileCurveTypeEnum.LinearHardening, HystereticCompressiveCurveTypeEnum.LinearHardening);
                             ConstitutiveLaw1.Collocation = ConstitutiveLawCollocation.Shear;
                             Collections.ConstitutiveLaws.Insert(ConstitutiveLaw1);
                         }
 
                         break;
                     }
-                case ShearYieldingDomainEnum.UnlimitedStrength: {
+                case ShearYieldingDomainEnum.Cacovic: {
                         // Only the unlimited-strength domain passes Bcacovic; the limited-strength
                         // Coulomb law passes 0 in that position and takes its fracture flag from
                         // the Coulomb shear law choice.
                         ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, gt,
-                            ShearYieldingDomainEnum.UnlimitedStrength, m.fvk0d, m.FrictionRatioShear,
+                            ShearYieldingDomainEnum.Cacovic, m.fvk0d, m.FrictionRatioShear,
                             m.IsDuctilityShear(), m.DuctilityShear, m.BetaUnloadShear,
                             false, 0, m.CheckContactArea, m.ShearMaxTensileRatio, m.ShearPlasticStiffnessRatio,
                             m.ShearReloadStiffnessRatio, m.ShearPlasticStiffnessRatio2, m.ShearPlasticStrain, m.Bcacovic);
@@ -393,15 +393,16 @@ namespace ModelManagement.ComputationalElementsOperations {
             if (m.scorrhor) {
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, gt,
                     m.SlidingYieldingDomainHor, m.CohesionSlidingHor, m.FrictionRatioSlidingHor,
-                    isDuctilityCoulomb: true, 0, 0,
+                    IsDuctility: true, 0, 0,
                     m.SlidingFractureEnergy, m.Gs, m.CheckContactArea,
-                    m.SlidingMaxTensileRatioHor, m.SlidingPlasticStiffnessRatioHor);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_inPiano_tauLoc;
+                    m.SlidingMaxTensileRatioHor, m.SlidingPlasticStiffnessRatioHor,
+                    1, 1, 1);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InplaneSlidingHorizontal;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, gt);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_inPiano_tauLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InplaneSlidingHorizontal;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
 
@@ -409,15 +410,16 @@ namespace ModelManagement.ComputationalElementsOperations {
             if (m.scorrvert) {
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, gt,
                     m.SlidingYieldingDomainVert, m.CohesionSlidingVert, m.FrictionRatioSlidingVert,
-                    isDuctilityCoulomb: true, 0, 0,
+                    IsDuctility: true, 0, 0,
                     m.SlidingFractureEnergyVer, m.GsVer, m.CheckContactArea,
-                    m.SlidingMaxTensileRatioVer, m.SlidingPlasticStiffnessRatioVer);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_inPiano_tauorto;
+                    m.SlidingMaxTensileRatioVer, m.SlidingPlasticStiffnessRatioVer,
+                    1, 1, 1);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InplaneSlidingVertical;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, gt);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_inPiano_tauorto;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InplaneSlidingVertical;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
 
@@ -426,15 +428,16 @@ namespace ModelManagement.ComputationalElementsOperations {
             if (m.scorrDir3) {
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, gt,
                     m.SlidingYieldingDomainDir3, m.CohesionSlidingDir3, m.FrictionRatioSlidingDir3,
-                    isDuctilityCoulomb: true, 0, 0,
+                    IsDuctility: true, 0, 0,
                     m.SlidingFractureEnergyDir3, m.GsDir3, m.CheckContactArea, m.SlidingMaxTensileRatioVer,
-                    m.SlidingPlasticStiffnessRatioDir3);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_inPiano_axis3;
+                    m.SlidingPlasticStiffnessRatioDir3,
+                    1, 1, 1);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InplaneSlidingDir3;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, gt);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_inPiano_axis3;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.InplaneSlidingDir3;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
         }
@@ -450,15 +453,16 @@ namespace ModelManagement.ComputationalElementsOperations {
                 // CriterioSnervamento, instead of the per-direction sliding domains used in plane.
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, m.Gd, m.CriterioSnervamento,
                     m.CohesionSlidingHor, m.FrictionRatioSlidingHor,
-                    isDuctilityCoulomb: true, 0, 0,
+                    IsDuctility: true, 0, 0,
                     m.SlidingFractureEnergy, m.Gs, m.CheckContactArea,
-                    m.SlidingMaxTensileRatioHor, m.SlidingPlasticStiffnessRatioHor);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_outPiano_tauLoc;
+                    m.SlidingMaxTensileRatioHor, m.SlidingPlasticStiffnessRatioHor,
+                    1, 1, 1);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfplaneSlidingHorizontal;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Gd);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_outPiano_tauLoc;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfplaneSlidingHorizontal;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
 
@@ -468,15 +472,16 @@ namespace ModelManagement.ComputationalElementsOperations {
                 // GsVer.
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, m.Gd, m.CriterioSnervamento,
                     m.CohesionSlidingVert, m.FrictionRatioSlidingVert,
-                    isDuctilityCoulomb: true, 0, 0,
+                    IsDuctility: true, 0, 0,
                     m.SlidingFractureEnergyVer, m.Gs, m.CheckContactArea,
-                    m.SlidingMaxTensileRatioVer, m.SlidingPlasticStiffnessRatioVer);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_outPiano_tauorto;
+                    m.SlidingMaxTensileRatioVer, m.SlidingPlasticStiffnessRatioVer,
+                    1, 1, 1);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfplaneSlidingVertical;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Gd);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_outPiano_tauorto;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfplaneSlidingVertical;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
 
@@ -485,15 +490,16 @@ namespace ModelManagement.ComputationalElementsOperations {
             if (m.scorrDir3) {
                 ConstitutiveLawCoulomb ConstitutiveLaw = new ConstitutiveLawCoulomb(m.Key, m.Gd, m.CriterioSnervamento,
                     m.CohesionSlidingDir3, m.FrictionRatioSlidingDir3,
-                    isDuctilityCoulomb: true, 0, 0,
+                    IsDuctility: true, 0, 0,
                     m.SlidingFractureEnergyDir3, m.GsDir3, m.CheckContactArea, m.SlidingMaxTensileRatioVer,
-                    m.SlidingPlasticStiffnessRatioDir3);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_outPiano_axis3;
+                    m.SlidingPlasticStiffnessRatioDir3,
+                    1, 1, 1);
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfplaneSlidingDir3;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
             else {
                 ConstitutiveLawElastic ConstitutiveLaw = new ConstitutiveLawElastic(m.Key, m.Gd);
-                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.Sliding_outPiano_axis3;
+                ConstitutiveLaw.Collocation = ConstitutiveLawCollocation.OutOfplaneSlidingDir3;
                 Collections.ConstitutiveLaws.Insert(ConstitutiveLaw);
             }
         }
@@ -509,10 +515,10 @@ namespace ModelManagement.ComputationalElementsOperations {
             // Collocation.
             ConstitutiveLawGeo v =
                 new ConstitutiveLawGeo(m.Key, m.GetGamma(), m.E, m.E1, m.k, m.Cohesion, m.Phi, m.OCR, m.m);
-            v.Collocation = ConstitutiveLawCollocation.Flexional_Ehor;
+            v.Collocation = ConstitutiveLawCollocation.HorizontalFlexional;
             Collections.ConstitutiveLaws.Insert(v);
             v = new ConstitutiveLawGeo(m.Key, m.GetGamma(), m.E, m.E1, m.k, m.Cohesion, m.Phi, m.OCR, m.m);
-            v.Collocation = ConstitutiveLawCollocation.Flexional_Every;
+            v.Collocation = ConstitutiveLawCollocation.VerticalFlexional;
             Collections.ConstitutiveLaws.Insert(v);
         }
         #endregion

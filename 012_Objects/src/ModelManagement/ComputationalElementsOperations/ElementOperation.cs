@@ -1,13 +1,11 @@
 using System;
 using MatrixManager;
-using UtilityLibrary.Constants;
 using ModelLibrary;
 using UtilityLibrary.Tipi;
 using Microsoft.Xna.Framework;
 using UtilityLibrary.Matematics;
 using System.Linq;
 using Objects;
-using Objects.Sections.Steel;
 
 namespace ModelManagement.ComputationalElementsOperations
 {

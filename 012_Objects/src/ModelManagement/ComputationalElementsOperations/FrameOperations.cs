@@ -20,16 +20,16 @@ using Objects.Template;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Vector3F;
-using Geometry;
 using XNALibrary;
 using XNALibrary.UIDeviceControl;
 using XNALibrary.Geometry;
-using Objects.BasicObjects;
 using ModelManagement.GeometryElementsOperations;
 using UtilityLibrary.Matematics;
 using CommonObjectManagement;
 using Objects.Others;
 using Matrix = UtilityLibrary.CSML.Matrix;
+using Model = ModelLibrary.Model;
+using UIDeviceControl = XNALibrary.UIDeviceControl;
 namespace ModelManagement.ComputationalElementsOperations
 {
 	/// <summary>
@@ -55,7 +55,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             if (res)
             {
-                if (viewDirection == ViewDirectionEnum.IsoTop_RightHandXY)
+                if (viewDirection == ViewDirectionEnum.View3D)
                 {
                     bool isVisible = true;
                     int NIn = 0;
@@ -80,7 +80,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     // Other 3D views skip the band test and keep the frame whenever the flags
                     // allow it.
-                    if (!((viewDirection).Is3Dview()))
+                    if (!ViewDirectionManager.Is3Dview(viewDirection))
                     {
                         bool isVisible = true;
                         int NIn = 0;
@@ -182,7 +182,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     // The section outline lies in the local Y-Z plane. Overwriting X with 0 and L
                     // places copies at the two beam ends. Both ends share one polygon because the
                     // section is prismatic.
-                    Vector3FCollection Polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                    Vector3FCollection Polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
                     Vector3FCollection Polygon2 = Polygon1;
                     Vector3 P1, P2, P3, P4;
 
@@ -248,7 +248,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                     // End caps are drawn only for 4-vertex sections, since a patch takes exactly
                     // four corners. Other section shapes are left open at the ends.
-                    Polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                    Polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
                     X1 = 0;
 
                     if (NVert == 4)
@@ -328,7 +328,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                         Quad q = collections.Quads.Get(masterElement.Key).GetAs<Quad>();
                                         if (q != null)
                                         {
-                                            q.Draw(ModelDrawer.ColorSelected, ModelDrawer.ColorNotSelected);
+                                            q.Draw(ModelDrawer.ColorSelected, ModelDrawer.ColorNotSelected, 0, 1);
                                         }
                                     }
                                     break;
@@ -609,7 +609,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3FCollection polygon1, polygon2;
             if (ModelDrawer.FrameSettings.IsExtruded)
             {
-                polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
             }
             else
             {
@@ -725,7 +725,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         Polyline.Draw(ref P, true, Border, spessore);
                     }
                 }
-                else if (f.IntegrationMethod == IntegrationMethodEnum.Lobatto)
+                else if (f.IntegrationMethod == IntegrationMethodEnum.GaussLobatto)
                 {
                     FrameSection fs1 = collections.FrameSections.Get(Enumerable.First(f.SectionKeys)) as FrameSection;
                     X1 = 0;
@@ -1070,7 +1070,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3FCollection polygon1;
             if (ModelDrawer.FrameSettings.IsExtruded)
             {
-                polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
             }
             else
             {
@@ -1412,7 +1412,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 Vector3[] F = new Vector3[1];
                 F[0] += (float)gamma * dir;
 
-                l = new StaticLoad(LoadDistributionEnum.Linear, ElementTypeEnum.Frame, f.Key, F, null, null);
+                l = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.Frame, f.Key, F, null, null);
             }
             return l;
         }
@@ -1433,7 +1433,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 Vector3 F = Vector3.Zero;
                 switch (SL.Distribution)
                 {
-                    case LoadDistributionEnum.Linear:
+                    case LoadDistributionEnum.Line:
                         {
                             F = Convert.ToSingle(GetArea(f)) * SL.F[0];
 
@@ -1906,7 +1906,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 sec.Status.DeltaDeformations[r] = 0;
                 for (int l = 0; l < 12; l++)
                 {
-                    sec.Status.DeltaDeformations[r] += sec.ReadB(r, l, null) * f.Status.dU[l];
+                    sec.Status.DeltaDeformations[r] += sec.ReadB(r, l) * f.Status.dU[l];
                 }
             }
         }
@@ -2065,7 +2065,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
             }
 
-            for (int iy = 0; iy < f.InterfaceKeys.Length; iy++)
+            for (int iy = 0; iy < f.InterfaceKeys.Count; iy++)
             {
                 ComputeMaskKFrameInterfaceMF(MaskK, f, collections.InterfacesMF.Get(f.InterfaceKeys[iy]).GetAs<InterfaceMF>());
             }
@@ -2147,7 +2147,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             {
                                 // Each section adds length times B^T K B. Only the upper triangle
                                 // o >= t is filled.
-                                double values = fsi.Length * fsi.ReadB(r, t, null) * fsi.K.Read(r, l) * fsi.ReadB(l, o, null);
+                                double values = fsi.Length * fsi.ReadB(r, t) * fsi.K.Read(r, l) * fsi.ReadB(l, o);
                                 f.Status.K.Set(t, o, f.Status.K.Read(t, o) + values);
                             }
                         }
@@ -2264,8 +2264,8 @@ namespace ModelManagement.ComputationalElementsOperations
             switch (f.BeamTheory)
             {
                 #region SBD with main freedom degrees
-                case TypeBeamEnum.EulerBernoulli:
-                case TypeBeamEnum.Timoshenko:
+                case TypeBeamEnum.Euler_Bernoulli_Beam:
+                case TypeBeamEnum.Timoshenko_Beam:
                     {
                         InitFrameSections_SDB(collections, f);
                     }
@@ -2302,7 +2302,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 FrameSectionTemplateBase fs = collections.Templates[idSectionTemplate] as FrameSectionTemplateBase;
                 TemplateBase tempMat = collections.Templates[fs.GetMaterialKey()];
 
-                if (tempMat.PurposeType.SamePurposeTypeGroup(PurposeTypeEnum.MasonryMaterial))
+                if (PurposeTypeManager.SamePurposeTypeGroup(tempMat.PurposeType, PurposeTypeEnum.MasonryMaterial))
                 {
                     MaterialBase mat = tempMat as MaterialBase;
 
@@ -2401,7 +2401,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                                                fs.GetAlfaUyt(mat, mcY));
                                     }
 
-                                    f1.Springs[0].SpringPurpose = SpringPurposeEnum.MomentCurvatureSpringPoint;
+                                    f1.Springs[0].SpringPurpose = SpringPurposeEnum.PlasticFrameSection;
                                     f1.Springs[0].Key = 0;
 
                                     if (fs.GetMaterialTypeXZ() == FrameSectionTemplateMaterialTypeEnum.Confined)
@@ -2935,7 +2935,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                                                fs.GetAlfaRzt(mat, mcZ),
                                                                fs.GetAlfaUzt(mat, mcZ));
                                     }
-                                    f1.Springs[1].SpringPurpose = SpringPurposeEnum.MomentCurvatureSpringPoint;
+                                    f1.Springs[1].SpringPurpose = SpringPurposeEnum.PlasticFrameSection;
                                     f1.Springs[1].Key = 1;
                                     break;
 
@@ -3002,7 +3002,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                         f1.FrameSectionType = FrameSectionTypeEnum.Fiber;
                         collections.FrameSections.Insert(f1);
-                        f1.TypeElem = ElementTypeEnum.SectionNL;
+                        f1.TypeElem = ElementTypeEnum.FiberFrameSection;
                         f1.Abscissa = Operations.GetAbscissa(i, f.NSections, f.L, op);
                         f1.Length = Operations.GetLength(i, f.NSections, f.L, op);
                         f1.Status.Key = i;
@@ -3044,7 +3044,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                     TemplateBase tempMat = collections.Templates[fs.GetMaterialKey()];
 
-                    if (tempMat.PurposeType.SamePurposeTypeGroup(PurposeTypeEnum.MasonryMaterial))
+                    if (PurposeTypeManager.SamePurposeTypeGroup(tempMat.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         f.FrameType = fs.GetFrameType();
                         TemplateBase tempMatDx = null;
@@ -3059,7 +3059,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                         f1.FrameSectionType = FrameSectionTypeEnum.Fiber;
                         collections.FrameSections.Insert(f1);
-                        f1.TypeElem = ElementTypeEnum.SectionNL;
+                        f1.TypeElem = ElementTypeEnum.FiberFrameSection;
                         f1.Abscissa = Operations.GetAbscissa(i, f.NSections, f.L, f.GetIntegrationMethod());
                         f1.Length = Operations.GetLength(i, f.NSections, f.L, f.GetIntegrationMethod());
                         f1.Status.Key = i;
@@ -3193,7 +3193,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 Vector3FCollection polygon1, polygon2;
                 if (ModelDrawer.FrameSettings.IsExtruded)
                 {
-                    polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                    polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
                 }
                 else
                 {
@@ -3350,7 +3350,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                     FrameSectionTemplateBase FC = collections.Templates[f.SectionTemplateKey] as FrameSectionTemplateBase;
 
-                    Vector3FCollection polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                    Vector3FCollection polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
 
                     Vector3FCollection polygon2 = polygon1;
                     X1 = 0;
@@ -3397,7 +3397,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     PickingEngine.RayIntersectsPatch(ref ray, ref P1, ref P2, ref P3, ref P4, ref DistanceCurrent);
                     ModelOperations.CheckDistance(ref Distance, DistanceCurrent);
 
-                    polygon1 = FC.Polygon(FrameSectionAlignmentEnum.Bottom, 0f, 0f);
+                    polygon1 = FC.Polygon(FrameSectionAlignmentEnum.BottomCenter, 0f, 0f);
                     X1 = 0;
                     if (NVert == 4)
                     {
@@ -3485,8 +3485,8 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 case PurposeTypeEnum.RectangularSection:
                     return f.SectionTemplateKey == t.Key;
-                case PurposeTypeEnum.FrameLoadTemplate:
-                case PurposeTypeEnum.SurfaceLoadTemplate:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.AreaLoad:
                 case PurposeTypeEnum.VolumeLoadTemplate:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
                 default:

@@ -1,10 +1,10 @@
 using MatrixManager;
 using ModelLibrary;
-using ModelManagement.Objects;
-using ModelManagement.Objects.Analyses;
-using ModelManagement.Objects.Material;
-using ModelManagement.Objects.Section;
-using ModelManagement.Objects.Template;
+using Objects;
+using Objects.Analyses;
+using Objects.Material;
+using Objects.Section;
+using Objects.Template;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
@@ -398,7 +398,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             sepl.ParentType = f.TypeElem;
                             switch (f.FrameType)
                             {
-                                case FrameTypeEnum.ElasticBeamColumn:
+                                case FrameTypeEnum.Elastic:
                                     sepl.EA = sectemp.GetEA(matb);
                                     sepl.ESy = 0;
                                     sepl.ESz = 0;
@@ -480,7 +480,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             sepl.ParentKey = f.Key;
                             sepl.ParentType = ElementTypeEnum.PlasticFrameSection;
                             break;
-                        case FrameSectionTypeEnum.FiberRectangular:
+                        case FrameSectionTypeEnum.Fiber:
                             mt_conf = null;
                             mt_rein = null;
                             if (sectemp is RectangularSectionTemplate && (sectemp as RectangularSectionTemplate).IsReinforced)
@@ -505,7 +505,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                             FiberFrameSection sefi = new FiberRectangularFrameSection();
                             sec = sefi;
-                            sefi.FrameSectionType = FrameSectionTypeEnum.FiberRectangular;
+                            sefi.FrameSectionType = FrameSectionTypeEnum.Fiber;
                             collections.FrameSections.Insert(sefi);
                             sefi.TypeElem = ElementTypeEnum.FiberFrameSection;
                             sefi.Abscissa = Operations.GetAbscissa(berIndex, f.NSections, f.L, im);
@@ -515,7 +515,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             sefi.Length = 1.0;
                             sefi.Status.Key = berIndex;
                             sefi.Status.ParentKey = sefi.Key;
-                            sefi.FrameSectionType = FrameSectionTypeEnum.FiberRectangular;
+                            sefi.FrameSectionType = FrameSectionTypeEnum.Fiber;
                             f.SectionKeys[berIndex] = sefi.Key;
                             sefi.ParentKey = f.Key;
                             sefi.ParentType = ElementTypeEnum.PlasticFrameSection;
@@ -1581,7 +1581,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                     break;
 
-                case TypeLoadEnum.Axial:
+                case TypeLoadEnum.Force:
                     break;
                 case TypeLoadEnum.Torsion:
                     break;
@@ -1699,7 +1699,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     {
                         case TypeLoadEnum.Torsion:
                             break;
-                        case TypeLoadEnum.Axial:
+                        case TypeLoadEnum.Force:
                             break;
                         case TypeLoadEnum.Flex:
 
@@ -1773,7 +1773,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     {
                         case TypeLoadEnum.Torsion:
                             break;
-                        case TypeLoadEnum.Axial:
+                        case TypeLoadEnum.Force:
                             break;
                         case TypeLoadEnum.Flex:
 
@@ -1878,15 +1878,15 @@ namespace ModelManagement.ComputationalElementsOperations
         public static void SectionAnalysis(Collections Collections, Frame f, double IncrMult, bool FirstInternalIteration, bool FirstIteration, double mu, bool linesearch, int itera)
         {
             #region Main code SD
-            if (f.BeamTheory == TypeBeamEnum.DispBasedFramesSDBH_SDBH)
+            if (f.BeamTheory == TypeBeamEnum.SDBH)
             {
                 SectionAnalysisSDBH(Collections, f, IncrMult, FirstInternalIteration, mu, linesearch);
             }
-            else if (f.BeamTheory == TypeBeamEnum.DispBasedFramesSDBH_Multi_points)
+            else if (f.BeamTheory == TypeBeamEnum.SDBH2)
             {
                 SectionAnalysisSDBH2(Collections, f, IncrMult, FirstInternalIteration, FirstIteration, mu, linesearch);
             }
-            else if (f.BeamTheory == TypeBeamEnum.DispBasedFramesBetaLambda)
+            else if (f.BeamTheory == TypeBeamEnum.SDBH3)
             {
                 SectionAnalysisSDBH3(Collections, f, IncrMult, FirstInternalIteration, FirstIteration, mu, linesearch, itera);
             }
@@ -1971,7 +1971,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     s_i.updateDomain(f);
 
                 }
-                else if (s_i.FrameSectionType == FrameSectionTypeEnum.FiberRectangular) //Se no prima iterazione
+                else if (s_i.FrameSectionType == FrameSectionTypeEnum.Fiber) //Se no prima iterazione
                 {
                     dres = f.Compute_EpsP(s_i);
                     dres *= mu;

@@ -106,7 +106,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             // In the model view, frames generated from a parent element are always hidden, even if
             // the checks above passed.
-            if (ViewType == ViewTypeEnum.ModelView)
+            if (ViewType == ViewTypeEnum.Geometric)
             {
                 if (t.ParentTypeElement != ElementTypeEnum.None)
                 {
@@ -160,7 +160,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 switch (ViewColorElement)
                 {
-                    case ViewColorElementEnum.BY_PROPERTIES:
+                    case ViewColorElementEnum.bySection:
                         // The colour from the template replaces the incoming colour but keeps the
                         // alpha.
                         Color = Collections.Templates[f.SectionTemplateKey].ColorXNA * (float)Alpha;
@@ -207,7 +207,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         // The section outline lies in the local Y-Z plane. Setting X to 0 and to L
                         // moves it to the start and end faces before it is turned into global
                         // coordinates.
-                        var Polygon1 = Fs.Polygon(FrameSectionAlignmentEnum.Middle);
+                        var Polygon1 = Fs.Polygon(FrameSectionAlignmentEnum.MidleCenter);
                         // Both ends use the same outline, so the extrusion is a prism.
                         var Polygon2 = Polygon1;
                         var X1 = 0f;
@@ -267,7 +267,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             Polyline.Draw(P4, P1, BorderColor, ThicknessBorder, false);
                         }
 
-                        Polygon1 = Fs.Polygon(FrameSectionAlignmentEnum.Middle);
+                        Polygon1 = Fs.Polygon(FrameSectionAlignmentEnum.MidleCenter);
                         X1 = 0;
                         // End caps are drawn only for four-vertex outlines. Sections with any
                         // other vertex count are left open at the ends.
@@ -340,7 +340,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                         var master = Collections.Quads.Get(masteritem.Key).GetAs<Quad>();
                                         if (master != null)
                                         {
-                                            master.Draw(ModelDrawer.ColorSelected, ModelDrawer.ColorNotSelected, 0);
+                                            master.Draw(ModelDrawer.ColorSelected, ModelDrawer.ColorNotSelected, 0, 1);
                                         }
                                     }
 
@@ -502,19 +502,19 @@ namespace ModelManagement.ComputationalElementsOperations
                     values[0] = values[1] = fs1.Status.GetMt();
                     values[2] = values[3] = fs2.Status.GetMt();
                     break;
-                case ResponseTypeEnum.DELTA_GLOBAL_X:
+                case ResponseTypeEnum.DisplacementX_O:
                     values[0] = values[1] = f.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Uo1).X;
                     values[2] = values[3] = f.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Uo2).X;
                     break;
-                case ResponseTypeEnum.DELTA_GLOBAL_Y:
+                case ResponseTypeEnum.DisplacementY_O:
                     values[0] = values[1] = f.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Uo1).Y;
                     values[2] = values[3] = f.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Uo2).Y;
                     break;
-                case ResponseTypeEnum.DELTA_GLOBAL_Z:
+                case ResponseTypeEnum.DisplacementZ_O:
                     values[0] = values[1] = f.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Uo1).Z;
                     values[2] = values[3] = f.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Uo2).Z;
                     break;
-                case ResponseTypeEnum.DELTA_GLOBAL_XYZ:
+                case ResponseTypeEnum.TotalDisplacement_O:
                     // Unlike the other global components, the length is not rotated, because
                     // rotation does not change the length of a vector.
                     values[0] = values[1] = Uo1.Length();
@@ -640,7 +640,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             if (ModelDrawer.FrameSettings.IsExtruded)
             {
-                Polygon1 = fst.Polygon(FrameSectionAlignmentEnum.Middle);
+                Polygon1 = fst.Polygon(FrameSectionAlignmentEnum.MidleCenter);
             }
             else
             {
@@ -1078,7 +1078,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3FCollection Polygon1;
             if (ModelDrawer.FrameSettings.IsExtruded)
             {
-                Polygon1 = fst.Polygon(FrameSectionAlignmentEnum.Middle);
+                Polygon1 = fst.Polygon(FrameSectionAlignmentEnum.MidleCenter);
             }
             else
             {
@@ -1333,7 +1333,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 Qp[0] += (float)gamma * dir;
 
                 ret = new StaticLoad(LoadDistributionEnum.Line, ElementTypeEnum.Frame,
-                    f.Key, Qp);
+                    f.Key, Qp, null, null);
             }
 
             return ret;
@@ -1374,7 +1374,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     // others use 1/EA and 1/EI. Local Y uses EIz and local Z uses EIy.
                     switch (f.BeamTheory)
                     {
-                        case TypeBeamEnum.Timoshenko:
+                        case TypeBeamEnum.Timoshenko_Beam:
                         case TypeBeamEnum.Bradevia_flexible:
                         case TypeBeamEnum.Bradevia_flexible_TO_LINEAR_DAMAGE:
                             f1 = f.L / fs.GetEA0();
@@ -1504,7 +1504,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 qp[0] += pn;
             }
 
-            var sl = new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Frame, f.Key, qp);
+            var sl = new StaticLoad(LoadDistributionEnum.Point, ElementTypeEnum.Frame, f.Key, qp, null, null);
             qp = null;
             return sl;
         }
@@ -3530,7 +3530,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 Vector3FCollection Polygon1;
                 if (ModelDrawer.FrameSettings.IsExtruded)
                 {
-                    Polygon1 = fst.Polygon(FrameSectionAlignmentEnum.Middle);
+                    Polygon1 = fst.Polygon(FrameSectionAlignmentEnum.MidleCenter);
                 }
                 else
                 {
@@ -3695,7 +3695,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     var length = f.L;
                     var t = collections.Templates[f.SectionTemplateKey] as FrameSectionTemplateBase;
-                    var Polygon1 = t.Polygon(FrameSectionAlignmentEnum.Middle);
+                    var Polygon1 = t.Polygon(FrameSectionAlignmentEnum.MidleCenter);
                     var Polygon2 = Polygon1;
                     var X1 = 0f;
                     var X2 = length;
@@ -3737,7 +3737,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     ModelOperations.CheckDistance(ref Distance, DistanceCurrent);
 
 
-                    Polygon1 = t.Polygon(FrameSectionAlignmentEnum.Middle);
+                    Polygon1 = t.Polygon(FrameSectionAlignmentEnum.MidleCenter);
                     X1 = 0;
                     if (totnodes == 4)
                     {

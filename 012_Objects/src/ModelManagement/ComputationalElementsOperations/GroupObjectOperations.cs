@@ -38,7 +38,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 switch (elem.TypeElem)
                 {
                     case ElementTypeEnum.None:
-                    case ElementTypeEnum.Any:
+                    case ElementTypeEnum.All:
                     case ElementTypeEnum.Point:
                     case ElementTypeEnum.Line:
                     case ElementTypeEnum.Node:
@@ -52,7 +52,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     case ElementTypeEnum.VolumeP3D:
                     case ElementTypeEnum.OrthotropicVolumeP3D:
                     case ElementTypeEnum.InterfaceMF:
-                    case ElementTypeEnum.Beam:
+                    case ElementTypeEnum.Frame:
                     case ElementTypeEnum.Bar:
                     case ElementTypeEnum.WallElement:
                     case ElementTypeEnum.Section1D:
@@ -87,13 +87,13 @@ namespace ModelManagement.ComputationalElementsOperations
                             break;
                         }
 
-                    case ElementTypeEnum.LineRestraint:
+                    case ElementTypeEnum.GeometryLineRestraint:
                         {
                             GeometryLineRestraintOperations.SetGroupKey(gr, Collections, elem.GetAs<GeometryLineRestraint>());
                             break;
                         }
 
-                    case ElementTypeEnum.PointRestraint:
+                    case ElementTypeEnum.GeometryPointRestraint:
                         {
                             GeometryPointRestraintOperations.SetGroupKey(gr, Collections, elem.GetAs<GeometryPointRestraint>());
                             break;

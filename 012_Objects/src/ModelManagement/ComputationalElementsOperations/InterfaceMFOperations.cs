@@ -400,7 +400,7 @@ namespace ModelManagement.ComputationalElementsOperations
             if (isVisible)
             {
                 var numRows = I.NodeKeys.Length;
-                if (ViewDirection == ViewDirectionEnum.Axonometrica)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     var TutteDentro = true;
                     var NDentro = 0;
@@ -587,9 +587,9 @@ namespace ModelManagement.ComputationalElementsOperations
             var q1 = q.PointAfference(myNode1.Point, I, 2);
             var q2 = q.PointAfference(myNode2.Point, I, 2);
             var q3 = q.PointAfference(myNode2.Point, I, 1);
-            I.Aff[iGdlSliding].SetThrough(q.Aff, q1);
-            I.Aff[iGdlFlexInPlane].SetThrough(q.Aff, q2);
-            I.Aff[iGdlRotOutOfPlane].SetThrough(q.Aff, q3);
+            I.Aff[iGdlSliding].SetThrough(q.Aff, q1, 1);
+            I.Aff[iGdlFlexInPlane].SetThrough(q.Aff, q2, 1);
+            I.Aff[iGdlRotOutOfPlane].SetThrough(q.Aff, q3, 1);
 
             // The out-of-plane flexure row is the projection of the quad's rotations (Aff 3..5)
             // onto e1. Components below 1e-4 are skipped to avoid near-zero coefficients in the
@@ -611,9 +611,9 @@ namespace ModelManagement.ComputationalElementsOperations
             }
 
             q3 = q.PointAfference(myNode1.Point, I, 3);
-            I.Aff[indIGdlSlidInPlane[0]].SetThrough(q.Aff, q3);
+            I.Aff[indIGdlSlidInPlane[0]].SetThrough(q.Aff, q3, 1);
             q3 = q.PointAfference(myNode2.Point, I, 3);
-            I.Aff[indIGdlSlidInPlane[1]].SetThrough(q.Aff, q3);
+            I.Aff[indIGdlSlidInPlane[1]].SetThrough(q.Aff, q3, 1);
 
             return ret;
         }
@@ -664,9 +664,9 @@ namespace ModelManagement.ComputationalElementsOperations
             v.PointAfference(myNode1, ref matrix1, I, 2);
             v.PointAfference(myNode2, ref matrix2, I, 2);
             v.PointAfference(myNode2, ref matrix3, I, 1);
-            I.Aff[iGdlSliding].SetThrough(v.Aff, matrix1);
-            I.Aff[iGdlFlexInPlane].SetThrough(v.Aff, matrix2);
-            I.Aff[gdlFlexInPlane].SetThrough(v.Aff, matrix3);
+            I.Aff[iGdlSliding].SetThrough(v.Aff, matrix1, 1);
+            I.Aff[iGdlFlexInPlane].SetThrough(v.Aff, matrix2, 1);
+            I.Aff[gdlFlexInPlane].SetThrough(v.Aff, matrix3, 1);
 
             if (Math.Abs(I.ReferenceSystem.e1.X) > 0.0001)
             {
@@ -684,9 +684,9 @@ namespace ModelManagement.ComputationalElementsOperations
                 I.Aff[iGdlRotOutOfPlane].Add_Alfa(I.ReferenceSystem.e1.Z);
             }
             v.PointAfference(myNode1, ref matrix3, I, 3);
-            I.Aff[iGdlSlidInPlane[0]].SetThrough(v.Aff, matrix3);
+            I.Aff[iGdlSlidInPlane[0]].SetThrough(v.Aff, matrix3, 1);
             v.PointAfference(myNode2, ref matrix3, I, 3);
-            I.Aff[iGdlSlidInPlane[1]].SetThrough(v.Aff, matrix3);
+            I.Aff[iGdlSlidInPlane[1]].SetThrough(v.Aff, matrix3, 1);
 
             return ret;
         }
@@ -734,9 +734,9 @@ namespace ModelManagement.ComputationalElementsOperations
             SolidOperations.PointAfference(s, myNode1, ref matrix1, I, 2);
             SolidOperations.PointAfference(s, myNode2, ref matrix2, I, 2);
             SolidOperations.PointAfference(s, myNode2, ref matrix3, I, 1);
-            I.Aff[iGdlSliding].SetThrough(s.Aff, matrix1);
-            I.Aff[iGdlFlexInPlane].SetThrough(s.Aff, matrix2);
-            I.Aff[iGdlFlexOutOfPlane].SetThrough(s.Aff, matrix3);
+            I.Aff[iGdlSliding].SetThrough(s.Aff, matrix1, 1);
+            I.Aff[iGdlFlexInPlane].SetThrough(s.Aff, matrix2, 1);
+            I.Aff[iGdlFlexOutOfPlane].SetThrough(s.Aff, matrix3, 1);
 
             //vincoli rigidi
             //scorrimento trasversale applicato all'asta = rotazione gdl[3], rotazione asta = scorrimento gdl[1]
@@ -758,9 +758,9 @@ namespace ModelManagement.ComputationalElementsOperations
             }
 
             SolidOperations.PointAfference(s, myNode1, ref matrix3, I, 3);
-            I.Aff[indIGdlSlidInPlane[0]].SetThrough(s.Aff, matrix3);
+            I.Aff[indIGdlSlidInPlane[0]].SetThrough(s.Aff, matrix3, 1);
             SolidOperations.PointAfference(s, myNode2, ref matrix3, I, 3);
-            I.Aff[indIGdlSlidInPlane[1]].SetThrough(s.Aff, matrix3);
+            I.Aff[indIGdlSlidInPlane[1]].SetThrough(s.Aff, matrix3, 1);
 
             return ret;
         }
@@ -1329,14 +1329,14 @@ namespace ModelManagement.ComputationalElementsOperations
                 SpringOperations.SetInterfaceSlidSpring(e2, I.ReferenceSystem, n1.Key, n2.Key, n1.Point, n2.Point, I, law[2], I.Slid[j], ModelOperations.CheckTorsionalModel(), indFace);
             }
 
-            if (law[2].Type == SpringTypeEnum.Coulomb2)
+            if (law[2].Type == SpringTypeEnum.Coulomb02)
             {
                 for (var j = 0; j < I.Nspring; j++)
                 {
                     ((Objects.SpringCoulomb02)I.Slid[j]).SetEnergyParameters(law, law);
                 }
             }
-            else if (law[2].Type == SpringTypeEnum.Coulomb3)
+            else if (law[2].Type == SpringTypeEnum.Coulomb03)
             {
                 for (var j = 0; j < I.Nspring; j++)
                 {
@@ -1352,7 +1352,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 SpringOperations.SetInterfaceSlidSpring(e2, I.ReferenceSystem, n1.Key, n2.Key, n1.Point, n2.Point, I, law[4], I.SlidOutPlan[j], ModelOperations.CheckTorsionalModel(), indFace);
             }
-            if (law[4].Type == SpringTypeEnum.Coulomb2)
+            if (law[4].Type == SpringTypeEnum.Coulomb02)
             {
                 for (var j = 0; j < I.Nspring; j++)
                     ((Objects.SpringCoulomb02)I.SlidOutPlan[j]).SetEnergyParameters(law, law);

@@ -849,7 +849,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                     var nn2Key = qi2.vn2Key[cc2];
 
                                     if (
-                                        UtilityLibrary.Matematics.Operations.FindIntersectionBetweenQuadrilaters(out var vInt, NodeListPCard1, NodeListPCard2, true) > 0 && vInt.Count() == 4
+                                        UtilityLibrary.Matematics.Operations.FindIntersectionBetweenQuadrilaters(out List<Vector3> vInt, NodeListPCard1, NodeListPCard2, true) > 0 && vInt.Count() == 4
                                         )
                                     {
                                         #region Cerco node in contatto lato interno
@@ -1051,7 +1051,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                     out int nn1Key, out int nn2Key);
 
                                 if (
-                                    UtilityLibrary.Matematics.Operations.FindIntersectionBetweenQuadrilaters(out var vInt, NodeListPCard1, NodeListPCard2, true) > 0 &&
+                                    UtilityLibrary.Matematics.Operations.FindIntersectionBetweenQuadrilaters(out List<Vector3> vInt, NodeListPCard1, NodeListPCard2, true) > 0 &&
                                     vInt.Count() == 4
                                 )
                                 {
@@ -1241,7 +1241,7 @@ namespace ModelManagement.ComputationalElementsOperations
                                 out int nn1Key, out int nn2Key);
 
                             if (
-                                UtilityLibrary.Matematics.Operations.FindIntersectionBetweenQuadrilaters(out var vInt, NodeListPCard1, NodeListPCard2, true) > 0 &&
+                                UtilityLibrary.Matematics.Operations.FindIntersectionBetweenQuadrilaters(out List<Vector3> vInt, NodeListPCard1, NodeListPCard2, true) > 0 &&
                                 vInt.Count() == 4
                             )
                             {
@@ -1475,7 +1475,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         // The section outline is taken with a left-top alignment in the frame's
                         // local system. For each outline edge, X is set to 0 and L to extrude it
                         // along the member, which gives a side quad a-b-c-d.
-                        var tmpPoly = (Collections.Templates[v1.SectionTemplateKey] as FrameSectionTemplateBase).Polygon(FrameSectionAlignmentEnum.LeftTop);
+                        var tmpPoly = (Collections.Templates[v1.SectionTemplateKey] as FrameSectionTemplateBase).Polygon(FrameSectionAlignmentEnum.TopLeft);
 
                         // x1 and x2 span the member from its start to its length along local X.
                         float x1 = (float)0;

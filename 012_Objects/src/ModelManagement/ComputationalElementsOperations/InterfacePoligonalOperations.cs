@@ -2,7 +2,6 @@ using MatrixManager;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ModelLibrary;
-using Objects.Enhancements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -433,10 +432,10 @@ namespace ModelManagement.ComputationalElementsOperations
             var myAff2 = q.PointAfference(myNode2.Point, I, 2);
             var myAff = q.PointAfference(myNode2.Point, I, 1);
 
-            I.Aff[I_hIdx].SetThrough(q.Aff, myAff1);
-            I.Aff[J_hIdx].SetThrough(q.Aff, myAff2);
+            I.Aff[I_hIdx].SetThrough(q.Aff, myAff1, 1);
+            I.Aff[J_hIdx].SetThrough(q.Aff, myAff2, 1);
 
-            I.Aff[r_hIdx].SetThrough(q.Aff, myAff);
+            I.Aff[r_hIdx].SetThrough(q.Aff, myAff, 1);
 
             // The rotation degree of freedom is the parent's three rotations projected on the
             // interface axis e1. Components with a magnitude of 0.0001 or less are skipped, so an
@@ -460,10 +459,10 @@ namespace ModelManagement.ComputationalElementsOperations
             }
 
             myAff = q.PointAfference(myNode1.Point, I, 3);
-            I.Aff[s_hIdx[0]].SetThrough(q.Aff, myAff);
+            I.Aff[s_hIdx[0]].SetThrough(q.Aff, myAff, 1);
 
             myAff = q.PointAfference(myNode2.Point, I, 3);
-            I.Aff[s_hIdx[1]].SetThrough(q.Aff, myAff);
+            I.Aff[s_hIdx[1]].SetThrough(q.Aff, myAff, 1);
 
             return result;
         }
@@ -497,10 +496,10 @@ namespace ModelManagement.ComputationalElementsOperations
             var myAff2 = q.PointAfference(myNode2.Point, I, 2);
             var myAff = q.PointAfference(myNode2.Point, I, 1);
 
-            I.Aff[I_hIdx].SetThrough(q.Aff, myAff1);
-            I.Aff[J_hIdx].SetThrough(q.Aff, myAff2);
+            I.Aff[I_hIdx].SetThrough(q.Aff, myAff1, 1);
+            I.Aff[J_hIdx].SetThrough(q.Aff, myAff2, 1);
 
-            I.Aff[r_hIdx].SetThrough(q.Aff, myAff);
+            I.Aff[r_hIdx].SetThrough(q.Aff, myAff, 1);
 
             if (Math.Abs(I.ReferenceSystem.e1.X) > 0.0001)
             {
@@ -521,10 +520,10 @@ namespace ModelManagement.ComputationalElementsOperations
             }
 
             myAff = q.PointAfference(myNode1.Point, I, 3);
-            I.Aff[s_hIdx[0]].SetThrough(q.Aff, myAff);
+            I.Aff[s_hIdx[0]].SetThrough(q.Aff, myAff, 1);
 
             myAff = q.PointAfference(myNode2.Point, I, 3);
-            I.Aff[s_hIdx[1]].SetThrough(q.Aff, myAff);
+            I.Aff[s_hIdx[1]].SetThrough(q.Aff, myAff, 1);
 
             return result;
         }
@@ -572,9 +571,9 @@ namespace ModelManagement.ComputationalElementsOperations
             v.PointAfference(myNode2, ref myAff2, I, 2);
             v.PointAfference(myNode2, ref myAff, I, 1);
 
-            I.Aff[hIdx].SetThrough(v.Aff, myAff1);
-            I.Aff[iIdx].SetThrough(v.Aff, myAff2);
-            I.Aff[dIdx].SetThrough(v.Aff, myAff);
+            I.Aff[hIdx].SetThrough(v.Aff, myAff1, 1);
+            I.Aff[iIdx].SetThrough(v.Aff, myAff2, 1);
+            I.Aff[dIdx].SetThrough(v.Aff, myAff, 1);
 
             if (Math.Abs(I.ReferenceSystem.e1.X) > 0.0001)
             {
@@ -596,10 +595,10 @@ namespace ModelManagement.ComputationalElementsOperations
 
             // For Vertex, hOrientation does not exist
             v.PointAfference(myNode1, ref myAff, I, 3);
-            I.Aff[s_hIdx[0]].SetThrough(v.Aff, myAff);
+            I.Aff[s_hIdx[0]].SetThrough(v.Aff, myAff, 1);
 
             v.PointAfference(myNode2, ref myAff, I, 3);
-            I.Aff[s_hIdx[1]].SetThrough(v.Aff, myAff);
+            I.Aff[s_hIdx[1]].SetThrough(v.Aff, myAff, 1);
 
             return result;
         }
@@ -639,9 +638,9 @@ namespace ModelManagement.ComputationalElementsOperations
             SolidOperations.PointAfference(s, myNode2, ref myAff2, I, 2);
             SolidOperations.PointAfference(s, myNode2, ref myAff, I, 1);
 
-            I.Aff[sIdx].SetThrough(s.Aff, myAff1);
-            I.Aff[tIdx].SetThrough(s.Aff, myAff2);
-            I.Aff[dIdx].SetThrough(s.Aff, myAff);
+            I.Aff[sIdx].SetThrough(s.Aff, myAff1, 1);
+            I.Aff[tIdx].SetThrough(s.Aff, myAff2, 1);
+            I.Aff[dIdx].SetThrough(s.Aff, myAff, 1);
 
             // Rotation links are made only when the point afference has at most three columns.
             // Each column's rotation row is found at Gdl + 3 - 1 in s.Aff, and the weights are
@@ -662,10 +661,10 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 // For solid, hOrientation does not exist
                 SolidOperations.PointAfference(s, myNode1, ref myAff, I, 3);
-                I.Aff[s_hIdx[0]].SetThrough(s.Aff, myAff);
+                I.Aff[s_hIdx[0]].SetThrough(s.Aff, myAff, 1);
 
                 SolidOperations.PointAfference(s, myNode2, ref myAff, I, 3);
-                I.Aff[s_hIdx[1]].SetThrough(s.Aff, myAff);
+                I.Aff[s_hIdx[1]].SetThrough(s.Aff, myAff, 1);
 
                 return result;
             }
@@ -1303,14 +1302,14 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             for (var i = 0; i < I.Trasv_1.Count; i++)
             {
-                I.Trasv_1[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.ShearInPlane);
+                I.Trasv_1[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.Transversal1);
             }
 
             if (I.Trasv_2 != null)
             {
                 for (var i = 0; i < I.Trasv_2.Count; i++)
                 {
-                    I.Trasv_2[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.ShearOutOfPlane);
+                    I.Trasv_2[i].SetSpringProperty(I.Key, I.TypeElem, i, SpringPurposeEnum.Transversal2);
                 }
             }
 

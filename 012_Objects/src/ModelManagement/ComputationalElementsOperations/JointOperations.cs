@@ -75,7 +75,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             // In the Model view only user-defined joints are shown; joints generated from a parent
             // element are always hidden there, whatever the plane test decided.
-            if (ViewType == ViewTypeEnum.Model && t.ParentTypeElement != ElementTypeEnum.UserDefined)
+            if (ViewType == ViewTypeEnum.Geometric && t.ParentTypeElement != ElementTypeEnum.None)
                 Visible = false;
 
             return Visible;
@@ -137,11 +137,11 @@ namespace ModelManagement.ComputationalElementsOperations
                     TemplateKey = Collections.Frames.Get(f).GetAs<Objects.Frame>().SectionTemplateKey;
                     switch (ViewColorElement)
                     {
-                        case ViewColorElementEnum.DeviceType:
+                        case ViewColorElementEnum.bySection:
                             Color = Collections.Templates[TemplateKey].ColorXNA * Alpha;
                             break;
 
-                        case ViewColorElementEnum.MaterialType:
+                        case ViewColorElementEnum.byMaterial:
                             if (Collections.Templates[TemplateKey] is FrameSectionTemplateBase f_s)
                                 Color = Collections.Templates[f_s.GetMaterialKey()].ColorXNA * Alpha;
                             break;
@@ -169,7 +169,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     float L = (P[0] - P[1]).Length();
                     FrameSectionTemplateBase t1 = Collections.Templates[TemplateKey] as FrameSectionTemplateBase;
-                    Vector3FCollection Polygon1 = t1.Polygon(FrameSectionAlignmentEnum.Centroid, 0, 0);
+                    Vector3FCollection Polygon1 = t1.Polygon(FrameSectionAlignmentEnum.MidleCenter, 0, 0);
                     // Both ends share the same section, so t2 and Polygon2 alias t1 and Polygon1
                     // and the extrusion is prismatic.
                     FrameSectionTemplateBase t2 = t1;
@@ -215,11 +215,11 @@ namespace ModelManagement.ComputationalElementsOperations
                         V1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(V1);
                         S1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(S1);
                         R1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(R1);
-                        Polyline.Draw(V1, S1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(R1, U1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
+                        Polyline.Draw(V1, S1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(R1, U1, BorderColor, ThicknessBorder, false);
                     }
 
-                    Polygon1 = t1.Polygon(FrameSectionAlignmentEnum.Centroid, 0, 0);
+                    Polygon1 = t1.Polygon(FrameSectionAlignmentEnum.MidleCenter, 0, 0);
                     X1 = 0;
                     // End caps are drawn only for four-vertex sections. The start cap lists its
                     // vertices in reverse so it faces the other way from the end cap at X = L.
@@ -235,13 +235,13 @@ namespace ModelManagement.ComputationalElementsOperations
                         S1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(S1);
                         R1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(R1);
                         Patch.Draw(R1, S1, V1, U1, Color, 1);
-                        Polyline.Draw(U1, V1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(V1, S1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(S1, R1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(R1, U1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
+                        Polyline.Draw(U1, V1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(V1, S1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(S1, R1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(R1, U1, BorderColor, ThicknessBorder, false);
                     }
 
-                    Polygon1 = t2.Polygon(FrameSectionAlignmentEnum.Centroid, 0, 0);
+                    Polygon1 = t2.Polygon(FrameSectionAlignmentEnum.MidleCenter, 0, 0);
                     X1 = L;
                     if (Polygon1.Collection.Count() == 4)
                     {
@@ -255,10 +255,10 @@ namespace ModelManagement.ComputationalElementsOperations
                         S1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(S1);
                         R1 = rl.ReferenceSystem.GetVector3InGlobalReferenceSystem(R1);
                         Patch.Draw(U1, V1, S1, R1, Color, 1);
-                        Polyline.Draw(U1, V1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(V1, S1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(S1, R1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
-                        Polyline.Draw(R1, U1, BorderColor: BorderColor, Thickness: ThicknessBorder, DrawReferenceSystem: false);
+                        Polyline.Draw(U1, V1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(V1, S1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(S1, R1, BorderColor, ThicknessBorder, false);
+                        Polyline.Draw(R1, U1, BorderColor, ThicknessBorder, false);
                     }
                 }
             }
@@ -294,7 +294,7 @@ namespace ModelManagement.ComputationalElementsOperations
             for (int i = 0; i < 4; i++)
                 P[i] = f.ReferenceSystem.GetVector3InGlobalReferenceSystem(P[i]);
 
-            Patch.Draw(P, colors, values, alpha: Alpha, DrawReferenceSystem: true);
+            Patch.Draw(P, colors, values, Alpha, true);
             Polyline.Draw(P[1], P[2], BorderColor, ThicknessBorder, false);
         }
 
@@ -447,7 +447,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                 // Generated joints are also removed from their parent element's joint list so the
                 // parent holds no dangling key.
-                if (_obj.ParentTypeElement != ElementTypeEnum.UserDefined)
+                if (_obj.ParentTypeElement != ElementTypeEnum.None)
                 {
                     Element nd = collections.TryGetElement(_obj.ParentKey, _obj.ParentTypeElement);
                     if (nd != null)
@@ -484,7 +484,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 nj.Name = null;
                 nj.ReferenceSystem.Origin += dx;
                 nj.ParentKey = -1;
-                nj.ParentTypeElement = ElementTypeEnum.UserDefined;
+                nj.ParentTypeElement = ElementTypeEnum.None;
 
                 var sn = v.NodeKeys.ToList();
                 int indStart = -1;
@@ -527,7 +527,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // checkIfNotGenerated is assigned only when NotGenerated is set; otherwise it
                 // stays true and every joint qualifies.
                 if (NotGenerated)
-                    checkIfNotGenerated = f.ParentTypeElement == ElementTypeEnum.UserDefined;
+                    checkIfNotGenerated = f.ParentTypeElement == ElementTypeEnum.None;
 
                 if (IsVisible(Collections, _camera, ViewType, f) && checkIfNotGenerated && IsRayIntersect(Collections, f, ray, ModelDrawer.JointSettings.IsExtruded, ModelDrawer.JointSettings.IsShrink, out DistanceCurrent))
                 {

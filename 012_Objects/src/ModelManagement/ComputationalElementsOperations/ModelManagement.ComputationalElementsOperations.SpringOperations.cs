@@ -93,8 +93,8 @@ namespace ModelManagement.ComputationalElementsOperations
 
                             sh.Alfau[0] = sh.Alfau[1] = 0.0;
                             sh.F0_Target = 0.0;
-                            sh.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
-                            sh.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                            sh.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
+                            sh.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             // This runs after every parameter is set, so the derived state uses
                             // the final values.
                             sh.initialize();
@@ -381,7 +381,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                     sp.Kt[0] = sp.K;
                     break;
-                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
+                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     sp.Kt[0] = GetStiffnessInSerie(sp2.Kt[0], sp1.K, restraint);
@@ -392,7 +392,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                     sp.Kt[1] = sp.K;
                     break;
-                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
+                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     sp.Kt[1] = GetStiffnessInSerie(sp2.Kt[1], sp1.K, restraint);
@@ -424,8 +424,8 @@ namespace ModelManagement.ComputationalElementsOperations
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic;
                             break;
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
-                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
+                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
@@ -435,21 +435,21 @@ namespace ModelManagement.ComputationalElementsOperations
                             break;
                     }
                     break;
-                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
+                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
                     switch (sp2.TensileCurveType)
                     {
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
-                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             break;
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
-                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
+                            sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
-                            if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                            if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             else sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
-                            if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                            if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             else sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                     }
@@ -460,9 +460,9 @@ namespace ModelManagement.ComputationalElementsOperations
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
                             if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
-                            else sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                            else sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
@@ -479,9 +479,9 @@ namespace ModelManagement.ComputationalElementsOperations
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                             sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
-                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
+                        case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
                             if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
-                            else sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC;
+                            else sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                             if (sp1.Fy[0] < sp2.Fy[0]) sp.TensileCurveType = UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
@@ -502,8 +502,8 @@ namespace ModelManagement.ComputationalElementsOperations
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic;
                             break;
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
-                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
+                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
@@ -513,22 +513,22 @@ namespace ModelManagement.ComputationalElementsOperations
                             break;
                     }
                     break;
-                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
+                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
                     switch (sp2.CompressiveCurveType)
                     {
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
-                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             break;
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
-                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
+                            sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                             if (sp1.Fy[1] < sp2.Fy[1]) sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
-                            else sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                            else sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                             if (sp1.Fy[1] < sp2.Fy[1]) sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
-                            else sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                            else sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             break;
                     }
                     break;
@@ -538,8 +538,8 @@ namespace ModelManagement.ComputationalElementsOperations
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
-                            if (sp1.Fy[1] < sp2.Fy[1]) sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
+                            if (sp1.Fy[1] < sp2.Fy[1]) sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             else sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
@@ -557,8 +557,8 @@ namespace ModelManagement.ComputationalElementsOperations
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                             sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
-                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
-                            if (sp1.Fy[1] < sp2.Fy[1]) sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC;
+                        case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
+                            if (sp1.Fy[1] < sp2.Fy[1]) sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic;
                             else sp.CompressiveCurveType = UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC;
                             break;
                         case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
@@ -579,7 +579,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastic:
                     sp.Kt[0] = sp.K;
                     break;
-                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_PLASTIC:
+                case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.Elastoplastic:
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                 case UtilityLibrary.Tipi.HystereticTensileCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     sp.Kt[0] = GetStiffnessInSerie(sp1.Kt[0], sp2.Kt[0], restraint);
@@ -590,7 +590,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastic:
                     sp.Kt[1] = sp.K;
                     break;
-                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_PLASTIC:
+                case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.Elastoplastic:
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                 case UtilityLibrary.Tipi.HystereticCompressiveCurveTypeEnum.SYMMETRIC_ELASTIC_DISPLACEMENT_LIMITED_PLASTIC:
                     sp.Kt[1] = GetStiffnessInSerie(sp1.Kt[1], sp2.Kt[1], restraint);

@@ -17,6 +17,7 @@ using UtilityLibrary;
 using MatrixManager;
 using System.Windows;
 using Microsoft.Xna.Framework;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace ModelManagement.ComputationalElementsOperations
 {
@@ -683,7 +684,7 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             int[] Dofs = null;
             //Le dof non le modifico se ho ArcLenght.
-            if (an.ArcLengthProcedure == Tipi.ArcLengthProcedureEnum.ARCLENGTH_NONE && an.MasterPoint == -10)
+            if (an.ArcLengthProcedure == Tipi.ArcLengthProcedureEnum.OnlyControlPoint && an.MasterPoint == -10)
             {
                 double max_abs = 0, val;
                 int max_idofirst = -1;
@@ -721,18 +722,18 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     // No dofs are collected here for the spherical procedure, so the result is {
                     // -1 } unless another branch supplied some.
-                    case Tipi.ArcLengthProcedureEnum.ARCLENGTH_SPHERICAL:
+                    case Tipi.ArcLengthProcedureEnum.AllDegreesOfFreedom:
                         {
                             //Li calcolo in Analyses_Static.getPrimoSpostamento_SphereLenghtMethod per poterli usare in SphereLenghtMethod.
                             break;
                         }
-                    case Tipi.ArcLengthProcedureEnum.ARCLENGTH_NONE:
+                    case Tipi.ArcLengthProcedureEnum.OnlyControlPoint:
                         {
                             Objects.Analyses.ModelPoint mp = (ModelPoint)collections.ModelPoints.Get(an.MasterPoint);
                             GetDofs(collections, ref ret, an, mp);
                             break;
                         }
-                    case Tipi.ArcLengthProcedureEnum.ARCLENGTH_STRAIGHT:
+                    case Tipi.ArcLengthProcedureEnum.OnlyModelPointsSelected:
                         {
                             // The straight procedure collects dofs from every model point marked
                             // active in this analysis. Inactive ones are skipped.

@@ -1,4 +1,3 @@
-using Norlevan.Meccanica;
 using EventLoggerAndDebug;
 using MatrixManager;
 using ModelLibrary;
@@ -6,8 +5,6 @@ using Objects;
 using Objects.Analyses;
 using Objects.ComputationalElements;
 using Objects.Loads;
-using Plot_2014;
-using SQLLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -399,7 +396,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     FOut[1] = FOut[1] + Fcur;
                 }
             }
-            return new StaticLoad(LoadDistributionEnum.Point, nc.TypeElem, nc.Key, FOut);
+            return new StaticLoad(LoadDistributionEnum.Point, nc.TypeElem, nc.Key, FOut, null, null);
         }
 
         /// <summary>
@@ -452,7 +449,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     // A punctual restraint has two NodeC and the other types have one; only that
                     // many keys are checked.
-                    int nNC = (item.Type == TypeRestraintEnum.Punctual) ? 2 : 1;
+                    int nNC = (item.Type == TypeRestraintEnum.Point) ? 2 : 1;
                     for (int i = 0; i < nNC; i++)
                     {
                         int NCKey = item.NodeCKeys[i];

@@ -39,7 +39,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Boolean IsVisibleSolid = ModelDrawer.SolidSettings.IsVisible && s.Visible;
             if (IsVisibleSolid)
             {
-                if (ViewDirection == ViewDirectionEnum.Axonometric)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     Boolean Result = true;
                     int npoints = 0;
@@ -331,23 +331,23 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     if (isLocalDisplacement)
                     {
-                        Patch.Draw(vectemp, colors, values, ModelDrawer.SolidSettings.Alpha, isBottom: true);
-                        Patch.Draw(vectemp, colors, values, ModelDrawer.SolidSettings.Alpha, isBottom: false);
+                        Patch.Draw(vectemp, colors, values, ModelDrawer.SolidSettings.Alpha, true);
+                        Patch.Draw(vectemp, colors, values, ModelDrawer.SolidSettings.Alpha, false);
                     }
                     //set texture
                     else if (s.Textures[idFace] != null)
                     {
-                        Patch.Draw(ref vectemp, s.Textures[idFace], 1f, isBottom: true);
-                        Patch.Draw(ref vectemp, s.Textures[idFace], 1f, isBottom: false);
+                        Patch.Draw(ref vectemp, s.Textures[idFace], 1f, true);
+                        Patch.Draw(ref vectemp, s.Textures[idFace], 1f, false);
                     }
                 }
                 else
                 {
-                    Patch.Draw(ref vectemp, myColor, ModelDrawer.SolidSettings.Alpha, isBottom: true);
+                    Patch.Draw(ref vectemp, myColor, ModelDrawer.SolidSettings.Alpha, true);
                     // Reversing the vertex order flips the winding, so the same quad is also drawn
                     // facing the other way. Without it, the face disappears when seen from behind.
-                    vectemp = vectemp.Reverse().ToArray();
-                    Patch.Draw(ref vectemp, myColor, ModelDrawer.SolidSettings.Alpha, isBottom: true);
+                    vectemp = Enumerable.Reverse(vectemp).ToArray();
+                    Patch.Draw(ref vectemp, myColor, ModelDrawer.SolidSettings.Alpha, true);
                 }
             }
 
@@ -447,7 +447,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 }
                 if (s.Selected)
-                    Polyline.Draw(ref vectemp, isClosedPolyline: true, BorderColor, BorderThickness);
+                    Polyline.Draw(ref vectemp, true, BorderColor, BorderThickness);
             }
         }
 
@@ -1375,7 +1375,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // Only the Z component of e3 scales the weight vector. A solid with its local e3
                 // vertical takes the full weight w along dir.
                 f[0] += w * (dir * s.ReferenceSystemE3.Z);
-                result = new StaticLoad(LoadDistributionEnum.Cubic, ElementTypeEnum.Solid, s.Key, f, null, m);
+                result = new StaticLoad(LoadDistributionEnum.Volume, ElementTypeEnum.Solid, s.Key, f, null, m);
             }
             return result;
         }
@@ -1388,7 +1388,7 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 // Only loads per unit volume are applied. They are converted to local axes and
                 // multiplied by the volume, and no moments are added.
-                if (SL.Distribution == LoadDistributionEnum.Cubic)
+                if (SL.Distribution == LoadDistributionEnum.Volume)
                 {
                     var Volume = GetVolume(solid, nodes, nodesInf);
 

@@ -14,14 +14,12 @@ using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using XNALibrary.Geometry;
 using XNALibrary.UIDeviceControl;
+using Model = ModelLibrary.Model;
 using static UtilityLibrary.DefaultValues;
 using static UtilityLibrary.Extensions;
 using static UtilityLibrary.Matematics.Operations;
-using static UtilityLibrary.Tipi.DrawingUnitTypeManager;
 using static UtilityLibrary.Tipi.ElementTypeManager;
-using static UtilityLibrary.Tipi.ResponseTypeManager;
-using static UtilityLibrary.Tipi.ViewTypeManager;
-using static UtilityLibrary.Units;
+using UtilityLibrary.Units;
 
 namespace ModelManagement.ComputationalElementsOperations
 {
@@ -37,10 +35,10 @@ namespace ModelManagement.ComputationalElementsOperations
             // Node keys are sorted before comparison, so two lines with the same nodes in any
             // order count as the same. For example, keys [7, 3] and [3, 7] both become [3, 7] and
             // match.
-            int[] C = _t.NodeKeys.ToArray().OrdinaVettore();
+            int[] C = OrdinaVettore(_t.NodeKeys.ToArray());
             foreach (SteelBarMeshLine T in Collections.SteelBarMeshLines.Collection.Values)
             {
-                int[] B = T.NodeKeys.ToArray().OrdinaVettore();
+                int[] B = OrdinaVettore(T.NodeKeys.ToArray());
                 BoolHash = true;
                 // The comparison runs over the stored line's key count, so both lines are expected
                 // to hold the same number of keys.
@@ -147,7 +145,7 @@ true)
                     // When NotGenerated is false, checkIfNotGenerated stays true and every line
                     // can be picked. When it is true, only lines with a NotGenerated parent pass.
                     if (NotGenerated)
-                        checkIfNotGenerated = s.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.NotGenerated;
+                        checkIfNotGenerated = s.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None;
                     if (IsVisible(Collections, _camera, ViewType, s) && checkIfNotGenerated &&
                         IsRayIntersect(Collections, s, ray,
                         ModelDrawer.SteelBarMeshLineSettings.IsExtruded,
@@ -203,7 +201,7 @@ true)
                 float r = Math.Max(3 * ModelDrawer.ThicknessBold(), t.D);
                 if (Cone.RayIntersect(ray, Points[0], Points[1],
                     r, r,
-                    out DistanceCurrent, debug: 3, toll: r))
+                    ref DistanceCurrent, 3, r))
                 {
                     found = true;
                     Distance = DistanceCurrent;
@@ -285,7 +283,7 @@ true)
             float Thickness1 = ModelDrawer.ThicknessBold();
             for (int i = 0; i < NumCyls; i++)
                 Cone.Draw(Collections.Nodes[s.NodeKeys[2 * i]].Point, Collections.Nodes[s.NodeKeys[2 * i + 1]].Point,
-                    Thickness1, Thickness1, BodyColor, iterations: 6, Alpha);
+                    Thickness1, Thickness1, BodyColor, 6, Alpha);
 
             // Disegno le mesh lines
             float R = GetR(s);
@@ -295,7 +293,7 @@ true)
                 List<Vector3> barPoints = s.getBarPoints(i);
                 for (int j = 0; j < barPoints.Count - 1; j++)
                     Cone.Draw(barPoints[j], barPoints[j + 1],
-                     R, R, BodyColor, iterations: 6, Alpha);
+                     R, R, BodyColor, 6, Alpha);
             }
 
 
@@ -314,7 +312,7 @@ true)
             Points = DisplacementsCurrent(collections, t, ScaleFactorResponse, Points);
             float Thickness = GetR(t);
             Cone.Draw(Points[0], Points[1], Thickness, Thickness, BodyColor,
-                iterations: 6, Alpha: 1);
+                6, 1);
             Points = null;
         }
         /// <summary>
@@ -368,7 +366,7 @@ true)
             if (!ModelDrawer.SteelBarMeshLineSettings.IsVisible) return false;
             foreach (SteelBarMeshLine subPan in collections.SteelBarMeshLines.Collection.Values)
             {
-                if (IsComputational || subPan.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.NotGenerated)
+                if (IsComputational || subPan.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                     if (FindSnap(ref found, ViewDirection, ViewType, collections, subPan, ray, toll, PointIsInTopPlane,
                         PointIsInBottomPlane))
                         return true;
@@ -471,7 +469,7 @@ true)
                 Clone.Name = null;
                 Clone.ReferenceSystem.Origin += dx;
                 Clone.ParentKey = -1;
-                Clone.ParentTypeElement = UtilityLibrary.Tipi.ElementTypeEnum.NotGenerated;
+                Clone.ParentTypeElement = UtilityLibrary.Tipi.ElementTypeEnum.None;
                 int j = -1;
                 foreach (int id in x.NodeKeys)
                 {

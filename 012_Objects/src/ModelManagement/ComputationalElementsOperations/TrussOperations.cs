@@ -325,7 +325,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // sqrt(A/π) is the radius of a circle with area A. For example, A = 0.0314 gives r
                 // ≈ 0.1.
                 float r = Math.Max(3 * ModelDrawer.ThicknessBold(), Matematics.Operations.sqrt(t.A / MathHelper.Pi));
-                if (Cone.RayIntersect(ray, v[0], v[1], r, r, out DistanceCurrent,3,r))
+                if (Cone.RayIntersect(ray, v[0], v[1], r, r, ref DistanceCurrent,3,r))
                 {
                     found = true;
                     Distance = DistanceCurrent;
@@ -372,7 +372,7 @@ namespace ModelManagement.ComputationalElementsOperations
             bool visible = ModelDrawer.TrussSettings.IsVisible && t.Visible;
             if (visible)
             {
-                if (ViewDirection == ViewDirectionEnum.Trimetric)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     bool visibleCurrent = true;
                     int scmr = 0;
@@ -886,7 +886,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 int n = 1;
                 // The divisor n is at least 1, so a node with no slave elements does not cause a
                 // division by zero.
-                if (nc.MasterElementType == ElementTypeEnum.Beam || nc.MasterElementType == ElementTypeEnum.None)
+                if (nc.MasterElementType == ElementTypeEnum.Frame || nc.MasterElementType == ElementTypeEnum.None)
                 {
                     n =Math.Max(n, nc.SlaveElements.Count());
                 }
@@ -947,7 +947,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             foreach (var e in elements)
             {
-                foreach (var s in DBModelManager.dbOutputManager.GetSpringStates(AnalysisKey, Combination, e, SpringPurposeEnum.Property))
+                foreach (var s in DBModelManager.dbOutputManager.GetSpringStates(AnalysisKey, Combination, e, SpringPurposeEnum.Truss))
                 {
                     if (s.StepId(an.StepSave) <= totalSteps)
                     {
@@ -1006,7 +1006,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             foreach (var e in elements)
             {
-                foreach (SpringStateDBclass s in DBModelManager.dbOutputManager.GetSpringStates(AnalysisKey, Combination, e, SpringPurposeEnum.Property))
+                foreach (SpringStateDBclass s in DBModelManager.dbOutputManager.GetSpringStates(AnalysisKey, Combination, e, SpringPurposeEnum.Truss))
                 {
                     if (s.StepId(an.StepSave) <= totalSteps)
                     {

@@ -192,7 +192,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             if (visible)
             {
-                if (ViewDirection == ViewDirectionEnum.ISO)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
 
                     // In ISO view the nodes are tested, and so is a crown point: the last node
@@ -1629,7 +1629,7 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.MaterialGeneral:
+                case PurposeTypeEnum.MasonryMaterial:
                     if (a.MaterialKey == t.Key)// plates have a key material
                     {
                         return true;
@@ -1659,7 +1659,7 @@ namespace ModelManagement.GeometryElementsOperations
                 case PurposeTypeEnum.NodalMass:
                 case PurposeTypeEnum.LinearMass:
                     break;
-                case PurposeTypeEnum.LoadComb:
+                case PurposeTypeEnum.LoadCombination:
                 case PurposeTypeEnum.LoadCsb:
                     break;
             }

@@ -119,7 +119,7 @@ namespace ModelManagement.GeometryElementsOperations
                 if (Collections.Templates.ContainsKey(q.MaterialKey) == false)
                     q.MaterialKey = Collections.MasonryMaterialKey();
 
-                if (ModelDrawer.BridgeSettings.ViewColorElement == UtilityLibrary.Tipi.ViewColorElementEnum.Template)
+                if (ModelDrawer.BridgeSettings.ViewColorElement == UtilityLibrary.Tipi.ViewColorElementEnum.byTemplate)
                     BodyColor = Collections.Templates[q.MaterialKey].ColorXNA;
 
                 // Opposite node orders draw both faces, so the patch is visible from either side
@@ -141,7 +141,7 @@ namespace ModelManagement.GeometryElementsOperations
             foreach (int VertexKey in g.VertexKeys)
             {
                 Vertex v = Collections.Vertices.Collection[VertexKey].GetAs<Vertex>();
-                if (ModelDrawer.BridgeSettings.ViewColorElement == UtilityLibrary.Tipi.ViewColorElementEnum.Template)
+                if (ModelDrawer.BridgeSettings.ViewColorElement == UtilityLibrary.Tipi.ViewColorElementEnum.byTemplate)
                     BodyColor = Collections.Templates[v.MaterialKey].ColorXNA;
 
                 ModelManagement.ComputationalElementsOperations.VertexOperations.DrawPatch(v, BodyColor, BorderColor, ThicknessBorder, 0, 1, 2, true, false, layerDepth, false);                //intradosso

@@ -231,7 +231,7 @@ namespace ModelManagement.GeometryElementsOperations
             bool Visibility = ModelDrawer.CloisterVaultSettings.IsVisible && GV.Visible;
             if (Visibility)
             {
-                if (ViewDirection == Tipi.ViewDirectionEnum._100)
+                if (ViewDirection == Tipi.ViewDirectionEnum.XY)
                 {
                     bool myTemp = true;
                     int count = 0;

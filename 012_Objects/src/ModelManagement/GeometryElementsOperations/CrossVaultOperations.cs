@@ -286,7 +286,7 @@ namespace ModelManagement.GeometryElementsOperations
             if (isVisible)
             {
                 // The top view and the other 2D views apply the same test; 3D views skip it.
-                if (ViewDirection == ViewDirectionEnum.View2Dtop)
+                if (ViewDirection == ViewDirectionEnum.XY)
                 {
                     bool b = true;
                     int n = 0;

@@ -116,7 +116,7 @@ namespace ModelManagement.GeometryElementsOperations
         public static bool IsVisible(Collections Collections, Tipi.ViewDirectionEnum ViewDirection, DomicalVault GV)
         {
             bool Visibility = ModelDrawer.DomicalVaultSettings.IsVisible && GV.Visible;
-            if (Visibility && (ViewDirection == Tipi.ViewDirectionEnum._100 || !Tipi.ViewDirectionManager.Is3Dview(ViewDirection)))
+            if (Visibility && (ViewDirection == Tipi.ViewDirectionEnum.XY || !Tipi.ViewDirectionManager.Is3Dview(ViewDirection)))
             {
                 int count = 0;
                 foreach (int key in GV.NodeKeys)

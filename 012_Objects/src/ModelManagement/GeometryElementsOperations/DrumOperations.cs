@@ -214,7 +214,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             if (visible)
             {
-                if (ViewDirection == ViewDirectionEnum.IsoXYZ)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     bool visible1 = true;
 

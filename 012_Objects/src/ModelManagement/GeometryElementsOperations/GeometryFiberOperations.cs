@@ -214,7 +214,7 @@ namespace ModelManagement.GeometryElementsOperations
                 // In free 3D and in the 2D views the fiber is hidden when two or more of its four
                 // nodes lie outside the band between the bottom and top drawing planes; other 3D
                 // views skip this test.
-                if (ViewDirection == ViewDirectionEnum.Free3D)
+                if (ViewDirection == ViewDirectionEnum.View3D)
                 {
                     bool alloutofplane = true;
                     int Npointout = 0;
@@ -745,10 +745,10 @@ namespace ModelManagement.GeometryElementsOperations
             f.ReferenceSystem.Origin = Collections.Nodes[f.NodeKey1].Point;
 
             bool res = false;
-            if (Operations.TestIntersectionBetweenSegments(Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey1].Point)), ViewDirectionEnum.Free3D),
-                                                           Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey2].Point)), ViewDirectionEnum.Free3D),
-                                                           Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey3].Point)), ViewDirectionEnum.Free3D),
-                                                           Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey4].Point)), ViewDirectionEnum.Free3D)))
+            if (Operations.TestIntersectionBetweenSegments(Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey1].Point)), ViewDirectionEnum.View3D),
+                                                           Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey2].Point)), ViewDirectionEnum.View3D),
+                                                           Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey3].Point)), ViewDirectionEnum.View3D),
+                                                           Operations.GetVector2FromVector3((f.ReferenceSystem.GetVector3InLocalReferenceSystem(Collections.Nodes[f.NodeKey4].Point)), ViewDirectionEnum.View3D)))
 
             {
                 res = true;

@@ -1078,7 +1078,7 @@ namespace ModelManagement.GeometryElementsOperations
             float ax1, ax2;
             foreach (FrameSegment e in g.FrameSegments.Collection.Values)
             {
-                if (e.FrameSegmentType != FrameSegmentTypeEnum.NoSection_0)
+                if (e.FrameSegmentType != FrameSegmentTypeEnum.Rigid)
                 {
                     sb = (FrameSectionTemplateBase)collections.Templates[e.SectionKey];
                     v1 = sb.Polygon(g.Align, g.Dy, g.Dz);
@@ -1168,7 +1168,7 @@ namespace ModelManagement.GeometryElementsOperations
             float ax1, ax2;
             foreach (FrameSegment e in g.FrameSegments.Collection.Values)
             {
-                if (e.FrameSegmentType != FrameSegmentTypeEnum.NoSection_0)
+                if (e.FrameSegmentType != FrameSegmentTypeEnum.Rigid)
                 {
                     v1 = ((FrameSectionTemplateBase)collections.Templates[e.SectionKey]).Polygon(g.Align, g.Dy, g.Dz);
                     v2 = ((FrameSectionTemplateBase)collections.Templates[e.SectionKey]).Polygon(g.Align, g.Dy, g.Dz);
@@ -1481,7 +1481,7 @@ namespace ModelManagement.GeometryElementsOperations
             if (f.RigidLink1 > 0)
             {
                 currentDistance += f.RigidLink1;
-                myf.InsertFrameSegment(previousDistance, currentDistance, bct.ItemList.Values.First().SectionKey, FrameSegmentTypeEnum.NoSection_0);
+                myf.InsertFrameSegment(previousDistance, currentDistance, bct.ItemList.Values.First().SectionKey, FrameSegmentTypeEnum.Rigid);
                 previousDistance = currentDistance;
             }
             foreach (BeamColumnTemplateItem bcti in bct.ItemList.Values)
@@ -1492,14 +1492,14 @@ namespace ModelManagement.GeometryElementsOperations
                 {
                     FrameSectionTemplateBase sectionSegment = (collections.Templates[bcti.SectionKey] as FrameSectionTemplateBase);
                     maxSectionHeight = Math.Max(maxSectionHeight, sectionSegment.GetH());
-                    myf.InsertFrameSegment(previousDistance, abscissaInternalJoint, bcti.SectionKey, FrameSegmentTypeEnum.Section_1);
-                    myf.InsertFrameSegment(abscissaInternalJoint, currentDistance, bcti.SectionKey, FrameSegmentTypeEnum.Section_1);
+                    myf.InsertFrameSegment(previousDistance, abscissaInternalJoint, bcti.SectionKey, FrameSegmentTypeEnum.Deformable);
+                    myf.InsertFrameSegment(abscissaInternalJoint, currentDistance, bcti.SectionKey, FrameSegmentTypeEnum.Deformable);
                 }
                 else
                 {
                     FrameSectionTemplateBase sectionSegment = (collections.Templates[bcti.SectionKey] as FrameSectionTemplateBase);
                     maxSectionHeight = Math.Max(maxSectionHeight, sectionSegment.GetH());
-                    myf.InsertFrameSegment(previousDistance, currentDistance, bcti.SectionKey, FrameSegmentTypeEnum.Section_1);
+                    myf.InsertFrameSegment(previousDistance, currentDistance, bcti.SectionKey, FrameSegmentTypeEnum.Deformable);
                 }
                 previousDistance = currentDistance;
             }
@@ -1507,7 +1507,7 @@ namespace ModelManagement.GeometryElementsOperations
             if (f.RigidLink2 > 0)
             {
                 currentDistance += f.RigidLink2;
-                myf.InsertFrameSegment(previousDistance, currentDistance, bct.ItemList.Values.Last().SectionKey, FrameSegmentTypeEnum.NoSection_0);
+                myf.InsertFrameSegment(previousDistance, currentDistance, bct.ItemList.Values.Last().SectionKey, FrameSegmentTypeEnum.Rigid);
                 previousDistance = currentDistance;
             }
 
@@ -1663,7 +1663,7 @@ namespace ModelManagement.GeometryElementsOperations
 
                 FrameSegmentTypeEnum typeSegment = frameSegment.FrameSegmentType;
 
-                if (typeSegment != FrameSegmentTypeEnum.NoSection_0)
+                if (typeSegment != FrameSegmentTypeEnum.Rigid)
                 {
                     // Sectioned segments no longer than ToleranceNode add no Frame. Their two
                     // nodes stay connected only through the shared NodeC chain.
@@ -1684,7 +1684,7 @@ namespace ModelManagement.GeometryElementsOperations
                         newFrame.ParentKey = gf.Key;
                         newFrame.ParentTypeElement = gf.TypeElem;
                         newFrame.L = X2 - X1;
-                        newFrame.BeamTheory = TypeBeamEnum.Timoshenko_1;
+                        newFrame.BeamTheory = TypeBeamEnum.Timoshenko_Beam;
                         newFrame.Key = ++newKeyElement;
                         newFrame.SectionTemplateKey = frameSegment.SectionKey;
                         FirstNodeC.SlaveElements.Add(new KeyElementTypePair(newFrame.Key, newFrame.TypeElem));

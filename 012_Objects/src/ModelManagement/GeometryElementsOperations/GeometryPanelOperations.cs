@@ -378,7 +378,7 @@ namespace ModelManagement.GeometryElementsOperations
                         Vector3 _pInt = Vector3.Zero;
                         // Both lines are treated as unbounded, so the intersection may fall past
                         // the panel ends.
-                        if (Matematics.Operations.FindIntersectionTwoLines(p3, p4, _p1, _p2, ref _pInt, Tipi.IntervalEnum.AperitoType, Tipi.IntervalEnum.AperitoType, -1))
+                        if (Matematics.Operations.FindIntersectionTwoLines(p3, p4, _p1, _p2, out _pInt, Tipi.IntervalEnum.Internal, Tipi.IntervalEnum.Internal, -1))
                         {
                             //calcolo la distanza dal cs
                             if (_isCs1)
@@ -513,7 +513,7 @@ namespace ModelManagement.GeometryElementsOperations
                         var _p1A_tr = tr.GetNode(c, 1).Point + n;
                         var _p2A_tr = tr.GetNode(c, 2).Point + n;
                         Vector3 _pInt = Vector3.Zero;
-                        if (Matematics.Operations.FindIntersectionTwoLines(_p1A_tr, _p2A_tr, _p1A, _p2A, ref _pInt, Tipi.IntervalEnum.AperitoType, Tipi.IntervalEnum.AperitoType, -1))
+                        if (Matematics.Operations.FindIntersectionTwoLines(_p1A_tr, _p2A_tr, _p1A, _p2A, out _pInt, Tipi.IntervalEnum.Internal, Tipi.IntervalEnum.Internal, -1))
                         {
                             if (!listOfPoints.ContainsKey(alfa))
                             {
@@ -578,7 +578,7 @@ namespace ModelManagement.GeometryElementsOperations
                         var _p1B_tr = tr.GetNode(c, 1).Point + n;
                         var _p2B_tr = tr.GetNode(c, 2).Point + n;
                         Vector3 _pInt = Vector3.Zero;
-                        if (Matematics.Operations.FindIntersectionTwoLines(_p1B_tr, _p2B_tr, _p1B, _p2B, ref _pInt, Tipi.IntervalEnum.AperitoType, Tipi.IntervalEnum.AperitoType, -1))
+                        if (Matematics.Operations.FindIntersectionTwoLines(_p1B_tr, _p2B_tr, _p1B, _p2B, out _pInt, Tipi.IntervalEnum.Internal, Tipi.IntervalEnum.Internal, -1))
                         {
                             if (!listOfPoints.ContainsKey(alfa))
                             {
@@ -703,7 +703,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             if (isVisible)
             {
-                if (ViewDirection == Tipi.ViewDirectionEnum.ViewAxonometricO)
+                if (ViewDirection == Tipi.ViewDirectionEnum.View3D)
                 {
                     bool areInside = true;
                     int trueCount = 0;
@@ -797,7 +797,7 @@ namespace ModelManagement.GeometryElementsOperations
                 //trovo i livelli disponibili
                 Objects.Object.GridCoordinate gcMin = new Objects.Object.GridCoordinate();
                 Objects.Object.GridCoordinate gcMax = new Objects.Object.GridCoordinate();
-                if (_camera.ViewDirection == Tipi.ViewDirectionEnum.ViewAxonometricO)
+                if (_camera.ViewDirection == Tipi.ViewDirectionEnum.View3D)
                 {
                     gcMin = ModelManagement.ModelGridOperations.GetCurrentGridCoordinate(Tipi.DirectionEnum.Y, true);
                     gcMax = ModelManagement.ModelGridOperations.GetCurrentGridCoordinate(Tipi.DirectionEnum.Y, false);
@@ -1575,12 +1575,12 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case Tipi.PurposeTypeEnum.MasonryPlate:
+                case Tipi.PurposeTypeEnum.MasonryMaterial:
                     {
                         if (gp.MaterialKey == t.Key) return true;
                     }
                     break;
-                case Tipi.PurposeTypeEnum.NodalLoad:
+                case Tipi.PurposeTypeEnum.PointLoad:
                 // For load templates the answer comes from all load elements, not from this panel,
                 // so the first panel checked already decides it.
                 case Tipi.PurposeTypeEnum.AreaLoad:

@@ -1368,11 +1368,11 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersGeometrySlabInput1(Objects.GeometrySlab q)
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Id", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Id", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
             int i = 0;
             // One header per node, named Node1, Node2 and so on, after Id.
             foreach (int keyNode in q.NodeKeys)
-                headers.Add(new ExcelLibrary.Excel.ExcelHeader("Node" + (++i).ToString(), UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+                headers.Add(new ExcelLibrary.Excel.ExcelHeader("Node" + (++i).ToString(), UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
 
             return headers;
         }
@@ -1418,13 +1418,13 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersGeometrySlabInput2()
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Id", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Section", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("AreaLoad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("LineLoad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("LineLoadPoints", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("PointLoad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("PointLoadPoint", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Id", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Section", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("AreaLoad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("LineLoad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("LineLoadPoints", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("PointLoad", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("PointLoadPoint", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
 
             return headers;
         }
@@ -1478,14 +1478,14 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersGDispl()
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Ux", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Rx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Ry", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Rz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Ux", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Rx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Ry", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Rz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
 
             return headers;
         }
@@ -1527,12 +1527,12 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersNodeDispl()
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Node", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Ux", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Node", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Ux", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Uz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
 
             return headers;
         }
@@ -1573,16 +1573,16 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersStressEdges()
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Edge", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Interface", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Fx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Fy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Fz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Mx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("My", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Mz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Edge", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Interface", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Fx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Fy", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Fz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Mx", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("My", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Mz", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
 
             return headers;
         }
@@ -1635,17 +1635,17 @@ namespace ModelManagement.GeometryElementsOperations
         public static List<ExcelLibrary.Excel.ExcelHeader> GetExcelHeadersGeometrySlabShear()
         {
             List<ExcelLibrary.Excel.ExcelHeader> headers = new List<ExcelLibrary.Excel.ExcelHeader>();
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Type", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Gamma", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("V", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("N", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Vu", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaP_pos", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaP_neg", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaU_pos", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
-            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaU_neg", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.@string));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Analysis", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GeometrySlab", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Type", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Gamma", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("V", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("N", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("Vu", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaP_pos", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaP_neg", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaU_pos", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
+            headers.Add(new ExcelLibrary.Excel.ExcelHeader("GammaU_neg", UtilityLibrary.Tipi.ExcelHeaderTypeEnum.String));
 
             return headers;
         }
@@ -1704,7 +1704,7 @@ namespace ModelManagement.GeometryElementsOperations
                         return true;
                     break;
 
-                case UtilityLibrary.Tipi.PurposeTypeEnum.GeometrySlabSectionGeneric:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.SlabCompositeSection:
                     if (q.SectionKey == t.Key)
                         return true;
                     break;

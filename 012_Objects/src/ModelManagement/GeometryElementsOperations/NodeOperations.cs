@@ -478,7 +478,7 @@ namespace ModelManagement.GeometryElementsOperations
                             else
                             {
                                 Size = 8 * _koeff;
-                                if (ModelDrawer.NodeSettings.ViewColorElement == ViewColorElementEnum.Layer)
+                                if (ModelDrawer.NodeSettings.ViewColorElement == ViewColorElementEnum.byLayer)
                                 {
                                     nodeColor = Collections.Layers.Get(n.LayerKey).Color;
                                 }

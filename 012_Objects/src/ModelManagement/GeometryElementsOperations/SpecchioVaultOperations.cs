@@ -267,7 +267,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 // The front view and the other 2D views apply the same test. 3D views skip the
                 // test and depend only on the visibility flags.
-                if (ViewDirection == ViewDirectionEnum.FrontView)
+                if (ViewDirection == ViewDirectionEnum.XZ)
                 {
                     bool assi = true;
                     int numTotAssiVisibli = 0;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Windows;
 
-using Core.NTS;
 using UtilityLibrary;
 using ResourcesManager;
 using ExcelLibrary.Excel;

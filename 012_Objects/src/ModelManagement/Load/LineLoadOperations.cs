@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Windows;
 
-using Core.NTS;
 using UtilityLibrary;
 using ResourcesManager;
-using ObjectManagement;
 using ExcelLibrary.Excel;
 using Objects.Loads;
 using UtilityLibrary.Tipi;

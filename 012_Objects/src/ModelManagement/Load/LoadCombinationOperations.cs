@@ -5,10 +5,8 @@ using System.Data;
 using System.Drawing.Imaging;
 using System.Windows;
 
-using Core.NTS;
 using UtilityLibrary;
 using ResourcesManager;
-using ObjectManagement;
 using ExcelLibrary.Excel;
 using Objects.Loads;
 using UtilityLibrary.Tipi;

@@ -130,7 +130,7 @@ namespace ModelManagement.Load
             if (CheckAnalysisDynamic)
             {
                 if (an.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.Modal
-                    || an.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.DynamicSeismic)
+                    || an.AnalysisTypeEnum == UtilityLibrary.Tipi.TypeAnalysisEnum.DynamicNonLinear)
                 {
                     cmbCoeffGravity = new CombinationCoefficientData(TypeDataEnum.Undefined, 0, TypeDataEnum.Undefined);
                     return cmbCoeffGravity;
@@ -312,8 +312,8 @@ namespace ModelManagement.Load
             {
                 // An interrupted modal run counts as usable, as long as it produced at least one
                 // mode (Step > 0).
-                case AnalysisStateEnum.Executed:
-                case AnalysisStateEnum.Interrupted:
+                case AnalysisStateEnum.ExecutedCompleted:
+                case AnalysisStateEnum.ExecutedNotCompleted:
                     isModalCompleted = true;
                     break;
             }
@@ -337,7 +337,7 @@ namespace ModelManagement.Load
 
             switch (an.PushModal_Type)
             {
-                case PushModalTypeEnum.SingleMode:
+                case PushModalTypeEnum.Single:
                     // Mode numbers are 1-based, so a requested mode above the computed count
                     // cannot be read.
                     if (an.PushModal_SingleMode > countModes)
@@ -351,14 +351,14 @@ namespace ModelManagement.Load
 
                     for (int imode = 0; imode < countModes; imode++)
                     {
-                        ModelManagement.DBModelManager.dbOutputManager.GetModalValues(anModal.Key, ModesList[imode], out mv);
+                        DBModelManager.dbOutputManager.GetModalValues(anModal.Key, ModesList[imode], out mv);
                         gamma = mv.GetMassPercAsVector3();
                         massPerc += Math.Abs(Vector3.Dot(U, gamma));
                     }
                     an.PushModalMass = massPerc;
 
                     break;
-                case PushModalTypeEnum.AutomaticCompleteModal:
+                case PushModalTypeEnum.Mass:
                     // The settings list is rebuilt whenever its size no longer matches the number
                     // of computed modes. Otherwise only the flags are reset, so that the loop
                     // below re-marks the modes actually used.
@@ -382,7 +382,7 @@ namespace ModelManagement.Load
                     for (int imode = 1; imode <= countModes; imode++)
                     {
 
-                        ModelManagement.DBModelManager.dbOutputManager.GetModalValues(anModal.Key, imode, out mv);
+                        DBModelManager.dbOutputManager.GetModalValues(anModal.Key, imode, out mv);
                         gamma = mv.GetMassPercAsVector3();
                         massPerc += Math.Abs(Vector3.Dot(U, gamma));
                         an.PushModalSettings[imode].State = true;
@@ -405,7 +405,7 @@ namespace ModelManagement.Load
                     }
 
                     break;
-                case PushModalTypeEnum.ManualMultimodal:
+                case PushModalTypeEnum.Custom:
                     // Manual mode selection is limited to modes that were both computed and have a
                     // settings entry. The keys are assumed to run 1..n without gaps.
                     countModes = Math.Min(countModes, an.PushModalSettings.Count);
@@ -418,7 +418,7 @@ namespace ModelManagement.Load
                     countModes = ModesList.Count;
                     for (int imode = 0; imode < countModes; imode++)
                     {
-                        ModelManagement.DBModelManager.dbOutputManager.GetModalValues(anModal.Key, ModesList[imode], out mv);
+                        DBModelManager.dbOutputManager.GetModalValues(anModal.Key, ModesList[imode], out mv);
                         gamma = mv.GetMassPercAsVector3();
                         massPerc += Math.Abs(Vector3.Dot(U, gamma));
                     }
@@ -444,8 +444,8 @@ namespace ModelManagement.Load
 
             for (int imode = 0; imode < countModes; imode++)
             {
-                ModelManagement.DBModelManager.dbOutputManager.GetModalValues(anModal.Key, ModesList[imode], out modalValues[imode]);
-                ModelManagement.DBModelManager.dbOutputManager.GetModalShape(anModal.Key, ModesList[imode], out modalShapes[imode]);
+                DBModelManager.dbOutputManager.GetModalValues(anModal.Key, ModesList[imode], out modalValues[imode]);
+                DBModelManager.dbOutputManager.GetModalShape(anModal.Key, ModesList[imode], out modalShapes[imode]);
 
                 // The participation factor along the analysis direction is the direction-weighted
                 // sum of the per-axis Γ values. D is the spectral value at the mode's period,
@@ -657,7 +657,7 @@ namespace ModelManagement.Load
 
                 AnSt = an.States[subKey];
                 AnSt.Fo = 0;
-                if (an.AnalysisTypeEnum == TypeAnalysisEnum.Modal || an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicSeismic)
+                if (an.AnalysisTypeEnum == TypeAnalysisEnum.Modal || an.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     // This solver forces seismic mode with a (1,1,1) direction, so
                     // direction-dependent loads are produced in all three axes.
@@ -690,7 +690,7 @@ namespace ModelManagement.Load
                 foreach (KeyValuePair<int, TemplateBase> tb in Collections.Templates)
                 {
                     if (PurposeTypeManager.SamePurposeTypeGroup(
-                         UtilityLibrary.Tipi.PurposeTypeEnum.LoadCombinationTemplate, tb.Value.PurposeType))
+                         UtilityLibrary.Tipi.PurposeTypeEnum.LoadCombination, tb.Value.PurposeType))
                         LoadTemplates.Add(tb.Key, (LoadTemplate)tb.Value);
                 }
                 LoadCombinations = Collections.LoadCombinations;

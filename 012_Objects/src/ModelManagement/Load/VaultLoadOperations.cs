@@ -1,6 +1,5 @@
 using ExcelLibrary.Excel;
 using Objects.Loads;
-using ResolutionManager.Tipi;
 using System.Collections.Generic;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;

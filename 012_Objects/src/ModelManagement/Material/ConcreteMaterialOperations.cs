@@ -5,7 +5,6 @@ using ModelLibrary;
 using Objects.Material;
 using Objects.Section;
 using Objects.Template;
-using Objects.Templates.Section;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Windows;
 
-using Core.NTS;
 using UtilityLibrary;
-using ModelLibrary.Plotter;
 using ResourcesManager;
 using ExcelLibrary.Excel;
 using Objects.Material;
@@ -189,7 +187,7 @@ namespace ModelManagement.Material {
                     }
                     CompleteList.Add(m.ShearYieldingDomain.ToString());
                     // Both branches add 6 cells, keeping the sliding columns aligned.
-                    if (m.ShearYieldingDomain != ShearYieldingDomainEnum.Elastic) {
+                    if (m.ShearYieldingDomain != ShearYieldingDomainEnum.Linear) {
                         CompleteList.Add(unitSetForceLenght.ConvertFromBase(m.fvk0d, DimensionalFigureEnum.Tension));
                         CompleteList.Add(m.CriterioSnervamento);
                         if (m.IsDuctilityShear()) {
@@ -200,7 +198,7 @@ namespace ModelManagement.Material {
 
                         // The friction ratio applies only to the elastic-perfectly-plastic domain;
                         // other nonlinear domains write 0.
-                        if (m.ShearYieldingDomain == ShearYieldingDomainEnum.ElasticPerfectlyPlastic) {
+                        if (m.ShearYieldingDomain == ShearYieldingDomainEnum.Coulomb) {
                             CompleteList.Add(m.FrictionRatioShear);
                         } else {
                             CompleteList.Add(0);

@@ -83,14 +83,14 @@ namespace ModelManagement.Mesher
                         refHeight = pila.w2 / 2.0f;
                         refHeightBis = pila.w1 + pila.w2 / 2.0f;
                     }
-                    else if (pila.VerticalAllignment == Tipi.VerticalAlignmentEnum.right)
+                    else if (pila.VerticalAllignment == Tipi.VerticalAlignmentEnum.Destro)
                     {
                         TimpanoSxWidth = 0.0f;
                         TimpanoDxWidth = pila.w2 * ScaleFactorInclinationAngle - WidthBottomInclinationDir;
                         refHeight = loc_WidthTopPile / 2.0f;
                         refHeightBis = pila.w1 + refHeight;
                     }
-                    else if (pila.VerticalAllignment == Tipi.VerticalAlignmentEnum.left)
+                    else if (pila.VerticalAllignment == Tipi.VerticalAlignmentEnum.Sinistro)
                     {
                         TimpanoSxWidth = pila.w2 * ScaleFactorInclinationAngle - WidthBottomInclinationDir;
                         TimpanoDxWidth = 0.0f;
@@ -154,10 +154,10 @@ namespace ModelManagement.Mesher
                                 // W1f = 2, w1 = 0.5, w2 = 4 gives 3.5.
                                 refHeight = pila.W1f / 2.0f + pila.w1 + pila.w2 / 2.0f;
                                 break;
-                            case Tipi.VerticalAlignmentEnum.right:
+                            case Tipi.VerticalAlignmentEnum.Destro:
                                 refHeight = pila.W1f / 2.0f + pila.w1 + loc_WidthTopPile / 2.0f;
                                 break;
-                            case Tipi.VerticalAlignmentEnum.left:
+                            case Tipi.VerticalAlignmentEnum.Sinistro:
                                 float diff_w2_pw = pila.w2 - loc_WidthTopPile;
                                 refHeight = pila.W1f / 2.0f + pila.w1 + loc_WidthTopPile / 2.0f + diff_w2_pw;
                                 break;
@@ -181,11 +181,11 @@ namespace ModelManagement.Mesher
                             case Tipi.VerticalAlignmentEnum.Center:
                                 refHeight = -pila.W3f / 2.0f - pila.w3 - pila.w2 / 2.0f;
                                 break;
-                            case Tipi.VerticalAlignmentEnum.right:
+                            case Tipi.VerticalAlignmentEnum.Destro:
                                 float diff_w2_pw = pila.w2 - loc_WidthTopPile;
                                 refHeight = -pila.W3f / 2.0f - pila.w3 - loc_WidthTopPile / 2.0f - diff_w2_pw;
                                 break;
-                            case Tipi.VerticalAlignmentEnum.left:
+                            case Tipi.VerticalAlignmentEnum.Sinistro:
                                 refHeight = -pila.W3f / 2.0f - pila.w3 - loc_WidthTopPile / 2.0f;
                                 break;
                         }
@@ -496,7 +496,7 @@ namespace ModelManagement.Mesher
                     NewLin.U2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Fixed;
                 else
                 {
-                    NewLin.U2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.linear_elastic_bilateral;
+                    NewLin.U2mechBehaviourType = Tipi.MechanicalBehaviourTypeEnum.Elastic;
                     float leni = (Pos[0] - Pos[1]).Length();
                     float Areai = WidthBottom * leni;
                     int Nxi = Math.Max(1, Operations.Arrotonda(leni / QuadLengthMax));

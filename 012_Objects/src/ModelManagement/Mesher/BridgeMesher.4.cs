@@ -66,7 +66,7 @@ namespace ModelManagement.Mesher
                     {
                         geoKey = data.MaterialGeo1Key;
                         #region Constraints ABUTMENTS: I TYPE
-                        if (data is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)data).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.I)
+                        if (data is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)data).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                         {
                             geoKey = data.MaterialGeo1Key;
                             #region B2
@@ -269,7 +269,7 @@ namespace ModelManagement.Mesher
                         // For type II the left faces are measured from rifX - b2. The right side
                         // of this type starts at rifX and is the only right side that gets a
                         // backfill face.
-                        if (data is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)data).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.II)
+                        if (data is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)data).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                         {
                             /*sopra la mensola b2*/
                             _hRestraint = data.Hsp1 - data.H - data.Hf;
@@ -348,7 +348,7 @@ namespace ModelManagement.Mesher
                     {
                         geoKey = data.MaterialGeo2Key;
                         #region Constraints ABUTMENTS: I TYPE
-                        if (Model.wizardBridge.DataList[i] is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)Model.wizardBridge.DataList[i]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.I)
+                        if (Model.wizardBridge.DataList[i] is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)Model.wizardBridge.DataList[i]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Sinistra)
                         {
                             /*sopra la mensola b2*/
                             _hRestraint = data.Hsp2 - data.H - data.Hf;
@@ -492,7 +492,7 @@ namespace ModelManagement.Mesher
                         }
                         #endregion
                         #region Constraints ABUTMENTS: II TYPE
-                        if (Model.wizardBridge.DataList[i] is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)Model.wizardBridge.DataList[i]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.II)
+                        if (Model.wizardBridge.DataList[i] is ModelLibrary.Wizard.Bridge.Abutment && ((ModelLibrary.Wizard.Bridge.Abutment)Model.wizardBridge.DataList[i]).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
                         {
                             #region B2
                             /*sopra la mensola b2*/

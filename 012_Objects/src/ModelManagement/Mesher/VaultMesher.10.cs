@@ -459,7 +459,7 @@ namespace ModelManagement.Mesher
                         }
                         if (HasPiedritti)
                         {
-                            AddPiedritto(ref tempSortedElements, ref tempKey, parentKey, parentTypeElem, keyGroup, materialPiedrittoKey, uf, nodeKeys[0], nodeKeys[1], normInNodes[0], normInNodes[1], PiedrittiT, PiedrittiH, quadLengthMax, ParentEdge1, FaceEnum.Up);
+                            AddPiedritto(ref tempSortedElements, ref tempKey, parentKey, parentTypeElem, keyGroup, materialPiedrittoKey, uf, nodeKeys[0], nodeKeys[1], normInNodes[0], normInNodes[1], PiedrittiT, PiedrittiH, quadLengthMax, ParentEdge1, FaceEnum.Top);
                         }
                     }
                 }
@@ -564,7 +564,7 @@ namespace ModelManagement.Mesher
                             }
                             if (HasPiedritti)
                             {
-                                AddPiedritto(ref tempSortedElements, ref tempKey, parentKey, parentTypeElem, keyGroup, materialPiedrittoKey, uf, nodeKeys[0], nodeKeys[1], normInNodes[0], normInNodes[1], PiedrittiT, PiedrittiH, quadLengthMax, iS, FaceEnum.Up);
+                                AddPiedritto(ref tempSortedElements, ref tempKey, parentKey, parentTypeElem, keyGroup, materialPiedrittoKey, uf, nodeKeys[0], nodeKeys[1], normInNodes[0], normInNodes[1], PiedrittiT, PiedrittiH, quadLengthMax, iS, FaceEnum.Top);
                             }
                         }
                     }

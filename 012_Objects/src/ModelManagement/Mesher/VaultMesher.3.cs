@@ -452,7 +452,7 @@ namespace ModelManagement.Mesher
                     }
                     if (HasPiedritti)
                     {
-                        AddPiedritto(ref tempSortedElements, ref nElementi0, parentKey, parentTypeElem, keyGroup, materialKey, uf, INodes[0], INodes[1], PNodes[0], PNodes[1], PiedrittiT, PiedrittiH, quadLengthMax, ParentEdge, FaceEnum.Undefined, 0);
+                        AddPiedritto(ref tempSortedElements, ref nElementi0, parentKey, parentTypeElem, keyGroup, materialKey, uf, INodes[0], INodes[1], PNodes[0], PNodes[1], PiedrittiT, PiedrittiH, quadLengthMax, ParentEdge, FaceEnum.None, 0);
                     }
                 }
                 nodeList = null;

@@ -210,7 +210,7 @@ namespace  ModelManagement.Mesher
                         #region Piedritti
                         if (HasPiedritti)
                         {
-                            var myFace = FaceEnum.UNSPECIFIED;
+                            var myFace = FaceEnum.None;
                             // Only the strip next to plane 0 marks its pier face as OBLIQUA1; all
                             // others stay UNSPECIFIED.
                             if (j == 1) { myFace = FaceEnum.OBLIQUA1; }
@@ -261,7 +261,7 @@ namespace  ModelManagement.Mesher
 
                         if (HasPiedritti)
                         {
-                            var myFace = FaceEnum.UNSPECIFIED;
+                            var myFace = FaceEnum.None;
                             if (j == 1) { myFace = FaceEnum.OBLIQUA1; }
                             AddPiedritto
                                 (tempSortedElements: ref tempSortedElements,

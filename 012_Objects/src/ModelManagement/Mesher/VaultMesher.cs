@@ -572,7 +572,7 @@ namespace ModelManagement.Mesher
                     {
                         AddPiedritto(ref _Elements, ref Nmax, _Quad.ParentKey, _Quad.ParentTypeElement, _Quad.LayerKey, _Quad.MaterialKey,
                             Vector3.UnitZ, _Quad.NodeKeys[RestrainedIndex1], _Quad.NodeKeys[RestrainedIndex2], -_Quad.Normal[RestrainedIndex1], -_Quad.Normal[RestrainedIndex2],
-                            myVault.PierLeftTbot, myVault.PierLeftH, size, 0, FaceEnum.Up, 0);
+                            myVault.PierLeftTbot, myVault.PierLeftH, size, 0, FaceEnum.Top, 0);
                     }
                 }
 
@@ -593,7 +593,7 @@ namespace ModelManagement.Mesher
                     {
                         AddPiedritto(ref _Elements, ref Nmax, _Quad.ParentKey, _Quad.ParentTypeElement, _Quad.LayerKey, _Quad.MaterialKey, Vector3.UnitZ,
                             _Quad.NodeKeys[RestrainedIndex1], _Quad.NodeKeys[RestrainedIndex2], _Quad.Normal[RestrainedIndex1], _Quad.Normal[RestrainedIndex2],
-                            myVault.PierRightTbot, myVault.PierRightH, size, 1, FaceEnum.Up, 0);
+                            myVault.PierRightTbot, myVault.PierRightH, size, 1, FaceEnum.Top, 0);
                     }
                 }
             }

@@ -611,7 +611,7 @@ namespace Objects.Analyses
 
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal(AnalysisMethodEnum.LinearStep)]
+        [DefaultVal(AnalysisMethodEnum.StandardNewtonRaphson)]
         [Serialize()]
         public AnalysisMethodEnum Method
         {
@@ -645,7 +645,7 @@ namespace Objects.Analyses
         }
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal(ModalConvergenceCriteriaEnum.Standard)]
+        [DefaultVal(ModalConvergenceCriteriaEnum.Frquency)]
         [Serialize()]
         public ModalConvergenceCriteriaEnum ModalConvergenceCriteria { get; set; }
 
@@ -747,7 +747,7 @@ namespace Objects.Analyses
 
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal(ArcLengthProcedureEnum.Standard)]
+        [DefaultVal(ArcLengthProcedureEnum.OnlyControlPoint)]
         [Serialize()]
         public ArcLengthProcedureEnum ArcLengthProcedure { get; set; }
 
@@ -800,7 +800,7 @@ namespace Objects.Analyses
                 if ((int)IntegrationMethod >= (int)IntegratorEnum.LoadControl && (int)IntegrationMethod <= (int)IntegratorEnum.FixedTimeStep)
                 {
                     IntegrationMethod = IntegratorEnum.NewmarkMethod;
-                    Method = AnalysisMethodEnum.Modified;
+                    Method = AnalysisMethodEnum.ModifiedNewtonRaphson;
                     // This must follow the change of integrator, because SetDynamicParameters
                     // picks its coefficients from IntegrationMethod.
                     SetDynamicParameters();
@@ -1121,7 +1121,7 @@ namespace Objects.Analyses
 
         [SavedToDb("dbo.Analysis")]
         [Serialize()]
-        [DefaultVal(ConvegenceCriteriaEnum.Standard)]
+        [DefaultVal(ConvegenceCriteriaEnum.ForceMoment)]
         public ConvegenceCriteriaEnum BradeviaConvergenceCriteria  { get; set; }
 
 
@@ -1692,11 +1692,11 @@ namespace Objects.Analyses
             }
             else if (ForceControl == true && DispControl == true)
             {
-                return TypeOfLoadTypeEnum.Mixed;
+                return TypeOfLoadTypeEnum.ForceDispMonitored;
             }
             else
             {
-                return TypeOfLoadTypeEnum.Forces;
+                return TypeOfLoadTypeEnum.Force;
             }
         }
 
@@ -1882,12 +1882,12 @@ namespace Objects.Analyses
 
                 // Method Standard is rewritten here, after the integrator check above, so whatever
                 // that check set is overwritten for this method.
-                if (Method == AnalysisMethodEnum.Standard)
+                if (Method == AnalysisMethodEnum.LinearStep)
                 {
                     if (_IsSeismic == true)
                     {
                         _ForceControl = false;
-                        Method = AnalysisMethodEnum.LinearStep;
+                        Method = AnalysisMethodEnum.StandardNewtonRaphson;
                         IntegrationMethod = IntegratorEnum.FixedTimeStep;
                         // Seismic records get 1000 iterations and Dr2 = 0.0002, so dr =
                         // sqrt(0.0002) ≈ 0.01414.
@@ -1897,21 +1897,21 @@ namespace Objects.Analyses
                     else
                     {
                         _ForceControl = true;
-                        Method = AnalysisMethodEnum.Modified;
+                        Method = AnalysisMethodEnum.ModifiedNewtonRaphson;
                         IntegrationMethod = IntegratorEnum.LoadControl;
                         // The non-seismic branch leaves Dr2 as it was loaded. Only the iteration
                         // limit is raised.
                         _MaxIterations = 10000;
                     }
                 }
-                else if (Method == AnalysisMethodEnum.ControlledX2)
+                else if (Method == AnalysisMethodEnum.ArcLength)
                 {
-                    Method = AnalysisMethodEnum.LinearStep;
+                    Method = AnalysisMethodEnum.StandardNewtonRaphson;
                     IntegrationMethod = IntegratorEnum.FixedTimeStep;
                 }
-                else if (Method == AnalysisMethodEnum.LinearFinalReduction)
+                else if (Method == AnalysisMethodEnum.ArcLengthModified)
                 {
-                    Method = AnalysisMethodEnum.Modified;
+                    Method = AnalysisMethodEnum.ModifiedNewtonRaphson;
                     IntegrationMethod = IntegratorEnum.FixedTimeStep;
                 }
             }
@@ -2002,43 +2002,43 @@ namespace Objects.Analyses
         {
             switch (Method)
             {
-                case AnalysisMethodEnum.Standard:
+                case AnalysisMethodEnum.LinearStep:
                     return "Linear Step";
                 case AnalysisMethodEnum.DisplacementImposed:
                     return "Displacement Imposed";
-                case AnalysisMethodEnum.Controlled:
+                case AnalysisMethodEnum.IndirectDisplacementControl:
                     return "Indirect Displacement Control";
-                case AnalysisMethodEnum.LinearStep:
+                case AnalysisMethodEnum.StandardNewtonRaphson:
                     return "Standard Newton Raphson";
-                case AnalysisMethodEnum.Modified:
+                case AnalysisMethodEnum.ModifiedNewtonRaphson:
                     return "Modified Newton Raphson";
-                case AnalysisMethodEnum.ControlledX2:
+                case AnalysisMethodEnum.ArcLength:
                     return "Arc Length";
-                case AnalysisMethodEnum.LinearFinalReduction:
+                case AnalysisMethodEnum.ArcLengthModified:
                     return "Arc Length Modified";
 
-                case AnalysisMethodEnum.LinearSearchSecant:
+                case AnalysisMethodEnum.StandardSecantLineSearch:
                     if(!withNewtonRaphson) return "Secant LineSearch";
                     return "Standard Secant LineSearch";
-                case AnalysisMethodEnum.LinearSearchReagulaFalsi:
+                case AnalysisMethodEnum.StandardRegulaFalsiLineSearch:
                     if (!withNewtonRaphson) return "Regula Falsi LineSearch";
                     return "Standard Regula Falsi LineSearch";
-                case AnalysisMethodEnum.LinearSearchBisection:
+                case AnalysisMethodEnum.StandardBisectionLineSearch:
                     if (!withNewtonRaphson) return "Bisection LineSearch";
                     return "Standard Bisection LineSearch";
-                case AnalysisMethodEnum.LinearSearchInInMeInc:
+                case AnalysisMethodEnum.StandardInitialInterpolatedLineSearch:
                     if (!withNewtonRaphson) return "Initial Interpolated LineSearch";
                     return "Standard Initial Interpolated LineSearch";
-                case AnalysisMethodEnum.Imposed_LinearSearchSecant:
+                case AnalysisMethodEnum.ModifiedSecantLineSearch:
                     if (!withNewtonRaphson) return "Secant LineSearch";
                     return "Modified Secant LineSearch";
-                case AnalysisMethodEnum.Imposed_LinearSearchReagulaFalsi:
+                case AnalysisMethodEnum.ModifiedRegulaFalsiLineSearch:
                     if (!withNewtonRaphson) return "Regula Falsi LineSearch";
                     return "Modified Regula Falsi LineSearch";
-                case AnalysisMethodEnum.Imposed_LinearSearchBisection:
+                case AnalysisMethodEnum.ModifiedBisectionLineSearch:
                     if (!withNewtonRaphson) return "Bisection LineSearch";
                     return "Modified Bisection LineSearch";
-                case AnalysisMethodEnum.Imposed_LinearSearchInInMeInc:
+                case AnalysisMethodEnum.ModifiedInitialInterpolatedLineSearch:
                     if (!withNewtonRaphson) return "Initial Interpolated LineSearch";
                     return "Modified Initial Interpolated LineSearch";
 

@@ -358,7 +358,7 @@ namespace Objects.Analyses
             {
                 Exit = AnalysisStateExitEnum.NotExecuted;
                 ret.Add("Analysis not executed because zero reference load.");
-                if (an.TypeLoadDistribution == TypeOfLoadDistribution.Load_Combination )
+                if (an.TypeLoadDistribution == TypeOfLoadDistribution.LoadCombination )
                 {
                     ret.Add(" >");
                     ret.Add(" > NOTES:");
@@ -372,7 +372,7 @@ namespace Objects.Analyses
                 {
                     switch (an.PushModal_Type)
                     {
-                        case PushModalTypeEnum.Push_Modal:
+                        case PushModalTypeEnum.Mass:
                             // The Push_Modal note is added only when the participating mass is
                             // below the required minimum; otherwise only the headline is reported.
                             if (an.PushModalMass < an.PushModalMassMin)
@@ -397,8 +397,8 @@ namespace Objects.Analyses
                                 
                              }
                             break;
-                        case PushModalTypeEnum.Push_Unique_Modal:
-                        case PushModalTypeEnum.Push_Multi_Modal_Envelope:
+                        case PushModalTypeEnum.Single:
+                        case PushModalTypeEnum.Custom:
                             ret.Add(" >");
                             ret.Add(" > NOTES:");
                             ret.Add(" >");

@@ -35,7 +35,13 @@ namespace Objects.Analyses
             MacroElement,
 
             [Serialize(Name = "Interface")]
-            Interface
+            Interface,
+
+            /// <summary>
+            /// Quad stage objects.
+            /// </summary>
+            [Serialize(Name = "Quad")]
+            Quad = 2
         }
 
         /// <summary>

@@ -356,12 +356,12 @@ namespace Objects.ComputationalElements
       /// </summary>
       public override void RefreshAttributeProperty(bool isRaisEvent = true)
       {
-        this.SetBrowsableAttribute("Stiffness1", _StiffnessType[0] == StiffnessLinkTypeEnum.Elastic);
-        this.SetBrowsableAttribute("Stiffness2", _StiffnessType[1] == StiffnessLinkTypeEnum.Elastic);
-        this.SetBrowsableAttribute("Stiffness3", _StiffnessType[2] == StiffnessLinkTypeEnum.Elastic);
-        this.SetBrowsableAttribute("Stiffness4", _StiffnessType[3] == StiffnessLinkTypeEnum.Elastic);
-        this.SetBrowsableAttribute("Stiffness5", _StiffnessType[4] == StiffnessLinkTypeEnum.Elastic);
-        this.SetBrowsableAttribute("Stiffness6", _LinkType == LinkTypeBradeviaEnum.Axisymmetric && _StiffnessType[5] == StiffnessLinkTypeEnum.Elastic);
+        this.SetBrowsableAttribute("Stiffness1", _StiffnessType[0] == StiffnessLinkTypeEnum.Deformable);
+        this.SetBrowsableAttribute("Stiffness2", _StiffnessType[1] == StiffnessLinkTypeEnum.Deformable);
+        this.SetBrowsableAttribute("Stiffness3", _StiffnessType[2] == StiffnessLinkTypeEnum.Deformable);
+        this.SetBrowsableAttribute("Stiffness4", _StiffnessType[3] == StiffnessLinkTypeEnum.Deformable);
+        this.SetBrowsableAttribute("Stiffness5", _StiffnessType[4] == StiffnessLinkTypeEnum.Deformable);
+        this.SetBrowsableAttribute("Stiffness6", _LinkType == LinkTypeBradeviaEnum.Axisymmetric && _StiffnessType[5] == StiffnessLinkTypeEnum.Deformable);
         this.SetBrowsableAttribute("StiffnessType6", _LinkType == LinkTypeBradeviaEnum.Axisymmetric);
         base.RefreshAttributeProperty(isRaisEvent);
       }

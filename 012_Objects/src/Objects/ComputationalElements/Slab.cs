@@ -289,13 +289,13 @@ namespace Objects.ComputationalElements
         {
             switch (_CrossSection)
             {
-                case SlabCrossSectionEnum.Cover:
+                case SlabCrossSectionEnum.cover:
                     return "cover";
-                case SlabCrossSectionEnum.LeftEdgeRib:
+                case SlabCrossSectionEnum.left:
                     return "left.edge.rib";
-                case SlabCrossSectionEnum.CentralRib:
+                case SlabCrossSectionEnum.central:
                     return "central.rib";
-                case SlabCrossSectionEnum.RightEdgeRib:
+                case SlabCrossSectionEnum.right:
                     return "right.edge.rib";
                 default:
                     return "cover";
@@ -1544,12 +1544,12 @@ namespace Objects.ComputationalElements
             {
                 switch (CrossSection)
                 {
-                    case SlabCrossSectionEnum.CentralRib:
+                    case SlabCrossSectionEnum.central:
                         {
                             vertices = GetVerticesForDrawBradeviaSlabCentral(NodeKey1, NodeKey2, NodeKey3, NodeKey4);
                         }
                         break;
-                    case SlabCrossSectionEnum.Cover:
+                    case SlabCrossSectionEnum.cover:
                         {
                             DrawPatch(BodyColor, ColorBorder, ThicknessBorder, true, IsExtruded, false, 0, true);
                             // The bottom face's outline is dropped when extruded, because the side
@@ -1570,12 +1570,12 @@ namespace Objects.ComputationalElements
                             vertices = null;
                             return;
                         }
-                    case SlabCrossSectionEnum.LeftEdgeRib:
+                    case SlabCrossSectionEnum.left:
                         {
                             vertices = GetVerticesForDrawBradeviaSlabLeft(NodeKey1, NodeKey2, NodeKey3, NodeKey4);
                         }
                         break;
-                    case SlabCrossSectionEnum.RightEdgeRib:
+                    case SlabCrossSectionEnum.right:
                         {
                             vertices = GetVerticesForDrawBradeviaSlabRigth(NodeKey1, NodeKey2, NodeKey3, NodeKey4);
                         }
@@ -1983,10 +1983,10 @@ namespace Objects.ComputationalElements
             bool IsMapResult = false;
             switch (ModelDrawer.ResponseType)
             {
-                case ResponseTypeEnum.Ux:
-                case ResponseTypeEnum.Uy:
-                case ResponseTypeEnum.Uz:
-                case ResponseTypeEnum.Uxyz:
+                case ResponseTypeEnum.MapDisplacementsX:
+                case ResponseTypeEnum.MapDisplacementsY:
+                case ResponseTypeEnum.MapDisplacementsZ:
+                case ResponseTypeEnum.MapDisplacementsAbsolute:
                     IsMapResult = true;
                    break;
             }
@@ -1997,28 +1997,28 @@ namespace Objects.ComputationalElements
                 ValuesTop = new float[numNode]; ValuesBottom = new float[numNode];
                 switch (ModelDrawer.ResponseType)
                 {
-                    case ResponseTypeEnum.Uxyz:
+                    case ResponseTypeEnum.MapDisplacementsAbsolute:
                         for (int i = 0; i < numNode; i++)
                         {
                             ValuesTop[i] = PatchTopDisplaced[i].Length();
                             ValuesBottom[i] = PatchBottomDisplaced[i].Length();
                         }
                         break;
-                    case ResponseTypeEnum.Ux:
+                    case ResponseTypeEnum.MapDisplacementsX:
                         for (int i = 0; i < numNode; i++)
                         {
                             ValuesTop[i] = PatchTopDisplaced[i].X;
                             ValuesBottom[i] = PatchBottomDisplaced[i].X;
                         }
                         break;
-                    case ResponseTypeEnum.Uy:
+                    case ResponseTypeEnum.MapDisplacementsY:
                         for (int i = 0; i < numNode; i++)
                         {
                             ValuesTop[i] = PatchTopDisplaced[i].Y;
                             ValuesBottom[i] = PatchBottomDisplaced[i].Y;
                         }
                         break;
-                    case ResponseTypeEnum.Uz:
+                    case ResponseTypeEnum.MapDisplacementsZ:
                         for (int i = 0; i < numNode; i++)
                         {
                             ValuesTop[i] = PatchTopDisplaced[i].Z;

@@ -171,11 +171,11 @@ namespace Objects.ConstitutiveLaw
             // later leaves existing laws on their original type.
             if (DefaultValues.SpringCoulomb03)
             {
-                Type = SpringTypeEnum.FatigueCoulombSpring;
+                Type = SpringTypeEnum.Coulomb03;
             }
             else
             {
-                Type = SpringTypeEnum.CoulombSpring;
+                Type = SpringTypeEnum.Coulomb02;
             }
             _subLaw = subLaw;
             _fy_0 = fy_0;
@@ -221,8 +221,8 @@ namespace Objects.ConstitutiveLaw
                         U_r = U_r;
                         return;
                     }
-                case SpringTypeEnum.CoulombSpring:
-                case SpringTypeEnum.FatigueCoulombSpring:
+                case SpringTypeEnum.Coulomb02:
+                case SpringTypeEnum.Coulomb03:
                     {
                         // Both Coulomb spring types share this class, so the cast holds for either
                         // case label.

@@ -97,7 +97,7 @@ namespace Objects.ConstitutiveLaw
             {
                 _eps_u_t = (DuttTr * _fy_t) / E;
             }
-            Type = SpringTypeEnum.ElastPerfSpring;
+            Type = SpringTypeEnum.ElastoPlastic;
         }
                
 

@@ -180,7 +180,7 @@ namespace Objects.ConstitutiveLaw
                     _eps_u_t = (DuttTr * _fy_t) / E;
                 }
             }
-            Type = SpringTypeEnum.ElastoPlasticTakedaStoreyShear;
+            Type = SpringTypeEnum.ElastoPlasticTakeda;
             // Arrays are filled in place, so they must already exist; the default field
             // initialisers guarantee two slots.
             Alfa_r[0] = alfa_r_t;

@@ -33,7 +33,7 @@ namespace Objects.ConstitutiveLaw
             this._steel = steel;
             MaterialKey = matKey;
             Spring spr = null;
-            steel.SetFiberSection(UtilityLibrary.Tipi.SpringPurposeEnum.Shear, 0, 0, UtilityLibrary.Tipi.ElementTypeEnum.Frame3D, 1, 1, out spr);
+            steel.SetFiberSection(UtilityLibrary.Tipi.SpringPurposeEnum.Shear, 0, 0, UtilityLibrary.Tipi.ElementTypeEnum.Frame, 1, 1, out spr);
             this.Type = spr.Type;
         }
 
@@ -50,11 +50,11 @@ namespace Objects.ConstitutiveLaw
             {
                 case UtilityLibrary.Tipi.SteelTypeEnum.PerfectlyPlastic:
                     return UtilityLibrary.Tipi.SpringTypeEnum.GeotechSpring;
-                case UtilityLibrary.Tipi.SteelTypeEnum.BiLinear:
-                    return UtilityLibrary.Tipi.SpringTypeEnum.IC_PDMMSpring;
+                case UtilityLibrary.Tipi.SteelTypeEnum.Steel01:
+                    return UtilityLibrary.Tipi.SpringTypeEnum.Steel01;
                 case UtilityLibrary.Tipi.SteelTypeEnum.Takeda:
-                    return UtilityLibrary.Tipi.SpringTypeEnum.AutoElasticTakedaSteelSpring;
-                case UtilityLibrary.Tipi.SteelTypeEnum.Elastic:
+                    return UtilityLibrary.Tipi.SpringTypeEnum.ElastoPlasticTakeda;
+                case UtilityLibrary.Tipi.SteelTypeEnum.LinearElastic:
                 default:
                     return UtilityLibrary.Tipi.SpringTypeEnum.LinearElastic;
             }

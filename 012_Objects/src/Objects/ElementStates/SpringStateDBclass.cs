@@ -463,7 +463,7 @@ namespace Objects.ElementStates
                     _fy[0] = ((SpringElastoPlastic)spring).Fy[0];
                     _fy[1] = ((SpringElastoPlastic)spring).Fy[1];
                     break;
-                case SpringTypeEnum.Takeda:
+                case SpringTypeEnum.ElastoPlasticTakeda:
                     // Takeda stores Uy_corr in the uy slots.
                     _umax[0] = ((SpringElastoPlasticTakeda)spring).Umax[0];
                     _umax[1] = ((SpringElastoPlasticTakeda)spring).Umax[1];
@@ -578,7 +578,7 @@ namespace Objects.ElementStates
                     break;
                 }
                 // Both slots get the same value; SetSpring reads back only index 0.
-                case SpringTypeEnum.Stock:
+                case SpringTypeEnum.Stok:
                     _up[0] = ((SpringStok)spring).Cup;
                     _up[1] = ((SpringStok)spring).Cup;
                     _fy[0] = ((SpringStok)spring).Calfa;
@@ -789,7 +789,7 @@ namespace Objects.ElementStates
                             spr.Fy[1] = _fy[1];
                             break;
                         }
-                        case SpringTypeEnum.Takeda:
+                        case SpringTypeEnum.ElastoPlasticTakeda:
                         {
                             var spr = s as SpringElastoPlasticTakeda;
                             spr.Umax[0] = _umax[0];
@@ -800,7 +800,7 @@ namespace Objects.ElementStates
                             spr.Fy[1] = _fy[1];
                             break;
                         }
-                        case SpringTypeEnum.Stock:
+                        case SpringTypeEnum.Stok:
                         {
                             var spr = s as SpringStok;
                             spr.Cup = _up[0];
@@ -979,7 +979,7 @@ namespace Objects.ElementStates
                             spr.Fy[1] = _fy[1];
                             break;
                         }
-                        case SpringTypeEnum.Takeda:
+                        case SpringTypeEnum.ElastoPlasticTakeda:
                         {
                             var spr = s as SpringElastoPlasticTakeda;
                             spr.Umax[0] = _umax[0];
@@ -990,7 +990,7 @@ namespace Objects.ElementStates
                             spr.Fy[1] = _fy[1];
                             break;
                         }
-                        case SpringTypeEnum.Stock:
+                        case SpringTypeEnum.Stok:
                         {
                             var spr = s as SpringStok;
                             spr.Cup = _up[0];

@@ -186,7 +186,7 @@ namespace Objects.Loads
         {
             // New combinations default to SLU with an empty table. The columns are added by
             // LoadCombinationItem.SetDataTableFromList.
-            _limitState = LimitStateEnum.SLU;
+            _limitState = LimitStateEnum.SLU_STR;
             _coefficient = new DataTable(); 
         }
 

@@ -290,7 +290,7 @@ namespace Objects.Material
                     FRP_Kg = 0.0031f;
                     FRP_Su = 0.04f;
                     break;
-                case FRPMasonryTypeEnum.TipicaMattoni:
+                case FRPMasonryTypeEnum.Laterizio:
                     FRP_Kg = 0.0048f;
                     FRP_Su = 0.04f;
                     break;
@@ -459,7 +459,7 @@ namespace Objects.Material
                     RistrutturaNetAxialStiffness = 540;
                     break;
                 // A custom mesh keeps the user-entered area, size, strength and stiffness.
-                case RistrutturaNetTypeEnum.CustomDalteren:
+                case RistrutturaNetTypeEnum.Custom:
                     break;
             }
 

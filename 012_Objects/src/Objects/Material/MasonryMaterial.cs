@@ -1781,7 +1781,7 @@ namespace Objects.Material
     /// </summary>
         [SavedToDb("dbo.MaterialsMasonry")]
         [Serialize("CriterioSnervamento")]
-        [DefaultValue(ShearYieldingDomainEnum.Elastic)]
+        [DefaultValue(ShearYieldingDomainEnum.Linear)]
         public ShearYieldingDomainEnum CriterioSnervamento
         {
             get
@@ -2437,7 +2437,7 @@ namespace Objects.Material
             #region macro-blocco
             switch (classeEsecuzione)
             {
-                case ClasseEsecuzione.ClasseA:
+                case ClasseEsecuzione.Prima:
                     switch (categoria)
                     {
                         case Category.CategoriaI:
@@ -2456,7 +2456,7 @@ namespace Objects.Material
                             break;
                     }
                     break;
-                case ClasseEsecuzione.ClasseB:
+                case ClasseEsecuzione.Seconda:
                     switch (categoria)
                     {
                         case Category.CategoriaI:
@@ -2590,7 +2590,7 @@ namespace Objects.Material
 
             switch (clb.Type)
             {
-                case SpringTypeEnum.HystereticSpring:
+                case SpringTypeEnum.Hysteretic:
                     spring = new SpringHysteretic();
                     break;
                 case SpringTypeEnum.Coulomb03Diagonal:
@@ -2680,7 +2680,7 @@ namespace Objects.Material
             {
                 CLB = new Objects.ConstitutiveLaw.ConstitutiveLawElastic(Key,
                 Ef);
-                CLB.Collocation = ConstitutiveLawCollocation.diagonalSlidingBrickOrthogonalAntiOblique;
+                CLB.Collocation = ConstitutiveLawCollocation.InplaneSlidingHorizontal;
 
                 return;
             }
@@ -2706,7 +2706,7 @@ namespace Objects.Material
                                                   0
                                                   );
 
-            CLB.Collocation = ConstitutiveLawCollocation.diagonalSlidingBrickOrthogonalAntiOblique;
+            CLB.Collocation = ConstitutiveLawCollocation.InplaneSlidingHorizontal;
         }
 
 
@@ -2723,7 +2723,7 @@ namespace Objects.Material
 
             switch (clb.Type)
             {
-                case SpringTypeEnum.HystereticSpring:
+                case SpringTypeEnum.Hysteretic:
                     spring = new SpringHysteretic();
                     break;
                 case SpringTypeEnum.Coulomb03Diagonal:
@@ -2748,7 +2748,7 @@ namespace Objects.Material
             switch (spring.Type)
             {
                 case SpringTypeEnum.LinearElastic:
-                    spring.SetQuadDiagonal(tau, null, 0, null, 0, 0, 0, 1, 1, ShearYieldingDomainEnum.Elastic, false, 0);
+                    spring.SetQuadDiagonal(tau, null, 0, null, 0, 0, 0, 1, 1, ShearYieldingDomainEnum.Linear, false, 0);
 
                     break;
 
@@ -2790,7 +2790,7 @@ namespace Objects.Material
                             courseCLB.Bcacovic);
                     }
                     break;
-                case SpringTypeEnum.HystereticSpring:
+                case SpringTypeEnum.Hysteretic:
                     Objects.ConstitutiveLaw.ConstitutiveLawHysteretic MembranCLB = (Objects.ConstitutiveLaw.ConstitutiveLawHysteretic)clb;
 
                     double[] strainA1 = new double[2];
@@ -2820,7 +2820,7 @@ namespace Objects.Material
                      0,
                      1,
                      1,
-                     ShearYieldingDomainEnum.Elastic,
+                     ShearYieldingDomainEnum.Linear,
                      false, 0);
 
                     break;
@@ -2907,7 +2907,7 @@ namespace Objects.Material
                                                              ms.ShearPlasticStrain,
                                                              ms.Bcacovic);
                     break;
-                case ShearYieldingDomainEnum.Elastic:
+                case ShearYieldingDomainEnum.Linear:
 
                     CLB = new Objects.ConstitutiveLaw.ConstitutiveLawElastic(Key,
                      Ef);
@@ -2920,7 +2920,7 @@ namespace Objects.Material
 
             }
 
-            CLB.Collocation = ConstitutiveLawCollocation.diagonalShear;
+            CLB.Collocation = ConstitutiveLawCollocation.Shear;
 
 
         }

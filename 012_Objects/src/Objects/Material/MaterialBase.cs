@@ -151,7 +151,7 @@ public class MaterialBase : Template.TemplateBase, ICloneable
     /// </summary>
     public virtual double[] GetStress(double[] strain)
     {
-        SetFiberSection(SpringPurposeEnum.Test, 0, 0, ElementTypeEnum.Mat, 1, 1, out Spring spring);
+        SetFiberSection(SpringPurposeEnum.Test, 0, 0, ElementTypeEnum.None, 1, 1, out Spring spring);
         int _np = strain.Length;
         var _stress = new double[_np]; /* MPa */
 

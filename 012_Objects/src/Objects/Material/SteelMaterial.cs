@@ -144,7 +144,7 @@ public class SteelMaterial : MaterialBase
     {
         if (_ElasticCompr || _ElasticTraz)
         {
-            SteelType = SteelTypeEnum.elastic;
+            SteelType = SteelTypeEnum.LinearElastic;
         }
     }
 
@@ -282,7 +282,7 @@ public class SteelMaterial : MaterialBase
         // if a case leaves it unassigned.
         switch (this._SteelType)
         {
-            case SteelTypeEnum.elastic:
+            case SteelTypeEnum.LinearElastic:
                 spring = new SpringLinearElastic();
                 spring.K = this.GetE() * A / L;
                 spring.Area = A;

@@ -104,7 +104,7 @@ namespace Objects.ModelProperty
         private LivelloConoscenza _lC = LivelloConoscenza.LC2;
         private float _Damping = 0.05f;
         private float _q = 1;
-        private CapacitaDissipativaEnum _capacitaDissipativa = CapacitaDissipativaEnum.alta;
+        private CapacitaDissipativaEnum _capacitaDissipativa = CapacitaDissipativaEnum.elevata;
         private bool _seismicCriteriaDefault = true;
     }
 }

@@ -37,6 +37,11 @@ namespace Objects.Object
             set { _isEnabled = value; }
         }
 
+        /// <summary>A frozen layer is not drawn, even when visible.</summary>
+        public bool FrozenLayer { get; set; }
+        /// <summary>A layer of physical members (drawn as extrusions), as opposed to reference lines.</summary>
+        public bool IsPhisicalLayer { get; set; }
+
         public Layer()
         {
         }

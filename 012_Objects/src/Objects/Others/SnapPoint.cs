@@ -35,7 +35,7 @@ namespace Objects.Others
             else if (this._limited && !other._limited)
             {
                 Vector3 vector4 = new Vector3();
-                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out vector4, IntervalEnum.Closed, IntervalEnum.Opened, toll))
+                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out vector4, IntervalEnum.Closed, IntervalEnum.Internal, toll))
                 {
                     flag = true;
                     p = vector4;
@@ -44,7 +44,7 @@ namespace Objects.Others
             else if (!this._limited && other._limited)
             {
                 Vector3 vector5 = new Vector3();
-                if (Operations.FindIntersectionTwoLines(other._Pt1, other._Pt2, this._Pt1, this._Pt2, out vector5, IntervalEnum.Closed, IntervalEnum.Opened, toll))
+                if (Operations.FindIntersectionTwoLines(other._Pt1, other._Pt2, this._Pt1, this._Pt2, out vector5, IntervalEnum.Closed, IntervalEnum.Internal, toll))
                 {
                     flag = true;
                     p = vector5;
@@ -53,7 +53,7 @@ namespace Objects.Others
             else
             {
                 Vector3 vector6 = new Vector3();
-                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out vector6, IntervalEnum.Opened, IntervalEnum.Opened, toll))
+                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out vector6, IntervalEnum.Internal, IntervalEnum.Internal, toll))
                 {
                     flag = true;
                     p = vector6;

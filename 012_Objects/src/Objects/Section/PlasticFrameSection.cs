@@ -296,7 +296,7 @@ namespace Objects.Section
 
 
 
-                case FrameTypeEnum.Linear:
+                case FrameTypeEnum.Elastic:
                     
 
                     // In the Linear case all four components are built up as stiffness times

@@ -199,9 +199,9 @@ namespace Objects.Section
         {
             switch (Align)
             {
-                case SlabSectionAlignmentEnum.MidwidthHeightZC:
+                case SlabSectionAlignmentEnum.Midle:
                     break;
-                case SlabSectionAlignmentEnum.BottomHeightZB:
+                case SlabSectionAlignmentEnum.Bottom:
                     dz = _t / 2f + this._h;
                     break;
                 default:

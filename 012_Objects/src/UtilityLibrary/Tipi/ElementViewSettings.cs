@@ -17,7 +17,7 @@ namespace UtilityLibrary.Tipi
 		private bool _isVisible=true;
 		private float _shrinkDistance=0.2f;
 		private Color _color=Color.Black;
-		private ViewColorElementEnum _viewColorElement=ViewColorElementEnum.ElementType;
+		private ViewColorElementEnum _viewColorElement=ViewColorElementEnum.byElementType;
 		private float _alpha = 1;
 		private float _scaleFactor=1;
 
@@ -34,6 +34,9 @@ namespace UtilityLibrary.Tipi
 
 		public bool IsShrink { get => _isShrink; set => _isShrink = value; }
 
+
+		/// <summary>When off, only the slabs drawn from extrusions are drawn.</summary>
+		public bool DrawOutExtruded { get; set; } = true;
 
 		private bool _isExtruded;
 		public bool IsExtruded { get => _isExtruded; set => _isExtruded = value; }
@@ -61,7 +64,7 @@ namespace UtilityLibrary.Tipi
 		
 	public
 	 ElementViewSettings(bool IsVisible, bool IsExtruded, bool IsShrink, float ShrinkDistance, bool Label, bool Section, bool LocalAxes, Color Color, float Alpha, 
-		   ViewColorElementEnum ViewColorElement = ViewColorElementEnum.ElementType, float scaleFactor = 1, bool ShowForces = false, bool ShowMoments = false)
+		   ViewColorElementEnum ViewColorElement = ViewColorElementEnum.byElementType, float scaleFactor = 1, bool ShowForces = false, bool ShowMoments = false)
 		{
 			this._isExtruded = IsExtruded;
 			this._isShrink = IsShrink;
@@ -107,7 +110,7 @@ namespace UtilityLibrary.Tipi
 
 			switch (ViewColorElement)
 			{
-				case ViewColorElementEnum.LoadsType:
+				case ViewColorElementEnum.bySection:
 					int key = e.GetSectionTemplateKey();
 					if (c.Templates.ContainsKey(key))
 					{
@@ -115,7 +118,7 @@ namespace UtilityLibrary.Tipi
 						return;
 					}
 					break;
-				case ViewColorElementEnum.MaterialType:
+				case ViewColorElementEnum.byMaterial:
 					key = e.GetSectionTemplateKey(); //esiste solo sezioe
 					if (c.Templates.ContainsKey(key))
 					{
@@ -134,13 +137,13 @@ namespace UtilityLibrary.Tipi
 
 					}
 					break;
-				case ViewColorElementEnum.Layer:
+				case ViewColorElementEnum.byLayer:
 					Body = c.Layers.Get(e.LayerKey).Color;
 					break;
-				case ViewColorElementEnum.ElementReference:
+				case ViewColorElementEnum.byElementReference:
 					Body = ModelManagement.ModelDrawer.ColorUnloadedElement;
 					break;
-				case ViewColorElementEnum.LoadType:
+				case ViewColorElementEnum.byLineLoad:
 
 					// When an element carries several line loads, only the first one decides its
 					// colour.
@@ -159,7 +162,7 @@ namespace UtilityLibrary.Tipi
 					}
 					break;
 
-				case ViewColorElementEnum.ElementType:
+				case ViewColorElementEnum.byElementType:
 					break;
 				default:
 					break;

@@ -61,7 +61,7 @@ namespace ReportLibrary2.Report
         /// </summary>
         /// <param name="model"></param>
         /// <param name="infos"></param>
-        public void SaveImages(Model model, ref List<ImageInfo> infos, Single ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.DispAndForce, ViewDirectionEnum viewDirection = ViewDirectionEnum.ISO)
+        public void SaveImages(Model model, ref List<ImageInfo> infos, Single ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.DispAndForce, ViewDirectionEnum viewDirection = ViewDirectionEnum.View3D)
         {
             foreach (ImageInfo info in infos)
             {
@@ -257,7 +257,7 @@ namespace ReportLibrary2.Report
             Single ScaleFactorLoad = ModelManagement.ModelDrawer.ScaleFactorLoad;
 
             // Vista
-            ViewDirectionEnum[] viewDirection = { ViewDirectionEnum.ISO, ViewDirectionEnum.View3D, ViewDirectionEnum.XY, ViewDirectionEnum.XZ };
+            ViewDirectionEnum[] viewDirection = { ViewDirectionEnum.View3D, ViewDirectionEnum.View3D, ViewDirectionEnum.XY, ViewDirectionEnum.XZ };
 
             // Inizializzo lista immagini
             model.ImageInfo = new List<ImageInfo>();
@@ -354,7 +354,7 @@ namespace ReportLibrary2.Report
                                 // 12.5 m.
                                 info.Caption = "Condizione di carico " + load.Name + " - " + scheme.Name + " - pos " + vPos.Position.ToString() + " (x = " + (vPos.Abscissa / 100.0).ToString() + " m)";
                                 info.filePath = path + value + value2 + value3 + ".png";
-                                SaveImage(model, null, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, ResponseTypeEnum.None, ViewDirectionEnum.ISO, true);
+                                SaveImage(model, null, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, ResponseTypeEnum.None, ViewDirectionEnum.View3D, true);
                                 ReturnValue.Add(info);
                                 // The scheme number in the message is its 1-based index in the
                                 // sorted scheme list.
@@ -373,7 +373,7 @@ namespace ReportLibrary2.Report
         /// Salvo l'immagine
         /// </summary>
         /// <param name="analysisState">null se non si effettua il salvataggio di analisi</param>
-        public void SaveImage(Model model, AnalysisState analysisState, string filePath, out double width, out double heigth,  Single ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.DispAndForce, ViewDirectionEnum viewDirection = ViewDirectionEnum.ISO, bool isExtrude = false)
+        public void SaveImage(Model model, AnalysisState analysisState, string filePath, out double width, out double heigth,  Single ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.DispAndForce, ViewDirectionEnum viewDirection = ViewDirectionEnum.View3D, bool isExtrude = false)
         {
             // An existing file is removed first so the capture replaces it.
             if (File.Exists(filePath))

@@ -139,7 +139,7 @@ namespace IDEcontrols.Template.Load
                     var newSchemaCombination = new SchemaCombinationDefinitionData()
                     {
                         Schema = template.Key, SchemaName = template.Name,
-                        TypeCombination = LimitStateEnum.ULTIMATE
+                        TypeCombination = LimitStateEnum.SLU_STR
                     };
 
                     Model.wizardBridge.SchemaCombinationDataList.Add(newSchemaCombination);

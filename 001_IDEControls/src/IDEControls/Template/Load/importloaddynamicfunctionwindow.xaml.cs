@@ -317,9 +317,9 @@ namespace IDEcontrols.Template.Load
                 switch (DataCol)
                 {
                     case DataAccelerogramEnum.Time: item.Time = GetValue(splitted[indCol]); break;
-                    case DataAccelerogramEnum.V1: item.Value1 = GetAccelerationValue(unitset, splitted[indCol]); break;
-                    case DataAccelerogramEnum.V2: item.Value2 = GetAccelerationValue(unitset, splitted[indCol]); break;
-                    case DataAccelerogramEnum.V3: item.Value3 = GetAccelerationValue(unitset, splitted[indCol]); break;
+                    case DataAccelerogramEnum.X: item.Value1 = GetAccelerationValue(unitset, splitted[indCol]); break;
+                    case DataAccelerogramEnum.Y: item.Value2 = GetAccelerationValue(unitset, splitted[indCol]); break;
+                    case DataAccelerogramEnum.Z: item.Value3 = GetAccelerationValue(unitset, splitted[indCol]); break;
                 }
             }
         }

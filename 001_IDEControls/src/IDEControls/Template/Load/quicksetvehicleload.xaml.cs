@@ -144,7 +144,7 @@ namespace IDEcontrols.Template.Load
                 Key = _id, Chiave = newChiave, Name = name, Description = name,
                 IdLoadTemplate = _loadTemplate.Key,
                 IdLoadCondition = 6,
-                IdTypeLoad = TypeLoadEnum.PointLoad,
+                IdTypeLoad = TypeLoadEnum.Force,
                 IdUseDestination = 20,
                 IdLoadDirection = 0,
                 DirX = 0, DirY = 0, DirZ = -1,

@@ -884,7 +884,7 @@ namespace ModelLibrary.Wizard.Bridge
             // accessors choose their backing field from AbutmentKind.
             AbutmentKind = kind;
 
-            VerticalAllignment = VerticalAlignmentEnum.Dall_alto;
+            VerticalAllignment = VerticalAlignmentEnum.Top;
 
             // New abutments start fully restrained in all three translations and all three
             // rotations.

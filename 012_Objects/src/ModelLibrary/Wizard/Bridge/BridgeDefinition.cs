@@ -1126,9 +1126,9 @@ namespace ModelLibrary.Wizard.Bridge
 
             switch (DynamicCoefficientProcedure)
             {
-                case VelocityAssessmentEnum.Real:
+                case VelocityAssessmentEnum.RealDynamicCoefficient:
                     return GetRealDynamicCoefficent(SpanLengthCheckVelocity, ref n0, Velocity, LineaType, out err, out VerificaFuso, out n0_min, out n0_max, out Lphi, out phi1, out phi2, out K, out alpha);
-                case VelocityAssessmentEnum.NTC:
+                case VelocityAssessmentEnum.NTC18DynamicCoefficient:
                     return GetNTC18DynamicCoefficent(SpanLengthCheckVelocity, ref n0, HeightCheckVelocity, LineaType, out err, out VerificaFuso, out n0_min, out n0_max, out Lphi, out phi1, out phi2, out K, out alpha);
                 default:
                     return (0);

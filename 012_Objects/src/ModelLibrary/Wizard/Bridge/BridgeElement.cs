@@ -447,7 +447,7 @@ namespace ModelLibrary.Wizard.Bridge
         /// <summary>
         /// Maps a section point (xp, yp, zp) to its place after an outward move of _y_ along Y, on
         /// the side given by the sign of yp. Z never changes. X changes only for
-        /// CutWaterTypeEnum.Simple, where it is pulled along the cutwater wedge. Points with yp
+        /// CutWaterTypeEnum.Straight, where it is pulled along the cutwater wedge. Points with yp
         /// &gt; 0 read the Sx parameters; all others, yp = 0 included, read the Dx ones.
         /// </summary>
         public void getAbscissa(float xp, float yp, float zp, float _y_, out float x, out float y, out float z)
@@ -503,7 +503,7 @@ namespace ModelLibrary.Wizard.Bridge
 
             switch (cutWaterType)
             {
-                case CutWaterTypeEnum.Simple:
+                case CutWaterTypeEnum.Straight:
                     {
                         //--ptA
                         var largh = _B_ + (_b2_ - _B_) * zp / _H_;

@@ -71,9 +71,9 @@ namespace ModelLibrary.Wizard.Bridge
                     default:
                     case TrunkEnum.Straight:
                         return float.PositiveInfinity;
-                    case TrunkEnum.ConcaveToRight:
+                    case TrunkEnum.CurveOnRight:
                         return -R;
-                    case TrunkEnum.ConcaveToLeft:
+                    case TrunkEnum.CurveOnLeft:
                         return R;
                 }
             }

@@ -43,7 +43,7 @@ namespace ModelLibrary.Wizard.Bridge
         ///TypeSchema enumerazione
         /// </summary>
         [SavedToDb("dbo.Schemas")]
-        [DefaultVal(TypeSchemaEnum.Standard)]
+        [DefaultVal(TypeSchemaEnum.None)]
         [TeltaZo.Serialize("TypeSchema")]
         public TypeSchemaEnum TypeSchema { get => _TypeSchema; set => _TypeSchema = value; }
 
@@ -316,7 +316,7 @@ namespace ModelLibrary.Wizard.Bridge
             BridgeDefinition bridgeDefinition = Model.wizardBridge.GetBridgeDefinition();
             switch (SchemaPosition)
             {
-                case SchemaPositionEnum.Standard:
+                case SchemaPositionEnum.EquallySpaced:
                     // Standard
                     ap = nc > 0 ? NumPositions : 0;
                     NumPositionsDefined = ap;

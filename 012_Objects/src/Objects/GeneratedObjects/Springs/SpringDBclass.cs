@@ -513,7 +513,7 @@ namespace Objects.GeneratedObjects.Springs
                     case SpringTypeEnum.ConcreteTensionStiff:
                         mySpring = new SpringConcrete04() { Fct = sp.Fy[0], Fpc = sp.Fy[1], Epsc0 = sp.Ur[0], Epscu = sp.Ur[1], Beta = sp.Uy[0], Etu = sp.AlfaU[0] };
                         break;
-                    case SpringTypeEnum.BilinearSteel:
+                    case SpringTypeEnum.Steel01:
                         // Mu carries the hardening ratio b, and AlfaU/AlfaR carry a1..a4 in order.
                         mySpring = new SpringSteel01() { fy = sp.Fy[0], b = sp._Mu, a1 = sp.AlfaU[0], a2 = sp.AlfaU[1], a3 = sp.AlfaR[0], a4 = sp.AlfaR[1] };
                         break;
@@ -534,7 +534,7 @@ namespace Objects.GeneratedObjects.Springs
                         ss2.Alfar[1] = sp.AlfaR[1];
                         mySpring = ss2;
                         break;
-                    case SpringTypeEnum.HystereticCM:
+                    case SpringTypeEnum.Hysteretic:
                         SpringHysteretic ss3 = new SpringHysteretic();
                         ss3.Kt[0] = sp.H[0];
                         ss3.Kt[1] = sp.H[1];
@@ -585,7 +585,7 @@ namespace Objects.GeneratedObjects.Springs
                         ss5.Ur[1] = sp.Ur[1];
                         mySpring = ss5;
                         break;
-                    case SpringTypeEnum.Coulomb:
+                    case SpringTypeEnum.Coulomb02:
                         SpringCoulomb02 ss7 = new SpringCoulomb02();
                         ss7.Fy[0] = sp.Fy[0];
                         ss7.Fy[1] = sp.Fy[1];
@@ -753,7 +753,7 @@ namespace Objects.GeneratedObjects.Springs
                         myspdb.AlfaR[1] = ss2.Alfar[1];
                         break;
 
-                    case SpringTypeEnum.HystereticCM:
+                    case SpringTypeEnum.Hysteretic:
                         SpringHysteretic ss3 = mySpring as SpringHysteretic;
                         myspdb = new SpringDBclass();
                         myspdb.H[0] = ss3.Kt[0];
@@ -809,7 +809,7 @@ namespace Objects.GeneratedObjects.Springs
                         myspdb.Ur[1] = ss5.Ur[1];
                         break;
 
-                    case SpringTypeEnum.Coulomb:
+                    case SpringTypeEnum.Coulomb02:
                         SpringCoulomb02 ss7 = mySpring as SpringCoulomb02;
                         myspdb = new SpringDBclass();
                         myspdb.Mu = ss7.Mu;
@@ -936,7 +936,7 @@ namespace Objects.GeneratedObjects.Springs
 
                         break;
 
-                    case SpringTypeEnum.BilinearSteel:
+                    case SpringTypeEnum.Steel01:
                         SpringSteel01 ss13 = mySpring as SpringSteel01;
                         myspdb = new SpringDBclass();
                         myspdb.Fy[0] = ss13.fy;

@@ -60,7 +60,7 @@ namespace Objects.GeneratedObjects.Springs
         /// </summary>
         public void Init(double FY, double E, double B, double A1, double A2, double A3, double A4)
         {
-            Type = SpringTypeEnum.SteelSpring;
+            Type = SpringTypeEnum.Steel01;
             U = 0.0;
             F = 0.0;
             fy = FY;
@@ -90,7 +90,7 @@ namespace Objects.GeneratedObjects.Springs
         }
         public SpringSteel01(double FY, double E, double B, double A1 = 0, double A2 = 55, double A3 = 0, double A4 = 55)
         {
-            Type = SpringTypeEnum.SteelSpring;
+            Type = SpringTypeEnum.Steel01;
             U = 0.0;
             F = 0.0;
             Init(FY, E, B, A1, A2, A3, A4);
@@ -98,7 +98,7 @@ namespace Objects.GeneratedObjects.Springs
 
         public SpringSteel01()
         {
-            Type = SpringTypeEnum.SteelSpring;
+            Type = SpringTypeEnum.Steel01;
             U = 0.0;
             F = 0.0;
         }
