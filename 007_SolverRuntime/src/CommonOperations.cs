@@ -54,7 +54,7 @@ namespace SolverRuntime
                 if (save)
                 {
                     if (rsum == null)
-                        rsum = new Objects.Analyses.ReactionSum() { R = ModelManagement.ModelManager.ComputeVb(collections) };
+                        rsum = new Objects.Analyses.ReactionSum() { R = ModelManager.ComputeVb(collections) };
                     rsum.Set(AnalysisKey, Combination, Step);
                     DBManagement.DatabaseManager.database.Insert(DBManagement.DatabaseBase.Tables.ReactionSumStates, rsum);
                 }
@@ -172,7 +172,7 @@ if (collections.Interfaces.Count > 0) {
 	               if (!LastStep) {
 	                    // The resultants are stored in Status before CopyFrom, so the saved row
 	                    // carries this step's forces and moments.
-	                    CurrentInterface.CalcolaRisultanti(ref Fint, ref Mint);
+	                    CurrentInterface.CalcolaRisultanti(out Fint, out Mint);
 	                    CurrentInterface.Status.Forces = Fint;
 	                    CurrentInterface.Status.BendingMoments = Mint;
 	                    Objects.InterfaceState InterfaceStatus = new Objects.InterfaceState();
@@ -202,7 +202,7 @@ Vector3 MintInterfMF = new Vector3();
 if (collections.InterfacesMF.Count > 0) {
                 foreach (Objects.InterfaceMF ifMF in collections.InterfacesMF.Collection.Values) {
 	               if (!LastStep) {
-	                     InterfaceMFOperations.CalcolaRisultanti(ifMF, ref FintInterfMF, ref MintInterfMF);
+	                     InterfaceMFOperations.CalcolaRisultanti(ifMF, out FintInterfMF, out MintInterfMF);
 	                     ifMF.Status.Forces = FintInterfMF;
 	                     ifMF.Status.BendingMoments = MintInterfMF;
 	                     Objects.InterfaceStateMF InterfaceStatus = new Objects.InterfaceStateMF();

@@ -4,7 +4,8 @@ using ModelManagement;
 using Objects;
 using Objects.Analyses;
 using UtilityLibrary;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace SolverRuntime
 {

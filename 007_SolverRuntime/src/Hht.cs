@@ -5,7 +5,8 @@ using Objects;
 using Objects.Analyses;
 using System.Runtime.CompilerServices;
 using UtilityLibrary;
-using static UtilityLibrary.Tipi;
+using UtilityLibrary.Tipi;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace SolverRuntime
 {

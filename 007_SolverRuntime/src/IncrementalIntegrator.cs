@@ -7,6 +7,7 @@ using ModelManagement.Load;
 using Objects;
 using Objects.Analyses;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace SolverRuntime
 {

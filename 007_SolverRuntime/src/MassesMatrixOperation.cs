@@ -1,4 +1,3 @@
-using SirioCommon;
 using System;
 using UtilityLibrary.Matematics;
 

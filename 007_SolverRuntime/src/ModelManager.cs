@@ -6,7 +6,6 @@ namespace SolverRuntime
     using Objects;
     using Objects.Analyses;
     using Objects.ComputationalElements;
-    using Objects.ElementCollections;
     using Objects.ElementStates;
     using Objects.Loads;
     using Objects.Section;
@@ -1413,7 +1412,7 @@ namespace SolverRuntime
         /// <param name="p">Interfaccia di sintesi del programma di calcolo.</param>
         /// <param name="model">Modello a elementi finiti.</param>
         /// <param name="dynamic">Analisi dinamica.</param>
-        public static void PrepareModel_Nuovo(Program p, Model model, bool dynamic, ModelLibrary.ComputationalElements.MainPartition main)
+        public static void PrepareModel_Nuovo(Program p, Model model, bool dynamic, ModelLibrary.MainPartition main)
         {
             if (!model.IsLocked || !HasAfference(model.Collections))
             {
@@ -1485,7 +1484,7 @@ namespace SolverRuntime
         /// <param name="p">Parametri di analisi</param>
         /// <param name="Collections">Collezione oggetti</param>
         internal static void PrepareModelForAnalysis(Program p, ref Collections Collections,
-            Analysis An, int Combination, ModelLibrary.ComputationalElements.MainPartition mainPartition)
+            Analysis An, int Combination, ModelLibrary.MainPartition mainPartition)
         {
             if (mainPartition == null)
             {
@@ -1949,7 +1948,7 @@ namespace SolverRuntime
                     item = _obj.GetAs<Interface>();
                     if (item.InterfacciaVincolata())
                     {
-                        item.CalcolaRisultanti(ref f, ref m);
+                        item.CalcolaRisultanti(out f, out m);
                         f = item.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(f);
 
                         //sommò le forze e per ora tralascio i momenti...
@@ -1982,7 +1981,7 @@ namespace SolverRuntime
                         hasFixedDof = false;
                         for (int i = 0; i < fixedDofs.Length; ++i)
                         {
-                            if (ModelManagement.ComputationalElementsOperations.NodeCOperations.CheckFixedRestraintCondition(node, i, Collections, ref restraint))
+                            if (ModelManagement.ComputationalElementsOperations.NodeCOperations.CheckFixedRestraintCondition(node, i, Collections, out restraint))
                             {
                                 fixedDofs[i] = true;
                                 hasFixedDof = true;
@@ -2458,7 +2457,7 @@ namespace SolverRuntime
                     // Each element overwrites its three outputs, so the totals add the values
                     // element by element. Eel and Ed are added to, so callers have to start them
                     // at zero.
-                    elem.ComputeEnergy(ref Eel_Trave, ref Ed_Trave, ref Ee_Trave);
+                    elem.ComputeEnergy(out Eel_Trave, out Ed_Trave, out Ee_Trave);
                     Eel = Eel + Eel_Trave;
                     Ed = Ed + Ed_Trave;
                 }
@@ -2468,7 +2467,7 @@ namespace SolverRuntime
                 double Eel_Trave = 0, Ed_Trave = 0, Ee_Trave = 0;
                 foreach (Interface elem in collections.Interfaces.Collection.Values)
                 {
-                    elem.ComputeEnergy(ref Eel_Trave, ref Ed_Trave, ref Ee_Trave);
+                    elem.ComputeEnergy(out Eel_Trave, out Ed_Trave, out Ee_Trave);
                     Eel = Eel + Eel_Trave;
                     Ed = Ed + Ed_Trave;
                 }

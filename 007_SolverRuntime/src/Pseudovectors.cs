@@ -4,7 +4,6 @@ using MatrixManager;
 using UtilityLibrary.Matematics;
 using System.Runtime.Serialization.Formatters;
 using Objects.Analyses;
-using ModelLibrary.Results;
 using ModelLibrary;
 
 namespace SolverRuntime
@@ -435,8 +434,8 @@ namespace SolverRuntime
                 int zeta = -1;
 
                 q.ShapeFunction(i, zeta, NodePoint, g,
-                    ref dN1, ref dN2, ref dN3, ref dN4,
-                    ref aux1, ref aux2, ref aux3, ref aux4);
+                    out dN1, out dN2, out dN3, out dN4,
+                    out aux1, out aux2, out aux3, out aux4);
 
 
                 double dNdx1 = (q.Thickness[0] + q.Thickness[1] - q.Thickness[2] - q.Thickness[3]) / 4;

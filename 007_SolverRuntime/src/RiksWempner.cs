@@ -1,4 +1,3 @@
-using ExcelLibrary.SpreadSheet;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using ModelLibrary;
@@ -10,6 +9,7 @@ using ModelManagement.ComputationalElementsOperations;
 using ModelManagement.Load;
 using Objects;
 using Objects.Analyses;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace SolverRuntime
 {

@@ -12,6 +12,7 @@ using Objects.Analyses;
 using EventLoggerAndDebug;
 using System.Threading.Tasks;
 using ModelLibrary.MacroKernel.MacroMath;
+using Tipi = UtilityLibrary.Tipi;
 
 namespace SolverRuntime.AnalysisProcedure
 {
@@ -67,7 +68,7 @@ namespace SolverRuntime.AnalysisProcedure
             this.p = p;
 
             LogAnalysisEvent_RaiseEvent("Compute Mass Matrix");
-            ModelLibrary.ModelManager.ComputeM(p, _collections, true);
+            ModelManager.ComputeM(p, _collections, true);
 
             // Never ask for more than N - 2 modes. For example, N = 10 with 12 requested gives 8.
             int nModi = Math.Min(an.NumberOfEigenModes, LS.N - 2);
@@ -244,7 +245,7 @@ namespace SolverRuntime.AnalysisProcedure
             // here.
             if (M_ex == null)
             {
-                ModelLibrary.Pseudovectors.ComputePseudovector(p, _collections, LS.N, out M_ex, out M_ey, out M_ez, out ex, out ey, out ez, out MasseTot);
+                Pseudovectors.ComputePseudovector(p, _collections, LS.N, out M_ex, out M_ey, out M_ez, out ex, out ey, out ez, out MasseTot);
             }
 
             var _seismic = _collections.GetNonLinearStaticAnalyses().Where(o => (((Analysis)o).IsSeismic));
@@ -253,7 +254,7 @@ namespace SolverRuntime.AnalysisProcedure
             {
                 MatrixManager.Vector _phiTriangolareInversa;
                   
-                ModelLibrary.Pseudovectors.ComputePhiTriangolareInversa(sism, p.LS.M, out _phiTriangolareInversa);
+                Pseudovectors.ComputePhiTriangolareInversa(sism, p.LS.M, out _phiTriangolareInversa);
 
                 double __Max = _phiTriangolareInversa.Max(true);
 

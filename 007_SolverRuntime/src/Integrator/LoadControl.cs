@@ -93,7 +93,7 @@ namespace SolverRuntime.Integrator
         {
             Iteration++;       
 
-            ModelManagement.ModelManager.updateDomain(Collections, p.LS, State);
+            ModelManager.updateDomain(Collections, p.LS, State);
 
             U += p.LS.GetX();
 

@@ -1,6 +1,5 @@
 using MatrixManager;
 using ModelLibrary;
-using ModelLibrary.Results;
 using Objects.Analyses;
 using SolverRuntime.ConvergenceTest;
 using SolverRuntime.Integrator;

@@ -7,7 +7,6 @@ using ModelLibrary;
 using Objects;
 using Objects.Analyses;
 using EventLoggerAndDebug;
-using SolverRuntime.Test;
 
 
 

@@ -2,15 +2,12 @@ using MatrixManager;
 using ModelLibrary;
 
 using Objects.Analyses;
-using LoadManagement;
 using SolverRuntime.LineSearch;
 using SolverRuntime.Integrator;
 using UtilityLibrary.Tipi;
 using EventLoggerAndDebug;
 using UtilityLibrary;
-using Common;
 using ModelManagement;
-using SolverRuntime.Test;
 
 namespace SolverRuntime.NumericalProcedure
 {

@@ -210,8 +210,9 @@ namespace ModelLibrary
         }
 
         /// <summary>
-        /// GENERIC uses WizardArch data, and all three bridge kinds share WizardBridge. Any other
-        /// value changes Wizard but leaves WizardData as it was.
+        /// Generic modelling (Empty) and the arch wizard use WizardArch data, the dome wizard
+        /// WizardDome, the frame wizard WizardFrame, and every bridge kind shares WizardBridge. Any
+        /// other value changes Wizard but leaves WizardData as it was.
         /// </summary>
         public void SetWizard(WizardEnum wiz)
         {
@@ -219,6 +220,7 @@ namespace ModelLibrary
             switch (_wizard)
             {
                 case WizardEnum.Empty: // Modellazione Generica
+                case WizardEnum.Arch:
                     {
                         WizardData = new WizardArch();
                         break;
@@ -228,9 +230,17 @@ namespace ModelLibrary
                         WizardData = new WizardDome();
                         break;
                     }
+                case WizardEnum.Frame:
+                    {
+                        WizardData = new WizardFrame();
+                        break;
+                    }
                 case WizardEnum.ARCH_BRIDGE:         // Ponte Arco                
                 case WizardEnum.MASONRY_BRIDGE:      // Ponte - muratura        
                 case WizardEnum.REINFORCED_CONCRETE_BRIDGE:      // Ponte - Calcestruzzo 
+                case WizardEnum.RailBridge:
+                case WizardEnum.RailBridge2:
+                case WizardEnum.RoadBridge:
                     {
                         WizardData = new WizardBridge();
                         break;

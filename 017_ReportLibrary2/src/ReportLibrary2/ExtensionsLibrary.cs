@@ -1,22 +1,4 @@
 using System;
-using ReportLibrary2.Table.MasonryTemplateNS;
-using ReportLibrary2.Table.VaultLoadSystemNS;
-using ReportLibrary2.Table.AnalysisTableNS;
-using ReportLibrary2.Table.ModelTableNS;
-using ReportLibrary2.Table.MaterialTableNS;
-using ReportLibrary2.Table.TemplateTableNS;
-using ReportLibrary2.Table.ElementTableNS;
-using ReportLibrary2.Table.OutputTableNS;
-using ReportLibrary.Table;
-using ReportLibrary2.Table.MechanismTableNS;
-using ReportLibrary2.Table.InputTableNS;
-using ReportLibrary2.Table.NonLinearStaticTableNS;
-using ReportLibrary2.Table.OutputDataTableNS;
-using ReportLibrary.Table.LoadSystemsTableNS;
-using ReportLibrary2.Table.BridgeTableNS;
-using ReportLibrary2.Table.GeoTableNS;
-using ReportLibrary2.Table.SeismicVulnerabilityAssessmentTableNS;
-using Table.AnalysisTableNS;
 
 namespace ReportLibrary2
 {

@@ -8,13 +8,11 @@ using Objects.Template;
 using ReportBase;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
-using SirioCommonObjects;
 using CommonObjectManagement;
 using TeltaZo;
 using UtilityLibrary;
 using Objects.Analyses;
 using Objects.Loads;
-using Objects.Element;
 using Objects;
 
 namespace ReportLibrary2

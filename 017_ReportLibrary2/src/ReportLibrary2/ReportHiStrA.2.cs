@@ -7,15 +7,11 @@ using IDEcontrols;
 using ModelLibrary;
 using ModelLibrary.Wizard.Bridge;
 using ModelLibrary.Wizard;
-using ModelLibrary.Wizard.Bridge.Definitions;
 using CommonObjectManagement;
 using System.Data;
 using Objects.ModelProperty;
 using Objects.ElementStates;
 using Objects.Section;
-using Objects.Nodes;
-using Objects.Elements;
-using ModelLibrary.Wizard.Masonry;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
 using UtilityLibrary;
@@ -25,13 +21,10 @@ using Objects.Analyses;
 using Objects.Template;
 using System.Xml.Linq;
 using System.Collections;
-using SirioCommon;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.ComponentModel;
-using Objects.Combinations;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ListView;
 using System.Drawing.Design;
-using Objects.Elements.Links;
 
 namespace ReportLibrary2
 {

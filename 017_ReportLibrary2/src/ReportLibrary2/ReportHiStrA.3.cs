@@ -2,7 +2,6 @@ using ModelLibrary;
 using ModelLibrary.Wizard.Bridge;
 using Objects.ModelProperty;
 using ReportBase;
-using SirioCommon;
 using System.Collections.Generic;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;

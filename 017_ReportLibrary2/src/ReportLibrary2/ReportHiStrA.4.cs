@@ -7,7 +7,6 @@ using UtilityLibrary.Units;
 using ModelLibrary;
 using ModelLibrary.Wizard.Bridge;
 using Objects.Template;
-using SirioCommon;
 using ReportBase;
 
 namespace ReportLibrary2

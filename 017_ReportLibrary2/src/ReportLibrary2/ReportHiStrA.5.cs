@@ -2,7 +2,6 @@ using ModelLibrary;
 using ReportBase;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
-using static UtilityLibrary.General;
 
 namespace ReportLibrary2
 {

@@ -8,23 +8,16 @@ using Objects.Template;
 using Objects.Material;
 using UtilityLibrary;
 using ModelLibrary;
-using Utilities.Languages;
 using ModelLibrary.Wizard.Bridge;
 using Objects.Loads;
 using ModelLibrary.Wizard;
-using DateOperation;
-using Applications.IDEDynamicSection.Controls;
 using System.Windows;
 using Objects.Analyses;
 using Objects.ElementStates;
 using UtilityLibrary.Tipi;
 using UtilityLibrary.Units;
 using Objects.ModelProperty;
-using ModelLibrary.Wizard.Bridge.Backfill;
-using UtilityLibrary.Tipi.Geo;
 using System.Data;
-using MathSupport;
-using DateTimeSupport;
 using System.Runtime.CompilerServices;
 #endregion
 

@@ -10,7 +10,6 @@ using IDEcontrols;
 using ReportLibrary2.Report;
 using LanguageManager;
 using static ReportLibrary2.LData;
-using static TeltaZo.DaltaraME;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using System.Data;
