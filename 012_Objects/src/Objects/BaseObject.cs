@@ -371,10 +371,10 @@ namespace Objects
             // The property must exist on the type. Otherwise the descriptor is null and this line
             // throws NullReferenceException.
             System.ComponentModel.BrowsableAttribute battr = (System.ComponentModel.BrowsableAttribute)(GetPropertyDescriptor(type, PropertyName).Attributes[typeof(System.ComponentModel.BrowsableAttribute)]);
-            // Writes the attribute's private field by reflection, because the public property is
-            // read-only. The attribute instance is cached per type by TypeDescriptor, so the new
+            // Writes the attribute's private field by reflection (named "browsable" on .NET, a
+            // backing field under Mono), because the public property is read-only. The attribute instance is cached per type by TypeDescriptor, so the new
             // value is seen by all instances and later lookups.
-            battr.GetType().GetField("browsable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(battr, value);
+            (battr.GetType().GetField("browsable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) ?? battr.GetType().GetField("<Browsable>k__BackingField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(battr, value);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace Objects
             System.ComponentModel.DisplayNameAttribute DisplayName = (System.ComponentModel.DisplayNameAttribute)(GetPropertyDescriptor(type, PropertyName).Attributes[typeof(System.ComponentModel.DisplayNameAttribute)]);
             // Same reflection technique as the Browsable setter, on the private display-name
             // field. It throws if the property or field is not found.
-            DisplayName.GetType().GetField("_displayName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(DisplayName, value);
+            (DisplayName.GetType().GetField("_displayName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) ?? DisplayName.GetType().GetField("<DisplayNameValue>k__BackingField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(DisplayName, value);
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ namespace Objects
         {
             System.ComponentModel.DescriptionAttribute Description = (System.ComponentModel.DescriptionAttribute)(GetPropertyDescriptor(type, PropertyName).Attributes[typeof(System.ComponentModel.DescriptionAttribute)]);
             // Same technique on the private description field, with the same type-wide effect.
-            Description.GetType().GetField("description", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Description, value);
+            (Description.GetType().GetField("description", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) ?? Description.GetType().GetField("<DescriptionValue>k__BackingField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(Description, value);
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace Objects
             System.ComponentModel.ReadOnlyAttribute isReadOnly = (System.ComponentModel.ReadOnlyAttribute)(GetPropertyDescriptor(type, PropertyName).Attributes[typeof(System.ComponentModel.ReadOnlyAttribute)]);
             // Same reflection technique on the private read-only flag. It changes whether the grid
             // lets users edit this property on every object of the type.
-            isReadOnly.GetType().GetField("isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(isReadOnly, value);
+            (isReadOnly.GetType().GetField("isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) ?? isReadOnly.GetType().GetField("<IsReadOnly>k__BackingField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(isReadOnly, value);
         }
 
         private static System.Collections.Generic.HashSet<System.Type> descriptors = new System.Collections.Generic.HashSet<System.Type>();
@@ -1039,8 +1039,9 @@ namespace Objects
                         else
                         {
                             // qui se non riesce a usare il property info prova a forza il setvalue, ma non so perchè serve prima o dopo comunque è un backup
-                            // altrimenti non fa il reset
-                            propInfo.SetValue(newObj, value);
+                            // altrimenti non fa il reset. A read-only descriptor is skipped, as .NET
+                            // Framework's SetValue does (Mono's throws instead).
+                            if (!propInfo.IsReadOnly) propInfo.SetValue(newObj, value);
                             // GetValue returns a boxed object and != compares references here. Two
                             // separate boxes never compare equal, so whenever the property is
                             // writable and of a listed type, the reflection set always runs.

@@ -1,0 +1,31 @@
+using Objects;
+using Xunit;
+
+namespace Histra.Tests.Objects
+{
+    public class SpringLawTests
+    {
+        [Fact]
+        public void MultiLinearPlastic_FollowsItsBackbone_OnLoading_AndUnloadsElastically()
+        {
+            // Backbone (0,0) (0.5,50) (2.5,60): K = 50 / 0.5 = 100, yield force 50.
+            var s = new SpringMultiLinearPlastic(0, new double[] { 0, 50, 60 }, new double[] { 0, 0.5, 2.5 }, 2.5, 0, 0);
+
+            s.setTrialStrain(0.3);                 // elastic: 100 * 0.3
+            Assert.Equal(30, s.GetForce(), 6);
+            s.Commit();
+
+            s.setTrialStrain(1.5);                 // past yield: on the backbone, 50 + (1.5 - 0.5) * 10 / 2 = 55
+            Assert.Equal(55, s.GetForce(), 6);
+            Assert.True(s.Phase == UtilityLibrary.Tipi.PhaseEnum.R1);
+            s.Commit();
+
+            s.setTrialStrain(1.0);                 // unloading with the elastic slope: 55 - 100 * 0.5
+            Assert.Equal(5, s.GetForce(), 6);
+            Assert.True(s.Phase == UtilityLibrary.Tipi.PhaseEnum.Elastic);
+
+            s.RevertToLastCommit();                // a failed iteration goes back to the committed state
+            Assert.Equal(55, s.GetForce(), 6);
+        }
+    }
+}
