@@ -112,7 +112,7 @@ namespace SollaRia
                                 // (1000, 0, 0) is searched near (100, 0, 0) with a tolerance of
                                 // 0.1.
                                 var point = 0.1f * new Vector3(float.Parse(array[1]), float.Parse(array[2]), float.Parse(array[3]));
-                                ModelManagement.GeometryElementsOperations.NodeOperations.CatchNodeNearAPoint(ref model.Collections, point, ref node, 0.1f);
+                                ModelManagement.GeometryElementsOperations.NodeOperations.CatchNodeNearAPoint(ref model.Collections, point, out node, 0.1f);
                                 if (node == null)
                                 {
                                     break;

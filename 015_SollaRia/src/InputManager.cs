@@ -1806,10 +1806,10 @@ namespace SollaRia
                             GroupObjects partition2 = model.Collections.Templates[elem2.Key] as GroupObjects;
                             if (partition2.Key != partition.Key)
                             {
-                                // slabNodes is filled by the call through ref. Interface nodes
+                                // slabNodes is filled by the call through out. Interface nodes
                                 // that belong to slabs are collected as well, for the slab.nodes
                                 // block.
-                                partitionNodes.AddRange(ModelOperations.FindListNodeBetweenTwoGroups(ref model.Collections, partition, partition2, ref slabNodes));
+                                partitionNodes.AddRange(ModelOperations.FindListNodeBetweenTwoGroups(ref model.Collections, partition, partition2, out slabNodes));
                                 if (slabNodes.Count > 0)
                                 {
                                     NodesSlab.AddRange(slabNodes);
@@ -3173,10 +3173,11 @@ namespace SollaRia
         #endregion MetodiPerConversioneSignificatoCodice
 
         /// <summary>
-        /// All output values are converted from base units to the SI_Bradevia unit set. The field
-        /// initialiser runs before any writer method can use it.
+        /// All output values are converted from base units to the solver's unit set (N, mm, s,
+        /// rad), the units OutputManager reads the results back in. The field initialiser runs
+        /// before any writer method can use it.
         /// </summary>
-        UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.SI_Bradevia);
+        UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_rad);
 
         /// <summary>
         /// Generates the loads of the given analysis and combination on the model collections

@@ -80,7 +80,7 @@ namespace SollaRia
         /// Every Conv* helper converts from base units into this unit set, so all numbers in the
         /// file share one system of units.
         /// </summary>
-        UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.IngineeringStructuralMetricSI_MN_m_C);
+        UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_rad);
 
         /// <summary>
         /// Writes one input file per pending analysis and combination, marks each combination
@@ -345,7 +345,7 @@ namespace SollaRia
                             {
                                 // Sections that no frame uses are skipped and take no number, so
                                 // the SEC numbers stay contiguous.
-                                if (!ComputationalElementsOperations.FrameOperations.CatchIfTemplateIsUsed(t, model.Collections)) continue;
+                                if (!ModelManagement.ComputationalElementsOperations.FrameOperations.CatchIfTemplateIsUsed(t, model.Collections)) continue;
                                 RectangularSectionTemplate sec = t as RectangularSectionTemplate;
                                 id++;
                                 sec.NameBradevia = "SEC" + id;
@@ -1552,7 +1552,7 @@ namespace SollaRia
                             {
                                 // Unused sections are skipped here too, so the SEC numbers match
                                 // the single-file writer.
-                                if (!ComputationalElementsOperations.FrameOperations.CatchIfTemplateIsUsed(t, model.Collections)) continue;
+                                if (!ModelManagement.ComputationalElementsOperations.FrameOperations.CatchIfTemplateIsUsed(t, model.Collections)) continue;
                                 RectangularSectionTemplate sec = t as RectangularSectionTemplate;
                                 idTemplate++;
                                 sec.NameBradevia = "SEC" + idTemplate;
@@ -3027,7 +3027,7 @@ namespace SollaRia
                 // The frame length is the distance between its two end nodes and is set before
                 // Init runs.
                 FrameLocal.L = (Collections.Nodes.Get(nodeKey2).GetAs<Node>().Point - Collections.Nodes.Get(nodeKey1).GetAs<Node>().Point).Length();
-                ComputationalElementsOperations.FrameOperations.Init(Collections, FrameLocal);
+                ModelManagement.ComputationalElementsOperations.FrameOperations.Init(Collections, FrameLocal);
 
             }
             nodes = null;

@@ -113,7 +113,7 @@ namespace SollaRia
         /// <summary>
         /// All unit conversions below go from the model's base units to the solver's unit set.
         /// </summary>
-        private UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.Bradevia);
+        private UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_rad);
 
         #region Methods
 
@@ -2084,9 +2084,9 @@ namespace SollaRia
                             GroupObjects name1 = model.Collections.Templates[gp1.Key] as GroupObjects;
                             if (name1.Key != name.Key)
                             {
-                                boundaryNodek.AddRange(ModelOperations.FindListNodeBetweenTwoGroups(ref model.Collections, name, name1, ref slaveNodek));
-                                // slaveNodek is passed by ref and starts as null. The helper must
-                                // set it, or this Count check throws on the first sibling pair.
+                                boundaryNodek.AddRange(ModelOperations.FindListNodeBetweenTwoGroups(ref model.Collections, name, name1, out slaveNodek));
+                                // slaveNodek is passed by out, so the helper always
+                                // sets it before this Count check.
                                 if (slaveNodek.Count > 0) boundaryAndSingleNods.AddRange(slaveNodek);
                             }
                         }

@@ -75,7 +75,7 @@ namespace SollaRia
 
         #endregion
 
-        UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.CommercialItalian);
+        UnitSet unit = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_mm_s_rad);
         enum readingOptionEnum { New = 0, Old = 1, Corrected = 2 };
 
         public static string _resultsDirectory = "";
@@ -99,7 +99,7 @@ namespace SollaRia
 
             List<AnalysisState> analysesToExecute = model.Collections.GetAnalysisStateForSolver();
 
-            SortedList<int, Function> LoadFunctions = model.Collections.LoadFunctions;
+            SortedList<int, LoadFunction> LoadFunctions = model.Collections.LoadFunctions;
 
             LogAnalysisEvent_RaiseEvent("Preliminary operations");
             PreliminaryOperations(model.Collections);
@@ -509,7 +509,7 @@ namespace SollaRia
             var direc = _resultsDirectory;
             // The base file is "Name.num"; later partitions are "Name#001.num", "Name#002.num" and
             // so on, with three digits and a leading zero.
-            string filename1 = direc + "\\" + An.Name;
+            string filename1 = Path.Combine(direc, An.Name);
             if (id > 0)
                 filename1 += "#" + id.ToString("000") + ".num";
             else

@@ -164,10 +164,10 @@ namespace SollaRia
                 LogAnalysisEvent_RaiseEvent("Preliminary operations.. Quad");
                 foreach (Quad quad in Collections.Quads.Collection.Values)
                 {
-                    quad.Init(_SetIsChordalRotation: true);
+                    quad.Init(SolverCall: true);
                     FrameHasProcessed = null;
                     quad.SetDiagonalQuad();
-                    quad.Status = new ElementStates.QuadState(quad.Key);
+                    quad.Status = new Objects.ElementStates.QuadState(quad.Key);
                     // The counter is pre-incremented inside the expression, so the last quad
                     // reports exactly 100; for 4 quads progress goes 25, 50, 75, 100.
                     ProgressAnalysisEvent_RaiseEvent((int)((prog += 1) / Collections.Quads.Count * 100));
@@ -190,9 +190,9 @@ namespace SollaRia
                     Collections.Nodes.Collection.TryGetValue(Vertex3.NodeKeys[i], out node);
                     FrameHasProcessed.Add(node);
                 }
-                vertex3.SetGeometry(FrameHasProcessed, _CancelLoads: true, _SetIsChordalRotation: true);
+                vertex3.SetGeometry(FrameHasProcessed, ShowAlert: true, SolverCall: true);
                 FrameHasProcessed = null;
-                Vertex3.Status = new ElementStates.VertexState(Vertex3.Key);
+                Vertex3.Status = new Objects.ElementStates.VertexState(Vertex3.Key);
             }
             #endregion
 
@@ -201,7 +201,7 @@ namespace SollaRia
             prog = 0;
             foreach (Solid solid in Collections.Solids.Collection.Values)
             {
-                ModelManagement.ComputationalElementsOperations.SolidOperations.Init(Collections, solid, _CancelLoads: false);
+                ModelManagement.ComputationalElementsOperations.SolidOperations.Init(Collections, solid, SolverCall: false);
                 solid.Status = new SolidState(solid.Key);
             }
             #endregion
@@ -220,7 +220,7 @@ namespace SollaRia
                 }
                 // The collected node list is not passed to SetGeometry; it is discarded on the
                 // next line.
-                truss.SetGeometry(_CancelLoads: true, _SetIsChordalRotation: false);
+                truss.SetGeometry(ShowAlert: true, SolverCall: false);
                 FrameHasProcessed = null;
                 truss.Status = new TrussState(truss.Key);
                 truss.SetSpringTruss();
@@ -238,7 +238,7 @@ namespace SollaRia
             Parallel.ForEach(Collections.Frames.Collection.Values, (frame, loopstate) =>
             {
                 Frame fr = frame.GetAs<Frame>();
-                fr.Status = new FrameState(fr, _IsInitialized: false);
+                fr.Status = new FrameState(fr, setInitial: false);
                 // Length is the straight distance between the first and second node points;
                 // moment-derived shears later divide by it, so coincident nodes give L = 0 and
                 // infinite shear.
@@ -990,11 +990,11 @@ namespace SollaRia
             #region Init Quads
             foreach (Quad quad in Collections.Quads.Collection.Values)
             {
-                quad.Init(_SetIsChordalRotation: true);
+                quad.Init(SolverCall: true);
                 FrameHasProcessed = null;
                 quad.SetDiagonalQuad();
                 quad.Status = null;
-                quad.Status = new ElementStates.QuadState(quad.Key);
+                quad.Status = new Objects.ElementStates.QuadState(quad.Key);
             }
             #endregion
 
@@ -1010,10 +1010,10 @@ namespace SollaRia
                     FrameHasProcessed.Add(n);
                 }
                 // Unlike the instance version, no node list is passed to SetGeometry.
-                vertex3.SetGeometry(null, _CancelLoads: true, _SetIsChordalRotation: true);
+                vertex3.SetGeometry(null, ShowAlert: true, SolverCall: true);
                 FrameHasProcessed = null;
                 Vertex3.Status = null;
-                Vertex3.Status = new ElementStates.VertexState(Vertex3.Key);
+                Vertex3.Status = new Objects.ElementStates.VertexState(Vertex3.Key);
             }
             #endregion
 
@@ -1021,7 +1021,7 @@ namespace SollaRia
             //Init Shell
             foreach (Solid solid in Collections.Solids.Collection.Values)
             {
-                ModelManagement.ComputationalElementsOperations.SolidOperations.Init(Collections, solid, _CancelLoads: false);
+                ModelManagement.ComputationalElementsOperations.SolidOperations.Init(Collections, solid, SolverCall: false);
                 solid.Status = null;
                 solid.Status = new SolidState(solid.Key);
             }
@@ -1037,7 +1037,7 @@ namespace SollaRia
                     Collections.Nodes.Collection.TryGetValue(truss.NodeKeys[k], out n);
                     FrameHasProcessed.Add(n.GetAs<Node>());
                 }
-                truss.SetGeometry(_CancelLoads: true, _SetIsChordalRotation: false);
+                truss.SetGeometry(ShowAlert: true, SolverCall: false);
                 FrameHasProcessed = null;
                 truss.Status = null;
                 truss.Status = new TrussState(truss.Key);
@@ -1050,7 +1050,7 @@ namespace SollaRia
             foreach (Frame frame in Collections.Frames.Collection.Values)
             {
                 frame.Status = null;
-                frame.Status = new FrameState(frame, _IsInitialized: false);
+                frame.Status = new FrameState(frame, setInitial: false);
                 frame.L = (Collections.Nodes.Get(frame.NodeKeys[1]).GetAs<Node>().Point - Collections.Nodes.Get(frame.NodeKeys[0]).GetAs<Node>().Point).Length();
                 ModelManagement.ComputationalElementsOperations.FrameOperations.Init(Collections, frame);
             }
@@ -1069,7 +1069,7 @@ namespace SollaRia
                 // its messages are relayed once.
                 ModelLoadOperations.LogAnalysisEvent += new ModelLoadOperations.LogAnalysisEventHandler(ModelLoadOperations_LogAnalysisEvent);
                 ModelLoadOperations.ProgressAnalysisEvent += new ModelLoadOperations.ProgressAnalysisEventHandler(ModelLoadOperations_ProgressAnalysisEvent);
-                ModelLoadOperations.GenerateLoadsForPushOverAnalysis(Collections, An, Combination, _ComputeLocalAxes: false);
+                ModelLoadOperations.GenerateLoadsForPushOverAnalysis(Collections, An, Combination, plotLoads: false);
                 ModelLoadOperations.LogAnalysisEvent -= new ModelLoadOperations.LogAnalysisEventHandler(ModelLoadOperations_LogAnalysisEvent);
                 ModelLoadOperations.ProgressAnalysisEvent -= new ModelLoadOperations.ProgressAnalysisEventHandler(ModelLoadOperations_ProgressAnalysisEvent);
             }

@@ -222,6 +222,13 @@ namespace UtilityLibrary.IO
         /// <param name="newPath"></param>
         /// <returns>True if no exception is raised</returns>
         /// <remarks></remarks>
+        /// <summary>The error box stands in its own method, so that the callers load where WPF cannot (Mono).</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void ShowError(string message)
+        {
+            MessageBoxWindow.Show(message, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+        }
+
         public static bool CreateDirectory(string newPath)
         {
             bool responce = false;
@@ -238,7 +245,7 @@ namespace UtilityLibrary.IO
             }
             catch (Exception ex)
             {
-                MessageBoxWindow.Show("Error in MVCManager>CreateDirectory: " + ex.Message, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                ShowError("Error in MVCManager>CreateDirectory: " + ex.Message);
             }
 
             return responce;
@@ -271,7 +278,7 @@ namespace UtilityLibrary.IO
             }
             catch (Exception ex)
             {
-                MessageBoxWindow.Show("Error in MVCManager>CopyFile: sourcefile=" + sourcefile + ", destFile=" + destFile + ex.Message, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                ShowError("Error in MVCManager>CopyFile: sourcefile=" + sourcefile + ", destFile=" + destFile + ex.Message);
                 responce = false;
             }
             return responce;

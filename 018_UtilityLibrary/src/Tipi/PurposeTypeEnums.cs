@@ -400,7 +400,8 @@ namespace UtilityLibrary.Tipi
 
         /// <summary>
         /// Broad grouping that is independent of the element. All seven material types form one
-        /// group, the two section types form one, and the six load types form one. GroupObjects and
+        /// group, the two section types form one, and the six load types form one with
+        /// LoadCombination, the group the load generation asks for. GroupObjects and
         /// LoadDynamicFunction match only themselves.
         /// </summary>
         public static bool SamePurposeTypeGroup(PurposeTypeEnum PurposeType1, PurposeTypeEnum PurposeType2)
@@ -479,7 +480,8 @@ namespace UtilityLibrary.Tipi
                 case PurposeTypeEnum.WindLoad:
                 case PurposeTypeEnum.VaultLoad:
                 case PurposeTypeEnum.VehicleLoad:
-                    if (PurposeType2 == PurposeTypeEnum.AreaLoad || PurposeType2 == PurposeTypeEnum.LineLoad || PurposeType2 == PurposeTypeEnum.PointLoad || PurposeType2 == PurposeTypeEnum.WindLoad || PurposeType2 == PurposeTypeEnum.VaultLoad || PurposeType2 == PurposeTypeEnum.VehicleLoad)
+                case PurposeTypeEnum.LoadCombination:
+                    if (PurposeType2 == PurposeTypeEnum.AreaLoad || PurposeType2 == PurposeTypeEnum.LineLoad || PurposeType2 == PurposeTypeEnum.PointLoad || PurposeType2 == PurposeTypeEnum.WindLoad || PurposeType2 == PurposeTypeEnum.VaultLoad || PurposeType2 == PurposeTypeEnum.VehicleLoad || PurposeType2 == PurposeTypeEnum.LoadCombination)
                     {
                         r = true;
                     }

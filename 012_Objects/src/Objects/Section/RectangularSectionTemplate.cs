@@ -297,6 +297,59 @@ namespace Objects.Section
             }
         }
 
+        /// <summary>
+        /// Dimensions of the section as the solver's RC T-section (rcts) takes them: D depths and
+        /// B widths of the flange (f) and of the web (w), capitals for the whole concrete, lower
+        /// case for the confined core inside the stirrups. A rectangle is the T whose flange and web
+        /// coincide: both are B wide and H deep, and both cores are B - 2 Clat wide and
+        /// H - Csup - Cinf deep.
+        /// </summary>
+        public float Df { get { return _h; } }
+        public float Dw { get { return _h; } }
+        public float df { get { return _h - _csup - _cinf; } }
+        public float dw { get { return _h - _csup - _cinf; } }
+
+        public float Bf { get { return _b; } }
+        public float Bw { get { return _b; } }
+        public float bf { get { return _b - 2 * _clat; } }
+        public float bw { get { return _b - 2 * _clat; } }
+
+        /// <summary>
+        /// The bars for the solver, converted into unit: their count, then area, y and z of each
+        /// bar (in GetReinforcementCoordinate's frame), in the rows the section drawing lays out:
+        /// top, bottom, left side, right side. Numbers have a dot decimal separator.
+        /// </summary>
+        public string ReinforcementInfo(UtilityLibrary.Units.UnitSet unit)
+        {
+            string ret = "";
+            GetReinforcementInfoLine(ref ret, _b - 2 * _clat, _nsup, _dsup, _h - _csup, true, unit);
+            GetReinforcementInfoLine(ref ret, _b - 2 * _clat, _ninf, _dinf, _cinf, true, unit);
+            GetReinforcementInfoLine(ref ret, _h - _cinf - _csup, _nlat, _dlat, _clat, false, unit);
+            GetReinforcementInfoLine(ref ret, _h - _cinf - _csup, _nlat, _dlat, _b - _clat, false, unit);
+            return (_nsup + _ninf + 2 * _nlat).ToString() + ret;
+        }
+
+        private void GetReinforcementInfoLine(
+           ref string ret,
+           float L,
+           Int32 Nferri,
+           float diam,
+           float abscissa,
+           bool isYconstant,
+           UtilityLibrary.Units.UnitSet unit)
+        {
+            var yCoord = new List<float>();
+            var zCoord = new List<float>();
+            GetReinforcementCoordinate(ref yCoord, ref zCoord, L, Nferri, diam, abscissa, isYconstant);
+            float area = Convert.ToSingle(BarArea(1, diam));
+            for (int i = 0; i < yCoord.Count; i++)
+            {
+                ret += " " + unit.ConvertFromBaseToString(area, DimensionalFigureEnum.Len2, false, 7, "F").Replace(',', '.')
+                     + " " + unit.ConvertFromBaseToString(yCoord[i], DimensionalFigureEnum.Len, false, 7, "F").Replace(',', '.')
+                     + " " + unit.ConvertFromBaseToString(zCoord[i], DimensionalFigureEnum.Len, false, 7, "F").Replace(',', '.');
+            }
+        }
+
         #endregion
 
         #region Section properties
