@@ -8,7 +8,6 @@ using Objects.ModelProperty;
 using UtilityLibrary.Matematics;
 using System.Windows;
 using System.Linq;
-using Objects.Draw.Axis;
 using ReportBase;
 
 namespace ReportLibrary 

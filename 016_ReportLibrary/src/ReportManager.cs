@@ -91,7 +91,7 @@ namespace ReportLibrary {
             }
             ReportBase.ReportBase.OutputType tableType = ReportBase.ReportBase.OutputType.Word;
             if (tabsSelected.Contains(ReportTableEnum.PDF)) {
-                tableType = ReportBase.ReportBase.OutputType.PDF;
+                tableType = ReportBase.ReportBase.OutputType.Pdf;
             } else if (tabsSelected.Contains(ReportTableEnum.Report_WordOutput)) {
                 tableType = ReportBase.ReportBase.OutputType.Word;
             }
@@ -200,7 +200,7 @@ namespace ReportLibrary {
             dictSYMEDOR.Add("Tag1.1.1", wizSYMEDOR.LineaName);
             dictSYMEDOR.Add("Tag1.1.2", wizSYMEDOR.Chilometrica);
             dictSYMEDOR.Add("Tag1.1.3", wizSYMEDOR.SedeTechnica);
-            dictSYMEDOR.Add("Tag1.1.4", wizSYMEDOR.Rilievo ? "Si" : "No");
+            dictSYMEDOR.Add("Tag1.1.4", wizSYMEDOR.Rilievo != 0 ? "Si" : "No");
             dictSYMEDOR.Add("Tag1.1.5", wizSYMEDOR.OperatoreName);
             dictSYMEDOR.Add("Tag1.1.6", wizSYMEDOR.DataCalcolo);
 
@@ -302,7 +302,7 @@ namespace ReportLibrary {
 
             // Expects the last wizard data item to be a BackFill. Otherwise the as-cast yields
             // null and the next line throws.
-            var fill = wizSYMEDOR.DataList.Last() as BackFill;
+            var fill = Model.wizardBridge.DataList.Last() as BackFill;
             var layer2 = _model.Collections.Templates[fill.MaterialLayer2Key] as MasonryMaterial;
             var layer3 = _model.Collections.Templates[fill.MaterialLayer3Key] as MasonryMaterial;
             // The unit weight is multiplied by 1,000,000; w = 0.000018 gives "18".

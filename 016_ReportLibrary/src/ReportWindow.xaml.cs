@@ -18,7 +18,6 @@ namespace ReportLibrary {
     using DBModelManager;
     using System.Collections;
     using Objects.ModelProperty;
-    using ModelLibrary.Command;
     using IDEcontrols.CustomStandard;
     using ModelLibrary.Wizard.Bridge;
     using Objects.Template;

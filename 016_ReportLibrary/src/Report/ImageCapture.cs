@@ -257,7 +257,7 @@ namespace ReportLibrary.Report
                 if (execute)
                 {
                     dbOutputManager.GetObjectStatusRequest(analysisState.Key, analysisState.Combination,
-                                                analysisState.Step, responseType, requestSectionValue: false, requestNodeValue: false);
+                                                analysisState.Step, responseType, false, false);
 
                 }
 

@@ -21,8 +21,8 @@ namespace ReportBase
                 Rectangle rect = reader.GetPageSizeWithRotation(1);
                 // Font size scales with page width: at size 0.07 a 612-wide page gives about 42.8
                 // pt, the small copies 60% of that.
-                Font normalFont = new Font(Font.FontFamily.HELVETICA, (float)(rect.Width * size));
-                Font smallFont = new Font(Font.FontFamily.HELVETICA, (float)(rect.Width * size * 0.6));
+                Font normalFont = new Font(Font.HELVETICA, (float)(rect.Width * size));
+                Font smallFont = new Font(Font.HELVETICA, (float)(rect.Width * size * 0.6));
                 normalFont.Color = new BaseColor(color);
                 smallFont.Color = new BaseColor(color);
                 Phrase normalPhrase = new Phrase(text, normalFont);

@@ -176,7 +176,7 @@ namespace ReportLibrary2
 			{
 				// Base and Combinazione show "-" when the referenced key is not in its collection.
 				// The control point and state lookups have no such guard.
-				object[] row = new object[] { item.Name, item.Description, _model.Collections.Analyses.ContainsKey(item.InitialAnalysisKey) ? _model.Collections.Analyses[item.InitialAnalysisKey].Name : "-", LoadCombinations.ContainsKey(item.LoadCombinationKey) ? LoadCombinations[item.LoadCombinationKey].Name : "-", item.IsSeismic ? "Sismica" : item.AnalysisTypeEnum == TypeAnalysisEnum.Modal ? "Modale" : "Non Sismica", item.GetDirectionAsString(), _model.Collections.ModelPoints[item.MasterPoint], item.TypeLoadDistribution, item.States[1].AnalysisStateToString()};
+				object[] row = new object[] { item.Name, item.Description, _model.Collections.Analyses.ContainsKey(item.InitialAnalysisKey) ? _model.Collections.Analyses[item.InitialAnalysisKey].Name : "-", LoadCombinations.ContainsKey(item.LoadCombinationKey) ? LoadCombinations[item.LoadCombinationKey].Name : "-", item.IsSeismic ? "Sismica" : item.AnalysisTypeEnum == TypeAnalysisEnum.Modal ? "Modale" : "Non Sismica", item.GetDirectionAsString(), _model.Collections.ModelPoints[item.MasterPoint], item.TypeLoadDistribution, item.States[1].AnalysisStateToString(false)};
 				SetRow(ref t, row);
 				reportManager.OnProgressBar(false, count += 1, AnalysisCount, "");
 			}
@@ -212,7 +212,7 @@ namespace ReportLibrary2
 				int count = 0;
 				reportManager.OnProgressBar(true, count, ModeljointCount, "");
 				var b = true;
-				foreach (var point in _model.Collections.ModelPoints.Collection.Values)
+				foreach (ModelPoint point in _model.Collections.ModelPoints.Collection.Values)
 				{
 					// Every model point is listed under every analysis. "Attivo" shows "-" when
 					// the analysis has no entry for that point. Info is filled only for node
@@ -363,7 +363,7 @@ namespace ReportLibrary2
 			Vector3 p = new Vector3();
 			foreach (var item in _model.Collections.Nodes.Collection.Values)
 			{
-				ModelManagement.GeometryElementsOperations.NodeOperations.GetDisplacements(_model.Collections, item, out p, true, false);
+				ModelManagement.GeometryElementsOperations.NodeOperations.GetDisplacements(_model.Collections, item, out p);
 				SetRow(ref t, new object[] { item.Key, p.X, p.Y, p.Z });
 				reportManager.OnProgressBar(false, count += 1, _model.Collections.Nodes.Count, "");
 			}
@@ -403,7 +403,7 @@ namespace ReportLibrary2
 					foreach (var key in item.ElementKeys)
 					{
 						n = _model.Collections.Nodes.Collection[key.Key];
-						ModelManagement.GeometryElementsOperations.NodeOperations.GetDisplacements(_model.Collections, n, out p, true, false);
+						ModelManagement.GeometryElementsOperations.NodeOperations.GetDisplacements(_model.Collections, n, out p);
 						Row r = SetRow(ref t, new object[] { item.Name, n.Key, n.Point.ToString(), p.X, p.Y, p.Z });
 						if (first) SetRowSpanDataRow(ref r, new[] { item.ElementKeys.Count(), 1, 1, 1, 1, 1 });
 						first = false;

@@ -150,9 +150,9 @@ namespace ReportLibrary2
                 {
                     MasonryMaterial masonryMaterial2 = masonryMaterial as MasonryMaterial;
                     float num = 0f, num2 = 0f, num3 = 0f, num4 = 0f;
-                    // The four correction coefficients are returned through the ref arguments in
+                    // The four correction coefficients are returned through the out arguments in
                     // the order Fm, Tau, E, G. This matches the order of the last four columns.
-                    masonryMaterial2.CoefficientiCorrettivi(ref num, ref num2, ref num3, ref num4);
+                    masonryMaterial2.CoefficientiCorrettivi(out num, out num2, out num3, out num4);
                     // FC is derived from the knowledge level LC, so a material's FC always follows
                     // its LC.
                     SetRow(ref table, new object[] { masonryMaterial2.GetName(), RegulationNTC08.GetFC(masonryMaterial2.LC), masonryMaterial2.FmHor, masonryMaterial2.FtmHor, masonryMaterial2.fvk0d, masonryMaterial2.Ehor, masonryMaterial2.Gd, masonryMaterial2.Gt, masonryMaterial2.Gc, num, num2, num3, num4 });
@@ -265,7 +265,7 @@ namespace ReportLibrary2
                 // is reported.
                 for (int i = 1; i <= NumOfEigenModes; i++)
                 {
-                    DBModelManager.dbOutputManager.GetModalValues(modalAnalysesExecuted.First().Key, i, ref me);
+                    DBModelManager.dbOutputManager.GetModalValues(modalAnalysesExecuted.First().Key, i, out me);
                     // The running sums give the cumulative excited-mass columns. Modes at 60%, 25%
                     // and 10% in X give ΣMx of 60, 85 and 95.
                     array[0] += me.Mx_pcent;

@@ -476,7 +476,7 @@ namespace ReportLibrary2
                 // guarded.
                 if (templateKey == 0)
                 {
-                    wizard.GetBridgeElevations().GetMaterialKey(BridgeElementEnum.Deck, out templateKey, out _, out _);
+                    wizard.GetBridgeElevations().GetMaterialKey(4, out templateKey, out _, out _); // 4: the deck, on the top layer (Layer3)
                 }
 
                 SetRow(ref tab,
@@ -552,7 +552,7 @@ namespace ReportLibrary2
             reportManager.OnProgressBar(true, progressCounter, 1);
             // Any typology other than Masonry is reported as IB, so a new typology value would
             // also be labelled IB.
-            string IdBridge = _definition.Tipologia == BridgeTypologyEnum.Masonry ? "MP" : "IB";
+            string IdBridge = _definition.Tipologia == 0 ? "MP" : "IB";
 
             SetRow(ref tab,
                    [

@@ -560,7 +560,7 @@ namespace ReportLibrary2
             table.legend.AddField("Materiale", "nome del materiale;");
             table.legend.AddField("W", "peso specifico del materiale;");
             table.legend.AddField("E", "modulo elastico di Young;");
-            table.legend.AddTitle("Rocking a trazione", Alignment.CENTER);
+            table.legend.AddTitle("Rocking a trazione", Alignment.Center);
             table.legend.AddField(" Claw" + Sub("t"), "legame costitutivo a trazione;");
             table.legend.AddField(" σ" + Sub("yt"), "resistenza di snervamento a trazione;");
             table.legend.AddField(" κ" + Sub("t"), "rapporto tra il modulo elastico post-elastico a trazione (Et) e quello iniziale (E);");
@@ -568,7 +568,7 @@ namespace ReportLibrary2
             table.legend.AddField(" μ" + Sub("t"), "duttilità a trazione;");
             table.legend.AddField(" Scarico,t", "legge di scarico a trazione;");
             table.legend.AddField(" β" + Sub("t"), "coefficiente di scarico a trazione relativo al legame isteretico;");
-            table.legend.AddTitle("Rocking a compressione", Alignment.CENTER);
+            table.legend.AddTitle("Rocking a compressione", Alignment.Center);
             table.legend.AddField(" Claw" + Sub("c"), "legame costitutivo a compressione;");
             table.legend.AddField(" σ" + Sub("yc"), "resistenza di snervamento a compressione;");
             table.legend.AddField(" κ" + Sub("c"), "rapporto tra il modulo elastico post-elastico a compressione (Ec) e quello iniziale (E);");

@@ -49,7 +49,7 @@ namespace ReportLibrary2
                 [2, 2, 2,
                     1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1]);
 
-            AddUnitsColumn(ref tabellaMaterialiMuratura, new DimensionalFigureEnum[]
+            AddUnitsColumn(ref tabellaMaterialiMuratura, new object[]
             { DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume, DimensionalFigureEnum.Tension,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Curvature,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
@@ -152,7 +152,7 @@ namespace ReportLibrary2
 
 
 
-            AddUnitsColumn(ref tabellaMaterialiMuratura, new DimensionalFigureEnum[]
+            AddUnitsColumn(ref tabellaMaterialiMuratura, new object[]
             { DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
@@ -251,7 +251,7 @@ namespace ReportLibrary2
 
                 [2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1]);
 
-            AddUnitsColumn(ref tabellaMaterialiMuratura, new DimensionalFigureEnum[]
+            AddUnitsColumn(ref tabellaMaterialiMuratura, new object[]
             {DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
                     DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure},
@@ -348,7 +348,7 @@ namespace ReportLibrary2
 
                 [2, 2, 2, 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 ,1 ,1]);
 
-            AddUnitsColumn(ref tabellaMateriali, new DimensionalFigureEnum[]
+            AddUnitsColumn(ref tabellaMateriali, new object[]
             {DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure,DimensionalFigureEnum.ForcePerVolume,DimensionalFigureEnum.Tension,
                     DimensionalFigureEnum.Tension,DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
                     DimensionalFigureEnum.Tension,DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
@@ -462,7 +462,7 @@ namespace ReportLibrary2
             AddMainColumn(ref tabellaMateriali,
             ["Materiale", "γ", "φ", "C", "K" + Sub("0"), "K" + Sub("1") , "κ", "OCR", "m"]);
 
-            AddUnitsColumn(ref tabellaMateriali, new DimensionalFigureEnum[]
+            AddUnitsColumn(ref tabellaMateriali, new object[]
             {DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume,
                     DimensionalFigureEnum.Angle, DimensionalFigureEnum.Tension,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, }
@@ -526,7 +526,7 @@ namespace ReportLibrary2
 
 
 
-            AddUnitsColumn(ref tabellaMateriali, new DimensionalFigureEnum[]
+            AddUnitsColumn(ref tabellaMateriali, new object[]
             {DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume,
                     DimensionalFigureEnum.Tension,DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure}
 , new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm

@@ -524,7 +524,7 @@ namespace ReportLibrary2
                 // fArray and wArray are refreshed for each point; after the loop wArray holds the
                 // last point's series, which is reused as the load column.
                 DBModelManager.dbOutputManager.GetPushOverDataFromDB(analisyState.AnalysisKey, analisyState.Combination,
-                    p.Key, direction, ref fArray, ref wArray);
+                    p.Key, direction, out fArray, out wArray);
 
                 // A point whose force and displacement arrays are missing, empty or of different
                 // length turns the body off for all points, since one missing column would
@@ -713,7 +713,7 @@ namespace ReportLibrary2
 
             // Names that already contain the report image folder are used unchanged; otherwise the
             // folder is prefixed.
-            string imgpath = filename.Contains(Model.GetImagesReportDir()) ? filename : Model.GetImagesReportDir() + filename;
+            string imgpath = filename.Contains(ModelLibrary.Model.GetImagesReportDir()) ? filename : ModelLibrary.Model.GetImagesReportDir() + filename;
 
             if (!System.IO.File.Exists(imgpath))
                 return null;

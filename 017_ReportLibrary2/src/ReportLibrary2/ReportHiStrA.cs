@@ -244,16 +244,15 @@ namespace ReportLibrary2
                 if (_definition.Mode > 0 && _definition.Mode <= an.States.First().Value.Step)
                 {
                     ModalValues mv = new ModalValues();
-                    DBModelManager.dbOutputManager.GetModalValues(an.Key, _definition.Mode, ref mv);
+                    DBModelManager.dbOutputManager.GetModalValues(an.Key, _definition.Mode, out mv);
                     n0 = Convert.ToSingle(mv.Fn);
                 }
             }
 
             //Viene determinato con la condizione di odd la correttezza
             veriFuso = "No";
-            // GetDynamicCoefficient may rewrite n0, c and veriFuso through ref; c starts as
-            // "test", so that text reaches the report if the call leaves it unchanged.
-            phi = _definition.GetDynamicCoefficient(ref n0, ref c, ref veriFuso, out n0min, out n0max, out Lphi, out qmin, out Tmin, out Tmax, out qref);
+            // GetDynamicCoefficient may rewrite n0 through ref, and sets c and veriFuso.
+            phi = _definition.GetDynamicCoefficient(ref n0, out c, out veriFuso, out n0min, out n0max, out Lphi, out qmin, out Tmin, out Tmax, out qref);
 
 
             // Dictionary.Add throws on a duplicate key, so a second call on the same dict fails

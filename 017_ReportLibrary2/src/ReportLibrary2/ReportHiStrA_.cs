@@ -169,7 +169,7 @@ namespace ReportLibrary2
                 tab.legend.AddField("Claw", "legame costitutivo del materiale (E=Elastic - EP=Elasto-plastic);");
                 tab.legend.AddField("Debonding", "legame costitutivo normale (E=Elastic - EP=Elasto-plastic);");
                 tab.legend.AddField("Delamination", "legame costitutivo per scorrimento da delaminazione (E=Elastic - EP=Elasto-plastic - C=Coulomb);");
-                tab.legend.AddTitle("Fiber parameters", Alignment.left);
+                tab.legend.AddTitle("Fiber parameters", Alignment.Left);
                 tab.legend.AddField(" W", "peso specifico del materiale;");
                 tab.legend.AddField(" E", "modulo elastico di Young;");
                 tab.legend.AddField(" σ" + Sub("fc"), "tensione al limite elastico a compressione;");
@@ -177,13 +177,13 @@ namespace ReportLibrary2
                 tab.legend.AddField(" η" + Sub("c"), "duttilità a compressione;");
                 tab.legend.AddField(" η" + Sub("t"), "duttilità a trazione;");
                 tab.legend.AddField(" Th", "spessore della fibra;");
-                tab.legend.AddTitle("Flexural parameters", Alignment.left);
+                tab.legend.AddTitle("Flexural parameters", Alignment.Left);
                 tab.legend.AddField(" K" + Sub("n"), "rigidezza normale;");
                 tab.legend.AddField(" σ" + Sub("t"), "tensione flessionale limite a trazione;");
                 tab.legend.AddField(" G" + Sub("t"), "energia di frattura a trazione;");
                 tab.legend.AddField(" σ" + Sub("c"), "tensione flessionale limite a compressione;");
                 tab.legend.AddField(" G" + Sub("c"), "energia di frattura a compressione;");
-                tab.legend.AddTitle("Bond slip parameters", Alignment.left);
+                tab.legend.AddTitle("Bond slip parameters", Alignment.Left);
                 tab.legend.AddField(" G" + Sub("s"), "energia di frattura a scorrimento;");
                 tab.legend.AddField(" c", "parametro di coesione;");
                 tab.legend.AddField(" K" + Sub("s"), "rigidezza a scorrimento;");

@@ -196,8 +196,8 @@ namespace ReportLibrary2
 			// The ballast thickness comes from the bridge definition when a backfill exists,
 			// otherwise from the highest layer 3 level of the elevations.
 			dict.Add("thmass", backFill != null
-				? UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportThickness).ConvertFromBase(_definition.ThicknessBallast, DimensionalFigureEnum.Len).ToString()
-				: UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.ReportThickness).ConvertFromBase(elevations.getMaxH3(), DimensionalFigureEnum.Len).ToString());
+				? UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_cm_s_deg).ConvertFromBase(_definition.ThicknessBallast, DimensionalFigureEnum.Len).ToString()
+				: UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_cm_s_deg).ConvertFromBase(elevations.getMaxH3(), DimensionalFigureEnum.Len).ToString());
 			return dict;
 		}
 

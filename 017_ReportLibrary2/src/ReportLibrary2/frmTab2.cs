@@ -9,7 +9,7 @@ using ModelLibrary;
 using IDEcontrols;
 using ReportLibrary2.Report;
 using LanguageManager;
-using static ReportLibrary2.LData;
+using static ReportBase.Report_ParetoRWUQueue;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using System.Data;
@@ -71,9 +71,9 @@ namespace ReportLibrary2
         private VersionCodeEnum version;
         SortedList<int, Analysis> analysis;
         SortedList<int, LoadCombination> loadCombinations;
-        private ToolBarControl.ResponseControl ResponseControl;
+        private IDEcontrols.ToolBarControl.ResponseControl ResponseControl;
 
-        public frmTab2(Model model, userControlModel ControlXNA, Icon _icon, ToolBarControl.ResponseControl _responseControl)
+        public frmTab2(Model model, userControlModel ControlXNA, Icon _icon, IDEcontrols.ToolBarControl.ResponseControl _responseControl)
         {
             me = this;
             // Events stay suppressed while the trees are built and checked from saved state.

@@ -217,7 +217,7 @@ namespace ReportLibrary2.Report
                             ModalValues modalValue = new ModalValues();
                             // Period and frequency for the caption come from the stored output of
                             // this mode.
-                            DBModelManager.dbOutputManager.GetModalValues(newAnalysis.Key, newAnalysis.Step, ref modalValue);
+                            DBModelManager.dbOutputManager.GetModalValues(newAnalysis.Key, newAnalysis.Step, out modalValue);
 
                             foreach (var rType in responseType)
                             {
@@ -390,7 +390,7 @@ namespace ReportLibrary2.Report
                     compute = false;
 
                 if (compute)
-                    DBModelManager.dbOutputManager.GetObjectStatusRequest(analysisState.Key, analysisState.Combination, analysisState.Step, responseType);
+                    DBModelManager.dbOutputManager.GetObjectStatusRequest(analysisState.Key, analysisState.Combination, analysisState.Step, responseType, false, false);
             }
 
             if (isExtrude)
