@@ -409,7 +409,7 @@ namespace SolverRuntime
             {
                 eu("Interfaces", Collections.Interfaces.Collection, e => e.ComputeK(alfa));
                 eu("Quads", Collections.Quads.Collection, e => e.ComputeK(alfa));
-                eu("Frames", Collections.Frames.Collection, e => e.ComputeK(alfa));
+                eu("Frames", Collections.Frames.Collection, e => ModelManagement.ComputationalElementsOperations.FrameOperations.ComputeK((Frame)e, alfa));
                 eu("Truss", Collections.Truss.Collection, e => e.ComputeK(alfa));
                 eu("Slab", Collections.Slabs.Collection, e => e.ComputeK(alfa));
             }
@@ -490,7 +490,7 @@ namespace SolverRuntime
             {
                 double index = 0;
                 if (UImsg) prog.LogAnalysisEvent_RaiseEvent("ComputeKo: FrameSections [" + total.ToString() + "]");
-                foreach (var elem in Collections.FrameSections.Collection.Values)
+                foreach (FrameSection elem in Collections.FrameSections.Collection.Values)
                 {
                     // The current section stiffness is stored as the initial stiffness Ko.
                     // PrepareK calls this after ComputeK, so Ko holds the stiffness at the start
@@ -560,6 +560,7 @@ namespace SolverRuntime
 
                 foreach (Frame elem in Collections.Frames.Collection.Values)
                 {
+                    elem.AssembleK(p.LS);
                     if (UImsg) p.ProgressAnalysisEvent_RaiseEvent(++index / total);
                 }
             }
@@ -572,6 +573,7 @@ namespace SolverRuntime
 
                 foreach (Slab elem in Collections.Slabs.Collection.Values)
                 {
+                    elem.AssembleK(p.LS);
                     if (UImsg) p.ProgressAnalysisEvent_RaiseEvent(++index / total);
                 }
             }
@@ -1880,10 +1882,9 @@ namespace SolverRuntime
             }
 
             AnalysisState vertAnalysisState = vertAnalysis.States.Values.First();
-            var dbMgr = DBModelManager.dbOutputManager;
             // This loads the element status of the "Vert" result into the model before the force
             // is computed, so the elements' current state is overwritten.
-            dbMgr.GetObjectStatus(vertAnalysisState.AnalysisKey, vertAnalysisState.Combination, vertAnalysisState.Step,
+            DBModelManager.dbOutputManager.GetObjectStatus(vertAnalysisState.AnalysisKey, vertAnalysisState.Combination, vertAnalysisState.Step,
                 ResponseTypeEnum.Absolute, false, true, false);
 
             GetResistingForce(Model.GetIstance().Collections, LS);

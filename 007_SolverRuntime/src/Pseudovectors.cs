@@ -386,7 +386,7 @@ namespace SolverRuntime
             double G = UtilityLibrary.Matematics.Operations.g;
 
 
-            double rhoS = Collection.Templates[q.MaterialKey].GetAs<Objects.Material.MasonryMaterial>().w;
+            double rhoS = ((Objects.Material.MasonryMaterial)Collection.Templates[q.MaterialKey]).w;
 
 
 

@@ -6,7 +6,7 @@ using Objects;
 using UtilityLibrary.Tipi;
 using Xunit;
 
-namespace Histra.Tests.Objects
+namespace Histra.Tests.TheModel
 {
     /// <summary>The model singleton is shared: these tests run one at a time in this class.</summary>
     [Collection("Model")]

@@ -7,7 +7,6 @@ using System.Windows.Input;
 
 using UtilityLibrary.Tipi;
 using Objects.Template;
-using Objects.Template.Sections;
 
 using System.ComponentModel;
 

@@ -51,8 +51,9 @@ namespace CommonIDEControls
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // The drop-down opens as soon as the control loads, so the user picks a category
-            // straight away.
-            mycombobox.IsDropDownOpen = true;
+            // straight away (not when the choice cannot be changed).
+            if (IsEditable && !IsReadOnly)
+                mycombobox.IsDropDownOpen = true;
         }
 
         /// <summary>
@@ -89,6 +90,8 @@ namespace CommonIDEControls
                 //Ricavo l'oggetto selezionato
                 ComboBox c = (ComboBox)e.OriginalSource;
                 ContainerComboBox b = (ContainerComboBox)c.SelectedItem;
+                if (b != null)
+                    Value = b.IdUseDestination;
 
                 //Lancio l'evento all'esterno passando il valore scelto
                 ComboBoxSelectionEventChange(b);
@@ -119,6 +122,42 @@ namespace CommonIDEControls
                 EventLoggerAndDebug.Logger.Log(ex, EventLoggerAndDebug.DebugLevel.Exception);
             }
         }
+
+        /// <summary>
+        /// Id of the chosen use destination (IdUseDestination of its coefficient); setting it
+        /// selects the matching item, and choosing an item sets it.
+        /// </summary>
+        public int Value
+        {
+            get { return (int)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(int), typeof(ComboUseDestination),
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((ComboUseDestination)d).mycombobox.SelectedItem = ((ComboUseDestination)d)._comboSource.Find(c => c.IdUseDestination == (int)e.NewValue)));
+
+        /// <summary>Whether the choice can be changed: a control that is not editable is disabled.</summary>
+        public bool IsEditable
+        {
+            get { return (bool)GetValue(IsEditableProperty); }
+            set { SetValue(IsEditableProperty, value); }
+        }
+        public static readonly DependencyProperty IsEditableProperty = DependencyProperty.Register("IsEditable", typeof(bool), typeof(ComboUseDestination),
+            new FrameworkPropertyMetadata(true, (d, e) => ((ComboUseDestination)d).mycombobox.IsEnabled = (bool)e.NewValue));
+
+        /// <summary>Read-only: the choice is shown and cannot be changed, the control keeps its look.</summary>
+        public bool IsReadOnly
+        {
+            get { return (bool)GetValue(IsReadOnlyProperty); }
+            set { SetValue(IsReadOnlyProperty, value); }
+        }
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(ComboUseDestination),
+            new FrameworkPropertyMetadata(false, (d, e) =>
+            {
+                var combo = ((ComboUseDestination)d).mycombobox;
+                combo.IsHitTestVisible = !(bool)e.NewValue;
+                combo.Focusable = !(bool)e.NewValue;
+            }));
 
         /// <summary>
         /// Metodo che serve per effettuare le operazioni di dispose degli elementi statici nel caso in cui l'applicazione venga chiusa

@@ -1,5 +1,4 @@
 using CommonIDEControls.CustomStandard;
-using Objects.VitaUtile;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,9 +1,6 @@
 using EventLoggerAndDebug;
-using IO.File.DXF;
 using ModelLibrary;
-using Objects.SeismicAction;
 using Objects.Template;
-using Objects.WindAction;
 using Objects.Loads;
 using System;
 using System.Collections.Generic;
@@ -103,7 +100,7 @@ namespace CommonIDEControls
             ContComboBox buffer = null;
             foreach (var item in _Templates.Values)
             {
-                if(item.PurposeType == TemplatePurpose.LoadPattern)
+                if(item.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.LoadPattern)
                 {
                     buffer = new ContComboBox();
                     buffer.Key = item.Key;

@@ -1,9 +1,6 @@
 using EventLoggerAndDebug;
-using IO.File.DXF;
 using ModelLibrary;
-using Objects.SeismicAction;
 using Objects.Template;
-using Objects.WindAction;
 using Objects.Loads;
 using System;
 using System.Collections.Generic;
@@ -142,7 +139,7 @@ namespace CommonIDEControls
                 if (Template is LoadTemplate)
                 {
                     LoadTemplate templatex = Template as LoadTemplate;
-                    if (templatex.PurposeType == TemplatePurpose.LoadPattern)
+                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.LoadPattern)
                     {
                         buffer = new ContComboBox();
                         buffer.Key = templatex.Key;
@@ -152,7 +149,7 @@ namespace CommonIDEControls
                     }
                     // This is a separate if rather than an else, although one template has a
                     // single PurposeType, so it lands in at most one list.
-                    if (templatex.PurposeType == TemplatePurpose.Pattern4DefinitionOfVehicleSchema1)
+                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.VehicleLoad)
                     {
                         buffer = new ContComboBox();
                         buffer.Key = templatex.Key;

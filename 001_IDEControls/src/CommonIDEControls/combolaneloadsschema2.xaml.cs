@@ -1,9 +1,6 @@
 using EventLoggerAndDebug;
-using IO.File.DXF;
 using ModelLibrary;
-using Objects.SeismicAction;
 using Objects.Template;
-using Objects.WindAction;
 using Objects.Loads;
 using System;
 using System.Collections.Generic;
@@ -110,7 +107,7 @@ namespace CommonIDEControls
                 if (Template is LoadTemplate)
                 {
                     LoadTemplate templatex = Template as LoadTemplate;
-                    if (templatex.PurposeType == TemplatePurpose.Pattern4DefinitionOfVehicleSchema1)
+                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.VehicleLoad)
                     {
                         buffer = new ContComboBox();
                         buffer.Key = templatex.Key;

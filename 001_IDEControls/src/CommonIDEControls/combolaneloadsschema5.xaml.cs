@@ -1,9 +1,6 @@
 using EventLoggerAndDebug;
-using IO.File.DXF;
 using ModelLibrary;
-using Objects.SeismicAction;
 using Objects.Template;
-using Objects.WindAction;
 using Objects.Loads;
 using System;
 using System.Collections.Generic;
@@ -105,7 +102,7 @@ namespace CommonIDEControls
                 if (Template is LoadTemplate)
                 {
                     LoadTemplate templatex = Template as LoadTemplate;
-                    if (templatex.PurposeType == TemplatePurpose.LoadPattern)
+                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.LoadPattern)
                     {
                         buffer = new ContComboBox();
                         buffer.Key = templatex.Key;

@@ -266,7 +266,7 @@ namespace IDEcontrols
         {
             if (rowBeingEdited != null) rowBeingEdited.EndEdit();
 
-            DataGridCell cell = dataGrid.CurrentCell;
+            DataGridCellInfo cell = dataGrid.CurrentCell;
             DataGridColumn column = cell.Column;
         }
 

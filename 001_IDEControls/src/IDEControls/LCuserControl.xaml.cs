@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using UtilityLibrary.System;
 
 using ModelLibrary;
-using UtilityLibrary.ExtentionClass;
 using UtilityLibrary.Tipi;
 
 namespace IDEcontrols

@@ -5,15 +5,11 @@ using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 using System.Windows;
 using WinFormsGraphicsDevice;
-using UtilityLibrary.IOManager;
-using ParserExpression;
 using UtilityLibrary.Matematics;
-using UtilityLibrary.UIManagement;
 using UtilityLibrary.Tipi;
 using Objects;
 using XNALibrary.UIDeviceControl;
 using ModelManagement;
-using UtilityLibrary.COLLADA.DAE_object_models.constraints.Third;
 using ModelManagement.Load;
 using UtilityLibrary.Units;
 
@@ -184,7 +180,7 @@ namespace IDEcontrols
             Camera ic = device.Camera;
             // The cursor position is updated on every move, before any button handling, so
             // snapping follows the mouse even while panning or orbiting.
-            NewMousePositionChangeEvent(device.Camera.MousePositionInDrawingPlane(usaSuperfici: true));
+            NewMousePositionChangeEvent(device.Camera.MousePositionInDrawingPlane(true));
 
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
@@ -292,7 +288,7 @@ namespace IDEcontrols
                         // AlignNodes judges it, and on the given plane. A point closer than
                         // ToleranceNode to one already in punti is dropped, so a corner shared by
                         // two edges yields a single point.
-                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
+                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, out puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
                             if (punti.Where(x => (x - puntoIntersezione).Length() < Operations.ToleranceNode).Count() == 0) punti.Add(puntoIntersezione);
                     }
 
@@ -304,7 +300,7 @@ namespace IDEcontrols
                         var p1nn = model.Collections.Nodes.Get(ln[nn]).GetAs<Node>().Point - normals[nn] * thickness[nn] / 2;
                         var p2nn = model.Collections.Nodes.Get(ln[kn]).GetAs<Node>().Point - normals[kn] * thickness[kn] / 2;
 
-                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
+                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, out puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
                             if (punti.Where(x => (x - puntoIntersezione).Length() < Operations.ToleranceNode).Count() == 0) punti.Add(puntoIntersezione);
                     }
 
@@ -317,7 +313,7 @@ namespace IDEcontrols
                         var p1nn = model.Collections.Nodes.Get(ln[nn]).GetAs<Node>().Point + normals[nn] * thickness[nn] / 2;
                         var p2nn = model.Collections.Nodes.Get(ln[kn]).GetAs<Node>().Point - normals[kn] * thickness[kn] / 2;
 
-                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, ref puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
+                        if (Operations.FindIntersectionTwoLines(p1nn, p2nn, _r1, _r2, out puntoIntersezione, IntervalEnum.Closed, IntervalEnum.Closed) && Operations.AlignNodes(puntoIntersezione, p1nn, p2nn) > 0 && Operations.AlignNodes(puntoIntersezione, _r1, _r2) > 0 && Operations.IsPointInPlane(plane, puntoIntersezione))
                             if (punti.Where(x => (x - puntoIntersezione).Length() < Operations.ToleranceNode).Count() == 0) punti.Add(puntoIntersezione);
                     }
                 }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Content;
 using Object = System.Object;
 using System.Resources;
 using EventLoggerAndDebug;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using UtilityLibrary.Matematics;
 using static ModelManagement.ModelDesigner;
 

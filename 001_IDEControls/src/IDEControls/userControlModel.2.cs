@@ -8,7 +8,6 @@ using EventLoggerAndDebug;
 using ModelLibrary;
 using Objects;
 using Objects.Template;
-using ResourcesManagement.Resources;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 

@@ -6,16 +6,11 @@ using System.Windows.Controls;
 using ModelLibrary;
 using Objects.Template;
 using System.Windows;
-using Objects.Elements;
 using Objects.Object;
-using Objects.Geometry;
-using Objects.LabelGroups;
 using System.Windows.Input;
 using System.Timers;
 using Objects.Loads;
-using Objects.Results;
 using UtilityLibrary.Tipi;
-using LanguageManager.Abstractions;
 using ModelManagement;
 using XNALibrary.UIDeviceControl;
 

@@ -147,7 +147,7 @@ namespace IDEcontrols
                             }
 
                             float? d = null;
-                            object elementFinded8 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selecting, _viewTypeCurrent, ref d);
+                            object elementFinded8 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selecting, _viewTypeCurrent, out d);
                             if (elementFinded8 != null && (elementFinded8 is Quad || elementFinded8 is Vertex))
                             {
                                 ModelDesigner.ElementsSelected.Add((Element)elementFinded8);
@@ -157,7 +157,7 @@ namespace IDEcontrols
                         else if (ModelDesigner.ElementsSelected.Count == 1)
                         {
                             float? d2 = null;
-                            object elementFinded9 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selecting, _viewTypeCurrent, ref d2);
+                            object elementFinded9 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selecting, _viewTypeCurrent, out d2);
                             if (elementFinded9 != null && (elementFinded9 is Quad || elementFinded9 is Vertex))
                             {
                                 ModelDesigner.ElementsSelected.Add((Element)elementFinded9);
@@ -518,9 +518,9 @@ namespace IDEcontrols
 
                 ((sender as GraphicsDeviceControl).Camera).SetCamera();
 
-                // The main pass resets the view and enables lights; the overlay pass below does
-                // neither, so it is drawn on top of the model.
-                ModelDrawer.Draw(((sender as GraphicsDeviceControl).GraphicsDevice), (sender as GraphicsDeviceUserControl).Camera, ref model.Collections, this._viewTypeCurrent, _modeOfUseCurrent, resetViewAndClearOtherDirectionDrawed: true, enableLights: true);
+                // The main pass draws the snap indicator and the local axes; the overlay pass below
+                // does neither, so it only adds the preview on top of the model.
+                ModelDrawer.Draw(((sender as GraphicsDeviceControl).GraphicsDevice), (sender as GraphicsDeviceUserControl).Camera, ref model.Collections, this._viewTypeCurrent, _modeOfUseCurrent, drawOsnap: true, drawTexture: true);
 
                 switch (_modeOfUseCurrent)
                 {
@@ -530,7 +530,7 @@ namespace IDEcontrols
                         // selected nodes are drawn again as a preview.
                         if (ModelSelector.CollectionsIndirectSelected.Nodes.Count > 0)
                         {
-                            ModelDrawer.Draw(((sender as GraphicsDeviceControl).GraphicsDevice), (sender as GraphicsDeviceUserControl).Camera, ref ModelSelector.CollectionsIndirectSelected, this._viewTypeCurrent, _modeOfUseCurrent, resetViewAndClearOtherDirectionDrawed: false, enableLights: false);
+                            ModelDrawer.Draw(((sender as GraphicsDeviceControl).GraphicsDevice), (sender as GraphicsDeviceUserControl).Camera, ref ModelSelector.CollectionsIndirectSelected, this._viewTypeCurrent, _modeOfUseCurrent, drawOsnap: false, drawTexture: false);
                         }
                         break;
                 }

@@ -14,17 +14,13 @@ using XNALibrary;
 using Objects.Template;
 using Xceed.Wpf;
 using ZedGraph;
-using IDEcontrols.Analysis;
 using IDEcontrols.Edit;
-using IDEcontrols.Edit.SMA;
 using IDEcontrols.Load;
-using IDEcontrols.Model;
-using IDEcontrols.Option;
 using Objects;
 using ResourcesManager;
-using UtilityLibrary.Presentation;
-using static UtilityLibrary.Tipi;
-using Objects.Load;
+using UtilityLibrary.Tipi;
+using Tipi = UtilityLibrary.Tipi;
+using Objects.Loads;
 using XNALibrary.UIDeviceControl;
 using AnimatedGif;
 using WpfStyle;
@@ -280,7 +276,7 @@ namespace IDEcontrols
                 int FaceID;
                 float? distance = null;
                 Camera camera = ModelDrawer.Camera;
-                ModelOperations.FindFaceOfElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selection, ViewTypeEnum.D3, ref distance, out FaceID);
+                ModelOperations.FindFaceOfElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selection, ViewTypeEnum.D3, out distance, out FaceID);
                 // FaceID -1 means no face of a selectable element was hit, so the request is
                 // dropped after the prompt.
                 if (FaceID == -1)

@@ -14,7 +14,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Size = System.Windows.Size;
 using Point = System.Windows.Point;
 using EventLoggerAndDebug;
-using EventLoggerAndDebug.Tipi;
 using LanguageManager;
 using Objects.Template;
 using Objects;
@@ -111,6 +110,10 @@ namespace IDEcontrols
             public GraphicsDevice Device { get; set; }
         }
         public delegate void NotifyDeviceIsInitialized(object sender, NotifyDeviceIsInitializedEventArgs e);
+
+        // This control has no XAML page: InitializeComponent below builds its content in code.
+        private bool _contentLoaded;
+        private Grid gridControlXNA;
 
         /// <summary>
         /// Runs only once: the _contentLoaded flag makes later calls return, so the handlers are
@@ -299,7 +302,7 @@ namespace IDEcontrols
                                 _viewTypeCurrent = ViewTypeEnum.Deformed;
                                 _modeOfUseCurrent = ModeOfUseEnum.SelectNode;
                             }
-                            else DrawUndeformed();
+                            else DrawUndeformed(ViewTypeEnum.Undeformed);
                             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }
                         break;

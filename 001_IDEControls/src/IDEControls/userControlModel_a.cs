@@ -1,10 +1,6 @@
 using IDEcontrols.Edit;
-using IDEcontrols.Panels;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
-using ModelLibrary.ElementsComponents;
-using ModelLibrary.ModelComponents;
-using ModelLibrary.ModelManagement;
 using Objects;
 using System;
 using System.Diagnostics;
@@ -56,7 +52,7 @@ namespace IDEcontrols
         private int _lastResponseCombinationKey;
         private int _lastResponseStep;
 
-        private ServiceContainer services = new ServiceContainer();
+        private XNALibrary.UIDeviceControl.ServiceContainer services = new XNALibrary.UIDeviceControl.ServiceContainer();
 
         private bool _addInSelecting;
 

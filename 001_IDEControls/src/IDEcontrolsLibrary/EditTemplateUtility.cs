@@ -5,16 +5,12 @@ using System.Collections;
 using ModelLibrary;
 using ModelLibrary.Wizard.Bridge;
 using Objects.Template;
-using Objects.ItemClass;
 using DBModelManager;
 using System.Windows;
-using ModelLibrary.Wizard.Road;
 using UtilityLibrary.Tipi;
-using Objects.Materials;
 using Objects.Loads;
 using UtilityLibrary;
 using UtilityLibrary.Combinatorics;
-using ModelLibrary.Wizard.Rail;
 namespace IDEcontrolsLibrary
 {
     /// <summary>
@@ -150,7 +146,7 @@ namespace IDEcontrolsLibrary
             int i = 0;
             foreach (VehiclePath p in paths)
             {
-                (templates[p.Vehicle] as LoadTemplate).GetVehicleDimension(ref width, ref height);
+                (templates[p.Vehicle] as LoadTemplate).GetVehicleDimension(out width, out height);
                 par[i] = Convert.ToDouble(width * p.NumVehicles);
                 i++;
             }

@@ -199,8 +199,8 @@ namespace SolverRuntime.Integrator
             // When Ptarget changed, phat is rebuilt from it with the current load-function sign.
             if (UpdatePtarget(p, Collections, an, Combination, Iteration))
             {
-                double diffLF = LFitems[this.currentLFitem].multiplier - LFitems[this.currentLFitem - 1].multiplier;
-                phat.addVector(0.0, ModelManager.Ptarget, Math.Sign(diffLF));
+                double diffLFPtarget = LFitems[this.currentLFitem].multiplier - LFitems[this.currentLFitem - 1].multiplier;
+                phat.addVector(0.0, ModelManager.Ptarget, Math.Sign(diffLFPtarget));
             }
 
             LS.SetB(phat);

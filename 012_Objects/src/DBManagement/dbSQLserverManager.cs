@@ -98,6 +98,16 @@ namespace DBManagement
         {
         }
 
+        /// <summary>
+        /// The templates' WPF colour properties cannot be described where WPF is missing (Mono);
+        /// there the templates are described without them, so that they are written and read.
+        /// </summary>
+        static dbSQLserverManager()
+        {
+            LoadablePropertiesProvider.Register(typeof(Objects.Template.TemplateBase));
+            LoadablePropertiesProvider.Register(typeof(Objects.Template.TemplateBaseHelper));
+        }
+
         #endregion
 
         #region OpenConnection

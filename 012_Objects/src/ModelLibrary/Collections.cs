@@ -300,6 +300,24 @@ namespace ModelLibrary
         }
 
         /// <summary>
+        /// Every object of the given type held here (empty when there are none), or null when no
+        /// collection holds that type. Line references and model points are found as in
+        /// TryGetBaseObject.
+        /// </summary>
+        public BaseObject[] GetArrayOfBaseObjects(ElementTypeEnum type)
+        {
+            switch (type)
+            {
+                case ElementTypeEnum.LineReference:
+                    return LineReferences.Collection.Values.Cast<BaseObject>().ToArray();
+                case ElementTypeEnum.ModelPoint:
+                    return ModelPoints.Collection.Values.ToArray();
+                default:
+                    return GetCollection(type)?.elements.Cast<BaseObject>().ToArray();
+            }
+        }
+
+        /// <summary>
         /// Puts the object back in the collection of its type under its own Key (undo, redo, and
         /// the partitions that share the model's elements).
         /// </summary>
@@ -390,6 +408,17 @@ namespace ModelLibrary
         {
             return Truss.Count + Frames.Count + Quads.Count + GeometryPanels.Count + SurfaceRestraints.Count + Fibers.Count
                 + Vertices.Count + GeometryLineRestraints.Count + LineReferences.Count + Solids.Count + GeometrySlabs.Count;
+        }
+
+        /// <summary>
+        /// Elements of the kinds ModelMoving.DoMove moves (line references, nodes, geometry frames
+        /// and panels, barrel vaults, quads, vertices, restraints, geometry line restraints). Used
+        /// on a selection set.
+        /// </summary>
+        public int NumberOfElementsForMove()
+        {
+            return LineReferences.Count + Nodes.Count + GeometryFrames.Count + GeometryPanels.Count + BarrelVaults.Count
+                + Quads.Count + Vertices.Count + Restraints.Count + GeometryLineRestraints.Count;
         }
 
         /// <summary>

@@ -447,7 +447,7 @@ namespace ModelManagement
                             // warned but the quad is still added.
                             if (tempQuad.SetGeometry(listTempNodes, false, false))
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                                JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0));
                             }
 
                             tempSortedElements.Add(++lastKey, tempQuad);
@@ -701,7 +701,7 @@ namespace ModelManagement
                       
                             if (tempQuad.SetGeometry(listTempNodes, false, false))
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                                JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0));
                             }
 
                             tempSortedElements.Add(++lastKey, tempQuad);
@@ -1020,7 +1020,7 @@ namespace ModelManagement
                
                 if (tempQuad.SetGeometry(listTempNodes, false, false))
                 {
-                    EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                    JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key +".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0));
                 }
 
                 tempSortedElements.Add(++lastKey, tempQuad);
@@ -1217,7 +1217,7 @@ namespace ModelManagement
 
             if (tempQuad.SetGeometry(listTempNodes, false, false))
             {
-                EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0);
+                JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of arch " + _arco.Key + ".", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK, 0, 0));
             }
 
             tempSortedElements.Add(++lastKey, tempQuad);

@@ -704,8 +704,8 @@ namespace ModelManagement
                 {
                     if (ShowErrMessages)
                     {
-                        if (MessageBoxWindow.Show("Unable to catch Layer assigned to Line object. Layer = " + l.Layer.Name + "Do you want to show other error messages?",
-                                                  Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                        if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to catch Layer assigned to Line object. Layer = " + l.Layer.Name + "Do you want to show other error messages?",
+                                                  Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                         {
                             ShowErrMessages = false;
                         }
@@ -730,8 +730,8 @@ namespace ModelManagement
                 var mylayer = collections.Layers.Collection.SingleOrDefault(x => x.Value.Name == p.Layer.Name).Value;
                 if (mylayer == null)
                 {
-                    if (MessageBoxWindow.Show("Unable to catch Layer assigned to Polyline object. Layer = " + p.Layer.Name + "Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to catch Layer assigned to Polyline object. Layer = " + p.Layer.Name + "Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -841,8 +841,8 @@ namespace ModelManagement
                 var mylayer = collections.Layers.Collection.SingleOrDefault(x => x.Value.Name == p.Layer.Name).Value;
                 if (mylayer == null)
                 {
-                    if (MessageBoxWindow.Show("Unable to catch Layer assigned to Polygon mesh object. Layer = " + p.Layer.Name + "Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to catch Layer assigned to Polygon mesh object. Layer = " + p.Layer.Name + "Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -891,8 +891,8 @@ namespace ModelManagement
                 var mylayer = collections.Layers.Collection.SingleOrDefault(x => x.Value.Name == f.Layer.Name).Value;
                 if (mylayer == null)
                 {
-                    if (MessageBoxWindow.Show("Unable to catch Layer assigned to 3dFace object. Layer = " + f.Layer.Name + "Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to catch Layer assigned to 3dFace object. Layer = " + f.Layer.Name + "Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -939,8 +939,8 @@ namespace ModelManagement
                 var mylayer = collections.Layers.Collection.SingleOrDefault(x => x.Value.Name == f.Layer.Name).Value;
                 if (mylayer == null)
                 {
-                    if (MessageBoxWindow.Show("Unable to catch Layer assigned to 3dFace object. Layer = " + f.Layer.Name + "Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to catch Layer assigned to 3dFace object. Layer = " + f.Layer.Name + "Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -1008,7 +1008,7 @@ namespace ModelManagement
 
             // The summary blocks until closed, so EndingEvent fires only after the user dismisses
             // it.
-            MessageBoxWindow.Show(_message.ToString(), Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, 300);
+            JobDialogs.Show(() => MessageBoxWindow.Show(_message.ToString(), Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, 300));
             _message = null;
             // Must run after all inserts. Resuming events earlier would fire per-element events
             // during bulk creation.
@@ -1217,8 +1217,8 @@ namespace ModelManagement
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _p2.ToString(), DebugLevel.Warning);
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _p3.ToString(), DebugLevel.Warning);
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _p4.ToString(), DebugLevel.Warning);
-                if (MessageBoxWindow.Show("Unable to add a GeometryPanel object because points are coincidents. For further info see log files. Do you want to show other error messages?",
-                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a GeometryPanel object because points are coincidents. For further info see log files. Do you want to show other error messages?",
+                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                 {
                     ShowErrMessages = false;
                 }
@@ -1338,8 +1338,8 @@ namespace ModelManagement
                                                 // were created, because it names both keys.
                                                 if (ve != null)
                                                     if (ve2 != null)
-                                                        if (MessageBoxWindow.Show("Warning, unable to import the dxf object as one quad element because the 4 points aren't in same plane. The dxf object was imported as two vertex elements. Check vertex elements named " + ve.Key.ToString() + " and " + ve2.Key.ToString() + ". For further info see log files.Do you want to show other messages?",
-                                                                                  Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                                                        if (JobDialogs.Ask(() => MessageBoxWindow.Show("Warning, unable to import the dxf object as one quad element because the 4 points aren't in same plane. The dxf object was imported as two vertex elements. Check vertex elements named " + ve.Key.ToString() + " and " + ve2.Key.ToString() + ". For further info see log files.Do you want to show other messages?",
+                                                                                  Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                                                             ShowErrMessages = false;
                                             }
                                         }
@@ -1359,8 +1359,8 @@ namespace ModelManagement
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _p2.ToString(), DebugLevel.Warning);
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _p3.ToString(), DebugLevel.Warning);
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _p4.ToString(), DebugLevel.Warning);
-                    if (MessageBoxWindow.Show("Unable to add a quad or vertex object because points are coincidents. For further info see log files. Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a quad or vertex object because points are coincidents. For further info see log files. Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -1477,8 +1477,8 @@ namespace ModelManagement
                                                 Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _P2.ToString(), DebugLevel.Warning);
                                                 Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _P3.ToString(), DebugLevel.Warning);
                                                 Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _P4.ToString(), DebugLevel.Warning);
-                                                if (MessageBoxWindow.Show("Unable to add a quad or vertex element because points aren't in same plane: error = " + i_fn.ToString() + " > tollerance plane =" + tolF.ToString() + " for more info see log files.Do you want to show other error messages?",
-                                                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                                                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a quad or vertex element because points aren't in same plane: error = " + i_fn.ToString() + " > tollerance plane =" + tolF.ToString() + " for more info see log files.Do you want to show other error messages?",
+                                                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                                                 {
                                                     ShowErrMessages = false;
                                                 }
@@ -1499,8 +1499,8 @@ namespace ModelManagement
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _P2.ToString(), DebugLevel.Warning);
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _P3.ToString(), DebugLevel.Warning);
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _P4.ToString(), DebugLevel.Warning);
-                    if (MessageBoxWindow.Show("Unable to add a quad/vertex element because points are coincidents: for more info see log files. Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a quad/vertex element because points are coincidents: for more info see log files. Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -1583,8 +1583,8 @@ namespace ModelManagement
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _p2.ToString(), DebugLevel.Warning);
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _p3.ToString(), DebugLevel.Warning);
                     Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _p4.ToString(), DebugLevel.Warning);
-                    if (MessageBoxWindow.Show("Unable to add a GeometrySlab because 2 or more points are coincidents. For further info see log files. Do you want to show other error messages?",
-                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a GeometrySlab because 2 or more points are coincidents. For further info see log files. Do you want to show other error messages?",
+                                              Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -1759,8 +1759,8 @@ namespace ModelManagement
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _p2.ToString(), DebugLevel.Warning);
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _p3.ToString(), DebugLevel.Warning);
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _p4.ToString(), DebugLevel.Warning);
-                if (MessageBoxWindow.Show("Unable to add a SurfaceRestraint because points are coincidents. For further info see log files. Do you want to show other error messages?",
-                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a SurfaceRestraint because points are coincidents. For further info see log files. Do you want to show other error messages?",
+                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                 {
                     ShowErrMessages = false;
                 }
@@ -1928,8 +1928,8 @@ namespace ModelManagement
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point2 = " + _p2.ToString(), DebugLevel.Warning);
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point3 = " + _p3.ToString(), DebugLevel.Warning);
                 Logger.Log("in ReadDxfFile>ReadFromFile: Point4 = " + _p4.ToString(), DebugLevel.Warning);
-                if (MessageBoxWindow.Show("Unable to add a fiber because points are coincidents. For further info see log files. Do you want to show other error messages?",
-                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a fiber because points are coincidents. For further info see log files. Do you want to show other error messages?",
+                                          Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No, true))
                 {
                     ShowErrMessages = false;
                 }
@@ -2761,7 +2761,7 @@ namespace ModelManagement
             // GetPurposeType then throws.
             var m = Collections.Templates[MaterialKey] as Objects.Material.MaterialBase;
             var purposeType = m.GetPurposeType();
-            var IsTruss = PurposeTypeManager.SamePurposeTypeGroupForPropertyControlTruss(purposeType, PurposeTypeEnum.Generic);
+            var IsTruss = PurposeTypeManager.SamePurposeTypeGroupForPropertyControlTruss(purposeType, PurposeTypeEnum.SteelMaterial);
             if (!IsTruss) return false;
 
             // put all the points in global coordinates

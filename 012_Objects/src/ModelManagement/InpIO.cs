@@ -356,7 +356,8 @@ namespace ModelManagement
                                 tr = Microsoft.Xna.Framework.Vector3.Transform(tr, instanzes5[inst]);
                             }
 
-                            array[i] = tr + instanzes4[inst];
+                            // an instance with no translation line (left where its part is) is not moved
+                            array[i] = tr + (instanzes4.TryGetValue(inst, out Microsoft.Xna.Framework.Vector3 move) ? move : Microsoft.Xna.Framework.Vector3.Zero);
                         }
 
                         var array2 = TryCollapseToPentahedron(array);
@@ -420,7 +421,7 @@ namespace ModelManagement
 
             sb.AppendLine(string.Format("Imported: {0} Quads, {1} Vertices, {2} Solids", countQuad, countVertex, countSolid));
 
-            MessageBoxWindow.Show(sb.ToString(), Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
+            JobDialogs.Show(() => MessageBoxWindow.Show(sb.ToString(), Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK));
 
             Element.SuspendEvents = false;
             SendEnding();
@@ -945,7 +946,7 @@ namespace ModelManagement
                                             Logger.Log("in ReadInpFile>ReadFromFile: Point2 = " + point2.ToString(), DebugLevel.Error);
                                             Logger.Log("in ReadInpFile>ReadFromFile: Point3 = " + point3.ToString(), DebugLevel.Error);
                                             Logger.Log("in ReadInpFile>ReadFromFile: Point4 = " + point4.ToString(), DebugLevel.Error);
-                                            if (MessageBoxWindow.Show("Unable to add a quad or vertex element because points aren't in same plane: error = " + error.ToString() + " > tollerance plane =" + tolerance.ToString() + " for more info see log files.Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No)
+                                            if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a quad or vertex element because points aren't in same plane: error = " + error.ToString() + " > tollerance plane =" + tolerance.ToString() + " for more info see log files.Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No, true))
                                             {
                                                 ShowErrMessages = false;
                                             }
@@ -964,7 +965,7 @@ namespace ModelManagement
                     Logger.Log("in ReadInpFile>ReadFromFile: Point2 = " + point2.ToString(), DebugLevel.Error);
                     Logger.Log("in ReadInpFile>ReadFromFile: Point3 = " + point3.ToString(), DebugLevel.Error);
                     Logger.Log("in ReadInpFile>ReadFromFile: Point4 = " + point4.ToString(), DebugLevel.Error);
-                    if (MessageBoxWindow.Show("Unable to add a quad/vertex element because points are coincidents: for more info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No)
+                    if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a quad/vertex element because points are coincidents: for more info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No, true))
                     {
                         ShowErrMessages = false;
                     }
@@ -1041,7 +1042,7 @@ namespace ModelManagement
                 Logger.Log("in ReadInpFile>ReadFromFile: Point2 = " + point2.ToString(), DebugLevel.Error);
                 Logger.Log("in ReadInpFile>ReadFromFile: Point3 = " + point3.ToString(), DebugLevel.Error);
                 Logger.Log("in ReadInpFile>ReadFromFile: Point4 = " + point4.ToString(), DebugLevel.Error);
-                if (MessageBoxWindow.Show("Unable to add a GeometrySlab because 2 or more points are coincidents. For further info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No)
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a GeometrySlab because 2 or more points are coincidents. For further info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No, true))
                 {
                     ShowErrMessages = false;
                 }
@@ -1194,7 +1195,7 @@ namespace ModelManagement
                 Logger.Log("in ReadInpFile>ReadFromFile: Point2 = " + point2.ToString(), DebugLevel.Error);
                 Logger.Log("in ReadInpFile>ReadFromFile: Point3 = " + point3.ToString(), DebugLevel.Error);
                 Logger.Log("in ReadInpFile>ReadFromFile: Point4 = " + point4.ToString(), DebugLevel.Error);
-                if (MessageBoxWindow.Show("Unable to add a SurfaceRestraint because points are coincidents. For further info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No)
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a SurfaceRestraint because points are coincidents. For further info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No, true))
                 {
                     ShowErrMessages = false;
                 }
@@ -1353,7 +1354,7 @@ namespace ModelManagement
                 Logger.Log("in ReadInpFile>ReadFromFile: Point2 = " + point2.ToString(), DebugLevel.Error);
                 Logger.Log("in ReadInpFile>ReadFromFile: Point3 = " + point3.ToString(), DebugLevel.Error);
                 Logger.Log("in ReadInpFile>ReadFromFile: Point4 = " + point4.ToString(), DebugLevel.Error);
-                if (MessageBoxWindow.Show("Unable to add a fiber because points are coincidents. For further info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No)
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("Unable to add a fiber because points are coincidents. For further info see log files. Do you want to show other error messages?", Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.OK) == MessageBoxResult.No, true))
                 {
                     ShowErrMessages = false;
                 }

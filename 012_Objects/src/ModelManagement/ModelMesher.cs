@@ -71,6 +71,10 @@ namespace ModelManagement
 			ModelMesher._updating = true;
 			ModelSelector.CollectionsIndirectSelected.Clear();
 			ModelMesher._taskWatchControllerArchUpdateGeometry_start(null, null);
+			// A stage that fails logs and stops the chain before its last stage ends the update;
+			// ended here instead, the next update is not refused and element events resume.
+			if (ModelMesher._updating)
+				ModelMesher.EndOperations();
 		}
 
         #region Arco

@@ -9,6 +9,10 @@ namespace ModelManagement
     public static class ModelPropertiesCopying
     {
         /// <summary>
+        /// The copied properties, by the property name that Copy and Paste pass on.
+        /// </summary>
+        public enum CopyItemTypes { Normal }
+        /// <summary>
         /// This is shared static state, so every caller sees the same pending value.
         /// </summary>
         public static List<CopyItem> ListCopy = new List<CopyItem>();

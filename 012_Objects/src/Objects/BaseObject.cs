@@ -988,6 +988,13 @@ namespace Objects
                 newObj = newList;
             }
 
+            else if (oldObj is Vector)
+            {
+                // A Vector keeps its values in the field theData, which the property walk below
+                // does not copy (and its sz throws while theData is null), so it is copied whole.
+                newObj = (oldObj as Vector).theData == null ? new Vector() : new Vector(oldObj as Vector);
+            }
+
             else if (oldObj.GetType().IsValueType)
             {
                 // Se è un valore semplice come double.

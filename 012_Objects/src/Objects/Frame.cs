@@ -1443,6 +1443,18 @@ namespace Objects
             _type = TypeBeamEnum.Euler_Bernoulli_Beam;
         }
 
+        /// <summary>
+        /// The solver's initialisation of every computational element (ModelManager's preliminary
+        /// operations): a solver call builds the state, the force vector and the integration
+        /// sections through FrameOperations.Init; any other call keeps the base behaviour.
+        /// </summary>
+        public override bool Init(bool ShowAlert = true, bool SolverCall = false)
+        {
+            if (!SolverCall) return base.Init(ShowAlert, SolverCall);
+            ModelManagement.ComputationalElementsOperations.FrameOperations.Init(Model.GetIstance().Collections, this);
+            return true;
+        }
+
 
         #region Metodi per l'analisi
 
@@ -3315,16 +3327,21 @@ namespace Objects
             Frame f = this;
             Collections cc = Model.GetIstance().Collections;
 
+            // Same split as FrameOperations.Init and ComputeK: Euler-Bernoulli and Timoshenko
+            // frames carry SDB sections, Gauss, Lobatto and elastic-nucleus frames SDBH ones.
             switch (f.BeamTheory)
             {
                 case TypeBeamEnum.Euler_Bernoulli_Beam:
+                case TypeBeamEnum.Timoshenko_Beam:
                     {
                         ModelManagement.ComputationalElementsOperations.FrameSDBOperations.updateDomain(f, LS, cc, state.IncrMult, state.Analysis);
                     }
                     break;
                 case TypeBeamEnum.Reddy__Bickford_Beam:
                 case TypeBeamEnum.Zapata_Beam:
-                case TypeBeamEnum.Timoshenko_Beam:
+                case TypeBeamEnum.Gauss:
+                case TypeBeamEnum.Lobbato:
+                case TypeBeamEnum.ElasticNucleus:
                     {
                         ModelManagement.ComputationalElementsOperations.FrameSDBHOperations.updateDomain(f, LS, cc, state.Mult, state.IncrMult, state.Analysis, state.Step, state.Iteration);
                     }

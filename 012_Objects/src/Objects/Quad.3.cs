@@ -218,7 +218,7 @@ namespace Objects
                 // degeneracy either way.
                 if (ShowAlert)
                 {
-                    MessageBoxWindow.Show("Warning: Quad is degenerated!", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
+                    ModelManagement.JobDialogs.Show(() => MessageBoxWindow.Show("Warning: Quad is degenerated!", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK));
                 }
             }
 

@@ -265,8 +265,8 @@ namespace Objects
             {
                 if (WarningMessage)
                 {
-                    MessageBoxWindow.Show("Quad is coincident with another existing Quad! The element will not be generated", Software.NameHiStrA,
-                       MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                    ModelManagement.JobDialogs.Show(() => MessageBoxWindow.Show("Quad is coincident with another existing Quad! The element will not be generated", Software.NameHiStrA,
+                       MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK));
                     ModelSelector.DeleteElementsInCollectionsIndirectSelected(C);
                     return true;
                 }
@@ -283,8 +283,8 @@ namespace Objects
             {
                 if (WarningMessage)
                 {
-                    MessageBoxWindow.Show("Unable to add Quad: Quad has an edge of zero length!", Software.NameHiStrA,
-                     MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+                    ModelManagement.JobDialogs.Show(() => MessageBoxWindow.Show("Unable to add Quad: Quad has an edge of zero length!", Software.NameHiStrA,
+                     MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK));
                 }
                 ModelSelector.DeleteElementsInCollectionsIndirectSelected(C);
                 return true;
@@ -299,6 +299,30 @@ namespace Objects
             GroupObjectOperations.AddInGroupObjects(C, q.KeyGroupObjects, q.Key, q.TypeElem);
 
             return false;
+        }
+
+        /// <summary>
+        /// Applies a construction stage to this quad, as InterfaceOperations.ReSetInterfaces does
+        /// for the interfaces: ChangeMaterial takes the stage material and rebuilds the diagonal
+        /// spring, AddElements rebuilds it and turns it on, RemoveElements turns it off.
+        /// </summary>
+        public void ReSetQuad(Collections Collections, Analyses.Analysis an, Analyses.StageDefinition stage)
+        {
+            switch (stage.Operation)
+            {
+                case Analyses.StageDefinition.OperationEnum.ChangeMaterial:
+                    MaterialKey = stage.MaterialKey;
+                    SetDiagonalQuad();
+                    Spring.isOn = true;
+                    break;
+                case Analyses.StageDefinition.OperationEnum.AddElements:
+                    SetDiagonalQuad();
+                    Spring.isOn = true;
+                    break;
+                case Analyses.StageDefinition.OperationEnum.RemoveElements:
+                    Spring.TurnOff();
+                    break;
+            }
         }
 
         public virtual double GetMass()

@@ -147,7 +147,7 @@ namespace UnityServiceClasses
                             EventLoggerAndDebug.Logger.Log(msgVersion, EventLoggerAndDebug.DebugLevel.Log);
                             if (ShowMsg)
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show(msgVersion, UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK, 0, 0);
+                                ShowMessage(msgVersion, UtilityLibrary.Software.NameHiStrA, true);
                             }
                             return false;
                         }
@@ -246,6 +246,9 @@ namespace UnityServiceClasses
         private static bool OpenModel_1(string FileName, string _SessionDirPathAbsolute, out string version, bool OnlySolverVersion, bool ShowMsg)
         {
             version = "0.0.0";
+            // The tables of the model read below are rewritten (unlocking) in the session folder,
+            // which the table store takes from here.
+            UtilityLibrary.DefaultValues.PathSessionDir = _SessionDirPathAbsolute;
 
             // clear folder per eliminare eventuali cartelle di modelli diversi rimaste su disco.
             string[] files2 = System.IO.Directory.GetFiles(_SessionDirPathAbsolute, "*.*");
@@ -292,7 +295,7 @@ namespace UnityServiceClasses
                         EventLoggerAndDebug.Logger.Log(msgVersion, EventLoggerAndDebug.DebugLevel.Warning);
                         if(ShowMsg)
                         {
-                            EventLoggerAndDebug.MessageBoxWindow.Show(msgVersion, UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK, 0, 0);
+                            ShowMessage(msgVersion, UtilityLibrary.Software.NameHiStrA, true);
                         }
                         return false;
                     }
@@ -472,7 +475,7 @@ namespace UnityServiceClasses
                 {
                     string msg = "Error importing file " + file + ": " + ex.Message;
                     EventLoggerAndDebug.Logger.Log(msg, EventLoggerAndDebug.DebugLevel.Exception);
-                    EventLoggerAndDebug.MessageBoxWindow.Show(msg, "Error", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, 0, 0);
+                    ShowMessage(msg, "Error", false);
                 }
             }
             void EnumDirectory(string folder, List<DataFile> list)
@@ -529,7 +532,7 @@ namespace UnityServiceClasses
                 someText += " (Ver. " + version + ")";
             someText += ". Do you want to make a backup copy of this file?";
             EventLoggerAndDebug.Logger.Log(someText, EventLoggerAndDebug.DebugLevel.Log);
-            if (EventLoggerAndDebug.MessageBoxWindow.Show(someText, UtilityLibrary.Software.NameHiStrA + " (Ver. " + _installedVersion + ")", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.OK, 0, 0) == MessageBoxResult.Yes)
+            if (AskYesNo(someText, UtilityLibrary.Software.NameHiStrA + " (Ver. " + _installedVersion + ")"))
             {
                 string local_FileName;
                 EventLoggerAndDebug.Logger.Log("Make a copy of file " + FileName, EventLoggerAndDebug.DebugLevel.Log);
@@ -550,7 +553,7 @@ namespace UnityServiceClasses
                     File.Copy(FileName, local_FileName);
                     someText = "File copied in " + local_FileName;
                     EventLoggerAndDebug.Logger.Log(someText, EventLoggerAndDebug.DebugLevel.Log);
-                    EventLoggerAndDebug.MessageBoxWindow.Show(someText, UtilityLibrary.Software.NameHiStrA + " (Ver. " + _installedVersion + ")", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, 0, 0);
+                    ShowMessage(someText, UtilityLibrary.Software.NameHiStrA + " (Ver. " + _installedVersion + ")", false);
 
                 }
                 catch (Exception ex)
@@ -567,6 +570,31 @@ namespace UnityServiceClasses
                     CopiaCartellaRicorsivo(pathDbFrom, pathDbTo);
                 }
             }
+        }
+
+        // The dialogs stand apart from their callers, so that the callers still run (are JIT-compiled)
+        // where PresentationFramework is missing (Mono); there no dialog is shown, the callers have
+        // logged the text, and a question counts as answered No.
+        private static void ShowMessage(string text, string title, bool error)
+        {
+            try { ShowMessageBox(text, title, error); }
+            catch (Exception e) when (e is TypeLoadException || e is FileNotFoundException) { }
+        }
+
+        private static void ShowMessageBox(string text, string title, bool error)
+        {
+            EventLoggerAndDebug.MessageBoxWindow.Show(text, title, MessageBoxButton.OK, error ? MessageBoxImage.Error : MessageBoxImage.Information, MessageBoxResult.OK, 0, 0);
+        }
+
+        private static bool AskYesNo(string text, string title)
+        {
+            try { return AskYesNoBox(text, title); }
+            catch (Exception e) when (e is TypeLoadException || e is FileNotFoundException) { return false; }
+        }
+
+        private static bool AskYesNoBox(string text, string title)
+        {
+            return EventLoggerAndDebug.MessageBoxWindow.Show(text, title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.OK, 0, 0) == MessageBoxResult.Yes;
         }
 
         private static void CopiaCartellaRicorsivo(string sCartellaOrigine, string sCartellaDestinazione)
@@ -607,6 +635,8 @@ namespace UnityServiceClasses
             db.OpenConnection();
 
             db.SaveAnalyses(SessionDirPathAbsolute, analyses);
+            // The writer thread stores the tables before the model is read from them.
+            UtilityLibrary.IO.TextWriterManager.StopThreadWriter();
         }
 
         private static void _ProgressEvent(double val)

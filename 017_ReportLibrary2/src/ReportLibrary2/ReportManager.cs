@@ -29,7 +29,8 @@ namespace ReportLibrary2
 		public Dictionary<string, object> _dict;
 		private bool _GeoAddOn;
 		private VersionCodeEnum version;
-		private ResponseControl ResponseControl;
+		// Only held, never read: kept as object so that the manager loads where WPF cannot (Mono).
+		private object ResponseControl;
 		private SortedList<int, Analysis> _analysesExecuted;
 		private WizardBridge wizard;
 		private BridgeDefinition _definition;

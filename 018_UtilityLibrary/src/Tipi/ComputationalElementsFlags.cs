@@ -20,6 +20,8 @@ namespace UtilityLibrary.Tipi
 		/// Further bits (64 on, inside All): the selections of Model.GetComputationalElements (Link,
 		/// Plasticizable, GeographicCoordinates, Constraints, Node) and the partition's Internal and
 		/// External elements, and the solver runtime's DynamicOrStatic and Fiber selections.
+		/// DynamicOrStatic is the solver's selection of every element with a stiffness and a
+		/// resisting force, so it is the union of the Link and Node selections.
 		/// </summary>
 		Link = 64,
 		Plasticizable = 128,
@@ -28,7 +30,7 @@ namespace UtilityLibrary.Tipi
 		Node = 1024,
 		Internal = 2048,
 		External = 4096,
-		DynamicOrStatic = 8192,
+		DynamicOrStatic = Link | Node,
 		Fiber = 16384
 	}
 }

@@ -330,10 +330,10 @@ namespace CommonIDEControls.CustomStandard
             _rulerLeftY = new Ruler((float)_rulerWidth);
             _rulerRightY = new Ruler((float)_rulerWidth);
 
-            _rulerTopX.Direction = UtilityLibrary.Tipi.DirectionEnum.X;
-            _rulerBottomX.Direction = UtilityLibrary.Tipi.DirectionEnum.X;
-            _rulerLeftY.Direction = UtilityLibrary.Tipi.DirectionEnum.Y;
-            _rulerRightY.Direction = UtilityLibrary.Tipi.DirectionEnum.Y;
+            _rulerTopX.Direction = UtilityLibrary.Tipi.DirectionEnum.XDirPosOfViewXY;
+            _rulerBottomX.Direction = UtilityLibrary.Tipi.DirectionEnum.XDirPosOfViewXY;
+            _rulerLeftY.Direction = UtilityLibrary.Tipi.DirectionEnum.YDirPosOfViewXY;
+            _rulerRightY.Direction = UtilityLibrary.Tipi.DirectionEnum.YDirPosOfViewXY;
 
             // The top and bottom rulers share one range, and so do the left and right ones.
             // Conversion and scale read only the bottom and left rulers.

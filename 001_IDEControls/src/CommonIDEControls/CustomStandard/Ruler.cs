@@ -200,7 +200,7 @@ namespace CommonIDEControls.CustomStandard
         }
 
         /// <summary>
-        /// Main ticks run along X from ValMin to ValMax inclusive, stepping by MainTick. Each one
+        /// Main ticks run along X at the multiples of MainTick from ValMin to ValMax inclusive. Each one
         /// rises from y=0 to Width * MainTickHeigth. For example, Width 20 and height 0.7 give a
         /// 14-unit line.
         /// </summary>
@@ -213,7 +213,7 @@ namespace CommonIDEControls.CustomStandard
             float start_value = _width * _mainTickHeigth;
             Objects.LineReference new_tick;
             tick_value = _valMin;
-            tick_value = tick_value + (_valMin % _mainTick);
+            tick_value = tick_value - (_valMin % _mainTick) + (_valMin % _mainTick > 0 ? _mainTick : 0); // first multiple of the step at or above ValMin
             // MainTick must be positive: a negative step never passes ValMax and this loop would
             // not end.
             while (tick_value <= _valMax)
@@ -237,7 +237,7 @@ namespace CommonIDEControls.CustomStandard
             float start_value = _width * _minorTickHeigth;
             Objects.LineReference new_tick;
             tick_value = _valMin;
-            tick_value = tick_value + (_valMin % _minorTick);
+            tick_value = tick_value - (_valMin % _minorTick) + (_valMin % _minorTick > 0 ? _minorTick : 0); // first multiple of the step at or above ValMin
             // Decimal arithmetic keeps repeated 0.1 steps exact. Ten steps give exactly 1.0, so
             // the main-tick test below matches instead of missing by a rounding error.
             while (tick_value <= _valMax)
@@ -266,7 +266,7 @@ namespace CommonIDEControls.CustomStandard
             float start_value = -_width * _mainTickHeigth;
             Objects.LineReference new_tick;
             tick_value = _valMin;
-            tick_value = tick_value + (_valMin % _mainTick);
+            tick_value = tick_value - (_valMin % _mainTick) + (_valMin % _mainTick > 0 ? _mainTick : 0); // first multiple of the step at or above ValMin
             while (tick_value <= _valMax)
             {
                 new_tick = new Objects.LineReference();
@@ -287,7 +287,7 @@ namespace CommonIDEControls.CustomStandard
             float start_value = -_width * _minorTickHeigth;
             Objects.LineReference new_tick;
             tick_value = _valMin;
-            tick_value = tick_value + (_valMin % _minorTick);
+            tick_value = tick_value - (_valMin % _minorTick) + (_valMin % _minorTick > 0 ? _minorTick : 0); // first multiple of the step at or above ValMin
             while (tick_value <= _valMax)
             {
                 if ((tick_value % _mainTick) != 0)

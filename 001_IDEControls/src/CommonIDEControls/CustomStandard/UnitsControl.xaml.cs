@@ -258,6 +258,111 @@ namespace CommonIDEControls.CustomStandard
             }
         }
         public static readonly DependencyProperty CifreDecimaliProperty = DependencyProperty.Register("CifreDecimali", typeof(int), typeof(UnitsControl), new FrameworkPropertyMetadata(-1));
+
+        // Properties the pages set in XAML under other names than the ones above: XAML sets them
+        // straight on the dependency property, so their effect runs in the change callbacks.
+
+        [Description("Nome della grandezza visualizzata (es. Length): se è una DimensionalFigureEnum ne imposta la dimensione")]
+        [Category("Special Properties")]
+        public string QuantityToView
+        {
+            get { return (string)GetValue(QuantityToViewProperty); }
+            set { SetValue(QuantityToViewProperty, value); }
+        }
+        public static readonly DependencyProperty QuantityToViewProperty = DependencyProperty.Register("QuantityToView", typeof(string), typeof(UnitsControl),
+            new FrameworkPropertyMetadata(null, (d, e) => ((UnitsControl)d).SetDimensionFromName((string)e.NewValue)));
+
+        [Description("Nome della grandezza rappresentata (es. Stress, Concrete_fc), mostrato come suggerimento")]
+        [Category("Special Properties")]
+        public string Unit
+        {
+            get { return (string)GetValue(UnitProperty); }
+            set { SetValue(UnitProperty, value); }
+        }
+        public static readonly DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(string), typeof(UnitsControl),
+            new FrameworkPropertyMetadata(null, (d, e) => ((UnitsControl)d).SetDimensionFromName((string)e.NewValue)));
+
+        /// <summary>
+        /// A quantity named as a dimension ("Len", or "Length" for it) sets Dimension; any other
+        /// name (a material parameter such as "Concrete_fc") leaves the dimension as it is and is
+        /// shown as the control's tooltip.
+        /// </summary>
+        private void SetDimensionFromName(string name)
+        {
+            DimensionalFigureEnum dimension;
+            if (name == "Length")
+                Dimension = DimensionalFigureEnum.Len;
+            else if (Enum.TryParse(name, out dimension) && Enum.IsDefined(typeof(DimensionalFigureEnum), dimension))
+                Dimension = dimension;
+            else if (ToolTip == null)
+                ToolTip = name;
+        }
+
+        [Description("Valore massimo ammesso dallo spinner, espresso nelle unità base (imposta MaxValue)")]
+        [Category("Special Properties")]
+        public float MaximumSpinner
+        {
+            get { return (float)GetValue(MaximumSpinnerProperty); }
+            set { SetValue(MaximumSpinnerProperty, value); }
+        }
+        public static readonly DependencyProperty MaximumSpinnerProperty = DependencyProperty.Register("MaximumSpinner", typeof(float), typeof(UnitsControl),
+            new FrameworkPropertyMetadata((float)1, (d, e) => ((UnitsControl)d).MaxValue = (float)e.NewValue));
+
+        [Description("Numero di cifre decimali (imposta CifreDecimali)")]
+        [Category("Special Properties")]
+        public int FloatingPointLength
+        {
+            get { return (int)GetValue(FloatingPointLengthProperty); }
+            set { SetValue(FloatingPointLengthProperty, value); }
+        }
+        public static readonly DependencyProperty FloatingPointLengthProperty = DependencyProperty.Register("FloatingPointLength", typeof(int), typeof(UnitsControl),
+            new FrameworkPropertyMetadata(-1, (d, e) => ((UnitsControl)d).CifreDecimali = (int)e.NewValue));
+
+        [Description("Numero massimo di caratteri digitabili")]
+        [Category("Special Properties")]
+        public int Digits
+        {
+            get { return (int)GetValue(DigitsProperty); }
+            set { SetValue(DigitsProperty, value); }
+        }
+        public static readonly DependencyProperty DigitsProperty = DependencyProperty.Register("Digits", typeof(int), typeof(UnitsControl),
+            new FrameworkPropertyMetadata(0, (d, e) => ((UnitsControl)d).textBox1.MaxLength = Math.Max(0, (int)e.NewValue)));
+
+        [Description("Numero di cifre significative del valore digitato: le cifre oltre questo numero vengono arrotondate")]
+        [Category("Special Properties")]
+        public int Precision
+        {
+            get { return (int)GetValue(PrecisionProperty); }
+            set { SetValue(PrecisionProperty, value); }
+        }
+        public static readonly DependencyProperty PrecisionProperty = DependencyProperty.Register("Precision", typeof(int), typeof(UnitsControl), new FrameworkPropertyMetadata(0));
+
+        [Description("Se true il controllo è in sola lettura quando il modello è bloccato")]
+        [Category("Special Properties")]
+        public bool CheckIfIsLocked
+        {
+            get { return (bool)GetValue(CheckIfIsLockedProperty); }
+            set { SetValue(CheckIfIsLockedProperty, value); }
+        }
+        public static readonly DependencyProperty CheckIfIsLockedProperty = DependencyProperty.Register("CheckIfIsLocked", typeof(bool), typeof(UnitsControl), new FrameworkPropertyMetadata(false));
+
+        [Description("Mostra la tabella dei valori della grandezza (questo controllo non ha tabella)")]
+        [Category("Special Properties")]
+        public bool HasTable
+        {
+            get { return (bool)GetValue(HasTableProperty); }
+            set { SetValue(HasTableProperty, value); }
+        }
+        public static readonly DependencyProperty HasTableProperty = DependencyProperty.Register("HasTable", typeof(bool), typeof(UnitsControl), new FrameworkPropertyMetadata(false));
+
+        [Description("Mostra la figura della grandezza (questo controllo non ha figura)")]
+        [Category("Special Properties")]
+        public bool HasFigure
+        {
+            get { return (bool)GetValue(HasFigureProperty); }
+            set { SetValue(HasFigureProperty, value); }
+        }
+        public static readonly DependencyProperty HasFigureProperty = DependencyProperty.Register("HasFigure", typeof(bool), typeof(UnitsControl), new FrameworkPropertyMetadata(false));
         
         [Description("Valore massimo ammesso espresso nelle unità base")]
         [Category("Special Properties")]
@@ -525,6 +630,11 @@ namespace CommonIDEControls.CustomStandard
                 {
                     ControllaValidazione(Value);
                 }                
+                // With CheckIfIsLocked the value cannot be edited while the model is locked.
+                if (CheckIfIsLocked && ModelLibrary.Model.GetIstance() != null && ModelLibrary.Model.GetIstance().IsLocked)
+                {
+                    IsReadOnly = true;
+                }
                 SetWidthControls();
             }
             catch (Exception ex)
@@ -1088,6 +1198,12 @@ namespace CommonIDEControls.CustomStandard
                         done = true;
                     }
 
+                    if (done && !dobase && Precision > 0 && n != 0)
+                    {
+                        // the typed number keeps Precision significant digits
+                        double scale = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(n))) + 1 - Precision);
+                        n = (float)(Math.Round(n / scale) * scale);
+                    }
                     if (done)
                     {
                         UnitSet unitSetCurrent = UnitsManagement.GetUnitSetByUnitSetEnum((UnitSetEnum)GetValue(UnitSetProperty));

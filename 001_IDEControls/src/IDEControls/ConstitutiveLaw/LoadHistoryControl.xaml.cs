@@ -1,7 +1,6 @@
 using CommonIDEControls.CustomStandard;
 using EventLoggerAndDebug;
 using ModelLibrary;
-using ModelLibrary.Memento;
 using System;
 using System.Data;
 using System.IO;

@@ -6,7 +6,7 @@ using UtilityLibrary.Tipi;
 using EventLoggerAndDebug;
 using UtilityLibrary.Matematics;
 using System.Drawing;
-using UtilityLibrary.Units.UnitsManagement;
+using static UtilityLibrary.Units.UnitsManagement;
 using IDEcontrols.CustomStandard;
 using System.Windows.Forms.PropertyGridInternal;
 

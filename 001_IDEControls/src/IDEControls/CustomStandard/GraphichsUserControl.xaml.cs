@@ -14,7 +14,7 @@ using System.Windows.Controls;
 using UtilityLibrary;
 using UtilityLibrary.Matematics;
 using UtilityLibrary.Tipi;
-using UtilityLibrary.Units.UnitsManagement;
+using static UtilityLibrary.Units.UnitsManagement;
 using WpfStyle;
 using ZedGraph;
 
@@ -746,6 +746,20 @@ namespace IDEcontrols.CustomStandard
             ClickedPoint.Y = System.Windows.Forms.Control.MousePosition.Y;
 
             return false;
+        }
+
+        /// <summary>
+        /// Tooltip of the point under the cursor (IsShowPointValues): the curve name and the point
+        /// as drawn. A curve added with isToolTipVisible false shows no tip (empty text).
+        /// </summary>
+        string zedGraphControl1_PointValueEvent(ZedGraphControl sender, GraphPane pane, CurveItem curve, int iPt)
+        {
+            TagInGraphicsWindow tag = curve.Tag as TagInGraphicsWindow;
+            if (tag != null && !tag.IsToolTipVisible)
+                return string.Empty;
+
+            PointPair pt = curve[iPt];
+            return curve.Label.Text + " (" + pt.X.ToString("g4") + " ; " + pt.Y.ToString("g4") + ")";
         }
 
         void zedGraphControl1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)

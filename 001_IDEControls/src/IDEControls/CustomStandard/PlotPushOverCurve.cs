@@ -57,11 +57,11 @@ namespace IDEcontrols.CustomStandard {
                     if (GrapichsUserControl1.Tag != null) {
                         GrapichsUserControl1.Clear();
                     } else {
-                        GrapichsUserControl1.Set(string.Empty, "U [" + s + "]", "λ", "", DimensionalFigureEnum.Len, DimensionalFigureEnum.Pure, isFixedArea: false, isLogX: true, isY2: false, isSecondaryCurves: false, isAbsoluteX: false, AxisType.Linear, AxisType.Linear, (double)W > 0.0, GrapichsUserControl1.IsCb);
+                        GrapichsUserControl1.Set(string.Empty, "U [" + s + "]", "λ", "", DimensionalFigureEnum.Len, DimensionalFigureEnum.Pure, isAreaGraph: false, ShowAbsButtons: true, ShowClearAll: false, ShowGraphicOptions: false, isYaxisAtXzero: false, AxisType.Linear, AxisType.Linear, (double)W > 0.0, GrapichsUserControl1.IsCb);
                         GrapichsUserControl1.Tag = true;
                     }
                     if (defaultSettings) {
-                        GrapichsUserControl1.SetAbsolute(State: true, isVertical: true);
+                        GrapichsUserControl1.SetAbsolute(AbsX: true, AbsY: true);
                     }
                     GrapichsUserControl1.ShowLegend(false);
 

@@ -11,6 +11,7 @@ namespace IDEcontrols.CustomStandard
     using ModelLibrary;
     using EventLoggerAndDebug;
     using UtilityLibrary;
+    using Tipi = UtilityLibrary.Tipi;
 
 
     public partial class PreviewConstitutiveLawWindow : Window

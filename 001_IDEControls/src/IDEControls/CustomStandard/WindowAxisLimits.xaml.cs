@@ -6,6 +6,7 @@ using EventLoggerAndDebug;
 using System.Windows.Threading;
 using LanguageManager;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using ResourcesManager;
 
 namespace IDEcontrols.CustomStandard

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using EventLoggerAndDebug;
 using UtilityLibrary;
+using Tipi = UtilityLibrary.Tipi;
 using CommonIDEControls.CustomStandard;
 
 namespace IDEcontrols.CustomStandard

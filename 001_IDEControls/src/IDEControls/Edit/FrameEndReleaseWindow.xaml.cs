@@ -1,6 +1,5 @@
 namespace IDEcontrols.Edit
 {
-    using IDEcontrols.SteelDesign;
     using Objects;
     using System.Collections.Generic;
     using System.Windows;

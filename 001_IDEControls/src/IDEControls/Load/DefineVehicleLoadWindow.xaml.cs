@@ -102,7 +102,7 @@ namespace IDEcontrols.Load
             importBtn.IsEnabled = !_model.IsLocked;
 
             //GRID
-            _dimension = DimensionalFigureEnum.ThreeDimension;
+            _dimension = DimensionalFigureEnum.Len3;
             // A fresh list is built so rows from a template shown earlier do not remain. Rows are
             // keyed by Chiave, so they appear in Chiave order.
             _sortedElementSource = null;
@@ -319,7 +319,7 @@ namespace IDEcontrols.Load
             }
             catch (Exception ex)
             {
-                EventLoggerAndDebug.Logger.Log(ex, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, level: EventLoggerAndDebug.DebugLevel.Level0);
                 rowBeingEdited = null;
                 e.Cancel = true;
                 return;
@@ -352,7 +352,7 @@ namespace IDEcontrols.Load
             }
             catch (Exception ex)
             {
-                EventLoggerAndDebug.Logger.Log(ex, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -382,7 +382,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>ComboBoxLoadConditionInsideGrid_SelectionChange: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -402,7 +402,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>TextBoxEditingNameTemplate_TextChanged: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -453,7 +453,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>UnitsControlLoadValue_ValueChanged: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -488,7 +488,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>CheckBoxIsProjected_Checked: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -522,7 +522,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>TextBoxPsi0_TextChanged: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -549,7 +549,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>TextBoxPsi1_TextChanged: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -576,7 +576,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>TextBoxPsi2_TextChanged: " + ex.Message;
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -699,7 +699,7 @@ namespace IDEcontrols.Load
                 else
                 {
                     EventLoggerAndDebug.Logger.Log("Error in LoadTemplateUserControl>DeleteElementFromGrid: _gridloadItemSelected.Key = " + _gridloadItemSelected.Chiave.ToString() + " not found",
-                        debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                        level: EventLoggerAndDebug.DebugLevel.Level0);
 
                 }
 
@@ -735,7 +735,7 @@ namespace IDEcontrols.Load
                 else
                 {
                     EventLoggerAndDebug.Logger.Log("Error in LoadTemplateUserControl>DeleteElementFromGrid: _gridloadItemSelected.Key = " + _gridloadItemSelected.Chiave.ToString() + " not found",
-                        debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                        level: EventLoggerAndDebug.DebugLevel.Level0);
 
                 }
 
@@ -998,7 +998,7 @@ namespace IDEcontrols.Load
             catch (Exception ex)
             {
                 string msg = "Error in LoadTemplateUserControl>comboBoxLoadDirectionInsideGrid_SelectionChange: ";
-                EventLoggerAndDebug.Logger.Log(ex, msg, debugLevel: EventLoggerAndDebug.DebugLevel.Level0);
+                EventLoggerAndDebug.Logger.Log(ex, msg, level: EventLoggerAndDebug.DebugLevel.Level0);
                 return;
             }
         }
@@ -1072,7 +1072,7 @@ namespace IDEcontrols.Load
                         string msgE = "Error! The file is in use by another process";
                         EventLoggerAndDebug.MessageBoxWindow.Show(msgE, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, 0, 0);
                         EventLoggerAndDebug.Logger.Log("Error in GrapichsUserControl>SaveAsXls: " + msgE + ", " + ex.Message,
-                                                debugLevel: EventLoggerAndDebug.DebugLevel.Level1);
+                                                level: EventLoggerAndDebug.DebugLevel.Level1);
 
                     }
                 }
@@ -1212,7 +1212,7 @@ namespace IDEcontrols.Load
                         string msgE = "Error! The file is in use by another process";
                         EventLoggerAndDebug.MessageBoxWindow.Show(msgE, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, 0, 0);
                         EventLoggerAndDebug.Logger.Log("Error in GrapichsUserControl>SaveAsXls: " + msgE + ", " + ex.Message,
-                                                debugLevel: EventLoggerAndDebug.DebugLevel.Level1);
+                                                level: EventLoggerAndDebug.DebugLevel.Level1);
 
                     }
                 }

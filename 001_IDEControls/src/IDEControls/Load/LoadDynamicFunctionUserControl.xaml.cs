@@ -28,7 +28,7 @@ using UtilityLibrary.Units;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using ResourcesManager;
-using static IDEcontrols.Template.Load.LoadAccelerationUserControl;
+using Model = ModelLibrary.Model;
 
 namespace IDEcontrols.Load
 {

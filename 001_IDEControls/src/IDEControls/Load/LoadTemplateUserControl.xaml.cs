@@ -13,7 +13,6 @@ using ModelLibrary;
 using UtilityLibrary;
 using Objects.Loads;
 using Objects.Template;
-using Forme;
 using CommonIDEControls.CustomStandard;
 using UtilityLibrary.Tipi;
 using System.IO;

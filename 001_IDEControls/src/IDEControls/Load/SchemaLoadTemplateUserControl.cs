@@ -713,7 +713,7 @@ namespace IDEcontrols.Load
             foreach (var p in activePaths)
             {
                 // The template for p.Vehicle
-                (_templates[p.Vehicle] as Objects.Loads.LoadTemplate).GetVehicleDimension(ref WorkVehLen, ref WorkBurdLen);
+                (_templates[p.Vehicle] as Objects.Loads.LoadTemplate).GetVehicleDimension(out WorkVehLen, out WorkBurdLen);
                 // Each path occupies its vehicle length times its number of vehicles. For example,
                 // a length of 1200 with 3 vehicles gives 3600.
                 paths[i] = Convert.ToDouble(WorkVehLen * p.NumVehicles);

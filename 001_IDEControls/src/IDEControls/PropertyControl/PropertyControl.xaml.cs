@@ -1,6 +1,5 @@
 using CommonIDEControls.CustomStandard;
 using EventLoggerAndDebug;
-using IDEcontrols.UtilitiesControls;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
 using ModelManagement;

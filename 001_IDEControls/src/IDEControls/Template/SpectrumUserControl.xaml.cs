@@ -9,7 +9,6 @@ using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using ResourcesManager;
 using ModelLibrary;
-using ModelLibrary.StructuralGraph;
 using Microsoft.Win32;
 
 namespace IDEcontrols.Template

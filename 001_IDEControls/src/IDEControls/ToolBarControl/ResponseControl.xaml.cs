@@ -509,7 +509,7 @@ namespace IDEcontrols.ToolBarControl
             }
             
             //update colormap
-            ModelDrawer.UpdateColorMap_RaiseEvent(true);
+            ModelDrawer.UpdateColorMap_RaiseEvent(true, true);
                        
             if(_previousSelectedAnalysisState == null)
                 _previousSelectedAnalysisState = new AnalysisState();
@@ -910,7 +910,7 @@ namespace IDEcontrols.ToolBarControl
                     }
 
                     //open animated gif file
-                    Software.StartProgram(_fileNameGif);
+                    Software.StartProgram(_fileNameGif, string.Empty, false);
                 }
                 else if(NumImages > 0)
                 {
@@ -928,7 +928,7 @@ namespace IDEcontrols.ToolBarControl
                     NumImages = 0;
                     
                     //open animated gif file
-                    Software.StartProgram(_fileNameGif);
+                    Software.StartProgram(_fileNameGif, string.Empty, false);
                 }
                 
             }

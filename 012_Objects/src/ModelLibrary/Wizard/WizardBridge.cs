@@ -49,10 +49,11 @@ namespace ModelLibrary.Wizard
             DataList.Clear();
 
             Bridge.BridgeDefinition BridgeDefinition = new Bridge.BridgeDefinition(Wizard);
+            // the abutment reads the deck width from the definition, so the definition goes in first
+            DataList.Add(BridgeDefinition);
             ModelLibrary.Wizard.Bridge.Abutment LeftAbutment = new ModelLibrary.Wizard.Bridge.Abutment(UtilityLibrary.Tipi.kindOfAbutment.Sinistra);
             ModelLibrary.Wizard.Bridge.Span FirstSpan = new ModelLibrary.Wizard.Bridge.Span(BridgeDefinition.Width);
 
-            DataList.Add(BridgeDefinition);
             DataList.Add(LeftAbutment);
             DataList.Add(FirstSpan);
 

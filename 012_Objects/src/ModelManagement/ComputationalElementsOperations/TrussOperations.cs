@@ -71,9 +71,9 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 if (WarningMessage)
                 {
-                    if (EventLoggerAndDebug.MessageBoxWindow.Show("Truss is coincident with another existing Truss!"
+                    if (JobDialogs.Ask(() => EventLoggerAndDebug.MessageBoxWindow.Show("Truss is coincident with another existing Truss!"
                             , Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand) ==
-                        System.Windows.MessageBoxResult.OK)
+                        System.Windows.MessageBoxResult.OK, true))
                     {
                         ModelSelector.DeleteElementsInCollectionsIndirectSelected(collections);
                         return true;

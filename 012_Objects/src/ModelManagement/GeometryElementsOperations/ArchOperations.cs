@@ -39,7 +39,7 @@ namespace ModelManagement.GeometryElementsOperations
         {
             if (CatchSame(ref collections, _arco))
             {
-                MessageBoxWindow.Show("Arch is coincident with another existing arch!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                JobDialogs.Show(() => MessageBoxWindow.Show("Arch is coincident with another existing arch!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK));
                 ModelSelector.DeleteElementsInCollectionsIndirectSelected(collections);
                 return true;
             }

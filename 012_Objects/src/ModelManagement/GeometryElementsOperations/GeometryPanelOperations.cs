@@ -37,7 +37,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 if (showMessages)
                 {
-                    MessageBoxWindow.Show("GeometryPanel is coincident with another existing GeometryPanel!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("GeometryPanel is coincident with another existing GeometryPanel!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand));
                     ModelSelector.DeleteElementsInCollectionsIndirectSelected(collections);
                     return true;
                 }
@@ -1383,7 +1383,7 @@ namespace ModelManagement.GeometryElementsOperations
         {
             if (!CheckIfPointIsInternal(Collections, (GeometryPanel)ModelDesigner.ElementSelected, point))
             {
-                MessageBoxWindow.Show("Unable draw a opening because one point is not internal to the GeometryPanel", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                JobDialogs.Show(() => MessageBoxWindow.Show("Unable draw a opening because one point is not internal to the GeometryPanel", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk));
                 return false;
             }
             return true;
@@ -1428,7 +1428,7 @@ namespace ModelManagement.GeometryElementsOperations
                     else
                     {
                         string errMsg = "Error in GeometryPanelOperations>Delete: OpeningKey not found in modelcollection";
-                        MessageBoxWindow.Show(errMsg, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error);
+                        JobDialogs.Show(() => MessageBoxWindow.Show(errMsg, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error));
                         Logger.Log(errMsg, DebugLevel.Severe);
                     }
                 }

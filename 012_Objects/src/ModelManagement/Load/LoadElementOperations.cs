@@ -136,14 +136,13 @@ namespace ModelManagement.Load
             // prompt.
             if(CatchSame(ref collections, e))
             {
-                MessageBoxResult result = MessageBoxWindow.Show("The load is coincident with an other load applied. Do you want to add it again?",
+                // Any answer other than No, including closing the dialog (or no dialog, where WPF
+                // is missing), goes on to insert the duplicate.
+                if (JobDialogs.Ask(() => MessageBoxWindow.Show("The load is coincident with an other load applied. Do you want to add it again?",
                                                                             Software.NameHiStrA,
                                                                             MessageBoxButton.YesNo,
                                                                             MessageBoxImage.Hand,
-                                                                            MessageBoxResult.OK);
-                // Any answer other than No, including closing the dialog, goes on to insert the
-                // duplicate.
-                if (result == MessageBoxResult.No) { return true; }
+                                                                            MessageBoxResult.OK) == MessageBoxResult.No, false)) { return true; }
             }
             collections.LoadElements.Insert(e);
             return false;

@@ -558,8 +558,8 @@ namespace ModelManagement.Mesher
                         {
                             // in questo caso alcuni case dei quad potrebbero essere non planari
                             // devo quindi far apparire la finestra di avviso
-                            EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA,
-                                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                            JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA,
+                                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                         }
                     }
                     // The quad key is taken after its four nodes, which keeps every element's key
@@ -672,8 +672,8 @@ namespace ModelManagement.Mesher
                         {
                             // in questo caso alcuni case dei quad potrebbero essere non planari
                             // devo quindi far apparire la finestra di avviso
-                            EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA,
-                                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                            JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA,
+                                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                         }
                     }
                     // Unlike in AddQuadMesh, the key is assigned to the quad itself, so q1.Key

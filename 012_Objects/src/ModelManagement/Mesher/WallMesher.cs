@@ -676,7 +676,7 @@ namespace ModelManagement.Mesher
                         // reported to the user. The quad is still added.
                         if (quad.SetGeometry(tmp, false, false))
                         {
-                            EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA);
+                            JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA));
                         }
                     }
 
@@ -816,7 +816,7 @@ namespace ModelManagement.Mesher
                         tmp.Add(p4);
                         if (quad.SetGeometry(tmp, false, false))
                         {
-                            EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA);
+                            JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA));
                         }
                     }
                     tempSortedElements.Add(++lastKey, quad);

@@ -11,9 +11,13 @@ using UtilityLibrary.Tipi;
 [Serializable]
 public class MaterialBase : Template.TemplateBase, ICloneable
 {
+    /// <summary>
+    /// The material's own purpose type (SteelMaterial, MasonryMaterial, ...), which the DXF and INP
+    /// imports check before making a truss or a frame of it.
+    /// </summary>
     public virtual PurposeTypeEnum GetPurposeType()
     {
-        return PurposeTypeEnum.discrete;
+        return PurposeType;
     }
 
     public virtual double GetGamma()

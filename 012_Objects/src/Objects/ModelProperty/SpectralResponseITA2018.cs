@@ -428,7 +428,7 @@ namespace Objects.ModelProperty
                     pos = 0;//count item
                     // Data files are resolved against the application base directory, not the
                     // working directory.
-                    string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"res\geo\spe_idx.dat");
+                    string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res", "geo", "spe_idx.dat");
 
                     using (FileStream fs = File.Open(sPath, FileMode.Open, FileAccess.Read))
                     using (BinaryReader reader = new BinaryReader(fs))
@@ -497,7 +497,7 @@ namespace Objects.ModelProperty
                     int nByte = 27;
 
                     int val, iFile;
-                    sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"res\geo\spe.dat");
+                    sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res", "geo", "spe.dat");
                     val = 0;
                     iFile = Microsoft.VisualBasic.FileSystem.FreeFile();
                     Microsoft.VisualBasic.FileSystem.FileOpen(iFile, sPath, Microsoft.VisualBasic.OpenMode.Binary, Microsoft.VisualBasic.OpenAccess.Read, Microsoft.VisualBasic.OpenShare.Default);

@@ -315,8 +315,12 @@ namespace Objects.Section
       public virtual void Update(ref Frame f, double m, AnalysisMethodEnum method)
       { }
 
+      /// <summary>
+      /// The frame operations call this form; the section types override the ref form, so this
+      /// one hands on to it.
+      /// </summary>
       public virtual void updateDomain(Frame f)
-      { }
+      { updateDomain(ref f); }
       #endregion
 
       private double Modulo_def()

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing.Design;
 using UtilityLibrary.Tipi;
-using IDEControls.PropertyControl.ModelDesigner;
 using Objects;
 
 namespace IDEControls.PropertyControl.ModelDesignerElement

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using CommonIDEControls;
-using CommonIDEControls.ComboSchema;
-using CommonIDEControls.ComboTypeCombination;
 using IDEcontrolsLibrary;
 using ModelLibrary;
 using ModelLibrary.Wizard.Bridge;
@@ -125,8 +123,8 @@ namespace IDEcontrols.Template.Load
         }
 
         /// <summary>
-        /// Adds one row that uses the first template with TypeCombination purpose, defaulting to
-        /// ULTIMATE. If there is no such template, nothing is added.
+        /// Adds one row for the first Schema template (the rows' Schema key names a Schema), with
+        /// the combination type SLU_STR. If there is no Schema template, nothing is added.
         /// </summary>
         private void ButtonAdd_Click(object sender, RoutedEventArgs e)
         {
@@ -134,7 +132,7 @@ namespace IDEcontrols.Template.Load
 
             foreach(var template in _templates.Values)
             {
-                if (template.PurposeType == RestrainPurposeEnum.TypeCombination)
+                if (template.PurposeType == PurposeTypeEnum.Schema)
                 {
                     var newSchemaCombination = new SchemaCombinationDefinitionData()
                     {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using CommonIDEControls.CustomStandard;
 using EventLoggerAndDebug;
-using IDEcontrols.CommonStuff.Controls;
 using ModelLibrary;
 using Objects.Loads;
 using UtilityLibrary;

@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using DocumentFormat.OpenXml.Packaging;
+using EventLoggerAndDebug;
+using ModelLibrary;
+using Objects.Loads;
+using Objects.Material;
+using ReportTableEnum = ReportLibrary2.ReportTableEnum;
+using UtilityLibrary.Tipi;
+using Xunit;
+using W = DocumentFormat.OpenXml.Wordprocessing;
+
+namespace Histra.Tests.ReportLibrary2
+{
+    /// <summary>
+    /// The report of ReportLibrary2 (ReportHiStrA on the ReportBase engine), on a small model made
+    /// through the model's own classes and a Word template made here. The model singleton is
+    /// shared: these tests run one at a time in the "Model" collection.
+    /// </summary>
+    [Collection("Model")]
+    public class ReportTests
+    {
+        private static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "report017_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Logger.CreateInstance(Path.Combine(dir, "log.txt"));
+            Logger.ShowMessage = false;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            return dir;
+        }
+
+        /// <summary>A Word template holding one paragraph per line.</summary>
+        private static string Template(string dir, params string[] lines)
+        {
+            string path = Path.Combine(dir, "template.docx");
+            using (var doc = WordprocessingDocument.Create(path, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                var main = doc.AddMainDocumentPart();
+                var body = new W.Body();
+                foreach (var l in lines)
+                    body.AppendChild(new W.Paragraph(new W.Run(new W.Text(l))));
+                body.AppendChild(new W.SectionProperties());
+                main.Document = new W.Document(body);
+                main.Document.Save();
+            }
+            return path;
+        }
+
+        /// <summary>ReportHiStrA is internal to ReportLibrary2: it is made as ReportManager makes it.</summary>
+        private static global::ReportBase.ReportBase NewReport(Model model, string template, Dictionary<string, object> dict, params ReportTableEnum[] tables)
+        {
+            Type t = typeof(global::ReportBase.ReportBase).Assembly.GetType("ReportLibrary2.ReportHiStrA", true);
+            try
+            {
+                return (global::ReportBase.ReportBase)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new object[] { model, template, dict, tables.ToList(), null, false, null, -1, false, null }, null);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        /// <summary>A model with a masonry material, a load condition and a damping of 10%.</summary>
+        private static Model SmallModel()
+        {
+            var model = new Model(WizardEnum.Empty);
+            Collections c = model.Collections;
+            var mat = new MasonryMaterial { Name = "MuraturaTest", Description = "pietra squadrata" };
+            c.Templates.Add(1, mat); mat.Key = 1;
+            c.LoadConditions.Add(1, new LoadCondition { Id = 1, Name = "Qvariabile", Description = "carico di esercizio" });
+            c.ModelProperty.BuildingInfo.Damping = 0.10f;
+            return model;
+        }
+
+        private static List<W.Table> Tables(string docx, out string text)
+        {
+            using (var doc = WordprocessingDocument.Open(docx, false))
+            {
+                var body = doc.MainDocumentPart.Document.Body;
+                text = string.Join("\n", body.Elements<W.Paragraph>().Select(p => p.InnerText).Concat(body.Descendants<W.TableCell>().Select(x => x.InnerText)));
+                return body.Elements<W.Table>().Select(x => (W.Table)x.CloneNode(true)).ToList();
+            }
+        }
+
+        [Fact]
+        public void ReportOfAModel_IsWrittenAsWordAndPdf_AndHoldsTheModelsData()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            string template = Template(dir,
+                "Relazione di <$BuildingInfoName$>",
+                "<$if MATERIALI$>",
+                "<$TableMaterialBaseValues$>",
+                "<$endif$>",
+                "<$TableCondizionidicarico$>",
+                "<$TableSmorzamento$>",
+                "<$if CARICHI$>",
+                "sezione carichi",
+                "<$endif$>");
+            var dict = new Dictionary<string, object> { { "BuildingInfoName", "Ponte Vecchio" } };
+            var report = NewReport(model, template, dict, ReportTableEnum.MasonryMaterialsFlex);
+            report.Parse();
+            string docx = Path.Combine(dir, "report.docx"), pdf = Path.Combine(dir, "report.pdf");
+            report.SaveWord(docx);
+            report.SavePdf(pdf);
+
+            // Word opens what the schema allows: the document must validate.
+            using (var doc = WordprocessingDocument.Open(docx, false))
+                Assert.Empty(new DocumentFormat.OpenXml.Validation.OpenXmlValidator().Validate(doc).Select(e => e.Path?.XPath + ": " + e.Description));
+            var tables = Tables(docx, out string text);
+            Assert.Contains("Relazione di Ponte Vecchio", text);
+            Assert.DoesNotContain("<$", text);
+            // MATERIALI holds: a masonry material is there and its table is chosen; CARICHI does
+            // not: no load table is chosen.
+            Assert.DoesNotContain("sezione carichi", text);
+            Assert.Equal(3, tables.Count);
+            Assert.Contains("MuraturaTest", tables[0].InnerText);
+            Assert.Contains("pietra squadrata", tables[0].InnerText);
+            Assert.Contains("Qvariabile", tables[1].InnerText);
+            // Damping 0.10 in a "%" column (factor 1, three decimals) prints 0.1; eta =
+            // sqrt(10 / (5 + 10)) = 0.8165 in a column without unit, printed as stored.
+            var dampRow = tables[2].Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(x => x.InnerText).ToList();
+            Assert.Equal("0.1", dampRow[0]);
+            Assert.StartsWith("0.816", dampRow[1]);
+
+            byte[] head = File.ReadAllBytes(pdf).Take(5).ToArray();
+            Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(head));
+            using (var reader = new iTextSharp.text.pdf.PdfReader(pdf))
+                Assert.True(reader.NumberOfPages >= 1);
+        }
+
+        [Fact]
+        public void TableHeader_SpansOverColumnsAndRows_AsTheTableSays()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            var report = NewReport(model, Template(dir, "<$TableMaterialBaseValues$>"), new Dictionary<string, object>());
+            report.Parse();
+            string docx = Path.Combine(dir, "report.docx");
+            report.SaveWord(docx);
+            W.Table t = Tables(docx, out _).Single();
+            var rows = t.Elements<W.TableRow>().ToList();
+            // First header row: eight headings spanning two rows, then "Coefficienti Correttivi"
+            // over the nine flag columns: 8 + 1 cells on a grid of 17.
+            var first = rows[0].Elements<W.TableCell>().ToList();
+            Assert.Equal(9, first.Count);
+            Assert.Equal("Coefficienti Correttivi", first[8].InnerText);
+            Assert.Equal(9, first[8].TableCellProperties.GridSpan.Val.Value);
+            Assert.Equal(W.MergedCellValues.Restart, first[0].TableCellProperties.VerticalMerge.Val.Value);
+            // Second header row: the eight merged cells continue, then the nine flags.
+            var second = rows[1].Elements<W.TableCell>().ToList();
+            Assert.Equal(17, second.Count);
+            Assert.Null(second[0].TableCellProperties.VerticalMerge.Val);
+            Assert.Equal("MB", second[8].InnerText);
+            Assert.Equal(17, t.GetFirstChild<W.TableGrid>().Elements<W.GridColumn>().Count());
+        }
+
+        [Fact]
+        public void ReportWithNothingToReport_WritesNoTable_AndAMergerWithoutReportsRefuses()
+        {
+            string dir = NewDir();
+            // No masonry material: MATERIALI fails and TableMaterialBaseValues gives null.
+            var model = new Model(WizardEnum.Empty);
+            var report = NewReport(model, Template(dir, "<$if MATERIALI$>", "<$TableMaterialBaseValues$>", "<$endif$>", "<$TableMaterialDesignValues$>"),
+                                   new Dictionary<string, object>(), ReportTableEnum.MasonryMaterialsFlex);
+            report.Parse();
+            string docx = Path.Combine(dir, "empty.docx");
+            report.SaveWord(docx);
+            Assert.Empty(Tables(docx, out _));
+
+            // ReportManager.SaveAs saves through its merger whatever was appended; with no
+            // template found nothing was, and the save throws, which SaveAs shows as a warning.
+            using (var merger = new global::ReportBase.ReportMerger())
+            {
+                var ex = Assert.Throws<InvalidOperationException>(() => merger.SaveWord(Path.Combine(dir, "none.docx")));
+                Assert.Contains("Nothing to report", ex.Message);
+            }
+            Assert.False(File.Exists(Path.Combine(dir, "none.docx")));
+        }
+
+        [Fact]
+        public void FigureOfTheReport_IsPlacedFromTheReportImagesFolder_WithItsCaption()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            // ImageSPECTRAFIGURES reads spectrumgraph.png from the model's report images folder.
+            string images = Model.GetImagesReportDir();
+            Directory.CreateDirectory(images);
+            using (var bmp = new System.Drawing.Bitmap(60, 30))
+                bmp.Save(images + "spectrumgraph.png", System.Drawing.Imaging.ImageFormat.Png);
+            var report = NewReport(model, Template(dir, "<$ImageSPECTRAFIGURES$>", "<$ImageFuso$>"), new Dictionary<string, object>());
+            report.Parse();
+            string docx = Path.Combine(dir, "fig.docx"), pdf = Path.Combine(dir, "fig.pdf");
+            report.SaveWord(docx);
+            report.SavePdf(pdf);
+            using (var doc = WordprocessingDocument.Open(docx, false))
+            {
+                Assert.Empty(new DocumentFormat.OpenXml.Validation.OpenXmlValidator().Validate(doc).Select(e => e.Path?.XPath + ": " + e.Description));
+                // One picture: fusograph.png is missing, so ImageFuso gives nothing.
+                Assert.Single(doc.MainDocumentPart.ImageParts);
+                Assert.Single(doc.MainDocumentPart.Document.Body.Descendants<W.Drawing>());
+                Assert.Contains("Figura 5.2 - Spettri di progetto adottati", doc.MainDocumentPart.Document.Body.InnerText);
+            }
+            using (var reader = new iTextSharp.text.pdf.PdfReader(pdf))
+                // A picture is drawn on the page as an XObject: "/ImgN Do".
+                Assert.Contains(" Do", System.Text.Encoding.ASCII.GetString(reader.GetPageContent(1)));
+            File.Delete(images + "spectrumgraph.png");
+        }
+
+        [Fact]
+        public void AcademyPdf_CarriesTheWatermarkOnEveryPage()
+        {
+            string dir = NewDir();
+            var report = NewReport(SmallModel(), Template(dir, "<$TableMaterialBaseValues$>", "<$TableCondizionidicarico$>"), new Dictionary<string, object>());
+            string src = Path.Combine(dir, "r_tmp.pdf"), dst = Path.Combine(dir, "r.pdf");
+            report.Parse();
+            report.SavePdf(src);
+            new global::ReportBase.WaterMarkManager().Run("Versione Academy", src, dst);
+            using (var a = new iTextSharp.text.pdf.PdfReader(src))
+            using (var b = new iTextSharp.text.pdf.PdfReader(dst))
+            {
+                Assert.Equal(a.NumberOfPages, b.NumberOfPages);
+                for (int p = 1; p <= b.NumberOfPages; p++)
+                    Assert.Contains("Versione Academy", System.Text.Encoding.ASCII.GetString(b.GetPageContent(p)));
+            }
+        }
+    }
+}
