@@ -17,12 +17,12 @@ namespace Histra.Tests.TheModel
 
             s.setTrialStrain(1.5);                 // past yield: on the backbone, 50 + (1.5 - 0.5) * 10 / 2 = 55
             Assert.Equal(55, s.GetForce(), 6);
-            Assert.True(s.Phase == UtilityLibrary.Tipi.PhaseEnum.R1);
+            Assert.True(s.Phase == global::UtilityLibrary.Tipi.PhaseEnum.R1);
             s.Commit();
 
             s.setTrialStrain(1.0);                 // unloading with the elastic slope: 55 - 100 * 0.5
             Assert.Equal(5, s.GetForce(), 6);
-            Assert.True(s.Phase == UtilityLibrary.Tipi.PhaseEnum.Elastic);
+            Assert.True(s.Phase == global::UtilityLibrary.Tipi.PhaseEnum.Elastic);
 
             s.RevertToLastCommit();                // a failed iteration goes back to the committed state
             Assert.Equal(55, s.GetForce(), 6);
