@@ -69,7 +69,9 @@ namespace SolverRuntime.AnalysisProcedure
             Objects.Analyses.ReactionSum reactSum = ModelManager.GetReactionSum(p, an, _collections, theIntegrator, totalEnergy, dampEnegy);
 
             //SALVO STEP 0
-            CommonOperations.AddStateNonLinearAnalysis(_collections, an.Key, Combination, step, p.U, p.V, theIntegrator.A, reactSum, false, true);
+            // The integrator builds its acceleration vector in domainChanged, at the first step;
+            // the state at rest before it has zero acceleration.
+            CommonOperations.AddStateNonLinearAnalysis(_collections, an.Key, Combination, step, p.U, p.V, theIntegrator.A ?? new MatrixManager.Vector(p.U.sz), reactSum, false, true);
 
             double[] elabrGraph, pureElGraph;
             p.GetValueGraphAnalysis(_collections, an, reactSum, out elabrGraph, out pureElGraph);

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using MatrixManager;
+using ModelLibrary;
+using Objects.Analyses;
+using SolverRuntime.ConvergenceTest;
+using SolverRuntime.Integrator;
+using SolverRuntime.LineSearch;
+using UtilityLibrary.Tipi;
+using Xunit;
+
+namespace Histra.Tests.SolverRuntime
+{
+    [Collection("SolverRuntime")]
+    public class SolverRulesTests
+    {
+        private static LinearSystem Residual(params double[] b) => new LinearSystem { K = new SparseMatrix { N = b.Length }, b = new Vector(b) };
+
+        [Fact]
+        public void NormUnbalanceConvergesWithinToleranceAndFailsAtTheIterationLimit()
+        {
+            var model = new Model(WizardEnum.Empty);
+            var p = new global::SolverRuntime.Program();
+            // Absolute test, tolerance 1, at most 3 iterations, displacement limit 100.
+            var test = new CTestNormUnbalance(1.0, 3, 100.0, 2, true);
+            test.start();
+            // |(3, 4)| = 5 > 1: go on (iteration 1 -> 2), again (2 -> 3), then the limit: -2.
+            Assert.Equal(-1, test.test(p, model.Collections, Residual(3, 4)));
+            Assert.Equal(-1, test.test(p, model.Collections, Residual(3, 4)));
+            Assert.Equal(-2, test.test(p, model.Collections, Residual(3, 4)));
+            Assert.Equal(5.0, test.getError(), 10);
+            // After a new start, |(0.6, 0.8)| = 1 <= 1 converges and reports the iteration count.
+            test.start();
+            Assert.Equal(1, test.test(p, model.Collections, Residual(0.6, 0.8)));
+        }
+
+        [Fact]
+        public void LoadControlSplitsTheLoadFunctionIntoEqualStepsAndEndsOnItsLastPoint()
+        {
+            var model = new Model(WizardEnum.Empty);
+            Collections c = model.Collections;
+            // Load function from (0, 0) to (1, 2), discretised by pseudo-time 0.3.
+            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 0.3 });
+            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
+            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = 2 });
+            var an = new Analysis { Key = 1, LoadFunctionKey = 1, Mult = 1, IntegrationMethod = IntegratorEnum.LoadControl };
+            var lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
+            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            // ceil(1 / 0.3) = 4 increments: dt = 1/4 = 0.25, dF = 2/4 = 0.5.
+            Assert.Equal(0.25, lc.GetDt(0, 0), 10);
+            Assert.Equal(0.5, lc.GetIncrMult(0, 0), 10);
+            // From t = 0.8 the next 0.3 passes the last point: the step lands on it,
+            // dt = 1 - 0.8 = 0.2 and dF = 2 * Mult - 1.6 = 0.4.
+            Assert.Equal(0.2, lc.GetDt(0.8, 1.6), 6);
+            Assert.Equal(0.4, lc.GetIncrMult(0.8, 1.6), 6);
+        }
+
+        /// <summary>One dof, a stiffening spring R(u) = P - k u - c u^3: Update adds LS.x to u,
+        /// formUnbalance puts R(u) in LS.b, as the solver's integrators do on the model.</summary>
+        private class SpringIntegrator : IncrementalIntegrator
+        {
+            internal double u;
+            internal override int Update(Collections Collections, global::SolverRuntime.Program p, Analysis an) { u += p.LS.GetX(0); return 0; }
+            internal override void formUnbalance(global::SolverRuntime.Program p, Collections Collections, Analysis an) { p.LS.SetB(0, 2 - u - u * u * u); }
+        }
+
+        [Fact]
+        public void SecantLineSearchScalesTheNewtonStepToTheZeroOfTheResidual()
+        {
+            var model = new Model(WizardEnum.Empty);
+            var p = new global::SolverRuntime.Program();
+            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
+            var spring = new SpringIntegrator();
+            // Newton from u = 0 with the initial tangent k = 1: dU = P / k = 2, applied in full.
+            p.LS.SetX(new Vector(new[] { 2.0 }));
+            spring.Update(model.Collections, p, null);
+            spring.formUnbalance(p, model.Collections, null);
+            // s0 = dU R(0) = 2 * 2 = 4, s1 = dU R(2) = 2 * (2 - 2 - 8) = -16: |s1/s0| = 4 > tolerance.
+            var ls = new SecantLineSearch { tolerance = 1e-6, maxIter = 50 };
+            ls.newStep(p);
+            Assert.Equal(0, ls.search(model.Collections, p, spring, null, 4, -16));
+            // u + u^3 = 2 has its root at u = 1, so the step is scaled by eta = 1/2.
+            Assert.Equal(1.0, spring.u, 5);
+            Assert.Equal(1.0, p.LS.GetX(0), 5);
+        }
+    }
+}
