@@ -316,20 +316,20 @@ namespace UtilityLibrary
         {
             string DBdir = "";
             if (Solver == Tipi.SolverEnum.Bradevia)
-                DBdir = AppDomain.CurrentDomain.BaseDirectory + @"DBBradevia";
+                DBdir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBBradevia");
             else
             {
                 switch (wiz)
                 {
                     case Tipi.WizardEnum.RailBridge:
                     case Tipi.WizardEnum.RailBridge2:
-                        DBdir = AppDomain.CurrentDomain.BaseDirectory + @"DBRailBridge";
+                        DBdir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBRailBridge");
                         break;
                     case Tipi.WizardEnum.RoadBridge:
-                        DBdir = AppDomain.CurrentDomain.BaseDirectory + @"DBRoadBridge";
+                        DBdir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBRoadBridge");
                         break;
                     default:
-                        DBdir = AppDomain.CurrentDomain.BaseDirectory + @"DBAV";
+                        DBdir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBAV");
                         break;
                 }
             }

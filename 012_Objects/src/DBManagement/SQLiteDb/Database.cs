@@ -142,9 +142,8 @@ namespace DBManagement.SQLiteDb
             {
                 return;
             }
-            // Runs before a connection exists, so it only drains blocks left from an earlier
-            // connection.
-            FlushAndWait();
+            // Blocks left from an earlier connection stay queued: the worker started below writes
+            // them (waiting for them here, with no worker, never ended).
             TerminateSaver();
             bool exists = System.IO.File.Exists(filename);
             _connection = SQLite.Main.Connect(filename, SQLite.Main.Mode.ReadWrite);
