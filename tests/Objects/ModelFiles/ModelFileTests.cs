@@ -29,61 +29,61 @@ namespace Histra.Tests.ModelFiles
         {
             session = Path.Combine(dir, "session");
             Directory.CreateDirectory(session);
-            EventLoggerAndDebug.Logger.CreateInstance(Path.Combine(dir, "log.txt"));
-            EventLoggerAndDebug.Logger.MessageEvent += OnLog;
+            global::EventLoggerAndDebug.Logger.CreateInstance(Path.Combine(dir, "log.txt"));
+            global::EventLoggerAndDebug.Logger.MessageEvent += OnLog;
         }
 
         public void Dispose()
         {
-            EventLoggerAndDebug.Logger.MessageEvent -= OnLog;
+            global::EventLoggerAndDebug.Logger.MessageEvent -= OnLog;
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
-        void OnLog(object sender, EventLoggerAndDebug.Logger.MessageEventArgs e) { lock (log) log.Add(e.Message); }
+        void OnLog(object sender, global::EventLoggerAndDebug.Logger.MessageEventArgs e) { lock (log) log.Add(e.Message); }
 
         /// <summary>
         /// A model as the program builds one: a new model with its session folder, a column (a
         /// frame) and a beam (a geometry frame) on three nodes, a masonry material, a load
         /// condition and a static analysis.
         /// </summary>
-        ModelLibrary.Model BuildModel(string file)
+        global::ModelLibrary.Model BuildModel(string file)
         {
             // new model, as the main window makes one; "Save as" then names its file
-            var model = new ModelLibrary.Model(UtilityLibrary.Tipi.WizardEnum.Empty, true);
-            NewModelOperations.InitWizardSessionDir(UtilityLibrary.Tipi.WizardEnum.Empty, session);
+            var model = new global::ModelLibrary.Model(global::UtilityLibrary.Tipi.WizardEnum.Empty, true);
+            NewModelOperations.InitWizardSessionDir(global::UtilityLibrary.Tipi.WizardEnum.Empty, session);
             ModelManagement.ModelOperations.Init(model, session, "", true, true);
             model.UserFilePathAndName = file;
             var c = model.Collections;
 
-            var brick = new Objects.Material.MasonryMaterial { Key = 1, Name = "Brick", Description = "Solid brick masonry", E_med = 1500f };
+            var brick = new global::Objects.Material.MasonryMaterial { Key = 1, Name = "Brick", Description = "Solid brick masonry", E_med = 1500f };
             c.Templates.Add(brick.Key, brick);
 
-            Objects.Node n1 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(0, 0, 0));
-            Objects.Node n2 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(0, 0, 3));
-            Objects.Node n3 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(4, 0, 3));
+            global::Objects.Node n1 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(0, 0, 0));
+            global::Objects.Node n2 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(0, 0, 3));
+            global::Objects.Node n3 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(4, 0, 3));
 
-            var column = new Objects.Frame { NSections = 5, L = 3f };
+            var column = new global::Objects.Frame { NSections = 5, L = 3f };
             column.NodeKeys[0] = n1.Key;
             column.NodeKeys[1] = n2.Key;
             c.Frames.Insert(column);
 
-            var beam = new Objects.GeometryFrame(UtilityLibrary.Tipi.FrameSectionAlignmentEnum.MidleCenter, 0f);
+            var beam = new global::Objects.GeometryFrame(global::UtilityLibrary.Tipi.FrameSectionAlignmentEnum.MidleCenter, 0f);
             beam.NodeKeys = new[] { n2.Key, n3.Key };
             beam.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n2.Point);
             c.GeometryFrames.Insert(beam);
 
-            var dead = new Objects.Loads.LoadCondition { Id = 1, Name = "G1", Description = "Self weight", GammaUnfavEQU = 1.3f };
+            var dead = new global::Objects.Loads.LoadCondition { Id = 1, Name = "G1", Description = "Self weight", GammaUnfavEQU = 1.3f };
             c.LoadConditions.Add(dead.Id, dead);
 
-            var analysis = new Objects.Analyses.Analysis { Key = 1, Name = "Static G1" };
-            analysis.States.Add(1, new Objects.Analyses.AnalysisState { Key = 1, Combination = 1, Step = 10 });
+            var analysis = new global::Objects.Analyses.Analysis { Key = 1, Name = "Static G1" };
+            analysis.States.Add(1, new global::Objects.Analyses.AnalysisState { Key = 1, Combination = 1, Step = 10 });
             c.Analyses.Add(analysis.Key, analysis);
             return model;
         }
 
-        ModelLibrary.Model Open(string file, out bool opened)
+        global::ModelLibrary.Model Open(string file, out bool opened)
         {
-            var model = new ModelLibrary.Model(UtilityLibrary.Tipi.WizardEnum.Empty, true);
+            var model = new global::ModelLibrary.Model(global::UtilityLibrary.Tipi.WizardEnum.Empty, true);
             opened = OpenModelOperations.OpenModel(ref model, file, session, false, false);
             return model;
         }
@@ -94,24 +94,24 @@ namespace Histra.Tests.ModelFiles
             try
             {
                 string file = Path.Combine(dir, "portal.hrs");
-                ModelLibrary.Model model = BuildModel(file);
+                global::ModelLibrary.Model model = BuildModel(file);
 
                 SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
                 Assert.True(File.Exists(file));
                 // the backup copy beside the saved file
                 Assert.True(File.Exists(Path.Combine(dir, "portal.hbk")));
 
-                ModelLibrary.Model opened = Open(file, out bool ok);
+                global::ModelLibrary.Model opened = Open(file, out bool ok);
 
                 Assert.True(ok);
                 var c = opened.Collections;
                 Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(0, 0, 3), new Vector3(4, 0, 3) },
-                    c.Nodes.Collection.Values.OrderBy(n => n.Key).Select(n => ((Objects.Node)n).Point));
-                var column = (Objects.Frame)c.Frames.Collection.Values.Single();
+                    c.Nodes.Collection.Values.OrderBy(n => n.Key).Select(n => ((global::Objects.Node)n).Point));
+                var column = (global::Objects.Frame)c.Frames.Collection.Values.Single();
                 Assert.Equal(model.Collections.Frames.Collection.Values.Single().NodeKeys, column.NodeKeys);
-                var beam = (Objects.GeometryFrame)c.GeometryFrames.Collection.Values.Single();
+                var beam = (global::Objects.GeometryFrame)c.GeometryFrames.Collection.Values.Single();
                 Assert.Equal(model.Collections.GeometryFrames.Collection.Values.Single().NodeKeys, beam.NodeKeys);
-                var brick = Assert.IsType<Objects.Material.MasonryMaterial>(c.Templates[1]);
+                var brick = Assert.IsType<global::Objects.Material.MasonryMaterial>(c.Templates[1]);
                 Assert.Equal("Brick", brick.Name);
                 Assert.Equal("Solid brick masonry", brick.Description);
                 Assert.Equal(1500f, brick.E_med);
@@ -119,7 +119,7 @@ namespace Histra.Tests.ModelFiles
                 Assert.Equal(1.3f, c.LoadConditions[1].GammaUnfavEQU);
                 Assert.Equal("Static G1", c.Analyses[1].Name);
                 Assert.Equal(1, c.Analyses[1].States.Count);
-                Assert.Equal(UtilityLibrary.Tipi.WizardEnum.Empty, opened.Wizard);
+                Assert.Equal(global::UtilityLibrary.Tipi.WizardEnum.Empty, opened.Wizard);
                 Assert.Equal(file, opened.UserFilePathAndName);
             }
             finally
@@ -139,21 +139,21 @@ namespace Histra.Tests.ModelFiles
             try
             {
                 string file = Path.Combine(dir, "pushover.hrs");
-                ModelLibrary.Model model = BuildModel(file);
+                global::ModelLibrary.Model model = BuildModel(file);
                 const int analysisKey = 1, combination = 1, pointKey = 7;
 
-                DatabaseManager.Init(UtilityLibrary.IO.MVCManager.GetDBresults(model.UserFilePathAndName));
+                DatabaseManager.Init(global::UtilityLibrary.IO.MVCManager.GetDBresults(model.UserFilePathAndName));
                 DatabaseManager.database.Open();
                 using (DatabaseManager.database.Lock())
                 {
                     DatabaseManager.database.Clear(analysisKey, combination);
                     for (int step = 0; step <= 2; step++)
                     {
-                        var point = new Objects.Analyses.ModelPoint { Key = pointKey, ElementKey = 2, ElementType = UtilityLibrary.Tipi.ElementTypeEnum.Node };
+                        var point = new global::Objects.Analyses.ModelPoint { Key = pointKey, ElementKey = 2, ElementType = global::UtilityLibrary.Tipi.ElementTypeEnum.Node };
                         point.U[0] = 0.001 * step;
                         point.Set(analysisKey, combination, step);
                         DatabaseManager.database.Insert(DatabaseBase.Tables.DisplModelPoints, point);
-                        var sum = new Objects.Analyses.ReactionSum { R = new[] { 100.0 * step, 0, 5 } };
+                        var sum = new global::Objects.Analyses.ReactionSum { R = new[] { 100.0 * step, 0, 5 } };
                         sum.Set(analysisKey, combination, step);
                         DatabaseManager.database.Insert(DatabaseBase.Tables.ReactionSumStates, sum);
                     }
@@ -169,7 +169,7 @@ namespace Histra.Tests.ModelFiles
                 model.IsLocked = true;
                 SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
                 DatabaseManager.Close();
-                ModelLibrary.Model opened = Open(file, out bool ok);
+                global::ModelLibrary.Model opened = Open(file, out bool ok);
 
                 Assert.True(ok);
                 Assert.True(opened.IsLocked);
@@ -193,12 +193,12 @@ namespace Histra.Tests.ModelFiles
             try
             {
                 string file = Path.Combine(dir, "noresults.hrs");
-                ModelLibrary.Model model = BuildModel(file);
-                model.Collections.Analyses[1].States[1].State = UtilityLibrary.Tipi.AnalysisStateEnum.ExecutedCompleted;
+                global::ModelLibrary.Model model = BuildModel(file);
+                model.Collections.Analyses[1].States[1].State = global::UtilityLibrary.Tipi.AnalysisStateEnum.ExecutedCompleted;
                 model.IsLocked = true;
                 SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
 
-                ModelLibrary.Model opened = Open(file, out bool ok);
+                global::ModelLibrary.Model opened = Open(file, out bool ok);
 
                 Assert.True(ok);
                 Assert.False(opened.IsLocked);
@@ -227,7 +227,7 @@ namespace Histra.Tests.ModelFiles
                 // version (it has no info.txt), says so, and opens an empty model
                 string foreign = Path.Combine(dir, "foreign.hrs");
                 File.WriteAllText(foreign, "not a model file");
-                ModelLibrary.Model opened = Open(foreign, out ok);
+                global::ModelLibrary.Model opened = Open(foreign, out ok);
                 Assert.True(ok);
                 Assert.Equal(0, opened.Collections.Nodes.Count);
                 Assert.Contains(log, m => m.StartsWith("You are opening file " + foreign + " saved by an older version of Histra"));
