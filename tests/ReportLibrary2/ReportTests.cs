@@ -215,6 +215,43 @@ namespace Histra.Tests.ReportLibrary2
         }
 
         [Fact]
+        public void ReportWithNodesAndAnAnalysis_GoesThroughTheManagersProgress_AndHoldsThem()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            Collections c = model.Collections;
+            foreach (var p in new[] { new Microsoft.Xna.Framework.Vector3(0, 0, 0), new Microsoft.Xna.Framework.Vector3(250, 0, 0), new Microsoft.Xna.Framework.Vector3(250, 0, 120) })
+                ModelManagement.GeometryElementsOperations.NodeOperations.AddNodeInModelAtPoint(ref c, p);
+            var analysis = new Objects.Analyses.Analysis { Key = 1, Name = "PushoverX", Description = "spinta in X" };
+            analysis.States.Add(1, new Objects.Analyses.AnalysisState());
+            c.Analyses.Add(analysis.Key, analysis);
+            // The node and analysis tables report progress through the report's ReportManager.
+            // Its constructor takes a WPF ResponseControl, which Mono cannot load even for a null
+            // argument, so the manager is made without it: OnProgressBar uses only its events.
+            var manager = (global::ReportLibrary2.ReportManager)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(global::ReportLibrary2.ReportManager));
+            var percents = new List<string>();
+            manager.Progress += (s, e) => percents.Add(e.Text);
+            Type t = typeof(global::ReportBase.ReportBase).Assembly.GetType("ReportLibrary2.ReportHiStrA", true);
+            var report = (global::ReportBase.ReportBase)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { model, Template(dir, "<$TablesElements$>", "<$TablesAnalysis$>"), new Dictionary<string, object>(),
+                               new List<ReportTableEnum> { ReportTableEnum.Nodes, ReportTableEnum.AnalysisDefinition }, manager, false, null, -1, false, null }, null);
+            report.Parse();
+            string docx = Path.Combine(dir, "nodes.docx");
+            report.SaveWord(docx);
+            var tables = Tables(docx, out string text);
+            Assert.Equal(2, tables.Count);
+            // Nodes in three side-by-side blocks of Id, X, Y, Z (kN-cm set, lengths in cm): the
+            // three nodes fill one row.
+            var nodeRow = tables[0].Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(x => x.InnerText);
+            Assert.Equal(new[] { "1", "0", "0", "0", "2", "250", "0", "0", "3", "250", "0", "120" }, nodeRow);
+            var anRow = tables[1].Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(x => x.InnerText).ToList();
+            Assert.Equal("PushoverX", anRow[0]);
+            Assert.Equal("spinta in X", anRow[1]);
+            // Each table's bar starts at 0% and ends at 100%: 3 nodes, then 1 analysis.
+            Assert.Equal(new[] { "0%", "33%", "66%", "100%", "0%", "100%" }, percents);
+        }
+
+        [Fact]
         public void AcademyPdf_CarriesTheWatermarkOnEveryPage()
         {
             string dir = NewDir();
