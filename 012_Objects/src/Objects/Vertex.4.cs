@@ -602,6 +602,26 @@ namespace Objects
         }
 
         /// <summary>
+        /// Sum of a template's items for a combination: each item's value along its own direction
+        /// (or the analysis direction in a seismic analysis), with its mass share.
+        /// </summary>
+        private Vector3 TemplateLoad(LoadTemplate template, LoadCombination loadComb, int subKey, SortedList<int, LoadCondition> LoadConditions,
+            Analyses.Analysis an, bool isSeismicAnalysis, Vector3 dirAnalisi)
+        {
+            Vector3 load = Vector3.Zero;
+            foreach (LoadTemplateItem item in template.LoadtemplateItemList.Values)
+            {
+                LoadCondition lc = LoadConditions[item.IdLoadCondition];
+                if (!isSeismicAnalysis)
+                    dirAnalisi = item.Dir(this);
+                Vector3 v = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadComb, subKey, lc, item) * item.LoadValue * dirAnalisi;
+                CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref v, an, lc);
+                load += v;
+            }
+            return load;
+        }
+
+        /// <summary>
         /// Uniform line load of a template between the two line points; null when the template or
         /// combination is missing or the load is zero.
         /// </summary>
@@ -620,18 +640,7 @@ namespace Objects
                 EventLoggerAndDebug.Logger.Log("Warning 200 in Vertex>ComputeLineLoad: LoadCombination not found", EventLoggerAndDebug.DebugLevel.Medium);
                 return null;
             }
-            LoadCombination loadComb = LoadCombinations[LoadCombinationKey];
-            Vector3 load = Vector3.Zero;
-            foreach (LoadTemplateItem item in LoadTemplates[LoadTemplateLineKey].LoadtemplateItemList.Values)
-            {
-                LoadCondition lc = LoadConditions[item.IdLoadCondition];
-                Vector3 dir = item.Dir(this);
-                if (!isSeismicAnalysis)
-                    dirAnalisi = dir;
-                Vector3 v = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadComb, subLoadCombinationKey, lc, item) * item.LoadValue * dirAnalisi;
-                CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref v, an, lc);
-                load += v;
-            }
+            Vector3 load = TemplateLoad(LoadTemplates[LoadTemplateLineKey], LoadCombinations[LoadCombinationKey], subLoadCombinationKey, LoadConditions, an, isSeismicAnalysis, dirAnalisi);
             if (load.Length() == 0)
                 return null;
             return new StaticLoad(LoadDistributionEnum.Line, TypeElem, Key, new Vector3[] { load, load }, null, LoadTemplateLinePoints);
@@ -656,18 +665,7 @@ namespace Objects
                 EventLoggerAndDebug.Logger.Log("Warning 200 in Vertex>ComputePointLoad: LoadTemplate not found", EventLoggerAndDebug.DebugLevel.Medium);
                 return null;
             }
-            LoadCombination loadCombination = LoadCombinations[LoadCombinationKey];
-            Vector3 load = Vector3.Zero;
-            foreach (LoadTemplateItem item in LoadTemplates[LoadTemplatePointKey].LoadtemplateItemList.Values)
-            {
-                LoadCondition lc = LoadConditions[item.IdLoadCondition];
-                Vector3 dir = item.Dir(this);
-                if (!isSeismicAnalysis)
-                    dirAnalisi = dir;
-                Vector3 v = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadCombination, subKey, lc, item) * item.LoadValue * dirAnalisi;
-                CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref v, an, lc);
-                load += v;
-            }
+            Vector3 load = TemplateLoad(LoadTemplates[LoadTemplatePointKey], LoadCombinations[LoadCombinationKey], subKey, LoadConditions, an, isSeismicAnalysis, dirAnalisi);
             return new StaticLoad(LoadDistributionEnum.Point, TypeElem, Key, new Vector3[] { load }, null, new Vector3[] { LoadTemplatePointPoint });
         }
         #endregion
