@@ -263,6 +263,12 @@ namespace WindowsHistra
       new ReportLibrary2.frmTab2(model, ucm, icon, ResponseBar).ShowDialog();
     }
 
+    /// <summary>016's report window: the Word report of the model from its template.</summary>
+    void WordReport_Click(object sender, RoutedEventArgs e)
+    {
+      new ReportLibrary.ReportWindow(ModelLibrary.Model.GetPathSessionDir(), UtilityLibrary.DefaultValues.lastUserPath, model) { Owner = this }.ShowDialog();
+    }
+
     /// <summary>Chapters 5 (nonlinear static analyses) and 8 (modes) take 016's pictures.</summary>
     void CaptureFigures(bool ch5, bool ch8, bool ch9, bool ch10)
     {

@@ -86,7 +86,7 @@ namespace ReportLibrary {
             try {
                 if (File.Exists(FileName)) File.Delete(FileName);
             }catch(Exception e) {
-                System.Windows.MessageBox.Show("Error:" + e.Message);
+                ShowError("Error:" + e.Message);
                 return;
             }
             ReportBase.ReportBase.OutputType tableType = ReportBase.ReportBase.OutputType.Word;
@@ -103,13 +103,16 @@ namespace ReportLibrary {
                 if (File.Exists(FileName)) {
                     System.Diagnostics.Process.Start(FileName);
                 } else {
-                    System.Windows.MessageBox.Show("File docx not found in " + FileName, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error);
+                    ShowError("File docx not found in " + FileName, Software.NameHiStrA);
                 }
             }
             if (tabsSelected.Contains(ReportTableEnum.PDF)) {
                 report.SavePdf(Path.ChangeExtension(FileName, "pdf"));
             }
         }
+        // The WPF dialogs stay out of SaveAs, so it runs where WPF cannot load (Mono).
+        static void ShowError(string text) => System.Windows.MessageBox.Show(text);
+        static void ShowError(string text, string caption) => System.Windows.MessageBox.Show(text, caption, MessageBoxButton.OK, MessageBoxImage.Error);
 
        
         private Dictionary<string, string> GetDictionary() {
@@ -291,12 +294,12 @@ namespace ReportLibrary {
                 }
             }
             string errorCoefficientDrift;
-            double y1, x1, x2, xb;
-            float h0, Eb,B,E,Hb, HtotB;
+            // B, Hb and HtotB come from no written form of GetDynamicCoefficient: they stay 0.
+            float B = 0, Hb = 0, HtotB = 0;
 
             // freq is passed by ref, so the value written to Tag6.1.6 is whatever the call leaves
             // in it.
-            var phiR=wizSYMEDOR.GetDynamicCoefficient(ref freq,out errorCoefficientDrift, out y1, out x1, out x2, out  xb, out h0, out Eb, out B, out E, out Hb, out HtotB);
+            var phiR=wizSYMEDOR.GetDynamicCoefficient(ref freq,out errorCoefficientDrift, out _, out _, out _, out _, out _, out _, out _, out _);
             dictSYMEDOR.Add("Tag4.2.phiR", phiR.ToString("0.000"));
             dictSYMEDOR.Add("Tag4.2.phiRErr", errorCoefficientDrift);
 

@@ -58,7 +58,9 @@ namespace ReportLibrary2
         private FooViewModel rootOutput;
 
         private Control me;
-        private userControlModel _ControlXNA;
+        // The model control (userControlModel) and the response bar are WPF: they are held as
+        // object, so that this Windows Forms window also opens where WPF cannot load (Mono).
+        private object _ControlXNA;
         /// <summary>
         /// delta darkens the base grey. 90 - 49 gives RGB(41, 41, 41) for every themed control.
         /// </summary>
@@ -71,9 +73,9 @@ namespace ReportLibrary2
         private VersionCodeEnum version;
         SortedList<int, Analysis> analysis;
         SortedList<int, LoadCombination> loadCombinations;
-        private IDEcontrols.ToolBarControl.ResponseControl ResponseControl;
+        private object ResponseControl;
 
-        public frmTab2(Model model, userControlModel ControlXNA, Icon _icon, IDEcontrols.ToolBarControl.ResponseControl _responseControl)
+        public frmTab2(Model model, object ControlXNA, Icon _icon, object _responseControl)
         {
             me = this;
             // Events stay suppressed while the trees are built and checked from saved state.
@@ -736,7 +738,7 @@ namespace ReportLibrary2
         /// </summary>
         public void SaveAs(List<ReportTableEnum> tabsSelected, List<object[]> analyses, bool OneFileForAnStep, string defaultFilename, ReportTableEnum ReportTableType)
         {
-            ReportManager report = new ReportManager(_model, false, this.ResponseControl);
+            ReportManager report = new ReportManager(_model, false, (IDEcontrols.ToolBarControl.ResponseControl)this.ResponseControl);
             Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
             report.Progress += new ReportManager.ProgressEventHandler(this.report_Progress);
             report.ProgressMax += new ReportManager.ProgressEventHandler(this.report_ProgressMax);
@@ -780,7 +782,7 @@ namespace ReportLibrary2
                         bool CH10 = tabsSelected.Contains(ReportTableEnum.Ch10);
                         bool CH12 = tabsSelected.Contains(ReportTableEnum.Ch12);
 
-                        ImageCapture imageCapture = new ImageCapture(_ControlXNA);
+                        ImageCapture imageCapture = new ImageCapture((userControlModel)_ControlXNA);
                         if (CH1 || CH7)
                             imageCapture.SaveImageModel(_model, report);
                         if (CH8)
