@@ -117,16 +117,16 @@ namespace ReportLibrary {
        
         private Dictionary<string, string> GetDictionary() {
             Dictionary<string,string> dict;
-            // Bridge, BridgeConcrete and every unlisted wizard use the AV dictionary. Only
-            // SYMEDOR uses its own dictionary.
+            // The rail and road bridges and every unlisted wizard use the AV dictionary. Only
+            // the masonry bridge (RailBridge2, the SYMEDOR report) uses its own dictionary.
             switch (_model.Wizard) {
-                case UtilityLibrary.Tipi.WizardEnum.Bridge:
+                case UtilityLibrary.Tipi.WizardEnum.RailBridge:
                     dict = GetDictionaryAV();
                     break;
-                case UtilityLibrary.Tipi.WizardEnum.BridgeConcrete:
+                case UtilityLibrary.Tipi.WizardEnum.RoadBridge:
                     dict = GetDictionaryAV();
                     break;
-                case UtilityLibrary.Tipi.WizardEnum.SYMEDOR:
+                case UtilityLibrary.Tipi.WizardEnum.RailBridge2:
                     dict = GetDictionarySYMEDOR();
                     break;
                 default:

@@ -274,9 +274,9 @@ public partial class dbSQLServerModelManager
                     model.WizardData = l2.First();
                 }
                 break;
-            case WizardEnum.WizardBridge:
-            case WizardEnum.BridgeMasonry:
-            case WizardEnum.BridgeDeck:
+            case WizardEnum.RailBridge:
+            case WizardEnum.RailBridge2:
+            case WizardEnum.RoadBridge:
                 this.LoadWizardBridge(model.PathSessionDir);
                 break;
             case WizardEnum.None:

@@ -235,12 +235,9 @@ namespace ModelLibrary
                         WizardData = new WizardFrame();
                         break;
                     }
-                case WizardEnum.ARCH_BRIDGE:         // Ponte Arco                
-                case WizardEnum.MASONRY_BRIDGE:      // Ponte - muratura        
-                case WizardEnum.REINFORCED_CONCRETE_BRIDGE:      // Ponte - Calcestruzzo 
-                case WizardEnum.RailBridge:
-                case WizardEnum.RailBridge2:
-                case WizardEnum.RoadBridge:
+                case WizardEnum.RailBridge:         // Ponte Arco                
+                case WizardEnum.RailBridge2:      // Ponte - muratura        
+                case WizardEnum.RoadBridge:      // Ponte - Calcestruzzo 
                     {
                         WizardData = new WizardBridge();
                         break;
@@ -357,8 +354,8 @@ namespace ModelLibrary
         {
             get
             {
-                return Wizard == WizardEnum.REINFORCED_CONCRETE_BRIDGE
-                    || Wizard == WizardEnum.MASONRY_BRIDGE || Wizard == WizardEnum.ARCH_BRIDGE;
+                return Wizard == WizardEnum.RoadBridge
+                    || Wizard == WizardEnum.RailBridge2 || Wizard == WizardEnum.RailBridge;
             }
         }
 

@@ -66,7 +66,7 @@ namespace ReportLibrary2
 			// uses the arches and vaults data only.
 			switch (_model.Wizard)
 			{
-				case WizardEnum.Bridge:
+				case WizardEnum.RailBridge2:
 				case WizardEnum.RoadBridge:
 					dictionary = GetDictionaryAV("Bridges");
 					GetDictionaryRFI(ref dictionary);
@@ -246,7 +246,7 @@ namespace ReportLibrary2
 		{
 			switch (_model.Wizard)
 			{
-				case WizardEnum.Bridge:
+				case WizardEnum.RailBridge2:
 					return GetFileNameBR(t);
 				case WizardEnum.RailBridge:
 					return GetFileNameBR(t);

@@ -1713,7 +1713,7 @@ namespace ReportLibrary2
         private string GetAVorBR(Model _model)
         {
             WizardEnum wen = _model.Wizard;
-            if (wen == WizardEnum.Bridges || wen == WizardEnum.MasonryBridges || wen == WizardEnum.WaterDams)
+            if (wen == WizardEnum.RailBridge || wen == WizardEnum.RailBridge2 || wen == WizardEnum.RoadBridge)
                 return "BR";
             else
                 return "AV";

@@ -1059,18 +1059,12 @@ namespace UtilityLibrary.Tipi
         [Serialize] RailBridge2,
 
         /// <summary>
-        /// 17 on, explicit: no-wizard states (None, Default, Building) and the bridge wizards the
-        /// model, mesher and database code dispatch on.
+        /// 17 on, explicit: no-wizard states (None, Default, Building) and the bridge kinds and
+        /// shapes the mesher and the bridge wizard dispatch on.
         /// </summary>
         [Serialize] None = 17,
         [Serialize] Default = 18,
         [Serialize] Building = 19,
-        [Serialize] WizardBridge = 20,
-        [Serialize] BridgeMasonry = 21,
-        [Serialize] BridgeDeck = 22,
-        [Serialize] ARCH_BRIDGE = 23,
-        [Serialize] MASONRY_BRIDGE = 24,
-        [Serialize] REINFORCED_CONCRETE_BRIDGE = 25,
         [Serialize] BridgeMurPietrame = 26,
         [Serialize] BridgeArmatoChiave = 27,
         [Serialize] BridgeArmatoZona = 28,
@@ -1078,15 +1072,6 @@ namespace UtilityLibrary.Tipi
         [Serialize] GeneneriCircinferenceArc = 30,
         [Serialize] WIZ_CASSEFORMA = 31,
 
-        /// <summary>
-        /// Wizards named by the reports (016/017).
-        /// </summary>
-        [Serialize] Bridge = 32,
-        [Serialize] BridgeConcrete = 33,
-        [Serialize] SYMEDOR = 34,
-        [Serialize] Bridges = 35,
-        [Serialize] MasonryBridges = 36,
-        [Serialize] WaterDams = 37
     }
 
 

@@ -129,6 +129,38 @@ namespace Histra.Tests.ModelFiles
         }
 
         /// <summary>
+        /// A road bridge made by the bridge wizard is a bridge model: its wizard data (the bridge
+        /// definition, abutments, span) is saved with it and read back when it opens.
+        /// </summary>
+        [Fact]
+        public void SavedBridgeModelOpensAgainWithItsWizardData()
+        {
+            try
+            {
+                string file = Path.Combine(dir, "bridge.hrs");
+                global::ModelLibrary.Model model = BuildModel(file);
+                model.SetWizard(global::UtilityLibrary.Tipi.WizardEnum.RoadBridge);
+                global::ModelLibrary.Model.wizardBridge.Init(model.Collections.Templates, global::UtilityLibrary.Tipi.WizardEnum.RoadBridge);
+                global::ModelLibrary.Model.wizardBridge.GetBridgeDefinition().LineaName = "SS 1 Aurelia";
+                Assert.True(model.IsBridge);
+
+                SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
+                global::ModelLibrary.Model opened = Open(file, out bool ok);
+
+                Assert.True(ok);
+                Assert.Equal(global::UtilityLibrary.Tipi.WizardEnum.RoadBridge, opened.Wizard);
+                Assert.True(opened.IsBridge);
+                var bridge = global::ModelLibrary.Model.wizardBridge;
+                Assert.Equal("SS 1 Aurelia", bridge.GetBridgeDefinition().LineaName);
+                Assert.Equal(600, bridge.GetBridgeFirstSpan().L);
+            }
+            finally
+            {
+                DatabaseManager.Close();
+            }
+        }
+
+        /// <summary>
         /// The solver writes a step's results into the store beside the model file (inside a lock,
         /// then FlushAndWait); dbOutputManager reads them back, also after the locked model has been
         /// saved and opened again.

@@ -173,12 +173,12 @@ namespace Histra.Tests.ModelJobs
         [Fact]
         public void BridgeWizardSpanMeshesBetweenIntradosAndExtrados()
         {
-            Collections c = NewModel(WizardEnum.ARCH_BRIDGE);
+            Collections c = NewModel(WizardEnum.RoadBridge);
             c.Templates.Add(17, new MasonryMaterial { Name = "Abutment" });
             // the wizard's model carries its load conditions; the mesher puts the ground springs in the first
             c.LoadConditions.Add(1, new LoadCondition { Id = 1, Name = "G1" });
             ModelLibrary.Wizard.WizardBridge wb = Model.wizardBridge;
-            wb.Init(c.Templates, WizardEnum.ARCH_BRIDGE);
+            wb.Init(c.Templates, WizardEnum.RoadBridge);
             var def = wb.GetBridgeDefinition();
             var span = wb.GetBridgeFirstSpan();
             var bridge = new Bridge();
@@ -216,9 +216,9 @@ namespace Histra.Tests.ModelJobs
         [Fact]
         public void BridgeWithoutLoadConditionsFailsAndLeavesTheMesherFree()
         {
-            Collections c = NewModel(WizardEnum.ARCH_BRIDGE);
+            Collections c = NewModel(WizardEnum.RoadBridge);
             c.Templates.Add(17, new MasonryMaterial { Name = "Abutment" });
-            Model.wizardBridge.Init(c.Templates, WizardEnum.ARCH_BRIDGE);
+            Model.wizardBridge.Init(c.Templates, WizardEnum.RoadBridge);
             var bridge = new Bridge();
             bridge.InitFromWizard();
             c.Bridges.Insert(bridge);
