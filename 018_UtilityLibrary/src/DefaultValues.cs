@@ -255,8 +255,8 @@ namespace UtilityLibrary
             bool toret = false;
 
             if (
-                ViewColorElement == ViewColorElementEnum.InterfaceSlid ||
-                ViewColorElement == ViewColorElementEnum.InterfaceSlidOutOfPlan ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceSlid ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlane ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlanePhase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlidPhase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlid ||
@@ -266,15 +266,15 @@ namespace UtilityLibrary
                 ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2 ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2Phase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1StressRatio ||
-                ViewColorElement == ViewColorElementEnum.ResponseSlid ||
-                ViewColorElement == ViewColorElementEnum.ResponseSlidOutOfPlan ||
-                ViewColorElement == ViewColorElementEnum.ResponseSlidOutOfPlanPhase ||
-                ViewColorElement == ViewColorElementEnum.ResponseSlidPhase ||
-                ViewColorElement == ViewColorElementEnum.ResponseTransversal1 ||
-                ViewColorElement == ViewColorElementEnum.ResponseTransversal1Phase ||
-                ViewColorElement == ViewColorElementEnum.ResponseTransversal2 ||
-                ViewColorElement == ViewColorElementEnum.ResponseTransversal2Phase ||
-                ViewColorElement == ViewColorElementEnum.ResponseTransversal1StressRatio)
+                ViewColorElement == ViewColorElementEnum.byInterfaceSlid ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlane ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlanePhase ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceSlidPhase ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1 ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1Phase ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2 ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2Phase ||
+                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1StressRatio)
             {
                 toret = true;
             }

@@ -289,7 +289,7 @@ namespace IDEcontrols
                     _modeOfUseCurrent = ModeOfUseEnum.Selecting;                   
                     break;
                 case ModeOfUseEnum.Selecting:
-                case ModeOfUseEnum.Selectingbyrect:
+                case ModeOfUseEnum.SelectingByRect:
                     // With something selected, or with a locked model, the selection menu always
                     // opens. Otherwise, a pending earlier mode is restored before a menu is
                     // offered.
@@ -357,7 +357,7 @@ namespace IDEcontrols
                 // without changing the selection. Other modes are left untouched.
                 switch (_modeOfUseCurrent)
                 {
-                    case ModeOfUseEnum.Selectingbyrect:
+                    case ModeOfUseEnum.SelectingByRect:
                         _modeOfUseCurrent = ModeOfUseEnum.Selecting;                      
                         NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         break;
@@ -378,7 +378,7 @@ namespace IDEcontrols
                 // mode change is announced.
                 switch (_modeOfUseCurrent)
                 {
-                    case ModeOfUseEnum.Selectingbyrect:
+                    case ModeOfUseEnum.SelectingByRect:
                         {
                             _modeOfUseCurrent = ModeOfUseEnum.Selecting;
                             ModelManagement.ModelSelector.SelectByRect(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);

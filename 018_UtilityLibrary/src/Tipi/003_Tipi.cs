@@ -779,12 +779,6 @@ namespace UtilityLibrary.Tipi
         // By range for Diagonal shear surface view
         byMapDiagonalSigma,
 
-        // Interface response views (DefaultValues.ShowSlidResponse)
-        InterfaceSlid, InterfaceSlidOutOfPlan,
-        ResponseSlid, ResponseSlidPhase, ResponseSlidOutOfPlan, ResponseSlidOutOfPlanPhase,
-        ResponseTransversal1, ResponseTransversal1Phase, ResponseTransversal1StressRatio,
-        ResponseTransversal2, ResponseTransversal2Phase,
-
         // Colour by the element's layer, by its element type, by the phase of its spring, by front,
         // by template, the unloaded-reference colour, and the geometry panel colour
         byLayer,

@@ -495,7 +495,6 @@ namespace UtilityLibrary.Tipi
         SelectElements = 2108,
         SelectNode = 2109,
         Selecting = 2110,
-        Selectingbyrect = 2111,
         SetLineLoadFiber = 2112,
         SetLineLoadVertex = 2113,
         SetPonctualLoadFiber = 2114,
