@@ -159,7 +159,7 @@ namespace SolverRuntime
                 // Effective matrix is alpha times K, plus the damping and inertia terms scaled by
                 // the integration gains.
                 p.LS.MultiplyA(alpha);
-                if (dampingCriterion == DampingCriterionEnum.damping_constants || dampingCriterion == DampingCriterionEnum.modal_damping)
+                if (dampingCriterion == DampingCriterionEnum.Rayleigh || dampingCriterion == DampingCriterionEnum.modal_damping)
                 {
                     alphaM = alpha * DampingCoefficient[0] * c2 + c3;
                     betaK = alpha * DampingCoefficient[1] * c2;
@@ -175,7 +175,7 @@ namespace SolverRuntime
             {  
                 // The dynamic load remains zero unless Rayleigh or modal damping is selected.
                 StepDynamicLoad.Zero(); // Iteration 1 usually undamped
-                if (dampingCriterion == DampingCriterionEnum.damping_constants || dampingCriterion == DampingCriterionEnum.modal_damping)
+                if (dampingCriterion == DampingCriterionEnum.Rayleigh || dampingCriterion == DampingCriterionEnum.modal_damping)
                 {
                     alphaM_unbalUdot = 1.0 / (beta * _deltaTime) + alpha * gamma * DampingCoefficient[0] / beta;
                     alphaM_unbalUdotdot = 1.0 / (2.0 * beta) + alpha * _deltaTime * DampingCoefficient[0] * (gamma / (2.0 * beta) - 1.0);
@@ -195,7 +195,7 @@ namespace SolverRuntime
             {
                 base.formUnbalance(p, Collections, an);
 
-                if (an.DampingCriterion == DampingCriterionEnum.damping_constants || an.DampingCriterion == DampingCriterionEnum.modal_damping)
+                if (an.DampingCriterion == DampingCriterionEnum.Rayleigh || an.DampingCriterion == DampingCriterionEnum.modal_damping)
                 {
                     for (int i = 0; i < p.LS.N; i++)
                     {

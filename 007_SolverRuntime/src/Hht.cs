@@ -136,7 +136,7 @@ namespace SolverRuntime
 
                 // Unlike HHT2, modal damping does not add to the effective matrix here, although
                 // GetDynamicUnbalance still applies it.
-                if (dampingCriterion == DampingCriterionEnum.damping_constants)
+                if (dampingCriterion == DampingCriterionEnum.Rayleigh)
                 {
                     alphaM = alpha * DampingCoefficient[0] * c2 + c3 ;
                     betaK = alpha *DampingCoefficient[1] * c2 ;
@@ -157,7 +157,7 @@ namespace SolverRuntime
                 StepDynamicLoad.Zero(); // Iteration 1 usually undamped
 
 
-                if (dampingCriterion == DampingCriterionEnum.damping_constants || dampingCriterion == DampingCriterionEnum.modal_damping)
+                if (dampingCriterion == DampingCriterionEnum.Rayleigh || dampingCriterion == DampingCriterionEnum.modal_damping)
                 {
                     alphaM_unbalUdot = 1.0 / (beta * _deltaTime) + alpha * gamma * DampingCoefficient[0] / beta;
                     alphaM_unbalUdotdot = 1.0 / (2.0 * beta) + alpha * DampingCoefficient[0] * _deltaTime * (gamma / (2.0 * beta) - 1.0);
@@ -175,7 +175,7 @@ namespace SolverRuntime
             {
                 base.formUnbalance(p, Collections, an);
 
-                if (an.DampingCriterion == DampingCriterionEnum.damping_constants || an.DampingCriterion == DampingCriterionEnum.modal_damping)
+                if (an.DampingCriterion == DampingCriterionEnum.Rayleigh || an.DampingCriterion == DampingCriterionEnum.modal_damping)
                 {
                     for (int i = 0; i < p.LS.N; i++)
                     {

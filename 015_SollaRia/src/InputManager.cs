@@ -260,14 +260,14 @@ namespace SollaRia
 
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.LinearElasticBradevia:
+                    case TypeAnalysisEnum.StaticLinear:
                         sw.WriteLine("analysis 3d.full statics");
                         break;
-                    case TypeAnalysisEnum.NonlinearBradevia:
+                    case TypeAnalysisEnum.StaticNonLinear:
                         sw.WriteLine("analysis 3d.full statics");
                         break;
                     case TypeAnalysisEnum.BucklingBranchSwitchingBradevia:
-                    case TypeAnalysisEnum.TransientNonlinearBradevia:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         sw.WriteLine("analysis 3d.full dynamics");
                         sw.WriteLine("default.parameters");
                         sw.WriteLine("mass.damping.parameter = " + ConvPure(An.BradeviaMassDampingParameter));
@@ -278,7 +278,7 @@ namespace SollaRia
                         // positive time.
                         WriteAccelerogrammi(model, An, filename, out Ax, out Ay, out Az, out fileAccX, out fileAccY, out fileAccZ, out len, out start_time);
                         break;
-                    case TypeAnalysisEnum.ModalSuperposition:
+                    case TypeAnalysisEnum.Modal:
                         sw.WriteLine("analysis 3d.full eigenvalue");
                         break;
                 }
@@ -476,8 +476,8 @@ namespace SollaRia
                 switch (An.AnalysisTypeEnum)
                 {
                     case TypeAnalysisEnum.BucklingBranchSwitchingBradevia:
-                    case TypeAnalysisEnum.TransientNonlinearBradevia:
-                    case TypeAnalysisEnum.ModalSuperposition:
+                    case TypeAnalysisEnum.DynamicNonLinear:
+                    case TypeAnalysisEnum.Modal:
                         // Index 0 is the current analysis itself, so these types generate loads
                         // for their own combination before the mass groups read Qx1 and the
                         // similar fields.
@@ -535,7 +535,7 @@ namespace SollaRia
 
                 // Mass groups exist only for transient and modal analyses. The group list is
                 // cleared so their numbering GrLM starts from 1 again.
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia || An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     GroupNameProperties = "grp.name   mass";
                     GroupNames.Clear();
@@ -725,7 +725,7 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(id) / c) * 100);
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia || An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                     {
                         sw.WriteLine("# ==================================");
                         sw.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -827,7 +827,7 @@ namespace SollaRia
                 }
 
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# INTEGRATION SCHEME");
@@ -912,7 +912,7 @@ namespace SollaRia
                     sw.WriteLine("#");
                 }
 
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# applied.loading");
@@ -943,7 +943,7 @@ namespace SollaRia
                             Int32 ForzaSiNo = 1;
                             Int32 UniversalSiNo = 1;
                             Int32 DynamicsSiNo = 1;
-                            if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonlinearBradevia)
+                            if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                             {
                                 if (UniversalSiNo + ForzaSiNo + DynamicsSiNo > 0)
                                     if (count == 1 && totalcount > 1)
@@ -951,7 +951,7 @@ namespace SollaRia
                                     else
                                         GroupNameProperties = "proportional.loads";
                             }
-                            else if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+                            else if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                             {
                                 // In a transient analysis every static load is written as
                                 // initial.loads, and dynamic excitation comes from the
@@ -1065,7 +1065,7 @@ namespace SollaRia
                             count++;
                         }
 
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                         {
                             if (model.Collections.Restraints.Count > 0)
                             {
@@ -1104,7 +1104,7 @@ namespace SollaRia
                         }
 
 
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonlinearBradevia)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                         {
                             sw.WriteLine("#");
                             sw.WriteLine("phases");
@@ -1153,7 +1153,7 @@ namespace SollaRia
                     }
                 }
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# EIGEN PROBLEM ");
@@ -1173,7 +1173,7 @@ namespace SollaRia
                 // nv is fixed at 0 here, so this writer always selects the frontal solver. The
                 // partitioned writer fixes it at 1 and selects mumps.
                 Int32 nv = 0;
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# Solution of the equations ");
@@ -1241,9 +1241,9 @@ namespace SollaRia
 
                     switch (An.AnalysisTypeEnum)
                     {
-                        case TypeAnalysisEnum.LinearElasticBradevia:
-                        case TypeAnalysisEnum.NonlinearBradevia:
-                        case TypeAnalysisEnum.TransientNonlinearBradevia:
+                        case TypeAnalysisEnum.StaticLinear:
+                        case TypeAnalysisEnum.StaticNonLinear:
+                        case TypeAnalysisEnum.DynamicNonLinear:
                         case TypeAnalysisEnum.BucklingBranchSwitchingBradevia:
                             // Write, not WriteLine, keeps the optional "stress" and "local" flags
                             // on the same line. The WriteLine(" ") below ends that line.
@@ -1251,7 +1251,7 @@ namespace SollaRia
                             if (An.hasStress) { sw.Write(" stress"); }
                             if (An.LocalDisplacement) { sw.Write(" local"); }
                             break;
-                        case TypeAnalysisEnum.ModalSuperposition:
+                        case TypeAnalysisEnum.Modal:
                             sw.WriteLine("eige " + ConvPure(An.NumberOfEigenModes));
                             break;
                     }
@@ -1386,20 +1386,20 @@ namespace SollaRia
 
                 switch (An.AnalysisTypeEnum)
                 {
-                    case TypeAnalysisEnum.LinearElasticBradevia:
+                    case TypeAnalysisEnum.StaticLinear:
                         sw.WriteLine("analysis 3d.full statics");
                         break;
-                    case TypeAnalysisEnum.NonlinearBradevia:
+                    case TypeAnalysisEnum.StaticNonLinear:
                         sw.WriteLine("analysis 3d.full statics");
                         break;
                     case TypeAnalysisEnum.BucklingBranchSwitchingBradevia:
-                    case TypeAnalysisEnum.TransientNonlinearBradevia:
+                    case TypeAnalysisEnum.DynamicNonLinear:
                         sw.WriteLine("analysis 3d.full dynamics");
                         sw.WriteLine("default.parameters");
                         sw.WriteLine("mass.damping.parameter = " + ConvPure(An.BradeviaMassDampingParameter));
                         sw.WriteLine("stiffness.damping.parameter = " + ConvPure(An.BradeviaStiffDampingParameter));
                         break;
-                    case TypeAnalysisEnum.ModalSuperposition:
+                    case TypeAnalysisEnum.Modal:
                         sw.WriteLine("analysis 3d.full eigenvalue");
                         break;
                 }
@@ -1574,7 +1574,7 @@ namespace SollaRia
                 }
 
                 // Creo carichi se devo applicarli
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     Logger.Log("Unable to run analysis " + An.Name + " (" + Combination + ") because restart from more than one analysis. ", DebugLevel.Error);
                     Logger.Log("Restart sequence of the analysis: " + An.Name + " (" + Combination + ")", DebugLevel.Info);
@@ -1602,8 +1602,8 @@ namespace SollaRia
                     switch (An.AnalysisTypeEnum)
                     {
                         case TypeAnalysisEnum.BucklingBranchSwitchingBradevia:
-                        case TypeAnalysisEnum.TransientNonlinearBradevia:
-                        case TypeAnalysisEnum.ModalSuperposition:
+                        case TypeAnalysisEnum.DynamicNonLinear:
+                        case TypeAnalysisEnum.Modal:
                             Int32 analysisId = analysisSequence[0].AnalysisKey;
                             Int32 combinationId = analysisSequence[0].CombinationKey;
                             Analysis analysisPushOver = AllAnalyses[analysisId];
@@ -1669,7 +1669,7 @@ namespace SollaRia
                 }
 
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia || An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     GroupNameProperties = "grp.name   mass";
                     GroupNames.Clear();
@@ -2076,7 +2076,7 @@ namespace SollaRia
                         sw.WriteLine("# ");
 
 
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia || An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                         {
                             sw.WriteLine("# ==================================");
                             sw.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -2249,7 +2249,7 @@ namespace SollaRia
                     sw.WriteLine("# ");
                 }
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# INTEGRATION SCHEMES");
@@ -2334,7 +2334,7 @@ namespace SollaRia
                     sw.WriteLine("#");
                 }
 
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# applied.loading");
@@ -2352,7 +2352,7 @@ namespace SollaRia
                         // For transient analyses only the root of the chain (the last index) is
                         // written. Static and other types write every step from the root down to
                         // the current analysis.
-                        var startIdx = An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia ? totalcount - 1 : 0;
+                        var startIdx = An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ? totalcount - 1 : 0;
                         for (int ctr = totalcount - 1; ctr >= startIdx; ctr--)
                         {
                             Int32 analysisId = analysisSequence[ctr].AnalysisKey;
@@ -2369,7 +2369,7 @@ namespace SollaRia
                             Int32 ForzaSiNo = 1;
                             Int32 UniversalSiNo = 1;
                             Int32 DynamicsSiNo = 1;
-                            if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonlinearBradevia)
+                            if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                             {
                                 if (UniversalSiNo + ForzaSiNo + DynamicsSiNo > 0)
                                     if (count == 1 && totalcount > 1)
@@ -2377,7 +2377,7 @@ namespace SollaRia
                                     else
                                         GroupNameProperties = "proportional.loads";
                             }
-                            else if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+                            else if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                             {
                                 // Only ranks above 0 get "initial.loads". On rank 0
                                 // GroupNameProperties stays empty, so an empty line is printed as
@@ -2515,7 +2515,7 @@ namespace SollaRia
                             count++;
                         }
                         //RESTRAINS: solo carichi dinamici
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                         {
                             if (model.Collections.Restraints.Count > 0)
                             {
@@ -2561,7 +2561,7 @@ namespace SollaRia
 
                         // i carichi non sono stati eseguiti 
                         // Imposizione fittizia a zero
-                        if (ApplyLoadFree == false && An.AnalysisTypeEnum == TypeAnalysisEnum.NonlinearBradevia && id == 0)
+                        if (ApplyLoadFree == false && An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear && id == 0)
                         {
                             sw.WriteLine("applied.loading ");
                             sw.WriteLine("# Apply a zero fictiocious load");
@@ -2580,7 +2580,7 @@ namespace SollaRia
                         }
 
 
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.NonlinearBradevia)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.StaticNonLinear)
                         {
                             sw.WriteLine("#------------------------------------------------");
                             sw.WriteLine("# Phases");
@@ -2627,7 +2627,7 @@ namespace SollaRia
                     }
                 }
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# EIGEN PROBLEM ");
@@ -2644,7 +2644,7 @@ namespace SollaRia
 
                 // nv is fixed at 1, so partitioned files always select mumps.
                 Int32 nv = 1;
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.ModalSuperposition)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     sw.WriteLine("# ==================================");
                     sw.WriteLine("# Solution of the equations ");
@@ -2703,15 +2703,15 @@ namespace SollaRia
 
                     switch (An.AnalysisTypeEnum)
                     {
-                        case TypeAnalysisEnum.LinearElasticBradevia:
-                        case TypeAnalysisEnum.NonlinearBradevia:
-                        case TypeAnalysisEnum.TransientNonlinearBradevia:
+                        case TypeAnalysisEnum.StaticLinear:
+                        case TypeAnalysisEnum.StaticNonLinear:
+                        case TypeAnalysisEnum.DynamicNonLinear:
                         case TypeAnalysisEnum.BucklingBranchSwitchingBradevia:
                             sw.Write("frequency " + An.OutputFrequency);
                             if (An.hasStress) { sw.Write(" stress"); }
                             if (An.LocalDisplacement) { sw.Write(" local"); }
                             break;
-                        case TypeAnalysisEnum.ModalSuperposition:
+                        case TypeAnalysisEnum.Modal:
                             sw.WriteLine("eige " + ConvPure(An.NumberOfEigenModes));
                             break;
                     }
@@ -2757,7 +2757,7 @@ namespace SollaRia
             fileAccZ = directoryName + "\\ez_record" + An.Key.ToString() + ".txt";
             lenX = 0;
             Int32 lenY = 0, lenZ = 0;
-            if (An.AnalysisTypeEnum == TypeAnalysisEnum.TransientNonlinearBradevia)
+            if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
             {
                 double Time = 0;
 
@@ -3187,7 +3187,7 @@ namespace SollaRia
             // Modal analyses generate no loads here. Event forwarding is attached only for the
             // duration of the generation and removed afterwards. Removing works because delegates
             // to the same method and target compare equal.
-            if (An.AnalysisTypeEnum != TypeAnalysisEnum.ModalSuperposition)
+            if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
             {
                 ModelLoadOperations.LogAnalysisEvent += new ModelLoadOperations.LogAnalysisEventHandler(ModelLoadOperations_LogAnalysisEvent);
                 ModelLoadOperations.ProgressAnalysisEvent += new ModelLoadOperations.ProgressAnalysisEventHandler(ModelLoadOperations_ProgressAnalysisEvent);

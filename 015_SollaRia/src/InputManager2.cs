@@ -219,7 +219,7 @@ namespace SollaRia
                         // the dynamic loads both depend on the Ax, Ay and Az flags set here.
                         WriteAccelerogrammi(model, An, filename, out Ax, out Ay, out Az, out fileAccX, out fileAccY, out fileAccZ, out lenX, out start_time);
                         break;
-                    case TypeAnalysisEnum.Static_Modal:
+                    case TypeAnalysisEnum.Modal:
                         sr.WriteLine("analysis 3d.full eigenvalue");
                         break;
                     default:
@@ -454,7 +454,7 @@ namespace SollaRia
                 {
                     case TypeAnalysisEnum.DynamicLinear:
                     case TypeAnalysisEnum.DynamicNonLinear:
-                    case TypeAnalysisEnum.Static_Modal:
+                    case TypeAnalysisEnum.Modal:
                         if(reStartSequence.Count >0)
                         {
                             int analysisKey = reStartSequence[0].AnalysisKey;
@@ -518,7 +518,7 @@ namespace SollaRia
                 }
                 // Linear mass elements are written only for nonlinear dynamic and modal runs.
                 // GroupNames is cleared so the GrLM numbering starts at 1.
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     headerTable = "grp.name   mass";
                     GroupNames.Clear();
@@ -682,7 +682,7 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(j)) / (end2) * 100);
                     }
 
-                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                    if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                     {
                         sr.WriteLine("# ==================================");
                         sr.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -827,7 +827,7 @@ namespace SollaRia
                     sr.WriteLine("#");
                 }
 
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     sr.WriteLine("# ==================================");
                     sr.WriteLine("# applied.loading");
@@ -1047,7 +1047,7 @@ namespace SollaRia
 
                 }
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     sr.WriteLine("# ==================================");
                     sr.WriteLine("# EIGEN PROBLEM ");
@@ -1138,7 +1138,7 @@ namespace SollaRia
                                 sr.Write(" local");
                             }
                             break;
-                        case TypeAnalysisEnum.Static_Modal:
+                        case TypeAnalysisEnum.Modal:
                             sr.WriteLine("eige " + ConvPure(An.NumberOfEigenModes));
                             break;
                         default:
@@ -1428,7 +1428,7 @@ namespace SollaRia
                         sr.WriteLine("mass.damping.parameter = " + ConvPure(An.BradeviaMassDampingParameter));
                         sr.WriteLine("stiffness.damping.parameter = " + ConvPure(An.BradeviaStiffDampingParameter));
                         break;
-                    case TypeAnalysisEnum.Static_Modal:
+                    case TypeAnalysisEnum.Modal:
                         sr.WriteLine("analysis 3d.full eigenvalue");
                         break;
                     default:
@@ -1631,7 +1631,7 @@ namespace SollaRia
 
                 // A modal run always generates its loads from entry 0, which is this analysis. The
                 // two warning lines are logged every time, whatever the chain length.
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     Logger.Log("Unable to run analysis " + An.Name + " (" + Combination.ToString() + ") because restart from more than one analysis. ", DebugLevel.Warning);
                     Logger.Log("Restart sequence of the analysis: " + An.Name + " (" + Combination.ToString() + ")", DebugLevel.Default);
@@ -1659,7 +1659,7 @@ namespace SollaRia
                     {
                         case TypeAnalysisEnum.DynamicLinear:
                         case TypeAnalysisEnum.DynamicNonLinear:
-                        case TypeAnalysisEnum.Static_Modal:
+                        case TypeAnalysisEnum.Modal:
                             int analysisKey = reStartSequence[0].AnalysisKey;
                             int combinationKey = reStartSequence[0].CombinationKey;
                             Analysis analysis = AllAnalyses[analysisKey];
@@ -1729,7 +1729,7 @@ namespace SollaRia
                 }
 
                 // Mass
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     headerTable = "grp.name   mass";
                     GroupNames.Clear();
@@ -2100,7 +2100,7 @@ namespace SollaRia
                             }
                         }
                         sr.WriteLine("# ");
-                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                        if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                         {
                             sr.WriteLine("# ==================================");
                             sr.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
@@ -2325,7 +2325,7 @@ namespace SollaRia
                 #endregion
 
                 #region LOADS
-                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
                 {
                     
                     sr.WriteLine("# ==================================");
@@ -2612,7 +2612,7 @@ namespace SollaRia
                 }
                 #endregion
 
-                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Static_Modal)
+                if (An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     sr.WriteLine("# ==================================");
                     sr.WriteLine("# EIGEN PROBLEM ");
@@ -2693,7 +2693,7 @@ namespace SollaRia
                                 sr.Write(" local");
                             }
                             break;
-                        case TypeAnalysisEnum.Static_Modal:
+                        case TypeAnalysisEnum.Modal:
                             sr.WriteLine("eige " + ConvPure(An.NumberOfEigenModes));
                             break;
                         default:
@@ -3040,7 +3040,7 @@ namespace SollaRia
         /// </summary>
         internal void PrepareModelForAnalysis(Collections Collections, Analysis An, int Combination, string PathSessionDir)
         {
-            if (An.AnalysisTypeEnum != TypeAnalysisEnum.Static_Modal)
+            if (An.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
             {
                 ModelLoadOperations.LogAnalysisEvent += new ModelLoadOperations.LogAnalysisEventHandler(ModelLoadOperations_LogAnalysisEvent);
                 ModelLoadOperations.ProgressAnalysisEvent += new ModelLoadOperations.ProgressAnalysisEventHandler(ModelLoadOperations_ProgressAnalysisEvent);

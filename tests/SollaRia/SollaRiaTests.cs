@@ -27,13 +27,13 @@ namespace Histra.Tests.SollaRia
     [Collection("Model")]
     public class SollaRiaTests : IDisposable
     {
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "sollaria_" + Guid.NewGuid().ToString("N"));
-        Model _model;
-        Collections _c;
+        internal readonly string _dir = Path.Combine(Path.GetTempPath(), "sollaria_" + Guid.NewGuid().ToString("N"));
+        internal Model _model;
+        internal Collections _c;
         Node _n1, _n2, _n3;
         NodeC _nc1, _nc2, _nc3;
         Frame _column, _beam;
-        Analysis _pushover;
+        internal Analysis _pushover;
 
         public SollaRiaTests()
         {
@@ -104,7 +104,7 @@ namespace Histra.Tests.SollaRia
 
         Analysis Queue(int key, string name, int comboKey, int groupKey)
         {
-            var an = new Analysis { Key = key, Name = name, AnalysisTypeEnum = TypeAnalysisEnum.NonlinearBradevia, LoadCombinationKey = comboKey, MainGroupKey = groupKey };
+            var an = new Analysis { Key = key, Name = name, AnalysisTypeEnum = TypeAnalysisEnum.StaticNonLinear, LoadCombinationKey = comboKey, MainGroupKey = groupKey };
             an.States.Add(1, new AnalysisState { Key = key, Combination = 1, State = AnalysisStateEnum.NotExecutedToBeExecute });
             _c.Analyses.Add(key, an);
             return an;

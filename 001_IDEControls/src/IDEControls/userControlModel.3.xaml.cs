@@ -19,9 +19,9 @@ namespace IDEcontrols
     public partial class userControlModel : UserControl
     {
         /// <summary>
-        /// Switches the view to show the U3 result. Leaves drawing mode for Selecting and clears
-        /// the selection and temporary nodes, so no half-built element carries over into the result
-        /// view.
+        /// Switches the view to show the in-plane sliding (InterfaceSlid) result. Leaves drawing
+        /// mode for Selecting and clears the selection and temporary nodes, so no half-built
+        /// element carries over into the result view.
         /// </summary>
         public void DrawResponseInterfaceSlid()
         {
@@ -31,13 +31,14 @@ namespace IDEcontrols
             _modeOfUseCurrent = ModeOfUseEnum.Selecting;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
             // The response type is set after NewModeOfUseChangeEvent, which is passed Nothing. If
-            // it were set first, listeners reacting to the mode change could see U3 before the
-            // colouring below is applied.
-            ModelDrawer.ResponseType = ResponseTypeEnum.U3;
-            ColorAs(ViewColorElementEnum.ResultU3, true);
+            // it were set first, listeners reacting to the mode change could see the new response
+            // before the colouring below is applied.
+            ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlid;
+            ColorAs(ViewColorElementEnum.byInterfaceSlid, true);
         }
         /// <summary>
-        /// Same sequence as DrawResponseInterfaceSlid, but it shows the T32 result instead of U3.
+        /// Same sequence as DrawResponseInterfaceSlid, but it shows the out-of-plane sliding
+        /// (InterfaceSlidOutOfPlan) result.
         /// </summary>
         public void DrawResponseInterfaceSlidOutOfPlane()
         {
@@ -46,8 +47,8 @@ namespace IDEcontrols
             ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.Selecting;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
-            ModelDrawer.ResponseType = ResponseTypeEnum.T32;
-            ColorAs(ViewColorElementEnum.ResultT32, true);
+            ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlidOutOfPlan;
+            ColorAs(ViewColorElementEnum.byInterfaceSlidOutOfPlane, true);
         }
         /// <summary>
         /// Every Draw* tool follows the same order. First it clears the selection and temporary

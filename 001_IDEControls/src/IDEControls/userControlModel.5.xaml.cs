@@ -642,7 +642,7 @@ namespace IDEcontrols
                 {
                     newSubItem = new MenuItem();
                     newSubItem.Header = "_Delete selected objects";
-                    newSubItem.Tag = ElementTypeEnum.SolidElement;
+                    newSubItem.Tag = ElementTypeEnum.Solid;
                     newSubItem.Click += CancellaElementiSelezionatiItem_Click;
                     menuSolid.Items.Add(newSubItem);
                     newSubItem = null;

@@ -393,7 +393,7 @@ namespace IDEcontrols
 
         public void DrawResponseDisplacements()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -405,7 +405,7 @@ namespace IDEcontrols
 
         public void DrawResponseMapDisplacementsX()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -416,7 +416,7 @@ namespace IDEcontrols
         }
         public void DrawResponseMapDisplacementsY()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -426,7 +426,7 @@ namespace IDEcontrols
         public void DrawResponseMapDisplacementsZ()
         {
 
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -435,7 +435,7 @@ namespace IDEcontrols
         }
         public void DrawResponseMapDisplacementsAbsolute()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -445,7 +445,7 @@ namespace IDEcontrols
 
         public void DrawResponseMapQuadStrainDir1()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -458,7 +458,7 @@ namespace IDEcontrols
 
         public void DrawResponseMap(ResponseTypeEnum ResponseType, ViewColorElementEnum ViewColorElement)
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -471,7 +471,7 @@ namespace IDEcontrols
 
         public void DrawResponseMapQuadStrainPlastic()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -482,7 +482,7 @@ namespace IDEcontrols
 
         public void DrawResponseMapQuadRatioStrainPlastic()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -493,7 +493,7 @@ namespace IDEcontrols
 
         public void DrawResponseMapQuadStrainDir2()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -503,7 +503,7 @@ namespace IDEcontrols
         }
         public void DrawResponseMapQuadStrainPlasticDir1()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -513,7 +513,7 @@ namespace IDEcontrols
         }
         public void DrawResponseMapQuadStrainPlasticDir2()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -523,7 +523,7 @@ namespace IDEcontrols
         }
         public void DrawResponseMapQuadRatioStrainPlasticDir1()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -533,7 +533,7 @@ namespace IDEcontrols
         }
         public void DrawResponseMapQuadRatioStrainPlasticDir2()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -544,7 +544,7 @@ namespace IDEcontrols
 
         public void DrawResponseQuadDiagonal()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -562,13 +562,13 @@ namespace IDEcontrols
         /// </summary>
         public void DrawResponseDisplacementsInAnalysisRunning()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             Redraw();
         }
 
         public void DrawResponseInterfaceSlidOutOfPlanePhase()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -581,7 +581,7 @@ namespace IDEcontrols
 
         public void DrawResponseInterfaceSlidPhase()
         {
-            _viewTypeCurrent  = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent  = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -592,7 +592,7 @@ namespace IDEcontrols
 
         public void DrawResponseInterfaceTransversal2Phase()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -603,7 +603,7 @@ namespace IDEcontrols
 
         public void DrawResponseInterfaceTransversal1Phase()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -614,7 +614,7 @@ namespace IDEcontrols
 
         public void DrawResponseTrussStress()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -625,7 +625,7 @@ namespace IDEcontrols
 
         public void DrawResponseTrussStrain()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -636,7 +636,7 @@ namespace IDEcontrols
 
         public void DrawResponseTrussForce()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -647,7 +647,7 @@ namespace IDEcontrols
 
         public void DrawResponseTrussDispl()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -658,7 +658,7 @@ namespace IDEcontrols
 
         public void DrawResponseInterfaceTransversal1()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
@@ -669,7 +669,7 @@ namespace IDEcontrols
 
         public void DrawResponseInterfaceTransversal2()
         {
-            _viewTypeCurrent = ViewTypeEnum.ShowResult;
+            _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;

@@ -102,31 +102,30 @@ namespace IDEcontrolsLibrary
 
             if (bridgeDefinition.RoadGroupAction1)
             {
-                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema1", "Group 1 - Schema 1 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema1);
-                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema2", "Group 1 - Schema 2 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema2);
-                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema3", "Group 1 - Schema 3 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema3);
-                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema4", "Group 1 - Schema 4 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema4);
+                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema1", "Group 1 - Schema 1 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr1Schema1);
+                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema2", "Group 1 - Schema 2 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr1Schema2);
+                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema3", "Group 1 - Schema 3 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr1Schema3);
+                this.AddSchemaDefault1_ROAD(ref templates, "G1-Schema4", "Group 1 - Schema 4 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr1Schema4);
             }
 
             if (bridgeDefinition.RoadGroupAction2a)
             {
-                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema1", "Group 2a - Schema 1 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema1Perm);
-                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema2", "Group 2a - Schema 2 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema2Perm);
-                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema3", "Group 2a - Schema 3 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema3Perm);
-                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema4", "Group 2a - Schema 4 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema4Perm);
+                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema1", "Group 2a - Schema 1 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr2aSchema1);
+                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema2", "Group 2a - Schema 2 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr2aSchema2);
+                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema3", "Group 2a - Schema 3 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr2aSchema3);
+                this.AddSchemaDefault1_ROAD(ref templates, "G2a-Schema4", "Group 2a - Schema 4 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr2aSchema4);
 
             }
 
             if (bridgeDefinition.RoadGroupAction3)
             {
-                this.AddSchemaDefault1_ROAD(ref templates, "G3-Schema5", "Group 3 - Schema 5 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema5);
+                this.AddSchemaDefault1_ROAD(ref templates, "G3-Schema5", "Group 3 - Schema 5 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr3Schema5);
             }
 
             if (bridgeDefinition.RoadGroupAction4)
             {
-                // Group 4 uses the same schema5 type as group 3 and differs only in its name and
-                // description.
-                this.AddSchemaDefault1_ROAD(ref templates, "G4-Schema5", "Group 4 - Schema 5 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.schema5);
+                // Group 4 builds scheme 5 as group 3 does, under its own type.
+                this.AddSchemaDefault1_ROAD(ref templates, "G4-Schema5", "Group 4 - Schema 5 load distribution (NTC18, Tabella 5.1.IV)", TypeSchemaEnum.Gr4Schema5);
             }
         }
 
@@ -202,15 +201,16 @@ namespace IDEcontrolsLibrary
             float centrifugaCoeffCoeff = 0.0f;
             TypeDataEnum centrifugaCoeffTypeData = TypeDataEnum.none;
 
-            // Only the Perm and Ecc families change the defaults. All other types keep a vehicle
-            // coefficient of 1 with no type data and zero for brake, skew and centrifugal.
+            // Only groups 2a (braking) and 2b (centrifugal) change the defaults. All other types
+            // keep a vehicle coefficient of 1 with no type data and zero for brake, skew and
+            // centrifugal.
             // SetPathAndPositions_ROAD overwrites FrenaturaCoeff, but AddSchemaDefault2_ROAD then
             // sets it back to the value chosen here.
             switch (TypeSchema) {
-                   case TypeSchemaEnum.schema1Perm:
-                   case TypeSchemaEnum.schema2Perm:
-                   case TypeSchemaEnum.schema3Perm:
-                   case TypeSchemaEnum.schema4Perm:
+                   case TypeSchemaEnum.Gr2aSchema1:
+                   case TypeSchemaEnum.Gr2aSchema2:
+                   case TypeSchemaEnum.Gr2aSchema3:
+                   case TypeSchemaEnum.Gr2aSchema4:
 
                         vehicleCoeff = 1.0f;
                         vehicleCoeffTypeData = TypeDataEnum.percentage;
@@ -225,10 +225,10 @@ namespace IDEcontrolsLibrary
                         centrifugaCoeffTypeData = TypeDataEnum.none;
                         break;
 
-                    case TypeSchemaEnum.schema1Ecc:
-                    case TypeSchemaEnum.schema2Ecc:
-                    case TypeSchemaEnum.schema3Ecc:
-                    case TypeSchemaEnum.schema4Ecc:
+                    case TypeSchemaEnum.Gr2bSchema1:
+                    case TypeSchemaEnum.Gr2bSchema2:
+                    case TypeSchemaEnum.Gr2bSchema3:
+                    case TypeSchemaEnum.Gr2bSchema4:
 
                         vehicleCoeff = 1.0f;
                         vehicleCoeffTypeData = TypeDataEnum.percentage;
@@ -244,29 +244,30 @@ namespace IDEcontrolsLibrary
 
                         break;
 
-                    case TypeSchemaEnum.schema1:
-                    case TypeSchemaEnum.schema2:
-                    case TypeSchemaEnum.schema3:
-                    case TypeSchemaEnum.schema4:
+                    case TypeSchemaEnum.Gr1Schema1:
+                    case TypeSchemaEnum.Gr1Schema2:
+                    case TypeSchemaEnum.Gr1Schema3:
+                    case TypeSchemaEnum.Gr1Schema4:
                     case TypeSchemaEnum.TresponteROAD:
 
                         break;
 
-                    case TypeSchemaEnum.schema5:
+                    case TypeSchemaEnum.Gr3Schema5:
+                    case TypeSchemaEnum.Gr4Schema5:
 
                         break;
             }
 
             switch (TypeSchema)
             {
-                case TypeSchemaEnum.schema1:
-                case TypeSchemaEnum.schema2:
-                case TypeSchemaEnum.schema3:
-                case TypeSchemaEnum.schema4:
-                case TypeSchemaEnum.schema1Perm:
-                case TypeSchemaEnum.schema2Perm:
-                case TypeSchemaEnum.schema3Perm:
-                case TypeSchemaEnum.schema4Perm:
+                case TypeSchemaEnum.Gr1Schema1:
+                case TypeSchemaEnum.Gr1Schema2:
+                case TypeSchemaEnum.Gr1Schema3:
+                case TypeSchemaEnum.Gr1Schema4:
+                case TypeSchemaEnum.Gr2aSchema1:
+                case TypeSchemaEnum.Gr2aSchema2:
+                case TypeSchemaEnum.Gr2aSchema3:
+                case TypeSchemaEnum.Gr2aSchema4:
 
                     countAllowVehicle =bridgeDefinition.CountAllowVehicle(TypeSchema);
 
@@ -316,7 +317,8 @@ namespace IDEcontrolsLibrary
                 // Scheme 5 has no direction variation, so a single scheme is made, and only if at
                 // least one lane has a scheme-5 lane load. It passes a null variation, and the
                 // path code treats null as no direction change.
-                case TypeSchemaEnum.schema5:
+                case TypeSchemaEnum.Gr3Schema5:
+                case TypeSchemaEnum.Gr4Schema5:
                     // Load distribution canonical scheme 5 are only 1.
                     int countLaneSchema5 = 0;
                     for (int i = 0; i < bridgeDefinition.wn.Count; i++)
@@ -466,7 +468,7 @@ namespace IDEcontrolsLibrary
         }
 
         /// <summary>
-        /// Creates one rail scheme. Rail schemes always use the schema1 type; the load name goes
+        /// Creates one rail scheme. Rail schemes always use the Gr1Schema1 type; the load name goes
         /// into Description, and the name gets a "Schema-" prefix.
         /// </summary>
         private void AddSchemaDefault2_RFI(ref SortedList<Int32, TemplateBase> templates, BridgeDefinition def, String Name,String TypeLoad, IList<int> variation)
@@ -481,7 +483,7 @@ namespace IDEcontrolsLibrary
             schema.NumPositions = 0;
             schema.Paths = new SortedList<int, VehiclePath>();
             schema.Positions = new SortedList<int, VehiclePosition>();
-            schema.TypeSchema = UtilityLibrary.Tipi.TypeSchemaEnum.schema1;
+            schema.TypeSchema = UtilityLibrary.Tipi.TypeSchemaEnum.Gr1Schema1;
             templates.Add(schema.Key, schema);
             this.SetPathAndPositions_RAIL(ref templates,schema, def, variation);
             
@@ -706,8 +708,8 @@ namespace IDEcontrolsLibrary
                     p.Schema = schema.Key;
                     switch (schema.TypeSchema)
                     {
-                        case TypeSchemaEnum.schema1Perm:
-                        case TypeSchemaEnum.schema1:
+                        case TypeSchemaEnum.Gr2aSchema1:
+                        case TypeSchemaEnum.Gr1Schema1:
 
                             if (templates.ContainsKey(def.wn[i].LaneLoadsSchema1))
                             {
@@ -733,8 +735,8 @@ namespace IDEcontrolsLibrary
                            
                             SetVehicleLoadDirection(def, variation, p, VehicleCount, i);
                             break;
-                        case TypeSchemaEnum.schema2Perm:
-                        case TypeSchemaEnum.schema2:
+                        case TypeSchemaEnum.Gr2aSchema2:
+                        case TypeSchemaEnum.Gr1Schema2:
 
                             if (templates.ContainsKey(def.wn[i].LaneLoadsSchema2))
                             {
@@ -751,8 +753,8 @@ namespace IDEcontrolsLibrary
 
                             SetVehicleLoadDirection(def, variation, p, VehicleCount, i);
                             break;
-                        case TypeSchemaEnum.schema3Perm:
-                        case TypeSchemaEnum.schema3:
+                        case TypeSchemaEnum.Gr2aSchema3:
+                        case TypeSchemaEnum.Gr1Schema3:
 
                             if (templates.ContainsKey(def.wn[i].LaneLoadsSchema3))
                             {
@@ -769,8 +771,8 @@ namespace IDEcontrolsLibrary
 
                             SetVehicleLoadDirection(def, variation, p, VehicleCount, i);
                             break;
-                        case TypeSchemaEnum.schema4Perm:
-                        case TypeSchemaEnum.schema4:
+                        case TypeSchemaEnum.Gr2aSchema4:
+                        case TypeSchemaEnum.Gr1Schema4:
 
                             if (templates.ContainsKey(def.wn[i].LaneLoadsSchema4))
                             {
@@ -787,7 +789,8 @@ namespace IDEcontrolsLibrary
 
                             SetVehicleLoadDirection(def, variation, p, VehicleCount, i);
                             break;
-                        case TypeSchemaEnum.schema5:
+                        case TypeSchemaEnum.Gr3Schema5:
+                        case TypeSchemaEnum.Gr4Schema5:
                             if (templates.ContainsKey(def.wn[i].LaneLoadsSchema5))
                             {
                                 p.AreaLoad = def.wn[i].LaneLoadsSchema5;
@@ -816,10 +819,10 @@ namespace IDEcontrolsLibrary
 
             TypeSchemaEnum ts = schema.TypeSchema;  
             switch (ts) {
-                   case TypeSchemaEnum.schema1Perm:
-                   case TypeSchemaEnum.schema2Perm:
-                   case TypeSchemaEnum.schema3Perm:
-                   case TypeSchemaEnum.schema4Perm:
+                   case TypeSchemaEnum.Gr2aSchema1:
+                   case TypeSchemaEnum.Gr2aSchema2:
+                   case TypeSchemaEnum.Gr2aSchema3:
+                   case TypeSchemaEnum.Gr2aSchema4:
 
                         schema.FrenaturaCoeff = 1.0f;
                         break;

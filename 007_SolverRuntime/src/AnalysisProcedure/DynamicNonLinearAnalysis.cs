@@ -45,13 +45,14 @@ namespace SolverRuntime.AnalysisProcedure
             bool fineAnalisi = false;
             int step = 0;
             double alpha = 1.0;
-            // Methods in this list run with alpha 0 and all others with 1.0. The value goes by ref
-            // into the integrator's UpdateK, so it can be changed there before each solve.
+            // The methods and integrators in this list run with alpha 0, all others with 1.0. The
+            // value goes by ref into the integrator's UpdateK, so it can be changed there before
+            // each solve.
             if (an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.CENTRAL_DIFFERENCE ||
-                an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.BETA_NEWMARK ||
+                an.IntegrationMethod == UtilityLibrary.Tipi.IntegratorEnum.NewmarkMethod ||
                 an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.GAMMA_METHOD ||
-                an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.WILSON_THETA ||
-                an.Method == UtilityLibrary.Tipi.AnalysisMethodEnum.HILBER_HUGHES_TAYLOR )
+                an.IntegrationMethod == UtilityLibrary.Tipi.IntegratorEnum.WilsonMethod ||
+                an.IntegrationMethod == UtilityLibrary.Tipi.IntegratorEnum.HHTmethod )
                     alpha = 0;
 
             NumericalProcedure.EquiSolnAlgo theAlgorithm = NumericalProcedure.EquiSolnAlgo.NewEquiSolnAlgoDynamic(an, Combination);

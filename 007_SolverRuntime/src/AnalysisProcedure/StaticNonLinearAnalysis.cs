@@ -71,7 +71,7 @@ namespace SolverRuntime.AnalysisProcedure
             // start from the current stiffness (1).
             double selectivePseudoForce = 1;
             if ((an.Method == AnalysisMethodEnum.ModifiedNewtonRaphson) ||
-                (an.Method == AnalysisMethodEnum.ModArcLength) ||
+                (an.Method == AnalysisMethodEnum.ArcLengthModified) ||
                 (an.Method == AnalysisMethodEnum.ModArcLengthContact) ||
                 (an.Method == AnalysisMethodEnum.ModContact) ||
                 (an.Method == AnalysisMethodEnum.ModDisplacement))

@@ -64,7 +64,7 @@ namespace SolverRuntime.Integrator
                tr = new Newmark();
                break;
 
-            case IntegratorEnum.HHT2:
+            case IntegratorEnum.HHTmethod:
                tr = new HHT2();
                break;
 
@@ -321,7 +321,7 @@ namespace SolverRuntime.Integrator
             // DynamicTheta as well.
             scale = an.DynamicTheta * ScaleFactor;
          }
-         else if (an.IntegrationMethod == IntegratorEnum.HHT2)
+         else if (an.IntegrationMethod == IntegratorEnum.HHTmethod)
          {
             scale = ScaleFactor;
          }
@@ -522,7 +522,7 @@ namespace SolverRuntime.Integrator
          {
             scale = ScaleFactor;
          }
-         else if (an.IntegrationMethod == IntegratorEnum.HHT2)
+         else if (an.IntegrationMethod == IntegratorEnum.HHTmethod)
          {
             scale = ScaleFactor;
          }

@@ -144,11 +144,11 @@ namespace SolverRuntime.Integrator
         /// </summary>
         internal void WilsonStiffnessMatrix(Program p, Collections Collections, LinearSystem LS, DampingCriterionEnum dampingCriterion, ref double c1, ref double c2, ref double c3, ref double[] DampingCoefficient)
         {
-            // The effective matrix is only augmented for the Classical and Newton damping
+            // The effective matrix is only augmented for the Rayleigh and Newton damping
             // criteria; otherwise the tangent stiffness is left as assembled.
             p.IndexFactK = ModelManager.AssembleKtang(p, Collections, 0, true);
 
-            if (dampingCriterion == DampingCriterionEnum.Classical || dampingCriterion == DampingCriterionEnum.Newton)
+            if (dampingCriterion == DampingCriterionEnum.Rayleigh || dampingCriterion == DampingCriterionEnum.Newton)
             {
                 // With Rayleigh damping C = a0*M + a1*K, the term c2*C + c3*M splits into a mass
                 // factor a0*c2 + c3 and a stiffness factor a1*c2.
@@ -166,7 +166,7 @@ namespace SolverRuntime.Integrator
         {
             StepDynamicLoad.Zero();
 
-            if (dampingCriterion == DampingCriterionEnum.Classical || dampingCriterion == DampingCriterionEnum.Newton)
+            if (dampingCriterion == DampingCriterionEnum.Rayleigh || dampingCriterion == DampingCriterionEnum.Newton)
             {
                 // The coefficients multiply the start-of-step velocity and acceleration;
                 // DampingCoefficient[0] scales M and DampingCoefficient[1] scales K, as in the
@@ -188,7 +188,7 @@ namespace SolverRuntime.Integrator
         internal override void formUnbalance(Program p, Collections Collections, Analysis an)
         {
             base.formUnbalance(p, Collections, an); //definisce p.LS.b come la somma dei carichi esterni e dei carichi dovuti al contatto
-            if (an.DampingCriterion == DampingCriterionEnum.Classical || an.DampingCriterion == DampingCriterionEnum.Newton)
+            if (an.DampingCriterion == DampingCriterionEnum.Rayleigh || an.DampingCriterion == DampingCriterionEnum.Newton)
             {
                 for (int i = 0; i < p.LS.N; i++)
                 {

@@ -653,7 +653,7 @@ namespace ModelManagement
                             break;
                         }
 
-                    case ElementTypeEnum.Tunnel:
+                    case ElementTypeEnum.BarrelVault:
                         {
                             Objects.BarrelVault tunnel = ModelStretching.ElementSelected.GetAs<Objects.BarrelVault>();
                             for (int i = 0, loopTo3 = tunnel.NodeKeys.Count() - 1; i <= loopTo3; i++)
@@ -673,7 +673,7 @@ namespace ModelManagement
                             }
 
                             var singlePolyLineThickness = ThicknessBold();
-                            // Tunnels have two more handles, NodeInKey1 and NodeInKey2. Their
+                            // Barrel vaults have two more handles, NodeInKey1 and NodeInKey2. Their
                             // colour comes from each node's Selected flag, not from BasePointKey.
                             if (tunnel.NodeInKey1.Selected)
                             {

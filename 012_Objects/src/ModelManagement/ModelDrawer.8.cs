@@ -183,7 +183,7 @@ namespace ModelManagement
                     case ViewColorElementEnum.bySpringPhase:
                         // Only quads take their colour from their own spring phase in the
                         // displaced view. Fibres in this mode get the unloaded colour.
-                        colX = CustomConverter.GetXNAcolorFromSpringPhaseEnum(q.Spring.Phase, ResponseTypeEnum.SpringPhase);
+                        colX = CustomConverter.GetXNAcolorFromSpringPhaseEnum(q.Spring.Phase, ResponseTypeEnum.QuadDiagonalPhase);
                         break;
 
                     default:

@@ -363,7 +363,7 @@ namespace ModelManagement {
                     break;
                 #endregion
                 #region GeometryLineRestraint
-                case ElementTypeEnum.LineRestraintFrame:
+                case ElementTypeEnum.GeometryLineRestraint:
                     switch (ResponseType) {
                         case WindowResponseTypeEnum.ZeroPointReactions:
                         case WindowResponseTypeEnum.Stiffness:

@@ -421,20 +421,16 @@ namespace Objects
             Spring return_value = null;
             switch (response)
             {
-                case ResponseTypeEnum.InterfaceNormalForce1:
-                case ResponseTypeEnum.InterfaceNormalStress1:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     return_value = _trasv_1[p];
                     break;
-                case ResponseTypeEnum.InterfaceNormalForce2:
-                case ResponseTypeEnum.InterfaceNormalStress2:
+                case ResponseTypeEnum.InterfaceTransversal2:
                     return_value = _trasv_2[p];
                     break;
-                case ResponseTypeEnum.InterfaceShearForce1:
-                case ResponseTypeEnum.InterfaceShearStress1:
+                case ResponseTypeEnum.InterfaceSlid:
                     return_value = _slid[p];
                     break;
-                case ResponseTypeEnum.InterfaceShearForce2:
-                case ResponseTypeEnum.InterfaceShearStress2:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     return_value = _slidOutPlan[p];
                     break;
             }
@@ -448,24 +444,24 @@ namespace Objects
             int return_value = 0;
             switch (response)
             {
-                case ResponseTypeEnum.InterfaceNormalForce1:
-                case ResponseTypeEnum.InterfaceNormalStress1:
+                case ResponseTypeEnum.InterfaceTransversal1:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
                 case ResponseTypeEnum.PierCrackingIndex:
                     if (_trasv_1 != null)
                         return_value = _trasv_1.Count;
                     break;
-                case ResponseTypeEnum.InterfaceNormalForce2:
-                case ResponseTypeEnum.InterfaceNormalStress2:
+                case ResponseTypeEnum.InterfaceTransversal2:
+                case ResponseTypeEnum.InterfaceTransversal2Phase:
                     if (_trasv_2 != null)
                         return_value = _trasv_2.Count;
                     break;
-                case ResponseTypeEnum.InterfaceShearForce1:
-                case ResponseTypeEnum.InterfaceShearStress1:
+                case ResponseTypeEnum.InterfaceSlid:
+                case ResponseTypeEnum.InterfaceSlidPhase:
                     if (_slid != null)
                         return_value = _slid.Count;
                     break;
-                case ResponseTypeEnum.InterfaceShearForce2:
-                case ResponseTypeEnum.InterfaceShearStress2:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                     if (_slidOutPlan != null)
                         return_value = _slidOutPlan.Count;
                     break;

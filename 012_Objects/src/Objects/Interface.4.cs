@@ -36,18 +36,18 @@ namespace Objects
             bool Trasv = false;
             switch (response)
             {
-                case ResponseTypeEnum.bending_xx:
-                case ResponseTypeEnum.bending_IntEl_xx:
-                case ResponseTypeEnum.bending_IntEl_yy:
-                case ResponseTypeEnum.plasticity_xx:
-                case ResponseTypeEnum.plasticity_IntEl_xx:
-                case ResponseTypeEnum.plasticity_IntEl_yy:
+                case ResponseTypeEnum.InterfaceTransversal1:
+                case ResponseTypeEnum.InterfaceSlid:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
+                case ResponseTypeEnum.InterfaceSlidPhase:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                     Trasv = true;
                     break;
-                case ResponseTypeEnum.bending_yy:
-                case ResponseTypeEnum.plasticity_yy:
-                    // For yy responses the patches are drawn only when the Trasv_2 springs exist;
-                    // otherwise the whole face is drawn instead.
+                case ResponseTypeEnum.InterfaceTransversal2:
+                case ResponseTypeEnum.InterfaceTransversal2Phase:
+                    // For the Transversal2 responses the patches are drawn only when the Trasv_2
+                    // springs exist; otherwise the whole face is drawn instead.
                     if (v.Trasv_2 != null)
                         Trasv = true;
                     break;
@@ -86,10 +86,10 @@ namespace Objects
 
                     switch (response)
                     {
-                        case ResponseTypeEnum.bending_xx:
-                        case ResponseTypeEnum.bending_yy:
-                        case ResponseTypeEnum.bending_IntEl_xx:
-                        case ResponseTypeEnum.bending_IntEl_yy:
+                        case ResponseTypeEnum.InterfaceTransversal1:
+                        case ResponseTypeEnum.InterfaceTransversal2:
+                        case ResponseTypeEnum.InterfaceSlid:
+                        case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                             // When the map limits match and no update is requested, the value
                             // scale has no range, so the fixed interface colour is used.
                             if (VMax != VMin || ModelDrawer.UpdateColorMap)
@@ -97,16 +97,16 @@ namespace Objects
                                 double StressVal = VMin;
                                 switch (response)
                                 {                                    
-                                    case ResponseTypeEnum.bending_xx:
+                                    case ResponseTypeEnum.InterfaceTransversal1:
                                         StressVal = v.Trasv_1[k].GetStress();
                                         break;
-                                    case ResponseTypeEnum.bending_yy:
+                                    case ResponseTypeEnum.InterfaceTransversal2:
                                         StressVal = v.Trasv_2[k].GetStress();
                                         break;
-                                    case ResponseTypeEnum.bending_IntEl_xx:
+                                    case ResponseTypeEnum.InterfaceSlid:
                                         StressVal = Math.Abs(v.Slid[k].GetStress());
                                         break;
-                                    case ResponseTypeEnum.bending_IntEl_yy:
+                                    case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                                         StressVal = Math.Abs(v.SlidOutPlan[k].GetStress());
                                         break;
                                     default:
@@ -127,19 +127,19 @@ namespace Objects
                             else
                                 CustomColor = ModelDrawer.InterfaceSettings.Color;
                             break;
-                        case ResponseTypeEnum.plasticity_xx:
+                        case ResponseTypeEnum.InterfaceTransversal1Phase:
                             PhaseEnum valueIn = v.Trasv_1[k].Phase;
                             if (v.Trasv_1[k] is SpringHysteretic)
                                 valueIn = ((SpringHysteretic)v.Trasv_1[k]).TPhase;
                             CustomColor = CustomConverter.GetXNAcolorFromSpringPhaseEnum(valueIn, response);
                             break;
-                        case ResponseTypeEnum.plasticity_yy:
+                        case ResponseTypeEnum.InterfaceTransversal2Phase:
                             CustomColor = CustomConverter.GetXNAcolorFromSpringPhaseEnum(v.Trasv_2[k].Phase, response);
                             break;
-                        case ResponseTypeEnum.plasticity_IntEl_xx:
+                        case ResponseTypeEnum.InterfaceSlidPhase:
                             CustomColor = CustomConverter.GetXNAcolorFromSpringPhaseEnum(v.Slid[k].Phase, response);
                             break;
-                        case ResponseTypeEnum.plasticity_IntEl_yy:
+                        case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                             CustomColor = CustomConverter.GetXNAcolorFromSpringPhaseEnum(v.SlidOutPlan[k].Phase, response);
                             break;
                         default:

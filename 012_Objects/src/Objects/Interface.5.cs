@@ -170,10 +170,10 @@ namespace Objects
             Interface I = this;
             Forze = new();
             Momenti = new();
-            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTrasversal1Var, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTrasversal2Var, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlid1Var, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlid2Var, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTransversal1, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTransversal2, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlid, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlidOutOfPlan, ref Forze, ref Momenti);
         }
         /// <summary>
         /// Accumulates into Forze and Momenti, which the caller must initialise; a band that is
@@ -184,25 +184,25 @@ namespace Objects
             int count = 0;
             switch (response)
             {
-                case ResponseTypeEnum.InterfaceTrasversal1Var:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     if (I.Trasv_1 != null)
                     {
                         count = I.Trasv_1.Count();
                     }
                     break;
-                case ResponseTypeEnum.InterfaceTrasversal2Var:
+                case ResponseTypeEnum.InterfaceTransversal2:
                     if (I.Trasv_2 != null)
                     {
                         count = I.Trasv_2.Count();
                     }
                     break;
-                case ResponseTypeEnum.InterfaceSlid1Var:
+                case ResponseTypeEnum.InterfaceSlid:
                     if (I.Slid != null)
                     {
                         count = I.Slid.Count();
                     }
                     break;
-                case ResponseTypeEnum.InterfaceSlid2Var:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     if (I.SlidOutPlan != null)
                     {
                         count = I.SlidOutPlan.Count();
@@ -223,7 +223,7 @@ namespace Objects
                 for (int i = 0; i < count; i++)
                 {
                     Vector2[] VintLoc = GetAreaTrasvSpringIntrinsicCoordinates(i, response);
-                    if (response == ResponseTypeEnum.InterfaceTrasversal1Var || response == ResponseTypeEnum.InterfaceTrasversal2Var)
+                    if (response == ResponseTypeEnum.InterfaceTransversal1 || response == ResponseTypeEnum.InterfaceTransversal2)
                     {
                         VbarLoc.X = 0;
                         VbarLoc.Y = 0;
@@ -237,7 +237,7 @@ namespace Objects
                         // corners.
                         VbarLoc /= 4;
                     }
-                    else if (response == ResponseTypeEnum.InterfaceSlid2Var)
+                    else if (response == ResponseTypeEnum.InterfaceSlidOutOfPlan)
                     {
                         // Out-of-plane springs use only the first two indices, placed at +Length/2
                         // and -Length/2; any later index keeps the last arm that was set.
@@ -253,7 +253,7 @@ namespace Objects
                     magnitude = 0;
                     switch (response)
                     {
-                        case ResponseTypeEnum.InterfaceTrasversal1Var:
+                        case ResponseTypeEnum.InterfaceTransversal1:
                             magnitude = Convert.ToSingle(I.Trasv_1[i].F);
                             // On a geometric restraint, the F0 of a hysteretic spring is added to
                             // the force but not to the moments.
@@ -275,19 +275,19 @@ namespace Objects
                             Momenti.Z = Momenti.Z + magnitude * VbarLoc.X;
                             Momenti.X = Momenti.X + magnitude * VbarLoc.Y;
                             break;
-                        case ResponseTypeEnum.InterfaceTrasversal2Var:
+                        case ResponseTypeEnum.InterfaceTransversal2:
                             magnitude = Convert.ToSingle(I.Trasv_2[i].F);
                             Forze.Y = Forze.Y + magnitude;
                             Momenti.Z = Momenti.Z + magnitude * VbarLoc.X;
                             Momenti.X = Momenti.X + magnitude * VbarLoc.Y;
                             break;
-                        case ResponseTypeEnum.InterfaceSlid1Var:
+                        case ResponseTypeEnum.InterfaceSlid:
                             // The sliding force is negated to match the sign convention of the
                             // resultants.
                             magnitude = -Convert.ToSingle(I.Slid[i].F);
                             Forze.X = Forze.X + magnitude;
                             break;
-                        case ResponseTypeEnum.InterfaceSlid2Var:
+                        case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                             magnitude = -Convert.ToSingle(I.SlidOutPlan[i].F);
                             Forze.Z = Forze.Z + magnitude;
                             Momenti.Y = Momenti.Y + magnitude * VbarLoc.X;

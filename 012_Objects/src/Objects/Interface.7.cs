@@ -341,7 +341,7 @@ namespace Objects
                 t2 = 2;
             springsSD[1] = SpringOperations.NewSpring(law2[t2].Type);
 
-            springsSD[0].Area = GetAreaSpring(0, ResponseTypeEnum.Sliding);
+            springsSD[0].Area = GetAreaSpring(0, ResponseTypeEnum.InterfaceSlid);
             // Both sliding springs use the single full-face area from the intrinsic square from -1
             // to 1.
             springsSD[1].Area = springsSD[0].Area;
@@ -398,8 +398,8 @@ namespace Objects
 
             // The out-of-plane area is split at intrinsic X = 0 into two halves, index 0 on the
             // left and index 1 on the right.
-            springsSDbOutPlan[0].Area = GetAreaSpring(0, ResponseTypeEnum.SlidingOutPlane);
-            springsSDbOutPlan[1].Area = GetAreaSpring(1, ResponseTypeEnum.SlidingOutPlane);
+            springsSDbOutPlan[0].Area = GetAreaSpring(0, ResponseTypeEnum.InterfaceSlidOutOfPlan);
+            springsSDbOutPlan[1].Area = GetAreaSpring(1, ResponseTypeEnum.InterfaceSlidOutOfPlan);
 
             if (I.Ngroup == 1)
             {
@@ -447,16 +447,16 @@ namespace Objects
                 I.SlidOutPlan[0] = ObjectCopier.Clone<Spring>(springsSDbOutPlan[0]);
                 I.SlidOutPlan[1] = ObjectCopier.Clone<Spring>(springsSDbOutPlan[0]);
 
-                I.SlidOutPlan[0].Area = GetAreaSpring(0, ResponseTypeEnum.SlidingOutPlane);
-                I.SlidOutPlan[1].Area = GetAreaSpring(1, ResponseTypeEnum.SlidingOutPlane);
+                I.SlidOutPlan[0].Area = GetAreaSpring(0, ResponseTypeEnum.InterfaceSlidOutOfPlan);
+                I.SlidOutPlan[1].Area = GetAreaSpring(1, ResponseTypeEnum.InterfaceSlidOutOfPlan);
 
                 SpringOperations.SetInterfaceSlidSpring(e2, I.ReferenceSystem, n1.Key, n2.Key, n1.Point, n2.Point, I, law2[t4], springsSDbOutPlan[1], ModelOperations.CheckTorsionalModel(), indFace2, UseL_Sliding);
 
                 I.SlidOutPlan[2] = ObjectCopier.Clone<Spring>(springsSDbOutPlan[1]);
                 I.SlidOutPlan[3] = ObjectCopier.Clone<Spring>(springsSDbOutPlan[1]);
 
-                I.SlidOutPlan[2].Area = GetAreaSpring(0, ResponseTypeEnum.SlidingOutPlane);
-                I.SlidOutPlan[3].Area = GetAreaSpring(1, ResponseTypeEnum.SlidingOutPlane);
+                I.SlidOutPlan[2].Area = GetAreaSpring(0, ResponseTypeEnum.InterfaceSlidOutOfPlan);
+                I.SlidOutPlan[3].Area = GetAreaSpring(1, ResponseTypeEnum.InterfaceSlidOutOfPlan);
             }
         }
 
@@ -497,9 +497,9 @@ namespace Objects
 
             // The point is tested against the left half first. Otherwise index 1, the right half,
             // is returned.
-            if (!Operations.puntoInternoAPoligono(GetVertAreaSpringCoordinates(indSlidOutPlane, ResponseTypeEnum.SlidingOutPlane), p, -1))
+            if (!Operations.puntoInternoAPoligono(GetVertAreaSpringCoordinates(indSlidOutPlane, ResponseTypeEnum.InterfaceSlidOutOfPlan), p, -1))
             {
-                Operations.puntoInternoAPoligono(GetVertAreaSpringCoordinates(++indSlidOutPlane, ResponseTypeEnum.SlidingOutPlane), p, -1);
+                Operations.puntoInternoAPoligono(GetVertAreaSpringCoordinates(++indSlidOutPlane, ResponseTypeEnum.InterfaceSlidOutOfPlan), p, -1);
             }
 
             return indSlidOutPlane;
@@ -583,8 +583,10 @@ namespace Objects
             switch (response)
             {
                 case ResponseTypeEnum.Traslation:
-                case ResponseTypeEnum.Traslation_1:
-                case ResponseTypeEnum.Traslation_2:
+                case ResponseTypeEnum.InterfaceTransversal1:
+                case ResponseTypeEnum.InterfaceTransversal2:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
+                case ResponseTypeEnum.InterfaceTransversal2Phase:
                 case ResponseTypeEnum.Traslation_1_2:
                     // Converts a flat index to one-based row and column. For example, with Ncol =
                     // 3 and p = 4, i = 2 and j = 2.
@@ -593,7 +595,8 @@ namespace Objects
                     o = GetAreaTrasvSpringIntrinsicCoordinates(i, j);
                     break;
 
-                case ResponseTypeEnum.Sliding:
+                case ResponseTypeEnum.InterfaceSlid:
+                case ResponseTypeEnum.InterfaceSlidPhase:
                 case ResponseTypeEnum.SlidingTheta:
                     o[0].X = -1;
                     o[0].Y = -1;
@@ -605,7 +608,8 @@ namespace Objects
                     o[3].Y = 1;
                     break;
 
-                case ResponseTypeEnum.SlidingOutPlane:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                 case ResponseTypeEnum.SlidingThetaOutPlane:
                     // Any p other than 0 selects the right half.
                     switch (p)

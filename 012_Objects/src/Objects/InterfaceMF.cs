@@ -590,12 +590,12 @@ namespace Objects {
 
         /// <summary>
         /// SN has no spring list and returns null. Any response not listed, including the
-        /// d-prefixed ones, also returns null. An index p outside the list throws.
+        /// Phase ones, also returns null. An index p outside the list throws.
         /// </summary>
         public Spring GetSpringByResponse(ResponseTypeEnum response, int p) {
             Spring sp = null;
             switch (response) {
-                case ResponseTypeEnum.ST:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     sp = _trasv[p];
                     break;
 
@@ -603,11 +603,11 @@ namespace Objects {
                     sp = null;
                     break;
 
-                case ResponseTypeEnum.SS:
+                case ResponseTypeEnum.InterfaceSlid:
                     sp = _slid[p];
                     break;
 
-                case ResponseTypeEnum.SB:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     sp = _slidOutPlan[p];
                     break;
 
@@ -623,22 +623,22 @@ namespace Objects {
         public int GetNumberOfSprings(ResponseTypeEnum response) {
             int number = 0;
             switch (response) {
-                case ResponseTypeEnum.ST:
-                case ResponseTypeEnum.dST:
+                case ResponseTypeEnum.InterfaceTransversal1:
+                case ResponseTypeEnum.InterfaceTransversal1Phase:
                     if (_trasv != null) {
                         number = _trasv.Count;
                     }
                     break;
 
-                case ResponseTypeEnum.SS:
-                case ResponseTypeEnum.dSS:
+                case ResponseTypeEnum.InterfaceSlid:
+                case ResponseTypeEnum.InterfaceSlidPhase:
                     if (_slid != null) {
                         number = _slid.Count;
                     }
                     break;
 
-                case ResponseTypeEnum.SB:
-                case ResponseTypeEnum.dSB:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlanPhase:
                     if (_slidOutPlan != null) {
                         number = _slidOutPlan.Count;
                     }

@@ -679,16 +679,16 @@ namespace Objects
             Spring spring = null;
             switch (response)
             {
-                case ResponseTypeEnum.Spring_Rq:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     spring = _trasv_1[p];
                     break;
-                case ResponseTypeEnum.Spring_Rq2:
+                case ResponseTypeEnum.InterfaceTransversal2:
                     spring = _trasv_2[p];
                     break;
-                case ResponseTypeEnum.Spring_Tq:
+                case ResponseTypeEnum.InterfaceSlid:
                     spring = _slid[p];
                     break;
-                case ResponseTypeEnum.Spring_Tqt:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     spring = _slidOutPlan[p];
                     break;
             }
@@ -706,22 +706,22 @@ namespace Objects
             var nmol = 0;
             switch (response)
             {
-                case ResponseTypeEnum.Spring_Rq:
+                case ResponseTypeEnum.InterfaceTransversal1:
                 case ResponseTypeEnum.ElementalStressNX:
                     if (_trasv_1 != null)
                         nmol = _trasv_1.Length;
                     break;
-                case ResponseTypeEnum.Spring_Rq2:
+                case ResponseTypeEnum.InterfaceTransversal2:
                 case ResponseTypeEnum.ElementalStressNY:
                     if (_trasv_2 != null)
                         nmol = _trasv_2.Length;
                     break;
-                case ResponseTypeEnum.Spring_Tq:
+                case ResponseTypeEnum.InterfaceSlid:
                 case ResponseTypeEnum.ElementalStressTXY:
                     if (_slid != null)
                         nmol = _slid.Length;
                     break;
-                case ResponseTypeEnum.Spring_Tqt:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                 case ResponseTypeEnum.ElementalStressTXZ:
                     if (_slidOutPlan != null)
                         nmol = _slidOutPlan.Length;

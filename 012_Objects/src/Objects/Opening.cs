@@ -37,7 +37,7 @@ namespace Objects
             _nodeKeys = new int[4];
             TypeElem = ElementTypeEnum.Opening;
             // A new opening assumes a flat wall until ParentTypeElement is set.
-            _parentTypeElement = ElementTypeEnum.WallPanel;
+            _parentTypeElement = ElementTypeEnum.GeometryPanel;
         }
         /// <summary>
         /// Relabels and revalidates the Alfa rows to match the host type. Call it again after
@@ -48,7 +48,7 @@ namespace Objects
         {
             switch (this._parentTypeElement)
             {
-                case ElementTypeEnum.WallPanel:
+                case ElementTypeEnum.GeometryPanel:
                     SetDisplayNameAttribute("Alfa1", "X1");
                     SetDisplayNameAttribute("Alfa2", "X2");
                     SetDescriptionAttribute("Alfa1", "Abscissa X of P1 in local reference system of panel (0 < X1 < X2)");
@@ -60,7 +60,7 @@ namespace Objects
                     SetValidateAttribute("Alfa1", ValidationTypeEnum.LargerThanMinVal, 0.0f, _alfa2);
                     SetValidateAttribute("Alfa2", ValidationTypeEnum.Positive, _alfa1, 1.0f);
                     break;
-                case ElementTypeEnum.CylindricWall:
+                case ElementTypeEnum.Drum:
                     SetDisplayNameAttribute("Alfa1", "Alfa1");
                     SetDisplayNameAttribute("Alfa2", "Alfa2");
                     SetDescriptionAttribute("Alfa1", "Azimut angle of P1 from X-local axis of drum (0 < Alfa1 < Alfa2)");

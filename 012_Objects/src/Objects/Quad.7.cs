@@ -858,7 +858,7 @@ namespace Objects
 
         /// <summary>
         /// Sliding stiffness of an interface spring on this quad, chosen as in
-        /// SolidOperations.GetSlidingStiffness: the horizontal collocation laws give the in-plane
+        /// SolidOperations.GetSlidingStiffness: the in-plane sliding laws give the in-plane
         /// sliding stiffness, spring 1 of the two-spring torsion model the torsional one, the
         /// others the out-of-plane sliding stiffness.
         /// </summary>
@@ -866,9 +866,9 @@ namespace Objects
         {
             double WS = 0.0;
             double E = Law.E;
-            if (Law.Collocation == ConstitutiveLawCollocation.Horizontal ||
-                Law.Collocation == ConstitutiveLawCollocation.HorizontalVertical ||
-                Law.Collocation == ConstitutiveLawCollocation.Horizontalellipsoidalshearstiffness)
+            if (Law.Collocation == ConstitutiveLawCollocation.InplaneSlidingHorizontal ||
+                Law.Collocation == ConstitutiveLawCollocation.InplaneSlidingVertical ||
+                Law.Collocation == ConstitutiveLawCollocation.InplaneSlidingDir3)
             {
                 if (eI.TypeElem == ElementTypeEnum.Interface)
                     WS = GetSlidingStiffness(eI as Interface, E);

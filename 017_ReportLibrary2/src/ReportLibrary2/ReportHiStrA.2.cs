@@ -79,7 +79,7 @@ namespace ReportLibrary2
             {
                 if (masonryMaterial.PurposeType == PurposeTypeEnum.MasonryMaterial)
                 {
-                    // The as cast gives null for a template that is marked Material_Masonry but is
+                    // The as cast gives null for a template that is marked MasonryMaterial but is
                     // not a MasonryMaterial, and the next line would then throw.
                     MasonryMaterial masonryMaterial2 = masonryMaterial as MasonryMaterial;
                     SetRow(ref table, new object[]

@@ -277,8 +277,7 @@ namespace UtilityLibrary.Tipi
         // 4rd gruop of closed bonds with variable bonds
         [Serialize] Gr4Schema5 = 400,
 
-        // Bridge load schemes (Schema.TypeSchema): TS 1 to 4 from 1001, TS 11 to 14 from 1011,
-        // vertical-load groups from 1101 and braking groups from 1201
+        // Bridge load schemes (Schema.TypeSchema): TS 1 to 4 from 1001, TS 11 to 14 from 1011
         [Serialize] TS1 = 1001,
         [Serialize] TS2 = 1002,
         [Serialize] TS3 = 1003,
@@ -287,33 +286,11 @@ namespace UtilityLibrary.Tipi
         [Serialize] TS12 = 1012,
         [Serialize] TS13 = 1013,
         [Serialize] TS14 = 1014,
-        [Serialize] VerticalLoad_Group1 = 1101,
-        [Serialize] VerticalLoad_Group2 = 1102,
-        [Serialize] VerticalLoad_Group3 = 1103,
-        [Serialize] VerticalLoad_Group4 = 1104,
-        [Serialize] Brake_Group1 = 1201,
-        [Serialize] Brake_Group2 = 1202,
-        [Serialize] Brake_Group3 = 1203,
-        [Serialize] Brake_Group4 = 1204,
 
         /// <summary>
-        /// Load schemes of the template editor (001): schemes 1 to 5 with permanent and eccentric
-        /// variants, and the road-bridge scheme.
+        /// The road-bridge scheme of the template editor (001).
         /// </summary>
-        [Serialize] TresponteROAD = 1205,
-        [Serialize] schema1 = 1206,
-        [Serialize] schema1Ecc = 1207,
-        [Serialize] schema1Perm = 1208,
-        [Serialize] schema2 = 1209,
-        [Serialize] schema2Ecc = 1210,
-        [Serialize] schema2Perm = 1211,
-        [Serialize] schema3 = 1212,
-        [Serialize] schema3Ecc = 1213,
-        [Serialize] schema3Perm = 1214,
-        [Serialize] schema4 = 1215,
-        [Serialize] schema4Ecc = 1216,
-        [Serialize] schema4Perm = 1217,
-        [Serialize] schema5 = 1218
+        [Serialize] TresponteROAD = 1205
     }
 
     /// <summary>
@@ -791,7 +768,7 @@ namespace UtilityLibrary.Tipi
 
         /// <summary>
         /// Colour modes of the 001 IDE controls (base, measure, loads, resistance class, click evidence,
-        /// crack length, results U3/T32).
+        /// crack length).
         /// </summary>
         Base = 113,
         ByClassOfResistance = 114,
@@ -803,8 +780,6 @@ namespace UtilityLibrary.Tipi
         LoadCurves = 120,
         Loads = 121,
         Measure = 122,
-        ResultT32 = 123,
-        ResultU3 = 124,
         VaultLoad = 125
     }
 
@@ -934,18 +909,15 @@ namespace UtilityLibrary.Tipi
         Computational = 1,              // Computational view
 
         /// <summary>
-        /// 2 on: other view kinds the model code tests (results, structure, envelope, master and the
-        /// projection kinds passed as a view type).
+        /// 4 on: other view kinds the model code tests (results, visible, master and the projection
+        /// kinds passed as a view type).
         /// </summary>
-        Shell = 2,
-        Structure = 3,
         D3 = 4,
         Perspective = 5,
         Results = 6,
         Visible = 7,
         Axonometric = 8,
         View3D = 9,
-        ENVELOPE = 10,
         Prospecting = 11,
         Master = 12,
 
@@ -954,7 +926,6 @@ namespace UtilityLibrary.Tipi
         /// </summary>
         Deformed = 13,
         Inactive = 14,
-        ShowResult = 15,
         Undeformed = 16,
         XYView = 17,
         ZXView = 18
@@ -1053,8 +1024,8 @@ namespace UtilityLibrary.Tipi
         [Serialize] RailBridge2,
 
         /// <summary>
-        /// 17 on, explicit: no-wizard states (None, Default, Building) and the bridge kinds and
-        /// shapes the mesher and the bridge wizard dispatch on.
+        /// 17 on, explicit: no-wizard states (None, Default, Building) and the bridge kinds the
+        /// mesher and the bridge wizard dispatch on.
         /// </summary>
         [Serialize] None = 17,
         [Serialize] Default = 18,
@@ -1063,7 +1034,6 @@ namespace UtilityLibrary.Tipi
         [Serialize] BridgeArmatoChiave = 27,
         [Serialize] BridgeArmatoZona = 28,
         [Serialize] BridgeRestauro = 29,
-        [Serialize] GeneneriCircinferenceArc = 30,
         [Serialize] WIZ_CASSEFORMA = 31,
 
     }

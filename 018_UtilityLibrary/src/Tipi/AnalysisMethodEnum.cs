@@ -67,7 +67,6 @@ namespace UtilityLibrary.Tipi
         [Serialize] ArcLengthWithLineSearchRegulaFalsi = 503,
         [Serialize] ArcLengthWithLineSearchSecantNewton = 504,
         [Serialize] Arc_Length_control = 505,
-        [Serialize] BETA_NEWMARK = 506,
         [Serialize] BathePardoePorcar = 507,
         [Serialize] BfgsEverettBathe = 508,
         [Serialize] CENTRAL_DIFFERENCE = 509,
@@ -77,15 +76,12 @@ namespace UtilityLibrary.Tipi
         [Serialize] EverettBathe = 513,
         [Serialize] GAMMA_METHOD = 514,
         [Serialize] HHT_load_control = 515,
-        [Serialize] HILBER_HUGHES_TAYLOR = 516,
         [Serialize] Limit_Analysis_Adaptive_From_Top_SF = 517,
         [Serialize] Limit_Analysis_Fixed_SF = 518,
         [Serialize] Limit_Analysis_Forced_Roof_SF = 519,
-        [Serialize] ModArcLength = 520,
         [Serialize] ModArcLengthContact = 521,
         [Serialize] ModContact = 522,
         [Serialize] ModDisplacement = 523,
-        [Serialize] WILSON_THETA = 524,
         [Serialize] XPost_Roof_Collapse = 525,
         [Serialize] XPost_Static = 526
     }

@@ -48,15 +48,9 @@ namespace UtilityLibrary.Tipi
         OutOfplaneSlidingDir3,
 
         /// <summary>
-        /// 16 on: collocations read by the solid, fibre-bond, interface, micro-model (arch, bed,
-        /// joints), spring and vertex code.
+        /// 19 on: collocations read by the fibre-bond, interface, micro-model (arch, bed, joints),
+        /// spring and vertex code.
         /// </summary>
-        [Serialize]
-        Horizontal = 16,
-        [Serialize]
-        HorizontalVertical = 17,
-        [Serialize]
-        Horizontalellipsoidalshearstiffness = 18,
         [Serialize]
         Bilinear_CBOND200 = 19,
         [Serialize]

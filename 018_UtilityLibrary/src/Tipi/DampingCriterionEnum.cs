@@ -23,12 +23,10 @@ namespace UtilityLibrary.Tipi
         /// <summary>
         /// Damping criteria of the solver runtime integrators.
         /// </summary>
-        [Serialize] Classical = 5,
         [Serialize] FirstFrequency = 6,
         [Serialize] Newmark = 7,
         [Serialize] Newton = 8,
         [Serialize] UserDefined = 9,
-        [Serialize] damping_constants = 10,
         [Serialize] modal_damping = 11
     }
 }

@@ -107,12 +107,8 @@ namespace UtilityLibrary.Tipi
         /// Geometry and load-cell kinds named by the model code, in the geometry band from 36.
         /// </summary>
         [Serialize("Abside", null, true, int.MaxValue, false, 0, false, false, false)] Abside = 36,
-        [Serialize("CylindricWall", null, true, int.MaxValue, false, 0, false, false, false)] CylindricWall = 37,
-        [Serialize("WallPanel", null, true, int.MaxValue, false, 0, false, false, false)] WallPanel = 38,
         [Serialize("SpicchioVault", null, true, int.MaxValue, false, 0, false, false, false)] SpicchioVault = 39,
-        [Serialize("Tunnel", null, true, int.MaxValue, false, 0, false, false, false)] Tunnel = 40,
         [Serialize("OpeningFrame", null, true, int.MaxValue, false, 0, false, false, false)] OpeningFrame = 41,
-        [Serialize("LineRestraintFrame", null, true, int.MaxValue, false, 0, false, false, false)] LineRestraintFrame = 42,
         [Serialize("GeometryLineVaultLoad", null, true, int.MaxValue, false, 0, false, false, false)] GeometryLineVaultLoad = 43,
         [Serialize("GeometryMemb", null, true, int.MaxValue, false, 0, false, false, false)] GeometryMemb = 44,
         [Serialize("GeometryQuadMesh", null, true, int.MaxValue, false, 0, false, false, false)] GeometryQuadMesh = 45,
@@ -187,12 +183,10 @@ namespace UtilityLibrary.Tipi
         [Serialize("Hook", null, true, int.MaxValue, false, 0, false, false, false)] Hook = 213,
 
         /// <summary>
-        /// Attachment kinds of the IDE (block, diode, ideal diode) in the geometry band, and the
-        /// solid-element delete tag in the analysis band.
+        /// Attachment kinds of the IDE (block, diode, ideal diode) in the geometry band.
         /// </summary>
         [Serialize("Block", null, true, int.MaxValue, false, 0, false, false, false)] Block = 60,
         [Serialize("Diode", null, true, int.MaxValue, false, 0, false, false, false)] Diode = 61,
-        [Serialize("IdealDiode", null, true, int.MaxValue, false, 0, false, false, false)] IdealDiode = 62,
-        [Serialize("SolidElement", null, true, int.MaxValue, false, 0, false, false, false)] SolidElement = 165
+        [Serialize("IdealDiode", null, true, int.MaxValue, false, 0, false, false, false)] IdealDiode = 62
     };
 }

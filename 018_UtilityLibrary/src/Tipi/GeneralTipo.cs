@@ -47,14 +47,8 @@ namespace UtilityLibrary.Tipi
         Material_Dummy = 14,
         [Serialize("Material_CarbonFiber")]
         Material_CarbonFiber = 15,
-        [Serialize("Material_Wood")]
-        Material_Wood = 16,
         [Serialize("Material_Stone")]
         Material_Stone = 17,
-        [Serialize("Material_Masonry")]
-        Material_Masonry = 18,
-        [Serialize("ShellMaterial")]
-        ShellMaterial = 19,
         [Serialize("TrussMaterial")]
         TrussMaterial = 20,
         [Serialize("LineElementMaterial")]
@@ -140,16 +134,12 @@ namespace UtilityLibrary.Tipi
         LineElementProperties = 125,
         [Serialize("Section")]
         Section = 126,
-        [Serialize("SolidPiece")]
-        SolidPiece = 127,
         [Serialize("SectionMassSlab")]
         SectionMassSlab = 128,
         [Serialize("SectionMassWall")]
         SectionMassWall = 129,
         [Serialize("SectionMassFiber")]
         SectionMassFiber = 130,
-        [Serialize("SectionFiber")]
-        SectionFiber = 131,
         [Serialize("ConcreteSection")]
         ConcreteSection = 132,
         [Serialize("Shell")]
@@ -258,8 +248,6 @@ namespace UtilityLibrary.Tipi
         Loads_HorizontalForce = 435,
         [Serialize("Carico")]
         Carico = 436,
-        [Serialize("Volteparetisolai")]
-        Volteparetisolai = 437,
         [Serialize("Pareteconcentrata")]
         Pareteconcentrata = 438,
         [Serialize("Pareteconcentratadalineadcoeff")]
@@ -333,12 +321,6 @@ namespace UtilityLibrary.Tipi
         PushOverAnalysis = 507,
         [Serialize("RestraintCylindricalMathModel")]
         RestraintCylindricalMathModel = 508,
-        [Serialize("CalcStr")]
-        CalcStr = 509,
-        [Serialize("PanelLine")]
-        PanelLine = 510,
-        [Serialize("GeometryLine")]
-        GeometryLine = 511,
         [Serialize("LAYER")]
         LAYER = 512,
         [Serialize("THICKNESS")]
@@ -347,8 +329,6 @@ namespace UtilityLibrary.Tipi
         ECCENTRICITY = 514,
         [Serialize("FIBER_VAULT")]
         FIBER_VAULT = 515,
-        [Serialize("Area")]
-        Area = 516,
         [Serialize("VIEW_SETTINGS")]
         VIEW_SETTINGS = 517,
         [Serialize("MATRIX_PROJECT_SETTINGS")]

@@ -656,10 +656,9 @@ namespace UtilityLibrary.Tipi
         [Serialize("WBZ")] WBZ = 13,
 
         /// <summary>
-        /// Further integrators (arc length BS, HHT2).
+        /// Further integrators (arc length BS).
         /// </summary>
-        [Serialize("ArcLengthBS")] ArcLengthBS = 14,
-        [Serialize("HHT2")] HHT2 = 15
+        [Serialize("ArcLengthBS")] ArcLengthBS = 14
     }
     public enum MethodSVSenum
     {

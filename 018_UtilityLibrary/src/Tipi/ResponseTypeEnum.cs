@@ -2,8 +2,9 @@ namespace UtilityLibrary.Tipi
 {
     /// <summary>
     /// Every member carries an explicit number, so reordering or inserting members does not change
-    /// any value. The numbers run without gaps from 0 to 325, and a new member would take 326. None
-    /// is 0 and is the default of an unset field. Several quantities come in families: a base
+    /// any value. The numbers run from 0 to 325, with gaps where members were removed (their
+    /// numbers are not reused), and a new member would take 326. None is 0 and is the default of
+    /// an unset field. Several quantities come in families: a base
     /// response plus Debug and Phase variants, X, Y and Z components with a combined value, and a
     /// plain value with a Rd resistance and a Ratio. A lookup keyed on these numbers only stays
     /// consistent if existing values are never reused or renumbered. TensoStr_Exx and TensoStr_Exy
@@ -132,10 +133,6 @@ namespace UtilityLibrary.Tipi
         Sigma12 = 118,
         Sigma13 = 119,
         Sigma23 = 120,
-        SigmaMax = 121,
-        SigmaMin = 122,
-        SigmaHexp = 123,
-        Tensions_OLD = 124,
         DisplacementX_O = 125,
         DisplacementY_O = 126,
         DisplacementZ_O = 127,
@@ -143,11 +140,6 @@ namespace UtilityLibrary.Tipi
         Gmax = 129,
         SlidActive = 130,
         Stif_Gmax = 131,
-        NoMapParametricResponse = 132,
-        ShearInPlane = 133,
-        ShearOutOfPlane = 134,
-        SlidInPlane = 135,
-        SlidOutOfPlane = 136,
         WMax = 137,
         THMax = 138,
         VTMax = 139,
@@ -167,27 +159,11 @@ namespace UtilityLibrary.Tipi
         PrincipalALNt = 153,
         PrincipalALTt = 154,
         Strain = 155,
-        Input = 156,
-        Output_Strain = 157,
-        Output_Stress = 158,
-        Output_SpringForce = 159,
-        Output_SpringDisplacement = 160,
         Deformed = 161,
-        SigmaNX = 162,
-        SigmaNY = 163,
-        SigmaMX = 164,
-        SigmaMY = 165,
-        SigmaTY = 166,
-        SigmaCY = 167,
-        RapportoxNornim = 168,
-        RapportoyNornim = 169,
-        RapportoxMornim = 170,
-        RapportoyMornim = 171,
         Moment = 172,
         TensoStr_Exx = 173,
         TensoStr_Exy = 174,
         GeometricModel = 175,
-        SpringPhase = 176,
         Mesh = 177,
         GeomorphicAmplification = 178,
         adisp = 179,
@@ -204,14 +180,6 @@ namespace UtilityLibrary.Tipi
         sigmaw = 190,
         sigmas = 191,
         sigmae = 192,
-        InterfaceNormalForce1 = 193,
-        InterfaceNormalStress1 = 194,
-        InterfaceNormalForce2 = 195,
-        InterfaceNormalStress2 = 196,
-        InterfaceShearForce1 = 197,
-        InterfaceShearStress1 = 198,
-        InterfaceShearForce2 = 199,
-        InterfaceShearStress2 = 200,
         PierCrackingIndex = 201,
         Tau_i = 202,
         Sigma_i = 203,
@@ -240,39 +208,13 @@ namespace UtilityLibrary.Tipi
         dGam = 226,
         dChi = 227,
         ekmaxzPlastic = 228,
-        bending_xx = 229,
-        bending_IntEl_xx = 230,
-        bending_IntEl_yy = 231,
-        plasticity_xx = 232,
-        plasticity_IntEl_xx = 233,
-        plasticity_IntEl_yy = 234,
-        bending_yy = 235,
-        plasticity_yy = 236,
-        InterfaceTrasversal1Var = 237,
-        InterfaceTrasversal2Var = 238,
-        InterfaceSlid1Var = 239,
-        InterfaceSlid2Var = 240,
         TORSIONAL_DIR = 241,
-        Sliding = 242,
-        SlidingOutPlane = 243,
         Traslation = 244,
-        Traslation_1 = 245,
-        Traslation_2 = 246,
         Traslation_1_2 = 247,
         SlidingTheta = 248,
         SlidingThetaOutPlane = 249,
-        ST = 250,
         SN = 251,
-        SS = 252,
-        SB = 253,
-        dST = 254,
-        dSS = 255,
-        dSB = 256,
         dSN = 257,
-        Spring_Rq = 258,
-        Spring_Rq2 = 259,
-        Spring_Tq = 260,
-        Spring_Tqt = 261,
         ElementalStressNX = 262,
         ElementalStressNY = 263,
         ElementalStressTXY = 264,
@@ -331,7 +273,7 @@ namespace UtilityLibrary.Tipi
         SeismicVulnerabilityItem = 309,
 
         /// <summary>
-        /// Responses named by the 001 IDE controls (deformed model, stresses, fluid outputs, U3/T32).
+        /// Responses named by the 001 IDE controls (deformed model, stresses, fluid outputs).
         /// </summary>
         DeformedModel = 310,
         ElementFaceStress = 311,
@@ -347,7 +289,5 @@ namespace UtilityLibrary.Tipi
         Ok = 321,
         QuadStress = 322,
         SpringRotationLog = 323,
-        T32 = 324,
-        U3 = 325
     }
 }

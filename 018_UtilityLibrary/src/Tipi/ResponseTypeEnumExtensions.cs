@@ -17,7 +17,7 @@ namespace UtilityLibrary.Tipi
             ResponseTypeEnum.MapMainCompressiveStress, ResponseTypeEnum.MapMainTensileStress,
             ResponseTypeEnum.VonMisesStress, ResponseTypeEnum.Diagonalsigma, ResponseTypeEnum.NormalStress11, ResponseTypeEnum.Stress,
             ResponseTypeEnum.Sigma11, ResponseTypeEnum.Sigma22, ResponseTypeEnum.Sigma33, ResponseTypeEnum.Sigma12,
-            ResponseTypeEnum.Sigma13, ResponseTypeEnum.Sigma23, ResponseTypeEnum.SigmaMax, ResponseTypeEnum.SigmaMin,
+            ResponseTypeEnum.Sigma13, ResponseTypeEnum.Sigma23,
             ResponseTypeEnum.tau12, ResponseTypeEnum.tau13,
             ResponseTypeEnum.NodeSigmaNtX, ResponseTypeEnum.NodeSigmaNtY, ResponseTypeEnum.NodeSigmaNcX, ResponseTypeEnum.NodeSigmaNcY,
             ResponseTypeEnum.NodeSigmaNtX_Ratio, ResponseTypeEnum.NodeSigmaNtY_Ratio, ResponseTypeEnum.NodeSigmaNcX_Ratio, ResponseTypeEnum.NodeSigmaNcY_Ratio,

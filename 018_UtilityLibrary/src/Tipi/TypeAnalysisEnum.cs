@@ -36,11 +36,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("AN5", null)] AN5 = 12,
         [Serialize("Buckling", null)] Buckling = 13,
         [Serialize("BucklingBranchSwitchingBradevia", null)] BucklingBranchSwitchingBradevia = 14,
-        [Serialize("LinearElasticBradevia", null)] LinearElasticBradevia = 15,
-        [Serialize("ModalSuperposition", null)] ModalSuperposition = 16,
-        [Serialize("NonlinearBradevia", null)] NonlinearBradevia = 17,
-        [Serialize("Static_Modal", null)] Static_Modal = 18,
-        [Serialize("TransientNonlinearBradevia", null)] TransientNonlinearBradevia = 19,
 
         /// <summary>
         /// Values named by the 001 IDE controls.

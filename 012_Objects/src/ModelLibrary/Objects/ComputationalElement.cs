@@ -948,9 +948,9 @@ namespace Objects
                     break;
                 case ResponseTypeEnum.Sigma23:
                     break;
-                case ResponseTypeEnum.SigmaMax:
+                case ResponseTypeEnum.MapMainTensileStress:
                     break;
-                case ResponseTypeEnum.SigmaMin:
+                case ResponseTypeEnum.MapMainCompressiveStress:
                     break;
             }
 
@@ -1127,22 +1127,22 @@ namespace Objects
                 case ResponseTypeEnum.Sigma23:
                     value = T.M23;
                     break;
-                case ResponseTypeEnum.SigmaHexp:
+                case ResponseTypeEnum.VonMisesStress:
                     // This is the von Mises equivalent stress, built from the normal and shear
                     // components of the symmetric tensor.
                     value = (float)Math.Sqrt(T.M11* T.M11+ T.M22* T.M22+ T.M33* T.M33- T.M11* T.M22- T.M11* T.M33- T.M22* T.M33
                         +3*(T.M12* T.M12+ T.M23* T.M23+ T.M13* T.M13));
                     break;
-                case ResponseTypeEnum.SigmaMin:
+                case ResponseTypeEnum.MapMainCompressiveStress:
                     Operations.GetEigenvalues(T, out val);
                     value = val.Min();
-                    // SigmaMin reports only compression, so a positive minimum is shown as 0.
+                    // The main compressive stress reports only compression, so a positive minimum is shown as 0.
                     if (value > 0) value = 0;
                     break;
-                case ResponseTypeEnum.SigmaMax:
+                case ResponseTypeEnum.MapMainTensileStress:
                     Operations.GetEigenvalues(T, out val);
                     value = val.Max();
-                    // SigmaMax reports only tension, so a negative maximum is shown as 0.
+                    // The main tensile stress reports only tension, so a negative maximum is shown as 0.
                     if (value < 0) value = 0;
                     break;
             }

@@ -101,9 +101,9 @@ namespace ModelManagement.ComputationalElementsOperations
                     }
                 }
             }
-            // This test runs after the band test. A generated frame is hidden in Shell view
-            // whatever its position.
-            if (viewType == ViewTypeEnum.Shell && t.ParentTypeElement != ElementTypeEnum.None)
+            // This test runs after the band test. A generated frame is hidden in the geometric
+            // view whatever its position.
+            if (viewType == ViewTypeEnum.Geometric && t.ParentTypeElement != ElementTypeEnum.None)
                 res = false;
             return res;
         }
@@ -147,10 +147,10 @@ namespace ModelManagement.ComputationalElementsOperations
 
             try
             {
-                // Outside the Tensions_OLD response mode the undeformed shape is a faded
+                // While a response is shown, the undeformed shape is a faded
                 // background under the deformed one. Its colour is premultiplied by the undeformed
                 // alpha.
-                if (ModelDrawer.ResponseType != ResponseTypeEnum.Tensions_OLD)
+                if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     Alpha = ModelDrawer.AlphaUndeformed;
                     cdefault *= Alpha;
@@ -3169,7 +3169,7 @@ namespace ModelManagement.ComputationalElementsOperations
             for (int i = 0; i < 2; i++)
                 ND[i] = collections.Nodes.Get(f.NodeKeys[i]).GetAs<Node>().Point;
 
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Tensions_OLD)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 ND = DisplacementsCurrent(f, ModelDrawer.ScaleFactorResponse, ND);
             }
@@ -3329,7 +3329,7 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 ND[i] = collections.Nodes.Get(f.NodeKeys[i]).GetAs<Node>().Point;
             }
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Tensions_OLD)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 ND = DisplacementsCurrent(f, ModelDrawer.ScaleFactorResponse, ND);
             }
@@ -3458,7 +3458,7 @@ namespace ModelManagement.ComputationalElementsOperations
         }
         internal static bool IsRayIntersect(Collections collections, Frame f, Ray ray, bool IsExtruded, bool IsShrink, out float? Distance)
         {
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Tensions_OLD)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 return IsRayIntersectDisplacements(collections, f, ray, IsExtruded, IsShrink, out Distance);
             }

@@ -166,7 +166,7 @@ namespace ModelManagement.ComputationalElementsOperations
             float? myDistance = null;
 
             Vector3 Ui_top, Uj_top, omega_top, Ui_bot, Uj_bot, omega_bot;
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.NoMapParametricResponse)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 Ui_top = new Vector3((float)I.Status.U[7], (float)I.Status.U[3], (float)I.Status.U[10]);
                 Uj_top = new Vector3((float)I.Status.U[7], (float)I.Status.U[2], (float)I.Status.U[11]);
@@ -241,7 +241,7 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3[] VGlob = new Vector3[4];
 
             Vector3 Ui_top, Uj_top, omega_top, Ui_bot, Uj_bot, omega_bot;
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.NoMapParametricResponse)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 GetDisplacementVectors(I, out Ui_top, out Uj_top, out omega_top, out Ui_bot, out Uj_bot, out omega_bot);
             }
@@ -259,7 +259,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
 
                 // This is for displacements at least
-                if (ModelDrawer.ResponseType != ResponseTypeEnum.NoMapParametricResponse)
+                if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     if (Top)
                     {
@@ -320,19 +320,19 @@ namespace ModelManagement.ComputationalElementsOperations
                 // Compute the Response to map
                 switch (response)
                 {
-                    case ResponseTypeEnum.ShearInPlane:
+                    case ResponseTypeEnum.InterfaceTransversal1:
                         sigma = trasv.F / trasv.Area;
                         break;
 
-                    case ResponseTypeEnum.ShearOutOfPlane:
+                    case ResponseTypeEnum.InterfaceTransversal2:
                         sigma = trasv.F / trasv.Area;
                         break;
 
-                    case ResponseTypeEnum.SlidInPlane:
+                    case ResponseTypeEnum.InterfaceSlid:
                         sigma = trasv.F;
                         break;
 
-                    case ResponseTypeEnum.SlidOutOfPlane:
+                    case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                         sigma = trasv.F;
                         break;
                 }
@@ -1164,10 +1164,10 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             Forze = new Vector3();
             Momenti = new Vector3();
-            CalcolaRisultanti(I, ResponseTypeEnum.ShearInPlane, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.ShearOutOfPlane, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.SlidInPlane, ref Forze, ref Momenti);
-            CalcolaRisultanti(I, ResponseTypeEnum.SlidOutOfPlane, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTransversal1, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceTransversal2, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlid, ref Forze, ref Momenti);
+            CalcolaRisultanti(I, ResponseTypeEnum.InterfaceSlidOutOfPlan, ref Forze, ref Momenti);
         }
 
         /// <summary>
@@ -1186,28 +1186,28 @@ namespace ModelManagement.ComputationalElementsOperations
             var count = 0;
             switch (response)
             {
-                case ResponseTypeEnum.ShearInPlane:
+                case ResponseTypeEnum.InterfaceTransversal1:
                     if (I.Trasv_1 != null)
                     {
                         count = I.Trasv_1.Count;
                     }
 
                     break;
-                case ResponseTypeEnum.ShearOutOfPlane:
+                case ResponseTypeEnum.InterfaceTransversal2:
                     if (I.Trasv_2 != null)
                     {
                         count = I.Trasv_2.Count;
                     }
 
                     break;
-                case ResponseTypeEnum.SlidInPlane:
+                case ResponseTypeEnum.InterfaceSlid:
                     if (I.Slid != null)
                     {
                         count = I.Slid.Count;
                     }
 
                     break;
-                case ResponseTypeEnum.SlidOutOfPlane:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                     if (I.SlidOutPlan != null)
                     {
                         count = I.SlidOutPlan.Count;
@@ -1221,7 +1221,7 @@ namespace ModelManagement.ComputationalElementsOperations
             for (var p = 0; p < count; p++)
             {
                 Vector2[] VertTemp2 = GetAreaTrasvSpringIntrinsicCoordinates(p, I, response);
-                if (response == ResponseTypeEnum.ShearInPlane || response == ResponseTypeEnum.ShearOutOfPlane)
+                if (response == ResponseTypeEnum.InterfaceTransversal1 || response == ResponseTypeEnum.InterfaceTransversal2)
                 {
                     toCdg.X = 0;
                     toCdg.Y = 0;
@@ -1236,7 +1236,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     // from the midpoint.
                     toCdg /= 4;
                 }
-                else if (response == ResponseTypeEnum.SlidOutOfPlane)
+                else if (response == ResponseTypeEnum.InterfaceSlidOutOfPlan)
                 {
                     // Only p values of 0 and 1 set an arm, and each sets an arm of half the
                     // length. Any other p keeps the value left from the previous p.
@@ -1254,26 +1254,26 @@ namespace ModelManagement.ComputationalElementsOperations
                 Valore = 0;
                 switch (response)
                 {
-                    case ResponseTypeEnum.ShearInPlane:
+                    case ResponseTypeEnum.InterfaceTransversal1:
                         Valore = Convert.ToSingle(I.Trasv_1[p].F);
                         Forze.Y += Valore;
                         Momenti.Z += Valore * toCdg.X;
                         Momenti.X += Valore * toCdg.Y;
                         break;
 
-                    case ResponseTypeEnum.ShearOutOfPlane:
+                    case ResponseTypeEnum.InterfaceTransversal2:
                         Valore = Convert.ToSingle(I.Trasv_2[p].F);
                         Forze.Y += Valore;
                         Momenti.Z += Valore * toCdg.X;
                         Momenti.X += Valore * toCdg.Y;
                         break;
 
-                    case ResponseTypeEnum.SlidInPlane:
+                    case ResponseTypeEnum.InterfaceSlid:
                         Valore = Convert.ToSingle(I.Slid[p].F);
                         Forze.X += Valore;
                         break;
 
-                    case ResponseTypeEnum.SlidOutOfPlane:
+                    case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                         Valore = Convert.ToSingle(I.SlidOutPlan[p].F);
                         Forze.Z += Valore;
                         Momenti.Y += Valore * toCdg.X;
@@ -1371,8 +1371,8 @@ namespace ModelManagement.ComputationalElementsOperations
             int idRow, index;
             switch (response)
             {
-                case ResponseTypeEnum.ShearInPlane:
-                case ResponseTypeEnum.ShearOutOfPlane:
+                case ResponseTypeEnum.InterfaceTransversal1:
+                case ResponseTypeEnum.InterfaceTransversal2:
                 case ResponseTypeEnum.WMax:
                 case ResponseTypeEnum.THMax:
                     // Converts a flat spring index into a 1-based row and column. For example,
@@ -1382,7 +1382,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     result = GetAreaTrasvSpringIntrinsicCoordinates(idRow, index, I);
                     break;
 
-                case ResponseTypeEnum.SlidInPlane:
+                case ResponseTypeEnum.InterfaceSlid:
                 case ResponseTypeEnum.VTMax:
                     result[0] = new Vector2(-1, -1);
                     result[1] = new Vector2(1, -1);
@@ -1390,7 +1390,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     result[3] = new Vector2(-1, 1);
                     break;
 
-                case ResponseTypeEnum.SlidOutOfPlane:
+                case ResponseTypeEnum.InterfaceSlidOutOfPlan:
                 // Out-of-plane sliding springs each cover half of the interface: p = 0 is the left
                 // half and any other p is the right half.
                 case ResponseTypeEnum.NMax:

@@ -96,9 +96,9 @@ namespace ModelManagement.ComputationalElementsOperations
                     if (!Result && npoints > 1) { IsVisibleSolid = false; }
                 }
             }
-            // In the Structure view, solids that belong to a parent element are hidden, so only
+            // In the geometric view, solids that belong to a parent element are hidden, so only
             // standalone solids show.
-            if (ViewType == ViewTypeEnum.Structure && s.ParentTypeElement != ElementTypeEnum.None)
+            if (ViewType == ViewTypeEnum.Geometric && s.ParentTypeElement != ElementTypeEnum.None)
                 IsVisibleSolid = false;
             return IsVisibleSolid;
         }
@@ -1792,9 +1792,9 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             var WS = 0.0;
             var E = Law.E;
-            if (Law.Collocation == ConstitutiveLawCollocation.Horizontal ||
-                Law.Collocation == ConstitutiveLawCollocation.HorizontalVertical ||
-                Law.Collocation == ConstitutiveLawCollocation.Horizontalellipsoidalshearstiffness)
+            if (Law.Collocation == ConstitutiveLawCollocation.InplaneSlidingHorizontal ||
+                Law.Collocation == ConstitutiveLawCollocation.InplaneSlidingVertical ||
+                Law.Collocation == ConstitutiveLawCollocation.InplaneSlidingDir3)
             {
 
                 if (eI.TypeElem == ElementTypeEnum.Interface)

@@ -317,7 +317,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                 // In a results view the bar is drawn displaced, so picking has to use the same
                 // displaced ends.
-                if (ModelDrawer.ResponseType != ResponseTypeEnum.Input)
+                if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
                 {
                     v = DisplacementsCurrent(collections, t, ModelDrawer.ScaleFactorResponse, v);
                 }
@@ -425,7 +425,7 @@ namespace ModelManagement.ComputationalElementsOperations
         internal static void Draw(ref GraphicsDevice _dev, ref Camera _camera, ref Collections Collections, Truss tr,
             Color BodyColor, float Alpha)
         {
-            if (ModelDrawer.ResponseType != ResponseTypeEnum.Input)
+            if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
             {
                 Alpha = ModelDrawer.AlphaUndeformed;
             }
@@ -524,10 +524,10 @@ namespace ModelManagement.ComputationalElementsOperations
             v = DisplacementsCurrent(collections, t, ScaleFactorResponse, v);
             switch (ModelDrawer.ResponseType)
             {
-                case ResponseTypeEnum.Output_Strain:
-                case ResponseTypeEnum.Output_Stress:
-                case ResponseTypeEnum.Output_SpringForce:
-                case ResponseTypeEnum.Output_SpringDisplacement:
+                case ResponseTypeEnum.TrussStrain:
+                case ResponseTypeEnum.TrussStress:
+                case ResponseTypeEnum.TrussForce:
+                case ResponseTypeEnum.TrussDispl:
                     double value = GetValueForColorMap(t);
                     ColorModeEnum CurrentColorMode =
                         DefaultValues.GetColorModeEnumByResponseTypeEnum(ModelDrawer.ResponseType);
@@ -562,16 +562,16 @@ namespace ModelManagement.ComputationalElementsOperations
             double value = 0;
             switch (ModelDrawer.ResponseType)
             {
-                case  ResponseTypeEnum.Output_Strain:
+                case  ResponseTypeEnum.TrussStrain:
                     value = t.Spring.U / t.Length;
                     break;
-                case ResponseTypeEnum.Output_Stress:
+                case ResponseTypeEnum.TrussStress:
                     value = t.Spring.GetStress();
                     break;
-                case ResponseTypeEnum.Output_SpringForce:
+                case ResponseTypeEnum.TrussForce:
                     value = t.Spring.F;
                     break;
-                case ResponseTypeEnum.Output_SpringDisplacement:
+                case ResponseTypeEnum.TrussDispl:
                     value = t.Spring.U;
                     break;
             }

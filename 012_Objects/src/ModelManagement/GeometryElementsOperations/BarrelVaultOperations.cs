@@ -792,9 +792,8 @@ namespace ModelManagement.GeometryElementsOperations
                 case PurposeTypeEnum.SteelMaterial:
                 case PurposeTypeEnum.Material_Dummy:
                 case PurposeTypeEnum.Material_CarbonFiber:
-                case PurposeTypeEnum.Material_Wood:
+                case PurposeTypeEnum.WoodMaterial:
                 case PurposeTypeEnum.Material_Stone:
-                case PurposeTypeEnum.Material_Masonry:
                     break;
                 // Masonry templates are matched through the vault's MaterialKey; the other
                 // material and section purposes never match here.

@@ -639,7 +639,7 @@ namespace ModelManagement.GeometryElementsOperations
             switch (t.PurposeType)
             {
                 // A vault uses a template of this purpose only through its material key.
-                case Tipi.PurposeTypeEnum.Volteparetisolai: if (a.MaterialKey == t.Key) return true; break;
+                case Tipi.PurposeTypeEnum.MasonryMaterial: if (a.MaterialKey == t.Key) return true; break;
                 // For these two purpose types the answer comes from the load elements and does not
                 // depend on the vault passed in.
                 case Tipi.PurposeTypeEnum.Pareteconcentrata: return coll.LoadElements.CatchIfTemplateIsUsed(t);

@@ -808,8 +808,8 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.ShellMaterial:
-                    // Only a shell material template is matched against the vault itself.
+                case PurposeTypeEnum.MasonryMaterial:
+                    // Only a masonry material template is matched against the vault itself.
                     if (a.MaterialKey == t.Key)
                         return true;
                     break;

@@ -397,13 +397,8 @@ namespace ModelManagement.GeometryElementsOperations {
 
         static bool CatchIfTemplateIsUsed(Collections coll, TemplateBase t, Dome a) {
             switch(t.PurposeType) {
-                case PurposeTypeEnum.CalcStr:
-                case PurposeTypeEnum.Section:
-                case PurposeTypeEnum.SolidPiece:
-                case PurposeTypeEnum.PanelLine:
-                case PurposeTypeEnum.GeometryLine:
-                    // For these purposes the template key is compared with the dome's material
-                    // key.
+                case PurposeTypeEnum.MasonryMaterial:
+                    // The dome's material key takes a masonry material template.
                     if(a.MaterialKey == t.Key) return true;
                     break;
                 case PurposeTypeEnum.AreaLoad:

@@ -358,7 +358,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 // As for the cloister vault: the material key, or the load elements for the two
                 // concentrated-load purposes.
-                case Tipi.PurposeTypeEnum.Volteparetisolai: if (a.MaterialKey == t.Key) return true; break;
+                case Tipi.PurposeTypeEnum.MasonryMaterial: if (a.MaterialKey == t.Key) return true; break;
                 case Tipi.PurposeTypeEnum.Pareteconcentrata: return coll.LoadElements.CatchIfTemplateIsUsed(t);
                 case Tipi.PurposeTypeEnum.Pareteconcentratadalineadcoeff: return coll.LoadElements.CatchIfTemplateIsUsed(t);
             }

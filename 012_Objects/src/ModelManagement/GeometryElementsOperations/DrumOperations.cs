@@ -516,7 +516,7 @@ namespace ModelManagement.GeometryElementsOperations
                     }
                     break;
 
-                case PurposeTypeEnum.Area:
+                case PurposeTypeEnum.AreaLoad:
                     if (a.LoadTemplateAreaKey == t.Key)
                     {
                         return true;

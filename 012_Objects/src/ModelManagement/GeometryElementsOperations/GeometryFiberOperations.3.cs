@@ -12,7 +12,7 @@ namespace ModelManagement.GeometryElementsOperations
     {
 
         /// <summary>
-        /// True when any fiber uses the template; only SectionFiber templates can match, through
+        /// True when any fiber uses the template; only FiberMaterial templates can match, through
         /// MaterialKey.
         /// </summary>
         public static bool CatchIfTemplateIsUsed(TemplateBase t, Collections collections)
@@ -39,7 +39,6 @@ namespace ModelManagement.GeometryElementsOperations
                 case PurposeTypeEnum.SpringDynamicLinkAxialRigid:
                 case PurposeTypeEnum.SpringDynamicDisplacementEquivalent:
                 case PurposeTypeEnum.SpringDynamicGapHookBilinear:
-                case PurposeTypeEnum.FiberMaterial:
                 case PurposeTypeEnum.MasonryMaterial:
                 case PurposeTypeEnum.SectionMassSlab:
                 case PurposeTypeEnum.SectionMassWall:
@@ -49,7 +48,7 @@ namespace ModelManagement.GeometryElementsOperations
                 case PurposeTypeEnum.SprinDynamicBilinearIsolator:
                 case PurposeTypeEnum.MaterialElastic2D:
                     break;
-                case PurposeTypeEnum.SectionFiber:
+                case PurposeTypeEnum.FiberMaterial:
                     if (f.MaterialKey == t.Key)
                         return true;
                     break;

@@ -388,24 +388,24 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 #region Sollecitazioni
 
-                case ResponseTypeEnum.SigmaNX:
+                case ResponseTypeEnum.NodeSigmaNtX:
                     value = n.sigmaNtX;
                     break;
-                case ResponseTypeEnum.SigmaNY:
+                case ResponseTypeEnum.NodeSigmaNtY:
                     value = n.sigmaNtY;
                     break;
 
-                case ResponseTypeEnum.SigmaMX:
+                case ResponseTypeEnum.NodeSigmaNcX:
                     value = n.sigmaNcX;
                     break;
-                case ResponseTypeEnum.SigmaMY:
+                case ResponseTypeEnum.NodeSigmaNcY:
                     value = n.sigmaNcY;
                     break;
 
-                case ResponseTypeEnum.SigmaTY:
+                case ResponseTypeEnum.NodeSigmaNtRd:
                     value = n.sigmaNtRd;
                     break;
-                case ResponseTypeEnum.SigmaCY:
+                case ResponseTypeEnum.NodeSigmaNcRd:
                     value = n.sigmaNcRd;
                     break;
 
@@ -413,17 +413,17 @@ namespace ModelManagement.GeometryElementsOperations
 
                 #region Rapporti di sfruttamento
 
-                case ResponseTypeEnum.RapportoxNornim:
+                case ResponseTypeEnum.NodeSigmaNtX_Ratio:
                     value = n.GetSigmaNtX_Ratio();
                     break;
-                case ResponseTypeEnum.RapportoyNornim:
+                case ResponseTypeEnum.NodeSigmaNtY_Ratio:
                     value = n.GetSigmaNtY_Ratio();
                     break;
 
-                case ResponseTypeEnum.RapportoxMornim:
+                case ResponseTypeEnum.NodeSigmaNcX_Ratio:
                     value = n.GetSigmaNcX_Ratio();
                     break;
-                case ResponseTypeEnum.RapportoyMornim:
+                case ResponseTypeEnum.NodeSigmaNcY_Ratio:
                     value = n.GetSigmaNcY_Ratio();
                     break;
 

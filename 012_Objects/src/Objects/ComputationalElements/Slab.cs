@@ -1336,8 +1336,8 @@ namespace Objects.ComputationalElements
                     if (!add2011 && count > 1) add = false;
                 }
             }
-            // The envelope view shows only slabs that no parent element generated.
-            if (ViewType == ViewTypeEnum.ENVELOPE && ParentTypeElement != ElementTypeEnum.None) add = false;
+            // The geometric view shows only slabs that no parent element generated.
+            if (ViewType == ViewTypeEnum.Geometric && ParentTypeElement != ElementTypeEnum.None) add = false;
             return add;
         }
         /// <summary>

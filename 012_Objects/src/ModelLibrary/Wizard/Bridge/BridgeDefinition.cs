@@ -437,7 +437,7 @@ namespace ModelLibrary.Wizard.Bridge
             switch (Wizard)
             {
                 case WizardEnum.RailBridge:
-                case WizardEnum.GeneneriCircinferenceArc:
+                case WizardEnum.RoadBridge:
                     retValue = wn[i].Width;
                     break;
                 case WizardEnum.RailBridge2:
@@ -465,7 +465,7 @@ namespace ModelLibrary.Wizard.Bridge
             switch (Wizard)
             {
                 case WizardEnum.RailBridge:
-                case WizardEnum.GeneneriCircinferenceArc:
+                case WizardEnum.RoadBridge:
                     retValue = wn[i].Height;
                     break;
                 case WizardEnum.RailBridge2:
@@ -511,7 +511,7 @@ namespace ModelLibrary.Wizard.Bridge
             switch (this.Wizard)
             {
                 case WizardEnum.RailBridge:
-                case WizardEnum.GeneneriCircinferenceArc:
+                case WizardEnum.RoadBridge:
                     for (int i = 0; i < index; i++)
                         retValue += wn[i].Width;
                     break;
@@ -579,7 +579,7 @@ namespace ModelLibrary.Wizard.Bridge
             switch (Wizard)
             {
                 case WizardEnum.RailBridge:
-                case WizardEnum.GeneneriCircinferenceArc:
+                case WizardEnum.RoadBridge:
                     for (int i = 0; i < wn.Count; i++)
                         if (wn[i].AllowVehicle)
                             retValue++;
@@ -592,35 +592,35 @@ namespace ModelLibrary.Wizard.Bridge
         }
 
         /// <summary>
-        /// Counts lanes only on the generic arc wizard. Group 1 uses AllowVehicle, and the other
-        /// groups use their own schema load value. Other wizards always get 0.
+        /// Counts lanes only on the generic arc wizard. Scheme 1 (groups 1 and 2a) uses
+        /// AllowVehicle, and schemes 2 to 4 use their own schema load value. Other wizards always get 0.
         /// </summary>
         public int CountAllowVehicle(TypeSchemaEnum TypeSchema)
         {
             var retValue = 0;
-            if (Wizard == WizardEnum.GeneneriCircinferenceArc)
+            if (Wizard == WizardEnum.RoadBridge)
                 switch (TypeSchema)
                 {
-                    case TypeSchemaEnum.VerticalLoad_Group1:
-                    case TypeSchemaEnum.Brake_Group1:
+                    case TypeSchemaEnum.Gr1Schema1:
+                    case TypeSchemaEnum.Gr2aSchema1:
                         for (int i = 0; i < wn.Count; i++)
                             if (wn[i].AllowVehicle)
                                 retValue++;
                         break;
-                    case TypeSchemaEnum.VerticalLoad_Group2:
-                    case TypeSchemaEnum.Brake_Group2:
+                    case TypeSchemaEnum.Gr1Schema2:
+                    case TypeSchemaEnum.Gr2aSchema2:
                         for (int i = 0; i < wn.Count; i++)
                             if (wn[i].LaneLoadsSchema2 > 0)
                                 retValue++;
                         break;
-                    case TypeSchemaEnum.VerticalLoad_Group3:
-                    case TypeSchemaEnum.Brake_Group3:
+                    case TypeSchemaEnum.Gr1Schema3:
+                    case TypeSchemaEnum.Gr2aSchema3:
                         for (int i = 0; i < wn.Count; i++)
                             if (wn[i].LaneLoadsSchema3 > 0)
                                 retValue++;
                         break;
-                    case TypeSchemaEnum.VerticalLoad_Group4:
-                    case TypeSchemaEnum.Brake_Group4:
+                    case TypeSchemaEnum.Gr1Schema4:
+                    case TypeSchemaEnum.Gr2aSchema4:
                         for (int i = 0; i < wn.Count; i++)
                             if (wn[i].LaneLoadsSchema4 > 0)
                                 retValue++;
@@ -639,7 +639,7 @@ namespace ModelLibrary.Wizard.Bridge
             switch (Wizard)
             {
                 case WizardEnum.RailBridge:
-                case WizardEnum.GeneneriCircinferenceArc:
+                case WizardEnum.RoadBridge:
                     xk = 0;
                     x.Add(xk);
                     for (int i = 0; i < wn.Count; i++)
