@@ -795,9 +795,9 @@ namespace Objects
             **********************************************************************/
             s3[0] = SpringOperations.NewSpring(law1[5].Type);                    // molla in asse 3
             s3[1] = SpringOperations.NewSpring(law2[5].Type);
-            // The two torsional springs take their areas from GetAreaSpring, one per spring index.
-            s3[0].Area = GetAreaSpring(0, ResponseTypeEnum.TORSIONAL_DIR); ;
-            s3[1].Area = GetAreaSpring(1, ResponseTypeEnum.TORSIONAL_DIR);
+            // The two out-of-plane sliding springs take their areas from GetAreaSpring, one per spring index.
+            s3[0].Area = GetAreaSpring(0, ResponseTypeEnum.InterfaceSlidOutOfPlan); ;
+            s3[1].Area = GetAreaSpring(1, ResponseTypeEnum.InterfaceSlidOutOfPlan);
 
             if (I.Ngroup == 1)
             {

@@ -208,7 +208,6 @@ namespace UtilityLibrary.Tipi
         dGam = 226,
         dChi = 227,
         ekmaxzPlastic = 228,
-        TORSIONAL_DIR = 241,
         Traslation = 244,
         Traslation_1_2 = 247,
         SlidingTheta = 248,
