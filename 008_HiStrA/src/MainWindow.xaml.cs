@@ -273,7 +273,7 @@ namespace WindowsHistra
     void CaptureFigures(bool ch5, bool ch8, bool ch9, bool ch10)
     {
       var capture = new ReportLibrary.Report.ImageCapture();
-      ViewDirectionEnum[] views = { ViewDirectionEnum.Prospective };
+      ViewDirectionEnum[] views = { ViewDirectionEnum.View3D };
       if (ch5) capture.SaveImageLastStepAnalysis(model, 1f, new[] { ResponseTypeEnum.Displacements }, views);
       if (ch8) capture.SaveImageModes(model, new[] { ResponseTypeEnum.Displacements }, views);
     }

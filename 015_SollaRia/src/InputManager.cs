@@ -332,11 +332,11 @@ namespace SollaRia
 
                             // A concrete law other than these two gets a MAT name and a comment
                             // line but no property line.
-                            if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.ConcreteBilinearLawTraction)
+                            if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.BradeviaCon1)
                             {
                                 sw.WriteLine(mat.NameBradevia + " con1 " + ConvTension(mat.Ec1) + " " + ConvTension(mat.fc1) + " " + ConvTension(mat.Ec2) + " " + ConvTension(mat.fc2) + " " + ConvTension(mat.Et1) + " " + ConvTension(mat.ft) + " " + ConvTension(mat.Et2) + " " + ConvPure(mat.Alpha));
                             }
-                            else if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.ConcreteUserDefinedBilLaw)
+                            else if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.BradeviaCon11)
                             {
                                 // Lines ending in " &" continue on the next line in the solver
                                 // format. The last line of the block has no "&", which closes the
@@ -514,17 +514,17 @@ namespace SollaRia
 
                     switch (fr.TypeBradevia)
                     {
-                        case typeBeamBradeviaEnum.WithMonitoringSection:
+                        case typeBeamBradeviaEnum.cbp3:
                             GroupNameProperties = "grp.name sec.name monitoring.point";
                             GroupHeadTable = SectionName + " " + SectionFr.GetMonitoringPoints();
                             SetGroupNameBeam(ref GroupNames, ref frame, GroupNameProperties, GroupHeadTable, sw);
                             break;
-                        case typeBeamBradeviaEnum.WithOutMonitoringSection:
+                        case typeBeamBradeviaEnum.qel3:
                             GroupNameProperties = "grp.name sec.name";
                             GroupHeadTable = SectionName;
                             SetGroupNameBeam(ref GroupNames, ref frame, GroupNameProperties, GroupHeadTable, sw);
                             break;
-                        case typeBeamBradeviaEnum.WithInfillWalls:
+                        case typeBeamBradeviaEnum.qph3:
                             GroupNameProperties = "grp.name sec.name subdivision";
                             GroupHeadTable = SectionName + " " + fr.AutoSubdivisionBradevia;
                             SetGroupNameBeam(ref GroupNames, ref frame, GroupNameProperties, GroupHeadTable, sw);
@@ -1449,11 +1449,11 @@ namespace SollaRia
                             mat.NameBradevia = "MAT" + countMat.ToString();
                             sw.WriteLine("#" + mat.NameBradevia + " = " + mat.Name);
 
-                            if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.ConcreteBilinearLawTraction)
+                            if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.BradeviaCon1)
                             {
                                 sw.WriteLine(mat.NameBradevia + " con1 " + ConvTension(mat.Ec1) + " " + ConvTension(mat.fc1) + " " + ConvTension(mat.Ec2) + " " + ConvTension(mat.fc2) + " " + ConvTension(mat.Et1) + " " + ConvTension(mat.ft) + " " + ConvTension(mat.Et2) + " " + ConvPure(mat.Alpha));
                             }
-                            else if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.ConcreteUserDefinedBilLaw)
+                            else if (mat.ConstitutiveLaw == ConstitutiveLawConcreteEnum.BradeviaCon11)
                             {
                                 sw.WriteLine(mat.NameBradevia + " con11 " + ConvTension(mat.E) + " " + mat.E_r2 + " " + mat.E_T1 + " " + mat.E_T2 + " " + mat.E_T3 + " &");
                                 sw.WriteLine(ConvPure(mat.Poisson) + " " + mat.Poisson_r2 + " " + mat.Poisson_T1 + " " + mat.Poisson_T2 + " " + mat.Poisson_T3 + " &");
@@ -1648,17 +1648,17 @@ namespace SollaRia
 
                             switch (fr.TypeBradevia)
                             {
-                                case typeBeamBradeviaEnum.WithMonitoringSection:
+                                case typeBeamBradeviaEnum.cbp3:
                                     GroupNameProperties = "grp.name sec.name monitoring.point";
                                     GroupHeadTable = SectionName + " " + SectionFr.GetMonitoringPoints();
                                     SetGroupNameBeam(ref GroupNames, ref frame, GroupNameProperties, GroupHeadTable, sw);
                                     break;
-                                case typeBeamBradeviaEnum.WithOutMonitoringSection:
+                                case typeBeamBradeviaEnum.qel3:
                                     GroupNameProperties = "grp.name sec.name";
                                     GroupHeadTable = SectionName;
                                     SetGroupNameBeam(ref GroupNames, ref frame, GroupNameProperties, GroupHeadTable, sw);
                                     break;
-                                case typeBeamBradeviaEnum.WithInfillWalls:
+                                case typeBeamBradeviaEnum.qph3:
                                     GroupNameProperties = "grp.name sec.name subdivision";
                                     GroupHeadTable = SectionName + " " + fr.AutoSubdivisionBradevia;
                                     SetGroupNameBeam(ref GroupNames, ref frame, GroupNameProperties, GroupHeadTable, sw);

@@ -281,7 +281,7 @@ namespace SollaRia
                             sr.WriteLine("#" + material.NameBradevia + " = " + material.Name);
                             switch (material.ConstitutiveLaw)
                             {
-                                case ConstitutiveLawConcreteEnum.SakaiKawashima:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon1:
                                     sr.WriteLine(material.NameBradevia + " con1 " + ConvTension(material.Ec1) + " "
                                                                                + ConvTension(material.fc1) + " "
                                                                                + ConvTension(material.Ec2) + " "
@@ -291,7 +291,7 @@ namespace SollaRia
                                                                                + ConvTension(material.Et2) + " "
                                                                                + ConvPure(material.Alpha)); 
                                     break;
-                                case ConstitutiveLawConcreteEnum.DoddWargnier:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon11:
                                     // Only E and the first value on each line go through a unit
                                     // conversion. The r2 and T1 to T3 terms are written as stored.
                                     // The trailing & continues the record on the next line.
@@ -493,25 +493,23 @@ namespace SollaRia
                     switch (f0.TypeBradevia)
                     {
                         
-                        case typeBeamBradeviaEnum.elasticBeam:
+                        case typeBeamBradeviaEnum.cbp3:
                             headerTable = "grp.name sec.name monitoring.point";
                             // Frames whose type, section and property string match share one
                             // group. A new combination adds a new GrB entry.
                             NomeGruppo = NameSection + " " + sec.GetMonitoringPoints().ToString();
                             SetGroupNameBeam(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
                             break;
-                        case typeBeamBradeviaEnum.GgStruts:
+                        case typeBeamBradeviaEnum.qel3:
                             headerTable = "grp.name sec.name";
                             NomeGruppo = NameSection;
                             SetGroupNameBeam(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
                             break;
-                        case typeBeamBradeviaEnum.fibredBeam:
+                        case typeBeamBradeviaEnum.qph3:
                             headerTable = "grp.name sec.name subdivision";
                             NomeGruppo = NameSection + " " + f0.AutoSubdivisionBradevia.ToString();
                             SetGroupNameBeam(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
                             break;
-                        case typeBeamBradeviaEnum.cable:
-                        case typeBeamBradeviaEnum.springBeam:
                         default:
                             break;
                     }
@@ -1489,7 +1487,7 @@ namespace SollaRia
                             sr.WriteLine("#" + material.NameBradevia + " = " + material.Name);
                             switch (material.ConstitutiveLaw)
                             {
-                                case ConstitutiveLawConcreteEnum.SakaiKawashima:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon1:
                                     sr.WriteLine(material.NameBradevia + " con1 " + ConvTension(material.Ec1) + " "
                                                                                + ConvTension(material.fc1) + " "
                                                                                + ConvTension(material.Ec2) + " "
@@ -1499,7 +1497,7 @@ namespace SollaRia
                                                                                + ConvTension(material.Et2) + " "
                                                                                + ConvPure(material.Alpha)); 
                                     break;
-                                case ConstitutiveLawConcreteEnum.DoddWargnier:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon11:
                                     sr.WriteLine(material.NameBradevia + " con11 " + ConvTension(material.E) + " " + material.E_r2 + " " + material.E_T1 + " " + material.E_T2 + " " + material.E_T3 + " &");
                                     sr.WriteLine(ConvPure(material.Poisson) + " " + material.Poisson_r2 + " " + material.Poisson_T1 + " " + material.Poisson_T2 + " " + material.Poisson_T3 + " &");
                                     sr.WriteLine(ConvTension(material.ft) + " " + material.ft_r2 + " " + material.ft_T1 + " " + material.ft_T2 + " " + material.ft_T3 + " &");
@@ -1704,23 +1702,21 @@ namespace SollaRia
                             string NameSection = sec.NameBradevia;
                             switch (f0.TypeBradevia)
                             {
-                                case typeBeamBradeviaEnum.elasticBeam:
+                                case typeBeamBradeviaEnum.cbp3:
                                     headerTable = "grp.name sec.name monitoring.point";
                                     NomeGruppo = NameSection + " " + sec.GetMonitoringPoints();
                                     SetGroupNameBeam(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
                                     break;
-                                case typeBeamBradeviaEnum.GgStruts:
+                                case typeBeamBradeviaEnum.qel3:
                                     headerTable = "grp.name sec.name";
                                     NomeGruppo = NameSection;
                                     SetGroupNameBeam(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
                                     break;
-                                case typeBeamBradeviaEnum.fibredBeam:
+                                case typeBeamBradeviaEnum.qph3:
                                     headerTable = "grp.name sec.name subdivision";
                                     NomeGruppo = NameSection + " " + f0.AutoSubdivisionBradevia;
                                     SetGroupNameBeam(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
                                     break;
-                                case typeBeamBradeviaEnum.cable:
-                                case typeBeamBradeviaEnum.springBeam:
                                 default:
                                     break;
                             }

@@ -357,10 +357,10 @@ namespace SollaRia
                             writer.WriteLine("#" + cc.NameBradevia + " = " + cc.Name);
                             switch (cc.ConstitutiveLaw)
                             {
-                                case ConstitutiveLawConcreteEnum.NonLinearElastic:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon1:
                                     writer.WriteLine(cc.NameBradevia + " con1 " + ConvTension(cc.Ec1) + " " + ConvTension(cc.fc1) + " " + ConvTension(cc.Ec2) + " " + ConvTension(cc.fc2) + " " + ConvTension(cc.Et1) + " " + ConvTension(cc.ft) + " " + ConvTension(cc.Et2) + " " + ConvPure(cc.Alpha));
                                     break;
-                                case ConstitutiveLawConcreteEnum.Variable:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon11:
                                     writer.WriteLine(cc.NameBradevia + " con11 " + ConvTension(cc.E) + " " + cc.E_r2.ToString() + " " + cc.E_T1.ToString() + " " + cc.E_T2.ToString() + " " + cc.E_T3.ToString() + " &");
                                     writer.WriteLine(ConvPure(cc.Poisson) + " " + cc.Poisson_r2.ToString() + " " + cc.Poisson_T1.ToString() + " " + cc.Poisson_T2.ToString() + " " + cc.Poisson_T3.ToString() + " &");
                                     writer.WriteLine(ConvTension(cc.ft) + " " + cc.ft_r2.ToString() + " " + cc.ft_T1.ToString() + " " + cc.ft_T2.ToString() + " " + cc.ft_T3.ToString() + " &");
@@ -516,18 +516,18 @@ namespace SollaRia
 
                     switch (fs.TypeBradevia)
                     {
-                        case typeBeamBradeviaEnum.Columns:
+                        case typeBeamBradeviaEnum.cbp3:
                             headerTable = "grp.name sec.name monitoring.point";
 
                             groupNameProperties = SectName + " " + tmplb.GetMonitoringPoints();
                             SetGroupNameBeam(ref GroupNames, ref fo, headerTable, groupNameProperties, writer);
                             break;
-                        case typeBeamBradeviaEnum.Beams:
+                        case typeBeamBradeviaEnum.qel3:
                             headerTable = "grp.name sec.name";
                             groupNameProperties = SectName;
                             SetGroupNameBeam(ref GroupNames, ref fo, headerTable, groupNameProperties, writer);
                             break;
-                        case typeBeamBradeviaEnum.Braces:
+                        case typeBeamBradeviaEnum.qph3:
                             headerTable = "grp.name sec.name subdivision";
                             groupNameProperties = SectName + " " + fs.AutoSubdivisionBradevia.ToString();
                             SetGroupNameBeam(ref GroupNames, ref fo, headerTable, groupNameProperties, writer);
@@ -1711,10 +1711,10 @@ namespace SollaRia
                             writer.WriteLine("#" + cc.NameBradevia + " = " + cc.Name);
                             switch (cc.ConstitutiveLaw)
                             {
-                                case ConstitutiveLawConcreteEnum.NonLinearElastic:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon1:
                                     writer.WriteLine(cc.NameBradevia + " con1 " + ConvTension(cc.Ec1) + " " + ConvTension(cc.fc1) + " " + ConvTension(cc.Ec2) + " " + ConvTension(cc.fc2) + " " + ConvTension(cc.Et1) + " " + ConvTension(cc.ft) + " " + ConvTension(cc.Et2) + " " + ConvPure(cc.Alpha));
                                     break;
-                                case ConstitutiveLawConcreteEnum.Variable:
+                                case ConstitutiveLawConcreteEnum.BradeviaCon11:
                                     writer.WriteLine(cc.NameBradevia + " con11 " + ConvTension(cc.E) + " " + cc.E_r2.ToString() + " " + cc.E_T1.ToString() + " " + cc.E_T2.ToString() + " " + cc.E_T3.ToString() + " &");
                                     writer.WriteLine(ConvPure(cc.Poisson) + " " + cc.Poisson_r2.ToString() + " " + cc.Poisson_T1.ToString() + " " + cc.Poisson_T2.ToString() + " " + cc.Poisson_T3.ToString() + " &");
                                     writer.WriteLine(ConvTension(cc.ft) + " " + cc.ft_r2.ToString() + " " + cc.ft_T1.ToString() + " " + cc.ft_T2.ToString() + " " + cc.ft_T3.ToString() + " &");
@@ -1890,17 +1890,17 @@ namespace SollaRia
 
                         switch (fs.TypeBradevia)
                         {
-                            case typeBeamBradeviaEnum.Columns:
+                            case typeBeamBradeviaEnum.cbp3:
                                 headerTable = "grp.name sec.name monitoring.point";
                                 groupNameProperties = SectType + " " + tmplb.GetMonitoringPoints();
                                 SetGroupNameBeam(ref GroupNames, ref fo, headerTable, groupNameProperties, writer);
                                 break;
-                            case typeBeamBradeviaEnum.Beams:
+                            case typeBeamBradeviaEnum.qel3:
                                 headerTable = "grp.name sec.name";
                                 groupNameProperties = SectType;
                                 SetGroupNameBeam(ref GroupNames, ref fo, headerTable, groupNameProperties, writer);
                                 break;
-                            case typeBeamBradeviaEnum.Braces:
+                            case typeBeamBradeviaEnum.qph3:
                                 headerTable = "grp.name sec.name subdivision";
                                 groupNameProperties = SectType + " " + fs.AutoSubdivisionBradevia.ToString();
                                 SetGroupNameBeam(ref GroupNames, ref fo, headerTable, groupNameProperties, writer);

@@ -94,7 +94,7 @@ namespace Histra.Tests.SollaRia
 
         Frame AddFrame(Node a, NodeC ca, Node b, NodeC cb, int sectionKey, Vector3 e1, Vector3 e2, Vector3 e3)
         {
-            var f = new Frame { SectionTemplateKey = sectionKey, TypeBradevia = typeBeamBradeviaEnum.WithOutMonitoringSection };
+            var f = new Frame { SectionTemplateKey = sectionKey, TypeBradevia = typeBeamBradeviaEnum.qel3 };
             f.NodeKeys[0] = a.Key; f.NodeKeys[1] = b.Key;
             f.NodeCKeys[0] = ca.Key; f.NodeCKeys[1] = cb.Key;
             f.ReferenceSystem.Set(e1, e2, e3, a.Point);

@@ -106,7 +106,7 @@ namespace IDEcontrols
             // face-on.
             cam.CameraPosition = V + gp.Normal * L;
             cam.CameraUPvector = Microsoft.Xna.Framework.Vector3.UnitZ;
-            cam.ViewDirection = Tipi.ViewDirectionEnum.CurrentPlane;
+            cam.ViewDirection = Tipi.ViewDirectionEnum.User;
             // The drawing plane is defined by the first three panel nodes, and clicks in the new
             // mode are taken on that plane.
             XNALibrary.UIDeviceControl.DrawingPlane.SetBottomPlane(model.Collections.Nodes.Get(gp.NodeKeys[0]).GetAs<Objects.Node>().Point, model.Collections.Nodes.Get(gp.NodeKeys[1]).GetAs<Objects.Node>().Point, model.Collections.Nodes.Get(gp.NodeKeys[2]).GetAs<Objects.Node>().Point);

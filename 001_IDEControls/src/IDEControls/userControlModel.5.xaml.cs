@@ -84,7 +84,7 @@ namespace IDEcontrols
             }
             // The view is recoloured by loads and the mode and property events are raised only
             // after the whole loop, so the redraw happens once.
-            ColorAs(ViewColorElementEnum.Loads, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             NewModeOfUseChangeEvent();
             updateProperty_RaiseEvent();
         }
@@ -422,7 +422,7 @@ namespace IDEcontrols
                 }
                 SetAreaLoadElement(vrt, AreaLoadKeyTemp);
             }
-            ColorAs(ViewColorElementEnum.Loads, true);
+            ColorAs(ViewColorElementEnum.byAreaLoad, true);
             NewModeOfUseChangeEvent();
             updateProperty_RaiseEvent();
         }

@@ -316,7 +316,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
         }
 
-        public void DrawUndeformed(ViewTypeEnum ViewType, ViewColorElementEnum ViewColorElement = ViewColorElementEnum.Default)
+        public void DrawUndeformed(ViewTypeEnum ViewType, ViewColorElementEnum ViewColorElement = ViewColorElementEnum.byObject)
         {
             _viewTypeCurrent = ViewType;
             ModelManagement.ModelSelector.DeSelect();
@@ -400,7 +400,7 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent();
             // Only the colour is changed here; ResponseType keeps its current value, which is
             // normally DeformedModel when this is reached through SetResponse.
-            ColorAs(ViewColorElementEnum.Default);
+            ColorAs(ViewColorElementEnum.byObject);
         }
 
         public void DrawResponseMapDisplacementsX()

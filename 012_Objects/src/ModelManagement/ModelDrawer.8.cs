@@ -180,7 +180,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.bySpringPhase:
+                    case ViewColorElementEnum.byResponseQuadDiagPhase:
                         // Only quads take their colour from their own spring phase in the
                         // displaced view. Fibres in this mode get the unloaded colour.
                         colX = CustomConverter.GetXNAcolorFromSpringPhaseEnum(q.Spring.Phase, ResponseTypeEnum.QuadDiagonalPhase);
@@ -725,7 +725,7 @@ namespace ModelManagement
 
                         break;
 
-                    case ViewColorElementEnum.bySpringPhase:
+                    case ViewColorElementEnum.byResponseQuadDiagPhase:
                         // Fibres carry no spring phase here, so in this mode they all show the
                         // unloaded colour.
                         aux = _colorUnloadedElement;

@@ -234,9 +234,9 @@ namespace Objects
                     k += 1;
                 }
             }
-            else if (SL.Distribution == LoadDistributionEnum.Perimetral)
+            else if (SL.Distribution == LoadDistributionEnum.Line)
             {
-                // A perimetral load runs along a segment from Points[0] to Points[1], with F[0]
+                // A line load runs along a segment from Points[0] to Points[1], with F[0]
                 // and F[1] as its end intensities.
                 v1 = new Vector2[2];
                 v2 = new Vector3[2];
@@ -646,7 +646,7 @@ namespace Objects
                 {
                     foreach (var item in LoadTemplates[l.IdLoadTemplate].LoadtemplateItemList.Values)
                     {
-                        if (item.IdTypeLoad == TypeLoadEnum.Area)
+                        if (item.IdTypeLoad == TypeLoadEnum.Force)
                         {
                             var q = LoadConditions[item.IdLoadCondition];
                             Vector3 DirT;

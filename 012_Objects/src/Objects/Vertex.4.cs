@@ -410,7 +410,7 @@ namespace Objects
                     // A point load at SL.Points[0] transfers to G as the force itself plus the
                     // moment r × F, where r = point − G. For example, F = (0, 0, 10) at r = (1, 0,
                     // 0) gives Peq[4] = -10 and Peq[3] = Peq[5] = 0.
-                    case LoadDistributionEnum.Axis:
+                    case LoadDistributionEnum.Point:
                         //add the force and torque with respect to the center of gravity of the panel
                         Peq[0] += SL.F[0].X;
                         Peq[1] += SL.F[0].Y;

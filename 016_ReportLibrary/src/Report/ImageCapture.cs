@@ -33,7 +33,7 @@ namespace ReportLibrary.Report
         /// are rendered. Infos with a null seismicCriteria get no picture. When several items
         /// match, the last one's step, path and size remain.
         /// </summary>
-        public void SaveImages(Model model,ref List<ImageInfo> infos, float ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.Displacements, ViewDirectionEnum viewDirection = ViewDirectionEnum.Prospective)
+        public void SaveImages(Model model,ref List<ImageInfo> infos, float ScaleFactorLoad, ResponseTypeEnum responseType = ResponseTypeEnum.Displacements, ViewDirectionEnum viewDirection = ViewDirectionEnum.View3D)
         {
 
             string filePath = Model.GetIstance().PathSessionDir + @"\Images\Report";
@@ -224,7 +224,7 @@ namespace ReportLibrary.Report
             out double heigth,
             float ScaleFactorLoad,
             ResponseTypeEnum responseType = ResponseTypeEnum.Displacements,
-            ViewDirectionEnum viewDirection = ViewDirectionEnum.Prospective)
+            ViewDirectionEnum viewDirection = ViewDirectionEnum.View3D)
         {
             // Any existing file at the path is removed before the new picture is saved.
             if (File.Exists(filePath))

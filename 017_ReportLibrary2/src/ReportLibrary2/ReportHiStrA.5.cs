@@ -387,18 +387,18 @@ namespace ReportLibrary2
                                 newRow[j] = "-";
 
                             break;
-                        case UtilityLibrary.Tipi.SteelTypeEnum.Steel01:
+                        case UtilityLibrary.Tipi.SteelTypeEnum.Hysteretic:
 
-                            // The elastoplastic law keeps the traction and compression groups but
-                            // blanks all the curve parameters (cells 12 to 18).
+                            // The hysteretic (elastoplastic) law keeps the traction and compression
+                            // groups but blanks all the curve parameters (cells 12 to 18).
                             for (int j = 12; j < 19; j++)
                                 newRow[j] = "-";
 
                             break;
-                        // Menegotto_Pinto blanks εu and Unload on both sides. The range from 10 to
+                        // Steel01 blanks εu and Unload on both sides. The range from 10 to
                         // 14 also covers R, cR1 and cR2, which leaves only a1 to a4 among the
                         // curve parameters.
-                        case UtilityLibrary.Tipi.SteelTypeEnum.menegottoPinto:
+                        case UtilityLibrary.Tipi.SteelTypeEnum.Steel01:
                             newRow[6] = "-";
                             newRow[7] = "-";
                             for (int j = 10; j <= 14; j++)

@@ -153,12 +153,12 @@ namespace ReportLibrary2
 
                 switch (q.Spring.Type)
                 {
-                    case SpringTypeEnum.ANIna2d2Coulomb:
+                    case SpringTypeEnum.Coulomb02:
                         N = (q.Spring as SpringCoulomb02).N;
 
                         break;
 
-                    case SpringTypeEnum.ANIna3dCoulomb:
+                    case SpringTypeEnum.Coulomb03:
                         N = (q.Spring as SpringCoulomb03).N;
 
                         break;
@@ -245,8 +245,8 @@ namespace ReportLibrary2
                 // (displacement over length).
                 switch (t.Spring.Type)
                 {
-                    case SpringTypeEnum.ANIna2d2Coulomb:
-                    case SpringTypeEnum.ANIna3dCoulomb:
+                    case SpringTypeEnum.Coulomb02:
+                    case SpringTypeEnum.Coulomb03:
                     case SpringTypeEnum.AD_Steel:
 
                     case SpringTypeEnum.AD_Bilinear:

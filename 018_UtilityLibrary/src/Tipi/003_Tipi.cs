@@ -756,27 +756,24 @@ namespace UtilityLibrary.Tipi
         // By range for Diagonal shear surface view
         byMapDiagonalSigma,
 
-        // Colour by the element's layer, by its element type, by the phase of its spring, by front,
-        // by template, the unloaded-reference colour, and the geometry panel colour
+        // Colour by the element's layer, by its element type, by front, by template, the
+        // unloaded-reference colour, and the geometry panel colour
         byLayer,
         byElementType,
-        bySpringPhase,
         byFront,
         byTemplate,
         byElementReference,
         byGeometryPanel,
 
         /// <summary>
-        /// Colour modes of the 001 IDE controls (base, measure, loads, resistance class, click evidence,
+        /// Colour modes of the 001 IDE controls (measure, loads, resistance class, click evidence,
         /// crack length).
         /// </summary>
-        Base = 113,
         ByClassOfResistance = 114,
         ByEvidenceClick = 115,
         ByEvidenceClickAndLoading = 116,
         Colored_StructuralLoad_PerTemplate = 117,
         Dam_QuadCrackMeshCharacteristicLenght = 118,
-        Default = 119,
         LoadCurves = 120,
         Loads = 121,
         Measure = 122,
@@ -876,11 +873,6 @@ namespace UtilityLibrary.Tipi
         Twin = 306,
 
         /// <summary>
-        /// Perspective view (016 report capture), a 3D view: 11.
-        /// </summary>
-        Prospective = 11,
-
-        /// <summary>
         /// 3D views from 12 named by the IDE (left axonometric, axonometric, auto view).
         /// </summary>
         LeftAxoView = 12,
@@ -888,9 +880,8 @@ namespace UtilityLibrary.Tipi
         AutoView = 14,
 
         /// <summary>
-        /// Other selectors of the IDE from 310: current plane, selection, show all, unknown, +X-Z.
+        /// Other selectors of the IDE from 311: selection, show all, unknown, +X-Z.
         /// </summary>
-        CurrentPlane = 310,
         Selection = 311,
         ShowAll = 312,
         Unknow = 313,

@@ -35,21 +35,6 @@ namespace UtilityLibrary.Tipi
         [Serialize] cbp3 = 0,
         [Serialize] qel3,
         [Serialize] qph3,
-
-        /// <summary>
-        /// Beam kinds of the external solver interface (015).
-        /// </summary>
-        [Serialize] Beams = 3,
-        [Serialize] Braces = 4,
-        [Serialize] Columns = 5,
-        [Serialize] GgStruts = 6,
-        [Serialize] WithInfillWalls = 7,
-        [Serialize] WithMonitoringSection = 8,
-        [Serialize] WithOutMonitoringSection = 9,
-        [Serialize] cable = 10,
-        [Serialize] elasticBeam = 11,
-        [Serialize] fibredBeam = 12,
-        [Serialize] springBeam = 13
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace UtilityLibrary.Tipi
 
         /// <summary>
         /// 5 on: distributions of the static loads built by the model code (global, aligned, on element,
-        /// user-defined fibre loads, perimetral, axis, vault beam).
+        /// user-defined fibre loads, vault beam).
         /// </summary>
         [TeltaZo.Serialize("Beam2")] Beam2 = 5,
         [TeltaZo.Serialize("Global")] Global = 6,
@@ -72,9 +72,7 @@ namespace UtilityLibrary.Tipi
         [TeltaZo.Serialize("OnLineByLoadProjection")] OnLineByLoadProjection = 10,
         [TeltaZo.Serialize("Trapezoidal_UserDefined")] Trapezoidal_UserDefined = 11,
         [TeltaZo.Serialize("Linear_UserDefined")] Linear_UserDefined = 12,
-        [TeltaZo.Serialize("Punctual_UserDefined")] Punctual_UserDefined = 13,
-        [TeltaZo.Serialize("Perimetral")] Perimetral = 14,
-        [TeltaZo.Serialize("Axis")] Axis = 15
+        [TeltaZo.Serialize("Punctual_UserDefined")] Punctual_UserDefined = 13
     }
 
 

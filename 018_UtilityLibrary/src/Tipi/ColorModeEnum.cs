@@ -16,13 +16,6 @@ namespace UtilityLibrary.Tipi
         RGB = 4,
         XYZ = 5,
         StressStrainVonMisesArgb = 6,
-        CustomOldSIRIO = 7,
-
-        /// <summary>
-        /// Values named by the 001 IDE controls.
-        /// </summary>
-        BlueRed = 8,
-        GreenRed = 9,
-        GreenYellowRed = 10
+        CustomOldSIRIO = 7
     }
 }

@@ -13,16 +13,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("FBCALCEM10MPa", null, true, int.MaxValue, false, 0, false, false, false)] FBCALCEM10MPa = 3,
         [Serialize("FBCALCEM15MPa", null, true, int.MaxValue, false, 0, false, false, false)] FBCALCEM15MPa = 4,
         [Serialize("FBCALCEM20MPa", null, true, int.MaxValue, false, 0, false, false, false)] FBCALCEM20MPa = 5,
-        [Serialize("Custom", null, true, int.MaxValue, false, 0, false, false, false)] Custom = 6,
-
-        /// <summary>
-        /// Further mortars named by FiberMaterial (Ristruttura, fabric D1/D2 with CEM II, IV, V).
-        /// </summary>
-        [Serialize("RistrutturaC5", null, true, int.MaxValue, false, 0, false, false, false)] RistrutturaC5 = 7,
-        [Serialize("FabricD1CEM2", null, true, int.MaxValue, false, 0, false, false, false)] FabricD1CEM2 = 8,
-        [Serialize("FabricD2CEM2", null, true, int.MaxValue, false, 0, false, false, false)] FabricD2CEM2 = 9,
-        [Serialize("FabricD1CEM42", null, true, int.MaxValue, false, 0, false, false, false)] FabricD1CEM42 = 10,
-        [Serialize("FabricD2CEM42", null, true, int.MaxValue, false, 0, false, false, false)] FabricD2CEM42 = 11,
-        [Serialize("FabricD2CEM52", null, true, int.MaxValue, false, 0, false, false, false)] FabricD2CEM52 = 12
+        [Serialize("Custom", null, true, int.MaxValue, false, 0, false, false, false)] Custom = 6
     }
 }

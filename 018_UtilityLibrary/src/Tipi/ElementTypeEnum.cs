@@ -120,7 +120,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("CellRamp", null, true, int.MaxValue, false, 0, false, false, false)] CellRamp = 51,
         [Serialize("CellPlatform", null, true, int.MaxValue, false, 0, false, false, false)] CellPlatform = 52,
         [Serialize("CellWinder", null, true, int.MaxValue, false, 0, false, false, false)] CellWinder = 53,
-        [Serialize("VaultCell", null, true, int.MaxValue, false, 0, false, false, false)] VaultCell = 54,
         [Serialize("Point", null, true, int.MaxValue, false, 0, false, false, false)] Point = 55,
         [Serialize("Line", null, true, int.MaxValue, false, 0, false, false, false)] Line = 56,
         [Serialize("Cloud", null, true, int.MaxValue, false, 0, false, false, false)] Cloud = 57,

@@ -6,8 +6,8 @@ namespace UtilityLibrary.Tipi
     /// so they cannot collide with non-negative identifiers stored in the same field. No member is
     /// 0, so a default-initialized field matches no typology. Members -1 to -11 are tagged NTC08
     /// and -12 to -19 are tagged NTC18, so the number alone identifies which set applies. The NTC18
-    /// set splits soft-stone masonry into two entries, -15 and -16, where NTC08 has one, -4. Entries from
-    /// -20 on are the typologies of the correction-coefficient table.
+    /// set splits soft-stone masonry into two entries, -15 and -16, where NTC08 has one, -4. New
+    /// entries continue from -20.
     /// </summary>
     public enum ExistentMasonryTypology
     {
@@ -34,29 +34,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("MuraturaBlocchiLapideiNTC18", null, true, int.MaxValue, false, 0, false, false, false)] MuraturaBlocchiLapideiNTC18 = -17,
         [Serialize("MuraturaMattoniPieniNTC18", null, true, int.MaxValue, false, 0, false, false, false)] MuraturaMattoniPieniNTC18 = -18,
         [Serialize("MuraturaMattoniSemipieniNTC18", null, true, int.MaxValue, false, 0, false, false, false)] MuraturaMattoniSemipieniNTC18 = -19,
-
-        /// <summary>
-        /// -20 on: the typologies of Set_Table_C8A_2_2_Values (random stone, coursed ashlar, dressed
-        /// stone, soft stone and brick variants A to F).
-        /// </summary>
-        [Serialize("Monolayer_RandomStone_A", null, true, int.MaxValue, false, 0, false, false, false)] Monolayer_RandomStone_A = -20,
-        [Serialize("Monolayer_RandomStone_B", null, true, int.MaxValue, false, 0, false, false, false)] Monolayer_RandomStone_B = -21,
-        [Serialize("Monolayer_RandomStone_C", null, true, int.MaxValue, false, 0, false, false, false)] Monolayer_RandomStone_C = -22,
-        [Serialize("Coursed_Ashlar_A", null, true, int.MaxValue, false, 0, false, false, false)] Coursed_Ashlar_A = -23,
-        [Serialize("Coursed_Ashlar_B", null, true, int.MaxValue, false, 0, false, false, false)] Coursed_Ashlar_B = -24,
-        [Serialize("Coursed_Ashlar_C", null, true, int.MaxValue, false, 0, false, false, false)] Coursed_Ashlar_C = -25,
-        [Serialize("Coursed_Ashlar_D", null, true, int.MaxValue, false, 0, false, false, false)] Coursed_Ashlar_D = -26,
-        [Serialize("DressedStone_PoorlySorted_A", null, true, int.MaxValue, false, 0, false, false, false)] DressedStone_PoorlySorted_A = -27,
-        [Serialize("DressedStone_PoorlySorted_B", null, true, int.MaxValue, false, 0, false, false, false)] DressedStone_PoorlySorted_B = -28,
-        [Serialize("DressedStone_PoorlySorted_C", null, true, int.MaxValue, false, 0, false, false, false)] DressedStone_PoorlySorted_C = -29,
-        [Serialize("DressedStone_PoorlySorted_D", null, true, int.MaxValue, false, 0, false, false, false)] DressedStone_PoorlySorted_D = -30,
-        [Serialize("SoftStone_A", null, true, int.MaxValue, false, 0, false, false, false)] SoftStone_A = -31,
-        [Serialize("SoftStone_B", null, true, int.MaxValue, false, 0, false, false, false)] SoftStone_B = -32,
-        [Serialize("SoftStone_C", null, true, int.MaxValue, false, 0, false, false, false)] SoftStone_C = -33,
-        [Serialize("SoftStone_D", null, true, int.MaxValue, false, 0, false, false, false)] SoftStone_D = -34,
-        [Serialize("SoftStone_E", null, true, int.MaxValue, false, 0, false, false, false)] SoftStone_E = -35,
-        [Serialize("SoftStone_F", null, true, int.MaxValue, false, 0, false, false, false)] SoftStone_F = -36,
-        [Serialize("Brick_A", null, true, int.MaxValue, false, 0, false, false, false)] Brick_A = -37,
-        [Serialize("Brick_B", null, true, int.MaxValue, false, 0, false, false, false)] Brick_B = -38,
+        
     }
 }

@@ -25,17 +25,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("Ruredil_RurePlate200_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RurePlate200_K = 11,
         [Serialize("Ruredil_RureTex_110_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RureTex_110_K = 12,
         [Serialize("Ruredil_RureTex_210_K", null, true, int.MaxValue, false, 0, false, false, false)] Ruredil_RureTex_210_K = 13,
-        [Serialize("Generic_C", null, true, int.MaxValue, false, 0, false, false, false)] Generic_C = 14,
-
-        /// <summary>
-        /// Values named by the 001 IDE controls.
-        /// </summary>
-        [Serialize("BIAX_MAT_GF100_04", null, true, int.MaxValue, false, 0, false, false, false)] BIAX_MAT_GF100_04 = 15,
-        [Serialize("BIAX_MAT_GF200_04", null, true, int.MaxValue, false, 0, false, false, false)] BIAX_MAT_GF200_04 = 16,
-        [Serialize("MESH_G75_04", null, true, int.MaxValue, false, 0, false, false, false)] MESH_G75_04 = 17,
-        [Serialize("UNIAX_MAT_GF100_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF100_04 = 18,
-        [Serialize("UNIAX_MAT_GF200_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF200_04 = 19,
-        [Serialize("UNIAX_MAT_GF225_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF225_04 = 20,
-        [Serialize("UNIAX_MAT_GF230_04", null, true, int.MaxValue, false, 0, false, false, false)] UNIAX_MAT_GF230_04 = 21
+        [Serialize("Generic_C", null, true, int.MaxValue, false, 0, false, false, false)] Generic_C = 14
     }
 }

@@ -12,10 +12,8 @@ namespace UtilityLibrary.Tipi
         [Serialize("MomentCurvature", null, true, int.MaxValue, false, 0, false, false, false)] MomentCurvature = 1,
 
         /// <summary>
-        /// 2 on: linear, bilinear and confined materials and the elliptic-interaction moment-curvature.
+        /// 4 on: confined material and the elliptic-interaction moment-curvature.
         /// </summary>
-        [Serialize("Linear", null, true, int.MaxValue, false, 0, false, false, false)] Linear = 2,
-        [Serialize("Bilinear", null, true, int.MaxValue, false, 0, false, false, false)] Bilinear = 3,
         [Serialize("Confined", null, true, int.MaxValue, false, 0, false, false, false)] Confined = 4,
         [Serialize("MomentCurvaure_MultilinearPlasticEllipticINT", null, true, int.MaxValue, false, 0, false, false, false)] MomentCurvaure_MultilinearPlasticEllipticINT = 5
     }

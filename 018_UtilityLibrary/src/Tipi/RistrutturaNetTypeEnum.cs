@@ -21,20 +21,5 @@ namespace UtilityLibrary.Tipi
         [Serialize("Custom", null)]
         Custom,
 
-        /// <summary>
-        /// 6 on, explicit: further nets named by FiberMaterial.
-        /// </summary>
-        [Serialize("T99", null)] T99 = 6,
-        [Serialize("Q63", null)] Q63 = 7,
-        [Serialize("T96", null)] T96 = 8,
-
-        /// <summary>
-        /// Values named by the 001 IDE controls.
-        /// </summary>
-        [Serialize("DALTEREN_A_33", null)] DALTEREN_A_33 = 9,
-        [Serialize("DALTEREN_A_66", null)] DALTEREN_A_66 = 10,
-        [Serialize("DALTEREN_B_33", null)] DALTEREN_B_33 = 11,
-        [Serialize("DALTEREN_B_66", null)] DALTEREN_B_66 = 12,
-        [Serialize("DALTEREN_C_33", null)] DALTEREN_C_33 = 13
     }
 }

@@ -32,7 +32,6 @@ namespace UtilityLibrary.Tipi
         /// <summary>
         /// Values named by the 001 IDE controls.
         /// </summary>
-        [Serialize("VelsaVel", null)] VelsaVel = 11,
-        [Serialize("alrera2016", null)] alrera2016 = 12
+        [Serialize("VelsaVel", null)] VelsaVel = 11
     }
 }

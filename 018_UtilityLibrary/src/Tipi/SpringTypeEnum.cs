@@ -45,7 +45,7 @@ namespace UtilityLibrary.Tipi
 
         /// <summary>
         /// 17 on, explicit: spring kinds the interface, truss, masonry, geotechnical and state code
-        /// name (rigid, one-sided, Coulomb variants, other programs' spring states).
+        /// name (rigid, one-sided, other programs' spring states).
         /// </summary>
         [Serialize("Interf_tesi", null)]
         Interf_tesi = 17,
@@ -71,10 +71,6 @@ namespace UtilityLibrary.Tipi
         ModMohr = 27,
         [Serialize("UserSteel", null)]
         UserSteel = 28,
-        [Serialize("Coulomb03Diagonal", null)]
-        Coulomb03Diagonal = 29,
-        [Serialize("Coulomb03Sliding", null)]
-        Coulomb03Sliding = 30,
         [Serialize("ElasticTensionSurface", null)]
         ElasticTensionSurface = 31,
         [Serialize("ConcreteMaterial", null)]
@@ -88,8 +84,6 @@ namespace UtilityLibrary.Tipi
         /// Spring kinds named by the 017 report.
         /// </summary>
         [Serialize("AD_Bilinear", null)] AD_Bilinear = 35,
-        [Serialize("AD_Steel", null)] AD_Steel = 36,
-        [Serialize("ANIna2d2Coulomb", null)] ANIna2d2Coulomb = 37,
-        [Serialize("ANIna3dCoulomb", null)] ANIna3dCoulomb = 38
+        [Serialize("AD_Steel", null)] AD_Steel = 36
     }
 }

@@ -24,7 +24,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("Takeda", null)] Takeda = 5,
         [Serialize("Tabulated", null)] Tabulated = 6,
         [Serialize("UserDefined", null)] UserDefined = 7,
-        [Serialize("menegottoPinto", null)] menegottoPinto = 8,
 
         /// <summary>
         /// Maekawa steel (report).

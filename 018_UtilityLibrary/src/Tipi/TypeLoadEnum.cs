@@ -19,17 +19,11 @@ namespace UtilityLibrary.Tipi
         Fill=4,
 
         /// <summary>
-        /// 5 on: frame flexural and torsional load kinds, area load and dead load.
+        /// 5 on: frame flexural and torsional load kinds and dead load (8 is not used).
         /// </summary>
         [Serialize("Flex", null)] Flex = 5,
         [Serialize("Flex2", null)] Flex2 = 6,
         [Serialize("Torsion", null)] Torsion = 7,
-        [Serialize("Area", null)] Area = 8,
-        [Serialize("Dead_DLoad", null)] Dead_DLoad = 9,
-
-        /// <summary>
-        /// Values named by the 001 IDE controls.
-        /// </summary>
-        [Serialize("Load", null)] Load = 10
+        [Serialize("Dead_DLoad", null)] Dead_DLoad = 9
     }
 }

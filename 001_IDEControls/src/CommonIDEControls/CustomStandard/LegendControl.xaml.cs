@@ -48,7 +48,7 @@ namespace CommonIDEControls.CustomStandard
         /// Adds a header item at the top of the stack. Each call appends another one, so call Clear
         /// first to replace it.
         /// </summary>
-        public void Init(string title, bool ShowRefreshButton = false, ColorModeEnum colorModeSelected = ColorModeEnum.BlueRed,
+        public void Init(string title, bool ShowRefreshButton = false, ColorModeEnum colorModeSelected = ColorModeEnum.ThreeColors,
             float? minValue = null, float? maxValue = null, DimensionalFigureEnum DimensionalFigure = DimensionalFigureEnum.Pure)
         {
             LegendItemControl it = new LegendItemControl
@@ -100,7 +100,7 @@ namespace CommonIDEControls.CustomStandard
         public void InitColorMap(float valMax, float valMin, DimensionalFigureEnum DimensionalFigure, ColorModeEnum ColorMode,
             Int32 NumItems = 6, string formattazione = "F6")
         {
-            if (ColorMode == ColorModeEnum.BlueRed)
+            if (ColorMode == ColorModeEnum.ThreeColors)
             {
                 // When the range straddles zero the scale is built as two halves, max down to 0
                 // and 0 down to min, so zero always appears as an entry. With NumItems 6 that
@@ -114,7 +114,7 @@ namespace CommonIDEControls.CustomStandard
                 }
                 else
                 {
-                    // A range on one side of zero is widened to reach zero, so BlueRed always
+                    // A range on one side of zero is widened to reach zero, so ThreeColors always
                     // keeps zero at one end. For example 2..10 becomes 0..10.
                     if (valMin > 0) valMin = 0;
                     if (valMax < 0) valMax = 0;
@@ -123,8 +123,8 @@ namespace CommonIDEControls.CustomStandard
             }
             else
             {
-                // Schemes other than BlueRed use one continuous range, so the entry count is
-                // doubled to roughly match the two halves of a split BlueRed scale.
+                // Schemes other than ThreeColors use one continuous range, so the entry count is
+                // doubled to roughly match the two halves of a split ThreeColors scale.
                 InitColorMapRange(valMax, valMin, DimensionalFigure, NumItems * 2, false, ColorMode, formattazione);
             }
         }

@@ -262,7 +262,7 @@ namespace CommonIDEControls.CustomStandard
         /// </summary>
         public LegendItemControl(string content,
             Brush foreground, FontWeight fontWeight, Brush background, int borderThickness, Brush borderBrush,
-            bool ShowRefreshButton = false, ColorModeEnum colorModeSelected = ColorModeEnum.BlueRed,
+            bool ShowRefreshButton = false, ColorModeEnum colorModeSelected = ColorModeEnum.ThreeColors,
             float? minValue = null, float? maxValue = null, DimensionalFigureEnum DimensionalFigure = DimensionalFigureEnum.Pure
             )
         {
@@ -290,9 +290,9 @@ namespace CommonIDEControls.CustomStandard
                     // The items are added in a fixed order and SelectedIndex is cast from the enum
                     // value. This only matches while the enum values for these three schemes are
                     // 0, 1, 2 in this same order.
-                    AddInComboBoxMode(ColorModeEnum.BlueRed);
-                    AddInComboBoxMode(ColorModeEnum.GreenRed);
-                    AddInComboBoxMode(ColorModeEnum.GreenYellowRed);
+                    AddInComboBoxMode(ColorModeEnum.ThreeColors);
+                    AddInComboBoxMode(ColorModeEnum.MultiColors);
+                    AddInComboBoxMode(ColorModeEnum.GrayColors);
                     ComboBoxMode.SelectedIndex = (int)colorModeSelected;
                     if (minValue.HasValue && maxValue.HasValue)
                     {

@@ -176,7 +176,7 @@ namespace IDEcontrols.Load
                 DirY = it.DirY,
                 DirZ = it.DirZ,
                 IsProjected = it.IsProjected,
-                IsProjectedEditable = (it.IdTypeLoad != TypeLoadEnum.Area)
+                IsProjectedEditable = (it.IdTypeLoad != TypeLoadEnum.Fill)
             };
 
             // Every row gets this fixed destination id and an empty destination label, whatever

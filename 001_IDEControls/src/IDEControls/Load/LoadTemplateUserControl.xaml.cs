@@ -278,7 +278,7 @@ namespace IDEcontrols.Load
                 DirY = it.DirY,
                 DirZ = it.DirZ,
                 IsProjected = it.IsProjected,
-                IsProjectedEditable = (it.IdTypeLoad == TypeLoadEnum.Load) ? false : true
+                IsProjectedEditable = (it.IdTypeLoad == TypeLoadEnum.Fill) ? false : true
             };
 
             //Situazione da gestire nell'import perchè deve mettere il nome del coefficiente di combinazione - da rivedere -> nell'import setta la chiave ma il nome va aggiornato qua.
@@ -797,12 +797,12 @@ namespace IDEcontrols.Load
                         _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].Psi1 = -1f;
                         _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].Psi2 = -1f;
 
-                        // Gamma templates take the Load type and all others take Force, matching
+                        // Gamma templates take the Fill type and all others take Force, matching
                         // GetDimension, which maps Gamma to volume.
                         if (_loadTemplate.PurposeType == PurposeTypeEnum.Gamma)
                         {
-                            _sortedElementSource[_currentGridItemEditing.Chiave].IdTypeLoad = (int)TypeLoadEnum.Load;
-                            _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.Load;
+                            _sortedElementSource[_currentGridItemEditing.Chiave].IdTypeLoad = (int)TypeLoadEnum.Fill;
+                            _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.Fill;
                         }
                         else
                         {//Se cambio tipo di condizione di carico, devo riportare su forza il tipo carico
@@ -1059,7 +1059,7 @@ namespace IDEcontrols.Load
                 Description = "Live Load N." + counterItemTemplate.ToString(),
                 IdLoadTemplate = _loadTemplate.Key,
                 IdLoadCondition = _lc.Id,
-                IdTypeLoad = TypeLoadEnum.Load,
+                IdTypeLoad = TypeLoadEnum.Force,
                 IdUseDestination = currentUseDestination,//defalt for variable load
                 IdLoadDirection = (int)ElementLoadDirectionEnum.Gravity,//default
 

@@ -79,22 +79,22 @@ namespace IDEcontrols.Material
                 Note1.Visibility = Visibility.Collapsed;
                 Note2.Visibility = Visibility.Collapsed;
                 Note3.Visibility = Visibility.Collapsed;
-                // Index order: 0 Bilinear_Bilinear, 1 Mander_Bilinear, 2 Mander_Mander.
+                // Index order: 0 Concrete01 (bilinear), 1 Concrete02 (Mander-bilinear), 2 Concrete04 (Mander).
                 switch (_conc.ConstitutiveLaw)
                 {
-                    case ConstitutiveLawConcreteEnum.Histra_Bilinear_Bilinear:
+                    case ConstitutiveLawConcreteEnum.Concrete01:
                         ComboBoxConstitutiveLaw.SelectedIndex = 0;
                         break;
-                    case ConstitutiveLawConcreteEnum.Histra_Mander_Bilinear:
+                    case ConstitutiveLawConcreteEnum.Concrete02:
                         ComboBoxConstitutiveLaw.SelectedIndex = 1;
                         break;
-                    case ConstitutiveLawConcreteEnum.Histra_Mander_Mander:
+                    case ConstitutiveLawConcreteEnum.Concrete04:
                         ComboBoxConstitutiveLaw.SelectedIndex = 2;
                         break;
                 }
 
             }
-            else if (Software.Solver == SolverEnum.alrera2016)
+            else if (Software.Solver == SolverEnum.Bradevia)
             {
                 // The items are rebuilt on every Init, so calling Init again does not add
                 // duplicates. Their order (Con1, then Con11) must match the selection handler.
@@ -131,7 +131,7 @@ namespace IDEcontrols.Material
             _suspendEvents = true;
             // The fields of the other solver family are hidden first, so only the group for the
             // selected law can be visible.
-            if (Software.Solver == SolverEnum.alrera2016)
+            if (Software.Solver == SolverEnum.Bradevia)
             {
                 this.GridConcrete01.Visibility = Visibility.Collapsed;
                 this.ImmConcrete01.Visibility = Visibility.Collapsed;
@@ -363,7 +363,7 @@ namespace IDEcontrols.Material
             bool ret = true;
             switch (_conc.ConstitutiveLaw)
             {
-                case ConstitutiveLawConcreteEnum.Histra_Bilinear_Bilinear:
+                case ConstitutiveLawConcreteEnum.Concrete01:
                     ret &= UnitsControlCon1Epsco.IsValidated;
                     ret &= UnitsControlCon1Epscu.IsValidated;
                     ret &= UnitsControlCon1fc1.IsValidated;
@@ -371,7 +371,7 @@ namespace IDEcontrols.Material
                     ret &= UnitsControlCon1W.IsValidated;
 
                     break;
-                case ConstitutiveLawConcreteEnum.Histra_Mander_Bilinear:
+                case ConstitutiveLawConcreteEnum.Concrete02:
                     ret &= UnitsControlCon2Epsco.IsValidated;
                     ret &= UnitsControlCon2Epscu.IsValidated;
                     ret &= UnitsControlCon2fc1.IsValidated;
@@ -381,7 +381,7 @@ namespace IDEcontrols.Material
                     ret &= UnitsControlCon2ft.IsValidated;
                     ret &= UnitsControlCon2Ets.IsValidated;
                     break;
-                case ConstitutiveLawConcreteEnum.Histra_Mander_Mander:
+                case ConstitutiveLawConcreteEnum.Concrete04:
                     ret &= UnitsControlCon4Epsco.IsValidated;
                     ret &= UnitsControlCon4Epscu.IsValidated;
                     ret &= UnitsControlCon4fc1.IsValidated;
@@ -624,7 +624,7 @@ namespace IDEcontrols.Material
                 return;
 
             // The index-to-law mapping must match the order used in Init for each solver.
-            if (Software.Solver == SolverEnum.alrera2016)
+            if (Software.Solver == SolverEnum.Bradevia)
             {
                 switch (this.ComboBoxConstitutiveLaw.SelectedIndex)
                 {
@@ -641,13 +641,13 @@ namespace IDEcontrols.Material
                 switch (this.ComboBoxConstitutiveLaw.SelectedIndex)
                 {
                     case 0:
-                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Histra_Bilinear_Bilinear;
+                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Concrete01;
                         break;
                     case 1:
-                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Histra_Mander_Bilinear;
+                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Concrete02;
                         break;
                     case 2:
-                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Histra_Mander_Mander;
+                        this._conc.ConstitutiveLaw = ConstitutiveLawConcreteEnum.Concrete04;
                         break;
                 }
             }

@@ -736,13 +736,13 @@ namespace IDEcontrols.Material
             Uri uriToLaunch = null;
             switch (_fiber.FRP_Product)
             {
-                case FRP_ProductEnum.UNIAX_MAT_GF230_04:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-Multiax400-RC02-1.pdf");      break;
-                case FRP_ProductEnum.UNIAX_MAT_GF100_04:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV330U-HT-RC02.pdf");          break;
-                case FRP_ProductEnum.UNIAX_MAT_GF200_04:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV420U-HT-RC02-1.pdf");       break;
-                case FRP_ProductEnum.UNIAX_MAT_GF225_04:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV620U-HT-RC02.pdf");          break;
-                case FRP_ProductEnum.BIAX_MAT_GF100_04:   uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV320U-HM-RC02.pdf");          break;
-                case FRP_ProductEnum.BIAX_MAT_GF200_04:   uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV420U-HM-RC02.pdf");          break;
-                case FRP_ProductEnum.MESH_G75_04:         uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-RC225-TH12-RC02-2.pdf");       break;
+                case FRP_ProductEnum.Betontex_FB_MULTIAX400_RC02:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-Multiax400-RC02-1.pdf");      break;
+                case FRP_ProductEnum.Betontex_FB_GV330U_HT_RC02:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV330U-HT-RC02.pdf");          break;
+                case FRP_ProductEnum.Betontex_FB_GV420U_HT_RC02:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV420U-HT-RC02-1.pdf");       break;
+                case FRP_ProductEnum.Betontex_FB_GV620U_HT_RC02:  uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV620U-HT-RC02.pdf");          break;
+                case FRP_ProductEnum.Betontex_FB_GV320U_HM_RC02:   uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV320U-HM-RC02.pdf");          break;
+                case FRP_ProductEnum.Betontex_FB_GV420U_HM_RC02:   uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-GV420U-HM-RC02.pdf");          break;
+                case FRP_ProductEnum.FB_RC225_TH12_RC02:         uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/Zalsaza-FB-RC225-TH12-RC02-2.pdf");       break;
 
                 // CUSTOM has no data sheet, so the click does nothing. Values missing from the
                 // switch behave the same.
@@ -786,11 +786,11 @@ namespace IDEcontrols.Material
             // Net types without a case, CUSTOM included, open nothing.
             switch (_fiber.RistrutturaNetType)
             {
-                case RistrutturaNetTypeEnum.DALTEREN_A_33     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-33x33T96.pdf");     break;
-                case RistrutturaNetTypeEnum.DALTEREN_B_33     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-66x66T96.pdf");     break;
-                case RistrutturaNetTypeEnum.DALTEREN_C_33     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-99x99T96.pdf");     break;
-                case RistrutturaNetTypeEnum.DALTEREN_A_66     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-66x66T192.pdf");    break;
-                case RistrutturaNetTypeEnum.DALTEREN_B_66     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-99x99T192.pdf");   break;
+                case RistrutturaNetTypeEnum.FBMESH33x33T96     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-33x33T96.pdf");     break;
+                case RistrutturaNetTypeEnum.FBMESH66x66T96     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-66x66T96.pdf");     break;
+                case RistrutturaNetTypeEnum.FBMESH99x99T96     : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-99x99T96.pdf");     break;
+                case RistrutturaNetTypeEnum.FBMESH66x66T192    : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-66x66T192.pdf");    break;
+                case RistrutturaNetTypeEnum.FBMESH99x99T192    : uriToLaunch = new Uri("http://www.vendor-docs.example/dalteren/FBMESH-99x99T192.pdf");   break;
             }
 
             if (uriToLaunch != null)

@@ -709,7 +709,7 @@ namespace IDEcontrols.ViewOptions
                 {
                     // Each call appends items and never clears the list first. The list therefore
                     // reflects every call made so far.
-                    ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.Base));
+                    ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.byObject));
                     ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.Measure));
 
                     // The Section entry depends on the control's Name, which is set by the host

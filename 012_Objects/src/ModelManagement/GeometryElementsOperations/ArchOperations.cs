@@ -1401,7 +1401,7 @@ namespace ModelManagement.GeometryElementsOperations
                     {
                         foreach (var v in LoadTemplates[l.IdLoadTemplate].LoadtemplateItemList.Values)
                         {
-                            if (v.IdTypeLoad == TypeLoadEnum.Area)
+                            if (v.IdTypeLoad == TypeLoadEnum.Force)
                             {
                                 // prendo il valore del carico nodo                     
                                 var lc = LoadConditions[v.IdLoadCondition];
@@ -1572,8 +1572,8 @@ namespace ModelManagement.GeometryElementsOperations
                 {
                     foreach (var item in LoadTemplates[l.IdLoadTemplate].LoadtemplateItemList.Values)
                     {
-                        // verifico che il carico sia stato registrato come areaload
-                        if (item.IdTypeLoad == TypeLoadEnum.Area)
+                        // verifico che il carico sia una forza (carico di superficie)
+                        if (item.IdTypeLoad == TypeLoadEnum.Force)
                         {
 
                             //va in elemento

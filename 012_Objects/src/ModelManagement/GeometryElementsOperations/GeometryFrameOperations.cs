@@ -176,9 +176,9 @@ namespace ModelManagement.GeometryElementsOperations
             if (concrete.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial)
             {
                 ConcreteMaterial cm = concrete as ConcreteMaterial;
-                if (cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Mansour_Concrete_Law_1)
+                if (cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.BradeviaCon1)
                     fc = cm.fc1;
-                else if(cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Concrete02_11)
+                else if(cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.BradeviaCon11)
                     fc = cm.fc;
             }
             if (rebbar.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
@@ -284,9 +284,9 @@ namespace ModelManagement.GeometryElementsOperations
             if (concrete.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial)
             {
                 ConcreteMaterial cm = concrete as ConcreteMaterial;
-                if (cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Mander_Concrete_Law_10)
+                if (cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.BradeviaCon1)
                     fc = cm.fc1;
-                else if(cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.Concrete02_11)
+                else if(cm.ConstitutiveLaw == UtilityLibrary.Tipi.ConstitutiveLawConcreteEnum.BradeviaCon11)
                     fc = cm.fc;
             }
             if (rebbar.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)

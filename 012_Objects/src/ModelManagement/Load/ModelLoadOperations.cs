@@ -804,7 +804,7 @@ namespace ModelManagement.Load
                                     }
                                 }
                                 break;
-                            case ElementTypeEnum.VaultCell:
+                            case ElementTypeEnum.Arch:
                                 Arch Arc = Collections.Archs.Get(Q.ParentKey).GetAs<Arch>();
                                 // A vault whose quads lie in a vertical plane is loaded through
                                 // ArchOperations, which receives the combination object LC. The
@@ -1179,7 +1179,7 @@ namespace ModelManagement.Load
                                     }
                                 }
                                 break;
-                            case ElementTypeEnum.VaultCell:
+                            case ElementTypeEnum.Arch:
                                 Arch Arc = Collections.Archs.Get(Q.ParentKey).GetAs<Arch>();
                                 if (Arc.IsQuadPlaneVertical)
                                 {

@@ -413,8 +413,8 @@ namespace Objects.Material
                 return;
             }
 
-            // These are the fallback bond values for mesh types without their own values. Only L33
-            // overrides them below.
+            // These are the fallback bond values for mesh types without their own values. Only
+            // FBMESH33x33T96 overrides them below.
             c = 0.19734275f;
             Gs = 0.0000789371f;
             Ks = 15.67f;
@@ -438,21 +438,21 @@ namespace Objects.Material
                     RistrutturaNetAxialStiffness = 230;
                     break;
 
-                case RistrutturaNetTypeEnum.T99:
+                case RistrutturaNetTypeEnum.FBMESH99x99T96:
                     RistrutturaAf = 0.1f;
                     RistrutturaNetSize = 9.9f;
                     RistrutturaNetTensileStrength = 3.5f;
                     RistrutturaNetAxialStiffness = 230;
                     break;
 
-                case RistrutturaNetTypeEnum.Q63:
+                case RistrutturaNetTypeEnum.FBMESH66x66T192:
                     RistrutturaAf = 0.2f;
                     RistrutturaNetSize = 6.6f;
                     RistrutturaNetTensileStrength = 5.7f;
                     RistrutturaNetAxialStiffness = 540;
                     break;
 
-                case RistrutturaNetTypeEnum.T96:
+                case RistrutturaNetTypeEnum.FBMESH99x99T192:
                     RistrutturaAf = 0.2f;
                     RistrutturaNetSize = 9.9f;
                     RistrutturaNetTensileStrength = 5.7f;
@@ -466,42 +466,42 @@ namespace Objects.Material
             // Mortar types not listed here keep the user-entered mortar properties.
             switch (DalterenMortarType)
             {
-                case DalterenMortarTypeEnum.RistrutturaC5:
+                case DalterenMortarTypeEnum.FBNHL5MPa:
                     DalterenMortarW = 0.000018f;
                     DalterenMortarCompressiveStrength = 0.5f;
                     DalterenMortarTensileStrength = 0.05f;
                     DalterenMortarElasticModulus = 700;
                     break;
 
-                case DalterenMortarTypeEnum.FabricD1CEM2:
+                case DalterenMortarTypeEnum.FBNHL10MPa:
                     DalterenMortarW = 0.000018f;
                     DalterenMortarCompressiveStrength = 1;
                     DalterenMortarTensileStrength = 0.05f;
                     DalterenMortarElasticModulus = 800;
                     break;
 
-                case DalterenMortarTypeEnum.FabricD2CEM2:
+                case DalterenMortarTypeEnum.FBNHL15MPa:
                     DalterenMortarW = 0.000018f;
                     DalterenMortarCompressiveStrength = 1.5f;
                     DalterenMortarTensileStrength = 0.05f;
                     DalterenMortarElasticModulus = 1000;
                     break;
 
-                case DalterenMortarTypeEnum.FabricD1CEM42:
+                case DalterenMortarTypeEnum.FBCALCEM10MPa:
                     DalterenMortarW = 0.000018f;
                     DalterenMortarCompressiveStrength = 1;
                     DalterenMortarTensileStrength = 0.05f;
                     DalterenMortarElasticModulus = 800;
                     break;
 
-                case DalterenMortarTypeEnum.FabricD2CEM42:
+                case DalterenMortarTypeEnum.FBCALCEM15MPa:
                     DalterenMortarW = 0.000018f;
                     DalterenMortarCompressiveStrength = 1.5f;
                     DalterenMortarTensileStrength = 0.05f;
                     DalterenMortarElasticModulus = 1000;
                     break;
 
-                case DalterenMortarTypeEnum.FabricD2CEM52:
+                case DalterenMortarTypeEnum.FBCALCEM20MPa:
                     DalterenMortarW = 0.000018f;
                     DalterenMortarCompressiveStrength = 2f;
                     DalterenMortarTensileStrength = 0.05f;
@@ -536,8 +536,8 @@ namespace Objects.Material
             // / 0.2 = 2700. An area of zero divides by zero.
             E = RistrutturaNetAxialStiffness / RistrutturaAf;
             Ductility = 1.0f;
-            // Design strength is etaB * etaA * (strength / area) / safety factor. For example L33
-            // with no aggressive exposure gives 1 * 0.8 * (3.5 / 0.1) / 1.5 ≈ 18.67.
+            // Design strength is etaB * etaA * (strength / area) / safety factor. For example
+            // FBMESH33x33T96 in a dry exposure gives 1 * 0.8 * (3.5 / 0.1) / 1.5 ≈ 18.67.
             SigmaF = etaB * etaA * (RistrutturaNetTensileStrength / RistrutturaAf) / DalterenMortarSafetyFactor;
             Kn = DalterenMortarElasticModulus / ThicknessMortar;
             SigmaT = DalterenMortarTensileStrength;

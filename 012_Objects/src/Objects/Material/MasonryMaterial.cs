@@ -215,7 +215,7 @@ namespace Objects.Material
             ExistentMasonryTypology m = existentMasonryMaterial;
             switch (m)
             {
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Monolayer_RandomStone_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniPieniNTC18:
                     Giunti = false;  GiuntiValue = -1;
                     Nucleo = false;  NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -227,7 +227,7 @@ namespace Objects.Material
                     RistilaturaValue = 1.2f;
                     _maxCoefficient = 1.8f;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Monolayer_RandomStone_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLapideiNTC18:
                     Giunti = false;  GiuntiValue = -1;
                     Nucleo = false;  NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -239,7 +239,7 @@ namespace Objects.Material
                     Ristilatura = false; RistilaturaValue = -1;
                     _maxCoefficient = 1.4f;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciRegolariPietraTeneraNTC18:
                     Giunti = false; GiuntiValue = -1;
                     Nucleo = false; NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -251,7 +251,7 @@ namespace Objects.Material
                     RistilaturaValue = 1.2f;
                     _maxCoefficient = 1.8f;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaIrregolarePietraTeneraNTC18:
                     Giunti = false;  GiuntiValue = -1;
                     Nucleo = false;  NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -263,7 +263,7 @@ namespace Objects.Material
                     RistilaturaValue = 1.1f;
                     _maxCoefficient = 2;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietraSpaccoNTC18:
                     Giunti = false; GiuntiValue = -1;
                     Nucleo = false; NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -275,7 +275,7 @@ namespace Objects.Material
                     RistilaturaValue = 1.4f;
                     _maxCoefficient = 2.4f;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_D:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciSbozzatiNTC18:
                     Giunti = false; GiuntiValue = -1;
                     Nucleo = false; NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -287,7 +287,7 @@ namespace Objects.Material
                     RistilaturaValue = 1.5f;
                     _maxCoefficient = 3;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietrameDisordinataNTC18:
                     Giunti = false; GiuntiValue = -1;
                     Nucleo = false; NucleoValue = -1;
                     Diatoni = false; DiatoniValue = -1;
@@ -302,7 +302,7 @@ namespace Objects.Material
                 // ----------------
                 //Pietra tenera
                 // ----------------
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniPieniNTC08:
                     MaltaValue = 1.5f; GiuntiValue = 1.5f; Ricorsi = false; RicorsiValue = -1; ConnessioniValue = 1.3f;
                     NucleoValue = 0.7f; IniezioniValue = 1.5f; IntonacoValue = 1.5f;
                     // For these typologies Diatoni reuses the Intonaco coefficient. It is copied
@@ -310,13 +310,13 @@ namespace Objects.Material
                     DiatoniValue = IntonacoValue; Ristilatura = false; RistilaturaValue = -1;
                     _maxCoefficient = 0;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_D:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLapideiNTC08:
                     MaltaValue = 1.2f; GiuntiValue = 1.2f; Ricorsi = false; RicorsiValue = -1; ConnessioniValue = 1.2f;
                     NucleoValue = 0.7f; IniezioniValue = 1.2f; IntonacoValue = 1.2f;
                     DiatoniValue = IntonacoValue; Ristilatura = false; RistilaturaValue = -1;
                     _maxCoefficient = 0;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_E:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciPietraTeneraNTC08:
                     MaltaValue = 1.5f;
                     GiuntiValue = 1.5f;
                     Ricorsi = false;
@@ -330,7 +330,7 @@ namespace Objects.Material
                     RistilaturaValue = -1;
                     _maxCoefficient = 0;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_F:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietraSpaccoNTC08:
                     MaltaValue = 1.3f;
                     Giunti = false;    GiuntiValue = -1;
                     RicorsiValue = 1.1f;
@@ -343,13 +343,13 @@ namespace Objects.Material
                     _maxCoefficient = 0;
                     break;
 
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Brick_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciSbozzatiNTC08:
                     MaltaValue = 1.4f; GiuntiValue = 1.2f; RicorsiValue = 1.2f; ConnessioniValue = 1.5f;
                     NucleoValue = 0.8f; IniezioniValue = 1.7f; IntonacoValue = 2;
                     DiatoniValue = IntonacoValue; Ristilatura = false; RistilaturaValue = -1;
                     _maxCoefficient = 0;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Brick_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietrameDisordinataNTC08:
                     MaltaValue = 1.5f;
                     Giunti = false; GiuntiValue = -1;
                     RicorsiValue = 1.3f;
@@ -363,7 +363,7 @@ namespace Objects.Material
                     _maxCoefficient = 0;
                     break;
 
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Monolayer_RandomStone_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniSemipieniNTC18:
                     Giunti = false;      GiuntiValue = -1;
                     Nucleo = false;      NucleoValue = -1;
                     Diatoni = false;     DiatoniValue = -1;
@@ -375,11 +375,11 @@ namespace Objects.Material
                     Ristilatura = false; RistilaturaValue = -1;
                     _maxCoefficient = 1.3f;
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_B:
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_C:
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_D:
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_A:
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlcocchiCalcestruzzoSemipieniNTC08:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiCalcestruzzoNTC08:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniGiuntiSeccoNTC08:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniNTC08:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniSemipieniNTC08:
                 // The listed typologies fall through to default, so every option is disabled and
                 // every coefficient is -1. The final coefficients therefore stay at 1.
                 default:
@@ -456,7 +456,7 @@ namespace Objects.Material
 
             switch (m)
             {
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Monolayer_RandomStone_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniSemipieniNTC18:
                     fm_min = 0.50f;
                     fm_max = 0.80f;
                     fvk0_min = 0.008f;
@@ -468,7 +468,7 @@ namespace Objects.Material
                     G_max = 140;
                     w = 0.000015f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Monolayer_RandomStone_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniPieniNTC18:
                     fm_min = 0.26f;
                     fm_max = 0.46f;
                     fvk0_min = 0.005f;
@@ -480,7 +480,7 @@ namespace Objects.Material
                     G_max = 60;
                     w = 0.000018f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Monolayer_RandomStone_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLapideiNTC18:
                     fm_min = 0.58f;
                     fm_max = 0.82f;
                     fvk0_min = 0.009f;
@@ -492,7 +492,7 @@ namespace Objects.Material
                     G_max = 110;
                     w = 0.000022f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciRegolariPietraTeneraNTC18:
                     fm_min = 0.2f;
                     fm_max = 0.32f;
                     fvk0_min = 0.004f;
@@ -504,7 +504,7 @@ namespace Objects.Material
                     G_max = 50;
                     w = 0.000013f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaIrregolarePietraTeneraNTC18:
                     fm_min = 0.14f;
                     fm_max = 0.22f;
                     fvk0_min = 0.0028f;
@@ -516,7 +516,7 @@ namespace Objects.Material
                     G_max = 42;
                     w = 0.000013f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietraSpaccoNTC18:
                     fm_min = 0.26f;
                     fm_max = 0.38f;
                     fvk0_min = 0.0056f;
@@ -528,7 +528,7 @@ namespace Objects.Material
                     G_max = 66;
                     w = 0.000021f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Coursed_Ashlar_D:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciSbozzatiNTC18:
                     fm_min = 0.2f;
                     fm_max = 0.2f;
                     fvk0_min = 0.0035f;
@@ -540,7 +540,7 @@ namespace Objects.Material
                     G_max = 48;
                     w = 0.000020f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietrameDisordinataNTC18:
                     fm_min = 0.1f;
                     fm_max = 0.2f;
                     fvk0_min = 0.0018f;
@@ -552,7 +552,7 @@ namespace Objects.Material
                     G_max = 35;
                     w = 0.000019f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlcocchiCalcestruzzoSemipieniNTC08:
                     fm_min = 0.3f;
                     fm_max = 0.44f;
                     fvk0_min = 0.018f;
@@ -564,7 +564,7 @@ namespace Objects.Material
                     G_max = 88;
                     w = 0.000014f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiCalcestruzzoNTC08:
                     fm_min = 0.15f;
                     fm_max = 0.2f;
                     fvk0_min = 0.0095f;
@@ -576,7 +576,7 @@ namespace Objects.Material
                     G_max = 40;
                     w = 0.000012f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.DressedStone_PoorlySorted_D:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniGiuntiSeccoNTC08:
                     fm_min = 0.3f;
                     fm_max = 0.4f;
                     fvk0_min = 0.01f;
@@ -588,7 +588,7 @@ namespace Objects.Material
                     G_max = 108;
                     w = 0.000011f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLateriziSemipieniNTC08:
                     fm_min = 0.4f;
                     fm_max = 0.6f;
                     fvk0_min = 0.03f;
@@ -600,7 +600,7 @@ namespace Objects.Material
                     G_max = 162;
                     w = 0.000012f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniSemipieniNTC08:
                     fm_min = 0.5f;
                     fm_max = 0.8f;
                     fvk0_min = 0.024f;
@@ -612,7 +612,7 @@ namespace Objects.Material
                     G_max = 140;
                     w = 0.000015f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_C:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaMattoniPieniNTC08:
                     fm_min = 0.24f;
                     fm_max = 0.4f;
                     fvk0_min = 0.006f;
@@ -624,7 +624,7 @@ namespace Objects.Material
                     G_max = 60;
                     w = 0.000018f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_D:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaBlocchiLapideiNTC08:
                     fm_min = 0.6f;
                     fm_max = 0.8f;
                     fvk0_min = 0.009f;
@@ -636,7 +636,7 @@ namespace Objects.Material
                     G_max = 94;
                     w = 0.000022f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_E:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciPietraTeneraNTC08:
                     fm_min = 0.14f;
                     fm_max = 0.24f;
                     fvk0_min = 0.0028f;
@@ -648,7 +648,7 @@ namespace Objects.Material
                     G_max = 42;
                     w = 0.000016f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.SoftStone_F:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietraSpaccoNTC08:
                     fm_min = 0.26f;
                     fm_max = 0.38f;
                     fvk0_min = 0.0056f;
@@ -660,7 +660,7 @@ namespace Objects.Material
                     G_max = 66;
                     w = 0.000021f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Brick_A:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciSbozzatiNTC08:
                     fm_min = 0.2f;
                     fm_max = 0.3f;
                     fvk0_min = 0.0035f;
@@ -672,7 +672,7 @@ namespace Objects.Material
                     G_max = 48;
                     w = 0.000020f; //kg/cm3
                     break;
-                case UtilityLibrary.Tipi.ExistentMasonryTypology.Brick_B:
+                case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaPietrameDisordinataNTC08:
                     fm_min = 0.1f;
                     fm_max = 0.18f;
                     fvk0_min = 0.002f;
@@ -885,7 +885,7 @@ namespace Objects.Material
         /// <summary>
         ///  Tipologia muraria presa dalla tabella della NTC08
         /// </summary>
-        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(ExistentMasonryTypology.SoftStone_C)]
+        [SavedToDb("dbo.MaterialsMasonry"), DefaultVal(ExistentMasonryTypology.MuraturaMattoniPieniNTC08)]
         [Serialize("existentMasonryMaterial")]
         public ExistentMasonryTypology existentMasonryMaterial
         {
@@ -2593,7 +2593,7 @@ namespace Objects.Material
                 case SpringTypeEnum.Hysteretic:
                     spring = new SpringHysteretic();
                     break;
-                case SpringTypeEnum.Coulomb03Diagonal:
+                case SpringTypeEnum.Coulomb03:
                     spring = new SpringCoulomb03();
                     break;
                 case SpringTypeEnum.LinearElastic:
@@ -2616,8 +2616,7 @@ namespace Objects.Material
             switch (spring.Type)
             {
 
-                case SpringTypeEnum.Coulomb03Diagonal:
-                case SpringTypeEnum.Coulomb03Sliding:
+                case SpringTypeEnum.Coulomb03:
 
                     if (clb is Objects.ConstitutiveLaw.ConstitutiveLawCoulomb course)
                     {
@@ -2726,7 +2725,7 @@ namespace Objects.Material
                 case SpringTypeEnum.Hysteretic:
                     spring = new SpringHysteretic();
                     break;
-                case SpringTypeEnum.Coulomb03Diagonal:
+                case SpringTypeEnum.Coulomb03:
                     spring = new SpringCoulomb03();
                     break;
                 case SpringTypeEnum.LinearElastic:
@@ -2752,8 +2751,7 @@ namespace Objects.Material
 
                     break;
 
-                case SpringTypeEnum.Coulomb03Diagonal:
-                case SpringTypeEnum.Coulomb03Sliding:
+                case SpringTypeEnum.Coulomb03:
                     if (clb is Objects.ConstitutiveLaw.ConstitutiveLawCoulomb courseCLB)
                     {
                         double plasticStrain;

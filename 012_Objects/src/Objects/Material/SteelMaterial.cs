@@ -308,7 +308,7 @@ public class SteelMaterial : MaterialBase
                 spring.Area = A;
                 spring.Length = L;
                 break;
-            case SteelTypeEnum.menegottoPinto:
+            case SteelTypeEnum.Steel01:
                 // Only the tensile yield is passed here, so compression values do not affect this
                 // law.
                 spring = new Objects.GeneratedObjects.Springs.SpringSteel01(

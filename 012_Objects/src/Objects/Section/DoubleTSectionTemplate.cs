@@ -298,18 +298,18 @@ namespace Objects.Section
 
         /// <summary>
         /// All the XY stiffness, moment, strain and alfa getters below follow the same pattern.
-        /// Linear takes values from the material m combined with a section property, while Bilinear
-        /// reads the moment-curvature record mc. Any other material type returns 0. The Linear
-        /// branch never touches mc and the Bilinear branch never touches m, so only the argument
-        /// for the active branch has to be usable.
+        /// Material takes values from the material m combined with a section property, while
+        /// MomentCurvature reads the moment-curvature record mc. Any other material type returns 0.
+        /// The Material branch never touches mc and the MomentCurvature branch never touches m, so
+        /// only the argument for the active branch has to be usable.
         /// </summary>
         public override double GetEIyo(MaterialBase m, MomentCurvature mc)
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return GetEIy(m);
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.EIo;
             }
             return 0;
@@ -319,9 +319,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetEtTraction() * GetElasticIy();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.EIyt;
             }
             return 0;
@@ -331,9 +331,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetEtCompression() * GetElasticIy();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.EIyc;
             }
             return 0;
@@ -343,9 +343,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStressYt() * this.GetW_el_Y();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyTraz;
             }
             return 0;
@@ -355,12 +355,12 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
-                    // In the Linear case, the compression moment is returned as the negated
+                case FrameSectionTemplateMaterialTypeEnum.Material:
+                    // In the Material case, the compression moment is returned as the negated
                     // product of stress and section modulus. Callers therefore receive the
                     // opposite sign from the tension value in GetMyYt.
                     return -m.GetStressYc() * this.GetW_el_Y();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyCompr;
             }
             return 0;
@@ -370,9 +370,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStressYt() * this.GetW_pl_Y();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyTraz;
             }
             return 0;
@@ -382,27 +382,27 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     // The ultimate compression moment is negated in the same way as the yield one,
                     // but it uses the plastic modulus instead of the elastic one.
                     return -m.GetStressUc() * this.GetW_pl_Y();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyCompr;
             }
             return 0;
         }
 
         /// <summary>
-        /// In the Linear case, the value comes straight from the material's strain; in the Bilinear
-        /// case, it comes from the ductility stored in mc.
+        /// In the Material case, the value comes straight from the material's strain; in the
+        /// MomentCurvature case, it comes from the ductility stored in mc.
         /// </summary>
         public override double GetUyrt(MaterialBase m, MomentCurvature mc)
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStrainRt();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.DuctTraz;
             }
             return 0;
@@ -412,9 +412,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStrainRc();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.DuctCompr;
             }
             return 0;
@@ -424,9 +424,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaUt();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaUt;
             }
             return 0;
@@ -436,9 +436,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaUc();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaUc;
             }
             return 0;
@@ -448,9 +448,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaRt();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaRt;
             }
             return 0;
@@ -460,9 +460,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXY)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaRc();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaRc;
             }
             return 0;
@@ -516,9 +516,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return GetEIz(m);
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.EIo;
             }
             return 0;
@@ -528,9 +528,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetEtTraction() * GetElasticIz();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.EIyt;
             }
             return 0;
@@ -540,9 +540,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetEtCompression() * GetElasticIz();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.EIyc;
             }
             return 0;
@@ -552,9 +552,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStressYt() * this.GetW_el_Z();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyTraz;
             }
             return 0;
@@ -564,9 +564,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return -m.GetStressYc() * this.GetW_el_Z();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyCompr;
             }
             return 0;
@@ -576,9 +576,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStressYt() * this.GetW_pl_Z();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyTraz;
             }
             return 0;
@@ -588,11 +588,11 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     // This matches GetMyUc: the ultimate compression moment is the negated stress
                     // times the plastic modulus about z.
                     return -m.GetStressUc() * this.GetW_pl_Z();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.MyCompr;
             }
             return 0;
@@ -602,9 +602,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStrainRt();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.DuctTraz;
             }
             return 0;
@@ -614,9 +614,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetStrainRc();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.DuctCompr;
             }
             return 0;
@@ -626,9 +626,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaUt();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaUt;
             }
             return 0;
@@ -638,9 +638,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaUc();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaUc;
             }
             return 0;
@@ -650,9 +650,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaRt();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaRt;
             }
             return 0;
@@ -662,9 +662,9 @@ namespace Objects.Section
         {
             switch (this._MaterialTypeXZ)
             {
-                case FrameSectionTemplateMaterialTypeEnum.Linear:
+                case FrameSectionTemplateMaterialTypeEnum.Material:
                     return m.GetAlfaRc();
-                case FrameSectionTemplateMaterialTypeEnum.Bilinear:
+                case FrameSectionTemplateMaterialTypeEnum.MomentCurvature:
                     return mc.AlfaRc;
             }
             return 0;
