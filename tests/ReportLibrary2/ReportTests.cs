@@ -252,6 +252,30 @@ namespace Histra.Tests.ReportLibrary2
         }
 
         [Fact]
+        public void SteelMaterialsTable_ListsEachSteelWithTheParametersOfItsLaw()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            var steel = new SteelMaterial { Key = 2, Name = "B450C", SteelType = SteelTypeEnum.Steel01 };
+            model.Collections.Templates.Add(steel.Key, steel);
+            var manager = (global::ReportLibrary2.ReportManager)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(global::ReportLibrary2.ReportManager));
+            Type t = typeof(global::ReportBase.ReportBase).Assembly.GetType("ReportLibrary2.ReportHiStrA", true);
+            var report = (global::ReportBase.ReportBase)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { model, Template(dir, "<$TablesMaterials$>"), new Dictionary<string, object>(),
+                               new List<ReportTableEnum> { ReportTableEnum.SteelMaterials }, manager, false, null, -1, false, null }, null);
+            report.Parse();
+            string docx = Path.Combine(dir, "steel.docx");
+            report.SaveWord(docx);
+            var row = Tables(docx, out _).Single().Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(x => x.InnerText).ToList();
+            // 19 columns: name, law, W, E, traction (4), compression (4), R, cR1, cR2, a1..a4; a
+            // Steel01 law has no ultimate strain, unload, R, cR1 or cR2.
+            Assert.Equal(19, row.Count);
+            Assert.Equal("B450C", row[0]);
+            Assert.Equal("Steel01", row[1]);
+            Assert.All(new[] { 6, 7, 12, 13, 14 }, i => Assert.Equal("-", row[i]));
+        }
+
+        [Fact]
         public void AcademyPdf_CarriesTheWatermarkOnEveryPage()
         {
             string dir = NewDir();

@@ -357,7 +357,7 @@ namespace ReportLibrary2
             },
                         new UnitSet[] {UnitsKNm, UnitsKNm,UnitsKNm, UnitsKNm,
                     UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm,
-                    UnitsKNm, UnitsKNm});
+                    UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm});
 
             int i = 0;
 
