@@ -28,7 +28,7 @@ namespace IDEcontrols
             _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
             // The response type is set after NewModeOfUseChangeEvent, which is passed Nothing. If
             // it were set first, listeners reacting to the mode change could see the new response
@@ -45,7 +45,7 @@ namespace IDEcontrols
             _viewTypeCurrent = ViewTypeEnum.Computational;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
             ModelDrawer.ResponseType = ResponseTypeEnum.InterfaceSlidOutOfPlan;
             ColorAs(ViewColorElementEnum.byInterfaceSlidOutOfPlane, true);
@@ -659,7 +659,7 @@ namespace IDEcontrols
             // The previous mode is recorded as the move tool, so a later return to the previous
             // mode resumes moving.
             _modeOfUsePrevious = ModeOfUseEnum.TransformElementsSpecifyingReferencePoint;
-            _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         private void ChangeModeOfUseInMovingBasePointItem_Click(object sender, RoutedEventArgs e)

@@ -47,7 +47,7 @@ namespace IDEcontrols
                     case ModeOfUseEnum.None:
                         break;
 
-                    case ModeOfUseEnum.Selecting:
+                    case ModeOfUseEnum.SelectingByClick:
 
                     case ModeOfUseEnum.AddDirectionalLoad:
 
@@ -80,7 +80,7 @@ namespace IDEcontrols
 
                                 ModelSelector.TryAddElementSelected(elementPrevious);
                                 Redraw();
-                                _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+                                _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
                             }
                             else
                             {
@@ -147,7 +147,7 @@ namespace IDEcontrols
                             }
 
                             float? d = null;
-                            object elementFinded8 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selecting, _viewTypeCurrent, out d);
+                            object elementFinded8 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.SelectingByClick, _viewTypeCurrent, out d);
                             if (elementFinded8 != null && (elementFinded8 is Quad || elementFinded8 is Vertex))
                             {
                                 ModelDesigner.ElementsSelected.Add((Element)elementFinded8);
@@ -157,7 +157,7 @@ namespace IDEcontrols
                         else if (ModelDesigner.ElementsSelected.Count == 1)
                         {
                             float? d2 = null;
-                            object elementFinded9 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.Selecting, _viewTypeCurrent, out d2);
+                            object elementFinded9 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.SelectingByClick, _viewTypeCurrent, out d2);
                             if (elementFinded9 != null && (elementFinded9 is Quad || elementFinded9 is Vertex))
                             {
                                 ModelDesigner.ElementsSelected.Add((Element)elementFinded9);
@@ -224,7 +224,7 @@ namespace IDEcontrols
 
                         if (ModelStretching.DoStretching(ref camera, ref this.model.Collections, _sessionDirPathAbsolute, _modeOfUseCurrent))
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+                            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
                             ModelSelector.DeSelect();
                         }
                         break;
@@ -250,7 +250,7 @@ namespace IDEcontrols
 
                     case ModeOfUseEnum.MovingSelectingEndPoint:
                         ModelMoving.DoMoving(ref camera, ref this.model.Collections, this._sessionDirPathAbsolute, _modeOfUseCurrent);
-                        _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+                        _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
                         break;
 
                     case ModeOfUseEnum.DesignCylindricalSolid:
@@ -403,7 +403,7 @@ namespace IDEcontrols
                                 SetLineLoads(ModelSelector.CollectionsDirectSelected.GeometryPanels.elements, planeOfSetted, node1Point, node2Point);
                                 SetLineLoads(ModelSelector.CollectionsDirectSelected.Fibers.elements, planeOfSetted, node1Point, node2Point);
                                 ColorAs(ViewColorElementEnum.ByEvidenceClick, true);
-                                _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+                                _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
                                 // Both the current and previous mode end up as Selecting, since
                                 // the previous mode is assigned after the current one has changed.
                                 _modeOfUsePrevious = _modeOfUseCurrent;

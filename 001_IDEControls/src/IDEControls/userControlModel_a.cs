@@ -155,7 +155,7 @@ namespace IDEcontrols
             // NaN width and height let WPF size the control to its container.
             Width=Double.NaN;
             Height=Double.NaN;
-            _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             _modeOfUsePrevious = _modeOfUseCurrent;
         }
 
@@ -239,8 +239,8 @@ namespace IDEcontrols
 
             // Releasing the middle button ends a pan or zoom and returns to selection. The
             // camera's current mouse position is still updated.
-            if (_modeOfUseCurrent == ModeOfUseEnum.Panning || _modeOfUseCurrent == ModeOfUseEnum.Zooming)
-                _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+            if (_modeOfUseCurrent == ModeOfUseEnum.Pan || _modeOfUseCurrent == ModeOfUseEnum.Zooming)
+                _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
 
 
             GraphicsDeviceControl control = sender as GraphicsDeviceUserControl;
@@ -284,11 +284,11 @@ namespace IDEcontrols
             {
                 // A right release ends panning or zooming and returns to plain selection without
                 // opening a menu.
-                case ModeOfUseEnum.Panning:
+                case ModeOfUseEnum.Pan:
                 case ModeOfUseEnum.Zooming:
-                    _modeOfUseCurrent = ModeOfUseEnum.Selecting;                   
+                    _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;                   
                     break;
-                case ModeOfUseEnum.Selecting:
+                case ModeOfUseEnum.SelectingByClick:
                 case ModeOfUseEnum.SelectingByRect:
                     // With something selected, or with a locked model, the selection menu always
                     // opens. Otherwise, a pending earlier mode is restored before a menu is
@@ -358,7 +358,7 @@ namespace IDEcontrols
                 switch (_modeOfUseCurrent)
                 {
                     case ModeOfUseEnum.SelectingByRect:
-                        _modeOfUseCurrent = ModeOfUseEnum.Selecting;                      
+                        _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;                      
                         NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         break;
                     case ModeOfUseEnum.Movingbyinsertion: 
@@ -380,7 +380,7 @@ namespace IDEcontrols
                 {
                     case ModeOfUseEnum.SelectingByRect:
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.Selecting;
+                            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
                             ModelManagement.ModelSelector.SelectByRect(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);
                             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }
