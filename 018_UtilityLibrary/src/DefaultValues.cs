@@ -255,21 +255,10 @@ namespace UtilityLibrary
             bool toret = false;
 
             if (
-                ViewColorElement == ViewColorElementEnum.byInterfaceSlid ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlane ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlanePhase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlidPhase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlid ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlane ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1 ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1Phase ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2 ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2Phase ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1StressRatio ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceSlid ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlane ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceSlidOutOfPlanePhase ||
-                ViewColorElement == ViewColorElementEnum.byInterfaceSlidPhase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1 ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceTransversal1Phase ||
                 ViewColorElement == ViewColorElementEnum.byInterfaceTransversal2 ||

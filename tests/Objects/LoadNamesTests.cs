@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using EventLoggerAndDebug;
@@ -44,19 +43,7 @@ namespace Histra.Tests.LoadNames
             foreach (var f in typeof(LayerSetting).GetFields())
                 c.Layers.Insert(new global::Objects.Object.Layer((string)f.GetValue(null), Color.Black));
             c.Templates.Add(1, new MasonryMaterial { Name = "Masonry" });
-            c.LoadConditions.Add(1, new LoadCondition { Id = 1, Name = "Q" });
-            c.LoadConditions.Add(2, new LoadCondition { Id = 2, Name = "G", Action = 1 });
-            var combo = new LoadCombination("C1", "", LimitStateEnum.Custom) { Key = 1 };
-            combo.Coefficient = new DataTable();
-            combo.Coefficient.Columns.Add("SubComboName", typeof(string));
-            combo.Coefficient.Columns.Add("Q", typeof(CombinationCoefficientData));
-            combo.Coefficient.Columns.Add("G", typeof(CombinationCoefficientData));
-            DataRow row = combo.Coefficient.NewRow();
-            row["SubComboName"] = "1";
-            row["Q"] = new CombinationCoefficientData(TypeDataEnum.Number, 1f, TypeDataEnum.Number);
-            row["G"] = new CombinationCoefficientData(TypeDataEnum.Number, 0f, TypeDataEnum.Number);
-            combo.Coefficient.Rows.Add(row);
-            c.LoadCombinations.Add(1, combo);
+            global::Histra.Tests.SolverRuntime.SolverModels.AddLiveLoadCombination(c);
             return c;
         }
 

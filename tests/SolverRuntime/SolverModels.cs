@@ -77,10 +77,8 @@ namespace Histra.Tests.SolverRuntime
                 if (Math.Abs(c.Nodes.Collection[nc.NodeKey].Point.X - L) < 1e-3) tip = nc;
 
             if (tip == null) throw new InvalidOperationException("the mesher made no node at the tip");
-            // Every model holds the gravity condition (Action 1); here it takes a zero coefficient,
-            // so the self weight stays out and only the tip load acts.
-            c.LoadConditions.Add(1, new LoadCondition { Id = 1, Name = "Q" });
-            c.LoadConditions.Add(2, new LoadCondition { Id = 2, Name = "G", Action = 1 });
+            // The self weight stays out and only the tip load acts.
+            AddLiveLoadCombination(c);
             // A node's point load puts dead loads in its force slot and other kinds in its moment
             // slot (NodeCOperations.ComputePointLoad): the tip force is a dead load along gravity.
             var lt = new LoadTemplate { Name = "tipload", PurposeType = PurposeTypeEnum.PointLoad };
@@ -88,6 +86,21 @@ namespace Histra.Tests.SolverRuntime
             c.Templates.Add(4, lt); lt.Key = 4;
             c.LoadElements.Insert(new PointLoadElement { ElementType = ElementTypeEnum.Node, ElementKey = tip.NodeKey, IdLoadTemplate = 4 });
 
+
+            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 1 });
+            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
+            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = 1 });
+            return model;
+        }
+
+        /// <summary>
+        /// A live condition Q and the gravity condition G (Action 1, which every model holds), and
+        /// combination 1 taking Q with coefficient 1 and G with 0.
+        /// </summary>
+        internal static void AddLiveLoadCombination(Collections c)
+        {
+            c.LoadConditions.Add(1, new LoadCondition { Id = 1, Name = "Q" });
+            c.LoadConditions.Add(2, new LoadCondition { Id = 2, Name = "G", Action = 1 });
             var combo = new LoadCombination("C1", "", LimitStateEnum.Custom) { Key = 1 };
             combo.Coefficient = new DataTable();
             combo.Coefficient.Columns.Add("SubComboName", typeof(string));
@@ -99,11 +112,6 @@ namespace Histra.Tests.SolverRuntime
             row["G"] = new CombinationCoefficientData(TypeDataEnum.Number, 0f, TypeDataEnum.Number);
             combo.Coefficient.Rows.Add(row);
             c.LoadCombinations.Add(1, combo);
-
-            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 1 });
-            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
-            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = 1 });
-            return model;
         }
 
         /// <summary>Queues an analysis of the given type on combination 1.</summary>
