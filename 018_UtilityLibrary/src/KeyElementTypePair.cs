@@ -30,5 +30,10 @@ namespace UtilityLibrary
 
         [Serialize]
         public ElementTypeEnum Value { get; set; }
+
+        // Two pairs of the same key and type are the same element (the mesher and the groups look pairs up by value).
+        public override bool Equals(object obj) => obj is KeyElementTypePair other && other.Key == Key && other.Value == Value;
+
+        public override int GetHashCode() => Key * 397 ^ (int)Value;
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DBManagement;
+using DBModelManager;
 using Objects;
 using Objects.ElementStates;
 using Objects.Loads;
@@ -45,6 +46,26 @@ namespace Histra.Tests.SolverRuntime
             double expected = SolverModels.P * Math.Pow(SolverModels.L, 3) / (3 * SolverModels.E * SolverModels.B * Math.Pow(SolverModels.H, 3) / 12);
             Assert.Equal(AnalysisStateEnum.ExecutedCompleted, an.States[1].State);
             Assert.InRange(-tip.Status.U[2] / expected, 0.999, 1.005);
+        }
+
+        [Fact]
+        public void PointLoadAtTheNodeOfTwoFramesLoadsTheBeam()
+        {
+            // The shared node is meshed once for each frame: its load is applied only when the node
+            // lists its geometric master once.
+            Model model = SolverModels.TwoFrameBeam(out NodeC mid);
+            Analysis an = SolverModels.Queue(model, TypeAnalysisEnum.StaticLinear);
+            Run(model);
+            Assert.Single(mid.MasterElements);
+            // Span 2L = 400: PL^3/(48EI) = 6.4e7 / (48 * 21000 * 833.33) = 0.07619 (shear adds 0.1%).
+            double expected = SolverModels.P * Math.Pow(2 * SolverModels.L, 3) / (48 * SolverModels.E * SolverModels.B * Math.Pow(SolverModels.H, 3) / 12);
+            Assert.Equal(AnalysisStateEnum.ExecutedCompleted, an.States[1].State);
+            Assert.InRange(-mid.Status.U[2] / expected, 0.999, 1.005);
+            DatabaseManager.Close();
+            DatabaseManager.Init(global::UtilityLibrary.IO.MVCManager.GetDBresults(model.UserFilePathAndName));
+            double[] sums = dbOutputManager.GetReactionSums(an.Key, 1, Microsoft.Xna.Framework.Vector3.Zero);
+            DatabaseManager.Close();
+            Assert.Equal(SolverModels.P, sums.Last(), 3);
         }
 
         [Fact]

@@ -47,24 +47,8 @@ namespace Histra.Tests.SolverRuntime
             model.UserFilePathAndName = NewModelFile("cantilever");
             Collections c = model.Collections;
 
-            var mat = new ElasticIsotropicMaterial { Name = "steel", Gamma = Gamma };
-            mat.SetEandPoisson(E, 0.2f);
-            c.Templates.Add(1, mat); mat.Key = 1;
-            var sec = new RectangularSectionTemplate { Name = "sec", B = B, H = H, MaterialKey = 1, FrameSectionType = FrameSectionTypeEnum.Elastic };
-            c.Templates.Add(2, sec); sec.Key = 2;
-            var bct = new BeamColumnTemplate { Name = "beam" };
-            bct.ItemList.Add(1, new BeamColumnTemplateItem { Key = 1, ParentKey = 3, L = 1, SectionKey = 2 });
-            c.Templates.Add(3, bct); bct.Key = 3;
-
-            var n1 = new Node(0, 0, 0, 0); n1.SetAsGeometric(true); c.Nodes.Insert(n1);
-            var n2 = new Node(0, L, 0, 0); n2.SetAsGeometric(true); c.Nodes.Insert(n2);
-            var gf = new GeometryFrame { BeamColumnTemplateKey = 3 };
-            gf.NodeKeys = new[] { n1.Key, n2.Key };
-            // GeometryFrameOperations.AddInCollection asks WPF message boxes about clashes, which
-            // cannot load under Mono: its plain path is the insert, the local axes and the segments.
-            gf.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n1.Point);
-            c.GeometryFrames.Insert(gf);
-            GeometryFrameOperations.SetFrameSegments(c, gf);
+            AddBeamTemplates(c);
+            Node n1 = AddFrame(c, null, 0), n2 = AddFrame(c, n1, L);
             if (restrained)
             {
                 var gr = new GeometryPointRestraint(n1.Key);
@@ -77,20 +61,73 @@ namespace Histra.Tests.SolverRuntime
                 if (Math.Abs(c.Nodes.Collection[nc.NodeKey].Point.X - L) < 1e-3) tip = nc;
 
             if (tip == null) throw new InvalidOperationException("the mesher made no node at the tip");
-            // The self weight stays out and only the tip load acts.
+            AddPointLoad(c, tip);
+            return model;
+        }
+
+        /// <summary>
+        /// A beam along X of two geometry frames meeting at x = L, on a pin at x = 0 and a roller at x = 2L
+        /// (both free to turn about Y), loaded by P along -Z at the shared node.
+        /// </summary>
+        internal static Model TwoFrameBeam(out NodeC mid)
+        {
+            var model = new Model(WizardEnum.Empty);
+            model.UserFilePathAndName = NewModelFile("beam");
+            Collections c = model.Collections;
+            AddBeamTemplates(c);
+            Node n1 = AddFrame(c, null, 0), n2 = AddFrame(c, n1, L), n3 = AddFrame(c, n2, 2 * L);
+            c.GeometryPointRestraints.Insert(new GeometryPointRestraint(n1.Key) { R2mechBehaviourType = MechanicalBehaviourTypeEnum.Free });
+            c.GeometryPointRestraints.Insert(new GeometryPointRestraint(n3.Key) { U1mechBehaviourType = MechanicalBehaviourTypeEnum.Free, R2mechBehaviourType = MechanicalBehaviourTypeEnum.Free });
+            ModelMesher.UpdateComputationalModel(c);
+            mid = null;
+            foreach (NodeC nc in c.NodeC.Collection.Values)
+                if (Math.Abs(c.Nodes.Collection[nc.NodeKey].Point.X - L) < 1e-3) mid = nc;
+            AddPointLoad(c, mid);
+            return model;
+        }
+
+        private static void AddBeamTemplates(Collections c)
+        {
+            var mat = new ElasticIsotropicMaterial { Name = "steel", Gamma = Gamma };
+            mat.SetEandPoisson(E, 0.2f);
+            c.Templates.Add(1, mat); mat.Key = 1;
+            var sec = new RectangularSectionTemplate { Name = "sec", B = B, H = H, MaterialKey = 1, FrameSectionType = FrameSectionTypeEnum.Elastic };
+            c.Templates.Add(2, sec); sec.Key = 2;
+            var bct = new BeamColumnTemplate { Name = "beam" };
+            bct.ItemList.Add(1, new BeamColumnTemplateItem { Key = 1, ParentKey = 3, L = 1, SectionKey = 2 });
+            c.Templates.Add(3, bct); bct.Key = 3;
+        }
+
+        /// <summary>A geometric node at x, and the geometry frame from the previous node to it (none for the first).</summary>
+        private static Node AddFrame(Collections c, Node from, float x)
+        {
+            var n = new Node(0, x, 0, 0); n.SetAsGeometric(true); c.Nodes.Insert(n);
+            if (from == null) return n;
+            var gf = new GeometryFrame { BeamColumnTemplateKey = 3 };
+            gf.NodeKeys = new[] { from.Key, n.Key };
+            // GeometryFrameOperations.AddInCollection asks WPF message boxes about clashes, which
+            // cannot load under Mono: its plain path is the insert, the local axes and the segments.
+            gf.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, from.Point);
+            c.GeometryFrames.Insert(gf);
+            GeometryFrameOperations.SetFrameSegments(c, gf);
+            return n;
+        }
+
+        /// <summary>The live/gravity combination, P along gravity at the node, and the load function.</summary>
+        private static void AddPointLoad(Collections c, NodeC at)
+        {
+            // The self weight stays out and only the point load acts.
             AddLiveLoadCombination(c);
             // A node's point load puts dead loads in its force slot and other kinds in its moment
-            // slot (NodeCOperations.ComputePointLoad): the tip force is a dead load along gravity.
-            var lt = new LoadTemplate { Name = "tipload", PurposeType = PurposeTypeEnum.PointLoad };
+            // slot (NodeCOperations.ComputePointLoad): the force is a dead load along gravity.
+            var lt = new LoadTemplate { Name = "pointload", PurposeType = PurposeTypeEnum.PointLoad };
             lt.LoadtemplateItemList.Add(1, new LoadTemplateItem { Key = 1, IdLoadTemplate = 4, IdLoadCondition = 1, LoadValue = P, IdTypeLoad = TypeLoadEnum.Dead_DLoad, IdLoadDirection = (int)ElementLoadDirectionEnum.Gravity });
             c.Templates.Add(4, lt); lt.Key = 4;
-            c.LoadElements.Insert(new PointLoadElement { ElementType = ElementTypeEnum.Node, ElementKey = tip.NodeKey, IdLoadTemplate = 4 });
-
+            c.LoadElements.Insert(new PointLoadElement { ElementType = ElementTypeEnum.Node, ElementKey = at.NodeKey, IdLoadTemplate = 4 });
 
             c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 1 });
             c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
             c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = 1 });
-            return model;
         }
 
         /// <summary>
