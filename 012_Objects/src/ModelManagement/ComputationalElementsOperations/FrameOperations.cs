@@ -3484,10 +3484,11 @@ namespace ModelManagement.ComputationalElementsOperations
             switch(t.PurposeType)
             {
                 case PurposeTypeEnum.RectangularSection:
+                case PurposeTypeEnum.Sezioni_Asta_DoppioT:
                     return f.SectionTemplateKey == t.Key;
                 case PurposeTypeEnum.LineLoad:
                 case PurposeTypeEnum.AreaLoad:
-                case PurposeTypeEnum.VolumeLoadTemplate:
+                case PurposeTypeEnum.PointLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
                 default:
                     return false;

@@ -3820,7 +3820,8 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.ElementaryFrameTemplate:
+                case PurposeTypeEnum.RectangularSection:
+                case PurposeTypeEnum.Sezioni_Asta_DoppioT:
                     {
                         {
                             if (f.SectionTemplateKey == t.Key)
@@ -3831,9 +3832,9 @@ namespace ModelManagement.ComputationalElementsOperations
                         break;
                     }
 
-                case PurposeTypeEnum.StaticFlexLoadTemplate:
-                case PurposeTypeEnum.StaticSolidLoadTemplate:
-                case PurposeTypeEnum.StaticLineLoadTemplate:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.PointLoad:
                     {
                         return coll.LoadElements.CatchIfTemplateIsUsed(t);
                     }

@@ -20,8 +20,8 @@ namespace ModelManagement.ComputationalElementsOperations
         )
         {
             // True when at least one frame section template in the collection references t; only
-            // templates whose purpose falls in the frame-section-from-template group are examined,
-            // and the templates are scanned in parallel.
+            // templates whose purpose falls in the frame section group (rectangular and slab
+            // sections) are examined, and the templates are scanned in parallel.
             return collections.Templates.Values
                 .AsParallel()
                 .Cast<TemplateBase>()
@@ -30,7 +30,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     .PurposeTypeManager
                     .SamePurposeTypeGroupForFrameSection(
                         x.PurposeType, 
-                        UtilityLibrary.Tipi.PurposeTypeEnum.FrameSection_FromFrameSectionTemplate
+                        UtilityLibrary.Tipi.PurposeTypeEnum.RectangularSection
                     ) && CatchIfTemplateIsUsed(collections, t, x, isUsedByComputationalElement)
                 )
                 .Count() > 0;
@@ -67,10 +67,14 @@ namespace ModelManagement.ComputationalElementsOperations
             // default and returns false.
             switch (t.PurposeType)
             {
-                case UtilityLibrary.Tipi.PurposeTypeEnum.FrameSection_FromFiberSection:
-                case UtilityLibrary.Tipi.PurposeTypeEnum.FrameSection_FromMembrane:
-                case UtilityLibrary.Tipi.PurposeTypeEnum.FrameSection_FromPlaneSection:
-                case UtilityLibrary.Tipi.PurposeTypeEnum.FrameSection_FromShell:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.ElasticMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteBradeviaMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.GeotecnicalMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.FiberMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMultiLinearPlasticMaterial:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.ConcreteMaterial:
                     {
                         // A material template matches through the main, unconfined or
                         // reinforcement material key of the section.
@@ -91,7 +95,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
                         break;
                     }
-                case UtilityLibrary.Tipi.PurposeTypeEnum.FrameSection_FromMomentCurvature:
+                case UtilityLibrary.Tipi.PurposeTypeEnum.MomentCurvature:
                     {
                         // A moment-curvature template matches through either the XY or the XZ key.
                         if (y.GetMomentCurvatureXYKey() == t.Key)

@@ -1621,46 +1621,28 @@ namespace ModelManagement.GeometryElementsOperations
         }
 
         /// <summary>
-        /// Only general materials are matched against the arch itself. CldArea and LoadCdlSection
-        /// ask the whole load-element collection, so their answer does not depend on the arch
-        /// passed in. Every other purpose returns false.
+        /// Materials are matched against the arch itself: the masonry (or concrete) material
+        /// against MaterialKey, the steel of the ties against MaterialSteelKey. Area and vault
+        /// loads ask the whole load-element collection, so their answer does not depend on the
+        /// arch passed in. Every other purpose returns false.
         /// </summary>
         private static bool CatchIfTemplateIsUsed(Collections coll, TemplateBase t, Arch a)
         {
             switch (t.PurposeType)
             {
                 case PurposeTypeEnum.MasonryMaterial:
+                case PurposeTypeEnum.ConcreteMaterial:
                     if (a.MaterialKey == t.Key)// plates have a key material
                     {
                         return true;
                     }
                     break;
-                case PurposeTypeEnum.ConcreteMaterial:
                 case PurposeTypeEnum.SteelMaterial:
-                case PurposeTypeEnum.SectionGeneral:
-                case PurposeTypeEnum.Section1D:
-                case PurposeTypeEnum.Section2D:
-                case PurposeTypeEnum.SectionStone:
-                case PurposeTypeEnum.SectionBrick:
-                case PurposeTypeEnum.ModalAnalysis:
-                case PurposeTypeEnum.PushOverAnalysis:
-                    break;
-                case PurposeTypeEnum.CldArea:
-                case PurposeTypeEnum.LoadCdlSection:
+                    return a.MaterialSteelKey == t.Key;
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.VaultLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.LoadCndArea:
-                case PurposeTypeEnum.LoadCndPoint:
-                case PurposeTypeEnum.LoadCndLine:
-                case PurposeTypeEnum.LoadCndSection:
-                    break;
-                case PurposeTypeEnum.LoadTemplateNode:
-                case PurposeTypeEnum.DisplacementTemplate:
-                    break;
-                case PurposeTypeEnum.NodalMass:
-                case PurposeTypeEnum.LinearMass:
-                    break;
                 case PurposeTypeEnum.LoadCombination:
-                case PurposeTypeEnum.LoadCsb:
                     break;
             }
             return false;

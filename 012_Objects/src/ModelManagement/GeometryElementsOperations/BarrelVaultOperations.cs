@@ -786,48 +786,21 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.Material_None:
-                case PurposeTypeEnum.Material_OtherGeneric:
                 case PurposeTypeEnum.ConcreteMaterial:
                 case PurposeTypeEnum.SteelMaterial:
-                case PurposeTypeEnum.Material_Dummy:
-                case PurposeTypeEnum.Material_CarbonFiber:
                 case PurposeTypeEnum.WoodMaterial:
-                case PurposeTypeEnum.Material_Stone:
                     break;
                 // Masonry templates are matched through the vault's MaterialKey; the other
                 // material and section purposes never match here.
                 case PurposeTypeEnum.MasonryMaterial:
                     if (a.MaterialKey == t.Key) return true;
                     break;
-                case PurposeTypeEnum.Section_Shell:
-                    break;
-                case PurposeTypeEnum.SectionSpecialNSM:
-                    break;
-                case PurposeTypeEnum.SectionBulkhead:
-                    break;
-                case PurposeTypeEnum.Section_Equivalent:
-                    break;
-                case PurposeTypeEnum.SectionTensionStiffening:
-                    break;
-                case PurposeTypeEnum.Section_Ground:
-                    break;
-                case PurposeTypeEnum.Section_Membrane:
-                    break;
-                case PurposeTypeEnum.Loads_GenericMassWeightDirection:
+                case PurposeTypeEnum.AreaLoad:
                     // Load templates are checked across all load elements, so the answer does not
                     // depend on the vault passed in.
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.Loads_SettlementDisplacementAppliedDirectionLocalSystem:
+                case PurposeTypeEnum.VaultLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.Loads_Pressure:
-                    break;
-                case PurposeTypeEnum.Loads_TemperatureVariationIntensity:
-                    break;
-                case PurposeTypeEnum.Loads_HorizontalForce:
-                    break;
-                case PurposeTypeEnum.Sections_Frame:
-                    break;
             }
 
             return false;

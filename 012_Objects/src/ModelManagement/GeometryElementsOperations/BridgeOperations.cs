@@ -1691,7 +1691,7 @@ namespace ModelManagement.GeometryElementsOperations
                     }
                 }
             }
-            if (PurposeTypeManager.SamePurposeTypeGroup(t.PurposeType,PurposeTypeEnum.Carico))
+            if (PurposeTypeManager.SamePurposeTypeGroup(t.PurposeType,PurposeTypeEnum.VehicleLoad))
             {
                 foreach (KeyValuePair<int, TemplateBase> Ta in collections.Templates)
                 {

@@ -638,12 +638,12 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                // A vault uses a template of this purpose only through its material key.
-                case Tipi.PurposeTypeEnum.MasonryMaterial: if (a.MaterialKey == t.Key) return true; break;
+                // A vault uses a template of this purpose through its material and fill material keys.
+                case Tipi.PurposeTypeEnum.MasonryMaterial: if (a.MaterialKey == t.Key || a.MaterialVaultKey == t.Key) return true; break;
                 // For these two purpose types the answer comes from the load elements and does not
                 // depend on the vault passed in.
-                case Tipi.PurposeTypeEnum.Pareteconcentrata: return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case Tipi.PurposeTypeEnum.Pareteconcentratadalineadcoeff: return coll.LoadElements.CatchIfTemplateIsUsed(t);
+                case Tipi.PurposeTypeEnum.AreaLoad: return coll.LoadElements.CatchIfTemplateIsUsed(t);
+                case Tipi.PurposeTypeEnum.VaultLoad: return coll.LoadElements.CatchIfTemplateIsUsed(t);
             }
             return false;
         }

@@ -809,46 +809,21 @@ namespace ModelManagement.GeometryElementsOperations
             switch (t.PurposeType)
             {
                 case PurposeTypeEnum.MasonryMaterial:
-                    // Only a masonry material template is matched against the vault itself.
+                    // A masonry material template is matched through the vault's MaterialKey.
                     if (a.MaterialKey == t.Key)
                         return true;
                     break;
-                case PurposeTypeEnum.ShellProperties:
-                    break;
                 case PurposeTypeEnum.LoadCombination:
                     break;
-                case PurposeTypeEnum.LSUSoil:
-                    break;
-                case PurposeTypeEnum.LSUPedestrian:
-                    break;
-                case PurposeTypeEnum.LSUWind:
-                    break;
-                case PurposeTypeEnum.LSUSpecial:
-                    break;
-                case PurposeTypeEnum.LSUEarthquake:
-                    break;
-                case PurposeTypeEnum.LSUSnowIce:
-                    break;
-                case PurposeTypeEnum.LSUThermal:
-                    break;
-                case PurposeTypeEnum.LSUTemperature:
-                    break;
-                case PurposeTypeEnum.LSUWater:
+                case PurposeTypeEnum.AreaLoad:
                     // For these two purposes the answer depends on the load elements and not on
                     // this vault, so every vault gives the same result.
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.RestraintCylindricalMathModel:
+                case PurposeTypeEnum.VaultLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.TrussProperties:
-                    break;
-                case PurposeTypeEnum.TrussMaterial:
-                    break;
-                case PurposeTypeEnum.LineElementProperties:
-                    break;
-                case PurposeTypeEnum.LineElementMaterial:
-                    break;
-                case PurposeTypeEnum.SolidElementsMaterial:
-                    break;
+                case PurposeTypeEnum.SteelMaterial:
+                    // The steel of the ties is matched through the vault's MaterialSteelKey.
+                    return a.MaterialSteelKey == t.Key;
                 default:
                     break;
             }

@@ -405,13 +405,13 @@ namespace ModelManagement.GeometryElementsOperations {
                     if(a.LoadTemplateAreaKey == t.Key) return true;
                     break;
                 case PurposeTypeEnum.LineLoad:
-                    // Line, shell-gas and weight load templates are checked against the whole load
+                    // Line, point and vault load templates are checked against the whole load
                     // collection and not against this dome. Any one dome therefore gives the
                     // answer for all of them.
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.LoadShellGas:
+                case PurposeTypeEnum.PointLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.LoadWeigth:
+                case PurposeTypeEnum.VaultLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
                 default:
                     break;

@@ -356,11 +356,12 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                // As for the cloister vault: the material key, or the load elements for the two
-                // concentrated-load purposes.
+                // As for the cloister vault: the material key (and the ties' steel key), or the load
+                // elements for the area and vault loads.
                 case Tipi.PurposeTypeEnum.MasonryMaterial: if (a.MaterialKey == t.Key) return true; break;
-                case Tipi.PurposeTypeEnum.Pareteconcentrata: return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case Tipi.PurposeTypeEnum.Pareteconcentratadalineadcoeff: return coll.LoadElements.CatchIfTemplateIsUsed(t);
+                case Tipi.PurposeTypeEnum.SteelMaterial: return a.MaterialSteelKey == t.Key;
+                case Tipi.PurposeTypeEnum.AreaLoad: return coll.LoadElements.CatchIfTemplateIsUsed(t);
+                case Tipi.PurposeTypeEnum.VaultLoad: return coll.LoadElements.CatchIfTemplateIsUsed(t);
             }
             return false;
         }

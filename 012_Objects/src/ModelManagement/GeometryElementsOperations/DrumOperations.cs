@@ -504,12 +504,7 @@ namespace ModelManagement.GeometryElementsOperations
             switch (t.PurposeType)
             {
                 case PurposeTypeEnum.MasonryMaterial:
-                case PurposeTypeEnum.LAYER:
-                case PurposeTypeEnum.THICKNESS:
-                case PurposeTypeEnum.ECCENTRICITY:
-                case PurposeTypeEnum.FIBER_VAULT:
-                    // Material, layer, thickness, eccentricity and fibre templates are all matched
-                    // against MaterialKey alone.
+                    // The masonry material template is matched against MaterialKey.
                     if (a.MaterialKey == t.Key)
                     {
                         return true;
@@ -525,25 +520,23 @@ namespace ModelManagement.GeometryElementsOperations
 
                 // For these purposes the answer comes from the load elements and does not depend
                 // on drum a.
-                case PurposeTypeEnum.LOAD_CASE:
+                case PurposeTypeEnum.LineLoad:
                     {
                         return (coll.LoadElements.CatchIfTemplateIsUsed(t));
                     }
 
-                case PurposeTypeEnum.LINEAR_LOAD_COEFFICIENET:
+                case PurposeTypeEnum.PointLoad:
                     {
                         return (coll.LoadElements.CatchIfTemplateIsUsed(t));
                     }
 
-                case PurposeTypeEnum.VIEW_SETTINGS:
+                case PurposeTypeEnum.VaultLoad:
                     {
                         return (coll.LoadElements.CatchIfTemplateIsUsed(t));
                     }
 
 
                 case PurposeTypeEnum.All:
-                case PurposeTypeEnum.MATRIX_PROJECT_SETTINGS:
-                case PurposeTypeEnum.MESH:
                 default:
                     break;
             }

@@ -31,36 +31,12 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.Undefined:
-                case PurposeTypeEnum.MaterialElastic3D:
-                case PurposeTypeEnum.SpringDynamicLink:
-                case PurposeTypeEnum.SpringDynamicCalculated:
-                case PurposeTypeEnum.SpringDynamicRigidLink:
-                case PurposeTypeEnum.SpringDynamicLinkAxialRigid:
-                case PurposeTypeEnum.SpringDynamicDisplacementEquivalent:
-                case PurposeTypeEnum.SpringDynamicGapHookBilinear:
                 case PurposeTypeEnum.MasonryMaterial:
-                case PurposeTypeEnum.SectionMassSlab:
-                case PurposeTypeEnum.SectionMassWall:
-                case PurposeTypeEnum.SectionMassFiber:
-                case PurposeTypeEnum.MaterialUserSubroutine:
-                case PurposeTypeEnum.MaterialElastic1D:
-                case PurposeTypeEnum.SprinDynamicBilinearIsolator:
-                case PurposeTypeEnum.MaterialElastic2D:
                     break;
                 case PurposeTypeEnum.FiberMaterial:
                     if (f.MaterialKey == t.Key)
                         return true;
                     break;
-                case PurposeTypeEnum.ActionCompositionFiberMaterial:
-                case PurposeTypeEnum.ActionCompositionFiberMaterial2:
-                case PurposeTypeEnum.ActionCompositionActionAlgebric:
-                case PurposeTypeEnum.ActionCompositionActionAlgebric2:
-                case PurposeTypeEnum.ActionCompositionActionAlgebric3:
-                case PurposeTypeEnum.ActionCompositionActionAlgebric23d:
-                case PurposeTypeEnum.ActionCompositionActionAlgebricSeismic:
-                    
-                break;
                 default:
                     break;
             }

@@ -1369,8 +1369,9 @@ namespace ModelManagement.GeometryElementsOperations
 
 
         /// <summary>
-        /// Sections are matched against segment keys. The three member load types are looked up in
-        /// the model load elements, whatever member f is.
+        /// Sections are matched against segment keys, the beam-column template against the frame's
+        /// key. The three member load types are looked up in the model load elements, whatever
+        /// member f is.
         /// </summary>
         private static bool CatchIfTemplateIsUsed(ModelLibrary.Collections coll, TemplateBase t, GeometryFrame f)
         {
@@ -1378,18 +1379,21 @@ namespace ModelManagement.GeometryElementsOperations
             {
 
                 /*tutte le sezioni in ogni caso*/
-                case PurposeTypeEnum.Any_101:
+                case PurposeTypeEnum.RectangularSection:
+                case PurposeTypeEnum.Sezioni_Asta_DoppioT:
                     foreach (BaseObject item in f.FrameSegments.Collection.Values)
                     {
                         if (((FrameSegment)item).SectionKey == t.Key)
                             return true;
                     }
                     break;
-                case PurposeTypeEnum.AutomaticLoadInUniformlyDistributedOnGeometryFrame_401:
+                case PurposeTypeEnum.BeamColumn:
+                    return f.BeamColumnTemplateKey == t.Key;
+                case PurposeTypeEnum.AreaLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.AutomaticTemperatureDifferenceLoadOnGeometryFrame_402:
+                case PurposeTypeEnum.LineLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
-                case PurposeTypeEnum.LineLoadOnGeometryFrame_403:
+                case PurposeTypeEnum.PointLoad:
                     return coll.LoadElements.CatchIfTemplateIsUsed(t);
                 default:
                     return false;

@@ -919,13 +919,11 @@ namespace ModelManagement.GeometryElementsOperations
             // other purpose, including the line-support template, reports "not used".
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.BillboardPanelTemplatedApplicationType:
-                case PurposeTypeEnum.BridgeSurfaceLoadTemplatedApplicationType:
-                case PurposeTypeEnum.TrafficRouteTemplatedApplicationType:
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.PointLoad:
                     return (coll.LoadElements.CatchIfTemplateIsUsed(t));
                 case PurposeTypeEnum.All:
-                case PurposeTypeEnum.LOD:
-                case PurposeTypeEnum.GeometryLineRestraintsTemplatedApplicationType:
 
                 default:
                     return false;

@@ -1581,6 +1581,7 @@ namespace ModelManagement.GeometryElementsOperations
                     }
                     break;
                 case Tipi.PurposeTypeEnum.PointLoad:
+                case Tipi.PurposeTypeEnum.LineLoad:
                 // For load templates the answer comes from all load elements, not from this panel,
                 // so the first panel checked already decides it.
                 case Tipi.PurposeTypeEnum.AreaLoad:

@@ -663,8 +663,8 @@ namespace ModelManagement.GeometryElementsOperations
 
         public static bool CatchIfTemplateIsUsed(Objects.Template.TemplateBase t, Collections collections)
         {
-            // The template is in use if any vault uses it. For load patterns and combinations, the
-            // answer depends only on the load elements and not on the vault.
+            // The template is in use if any vault uses it. For area and vault loads, the answer
+            // depends only on the load elements and not on the vault.
             return collections.SpecchioVaults.Collection.Values.AsParallel().Cast<SpecchioVault>().Where(q => CatchIfTemplateIsUsed(collections, t, q)).Count() > 0;
         }
 
@@ -679,9 +679,9 @@ namespace ModelManagement.GeometryElementsOperations
         {
             switch (t.PurposeType)
             {
-                case PurposeTypeEnum.MasonryMaterial: { return a.MaterialKey == t.Key; }
-                case PurposeTypeEnum.LoadPattern: { return coll.LoadElements.CatchIfTemplateIsUsed(t); }
-                case PurposeTypeEnum.LoadCombination: { return coll.LoadElements.CatchIfTemplateIsUsed(t); }
+                case PurposeTypeEnum.MasonryMaterial: { return a.MaterialKey == t.Key || a.MaterialVaultKey == t.Key; }
+                case PurposeTypeEnum.AreaLoad: { return coll.LoadElements.CatchIfTemplateIsUsed(t); }
+                case PurposeTypeEnum.VaultLoad: { return coll.LoadElements.CatchIfTemplateIsUsed(t); }
                 default: { return false; }
             }
         }
