@@ -469,7 +469,7 @@ namespace IDEcontrols
                     ModelManagement.ModelSelector.DeSelect();
                     ModelManagement.ModelSelector.TryAddFrameByClick(frame);
                     ModelManagement.ModelDesigner.ClearTempNodes();
-                    _modeOfUseCurrent = ModeOfUseEnum.MouseClick_AssignLoad;
+                    _modeOfUseCurrent = ModeOfUseEnum.DesignFramePointLoad;
                     ColorAs(ViewColorElementEnum.byPointLoad, true);
                     // The extruded view is turned off while picking the load position.
                     ModelManagement.ModelDrawer.SetViewExtruded(false);

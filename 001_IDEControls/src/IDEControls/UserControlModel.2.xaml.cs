@@ -34,8 +34,8 @@ namespace IDEcontrols
             switch (this._modeOfUseCurrent)
             {
                 case ModeOfUseEnum.designLine:
-                case ModeOfUseEnum.designDistance:
-                case ModeOfUseEnum.designArea:
+                case ModeOfUseEnum.LinearMeasurement:
+                case ModeOfUseEnum.AreaMeasurement:
                     break;
                 case ModeOfUseEnum.DefineArea:
                     break;
@@ -189,7 +189,7 @@ namespace IDEcontrols
                     // Dragging with the left button moves an idle view into selection, and the
                     // distance and line design modes into their movement variants.
                     case ModeOfUseEnum.unknwon: _modeOfUseCurrent = ModeOfUseEnum.SelectElements; NewModeOfUseChangeEvent(); break;
-                    case ModeOfUseEnum.designDistance: _modeOfUseCurrent = ModeOfUseEnum.designDistanceMovement; NewModeOfUseChangeEvent(); break;
+                    case ModeOfUseEnum.LinearMeasurement: _modeOfUseCurrent = ModeOfUseEnum.designDistanceMovement; NewModeOfUseChangeEvent(); break;
                     case ModeOfUseEnum.designLine: _modeOfUseCurrent = ModeOfUseEnum.designLineMovement; NewModeOfUseChangeEvent(); break;
                     default:
                         break;
@@ -511,7 +511,7 @@ namespace IDEcontrols
             {
                 switch (this._modeOfUseCurrent)
                 {
-                    case ModeOfUseEnum.designDistance:
+                    case ModeOfUseEnum.LinearMeasurement:
                         Vector3 f = Vector3.Zero;
                         int contor = 0;
                         // The distance runs from the first design node to the second in
@@ -527,7 +527,7 @@ namespace IDEcontrols
                         ModelDesigner.Nodes.Clear();
                         _modeOfUsePrevious = this._modeOfUseCurrent;
                         break;
-                    case ModeOfUseEnum.designArea:
+                    case ModeOfUseEnum.AreaMeasurement:
                         List<Vector3> points = new List<Vector3>();
                         foreach (var r in ModelDesigner.Nodes.Collection.Values)
                         {

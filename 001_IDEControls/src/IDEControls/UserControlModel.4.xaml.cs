@@ -45,28 +45,28 @@ namespace IDEcontrols
         {
             ModelManagement.ModelSelector.DeSelect();
             // Leaving copy mode also empties the indirect selection and the designer nodes, so no
-            // stale copy targets carry over; the previous mode is recorded as CopyingPolySurface
+            // stale copy targets carry over; the previous mode is recorded as the copy's first step
             // for Repeat.
             ModelManagement.ModelSelector.CollectionsIndirectSelected.Clear();
             ModelManagement.ModelDesigner.Nodes.Clear();
-            _modeOfUsePrevious = ModeOfUseEnum.CopyingPolySurface;
-            _modeOfUseCurrent = ModeOfUseEnum.Navigation;
+            _modeOfUsePrevious = ModeOfUseEnum.CopyingSelectingObjectsByClick;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
         }
 
         private void ExitInStretchingModeItem_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             ModelManagement.ModelSelector.DeSelect();
-            // Leaving stretch mode records MovingPolySurface as the previous mode so that Repeat
+            // Leaving stretch mode records its first step as the previous mode so that Repeat
             // can restart it.
-            _modeOfUsePrevious = ModeOfUseEnum.MovingPolySurface;
-            _modeOfUseCurrent = ModeOfUseEnum.Navigation;
+            _modeOfUsePrevious = ModeOfUseEnum.StretchingSelectingObjectsByClick;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
         }
 
         private void ChangeModeOfUseInCopyingBasePointItem_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            _modeOfUseCurrent = ModeOfUseEnum.CopyingBasePoint;
+            _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingBasePoint;
             NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
         }
 
@@ -79,7 +79,7 @@ namespace IDEcontrols
             MenuItem menuItem;
             // The area item is not in the else-if chain that follows, so it can appear together
             // with one of the create items.
-            if (_modeOfUseCurrent == ModeOfUseEnum.RegionAreaValue && ModelManagement.ModelDesigner.Nodes.Count > 2)
+            if (_modeOfUseCurrent == ModeOfUseEnum.AreaMeasurement && ModelManagement.ModelDesigner.Nodes.Count > 2)
             {
                 menuItem = new MenuItem();
                 menuItem.Click += GetAreaValueItem_Click;
@@ -88,7 +88,7 @@ namespace IDEcontrols
                 menuItem = null;
             }
 
-            if (_modeOfUseCurrent == ModeOfUseEnum.CreateSlab && ModelManagement.ModelDesigner.Nodes.Count > 2)
+            if (_modeOfUseCurrent == ModeOfUseEnum.DesignSlab && ModelManagement.ModelDesigner.Nodes.Count > 2)
             {
                 menuItem = new MenuItem();
                 menuItem.Click += TryAddSlabDesignModeItem_Click;
@@ -96,7 +96,7 @@ namespace IDEcontrols
                 _context.Items.Add(menuItem);
                 menuItem = null;
             }
-            else if (_modeOfUseCurrent == ModeOfUseEnum.CreateSteelBar && 
+            else if (_modeOfUseCurrent == ModeOfUseEnum.DesignSteelBar && 
                 ModelManagement.ModelDesigner.Nodes.Count > 3 &&
                 ModelManagement.ModelDesigner.Nodes.Count %2 ==0)
             {
@@ -114,7 +114,7 @@ namespace IDEcontrols
                 _context.Items.Add(menuItem);
                 menuItem = null;
             }
-            else if (_modeOfUseCurrent == ModeOfUseEnum.CreateCylindricalSolid && ModelManagement.ModelDesigner.Nodes.Count > 2)
+            else if (_modeOfUseCurrent == ModeOfUseEnum.DesignCylindricalSolid && ModelManagement.ModelDesigner.Nodes.Count > 2)
             {
                 menuItem = new MenuItem();
                 menuItem.Click += TryAddCylindricalSolidDesignModeItem_Click;
@@ -146,13 +146,13 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             ModelManagement.ModelDesigner.ElementSelected = null;
             ModelManagement.ModelSelector.DeSelect();
-            // The current mode is stored as previous before it is switched to Navigation, so the
+            // The current mode is stored as previous before it is switched to SelectingByClick, so the
             // "Repeat" entry in the static menu can bring it back.
             _modeOfUsePrevious = _modeOfUseCurrent;
             // The grid level follows the camera's view direction, which is read before the mode
             // change is announced.
             ModelManagement.ModelGridOperations.SetCurrentLevel(c.ViewDirection);
-            _modeOfUseCurrent = ModeOfUseEnum.Navigation;
+            _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
    
         }
@@ -203,7 +203,7 @@ namespace IDEcontrols
             if (ModelManagement.ModelDesigner.Nodes.Count == 4)
             {
                 _modeOfUsePrevious = _modeOfUseCurrent;
-                _modeOfUseCurrent = ModeOfUseEnum.CreateCylindricalSolidTop;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignCylindricalSolidEnding;
                 NewModeOfUseChangeEvent(ResponseTypeEnum.Ok);
             }
             else
@@ -231,17 +231,17 @@ namespace IDEcontrols
             
             switch (_modeOfUseCurrent)
             {
-                case ModeOfUseEnum.MovingElementsPolySurface:
+                case ModeOfUseEnum.StretchingSelectingBasePoint:
                     
                     if (ModelManagement.ModelStretching.DoStretching(ref c, ref model.Collections, _sessionDirPathAbsolute, _modeOfUseCurrent, position))
                     {
-                        _modeOfUseCurrent = ModeOfUseEnum.PickPointMovingElementsPolySurfaceFinal;
+                        _modeOfUseCurrent = ModeOfUseEnum.StretchingSelectingEndPoint;
                     }
                     break;
-                case ModeOfUseEnum.PickPointMovingElementsPolySurfaceFinal:
+                case ModeOfUseEnum.StretchingSelectingEndPoint:
                     if (ModelManagement.ModelStretching.DoStretching(ref c, ref model.Collections, _sessionDirPathAbsolute, _modeOfUseCurrent, position))
                     {
-                        _modeOfUseCurrent = ModeOfUseEnum.Navigation;
+                        _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
                     }
                    break;
                  default:
@@ -372,11 +372,11 @@ namespace IDEcontrols
             if (!model.IsLocked)
             {
                 // The Repeat item appears only when there is a previous mode that is neither
-                // Navigation nor Selection and whose text name is longer than one character, so a
+                // SelectingByClick nor Selection and whose text name is longer than one character, so a
                 // mode with an empty or one-letter name offers no repeat.
                 string strTemp = CustomConverter.ConvertModeOfUseToString(_modeOfUsePrevious);
 
-                if (_modeOfUsePrevious != ModeOfUseEnum.Navigation &&
+                if (_modeOfUsePrevious != ModeOfUseEnum.SelectingByClick &&
                     _modeOfUsePrevious != ModeOfUseEnum.Selection &&
                     strTemp.Count() > 1)
                 {
@@ -498,8 +498,8 @@ namespace IDEcontrols
             _modeOfUseCurrent = _modeOfUsePrevious;
             switch (_modeOfUseCurrent)
             {
-                case ModeOfUseEnum.CopyingPolySurface:
-                    _modeOfUseCurrent = ModeOfUseEnum.CopyingBasePoint;
+                case ModeOfUseEnum.CopyingSelectingObjectsByClick:
+                    _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingBasePoint;
                     break;
                     case ModeOfUseEnum.CreateSpring:
                     _modeOfUseCurrent = ModeOfUseEnum.CreateNatSpring;

@@ -112,7 +112,7 @@ namespace IDEcontrols
             XNALibrary.UIDeviceControl.DrawingPlane.SetBottomPlane(model.Collections.Nodes.Get(gp.NodeKeys[0]).GetAs<Objects.Node>().Point, model.Collections.Nodes.Get(gp.NodeKeys[1]).GetAs<Objects.Node>().Point, model.Collections.Nodes.Get(gp.NodeKeys[2]).GetAs<Objects.Node>().Point);
             Redraw();
             // The mode is set before the change event is raised, so listeners see the new mode.
-            _modeOfUseCurrent = Tipi.ModeOfUseEnum.GetAperturaBy2Pt;
+            _modeOfUseCurrent = Tipi.ModeOfUseEnum.DesignOpeningBy2Points;
             NewModeOfUseChangeEvent(Tipi.ResponseTypeEnum.None);
         }
         /// <summary>
@@ -127,14 +127,14 @@ namespace IDEcontrols
             }
 
             ModelManagement.ModelDesigner.Nodes.Clear();
-            _modeOfUseCurrent = Tipi.ModeOfUseEnum.Copy;
+            _modeOfUseCurrent = Tipi.ModeOfUseEnum.CopyingSelectingBasePoint;
             NewModeOfUseChangeEvent(Tipi.ResponseTypeEnum.None);
         }
 
         private void MoveElementiSelezionatiItem_Click(object sender, RoutedEventArgs e)
         {
 
-            _modeOfUseCurrent = Tipi.ModeOfUseEnum.Move;
+            _modeOfUseCurrent = Tipi.ModeOfUseEnum.MovingSelectingBasePoint;
             NewModeOfUseChangeEvent(Tipi.ResponseTypeEnum.None);
         }
         /// <summary>
@@ -245,10 +245,15 @@ namespace IDEcontrols
                     Mitem.Items.Add(mi_DeleteGeometryPointRestraints);
                     mi_DeleteGeometryPointRestraints = null;
 
-                    // Copying a normal needs one source node, so this item appears only for a
-                    // single selection.
+                    // Copying a normal needs one source node, and the coordinate window edits one
+                    // node, so these items appear only for a single selection.
                     if (ModelManagement.ModelSelector.CollectionsDirectSelected.Nodes.Count == 1)
                     {
+                        MenuItem mi_ModificaCoordNodo = new MenuItem();
+                        mi_ModificaCoordNodo.Click += new RoutedEventHandler(ModificaCoordNodoItem_Click);
+                        mi_ModificaCoordNodo.Header = ("_Edit node coordinates");
+                        Mitem.Items.Add(mi_ModificaCoordNodo);
+
                         MenuItem mi_CopyNormalAssignedToNode = new MenuItem();
                         mi_CopyNormalAssignedToNode.Click += new RoutedEventHandler(CopyNormalAssignedToNodeItem_Click);
                         mi_CopyNormalAssignedToNode.Header = ("_Copy normal assigned to Quad and Vertex connected");

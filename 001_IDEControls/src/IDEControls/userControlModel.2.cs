@@ -324,7 +324,7 @@ namespace IDEcontrols
                 ModelManagement.ModelSelector.TryAddGeometryPanelByClick(geometryPanelToLoad);
                 ModelManagement.ModelDesigner.ClearTempNodes();
 
-                _modeOfUseCurrent = ModeOfUseEnum.Edit_SetLineLoadGeometryPanel;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignGeometryPanelLineLoadFirstPoint;
                 // The panel view is switched out of extruded display before line-load drawing
                 // begins.
                 ModelManagement.ModelDrawer.GeometryPanelSettings.IsExtruded = false;

@@ -175,14 +175,11 @@ namespace IDEcontrols
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
-        /// <summary>
-        /// Despite the name, this sets the DrawDomeByPentagon5Points2 mode, not DrawDome4Points.
-        /// </summary>
         public void DrawDomeBy4Points2()
         {
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.DrawDomeByPentagon5Points2;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignDomeBy4Points2;
             SetCurrentLayer(LayerSetting.Dome);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -373,7 +370,7 @@ namespace IDEcontrols
             // The returned camera is discarded. SetCurrentLevel below fetches it again.
             controlloXNA.getCamera();
             ModelDesigner.ElementsSelected.Clear();
-            _modeOfUseCurrent = ModeOfUseEnum.DesignOpeningBy2Points;
+            _modeOfUseCurrent = ModeOfUseEnum.DesignOpeningBy2PointsSelectObjectByClick;
             SetCurrentLayer(LayerSetting.Panel);
             SetCurrentLevel();
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
@@ -637,7 +634,7 @@ namespace IDEcontrols
             _suspendEvents = true;
             _context = new ContextMenu();
             MenuItem tmpItem;
-            if (_modeOfUseCurrent == ModeOfUseEnum.TransformElementsSpecifyingReferencePoint || _modeOfUseCurrent == ModeOfUseEnum.TransformElementsSpecifyingSecondReferencePoint)
+            if (_modeOfUseCurrent == ModeOfUseEnum.MovingSelectingObjectsByClick || _modeOfUseCurrent == ModeOfUseEnum.MovingSelectingObjectsByRect)
             {
                 tmpItem = new MenuItem();
                 tmpItem.Click += new RoutedEventHandler(ChangeModeOfUseInMovingBasePointItem_Click);
@@ -658,14 +655,14 @@ namespace IDEcontrols
             ModelSelector.DeSelect();
             // The previous mode is recorded as the move tool, so a later return to the previous
             // mode resumes moving.
-            _modeOfUsePrevious = ModeOfUseEnum.TransformElementsSpecifyingReferencePoint;
+            _modeOfUsePrevious = ModeOfUseEnum.MovingSelectingObjectsByClick;
             _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         private void ChangeModeOfUseInMovingBasePointItem_Click(object sender, RoutedEventArgs e)
         {
             // Moves on to choosing the reference after a point has been picked.
-            _modeOfUseCurrent = ModeOfUseEnum.TransformElementsSelectReferenceAfterPoint;
+            _modeOfUseCurrent = ModeOfUseEnum.MovingSelectingBasePoint;
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
 
@@ -678,7 +675,7 @@ namespace IDEcontrols
             _suspendEvents = true;
             _context = new ContextMenu();
             MenuItem tmpItem;
-            if (_modeOfUseCurrent == ModeOfUseEnum.CopyElementsSpecifyingReferencePoint || _modeOfUseCurrent == ModeOfUseEnum.CopyElementsSpecifyingSecondReferencePoint)
+            if (_modeOfUseCurrent == ModeOfUseEnum.CopyingSelectingObjectsByClick || _modeOfUseCurrent == ModeOfUseEnum.CopyingSelectingObjectsByRect)
             {
                 tmpItem = new MenuItem();
                 tmpItem.Click += new RoutedEventHandler(ChangeModeOfUseInCopyingBasePointItem_Click);

@@ -102,7 +102,7 @@ namespace IDEcontrols
                 // Temporary nodes from an earlier placement are cleared so they cannot become part
                 // of the new line load.
                 ModelManagement.ModelDesigner.ClearTempNodes();
-                _modeOfUseCurrent = ModeOfUseEnum.SetLineLoadFiber;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignFiberLineLoadFirstPoint;
                 ColorAs(ViewColorElementEnum.byLineLoad, true);
                 NewModeOfUseChangeEvent();
             }
@@ -131,7 +131,7 @@ namespace IDEcontrols
                 ModelManagement.ModelSelector.DeSelect();
                 ModelManagement.ModelSelector.TryAddFiberByClick(newFiber);
                 ModelManagement.ModelDesigner.ClearTempNodes();
-                _modeOfUseCurrent = ModeOfUseEnum.SetPonctualLoadFiber;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignFiberPointLoadFirstPoint;
                 ColorAs(ViewColorElementEnum.byPointLoad, true);
                 // The extruded view is switched off while a point is being placed.
                 ModelManagement.ModelDrawer.SetViewExtruded(false);
@@ -437,7 +437,7 @@ namespace IDEcontrols
                 ModelManagement.ModelSelector.DeSelect();
                 ModelManagement.ModelSelector.TryAddVertexByClick(newVertex);
                 ModelManagement.ModelDesigner.ClearTempNodes();
-                _modeOfUseCurrent = ModeOfUseEnum.SetLineLoadVertex;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignVertexLineLoadFirstPoint;
                 ColorAs(ViewColorElementEnum.byLineLoad, true);
                 ModelManagement.ModelDrawer.SetViewExtruded(false);
                 NewModeOfUseChangeEvent();
@@ -462,7 +462,7 @@ namespace IDEcontrols
                 ModelManagement.ModelSelector.DeSelect();
                 ModelManagement.ModelSelector.TryAddVertexByClick(newVertex);
                 ModelManagement.ModelDesigner.ClearTempNodes();
-                _modeOfUseCurrent = ModeOfUseEnum.SetPonctualLoadVertex;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignVertexPointLoadFirstPoint;
                 // The quad and vertex extrusion settings and the view are all set to flat, so
                 // points are placed on the flat geometry.
                 ModelManagement.ModelDrawer.QuadSettings.IsExtruded = false;

@@ -203,7 +203,7 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             // Measurement starts with no selection and no temporary nodes, so the first click
             // begins a new measurement.
-            _modeOfUseCurrent = ModeOfUseEnum.Measure_Length;
+            _modeOfUseCurrent = ModeOfUseEnum.LinearMeasurement;
             NewModeOfUseChangeEvent();
         }
 
@@ -211,7 +211,7 @@ namespace IDEcontrols
         {
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
-            _modeOfUseCurrent = ModeOfUseEnum.Measure_Area;
+            _modeOfUseCurrent = ModeOfUseEnum.AreaMeasurement;
             NewModeOfUseChangeEvent();
         }
 
@@ -223,7 +223,7 @@ namespace IDEcontrols
 
             // The cursor is set before the one-shot suppression check below, so it follows the new
             // mode even when the notification is skipped.
-            if (_modeOfUseCurrent == ModeOfUseEnum.ShapeDomain)
+            if (_modeOfUseCurrent == ModeOfUseEnum.DesignFiberByBrush)
             {
                 WpfStyle.Style.CustomCursors.Init();
                 controlloXNA.SetCursor(WpfStyle.Style.CustomCursors.brushCursor);
@@ -278,7 +278,7 @@ namespace IDEcontrols
             // Clearing the base point forces the stretch operation to ask for a new one, instead
             // of reusing the point from an earlier stretch.
             ModelManagement.ModelStretching.BasePointKey = null;
-            _modeOfUseCurrent = ModeOfUseEnum.Stretch_Line;
+            _modeOfUseCurrent = ModeOfUseEnum.StretchingSelectingObjectsByClick;
             NewModeOfUseChangeEvent();
         }
 
@@ -287,12 +287,12 @@ namespace IDEcontrols
             // With exactly one element selected, the move starts from picking a base point.
             // Otherwise the selection is cleared and the user picks the element first.
             if (ModelManagement.ModelSelector.HasOneElementSelected())
-                _modeOfUseCurrent = ModeOfUseEnum.Move__BasePoint;
+                _modeOfUseCurrent = ModeOfUseEnum.MovingSelectingBasePoint;
             else
             {
                 ModelManagement.ModelSelector.DeSelect();
                 ModelManagement.ModelDesigner.ClearTempNodes();
-                _modeOfUseCurrent = ModeOfUseEnum.Move_Element;
+                _modeOfUseCurrent = ModeOfUseEnum.MovingSelectingObjectsByClick;
             }
             NewModeOfUseChangeEvent();
         }
@@ -302,11 +302,11 @@ namespace IDEcontrols
             // Copy accepts any non-empty selection, unlike Move, which needs exactly one element.
             // The temporary nodes are cleared in both branches.
             if (ModelManagement.ModelSelector.NumOfElementsSelected > 0)
-                _modeOfUseCurrent = ModeOfUseEnum.Copy__BasePoint;
+                _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingBasePoint;
             else
             {
                 ModelManagement.ModelSelector.DeSelect();
-                _modeOfUseCurrent = ModeOfUseEnum.Copy_Element;
+                _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingObjectsByClick;
             }
             ModelManagement.ModelDesigner.ClearTempNodes();
             // The indirect selection is cleared whenever that collection exists, so a copy never

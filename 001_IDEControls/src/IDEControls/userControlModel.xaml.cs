@@ -56,7 +56,7 @@ namespace IDEcontrols
                         ModelSelector.SelectByClick(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);
                         break;
 
-                    case ModeOfUseEnum.DefiningAttachment:
+                    case ModeOfUseEnum.DefineAttachSelectingByClick:
 
                         // The current selection is remembered so it can be restored after the
                         // attachment element is picked.
@@ -134,7 +134,7 @@ namespace IDEcontrols
                         tryAddByClick = true;
                         break;
 
-                    case ModeOfUseEnum.AddingTriadDeInNodes:
+                    case ModeOfUseEnum.DesignTrussAdvanced:
 
                         // With no nodes collected, an existing element selection goes straight to
                         // the add step; otherwise the click only tries to pick a Quad or Vertex.
@@ -171,7 +171,7 @@ namespace IDEcontrols
 
                         break;
 
-                    case ModeOfUseEnum.AddingOpening:
+                    case ModeOfUseEnum.DesignOpeningBy2PointsSelectObjectByClick:
 
                         ModelSelector.SelectByClick(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);
 
@@ -189,7 +189,7 @@ namespace IDEcontrols
                         }
                         break;
 
-                    case ModeOfUseEnum.PrepareStretching:
+                    case ModeOfUseEnum.StretchingSelectingObjectsByClick:
 
                         ModelSelector.SelectByClick(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);
 
@@ -232,7 +232,7 @@ namespace IDEcontrols
                     case ModeOfUseEnum.CopyingSelectingBasePoint:
 
                         // Copying moves to the second step whatever DoCopying returns; in
-                        // Copying34 the mode is never changed here, so copies can be repeated.
+                        // CopyingSelectingEndPoint the mode is never changed here, so copies can be repeated.
                         ModelCopying.DoCopying(ref camera, ref this.model.Collections, this._sessionDirPathAbsolute, _modeOfUseCurrent);
                         _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingEndPoint;
 
@@ -255,7 +255,7 @@ namespace IDEcontrols
 
                     case ModeOfUseEnum.DesignCylindricalSolid:
                         ModelDesigner.AddNodeInNodes(ref camera, _modeOfUseCurrent, ref this.model.Collections, true, true);
-                        // Four nodes are needed before the mode moves on to AddingPoint125.
+                        // Four nodes are needed before the mode moves on to DesignCylindricalSolidEnding.
                         if (ModelDesigner.Nodes.Count == 4)
                         {
                             _modeOfUseCurrent = ModeOfUseEnum.DesignCylindricalSolidEnding;
@@ -296,7 +296,7 @@ namespace IDEcontrols
                         }
 
                         ModelDesigner.AddNodeInNodes(ref camera, _modeOfUseCurrent, ref this.model.Collections, true, true);
-                        // After the first node the mode moves to AddingPoint204, so the next click
+                        // After the first node the mode moves to DesignQuadLineLoadSecondPoint, so the next click
                         // goes through the two-node line load branch.
                         if (ModelDesigner.Nodes.Count == 1)
                         {
@@ -393,7 +393,7 @@ namespace IDEcontrols
                                 break;
                             }
 
-                            // In AddingPoint204 the second point is accepted without the plane
+                            // In DesignQuadLineLoadSecondPoint the second point is accepted without the plane
                             // test; in the other modes it must lie in the plane built from the two
                             // nodes.
                             if (_modeOfUseCurrent == ModeOfUseEnum.DesignQuadLineLoadSecondPoint || UtilityLibrary.Matematics.Operations.IsPointInPlane(planeOfSetted, node2Point))
@@ -460,9 +460,9 @@ namespace IDEcontrols
 
                 if (tryAddByClick)
                 {
-                    // In AddingTriadDeInNodes the mode is not switched to Selecting, so the mode
+                    // In DesignTrussAdvanced the mode is not switched to Selecting, so the mode
                     // change event below is still raised.
-                    ChangeToSelect = !(ModeOfUseCurrent == ModeOfUseEnum.AddingTriadDeInNodes);
+                    ChangeToSelect = !(ModeOfUseCurrent == ModeOfUseEnum.DesignTrussAdvanced);
 
                     // se dopo click avviene l'aggiunta di un elemento restituisce true
                     Boolean elementAdded = ModelDesigner.TryAddElementByClick(ref camera, ref model.Collections, _viewTypeCurrent, _modeOfUseCurrent, this._sessionDirPathAbsolute);
@@ -470,7 +470,7 @@ namespace IDEcontrols
                 }
 
                 // The mode change event is raised whenever no add step ran or the mode was
-                // AddingTriadDeInNodes.
+                // DesignTrussAdvanced.
                 if (!ChangeToSelect)
                 {
                     NewModeOfUseChangeEvent(ResponseTypeEnum.None);

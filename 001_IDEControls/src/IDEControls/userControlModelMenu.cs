@@ -359,7 +359,7 @@ namespace IDEcontrols
                 ModelDesigner.ClearTempNodes();
                 // The mode is set before the change event is raised, so listeners see the new
                 // mode.
-                _modeOfUseCurrent = ModeOfUseEnum.LoadingContinue;
+                _modeOfUseCurrent = ModeOfUseEnum.DesignQuadLineLoadFirstPoint;
                 ColorAs(ViewColorElementEnum.byLineLoad);
                 NewModeOfUseChangeEvent(ResponseTypeEnum.NothingToStore);
             }
@@ -390,7 +390,7 @@ namespace IDEcontrols
                 ModelSelector.TryAddQuadByClick(q);
 
                 ModelDesigner.ClearTempNodes();
-                this._modeOfUseCurrent = ModeOfUseEnum.LoadingPointContinue;
+                this._modeOfUseCurrent = ModeOfUseEnum.DesignQuadPointLoadFirstPoint;
                 ColorAs(ViewColorElementEnum.byPointLoad);
                 NewModeOfUseChangeEvent(ResponseTypeEnum.NothingToStore);
             }

@@ -168,22 +168,22 @@ namespace IDEcontrols
                             case ModeOfUseEnum.SelectElement:
                                 ModelSelector.DeSelect();
                                 break;
-                            case ModeOfUseEnum.MovingSelectingNode:
-                            case ModeOfUseEnum.MovingPickingNode:
-                            case ModeOfUseEnum.MovingSelectingElement:
-                            case ModeOfUseEnum.MovingPickingElement:
+                            case ModeOfUseEnum.MovingSelectingObjectsByClick:
+                            case ModeOfUseEnum.MovingSelectingBasePoint:
+                            case ModeOfUseEnum.MovingSelectingObjectsByRect:
+                            case ModeOfUseEnum.MovingSelectingEndPoint:
                                 ExitInMovingModeItem_Click(sender, e);
                                 break;
-                            case ModeOfUseEnum.CopyingSelectingNode:
-                            case ModeOfUseEnum.CopyingPickingNode:
-                            case ModeOfUseEnum.CopyingSelectingElement:
-                            case ModeOfUseEnum.CopyingPickingElement:
+                            case ModeOfUseEnum.CopyingSelectingObjectsByClick:
+                            case ModeOfUseEnum.CopyingSelectingBasePoint:
+                            case ModeOfUseEnum.CopyingSelectingObjectsByRect:
+                            case ModeOfUseEnum.CopyingSelectingEndPoint:
                                 ExitInCopyingModeItem_Click(sender, e);
                                 break;
-                            case ModeOfUseEnum.StretchingSelectingNode:
-                            case ModeOfUseEnum.StretchingPickingNode:
-                            case ModeOfUseEnum.StretchingSelectingElement:
-                            case ModeOfUseEnum.StretchingPickingElement:
+                            case ModeOfUseEnum.StretchingSelectingObjectsByClick:
+                            case ModeOfUseEnum.StretchingSelectingBasePoint:
+                            case ModeOfUseEnum.StretchingSelectingObjectsByRect:
+                            case ModeOfUseEnum.StretchingSelectingEndPoint:
                                 ExitInStretchingModeItem_Click(sender, e);
                                 break;
                             // Both quad design states are set back to QuadDesign with extrusion
@@ -243,12 +243,12 @@ namespace IDEcontrols
                     {
                         switch (_modeOfUseCurrent)
                         {
-                            case ModeOfUseEnum.MovingSelectingNode:
-                            case ModeOfUseEnum.MovingSelectingElement:
+                            case ModeOfUseEnum.MovingSelectingObjectsByClick:
+                            case ModeOfUseEnum.MovingSelectingObjectsByRect:
                                 this.ChangeModeOfUseInMovingBasePointItem_Click(sender, e);
                                 break;
-                            case ModeOfUseEnum.CopyingSelectingNode:
-                            case ModeOfUseEnum.CopyingSelectingElement:
+                            case ModeOfUseEnum.CopyingSelectingObjectsByClick:
+                            case ModeOfUseEnum.CopyingSelectingObjectsByRect:
                                 this.ChangeModeOfUseInCopyingBasePointItem_Click(sender, e);
                                 break;
                             case ModeOfUseEnum.QuadDesignPicking:

@@ -300,8 +300,8 @@ namespace IDEcontrols
                     else
                         MainMenuContestualeInSelecting(sender, e);
                     break;
-                case ModeOfUseEnum.Moving:
-                case ModeOfUseEnum.Movingbyinsertion:
+                case ModeOfUseEnum.MovingSelectingObjectsByClick:
+                case ModeOfUseEnum.MovingSelectingObjectsByRect:
                     MainMenuContestualeInMoving(sender, e);
                     break;
                 case ModeOfUseEnum.Movingforangle:
@@ -310,8 +310,8 @@ namespace IDEcontrols
                 case ModeOfUseEnum.Movingbyangle:
                     MainMenuContestualeInMoving(sender, e);
                     break;
-                case ModeOfUseEnum.Copying:
-                case ModeOfUseEnum.Copyingbyinsertion:
+                case ModeOfUseEnum.CopyingSelectingObjectsByClick:
+                case ModeOfUseEnum.CopyingSelectingObjectsByRect:
                     MainMenuContestualeInCopying(sender, e);
                     break;
                 case ModeOfUseEnum.Copyingbright:
@@ -361,12 +361,12 @@ namespace IDEcontrols
                         _modeOfUseCurrent = ModeOfUseEnum.SelectingByClick;                      
                         NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         break;
-                    case ModeOfUseEnum.Movingbyinsertion: 
-                        _modeOfUseCurrent = ModeOfUseEnum.Moving;                        
+                    case ModeOfUseEnum.MovingSelectingObjectsByRect: 
+                        _modeOfUseCurrent = ModeOfUseEnum.MovingSelectingObjectsByClick;                        
                         NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         break;
-                    case ModeOfUseEnum.Copyingbyinsertion:
-                        _modeOfUseCurrent = ModeOfUseEnum.Copying;                        
+                    case ModeOfUseEnum.CopyingSelectingObjectsByRect:
+                        _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingObjectsByClick;                        
                         NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         break;
                 }
@@ -385,16 +385,16 @@ namespace IDEcontrols
                             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }
                         break;
-                    case ModeOfUseEnum.Movingbyinsertion:
+                    case ModeOfUseEnum.MovingSelectingObjectsByRect:
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.Moving;                           
+                            _modeOfUseCurrent = ModeOfUseEnum.MovingSelectingObjectsByClick;                           
                             ModelManagement.ModelSelector.SelectByRect(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);
                             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }
                         break;
-                    case ModeOfUseEnum.Copyingbyinsertion:
+                    case ModeOfUseEnum.CopyingSelectingObjectsByRect:
                         {
-                            _modeOfUseCurrent = ModeOfUseEnum.Copying;                          
+                            _modeOfUseCurrent = ModeOfUseEnum.CopyingSelectingObjectsByClick;                          
                             ModelManagement.ModelSelector.SelectByRect(ref camera, ref model.Collections, _viewTypeCurrent, _addInSelecting);
                             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }

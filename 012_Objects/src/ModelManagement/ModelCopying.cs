@@ -57,7 +57,7 @@ namespace ModelManagement
 
             switch (ModeOfUse)
             {
-                case ModeOfUseEnum.ModelCopyStartSelect:
+                case ModeOfUseEnum.CopyingSelectingBasePoint:
                     // The pick is read back as the last entry of Nodes, so it must be added before
                     // the count check below.
                     ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, true, true);
@@ -76,7 +76,7 @@ namespace ModelManagement
                     }
 
                     break;
-                case ModeOfUseEnum.ModelCopyEndSelect:
+                case ModeOfUseEnum.CopyingSelectingEndPoint:
                     ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, true, true);
 
                     if (ModelDesigner.Nodes.Count > 0)

@@ -747,7 +747,7 @@ namespace ModelManagement
                 // Picking a point that is not a snap point needs confirmation. Answering No leaves
                 // the temporary list unchanged.
                 if (ModelSnapOperations.SnapFound.SnapType == SnapTypeEnum.None
-                    && MessageBoxWindow.Show("Selected point isn't an Osnap Point. Do you want to continue?", Software.NameHiStrA, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning, System.Windows.MessageBoxResult.OK) == System.Windows.MessageBoxResult.No)
+                    && JobDialogs.Ask(() => MessageBoxWindow.Show("Selected point isn't an Osnap Point. Do you want to continue?", Software.NameHiStrA, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning, System.Windows.MessageBoxResult.OK) == System.Windows.MessageBoxResult.No, false))
                 {
                     return;
                 }
@@ -1130,7 +1130,7 @@ namespace ModelManagement
                             int lastKey = _nodes.Collection.Last().Value.Key;
                             if (!kNodsincom.Contains(lastKey))
                             {
-                                MessageBoxWindow.Show("You have to select a point highlighted", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information, System.Windows.MessageBoxResult.OK);
+                                JobDialogs.Show(() => MessageBoxWindow.Show("You have to select a point highlighted", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information, System.Windows.MessageBoxResult.OK));
                                 _nodes.Collection.TryRemove(_nodes.Collection.Last().Key, out Node removed);
                                 return EntityIsAdded;
                             }
@@ -1139,7 +1139,7 @@ namespace ModelManagement
                         break;
                     }
                 case ModeOfUseEnum.DesignTruss:
-                case ModeOfUseEnum.TrussCantilever:
+                case ModeOfUseEnum.DesignTrussAdvanced:
                     {
                         List<int> kNodsincom = NodeKeysInComune_ElementsSelected();
                         if (byCoordinate)
@@ -1158,7 +1158,7 @@ namespace ModelManagement
                             Vector3 lastSelected = _nodes.Collection.Last().Value.Point;
                             if ((firstSelected - lastSelected).Length() < Matematics.Operations.ToleranceNode)
                             {
-                                MessageBoxWindow.Show("The last node selected is coincident with the first one selected: please select an other point.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Question, System.Windows.MessageBoxResult.OK);
+                                JobDialogs.Show(() => MessageBoxWindow.Show("The last node selected is coincident with the first one selected: please select an other point.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Question, System.Windows.MessageBoxResult.OK));
                                 _nodes.RemoveByKey(2);
                             }
                         }
@@ -1179,6 +1179,7 @@ namespace ModelManagement
                         break;
                     }
                 case ModeOfUseEnum.DesignCylindricalSolid:
+                case ModeOfUseEnum.DesignCylindricalSolidEnding:
                     {
                         if (byCoordinate)
                         {
@@ -1223,7 +1224,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddGeometryFiber(ref collections, _fiberMaterialKey);
                         break;
                     }
-                case ModeOfUseEnum.FiberByFace:
+                case ModeOfUseEnum.DesignFiberByBrush:
                     {
                         int idFace = -1;
                         float? quanti = null;
@@ -1235,6 +1236,7 @@ namespace ModelManagement
                     }
 
                 case ModeOfUseEnum.DesignSlab:
+                case ModeOfUseEnum.DesignGeometrySlab:
                     {
                         if (byCoordinate)
                         {
@@ -1280,7 +1282,7 @@ namespace ModelManagement
                         break;
                     }
 
-                case ModeOfUseEnum.GeometrySurface:
+                case ModeOfUseEnum.DesignGeometryPanelBy4Points:
                     {
                         if (byCoordinate)
                         {
@@ -1294,7 +1296,7 @@ namespace ModelManagement
                         TryAddGeometryPanelBy4Points(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.GeometryArch:
+                case ModeOfUseEnum.DesignArchBy2Points:
                     {
 
                         // Arches, walls and vaults need a Z storey with a top level above the
@@ -1319,16 +1321,16 @@ namespace ModelManagement
                         TryAddArcoBy2Points(ref camera, ref collections);
                         break;
                     }
-                case ModeOfUseEnum.GeometryWall:
+                case ModeOfUseEnum.DesignGeometryPanelBy2Points:
                     {
                         if (StoreyBottom.Direction != DirectionEnum.Z)
                         {
-                            MessageBoxWindow.Show("Unable to add GeometryPanel because Current level is equal to " + StoreyBottom.Direction.ToString() + "=" + StoreyBottom.Coordinate.ToString() + " cm. The Current level not define a floor where Z-coordinate is among: Zbottom < Z < Ztop.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                            JobDialogs.Show(() => MessageBoxWindow.Show("Unable to add GeometryPanel because Current level is equal to " + StoreyBottom.Direction.ToString() + "=" + StoreyBottom.Coordinate.ToString() + " cm. The Current level not define a floor where Z-coordinate is among: Zbottom < Z < Ztop.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                             return false;
                         }
                         if (StoreyTop.Coordinate <= StoreyBottom.Coordinate)
                         {
-                            MessageBoxWindow.Show("Unable to add GeometryPanel because Current level is equal to " + StoreyBottom.Direction.ToString() + "=" + StoreyBottom.Coordinate.ToString() + " cm. The Current level not define a floor where Z-coordinate is among: Zbottom < Z < Ztop.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                            JobDialogs.Show(() => MessageBoxWindow.Show("Unable to add GeometryPanel because Current level is equal to " + StoreyBottom.Direction.ToString() + "=" + StoreyBottom.Coordinate.ToString() + " cm. The Current level not define a floor where Z-coordinate is among: Zbottom < Z < Ztop.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                             return false;
                         }
                         if (byCoordinate)
@@ -1366,7 +1368,7 @@ namespace ModelManagement
                         break;
                     }
 
-                case ModeOfUseEnum.GeometryFrame:
+                case ModeOfUseEnum.DesignGeometryFrameBy2Points:
                     {
                         if (byCoordinate)
                         {
@@ -1380,7 +1382,7 @@ namespace ModelManagement
                         TryAddGeometryFrameBy2Point(ref camera, ref collections);
                         break;
                     }
-                case ModeOfUseEnum.GeometryPillar:
+                case ModeOfUseEnum.DesignGeometryFrameBy1Point:
                     {
                         if (StoreyBottom.Direction != DirectionEnum.Z)
                         {
@@ -1448,7 +1450,7 @@ namespace ModelManagement
                         TryAddSurfaceRestraintBy4Points(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.Dome1:
+                case ModeOfUseEnum.DesignDomeBy4Points:
                     {
                         // The storey checks run only before the first pick. Later picks of the
                         // same dome may be outside the storey.
@@ -1498,7 +1500,7 @@ namespace ModelManagement
 
                         break;
                     }
-                case ModeOfUseEnum.Dome2:
+                case ModeOfUseEnum.DesignDomeBy4Points2:
                     {
                         if (_nodes.Count == 0)
                         {
@@ -1545,7 +1547,7 @@ namespace ModelManagement
                         }
                         break;
                     }
-                case ModeOfUseEnum.Drum1:
+                case ModeOfUseEnum.DesignDrumBy3Points:
                     {
                         if (_nodes.Count == 0)
                         {
@@ -1585,7 +1587,7 @@ namespace ModelManagement
                         }
                         break;
                     }
-                case ModeOfUseEnum.Drum2:
+                case ModeOfUseEnum.DesignDrumBy4Points:
                     {
                         if (_nodes.Count == 0)
                         {
@@ -1628,7 +1630,7 @@ namespace ModelManagement
                         }
                         break;
                     }
-                case ModeOfUseEnum.GeometryVault1:
+                case ModeOfUseEnum.DesignBarrelVaultBy3Points:
                     {
                         if (StoreyBottom.Direction != DirectionEnum.Z)
                         {
@@ -1654,7 +1656,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddBarrelVaultBy3Point(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.GeometryVault2:
+                case ModeOfUseEnum.DesignBarrelVaultBy4Points:
                     {
                         if (StoreyBottom.Direction != DirectionEnum.Z)
                         {
@@ -1676,7 +1678,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddBarrelVaultBy4Point(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.GeometryVault3:
+                case ModeOfUseEnum.DesignBarrelVaultBy8Points:
                     {
                         if (StoreyBottom.Direction != DirectionEnum.Z)
                         {
@@ -1719,7 +1721,7 @@ namespace ModelManagement
 
                         break;
                     }
-                case ModeOfUseEnum.Opening:
+                case ModeOfUseEnum.DesignOpeningBy2Points:
                     {
                         if (_elementSelected != null && _elementSelected is GeometryPanel)
                         {
@@ -1806,7 +1808,7 @@ namespace ModelManagement
                 Node n = _nodes.Get(4);
                 if (!Matematics.Operations.IsPointInPlane(tempPlane, n.Point))
                 {
-                    MessageBoxWindow.Show("The last point selected doesn't below to the plane detected by the other points. Please try again.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("The last point selected doesn't below to the plane detected by the other points. Please try again.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                     _nodes.RemoveByKey(4);
                     return;
                 }
@@ -2017,7 +2019,7 @@ namespace ModelManagement
                 // Otherwise the second pick is discarded and the first is kept.
                 if (n0.Z != n1.Z)
                 {
-                    MessageBoxWindow.Show("Unable draw an arch because points dont't have same Z", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("Unable draw an arch because points dont't have same Z", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information));
                     _nodes.RemoveByKey(_nodes.lastKey);
                     return;
                 }
@@ -2198,7 +2200,7 @@ namespace ModelManagement
                 Vector3 up = _nodes.Collection[2].Point - _nodes.Collection[1].Point;
                 if (up.Length() < DefaultValues.ToleranceNode)
                 {
-                    MessageBoxWindow.Show("Unable to insert BarrelVault: first and second points are coincident.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("Unable to insert BarrelVault: first and second points are coincident.", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                 }
 
                 up.Normalize();
@@ -2208,7 +2210,7 @@ namespace ModelManagement
                 float direction = Vector3.Dot(Vector3.Cross(up, ortogonalDistance), Vector3.UnitZ);
                 if (Math.Abs(direction) < DefaultValues.ToleranceNode)
                 {
-                    MessageBoxWindow.Show("Unable to insert BarrelVault: third point is alligned by other points", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("Unable to insert BarrelVault: third point is alligned by other points", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                 }
 
                 // direction is the Z of cross(up, offset), with up of unit length. That makes it
@@ -3411,7 +3413,7 @@ namespace ModelManagement
                 _nodes.Clear();
                 if (bottomN.Z == topN.Z)
                 {
-                    MessageBoxWindow.Show("Unable draw a Opening because window height is zero", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("Unable draw a Opening because window height is zero", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information));
                     // Rejections return true, so the caller treats the attempt as finished and no
                     // partial corner stays pending.
                     return true;
@@ -3420,7 +3422,7 @@ namespace ModelManagement
                 horDist.Z = 0f;
                 if (horDist.Length() == 0f)
                 {
-                    MessageBoxWindow.Show("Unable draw a Opening because window width is zero", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("Unable draw a Opening because window width is zero", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information));
                     return true;
                 }
                 if (!GeometryPanelOperations.CheckIfPointIsInternal(Collections, bottomN.Point))

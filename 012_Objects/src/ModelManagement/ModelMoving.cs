@@ -32,7 +32,7 @@ namespace ModelManagement
                 default:
                     break;
 
-                case Tipi.ModeOfUseEnum.ModelMoveByMouseStart:
+                case Tipi.ModeOfUseEnum.MovingSelectingBasePoint:
                     // The picked point is taken from the last node that AddNodeInNodes put into
                     // ModelDesigner.Nodes, with snapping on, so the base point can land exactly on
                     // an existing node.
@@ -42,10 +42,10 @@ namespace ModelManagement
                     if (ModelManagement.ModelDesigner.Nodes.Count > 0)
                         _basePoint = ModelManagement.ModelDesigner.Nodes.Collection.Last().Value.GetAs<Objects.Node>().Point;
                     else
-                        EventLoggerAndDebug.MessageBoxWindow.Show("Error 001 in ModelMoving", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK);
+                        JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Error 001 in ModelMoving", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK));
                     break;
 
-                case Tipi.ModeOfUseEnum.ModelMoveByMouseEnd:
+                case Tipi.ModeOfUseEnum.MovingSelectingEndPoint:
                     ModelManagement.ModelDesigner.AddNodeInNodes(ref camera, ModeOfUse, ref collections, OsnapOn: true);
                     if (ModelManagement.ModelDesigner.Nodes.Count > 0)
                     {
@@ -56,7 +56,7 @@ namespace ModelManagement
                         DoMove(ref camera, ref collections, PathSessionDir);
                     }
                     else
-                        EventLoggerAndDebug.MessageBoxWindow.Show("Error 002 in ModelMoving", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK);
+                        JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Error 002 in ModelMoving", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK));
                     break;
 
                 case Tipi.ModeOfUseEnum.ModelMoveByKeyboadrStart:

@@ -89,7 +89,7 @@ namespace ModelManagement
         }
 
         /// <summary>
-        /// Overload for a typed target point. It passes byCoord = true, so in Insert mode the end
+        /// Overload for a typed target point. It passes byCoord = true, so in the end-point step the end
         /// point comes from PointByCoord instead of the camera.
         /// </summary>
         public static bool DoStretching(ref Camera camera, ref Collections collections, string PathSessionDir, UtilityLibrary.Tipi.ModeOfUseEnum ModeOfUse, Vector3 PointByCoord)
@@ -106,8 +106,8 @@ namespace ModelManagement
         }
 
         /// <summary>
-        /// Called once per user pick. Add mode handles the first pick and stores the grabbed corner
-        /// or crown point. Insert mode handles the second pick and applies the stretch. Returns
+        /// Called once per user pick. The base-point step handles the first pick and stores the grabbed corner
+        /// or crown point. The end-point step handles the second pick and applies the stretch. Returns
         /// true when a stage succeeded. It requires PrepareStretching to have set ElementSelected
         /// first.
         /// </summary>
@@ -116,7 +116,7 @@ namespace ModelManagement
             bool StartStretch = false;
             switch (ModeOfUse)
             {
-                case UtilityLibrary.Tipi.ModeOfUseEnum.Add:
+                case UtilityLibrary.Tipi.ModeOfUseEnum.StretchingSelectingBasePoint:
                     {
                         switch (_elementSelected.TypeElem)
                         {
@@ -280,7 +280,7 @@ namespace ModelManagement
                         break;
 
                     }
-                case UtilityLibrary.Tipi.ModeOfUseEnum.Insert:
+                case UtilityLibrary.Tipi.ModeOfUseEnum.StretchingSelectingEndPoint:
                     {
                         if (_elementSelected.TypeElem == ElementTypeEnum.Frame)
                         {

@@ -307,7 +307,7 @@ namespace IDEcontrols.Edit
             // _nodeKey records which end the next click in the model will set; SetAttachment reads
             // it when the model returns the clicked element.
             _nodeKey = 1;
-            _UserControlModel.ModeOfUseCurrent = ModeOfUseEnum.AttachSelection;
+            _UserControlModel.ModeOfUseCurrent = ModeOfUseEnum.DefineAttachSelectingByClick;
             // The dialog is collapsed rather than closed while the user clicks in the model;
             // SetAttachment makes it visible again in every case, including an unknown _nodeKey.
             Visibility = System.Windows.Visibility.Collapsed;
@@ -316,7 +316,7 @@ namespace IDEcontrols.Edit
         private void ButtonNode2_Click(object sender, RoutedEventArgs e)
         {
             _nodeKey = 2;
-            _UserControlModel.ModeOfUseCurrent = ModeOfUseEnum.AttachSelection;
+            _UserControlModel.ModeOfUseCurrent = ModeOfUseEnum.DefineAttachSelectingByClick;
             Visibility = System.Windows.Visibility.Collapsed;
         }
 

@@ -83,15 +83,15 @@ namespace IDEcontrols.PropertyControl
                 switch (_modeOfUse)
                 {
                     case ModeOfUseEnum.DesignGeometryFrameBy2Points:
-                    case ModeOfUseEnum.GeometryFrameChainDesign:
+                    case ModeOfUseEnum.DesignGeometryFrameBy1Point:
                         RefreshInGeometryFrameDesignMode();
                         break;
                     case ModeOfUseEnum.DesignTruss:
-                    case ModeOfUseEnum.TrussChainDesign:
+                    case ModeOfUseEnum.DesignTrussAdvanced:
                         RefreshInTrussDesignMode();
                         break;
-                    case ModeOfUseEnum.SolidDesign:
-                    case ModeOfUseEnum.SolidExtrusionDesign:
+                    case ModeOfUseEnum.DesignCylindricalSolid:
+                    case ModeOfUseEnum.DesignCylindricalSolidEnding:
                         RefreshInSolidDesignMode();
                         break;
                     case ModeOfUseEnum.DesignVertex:
@@ -101,16 +101,18 @@ namespace IDEcontrols.PropertyControl
                         RefreshInQuadDesignMode();
                         break;
                     case ModeOfUseEnum.DesignFiber:
-                    case ModeOfUseEnum.GeometryFiberDesign:
+                    case ModeOfUseEnum.DesignFiberByBrush:
                         RefreshInFiberDesignMode();
                         break;
-                    case ModeOfUseEnum.BarrelVaultDesign:
-                    case ModeOfUseEnum.BarrelVaultGeneratorDesign:
+                    case ModeOfUseEnum.DesignBarrelVaultBy3Points:
+                    case ModeOfUseEnum.DesignBarrelVaultBy4Points:
+                    case ModeOfUseEnum.DesignBarrelVaultBy8Points:
                         // The design modes below each build a new template object for the property
                         // grid rather than editing model elements.
                         RefreshInBarrelVaultDesignMode(ref this._model.Collections);
                         break;
-                    case ModeOfUseEnum.GeometryPanelDesign:
+                    case ModeOfUseEnum.DesignGeometryPanelBy4Points:
+                    case ModeOfUseEnum.DesignGeometryPanelBy2Points:
                     case ModeOfUseEnum.DesignGeometrySlab:
                         RefreshInGeometryPanelDesignMode();
                         break;

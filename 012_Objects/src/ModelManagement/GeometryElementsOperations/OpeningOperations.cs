@@ -79,12 +79,12 @@ namespace ModelManagement.GeometryElementsOperations
             // is always inserted.
             if (CatchSame(ref collections, op))
             {
-                MessageBoxWindow.Show("Opening is coincident with another existing Opening!",
+                JobDialogs.Show(() => MessageBoxWindow.Show("Opening is coincident with another existing Opening!",
                                                      Software.NameHiStrA,
                                                      System.Windows.MessageBoxButton.OK,
                                                      System.Windows.MessageBoxImage.Hand,
                                                      System.Windows.MessageBoxResult.OK,
-                                                     0, 0);
+                                                     0, 0));
                 // On a conflict the indirectly selected elements are deleted, and true tells the
                 // caller the opening was rejected.
                 ModelSelector.DeleteElementsInCollectionsIndirectSelected(collections);

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using EventLoggerAndDebug;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using ModelLibrary;
+using ModelManagement;
+using Objects;
+using Objects.Material;
+using UtilityLibrary.Tipi;
+using XNALibrary.UIDeviceControl;
+using Xunit;
+
+namespace Histra.Tests.ModelTools
+{
+    /// <summary>
+    /// The model control's tools as it runs them: the mode a Draw… method (or Moving) sets, then
+    /// the points typed for it, handed to ModelDesigner's by-coordinate entry as
+    /// userControlModel.CoordPointControl does, or clicked steps handed to ModelMoving as its left
+    /// button handler does.
+    /// </summary>
+    [Collection("Model")]
+    public class ModelToolsTests
+    {
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "histra_tools_" + Guid.NewGuid().ToString("N"));
+        Camera _camera;
+        Collections _c;
+
+        public ModelToolsTests()
+        {
+            Directory.CreateDirectory(Dir);
+            Logger.CreateInstance(Path.Combine(Dir, "log.txt"));
+            Logger.ShowMessage = false;
+            global::UtilityLibrary.DefaultValues.InitColorMapModes(); // the palettes the program fills at start
+            var dev = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, GraphicsProfile.HiDef,
+                new PresentationParameters { BackBufferWidth = 800, BackBufferHeight = 600 });
+            _camera = new Camera(dev, dev.Viewport, ViewDirectionEnum.View3D);
+            // A new model with the program's layers, a masonry material (key 1, ModelDesigner's
+            // default) and the default grid box: one storey from Z 0 to Z 300.
+            _c = new global::ModelLibrary.Model(WizardEnum.Empty).Collections;
+            foreach (var f in typeof(LayerSetting).GetFields())
+                _c.Layers.Insert(new global::Objects.Object.Layer((string)f.GetValue(null), Color.Black));
+            _c.Templates.Add(1, new MasonryMaterial { Name = "Masonry" });
+            ModelGridOperations.Init(_c);
+            ModelSelector.DeSelect();
+            ModelDesigner.ClearTempNodes();
+        }
+
+        bool Draw(ModeOfUseEnum mode, params Vector3[] points)
+        {
+            bool done = false;
+            foreach (Vector3 p in points)
+                done = ModelDesigner.TryAddElementByCoordinate(ref _camera, ref _c, ViewTypeEnum.View3D, mode, p, Dir);
+            ModelDesigner.ClearTempNodes();
+            return done;
+        }
+
+        [Fact]
+        public void EachDrawingToolBuildsItsElementFromTheModeItSets()
+        {
+            // DrawArchBy2Points: two springings on the storey's floor.
+            Draw(ModeOfUseEnum.DesignArchBy2Points, new Vector3(0, 1000, 0), new Vector3(600, 1000, 0));
+            Arch arc = Assert.Single(_c.Archs.Collection.Values);
+            Assert.Equal(600, (_c.Nodes.Get(arc.NodeKeys[1]).Point - _c.Nodes.Get(arc.NodeKeys[0]).Point).Length(), 1);
+
+            // DrawBarrelVaultBy3Points: one edge 400 long and a third point 300 beside it.
+            Draw(ModeOfUseEnum.DesignBarrelVaultBy3Points, new Vector3(1000, 0, 0), new Vector3(1000, 400, 0), new Vector3(1300, 200, 0));
+            BarrelVault vault = Assert.Single(_c.BarrelVaults.Collection.Values);
+            Assert.Contains(vault.NodeKeys, k => Vector3.Distance(_c.Nodes.Get(k).Point, new Vector3(1300, 400, 0)) < 0.01f);
+
+            // DrawDomeBy4Points: centre, base radius 200, height 200, top: a hemisphere.
+            Assert.True(Draw(ModeOfUseEnum.DesignDomeBy4Points, new Vector3(2000, 0, 0), new Vector3(2200, 0, 0),
+                             new Vector3(2000, 0, 200), new Vector3(2000, 0, 200)));
+            Dome dome = Assert.Single(_c.Domes.Collection.Values);
+            Assert.Equal(200, dome.Ray1, 1);
+            Assert.Equal(200, dome.Ray3, 1);
+
+            // DrawGeometryPanelBy4Points: a 400 x 300 wall in the XZ plane, then DrawOpeningBy2Points:
+            // its first step picks the wall (the left click's SetElementSelected), the menu's
+            // two-point step (DrawOpeningBy2Click) takes two opposite corners inside it.
+            Draw(ModeOfUseEnum.DesignGeometryPanelBy4Points, new Vector3(0, 0, 0), new Vector3(400, 0, 0), new Vector3(400, 0, 300), new Vector3(0, 0, 300));
+            GeometryPanel wall = Assert.Single(_c.GeometryPanels.Collection.Values);
+            ModelSelector.TryAddElementSelected(wall);
+            Assert.True(ModelDesigner.SetElementSelected(_camera, _c, ModeOfUseEnum.DesignOpeningBy2PointsSelectObjectByClick, ElementTypeEnum.GeometryPanel));
+            Assert.True(Draw(ModeOfUseEnum.DesignOpeningBy2Points, new Vector3(100, 0, 50), new Vector3(200, 0, 200)));
+            Opening op = Assert.Single(_c.Openings.Collection.Values);
+            Assert.Equal(wall.Key, op.ParentKey);
+            Assert.Equal(150, op.Ztop - op.Zbottom, 1);
+            Assert.Equal(100, op.Alfa2 - op.Alfa1, 1);
+        }
+
+        [Fact]
+        public void MovingTakesTheSelectedNodeFromTheBasePointToTheEndPoint()
+        {
+            var n = new Node(0, new Vector3(10, 20, 0));
+            n.SetAsGeometric(true);
+            _c.Nodes.Insert(n);
+            ModelSelector.TryAddElementSelected(n);
+            // Moving() with one element selected starts at the base point; the left button handler
+            // hands each click to DoMoving with the step's mode, at the snapped point.
+            foreach (var (mode, at) in new[] { (ModeOfUseEnum.MovingSelectingBasePoint, new Vector3(0, 0, 0)),
+                                               (ModeOfUseEnum.MovingSelectingEndPoint, new Vector3(100, 50, 30)) })
+            {
+                ModelSnapOperations.SnapFound.SetSnap(SnapTypeEnum.EndPoint, at);
+                ModelMoving.DoMoving(ref _camera, ref _c, Dir, mode);
+            }
+            Assert.Equal(new Vector3(110, 70, 30), n.Point);
+            Assert.Equal(0, ModelDesigner.Nodes.Count);
+            ModelSelector.DeSelect();
+        }
+    }
+}
