@@ -358,6 +358,11 @@ namespace SollaRia
                 SetInitial(model.Collections);
             else
             {
+                // The rows name nodes and frames by index, and frame forces need lengths and
+                // sections: built here as LoadResultAnalyses builds them, so a model opened from
+                // its file (never loaded in this session) reads its steps too.
+                model.Collections.InitIndicizzazioneBradevia();
+                PreliminaryOperations(model.Collections);
                 int id = 0;
                 var analyses = model.Collections.Analyses;
                 var analysis = analyses[AnalysisKey];

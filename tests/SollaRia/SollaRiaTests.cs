@@ -203,5 +203,30 @@ namespace Histra.Tests.SollaRia
             Assert.Equal(-0.2, F[4], 6);
             Assert.Equal(0.2, F[6], 6);
         }
+
+        [Fact]
+        public void AModelOpenedWithItsLoadedResults_ReadsTheChosenStep_AndStepZeroPutsTheNodesBack()
+        {
+            // As the model is saved after LoadResultAnalyses and opened again: the analysis done
+            // in 2 steps, no solver indexing and no frame lengths built in this session.
+            _pushover.States[1].State = AnalysisStateEnum.ExecutedCompleted;
+            _pushover.States[1].Step = 2;
+            File.WriteAllLines(Path.Combine(_dir, "PO.num"), new[] {
+                "#io1", "step", "1 0.5",
+                "#in2", "nod.n ux uy uz rx ry rz", "--", "3 5.0 0 -8.0 0 0.002 0",
+                "#ie31", "elm m1 m2 m3 m4 n t", "--", "F1 100000 0 -300000 0 0 0",
+                "#io1", "step", "2 1.0",
+                "#in2", "nod.n ux uy uz rx ry rz", "--", "3 9 9 9 9 9 9" });
+            OutputManager._resultsDirectory = _dir;
+            var om = new OutputManager();
+
+            om.ReadFileNumPartition(_model, _pushover.Key, 1, _dir, Path.Combine(_dir, "PO.num"), 1);
+            // Step 1's rows, not the later step's; the column's shear over its 300 cm.
+            Assert.Equal(new[] { 0.5, 0, -0.8, 0, 0.002, 0 }, _nc3.Status.U);
+            Assert.Equal(20.0 / 300, _column.Status.F[2], 6);
+
+            om.ReadFileNumPartition(_model, _pushover.Key, 1, _dir, Path.Combine(_dir, "PO.num"), 0);
+            Assert.Equal(new double[6], _nc3.Status.U);
+        }
     }
 }
