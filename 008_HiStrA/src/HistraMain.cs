@@ -16,7 +16,22 @@ namespace HiStrA
       // Registered before the window is created so its dependencies can already be resolved.
       AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
-      app.Run(new WindowsHistra.MainWindow());
+      if (Licensed())
+        app.Run(new WindowsHistra.MainWindow());
+    }
+
+    /// <summary>
+    /// Without a licence the activation form opens: its start button runs the program as Demo, its
+    /// close button ends it. The licence stand-ins refuse every key, so no licence is ever valid.
+    /// </summary>
+    static bool Licensed()
+    {
+      if (UtilityLibrary.Ordering.CheckLicense(out _, out _, out _, out _))
+        return true;
+      var form = new UtilityLibrary.frmActiveLicense();
+      form.Prepare(System.Drawing.Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location), null, UtilityLibrary.Ordering.B);
+      form.ShowDialog();
+      return !form.dontRun;
     }
 
     private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)

@@ -31,12 +31,11 @@ namespace WindowsHistra
     public MainWindow()
     {
       InitializeComponent();
-      // Licence: without one the program runs as Demo.
-      Ordering.CheckLicense(out string user, out string updateAllow, out string leaseDate, out long idUser);
       Title = Software.NameHiStrA + " - " + Ordering.GetVersion();
       LanguageManager.Language.InitWindow(this);
+      DefaultValues.InitColorMapModes();
 
-      foreach (WizardEnum wiz in new[] { WizardEnum.Empty, WizardEnum.Arch, WizardEnum.Dome, WizardEnum.Frame, WizardEnum.RailBridge, WizardEnum.RoadBridge })
+      foreach (WizardEnum wiz in new[] { WizardEnum.Empty, WizardEnum.Arch, WizardEnum.Dome, WizardEnum.Frame, WizardEnum.RailBridge, WizardEnum.RailBridge2, WizardEnum.RoadBridge })
       {
         var item = new MenuItem { Header = wiz.ToString(), Tag = wiz };
         item.Click += (s, e) => NewModel((WizardEnum)((MenuItem)s).Tag);
@@ -76,11 +75,12 @@ namespace WindowsHistra
       LoadBar.ValueChanged += (s, e) => ucm.Redraw();
       KeyDown += (s, e) => ucm.KeyDownEvent(s, e);
       KeyUp += (s, e) => ucm.KeyUpEvent(s, e);
+      JoinParts();
 
       NewModel(WizardEnum.Empty);
     }
 
-    void Log(string text) { Dispatcher.BeginInvoke((Action)(() => StatusText.Text = text)); }
+    void Log(string text) { Dispatcher.BeginInvoke((Action)(() => { StatusBarControl.StatusText = text; StatusBarControl.AddLogStatus(text); })); }
 
     /// <summary>-1 is an unknown length; other values are fractions of the whole.</summary>
     void Value(double v) { Dispatcher.BeginInvoke((Action)(() => { Progress.IsIndeterminate = v < 0; if (v >= 0) Progress.Value = v; })); }
@@ -98,6 +98,8 @@ namespace WindowsHistra
       ucm.UpdateComputationalModelEvent += () => ModelMesher.UpdateComputationalModel(model.Collections);
       ucm.ResponseEvent += (s, type) => ShowResults(type);
       ucm.AnalysisExecuted += (s, e) => ShowResults(ResponseTypeEnum.DeformedModel);
+      ucm.ShowLegendEvent += (s, e) => ShowLegend(e.ViewColorElement);
+      ucm.updateMousePosition += (s, e) => CoordinatesText.Text = "X " + Length(e.Position.X) + "   Y " + Length(e.Position.Y) + "   Z " + Length(e.Position.Z);
       string dir = session;
       ucm.NotifyDeviceIsInitializedEventHandler += (s, e) => { if (e.IsModelOpened) OpenModelOperations.InitTexture(dir, model.Collections, ucm.GetDevice()); };
       ModelHost.Content = ucm;
@@ -109,6 +111,7 @@ namespace WindowsHistra
       ucm.UserFilePathAndName = model.UserFilePathAndName;
       LoadBar.init(ref ucm.model.Collections, ucm.SessionDirPathAbsolute);
       propertyManager.TryRefresh(ref ucm.model, PropertyPanel);
+      SchemaCombinationsItem.IsEnabled = ModelLibrary.Model.wizardBridge != null;
     }
 
     void NewModel(WizardEnum wiz)
@@ -117,6 +120,15 @@ namespace WindowsHistra
       NewModelOperations.InitWizardSessionDir(wiz, session);
       ModelOperations.Init(model, session, "", true, true);
       model.WizardData?.Init();
+      // a bridge model: the wizard's abutments and spans on the default templates, the bridge and its mesh
+      if (ModelLibrary.Model.wizardBridge != null)
+      {
+        ModelLibrary.Model.wizardBridge.Init(model.Collections.Templates, wiz);
+        var bridge = new Objects.Bridge();
+        bridge.InitFromWizard();
+        model.Collections.Bridges.Insert(bridge);
+        ModelMesher.UpdateComputationalModel(model.Collections);
+      }
       Joined();
     }
 
