@@ -21,7 +21,7 @@ namespace Histra.Tests.IDEControls
         {
             var model = new Model(WizardEnum.Empty);
             Collections c = model.Collections;
-            // a material taken by a section, a section by a frame, a beam-column template by a
+            // a material taken by a rectangular section, a section by a frame, a beam-column template by a
             // geometry frame and a point load template by a load element; then one unused of each
             var used = new TemplateBase[]
             {
@@ -29,7 +29,10 @@ namespace Histra.Tests.IDEControls
                 new RectangularSectionTemplate { Key = 2, Name = "30x50", MaterialKey = 1 },
                 new BeamColumnTemplate { Key = 3, Name = "beam" },
                 new LoadTemplate { Key = 4, Name = "P", PurposeType = PurposeTypeEnum.PointLoad },
+                new SteelMaterial { Key = 9, Name = "S275" },
             };
+            // the second material is taken by a double-T section alone
+            c.Templates.Add(10, new DoubleTSectionTemplate { Key = 10, Name = "IPE", MaterialKey = 9 });
             var unused = new TemplateBase[]
             {
                 new ElasticIsotropicMaterial { Key = 5, Name = "concrete" },

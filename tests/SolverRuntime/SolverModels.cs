@@ -105,8 +105,8 @@ namespace Histra.Tests.SolverRuntime
             if (from == null) return n;
             var gf = new GeometryFrame { BeamColumnTemplateKey = 3 };
             gf.NodeKeys = new[] { from.Key, n.Key };
-            // GeometryFrameOperations.AddInCollection asks WPF message boxes about clashes, which
-            // cannot load under Mono: its plain path is the insert, the local axes and the segments.
+            // GeometryFrameOperations.AddInCollection also splits the frames a new one crosses; these
+            // cross none, so its path is the insert, the local axes and the segments.
             gf.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, from.Point);
             c.GeometryFrames.Insert(gf);
             GeometryFrameOperations.SetFrameSegments(c, gf);

@@ -100,7 +100,7 @@ namespace CommonIDEControls
             ContComboBox buffer = null;
             foreach (var item in _Templates.Values)
             {
-                if(item.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.LoadPattern)
+                if(item.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad)
                 {
                     buffer = new ContComboBox();
                     buffer.Key = item.Key;

@@ -119,7 +119,7 @@ namespace CommonIDEControls
 
         #region Metodi In Callback
         /// <summary>
-        /// Fills both combos from the model's LoadTemplate entries: load patterns go to the lane
+        /// Fills both combos from the model's LoadTemplate entries: area loads go to the lane
         /// combo and vehicle-definition patterns go to the vehicle combo. Each list starts with
         /// "none" (key 0), and nothing is selected until Loaded.
         /// </summary>
@@ -139,7 +139,7 @@ namespace CommonIDEControls
                 if (Template is LoadTemplate)
                 {
                     LoadTemplate templatex = Template as LoadTemplate;
-                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.LoadPattern)
+                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad)
                     {
                         buffer = new ContComboBox();
                         buffer.Key = templatex.Key;

@@ -90,7 +90,7 @@ namespace CommonIDEControls
 
         #region Metodi In Callback
         /// <summary>
-        /// Lists only the load-pattern templates, with no leading "none" entry, so a model without
+        /// Lists only the area-load templates, with no leading "none" entry, so a model without
         /// them gives an empty combo.
         /// </summary>
         private void Init()
@@ -102,7 +102,7 @@ namespace CommonIDEControls
                 if (Template is LoadTemplate)
                 {
                     LoadTemplate templatex = Template as LoadTemplate;
-                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.LoadPattern)
+                    if (templatex.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad)
                     {
                         buffer = new ContComboBox();
                         buffer.Key = templatex.Key;

@@ -2844,7 +2844,7 @@ namespace ModelManagement
 
             var m = Collections.Templates[MaterialKey] as Objects.Material.MaterialBase;
             var purposeType = m.GetPurposeType();
-            var IsFrame = PurposeTypeManager.SamePurposeTypeGroupForFrameSection(purposeType, PurposeTypeEnum.Generic);
+            var IsFrame = PurposeTypeManager.SamePurposeTypeGroupForFrameSection(purposeType, PurposeTypeEnum.SteelMaterial);
             if (!IsFrame) return false;
 
             // put all the points in global coordinates

@@ -312,7 +312,7 @@ namespace ModelManagement
             {
                 if (!Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.All).ContainsKey(_masonryMaterialVaultKey))
                 {
-                    _masonryMaterialKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MasonryMaterial).FirstOrDefault().Value.Key;
+                    _masonryMaterialVaultKey = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MasonryMaterial).FirstOrDefault().Value.Key;
                 }
                 return _masonryMaterialVaultKey;
             }
@@ -2783,7 +2783,7 @@ namespace ModelManagement
                 // starts over.
                 if (GeometryFrameOperations.GetLength(ref Collections, geometryFrame) == 0f)
                 {
-                    MessageBoxWindow.Show("GeometryFrame has zero length!", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                    JobDialogs.Show(() => MessageBoxWindow.Show("GeometryFrame has zero length!", Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning));
                     ClearTempNodes();
                     return;
                 }

@@ -120,7 +120,7 @@ namespace UtilityLibrary.Tipi
         Stage = 410,
 
         /// <summary>
-        /// 411 on: load purposes named by the model code (analysis load templates, bridge network load, load patterns, load template tables).
+        /// 411 on: load purposes named by the model code (analysis load templates, bridge network load, load template tables).
         /// </summary>
         [Serialize("TimeHistory_Load")]
         TimeHistory_Load = 411,
@@ -136,8 +136,6 @@ namespace UtilityLibrary.Tipi
         Slope_RV_Load = 416,
         [Serialize("VariableLoadOnNetwork")]
         VariableLoadOnNetwork = 417,
-        [Serialize("LoadPattern")]
-        LoadPattern = 457,
         [Serialize("LoadTemplateOrthotropic")]
         LoadTemplateOrthotropic = 458,
         [Serialize("LoadTemplateRadialArea")]
@@ -155,10 +153,8 @@ namespace UtilityLibrary.Tipi
         BeamColumn = 503,
 
         /// <summary>
-        /// 504 on: other purposes named by the model code (DXF import, template helper).
+        /// 504 on: other purposes named by the model code (template helper).
         /// </summary>
-        [Serialize("Generic")]
-        Generic = 505,
         [Serialize("Null")]
         Null = 539,
         [Serialize("Count")]
@@ -192,10 +188,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("GeometryMaterialTemplate")] GeometryMaterialTemplate = 610,
         [Serialize("Interface")] Interface = 611,
         [Serialize("Layer")] Layer = 612,
-        [Serialize("LoadPatternAreaTemp")] LoadPatternAreaTemp = 613,
-        [Serialize("LoadPatternThermic")] LoadPatternThermic = 614,
-        [Serialize("LoadPatternVariableLoad")] LoadPatternVariableLoad = 615,
-        [Serialize("LoadPatternWeightShape")] LoadPatternWeightShape = 616,
         [Serialize("LocalFrame")] LocalFrame = 617,
         [Serialize("LocalReferenceSystem")] LocalReferenceSystem = 618,
         [Serialize("Locator")] Locator = 619,

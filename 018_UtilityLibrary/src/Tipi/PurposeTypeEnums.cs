@@ -496,8 +496,8 @@ namespace UtilityLibrary.Tipi
 
         /// <summary>
         /// Frame-section rule. Masonry and geotechnical materials form one group. Elastic, steel,
-        /// concrete, wood and fiber form another. Sections and loads group as in
-        /// SamePurposeTypeGroup. Schema, BeamColumn and LoadDynamicFunction give false.
+        /// concrete, wood and fiber form another. Sections (with the double-T here) and loads group
+        /// as in SamePurposeTypeGroup. Schema, BeamColumn and LoadDynamicFunction give false.
         /// </summary>
         public static bool SamePurposeTypeGroupForFrameSection(PurposeTypeEnum PurposeType1, PurposeTypeEnum PurposeType2)
         {
@@ -545,8 +545,9 @@ namespace UtilityLibrary.Tipi
                     break;
 
                 case PurposeTypeEnum.RectangularSection:
+                case PurposeTypeEnum.Sezioni_Asta_DoppioT:
                 case PurposeTypeEnum.SlabCompositeSection:
-                    if (PurposeType2 == PurposeTypeEnum.RectangularSection || PurposeType2 == PurposeTypeEnum.SlabCompositeSection)
+                    if (PurposeType2 == PurposeTypeEnum.RectangularSection || PurposeType2 == PurposeTypeEnum.Sezioni_Asta_DoppioT || PurposeType2 == PurposeTypeEnum.SlabCompositeSection)
                     {
                         r = true;
                     }

@@ -8,6 +8,7 @@ using ModelLibrary;
 using ModelManagement;
 using Objects;
 using Objects.Material;
+using Objects.Section;
 using UtilityLibrary.Tipi;
 using XNALibrary.UIDeviceControl;
 using Xunit;
@@ -75,6 +76,16 @@ namespace Histra.Tests.ModelTools
             Dome dome = Assert.Single(_c.Domes.Collection.Values);
             Assert.Equal(200, dome.Ray1, 1);
             Assert.Equal(200, dome.Ray3, 1);
+
+            // DrawGeometryFrameBy2Points: a beam 500 long; DrawGeometryFrameBy1Points: a pillar whose
+            // base on the storey's floor rises to its top (Z 300), both of the designer's beam-column template 26.
+            _c.Templates.Add(8, new RectangularSectionTemplate { Name = "sec", B = 30, H = 50, MaterialKey = 1 });
+            var bct = new BeamColumnTemplate { Name = "beam" };
+            bct.ItemList.Add(1, new BeamColumnTemplateItem { Key = 1, ParentKey = 26, L = 1, SectionKey = 8 });
+            _c.Templates.Add(26, bct);
+            Draw(ModeOfUseEnum.DesignGeometryFrameBy2Points, new Vector3(3000, 0, 0), new Vector3(3500, 0, 0));
+            Draw(ModeOfUseEnum.DesignGeometryFrameBy1Point, new Vector3(4000, 0, 0));
+            Assert.Equal(new[] { 300f, 500f }, _c.GeometryFrames.Collection.Values.Select(f => (_c.Nodes.Get(f.NodeKeys[1]).Point - _c.Nodes.Get(f.NodeKeys[0]).Point).Length()).OrderBy(l => l));
 
             // DrawGeometryPanelBy4Points: a 400 x 300 wall in the XZ plane, then DrawOpeningBy2Points:
             // its first step picks the wall (the left click's SetElementSelected), the menu's

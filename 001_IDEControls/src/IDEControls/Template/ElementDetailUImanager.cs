@@ -66,12 +66,11 @@ namespace IDEcontrols.Template
                     uc = GetMomentCurvatureUserControl(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
-                // All four load pattern kinds share one panel type. The later switches also send
-                // LoadPatternAreaTemp to that panel.
-                case PurposeTypeEnum.LoadPattern:
-                case PurposeTypeEnum.LoadPatternWeightShape:
-                case PurposeTypeEnum.LoadPatternVariableLoad:
-                case PurposeTypeEnum.LoadPatternThermic:
+                // The area, line, point and vault load templates share one panel type.
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.PointLoad:
+                case PurposeTypeEnum.VaultLoad:
                     uc = GetDefineLoadTemplateForArea(ref TemplateSelected, ref Templates, ref model, PathSessionDir);
                     break;
 
@@ -95,7 +94,7 @@ namespace IDEcontrols.Template
                     uc = GetDefineSchemaForVehicle(ref TemplateSelected, ref Templates, ref model, PathSessionDir);
                     break;
 
-                case PurposeTypeEnum.Soil:
+                case PurposeTypeEnum.GeotecnicalMaterial:
                     uc = GetDefineGeotecnicalMaterial(ref TemplateSelected, ref model, PathSessionDir);
                     break;
 
@@ -145,11 +144,10 @@ namespace IDEcontrols.Template
                         ((ElasticIsotropicMaterialsUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.LoadPattern:
-                    case PurposeTypeEnum.LoadPatternWeightShape:
-                    case PurposeTypeEnum.LoadPatternVariableLoad:
-                    case PurposeTypeEnum.LoadPatternThermic:
-                    case PurposeTypeEnum.LoadPatternAreaTemp:
+                    case PurposeTypeEnum.AreaLoad:
+                    case PurposeTypeEnum.LineLoad:
+                    case PurposeTypeEnum.PointLoad:
+                    case PurposeTypeEnum.VaultLoad:
                         ((LoadTemplateUserControl)uc).ChangeNameTemplate(name);
                         break;
 
@@ -169,7 +167,7 @@ namespace IDEcontrols.Template
                         ((SchemaLoadTemplateUserControl)uc).ChangeNameTemplate(name);
                         break;
 
-                    case PurposeTypeEnum.Soil:
+                    case PurposeTypeEnum.GeotecnicalMaterial:
                         ((GeotecnicalMaterialsUserControl)uc).ChangeNameTemplate(name);
                         break;
 
@@ -226,11 +224,10 @@ namespace IDEcontrols.Template
                         ret = ((ElasticIsotropicMaterialsUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.LoadPattern:
-                    case PurposeTypeEnum.LoadPatternWeightShape:
-                    case PurposeTypeEnum.LoadPatternVariableLoad:
-                    case PurposeTypeEnum.LoadPatternThermic:
-                    case PurposeTypeEnum.LoadPatternAreaTemp:
+                    case PurposeTypeEnum.AreaLoad:
+                    case PurposeTypeEnum.LineLoad:
+                    case PurposeTypeEnum.PointLoad:
+                    case PurposeTypeEnum.VaultLoad:
                         ret = ((LoadTemplateUserControl)uc).IsValidated();
                         break;
 
@@ -258,7 +255,7 @@ namespace IDEcontrols.Template
                         ret = ((SchemaLoadTemplateUserControl)uc).IsValidated();
                         break;
 
-                    case PurposeTypeEnum.Soil:
+                    case PurposeTypeEnum.GeotecnicalMaterial:
                         ((GeotecnicalMaterialsUserControl)uc).IsValidated();
                         break;
 
@@ -297,11 +294,10 @@ namespace IDEcontrols.Template
             {
                 switch ((PurposeTypeEnum)uc.Tag)
                 {
-                    case PurposeTypeEnum.LoadPattern:
-                    case PurposeTypeEnum.LoadPatternWeightShape:
-                    case PurposeTypeEnum.LoadPatternVariableLoad:
-                    case PurposeTypeEnum.LoadPatternThermic:
-                    case PurposeTypeEnum.LoadPatternAreaTemp:
+                    case PurposeTypeEnum.AreaLoad:
+                    case PurposeTypeEnum.LineLoad:
+                    case PurposeTypeEnum.PointLoad:
+                    case PurposeTypeEnum.VaultLoad:
                         ((LoadTemplateUserControl)uc).RefreshBinding();
                         break;
 
@@ -348,11 +344,10 @@ namespace IDEcontrols.Template
                         ((ElasticIsotropicMaterialsUserControl)uc).Init();
                         break;
 
-                    case PurposeTypeEnum.LoadPattern:
-                    case PurposeTypeEnum.LoadPatternWeightShape:
-                    case PurposeTypeEnum.LoadPatternVariableLoad:
-                    case PurposeTypeEnum.LoadPatternThermic:
-                    case PurposeTypeEnum.LoadPatternAreaTemp:
+                    case PurposeTypeEnum.AreaLoad:
+                    case PurposeTypeEnum.LineLoad:
+                    case PurposeTypeEnum.PointLoad:
+                    case PurposeTypeEnum.VaultLoad:
                         ((LoadTemplateUserControl)uc).Init();
                         break;
 
@@ -376,7 +371,7 @@ namespace IDEcontrols.Template
                         ((SchemaLoadTemplateUserControl)uc).Init();
                         break;
 
-                    case PurposeTypeEnum.Soil:
+                    case PurposeTypeEnum.GeotecnicalMaterial:
                         ((GeotecnicalMaterialsUserControl)uc).Init();
                         break;
 

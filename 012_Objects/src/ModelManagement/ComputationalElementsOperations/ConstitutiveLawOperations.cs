@@ -31,7 +31,7 @@ namespace ModelManagement.ComputationalElementsOperations {
                 // value with no matching branch in the Set methods, adds nothing for that
                 // material.
                 switch (Material.PurposeType) {
-                    case PurposeTypeEnum.Soil:
+                    case PurposeTypeEnum.GeotecnicalMaterial:
                         SetFlexionalConstitutiveLaw((GeotecnicalMaterial) Material, ref Collections);
                         break;
                     case PurposeTypeEnum.MasonryMaterial:

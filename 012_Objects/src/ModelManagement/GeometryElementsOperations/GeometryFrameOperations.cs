@@ -576,19 +576,14 @@ namespace ModelManagement.GeometryElementsOperations
         {
             if (CatchIntersector(collections, myGF, out List<InfoIntersection> Info))
             {
-                MessageBoxWindow.Show("GeometryFrame is coincident with another existing GeometryFrame!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error);
+                JobDialogs.Show(() => MessageBoxWindow.Show("GeometryFrame is coincident with another existing GeometryFrame!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Error));
                 ModelSelector.DeleteElementsInCollectionsIndirectSelected(collections);
                 return true;
             }
             if (Info.Count > 0)
             {
-                MessageBoxResult dialogResult = MessageBoxWindow.Show("GeometryFrame intersect with another existing GeometryFrame: divide elements?"
-                , Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning);
-                bool divideElements = true;
-                if (dialogResult == MessageBoxResult.No)
-                {
-                    divideElements = false;
-                }
+                bool divideElements = JobDialogs.Ask(() => MessageBoxWindow.Show("GeometryFrame intersect with another existing GeometryFrame: divide elements?"
+                , Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.No, true);
                 if (divideElements)
                 {
                     foreach (var item in Info)
