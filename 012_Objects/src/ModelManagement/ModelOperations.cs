@@ -43,6 +43,10 @@ namespace ModelManagement
             {
                 var dbModelManager = new DBModelManager.dbModelManager();
                 dbModelManager.OpenWizardModel(PathSessionDir, model.Collections);
+                // A new model takes the program's layers, one per LayerSetting name in its [Group]
+                // colour, before the line references below look for theirs.
+                foreach (var f in typeof(UtilityLibrary.Tipi.LayerSetting).GetFields())
+                    model.Collections.Layers.Insert(new Layer((string)f.GetValue(null), ((UtilityLibrary.Tipi.GroupAttribute)f.GetCustomAttributes(typeof(UtilityLibrary.Tipi.GroupAttribute), false)[0]).Color));
             }
             if (ExecuteInitGridCoordinate)
             {
