@@ -33,24 +33,24 @@ namespace ReportLibrary
       this.tabsSelected    = tabsSelected;
       OutputType = _outputType;
       string fullPath;
-      // NoWizard shares the rail bridge template. Any wizard not listed falls back to the AV
-      // template.
+      // RailBridge2 shares the rail bridge template. Any wizard not listed falls back to the AV
+      // template. The templates ship in res/rep beside the program (joined portably).
       switch (model.Wizard)
       {
         case WizardEnum.RailBridge:
-        case WizardEnum.None:
+        case WizardEnum.RailBridge2:
         {
-          fullPath = "res\\rep\\RawTemplateRailBridge.docx";
+          fullPath = Path.Combine("res", "rep", "RawTemplateRailBridge.docx");
             break;
         }
         case WizardEnum.RoadBridge:
         {
-          fullPath = "res\\rep\\RawTemplateRoadBridge.docx";
+          fullPath = Path.Combine("res", "rep", "RawTemplateRoadBridge.docx");
             break;
         }
         default:
         {
-          fullPath = "res\\rep\\RawTemplateAV.docx";
+          fullPath = Path.Combine("res", "rep", "RawTemplateAV.docx");
             break;
         }
       }

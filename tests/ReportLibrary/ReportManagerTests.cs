@@ -5,49 +5,22 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using DocumentFormat.OpenXml.Packaging;
 using EventLoggerAndDebug;
 using ModelLibrary;
 using UtilityLibrary.Tipi;
 using Xunit;
 using PP = iTextSharp.text.pdf;
-using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Histra.Tests.ReportLibrary
 {
     /// <summary>
-    /// ReportManager.SaveAs of ReportLibrary: the AV dictionary of a small model filled into a Word
-    /// template made here, written as PDF. The model singleton is shared: "Model" collection.
+    /// ReportManager.SaveAs of ReportLibrary: the AV dictionary of a small model filled into the Word
+    /// template shipped beside the program (res/rep), written as PDF. The model singleton is
+    /// shared: "Model" collection.
     /// </summary>
     [Collection("Model")]
     public class ReportManagerTests
     {
-        /// <summary>The template ReportHistra loads for a non-bridge wizard, relative to the working directory.</summary>
-        private const string TemplateAV = "res\\rep\\RawTemplateAV.docx";
-
-        /// <summary>Runs with no template of the program's there, and removes the one the run writes.
-        /// Without MONO_IOMAP the backslashes are part of one file name; with MONO_IOMAP=all (as on
-        /// CI) a FileStream maps them to the folders res/rep, made here for the run, while
-        /// File.Exists and File.Delete do not map: both names are checked and deleted.</summary>
-        private static void WithTemplateFolder(Action run)
-        {
-            string[] names = { TemplateAV, "res/rep/RawTemplateAV.docx" };
-            bool made = !Directory.Exists("res/rep");
-            Directory.CreateDirectory("res/rep");
-            try
-            {
-                Assert.DoesNotContain(names, File.Exists);
-                run();
-            }
-            finally
-            {
-                foreach (var n in names)
-                    File.Delete(n);
-                if (made)
-                    Directory.Delete("res/rep");
-            }
-        }
-
         private static string NewDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "report016_" + Guid.NewGuid().ToString("N"));
@@ -56,20 +29,6 @@ namespace Histra.Tests.ReportLibrary
             Logger.ShowMessage = false;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             return dir;
-        }
-
-        /// <summary>A Word template holding one paragraph per line.</summary>
-        private static void Template(string path, params string[] lines)
-        {
-            using (var doc = WordprocessingDocument.Create(path, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
-            {
-                var body = new W.Body();
-                foreach (var l in lines)
-                    body.AppendChild(new W.Paragraph(new W.Run(new W.Text(l))));
-                body.AppendChild(new W.SectionProperties());
-                doc.AddMainDocumentPart().Document = new W.Document(body);
-                doc.MainDocumentPart.Document.Save();
-            }
         }
 
         private static string Latin1(byte[] b) => Encoding.GetEncoding("ISO-8859-1").GetString(b);
@@ -92,10 +51,10 @@ namespace Histra.Tests.ReportLibrary
         }
 
         [Fact]
-        public void SaveAsPdf_FillsTheTemplateWithTheModelsBuildingInfo()
+        public void SaveAsPdf_DeletesTheOldFile_AndFillsTheShippedTemplateWithTheModelsData()
         {
             string dir = NewDir();
-            // Empty is no bridge wizard: ReportHistra takes RawTemplateAV and SaveAs GetDictionaryAV.
+            // Empty is no bridge wizard: ReportHistra takes res/rep/RawTemplateAV.docx and SaveAs GetDictionaryAV.
             var model = new Model(WizardEnum.Empty);
             // The AV dictionary reads the last spectral response: the program rebuilds the four
             // NTC2018 spectra (SLO, SLD, SLV, SLC) from the model properties.
@@ -104,35 +63,18 @@ namespace Histra.Tests.ReportLibrary
             model.Collections.ModelProperty.BuildingInfo.Name = "Ponte Vecchio";
             model.Collections.ModelProperty.BuildingInfo.City = "Firenze";
             string docx = Path.Combine(dir, "relazione.docx"), pdf = Path.Combine(dir, "relazione.pdf");
-            WithTemplateFolder(() =>
-            {
-                Template(TemplateAV, "Relazione di <$BuildingInfoName$>, <$BuildingInfoCity$>");
-                new global::ReportLibrary.ReportManager().SaveAs(model, docx, new List<ReportTableEnum> { ReportTableEnum.PDF });
-            });
-            // PDF alone: no Word file is written.
+            File.WriteAllText(docx, "old report");
+            new global::ReportLibrary.ReportManager().SaveAs(model, docx, new List<ReportTableEnum> { ReportTableEnum.PDF });
+            // PDF alone: the old file is gone and no Word file is written.
             Assert.False(File.Exists(docx));
-            Assert.Equal("%PDF-", Encoding.ASCII.GetString(File.ReadAllBytes(pdf).Take(5).ToArray()));
             using (var reader = new PP.PdfReader(pdf))
             {
-                Assert.Equal(1, reader.NumberOfPages);
-                Assert.Contains(ShowText("Relazione di Ponte Vecchio, Firenze"), Latin1(reader.GetPageContent(1)).Split('\n'));
+                string text = string.Concat(Enumerable.Range(1, reader.NumberOfPages).Select(p => Latin1(reader.GetPageContent(p))));
+                var lines = text.Split('\n');
+                // the building's name and city, and the spectral parameters table (its units row's "anni")
+                foreach (string x in new[] { "Ponte Vecchio", "Firenze", "anni" })
+                    Assert.Contains(ShowText(x), lines);
             }
-        }
-
-        [Fact]
-        public void SaveAs_DeletesTheOldFileFirst_ThenAMissingTemplateThrowsAndNoPdfIsWritten()
-        {
-            string dir = NewDir();
-            var model = new Model(WizardEnum.Empty);
-            model.Collections.CheckSpectralResponseDefinition();
-            string docx = Path.Combine(dir, "relazione.docx");
-            File.WriteAllText(docx, "old report");
-            // ReportBase.Load reads the template: a missing file throws, and SaveAs does not catch it.
-            var ex = Assert.Throws<FileNotFoundException>(() => WithTemplateFolder(() =>
-                new global::ReportLibrary.ReportManager().SaveAs(model, docx, new List<ReportTableEnum> { ReportTableEnum.PDF })));
-            Assert.EndsWith("RawTemplateAV.docx", ex.FileName);
-            Assert.False(File.Exists(docx));
-            Assert.False(File.Exists(Path.ChangeExtension(docx, "pdf")));
         }
     }
 }

@@ -41,6 +41,10 @@ namespace Histra.Tests.ReportLibrary2
                 // The input tables tree: under its root the index and the five groups of tables.
                 var input = (TreeView)form.Controls.Find("treeViewInput", true).Single();
                 Assert.Equal(6, input.Nodes[0].Nodes.Count);
+                // Its labels come from XML/frmTab.xml beside the program, in English.
+                Assert.StartsWith("Input Tables (checked: ", input.Nodes[0].Text);
+                Assert.Equal("Materials", input.Nodes[0].Nodes[2].Text);
+                Assert.Equal("General Report", form.Controls.Find("tabPage1", true).Single().Text);
 
                 // "Add" with "All" chosen puts each executed analysis, at its last step, under the
                 // analyses of the output tables, once however often it is pressed.

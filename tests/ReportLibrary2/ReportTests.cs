@@ -59,13 +59,23 @@ namespace Histra.Tests.ReportLibrary2
             try
             {
                 return (global::ReportBase.ReportBase)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
-                    new object[] { model, template, dict, tables.ToList(), null, false, null, -1, false, null }, null);
+                    new object[] { model, template, dict, tables.ToList(), Manager(), false, null, -1, false, null }, null);
             }
             catch (TargetInvocationException ex)
             {
                 throw ex.InnerException;
             }
         }
+
+        /// <summary>
+        /// The report's ReportManager. Its constructor takes a WPF ResponseControl, which Mono cannot
+        /// load even for a null argument, so it is made without it: the tables use only its events.
+        /// </summary>
+        private static global::ReportLibrary2.ReportManager Manager() =>
+            (global::ReportLibrary2.ReportManager)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(global::ReportLibrary2.ReportManager));
+
+        /// <summary>A template shipped beside the program (res/rep, copied by ReportLibrary2's project).</summary>
+        private static string Shipped(string folder, string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res", "rep", folder, name);
 
         /// <summary>A model with a masonry material, a load condition and a damping of 10%.</summary>
         private static Model SmallModel()
@@ -226,9 +236,7 @@ namespace Histra.Tests.ReportLibrary2
             analysis.States.Add(1, new Objects.Analyses.AnalysisState());
             c.Analyses.Add(analysis.Key, analysis);
             // The node and analysis tables report progress through the report's ReportManager.
-            // Its constructor takes a WPF ResponseControl, which Mono cannot load even for a null
-            // argument, so the manager is made without it: OnProgressBar uses only its events.
-            var manager = (global::ReportLibrary2.ReportManager)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(global::ReportLibrary2.ReportManager));
+            var manager = Manager();
             var percents = new List<string>();
             manager.Progress += (s, e) => percents.Add(e.Text);
             Type t = typeof(global::ReportBase.ReportBase).Assembly.GetType("ReportLibrary2.ReportHiStrA", true);
@@ -258,11 +266,7 @@ namespace Histra.Tests.ReportLibrary2
             Model model = SmallModel();
             var steel = new SteelMaterial { Key = 2, Name = "B450C", SteelType = SteelTypeEnum.Steel01 };
             model.Collections.Templates.Add(steel.Key, steel);
-            var manager = (global::ReportLibrary2.ReportManager)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(global::ReportLibrary2.ReportManager));
-            Type t = typeof(global::ReportBase.ReportBase).Assembly.GetType("ReportLibrary2.ReportHiStrA", true);
-            var report = (global::ReportBase.ReportBase)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
-                new object[] { model, Template(dir, "<$TablesMaterials$>"), new Dictionary<string, object>(),
-                               new List<ReportTableEnum> { ReportTableEnum.SteelMaterials }, manager, false, null, -1, false, null }, null);
+            var report = NewReport(model, Template(dir, "<$TablesMaterials$>"), new Dictionary<string, object>(), ReportTableEnum.SteelMaterials);
             report.Parse();
             string docx = Path.Combine(dir, "steel.docx");
             report.SaveWord(docx);
@@ -273,6 +277,64 @@ namespace Histra.Tests.ReportLibrary2
             Assert.Equal("B450C", row[0]);
             Assert.Equal("Steel01", row[1]);
             Assert.All(new[] { 6, 7, 12, 13, 14 }, i => Assert.Equal("-", row[i]));
+        }
+
+        [Fact]
+        public void ShippedInputTemplate_ListsTheSlidingGeotechnicalAndElasticMaterials()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            var elastic = new ElasticIsotropicMaterial { Key = 3, Name = "Calcestruzzo" };   // E 21000, nu 0.2: G 8750
+            model.Collections.Templates.Add(elastic.Key, elastic);
+            model.Collections.Templates.Add(4, new GeotecnicalMaterial { Key = 4, Name = "Argilla" });
+            var report = NewReport(model, Shipped("AV", "input.docx"), new Dictionary<string, object>(),
+                ReportTableEnum.MasonryMaterialsSliding, ReportTableEnum.GeotecnicalMaterials, ReportTableEnum.ElasticMaterials);
+            report.Parse();
+            string docx = Path.Combine(dir, "input.docx");
+            report.SaveWord(docx);
+            // Each table gives a unit set to every column (fewer made them throw), in TablesMaterials' order.
+            var tables = Tables(docx, out _);
+            Assert.Equal(3, tables.Count);
+            Assert.Contains("MuraturaTest", tables[0].InnerText);
+            Assert.Contains("Argilla", tables[1].InnerText);
+            var row = tables[2].Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(x => x.InnerText).ToList();
+            Assert.Equal("Calcestruzzo", row[0]);
+            Assert.Equal(21000 / 8750.0, double.Parse(row[2], CultureInfo.InvariantCulture) / double.Parse(row[3], CultureInfo.InvariantCulture), 3);
+        }
+
+        [Fact]
+        public void ShippedChaptersOfTheGeneralReport_HoldTheModelsDataInChapterOrder()
+        {
+            string dir = NewDir();
+            Model model = SmallModel();
+            model.Collections.CheckSpectralResponseDefinition();
+            model.Collections.ModelProperty.BuildingInfo.Name = "Ponte Vecchio";
+            // The manager's dictionary, as its constructor makes it for a model that is no bridge.
+            var manager = Manager();
+            typeof(global::ReportLibrary2.ReportManager).GetField("_model", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, model);
+            var dict = (Dictionary<string, object>)typeof(global::ReportLibrary2.ReportManager).GetMethod("GetDictionary", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null);
+            string docx = Path.Combine(dir, "general.docx");
+            using (var merger = new global::ReportBase.ReportMerger())
+            {
+                foreach (string chapter in new[] { "summary", "01", "02", "03", "04", "05", "06", "07", "08", "09", "10" })
+                {
+                    var report = NewReport(model, Shipped("AV", chapter + ".docx"), dict);
+                    report.Parse();
+                    merger.AppendReport(report);
+                }
+                merger.SaveWord(docx);
+            }
+            Tables(docx, out string text);
+            Assert.Contains("Ponte Vecchio", text);
+            Assert.Contains("DM. 17.01.2018", text);
+            // each table once, chapter after chapter: materials (3), nominal life (4), seismic
+            // action (5), load conditions (6), modes (8), then the assessment (9, 10)
+            using (var doc = WordprocessingDocument.Open(docx, false))
+                Assert.Equal(new[] { "Parametri medi elementi in muratura", "Parametri di progetto elementi in muratura per analisi non lineari",
+                                     "Tipologia struttura", "Zona sismica", "Caratterizzazione suolo", "Smorzamento", "Parametri spettrali di riferimento",
+                                     "Condizioni di carico", "Modi e frequenze", "Dati generali Stime di vulnerabilità", "Stima di vulnerabilità - Verifica di spostamento",
+                                     "Stima di vulnerabilità - Verifica delle PGA", "Stima di vulnerabilità - Verifica in termini di forza" },
+                             doc.MainDocumentPart.Document.Body.Elements<W.Table>().Select(t => t.PreviousSibling().InnerText));
         }
 
         [Fact]

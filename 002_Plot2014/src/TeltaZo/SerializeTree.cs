@@ -75,9 +75,11 @@ namespace TeltaZo
             foreach (Type b in chain)
                 foreach (MemberInfo m in b.GetFields(flags).Cast<MemberInfo>().Concat(b.GetProperties(flags)))
                 {
-                    if (m is PropertyInfo p && (p.GetIndexParameters().Length > 0 || p.GetGetMethod(true) == null)) continue;
+                    // The marks come first: nothing else is asked of an unmarked member, whose type
+                    // may not load (a WPF type under Mono).
                     MemberDef d = Marked(m);
                     if (d == null) continue;
+                    if (m is PropertyInfo p && (p.GetIndexParameters().Length > 0 || p.GetGetMethod(true) == null)) continue;
                     list.RemoveAll(x => x.Name == d.Name);
                     list.Add(d);
                 }
@@ -98,19 +100,22 @@ namespace TeltaZo
 
         private static MemberDef Marked(MemberInfo m)
         {
-            Type type = m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType;
             if (m.IsDefined(typeof(CompilerGeneratedAttribute), false)) return null;
             if (Attribute.GetCustomAttribute(m, typeof(SerializeAttribute), true) is SerializeAttribute s)
             {
-                if (!s.isToSerialize || s.ignore) return null;
-                return new MemberDef { Name = s.name ?? m.Name, OldName = s.RealName, Type = type, Member = m };
+                // Only isToSerialize leaves a member out: the ignore mark (BaseObject's Key and name)
+                // is written too, since the model's Read files every element under its Key.
+                if (!s.isToSerialize) return null;
+                return new MemberDef { Name = s.name ?? m.Name, OldName = s.RealName, Type = TypeOf(m), Member = m };
             }
             if (Attribute.GetCustomAttribute(m, typeof(SerializeListAttribute), true) is SerializeListAttribute l)
-                return new MemberDef { Name = l.name ?? m.Name, ItemName = l.elementName, Type = type, Member = m };
+                return new MemberDef { Name = l.name ?? m.Name, ItemName = l.elementName, Type = TypeOf(m), Member = m };
             if (Attribute.GetCustomAttribute(m, typeof(SerializeDictionaryAttribute), true) is SerializeDictionaryAttribute d)
-                return new MemberDef { Name = d.name ?? m.Name, ItemName = d.elementKey, Type = type, Member = m };
+                return new MemberDef { Name = d.name ?? m.Name, ItemName = d.elementKey, Type = TypeOf(m), Member = m };
             return null;
         }
+
+        private static Type TypeOf(MemberInfo m) => m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType;
         #endregion
 
         #region type names

@@ -141,9 +141,9 @@ namespace ReportLibrary.Report
                         filename = filename.Replace(" ", "_");
 
                         name = "Analisi " + name.Replace(" | ", ", ");
-                        // i runs from 1 to Step − 1. A state with Step 5 gives modes 1 to 4, and a
-                        // Step of 1 or less gives none.
-                        for (int i = 1; i < analysisState.Step; i++)
+                        // The solver stores modes 1 to Step (Step is the number of modes
+                        // computed): i runs from 1 to Step, one image set per mode.
+                        for (int i = 1; i <= analysisState.Step; i++)
                         {
 
                             // Works on a copy, so the stored state keeps its Step and each

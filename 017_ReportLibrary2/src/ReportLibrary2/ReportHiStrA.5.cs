@@ -256,7 +256,7 @@ namespace ReportLibrary2
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure,
                     DimensionalFigureEnum.Pure,DimensionalFigureEnum.Pure, DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure},
                         new UnitSet[] { UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm,
-                    UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm});
+                    UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm});
 
             int i = 0;
 
@@ -466,7 +466,7 @@ namespace ReportLibrary2
             {DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume,
                     DimensionalFigureEnum.Angle, DimensionalFigureEnum.Tension,
                     DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, }
-, new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm,UnitsKNm
+, new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm,UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm
             });
 
             int i = 0;
@@ -529,7 +529,7 @@ namespace ReportLibrary2
             AddUnitsColumn(ref tabellaMateriali, new object[]
             {DimensionalFigureEnum.Pure, DimensionalFigureEnum.ForcePerVolume,
                     DimensionalFigureEnum.Tension,DimensionalFigureEnum.Tension, DimensionalFigureEnum.Pure}
-, new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm
+, new UnitSet[] {UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm, UnitsKNm
             });
 
             int i = 0;

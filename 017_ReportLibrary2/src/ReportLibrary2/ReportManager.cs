@@ -50,8 +50,9 @@ namespace ReportLibrary2
 				Analysis modalAnalysis = _model.Collections.GetModalAnalysesExecuted().First().Value;
 				_analysesExecuted.Add(modalAnalysis.Key, modalAnalysis);
 			}
+			// Only a bridge model has bridge wizard data; for the others both stay null.
 			wizard = Model.wizardBridge;
-			_definition = wizard.GetBridgeDefinition();
+			_definition = wizard?.GetBridgeDefinition();
 			_dict = GetDictionary();
 		}
 
@@ -141,9 +142,9 @@ namespace ReportLibrary2
 			// always present.
 			dictionary.Add("Author", _model.Collections.ModelProperty.GeneralInfo.Author != null ? _model.Collections.ModelProperty.GeneralInfo.Author : "");
 			dictionary.Add("Society", _model.Collections.ModelProperty.GeneralInfo.Society != null ? _model.Collections.ModelProperty.GeneralInfo.Society : "");
-			dictionary.Add("BridgeType", _definition.IsRailBridge() ? "ferroviario" : "stradale");
-			dictionary.Add("VelocityCheckDescr", _definition.IsRailBridge() ? " e analisi statiche non‑lineari di tipo push-down per la verifica di velocizzazione della linea" : "");
-			dictionary.Add("TraficType", _definition.IsRailBridge() ? "ferroviario" : "stradale");
+			dictionary.Add("BridgeType", _definition?.IsRailBridge() == true ? "ferroviario" : "stradale");
+			dictionary.Add("VelocityCheckDescr", _definition?.IsRailBridge() == true ? " e analisi statiche non‑lineari di tipo push-down per la verifica di velocizzazione della linea" : "");
+			dictionary.Add("TraficType", _definition?.IsRailBridge() == true ? "ferroviario" : "stradale");
 			return dictionary;
 		}
 

@@ -78,9 +78,9 @@ namespace UtilityLibrary.IO
         /// <returns></returns>
         public static string GetCompletePath(string dirname)
         {
-            // Joins with a literal backslash instead of Path.Combine. The result matches the path
-            // made by CreateSessionDirectory only while dirname is a plain relative name.
-            return _activeDir + "\\" + dirname;
+            // Joined as CreateSessionDirectory joins it (Path.Combine), so it is the folder made
+            // there on any system.
+            return Path.Combine(_activeDir, dirname);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Histra.Tests.ModelFiles
             var c = model.Collections;
 
             var brick = new global::Objects.Material.MasonryMaterial { Key = 1, Name = "Brick", Description = "Solid brick masonry", E_med = 1500f };
-            c.Templates.Add(brick.Key, brick);
+            c.Templates[brick.Key] = brick;   // in place of the default masonry 1 a new model may have
 
             global::Objects.Node n1 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(0, 0, 0));
             global::Objects.Node n2 = NodeOperations.AddNodeInModelAtPoint(ref c, new Vector3(0, 0, 3));
@@ -73,7 +73,7 @@ namespace Histra.Tests.ModelFiles
             c.GeometryFrames.Insert(beam);
 
             var dead = new global::Objects.Loads.LoadCondition { Id = 1, Name = "G1", Description = "Self weight", GammaUnfavEQU = 1.3f };
-            c.LoadConditions.Add(dead.Id, dead);
+            c.LoadConditions[dead.Id] = dead;
 
             var analysis = new global::Objects.Analyses.Analysis { Key = 1, Name = "Static G1" };
             analysis.States.Add(1, new global::Objects.Analyses.AnalysisState { Key = 1, Combination = 1, Step = 10 });
@@ -125,6 +125,38 @@ namespace Histra.Tests.ModelFiles
             finally
             {
                 DatabaseManager.Close();
+            }
+        }
+
+        /// <summary>
+        /// The same model saved as a project (.hrs), as XML (.hsx) and as binary (.hsb) opens in a
+        /// new session folder, made as the main window makes one, with its elements and analyses.
+        /// </summary>
+        [Fact]
+        public void ModelSavedInEachFormatOpensInANewSessionFolder()
+        {
+            global::UtilityLibrary.IO.MVCManager.InitSessionDir(out _, out string fresh);
+            try
+            {
+                global::ModelLibrary.Model model = BuildModel(Path.Combine(dir, "portal.hrs"));
+                foreach (string ext in new[] { ".hrs", ".hsx", ".hsb" })
+                {
+                    string file = Path.Combine(dir, "portal" + ext);
+                    SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
+                    var opened = new global::ModelLibrary.Model(global::UtilityLibrary.Tipi.WizardEnum.Empty, true);
+                    Assert.True(OpenModelOperations.OpenModel(ref opened, file, fresh, false, false), ext);
+                    var c = opened.Collections;
+                    Assert.Equal(3, c.Nodes.Count);
+                    Assert.Equal(model.Collections.Frames.Collection.Values.Single().NodeKeys, c.Frames.Collection.Values.Single().NodeKeys);
+                    Assert.Equal(model.Collections.GeometryFrames.Collection.Values.Single().NodeKeys, c.GeometryFrames.Collection.Values.Single().NodeKeys);
+                    Assert.Equal(1500f, Assert.IsType<global::Objects.Material.MasonryMaterial>(c.Templates[1]).E_med);
+                    Assert.Equal("Static G1", c.Analyses[1].Name);
+                }
+            }
+            finally
+            {
+                DatabaseManager.Close();
+                Directory.Delete(fresh, true);
             }
         }
 
