@@ -247,12 +247,11 @@ namespace DBManagement
                     tag = GetTagInTemplate<MasonryMaterial>(SessionDir, "dbo.MaterialsMasonry", Key);
                     break;
 
-                case PurposeTypeEnum.TimeHistory_Load:
-                case PurposeTypeEnum.StaticNonLinear_Load:
-                case PurposeTypeEnum.Pushover_Load:
-                case PurposeTypeEnum.Lateral_Load:
-                case PurposeTypeEnum.Slope_Load:
-                case PurposeTypeEnum.Slope_RV_Load:
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.PointLoad:
+                case PurposeTypeEnum.VaultLoad:
+                case PurposeTypeEnum.VehicleLoad:
                     tag = GetLoadTemplate(SessionDir, Key);
                     break;
                 case PurposeTypeEnum.GroupObjects:
@@ -392,12 +391,11 @@ namespace DBManagement
                     tag = this.GetDefaultTemplate<Objects.Spettri.AccSpectrum>(SessionDir, "dbo.AccSpectrum");
                     if (tag == null) tag = new Objects.Spettri.AccSpectrum();
                     break;
-                case PurposeTypeEnum.TimeHistory_Load:
-                case PurposeTypeEnum.StaticNonLinear_Load:
-                case PurposeTypeEnum.Pushover_Load:
-                case PurposeTypeEnum.Lateral_Load:
-                case PurposeTypeEnum.Slope_Load:
-                case PurposeTypeEnum.Slope_RV_Load:
+                case PurposeTypeEnum.AreaLoad:
+                case PurposeTypeEnum.LineLoad:
+                case PurposeTypeEnum.PointLoad:
+                case PurposeTypeEnum.VaultLoad:
+                case PurposeTypeEnum.VehicleLoad:
                     // un carico combinazione contiene di default un solo load item.
                     var loadTemplate = GetLoadTemplate(SessionDir, PurposeType);
                     // The new item key is one past the highest load template item key already held

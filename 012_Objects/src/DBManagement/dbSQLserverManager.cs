@@ -272,9 +272,9 @@ namespace DBManagement
                     if (attr.Purpose == DBtablePurposeEnum.Template)
                     {
                         IEnumerable<object> list;
-                        // Material templates are matched by purpose group so that every material
-                        // subtype lands in one table. Other templates need an exact purpose match.
-                        if (PurposeTypeManager.SamePurposeTypeGroup(attr.PurposeTypeTemplate, PurposeTypeEnum.MasonryMaterial))
+                        // Material and load templates are matched by purpose group so that every material
+                        // subtype, and every load purpose, lands in one table. Other templates need an exact purpose match.
+                        if (PurposeTypeManager.SamePurposeTypeGroup(attr.PurposeTypeTemplate, PurposeTypeEnum.MasonryMaterial) || PurposeTypeManager.SamePurposeTypeGroup(attr.PurposeTypeTemplate, PurposeTypeEnum.LineLoad))
                         {
                             list = items.Values.Where(x => PurposeTypeManager.SamePurposeTypeGroup(x.PurposeType, attr.PurposeTypeTemplate)
                             && x.GetType() == attr.type);

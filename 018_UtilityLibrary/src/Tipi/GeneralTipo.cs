@@ -120,20 +120,8 @@ namespace UtilityLibrary.Tipi
         Stage = 410,
 
         /// <summary>
-        /// 411 on: load purposes named by the model code (analysis load templates, bridge network load, load template tables).
+        /// 417 on: load purposes named by the model code (bridge network load, load template tables).
         /// </summary>
-        [Serialize("TimeHistory_Load")]
-        TimeHistory_Load = 411,
-        [Serialize("StaticNonLinear_Load")]
-        StaticNonLinear_Load = 412,
-        [Serialize("Pushover_Load")]
-        Pushover_Load = 413,
-        [Serialize("Lateral_Load")]
-        Lateral_Load = 414,
-        [Serialize("Slope_Load")]
-        Slope_Load = 415,
-        [Serialize("Slope_RV_Load")]
-        Slope_RV_Load = 416,
         [Serialize("VariableLoadOnNetwork")]
         VariableLoadOnNetwork = 417,
         [Serialize("LoadTemplateOrthotropic")]

@@ -78,6 +78,14 @@ namespace Histra.Tests.ModelFiles
             var analysis = new global::Objects.Analyses.Analysis { Key = 1, Name = "Static G1" };
             analysis.States.Add(1, new global::Objects.Analyses.AnalysisState { Key = 1, Combination = 1, Step = 10 });
             c.Analyses.Add(analysis.Key, analysis);
+
+            // an area and a point load template, one item each, on G1
+            foreach (var (key, purpose, value) in new[] { (101, global::UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad, 2.5f), (102, global::UtilityLibrary.Tipi.PurposeTypeEnum.PointLoad, 10f) })
+            {
+                var lt = new global::Objects.Loads.LoadTemplate { Key = key, Name = purpose.ToString(), PurposeType = purpose };
+                lt.LoadtemplateItemList.Add(1, new global::Objects.Loads.LoadTemplateItem { Key = key, Chiave = 1, IdLoadTemplate = key, IdLoadCondition = 1, LoadValue = value });
+                c.Templates[key] = lt;
+            }
             return model;
         }
 
@@ -151,6 +159,10 @@ namespace Histra.Tests.ModelFiles
                     Assert.Equal(model.Collections.GeometryFrames.Collection.Values.Single().NodeKeys, c.GeometryFrames.Collection.Values.Single().NodeKeys);
                     Assert.Equal(1500f, Assert.IsType<global::Objects.Material.MasonryMaterial>(c.Templates[1]).E_med);
                     Assert.Equal("Static G1", c.Analyses[1].Name);
+                    // load templates of every load purpose come back, with their items
+                    Assert.Equal(global::UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad, c.Templates[101].PurposeType);
+                    Assert.Equal(2.5f, Assert.IsType<global::Objects.Loads.LoadTemplate>(c.Templates[101]).LoadtemplateItemList.Values.Single().LoadValue);
+                    Assert.Equal(10f, Assert.IsType<global::Objects.Loads.LoadTemplate>(c.Templates[102]).LoadtemplateItemList.Values.Single().LoadValue);
                 }
             }
             finally
