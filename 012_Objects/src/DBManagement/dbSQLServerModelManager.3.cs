@@ -279,7 +279,7 @@ public partial class dbSQLServerModelManager
             case WizardEnum.RoadBridge:
                 this.LoadWizardBridge(model.PathSessionDir);
                 break;
-            case WizardEnum.None:
+            case WizardEnum.Empty:
             default:
                 break;
         }

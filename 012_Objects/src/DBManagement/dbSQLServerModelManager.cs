@@ -158,18 +158,18 @@ namespace DBManagement
         //CARICO L'INFO DELL'ULTIMO BACKUP (BLOCCATO/SBLOCCATO)
         public void GetModelProperties(string UserFilePathAndName, string SessionDir, out bool IsLocked, out int Gdl, out Tipi.WizardEnum wiz, out ModelPropertyClass ModelProperty)
         {
-            // Defaults below apply when the file has no row: unlocked, zero GDL. The wizard
-            // defaults to None before the try but to Default when the row is missing.
+            // Defaults below apply when the file has no row: unlocked, zero GDL, and the generic
+            // model (Empty, the model's own default wizard).
             var ii = _manager.GetList<ModelInfo>(SessionDir,DbTable.ModelProperty).FirstOrDefault();
             IsLocked = false;
             Gdl = 0;
-            wiz = Tipi.WizardEnum.None;
+            wiz = Tipi.WizardEnum.Empty;
 
             try
             {
                 IsLocked = ii != null && ii.IsLocked;
                 Gdl = ii == null ? 0 : ii.GDL;   
-                wiz = ii == null ? Tipi.WizardEnum.Default : ii.Wizard;
+                wiz = ii == null ? Tipi.WizardEnum.Empty : ii.Wizard;
             }
             catch (Exception)
             {

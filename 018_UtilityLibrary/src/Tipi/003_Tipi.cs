@@ -1014,19 +1014,6 @@ namespace UtilityLibrary.Tipi
         [Serialize] RoadBridge,
         [Serialize] RailBridge2,
 
-        /// <summary>
-        /// 17 on, explicit: no-wizard states (None, Default, Building) and the bridge kinds the
-        /// mesher and the bridge wizard dispatch on.
-        /// </summary>
-        [Serialize] None = 17,
-        [Serialize] Default = 18,
-        [Serialize] Building = 19,
-        [Serialize] BridgeMurPietrame = 26,
-        [Serialize] BridgeArmatoChiave = 27,
-        [Serialize] BridgeArmatoZona = 28,
-        [Serialize] BridgeRestauro = 29,
-        [Serialize] WIZ_CASSEFORMA = 31,
-
     }
 
 

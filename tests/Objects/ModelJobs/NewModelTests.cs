@@ -58,18 +58,19 @@ namespace Histra.Tests.ModelJobs
                 Assert.IsType<MasonryMaterial>(c.Templates[61]);
                 Assert.True(Assert.Single(c.LoadConditions.Values).isGravity());
 
-                // A DXF face on the program's own layer name for panels, as DxfIO writes it: the
-                // layer takes the default steel for lines and masonry for faces, and the face comes
-                // in as one masonry quad.
+                // The program's layers, one per LayerSetting name; a DXF face on a user's own
+                // layer: the layer takes the default steel for lines and masonry for faces, and the
+                // face comes in as one masonry quad on the program's panel layer.
+                Assert.Equal(typeof(LayerSetting).GetFields().Select(f => (string)f.GetValue(null)), c.Layers.Collection.Values.Select(l => l.Name));
                 var doc = new netDxf.DxfDocument();
                 doc.AddEntity(new netDxf.Entities.Face3d(new netDxf.Vector3(0, 0, 0), new netDxf.Vector3(400, 0, 0),
-                    new netDxf.Vector3(400, 0, 300), new netDxf.Vector3(0, 0, 300)) { Layer = new netDxf.Tables.Layer(LayerSetting.Panel) });
+                    new netDxf.Vector3(400, 0, 300), new netDxf.Vector3(0, 0, 300)) { Layer = new netDxf.Tables.Layer("My walls") });
                 string file = Path.Combine(session, "wall.dxf");
                 doc.Save(file, false);
                 Assert.True(DxfIO.ReadLayers(c, file));
-                global::Objects.Object.Layer panel = c.Layers.Collection.Values.Single(l => l.Name == LayerSetting.Panel);
-                Assert.Equal(6, panel.MaterialKey_Line);
-                Assert.Equal(1, panel.MaterialKey_3DFace);
+                global::Objects.Object.Layer wall = c.Layers.Collection.Values.Single(l => l.Name == "My walls");
+                Assert.Equal(6, wall.MaterialKey_Line);
+                Assert.Equal(1, wall.MaterialKey_3DFace);
                 var done = new ManualResetEventSlim();
                 DxfIO.EndingEventHandler ended = done.Set;
                 DxfIO.EndingEvent += ended;
@@ -79,39 +80,80 @@ namespace Histra.Tests.ModelJobs
                     Assert.True(done.Wait(30000), "the import did not end");
                 }
                 finally { DxfIO.EndingEvent -= ended; }
-                Assert.Equal(1, Assert.Single(c.Quads.Collection.Values).MaterialKey);
+                global::Objects.Quad quad = Assert.Single(c.Quads.Collection.Values);
+                Assert.Equal(1, quad.MaterialKey);
+                Assert.Equal(c.Layers.getLayerKey(LayerSetting.Panel), quad.LayerKey);
                 Assert.Equal(4, c.Nodes.Count);
             }
             finally { Directory.Delete(session, true); }
         }
 
         [Fact]
-        public void NewRoadBridgeModelHoldsItsBridgeAndItsMesh()
+        public void TemplateEditorsNewTakesTheDefaultRowsOfEachPurpose()
         {
-            Model model = NewModel(WizardEnum.RoadBridge, out string session);
+            Model model = NewModel(WizardEnum.Empty, out string session);
+            try
+            {
+                // ElementDefineUI.NewItem for each purpose of the main window's Edit > Templates menu:
+                // the default rows (negative keys) of the wizard's folder beside the program, under
+                // the new template's key; fibres, load functions, spectra, groups and schemes start
+                // from the class's own defaults where the folder holds none.
+                var db = new global::DBModelManager.dbModelManager();
+                string folder = global::UtilityLibrary.Software.GetDefaultDBdirectory(model.Wizard);
+                int id = model.Collections.Templates.Keys.Max();
+                foreach (PurposeTypeEnum p in new[] { PurposeTypeEnum.MasonryMaterial, PurposeTypeEnum.SteelMaterial, PurposeTypeEnum.ElasticMaterial,
+                    PurposeTypeEnum.FiberMaterial, PurposeTypeEnum.ConcreteMaterial, PurposeTypeEnum.GeotecnicalMaterial, PurposeTypeEnum.MomentCurvature,
+                    PurposeTypeEnum.RectangularSection, PurposeTypeEnum.SlabCompositeSection, PurposeTypeEnum.BeamColumn,
+                    PurposeTypeEnum.LoadDynamicFunction, PurposeTypeEnum.AccSpectrum, PurposeTypeEnum.GroupObjects, PurposeTypeEnum.Schema,
+                    PurposeTypeEnum.AreaLoad, PurposeTypeEnum.LineLoad, PurposeTypeEnum.PointLoad, PurposeTypeEnum.VaultLoad, PurposeTypeEnum.VehicleLoad })
+                {
+                    var helper = new global::Objects.Template.TemplateBaseHelper { Id = ++id, PurposeType = p, Name = "New " + p, Color = "#FF102030" };
+                    global::Objects.Template.TemplateBase t = db.GetDefaultTemplateFromDB(helper, folder, model.Collections.Templates, p);
+                    Assert.True(t != null && t.Key == id && t.PurposeType == p, p.ToString());
+                }
+                // the masonry default is an existing masonry; the beam-column's segment takes the new key
+                var masonry = (MasonryMaterial)db.GetDefaultTemplateFromDB(new global::Objects.Template.TemplateBaseHelper { Id = ++id, PurposeType = PurposeTypeEnum.MasonryMaterial },
+                    folder, model.Collections.Templates, PurposeTypeEnum.MasonryMaterial);
+                Assert.True(masonry.IsExistent);
+                Assert.Equal(150, masonry.GetE(), 3);
+                var beamColumn = (BeamColumnTemplate)db.GetDefaultTemplateFromDB(new global::Objects.Template.TemplateBaseHelper { Id = ++id, PurposeType = PurposeTypeEnum.BeamColumn },
+                    folder, model.Collections.Templates, PurposeTypeEnum.BeamColumn);
+                BeamColumnTemplateItem segment = beamColumn.ItemList.Values.Single();
+                Assert.Equal((id, 8), (segment.ParentKey, segment.SectionKey));
+                // a load template's single item takes the new key
+                var load = (global::Objects.Loads.LoadTemplate)db.GetDefaultTemplateFromDB(new global::Objects.Template.TemplateBaseHelper { Id = ++id, PurposeType = PurposeTypeEnum.AreaLoad },
+                    folder, model.Collections.Templates, PurposeTypeEnum.AreaLoad);
+                Assert.Equal((id, 1), (load.LoadtemplateItemList.Values.Single().IdLoadTemplate, load.LoadtemplateItemList.Keys.Single()));
+            }
+            finally { Directory.Delete(session, true); }
+        }
+
+        [Theory]
+        [InlineData(WizardEnum.RoadBridge, 84, 21)]
+        [InlineData(WizardEnum.RailBridge2, 36, 20)]
+        public void NewBridgeModelHoldsItsBridgeAndItsMesh(WizardEnum wiz, int spanQuads, int lastKey)
+        {
+            Model model = NewModel(wiz, out string session);
             try
             {
                 // The wizard's chain on the bridge tables alone (no template or load condition
                 // added; the mesher takes the tables' gravity condition for the ground springs):
                 // the span, abutments and fill are meshed with the wizard's material keys 17 to 21,
-                // masonry of the tables.
+                // masonry of the tables; the masonry rail bridge takes its own mesher (walls and back
+                // fill, no ballast layer 21) and meshes both halves of its arch.
                 Collections c = model.Collections;
-                Model.wizardBridge.Init(c.Templates, WizardEnum.RoadBridge);
+                Model.wizardBridge.Init(c.Templates, wiz);
                 var bridge = new Bridge();
                 bridge.InitFromWizard();
                 c.Bridges.Insert(bridge);
                 ModelMesher.UpdateComputationalModel(c);
 
                 Assert.Same(bridge, Assert.Single(c.Bridges.Collection.Values));
-                Assert.Equal(84, bridge.QuadSpanKeys.Count);
+                Assert.Equal(spanQuads, bridge.QuadSpanKeys.Count);
                 int[] keys = c.Quads.Collection.Values.Select(q => q.MaterialKey).Distinct().OrderBy(k => k).ToArray();
-                Assert.Equal(new[] { 17, 18, 19, 20, 21 }, keys);
+                Assert.Equal(Enumerable.Range(17, lastKey - 16), keys);
                 Assert.All(keys, k => Assert.IsType<MasonryMaterial>(c.Templates[k]));
                 Assert.False(ModelMesher.AreTasksEnabled());
-
-                // the rail bridges copy their own folder, as the road bridge does
-                NewModelOperations.InitWizardSessionDir(WizardEnum.RailBridge2, Path.Combine(session, "rail"));
-                Assert.True(File.Exists(Path.Combine(session, "rail", "dbo.Templates.csv")));
             }
             finally { Directory.Delete(session, true); }
         }

@@ -28,7 +28,7 @@ namespace ModelLibrary.Wizard
 
         /// <summary>
         /// This width is added beside an abutment with passive thrust when the wizard is
-        /// WIZ_CASSEFORMA. Other wizards use half the base width B instead.
+        /// RailBridge2. Other wizards use half the base width B instead.
         /// </summary>
         public float LateralRestraintWidth = 100;
 
@@ -59,7 +59,7 @@ namespace ModelLibrary.Wizard
 
             this.AddRightAbutment();
 
-            if (Wizard == UtilityLibrary.Tipi.WizardEnum.WIZ_CASSEFORMA)
+            if (Wizard == UtilityLibrary.Tipi.WizardEnum.RailBridge2)
             {
                 AddBackFill();
             }
@@ -1281,7 +1281,7 @@ namespace ModelLibrary.Wizard
         }
 
         /// <summary>
-        /// For WIZ_CASSEFORMA, the fill over a span is fill plus ballast. Otherwise it is the
+        /// For RailBridge2, the fill over a span is fill plus ballast. Otherwise it is the
         /// layer-3 ground level at the right half-arc centre minus rise and arch thickness. The
         /// Elevations entry must then exist.
         /// </summary>
@@ -1302,7 +1302,7 @@ namespace ModelLibrary.Wizard
                     ModelLibrary.Wizard.Bridge.Span s = p as ModelLibrary.Wizard.Bridge.Span;
                     float x = getCenterXSpanDX(s);
 
-                    if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.WIZ_CASSEFORMA)
+                    if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.RailBridge2)
                     {
                         z = s.ThicknessRiempimento + bridgeDef.ThicknessBallast;
                     }
@@ -1453,7 +1453,7 @@ namespace ModelLibrary.Wizard
                         {
                             ModelLibrary.Wizard.Bridge.BridgeDefinition bridgeDef = GetBridgeDefinition();
 
-                            if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.WIZ_CASSEFORMA)
+                            if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.RailBridge2)
                             {
                                 maxLenght += LateralRestraintWidth;
                             }
@@ -1473,7 +1473,7 @@ namespace ModelLibrary.Wizard
                         {
                             ModelLibrary.Wizard.Bridge.BridgeDefinition bridgeDef = GetBridgeDefinition();
 
-                            if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.WIZ_CASSEFORMA)
+                            if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.RailBridge2)
                             {
                                 maxLenght += LateralRestraintWidth;
                             }
@@ -1692,7 +1692,7 @@ namespace ModelLibrary.Wizard
                     {
                         ModelLibrary.Wizard.Bridge.BridgeDefinition bridgeDef = GetBridgeDefinition();
 
-                        if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.WIZ_CASSEFORMA)
+                        if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.RailBridge2)
                         {
                             Lenght += LateralRestraintWidth;
                         }
@@ -1715,7 +1715,7 @@ namespace ModelLibrary.Wizard
                     {
                         ModelLibrary.Wizard.Bridge.BridgeDefinition bridgeDef = GetBridgeDefinition();
 
-                        if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.WIZ_CASSEFORMA)
+                        if (bridgeDef.Wizard == UtilityLibrary.Tipi.WizardEnum.RailBridge2)
                         {
                             Lenght += LateralRestraintWidth;
                         }
@@ -2932,17 +2932,16 @@ namespace ModelLibrary.Wizard
                 Vector3 ConfSystem = band.ReferenceSystem.GetVector3InGlobalReferenceSystem(new Vector3(0, 0, 0));
                 Vector3 a = getIntersezioneRinfiancoWithVerticalLine(ConfSystem.X, band.ex, Punto.X, Punto.Y, beta, isOnLeft);
 
-                // Only the vertical-line crossing is returned for abutments, moved into X and Z
-                // with Y = 0. PtIntersez stays null.
-                pta = new Vector3(a.X, 0, a.Y);
+                // As for piers, pta is the tangent point on the arch, moved into X and Z with Y =
+                // 0 (the mesher bounds the first fill layer there). PtIntersez stays null.
+                pta = new Vector3(xz.X, 0, xz.Y);
                 return;
             }
             if (band is ModelLibrary.Wizard.Bridge.Abutment && (band as ModelLibrary.Wizard.Bridge.Abutment).AbutmentKind == UtilityLibrary.Tipi.kindOfAbutment.Destra)
             {
                 bool isOnLeft = false;
-                // ix - 1 must be a span here, since band is a right abutment to the right of s.
-                // The code thus expects isLeft false with s as the last span.
-                ModelLibrary.Wizard.Bridge.Span sSx = DataList[ix - 1] as ModelLibrary.Wizard.Bridge.Span;
+                // The span before the right abutment (ix2 - 1) is s, the last span.
+                ModelLibrary.Wizard.Bridge.Span sSx = DataList[ix2 - 1] as ModelLibrary.Wizard.Bridge.Span;
                 float beta = (band as ModelLibrary.Wizard.Bridge.Abutment).beta;
                 float Rx = sSx.RxEstradossoDX;
                 float Rz = sSx.RzEstradossoDX;
@@ -2955,7 +2954,7 @@ namespace ModelLibrary.Wizard
                 Vector3 ConfSystem = band.ReferenceSystem.GetVector3InGlobalReferenceSystem(new Vector3(0, 0, 0));
                 Vector3 a = getIntersezioneRinfiancoWithVerticalLine(ConfSystem.X, band.ex, Punto.X, Punto.Y, beta, isOnLeft);
 
-                pta = new Vector3(a.X, 0, a.Y);
+                pta = new Vector3(xz.X, 0, xz.Y);
                 return;
             }
             if (band is ModelLibrary.Wizard.Bridge.Pier)

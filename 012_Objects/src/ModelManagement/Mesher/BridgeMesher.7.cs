@@ -354,7 +354,8 @@ namespace ModelManagement.Mesher
 
                     Microsoft.Xna.Framework.Vector3? intersection1, intersection2;
                     ModelLibrary.Model.wizardBridge.GetPuntoTangenza(span, true, out intersection1, out intersection2);
-                    pointChiaveEstradosso = ModelLibrary.Model.wizardBridge.GetPointEllipse(Rxi, Rzi, centroEsterno.X, centroEsterno.Z, span.L1e);
+                    // the extrados springing of this half (left of the centre here), in this row's plane
+                    pointChiaveEstradosso = ModelLibrary.Model.wizardBridge.GetPointEllipse(Rxi, Rzi, centroEsterno.X, centroEsterno.Z, -span.L1e) + Microsoft.Xna.Framework.Vector3.UnitY * Y;
 
                     AddSemiArcoSx2(ct, ref collections, bridge, ref tempSortedElements, ref NOTCHECK, ref v0_MESH, ref stratoModellato, ref PuntiEstradossoSpan, ref Righe, ref Colonne, Nstrati, backfill, zTop, zBot, WidthTop, WidthBottom, X1, X2, Rxi, Rzi, centroEsterno, centroEllisseEstradosso, Hmuro, MaterialKeyTimpano, intersection1, intersection2, pointChiaveEstradosso);
                 }
@@ -364,13 +365,13 @@ namespace ModelManagement.Mesher
                     Li = span.L2i;
                     Rxi = span.RxEstradossoDX;
                     Rzi = span.RzEstradossoDX;
-                    centroEllisseIntradosso = new Microsoft.Xna.Framework.Vector3(ModelLibrary.Model.wizardBridge.getCenterXSpanSX(span), Y, ModelLibrary.Model.wizardBridge.getCenterZSpanIntradossoDX(span));
+                    centroEllisseIntradosso = new Microsoft.Xna.Framework.Vector3(ModelLibrary.Model.wizardBridge.getCenterXSpanDX(span), Y, ModelLibrary.Model.wizardBridge.getCenterZSpanIntradossoDX(span));
                     centroEsterno = new Microsoft.Xna.Framework.Vector3(ModelLibrary.Model.wizardBridge.getCenterXSpanDX(span), Y, ModelLibrary.Model.wizardBridge.getCenterZSpanEstradossoDX(span));
                     centroEllisseEstradosso = centroEsterno + Microsoft.Xna.Framework.Vector3.UnitZ * Rzi;
 
                     Microsoft.Xna.Framework.Vector3? intersection1, intersection2;
-                    ModelLibrary.Model.wizardBridge.GetPuntoTangenza(span, true, out intersection1, out intersection2);
-                    pointChiaveEstradosso = ModelLibrary.Model.wizardBridge.GetPointEllipse(Rxi, Rzi, centroEsterno.X, centroEsterno.Z, span.L1e);
+                    ModelLibrary.Model.wizardBridge.GetPuntoTangenza(span, false, out intersection1, out intersection2);
+                    pointChiaveEstradosso = ModelLibrary.Model.wizardBridge.GetPointEllipse(Rxi, Rzi, centroEsterno.X, centroEsterno.Z, span.L2e) + Microsoft.Xna.Framework.Vector3.UnitY * Y;
 
                     AddSemiArcoDx2(ct, ref collections, bridge, ref tempSortedElements, ref NOTCHECK, ref v0_MESH, ref stratoModellato, ref PuntiEstradossoSpan, ref Righe, ref Colonne, Nstrati, backfill, zTop, zBot, WidthTop, WidthBottom, X1, X2, Rxi, Rzi, centroEsterno, centroEllisseEstradosso, Hmuro, MaterialKeyTimpano, intersection1, intersection2, pointChiaveEstradosso);
                 }
@@ -383,9 +384,9 @@ namespace ModelManagement.Mesher
                     PuntiEstradossoSpan = PuntiEstradossoSpan.Union(PuntiMesh1rigaCommon).ToList();
                 }
 
-                // The starting angle comes from the key point's X over Rxi, rounded to 6 digits by
-                // Operations.Acos.
-                float angoloEstremoArco = Operations.Acos(pointChiaveEstradosso.X / Rxi, 6);   // calcolo l'angolo iniziale   
+                // The starting angle is that of the extrados springing point, its X taken from the
+                // ellipse centre over Rxi, rounded to 6 digits by Operations.Acos.
+                float angoloEstremoArco = Operations.Acos((pointChiaveEstradosso.X - centroEsterno.X) / Rxi, 6);   // calcolo l'angolo iniziale   
                 AddMeshArco2(ct, ref collections, bridge, span, ref SpanElements, ref tempSortedElements, ref angoloEstremoArco, ref PuntiEstradossoSpan, ref K, j0, X1, X2, Rxi, Rzi, Li, Ai, centroEsterno, centroEllisseIntradosso, normale, zTop, zBot, WidthTop, WidthBottom, Colonne);
 
                 // Suddivisione mesh arco in radiali

@@ -29,15 +29,15 @@ namespace ModelManagement.Mesher
 
 		public static SortedList<int, Element> AddBridge(CancellationToken ct, ref ModelLibrary.Collections collections, Bridge bridge, out List<Element> SpanElements)
 		{
-			// Only the restoration wizard uses AddBridge2. Every other wizard value, including
-			// ones not listed, falls through to AddBridge1.
+			// Only the masonry rail bridge (its walls and back fill) uses AddBridge2. Every other
+			// wizard value (the lanes and elevations of the other two), including ones not listed,
+			// falls through to AddBridge1.
 			switch (Model.GetIstance().Wizard)
 			{
-				case UtilityLibrary.Tipi.WizardEnum.BridgeMurPietrame:
-				case UtilityLibrary.Tipi.WizardEnum.BridgeArmatoChiave:
-				case UtilityLibrary.Tipi.WizardEnum.BridgeArmatoZona:
+				case UtilityLibrary.Tipi.WizardEnum.RailBridge:
+				case UtilityLibrary.Tipi.WizardEnum.RoadBridge:
 					return AddBridge1(ct, ref collections, bridge, out SpanElements);
-				case UtilityLibrary.Tipi.WizardEnum.BridgeRestauro:
+				case UtilityLibrary.Tipi.WizardEnum.RailBridge2:
 					return AddBridge2(ct, ref collections, bridge, out SpanElements);
 				default: break;
 			}

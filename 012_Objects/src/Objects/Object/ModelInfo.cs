@@ -12,9 +12,9 @@ namespace Objects.Object
         private bool _isLocked;
         private int _GDL;
         /// <summary>
-        /// New models start with the Building wizard.
+        /// New models start with the generic model (Empty), as Model does.
         /// </summary>
-        private WizardEnum _wizard = WizardEnum.Building;
+        private WizardEnum _wizard = WizardEnum.Empty;
 
         // Properties
         [Serialize("IsLocked"), SavedToDb("dbo.ModelProperty")]

@@ -965,7 +965,8 @@ namespace ModelLibrary.Wizard.Bridge
 
         /// <summary>
         /// Sets defaults in mm; L and f come from the bridge definition only when one exists, so
-        /// they stay 0 otherwise. Tb1, L1, f2 and Treinf are not set here.
+        /// they stay 0 otherwise. The two halves start equal (L1 = L / 2, f2 = f, Tb1 = Tb2 = Tb),
+        /// as the masonry rail bridge's mesher reads them; Treinf is not set here.
         /// </summary>
         public void Init(float w)
         {
@@ -981,8 +982,10 @@ namespace ModelLibrary.Wizard.Bridge
             // Spessore dell'arco nella sezone di chiave 
             Tb = 100f;
 
-            // Spessore di chiave nella sezone d'imposta Destra
-            Tb2 = Tb;
+            // Spessore di chiave nella sezone d'imposta Sinistra e Destra
+            Tb1 = Tb2 = Tb;
+            L1 = L / 2;
+            f2 = f;
 
             // Spessore del riempimento
             Tt = 100f;
