@@ -183,13 +183,10 @@ namespace UtilityLibrary.Tipi
         [Serialize("Measure")] Measure = 621,
         [Serialize("PartialSafetyFactors")] PartialSafetyFactors = 622,
         [Serialize("People")] People = 623,
-        [Serialize("Permanen")] Permanen = 624,
         [Serialize("ReinforcementMaterial")] ReinforcementMaterial = 625,
         [Serialize("SpecificWeight")] SpecificWeight = 626,
-        [Serialize("Strip")] Strip = 627,
         [Serialize("StructuralMaterial")] StructuralMaterial = 628,
         [Serialize("TrussTemplate")] TrussTemplate = 629,
-        [Serialize("Variab")] Variab = 630,
         [Serialize("loadBrake")] loadBrake = 631,
         [Serialize("loadCentrifugal")] loadCentrifugal = 632,
         [Serialize("loadThermic")] loadThermic = 633

@@ -170,15 +170,14 @@ namespace IDEcontrols.Load
                     IsProjectedColumn.Visibility = Visibility.Collapsed;
                     TypeLoadColumn.Visibility = Visibility.Collapsed;
                     break;
-                case PurposeTypeEnum.Variab:
-                case PurposeTypeEnum.Permanen:                    
+                case PurposeTypeEnum.AreaLoad:
                     TypeLoadColumn.Visibility = Visibility.Collapsed;
                     break;
                 case PurposeTypeEnum.PointLoad:
                     checkBoxSelfWeight.Visibility = Visibility.Collapsed;
                     IsProjectedColumn.Visibility = Visibility.Collapsed;
                     break;
-                case PurposeTypeEnum.Strip:
+                case PurposeTypeEnum.LineLoad:
                     checkBoxSelfWeight.Visibility = Visibility.Collapsed;
                     IsProjectedColumn.Visibility = Visibility.Collapsed;
                     TypeLoadColumn.Visibility = Visibility.Collapsed;
@@ -202,8 +201,7 @@ namespace IDEcontrols.Load
                 case PurposeTypeEnum.Gamma:
                     _dimension = DimensionalFigureEnum.ForcePerVolume;
                     break;
-                case PurposeTypeEnum.Variab:
-                case PurposeTypeEnum.Permanen:
+                case PurposeTypeEnum.AreaLoad:
                     _dimension = DimensionalFigureEnum.ForcePerSurface;
                     break;
                 case PurposeTypeEnum.PointLoad:
@@ -219,7 +217,7 @@ namespace IDEcontrols.Load
                     }
 
                     break;
-                case PurposeTypeEnum.Strip:
+                case PurposeTypeEnum.LineLoad:
                     _dimension = DimensionalFigureEnum.ForcePerLen;
                     break;
                 default:
@@ -594,14 +592,13 @@ namespace IDEcontrols.Load
         {
             float LoadValue_Current = 0.0f;
 
-            // Only Variab, Strip and PuntualLoad take a value from the table. Gamma, Permanen and
-            // any other purpose return 0.
+            // Only area, line and point loads take a value from the table; any other purpose returns 0.
             switch (PurposeType)
             {
-                case PurposeTypeEnum.Variab:
+                case PurposeTypeEnum.AreaLoad:
                     LoadValue_Current = _CombinationCoefficients[IdUseDestination].LoadAreaValue;
                     break;
-                case PurposeTypeEnum.Strip:
+                case PurposeTypeEnum.LineLoad:
                     LoadValue_Current = _CombinationCoefficients[IdUseDestination].LoadLineValue;
                     break;
                 case PurposeTypeEnum.PointLoad:
@@ -1291,11 +1288,11 @@ namespace IDEcontrols.Load
                         {
                             row.Add("Value [kN]");
                         }
-                        else if (_loadTemplate.PurposeType == PurposeTypeEnum.Strip)
+                        else if (_loadTemplate.PurposeType == PurposeTypeEnum.LineLoad)
                         {
                             row.Add("Value [kN/m]");
                         }
-                        else if (_loadTemplate.PurposeType == PurposeTypeEnum.Variab)
+                        else if (_loadTemplate.PurposeType == PurposeTypeEnum.AreaLoad)
                         {
                             row.Add("Value [kN/m²]");
                         }
@@ -1308,7 +1305,7 @@ namespace IDEcontrols.Load
                         row.Add("Psi1");
                         row.Add("Psi2");
 
-                        if (_loadTemplate.PurposeType == PurposeTypeEnum.Variab)
+                        if (_loadTemplate.PurposeType == PurposeTypeEnum.AreaLoad)
                         {
                             row.Add("IsProjected");
                         }
@@ -1342,14 +1339,14 @@ namespace IDEcontrols.Load
                             {
                                 row.Add(item.LoadValue);
                             }
-                            else if (_loadTemplate.PurposeType == PurposeTypeEnum.Strip)
+                            else if (_loadTemplate.PurposeType == PurposeTypeEnum.LineLoad)
                             {
                                 // The stored value is scaled by 100 on export and divided by 100
                                 // on import, so the two stay symmetric. For example, a stored 0.05
                                 // is written as 5 under the kN/m header.
                                 row.Add(item.LoadValue * 100);
                             }
-                            else if (_loadTemplate.PurposeType == PurposeTypeEnum.Variab)
+                            else if (_loadTemplate.PurposeType == PurposeTypeEnum.AreaLoad)
                             {
                                 // The scale factor is 10000, the square of the strip factor. For
                                 // example, a stored 0.0002 is written as 2 under the kN/m² header.
@@ -1369,7 +1366,7 @@ namespace IDEcontrols.Load
                             row.Add(item.Psi1 < 0.0 ? 1.0 : item.Psi1);
                             row.Add(item.Psi2 < 0.0 ? 1.0 : item.Psi2);
 
-                            if (_loadTemplate.PurposeType == PurposeTypeEnum.Variab)
+                            if (_loadTemplate.PurposeType == PurposeTypeEnum.AreaLoad)
                             {
                                 row.Add(item.IsProjected == true ? "yes" : "no");
                             }
@@ -1482,7 +1479,7 @@ namespace IDEcontrols.Load
                                 float Psi2 = Convert.ToSingle(row[7]);
                                 bool IsProjected = false;
 
-                                // The ninth column exists only for Variab templates. For other
+                                // The ninth column exists only for area load templates. For other
                                 // purposes IsProjected stays false.
                                 if (row.Count == 9)
                                 {
@@ -1529,14 +1526,14 @@ namespace IDEcontrols.Load
                                 };
 
                                 //Normalize values
-                                if(_loadTemplate.PurposeType == PurposeTypeEnum.Strip)
+                                if(_loadTemplate.PurposeType == PurposeTypeEnum.LineLoad)
                                 {
                                     // This is the inverse of the export scaling. Both sides must
                                     // change together, or a round trip changes the value. Point
                                     // loads are not scaled in either direction.
                                     loadTempItem.LoadValue = loadTempItem.LoadValue / 100;
                                 }
-                                else if (_loadTemplate.PurposeType == PurposeTypeEnum.Variab)
+                                else if (_loadTemplate.PurposeType == PurposeTypeEnum.AreaLoad)
                                 {
                                     loadTempItem.LoadValue = loadTempItem.LoadValue / 10000;
                                 }
