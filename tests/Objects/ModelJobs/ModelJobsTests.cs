@@ -327,6 +327,16 @@ namespace Histra.Tests.ModelJobs
             Assert.Equal(6, truss.MaterialKey);
             Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(400, 0, 300) }, truss.NodeKeys.Select(k => P(back, k)).OrderBy(p => p.X));
             Assert.False(Element.SuspendEvents);
+
+            // the same line taken as a frame: a frame of the model's section
+            Collections frames = NewModel();
+            frames.Templates.Add(8, new global::Objects.Section.RectangularSectionTemplate { Name = "30x30", B = 30, H = 30, MaterialKey = 6 });
+            Assert.True(DxfIO.ReadLayers(frames, file));
+            frames.Layers.Collection.Values.Single(l => l.Name == "Steel").DxfLine = DxfLineEnum.Frame;
+            WaitFor(a => DxfIO.EndingEvent += new DxfIO.EndingEventHandler(a), a => DxfIO.EndingEvent -= new DxfIO.EndingEventHandler(a),
+                    () => DxfIO.ReadFromFile(frames, file, 1f, new ReferenceSystem(), DxfNormalEnum.OrthogonalDirection));
+            Assert.Empty(frames.Truss.Collection);
+            Assert.Equal(8, Assert.Single(frames.Frames.Collection.Values).SectionTemplateKey);
         }
 
         [Fact]

@@ -1205,7 +1205,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             if (CatchSame(f))
             {
-                EventLoggerAndDebug.MessageBoxWindow.Show("Truss is coincident with another existing Frame!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Truss is coincident with another existing Frame!", Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK));
                 ModelSelector.DeleteElementsInCollectionsIndirectSelected(collections);
                 return true;
             }
