@@ -359,10 +359,13 @@ namespace SollaRia
             else
             {
                 // The rows name nodes and frames by index, and frame forces need lengths and
-                // sections: built here as LoadResultAnalyses builds them, so a model opened from
-                // its file (never loaded in this session) reads its steps too.
-                model.Collections.InitIndicizzazioneBradevia();
-                PreliminaryOperations(model.Collections);
+                // sections: when LoadResultAnalyses has not built them (a model opened from its
+                // file), they are built here once, as it builds them.
+                if (model.Collections._NodeCKeys.Length == 0)
+                {
+                    model.Collections.InitIndicizzazioneBradevia();
+                    PreliminaryOperations(model.Collections);
+                }
                 int id = 0;
                 var analyses = model.Collections.Analyses;
                 var analysis = analyses[AnalysisKey];
