@@ -70,8 +70,11 @@ namespace SolverRuntime.AnalysisProcedure
             LogAnalysisEvent_RaiseEvent("Compute Mass Matrix");
             ModelManager.ComputeM(p, _collections, true);
 
-            // Never ask for more than N - 2 modes. For example, N = 10 with 12 requested gives 8.
-            int nModi = Math.Min(an.NumberOfEigenModes, LS.N - 2);
+            // Never ask for more than N - 2 modes, nor for more than the dofs that carry mass (a
+            // dof without mass has no finite eigenvalue). For example, N = 10 with 12 requested
+            // gives 8; a cantilever of one frame (3 dofs with mass) gives at most 3.
+            int nMass = Enumerable.Range(0, LS.N).Count(i => p.LS.M.Read(i, i) != 0);
+            int nModi = Math.Min(Math.Min(an.NumberOfEigenModes, LS.N - 2), nMass);
             p.NewModeAnalysisEvent_RaiseEvent(an.Key, 1, 0);
             LogAnalysisEvent_RaiseEvent(string.Format("Number of eigenvalues to evaluate = {0}", nModi));
 
@@ -173,7 +176,7 @@ namespace SolverRuntime.AnalysisProcedure
                     // Forwards solver convergence points to the program's error graph.
                     K.ValueGraphErrorEvent += new ModelLibrary.MacroKernel.MacroMath.Matrix.ValueGraphErrorEventHandler(Matrix_ValueGraphErrorEvent);
                     LogAnalysisEvent_RaiseEvent("Compute eigenvalues..");
-                    EigenVal = K.SubSpaceIteration2(M, nModi, LS.N, p.LS.K, an.ConvergenceTolerance);
+                    EigenVal = K.SubSpaceIteration2(M, nModi, nMass, p.LS.K, an.ConvergenceTolerance);
                     // EigenVal[0] is a diagonal matrix of eigenvalues, so its row count is the
                     // number of modes returned. EigenVal[1] holds the matching vectors column by
                     // column.

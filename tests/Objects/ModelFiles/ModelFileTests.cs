@@ -77,7 +77,7 @@ namespace Histra.Tests.ModelFiles
 
             var analysis = new global::Objects.Analyses.Analysis { Key = 1, Name = "Static G1" };
             analysis.States.Add(1, new global::Objects.Analyses.AnalysisState { Key = 1, Combination = 1, Step = 10 });
-            c.Analyses.Add(analysis.Key, analysis);
+            c.Analyses[analysis.Key] = analysis;
 
             // an area and a point load template, one item each, on G1
             foreach (var (key, purpose, value) in new[] { (101, global::UtilityLibrary.Tipi.PurposeTypeEnum.AreaLoad, 2.5f), (102, global::UtilityLibrary.Tipi.PurposeTypeEnum.PointLoad, 10f) })
