@@ -359,12 +359,13 @@ namespace IDEcontrols
             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
         }
         /// <summary>
-        /// Openings force the 3D view and draw on the Panel layer. Any selected elements are
-        /// cleared so the opening is not applied to a stale selection.
+        /// Openings set the geometric view, where the element search offers the panel to pick, and
+        /// draw on the Panel layer. Any selected elements are cleared so the opening is not applied
+        /// to a stale selection.
         /// </summary>
         public void DrawOpeningBy2Points()
         {
-            _viewTypeCurrent = ViewTypeEnum.View3D;
+            _viewTypeCurrent = ViewTypeEnum.Geometric;
             ModelSelector.DeSelect();
             ModelDesigner.ClearTempNodes();
             // The returned camera is discarded. SetCurrentLevel below fetches it again.

@@ -270,9 +270,9 @@ namespace IDEcontrols
 
         public void Stretching()
         {
-            // Stretch mode marks the view as Inactive before the mode change is announced to
-            // subscribers.
-            _viewTypeCurrent = ViewTypeEnum.Inactive;
+            // Stretch mode sets the geometric view, where the element search offers the frames,
+            // panels and barrel vaults it stretches, before the mode change is announced.
+            _viewTypeCurrent = ViewTypeEnum.Geometric;
             ModelManagement.ModelSelector.DeSelect();
             ModelManagement.ModelDesigner.ClearTempNodes();
             // Clearing the base point forces the stretch operation to ask for a new one, instead

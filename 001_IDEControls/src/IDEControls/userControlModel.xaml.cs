@@ -49,6 +49,10 @@ namespace IDEcontrols
 
                     case ModeOfUseEnum.SelectingByClick:
 
+                    case ModeOfUseEnum.MovingSelectingObjectsByClick:
+
+                    case ModeOfUseEnum.CopyingSelectingObjectsByClick:
+
                     case ModeOfUseEnum.AddDirectionalLoad:
 
                     case ModeOfUseEnum.NoOperation:

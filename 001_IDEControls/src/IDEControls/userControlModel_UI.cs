@@ -287,22 +287,22 @@ namespace IDEcontrols
                         break;
                     }
                 // WPF reports Alt combinations as Key.System, with the real key in SystemKey.
-                // Alt+C toggles between the undeformed and deformed views.
+                // Alt+C toggles between the geometric and computational views.
                 case System.Windows.Input.Key.System:
                     {
                         if (e.SystemKey == System.Windows.Input.Key.C)
                         {
                             // The model is recomputed only when it is unlocked. The view still
-                            // switches to deformed, and the mode resets to node selection, either
-                            // way.
-                            if (_viewTypeCurrent == ViewTypeEnum.Undeformed)
+                            // switches to computational, and the mode resets to node selection,
+                            // either way.
+                            if (_viewTypeCurrent == ViewTypeEnum.Geometric)
                             {
                                 //enabled only if model isn't locked
                                 if (!(model.IsLocked)) UpdateComputationalModel();
-                                _viewTypeCurrent = ViewTypeEnum.Deformed;
+                                _viewTypeCurrent = ViewTypeEnum.Computational;
                                 _modeOfUseCurrent = ModeOfUseEnum.SelectNode;
                             }
-                            else DrawUndeformed(ViewTypeEnum.Undeformed);
+                            else DrawUndeformed(ViewTypeEnum.Geometric);
                             NewModeOfUseChangeEvent(ResponseTypeEnum.None);
                         }
                         break;

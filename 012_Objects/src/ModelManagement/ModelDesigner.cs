@@ -1079,7 +1079,7 @@ namespace ModelManagement
                         TryAddNode(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.DesignFrame:
+                case ModeOfUseEnum.LinearMeasurement:
                     {
                         if (byCoordinate)
                         {
@@ -1090,15 +1090,15 @@ namespace ModelManagement
                             AddNodeInNodes(ref camera, ModeOfUse, ref collections);
                         }
 
-                        // Frame mode only reports that two nodes exist. The frame is not built
-                        // here.
+                        // The measurement only reports that two nodes exist; the control then
+                        // measures the distance between them.
                         if (_nodes.Count == 2)
                         {
                             EntityIsAdded = true;
                         }
                         break;
                     }
-                case ModeOfUseEnum.Beam:
+                case ModeOfUseEnum.DesignSteelBar:
                     {
                         if (byCoordinate)
                         {
@@ -1111,7 +1111,7 @@ namespace ModelManagement
 
                         break;
                     }
-                case ModeOfUseEnum.MeshLine:
+                case ModeOfUseEnum.DesignFrame:
                     {
                         List<int> kNodsincom = NodeKeysInComune_ElementsSelected();
                         if (byCoordinate)
@@ -1123,8 +1123,8 @@ namespace ModelManagement
                             AddNodeInNodes(ref camera, ModeOfUse, ref collections);
                         }
 
-                        // In mesh-line mode, the pick must be one of the highlighted shared nodes.
-                        // Otherwise the pick is removed and nothing is added.
+                        // With elements selected, the pick must be one of the highlighted shared
+                        // nodes. Otherwise the pick is removed and nothing is added.
                         if ((kNodsincom.Count() > 0 && _nodes.Count > 0))
                         {
                             int lastKey = _nodes.Collection.Last().Value.Key;
@@ -1165,7 +1165,7 @@ namespace ModelManagement
                         EntityIsAdded = TryAddTruss(ref collections);
                         break;
                     }
-                case ModeOfUseEnum.Solid:
+                case ModeOfUseEnum.AreaMeasurement:
                     {
                         if (byCoordinate)
                         {
@@ -1451,6 +1451,7 @@ namespace ModelManagement
                         break;
                     }
                 case ModeOfUseEnum.DesignDomeBy4Points:
+                case ModeOfUseEnum.DesignDomeBy5Points:
                     {
                         // The storey checks run only before the first pick. Later picks of the
                         // same dome may be outside the storey.
@@ -1478,15 +1479,15 @@ namespace ModelManagement
                             AddNodeInNodes(ref camera, ModeOfUse, ref collections);
                         }
 
-                        EntityIsAdded = TryAddDomeBy4Points(ref camera, ref collections);
+                        EntityIsAdded = ModeOfUse == ModeOfUseEnum.DesignDomeBy5Points ? TryAddDomeBy5Points(ref camera, ref collections) : TryAddDomeBy4Points(ref camera, ref collections);
 
                         if (!EntityIsAdded)
                         {
-                            if (_nodes.Count < 2)
+                            if (_nodes.Count < 2 || _nodes.Count == 4)
                             {
                                 // After the first pick, the drawing plane becomes horizontal
                                 // through that node so that the radius is picked at the same
-                                // level.
+                                // level; so it does again for the second radius, the fifth pick.
                                 DrawingPlane.SetBottomPlane(_nodes.Collection[1].Point, _nodes.Collection[1].Point + Vector3.UnitX, _nodes.Collection[1].Point + Vector3.UnitY);
                             }
                             else
@@ -3050,7 +3051,22 @@ namespace ModelManagement
                 ClearTempNodes();
             }
         }
-        private static bool TryAddDomeBy4Points(ref Camera camera, ref Collections collections)
+        /// <summary>
+        /// The four picks of TryAddDomeBy4Points and a fifth on the base plane, whose distance from
+        /// the centre is the second plan radius (Ray2, along e2).
+        /// </summary>
+        private static bool TryAddDomeBy5Points(ref Camera camera, ref Collections collections)
+        {
+            if (_nodes.Count == 5)
+            {
+                Vector3 point5 = _nodes.Get(5).Point;
+                point5.Z = _nodes.Get(1).Z;
+                _nodes.RemoveByKey(5);
+                return TryAddDomeBy4Points(ref camera, ref collections, (point5 - _nodes.Get(1).Point).Length());
+            }
+            return false;
+        }
+        private static bool TryAddDomeBy4Points(ref Camera camera, ref Collections collections, float Ray2 = 0)
         {
             if (_nodes.Count == 4)
             {
@@ -3073,7 +3089,7 @@ namespace ModelManagement
                 dome.ThicknessBottom = _domeThickness;
                 dome.ThicknessTop = _domeThickness;
                 dome.Ray1 = (n0.Point - point1).Length();
-                dome.Ray2 = dome.Ray1;
+                dome.Ray2 = Ray2 > 0 ? Ray2 : dome.Ray1;
                 dome.Ray3 = (point2 - n0.Point).Length();
                 dome.QuadLengthMax = Mesher.DomeMesher.QuadLengthMax;
                 dome.QuadNumMinHorizontal = Mesher.DomeMesher.QuadNumMinHorizontal;
@@ -3116,6 +3132,7 @@ namespace ModelManagement
                 }
 
                 float rad = dome.Ray1 * (float)Math.Cos(alfa);
+                float rad2 = dome.Ray2 * (float)Math.Cos(alfa);
                 // The picked nodes are replaced by the nodes the dome stores: the centre, the top
                 // centre, four base points on ±e1 and ±e2, and, if present, four ring points. Only
                 // the centre node object is kept.
@@ -3132,8 +3149,8 @@ namespace ModelManagement
                 {
                     AddNodeInNodes(ref collections, point2 + (rad * e1));
                     AddNodeInNodes(ref collections, point2 - (rad * e1));
-                    AddNodeInNodes(ref collections, point2 + (rad * e2));
-                    AddNodeInNodes(ref collections, point2 - (rad * e2));
+                    AddNodeInNodes(ref collections, point2 + (rad2 * e2));
+                    AddNodeInNodes(ref collections, point2 - (rad2 * e2));
                 }
                 int n_x = 0;
                 foreach (Node nx in _nodes.Collection.Values)

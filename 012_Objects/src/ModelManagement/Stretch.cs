@@ -55,13 +55,13 @@ namespace ModelManagement
                             exec = true;
                             break;
                         }
-                    case ElementTypeEnum.Frame:
+                    case ElementTypeEnum.GeometryFrame:
                         {
 
                             exec = true;
                             break;
                         }
-                    case ElementTypeEnum.Arch:
+                    case ElementTypeEnum.BarrelVault:
                         {
                             // Builds two temporary crown points so the user can pick them like
                             // nodes. Each sits above the midpoint of one edge, raised by that
@@ -162,12 +162,12 @@ namespace ModelManagement
                                     }
                                     else
                                     {
-                                        MessageBoxWindow.Show("Error 101 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
+                                        JobDialogs.Show(() => MessageBoxWindow.Show("Error 101 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK));
                                     }
                                     break;
 
                                 }
-                            case ElementTypeEnum.Frame:
+                            case ElementTypeEnum.GeometryFrame:
                                 {
                                     // Same flow as for a panel, without the drawing-plane step.
                                     // The fourth argument of AddNodeInNodes differs from the panel
@@ -201,11 +201,11 @@ namespace ModelManagement
                                     }
                                     else
                                     {
-                                        MessageBoxWindow.Show("Error 102 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
+                                        JobDialogs.Show(() => MessageBoxWindow.Show("Error 102 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK));
                                     }
                                     break;
                                 }
-                            case ElementTypeEnum.Arch:
+                            case ElementTypeEnum.BarrelVault:
                                 {
                                     // A barrel can be grabbed by a corner node or by one of its
                                     // two crown points. Corners are tried first, then crown 1,
@@ -272,7 +272,7 @@ namespace ModelManagement
                                     }
                                     else
                                     {
-                                        MessageBoxWindow.Show("Error 102 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
+                                        JobDialogs.Show(() => MessageBoxWindow.Show("Error 102 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK));
                                     }
                                     break;
                                 }
@@ -282,7 +282,7 @@ namespace ModelManagement
                     }
                 case UtilityLibrary.Tipi.ModeOfUseEnum.StretchingSelectingEndPoint:
                     {
-                        if (_elementSelected.TypeElem == ElementTypeEnum.Frame)
+                        if (_elementSelected.TypeElem == ElementTypeEnum.GeometryFrame)
                         {
                             if (byCoord)
                             {
@@ -312,7 +312,7 @@ namespace ModelManagement
                         }
                         else
                         {
-                            MessageBoxWindow.Show("Error 110 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
+                            JobDialogs.Show(() => MessageBoxWindow.Show("Error 110 in ModelStretching", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK));
                         }
 
                         // On success, all temporary nodes and the barrel's crown points are
@@ -320,7 +320,7 @@ namespace ModelManagement
                         // base pick stays and the user can try another end point.
                         if (StartStretch)
                         {
-                            if (_elementSelected.TypeElem == ElementTypeEnum.Arch)
+                            if (_elementSelected.TypeElem == ElementTypeEnum.BarrelVault)
                             {
                                 BarrelVault arco = _elementSelected.GetAs<BarrelVault>();
                                 arco.NodeInKey1 = null;
@@ -465,7 +465,7 @@ namespace ModelManagement
                         panel.IsGeometryModified = true;
                         break;
                     }
-                case ElementTypeEnum.Frame:
+                case ElementTypeEnum.GeometryFrame:
                     {
                         GeometryFrame array = _elementSelected.GetAs<GeometryFrame>();
 
@@ -487,7 +487,7 @@ namespace ModelManagement
                         array.IsGeometryModified = true;
                         break;
                     }
-                case ElementTypeEnum.Arch:
+                case ElementTypeEnum.BarrelVault:
                     {
                         BarrelVault arco = _elementSelected.GetAs<BarrelVault>();
 
@@ -516,7 +516,7 @@ namespace ModelManagement
                             }
                             else
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show("Unable stretching because barrel ray is not positive", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                                JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Unable stretching because barrel ray is not positive", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK));
                                 return false;
                             }
                         }
@@ -530,7 +530,7 @@ namespace ModelManagement
                             }
                             else
                             {
-                                EventLoggerAndDebug.MessageBoxWindow.Show("Unable stretching because barrel ray is not positive", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                                JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Unable stretching because barrel ray is not positive", UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK));
                                 return false;
                             }
                         }

@@ -915,9 +915,6 @@ namespace UtilityLibrary.Tipi
         /// <summary>
         /// Values named by the 001 IDE controls.
         /// </summary>
-        Deformed = 13,
-        Inactive = 14,
-        Undeformed = 16,
         XYView = 17,
         ZXView = 18
     }

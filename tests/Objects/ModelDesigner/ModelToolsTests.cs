@@ -48,12 +48,14 @@ namespace Histra.Tests.ModelTools
             ModelDesigner.ClearTempNodes();
         }
 
-        bool Draw(ModeOfUseEnum mode, params Vector3[] points)
+        bool Draw(ModeOfUseEnum mode, params Vector3[] points) => Draw(mode, true, points);
+
+        bool Draw(ModeOfUseEnum mode, bool clear, params Vector3[] points)
         {
             bool done = false;
             foreach (Vector3 p in points)
                 done = ModelDesigner.TryAddElementByCoordinate(ref _camera, ref _c, ViewTypeEnum.View3D, mode, p, Dir);
-            ModelDesigner.ClearTempNodes();
+            if (clear) ModelDesigner.ClearTempNodes();
             return done;
         }
 
@@ -99,6 +101,70 @@ namespace Histra.Tests.ModelTools
             Assert.Equal(wall.Key, op.ParentKey);
             Assert.Equal(150, op.Ztop - op.Zbottom, 1);
             Assert.Equal(100, op.Alfa2 - op.Alfa1, 1);
+        }
+
+        [Fact]
+        public void FramesMeasurementsSteelBarsAndFivePointDomesTakeThePicksOfTheModeTheirToolSets()
+        {
+            // DrawFrame: a frame from two picks, of the designer's section 8.
+            _c.Templates.Add(8, new RectangularSectionTemplate { Name = "sec", B = 30, H = 50, MaterialKey = 1 });
+            Draw(ModeOfUseEnum.DesignFrame, new Vector3(0, 0, 0), new Vector3(0, 400, 0));
+            Frame frame = Assert.Single(_c.Frames.Collection.Values);
+            Assert.Equal(400, frame.L, 1);
+
+            // LinearMeasurement: true at the second pick, the two picks kept for SetModeOfUse to measure.
+            var a = new Vector3(0, 0, 0); var b = new Vector3(300, 400, 0);
+            ModelDesigner.TryAddElementByCoordinate(ref _camera, ref _c, ViewTypeEnum.Geometric, ModeOfUseEnum.LinearMeasurement, a, Dir);
+            Assert.True(ModelDesigner.TryAddElementByCoordinate(ref _camera, ref _c, ViewTypeEnum.Geometric, ModeOfUseEnum.LinearMeasurement, b, Dir));
+            Assert.Equal(500, Vector3.Distance(ModelDesigner.Nodes.Get(1).Point, ModelDesigner.Nodes.Get(2).Point), 1);
+            ModelDesigner.ClearTempNodes();
+
+            // AreaMeasurement: every pick kept, for the context menu's area item.
+            Assert.False(Draw(ModeOfUseEnum.AreaMeasurement, false, new Vector3(0, 0, 0), new Vector3(200, 0, 0), new Vector3(200, 100, 0), new Vector3(0, 100, 0)));
+            Assert.Equal(20000, global::UtilityLibrary.Matematics.Operations.Area(ModelDesigner.Nodes.Collection.Values.Select(n => n.Point).ToArray(), true), 1);
+            ModelDesigner.ClearTempNodes();
+
+            // DrawSteelBar: every pick kept, so the context menu offers its item at four (even) picks;
+            // the item builds the bar of the designer's steel material (6) on them.
+            _c.Templates.Add(6, new SteelMaterial { Name = "steel" });
+            Draw(ModeOfUseEnum.DesignSteelBar, false, new Vector3(1000, 0, 0), new Vector3(1000, 0, 200), new Vector3(1100, 0, 0), new Vector3(1100, 0, 200));
+            Assert.Equal(4, ModelDesigner.Nodes.Count);
+            Assert.True(ModelDesigner.TryAddSteelBarMeshLine(ref _c, -1));
+            Assert.Equal(4, Assert.Single(_c.SteelBarMeshLines.Collection.Values).NodeKeys.Count);
+
+            // DrawDomeBy5Points: the picks of the 4-point dome, then the second plan radius (150).
+            Assert.True(Draw(ModeOfUseEnum.DesignDomeBy5Points, new Vector3(2000, 0, 0), new Vector3(2200, 0, 0),
+                             new Vector3(2000, 0, 200), new Vector3(2000, 0, 200), new Vector3(2000, 150, 0)));
+            Dome dome = Assert.Single(_c.Domes.Collection.Values);
+            Assert.Equal(200, dome.Ray1, 1);
+            Assert.Equal(150, dome.Ray2, 1);
+        }
+
+        [Fact]
+        public void StretchingMovesTheGrabbedEndOfAGeometryFrameAndTheCornerOfABarrelVault()
+        {
+            var bct = new BeamColumnTemplate { Name = "beam" };
+            bct.ItemList.Add(1, new BeamColumnTemplateItem { Key = 1, ParentKey = 26, L = 1, SectionKey = 8 });
+            _c.Templates.Add(8, new RectangularSectionTemplate { Name = "sec", B = 30, H = 50, MaterialKey = 1 });
+            _c.Templates.Add(26, bct);
+            Draw(ModeOfUseEnum.DesignGeometryFrameBy2Points, new Vector3(0, 0, 0), new Vector3(500, 0, 0));
+            Draw(ModeOfUseEnum.DesignBarrelVaultBy3Points, new Vector3(1000, 0, 0), new Vector3(1000, 400, 0), new Vector3(1300, 200, 0));
+            GeometryFrame gf = Assert.Single(_c.GeometryFrames.Collection.Values);
+            BarrelVault vault = Assert.Single(_c.BarrelVaults.Collection.Values);
+            // Stretching() starts at the pick; the left button handler prepares the element picked,
+            // then hands the base and end clicks to DoStretching with the step's mode.
+            foreach (var (el, from, to) in new (Element, Vector3, Vector3)[] { (gf, new Vector3(500, 0, 0), new Vector3(800, 0, 0)),
+                                                                             (vault, new Vector3(1000, 400, 0), new Vector3(1000, 600, 0)) })
+            {
+                ModelSelector.TryAddElementSelected(el);
+                Assert.True(ModelStretching.PrepareStretching(ref _c));
+                ModelSnapOperations.SnapFound.SetSnap(SnapTypeEnum.EndPoint, from);
+                Assert.True(ModelStretching.DoStretching(ref _camera, ref _c, Dir, ModeOfUseEnum.StretchingSelectingBasePoint));
+                ModelSnapOperations.SnapFound.SetSnap(SnapTypeEnum.EndPoint, to);
+                Assert.True(ModelStretching.DoStretching(ref _camera, ref _c, Dir, ModeOfUseEnum.StretchingSelectingEndPoint));
+                Assert.Contains(el.GetNodeKeysList(), k => Vector3.Distance(_c.Nodes.Get(k).Point, to) < 0.01f);
+            }
+            Assert.Equal(800, (_c.Nodes.Get(gf.NodeKeys[1]).Point - _c.Nodes.Get(gf.NodeKeys[0]).Point).Length(), 1);
         }
 
         [Fact]

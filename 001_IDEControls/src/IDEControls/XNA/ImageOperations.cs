@@ -133,7 +133,7 @@ namespace IDEcontrols.XNA
 
             _graphicsDevice.Clear(ClearOptions.Target | ClearOptions.Stencil | ClearOptions.DepthBuffer, DefaultValues.BackgroundColor, 1.0f, 0);
 
-            ModelDrawer.Draw(_graphicsDevice, _camera, ref _model.Collections, ViewTypeEnum.Deformed, ModeOfUseEnum.SelectNode, false, true);
+            ModelDrawer.Draw(_graphicsDevice, _camera, ref _model.Collections, ViewTypeEnum.Computational, ModeOfUseEnum.SelectNode, false, true);
 
             // A render target must be unbound before it can be read as a texture.
             _graphicsDevice.SetRenderTarget(null);
@@ -204,7 +204,7 @@ namespace IDEcontrols.XNA
 
             _graphicsDevice.Clear(ClearOptions.Target | ClearOptions.Stencil | ClearOptions.DepthBuffer, DefaultValues.BackgroundColor, 1.0f, 0);
 
-            ModelDrawer.Draw(_graphicsDevice, _camera, ref _model.Collections, ViewTypeEnum.Deformed, ModeOfUseEnum.SelectNode, false, true);
+            ModelDrawer.Draw(_graphicsDevice, _camera, ref _model.Collections, ViewTypeEnum.Computational, ModeOfUseEnum.SelectNode, false, true);
 
             // Unbinds the target before its pixels are written to the stream.
             _graphicsDevice.SetRenderTarget(null);

@@ -59,8 +59,8 @@ true)
             if (CatchSame(ref collections, t))
             {
                 if (WarningMessage)
-                { if (MessageBoxWindow.Show("SteelBarMeshLine is coincident with another existing SteelBarMeshLine!", UtilityLibrary.Software.NameHiStrA,
-                        System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand, System.Windows.MessageBoxResult.OK) == System.Windows.MessageBoxResult.OK)
+                { if (JobDialogs.Ask(() => MessageBoxWindow.Show("SteelBarMeshLine is coincident with another existing SteelBarMeshLine!", UtilityLibrary.Software.NameHiStrA,
+                        System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand, System.Windows.MessageBoxResult.OK) == System.Windows.MessageBoxResult.OK, true))
                     {
                         // A rejected line leaves behind whatever was gathered in the indirect
                         // selection for it, such as its nodes, so that is deleted here.
