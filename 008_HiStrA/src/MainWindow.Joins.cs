@@ -47,6 +47,7 @@ namespace WindowsHistra
     /// <summary>Run once by the constructor: the menus of the parts' commands and the controls hosted beside the model.</summary>
     void JoinParts()
     {
+      // the editor's pages follow the licensed edition (Ordering): a purpose is offered when the editor's page list holds it
       foreach (var (text, purpose) in new[] {
         ("Masonry materials", PurposeTypeEnum.MasonryMaterial), ("Steel materials", PurposeTypeEnum.SteelMaterial),
         ("Elastic materials", PurposeTypeEnum.ElasticMaterial), ("Fibre materials", PurposeTypeEnum.FiberMaterial),
@@ -56,13 +57,13 @@ namespace WindowsHistra
         ("Area loads", PurposeTypeEnum.AreaLoad), ("Line loads", PurposeTypeEnum.LineLoad), ("Point loads", PurposeTypeEnum.PointLoad),
         ("Vault loads", PurposeTypeEnum.VaultLoad), ("Vehicle loads", PurposeTypeEnum.VehicleLoad),
         ("Dynamic load functions", PurposeTypeEnum.LoadDynamicFunction), ("Spectra", PurposeTypeEnum.AccSpectrum),
-        ("Groups", PurposeTypeEnum.GroupObjects), ("Schemes", PurposeTypeEnum.Schema) })
+        ("Groups", PurposeTypeEnum.GroupObjects), ("Schemes", PurposeTypeEnum.Schema) }.Where(p => PurposeTypeManager.GetPurposeTypeGroup(p.Item2, false).Contains(p.Item2)))
         AddItems(TemplatesMenu, (text, () => EditTemplates(text, purpose)));
 
       AddItems(ToolsMenu,
         ("Nodes", () => ucm.DrawNodes()), ("Frames", () => ucm.DrawFrame()), ("Trusses", () => ucm.DrawTruss()),
         ("Trusses (advanced)", () => ucm.DrawTrussAdvanced()), ("Steel bars", () => ucm.DrawSteelBar()),
-        ("Quads", () => ucm.DrawQuad()), ("Quads by polygon base", () => ucm.DrawQuadByPoligonBase()), ("Vertices", () => ucm.DrawVertex()),
+        ("Quads", () => ucm.DrawQuad()), ("Vertices", () => ucm.DrawVertex()),
         ("Slabs", () => ucm.DrawSlab()), ("Geometry slabs", () => ucm.DrawGeometrySlab()), ("Links by 2 points", () => ucm.DrawLinksBy2Points()),
         ("Reference lines by 2 points", () => ucm.DrawLineReferenceBy2Points()),
         ("Geometry panels by 4 points", () => ucm.DrawGeometryPanelBy4Points()), ("Geometry panels by 2 points", () => ucm.DrawGeometryPanelBy2Point()),
@@ -98,6 +99,10 @@ namespace WindowsHistra
       FindElements.FindElementsEvent += (s, e) => FindElements.ListElementsFound.AddRange(ModelSelector.SelectByName(ref ucm.model.Collections, e.Name));
       FindElements.FindElementsSelectedEvent += (s, e) => ucm.Redraw();
       CoordinateInput.PointCoord += (s, e) => ucm.CoordPointControl(e.V);
+      // relative input starts from the last point picked for the drawing tool, as the model control's own typed input does
+      CoordinateInput.PreviewMouseDown += (s, e) => { if (ModelDesigner.Nodes.Count > 0) CoordinateInput.SetFirstPoint(ModelDesigner.Nodes.Last().Point); };
+      UndoRedoOperations.AddUndoEvent += (key, text) => UndoRedoStates();
+      UndoRedoOperations.AddRedoEvent += (key, text) => UndoRedoStates();
 
       // the external solver's step reaches the model from its result file, the analysis name + ".num"
       // in the results directory, as OutputManager.LoadResultAnalyses names it
@@ -127,20 +132,37 @@ namespace WindowsHistra
       ucm.Redraw();
     }
 
+    /// <summary>The last change recorded by 012's UndoRedoOperations, undone or redone on the model; the selection is dropped, as its elements may be replaced.</summary>
+    void Undo_Click(object sender, RoutedEventArgs e) { UndoRedoOperations.ExecuteLastUndo(ref ucm.model.Collections); ucm.Deselect(); UndoRedoStates(); }
+
+    void Redo_Click(object sender, RoutedEventArgs e) { UndoRedoOperations.ExecuteLastRedo(ref ucm.model.Collections); ucm.Deselect(); UndoRedoStates(); }
+
+    /// <summary>Undo and Redo are offered while their register holds a change.</summary>
+    void UndoRedoStates() { Dispatcher.BeginInvoke((Action)(() => { UndoItem.IsEnabled = UndoRedoOperations.Undo.Count > 0; RedoItem.IsEnabled = UndoRedoOperations.Redo.Count > 0; })); }
+
+    /// <summary>
+    /// The session's textures; the one picked becomes the texture of the material template of the
+    /// first selected element, and so of every element of that material.
+    /// </summary>
     void Textures_Click(object sender, RoutedEventArgs e)
     {
-      new TexturesEditWindow(ref ucm.model, ucm.SessionDirPathAbsolute) { Owner = this }.ShowDialog();
+      var element = ModelSelector.FirstElementSelected() as Objects.Element;
+      ucm.model.Collections.Templates.TryGetValue(element?.GetMaterialKey() ?? 0, out Objects.Template.TemplateBase material);
+      var window = new TexturesEditWindow(ref ucm.model, ucm.SessionDirPathAbsolute, material?.IdTexture ?? 1) { Owner = this };
+      if (material != null) window.TextureSelected += a => material.IdTexture = a.IdTexture;
+      window.ShowDialog();
       OpenModelOperations.InitTexture(ucm.SessionDirPathAbsolute, model.Collections, ucm.GetDevice());
       ucm.Redraw();
     }
 
     void Interactions_Click(object sender, RoutedEventArgs e) { new IDEcontrols.Template.InteractionsUserControl { Owner = this }.ShowDialog(); }
 
-    /// <summary>A fibre on the chosen face of each selected quad and vertex, when the window closes with OK.</summary>
+    /// <summary>A fibre of the chosen material on the chosen face of each selected quad and vertex, when the window closes with OK.</summary>
     void Fibers_Click(object sender, RoutedEventArgs e)
     {
       var window = new IDEcontrols.Edit.FibersWindow(model) { Owner = this };
-      if (window.ShowDialog() != true) return;
+      if (window.ShowDialog() != true || window.FiberKey == 0) return;
+      ModelDesigner.FiberMaterialKey = window.FiberKey; // the material the designer gives the fibre it adds
       var selected = ModelSelector.CollectionsDirectSelected;
       foreach (object element in selected.Quads.Collection.Values.Cast<object>().Concat(selected.Vertices.Collection.Values))
         ModelDesigner.TryAddFiber(ref ucm.model.Collections, window.FiberKey, element, window.Face);
@@ -157,9 +179,14 @@ namespace WindowsHistra
       Dialog("Model data", new StackPanel { Children = { new CommonIDEControls.VitaUtile(), knowledge } }).ShowDialog();
     }
 
-    /// <summary>The bridge wizard's scheme page: the load schemes of each combination.</summary>
+    /// <summary>
+    /// The bridge wizard's scheme page: the load schemes of each combination. A bridge with no
+    /// scheme yet gets the default schemes of its lanes and loads, and their combinations.
+    /// </summary>
     void SchemaCombinations_Click(object sender, RoutedEventArgs e)
     {
+      if (!ucm.model.Collections.Templates.Values.Any(t => t.PurposeType == PurposeTypeEnum.Schema))
+        new IDEcontrolsLibrary.EditTemplateUtility().SetDefaultSchemaTemplate(ucm.model.Collections.Templates, ucm.SessionDirPathAbsolute);
       Dialog("Schemes and combinations", new IDEcontrols.Template.Load.SchemaCombinationAssignmentUserControl(ref ucm.model.Collections.Templates)).ShowDialog();
     }
 

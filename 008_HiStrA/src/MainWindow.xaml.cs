@@ -107,6 +107,10 @@ namespace WindowsHistra
 
     void Joined()
     {
+      // the undo history (static in 012) starts again with each model
+      UndoRedoOperations.Undo.Clear();
+      UndoRedoOperations.Redo.Clear();
+      UndoRedoStates();
       ucm.InitModelEvents();
       ucm.UserFilePathAndName = model.UserFilePathAndName;
       LoadBar.init(ref ucm.model.Collections, ucm.SessionDirPathAbsolute);
@@ -194,20 +198,43 @@ namespace WindowsHistra
       var bar = new ProgressBar { Height = 14, Maximum = 1 };
       var scale = new IDEcontrols.ToolBarControl.ResponseControlInSolving();
       scale.RedrawEvent += (s, a) => ucm.Redraw();
+      // 007's solver stops at its next check of the flag, leaving the analyses not run to be executed
+      var solver = new SolverRuntime.Program();
+      var stop = new Button { Content = "Stop", IsEnabled = !readExternalResults && Software.Solver != SolverEnum.Bradevia };
+      stop.Click += (s, a) => solver.stop = true;
       var panel = new DockPanel();
       DockPanel.SetDock(scale, Dock.Top);
+      DockPanel.SetDock(stop, Dock.Bottom);
       DockPanel.SetDock(bar, Dock.Bottom);
       panel.Children.Add(scale);
+      panel.Children.Add(stop);
       panel.Children.Add(bar);
       panel.Children.Add(log);
       var solverWindow = new Window { Owner = this, Title = Software.NameHiStrA, Width = 600, Height = 400, Content = panel };
+      Thread thread = null;
+      // rendering resumes on closing, so the window stays open until the run has ended
+      solverWindow.Closing += (s, a) => a.Cancel = thread.IsAlive;
       solverWindow.Closed += ucm.WindowSolver_Closed;
       Action<string> onLog = v => Dispatcher.BeginInvoke((Action)(() => log.AppendText(v + Environment.NewLine)));
       Action<double> onProgress = v => Dispatcher.BeginInvoke((Action)(() => bar.Value = v));
       Action<bool> onSaving = done => { if (done) Dispatcher.Invoke((Action)(() => SaveModelOperations.SaveModel(model, ucm.SessionDirPathAbsolute, model.UserFilePathAndName))); };
       ucm.StopRendering = true;
       ModelLibrary.Model m = model;
-      var thread = new Thread(() =>
+      // the solver's graphs in 001's Graph2D, one window for each kind (capacity curve, time history,
+      // convergence error) and title; each new graph of a title starts its line again
+      var graphs = new IDEcontrols.Graph2D[3];
+      var last = new Point?[3];
+      Action<int, string> newGraph = (kind, title) => Dispatcher.BeginInvoke((Action)(() =>
+      {
+        if (graphs[kind]?.Title != title) { graphs[kind] = new IDEcontrols.Graph2D { Owner = solverWindow, Title = title }; graphs[kind].Show(); }
+        last[kind] = null;
+      }));
+      Action<int, double, double> addPoint = (kind, x, y) => Dispatcher.BeginInvoke((Action)(() =>
+      {
+        if (last[kind] is Point p) graphs[kind].DrawLine(new[] { p.X, x }, new[] { p.Y, y }, 1);
+        last[kind] = new Point(x, y);
+      }));
+      thread = new Thread(() =>
       {
         if (readExternalResults)
         {
@@ -228,11 +255,18 @@ namespace WindowsHistra
         }
         else
         {
-          var solver = new SolverRuntime.Program();
           solver.LogAnalysisEvent += v => onLog(v);
           solver.ProgressAnalysisEvent += v => onProgress(v);
           solver.NewAnalysisEvent += name => onLog(name);
           solver.SavingRequestEvent += done => onSaving(done);
+          // the reaction against the last model point's displacement, the size of the control
+          // point's displacement in time, and the error of each iteration
+          solver.NewGraphStaticAnalysisEvent += (an, combination, name, dir, method) => newGraph(0, name);
+          solver.ValueGraphStaticAnalysisEvent += (step, time, values, dir) => addPoint(0, values[values.Length - 1], values[0]);
+          solver.NewGraphDynamicAnalysisEvent += (an, combination, name) => newGraph(1, name);
+          solver.ValueGraphDynamicAnalysisEvent += (step, time, ux, uy, uz, fx, fy, fz) => addPoint(1, time, Math.Sqrt(ux * ux + uy * uy + uz * uz));
+          solver.NewGraphErrorEvent += (name, dof, errors) => newGraph(2, "Error: " + name);
+          solver.ValueGraphErrorEvent += (iteration, error, dof, errors) => addPoint(2, iteration, error);
           solver.RunAnalyses(ref m);
         }
         onLog("End");
@@ -281,13 +315,57 @@ namespace WindowsHistra
       new ReportLibrary.ReportWindow(ModelLibrary.Model.GetPathSessionDir(), UtilityLibrary.DefaultValues.lastUserPath, model) { Owner = this }.ShowDialog();
     }
 
-    /// <summary>Chapters 5 (nonlinear static analyses) and 8 (modes) take 016's pictures.</summary>
+    /// <summary>
+    /// The charts frmTab2's chapters read (it captures the model's views, modes and vehicle loads
+    /// itself, chapter 8 among them): chapter 5 the spectra (spectrumgraph.png), 9 the pushover
+    /// (capacity) curves, as the response bar draws them, and 10 the assessments' curves, as the
+    /// seismic window draws them.
+    /// </summary>
     void CaptureFigures(bool ch5, bool ch8, bool ch9, bool ch10)
     {
-      var capture = new ReportLibrary.Report.ImageCapture();
-      ViewDirectionEnum[] views = { ViewDirectionEnum.View3D };
-      if (ch5) capture.SaveImageLastStepAnalysis(model, 1f, new[] { ResponseTypeEnum.Displacements }, views);
-      if (ch8) capture.SaveImageModes(model, new[] { ResponseTypeEnum.Displacements }, views);
+      string dir = ModelLibrary.Model.GetImagesReportDir();
+      System.IO.Directory.CreateDirectory(dir);
+      var c = model.Collections;
+      if (ch5)
+      {
+        var graph = new IDEcontrols.CustomStandard.GraphichsUserControl();
+        graph.Set("", "T [s]", "Se [g]", "", DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure);
+        foreach (var sr in c.SpectralResponses.Values)
+        {
+          sr.GetData(out double[] T, out double[] A);
+          graph.AddCurve(T, A, DefaultValues.Colors[c.SpectralResponses.IndexOfValue(sr)], sr.Name);
+        }
+        graph.SetSize(800, 500);
+        graph.CaptureImage(dir + "spectrumgraph.png", true, ZedGraph.LegendPos.Top);
+      }
+      if (ch9)
+      {
+        model.ImageCapacityCurvesInfo = new System.Collections.Generic.List<Objects.Others.ImageInfo>();
+        foreach (var an in c.GetNonLinearStaticAnalysesExecuted().Values)
+          foreach (var state in an.States.Values.Where(s => s.IsExecuted()))
+          {
+            var graph = new IDEcontrols.CustomStandard.GraphichsUserControl();
+            new IDEcontrols.CustomStandard.PlotPushOverCurve().Draw(an, ref ucm.model.Collections, ref graph, model.PathSessionDir, true, an.Key, state.Combination);
+            string name = an.GetName(c.LoadCombinations, state.Combination);
+            var info = new Objects.Others.ImageInfo { analysisState = state, Caption = "Curva di capacità - " + name, filePath = dir + "capacityCurve_" + name.Replace(" | ", "_").Replace(" ", "_") + ".png" };
+            graph.SetSize(800, 500);
+            graph.CaptureImage(info.filePath, false, ZedGraph.LegendPos.Top);
+            model.ImageCapacityCurvesInfo.Add(info);
+          }
+      }
+      if (ch10)
+      {
+        model.ImageVulnerabilityCurvesInfo = new System.Collections.Generic.List<Objects.Others.ImageInfo>();
+        var executed = c.GetNonLinearStaticAnalysesExecuted();
+        foreach (var sv in c.SeismicVulnerability.Values.Where(v => executed.ContainsKey(v.AnalysisKey) && v.SeismicVulnerabilityItems.Count > 0))
+        {
+          var window = new SeismicVulnerabiltyLibrary.SeismicVulnerabilityDetailMethodAWindow(model, MVCManager.GetDBresults(model.UserFilePathAndName), sv);
+          if (!window.CanShow) continue;
+          window.Window_Loaded(window, null);
+          model.ImageVulnerabilityCurvesInfo.Add(window.CaptureVulnerabilityCurve(800, 500, executed[sv.AnalysisKey].GetName(c.LoadCombinations, sv.Combination).Replace(" | ", "_")));
+          window.Close();
+        }
+      }
     }
   }
 }

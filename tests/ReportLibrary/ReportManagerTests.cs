@@ -5,11 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using DocumentFormat.OpenXml.Packaging;
 using EventLoggerAndDebug;
 using ModelLibrary;
 using UtilityLibrary.Tipi;
 using Xunit;
 using PP = iTextSharp.text.pdf;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Histra.Tests.ReportLibrary
 {
@@ -75,6 +77,40 @@ namespace Histra.Tests.ReportLibrary
                 foreach (string x in new[] { "Ponte Vecchio", "Firenze", "anni" })
                     Assert.Contains(ShowText(x), lines);
             }
+        }
+
+        [Fact]
+        public void SaveAsPdf_PlacesTheModelsPictures_ThatImageCaptureSavesFromTheDrawersDevice()
+        {
+            string dir = NewDir();
+            var model = new Model(WizardEnum.Empty) { PathSessionDir = dir };
+            model.Collections.CheckSpectralResponseDefinition();
+            // The device and camera the model control hands the drawer, its view 400 x 300.
+            var dev = new Microsoft.Xna.Framework.Graphics.GraphicsDevice(Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter,
+                Microsoft.Xna.Framework.Graphics.GraphicsProfile.HiDef, new Microsoft.Xna.Framework.Graphics.PresentationParameters { BackBufferWidth = 400, BackBufferHeight = 300 });
+            ModelManagement.ModelDrawer.Dev = dev;
+            ModelManagement.ModelDrawer.Camera = new global::XNALibrary.UIDeviceControl.Camera(dev, dev.Viewport, ViewDirectionEnum.View3D);
+            // ReportHistra reads res/rep/RawTemplateAV.docx from the working directory: here a
+            // template holding <$ImagesModel$>, whose pictures ImageCapture saves as the report runs.
+            Directory.CreateDirectory(Path.Combine(dir, "res", "rep"));
+            using (var doc = WordprocessingDocument.Create(Path.Combine(dir, "res", "rep", "RawTemplateAV.docx"), DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                doc.AddMainDocumentPart().Document = new W.Document(new W.Body(new W.Paragraph(new W.Run(new W.Text("<$ImagesModel$>"))), new W.SectionProperties()));
+                doc.MainDocumentPart.Document.Save();
+            }
+            string cwd = Environment.CurrentDirectory, pdf = Path.Combine(dir, "relazione.pdf");
+            try
+            {
+                Environment.CurrentDirectory = dir;
+                new global::ReportLibrary.ReportManager().SaveAs(model, Path.Combine(dir, "relazione.docx"), new List<ReportTableEnum> { ReportTableEnum.PDF });
+            }
+            finally { Environment.CurrentDirectory = cwd; }
+            // Four views (YZ, XZ, XY, 3D), each a real PNG of the view's size, each placed in the PDF.
+            using (var png = System.Drawing.Image.FromFile(Model.GetImagesReportDir() + "Model_View3D.png"))
+                Assert.Equal(new System.Drawing.Size(400, 300), png.Size);
+            using (var reader = new PP.PdfReader(pdf))
+                // a picture is drawn on a page as an XObject: "/ImgN Do"
+                Assert.Equal(4, Enumerable.Range(1, reader.NumberOfPages).Sum(p => System.Text.RegularExpressions.Regex.Matches(Latin1(reader.GetPageContent(p)), " Do\\b").Count));
         }
     }
 }

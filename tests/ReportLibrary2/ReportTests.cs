@@ -203,9 +203,14 @@ namespace Histra.Tests.ReportLibrary2
             // ImageSPECTRAFIGURES reads spectrumgraph.png from the model's report images folder.
             string images = Model.GetImagesReportDir();
             Directory.CreateDirectory(images);
-            using (var bmp = new System.Drawing.Bitmap(60, 30))
-                bmp.Save(images + "spectrumgraph.png", System.Drawing.Imaging.ImageFormat.Png);
-            var report = NewReport(model, Template(dir, "<$ImageSPECTRAFIGURES$>", "<$ImageFuso$>"), new Dictionary<string, object>());
+            // ImagesCapacityCurves (chapter 9) and ImagesVulnerabilityCurves (10) place the charts
+            // the main window lists on the model, numbered in their chapter.
+            model.ImageCapacityCurvesInfo = new List<Objects.Others.ImageInfo> { new Objects.Others.ImageInfo { filePath = images + "capacityCurve_Push.png", Caption = "Curva di capacità - Push" } };
+            model.ImageVulnerabilityCurvesInfo = new List<Objects.Others.ImageInfo> { new Objects.Others.ImageInfo { filePath = images + "vulnerabilityCurve_Push.png", Caption = "Stima di vulnerabilità - Push" } };
+            foreach (string png in new[] { "spectrumgraph.png", "capacityCurve_Push.png", "vulnerabilityCurve_Push.png" })
+                using (var bmp = new System.Drawing.Bitmap(60, 30))
+                    bmp.Save(images + png, System.Drawing.Imaging.ImageFormat.Png);
+            var report = NewReport(model, Template(dir, "<$ImageSPECTRAFIGURES$>", "<$ImageFuso$>", "<$ImagesCapacityCurves$>", "<$ImagesVulnerabilityCurves$>"), new Dictionary<string, object>());
             report.Parse();
             string docx = Path.Combine(dir, "fig.docx"), pdf = Path.Combine(dir, "fig.pdf");
             report.SaveWord(docx);
@@ -213,15 +218,17 @@ namespace Histra.Tests.ReportLibrary2
             using (var doc = WordprocessingDocument.Open(docx, false))
             {
                 Assert.Empty(new DocumentFormat.OpenXml.Validation.OpenXmlValidator().Validate(doc).Select(e => e.Path?.XPath + ": " + e.Description));
-                // One picture: fusograph.png is missing, so ImageFuso gives nothing.
-                Assert.Single(doc.MainDocumentPart.ImageParts);
-                Assert.Single(doc.MainDocumentPart.Document.Body.Descendants<W.Drawing>());
-                Assert.Contains("Figura 5.2 - Spettri di progetto adottati", doc.MainDocumentPart.Document.Body.InnerText);
+                // Three pictures: fusograph.png is missing, so ImageFuso gives nothing.
+                Assert.Equal(3, doc.MainDocumentPart.ImageParts.Count());
+                Assert.Equal(3, doc.MainDocumentPart.Document.Body.Descendants<W.Drawing>().Count());
+                foreach (string caption in new[] { "Figura 5.2 - Spettri di progetto adottati", "Figura 9.1 - Curva di capacità - Push", "Figura 10.1 - Stima di vulnerabilità - Push" })
+                    Assert.Contains(caption, doc.MainDocumentPart.Document.Body.InnerText);
             }
             using (var reader = new iTextSharp.text.pdf.PdfReader(pdf))
                 // A picture is drawn on the page as an XObject: "/ImgN Do".
                 Assert.Contains(" Do", System.Text.Encoding.ASCII.GetString(reader.GetPageContent(1)));
-            File.Delete(images + "spectrumgraph.png");
+            foreach (string png in new[] { "spectrumgraph.png", "capacityCurve_Push.png", "vulnerabilityCurve_Push.png" })
+                File.Delete(images + png);
         }
 
         [Fact]

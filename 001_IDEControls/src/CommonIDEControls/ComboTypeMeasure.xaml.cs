@@ -64,11 +64,11 @@ namespace CommonIDEControls
         /// </summary>
         private void Init()
         {
-            // GetTemplates is already asked for Measure templates; the check below filters on the
+            // GetTemplates is already asked for Schema templates; the check below filters on the
             // purpose again.
-            foreach (TemplateBase tem in ModelLibrary.Model.GetIstance().GetTemplates(UtilityLibrary.Tipi.PurposeTypeEnum.Measure).Values)
+            foreach (TemplateBase tem in ModelLibrary.Model.GetIstance().GetTemplates(UtilityLibrary.Tipi.PurposeTypeEnum.Schema).Values)
             {
-                if (tem.PurposeType != UtilityLibrary.Tipi.PurposeTypeEnum.Measure)
+                if (tem.PurposeType != UtilityLibrary.Tipi.PurposeTypeEnum.Schema)
                 {
                     continue;
                 }

@@ -1,6 +1,8 @@
 using CommonIDEControls.CustomStandard;
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using UtilityLibrary.Tipi;
 
 namespace CommonIDEControls
 {
@@ -11,13 +13,28 @@ namespace CommonIDEControls
     {
         #region Costruttori
         /// <summary>
-        /// Loads the panel from the shared model's service-life settings; only the nominal life is
-        /// written back, through the value-changed handler.
+        /// Loads the panel from the shared model's service-life settings; the construction type,
+        /// the use class and the nominal life are written back through their handlers, attached
+        /// once the model's values are shown.
         /// </summary>
         public VitaUtile()
         {
             InitializeComponent();
 
+            // The combos list the enums' members in their order, so the combo index is the
+            // member's numeric value.
+            ComboBoxTipoCostruzione.ItemsSource = Enum.GetValues(typeof(TipoDiCostruzioneEnum));
+            ComboBoxClasseUso.ItemsSource = Enum.GetValues(typeof(ClasseDiUsoEnum));
+            ShowValues();
+
+            ComboBoxTipoCostruzione.SelectionChanged += ComboBox_SelectionChanged;
+            ComboBoxClasseUso.SelectionChanged += ComboBox_SelectionChanged;
+            UnitsControlVitaNominale.ValueChanged += UnitsControlVitaNominale_ValueChanged;
+        }
+        #endregion
+
+        private void ShowValues()
+        {
             // The combo index is the numeric value of the construction-type enum, so the combo
             // items must stay in the same order as the enum members.
             ComboBoxTipoCostruzione.SelectedIndex = (int)ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile.TipoDiCostruzione;
@@ -30,18 +47,30 @@ namespace CommonIDEControls
 
             UnitsControlVitaNominale.Value = ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile.VitaNominale;
 
-            // Shows the reference period as text only; this panel never writes it back to the
-            // model.
+            // The use coefficient and the reference period follow from the values above
+            // (VitaUtile.SetValues); they are shown only.
+            TextBoxCoefficienteUso.Text = ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile.CoefficienteUso.ToString();
             TextBoxPeriodoRiferimento.Text = ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile.PeriodoDiRiferimento.ToString();
         }
-        #endregion
 
         #region Gestione Eventi
+        private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var vitaUtile = ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile;
+            if (sender == ComboBoxTipoCostruzione) vitaUtile.TipoDiCostruzione = (TipoDiCostruzioneEnum)ComboBoxTipoCostruzione.SelectedItem;
+            else vitaUtile.ClasseDiUso = (ClasseDiUsoEnum)ComboBoxClasseUso.SelectedItem;
+            // a nominal life that fits the new type is kept
+            vitaUtile.SetValues(false);
+            ShowValues();
+        }
+
         private void UnitsControlVitaNominale_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            // Copies every change of the nominal life straight into the shared model, with no
-            // validation here.
+            // Copies every change of the nominal life into the shared model; SetValues raises it
+            // to its type's least and derives the reference period from it.
             ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile.VitaNominale = this.UnitsControlVitaNominale.Value;
+            ModelLibrary.Model.GetIstance().Collections.ModelProperty.VitaUtile.SetValues(false);
+            ShowValues();
         }
         #endregion
     }

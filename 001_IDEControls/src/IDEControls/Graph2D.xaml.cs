@@ -24,7 +24,7 @@ namespace IDEcontrols
 
         /// <summary>
         /// Set while the window is built so SizeChanged, which can fire before Loaded, does not
-        /// call Redraw on a control that does not exist yet.
+        /// call Redraw before the window has loaded.
         /// </summary>
         private bool _suspendEvents;
         /// <summary>
@@ -35,15 +35,8 @@ namespace IDEcontrols
             this.Icon = ResourcesManager.ImageHelper.Icon;
 
             _suspendEvents = true;
-        }
-        #endregion
-        /// <summary>
-        /// metodo invocato al caricamento della finestra: crea il controllo grafico, ne collega gli eventi e lo aggiunge alla finestra
-        /// </summary>
-        private void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            // The graphic control is created only on Loaded, so DrawLine before the window has
-            // loaded finds controllo null.
+            // The graphic control is created here, so lines drawn before the window has loaded are
+            // kept and drawn once it has a size.
             controllo = new CommonIDEControls.CustomStandard.InteractiveGraphicControl();
             controllo.SelectedNothing += new InteractiveGraphicControl.SelectedNothingEventHandler(controllo_SelectedNothing);
             controllo.SelectedTick += new InteractiveGraphicControl.SelectedTickEventHandler(controllo_SelectedTick);
@@ -53,9 +46,16 @@ namespace IDEcontrols
             // flags; this must happen before Redraw and before any line is drawn.
             controllo.Init(0, 1, 0, 1, 1, 0.1m, 0.5m, 0.1m, true, true, false, false);
             this.dock.Children.Add(controllo);
+        }
+        #endregion
+        /// <summary>
+        /// metodo invocato al caricamento della finestra: disegna il controllo grafico, che ora ha una dimensione
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
             controllo.Redraw();
 
-            // Size changes are handled only from here on, once controllo exists.
+            // Size changes are handled only from here on, once the window has loaded.
             _suspendEvents = false;
         }
 

@@ -155,13 +155,14 @@ namespace IDEcontrolsLibrary
         }
 
         /// <summary>
-        /// Rail schemes are regenerated only when at least one lane allows a vehicle. Otherwise the
-        /// existing schemes, including the non-custom ones, are left in place.
+        /// Rail schemes are regenerated only when at least one lane allows a vehicle and the model
+        /// holds a load to put on it (a new rail bridge holds none). Otherwise the existing
+        /// schemes, including the non-custom ones, are left in place.
         /// </summary>
         public void SetDefaultSchemaTemplate_RFI(ref SortedList<int, TemplateBase> templates)
         {
             BridgeDefinition bridgeDefinition = Model.wizardBridge.GetBridgeDefinition();
-            if (bridgeDefinition.CountAllowVehicle() > 0)
+            if (bridgeDefinition.CountAllowVehicle() > 0 && bridgeDefinition.VehicleLoads.Length > 0)
             {
                 List<TemplateBase> x = templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.Schema && !(x as Schema).Custom).ToList();
 
@@ -942,7 +943,9 @@ namespace IDEcontrolsLibrary
 
         /// <summary>
         /// Drops the combination entries of non-custom schemes and of schemes that no longer exist.
-        /// It then adds one entry per scheme for each of the four SLE/SLU limit states. Entries of
+        /// It then adds one entry per scheme for each limit state of the four standard load
+        /// combinations (SLU.STR, SLE.Rare, SLE.Frequent, SLE.Quasi-Static, whose limit state
+        /// LoadTemplateManager matches with an entry's TypeCombination). Entries of
         /// custom schemes are kept and get these new ones added alongside them, so they may appear
         /// twice.
         /// </summary>
@@ -964,10 +967,10 @@ namespace IDEcontrolsLibrary
                 LimitStateEnum t = UtilityLibrary.CustomConverter.StringToEnum<LimitStateEnum>(Name);
                 switch (t)
                 {
-                    case LimitStateEnum.SLE:
-                    case LimitStateEnum.SLUeqv:
-                    case LimitStateEnum.SLUfess:
-                    case LimitStateEnum.SLUstabi:
+                    case LimitStateEnum.SLU_STR:
+                    case LimitStateEnum.SLE_rara:
+                    case LimitStateEnum.SLE_frequente:
+                    case LimitStateEnum.SLE_quasi_permanente:
                         foreach (TemplateBase schema in Templates.Values)
                         {
                             if (schema.PurposeType == PurposeTypeEnum.Schema && (schema as ModelLibrary.Wizard.Bridge.Schema).TypeSchema != TypeSchemaEnum.None)

@@ -2169,6 +2169,9 @@ namespace ModelManagement
                 case UtilityLibrary.Tipi.ElementTypeEnum.Truss:
                     TrussOperations.Delete(Collections, _oldElement as Objects.Truss);
                     break;
+                case UtilityLibrary.Tipi.ElementTypeEnum.Frame:
+                    FrameOperations.Delete(_oldElement as Objects.Frame);
+                    break;
                 case UtilityLibrary.Tipi.ElementTypeEnum.Solid:
                     SolidOperations.Delete(Collections, _oldElement as Objects.Solid);
                     break;

@@ -770,8 +770,8 @@ namespace ReportLibrary2
 
                     // Images are captured before the report is written so the chapters can embed
                     // them. The model view serves chapters 1 and 7, mode shapes serve 8, and
-                    // vehicle loads serve 7. Chapters 5, 8, 9 and 10 are handed to the
-                    // CaptureFiguresEvent subscribers.
+                    // vehicle loads serve 7. The flags of chapters 5, 8, 9 and 10 are handed to the
+                    // CaptureFiguresEvent subscribers, which capture the charts of 5, 9 and 10.
                     if (version != VersionCodeEnum.HiStrA_SSC && ReportTableType == ReportTableEnum.GeneralReport && ToolStripImageCapture.Checked)
                     {
                         bool CH1 = tabsSelected.Contains(ReportTableEnum.Ch1);

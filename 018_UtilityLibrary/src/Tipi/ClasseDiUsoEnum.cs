@@ -14,12 +14,6 @@ namespace UtilityLibrary.Tipi
         [Serialize]
         III,
         [Serialize]
-        IV,
-
-        /// <summary>
-        /// 4 on, explicit: prevalent and significant use (VitaUtile).
-        /// </summary>
-        [Serialize] PREVALENTE = 4,
-        [Serialize] SIGNIFICANTE = 5
+        IV
     }
 }

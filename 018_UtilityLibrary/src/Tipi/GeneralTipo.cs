@@ -180,7 +180,6 @@ namespace UtilityLibrary.Tipi
         [Serialize("LocalReferenceSystem")] LocalReferenceSystem = 618,
         [Serialize("Locator")] Locator = 619,
         [Serialize("LumpedloadOnSlab")] LumpedloadOnSlab = 620,
-        [Serialize("Measure")] Measure = 621,
         [Serialize("PartialSafetyFactors")] PartialSafetyFactors = 622,
         [Serialize("People")] People = 623,
         [Serialize("ReinforcementMaterial")] ReinforcementMaterial = 625,

@@ -184,8 +184,6 @@ namespace UtilityLibrary.Tipi
         Real = 1000,
         NON_NURBS = 1001,
         Beam = 1004,
-        MeshLine = 1005,
-        Solid = 1007,
         OpeningOut = 1008,
         OpeningIn = 1009,
         Selection = 1011,
@@ -488,15 +486,7 @@ namespace UtilityLibrary.Tipi
         /// <summary>
         /// New service (prestazione) limit state.
         /// </summary>
-        [TeltaZo.Serialize("NEW_SLE_PREST")] NEW_SLE_PREST = 13,
-
-        /// <summary>
-        /// Values named by the 001 IDE controls.
-        /// </summary>
-        [TeltaZo.Serialize("SLE")] SLE = 14,
-        [TeltaZo.Serialize("SLUeqv")] SLUeqv = 15,
-        [TeltaZo.Serialize("SLUfess")] SLUfess = 16,
-        [TeltaZo.Serialize("SLUstabi")] SLUstabi = 17
+        [TeltaZo.Serialize("NEW_SLE_PREST")] NEW_SLE_PREST = 13
     }
 
     public enum PdeltaEffectEnum

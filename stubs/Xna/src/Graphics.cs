@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Xna.Framework.Graphics (XNA 4.0), not served for net48: a device, effects, textures
-// and buffers that hold their data and draw nothing. Viewport does the real projection math.
+// and buffers that hold their data and draw nothing (a texture saves its own, blank, pixels as PNG/JPEG through
+// System.Drawing). Viewport does the real projection math.
 using System;
 using System.IO;
 
@@ -128,7 +129,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class Model { }
 
-    /// <summary>Keeps the pixels set on it; saving writes nothing.</summary>
+    /// <summary>Keeps the pixels set on it (a render target stays blank: nothing draws); saving
+    /// writes them as a PNG or JPEG image of the asked size.</summary>
     public class Texture2D : Texture
     {
         readonly Color[] data;
@@ -137,8 +139,27 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Width { get; }
         public int Height { get; }
         public void SetData<T>(T[] values) where T : struct { if (values is Color[] c) Array.Copy(c, data, Math.Min(c.Length, data.Length)); }
-        public void SaveAsPng(Stream stream, int width, int height) { }
-        public void SaveAsJpeg(Stream stream, int width, int height) { }
+        public void SaveAsPng(Stream stream, int width, int height) => Save(stream, width, height, System.Drawing.Imaging.ImageFormat.Png);
+        public void SaveAsJpeg(Stream stream, int width, int height) => Save(stream, width, height, System.Drawing.Imaging.ImageFormat.Jpeg);
+        /// <summary>The texture's pixels, stretched to width x height (nearest pixel), as 32-bit ARGB.</summary>
+        void Save(Stream stream, int width, int height, System.Drawing.Imaging.ImageFormat format)
+        {
+            var argb = new int[width * height];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color c = data[(y * Height / height) * Width + x * Width / width];
+                    argb[y * width + x] = c.A << 24 | c.R << 16 | c.G << 8 | c.B;
+                }
+            using (var bmp = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+            {
+                var bits = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+                for (int y = 0; y < height; y++)
+                    System.Runtime.InteropServices.Marshal.Copy(argb, y * width, bits.Scan0 + y * bits.Stride, width);
+                bmp.UnlockBits(bits);
+                bmp.Save(stream, format);
+            }
+        }
         public static Texture2D FromStream(GraphicsDevice device, Stream stream) => new Texture2D(device, 1, 1, false, SurfaceFormat.Color);
     }
 

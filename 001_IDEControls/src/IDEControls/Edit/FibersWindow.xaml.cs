@@ -60,13 +60,14 @@ namespace IDEcontrols.Edit
         }
 
         /// <summary>
-        /// The selected index, -1 when nothing is chosen; the face combo is not filled here.
+        /// The face id of the chosen item (as Quad.GetNodeList and Vertex.GetVertici read it), -1
+        /// when nothing is chosen.
         /// </summary>
         public int Face
         {
             get
             {
-                return ComboBoxFace.SelectedIndex;
+                return (ComboBoxFace.SelectedItem as ComboBoxItem)?.Tag as int? ?? -1;
             }
         }
 
@@ -104,6 +105,13 @@ namespace IDEcontrols.Edit
 
             this.UnitsControlU4.Value = u4;
             this.UnitsControlV4.Value = v4;
+
+            // The faces of the selected elements: a quad's six (GetNodeList), a vertex's five
+            // (GetVertici: 0-2 and the end faces 4-5; its VInt has no row 3).
+            bool vertices = ModelManagement.ModelSelector.CollectionsDirectSelected.Vertices.Count > 0;
+            foreach (int face in new[] { 0, 1, 2, 3, 4, 5 }.Where(f => f != 3 || !vertices))
+                this.ComboBoxFace.Items.Add(new ComboBoxItem() { Content = "Face " + face, Tag = face });
+            this.ComboBoxFace.SelectedIndex = 0;
             
             // Only templates whose purpose is FIBER are listed, in the order the collection yields
             // them.

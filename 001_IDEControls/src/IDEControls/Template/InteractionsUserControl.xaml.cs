@@ -133,6 +133,17 @@ namespace IDEcontrols.Template
             }
         }
 
+        /// <summary>
+        /// The combo of a cell in edit (the grid's editing templates) is joined to its handler when
+        /// its holder loads: the XAML compiler joins no event of this assembly's own controls inside
+        /// a template.
+        /// </summary>
+        private void ComboBoxGroup1_Loaded(object sender, RoutedEventArgs e) { ((ComboBoxGroup)((ContentControl)sender).Content).SelectionChanged += ComboBoxGroup1_SelectionChanged; }
+
+        private void ComboBoxGroup2_Loaded(object sender, RoutedEventArgs e) { ((ComboBoxGroup)((ContentControl)sender).Content).SelectionChanged += ComboBoxGroup2_SelectionChanged; }
+
+        private void ComboBoxMasonryMaterial_Loaded(object sender, RoutedEventArgs e) { ((ComboBoxMasonryMaterial)((ContentControl)sender).Content).SelectionChanged += ComboBoxMasonryMaterial_SelectionChanged; }
+
         private void ComboBoxGroup1_SelectionChanged(object sender, ComboBoxGroup.ComboBoxSelectionChangeEventArgs e)
         {
             if (sender is ComboBoxGroup)

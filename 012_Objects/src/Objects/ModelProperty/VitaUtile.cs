@@ -148,7 +148,7 @@ namespace Objects.ModelProperty
             // from before.
             switch (_classeDiUso)
             {
-                case ClasseDiUsoEnum.PREVALENTE:
+                case ClasseDiUsoEnum.I:
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni con presenza solo occasionale di persone, edifici agricoli";
                     CoefficienteUso = 0.7f;
                     break;
@@ -156,11 +156,11 @@ namespace Objects.ModelProperty
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni il cui uso preveda normali affollamenti, senza contenuti pericolosi per l'ambiente e senza funzioni pubbliche e sociali essenziali. Industrie con attività non pericolose per l’ambiente. Ponti, opere infrastrutturali, reti viarie non ricadenti in Classe d'uso III o in Classe d’uso IV, reti ferroviarie la cui interruzione non provochi situazioni di emergenza. Dighe il cui collasso non provochi conseguenze rilevanti.";
                     CoefficienteUso = 1;
                     break;
-                case ClasseDiUsoEnum.SIGNIFICANTE:
+                case ClasseDiUsoEnum.III:
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni il cui uso preveda affollamenti significativi. Industrie con attività pericolose per l'ambiente. Reti viarie extraurbane non ricadenti in Classe d’uso IV. Ponti e reti ferroviarie la cui interruzione provochi situazioni di emergenza. Dighe rilevanti per le conseguenze di un loro eventuale collasso.";
                     CoefficienteUso = 1.5f;
                     break;
-                case ClasseDiUsoEnum.III:
+                case ClasseDiUsoEnum.IV:
                     DescrizioneClasseDiUso = "Par. 2.4.2 - Classi d'uso - Costruzioni con funzioni pubbliche o strategiche importanti, anche con riferimento alla gestione della protezione civile in caso di calamità. Industrie con attività particolarmente pericolose per l’ambiente. Reti viarie di tipo A o B, di cui al D.M. 5 novembre 2001, n. 6792, Norme funzionali e geometriche per la costruzione delle strade, e di tipo C quando appartenenti ad itinerari di collegamento tra capoluoghi di provincia non altresì serviti da strade di tipo A o B. Ponti e reti ferroviarie di importanza critica per il mantenimento delle vie di comunicazione, particolarmente dopo un evento sismico. Dighe connesse al funzionamento di acquedotti e a impianti di produzione di energia elettrica.";
                     CoefficienteUso = 2;
                     break;

@@ -44,6 +44,15 @@ namespace IDEcontrols.Template.Load
 
         #region Events
         /// <summary>
+        /// The combo of a cell in edit (the grid's editing templates) is joined to its handler when
+        /// its holder loads: the XAML compiler joins no event of this assembly's own controls inside
+        /// a template.
+        /// </summary>
+        private void ComboSchema1_Loaded(object sender, RoutedEventArgs e) { ((ComboSchema)((ContentControl)sender).Content).LoadComboSelectionChange += ComboSchema1_LoadComboSelectionChange; }
+
+        private void ComboTypeCombination1_Loaded(object sender, RoutedEventArgs e) { ((ComboTypeCombination)((ContentControl)sender).Content).LoadComboSelectionChange += ComboTypeCombination1_LoadComboSelectionChange; }
+
+        /// <summary>
         /// Schema combo change
         /// </summary>
         /// <param name="sender"></param>
@@ -148,6 +157,15 @@ namespace IDEcontrols.Template.Load
 
             RefreshBinding();
         }
+        /// <summary>
+        /// The default entries of the model's schemes, in place of those of its non-custom ones.
+        /// </summary>
+        private void ButtonDefault_Click(object sender, RoutedEventArgs e)
+        {
+            SetDefault();
+            RefreshBinding();
+        }
+
     private void ButtonDelete_Click(object sender, RoutedEventArgs e)
         {
             // Removes from the model list, not from the grid's items, so the grid's own collection
