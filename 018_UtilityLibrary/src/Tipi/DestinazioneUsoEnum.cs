@@ -81,13 +81,6 @@ namespace UtilityLibrary.Tipi
         Variazionitermiche = 19,
 
         [Serialize]
-        User = 20,
-
-        /// <summary>
-        /// Values named by the 001 IDE controls.
-        /// </summary>
-        [Serialize] Altro = 21,
-        [Serialize] Area = 22,
-        [Serialize] Undefined = 23
+        User = 20
     }
 }

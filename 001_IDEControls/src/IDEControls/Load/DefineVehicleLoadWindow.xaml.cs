@@ -181,7 +181,7 @@ namespace IDEcontrols.Load
 
             // Every row gets this fixed destination id and an empty destination label, whatever
             // the item stores.
-            int Iarea = 20;//DestinazioneUsoEnum.Area
+            int Iarea = 20;//DestinazioneUsoEnum.User
             gitem.IdUseDestination = Iarea;
             gitem.UseDestination = "";
 
@@ -617,7 +617,7 @@ namespace IDEcontrols.Load
             int key = dbManager.GetLoadTemplateItemLastKeyInDB(ref _listOfLoadTemplates) + 1;
             dbManager = null;
 
-            DestinazioneUsoEnum DefaultLoadUsage = DestinazioneUsoEnum.Area;
+            DestinazioneUsoEnum DefaultLoadUsage = DestinazioneUsoEnum.User;
             int IdDefaultLoadUsage = (int)(DefaultLoadUsage);
 
             float psi0 = _CombinationCoefficients[IdDefaultLoadUsage].Psi0;
@@ -1175,7 +1175,7 @@ namespace IDEcontrols.Load
                                     IdLoadTemplate = _loadTemplate.Key,
                                     IdLoadCondition = LC.Id,
                                     IdTypeLoad = TypeLoadEnum.Force,
-                                    IdUseDestination = (int)DestinazioneUsoEnum.Area,
+                                    IdUseDestination = (int)DestinazioneUsoEnum.User,
                                     IdLoadDirection = (int)DirType,
                                     IsLoadAbscissaNormalized = false,
                                     LoadAbscissa = 0,

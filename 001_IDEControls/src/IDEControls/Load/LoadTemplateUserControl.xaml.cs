@@ -559,7 +559,7 @@ namespace IDEcontrols.Load
                     _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].Psi2 = psi2_var;
 
                     //Se sono in caso di uso destinazione "altro" allora bisogna blocare ogni tipo assegnazione
-                    if (e.NuovoValore.IdUseDestination == (int)DestinazioneUsoEnum.Altro)
+                    if (e.NuovoValore.IdUseDestination == (int)DestinazioneUsoEnum.User)
                     {
                         _currentGridItemEditing.ArePsiEditable = (!_model.IsLocked);
                         _currentGridItemEditing.IsLoadValueEditable = _model.IsLocked;
@@ -570,7 +570,7 @@ namespace IDEcontrols.Load
                         _currentGridItemEditing.IsLoadValueEditable = false;
                     }
 
-                    if (e.NuovoValore.IdUseDestination != (int)DestinazioneUsoEnum.Altro)
+                    if (e.NuovoValore.IdUseDestination != (int)DestinazioneUsoEnum.User)
                     {
                         float LoadValue_Current = GetLoadValue(_loadTemplate.PurposeType, e.NuovoValore.IdUseDestination);
                         _sortedElementSource[_currentGridItemEditing.Chiave].LoadValue = LoadValue_Current;
@@ -729,7 +729,7 @@ namespace IDEcontrols.Load
                     }
                     else if (_lc.Action > 3)
                     {
-                        DestinazioneUsoEnum UseDestinationEnum = DestinazioneUsoEnum.Altro;//default per gli scenari obbligatori
+                        DestinazioneUsoEnum UseDestinationEnum = DestinazioneUsoEnum.User;//default per gli scenari obbligatori
                         _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdUseDestination = (int)UseDestinationEnum;
 
                         _sortedElementSource[_currentGridItemEditing.Chiave].IsComboDestinationEnable = false;
@@ -1038,7 +1038,7 @@ namespace IDEcontrols.Load
             }
             else
             {
-                currentUseDestination = (int)DestinazioneUsoEnum.Altro; //default
+                currentUseDestination = (int)DestinazioneUsoEnum.User; //default
 
                 psi0_var = _CombinationCoefficients[currentUseDestination].Psi0;
                 psi1_var = _CombinationCoefficients[currentUseDestination].Psi1;
@@ -1488,7 +1488,7 @@ namespace IDEcontrols.Load
 
                                 //Use destination
                                 string ueSdestination = row[2].ToString();
-                                DestinazioneUsoEnum _useEnum = DestinazioneUsoEnum.Altro;
+                                DestinazioneUsoEnum _useEnum = DestinazioneUsoEnum.User;
                                 // The name is only parsed when Psi0 is positive, because the
                                 // exported psi for an unset item is 1.0. Otherwise a blank or
                                 // unknown name in such rows is ignored and the item gets Altro.

@@ -324,7 +324,7 @@ namespace IDEcontrols.Load
             }
             else
             {
-                g.IdUseDestination = (int)DestinazioneUsoEnum.Undefined;
+                g.IdUseDestination = (int)DestinazioneUsoEnum.User;
                 g.UseDestination = "None";
                 g.ArePsiEditable = !_model.IsLocked;
             }
@@ -625,7 +625,7 @@ namespace IDEcontrols.Load
 
                     // With Undefined the user types Psi values; with a real destination Psi values
                     // and the load value come from the table and are locked.
-                    if (e.NuovoValore.IdUseDestination == (int)DestinazioneUsoEnum.Undefined)
+                    if (e.NuovoValore.IdUseDestination == (int)DestinazioneUsoEnum.User)
                     {
                         _currentGridItemEditing.ArePsiEditable = !_model.IsLocked;
                         // IsLoadValueEditable takes _model.IsLocked, not its negation, matching
@@ -637,7 +637,7 @@ namespace IDEcontrols.Load
                         _currentGridItemEditing.ArePsiEditable = false;
                         _currentGridItemEditing.IsLoadValueEditable = false;
                     }
-                    if (e.NuovoValore.IdUseDestination != (int)DestinazioneUsoEnum.Undefined)
+                    if (e.NuovoValore.IdUseDestination != (int)DestinazioneUsoEnum.User)
                     {
                         float v = GetLoadValue(_loadTemplate.PurposeType, e.NuovoValore.IdUseDestination);
                         _sortedElementSource[_currentGridItemEditing.Chiave].LoadValue = v;
@@ -798,7 +798,7 @@ namespace IDEcontrols.Load
                     else if (loadcond.Action > (int)ActionLoadEnum.UseDestination)
                     {
                         // from VARIABLE CONDITION TO UTILIZATION DESTINATION WITH PSI
-                        DestinazioneUsoEnum di = DestinazioneUsoEnum.Undefined;
+                        DestinazioneUsoEnum di = DestinazioneUsoEnum.User;
                         _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdUseDestination = (int)di;
                         _sortedElementSource[_currentGridItemEditing.Chiave].IsComboDestinationEnable = false;
                         _sortedElementSource[_currentGridItemEditing.Chiave].IdUseDestination = (int)di;
@@ -1076,7 +1076,7 @@ namespace IDEcontrols.Load
             else
             {
                 // FROM THE CURRENT CONDITION DO TO ANOTHER CONDITION; NO UTILIZATION DESTINATION
-                initialIdUseDest = (int)DestinazioneUsoEnum.Undefined;
+                initialIdUseDest = (int)DestinazioneUsoEnum.User;
                 Psi0 = _CombinationCoefficients[initialIdUseDest].Psi0;
                 Psi1 = _CombinationCoefficients[initialIdUseDest].Psi1;
                 Psi2 = _CombinationCoefficients[initialIdUseDest].Psi2;
