@@ -32,10 +32,7 @@ namespace Histra.Tests.ModelJobs
             Logger.CreateInstance(Path.Combine(dir, "log.txt"));
             Logger.ShowMessage = false;
             // a new Empty model, as the main window makes one
-            MVCManager.InitSessionDir(out _, out string session);
-            var model = new Model(WizardEnum.Empty, true);
-            NewModelOperations.InitWizardSessionDir(WizardEnum.Empty, session);
-            ModelOperations.Init(model, session, "", true, true);
+            var model = NewModelTests.NewModel(WizardEnum.Empty, out string session);
             model.UserFilePathAndName = Path.Combine(dir, "cantilever.hrs");
             Collections c = model.Collections;
             try

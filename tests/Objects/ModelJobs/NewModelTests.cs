@@ -27,7 +27,7 @@ namespace Histra.Tests.ModelJobs
             Logger.ShowMessage = false;
         }
 
-        static Model NewModel(WizardEnum wiz, out string session)
+        internal static Model NewModel(WizardEnum wiz, out string session)
         {
             MVCManager.InitSessionDir(out _, out session);
             var model = new Model(wiz, true);
