@@ -1748,8 +1748,8 @@ namespace SolverRuntime
             index = 0;
             foreach (Frame elem in Collections.Frames.Collection.Values)
             {
-                // Frames using the Timoshenko theories add no loads here.
-                if (elem.BeamTheory != TypeBeamEnum.Timoshenko_Beam && elem.BeamTheory != TypeBeamEnum.TimoshenkoJalbeliaDebug
+                // Frames using the Jalbelia Timoshenko theories add no loads here.
+                if (elem.BeamTheory != TypeBeamEnum.TimoshenkoJalbeliaDebug
                     && elem.BeamTheory != TypeBeamEnum.TimoshenkoJalbeliaV2)
                 {
                     for (j = 0; j < 12; j++)

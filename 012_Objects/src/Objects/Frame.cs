@@ -3334,7 +3334,7 @@ namespace Objects
                 case TypeBeamEnum.Euler_Bernoulli_Beam:
                 case TypeBeamEnum.Timoshenko_Beam:
                     {
-                        ModelManagement.ComputationalElementsOperations.FrameSDBOperations.updateDomain(f, LS, cc, state.IncrMult, state.Analysis);
+                        ModelManagement.ComputationalElementsOperations.FrameSDBOperations.updateDomain(f, LS, cc, state.Iteration == 1 ? state.IncrMult : 0, state.Analysis);
                     }
                     break;
                 case TypeBeamEnum.Reddy__Bickford_Beam:

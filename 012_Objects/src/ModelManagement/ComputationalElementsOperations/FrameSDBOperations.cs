@@ -4079,6 +4079,8 @@ namespace ModelManagement.ComputationalElementsOperations
                         for (var j = 0; j < 4; j++)
                         {
                             f.Status.F[s] += fs1.ReadB(j, s) * fs1.Status.DeltaForces[j] * fs1.Length;
+                            // The span load's term is taken back out of the end forces.
+                            for (var l = 0; l < 4; l++) f.Status.F[s] -= fs1.ReadB(j, s) * fs1.K.Read(j, l) * f.ComputeBq(l, fs1, IncrMult) * fs1.Length;
                         }
                     }
                 }
