@@ -4074,13 +4074,18 @@ namespace ModelManagement.ComputationalElementsOperations
                 for (i = 0; i < f.NSections; i++)
                 {
                     var fs1 = Collections.FrameSections.Get(f.SectionKeys[i]) as FrameSection;
+                    // The span load's section forces (K times its strain term) are taken back out
+                    // of the end forces.
+                    var dq = new double[4];
+                    for (var j = 0; j < 4; j++)
+                    {
+                        for (var l = 0; l < 4; l++) dq[j] += fs1.K.Read(j, l) * f.ComputeBq(l, fs1, IncrMult);
+                    }
                     for (var s = 0; s < 12; s++)
                     {
                         for (var j = 0; j < 4; j++)
                         {
-                            f.Status.F[s] += fs1.ReadB(j, s) * fs1.Status.DeltaForces[j] * fs1.Length;
-                            // The span load's term is taken back out of the end forces.
-                            for (var l = 0; l < 4; l++) f.Status.F[s] -= fs1.ReadB(j, s) * fs1.K.Read(j, l) * f.ComputeBq(l, fs1, IncrMult) * fs1.Length;
+                            f.Status.F[s] += fs1.ReadB(j, s) * (fs1.Status.DeltaForces[j] - dq[j]) * fs1.Length;
                         }
                     }
                 }
