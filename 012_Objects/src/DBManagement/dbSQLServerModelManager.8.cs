@@ -291,7 +291,9 @@ namespace DBManagement
 		}
 		public void SaveTextures(string PathSessionDir, List<TextureF> listTexture)
 		{
+			_manager.DeleteTable("dbo.Texture");
 			_manager.SaveListOnCSV(listTexture, "dbo.Texture", PathSessionDir);
+			TextWriterManager.StopThreadWriter();
 		}
 
 		#endregion

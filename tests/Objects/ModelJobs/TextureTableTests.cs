@@ -27,11 +27,19 @@ namespace Histra.Tests.ModelJobs
                 var db = new global::DBModelManager.dbModelManager();
                 TextureF texture = Assert.Single(db.GetTextures(session), t => t.Key == 1);
                 Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Textures", texture.FileName)));
+                // Two closes of the window save the renamed list twice: one row comes back, renamed.
+                texture.Name = "brick";
+                texture.ScaleFactor = 2.5f;
+                db.SaveTextures(session, new System.Collections.Generic.List<TextureF> { texture });
+                db.SaveTextures(session, new System.Collections.Generic.List<TextureF> { texture });
+                TextureF saved = Assert.Single(db.GetTextures(session));
+                Assert.Equal(("brick", 2.5f), (saved.Name, saved.ScaleFactor));
                 model.Collections.Templates[1].IdTexture = 1;
                 var dev = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, GraphicsProfile.HiDef,
                     new PresentationParameters { BackBufferWidth = 400, BackBufferHeight = 300 });
                 db.UpdateTextureCollection(session, model.Collections, dev);
                 Assert.Equal(new[] { 1 }, model.Collections.Textures.Collection.Keys);
+                Assert.Equal("brick", model.Collections.Textures.Collection[1].Name);
             }
             finally { Directory.Delete(session, true); }
         }
