@@ -512,6 +512,7 @@ namespace CommonIDEControls.CustomStandard
             _polygons.Clear();
             _polyLines.Clear();
             _lines.Clear();
+            _labels.Clear();
             Redraw();
         }
 
