@@ -1401,8 +1401,8 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "kgf": 
-									conv.UP=(float)(1019.368f);
-									conv.DOWN=(float)0.000981f;
+									conv.UP=(float)(101.9368f);
+									conv.DOWN=(float)0.00981f;
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Tonf":		 
@@ -1411,8 +1411,8 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lbf":		 
-									conv.UP=(float)(2248.2014f);
-									conv.DOWN=(float)(0.0004448f);
+									conv.UP=(float)(224.82014f);
+									conv.DOWN=(float)(0.004448f);
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1662,8 +1662,8 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/cm":		 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=(float)(0.1f);
+									conv.DOWN=(float)(10f);
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/mm":		 
@@ -1839,8 +1839,8 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*mm":		 
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=(float)(1f);
+									conv.DOWN=(float)(1f);
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb*in":		 
