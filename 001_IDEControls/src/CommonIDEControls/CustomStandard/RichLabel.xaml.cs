@@ -134,7 +134,7 @@ namespace CommonIDEControls.CustomStandard
         {
             get { return (string)GetValue(ApiceEtichetta); }
             // Superscript text goes into a Run with BaselineAlignment Superscript that sits after
-            // the symbol in the layout.
+            // the label and the symbol in the layout.
             set { SetValue(ApiceEtichetta, value);StampaVideo(); }
         }
         #endregion
@@ -393,8 +393,26 @@ namespace CommonIDEControls.CustomStandard
             lblSimbolo.HorizontalContentAlignment = (HorizontalAlignment)GetValue(AllineaHsimbolo);
             Label cleAls;
             cleAls = lblEtichetta;
-            // The order of the children is fixed by the XAML: label, spacer, symbol, then the
-            // superscript and subscript text.
+            // The XAML gives the children in the order label, spacer, symbol, then the
+            // superscript and subscript text. Label and symbol swap places when the symbol goes first.
+            Panel pannello = cleAls.Parent as Panel;
+            if (pannello != null && pannello == lblSimbolo.Parent)
+            {
+                int iEtichetta = pannello.Children.IndexOf(cleAls);
+                int iSimbolo = pannello.Children.IndexOf(lblSimbolo);
+                bool simboloPrima = (PosizionamentoSimbolo)GetValue(Posizione) == PosizionamentoSimbolo.Sinistra;
+                if ((iSimbolo < iEtichetta) != simboloPrima)
+                {
+                    int primo = Math.Min(iEtichetta, iSimbolo);
+                    int secondo = Math.Max(iEtichetta, iSimbolo);
+                    UIElement elemPrimo = pannello.Children[primo];
+                    UIElement elemSecondo = pannello.Children[secondo];
+                    pannello.Children.RemoveAt(secondo);
+                    pannello.Children.RemoveAt(primo);
+                    pannello.Children.Insert(primo, elemSecondo);
+                    pannello.Children.Insert(secondo, elemPrimo);
+                }
+            }
             cleAls.Content = (string)GetValue(EtichettaVisualizzata);
             cleAls.Foreground = (Brush)GetValue(ColorEtichetta);
             cleAls.FontSize = (double)GetValue(DimensEtichetta);
