@@ -525,7 +525,16 @@ namespace CommonIDEControls.CustomStandard
         }
         public static readonly DependencyProperty ComboBoxUnitsWidthProperty = DependencyProperty.Register("ComboUnitsWidth", typeof(double), typeof(UnitsControl), new FrameworkPropertyMetadata((double)60));
 
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(float), typeof(UnitsControl), new FrameworkPropertyMetadata((float)0));
+        private static void ValuePropertyChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        {
+            if (o is UnitsControl ue && !ue._suspendEvents)
+            {
+                ue.ControllaValidazione((float)e.NewValue);
+                ue.UpdateValues();
+                ue.SetWidthControls();
+            }
+        }
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(float), typeof(UnitsControl), new FrameworkPropertyMetadata((float)0, ValuePropertyChanged));
         public static readonly DependencyProperty UnitSetProperty = DependencyProperty.Register("UnitSetCurrent", typeof(UnitSetEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(UnitSetEnum.Default));
         public static readonly DependencyProperty DimensionProperty = DependencyProperty.Register("Dimension", typeof(DimensionalFigureEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(DimensionalFigureEnum.Pure));
         public static readonly DependencyProperty ValidationProperty = DependencyProperty.Register("Validation", typeof(ValidationTypeEnum), typeof(UnitsControl), new FrameworkPropertyMetadata(ValidationTypeEnum.None));
@@ -779,6 +788,7 @@ namespace CommonIDEControls.CustomStandard
             }
             catch (Exception ex)
             {
+                _suspendEvents = false;
                 Logger.Log(ex, DebugLevel.Errors);
             }
         }
@@ -1039,7 +1049,7 @@ namespace CommonIDEControls.CustomStandard
                 try
                 {
                     SetValue(UnitSetProperty, value);
-                    UpdateValues();
+                    UpdateValues(true);
                 }
                 catch (Exception ex)
                 {
@@ -1069,7 +1079,7 @@ namespace CommonIDEControls.CustomStandard
                 try
                 {
                     SetValue(DimensionProperty, value);
-                    UpdateValues();
+                    UpdateValues(true);
                 }
                 catch (Exception ex)
                 {
