@@ -80,13 +80,15 @@ namespace CommonIDEControls.CustomStandard
 
         private void calc_Closed(object sender, EventArgs e)
         {
-            if (_calc != null)
+            var calc = sender as CalcWindow;
+            if (calc != null)
             {
                 // The result is copied before the handler is detached and the field cleared, so
                 // the window can be collected and a later close cannot write Value again.
-                Value = _calc.CurrentValue;
-                _calc.Closed -= calc_Closed;
-                _calc = null;
+                Value = calc.CurrentValue;
+                calc.Closed -= calc_Closed;
+                if (_calc == calc)
+                    _calc = null;
             }
         }
     }
