@@ -69,7 +69,7 @@ namespace CommonIDEControls
                 action.Stato = state;
                 RaiseStatusEventArgs ev = new RaiseStatusEventArgs();
                 ev.Azione = action;
-                RaiseStatusHandler(this, ev);
+                RaiseStatusHandler?.Invoke(this, ev);
             }
             else
             {
@@ -82,7 +82,7 @@ namespace CommonIDEControls
                 action.Stato = state;
                 Path_Lock_Unlock.Fill = CustomConverter.GetSystemWindowsMediaBrushFromHtmlString("#ffd9d9d9");
                 Path_Lock_Unlock.Data = (PathGeometry)this.FindResource("botton_Lock");
-                RaiseStatusHandler(this, ev);
+                RaiseStatusHandler?.Invoke(this, ev);
             }
         }
         public void SetWidth(int w)
@@ -113,7 +113,7 @@ namespace CommonIDEControls
                     action.Stato = false;
                     RaiseStatusEventArgs ev = new RaiseStatusEventArgs();
                     ev.Azione = action;
-                    RaiseStatusHandler(this, ev);
+                    RaiseStatusHandler?.Invoke(this, ev);
 
                 }
                 else
@@ -127,7 +127,7 @@ namespace CommonIDEControls
                         action.Stato = true;
                         RaiseStatusEventArgs ev = new RaiseStatusEventArgs();
                         ev.Azione = action;
-                        RaiseStatusHandler(this, ev);
+                        RaiseStatusHandler?.Invoke(this, ev);
                     }
                 }
             }
