@@ -192,7 +192,8 @@ namespace IDEcontrols
             // proportion to L/totL. For L=1,2,1 and a width of 500, maxL=400 and the boundaries
             // fall at 0, 100, 300 and 400.
             maxL = Convert.ToSingle(ActualWidth) * 0.8f;
-            maxH = getMaxHeigthSection();
+            float maxSectionH = getMaxHeigthSection();
+            maxH = Convert.ToSingle(ActualHeight);
 
             if (_itemList != null)
             {
@@ -213,12 +214,12 @@ namespace IDEcontrols
                     // argument is overridden.
                     fillColor = _Templates[tmp.SectionKey].Brush;
 
-                    float H = t.GetH();
+                    float H = maxSectionH > 0 ? t.GetH() / maxSectionH * maxH * 0.8f : 0;
 
                     List<Point> points = new List<Point>();
 
-                    // The rectangle is symmetric about y=0 with height H in model units. Only x
-                    // has already been scaled to pixels before transformPoints scales it again.
+                    // The rectangle is symmetric about y=0. Both x and H are already in pixels,
+                    // and with maxH set to the control height transformPoints uses a scale of 1.
                     points.Add(new Point(xMin, -H / 2));
                     points.Add(new Point(xMax, -H / 2));
                     points.Add(new Point(xMax, H / 2));
