@@ -34,6 +34,7 @@ namespace IDEcontrols
         public void ClearCombo()
         {
             _comboSource.Clear();
+            this.combocondizionecarico.Items.Refresh();
         }
 
         /// <summary>
@@ -46,6 +47,7 @@ namespace IDEcontrols
             neo.StringaLoaConditionName = nomeLC;
 
             _comboSource.Add(neo);
+            this.combocondizionecarico.Items.Refresh();
             neo = null;
         }
         #endregion METHOD
