@@ -77,9 +77,11 @@ namespace IDEcontrols
         protected virtual void ComboBoxSelectionEventChange(ContentComboBox newitemselected)
         {
             ComboBoxSelectionChangeEventArgs e = new ComboBoxSelectionChangeEventArgs(newitemselected);
-            // This has no null check, so raising it with no subscriber throws
-            // NullReferenceException inside the WPF handler.
-            ComboDistribuzioneSelectionChange(this, e);
+            // The event is raised only when a subscriber is present.
+            if (ComboDistribuzioneSelectionChange != null)
+            {
+                ComboDistribuzioneSelectionChange(this, e);
+            }
             e = null;
         }
 
