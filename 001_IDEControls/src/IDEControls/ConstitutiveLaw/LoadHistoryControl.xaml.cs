@@ -3,6 +3,7 @@ using EventLoggerAndDebug;
 using ModelLibrary;
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -256,6 +257,7 @@ namespace IDEcontrols.ConstitutiveLaw
                 _showN = true;
                 initDataGrid(_showN);
 
+                bool hasN = false;
                 using (StreamReader sr = new StreamReader(openFileDialog1.FileName))
                 {
                     while ((line = sr.ReadLine()) != null)
@@ -267,23 +269,23 @@ namespace IDEcontrols.ConstitutiveLaw
                         if (parts.Length == 2)
                         {
                             _showN = true;
+                            hasN = true;
 
                             double val;
                             double val2;
-                            if (double.TryParse(parts[0], out val) && double.TryParse(parts[1], out val2))
+                            if (double.TryParse(parts[0].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val) && double.TryParse(parts[1].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val2))
                             {
                                 AddRowToDataGrid(val, val2);
                             }
                         }
                         else if (parts.Length == 1)
                         {
-                            // A single-value line turns _showN off, so later rows leave N unset
-                            // and GetLoad returns N as null, even though the N column and the grid
-                            // header stay.
-                            _showN = false;
+                            // A single-value line keeps _showN off only while no two-value line
+                            // has been read, so a file of single values returns N as null.
+                            _showN = hasN;
 
                             double val;
-                            if (double.TryParse(line, out val))
+                            if (double.TryParse(line.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                             {
                                 AddRowToDataGrid(val, 0);
                             }
