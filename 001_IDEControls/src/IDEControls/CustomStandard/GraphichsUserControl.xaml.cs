@@ -580,11 +580,13 @@ namespace IDEcontrols.CustomStandard
         #region ZEDGRAPH CONTROL
 
         /// <summary>
-        /// Builds the ZedGraph control and hosts it. Calling it again replaces the hosted control
-        /// and drops the previous pane.
+        /// Builds the ZedGraph control and hosts it. Calling it again keeps the existing control
+        /// and its pane.
         /// </summary>
         public void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (zedGraphControl1 != null) return;
+
             zedGraphControl1 = new ZedGraph.ZedGraphControl();
             zedGraphControl1.Dock = System.Windows.Forms.DockStyle.Fill;
             zedGraphControl1.Load += new EventHandler(zedGraphControl1_Load);
@@ -1103,6 +1105,7 @@ namespace IDEcontrols.CustomStandard
                 {
                     AddCurve(_xval, _yval, System.Drawing.Color.Blue, _CurveTitle, SymbolType.Diamond);
                 }
+                _xval = null;
             }
 
             zedGraphControl1.GraphPane.Legend.Position = LegendPos;
@@ -1199,9 +1202,9 @@ namespace IDEcontrols.CustomStandard
                             if (k.IsLine)
                             {
                                 _CurveList.Remove(k);
-                                // Removes index 0 of the pane's list. Redraw fills that list in
-                                // reverse, so index 0 is the last curve of _CurveList.
-                                zedGraphControl1.GraphPane.CurveList.RemoveAt(0);
+                                // Removes the curve from the pane's list when it is shown there as
+                                // itself; a drawn clone goes at the next redraw.
+                                zedGraphControl1.GraphPane.CurveList.Remove(k);
 
                                 // The empty replacement curve is added and redrawn right away. The
                                 // point itself is appended next.
@@ -1376,6 +1379,7 @@ namespace IDEcontrols.CustomStandard
                 if (begin.Points[begin.Points.Count - 1].X > ValX)
                 {
                     CurveItem FinalCurve = new LineItem(begin.Label.Text, new double[] { }, new double[] { }, begin.Color, SymbolType.Circle);
+                    FinalCurve.Tag = begin.Tag;
 
                     _CurveList[idCurve] = FinalCurve;
 
@@ -1424,12 +1428,13 @@ namespace IDEcontrols.CustomStandard
                         realpoint.Y = realpoint.Y / ((TagInGraphicsWindow)curve.Tag).Fo;
                     }
 
-                    // With a single curve, the copy goes back into that same curve.
-                    if (_CurveList.Count == 1) _CurveList.First().AddPoint(realpoint);
+                    // The copy goes to the displayed curve in the pane, unless that is the stored
+                    // curve itself.
+                    if (zedGraphControl1.GraphPane.CurveList.Count == 1) { if (zedGraphControl1.GraphPane.CurveList.First() != curve) zedGraphControl1.GraphPane.CurveList.First().AddPoint(realpoint); }
 
                     else
                     {
-                        IEnumerable<CurveItem> k = _CurveList.Where(x => x.Label.Text == curve.Label.Text);
+                        IEnumerable<CurveItem> k = zedGraphControl1.GraphPane.CurveList.Where(x => x != curve && x.Label.Text == curve.Label.Text);
 
 
                         if (k.Count() > 0)
