@@ -32,7 +32,7 @@ namespace IDEcontrols.CustomStandard {
 
                 // Keeps the symbol and line style of the existing result curve at index 1 so they
                 // can be applied to the redrawn curve.
-                if (GrapichsUserControl1.CurveList.Count > 0 && GrapichsUserControl1.CurveList[1].IsLine) {
+                if (GrapichsUserControl1.CurveList.Count > 1 && GrapichsUserControl1.CurveList[1].IsLine) {
                     shapeOld = ((LineItem)GrapichsUserControl1.CurveList[1]).Symbol;
                     lineOld = ((LineItem)GrapichsUserControl1.CurveList[1]).Line;
                 }
