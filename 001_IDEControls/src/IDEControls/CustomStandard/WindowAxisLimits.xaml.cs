@@ -81,11 +81,11 @@ namespace IDEcontrols.CustomStandard
 
             // Values pass through single precision, so 0.1 reads back as about 0.10000000149.
             this.unitsControlXmin.Value = Convert.ToSingle(this.Xmin);
-            this.unitsControlXmin.MinValue = Convert.ToSingle(this.Xmax);
+            this.unitsControlXmin.MaxValue = Convert.ToSingle(this.Xmax);
             this.unitsControlXmax.Value = Convert.ToSingle(this.Xmax);
             this.unitsControlXmax.MinValue = Convert.ToSingle(this.Xmin);    
             this.unitsControlYmin.Value = Convert.ToSingle(this.Ymin);
-            this.unitsControlYmin.MinValue = Convert.ToSingle(this.Ymax);
+            this.unitsControlYmin.MaxValue = Convert.ToSingle(this.Ymax);
             this.unitsControlYmax.Value = Convert.ToSingle(this.Ymax);
             this.unitsControlYmax.MinValue = Convert.ToSingle(this.Ymin);
 
@@ -127,13 +127,13 @@ namespace IDEcontrols.CustomStandard
         private void unitsControlXmax_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
             this.Xmax = Convert.ToDouble(((UnitsControl)sender).Value);
-            this.unitsControlXmin.MinValue = Convert.ToSingle(this.Xmax); 
+            this.unitsControlXmin.MaxValue = Convert.ToSingle(this.Xmax); 
         }
 
         private void unitsControlYmax_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
             this.Ymax = Convert.ToDouble(((UnitsControl)sender).Value);
-            this.unitsControlYmin.MinValue = Convert.ToSingle(this.Ymax); 
+            this.unitsControlYmin.MaxValue = Convert.ToSingle(this.Ymax); 
         }
  
     }//end class
