@@ -97,7 +97,7 @@ namespace IDEcontrols.Edit
                 }
                 // Torsion may be released at only one end: setting node 1 clears node 2. Clearing
                 // the box raises Unchecked, which clears the flag again.
-                if (this._f[0].ReleaseMtNode2)
+                if (this._f.Exists(x => x.ReleaseMtNode2))
                 {
                     this.CheckBoxMtNode2.IsChecked = false;
                     for (int i = 0; i < this._f.Count; i++)
@@ -115,7 +115,7 @@ namespace IDEcontrols.Edit
                     this._f[i].ReleaseMtNode2 = true;
                 }
                 // Same one-end rule for torsion, in the other direction.
-                if (this._f[0].ReleaseMtNode1)
+                if (this._f.Exists(x => x.ReleaseMtNode1))
                 {
                     this.CheckBoxMtNode1.IsChecked = false;
                     for (int i = 0; i < this._f.Count; i++)
@@ -134,7 +134,7 @@ namespace IDEcontrols.Edit
                 }
                 // The axial release follows the same rule: releasing node 1 clears node 2, so both
                 // ends are never released together.
-                if (this._f[0].ReleaseNnode2)
+                if (this._f.Exists(x => x.ReleaseNnode2))
                 {
                     this.CheckBoxNnode2.IsChecked = false;
                     for (int j = 0; j < this._f.Count; j++)
@@ -153,7 +153,7 @@ namespace IDEcontrols.Edit
                 }
                 // Mirror of the axial rule for node 2; the My and Mz releases have no such limit
                 // and may be set at both ends.
-                if (this._f[0].ReleaseNnode1)
+                if (this._f.Exists(x => x.ReleaseNnode1))
                 {
                     this.CheckBoxNnode1.IsChecked = false;
                     for (int l = 0; l < this._f.Count; l++)
