@@ -40,22 +40,28 @@ namespace IDEcontrols
             int temp = ModelSelector.CollectionsDirectSelected.Nodes.lastKey; //ultimo inserito;
             _n = (ModelSelector.CollectionsDirectSelected.Nodes.Get(temp));
             textBoxNodoId.Text = _n.Name;
-            // Shown with the current culture, but parsed back with the invariant one, where '.' is
+            // Shown and parsed back with the invariant culture, where '.' is
             // the decimal separator ("1.5" gives 1.5).
-            textBoxX.Text = _n.X.ToString();
-            textBoxY.Text = _n.Y.ToString();
-            textBoxZ.Text = _n.Z.ToString();
+            textBoxX.Text = _n.X.ToString(CultureInfo.InvariantCulture);
+            textBoxY.Text = _n.Y.ToString(CultureInfo.InvariantCulture);
+            textBoxZ.Text = _n.Z.ToString(CultureInfo.InvariantCulture);
             Icon = ResourcesManager.ImageHelper.Icon;
         }
 
         private void AccettaEchiudi_Click(object sender, RoutedEventArgs e)
         {
-            // Writes straight into the node object. If a parse below throws FormatException, the
-            // name and earlier coordinates have already changed.
+            // Writes into the node object only after all coordinates have been parsed.
+            float x, y, z;
+            if (!float.TryParse(textBoxX.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out x) ||
+                !float.TryParse(textBoxY.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out y) ||
+                !float.TryParse(textBoxZ.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out z))
+            {
+                return;
+            }
             _n.Name = textBoxNodoId.Text;
-            _n.X = float.Parse(textBoxX.Text, CultureInfo.InvariantCulture.NumberFormat);
-            _n.Y = float.Parse(textBoxY.Text, CultureInfo.InvariantCulture.NumberFormat);
-            _n.Z = float.Parse(textBoxZ.Text, CultureInfo.InvariantCulture.NumberFormat);
+            _n.X = x;
+            _n.Y = y;
+            _n.Z = z;
             Close();
         }
 
