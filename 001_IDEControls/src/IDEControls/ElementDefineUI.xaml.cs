@@ -599,7 +599,7 @@ namespace IDEcontrols
 
                 // The new key is one above the highest key in both the model and the working list,
                 // so it clashes with neither. For example, with maxima 12 and 15 the new Id is 16.
-                int id = Math.Max(_model.Collections.Templates.Keys.Max(), _templates.Keys.Max());
+                int id = Math.Max(_model.Collections.Templates.Keys.DefaultIfEmpty(0).Max(), _templates.Keys.DefaultIfEmpty(0).Max());
 
                 TemplateBaseHelper tbase = new TemplateBaseHelper();
                 tbase.Id = ++id;
@@ -720,7 +720,7 @@ namespace IDEcontrols
 
                 // The key is chosen the same way as in NewItem: one above the highest key in both
                 // collections.
-                int id = Math.Max(_model.Collections.Templates.Keys.Max(), _templates.Keys.Max());
+                int id = Math.Max(_model.Collections.Templates.Keys.DefaultIfEmpty(0).Max(), _templates.Keys.DefaultIfEmpty(0).Max());
 
                 string _proposeName = GetNewNameTemplate(t_sel.Name + "_");
 
