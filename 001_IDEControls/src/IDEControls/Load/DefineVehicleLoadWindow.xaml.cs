@@ -154,7 +154,7 @@ namespace IDEcontrols.Load
                 Id = it.Key,
                 Chiave = it.Chiave,
                 Name = it.Name,
-                IsLoadValueEditable = _model.IsLocked,
+                IsLoadValueEditable = !_model.IsLocked,
                 ArePsiEditable = false,
                 IsComboDestinationEnable = (it.IdLoadCondition == 5),//Id Only accidental condition is editable
                 X = it.X,
@@ -674,8 +674,9 @@ namespace IDEcontrols.Load
         /// <summary>
         /// Duplicates the selected item under a new Chiave, one past the largest in the grid, and
         /// names it with that number. The clone is taken before Chiave and Name change, so the
-        /// original item is left as it was. Fields that are not reset, Key among them, come over
-        /// from the original as they are. The selection is cleared afterwards, so a second copy
+        /// original item is left as it was. Key is taken as one past the last key across all
+        /// templates, and the other fields that are not reset come over from the original as they
+        /// are. The selection is cleared afterwards, so a second copy
         /// needs a new selection.
         /// </summary>
         public void CopyElementFromGrid()
@@ -686,6 +687,8 @@ namespace IDEcontrols.Load
                 {
                     LoadTemplateItem originalItem = _loadTemplate.LoadtemplateItemList[_gridloadItemSelected.Chiave];
                     originalItem = ModelManagement.ObjectCopier.Clone(originalItem);
+                    DBModelManager.dbModelManager dbManager = new DBModelManager.dbModelManager();
+                    originalItem.Key = dbManager.GetLoadTemplateItemLastKeyInDB(ref _listOfLoadTemplates) + 1;
                     // Keys() is never empty here, because the selected Chiave was just found in
                     // it.
                     int newKey = _sortedElementSource.Keys.Max() + 1;
@@ -1195,6 +1198,7 @@ namespace IDEcontrols.Load
                                 Add_GridLoadTemplateItem_In_SortedElementSource(newLoadItem);
 
                                 totals++;
+                                newLoadItemKey++;
                             }
                             line++;
                         }
