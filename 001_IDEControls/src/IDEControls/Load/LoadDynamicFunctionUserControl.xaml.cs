@@ -124,6 +124,8 @@ namespace IDEcontrols.Load
                 // Refresh the graph
                 RefreshGraph();
             }
+
+            _suspendEvents = false;
         }
 
         private void RefreshGraph()
