@@ -287,7 +287,7 @@ namespace IDEcontrols.Load
                 Id = it.Key,
                 Chiave = it.Chiave,
                 Name = it.Name,
-                IsLoadValueEditable = _model.IsLocked,
+                IsLoadValueEditable = !_model.IsLocked,
                 ArePsiEditable = false,
                 IsComboDestinationEnable = (it.IdLoadCondition == 5),
                 LoadValue = it.LoadValue,
@@ -628,9 +628,9 @@ namespace IDEcontrols.Load
                     if (e.NuovoValore.IdUseDestination == (int)DestinazioneUsoEnum.User)
                     {
                         _currentGridItemEditing.ArePsiEditable = !_model.IsLocked;
-                        // IsLoadValueEditable takes _model.IsLocked, not its negation, matching
+                        // IsLoadValueEditable takes the negation of _model.IsLocked, matching
                         // what Add_GridLoadTemplateItem_In_SortedElementSource sets.
-                        _currentGridItemEditing.IsLoadValueEditable = _model.IsLocked; ;
+                        _currentGridItemEditing.IsLoadValueEditable = !_model.IsLocked; ;
                     }
                     else
                     {
@@ -835,9 +835,11 @@ namespace IDEcontrols.Load
                         _sortedElementSource[_currentGridItemEditing.Chiave].IsComboDestinationEnable = false;
                         _sortedElementSource[_currentGridItemEditing.Chiave].IdUseDestination = -1;
                         _sortedElementSource[_currentGridItemEditing.Chiave].UseDestination = "None";
-                        _sortedElementSource[_currentGridItemEditing.Chiave].IsLoadValueEditable = _model.IsLocked;
+                        _sortedElementSource[_currentGridItemEditing.Chiave].IsLoadValueEditable = !_model.IsLocked;
                         _sortedElementSource[_currentGridItemEditing.Chiave].LoadAbscissa = 1;
                         _sortedElementSource[_currentGridItemEditing.Chiave].IsLoadAbscissaNormalized = true;
+                        _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].LoadAbscissa = 1;
+                        _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IsLoadAbscissaNormalized = true;
                         _sortedElementSource[_currentGridItemEditing.Chiave].Psi0 = "";
                         _sortedElementSource[_currentGridItemEditing.Chiave].Psi1 = "";
                         _sortedElementSource[_currentGridItemEditing.Chiave].Psi2 = "";
@@ -857,6 +859,8 @@ namespace IDEcontrols.Load
                             _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.Force;
                         }
                     }
+                    _sortedElementSource[_currentGridItemEditing.Chiave].TypeLoad = CustomConverter.ConvertTypeLoadToString(_loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad);
+                    _sortedElementSource[_currentGridItemEditing.Chiave].Dimension = GetDimension(_loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave]);
                     RefreshBinding();
                 }
             }
