@@ -305,6 +305,7 @@ namespace IDEcontrols.Material
             this.UnitsControlCon1Epsco.IsReadOnly = value; 
             this.UnitsControlCon1Epscu.IsReadOnly = value; 
             this.UnitsControlCon1W.IsReadOnly = value;
+            this.UnitsControlCon1Ec1.IsReadOnly = value;
 
             this.UnitsControlCon2fc1.IsReadOnly = value; 
             this.UnitsControlCon2fc2.IsReadOnly = value; 
@@ -314,6 +315,7 @@ namespace IDEcontrols.Material
             this.UnitsControlCon2ft.IsReadOnly = value;
             this.UnitsControlCon2Ets.IsReadOnly = value;
             this.UnitsControlCon2W.IsReadOnly = value;
+            this.UnitsControlCon2Ec1.IsReadOnly = value;
 
             this.UnitsControlCon4fc1.IsReadOnly = value;
             this.UnitsControlCon4fct.IsReadOnly = value;
@@ -339,6 +341,45 @@ namespace IDEcontrols.Material
             this.UnitsControlBradeviaCon1Et2.IsReadOnly = value;
             this.UnitsControlBradeviaCon1Alpha.IsReadOnly = value;
             this.UnitsControlBradeviaCon1W.IsReadOnly = value;
+
+            this.UnitsControlW_Con11.IsReadOnly = value;
+            this.UnitsControlE_Con11.IsReadOnly = value;
+            this.UnitsControlE_r2_Con11.IsReadOnly = value;
+            this.UnitsControlE_T1_Con11.IsReadOnly = value;
+            this.UnitsControlE_T2_Con11.IsReadOnly = value;
+            this.UnitsControlE_T3_Con11.IsReadOnly = value;
+            this.UnitsControlPoisson_Con11.IsReadOnly = value;
+            this.UnitsControlPoisson_r2_Con11.IsReadOnly = value;
+            this.UnitsControlPoisson_T1_Con11.IsReadOnly = value;
+            this.UnitsControlPoisson_T2_Con11.IsReadOnly = value;
+            this.UnitsControlPoisson_T3_Con11.IsReadOnly = value;
+            this.UnitsControlft_Con11.IsReadOnly = value;
+            this.UnitsControlft_r2_Con11.IsReadOnly = value;
+            this.UnitsControlft_T1_Con11.IsReadOnly = value;
+            this.UnitsControlft_T2_Con11.IsReadOnly = value;
+            this.UnitsControlft_T3_Con11.IsReadOnly = value;
+            this.UnitsControlA_Con11.IsReadOnly = value;
+            this.UnitsControlA_r2_Con11.IsReadOnly = value;
+            this.UnitsControlA_T1_Con11.IsReadOnly = value;
+            this.UnitsControlA_T2_Con11.IsReadOnly = value;
+            this.UnitsControlA_T3_Con11.IsReadOnly = value;
+            this.UnitsControlEpsTh_Con11.IsReadOnly = value;
+            this.UnitsControlEpsTh_r2_Con11.IsReadOnly = value;
+            this.UnitsControlEpsTh_T1_Con11.IsReadOnly = value;
+            this.UnitsControlEpsTh_T2_Con11.IsReadOnly = value;
+            this.UnitsControlEpsTh_T3_Con11.IsReadOnly = value;
+            this.UnitsControlfc_Con11.IsReadOnly = value;
+            this.UnitsControlfc_r2_Con11.IsReadOnly = value;
+            this.UnitsControlfc_T1_Con11.IsReadOnly = value;
+            this.UnitsControlfc_T2_Con11.IsReadOnly = value;
+            this.UnitsControlfc_T3_Con11.IsReadOnly = value;
+            this.UnitsControlSc_Con11.IsReadOnly = value;
+            this.UnitsControlRc_Con11.IsReadOnly = value;
+            this.UnitsControlMc_Con11.IsReadOnly = value;
+            this.UnitsControlBc_Con11.IsReadOnly = value;
+            this.UnitsControlBs_Con11.IsReadOnly = value;
+            this.UnitsControlPhiS_Con11.IsReadOnly = value;
+            this.UnitsControlGammaS_Con11.IsReadOnly = value;
 
         }
 
@@ -423,6 +464,23 @@ namespace IDEcontrols.Material
                     ret &= UnitsControlA_T1_Con11.IsValidated;
                     ret &= UnitsControlA_T2_Con11.IsValidated;
                     ret &= UnitsControlA_T3_Con11.IsValidated;
+                    ret &= UnitsControlEpsTh_Con11.IsValidated;
+                    ret &= UnitsControlEpsTh_r2_Con11.IsValidated;
+                    ret &= UnitsControlEpsTh_T1_Con11.IsValidated;
+                    ret &= UnitsControlEpsTh_T2_Con11.IsValidated;
+                    ret &= UnitsControlEpsTh_T3_Con11.IsValidated;
+                    ret &= UnitsControlfc_Con11.IsValidated;
+                    ret &= UnitsControlfc_r2_Con11.IsValidated;
+                    ret &= UnitsControlfc_T1_Con11.IsValidated;
+                    ret &= UnitsControlfc_T2_Con11.IsValidated;
+                    ret &= UnitsControlfc_T3_Con11.IsValidated;
+                    ret &= UnitsControlSc_Con11.IsValidated;
+                    ret &= UnitsControlRc_Con11.IsValidated;
+                    ret &= UnitsControlMc_Con11.IsValidated;
+                    ret &= UnitsControlBc_Con11.IsValidated;
+                    ret &= UnitsControlBs_Con11.IsValidated;
+                    ret &= UnitsControlPhiS_Con11.IsValidated;
+                    ret &= UnitsControlGammaS_Con11.IsValidated;
                     break;
             }
             return ret;
