@@ -50,6 +50,7 @@ namespace IDEcontrols.Material
 			this.UnitsControlft.Value	= _conc.ft;
 			this.UnitsControlEt2.Value	= _conc.Et2;
 			this.UnitsControlW.Value	= _conc.Gamma;
+			SetReadOnly();
 			
 			_suspendEvents	= false;
 		}
@@ -67,6 +68,7 @@ namespace IDEcontrols.Material
 			this.UnitsControlEt1.IsReadOnly		= isLocked;
 			this.UnitsControlft.IsReadOnly		= isLocked;
 			this.UnitsControlEt2.IsReadOnly		= isLocked;
+			this.UnitsControlW.IsReadOnly		= isLocked;
 		}
 		
 		/// <summary>
