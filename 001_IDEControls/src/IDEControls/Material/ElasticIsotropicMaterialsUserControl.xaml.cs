@@ -100,8 +100,8 @@ namespace IDEcontrols.Material
         {
             bool retVal = true;
             UserControl _element;
-            // Only direct visual children are inspected, so UnitsControls nested inside the grids
-            // and group box are not reached by this loop.
+            // This loop inspects only direct visual children; UnitsControls nested inside the grids
+            // and group box are checked by the walk of the whole visual tree below.
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(this); i++)
             {
                 _element = VisualTreeHelper.GetChild(this, i) as UserControl;
@@ -110,6 +110,20 @@ namespace IDEcontrols.Material
                     if (_element is CommonIDEControls.CustomStandard.UnitsControl)
                         retVal &= (_element as CommonIDEControls.CustomStandard.UnitsControl).IsValidated;
                 }
+            }
+            return retVal & AreUnitsControlsValidated(this);
+        }
+
+        private bool AreUnitsControlsValidated(DependencyObject parent)
+        {
+            bool retVal = true;
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is CommonIDEControls.CustomStandard.UnitsControl)
+                    retVal &= (child as CommonIDEControls.CustomStandard.UnitsControl).IsValidated;
+                else
+                    retVal &= AreUnitsControlsValidated(child);
             }
             return retVal;
         }
