@@ -266,12 +266,12 @@ namespace IDEcontrols.Material
             UnitsControlGs.IsReadOnly =          isLocked;
 
             // With custom advanced parameters the fiber, flexure and sliding fields are editable,
-            // while the net and mortar inputs are frozen. In this branch that split does not
-            // depend on isLocked.
+            // while the net and mortar inputs are frozen. In this branch a locked model still
+            // keeps the fiber, flexure and sliding fields read-only.
             if (_fiber.RistrutturaCustomAdvancedParameters)
             {
                 //Rinforzo Dalteren Ristrutturaa
-                bool advanced = false; //solo i meccanichi sono editabili
+                bool advanced = isLocked; //solo i meccanichi sono editabili
                 //adv
                 UnitsControlRistrutturaFiberE.IsReadOnly =                         advanced;
                 UnitsControlRistrutturaFiberTensileStrength.IsReadOnly =           advanced;
