@@ -277,6 +277,10 @@ namespace IDEcontrols.Material
         {
             this.unitsControlW.IsReadOnly = IsReadOnly;
             this.unitsControlEio.IsReadOnly = IsReadOnly;
+            this.unitsControlalfaut.IsReadOnly = IsReadOnly;
+            this.unitsControlalfauc.IsReadOnly = IsReadOnly;
+            this.unitsControlalfart.IsReadOnly = IsReadOnly;
+            this.unitsControlalfarc.IsReadOnly = IsReadOnly;
             this.checkBoxSymmetric.IsEnabled = !IsReadOnly;
             this.radioalfaut1.IsEnabled = !IsReadOnly;
             this.radioalfaut2.IsEnabled = !IsReadOnly;
@@ -354,6 +358,7 @@ namespace IDEcontrols.Material
                 case "unitsControlEIyTraz":
                     {
                         _mc.EIyt = (sender as UnitsControl).Value;
+                        SetSymmetricBehaviour();
                         break;
                     }
                 case "unitsControlEIyCompr":
