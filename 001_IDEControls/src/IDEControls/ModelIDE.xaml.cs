@@ -558,9 +558,9 @@ namespace IDEcontrols
 
                         itemXML2 = new MenuItem();
                         itemXML2.Header = "_Delete selected objects";
-                        // The delete entry is tagged Frame rather than Slab, so the delete handler
-                        // receives the frame type for this entry.
-                        itemXML2.Tag = UtilityLibrary.Tipi.ElementTypeEnum.Frame;
+                        // The Tag carries the slab type so the shared delete handler removes the
+                        // selected slabs.
+                        itemXML2.Tag = UtilityLibrary.Tipi.ElementTypeEnum.Slab;
                         itemXML2.Click += CancellaElementiSelezionatiItem_Click;
                         itemXML1.Items.Add(itemXML2); itemXML2 = null;
                     }
@@ -587,15 +587,13 @@ namespace IDEcontrols
                 }
             }
             /// <summary>
-            /// Negating all three axes keeps E3 equal to E1 × E2, since flipping every axis of a
-            /// right-handed frame flips the cross product once more... the result is left-handed;
-            /// the listeners are still notified afterwards.
+            /// Negating E2 and E3 together keeps E3 equal to E1 × E2, so the system stays
+            /// right-handed; the listeners are still notified afterwards.
             /// </summary>
             private void InvertLocalAxisSlabItem_Click(object sender, RoutedEventArgs e)
             {
                 foreach (Slab slab in ModelManagement.ModelSelector.CollectionsDirectSelected.Slabs.Collection.Values)
                 {
-                    slab.ReferenceSystemE1 *= -1;
                     slab.ReferenceSystemE2 *= -1;
                     slab.ReferenceSystemE3 *= -1;
                 }
@@ -621,15 +619,15 @@ namespace IDEcontrols
 
                 float ck = VersoZeta.Length() * sinTeta;
                 float xk = Vector3.Dot(el.ReferenceSystemE1, vectorProvv);//coseno
-                // Atand(ck/xk) covers only -90..90, so a zero cosine is handled as 90 and the
-                // quadrant is fixed below.
+                // Atand(ck/xk) covers only -90..90, so a zero cosine is handled as 90 or -90 by
+                // the sign of the sine and the quadrant is fixed below.
                 if (xk != 0)
                 {
                     angolo = Operations.Atand(ck / xk);
                 }
                 else
                 {
-                    angolo = 90;
+                    angolo = ck >= 0 ? 90 : -90;
                 }
 
                 // Quadrant correction to 0..360: e.g. ck=-1, xk=-1 gives 45 + 180 = 225; ck=-1,
