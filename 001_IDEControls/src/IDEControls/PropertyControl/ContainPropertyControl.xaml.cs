@@ -291,7 +291,7 @@ namespace IDEcontrols.PropertyControl
             numero = ModelManagement.ModelSelector.CollectionsDirectSelected.Openings.Count;
             if (numero > 0)
             {
-                item = new ComboBoxItem() { Content = "Opening (" + numero.ToString() + ")", Tag = ElementTypeEnum.Dome };
+                item = new ComboBoxItem() { Content = "Opening (" + numero.ToString() + ")", Tag = ElementTypeEnum.Opening };
                 comboBox1.Items.Add(item);
                 item = null;
             }
