@@ -97,6 +97,12 @@ namespace IDEcontrols.Sections
            
             ComboBoxItem item;
 
+            comboBoxConfinedMaterial.Items.Clear();
+            comboBoxUnconfinedMaterial.Items.Clear();
+            comboBoxReinforcementMaterial.Items.Clear();
+            comboBoxMomentCurvatureXY.Items.Clear();
+            comboBoxMomentCurvatureXZ.Items.Clear();
+
             // Each list shows only templates whose purpose type is in the group accepted for a
             // frame section. The stored key picks the entry; if no template has that key, the
             // combo keeps no selection.
@@ -393,11 +399,13 @@ namespace IDEcontrols.Sections
 
         private void comboBoxMomentCurvatureXY_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (((ComboBox)sender).SelectedItem == null) return;
             _sec.MomentCurvatureXYKey = ((Objects.Template.TemplateBase)((ComboBoxItem)((ComboBox)sender).SelectedItem).Tag).Key;
         }
 
         private void comboBoxMomentCurvatureXZ_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (((ComboBox)sender).SelectedItem == null) return;
             _sec.MomentCurvatureXZKey = ((Objects.Template.TemplateBase)((ComboBoxItem)((ComboBox)sender).SelectedItem).Tag).Key;
         }
 
@@ -670,6 +678,7 @@ namespace IDEcontrols.Sections
         /// </summary>
         private void comboBoxConfinedMaterial_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (comboBoxConfinedMaterial.SelectedItem == null) return;
             _sec.MaterialKey = ((Objects.Template.TemplateBase)((ComboBoxItem)comboBoxConfinedMaterial.SelectedItem).Tag).Key;
         }
 
