@@ -61,6 +61,10 @@ namespace IDEcontrols.Sections
 
       //concrete materials
       ComboBoxItem c;
+      comboBoxConcreteMaterial.Items.Clear();
+      comboBoxDeckOrthoMaterial.Items.Clear();
+      comboBoxDeckParallelMaterial.Items.Clear();
+      comboBoxReinforcementMaterial.Items.Clear();
 
       // One filtered template list feeds three combo boxes. Each box gets its own ComboBoxItem
       // because a WPF element can have only one parent. If no template key matches a stored key,
@@ -208,6 +212,11 @@ namespace IDEcontrols.Sections
 
     private void comboBoxConcreteMaterial_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
+      if (_suspendEvents)
+      {
+        return;
+      }
+
       // The Tag holds the template itself; only its key is stored on the section.
       _sec.MaterialKey = ((comboBoxConcreteMaterial.SelectedItem as ComboBoxItem).Tag as Objects.Template.TemplateBase).Key;
     }
