@@ -243,7 +243,7 @@ namespace IDEcontrols.Template
             {
                 // The new key must exceed both the model's Custom template keys and the local
                 // list's keys. With 12 and 40 as the maxima, the copy gets 41.
-                int max = Model.GetIstance().GetTemplates(PurposeTypeEnum.Custom).Max(x => x.Key);
+                int max = Model.GetIstance().GetTemplates(PurposeTypeEnum.Custom).Select(x => x.Key).DefaultIfEmpty(0).Max();
                 if (_templatesModel.Count > 0)
                 {
                     max = System.Math.Max(max, _templatesModel.Max(x => x.Key));
