@@ -94,7 +94,7 @@ namespace IDEcontrols.Template
         {
             // Needs at least two groups. The new row pairs the first and last group and takes the
             // first masonry material, so at least one masonry material template is expected.
-            if (_groups != null &&  _groups.Count() > 1)
+            if (_groups != null &&  _groups.Count() > 1 && _materials.Any())
             {
                 Interaction interaction = new Interaction()
                 {
