@@ -61,7 +61,8 @@ namespace IDEcontrols.Template.Load
         {
             if (_suspendEvents) return;
             var item = DataGrid1.SelectedItem as SchemaCombinationDefinitionData;
-            // Assumes a row is selected; with no selection, item is null and this throws.
+            // With no selected row there is nothing to update.
+            if (item == null) return;
             item.Schema = e.NuovoValore.Key;
             item.SchemaName = e.NuovoValore.Name;
             RefreshBinding();
@@ -75,6 +76,7 @@ namespace IDEcontrols.Template.Load
     {
         if (_suspendEvents) return;
         var item = DataGrid1.SelectedItem as SchemaCombinationDefinitionData;
+        if (item == null) return;
         item.TypeCombination = (LimitStateEnum) e.NuovoValore.Key;
         RefreshBinding();
     }
