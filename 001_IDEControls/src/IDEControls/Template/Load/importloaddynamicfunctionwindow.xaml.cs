@@ -215,6 +215,7 @@ namespace IDEcontrols.Template.Load
                             // Skipped rows are counted after reading, so blank and header lines
                             // count too; with 2 skipped rows, data starts on file line 3.
                             if (ind <= UnitsControlSkippedRows.Value) continue;
+                            if (lineText.Length == 0) continue;
  
 
                             // With a space separator, lines that have no spaces fall back to
@@ -257,7 +258,7 @@ namespace IDEcontrols.Template.Load
                             if (colCount > 0)
                             {   
                                 // With a fixed step, the row's time is 0, dt, 2dt, and so on,
-                                // counting every non-skipped row. Value columns then start at
+                                // counting every non-skipped, non-blank row. Value columns then start at
                                 // index 0; with a time column they shift by one.
                                 if (!RadioButtonTimeIndexColumn.IsChecked.Value)
                                 {
