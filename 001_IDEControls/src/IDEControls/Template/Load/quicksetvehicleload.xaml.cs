@@ -35,6 +35,7 @@ namespace IDEcontrols.Template.Load
             var dialogresult = EventLoggerAndDebug.MessageBoxWindow.Show(
                 "You are modifying the load distribution of this vehicle. Are you sure to continue?",
                 Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Question,MessageBoxResult.Yes);
+            if (dialogresult != MessageBoxResult.Yes) return;
             var modb = new DBModelManager.dbModelManager();
             // New item keys continue after the highest key stored in the database, so they don't
             // collide with other templates.
