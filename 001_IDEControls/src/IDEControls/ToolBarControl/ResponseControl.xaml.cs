@@ -100,6 +100,7 @@ namespace IDEcontrols.ToolBarControl
                
         public void Dispose()
         {
+            StopThreadUpdateResponse();
             comboBoxAnalysis.Items.Clear();
             _selectedAnalysisState = null;
             DisposeImages();
@@ -1234,7 +1235,7 @@ namespace IDEcontrols.ToolBarControl
                     // Advancing the step box moves the slider through
                     // DecimalUpDownStep_ValueChanged, and that loads the response for the new step
                     // before the screenshot below is taken.
-                    DecimalUpDownStep.Value = DecimalUpDownStep.Value + 1;
+                    DecimalUpDownStep.Value = DecimalUpDownStep.Value + _analysesExecuted[_selectedAnalysisState.Key].StepSave;
                 }
                 else if ((int)buttonAnimation.Tag == 1)
                 {
