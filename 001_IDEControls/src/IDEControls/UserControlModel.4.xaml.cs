@@ -422,8 +422,8 @@ namespace IDEcontrols
                     group.Name = newName;
 
                     // A new key is one more than the largest template key, so keys {1,5,7} give 8.
-                    // Max throws if the template dictionary is empty.
-                    group.Key = model.Collections.Templates.Keys.Max() + 1;
+                    // An empty template dictionary gives key 1.
+                    group.Key = model.Collections.Templates.Keys.DefaultIfEmpty(0).Max() + 1;
                     group.Color = UtilityLibrary.CustomConverter.GetRandomColor();
                     group.PurposeType = PurposeTypeEnum.GroupObjects;
                     model.Collections.Templates.Add(group.Key, group);
