@@ -216,19 +216,18 @@ namespace IDEcontrols
         }
 
         /// <summary>
-        /// Vault loads already on the selection are removed first, before the height dialog opens
-        /// and before any prompt.
+        /// Vault loads already on an arch are removed just before its new load is set, after the
+        /// height dialog and any prompt.
         /// </summary>
         private void AssegnaVaultLoadSuArchItem_Click(object sender, RoutedEventArgs e)
         {
-            AssegnaNessunVaultLoadSuArchItem_Click(sender, e);
-
                 int IndiceMateriale = Convert.ToInt32(((System.Windows.Controls.MenuItem)sender).Tag);
 
                 // The dialog holds the height value and the relative/absolute choice. Both are
                 // read once for every arch in the loop.
                 Load.WindowSetHeightVaultLoad PannelloControlloAltezzaVault = new Load.WindowSetHeightVaultLoad(true);
-                PannelloControlloAltezzaVault.ShowDialog();
+                if (PannelloControlloAltezzaVault.ShowDialog() != true)
+                    return;
                 bool Salta = false;
 
                 // Answering No to the prompt stops the loop, so arches already handled keep their
@@ -258,11 +257,13 @@ namespace IDEcontrols
                     if(PannelloControlloAltezzaVault.IsRelative) 
                     {
                         E.HeightTopVaultLoad = PannelloControlloAltezzaVault.unitsControlHeight.Value + MaxZ;
+                        ModelManagement.Load.LoadElementOperations.DeleteAllVaultLoads(model.Collections, E);
                         SetVaultLoadElement(E, IndiceMateriale);
                     }
                     else if (PannelloControlloAltezzaVault.unitsControlHeight.Value - MaxZ > 0)
                     {
                         E.HeightTopVaultLoad = PannelloControlloAltezzaVault.unitsControlHeight.Value;
+                        ModelManagement.Load.LoadElementOperations.DeleteAllVaultLoads(model.Collections, E);
                         SetVaultLoadElement(E, IndiceMateriale);
                     }
                     else
@@ -284,8 +285,8 @@ namespace IDEcontrols
         }
 
         /// <summary>
-        /// Removes all vault loads from every selected arch. It is also called first by the apply
-        /// handler.
+        /// Removes all vault loads from every selected arch. It is called by the "Unload elements"
+        /// entry.
         /// </summary>
         private void AssegnaNessunVaultLoadSuArchItem_Click(object sender, RoutedEventArgs e)
         {
@@ -490,16 +491,15 @@ namespace IDEcontrols
         }
 
         /// <summary>
-        /// Like the arch version, this removes existing vault loads before opening the dialog. It
-        /// also sets the bottom height to the base.
+        /// Like the arch version, this removes existing vault loads from a vault just before its
+        /// new load is set. It also sets the bottom height to the base.
         /// </summary>
         private void AssegnaVaultLoadSuBarrelVaultItem_Click(object sender, RoutedEventArgs e)
         {
-            AssegnaNessunVaultLoadSuBarrelVaultItem_Click(sender, e);
-
             int IndiceMateriale = Convert.ToInt32(((System.Windows.Controls.MenuItem)sender).Tag);
             Load.WindowSetHeightVaultLoad PannelloControlloAltezzaVault = new Load.WindowSetHeightVaultLoad(true);
-            PannelloControlloAltezzaVault.ShowDialog();
+            if (PannelloControlloAltezzaVault.ShowDialog() != true)
+                return;
             bool Salta = false;
 
             foreach (Objects.BarrelVault E in ModelManagement.ModelSelector.CollectionsDirectSelected.BarrelVaults.Collection.Values)
@@ -528,6 +528,7 @@ namespace IDEcontrols
                 {
                     E.HeightTopVaultLoad = PannelloControlloAltezzaVault.unitsControlHeight.Value + MaxZ;
                     E.HeightBotVaultLoad = MaxZ;
+                    ModelManagement.Load.LoadElementOperations.DeleteAllVaultLoads(model.Collections, E);
                     SetVaultLoadElement(E, IndiceMateriale);
                 }
                 else if (PannelloControlloAltezzaVault.unitsControlHeight.Value - MaxZ > 0)
@@ -535,6 +536,7 @@ namespace IDEcontrols
                     E.HeightTopVaultLoad = PannelloControlloAltezzaVault.unitsControlHeight.Value;
                     E.HeightBotVaultLoad = MaxZ;
 
+                    ModelManagement.Load.LoadElementOperations.DeleteAllVaultLoads(model.Collections, E);
                     SetVaultLoadElement(E, IndiceMateriale);
                 }
                 else
@@ -772,11 +774,12 @@ namespace IDEcontrols
             if (CheckIfLoadIsAlreadyApplied(ModelManagement.ModelSelector.CollectionsDirectSelected.CrossVaults.Collection.Values.Select(o => (Element)o), IndiceMateriale, "VaultLoad"))
                 return;
 
-            // Removal happens only after that check passes, so existing vault loads are cleared
-            // before the height dialog opens.
-            AssegnaNessunVaultLoadSuCrossVaultItem_Click(sender, e);
             Load.WindowSetHeightVaultLoad PannelloControlloAltezzaVault = new Load.WindowSetHeightVaultLoad(true);
-            PannelloControlloAltezzaVault.ShowDialog();
+            if (PannelloControlloAltezzaVault.ShowDialog() != true)
+                return;
+            // Removal happens only after that check passes and the height dialog is confirmed,
+            // so existing vault loads are cleared before the loop.
+            AssegnaNessunVaultLoadSuCrossVaultItem_Click(sender, e);
             foreach (Objects.CrossVault E in ModelManagement.ModelSelector.CollectionsDirectSelected.CrossVaults.Collection.Values)
             {
                 // This box offers only OK, so its result is never No and this check never stops
