@@ -705,10 +705,10 @@ namespace IDEcontrols.ViewOptions
         {
             if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
             {
-                if (ShowComboBoxColor == true)
+                if (ShowComboBoxColor == true && ComboBoxColor.Items.Count == 0)
                 {
-                    // Each call appends items and never clears the list first. The list therefore
-                    // reflects every call made so far.
+                    // Items are added only while the list is empty, so later calls keep the
+                    // existing list and its current selection.
                     ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.byObject));
                     ComboBoxColor.Items.Add(GetComboBoxColorItem(UtilityLibrary.Tipi.ViewColorElementEnum.Measure));
 
