@@ -94,7 +94,7 @@ namespace IDEcontrols.XNA
 
                 ImageOperations io = new ImageOperations();
                 io.LoadContent(device, camera);
-                io.SaveImage(path);
+                io.SaveImage(path, saveFileDialog.FilterIndex != 2);
                 io.UnloadContent();
             }
         }
@@ -208,7 +208,7 @@ namespace IDEcontrols.XNA
 
             // Unbinds the target before its pixels are written to the stream.
             _graphicsDevice.SetRenderTarget(null);
-            using (System.IO.FileStream stream = new System.IO.FileStream(path, System.IO.FileMode.OpenOrCreate))
+            using (System.IO.FileStream stream = new System.IO.FileStream(path, System.IO.FileMode.Create))
             {
                 if (PNG)
                 {
