@@ -96,12 +96,14 @@ namespace IDEcontrols
         }
 
         /// <summary>
-        /// Only detaches the ComboBox from the list. The entries stay in _comboSource and are still
-        /// returned by ComboSource.
+        /// Empties _comboSource and binds the ComboBox to it again, so entries added later through
+        /// addElement are shown.
         /// </summary>
         public void Clear()
         {
+            _comboSource.Clear();
             this.comboBoxCustom.ItemsSource = null;
+            this.comboBoxCustom.ItemsSource = _comboSource;
         }
 
         /// <summary>
