@@ -347,13 +347,14 @@ namespace IDEcontrols
             // The handler returns with no change when the user declines to overwrite.
             if (CheckIfLoadIsAlreadyApplied(ModelManagement.ModelSelector.CollectionsDirectSelected.Vertices.Collection.Values, LoadTemplateKey, "VaultLoad")) return;
 
+            IDEcontrols.Load.WindowSetHeightVaultLoad w = new IDEcontrols.Load.WindowSetHeightVaultLoad(true);
+            // The dialog is modal, so the height is read only after it closes. Nothing changes
+            // unless the dialog is confirmed.
+            if (w.ShowDialog() != true) return;
+
             // Existing vault loads on all selected vertices are removed first, so each vertex ends
             // with only the newly applied one.
             AssegnaNessunVaultLoadSuVertexItem_Click(sender, e);
-
-            IDEcontrols.Load.WindowSetHeightVaultLoad w = new IDEcontrols.Load.WindowSetHeightVaultLoad(true);
-            // The dialog is modal, so the height is read only after it closes.
-            w.ShowDialog();
             // This is the lowest node Z over all selected vertices, used as the base for a
             // relative height. For example, with a lowest Z of 2.5 and an entered value of 1.0,
             // the relative top is 3.5 and the absolute top is 1.0. Min throws if no vertex is
