@@ -204,13 +204,12 @@ namespace IDEcontrols
             if (CheckIfLoadIsAlreadyApplied(ModelManagement.ModelSelector.CollectionsDirectSelected.CloisterVaults.Collection.Values.Select(o => (Objects.Element)o), loadtmp_key, "VaultLoad"))
                 return;
 
-            // Existing vault loads are removed before the height dialog opens, so they stay
-            // removed even if no new load is assigned afterwards. This happens only after the
-            // check above has passed.
-            AssegnaNessunVaultLoadSuCloisterVaultItem_Click(sender, e); //delete degli eventuali carichi dagli oggetti
-
             Load.WindowSetHeightVaultLoad windowHeight = new Load.WindowSetHeightVaultLoad(true);
-            windowHeight.ShowDialog();
+            if (windowHeight.ShowDialog() != true) return;
+
+            // Existing vault loads are removed after the height dialog is confirmed. This
+            // happens only after the check above has passed.
+            AssegnaNessunVaultLoadSuCloisterVaultItem_Click(sender, e); //delete degli eventuali carichi dagli oggetti
 
             bool quitModifingOthersElements = false;
             foreach (Objects.CloisterVault cv in ModelManagement.ModelSelector.CollectionsDirectSelected.CloisterVaults.Collection.Values)
@@ -510,12 +509,11 @@ namespace IDEcontrols
             if (CheckIfLoadIsAlreadyApplied(ModelManagement.ModelSelector.CollectionsDirectSelected.SpecchioVaults.Collection.Values.Select(o => (Objects.Element)o), loadtmp_key, "VaultLoad"))
                 return;
 
-            // Existing vault loads are removed before the height dialog, so they stay removed even
-            // if nothing new is assigned.
-            AssegnaNessunVaultLoadSuSpecchioVaultItem_Click(sender, e); //delete degli eventuali carichi dagli oggetti
-
             Load.WindowSetHeightVaultLoad windowHeight = new Load.WindowSetHeightVaultLoad(true);
-            windowHeight.ShowDialog();
+            if (windowHeight.ShowDialog() != true) return;
+
+            // Existing vault loads are removed after the height dialog is confirmed.
+            AssegnaNessunVaultLoadSuSpecchioVaultItem_Click(sender, e); //delete degli eventuali carichi dagli oggetti
 
             foreach (Objects.SpecchioVault sv in ModelManagement.ModelSelector.CollectionsDirectSelected.SpecchioVaults.Collection.Values)
             {
@@ -769,7 +767,7 @@ namespace IDEcontrols
 
                     item = new MenuItem();
                     item.Header = "_Delete selected objects";
-                    item.Tag = ElementTypeEnum.SpecchioVault; //setto il tipo di oggetto da cancellare
+                    item.Tag = ElementTypeEnum.DomicalVault; //setto il tipo di oggetto da cancellare
                     item.Click += new RoutedEventHandler(CancellaElementiSelezionatiItem_Click); //aggiungo eventhandler
 
                     thiscontext_iset.Items.Add(item);
@@ -794,12 +792,11 @@ namespace IDEcontrols
             if (CheckIfLoadIsAlreadyApplied(ModelManagement.ModelSelector.CollectionsDirectSelected.DomicalVaults.Collection.Values.Select(o => (Objects.Element)o), loadtmp_key, "VaultLoad"))
                 return;
 
-            // Existing vault loads are removed before the dialog, so they stay removed even if
-            // nothing new is assigned.
-            AssegnaNessunVaultLoadSuDomicalVaultItem_Click(sender, e); //delete degli eventuali carichi dagli oggetti
-
             Load.WindowSetHeightVaultLoad windowHeight = new Load.WindowSetHeightVaultLoad(true);
-            windowHeight.ShowDialog();
+            if (windowHeight.ShowDialog() != true) return;
+
+            // Existing vault loads are removed after the height dialog is confirmed.
+            AssegnaNessunVaultLoadSuDomicalVaultItem_Click(sender, e); //delete degli eventuali carichi dagli oggetti
 
             bool quitModifingOthersElements = false;
             foreach (Objects.DomicalVault cv in ModelManagement.ModelSelector.CollectionsDirectSelected.DomicalVaults.Collection.Values)
