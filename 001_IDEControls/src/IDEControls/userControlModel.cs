@@ -463,8 +463,9 @@ namespace IDEcontrols
             ModelManagement.ModelDesigner.ClearTempNodes();
             _modeOfUseCurrent = ModeOfUseEnum.ChangeView;
             NewModeOfUseChangeEvent();
-            // The ResponseType parameter is never read here. Only ViewColorElement controls the
-            // colouring, after the colour map has been updated.
+            // ResponseType is assigned before the colour map is updated and before ColorAs reads
+            // it. ViewColorElement controls the colouring, after the colour map has been updated.
+            ModelManagement.ModelDrawer.ResponseType = ResponseType;
             UpdateColorMap(true, true);
             ColorAs(ViewColorElement);
         }
