@@ -234,12 +234,12 @@ namespace IDEcontrols
             // selection, so existing vault loads survive.
             if (CheckIfLoadIsAlreadyApplied(ModelSelector.CollectionsDirectSelected.Quads.Collection.Values.Select(o => (Element)o), ID, "VaultLoad")) return;
 
-            // Removes every existing vault load first, so each quad ends up with only the newly
-            // chosen one.
-            AssegnaNessunVaultLoadSuQuadItem_Click(sender, e);
-
             var SetVaultLoadHeightWindow = new IDEcontrols.Load.WindowSetHeightVaultLoad(true);
-            SetVaultLoadHeightWindow.ShowDialog();
+            if (SetVaultLoadHeightWindow.ShowDialog() != true) return;
+
+            // Once the height is confirmed, every existing vault load is removed, so each quad
+            // ends up with only the newly chosen one.
+            AssegnaNessunVaultLoadSuQuadItem_Click(sender, e);
             //qui devo trovare il valore minimo della z del quad
             //se isrelative= true devo sommare questo valore alla quota impostata, altrimenti la assegno come tale
             var minHeight = ModelSelector.CollectionsDirectSelected.Quads.Collection.Values.Min(q => q.getNodes().Min(o => o.Z));
@@ -376,7 +376,7 @@ namespace IDEcontrols
 
         /// <summary>
         /// A key found among the templates starts interactive point-load placement on the first
-        /// selected quad. Any other key removes point loads from that quad only.
+        /// selected quad. Any other key removes point loads from all selected quads.
         /// </summary>
         private void AssegnaCaricoConcentratoSuQuadItem_Click(object sender, RoutedEventArgs e)
         {
@@ -396,9 +396,9 @@ namespace IDEcontrols
             }
             else            //elimino il caricoconcentrato dal quadrilatero
             {
-                // Only the first selected quad loses its point loads, even when several are
-                // selected.
-                LoadElementOperations.DeleteAllPointLoads(model.Collections, q);
+                // Every selected quad loses its point loads.
+                foreach (var q1 in ModelSelector.CollectionsDirectSelected.Quads.Collection.Values)
+                    LoadElementOperations.DeleteAllPointLoads(model.Collections, q1.GetAs<Quad>());
                 ColorAs(ViewColorElementEnum.byPointLoad);
                 updateProperty_RaiseEvent();
             }
