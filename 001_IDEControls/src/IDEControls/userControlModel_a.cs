@@ -208,7 +208,8 @@ namespace IDEcontrols
                     var direzione = ModelManagement.ModelSnapOperations.SnapFound.Point - o;
                     // If the snap point coincides with the origin, the direction is zero-length
                     // and normalizing it does not give a usable unit vector.
-                    direzione.Normalize();
+                    if (direzione != Vector3.Zero)
+                        direzione.Normalize();
                     punto = o + punto.X * direzione;
                 }
                 else
