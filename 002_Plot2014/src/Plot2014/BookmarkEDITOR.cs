@@ -104,7 +104,6 @@ namespace Plot2014
                     // already considered from being paired again in this pass.
                     foreach (TriangleCell tlc2 in nodes[item.I1].TriangleListCellContainingThisPoint.Union(nodes[item.I2].TriangleListCellContainingThisPoint).Union(nodes[item.I3].TriangleListCellContainingThisPoint).Where(m => !visited.Contains(m) && cells.Contains(m)).OrderBy(m => m.MinY))
                     {
-                        visited.Add(tlc2);
                         double p = PairScore(item, tlc2);
                         // A Null score means the pair cannot form a quad.
                         if (!Defs.IsNull(p) && p > bestScore)
