@@ -70,7 +70,8 @@ namespace TeltaZo
         public Arc(Point2d _p1, Point2d _p3, Angle _Ang)
         {
             // Right angles, a straight angle and zero are skipped, and in that case the arc is
-            // left with its default field values rather than SetNull.
+            // left in the null state set by SetNull.
+            SetNull();
             if (_Ang != Angle.HALF_PI && _Ang != Angle.HALF_PI * 3.0 && _Ang != Angle.PI && _Ang != new Angle())
             {
                 Point2d pp1 = new Point2d(_p1);
