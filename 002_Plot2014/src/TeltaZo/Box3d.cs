@@ -218,9 +218,9 @@ namespace TeltaZo
 		/// <param name="dz">Incremento z</param>
 		public void Inflate(double dx, double dy, double dz)
 		{
-			// Empty boxes are not inflated; negative deltas shrink the box and can reverse min and
+			// Null boxes are not inflated; negative deltas shrink the box and can reverse min and
 			// max.
-			if (this == false) return;
+			if (isNull) return;
 			pMin.x -= dx;
 			pMin.y -= dy;
 			pMin.z -= dz;
@@ -243,8 +243,8 @@ namespace TeltaZo
 		/// <param name="dz">deviation of z</param>
 		public void Offset(double dx, double dy, double dz)
 		{
-			// An empty box is not moved, so a point box keeps its position under Offset.
-			if (this == false) return;
+			// A null box is not moved; a point box is shifted like any other box.
+			if (isNull) return;
 			pMin.x += dx;
 			pMin.y += dy;
 			pMin.z += dz;
@@ -500,11 +500,11 @@ namespace TeltaZo
 		/// <returns></returns>
 		public static Box3d operator |(Box3d b1, Box3d b2)
 		{
-			// An empty operand contributes nothing; the result is a normalized copy of the other
-			// box, and both empty gives an empty copy of b2.
-			if (!b1)
+			// A null operand contributes nothing; the result is a normalized copy of the other
+			// box, and both null gives a null copy of b2.
+			if (b1.isNull)
 				return new Box3d(b2);
-			if (!b2)
+			if (b2.isNull)
 				return new Box3d(b1);
 			Box3d b1r = b1.Normalized();
 			Box3d b2r = b2.Normalized();
@@ -528,9 +528,8 @@ namespace TeltaZo
 		/// <returns></returns>
 		public static Box3d operator |(Box3d b, Point3d p)
         {
-            // A point box counts as empty here too, so joining a single-point box with p drops the
-            // old point and returns a box around p alone.
-            if (!b || b.isEmpty)
+            // A null box contributes nothing, so joining it with p returns a box around p alone.
+            if (b.isNull)
                 return new Box3d(p);
 
             // A false point leaves the box as it stands; note this returns the same instance, not
@@ -557,8 +556,8 @@ namespace TeltaZo
 		/// <returns></returns>
 		public static Box3d operator &(Box3d b1, Box3d b2)
         {
-            // With an empty operand there is no overlap, so the result is the Null box.
-            if (!b1 || !b2)
+            // With a null operand there is no overlap, so the result is the Null box.
+            if (b1.isNull || b2.isNull)
                 return new Box3d(Defs.Null);
 
             Box3d result = b1.Normalized();
@@ -600,9 +599,9 @@ namespace TeltaZo
 			// and update of the six coordinates.
 			lock (this)
 			{
-				// An empty box is reset onto the point instead of grown, so its old coordinates do
+				// A null box is reset onto the point instead of grown, so its old coordinates do
 				// not pull the bounds toward them.
-				if (this == false)
+				if (isNull)
 				{
 					pMin.x = x; pMin.y = y; pMin.z = z;
 					pMax.x = x; pMax.y = y; pMax.z = z;
