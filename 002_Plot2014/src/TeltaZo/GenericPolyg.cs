@@ -135,16 +135,15 @@ namespace TeltaZo {
     }
 
     /// <summary>
-    /// Intersection keeps the region covered by gp1 outlines and gp2 outlines; gp1 holes go in as
-    /// clip and gp2 holes as subject, so with non-zero fill they only count through overlap with
-    /// the other side, not as true subtractions.
+    /// Intersection keeps the region covered by gp1 outlines and gp2 outlines; each operand's
+    /// holes go in on the same side as its outlines, under the non-zero fill rule.
     /// </summary>
     public static GenericPolyg operator &( GenericPolyg gp1, GenericPolyg gp2 ) {
       Clipper c = new Clipper( 0 );
       bool @as = c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
-      bool d = c.AddPaths( gp1.holes, PolyType.ptClip, true );
+      bool d = c.AddPaths( gp1.holes, PolyType.ptSubject, true );
       bool g = c.AddPaths( gp2.outlines, PolyType.ptClip, true );
-      bool h = c.AddPaths( gp2.holes, PolyType.ptSubject, true );
+      bool h = c.AddPaths( gp2.holes, PolyType.ptClip, true );
       List<List<IntPoint>> paths = new List<List<IntPoint>>();
       List<bool> isHole = new List<bool>();
       bool l = c.Execute( ClipType.ctIntersection,
@@ -508,8 +507,12 @@ namespace TeltaZo {
             }
 
             // Add outer segments
-            for( int i = 0; i < vc; ++i )
-              geom.AddSegment( i, (i + 1) % vc );
+            int svc = 0;
+            foreach( List<IntPoint> o in paths ) {
+              for( int i = 0; i < o.Count; ++i )
+                geom.AddSegment( svc + i, svc + (i + 1) % o.Count );
+              svc += o.Count;
+            }
 
             // Run triangle
             mesh.Triangulate( geom );
