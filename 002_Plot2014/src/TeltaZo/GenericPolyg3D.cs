@@ -101,16 +101,16 @@ namespace TeltaZo
         }
 
         /// <summary>
-        /// Intersection. Each operand's own holes go in on the opposite side from its outlines, and
+        /// Intersection. Each operand's own holes go in on the same side as its outlines, and
         /// all operands are closed paths under the non-zero fill rule.
         /// </summary>
         public static GenericPolyg3D operator &(GenericPolyg3D gp1, GenericPolyg3D gp2)
         {
             ClipperLib.Clipper clpr = Plot2014.ConfigSettings.ProcessPane(0);
             bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.ba, ClipperLib.PolyType.ptSubject, true);
-            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.childId, ClipperLib.PolyType.ptClip, true);
+            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.childId, ClipperLib.PolyType.ptSubject, true);
             bool ok3 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.ba, ClipperLib.PolyType.ptClip, true);
-            bool ok4 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.childId, ClipperLib.PolyType.ptSubject, true);
+            bool ok4 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.childId, ClipperLib.PolyType.ptClip, true);
             System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> solution = Plot2014.ConfigTable.ProcessPane();
             System.Collections.Generic.List<bool> isolatedPolygons = Plot2014.NetworkScope.ProcessPane();
             // The success flag is not checked; on failure the result is built from whatever the
