@@ -506,8 +506,8 @@ namespace TeltaZo
             {
                 for (int i = 0, counti = pIntersections.Count; i < counti; i++)
                 {
-                    // The threshold is the Null value cast to double, not a geometric tolerance.
-                    if (p.distance(pIntersections[i]) < (double)Defs.Null) return;
+                    // A crossing within tolerance of one already stored, such as a corner hit from two edges, is a duplicate.
+                    if (true == MathUti.Epsilon(p.distance(pIntersections[i]), 0)) return;
                 }
                 pIntersections.Add(p);
             }
