@@ -287,9 +287,9 @@ namespace TeltaZo
 		{
 			var darr = stackTexture;
 			var data = new TextureData();
-			data.name = name;
-			data.image = image;
-			data.transf = transf;
+			data.name = texture;
+			data.image = textureBmp;
+			data.transf = textureTransf;
 			darr.Push(data);
 
 			textureBmp = image;
@@ -956,6 +956,7 @@ namespace TeltaZo
 						ok = true;
 					}
 				} while (ok);
+				p = pdim;
 			}
 
 			DrawTextPart(s, p);
@@ -1074,6 +1075,7 @@ namespace TeltaZo
 				foreach (var p in pol)
 				{
 					P.AddVertex(p.Clone());
+					m_envelope.Merge(p);
 				}
 			}
 			DoPolyg(P);
