@@ -98,7 +98,8 @@ namespace TeltaZo
 		#region IDisposable Members
 
 		public void Dispose()
-		{	// Fit the view to the bounding box of the drawing.
+		{	FlushPolyg(false);// closes the polyline still open.
+			// Fit the view to the bounding box of the drawing.
 			// Fitting the view happens only if at least one point went through UpdateExtent; with
 			// nothing drawn the viewport keeps its defaults and the file is still saved.
 			if (minPoint != null)
