@@ -58,7 +58,7 @@ namespace TeltaZo
     /// <summary>
     /// Null until something has been moved to or drawn.
     /// </summary>
-    public DRect bounds => new DRect (pMn.x, pMn.y, pMx.x, pMx.y);
+    public DRect bounds => pMn == null ? null : new DRect (pMn.x, pMn.y, pMx.x, pMx.y);
 
     public void Dispose ()
     {
