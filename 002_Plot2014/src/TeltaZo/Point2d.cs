@@ -188,7 +188,7 @@ namespace TeltaZo
         /// <summary>
         /// Metodo di override di GetHashCode
         /// </summary>
-        public override int GetHashCode() { return ToString().GetHashCode(); }
+        public override int GetHashCode() { return 0; }
 
         #endregion Comparazione
 
