@@ -42,6 +42,7 @@ namespace TeltaZo.PolygBoolean
         {
             get
             {
+                if (triangles == null) yield break;
                 EdgeContext context;
                 context.owner = this;
                 // The stride is one more than the largest vertex index, so EdgeKey gives each
