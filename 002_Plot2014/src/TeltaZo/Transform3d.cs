@@ -518,10 +518,9 @@ namespace TeltaZo
             double sY = SYSource / (Math.Abs(SYDest)-2*Border);
             //Seleziona la scala più piccola
             double Scale = (sX > sY) ? 1.0/sX : 1.0/sY;
-            // X and Y scales are Scale multiplied by the destination size, not Scale alone, so the
-            // destination dimensions are folded in here.
-            double tSX = Scale * rDest.Size.W;
-            double tSY = Scale * rDest.Size.H;
+            // X and Y use the same Scale, which already maps the source size to the destination.
+            double tSX = Scale;
+            double tSY = Scale;
             //Sottrae i minimi e scala
             var T = new Transform3d();
             // The source minimum moves to the origin first, so scaling is anchored at the source
