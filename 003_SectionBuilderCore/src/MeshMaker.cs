@@ -48,14 +48,15 @@ namespace SectionBuilderCore
  
             if (ParamConvexChecked)mesh.Behavior.Convex   = true;
 
-            // Any exception from the triangulation is swallowed; the caller then gets the mesh in
-            // whatever state it was left, with no sign of failure.
+            // Any exception from the triangulation is passed on to the caller, so no partial
+            // mesh is returned.
             try
             {
                 mesh.Triangulate(input);
             }
             catch (System.Exception)
             {
+                throw;
             }
             return mesh;
         }
