@@ -15,11 +15,14 @@ namespace TriangleNet.Geometry
     {
         internal readonly List<Point> points = new List<Point>();
         internal readonly List<int[]> segments = new List<int[]>();
+        internal readonly List<Point> holes = new List<Point>();
 
         public IEnumerable<Point> Points => points;
 
         public void AddPoint(double x, double y) => points.Add(new Point(x, y));
 
         public void AddSegment(int p0, int p1) => segments.Add(new[] { p0, p1 });
+
+        public void AddHole(double x, double y) => holes.Add(new Point(x, y));
     }
 }

@@ -32,6 +32,7 @@ namespace TriangleNet
         List<(int a, int b)> segs = new List<(int, int)>();
         List<int[]> tris = new List<int[]>();
         bool carve;
+        List<Geometry.Point> holes = new List<Geometry.Point>();
 
         public Behavior Behavior { get; } = new Behavior();
         public ICollection<Vertex> Vertices { get; private set; } = new List<Vertex>();
@@ -56,7 +57,8 @@ namespace TriangleNet
                 if (s[0] >= 0 && s[1] >= 0 && s[0] < ids.Count && s[1] < ids.Count && ids[s[0]] != ids[s[1]])
                     segs.Add((ids[s[0]], ids[s[1]]));
             segs = segs.GroupBy(s => Key(s.a, s.b)).Select(g => g.First()).ToList();
-            carve = !Behavior.Convex && segs.Count > 0;
+            holes = input.holes;
+            carve = segs.Count > 0 && (!Behavior.Convex || holes.Count > 0);
             Planarize();
             // Segments the builder cannot take (e.g. crossing ones) are dropped: the convex hull is meshed.
             try { Build(); }
@@ -148,7 +150,8 @@ namespace TriangleNet
 
         static (int, int) Key(int a, int b) => a < b ? (a, b) : (b, a);
 
-        // Like Triangle without -c: triangles reachable from the hull through edges that are not segments go.
+        // Like Triangle without -c: triangles reachable from the hull through edges that are not segments go;
+        // so do those reachable from a hole point, with or without -c.
         void Carve()
         {
             var segSet = new HashSet<(int, int)>(segs.Select(s => Key(s.a, s.b)));
@@ -163,7 +166,15 @@ namespace TriangleNet
             var dead = new bool[tris.Count];
             var queue = new Queue<int>();
             foreach (var e in edges)
-                if (e.Value.Count == 1 && !segSet.Contains(e.Key) && !dead[e.Value[0]]) { dead[e.Value[0]] = true; queue.Enqueue(e.Value[0]); }
+                if (!Behavior.Convex && e.Value.Count == 1 && !segSet.Contains(e.Key) && !dead[e.Value[0]]) { dead[e.Value[0]] = true; queue.Enqueue(e.Value[0]); }
+            foreach (var h in holes)
+            {
+                int n = pts.Count;
+                pts.Add(new Coordinate(h.X, h.Y));
+                int i = tris.FindIndex(t => Cross(t[0], t[1], n) >= 0 && Cross(t[1], t[2], n) >= 0 && Cross(t[2], t[0], n) >= 0);
+                pts.RemoveAt(n);
+                if (i >= 0 && !dead[i]) { dead[i] = true; queue.Enqueue(i); }
+            }
             while (queue.Count > 0)
             {
                 var t = tris[queue.Dequeue()];

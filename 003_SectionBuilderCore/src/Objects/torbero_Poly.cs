@@ -215,8 +215,40 @@ namespace SectionBuilderCore.Objects
                 // Closes the hole ring. An empty list still adds this segment, with invalid
                 // indices.
                 input.AddSegment(valor + Points.Count - 1, valor);
+                Point seed = holeSeed(Points);
+                if (seed != null)
+                {
+                    input.AddHole(seed.X, seed.Y);
+                }
             }
            
+        }
+
+        // Point strictly inside the ring, taken on a horizontal line through its mid height.
+        private static Point holeSeed(List<Point> ring)
+        {
+            if (ring.Count < 3) return null;
+            double y = (ring.Min(p => p.Y) + ring.Max(p => p.Y)) / 2;
+            List<double> xs = new List<double>();
+            for (int i = 0; i < ring.Count; i++)
+            {
+                Point a = ring[i];
+                Point b = ring[(i + 1) % ring.Count];
+                if ((a.Y > y) != (b.Y > y))
+                    xs.Add(a.X + (y - a.Y) * (b.X - a.X) / (b.Y - a.Y));
+            }
+            xs.Sort();
+            Point seed = null;
+            double width = 0;
+            for (int i = 0; i + 1 < xs.Count; i += 2)
+            {
+                if (xs[i + 1] - xs[i] > width)
+                {
+                    width = xs[i + 1] - xs[i];
+                    seed = new Point((xs[i] + xs[i + 1]) / 2, y);
+                }
+            }
+            return seed;
         }
 
 
