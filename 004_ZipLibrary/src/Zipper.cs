@@ -113,8 +113,9 @@ namespace ZipLibrary
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SendLog("Open zip failed: " + ex.Message);
             }
            
         }
