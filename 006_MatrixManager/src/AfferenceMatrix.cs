@@ -262,7 +262,7 @@ namespace MatrixManager
             for (int i = 0; i < source.N; i++)
             {
                 // Only numbers 1 to 3 are mapped; the rest are left out of the result.
-                if (source.Read_Gdl(i) <= 3)
+                if (source.Read_Gdl(i) >= 1 && source.Read_Gdl(i) <= 3)
                     AddSingle(source.Read_Alfa(i) * molt, M[source.Read_Gdl(i) - 1]);
             }
         }
