@@ -386,9 +386,8 @@ namespace MatrixManager
             // free-imposed goes to K12 and K21, and imposed-imposed goes to the dense K22.
             if (GdlImposed(i) && GdlImposed(j))
             {
-                // Only the row index is used for both K22 coordinates, so this always updates a
-                // diagonal entry of K22.
-                K22.Set(IndexGdlImposedtoK22(i), IndexGdlImposedtoK22(i), K22.Read(IndexGdlImposedtoK22(i), IndexGdlImposedtoK22(i)) + val);
+                // The row and column indices are each mapped to their own K22 coordinate.
+                K22.Set(IndexGdlImposedtoK22(i), IndexGdlImposedtoK22(j), K22.Read(IndexGdlImposedtoK22(i), IndexGdlImposedtoK22(j)) + val);
             }
             else
             {
@@ -474,16 +473,16 @@ namespace MatrixManager
             //Cycle on columns
             for (int j = 0; j < N; j++)
             {
-                // Columns whose multiplier is exactly -1 are skipped.
-                if (v[j] != -1)
+                // Columns whose multiplier is exactly zero are skipped.
+                if (v[j] != 0)
                 {
                     int first = GetAp(j);
                     int last = GetAp(j + 1);
                     for (int el = first; el < last; el++)
                     {
-                        // The stored row index is shifted down by one here, unlike in idx, which
+                        // The stored row index is used directly, as in idx, which
                         // compares Ai directly.
-                        ret.Add(GetAi(el) - 1, GetAx(el) * v[j]);
+                        ret.Add(GetAi(el), GetAx(el) * v[j]);
                     }
                 }
             }
