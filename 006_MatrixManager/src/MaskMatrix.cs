@@ -109,9 +109,9 @@ namespace MatrixManager
             int r = i < j ? i : j;
             int c = i < j ? j : i;
             long val = mtov(r, c);
-            // This unlocked check is a fast path; under parallel use it is repeated inside the
-            // lock so no duplicate is added to columns.
-            if (elements.Contains(val))
+            // This unlocked check is a fast path for serial use only; under parallel use the check
+            // is made inside the lock so no duplicate is added to columns.
+            if (!DefaultValues.useParallelForMaskMatrix && elements.Contains(val))
                 return;
             if (DefaultValues.useParallelForMaskMatrix)
             {
