@@ -224,9 +224,12 @@ namespace MatrixManager
             //Diagonal product 
             for (int i = 0; i < _nRow; i++)
             {
-                // A zero diagonal entry makes the matrix count as bad. The product can also
-                // underflow to zero or overflow, which affects the result.
-                prod *= Read(i, i);
+                // A zero diagonal entry makes the matrix count as bad. Each entry is tested
+                // on its own, so small entries do not combine into a zero.
+                if (Read(i, i) == 0)
+                {
+                    return true;
+                }
             }
 
             if (prod == 0)
