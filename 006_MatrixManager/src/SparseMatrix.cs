@@ -609,6 +609,7 @@ namespace MatrixManager
 
         {
             _N = n;//Numero righe matrice A
+            _n_row = n;
             _NE = ne;
             Ap = new int[n + 1];
             Ai = new int[ne];
