@@ -273,11 +273,11 @@ namespace MatrixManager
                 }
 
 
-                // get all row values between first and last strating from the last index
+                // get all row values between first and last strating from the first index
                 ret = new VectorList(first - last + 1);
                 count = 0;
 
-                for (int j = last; j >= first; j--)
+                for (int j = first; j >= last; j--)
                     ret[count++] = this[j];
             }
             return ret;
@@ -374,7 +374,7 @@ namespace MatrixManager
                     }
                 }
             else
-                Parallel.For(0, v.sz, i =>
+                Parallel.For(0, N, i =>
                 {
                     int j;
                     int f = SM.GetAp(i);      //Inizi y of first no-zero elements of column i
