@@ -324,9 +324,9 @@ namespace SolverRuntime.AnalysisProcedure
                     // incomplete. The result is clamped at zero and then rounded down again to a
                     // saved step.
                     if (interrupted)
-                        an.States[Combination].Step -= 2;
+                        an.States[Combination].Step = step - 2;
                     else
-                        an.States[Combination].Step -= 1;
+                        an.States[Combination].Step = step - 1;
                     if (an.States[Combination].Step < 0)
                         an.States[Combination].Step = 0;
                     an.States[Combination].Step = (an.States[Combination].Step / an.StepSave) * an.StepSave;
