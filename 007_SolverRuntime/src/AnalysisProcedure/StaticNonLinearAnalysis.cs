@@ -221,7 +221,10 @@ namespace SolverRuntime.AnalysisProcedure
                     {
                         solved_StiffnessMatrix = false;
                         FrameOperations.InitFrameParameters(_collections);
-                        if (an.Method.ToString().Contains("Modified"))
+                        if (an.Method.ToString().Contains("Modified") ||
+                            (an.Method == AnalysisMethodEnum.ModArcLengthContact) ||
+                            (an.Method == AnalysisMethodEnum.ModContact) ||
+                            (an.Method == AnalysisMethodEnum.ModDisplacement))
                         {
                             theIntegrator.UpdateK(p, _collections, ref selectivePseudoForce, false);
                         }
@@ -589,7 +592,7 @@ namespace SolverRuntime.AnalysisProcedure
                     // steps back by one before rounding down. For example, step 13 gives 12 and
                     // then 10, and step 5 gives 4 and then 0. Math.Max keeps the result from going
                     // below zero.
-                    an.States[Combination].Step = Math.Max(0, an.States[Combination].Step - 1) / an.StepSave * an.StepSave;
+                    an.States[Combination].Step = Math.Max(0, step - 1) / an.StepSave * an.StepSave;
                     LogAnalysisEvent_RaiseEvent("Analysis executed but not completed, Step saved: " + an.States[Combination].Step);
                     an.States[Combination].State = AnalysisStateEnum.ExecutedNotCompleted;
                 }
