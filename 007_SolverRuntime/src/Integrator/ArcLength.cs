@@ -43,6 +43,7 @@ namespace SolverRuntime.Integrator
         /// displacements alone.
         /// </summary>
         private double alpha2;
+        private bool arcLengthSet;
         private Vector deltaUhat;
         private Vector deltaUbar;
         private Vector deltaU;
@@ -68,8 +69,7 @@ namespace SolverRuntime.Integrator
                 deltaU = new Vector(size);
                 phat = new Vector(size);
                 phat_ref = new Vector(size);
-                // Filled only on first allocation; on a later resize phat_ref keeps its old
-                // length.
+                // Filled from Ptarget on allocation, and again on a resize.
                 phat_ref.addVector(0, ModelManager.Ptarget, 1);
             }
             else if (deltaUhat != null && deltaUhat.sz != size)
@@ -85,6 +85,8 @@ namespace SolverRuntime.Integrator
                 deltaUstep = new Vector(size);
                 deltaU = new Vector(size);
                 phat = new Vector(size);
+                phat_ref = new Vector(size);
+                phat_ref.addVector(0, ModelManager.Ptarget, 1);
             }
             deltaUhat.Zero();
             deltaUbar.Zero();
@@ -98,6 +100,7 @@ namespace SolverRuntime.Integrator
 
             targetDisplacementBase = State.Analysis.TargetDisplacement;
             arcLength2 = State.Analysis.Dr2;
+            arcLengthSet = false;
             alpha2 = 0.0;
             // Only the sign of this difference matters: it flips the reference load when the load
             // function is descending.
@@ -192,12 +195,16 @@ namespace SolverRuntime.Integrator
             }
 
             int mltplier = dofs.Length;
+            if (!arcLengthSet || !an.UpdateDr2)
+            {
             arcLength2 = an.Dr2;
             if (an.ArcLengthProcedure == UtilityLibrary.Tipi.ArcLengthProcedureEnum.Bhattacharyya)
             {
                 // Bhattacharyya scales the radius by the number of controlled dofs, so the per-dof
                 // radius stays an.Dr2.
                 arcLength2 *= mltplier;
+            }
+            arcLengthSet = true;
             }
 
             Vector deltaUhat1 = GetVect(temp);
@@ -252,12 +259,11 @@ namespace SolverRuntime.Integrator
             deltaU *= lambda;
             deltaUstep.CopyFrom(deltaU);
             U += deltaU;
-       
-            double IncrMult1 = LFitems[currentLFitem].multiplier - LFitems[currentLFitem - 1].multiplier;
 
             LS.SetX(deltaU);
-            // The sign here keeps Fext growing in the direction of the load function segment.
-            ApplyLoadDomain(p, Collections, lambda * Math.Sign(IncrMult1));
+            // phat already carries the segment's sign, so Fext grows in the direction of the load
+            // function segment, as the displacement does.
+            ApplyLoadDomain(p, Collections, lambda);
             ModelManager.updateDomain(Collections, LS, State);
         }
 
