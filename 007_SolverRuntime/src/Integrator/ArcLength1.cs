@@ -60,8 +60,7 @@ namespace SolverRuntime.Integrator
         {
             
 
-            // phat_ref is filled only on first allocation, so it keeps the first Ptarget even
-            // after later size changes.
+            // phat_ref is filled from Ptarget whenever the vectors are allocated.
             if (deltaUhat == null)
             {
                 deltaUhat = new Vector(size);
@@ -92,8 +91,8 @@ namespace SolverRuntime.Integrator
 
                     deltaU = new Vector(size);
 
-                    // phat_ref is not reallocated here, so after a size change it keeps its old
-                    // length.
+                    phat_ref = new Vector(size);
+                    phat_ref.addVector(0.0, ModelManager.Ptarget, 1.0);
                     phat = new Vector(size);
                 }
             }
@@ -227,7 +226,8 @@ namespace SolverRuntime.Integrator
                 dofs[0] = idDof; //recupero il DOF corretto se la scelta è arbitraria
             int numDof = dofs.Length; 
 
-            arcLength2 = an.Dr2;
+            if (!an.UpdateDr2)
+                arcLength2 = an.Dr2;
             // The plain method scales the arc length by the number of controlled DOFs so it works
             // per DOF.
             if (an.ArcLengthProcedure == UtilityLibrary.Tipi.ArcLengthProcedureEnum.ArcLengthMethod)
@@ -273,6 +273,8 @@ namespace SolverRuntime.Integrator
             if (an.ArcLengthProcedure == UtilityLibrary.Tipi.ArcLengthProcedureEnum.ArcLengthMethod)
                 arcLengthPrint = Math.Sqrt(arcLength2 / dofs.Length);
             p.LogAnalysisEvent_RaiseEvent(String.Format("Step {0} solving: dr={1} cm, dLambda={2}", this.Step, Operations.ArrotondaNumero(arcLengthPrint, 4, "F"), Operations.ArrotondaNumero(deltaLambdaTemp, 4, "F")));
+            if (an.ArcLengthProcedure == UtilityLibrary.Tipi.ArcLengthProcedureEnum.ArcLengthMethod)
+                arcLength2 /= numDof;
 
             //Term 2 in Eq 6 of Crisfield; accumulate loadDisp at this step  (i.e. deltaUbar)
             deltaLambdaStep = deltaLambdaTemp;
@@ -286,11 +288,10 @@ namespace SolverRuntime.Integrator
 
             U += deltaU;
 
-            double diffLF = LFitems[this.currentLFitem].multiplier - LFitems[this.currentLFitem - 1].multiplier;
             LS.SetX(deltaU);
-            // Applied with the load function sign, while the load counter in IncrLocalLoadsApplied
-            // takes the unsigned value.
-            this.ApplyLoadDomain(p, Collections, deltaLambdaTemp * Math.Sign(diffLF));
+            // phat already carries the load function sign, so the load follows the displacement
+            // increment, as in Update.
+            this.ApplyLoadDomain(p, Collections, deltaLambdaTemp);
             ModelManager.updateDomain(Collections, LS, State);
 
         }//end of newStep
@@ -427,7 +428,7 @@ namespace SolverRuntime.Integrator
 
 
             UpdatePtarget(p, Collections, an, State.Combination, Iteration);
-            // The load correction is applied without the load function sign used in NewStep.
+            // phat already carries the load function sign, so the correction is applied as in NewStep.
             ApplyLoadDomain(p, Collections,deltaLambdaTemp);
 
             return 0;
