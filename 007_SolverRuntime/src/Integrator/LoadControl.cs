@@ -148,9 +148,9 @@ namespace SolverRuntime.Integrator
             else
             {
                 double t1 = LFitems.TakeWhile(x => x.Value.pseudoTime - 1e-05 <= t).Last().Value.pseudoTime;
-                double t2 = LFitems.SkipWhile(x => x.Value.pseudoTime < t + LF.DiscrVal).First().Value.pseudoTime;
+                double t2 = LFitems.SkipWhile(x => x.Value.pseudoTime - 1e-05 <= t).First().Value.pseudoTime;
                 double F1 = LFitems.TakeWhile(x => x.Value.pseudoTime - 1e-05 <= t).Last().Value.multiplier;
-                double F2 = LFitems.SkipWhile(x => x.Value.pseudoTime < t + LF.DiscrVal).First().Value.multiplier;
+                double F2 = LFitems.SkipWhile(x => x.Value.pseudoTime - 1e-05 <= t).First().Value.multiplier;
                 double discrVal = Math.Round(LF.DiscrVal, 8);
                 int incrNum;
                 if (!LF.typeDiscr)
@@ -161,10 +161,10 @@ namespace SolverRuntime.Integrator
                 }
                 else
                 {
-                    incrNum = Convert.ToInt16((F2 - F1) / discrVal);
+                    incrNum = (int)Math.Floor(Math.Abs(F2 - F1) / discrVal);
                     // A leftover remainder above the tolerance adds one more increment so that no
                     // step goes beyond DiscrVal.
-                    if (Math.Abs((F2 - F1) % discrVal) > 1e-05)
+                    if (Math.Abs((F2 - F1) % discrVal) > 1e-05 || incrNum == 0)
                         incrNum += 1;
                 }
 
