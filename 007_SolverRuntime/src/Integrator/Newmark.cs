@@ -99,6 +99,8 @@ namespace SolverRuntime.Integrator
                 dUstep = new Vector(size);
                 V = new Vector(size);
                 A = new Vector(size);
+                Vi = new Vector(size);
+                Ai = new Vector(size);
                 StepDynamicLoad = new Vector(size);
 
                 Et = new Vector(size);
@@ -169,8 +171,8 @@ namespace SolverRuntime.Integrator
         }
         internal override int Update(Collections Collections, Program p, Analysis an)
         {
-            // Fdyn accumulates over the iterations of a step (ComputeFdyn adds to it), and
-            // formUnbalance subtracts it from the load vector.
+            // Fdyn accumulates over the iterations of every step (ComputeFdyn adds to it), as Fext
+            // accumulates each step's dynamic load, and formUnbalance subtracts it from the load vector.
             dU = p.LS.GetX();
 
             U += dU;
