@@ -419,9 +419,9 @@ namespace SolverRuntime.Integrator
 
             // Worked example: f1 = 1 Hz, f2 = 5 Hz gives w1 = 6.283 and w2 = 31.416 rad/s. With
             // ratio 0.05, a[0] = 2*0.05*197.39/37.70 = 0.524 and a[1] = 2*0.05/37.70 = 0.00265.
-            a[0] = 2 * dampingRatio[0] * (Frequencies[0] * Frequencies[1]) / (Frequencies[0] + Frequencies[1]);
-            // a[1] uses only the second damping ratio, while a[0] uses only the first.
-            a[1] = 2 * dampingRatio[1] / (Frequencies[0] + Frequencies[1]);            
+            a[0] = 2 * Frequencies[0] * Frequencies[1] * (dampingRatio[0] * Frequencies[1] - dampingRatio[1] * Frequencies[0]) / (Frequencies[1] * Frequencies[1] - Frequencies[0] * Frequencies[0]);
+            // Both coefficients use both damping ratios, so each frequency gets its own ratio.
+            a[1] = 2 * (dampingRatio[1] * Frequencies[1] - dampingRatio[0] * Frequencies[0]) / (Frequencies[1] * Frequencies[1] - Frequencies[0] * Frequencies[0]);            
          }
       }
 
@@ -481,7 +481,7 @@ namespace SolverRuntime.Integrator
          if(Evd == null)
             return 0;
 
-         if (State.Analysis.DampingMatrixClassic)
+         if (State.Analysis.DampingMatrixClassic && a != null)
          {
             Evd.Zero();
             UdotEn.addVector(1.0, V, 1.0);
