@@ -157,8 +157,9 @@ namespace SolverRuntime.LineSearch
             // set the result as oldEta if just doing regular newton
             if (s_1 * s_2 > 0)
             {
-                // No sign change within maxEta or maxIter: the step is kept as it stands.
+                // No sign change within maxEta or maxIter: the full Newton step is restored.
                 x = dU;
+                x *= 1.0 - eta_last;
 
                 p.LS.SetX(x);
 
