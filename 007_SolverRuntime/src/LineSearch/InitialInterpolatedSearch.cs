@@ -19,10 +19,9 @@ namespace SolverRuntime.LineSearch
 
         #region -------------LineSearch methods-----------------
         /// <summary>
-        /// Declared virtual, not override, so it hides the base method; calls through a LineSearch
-        /// reference reach the base version, which returns 0.
+        /// Overrides the base method, so calls through a LineSearch reference reach this version.
         /// </summary>
-        internal virtual int newStep(Program p)
+        internal override int newStep(Program p)
         {
             if (dU == null)
                 dU = new Vector(p.LS.N);
@@ -44,9 +43,9 @@ namespace SolverRuntime.LineSearch
         }
 
         /// <summary>
-        /// Also hides the base search; through a LineSearch reference this body does not run.
+        /// Also overrides the base search; through a LineSearch reference this body runs.
         /// </summary>
-        internal virtual int search(Collections collections, Program p, IncrementalIntegrator theIntegrator, Analysis an, double s0, double s1)
+        internal override int search(Collections collections, Program p, IncrementalIntegrator theIntegrator, Analysis an, double s0, double s1)
         {
             // Input parameters:
             // collections, p, theIntegrator
