@@ -492,7 +492,9 @@ namespace SolverRuntime
                                 NewAnalysisEvent_RaiseEvent(nameAn);
                                 LogAnalysisEvent_RaiseEvent("Start analysis: " + nameAn);
                                 ProgressAnalysisEvent_RaiseEvent(0);
+                                dbOutputManager.LogAnalysisEvent -= new dbOutputManager.LogAnalysisEventHandler(_LogAnalysisEvent);
                                 dbOutputManager.LogAnalysisEvent += new dbOutputManager.LogAnalysisEventHandler(_LogAnalysisEvent);
+                                dbOutputManager.ProgressAnalysisEvent -= new dbOutputManager.ProgressAnalysisEventHandler(_ProgressAnalysisEvent);
                                 dbOutputManager.ProgressAnalysisEvent += new dbOutputManager.ProgressAnalysisEventHandler(_ProgressAnalysisEvent);
                                 // Stored results for this analysis and combination are cleared
                                 // before preparing and solving, so a rerun never mixes old and new
