@@ -66,9 +66,8 @@ namespace SolverRuntime
                     deltaU = new Vector(size);
                     phat = new Vector(size);
                     phat_ref = new Vector(size);
-                    // The reference load is captured once, from the first Ptarget, and reused
-                    // after resizes, so later direction flips always start from the original
-                    // pattern.
+                    // The reference load is captured from Ptarget when first allocated and
+                    // recaptured on a resize, so later direction flips start from that pattern.
                     phat_ref.addVector(0.0, ModelManager.Ptarget, 1.0);
                 }
                 else if (deltaUhat != null && deltaUhat.sz != size)
@@ -83,6 +82,8 @@ namespace SolverRuntime
                     deltaUstep = new Vector(size);
                     deltaU = new Vector(size);
                     phat = new Vector(size);
+                    phat_ref = new Vector(size);
+                    phat_ref.addVector(0.0, ModelManager.Ptarget, 1.0);
                 }
 
                 // All increments restart from zero on every domain change, including the first
@@ -192,7 +193,8 @@ namespace SolverRuntime
 
                 int nDofs = dofs.Length;
 
-                arcLength2 = an.Dr2;
+                if (!an.UpdateDr2)
+                    arcLength2 = an.Dr2;
                 if (an.ArcLengthProcedure == Tipi.ArcLengthProcedureEnum.Classic) 
                 {
                     // The classic procedure sums over all control DOFs, so the squared length is
@@ -237,8 +239,9 @@ namespace SolverRuntime
                 double lunghezzaArco = Math.Sqrt(arcLength2);
                 if (an.ArcLengthProcedure == Tipi.ArcLengthProcedureEnum.Classic)
                 {
-                    // Logged arc length is per control DOF, undoing the scaling above.
+                    // Logged and stored arc length is per control DOF, undoing the scaling above.
                     lunghezzaArco = Math.Sqrt(arcLength2 / dofs.Length);
+                    arcLength2 /= dofs.Length;
                 }
 
                 p.LogAnalysisEvent_RaiseEvent(String.Format("Step {0} solving: dr={1} cm, dLambda={2}", this.Step, Operations.ArrotondaNumero(lunghezzaArco, 4, "F"), Operations.ArrotondaNumero(deltaLam, 4, "F")));
@@ -257,12 +260,10 @@ namespace SolverRuntime
 
                
 
-                double stepMultDiff = LFitems[currentLFitem].multiplier - LFitems[currentLFitem - 1].multiplier;
-
                 LS.SetX(deltaU);
-                // Applied load uses the segment sign, while the displacement increment already
-                // carries it through phat.
-                ApplyLoadDomain(p, Collections, deltaLam*Math.Sign(stepMultDiff));
+                // Applied load uses the same increment as the displacement; the segment sign is
+                // already carried by phat.
+                ApplyLoadDomain(p, Collections, deltaLam);
                 ModelManager.updateDomain(Collections, LS, State);
                 return;
             }
