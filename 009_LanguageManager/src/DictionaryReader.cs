@@ -116,7 +116,7 @@ namespace LanguageManager
         public Boolean GetCanIUseValueFromFirstKey(String name)
         {
             Boolean canIUse = false;
-            XmlReader reader = XmlReader.Create(_url);
+            using (XmlReader reader = XmlReader.Create(_url))
             while (reader.ReadToFollowing("key"))
             {
                 reader.MoveToAttribute("name");
@@ -140,7 +140,7 @@ namespace LanguageManager
         public Boolean GetCanIUseValueFromSubKey(String upName, String subname)
         {
             Boolean canIUse = false;
-            XmlReader reader = XmlReader.Create(_url);
+            using (XmlReader reader = XmlReader.Create(_url))
             while (reader.ReadToFollowing("key"))
             {
                 reader.MoveToAttribute("name");
@@ -170,13 +170,13 @@ namespace LanguageManager
 
         /// <summary>
         /// The subkey named subname must have canIUse "true" before subname2 is looked for, and
-        /// subname2 is searched forward from that position. If subname is not "true", the scan
+        /// subname2 is searched only among the elements nested inside it. If subname is not "true", the scan
         /// moves on to the next subkey named subname.
         /// </summary>
         public Boolean GetCanIUseValueFromSubKey(String upName, String subname, String subname2)
         {
             Boolean canIUse = false;
-            XmlReader reader = XmlReader.Create(_url);
+            using (XmlReader reader = XmlReader.Create(_url))
             while (reader.ReadToFollowing("key"))
             {
                 reader.MoveToAttribute("name");
@@ -190,20 +190,25 @@ namespace LanguageManager
                             reader.MoveToAttribute("canIUse");
                             if (reader.Value.Equals("true"))
                             {
-                                while (reader.ReadToFollowing("subkey"))
+                                reader.MoveToElement();
+                                using (XmlReader sub = reader.ReadSubtree())
                                 {
-                                    reader.MoveToAttribute("name");
-                                    if (reader.Value.Equals(subname2))
+                                    sub.Read();
+                                    while (sub.ReadToFollowing("subkey"))
                                     {
-                                        reader.MoveToAttribute("canIUse");
-                                        if (reader.Value.Equals("true"))
+                                        sub.MoveToAttribute("name");
+                                        if (sub.Value.Equals(subname2))
                                         {
-                                            canIUse = true;
-                                            return canIUse;
-                                        }
-                                        else
-                                        {
-                                            return false;
+                                            sub.MoveToAttribute("canIUse");
+                                            if (sub.Value.Equals("true"))
+                                            {
+                                                canIUse = true;
+                                                return canIUse;
+                                            }
+                                            else
+                                            {
+                                                return false;
+                                            }
                                         }
                                     }
                                 }
@@ -298,11 +303,15 @@ namespace LanguageManager
                     ris = _xmlDoc.SelectSingleNode("//Dictionary[@lingua='" + _Language + "']/" + _Module + "/" + _NodeIterator + "/key[@name='" + key + "']/subkey[@name='" + subkey1 + "']").InnerXml.Trim().Split('<')[0].ToString().Trim();
                     values.Add(ris.Trim());
                     XmlNodeList list = _xmlDoc.SelectSingleNode("//Dictionary[@lingua='" + _Language + "']/" + _Module + "/" + _NodeIterator + "/key[@name='" + key + "']/subkey[@name='" + subkey1 + "']").ChildNodes;
-                    // Child 0 is skipped because, when the subkey starts with text, that text node
-                    // is the first child and is already the first item.
-                    for (int i = 1; i < list.Count; i++)
+                    // Only element children are added, because leading text is already the first
+                    // item; when names are given, only children with those names are added.
+                    for (int i = 0; i < list.Count; i++)
                     {
-                        values.Add(list.Item(i).InnerText.ToString().Trim());
+                        XmlNode child = list.Item(i);
+                        if (child.NodeType == XmlNodeType.Element && (subkey2.Length == 0 || Array.IndexOf(subkey2, ((XmlElement)child).GetAttribute("name")) >= 0))
+                        {
+                            values.Add(child.InnerText.ToString().Trim());
+                        }
                     }
                 }
                 this._lastException = "";
