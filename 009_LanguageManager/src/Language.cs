@@ -130,7 +130,7 @@ namespace LanguageManager
                                                 // Matched by position over the existing columns. XML
                                                 // children beyond the column count are ignored, and
                                                 // a missing child gives null and is skipped.
-                                                if (listview != null)
+                                                if (listview != null && listview.View is GridView)
                                                 {
                                                     GridViewColumnCollection columns = (listview.View as GridView).Columns;
                                                     for (int i = 0; i < columns.Count; i++)
