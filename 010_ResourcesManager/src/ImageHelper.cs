@@ -79,14 +79,17 @@ namespace ResourcesManager
         }
 
         /// <summary>
-        /// The stream is disposed once FromStream returns, while the Image may still need its
-        /// source stream later.
+        /// The resource stream is disposed once its data is copied into memory; the Image reads
+        /// from that memory copy, which stays open for the Image's lifetime.
         /// </summary>
         public static System.Drawing.Image doGetDrawingImage(string psAssemblyName, string psResourceName) {
             System.Drawing.Image img = null;
 
             using (Stream iconStream = Application.GetResourceStream(new Uri("pack://application:,,,/" + psAssemblyName + ";component/" + psResourceName, UriKind.RelativeOrAbsolute)).Stream) {
-                img = System.Drawing.Image.FromStream(iconStream);
+                MemoryStream imageStream = new MemoryStream();
+                iconStream.CopyTo(imageStream);
+                imageStream.Position = 0;
+                img = System.Drawing.Image.FromStream(imageStream);
             }
             return img;
         }
