@@ -44,10 +44,9 @@ namespace ResourcesManager
             // fails on the empty stream.
             string type = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "/type", fn);
 
-            System.Drawing.Image im = System.Drawing.Image.FromFile(image_file);
-            // The new bitmap only takes the size and pixel format from the XML. The pixels of im
-            // are never copied into it, so the texture is blank at that size.
-            System.Drawing.Bitmap bitm = new System.Drawing.Bitmap(larg, hal, im.PixelFormat);
+            using (System.Drawing.Image im = System.Drawing.Image.FromFile(image_file))
+            // The new bitmap copies the pixels of im, scaled to the size from the XML.
+            using (System.Drawing.Bitmap bitm = new System.Drawing.Bitmap(im, larg, hal)) {
            
             MemoryStream memStream = new MemoryStream();
 
@@ -67,6 +66,7 @@ namespace ResourcesManager
             // by Save.
             memStream.Position = 0;
             return Texture2D.FromStream(dev, memStream);
+            }
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace ResourcesManager
                 string type = fi.Extension.ToUpper().Replace(".", "");
                     // create an instance of Bitmap class
                     // and pass the image file to load
-                    Bitmap images = new Bitmap(image_file);
+                    using (Bitmap images = new Bitmap(image_file)) {
                     // declare int variables to store the 
                     // height and width of the image
 
@@ -111,6 +111,7 @@ namespace ResourcesManager
                     // Let's assign the imageColor to Texture2D
                     tex2d.SetData<Microsoft.Xna.Framework.Color>(ar_color);
                     return tex2d;
+                    }
                  }
                 catch(Exception ff) {
                 Logger.Log(ff, DebugLevel.Error);
