@@ -96,7 +96,9 @@ namespace EventLoggerAndDebug
         {
 
             //crea cartella
-            Directory.CreateDirectory(Path.GetDirectoryName(_pathLogTextFile));
+            string dir = Path.GetDirectoryName(_pathLogTextFile);
+            if (!string.IsNullOrEmpty(dir))
+                Directory.CreateDirectory(dir);
 
             // This constructor overwrites an existing file, so each CreateInstance starts a new
             // log with a fresh header.
@@ -219,7 +221,7 @@ namespace EventLoggerAndDebug
         {
             try
             {
-                if (level == DebugLevel.CRITICAL && _showMessage)
+                if (level == DebugLevel.CRITICAL && _showMessage && countErr == 0)
                 {
                     // Answering No clears _showMessage for the rest of the process. Later CRITICAL
                     // entries are then only written and raised as events, never shown, until
@@ -244,10 +246,6 @@ namespace EventLoggerAndDebug
                             w.WriteLine(CallStack());
                         }
                         w.Flush();
-
-                        // The retry counter goes back to zero only after a write succeeds, so
-                        // every later failure gets a fresh budget of retries.
-                        countErr = 0;
                     }
                     
                 }
@@ -255,6 +253,10 @@ namespace EventLoggerAndDebug
                 // Handlers are raised for every level, whether or not the entry went to the file.
                 // They run only when nothing above threw.
                 MessageEventInvoke(descr); 
+
+                // The retry counter goes back to zero once the entry is handled or the retries
+                // run out, so every later failure gets a fresh budget of retries.
+                countErr = 0;
 
             }
             catch
@@ -265,6 +267,10 @@ namespace EventLoggerAndDebug
                     countErr++;
                     System.Threading.Thread.Sleep(100);
                     LogToPath(path, descr, level);
+                }
+                else
+                {
+                    countErr = 0;
                 }
             }
         }
