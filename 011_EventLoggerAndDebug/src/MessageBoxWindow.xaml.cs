@@ -69,9 +69,8 @@ namespace EventLoggerAndDebug
         public static MessageBoxResult Show(string content, string titolo="", MessageBoxButton b = MessageBoxButton.OK, MessageBoxImage i = MessageBoxImage.Information, MessageBoxResult buttonDefault = MessageBoxResult.OK, double h=0.0, double w=0.0)
         {
      
-            // The image and default-button arguments are not passed through. The dialog always
-            // gets Asterisk and OK here.
-            MessageBoxWindow mw = new MessageBoxWindow(content, titolo, b, System.Windows.MessageBoxImage.Asterisk, MessageBoxResult.OK);
+            // The image and default-button arguments are passed through to the dialog.
+            MessageBoxWindow mw = new MessageBoxWindow(content, titolo, b, i, buttonDefault);
             // Zero or negative sizes keep the 200 x 420 set in the XAML.
             if (h > 0)
             {
@@ -128,7 +127,10 @@ namespace EventLoggerAndDebug
                 case MessageBoxButton.YesNo:
                     ButtonYes.Visibility = Visibility.Visible;
                     ButtonNo.Visibility = Visibility.Visible;
-                    ButtonYes.Focus();
+                    if (buttonDefault == MessageBoxResult.No)
+                        ButtonNo.Focus();
+                    else
+                        ButtonYes.Focus();
                     break;
                 case MessageBoxButton.YesNoCancel:
                     ButtonYes.Visibility = Visibility.Visible;
