@@ -35,10 +35,8 @@ namespace CommonObject
         /// </summary>
         public void OrderStratiByZmax()
         {
-            // OrderBy is lazy but is enumerated only after Clear. It still works because OrderBy
-            // buffers the whole source on its first enumeration, which happens inside the foreach,
-            // before the list changes again.
-            var ReOrder = _strati.OrderBy(x => x.Zmax);
+            // The sorted copy is materialized before Clear, so the layers are preserved.
+            var ReOrder = _strati.OrderBy(x => x.Zmax).ToList();
             _strati.Clear();
             foreach (var item in ReOrder)
             {
@@ -51,7 +49,7 @@ namespace CommonObject
         /// </summary>
         public void OrderByZmin()
         {
-            var ReOrder = _strati.OrderBy(x => x.Zmin);
+            var ReOrder = _strati.OrderBy(x => x.Zmin).ToList();
             _strati.Clear();
             foreach (var item in ReOrder)
             {
@@ -114,7 +112,7 @@ namespace CommonObject
             // one that passes the test.
             var xStrati = _strati.OrderBy(x => x.Zmin);
             // Ricerca delle quota Zmax più alta 
-            var result = xStrati.SkipWhile(x => x.Zmax <= Zin);
+            var result = xStrati.SkipWhile(x => x.Zmin < Zin);
             // With layers (0,2) and (2,5) and Zin = 2, the layer (0,2) is skipped and Zout = 2,
             // the Zmin of (2,5).
             if (result.Count() > 0)
@@ -126,7 +124,7 @@ namespace CommonObject
             if (!myReturn)
             {
                 // Ricerca delle quota Zmin più alta 
-                result = xStrati.SkipWhile(x => x.Zmin < Zin);
+                result = xStrati.SkipWhile(x => x.Zmax <= Zin);
                 if (result.Count() > 0)
                 {
                     Zout = result.First().Zmax;
