@@ -64,7 +64,7 @@ namespace CommonObjectCollection
             // The lock is taken on the inserted object, not on the dictionary, so it does not
             // serialize concurrent inserts into the collection.
             lock (Group)
-                _collection[lastKey] = Group;
+                _collection[Group.Key] = Group;
         }
 
         /// <summary>
