@@ -78,7 +78,7 @@ namespace CommonObjectCollection
             if (layer.Key <= 0)
                 layer.Key = ++lastKey;
             lock (layer)
-                _collection.TryAdd(lastKey, layer);
+                _collection.TryAdd(layer.Key, layer);
         }
 
         /// <summary>
