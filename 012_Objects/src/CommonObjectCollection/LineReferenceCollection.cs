@@ -55,12 +55,13 @@ namespace CommonObjectCollection
                     return;
 
                 // A key is taken from the counter even when the line already has a positive Key.
-                // The entry is stored under the new key, so the stored key and LineReference.Key
-                // can differ.
+                // The entry is stored under LineReference.Key, and the cache is reset so later keys
+                // start above it.
                 int newKey = this.newKey;
                 if (LineReference.Key <= 0)
                     LineReference.Key = newKey;
-                _collection.TryAdd(newKey, LineReference);
+                _collection.TryAdd(LineReference.Key, LineReference);
+                _lastKey = (int)Defs.Null;
             }
         }
 
