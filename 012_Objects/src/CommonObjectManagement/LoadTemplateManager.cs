@@ -632,10 +632,10 @@ namespace CommonObjectManagement
 
                 if (LoadCombo.LimitState == LimitStateEnum.Custom)
                 {
-                    // The loop starts at column 1, because column 0 is taken to be SubComboName.
+                    // The loop stops at column 1, because column 0 is taken to be SubComboName.
                     // Only columns that name no current load condition are removed. Schema,
                     // Position and Combination columns, if present, are removed by the same test.
-                    for (int i = 1; i < LoadCombo.Coefficient.Columns.Count; i++)
+                    for (int i = LoadCombo.Coefficient.Columns.Count - 1; i >= 1; i--)
                     {
                         var dc = LoadCombo.Coefficient.Columns[i];
                         if (_loads.Values.Where(x => x.Name == dc.ColumnName).Count() == 0)
@@ -791,9 +791,8 @@ namespace CommonObjectManagement
                         Ncombination = SetNumberOfCombination(LoadCombo.LimitState, mainLoadCondition.Count, favAndUnfavourableLoadCondition.Count);
                         if (s_current != null)
                         {
-                            // After this call Ncombination is the count of main loads that have a
-                            // non-zero coefficient for this schema. It is no longer the value from
-                            // SetNumberOfCombination.
+                            // After this call Ncombination is recomputed by SetNumberOfCombination
+                            // from the main loads that have a non-zero coefficient for this schema.
                             CheckMainLoadCondition_ZeroCoefficient(isBridge, s_current, LoadCombo, _actions, ref mainLoadCondition, ref Ncombination);
                            // ricontrollo il numero di combinazioni
                         }
@@ -900,7 +899,7 @@ namespace CommonObjectManagement
         /// <summary>
         /// For each main load condition, counts how many of the Ncombination rows give it a
         /// constant zero coefficient under this schema. A load that is zero in every row is removed
-        /// from mainLoadCondition. Ncombination is then set to the number of main loads left.
+        /// from mainLoadCondition. Ncombination is then recomputed from the main loads left.
         /// </summary>
         private static void CheckMainLoadCondition_ZeroCoefficient(bool isBridge, Schema schema, LoadCombination LoadCombo, SortedList<int, ActionTable> _actions, ref List<LoadCondition> mainLoadCondition, ref int Ncombination)
         {
@@ -1003,9 +1002,10 @@ namespace CommonObjectManagement
                 }
             }
 
-            // Ncombination becomes the number of main loads that are left. For example, 3 main
-            // loads with one removed gives 2 combinations for this schema.
-            Ncombination = mainLoadCondition.Count;
+            // Ncombination is recomputed from the main loads that are left. For example, 3 main
+            // loads with one removed and no two-way loads gives 2 combinations for this schema.
+            Ncombination = SetNumberOfCombination(LoadCombo.LimitState, mainLoadCondition.Count,
+                Model.GetIstance().Collections.LoadConditions.Values.Count(x => x.isFavourable == true && x.isUnFavourable == true));
         }
 
         /// <summary>
@@ -2359,8 +2359,8 @@ namespace CommonObjectManagement
         /// <summary>
         /// Decodes the combination index i into a main load and a favourable or unfavourable choice
         /// for each two-way load. For SLU STR and GEO, step = Ncomb / number of main loads. i /
-        /// step selects the main load, and i % step is compared with a counter that counts down for
-        /// the two-way loads. Other states only select the main load by index i.
+        /// step selects the main load, and bit j of i % step selects the side of two-way load j.
+        /// Other states only select the main load by index i.
         /// </summary>
         private static  void SetListForCombination(int i, int Ncomb, LoadCombination comb, List<LoadCondition> mainLoadCondition,
             List<LoadCondition> favourableLoadCondition, List<LoadCondition> unfavourableLoadCondition, List<LoadCondition> favAndUnfavourableLoadCondition,
@@ -2416,13 +2416,13 @@ namespace CommonObjectManagement
                     favoppposite = favAndUnfavourableLoadCondition.Count;
 
                     // The counter starts at the number of two-way loads and goes down by one for
-                    // each load. The load at index j is favourable when i % step is at least the
-                    // counter. For example, with 2 two-way loads and i % step = 1, load 0 (counter
-                    // 2) is unfavourable and load 1 (counter 1) is favourable.
+                    // each load. The load at index j is favourable when bit j of i % step is set.
+                    // For example, with 2 two-way loads and i % step = 1, load 0 is favourable
+                    // and load 1 is unfavourable.
                     while (favoppposite >= 1)
                     {
 
-                        if ((i % step) >= favoppposite)
+                        if ((((i % step) >> j) & 1) == 1)
                         {
                             favourableLoadConditionToConsider.Insert(favourableLoadConditionToConsider.Count, favAndUnfavourableLoadCondition[j]);
                         }
