@@ -283,7 +283,7 @@ public partial class dbSQLServerModelManager
             default:
                 break;
         }
-        return wb;
+        return model.WizardData;
     }
 
     public void SaveWizardBridge(WizardBridge wiz, string SessionDir)
