@@ -466,8 +466,8 @@ namespace DBManagement
         }
 
         /// <summary>
-        /// Reads only the linear elastic, hysteretic, Coulomb02, Coulomb03, elastoplastic and
-        /// Steel02 tables. The concrete tables written by SaveSprings are not read back here.
+        /// Reads the linear elastic, hysteretic, Coulomb02, Coulomb03, elastoplastic, Steel02
+        /// and concrete tables written by SaveSprings.
         /// </summary>
         public List<Spring> LoadSprings(string SessionDir)
         {
@@ -505,6 +505,21 @@ namespace DBManagement
             List<SpringSteel02> springsteel02 = _manager.GetList<SpringSteel02>(SessionDir, "dbo.SpringSteel02");
             if (springsteel02.Count() > 0)
                 res.AddRange(springsteel02);
+
+            //SpringConcrete01
+            List<SpringConcrete01> concrete01 = _manager.GetList<SpringConcrete01>(SessionDir, "dbo.SpringConcrete01");
+            if (concrete01.Count() > 0)
+                res.AddRange(concrete01);
+
+            //SpringConcrete02
+            List<SpringConcrete02> concrete02 = _manager.GetList<SpringConcrete02>(SessionDir, "dbo.SpringConcrete02");
+            if (concrete02.Count() > 0)
+                res.AddRange(concrete02);
+
+            //SpringConcrete04
+            List<SpringConcrete04> concrete04 = _manager.GetList<SpringConcrete04>(SessionDir, "dbo.SpringConcrete04");
+            if (concrete04.Count() > 0)
+                res.AddRange(concrete04);
 
 
             return res;
