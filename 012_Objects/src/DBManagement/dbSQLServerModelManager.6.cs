@@ -117,7 +117,7 @@ namespace DBManagement
             }
             if (coll.Count() > 0 && ListaDT_Springs != null)
             {
-                _manager.SetSprings(coll, ListaDT_Springs, ElementTypeEnum.Interface, SessionDir);
+                _manager.SetSprings(coll, ListaDT_Springs, ElementTypeEnum.InterfaceMF, SessionDir);
             }
             SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.Transversal1);
             SetSpringsToInterfacesMF(springs, coll, SpringPurposeEnum.Slid);
