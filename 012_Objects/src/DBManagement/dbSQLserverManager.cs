@@ -1514,6 +1514,16 @@ namespace DBManagement
                     q.Columns.Add("Key", typeof(int));
                     q.Columns.Add("ElementKey", typeof(int));
                 }
+                else if (propType == typeof(List<float>))
+                {
+                    q.Columns.Add("Key", typeof(int));
+                    q.Columns.Add("ElementKey", typeof(float));
+                }
+                else if (propType == typeof(List<double>))
+                {
+                    q.Columns.Add("Key", typeof(int));
+                    q.Columns.Add("ElementKey", typeof(double));
+                }
 
                 else if (propType == typeof(List<KeyElementTypePair>))
                 {
@@ -1892,8 +1902,8 @@ namespace DBManagement
             PropertyDescriptorCollection pdcAll = TypeDescriptor.GetProperties(dt, new Attribute[] { new SavedToDbAttribute(TableName) });
 
             string colonnaAttuale;
-            // tryAgain is reset for each property. Only a pass through the whole body without an
-            // exception moves on to the next property.
+            // tryAgain is reset for each property. A property is retried only after an
+            // out-of-memory exception; any other exception moves on to the next property.
             var tryAgain = true;
             for (int j = 0; j < pdcAll.Count; j++)
             {
@@ -2241,6 +2251,7 @@ namespace DBManagement
                     catch (Exception e)
                     {
                         Logger.Log(e, "Warning100 in PopolaRigheDTfromDynamicArray<tipo>(...): Start FixOutOfMemoryException()", DebugLevel.Warn);
+                        tryAgain = e is OutOfMemoryException;
                         this.FixOutOfMemoryException(ref worktable, path);
                         Logger.Log(e, "Warning200 in PopolaRigheDTfromDynamicArray<tipo>(...): End FixOutOfMemoryException()", DebugLevel.Warn);
                     }
@@ -2920,7 +2931,7 @@ namespace DBManagement
 
             if (attr.AddTemplateProperty)
             {
-                attributes[0] = new SavedToDbAttribute("dbo.Templates");
+                attributes[0] = new SavedToDbAttribute("dbo.TemplateBase");
                 PropertyDescriptorCollection tem = TypeDescriptor.GetProperties(springType, attributes);
                 for (int i = 0; i < tem.Count; i++)
                 {
@@ -3163,7 +3174,7 @@ namespace DBManagement
 
             if (attr.AddTemplateProperty)
             {
-                attributes[0] = new SavedToDbAttribute("dbo.Templates");
+                attributes[0] = new SavedToDbAttribute("dbo.TemplateBase");
                 PropertyDescriptorCollection tem = TypeDescriptor.GetProperties(myConstructorInfo, attributes);
                 for (int i = 0; i < tem.Count; i++)
                 {
