@@ -755,7 +755,7 @@ namespace DBModelManager
 
             _dbSQLserver_LogEvent(("#" + ((count += 1.0)).ToString()) + ("/" + stepMax.ToString()) + (" - LoadGeometryLineRestraints"));
             model.Collections.GeometryLineRestraints.Collection = _dbSQLserver.LoadGeometryLineRestraints(model.PathSessionDir);
-            model.Collections.GeometryPointRestraints.SetEventsHandler();
+            model.Collections.GeometryLineRestraints.SetEventsHandler();
 
             _dbSQLserver_LogEvent(("#" + ((count += 1.0)).ToString()) + ("/" + stepMax.ToString()) + (" - LoadRestraints"));
             model.Collections.Restraints.Collection = _dbSQLserver.LoadRestraints(model.PathSessionDir, listAfferenceMatrix);
@@ -781,6 +781,7 @@ namespace DBModelManager
             model.Collections.GeometrySlabs.SetEventsHandler();
 
             _dbSQLserver_LogEvent(("#" + ((count += 1.0)).ToString()) + ("/" + stepMax.ToString()) + (" - Slabs"));
+            model.Collections.Slabs.Collection = _dbSQLserver.LoadSlabs(model.PathSessionDir, listAfferenceMatrix);
             model.Collections.Slabs.SetEventsHandler();
 
             //Fibers
