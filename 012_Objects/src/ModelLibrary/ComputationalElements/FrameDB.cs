@@ -459,7 +459,7 @@ namespace ModelLibrary.ComputationalElements
 
             for (int i = 0; i < f.NSections; i++)
             {
-                FrameSection s = Collections.FrameSections.Get(f.SectionKeys.First()) as FrameSection;
+                FrameSection s = Collections.FrameSections.Get(f.SectionKeys[i]) as FrameSection;
 
                 for (int piano = 0; piano < 2; piano++)//ciclo orizzontale sui due piani di flessione
                 {
