@@ -35,9 +35,7 @@ namespace ModelLibrary.ComputationalElements
 
         #region Properties
         /// <summary>
-        /// Sum of the frame lengths, indexed by position in the frame collection rather than
-        /// through FrameKeys, so it gives the composite length only when those positions match the
-        /// segment order.
+        /// Sum of the lengths of the frames referenced by FrameKeys, i.e. the composite length.
         /// </summary>
         public double L
         {
@@ -46,7 +44,7 @@ namespace ModelLibrary.ComputationalElements
                 double sum = 0;
                 for (int i = 0; i < FrameKeys.Count; i++)
                 {
-                    sum = sum + Model.GetIstance().Collections.Frames[i].L;
+                    sum = sum + Model.GetIstance().Collections.Frames.Get(FrameKeys[i]).L;
                 }
 
                 return sum;
@@ -148,6 +146,9 @@ namespace ModelLibrary.ComputationalElements
             // Calcola la rigidezza del singolo segmento
             for (int i = 0; i < Nsegments; i++)
             {
+                for (int i2 = 0; i2 < 12; i2++)
+                    AffSeg[i2].Clear();
+
                 // Soggetta alla Massa come multilineare
                 Model.GetIstance().Collections.Frames.Get(FrameKeys[i]).ComputeK(alfa);
 
@@ -189,15 +190,14 @@ namespace ModelLibrary.ComputationalElements
             double T11 = i.ReferenceSystemE2.X * ReferenceSystemE2.X + i.ReferenceSystemE2.Y * ReferenceSystemE2.Y + i.ReferenceSystemE2.Z * ReferenceSystemE2.Z;
             double T12 = i.ReferenceSystemE2.X * ReferenceSystemE3.X + i.ReferenceSystemE2.Y * ReferenceSystemE3.Y + i.ReferenceSystemE2.Z * ReferenceSystemE3.Z;
 
-            // Node DOFs are 1-based, with 6 per node; with idx = 0 they fall before the first DOF
-            // and become negative after the -1 shift in AssembleKLink.
-            AffNode.Add_Gdl((idx - 1) * 6 + 2);
+            // Node DOFs are 1-based, with 6 per node.
+            AffNode.Add_Gdl(idx * 6 + 2);
             AffNode.Add_Alfa(T11);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 3);
+            AffNode.Add_Gdl(idx * 6 + 3);
             AffNode.Add_Alfa(T12);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 4);
+            AffNode.Add_Gdl(idx * 6 + 4);
             AffNode.Add_Alfa(-i.EccSpring(row, idx));
         }
 
@@ -222,13 +222,13 @@ namespace ModelLibrary.ComputationalElements
             double T21 = i.ReferenceSystemE3.X * ReferenceSystemE2.X + i.ReferenceSystemE3.Y * ReferenceSystemE2.Y + i.ReferenceSystemE3.Z * ReferenceSystemE2.Z;
             double T22 = i.ReferenceSystemE3.X * ReferenceSystemE3.X + i.ReferenceSystemE3.Y * ReferenceSystemE3.Y + i.ReferenceSystemE3.Z * ReferenceSystemE3.Z;
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 1);
+            AffNode.Add_Gdl(idx * 6 + 1);
             AffNode.Add_Alfa(1);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 5);
+            AffNode.Add_Gdl(idx * 6 + 5);
             AffNode.Add_Alfa(H * T21);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 6);
+            AffNode.Add_Gdl(idx * 6 + 6);
             AffNode.Add_Alfa(H * T22);
         }
 
@@ -256,13 +256,13 @@ namespace ModelLibrary.ComputationalElements
             AffSlidOP.Add_Gdl(gdlIdx + 6);
             AffSlidOP.Add_Alfa(i.Getdj(idx, 0) / i.Length);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 2);
+            AffNode.Add_Gdl(idx * 6 + 2);
             AffNode.Add_Alfa(T11);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 3);
+            AffNode.Add_Gdl(idx * 6 + 3);
             AffNode.Add_Alfa(T12);
 
-            AffNode.Add_Gdl((idx - 1) * 6 + 4);
+            AffNode.Add_Gdl(idx * 6 + 4);
             AffNode.Add_Alfa(-H);
         }
 
@@ -277,22 +277,22 @@ namespace ModelLibrary.ComputationalElements
             for (int i = 0; i < 6; i++)
             {
                 if (idx == 0)
-                    AffSeg[i].Add_Gdl(6 * (Nsegments - 1) + i);
+                    AffSeg[i].Add_Gdl(6 * (Nsegments - 1) + i + 1);
                 else
-                    AffSeg[i].Add_Gdl(6 * (idx - 1) + i);
+                    AffSeg[i].Add_Gdl(6 * (idx - 1) + i + 1);
                 AffSeg[i].Add_Alfa(1);
             }
 
             // Seconda parte
             for (int i = 0; i < 6; i++)
             {
-                // idx runs from 0 to Nsegments-1 in ComputeK, so this end branch is never taken
-                // from there.
-                if (idx == Nsegments)
-                    AffSeg[i].Add_Gdl(6 * (Nsegments - 1) + 6 + i);
+                // idx runs from 0 to Nsegments-1 in ComputeK, so the last segment takes this end
+                // branch.
+                if (idx == Nsegments - 1)
+                    AffSeg[i + 6].Add_Gdl(6 * (Nsegments - 1) + 6 + i + 1);
                 else
-                    AffSeg[i].Add_Gdl(6 * idx + i);
-                AffSeg[i].Add_Alfa(1);
+                    AffSeg[i + 6].Add_Gdl(6 * idx + i + 1);
+                AffSeg[i + 6].Add_Alfa(1);
             }
         }
 
@@ -325,7 +325,7 @@ namespace ModelLibrary.ComputationalElements
         /// <summary>
         /// Adds the segment stiffness, already computed, into K through the segment afferences;
         /// GetAffSegment appends to AffSeg, so it must be cleared beforehand, which ComputeK does
-        /// once per call.
+        /// before each segment.
         /// </summary>
         private void AssembleKSegment(int idx, AfferenceMatrix[] AffSeg)
         {
