@@ -437,7 +437,7 @@ namespace ModelLibrary.ComputationalElements
                     foreach (ComputationalElement child in element.Children)
                     {
                         child.partition = this;
-                        collections.AddElementInCollection(element);
+                        collections.AddElementInCollection(child);
                     }
                 }
             }
@@ -586,14 +586,14 @@ namespace ModelLibrary.ComputationalElements
                         }
                         break;
                     }
-                    if (allSlavesInPartition || !someSlavesInChildAndExternalInPartition)
-                    {
-                        innerElements.Add(slave);
-                    }
-                    else
-                    {
-                        boundaryElementsParent.Add(slave);
-                    }
+                }
+                if (allSlavesInPartition || !someSlavesInChildAndExternalInPartition)
+                {
+                    innerElements.Add(item);
+                }
+                else
+                {
+                    boundaryElementsParent.Add(item);
                 }
             }
             innerElements.AddRange(collections.GetComputationalElements(ComputationalElementsFlags.Internal));
@@ -853,9 +853,9 @@ namespace ModelLibrary.ComputationalElements
                     for (int i = 0; i < item.GetDimAffTot(); i++)
                     {
                         Aff[AffBoundaryInChild + i].Gdl.Add(AffBoundaryInMain + i + 1);
-                        // The weight is taken from the first entry of the parent's own mapping for
-                        // that degree of freedom.
-                        Aff[AffBoundaryInChild + i].Alfa.Add(parent.Aff[AffBoundaryInMain + i].Alfa.First());
+                        // The weight is 1, since the index is already in the parent's own
+                        // numbering.
+                        Aff[AffBoundaryInChild + i].Alfa.Add(1);
                     }
                     AffBoundaryInChild += item.GetDimAffTot();
                 }
@@ -984,7 +984,7 @@ namespace ModelLibrary.ComputationalElements
                     for (int gdl2New = 0; gdl2New < aff1.Gdl.Count; gdl2New++)
                     {
                         int gdl2 = aff1.Gdl[gdl2New] - 1;
-                        LS.b[gdl2] += child.LS.b[gdlNew];
+                        LS.b[gdl2] += child.LS.b[gdl1];
                         for (int gdl3New = 0; gdl3New < child.Aff.Count; gdl3New++)
                         {
                             int gdl3 = gdl3New + child.GetBoundaryParentIndex - 1;
@@ -1017,6 +1017,10 @@ namespace ModelLibrary.ComputationalElements
                 {
                     element.ComputeK(alfa);
                 });
+                foreach (ComputationalElement element in collections.GetComputationalElements(ComputationalElementsFlags.WithStiffness))
+                {
+                    element.AssembleK(LS);
+                }
                 return;
             }
 
