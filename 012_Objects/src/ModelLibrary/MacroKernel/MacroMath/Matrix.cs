@@ -282,7 +282,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		{
 			Matrix m = this;
 			//La moltiplicazione di matrici è definita se e solo se...
-			if (A.C != B.R && m.R != A.R && m.C != B.C)
+			if (A.C != B.R || m.R != A.R || m.C != B.C)
 			{
 				throw new ArgumentException("(Matrix operator *): Le dimensioni delle due matrici non sono compatibili col prodotto matriciale.");
 			}
@@ -294,7 +294,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 				{
 					foreach (var M in MX.Value)
 					{
-						m[M.Key, 0] += M.Value * B.M[MX.Key, 0];
+						m[M.Key, 0] += M.Value * B[MX.Key, 0];
 					}
 				}
 			else if (A.sparse && !B.sparse)
@@ -472,7 +472,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 			{
 				for (int j = 0; j < A.C; j++)
 				{
-					C[i, j] = A.M[i, j] + B.M[i, j];
+					C[i, j] = A[i, j] + B[i, j];
 				}
 			}
 			return C;
@@ -498,7 +498,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 			{
 				for (int j = 0; j < A.C; j++)
 				{
-					R.M[i, j] = A.M[i, j] - B.M[i, j];
+					R.M[i, j] = A[i, j] - B[i, j];
 				}
 			}
 			return R;
@@ -1502,7 +1502,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		/// <summary>
 		/// Builds the compressed-column arrays UMFPACK expects from the sparse dictionary. Ap has
 		/// R+1 column pointers, and Ai/Ax hold the row indices and values. Within each column, row
-		/// order follows dictionary enumeration, not index order. It returns null for dense or
+		/// indices are in ascending order. It returns null for dense or
 		/// non-square matrices.
 		/// </summary>
 		public Tuple<int[], int[], double[]> UmfpackArrays()
@@ -1527,7 +1527,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 						// and column 1 has 3, then Ap = 0, 2, 5. Empty columns repeat the previous
 						// pointer.
 						Ap[j + 1] = Ap[j] + MT.Count;
-						foreach (var mj in MT)
+						foreach (var mj in MT.OrderBy(o => o.Key))
 						{
 							Ai[kr] = mj.Key;
 							Ax[kr] = mj.Value;
