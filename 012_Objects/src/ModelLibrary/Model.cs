@@ -733,6 +733,7 @@ namespace ModelLibrary
             Collections.SeismicVulnerability.Clear();
             Collections.GeometryFibers.Collection.Clear();
             Collections.Interactions.Clear();
+            Collections.Templates.Clear();
             #endregion
             SortedList<int, LoadCombination> lc;
             // Child names not listed below are skipped without error. Collections filled through
