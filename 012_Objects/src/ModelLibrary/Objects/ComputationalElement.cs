@@ -701,8 +701,8 @@ namespace Objects
                         for (j = 0; j < M; j++)
                         {
                             float A = GetTensorByInterpolation(T2[i], T4[i], p2[i], p4[i], p1[j]).M22;
-                            T1[j].M11 += A * DotAbs(P, Rsys[0].e1);
-                            T1[j].M33 += A * DotAbs(P, Rsys[0].e3);
+                            T1[j].M11 += A * DotAbs(P, i1.ReferenceSystem.e1);
+                            T1[j].M33 += A * DotAbs(P, i1.ReferenceSystem.e3);
                         }
                     }
 
@@ -718,8 +718,8 @@ namespace Objects
                         for (i = 0; i < N; i++)
                         {
                             float A = GetTensorByInterpolation(T1[j], T3[j], p1[j], p3[j], p2[i]).M22;
-                            T2[i].M11 += A * DotAbs(P, Rsys[1].e1);
-                            T2[i].M33 += A * DotAbs(P, Rsys[1].e3);
+                            T2[i].M11 += A * DotAbs(P, i2.ReferenceSystem.e1);
+                            T2[i].M33 += A * DotAbs(P, i2.ReferenceSystem.e3);
                         }
                     }
 
@@ -734,8 +734,8 @@ namespace Objects
                         for (j = 0; j < M; j++)
                         {
                             float A = GetTensorByInterpolation(T2[i], T4[i], p2[i], p4[i], p3[j]).M22;
-                            T3[j].M11 += A * DotAbs(P, Rsys[2].e1);
-                            T3[j].M33 += A * DotAbs(P, Rsys[2].e3);
+                            T3[j].M11 += A * DotAbs(P, i3.ReferenceSystem.e1);
+                            T3[j].M33 += A * DotAbs(P, i3.ReferenceSystem.e3);
                         }
                     }
 
@@ -750,8 +750,8 @@ namespace Objects
                         for (i = 0; i < N; i++)
                         {
                             float A = GetTensorByInterpolation(T1[j], T3[j], p1[j], p3[j], p4[i]).M22;
-                            T4[i].M11 += A * DotAbs(P, Rsys[3].e1);
-                            T4[i].M33 += A * DotAbs(P, Rsys[3].e3);
+                            T4[i].M11 += A * DotAbs(P, i4.ReferenceSystem.e1);
+                            T4[i].M33 += A * DotAbs(P, i4.ReferenceSystem.e3);
                         }
                     }
             //un solo lato completato causa sfitto sugli altri, quindi lo completo su tutti
@@ -842,7 +842,7 @@ namespace Objects
                 {
                     // With no face interface, R and Rt become default matrices, and callers apply
                     // no face rotation.
-                    i1 = null;
+                    i5 = null;
                     R = new Matrix();
                     Rt = new Matrix();
                 }
