@@ -953,6 +953,21 @@ namespace ModelLibrary.Wizard.Bridge
                 SpintaPassivaDX = other.SpintaPassivaDX;
                 MaterialKey = other.MaterialKey;
                 MaterialFoundationKey = other.MaterialFoundationKey;
+                MaterialGeo1Key = other.MaterialGeo1Key;
+                MaterialGeo2Key = other.MaterialGeo2Key;
+                beta1 = other.beta1;
+                beta2 = other.beta2;
+                isReinfLeft = other.isReinfLeft;
+                TreinfTopLeft = other.TreinfTopLeft;
+                TreinfBotLeft = other.TreinfBotLeft;
+                MaterialReinforcementLeftKey = other.MaterialReinforcementLeftKey;
+                isReinfRight = other.isReinfRight;
+                TreinfTopRight = other.TreinfTopRight;
+                TreinfBotRight = other.TreinfBotRight;
+                MaterialReinforcementRightKey = other.MaterialReinforcementRightKey;
+                Xstart = other.Xstart;
+                Xend = other.Xend;
+                Blength = other.Blength;
             }
             else
             {
