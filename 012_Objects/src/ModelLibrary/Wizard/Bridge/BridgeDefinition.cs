@@ -61,7 +61,7 @@ namespace ModelLibrary.Wizard.Bridge
         public int VehicleLoad { get; set; } = -1;
 
         [Serialize("VehicleLoadName", Changed = true)]
-        public string vehicleLoadName { get { if (VehicleLoads == null) return ""; else return VehicleLoads[VehicleLoad]; } }
+        public string vehicleLoadName { get { var loads = VehicleLoads; if (loads == null || VehicleLoad < 0 || VehicleLoad >= loads.Length) return ""; else return loads[VehicleLoad]; } }
 
         [SavedToDb("dbo.BridgeDefinition"), Serialize("IsVehicleLoad", Changed = true)]
         public bool IsVehicleLoad { get; set; }
@@ -934,9 +934,9 @@ namespace ModelLibrary.Wizard.Bridge
             {
                 float normalAngle;
                 float x = n.X;
-                // The normal points away from the centre, so its sign follows the sign of Ro.
-                // Curves to either side therefore get normals on the correct side.
-                var z = -Math.Sign(Ro);
+                // The normal points along increasing y, as in the straight case and the frame
+                // update, so curves to either side use the same orientation.
+                var z = 1;
                 normalAngle = x / Ro;
                 n.X = z * sin(normalAngle);
                 n.Y = z * cos(normalAngle);
@@ -1094,9 +1094,9 @@ namespace ModelLibrary.Wizard.Bridge
 
         public float GetDefaultSpanAlpha(float Lr, float f)
         {
-            // The last two angles are equal, so any ratio between 1/3 and 0.5 gives the same
-            // angle.
-            float[] Yalpha = { DegreetoDecimal(22, 37, 11.3f), DegreetoDecimal(28, 4, 21.1f), DegreetoDecimal(36, 52, 11.7f), DegreetoDecimal(43, 36, 10.2f), DegreetoDecimal(53, 7, 48.5f), DegreetoDecimal(67, 22, 84.5f), DegreetoDecimal(67, 22, 84.5f) };
+            // Each angle is 2*atan(2f/L) for the matching ratio, so a ratio of 0.5 gives 90
+            // degrees.
+            float[] Yalpha = { DegreetoDecimal(22, 37, 11.3f), DegreetoDecimal(28, 4, 21.1f), DegreetoDecimal(36, 52, 11.7f), DegreetoDecimal(43, 36, 10.2f), DegreetoDecimal(53, 7, 48.5f), DegreetoDecimal(67, 22, 84.5f), DegreetoDecimal(90, 0, 0) };
 
             float[] Interval_f = { 0.1f, 0.125f, 1.0f / 6.0f, 0.2f, 0.25f, 1.0f / 3.0f, 0.5f };
             float _f = f / Lr;
@@ -1373,9 +1373,7 @@ namespace ModelLibrary.Wizard.Bridge
                 // fixed list was used, this gives -1 or an index into the wrong list.
                 VehicleLoad = _VehicleLoad == -1 ? newTemplates.Count - 1 : _VehicleLoad;
 
-                // After any call the template list is always used, so this runs only once per
-                // bridge.
-                VehicleLoadsNew = true;
+                // The list in use is kept, so the stored index stays valid on later calls.
             }
             return retValue;
         }
