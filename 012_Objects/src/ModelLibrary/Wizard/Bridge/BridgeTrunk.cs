@@ -42,7 +42,7 @@ namespace ModelLibrary.Wizard.Bridge
         {
             get
             {
-                return Trunk == TrunkEnum.Straight;
+                return Trunk == TrunkEnum.CurveOnRight || Trunk == TrunkEnum.CurveOnLeft;
             }
         }
 
