@@ -37,7 +37,7 @@ namespace ModelLibrary.Wizard.Bridge
         [SavedToDb("dbo.MasonryBridgeWall"), Serialize("AsLoad")]
         public bool AsLoad { get; set; }
 
-        [SavedToDb("dbo.Corsia"), Serialize("MaterialKey")]
+        [SavedToDb("dbo.MasonryBridgeWall"), Serialize("MaterialKey")]
         public int MaterialKey { get; set; }
     }
 }
