@@ -411,8 +411,9 @@ namespace ModelLibrary.Wizard.Bridge
         public float Tr2 { get; set; }
 
         /// <summary>
-        /// These flags are marked for dbo.Abutment rather than dbo.Pile. Neither constructor nor
-        /// Inizializza assigns them, so they keep their prior or default values.
+        /// These flags are marked for dbo.Abutment rather than dbo.Pile. The copy constructor takes
+        /// them from the source pier. Inizializza does not assign them, so they keep their prior or
+        /// default values.
         /// </summary>
         [SavedToDb("dbo.Abutment")]
         [TeltaZo.Serialize("Ischkw1", null, true, int.MaxValue, false, 0, false, false, false)]
@@ -832,8 +833,8 @@ namespace ModelLibrary.Wizard.Bridge
         }
 
         /// <summary>
-        /// New piers start with Kottisch unless a saved value is loaded. Neither Inizializza nor
-        /// the copy constructor changes this value.
+        /// New piers start with Kottisch unless a saved value is loaded. Inizializza does not
+        /// change this value. The copy constructor takes it from the source pier.
         /// </summary>
         [SavedToDb("dbo.Pile")]
         [TeltaZo.Serialize("PierRimpimentoCriterion", null, true, int.MaxValue, false, 0, false, false, false)]
@@ -971,10 +972,12 @@ namespace ModelLibrary.Wizard.Bridge
                     this.SpintaPassivaSX = other.SpintaPassivaSX;
                     this.SpintaPassivaDX = other.SpintaPassivaDX;
 
-                    // Only the structure and foundation materials are taken from the source pier
-                    // here. The geo material keys keep whatever value the new instance has.
+                    // The structure, foundation and geo materials are taken from the source pier
+                    // here.
                     this.MaterialKey = other.MaterialKey;
                     this.MaterialFoundationKey = other.MaterialFoundationKey;
+                    this.MaterialGeo1Key = other.MaterialGeo1Key;
+                    this.MaterialGeo2Key = other.MaterialGeo2Key;
 
                     //Materiale ed armatura
                     this.isReinfLeft = other.isReinfLeft;
@@ -988,6 +991,35 @@ namespace ModelLibrary.Wizard.Bridge
 
                     this.TreinfTopLeft = other.TreinfTopLeft;
                     this.TreinfTopRight = other.TreinfTopRight;
+
+                    this.beta1 = other.beta1;
+                    this.beta2 = other.beta2;
+                    this.Tr1 = other.Tr1;
+                    this.Tr2 = other.Tr2;
+                    this.PierRimpimentoCriterion = other.PierRimpimentoCriterion;
+
+                    this.Ischkw1 = other.Ischkw1;
+                    this.Ischkw2 = other.Ischkw2;
+                    this.Ischkw3 = other.Ischkw3;
+                    this.Ischkb1 = other.Ischkb1;
+                    this.Ischkb2 = other.Ischkb2;
+                    this.Ischkb3 = other.Ischkb3;
+                    this.IschkHf = other.IschkHf;
+                    this.Ischkb1f = other.Ischkb1f;
+                    this.Ischkb3f = other.Ischkb3f;
+                    this.Ischkw1f = other.Ischkw1f;
+                    this.Ischkw3f = other.Ischkw3f;
+                    this.IsCheckBoxBeta1 = other.IsCheckBoxBeta1;
+                    this.IsCheckBoxBeta2 = other.IsCheckBoxBeta2;
+                    this.IschkAlignment = other.IschkAlignment;
+                    this.IschkAbutmentMat = other.IschkAbutmentMat;
+                    this.IschkFoundationMat = other.IschkFoundationMat;
+                    this.IschkHsp1 = other.IschkHsp1;
+                    this.IschkGeoMatHsp1 = other.IschkGeoMatHsp1;
+                    this.IschkHsp2 = other.IschkHsp2;
+                    this.IschkGeoMatHsp2 = other.IschkGeoMatHsp2;
+                    this.IschkTypRest = other.IschkTypRest;
+                    this.IsCheckBoxex = other.IsCheckBoxex;
                 }
                     
             }
