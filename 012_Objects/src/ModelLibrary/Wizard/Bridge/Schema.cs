@@ -213,7 +213,8 @@ namespace ModelLibrary.Wizard.Bridge
             else
             {
                 //Funzionamento per linea contino
-                if (!this.Paths[lane].Opposite)
+                // lane counts only the paths that carry a vehicle, as the lanes of Positions do.
+                if (!this.Paths.Values.Where(x => x.Vehicle > 0).ElementAt(lane).Opposite)
                     return Model.wizardBridge.getLenghtBridge() - Xdyn.Value;
                 else
                     return Xdyn.Value;
@@ -367,8 +368,9 @@ namespace ModelLibrary.Wizard.Bridge
 
 
                             // Opposite lanes run the same number of steps but move center
-                            // backwards. center is not reset between lanes, so each lane starts
-                            // from where the previous lane stopped.
+                            // backwards. center is reset for each lane, to L for opposite lanes
+                            // and to 0 for forward ones.
+                            center = path.Opposite ? L : 0;
                             for (int i = path.Opposite ? stop - 1 : start; (path.Opposite ? i >= start : i < stop); i += path.Opposite ? -1 : 1)
                             {
                                 center += path.Opposite ? -step0 : step0;
@@ -457,11 +459,11 @@ namespace ModelLibrary.Wizard.Bridge
                             posIndex++;
                             // NumPositions equally spaced points are added between consecutive X
                             // values. For example, X = 0 and 12 with NumPositions 2 gives points
-                            // at 4 and 8. On opposite lanes step0 is negative and is subtracted,
-                            // so the points still fall between the two values.
-                            if (NumPositions > 0 && i < X.Count - 1)
+                            // at 4 and 8. On opposite lanes step0 is measured towards the previous
+                            // value and is subtracted, so the points still fall between the two values.
+                            if (NumPositions > 0 && (path.Opposite ? i > 0 : i < X.Count - 1))
                             {
-                                step0 = X[i + 1] - X[i];
+                                step0 = path.Opposite ? X[i] - X[i - 1] : X[i + 1] - X[i];
                                 step0 /= NumPositions + 1;
                                 for (int j = 0; j < NumPositions; j++)
                                 {
