@@ -318,11 +318,11 @@ namespace ModelLibrary.Wizard.Bridge
                 float y = Lintradosso / 2;
                 float c = x - f;
                 // When Rz equals f the curve is treated as a circle-like case and the semi-axis is
-                // just half the intrados span, e.g. Lintradosso = 6000 gives 3000; without this
-                // the next line would divide by zero.
+                // just half the intrados span, e.g. Lintradosso = 6000 gives 3000; the next line
+                // gives the same value in that case.
                 if (c == 0) return y;
-                // With Asx = 0 the tangent is 0, so any case that reaches this line returns 0.
-                return x * UtilityLibrary.Matematics.Operations.sqrt(y / c * Operations.Tand(Asx));
+                // The ellipse passes through the springing (y, 0) and the crown, as for the extrados.
+                return UtilityLibrary.Matematics.Operations.sqrt(y * y * x * x / (x * x - c * c));
             }
         }
 
@@ -1026,13 +1026,17 @@ namespace ModelLibrary.Wizard.Bridge
         /// <param name="other"></param>
         public Span(Span other)
         {
-            // A null source falls back to defaults with W = 1000; L1, f2, Tb1, Dz and every flag
-            // are not copied and stay at their defaults.
+            // A null source falls back to defaults with W = 1000; the flags are not copied and
+            // stay at their defaults.
             if (other != null)
             {
                 L = other.L;
                 W = other.W;
                 f = other.f;
+                L1 = other.L1;
+                f2 = other.f2;
+                Tb1 = other.Tb1;
+                Dz = other.Dz;
 
                 Tb = other.Tb;  ////rel 3.0.1
                 Tb2 = other.Tb2; ////rel 3.0.1
