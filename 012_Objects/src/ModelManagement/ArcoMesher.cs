@@ -714,17 +714,17 @@ namespace ModelManagement
                                 if (i == 0 && _arco.IsRestrainedAtNode1)
                                 {
                                     // aggiunge vincoli a intradosso
-                                    GeometryLineRestraint geometryRestraint = new GeometryLineRestraint(_arco.Key, _arco.TypeElem, 0, listTempNodes[2].Point, listTempNodes[3].Point, tempKeyNodi[2], tempKeyNodi[3], L2*1.2f, 30, HorizzontalAlignmentEnum.AldineL);
-                                    geometryRestraint.SetNormal(0, -tempNormals[2]);
-                                    geometryRestraint.SetNormal(1, -tempNormals[3]);
+                                    GeometryLineRestraint geometryRestraint = new GeometryLineRestraint(_arco.Key, _arco.TypeElem, 0, listTempNodes[0].Point, listTempNodes[1].Point, tempKeyNodi[0], tempKeyNodi[1], L1*1.2f, 30, HorizzontalAlignmentEnum.AldineL);
+                                    geometryRestraint.SetNormal(0, -tempNormals[0]);
+                                    geometryRestraint.SetNormal(1, -tempNormals[1]);
                                     tempSortedElements.Add(++lastKey, geometryRestraint);
                                 }
 
                                 if (i == Np - 1 && _arco.IsRestrainedAtNode2)
                                 {
-                                    GeometryLineRestraint geometryRestraint = new GeometryLineRestraint(_arco.Key, _arco.TypeElem, 1, listTempNodes[0].Point, listTempNodes[1].Point, tempKeyNodi[0], tempKeyNodi[1], L1*1.2f, 30, HorizzontalAlignmentEnum.AldineL);
-                                    geometryRestraint.SetNormal(0, -tempNormals[0]);
-                                    geometryRestraint.SetNormal(1, -tempNormals[1]);
+                                    GeometryLineRestraint geometryRestraint = new GeometryLineRestraint(_arco.Key, _arco.TypeElem, 1, listTempNodes[2].Point, listTempNodes[3].Point, tempKeyNodi[2], tempKeyNodi[3], L2*1.2f, 30, HorizzontalAlignmentEnum.AldineL);
+                                    geometryRestraint.SetNormal(0, -tempNormals[2]);
+                                    geometryRestraint.SetNormal(1, -tempNormals[3]);
                                     tempSortedElements.Add(++lastKey, geometryRestraint);
                                 }
                             }
