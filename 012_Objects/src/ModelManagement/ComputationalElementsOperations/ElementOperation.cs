@@ -51,7 +51,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 GlobalNormal = Vector3.Cross(n2.Point - n1.Point, TempNormal);
 
                 //Check if normal is consistent with the position of the baricenter of the element
-                if (GlobalNormal.X * TriangleG.X + GlobalNormal.Y * TriangleG.Y + GlobalNormal.Z * TriangleG.Z > 0.0f)
+                if (Vector3.Dot(GlobalNormal, TriangleG - n1.Point) > 0.0f)
                 {
                     GlobalNormal = Vector3.Multiply(GlobalNormal, -1); //Change direction of normal
                 }
@@ -71,7 +71,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 GlobalNormal = Vector3.Cross(n2.Point - n1.Point, TempNormal);
 
                 //Check if normal is consistent with the position of the baricenter of the element
-                if (GlobalNormal.X * TriangleG.X + GlobalNormal.Y * TriangleG.Y + GlobalNormal.Z * TriangleG.Z > 0.0f)
+                if (Vector3.Dot(GlobalNormal, TriangleG - n1.Point) > 0.0f)
                 {
                     GlobalNormal = Vector3.Multiply(GlobalNormal, -1); //Change direction of normal
                 }
@@ -89,7 +89,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 GlobalNormal = Vector3.Cross(n2.Point - n1.Point, TempNormal);
 
                 //Check if normal is consistent with the position of the baricenter of the element
-                if (GlobalNormal.X * TriangleG.X + GlobalNormal.Y * TriangleG.Y + GlobalNormal.Z * TriangleG.Z > 0.0f)
+                if (Vector3.Dot(GlobalNormal, TriangleG - n1.Point) > 0.0f)
                 {
                     GlobalNormal = Vector3.Multiply(GlobalNormal, -1); //Change direction of normal
                 }
