@@ -1547,8 +1547,8 @@ namespace ModelManagement.ComputationalElementsOperations
                     case TypeBeamEnum.Gauss:
                     case TypeBeamEnum.Lobbato:
                         {
-                            // For Gauss, Lobatto and elastic-core beams P is fully rebuilt. In the
-                            // default branch P is added to without being cleared.
+                            // For Gauss, Lobatto and elastic-core beams P is fully rebuilt, as it
+                            // is in the default branch.
                             for (int ind = 0; ind < f.P.Length; ind++)
                                 f.P[ind] = 0;
                             double[] A = new double[4];
@@ -1564,14 +1564,14 @@ namespace ModelManagement.ComputationalElementsOperations
                                 inte += f.GetLambda(DirectionEnum.Y, k) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
                             }
                             //Integrale sulla lunghezza di m4y^2,m3y^2, m2y^2,m1y^2
-                            inte = Math.Pow(Lungh, 3) / 3 + inte;
+                            inte = Math.Pow(Lungh, 3) / 3 + (inte * f.EIzo);
 
                             for (int k = 0; k < f.NSections; k++)
                             {
                                 inte1 += f.GetLambda(DirectionEnum.Y, k) * (f.Xi_beta[k] * Lungh) * Math.Pow((1 - f.Xi_beta[k]) * Lungh, 2);
                             }
                             //Integrale sulla lunghezza di m4y*x^2,m3y*x^2, m2y*x^2,m1y*x^2
-                            inte1 = Math.Pow(Lungh, 4) / 4 + 3 * (inte1);
+                            inte1 = Math.Pow(Lungh, 4) / 4 + 3 * (f.EIzo * inte1);
 
                             for (int v = 0; v < 4; v++)
                             {
@@ -1635,6 +1635,8 @@ namespace ModelManagement.ComputationalElementsOperations
                         break;
                     default:
                         {
+                            for (int ind = 0; ind < f.P.Length; ind++)
+                                f.P[ind] = 0;
                             for (int v = 0; v < 3; v++)
                             {
                                 switch (v)
@@ -2942,8 +2944,8 @@ namespace ModelManagement.ComputationalElementsOperations
                                 }
                             #endregion
                             #region Secondary/primary frame
-                            // These frame types carry no springs. Commit loops over Springs, so
-                            // Springs being null there would throw.
+                            // These frame types carry no springs. Commit skips the spring loop
+                            // when Springs is null.
                             case FrameTypeEnum.SecondaryPrimary:
                                 {
                                     f1.Springs = null;
@@ -3528,7 +3530,7 @@ namespace ModelManagement.ComputationalElementsOperations
             if (fs is Objects.Section.PlasticFrameSection)
             {
                 Objects.Section.PlasticFrameSection fsd = (fs as Objects.Section.PlasticFrameSection);
-                for (int i = 0; i < fsd.Springs.Length; i++)
+                for (int i = 0; fsd.Springs != null && i < fsd.Springs.Length; i++)
                     fsd.Springs[i].Commit();
             }
 
