@@ -32,7 +32,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     if (_coll.InterfacesMF.Collection.ContainsKey(key))
                     {
-                        InterfaceMF i = _coll.InterfacesMF.Get(f.InterfaceKeys[key]).GetAs<InterfaceMF>();
+                        InterfaceMF i = _coll.InterfacesMF.Get(key).GetAs<InterfaceMF>();
                         
                         double[] dU = new double[i.DimAffTot];
                         i.Compute_dUElem(A, ref dU);
@@ -2619,7 +2619,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
                 else
                 {
-                    s_n = coll.FrameSections.Get(f.NSections) as FrameSection;
+                    s_n = coll.FrameSections.Get(f.SectionKeys[f.NSections - 1]) as FrameSection;
                     pr = s_n.Status.Forces[0];
                     f.Pn[i] = 0;
                 }
