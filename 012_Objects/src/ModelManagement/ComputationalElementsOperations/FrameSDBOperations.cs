@@ -4282,13 +4282,13 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
                 else
                 {
-                    var fs = coll.FrameSections.Get(f.NSections) as FrameSection;
+                    var fs = coll.FrameSections.Get(f.SectionKeys[f.NSections - 1]) as FrameSection;
                     var P = -Psx0 + (Pdx + Psx0) * fs.Abscissa / f.L;
                     var ForceXX = fs.Status.Forces[0];
                     f.Pn[i] = (P - ForceXX);
                 }
 
-                Console.WriteLine("Pn[" + i.ToString() + "] = " + f.Pn[i].ToString());
+                Logger.Log("Pn[" + i.ToString() + "] = " + f.Pn[i].ToString(), DebugLevel.Low);
             }
         }
 
@@ -4321,7 +4321,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 }
                 else
                 {
-                    var fs = coll.FrameSections.Get(f.NSections) as FrameSection;
+                    var fs = coll.FrameSections.Get(f.SectionKeys[f.NSections - 1]) as FrameSection;
                     ForceXX = fs.Status.Forces[0];
                     f.Pn[i] = 0;
                 }
