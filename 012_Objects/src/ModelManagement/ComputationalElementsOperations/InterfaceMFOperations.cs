@@ -1267,7 +1267,7 @@ namespace ModelManagement.ComputationalElementsOperations
                     I.Trasv[I.idx(i, j)] = SpringOperations.NewSpring(law[0].Type);
                     I.GetFiberVertexesByPosition(ref TrasvSpringVertices, ref Scale, ref OpeningTensileAreaProportion, j, i);
                     SpringOperations.SetInterfaceTrasvSpring(e2, tmpInterface, TrasvSpringVertices, law[0], I.Trasv[I.idx(i, j)], Zg, indFace);
-                    I.Trasv[I.idx(i, j)].Area = GetAreaSpring(i, j, I);
+                    I.Trasv[I.idx(i, j)].Area = GetAreaSpring(i + 1, j + 1, I);
 
                     if (I.Trasv[I.idx(i, j)].Type == SpringTypeEnum.Interf_tesi)
                     {
