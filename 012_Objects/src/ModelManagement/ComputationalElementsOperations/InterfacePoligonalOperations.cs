@@ -1026,12 +1026,12 @@ namespace ModelManagement.ComputationalElementsOperations
                 I.Status.KslidOutPlan.Set(0, 1, (K_xi_xi + K_xi_xj) * pExt * pInt);
                 I.Status.KslidOutPlan.Set(0, 2, -K_xi_xi * pInt * pInt - K_xi_xj * pExt * pExt);
                 I.Status.KslidOutPlan.Set(0, 3, -(K_xi_xi + K_xi_xj) * pExt * pInt);
-                I.Status.KslidOutPlan.Set(1, 1, K_xi_xi * pInt * pInt + K_xi_xj * pExt * pExt);
+                I.Status.KslidOutPlan.Set(1, 1, K_xi_xi * pExt * pExt + K_xi_xj * pInt * pInt);
                 I.Status.KslidOutPlan.Set(1, 2, -(K_xi_xi + K_xi_xj) * pExt * pInt);
-                I.Status.KslidOutPlan.Set(1, 3, -K_xi_xi * pInt * pInt - K_xi_xj * pExt * pExt);
+                I.Status.KslidOutPlan.Set(1, 3, -K_xi_xi * pExt * pExt - K_xi_xj * pInt * pInt);
                 I.Status.KslidOutPlan.Set(2, 2, K_xi_xi * pInt * pInt + K_xi_xj * pExt * pExt);
                 I.Status.KslidOutPlan.Set(2, 3, (K_xi_xi + K_xi_xj) * pExt * pInt);
-                I.Status.KslidOutPlan.Set(3, 3, K_xi_xi * pInt * pInt + K_xi_xj * pExt * pExt);
+                I.Status.KslidOutPlan.Set(3, 3, K_xi_xi * pExt * pExt + K_xi_xj * pInt * pInt);
             }
         }
 
