@@ -777,11 +777,11 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 sp.Kt[0] = GetStiffnessInSerie(sp2.Kt[0], sp1.Kt[0], restraint);
             }
-            if (sp1.Fy[1] < sp2.Fy[1])
+            if (sp1.Fy[1] > sp2.Fy[1])
             {
                 sp.Kt[1] = GetStiffnessInSerie(sp2.K, sp1.Kt[1], restraint);
             }
-            else if (sp1.Fy[1] > sp2.Fy[1])
+            else if (sp1.Fy[1] < sp2.Fy[1])
             {
                 sp.Kt[1] = GetStiffnessInSerie(sp2.Kt[1], sp1.K, restraint);
             }
@@ -979,7 +979,7 @@ namespace ModelManagement.ComputationalElementsOperations
             }
             // Lengths add because the springs act in series. The type pairs are matched in both
             // orders, with the simpler spring passed first.
-            sp.Length = sp1.Length + sp2.Length;
+            if (sp != null) sp.Length = sp1.Length + sp2.Length;
             return sp;
         }
         //====================================================================================================
