@@ -1073,9 +1073,11 @@ namespace ModelManagement.ComputationalElementsOperations
                             // giving 2 and 4 in X produce 3.
                             if (count > 0)
                             {
-                                // Only the displacement sum is divided by count. Velocities and
-                                // accelerations are added below as plain sums.
+                                // The displacement, velocity and acceleration sums are all
+                                // divided by count.
                                 _ret /= (float)count;
+                                _retVel /= (float)count;
+                                _retAcc /= (float)count;
                             }
                             _mp.U[0] += _ret.X;
                             _mp.U[1] += _ret.Y;
