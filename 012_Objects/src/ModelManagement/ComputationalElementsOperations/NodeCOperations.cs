@@ -239,9 +239,14 @@ namespace ModelManagement.ComputationalElementsOperations
 
                                 int index = Array.IndexOf(q.NodeKeys, n.Key) + 1;
                                 q.PointAfference(index, n, dir, N.Aff[i], true, true, true);
-                                // Here the rotation row is replaced by the quad's afference
-                                // object, not filled with it, unlike the Vertex case above.
-                                N.Aff[3 + i] = q.RotationalAfference(dir);
+                                // Here the rotation row is filled with the entries of the quad's
+                                // afference, like the Vertex case above.
+                                var rotAff = q.RotationalAfference(dir);
+                                for (int k = 0; k < rotAff.N; k++)
+                                {
+                                    N.Aff[3 + i].Add_Gdl(rotAff.Read_Gdl(k));
+                                    N.Aff[3 + i].Add_Alfa(rotAff.Read_Alfa(k));
+                                }
                                 N.IsIndipendent = false;
                             }
                             break;
@@ -655,8 +660,8 @@ namespace ModelManagement.ComputationalElementsOperations
         }
 
         /// <summary>
-        /// Dof numbers are 1-based, hence the -1. Each row keeps only the weighted value of its
-        /// last afference entry instead of adding up all entries.
+        /// Dof numbers are 1-based, hence the -1. Each row adds up the weighted values of all its
+        /// afference entries.
         /// </summary>
         public static MatrixManager.Vector GetVelocities(NodeC nc, MatrixManager.Vector V)
         {
@@ -667,7 +672,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 for (int iN = 0; iN < nc.Aff[i].N; iN++)
                 {
                     index = nc.Aff[i].Read_Gdl(iN) - 1;
-                    VOut[i] = V.Get(index) * nc.Aff[i].Read_Alfa(iN);
+                    VOut[i] += V.Get(index) * nc.Aff[i].Read_Alfa(iN);
                 }
             }
             return VOut;
@@ -685,7 +690,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 for (int iN = 0; iN < nc.Aff[i].N; iN++)
                 {
                     index = nc.Aff[i].Read_Gdl(iN) - 1;
-                    AOut[i] = A.Get(index) * nc.Aff[i].Read_Alfa(iN);
+                    AOut[i] += A.Get(index) * nc.Aff[i].Read_Alfa(iN);
                 }
             }
             return AOut;
