@@ -139,7 +139,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 WSnodekeys1 = OrdinaVettore((s.NodeKeysInf.ToArray().Union(s.NodeKeysSup.ToArray())).ToArray());
 
                 Boolean trovato = true;
-                if (WSnodekeys2.Count() != WSnodekeys1.Count()) { return true; }
+                if (WSnodekeys2.Count() != WSnodekeys1.Count()) { continue; }
 
                 for (int i = 0; i < WSnodekeys2.Count(); i++)
                     trovato &= (WSnodekeys1[i] == WSnodekeys2[i]);
@@ -492,9 +492,8 @@ namespace ModelManagement.ComputationalElementsOperations
             for (int j = 0; j < M; j++)
             {
                 // The natural coordinate runs from −1 to 1 across the samples. For example, M = 3
-                // gives −1, 0 and 1. When M is 1, the divisor M − 1 is zero and the float result
-                // is not finite.
-                natBottom[j].X = j * 2f / (M - 1) - 1f;
+                // gives −1, 0 and 1. When M is 1, the single sample sits at 0.
+                natBottom[j].X = M > 1 ? j * 2f / (M - 1) - 1f : 0f;
                 natBottom[j].Y = -1f;
                 natTop[j].X = natBottom[j].X;
                 natTop[j].Y = 1f;
@@ -502,7 +501,7 @@ namespace ModelManagement.ComputationalElementsOperations
             for (int i = 0; i < N; i++)
             {
                 natRight[i].X = 1f;
-                natRight[i].Y = i * 2f / (N - 1) - 1f;
+                natRight[i].Y = N > 1 ? i * 2f / (N - 1) - 1f : 0f;
                 natLeft[i].X = -1f;
                 natLeft[i].Y = natRight[i].Y;
             }
@@ -613,7 +612,7 @@ namespace ModelManagement.ComputationalElementsOperations
                             // Each texel is mapped back into the patch by the same
                             // natural-coordinate mapping used for the edge samples, so edge and
                             // interior points stay consistent.
-                            var WV = new Microsoft.Xna.Framework.Vector2(j * 2f / (M - 1) - 1f, i * 2f / (N - 1) - 1f);
+                            var WV = new Microsoft.Xna.Framework.Vector2(M > 1 ? j * 2f / (M - 1) - 1f : 0f, N > 1 ? i * 2f / (N - 1) - 1f : 0f);
                             var natp = IntrinsicOperations.GetNaturalCoordinate(new Microsoft.Xna.Framework.Vector2[] { WV }, vectemp).First();
 
                             // Values are stored row-major with M columns, which matches the N×M
@@ -785,10 +784,12 @@ namespace ModelManagement.ComputationalElementsOperations
             Microsoft.Xna.Framework.Vector3 Displ = new Microsoft.Xna.Framework.Vector3((float)Status.U[0], (float)Status.U[1], (float)Status.U[2]);
             Microsoft.Xna.Framework.Vector3 Rot = new Microsoft.Xna.Framework.Vector3((float)Status.U[3], (float)Status.U[4], (float)Status.U[5]);
 
+            Displ = s.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Displ);
+            Rot = s.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(Rot);
+
             if (!OnlyDispl)
                 vectemp2 = vectemp;
-            // Unlike the array overload, this overload uses U as given and does not rotate it to
-            // global axes.
+            // Like the array overload, this overload rotates U to global axes before use.
             vectemp2 += ScaleFactor * (Displ + Microsoft.Xna.Framework.Vector3.Cross(Rot, (vectemp - s.G)));
             return vectemp2;
         }
@@ -801,10 +802,10 @@ namespace ModelManagement.ComputationalElementsOperations
             for (int i = 0; i < 6; i++)
                 for (int j = 0; j < f.Aff[i].N; j++)
                 {
-                    // Each component keeps only the last DOF term read, weighted by its
-                    // coefficient. It is not summed over all j.
+                    // Each component sums the DOF terms over all j, each weighted by its
+                    // coefficient.
                     num = f.Aff[i].Read_Gdl(j) - 1;
-                    d[i] = V.Get(num) * (double)f.Aff[i].Read_Alfa(j);
+                    d[i] += V.Get(num) * (double)f.Aff[i].Read_Alfa(j);
                 }
 
             return d;
@@ -820,7 +821,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 for (int j = 0; j < f.Aff[i].N; j++)
                 {
                     num = f.Aff[i].Read_Gdl(j) - 1;
-                    d[i] = A.Get(num) * (double)f.Aff[i].Read_Alfa(j);
+                    d[i] += A.Get(num) * (double)f.Aff[i].Read_Alfa(j);
                 }
 
             return d;
