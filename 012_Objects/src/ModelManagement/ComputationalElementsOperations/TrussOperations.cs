@@ -715,8 +715,8 @@ namespace ModelManagement.ComputationalElementsOperations
             l.Add(q.Name);
             l.Add(q.NodeKey1.ToString());
             l.Add(q.NodeKey2.ToString());
-            l.Add(q.A);
-            l.Add(q.Length);
+            l.Add(Units.UnitsManagement.UnitSetDefault.ConvertFromBase(q.A, DimensionalFigureEnum.Len2));
+            l.Add(Units.UnitsManagement.UnitSetDefault.ConvertFromBase(q.Length, DimensionalFigureEnum.Len));
             l.Add(collections.Templates[q.MaterialKey].Name);
             if (q.ResistsCompression)
             {
@@ -1087,7 +1087,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 found = AddInCollection(ref collections, q);
                 // Masters are added after AddInCollection, because NodeCKeys are only assigned
                 // during insertion.
-                for (int j = 0; j < 2; j++)
+                for (int j = 0; !found && j < 2; j++)
                 {
                     foreach (ComputationalElement ncs in nc[j])
                     {
