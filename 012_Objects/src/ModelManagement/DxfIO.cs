@@ -366,7 +366,7 @@ namespace ModelManagement
                     PuntiAlti[k] = pt;
                 }
 
-                SaveAsPolyfaceMesh(dxf, layer, PuntiBassi, PuntiAlti, L_EyeToolScale);
+                SaveAsPolyfaceMesh(dxf, layer, PuntiBassi, PuntiAlti, 1f);
             }
 
 
@@ -648,6 +648,8 @@ namespace ModelManagement
             // Element events are suspended for the whole import and restored just before
             // EndingEvent.
             Element.SuspendEvents = true;
+            try
+            {
 
             // Shared across all entity loops. Once the user answers No, later warnings stay
             // silent.
@@ -659,6 +661,7 @@ namespace ModelManagement
             // No limit by default. The element cap applies only when the model already holds DXF
             // elements that are not coplanar.
             _maxNumForImports = int.MaxValue;
+            _countElements = 0;
             _outOfPlaneElements = false;
             // Zero plane means "unset", so TrySetPlane will recompute it from the first quad or
             // vertex.
@@ -1014,6 +1017,13 @@ namespace ModelManagement
             // during bulk creation.
             Element.SuspendEvents = false;
             SendEnding();
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex, DebugLevel.Error);
+                Element.SuspendEvents = false;
+                SendEnding();
+            }
         }
 
 
@@ -1081,6 +1091,7 @@ namespace ModelManagement
             // Face indices are 1-based, hence the -1. Every face must have at least four indices.
             for (int j = 0; j < indici.Count; j++)
             {
+                if (indici[j].Count < 4 || indici[j].Take(4).Any(x => x < 1 || x > pts.Count)) { _facesAreOk = false; break; }
                 var P1 = pts[indici[j][0] - 1];
                 var P2 = pts[indici[j][1] - 1];
                 var P3 = pts[indici[j][2] - 1];
@@ -1112,8 +1123,8 @@ namespace ModelManagement
             solid.NodeKeysSup.Add(AddNode(Collections, pts[7], ref FirstNodeKey, ref LastNodeKey));
 
             // Centroid of each four-point end. G is their average, halfway along the solid.
-            solid.Gsup = Matematics.Operations.ComputeG(pts.Take(4).ToArray());
-            solid.Ginf = Matematics.Operations.ComputeG(pts.Skip(4).ToArray());
+            solid.Gsup = Matematics.Operations.ComputeG(pts.Skip(4).ToArray());
+            solid.Ginf = Matematics.Operations.ComputeG(pts.Take(4).ToArray());
             solid.G = 0.5f * (solid.Gsup + solid.Ginf);
 
             // set reference System
@@ -1139,7 +1150,11 @@ namespace ModelManagement
             solid.LayerKey = layer.Key;
             // Solids use the layer's line material, not its face material.
             solid.MaterialKey = layer.MaterialKey_Line;
-            SolidOperations.AddInCollection(ref Collections, solid);
+            if (!SolidOperations.AddInCollection(ref Collections, solid))
+            {
+                countSolid++;
+                _countElements++;
+            }
         }
 
 
