@@ -48,7 +48,7 @@ namespace ModelManagement.GeometryElementsOperations
         public static bool CatchSame(ref Collections Collections, BarrelVault BarrelVault)
         {
             //Se non ho ancora Vault nulla
-            if (Collections.GeometryPanels.Count == 0) return false;
+            if (Collections.BarrelVaults.Collection.Count == 0) return false;
 
             BarrelVault A = new BarrelVault();
             int[] B;
