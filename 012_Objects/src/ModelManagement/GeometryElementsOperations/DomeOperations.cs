@@ -32,7 +32,7 @@ namespace ModelManagement.GeometryElementsOperations {
             // The dome is inserted before its key is registered in the indirect selection, so
             // callers see it in both places only after this succeeds.
             collections.Domes.Insert(dome);
-            int tempKey = ModelSelector.CollectionsIndirectSelected.Drums.newKey;
+            int tempKey = ModelSelector.CollectionsIndirectSelected.Domes.newKey;
             ModelSelector.CollectionsIndirectSelected.Domes.Collection.TryAdd(tempKey, dome);
             return false;
         }
