@@ -738,9 +738,9 @@ namespace ModelManagement.GeometryElementsOperations
                 f.Thickness = M.Thickness;
 
             f.ReferenceSystem.e1 = Vector3.Normalize(Collections.Nodes[f.NodeKey2].Point - Collections.Nodes[f.NodeKey1].Point);
-            // e3 is not normalized: its length is the sine of the angle at node 1, and nodes 1, 2
-            // and 3 on one line give a zero vector.
-            f.ReferenceSystem.e3 = Vector3.Cross(f.ReferenceSystem.e1, Vector3.Normalize(Collections.Nodes[f.NodeKey3].Point - Collections.Nodes[f.NodeKey1].Point));
+            // e3 is normalized to unit length; nodes 1, 2 and 3 on one line give a zero vector.
+            Vector3 e3 = Vector3.Cross(f.ReferenceSystem.e1, Vector3.Normalize(Collections.Nodes[f.NodeKey3].Point - Collections.Nodes[f.NodeKey1].Point));
+            f.ReferenceSystem.e3 = e3 == Vector3.Zero ? e3 : Vector3.Normalize(e3);
             f.ReferenceSystem.e2 = Vector3.Cross(f.ReferenceSystem.e3, f.ReferenceSystem.e1);
             f.ReferenceSystem.Origin = Collections.Nodes[f.NodeKey1].Point;
 
