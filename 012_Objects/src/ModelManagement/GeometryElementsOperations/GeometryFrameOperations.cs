@@ -150,7 +150,7 @@ namespace ModelManagement.GeometryElementsOperations
             gf.ChordRotation1Y = Math.Abs((F1.Status.U[6] - F1.Status.U[4]) / F1.L + F1.Status.LocalRotations[1] - (F2.Status.U[6] - F1.Status.U[4]) / l);
             gf.ChordRotation1Z = Math.Abs((F1.Status.U[2] - F1.Status.U[0]) / F1.L + F1.Status.LocalRotations[0] - (F2.Status.U[2] - F1.Status.U[0]) / l);
             gf.ChordRotation2Y = Math.Abs((F2.Status.U[4] - F2.Status.U[6]) / F2.L + F2.Status.LocalRotations[3] + (F1.Status.U[4] - F2.Status.U[6]) / l);
-            gf.ChordRotation2Z = Math.Abs((F2.Status.U[0] - F2.Status.U[2]) / F1.L + F2.Status.LocalRotations[2] + (F1.Status.U[0] - F2.Status.U[2]) / l);
+            gf.ChordRotation2Z = Math.Abs((F2.Status.U[0] - F2.Status.U[2]) / F2.L + F2.Status.LocalRotations[2] + (F1.Status.U[0] - F2.Status.U[2]) / l);
             gf.LimitChordRotation1Z = GetLimitChordRotationZ(collections, F1, true);
             gf.LimitChordRotation2Z = GetLimitChordRotationZ(collections, F2, false);
             gf.LimitChordRotation1Y = GetLimitChordRotationY(collections, F1, true);
@@ -239,8 +239,8 @@ namespace ModelManagement.GeometryElementsOperations
                 }
                 else
                 {
-                    Trac = Ainfp * fus / (Ag * fc);
-                    Compr = Asupp * fus / (Ag * fc);
+                    Compr = Ainfp * fus / (Ag * fc);
+                    Trac = Asupp * fus / (Ag * fc);
                 }
             }
             // Both ratios are floored at 0.01, which keeps the Compr / Trac quotient finite when
@@ -749,6 +749,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 e2 = Vector3.UnitY;
             }
+            e2.Normalize();
             Vector3 e3 = Vector3.Cross(node2, e2);
             e3.Normalize();
             f.ReferenceSystem.Set(node2, e2, e3, node1);
@@ -1732,7 +1733,7 @@ namespace ModelManagement.GeometryElementsOperations
                 min = newMin;
             }
             float minDist = min.Value;
-            return P - newMin.Value * dir;
+            return minDist < max ? P + minDist * dir : P;
         }
 
         /// <summary>
