@@ -198,14 +198,14 @@ namespace ModelManagement.GeometryElementsOperations
                     {
                         // The first node within R is taken whatever its position along the ray.
                         // After that, a node replaces it only if it lies ahead of the origin (x >
-                        // 0) and closer along the ray.
+                        // 0) and the current one lies behind the origin or farther along the ray.
                         if (!d.HasValue)
                         {
                             d = x;
                             k = n.Key;
                             result = true;
                         }
-                        else if (x > 0 && x < d)
+                        else if (x > 0 && (d < 0 || x < d))
                         {
                             d = x;
                             k = n.Key;
@@ -701,7 +701,7 @@ namespace ModelManagement.GeometryElementsOperations
                             // An interface matches when either of its two parents is this quad,
                             // compared by both key and element type, because keys alone may repeat
                             // across element types. An interface shared by two quads of the same
-                            // node is added once for each quad.
+                            // node is added only once.
                             List<Interface> intMur = coll.Interfaces.Collection.Values
                                                      .Cast<Interface>()
                                                      .AsParallel()
@@ -710,7 +710,7 @@ namespace ModelManagement.GeometryElementsOperations
                                                      ii.ParentElementKey2 == q.Key && ii.ParentTypeElement2 == q.TypeElem).ToList();
                             foreach (Interface ii in intMur)
                             {
-                                listin.Add(ii);
+                                if (!listin.Contains(ii)) listin.Add(ii);
                             }
                         }
                     }
@@ -727,7 +727,7 @@ namespace ModelManagement.GeometryElementsOperations
                                                      ii.ParentElementKey2 == q.Key && ii.ParentTypeElement2 == q.TypeElem).ToList();
                             foreach (Interface ii in intMur)
                             {
-                                listin.Add(ii);
+                                if (!listin.Contains(ii)) listin.Add(ii);
                             }
                         }
                     }
