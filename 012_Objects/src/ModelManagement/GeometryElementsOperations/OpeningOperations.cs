@@ -107,6 +107,13 @@ namespace ModelManagement.GeometryElementsOperations
                 // in panel-local coordinates.
                 op.ReferenceSystem.Set(gp.ReferenceSystem);
             }
+            else if (op.ParentTypeElement == ElementTypeEnum.Drum)
+            {
+                Drum dr = collections.Drums.Get(op.ParentKey).GetAs<Drum>();
+                dr.OpeningKeys.Add(op.Key);
+                dr.IsGeometryModified = true;
+                op.IsGeometryModified = true;
+            }
             return false;
         }
 
