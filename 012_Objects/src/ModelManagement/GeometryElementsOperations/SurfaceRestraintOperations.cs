@@ -268,9 +268,9 @@ namespace ModelManagement.GeometryElementsOperations
                         vertex[j] = Collections.Nodes.Get(item.NodeKeys[j]).Point;
                         vec += vertex[j];
                     }
-                    // vec is the sum of the four corners, four times the centroid; only its sign
+                    // vec is the sum of the four corners, divided here to give the centroid; only its sign
                     // along the camera direction matters, which drops surfaces behind the camera.
-                    if (Vector3.Dot(Vector3.Subtract(vec, camray.Position), camray.Direction) > 0)
+                    if (Vector3.Dot(Vector3.Subtract(vec / vcount, camray.Position), camray.Direction) > 0)
                     {
                         if (IntersectMode)
                         {
