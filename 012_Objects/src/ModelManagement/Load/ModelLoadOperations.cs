@@ -138,9 +138,8 @@ namespace ModelManagement.Load
             }
 
             LoadCombination LC = collections.LoadCombinations[an.LoadCombinationKey];
-            // A null result (no combination or no gravity condition) is dereferenced without a
-            // check by GenerateLoadsForceAnalysis. The exception is then swallowed by its catch,
-            // and loading stops partway through.
+            // A null result (no combination or no gravity condition) is treated as a zero
+            // coefficient by GenerateLoadsForceAnalysis.
             if (LC == null)
                 return null;
 
@@ -701,6 +700,8 @@ namespace ModelManagement.Load
                 LoadCombination LC = LoadCombinations[IdLoadCombination];
 
                 CombinationCoefficientData cmbCoeffGravity = GetCombCoeffGravity(Collections, an, subKey, true);
+                if (cmbCoeffGravity == null)
+                    cmbCoeffGravity = new CombinationCoefficientData(TypeDataEnum.Undefined, 0, TypeDataEnum.Undefined);
 
                 int i;
                 double Np = 0.0;
@@ -1889,7 +1890,7 @@ namespace ModelManagement.Load
                         // Interfaces bordering a restraint that has a geotechnical material get a
                         // target initial force on every transverse hysteretic spring. This force
                         // comes from the soil weight above the spring's mid-height.
-                        if (R != null && R.GetMaterialKey() > 0)
+                        if (R != null && R.GetMaterialKey() > 0 && Collections.Templates[R.GetMaterialKey()] is GeotecnicalMaterial)
                         {
                             GeotecnicalMaterial gm = Collections.Templates[R.GetMaterialKey()] as GeotecnicalMaterial;
 
