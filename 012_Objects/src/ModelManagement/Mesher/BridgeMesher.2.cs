@@ -105,15 +105,15 @@ namespace ModelManagement.Mesher
                         locWidthTop = listaCorsieBottomWidth[ic];
                         locWidthBottom = locWidthTop; // dall'impalcato
                         // Only the outer lanes receive the side spandrel width, and the bottom
-                        // also receives the battered offset w1 or w3. With a single lane, only the
-                        // left additions apply, because the else-if skips the right ones.
+                        // also receives the battered offset w1 or w3. With a single lane, both the
+                        // left and the right additions apply to the same strip.
                         if (ic == 0)
                         {
                             locWidthBottom += TimpanoSxWidth;
                             locWidthTop += TimpanoSxWidth;
                             locWidthBottom += pila.w1 * ScaleFactorInclinationAngle;
                         }
-                        else if (ic == numMesed - 1)
+                        if (ic == numMesed - 1)
                         {
                             locWidthBottom += TimpanoDxWidth;
                             locWidthTop += TimpanoDxWidth;
