@@ -52,8 +52,6 @@ namespace ModelManagement.Mesher
                 // The span index advances after every odd i, so two consecutive half-spans share
                 // one span; spanList must hold at least (Abscissa.Count - 1) / 2 entries, rounded
                 // up.
-                if ((i + 1) % 2 == 0)
-                    indexSCol++;
                 float L, f;
                 PuntiEstradossoSpan.Clear();
                 float X1 = Abscissa[i];
@@ -72,10 +70,10 @@ namespace ModelManagement.Mesher
                 // centre on z = 0.
                 if (alfa > DefaultValues.MesherAngularToll)
                 {
-                    // The angle is capped just below atan(Lefficace / (2 f)), which keeps the
+                    // The angle is capped just below atan(Lefficace / (4 f)), which keeps the
                     // denominator Lefficace - 4 f tan(alfa) of the next line away from zero and
-                    // its sign. Example: Lefficace = 10, f = 2 gives a cap of about 1.19 rad.
-                    Maxalfa = Operations.Atan(Lefficace / (2 * RxIntradosso)) * 0.999f; //il bordo non deve superare il centro della semisfera del 90%
+                    // its sign. Example: Lefficace = 10, f = 2 gives a cap of about 0.90 rad.
+                    Maxalfa = Operations.Atan(Lefficace / (4 * RxIntradosso)) * 0.999f; //il bordo non deve superare il centro della semisfera del 90%
                     if (alfa > Maxalfa)
                         alfa = Maxalfa;
                     // From here RxIntradosso holds the vertical semi-axis of the enlarged ellipse
@@ -168,6 +166,8 @@ namespace ModelManagement.Mesher
                     span.DiscrRight = System.Math.Max(1, traj_int.First().N);
                 else
                     span.DiscrLeft = System.Math.Max(1, traj_int.First().N);
+                if ((i + 1) % 2 == 0)
+                    indexSCol++;
             }
         }
 
