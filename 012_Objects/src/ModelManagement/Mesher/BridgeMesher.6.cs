@@ -206,8 +206,8 @@ namespace ModelManagement.Mesher
                                             elevations.isBridgeModelingExplicit(i), true);
 
                                 var Colonna2 = new tratto();
-                                Colonna2.p2 = PuntiEstradosso_RettoPrec[3];
-                                Colonna2.p1 = PuntiEstradosso_RettoPrec[2];
+                                Colonna2.p2 = PuntiEstradosso_RettoPrec[2];
+                                Colonna2.p1 = PuntiEstradosso_RettoPrec[3];
 
                                 Colonna2.N = Nb;
                                 var Riga2 = new tratto();
