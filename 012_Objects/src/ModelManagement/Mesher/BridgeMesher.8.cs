@@ -117,7 +117,7 @@ namespace ModelManagement.Mesher
                         // The longitudinal divisions come from the vertical height of the block.
                         // The transverse count is taken from the first column, so it matches the
                         // adjacent fill mesh. Colonne must not be empty.
-                        Int32 Nlung = Operations.Arrotonda(Math.Abs(npe[3].Z - npe[0].Z) / QuadLengthMax);
+                        Int32 Nlung = Math.Max(1, Operations.Arrotonda(Math.Abs(npe[3].Z - npe[0].Z) / QuadLengthMax));
                         Int32 N = Colonne.First().N;
                         AreaMesher.Mesh(ct, ref tempSortedElements, npe, Nlung, N, bridge.Key, bridge.TypeElem, span.MaterialPulvinoKey, zTop, zBot, WidthTop, WidthBottom);
                     }
