@@ -298,7 +298,7 @@ namespace ModelManagement.Mesher
                         }
 
                         //cresce in verticale, quindi si allargano i millimetri sui bordi
-                        for (int cv = 1; cv < i; cv++)
+                        for (int cv = 1; cv < StratoModellato; cv++)
                         {
                             Points1 = new List<Microsoft.Xna.Framework.Vector3>();
                             float x1 = Colonne[cv - 1].p1.X;
