@@ -502,9 +502,9 @@ namespace ModelManagement.Mesher
 							node.IsPropertyCustomized = true;
 							x0newPoint = node.X - x0;
 							allineamento = node.Y;
-							rSys = new Vector3(0, allineamento, 0);
+							rSys = new Vector3(x0newPoint, allineamento, node.Z);
 
-							// Only the transverse offset Y is passed in, and Z is dropped here.
+							// The along-axis offset, the transverse offset Y and the height Z are passed in.
 							// Each node is placed relative to the trunk's own origin, then taken
 							// into global coordinates.
 							rSys = bridgeDefinition.GetCurvaturaCorrezione(trunk.Ro, rSys);
