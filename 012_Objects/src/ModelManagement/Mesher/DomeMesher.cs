@@ -333,7 +333,7 @@ namespace ModelManagement.Mesher
                 mydome.Angles.RemoveAt(mydome.Angles.Count - 1);
                 // Angles are stored in degrees, while teta1 arrives in radians. That is why teta1
                 // is converted each time it is compared.
-                while (mydome.Angles.Last() < teta1 * 180 / Math.PI)
+                while (mydome.Angles.Last() + newLenght < teta1 * 180 / Math.PI)
                 {
                     mydome.Angles.Add(mydome.Angles.Last() + newLenght);
                 }
@@ -626,7 +626,7 @@ namespace ModelManagement.Mesher
             {
                 EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Ray1 " + ray1.ToString() + " cm is minor than Ray1top " + ray1top.ToString() + "cm. Ray1top will be set to " + (ray1 - 1).ToString() + " cm.", UtilityLibrary.Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                 ray1top = ray1 - 1;
-                mydome.Alpha = alpha;
+                mydome.Alpha = alpha * 180 / (float)Math.PI;
             }
             // The cutting plane passes through the base points at π/2 and 3π/2, which lie on the Y
             // axis, so the dome is halved.
@@ -993,7 +993,7 @@ namespace ModelManagement.Mesher
             {
                 EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Ray1 " + ray1.ToString() + " cm is minor than Ray1top " + ray1top.ToString() + "cm. Ray1top will be set to " + (ray1 - 1).ToString() + " cm.", UtilityLibrary.Software.NameHiStrA, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                 ray1top = ray1 - 1;
-                mydome.Alpha = alpha;
+                mydome.Alpha = alpha * 180 / (float)Math.PI;
             }
             // The cutting plane spans from 3π/4 to 5π/4, so each pendentive lies across a diagonal
             // of the base.
@@ -1129,8 +1129,8 @@ namespace ModelManagement.Mesher
                 float teta_ball = (float)teta_all[itheta];
                 float zz = tt * (float)Math.Sin(teta_ball);
                 UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(nn, p1, tt, P1, P2, P3, zz, out I_1, out I_2);
-                float aa = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(p1, nn, I_1, PlaneEnum.XY);
-                float bb = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(p1, nn, I_2, PlaneEnum.XY);
+                float aa = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(nn, p1, I_1, PlaneEnum.XY);
+                float bb = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(nn, p1, I_2, PlaneEnum.XY);
                 if (Math.Abs(aa - bb) < 0.001f) { aa = (aa + bb) / 2; bb = aa; }
 
                 if (!tofix.ContainsKey(aa)) tofix.Add(aa, I_1);
@@ -1364,7 +1364,7 @@ namespace ModelManagement.Mesher
             // The normal is the gradient of x²/a1² + y²/b1² + (z+p)²/c1², normalised. It is
             // computed before the point goes to global coordinates, and it is then only rotated,
             // never translated.
-            NCup = new Vector3(_xTe / (float)Math.Pow(a1, 2), _xTs / (float)Math.Pow(b1, 2), (_z - p) / (float)Math.Pow(c1, 2));
+            NCup = new Vector3(_xTe / (float)Math.Pow(a1, 2), _xTs / (float)Math.Pow(b1, 2), _z / (float)Math.Pow(c1, 2));
             NCup.Normalize();
             QCup = ReferenceSystem.GetVector3InGlobalReferenceSystem(QCup);
             NCup = ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(NCup);
@@ -1384,7 +1384,7 @@ namespace ModelManagement.Mesher
             {
                 Vector3 normPart = Normal;
                 normPart.Z = 0;
-                float Alfa = Vector3.Dot(Normal, normPart);
+                float Alfa = (float)Math.Sqrt(Vector3.Dot(Normal, normPart));
                 // The dot product is clamped to [−1, 1], because rounding can push it just outside
                 // that range and Acos would then return NaN.
                 if (Alfa > 1) Alfa = 1;
