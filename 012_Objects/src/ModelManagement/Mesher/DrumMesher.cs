@@ -695,8 +695,8 @@ namespace ModelManagement.Mesher
             // assegno alle suddivisioni le coordinate (devo prima sviluppare l'ellissi ad arco)
             NellipseElements = NelemArc.Sum()+1;
             SideArcTeta = new float[NellipseElements];
-            SideArcTeta[0] = _AngleFirst;
-            SideArcTeta[NellipseElements-1] = _AngleLast;
+            SideArcTeta[0] = GetTeta(s1, r1, _AngleFirst);
+            SideArcTeta[NellipseElements-1] = GetTeta(s1, r1, _AngleLast);
 
             int c = 0;
             for (int i = 0; i < Nellipseside; i++)
