@@ -127,6 +127,7 @@ namespace ModelManagement.Mesher
                     continue;
                 nS = n2;
                 nodesOnEdge.Add(n2);
+                elementsOnEdge.Add(null);
             }
         }
         private static bool GetElementsOnEdge<T>(ModelLibrary.Collections Collections, ElementCollection<T> elements, List<int> elementConnected, ref Node n, ref Node n2,  ref List<Node> nodesOnEdge, ref List<Element> elementsOnEdge) where T : Element
@@ -507,6 +508,7 @@ namespace ModelManagement.Mesher
                         }
                         pt = gframeOpp.ReferenceSystem.GetVector3InGlobalReferenceSystem(pt);
                         listOppNode.Add(pt);
+                        counter++;
                     }
                 }
                 if (fs != null)
@@ -578,6 +580,7 @@ namespace ModelManagement.Mesher
                             Vector3 pt = new Vector3(f.X1 * L / l, 0, 0);
                             pt = rs2.GetVector3InGlobalReferenceSystem(pt);
                             listOppNode.Add(pt);
+                            counter++;
                         }
                     }
                     if (fs != null)
@@ -589,7 +592,7 @@ namespace ModelManagement.Mesher
                 }
             }
             // Only the first edge's point count is appended, which is one entry per call.
-            numberNodeForEachEdge.Add(counter);
+            numberNodeForEachEdge.Add(ns);
         }
     }
 }
