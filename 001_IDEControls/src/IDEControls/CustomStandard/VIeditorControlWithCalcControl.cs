@@ -67,11 +67,12 @@ namespace IDEcontrols.CustomStandard
         {
             // Copies the result back, then unsubscribes and drops the reference so the closed
             // window is not kept.
-            if (_calc != null)
+            CalcWindow calc = sender as CalcWindow;
+            if (calc != null)
             {
-                this.Value = _calc.CurrentValue;
-                _calc.Closed -= new EventHandler(calc_Closed);
-                _calc = null;
+                this.Value = calc.CurrentValue;
+                calc.Closed -= new EventHandler(calc_Closed);
+                if (_calc == calc) _calc = null;
             }
         }
     }
