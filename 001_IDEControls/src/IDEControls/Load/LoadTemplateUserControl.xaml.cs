@@ -253,7 +253,7 @@ namespace IDEcontrols.Load
                 Chiave = it.Chiave,
                 Name = it.Name,
 
-                IsLoadValueEditable = (_model.IsLocked),
+                IsLoadValueEditable = (!_model.IsLocked),
                 ArePsiEditable = false,
 
                 IsComboDestinationEnable = it.IdLoadCondition == 5 ? true : false,
@@ -562,7 +562,7 @@ namespace IDEcontrols.Load
                     if (e.NuovoValore.IdUseDestination == (int)DestinazioneUsoEnum.User)
                     {
                         _currentGridItemEditing.ArePsiEditable = (!_model.IsLocked);
-                        _currentGridItemEditing.IsLoadValueEditable = _model.IsLocked;
+                        _currentGridItemEditing.IsLoadValueEditable = !_model.IsLocked;
                     }
                     else
                     {
@@ -778,7 +778,7 @@ namespace IDEcontrols.Load
                         // export treat any negative psi as unset.
                         _sortedElementSource[_currentGridItemEditing.Chiave].IdUseDestination = -1;
                         _sortedElementSource[_currentGridItemEditing.Chiave].UseDestination = "None"; ;
-                        _sortedElementSource[_currentGridItemEditing.Chiave].IsLoadValueEditable = (_model.IsLocked);
+                        _sortedElementSource[_currentGridItemEditing.Chiave].IsLoadValueEditable = (!_model.IsLocked);
                         // The abscissa is changed only on the grid row, while the stored item
                         // keeps its own value.
                         _sortedElementSource[_currentGridItemEditing.Chiave].LoadAbscissa = 1;
@@ -807,6 +807,8 @@ namespace IDEcontrols.Load
                             _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad = TypeLoadEnum.Force;
                         }
                     }
+                    _sortedElementSource[_currentGridItemEditing.Chiave].TypeLoad = CustomConverter.ConvertTypeLoadToString(_loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IdTypeLoad);
+                    _sortedElementSource[_currentGridItemEditing.Chiave].Dimension = GetDimension(_loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave]);
 
                     RefreshBinding();
                 }
@@ -1549,8 +1551,9 @@ namespace IDEcontrols.Load
 
                                 // The program key is only advanced for rows that were actually
                                 // added, so the keys of imported items stay 1, 2, 3… without gaps.
-                                // Every imported item gets the same key_db.
+                                // key_db advances with it, so each imported item has its own key.
                                 key_new++;
+                                key_db++;
                             }
                             rowIdx += 1;
                         }
