@@ -96,7 +96,8 @@ namespace IDEcontrols.Load
             {
                 ModelDesigner.VaultLoadHeightIsRelative = IsRelative;
                 ModelDesigner.VaultLoadHeight = unitsControlHeight.Value;
-                Close();
+                // A true DialogResult closes the window and tells the caller the height was confirmed.
+                DialogResult = true;
             }
         }
 
