@@ -903,6 +903,8 @@ namespace IDEcontrols.Material
             CheckBoxTractionDuctility.IsEnabled = !_IsReadOnly;
             unitsControlRatioEtTraction.IsReadOnly = _IsReadOnly;
             unitsControlRatioEtCompression.IsReadOnly = _IsReadOnly;
+            unitsControlRatioEtTractionVertical.IsReadOnly = _IsReadOnly;
+            unitsControlRatioEtCompressionVertical.IsReadOnly = _IsReadOnly;
 
             unitsControlFmHor.IsReadOnly = _IsReadOnly;
             unitsControlFmVer.IsReadOnly = _IsReadOnly;
