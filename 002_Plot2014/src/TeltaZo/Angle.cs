@@ -56,6 +56,6 @@ namespace TeltaZo
         public static bool operator ==(Angle a, Angle b) => ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && !ReferenceEquals(b, null) && Math.Abs(a.rad - b.rad) < 1e-12);
         public static bool operator !=(Angle a, Angle b) => !(a == b);
         public override bool Equals(object obj) => obj is Angle a && this == a;
-        public override int GetHashCode() => rad.GetHashCode();
+        public override int GetHashCode() => 0;
     }
 }

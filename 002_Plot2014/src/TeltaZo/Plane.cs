@@ -329,7 +329,7 @@ public partial class Plane: ICopyable<Plane>, System.Runtime.Serialization.ISeri
 	}
 
 	public override int GetHashCode() {
-		return a.GetHashCode();
+		return 0;
 	}
 
 	// ------ Unload / upload ------
