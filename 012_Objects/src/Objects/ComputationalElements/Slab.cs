@@ -2929,11 +2929,11 @@ namespace Objects.ComputationalElements
         }
         /// <summary>
         /// Two slabs are the same when their sorted node key lists match, regardless of order or
-        /// orientation. Returns false at once when the model has no geometry panels.
+        /// orientation. Returns false at once when the model has no slabs.
         /// </summary>
         internal static bool CatchSame(ref Collections Collections, Slab _p)
         {
-            if (Collections.GeometryPanels.Count == 0)
+            if (Collections.Slabs.Count == 0)
                 return false;
             int[] nodekeys;
             Slab q = new Slab();
