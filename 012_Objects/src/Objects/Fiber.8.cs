@@ -753,9 +753,8 @@ namespace Objects
                 for (int j = 0; j < Fib.Aff[i].N; ++j)
                 {
                     int index = Fib.Aff[i].Read_Gdl(j) - 1;
-                    // Each pass of the inner loop assigns velocity[i], so the value left is the
-                    // one from the last entry j.
-                    velocity[i] = V.Get(index) * (Fib.Aff[i].Read_Alfa(j));
+                    // Each pass of the inner loop adds entry j to velocity[i].
+                    velocity[i] += V.Get(index) * (Fib.Aff[i].Read_Alfa(j));
                 }
             }
             return velocity;
@@ -772,9 +771,8 @@ namespace Objects
                 for (int j = 0; j < Fib.Aff[i].N; ++j)
                 {
                     int index = Fib.Aff[i].Read_Gdl(j) - 1;
-                    // Follows the same one-based index mapping and last-entry assignment as
-                    // GetVelocities.
-                    accel[i] = A.Get(index) * (Fib.Aff[i].Read_Alfa(j));
+                    // Follows the same one-based index mapping and summing as GetVelocities.
+                    accel[i] += A.Get(index) * (Fib.Aff[i].Read_Alfa(j));
                 }
             }
             return accel;

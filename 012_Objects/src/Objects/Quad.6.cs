@@ -670,9 +670,8 @@ namespace Objects
                 for (int j = 0; j < instance.Aff[i].N; j++)
                 {
                     int index = instance.Aff[i].Read_Gdl(j) - 1;
-                    // Assigning rather than adding means only the last global DOF of a local DOF
-                    // with several contributions counts.
-                    velocities[i] = V.Get(index) * instance.Aff[i].Read_Alfa(j);
+                    // Every global DOF of a local DOF with several contributions is added.
+                    velocities[i] += V.Get(index) * instance.Aff[i].Read_Alfa(j);
                 }
             }
 
@@ -689,7 +688,7 @@ namespace Objects
                 for (int j = 0; j < instance.Aff[i].N; j++)
                 {
                     int index = instance.Aff[i].Read_Gdl(j) - 1;
-                    accelerations[i] = A.Get(index) * instance.Aff[i].Read_Alfa(j);
+                    accelerations[i] += A.Get(index) * instance.Aff[i].Read_Alfa(j);
                 }
             }
 

@@ -46,7 +46,7 @@ namespace Objects
                 {
                     //calcolo la velocitá
                     j = Aff[i].Read_Gdl(k) - 1;
-                    TVelocità[i] = (V.Get(j) * Aff[i].Read_Alfa(k));
+                    TVelocità[i] += (V.Get(j) * Aff[i].Read_Alfa(k));
                 }
             }
             return TVelocità;
@@ -67,7 +67,7 @@ namespace Objects
                 for (int k = 0; k < Aff[i].N; k++)
                 {
                     j = Aff[i].Read_Gdl(k) - 1;
-                    TAccelerazioni[i] = (A.Get(j) * Aff[i].Read_Alfa(k));
+                    TAccelerazioni[i] += (A.Get(j) * Aff[i].Read_Alfa(k));
                 }
             }
             return TAccelerazioni;
