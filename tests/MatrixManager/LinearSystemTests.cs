@@ -50,6 +50,18 @@ namespace Histra.Tests.MatrixManager
         }
 
         [Fact]
+        public void MultiplyVector_GivesTheProduct()
+        {
+            var ls = Build(new double[,] { { 4, 1, 0 }, { 1, 3, 1 }, { 0, 1, 2 } });
+            var v = new Vector(3);
+            v.Set(0, 1); v.Set(1, -1); v.Set(2, 3);
+            Vector r = ls.MultiplyVector(v);
+            Assert.Equal(3, r.Get(0), 10);
+            Assert.Equal(1, r.Get(1), 10);
+            Assert.Equal(5, r.Get(2), 10);
+        }
+
+        [Fact]
         public void Solve_SingularMatrix_ReportsWarning()
         {
             var ls = Build(new double[,] { { 1, 1 }, { 1, 1 } });

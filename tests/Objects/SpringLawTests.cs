@@ -27,5 +27,19 @@ namespace Histra.Tests.TheModel
             s.RevertToLastCommit();                // a failed iteration goes back to the committed state
             Assert.Equal(55, s.GetForce(), 6);
         }
+
+        [Fact]
+        public void TwoTakedaSpringsInSeries_InCompression_TakeTheSlopeOfTheSpringThatYieldsFirst()
+        {
+            // K, Kt tension, Kt compression, Fy tension, Fy compression, Ur t/c, alfas: the first
+            // spring yields first in compression (-20 against -40)
+            var s1 = new SpringElastoPlasticTakeda(100, 10, 2, 50, -20, 1, -1, 0, 0, 0, 0);
+            var s2 = new SpringElastoPlasticTakeda(300, 30, 6, 60, -40, 1, -1, 0, 0, 0, 0);
+
+            var s = (SpringElastoPlasticTakeda)ModelManagement.ComputationalElementsOperations.SpringOperations.CombinationSpring(s1, s2, false);
+
+            Assert.Equal(-20, s.Fy[1], 6);
+            Assert.Equal(300.0 * 2 / (300 + 2), s.Kt[1], 6);   // its Kt in series with the other's elastic K
+        }
     }
 }

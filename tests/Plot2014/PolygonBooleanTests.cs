@@ -33,6 +33,14 @@ namespace Histra.Tests.Plot2014
         }
 
         [Fact]
+        public void BoundsOfAPolygonHoldEveryVertex()
+        {
+            Box3d b = new Polyg3d().Add(1, 2, 3).Add(4, -1, 0).Add(2, 5, 1).bounds;
+            Assert.Equal(1, b.pMin.x); Assert.Equal(-1, b.pMin.y); Assert.Equal(0, b.pMin.z);
+            Assert.Equal(4, b.pMax.x); Assert.Equal(5, b.pMax.y); Assert.Equal(3, b.pMax.z);
+        }
+
+        [Fact]
         public void OpenOutlineIsRefused()
         {
             var open = new List<Polyg2d> { Square(0, 0, 2).SetClosed(false) };

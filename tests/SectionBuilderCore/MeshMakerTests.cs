@@ -20,6 +20,23 @@ namespace Histra.Tests.SectionBuilderCore
         }
 
         [Fact]
+        public void Hole_IsLeftOutOfAreaCentroidAndInertia()
+        {
+            // 30x50 rectangle (x -5..25, y -5..45) with a 10x10 hole at x 0..10, y 0..10.
+            var p = new Polygon();
+            p.SetRectangle(10, 20, 30, 50);
+            p.insertHole(new[] { (0, 0), (10, 0), (10, 10), (0, 10) }
+                .Select(q => new TriangleNet.Geometry.Point(q.Item1, q.Item2)).ToList());
+            p.doMesh(true, false, true, false, 20, 180, 5);
+            Assert.Equal(1400, p.Area, 6);
+            Assert.Equal(1400, p.Mass, 6);
+            Assert.Equal(14500.0 / 1400, p.Baricentro.X, 6);
+            Assert.Equal(29500.0 / 1400, p.Baricentro.Y, 6);
+            // exact second moment about the centroid (spread along x): 108988; the triangles count as points
+            Assert.InRange(p.InerziaZ, 108988 * 0.99, 108988);
+        }
+
+        [Fact]
         public void NonConvexOutline_IsClosedAndNotFilled()
         {
             // L-shape: 20x20 square without its 10x10 upper-right quarter.

@@ -125,6 +125,32 @@ namespace Histra.Tests.SolverRuntime
         }
 
         [Fact]
+        public void NewmarkUnderAConstantBaseAccelerationSettlesOnTheStaticDisplacement()
+        {
+            // Fext keeps each step's dynamic load, so Fdyn must keep the earlier steps' terms too:
+            // reset per step, the run diverged. A base acceleration of 100 held for 1.2 s (5% damping)
+            // leaves the tip mass at m a0 / k = 8.005e-4 * 100 / 6.5625 = 0.0122 from the base.
+            Model model = SolverModels.Cantilever(out NodeC tip);
+            Collections c = model.Collections;
+            Analysis an = SolverModels.Queue(model, TypeAnalysisEnum.DynamicLinear);
+            an.IntegrationMethod = IntegratorEnum.NewmarkMethod; an.DynamicGamma = 0.5f; an.DynamicBeta = 0.25f;
+            an.AnalysisStepSize = 0.005f; an.FirstFrequency = 14.41f; an.DampingRatio1 = 0.05f;
+            Node tipNode = c.Nodes.Get(tip.NodeKey).GetAs<Node>();
+            tipNode.IsModelPoint = true;
+            global::ModelManagement.ComputationalElementsOperations.ModelPointOperations.NewModelPoints(ref c, tipNode, new Element.IsModelPointEventArgs(0), false, null);
+            an.MasterPoint = c.ModelPoints.Collection.Keys.First();
+            var fn = new LoadDynamicFunction { Name = "acc", PurposeType = PurposeTypeEnum.LoadDynamicFunction, DirValue1 = 2 };
+            for (int i = 0; i <= 240; i++) fn.Values.Add(new LoadDynamicFunctionItem { Key = i + 1, Time = 0.005f * i, Value1 = i == 0 ? 0f : 100f });
+            c.Templates.Add(5, fn); fn.Key = 5;
+            an.DynamicLoads.Add(1, new DynamicLoad { Key = 1, ScaleFactor = 1, LoadFunctionKey = 5, LoadConditionKey = 1 });
+            Run(model);
+            double k = 3 * SolverModels.E * SolverModels.B * Math.Pow(SolverModels.H, 3) / 12 / Math.Pow(SolverModels.L, 3);
+            double m = SolverModels.Gamma * SolverModels.B * SolverModels.H * SolverModels.L / (2 * global::UtilityLibrary.Matematics.Operations.g);
+            Assert.Equal(AnalysisStateEnum.ExecutedCompleted, an.States[1].State);
+            Assert.InRange(-tip.Status.U[2] / (m * 100 / k), 0.95, 1.05);
+        }
+
+        [Fact]
         public void UnrestrainedModelIsReportedLabileAndLeftToBeExecuted()
         {
             Model model = SolverModels.Cantilever(out NodeC tip, false);

@@ -54,6 +54,33 @@ namespace Histra.Tests.SolverRuntime
             Assert.Equal(0.4, lc.GetIncrMult(0.8, 1.6), 6);
         }
 
+        [Fact]
+        public void LoadControlStepsStopAtTheNextCurvePointAndNeverRunBackward()
+        {
+            var model = new Model(WizardEnum.Empty);
+            Collections c = model.Collections;
+            // Pseudo-time discretisation 0.3 over (0, 0), (0.5, 1), (1, 1.5).
+            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 0.3 });
+            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
+            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 0.5, multiplier = 1 });
+            c.LoadFunctionItems.Add(3, new LoadFunctionItem { key = 3, loadFunctionKey = 1, pseudoTime = 1, multiplier = 1.5 });
+            var an = new Analysis { Key = 1, LoadFunctionKey = 1, Mult = 1, IntegrationMethod = IntegratorEnum.LoadControl };
+            var lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
+            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            // At t = 0.25 the segment is 0..0.5 (not 0..1): 2 increments, dt = 0.25, dF = 1/2.
+            Assert.Equal(0.5, lc.GetIncrMult(0.25, 0.5), 10);
+            // Multiplier discretisation 0.3 of a falling segment (0, 0) to (1, -1): 4 increments
+            // (3.33 rounded up), so time goes forward by 0.25 and the multiplier down by 0.25.
+            c = new Model(WizardEnum.Empty).Collections;
+            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = true, DiscrVal = 0.3 });
+            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
+            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = -1 });
+            lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
+            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            Assert.Equal(0.25, lc.GetDt(0, 0), 10);
+            Assert.Equal(-0.25, lc.GetIncrMult(0, 0), 10);
+        }
+
         /// <summary>One dof, a stiffening spring R(u) = P - k u - c u^3: Update adds LS.x to u,
         /// formUnbalance puts R(u) in LS.b, as the solver's integrators do on the model.</summary>
         private class SpringIntegrator : IncrementalIntegrator
@@ -61,6 +88,48 @@ namespace Histra.Tests.SolverRuntime
             internal double u;
             internal override int Update(Collections Collections, global::SolverRuntime.Program p, Analysis an) { u += p.LS.GetX(0); return 0; }
             internal override void formUnbalance(global::SolverRuntime.Program p, Collections Collections, Analysis an) { p.LS.SetB(0, 2 - u - u * u * u); }
+        }
+
+        /// <summary>One dof, a soft spring R(u) = 2 - u / 4 whose residual keeps its sign past 2 dU.</summary>
+        private class SoftSpringIntegrator : SpringIntegrator
+        {
+            internal override void formUnbalance(global::SolverRuntime.Program p, Collections Collections, Analysis an) { p.LS.SetB(0, 2 - u / 4); }
+        }
+
+        [Fact]
+        public void BisectionLineSearchWithoutABracketKeepsTheFullNewtonStep()
+        {
+            var model = new Model(WizardEnum.Empty);
+            var p = new global::SolverRuntime.Program();
+            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
+            var spring = new SoftSpringIntegrator();
+            p.LS.SetX(new Vector(new[] { 2.0 }));
+            spring.Update(model.Collections, p, null);
+            spring.formUnbalance(p, model.Collections, null);
+            // s0 = 2 * R(0) = 4, s1 = 2 * R(2) = 3; doubling eta once gives u = 4, R = 1: no sign change
+            // within maxIter 1, so the step goes back to the full Newton step, u = 2.
+            var ls = new BisectionLineSearch { tolerance = 1e-6, maxIter = 1 };
+            ls.newStep(p);
+            Assert.Equal(0, ls.search(model.Collections, p, spring, null, 4, 3));
+            Assert.Equal(2.0, spring.u, 10);
+        }
+
+        [Fact]
+        public void InitialInterpolatedSearchRunsThroughTheLineSearchBase()
+        {
+            var model = new Model(WizardEnum.Empty);
+            var p = new global::SolverRuntime.Program();
+            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
+            var spring = new SpringIntegrator();
+            p.LS.SetX(new Vector(new[] { 2.0 }));
+            spring.Update(model.Collections, p, null);
+            spring.formUnbalance(p, model.Collections, null);
+            // The solver holds its line search as a LineSearch: the interpolated search must run and
+            // move u off the full Newton step u = 2 (R = -8) to near the root u = 1 (it stops at 1.2).
+            global::SolverRuntime.LineSearch.LineSearch ls = new InitialInterpolatedSearch { tolerance = 1e-6, maxIter = 50 };
+            ls.newStep(p);
+            ls.search(model.Collections, p, spring, null, 4, -16);
+            Assert.InRange(spring.u, 0.9, 1.3);
         }
 
         [Fact]

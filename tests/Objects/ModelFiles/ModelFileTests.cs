@@ -204,6 +204,31 @@ namespace Histra.Tests.ModelFiles
             }
         }
 
+        /// <summary>A slab of the model (a computational element on four nodes) is saved and comes back on open.</summary>
+        [Fact]
+        public void SavedSlabOpensAgain()
+        {
+            try
+            {
+                string file = Path.Combine(dir, "slab.hrs");
+                global::ModelLibrary.Model model = BuildModel(file);
+                int[] keys = model.Collections.Nodes.Collection.Keys.OrderBy(k => k).ToArray();
+                var slab = new global::Objects.ComputationalElements.Slab(0, global::UtilityLibrary.Tipi.ElementTypeEnum.GeometrySlab, 1, keys[0], keys[1], keys[2], keys[0], 0, 0, 0, 0);
+                model.Collections.Slabs.Insert(slab);
+
+                SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
+                global::ModelLibrary.Model opened = Open(file, out bool ok);
+
+                Assert.True(ok);
+                var back = Assert.IsType<global::Objects.ComputationalElements.Slab>(opened.Collections.Slabs.Collection.Values.Single());
+                Assert.Equal(slab.NodeKeys, back.NodeKeys);
+            }
+            finally
+            {
+                DatabaseManager.Close();
+            }
+        }
+
         /// <summary>
         /// The solver writes a step's results into the store beside the model file (inside a lock,
         /// then FlushAndWait); dbOutputManager reads them back, also after the locked model has been

@@ -141,5 +141,36 @@ namespace Histra.Tests.ModelJobs
                 try { Directory.Delete(dir, true); Directory.Delete(session, true); } catch (IOException) { }
             }
         }
+
+        /// <summary>
+        /// SLU STR with one main load and two loads that may be favourable or unfavourable gives
+        /// 2^2 rows, one for each favourable/unfavourable mix of the two.
+        /// </summary>
+        [Fact]
+        public void SluCombinationGivesEveryFavourableUnfavourableMixOfTheTwoWayLoads()
+        {
+            var model = NewModelTests.NewModel(WizardEnum.Empty, out string session);
+            Collections c = model.Collections;
+            try
+            {
+                var g1 = c.LoadConditions[1];
+                g1.isMainLoad = true;
+                foreach (int id in new[] { 2, 3 })
+                    c.LoadConditions[id] = new global::Objects.Loads.LoadCondition { Id = id, Name = "G" + id, Action = g1.Action, isFavourable = true, isUnFavourable = true };
+                var slu = c.LoadCombinations[1];
+                slu.LimitState = LimitStateEnum.SLU_STR;
+
+                CommonObjectManagement.LoadTemplateManager.UpdateLoadCombination(c, slu);
+
+                var mixes = slu.Coefficient.Rows.Cast<System.Data.DataRow>()
+                    .Select(r => (((global::Objects.Loads.CombinationCoefficientData)r["G2"]).TypeData, ((global::Objects.Loads.CombinationCoefficientData)r["G3"]).TypeData)).ToList();
+                Assert.Equal(4, mixes.Count);
+                Assert.Equal(4, mixes.Distinct().Count());
+            }
+            finally
+            {
+                try { Directory.Delete(session, true); } catch (IOException) { }
+            }
+        }
     }
 }

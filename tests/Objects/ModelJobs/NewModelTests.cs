@@ -89,6 +89,28 @@ namespace Histra.Tests.ModelJobs
         }
 
         [Fact]
+        public void ASolidIsWrittenToDxfAtTheExportScale()
+        {
+            Model model = NewModel(WizardEnum.Empty, out string session);
+            try
+            {
+                // a box 400 x 300 x 50 on the default masonry, exported at scale 2
+                Collections c = model.Collections;
+                int At(float x, float y, float z) => global::ModelManagement.GeometryElementsOperations.NodeOperations.AddNodeInModelAtPoint(ref c, new Microsoft.Xna.Framework.Vector3(x, y, z)).Key;
+                var solid = new global::Objects.Solid { MaterialKey = 1 };
+                solid.NodeKeysInf = new System.Collections.Generic.List<int> { At(0, 0, 0), At(400, 0, 0), At(400, 300, 0), At(0, 300, 0) };
+                solid.NodeKeysSup = new System.Collections.Generic.List<int> { At(0, 0, 50), At(400, 0, 50), At(400, 300, 50), At(0, 300, 50) };
+                c.Solids.Insert(solid);
+                string file = Path.Combine(session, "solid.dxf");
+                DxfIO.SaveDxfThread(c, file, SaveQuadDxfEnum.Face3D, 2f, netDxf.Header.DxfVersion.AutoCad2000);
+                netDxf.Entities.PolyfaceMesh mesh = Assert.Single(netDxf.DxfDocument.Load(file).PolyfaceMeshes);
+                Assert.Equal(200, mesh.Vertexes.Max(v => v.Location.X), 3);
+                Assert.Equal(25, mesh.Vertexes.Max(v => v.Location.Z), 3);
+            }
+            finally { Directory.Delete(session, true); }
+        }
+
+        [Fact]
         public void TemplateEditorsNewTakesTheDefaultRowsOfEachPurpose()
         {
             Model model = NewModel(WizardEnum.Empty, out string session);
