@@ -541,8 +541,8 @@ namespace SolverRuntime.AnalysisProcedure
 
                     if ((nModiCalcolati > 0) && (!convergenzaDis)) // condizione soddisfatta per i modi successivi al primo
                     {
-                        // A new eigenvalue within 0.5% of the previous mode counts as not
-                        // converged, so iteration continues to move away from it.
+                        // A new eigenvalue within 0.5% of the previous mode is accepted: deflation
+                        // keeps its vector apart from the earlier modes, so it is a repeated one.
                         double diff = Math.Abs(EigValR[nModiCalcolati - 1] - EigValR[nModiCalcolati]) / EigValR[nModiCalcolati - 1];
 
                         if (diff < 0.005) //% Calcolo se ho consesguito la convergenza di almeno un autovalore                      
