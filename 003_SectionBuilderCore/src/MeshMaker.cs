@@ -50,14 +50,7 @@ namespace SectionBuilderCore
 
             // Any exception from the triangulation is passed on to the caller, so no partial
             // mesh is returned.
-            try
-            {
-                mesh.Triangulate(input);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            mesh.Triangulate(input);
             return mesh;
         }
 

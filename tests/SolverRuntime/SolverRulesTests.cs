@@ -36,15 +36,8 @@ namespace Histra.Tests.SolverRuntime
         [Fact]
         public void LoadControlSplitsTheLoadFunctionIntoEqualStepsAndEndsOnItsLastPoint()
         {
-            var model = new Model(WizardEnum.Empty);
-            Collections c = model.Collections;
             // Load function from (0, 0) to (1, 2), discretised by pseudo-time 0.3.
-            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 0.3 });
-            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
-            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = 2 });
-            var an = new Analysis { Key = 1, LoadFunctionKey = 1, Mult = 1, IntegrationMethod = IntegratorEnum.LoadControl };
-            var lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
-            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            LoadControl lc = LoadControlOn(false, (0, 0), (1, 2));
             // ceil(1 / 0.3) = 4 increments: dt = 1/4 = 0.25, dF = 2/4 = 0.5.
             Assert.Equal(0.25, lc.GetDt(0, 0), 10);
             Assert.Equal(0.5, lc.GetIncrMult(0, 0), 10);
@@ -57,28 +50,29 @@ namespace Histra.Tests.SolverRuntime
         [Fact]
         public void LoadControlStepsStopAtTheNextCurvePointAndNeverRunBackward()
         {
-            var model = new Model(WizardEnum.Empty);
-            Collections c = model.Collections;
             // Pseudo-time discretisation 0.3 over (0, 0), (0.5, 1), (1, 1.5).
-            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = false, DiscrVal = 0.3 });
-            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
-            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 0.5, multiplier = 1 });
-            c.LoadFunctionItems.Add(3, new LoadFunctionItem { key = 3, loadFunctionKey = 1, pseudoTime = 1, multiplier = 1.5 });
-            var an = new Analysis { Key = 1, LoadFunctionKey = 1, Mult = 1, IntegrationMethod = IntegratorEnum.LoadControl };
-            var lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
-            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            LoadControl lc = LoadControlOn(false, (0, 0), (0.5, 1), (1, 1.5));
             // At t = 0.25 the segment is 0..0.5 (not 0..1): 2 increments, dt = 0.25, dF = 1/2.
             Assert.Equal(0.5, lc.GetIncrMult(0.25, 0.5), 10);
             // Multiplier discretisation 0.3 of a falling segment (0, 0) to (1, -1): 4 increments
             // (3.33 rounded up), so time goes forward by 0.25 and the multiplier down by 0.25.
-            c = new Model(WizardEnum.Empty).Collections;
-            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = true, DiscrVal = 0.3 });
-            c.LoadFunctionItems.Add(1, new LoadFunctionItem { key = 1, loadFunctionKey = 1, pseudoTime = 0, multiplier = 0 });
-            c.LoadFunctionItems.Add(2, new LoadFunctionItem { key = 2, loadFunctionKey = 1, pseudoTime = 1, multiplier = -1 });
-            lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
-            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            lc = LoadControlOn(true, (0, 0), (1, -1));
             Assert.Equal(0.25, lc.GetDt(0, 0), 10);
             Assert.Equal(-0.25, lc.GetIncrMult(0, 0), 10);
+        }
+
+        /// <summary>LoadControl of an analysis on load function 1 through the given (pseudo-time, multiplier)
+        /// points, discretised by 0.3 of pseudo-time, or of multiplier.</summary>
+        private static LoadControl LoadControlOn(bool byMultiplier, params (double time, double mult)[] points)
+        {
+            Collections c = new Model(WizardEnum.Empty).Collections;
+            c.LoadFunctions.Add(1, new LoadFunction { key = 1, typeDiscr = byMultiplier, DiscrVal = 0.3 });
+            for (int i = 0; i < points.Length; i++)
+                c.LoadFunctionItems.Add(i + 1, new LoadFunctionItem { key = i + 1, loadFunctionKey = 1, pseudoTime = points[i].time, multiplier = points[i].mult });
+            var an = new Analysis { Key = 1, LoadFunctionKey = 1, Mult = 1, IntegrationMethod = IntegratorEnum.LoadControl };
+            var lc = (LoadControl)StaticIntegrator.NewStaticIntegrator(an, 1);
+            lc.domainChanged(new global::SolverRuntime.Program(), c, 2);
+            return lc;
         }
 
         /// <summary>One dof, a stiffening spring R(u) = P - k u - c u^3: Update adds LS.x to u,

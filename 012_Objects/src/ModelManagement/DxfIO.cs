@@ -1013,14 +1013,15 @@ namespace ModelManagement
             // it.
             JobDialogs.Show(() => MessageBoxWindow.Show(_message.ToString(), Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, 300));
             _message = null;
-            // Must run after all inserts. Resuming events earlier would fire per-element events
-            // during bulk creation.
-            Element.SuspendEvents = false;
-            SendEnding();
             }
             catch (Exception ex)
             {
                 Logger.Log(ex, DebugLevel.Error);
+            }
+            finally
+            {
+                // Must run after all inserts, or after a failed import. Resuming events earlier
+                // would fire per-element events during bulk creation.
                 Element.SuspendEvents = false;
                 SendEnding();
             }

@@ -3,7 +3,6 @@ using EventLoggerAndDebug;
 using ModelLibrary;
 using System;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -273,7 +272,7 @@ namespace IDEcontrols.ConstitutiveLaw
 
                             double val;
                             double val2;
-                            if (double.TryParse(parts[0].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val) && double.TryParse(parts[1].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val2))
+                            if (Operations.TryParseDouble(parts[0], out val) && Operations.TryParseDouble(parts[1], out val2))
                             {
                                 AddRowToDataGrid(val, val2);
                             }
@@ -285,7 +284,7 @@ namespace IDEcontrols.ConstitutiveLaw
                             _showN = hasN;
 
                             double val;
-                            if (double.TryParse(line.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
+                            if (Operations.TryParseDouble(line, out val))
                             {
                                 AddRowToDataGrid(val, 0);
                             }
