@@ -62,10 +62,10 @@ namespace ModelManagement.Mesher
                 // is taken as horizontal.
                 Int0.Z = Int1.Z = P1.Z;
 
-                // The intersection that differs from the opposite corner is picked, because the
-                // other circle solution coincides with it.
-                if ((P2 - Int0).Length() > 0) Cprimo0 = Int0;
-                else if ((P2 - Int1).Length() > 0) Cprimo0 = Int1;
+                // The intersection farther from the opposite corner is picked, because the other
+                // circle solution coincides with it up to rounding.
+                if ((P2 - Int0).Length() > (P2 - Int1).Length()) Cprimo0 = Int0;
+                else if ((P2 - Int1).Length() > toll) Cprimo0 = Int1;
                 else
                 {
                     string msg = "Error 100 in VaultMesher>GetSpecchioCprimoPoint: Unable to find P2i";
@@ -77,8 +77,8 @@ namespace ModelManagement.Mesher
                 {
                     Int0.Z = Int1.Z = P1.Z;
 
-                    if ((P1 - Int0).Length() > 0) Cprimo1 = Int0;
-                    else if ((P1 - Int1).Length() > 0) Cprimo1 = Int1;
+                    if ((P1 - Int0).Length() > (P1 - Int1).Length()) Cprimo1 = Int0;
+                    else if ((P1 - Int1).Length() > toll) Cprimo1 = Int1;
                     else
                     {
                         string msg = "Error 200 in VaultMesher>GetSpecchioCprimoPoint: Unable to find P1i";
