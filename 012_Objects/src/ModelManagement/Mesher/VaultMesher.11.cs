@@ -186,9 +186,9 @@ namespace ModelManagement.Mesher
 
             Vector3 NormalV = Normal;
             NormalV.Z = 0;
-            // Dot of the unit normal with its horizontal projection equals cos² of the angle to
-            // the horizontal, clamped to [-1, 1] so Acos cannot return NaN from rounding.
-            float prod = Vector3.Dot(Normal, NormalV);
+            // Square root of the dot of the unit normal with its horizontal projection equals cos
+            // of the angle to the horizontal, clamped to [-1, 1] so Acos cannot return NaN from rounding.
+            float prod = (float)Math.Sqrt(Vector3.Dot(Normal, NormalV));
             if (prod > 1)
                 prod = 1;
             if (prod < -1)
@@ -197,7 +197,7 @@ namespace ModelManagement.Mesher
 
             NormalV = Normal0;
             NormalV.Z = 0;
-            var prod0 = Vector3.Dot(Normal0, NormalV);
+            var prod0 = (float)Math.Sqrt(Vector3.Dot(Normal0, NormalV));
             if (prod0 > 1)
                 prod0 = 1;
             if (prod0 < -1)
@@ -253,7 +253,7 @@ namespace ModelManagement.Mesher
 
             Vector3 NormalV = Normal;
             NormalV.Z = 0;
-            float prod = Vector3.Dot(Normal, NormalV);
+            float prod = (float)Math.Sqrt(Vector3.Dot(Normal, NormalV));
             if (prod > 1)
                 prod = 1;
             if (prod < -1)
