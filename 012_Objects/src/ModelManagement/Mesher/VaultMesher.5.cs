@@ -58,7 +58,7 @@ namespace ModelManagement.Mesher
 
                 Ray rC2 = ListRay[i + 1];
                 Operations.FindIntersectionRayAndPlane(g, rC2, out P1);
-                Normale[1] = GetNormalCrossCilindrica(r1, fq, P1, rC, g, rsC);
+                Normale[1] = GetNormalCrossCilindrica(r1, fc, P1, rC, g, rsC);
                 Thicknesses[1] = GetThicknessVault(arcoThicknessBase, arcoThicknessKey, Normale[1], ThicknessLaw);
                 if (ArcoIsIntradossato)
                     P1 = P1 - (Thicknesses[1] - GetThicknessVault(ThicknessBase, ThicknessKey, Normale[1], ThicknessLaw)) / 2.0f * Normale[1];
