@@ -292,6 +292,7 @@ namespace ModelManagement.Mesher
             Vector3[] po1 = new Vector3[y + 2];
             Vector3[] po2 = new Vector3[y + 2];
             Vector3[] up01 = new Vector3[(y + 2) * (z + 1)];
+            Vector3[] up0 = new Vector3[z + 1];
 
             float[] n01 = new float[y + 1];
             float[] u01 = new float[y + 1];
@@ -490,10 +491,9 @@ namespace ModelManagement.Mesher
                     oi1 = (float)Math.Sqrt(sq(po1[j].X - sk11[j + j3 * (y + 2)].X) + sq(po1[j].Y - sk11[j + j3 * (y + 2)].Y));
                     oi2 = (float)Math.Sqrt(sq(po1[j].X - po2[j].X) + sq(po1[j].Y - po2[j].Y));
                     up01[j + j3 * (y + 2)] = pA[j] + (Vector3.Multiply(Vector3.Subtract(pB[j], pA[j]), oi1 / oi2));
-                    // The vector is projected off the chord direction p7. Vector3.Multiply(up01,
-                    // p7) is a component-wise product, not a dot product, so this is not the same
-                    // projection used for pA and pB.
-                    up01[j + j3 * (y + 2)] = Vector3.Subtract(up01[j + j3 * (y + 2)], Vector3.Multiply(p7, Vector3.Multiply(up01[j + j3 * (y + 2)], p7)));
+                    // The vector is projected off the chord direction p7, the same projection used
+                    // for pA and pB.
+                    up01[j + j3 * (y + 2)] = Vector3.Subtract(up01[j + j3 * (y + 2)], Vector3.Multiply(p7, Vector3.Dot(up01[j + j3 * (y + 2)], p7)));
 
                     // The first and last grid columns lie on the springing lines, where the normal
                     // is forced horizontal before it is normalized.
@@ -502,10 +502,14 @@ namespace ModelManagement.Mesher
                         up01[j + j3 * (y + 2)].Z = 0;
                     }
                     up01[j + j3 * (y + 2)].Normalize();
-                    // Thickness is evaluated from the normal of the first column of the same span
-                    // row (index j3*(y+2)) and the current normal, so it must run before the
+                    if (j == 0)
+                    {
+                        up0[j3] = up01[j3 * (y + 2)];
+                    }
+                    // Thickness is evaluated from the local normal of the first column of the same
+                    // span row (kept in up0) and the current normal, so it must run before the
                     // normal is rotated to global axes on the next line.
-                    sv1[j + j3 * (y + 2)] = GetThickness(myVault.ThicknessBase, myVault.ThicknessKey, up01[(j3 * (y + 2))], up01[j + j3 * (y + 2)], myVault.ThicknessLaw);
+                    sv1[j + j3 * (y + 2)] = GetThickness(myVault.ThicknessBase, myVault.ThicknessKey, up0[j3], up01[j + j3 * (y + 2)], myVault.ThicknessLaw);
 
                     // From here on, normals and node points are in global coordinates. Everything
                     // above this loop works in the vault's local reference system.
