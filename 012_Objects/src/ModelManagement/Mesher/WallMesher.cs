@@ -344,10 +344,12 @@ namespace ModelManagement.Mesher
                 bool IsNotValidOriz = true;
                 bool IsNotValidVert = true;
                 // Inner loop: rebuild, then repeat whenever CheckIntersection asks for forced
-                // preferences. On the first pass nothing is forced yet, so IsNotValidVert only
-                // acts as a first-time flag.
-                while (IsNotValidOriz)
+                // preferences, up to itMax passes. On the first pass nothing is forced yet, so
+                // IsNotValidVert only acts as a first-time flag.
+                int itInner = 0;
+                while (IsNotValidOriz && itInner < itMax)
                 {
+                    itInner++;
                     IsNotValidOriz = false;
                     nodi.Clear();
                     // The node list is rebuilt here, so node keys start again from 0 and stay
@@ -390,10 +392,17 @@ namespace ModelManagement.Mesher
                         IsNotValidOriz = true;
                     }
                 }
+                // A rebuild stopped by the cap leaves CheckIntersection's pass unfinished, so the
+                // panel is given up as when the outer cap is reached.
+                if (IsNotValidOriz)
+                {
+                    it = itMax;
+                    break;
+                }
                 FindInvalidNode = IsValidMesh(GP, nodi, verticali, orizzontali, ref NodiDaEscludereVerticalmente, ref NodiDaEscludereOrizzontalmente);
             }
-            // it equals itMax only when the last allowed pass still produced an invalid mesh. In
-            // that case no quads are generated.
+            // it equals itMax only when the last allowed pass still produced an invalid mesh or a
+            // rebuild hit its cap. In that case no quads are generated.
             if (it < itMax)
             {
                 // Marks as openings the segments lying on opening edges that touch the panel
@@ -696,6 +705,8 @@ namespace ModelManagement.Mesher
                                 }
                                 break;
                             case FaceEnum.Top:
+                                if (u > 0)
+                                    break;
                                 pconstr.NodeKeys[v] = p1.Key;
                                 if (v == NumV - 1)
                                 {
@@ -703,6 +714,8 @@ namespace ModelManagement.Mesher
                                 }
                                 break;
                             case FaceEnum.Left:
+                                if (v > 0)
+                                    break;
                                 pconstr.NodeKeys[u] = p1.Key;
                                 if (u == NumU - 1)
                                 {
@@ -1438,6 +1451,25 @@ namespace ModelManagement.Mesher
         }
 
         /// <summary>
+        /// Adds the segment, splitting it and the crossed orthogonal segments at every crossing.
+        /// </summary>
+        private static void AddTrattoSpezzato(GeometryPanel GP, List<Node> nodi, ref List<tratto> Effettivi, ref List<tratto> EffettiviOrtogonali, int NodeKey1, int NodeKey2, ref int NumNodi)
+        {
+            Vector3 pOut;
+            tratto TrattoDaSpezzare;
+            if (CheckIfTrattiAreIntersectedByThisTratto(nodi, ref EffettiviOrtogonali, NodeKey1, NodeKey2, out pOut, out TrattoDaSpezzare))
+            {
+                AddTratto(GP, nodi, ref Effettivi, new tratto(NodeKey1, NodeKey2, 0f));
+                return;
+            }
+            Node p = new Node(++NumNodi, pOut);
+            nodi.Add(p);
+            SpezzaTratto(GP, nodi, ref EffettiviOrtogonali, TrattoDaSpezzare, p.Key);
+            AddTrattoSpezzato(GP, nodi, ref Effettivi, ref EffettiviOrtogonali, NodeKey1, p.Key, ref NumNodi);
+            AddTrattoSpezzato(GP, nodi, ref Effettivi, ref EffettiviOrtogonali, p.Key, NodeKey2, ref NumNodi);
+        }
+
+        /// <summary>
         /// Returns true when the candidate segment may be kept, meaning it is not too steep and
         /// crosses no opening edge. Gamma is set before the slope and opening checks, so a rejected
         /// candidate still carries a computed value.
@@ -1996,13 +2028,10 @@ namespace ModelManagement.Mesher
                                     // both split there.
                                     Node p = new Node(++NumNodi, pOut);
                                     nodi.Add(p);
-                                    tratto tratto1 = new tratto(wi.NodeI, p.Key, 0f);
-                                    AddTratto(GP, nodi, ref Effettivi, tratto1);
-
-                                    tratto tratto2 = new tratto(p.Key, wi.NodeJ, 0f);
-                                    AddTratto(GP, nodi, ref Effettivi, tratto2);
-
                                     SpezzaTratto(GP, nodi, ref EffettiviOrtogonali, TrattoDaSpezzare, p.Key);
+
+                                    AddTrattoSpezzato(GP, nodi, ref Effettivi, ref EffettiviOrtogonali, wi.NodeI, p.Key, ref NumNodi);
+                                    AddTrattoSpezzato(GP, nodi, ref Effettivi, ref EffettiviOrtogonali, p.Key, wi.NodeJ, ref NumNodi);
 
                                     Potenziali.RemoveAll(x => x.NodeI == wi.NodeI || x.NodeJ == wi.NodeI || x.NodeI == wi.NodeJ || x.NodeJ == wi.NodeJ);
                                     NodiNonAccoppiati.RemoveAll(x => x.Key == wi.NodeI || x.Key == wi.NodeJ);
