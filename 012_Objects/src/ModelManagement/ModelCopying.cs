@@ -145,6 +145,8 @@ namespace ModelManagement
             // Events stay suspended while all element types are copied. They are turned back on
             // before the computational model is rebuilt.
             Element.SuspendEvents = true;
+            try
+            {
 
             #region Lines Reference
             // Each element type is copied in this fixed order. A true result stops the sequence,
@@ -248,10 +250,14 @@ namespace ModelManagement
             if (res) return res;
             #endregion
 
-            // Events must be resumed before UpdateComputationalModel, so that the rebuild runs
-            // with events enabled.
-            Element.SuspendEvents = false;
-            ModelOperations.UpdateComputationalModel();
+            }
+            finally
+            {
+                // Events must be resumed before UpdateComputationalModel, so that the rebuild runs
+                // with events enabled.
+                Element.SuspendEvents = false;
+                ModelOperations.UpdateComputationalModel();
+            }
 
 
 
