@@ -367,6 +367,10 @@ _camera, ref Collections, item, ResponseType, _interfaceSettings.Color, _interfa
                                 // its IdTexture. A quad with a texture is drawn textured and skips
                                 // the selection colour. Without a texture it falls back to the
                                 // ElementType colouring.
+                                if (!Collections.Templates.ContainsKey(q.MaterialKey))
+                                {
+                                    goto case ViewColorElementEnum.byElementType;
+                                }
                                 TextureF fastTextureNew = Collections.Textures.Collection[Collections.Templates[q.MaterialKey].IdTexture];
                                 if (fastTextureNew.Texture2DXNA != null)
                                 {
