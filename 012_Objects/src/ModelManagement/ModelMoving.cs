@@ -257,7 +257,7 @@ namespace ModelManagement
                     foreach (int RestraintKey in GE.RestraintKeys)
                     {
                         // A line restraint moves through the nodes of its restraints. The points
-                        // of those restraints are not shifted here.
+                        // of those restraints are shifted with them.
                         Objects.Restraint RestrGeometry = collections.Restraints[RestraintKey];
                         int i = -1;
                         foreach (int NodeKey in RestrGeometry.NodeKeys)
@@ -267,6 +267,10 @@ namespace ModelManagement
                             ModelManagement.GeometryElementsOperations.NodeOperations.AddNodeInCollectionsIndirectSelected(collections, N);
                             N = ModelManagement.GeometryElementsOperations.NodeOperations.TranslateNode(ref collections, N, DeltaPoints);
                             RestrGeometry.NodeKeys[i] = N.Key;
+                        }
+                        for (i = 0; i < RestrGeometry.Points.Length; i++)
+                        {
+                            RestrGeometry.Points[i] += DeltaPoints;
                         }
                     }
                 }
