@@ -47,10 +47,13 @@ namespace ModelManagement
                     {
                         var item = items.First();
                         // The target property is looked up by name plus the Optional suffix. If an
-                        // element lacks that property, GetProperty returns null and SetValue
-                        // throws. The value is set on every element in the collection, whatever
-                        // its own type.
-                        element.GetType().GetProperty(propertyName + Optional).SetValue(element, item.Value, null);
+                        // element lacks that property, it is skipped. The value is set on every
+                        // element in the collection that has the property, whatever its own type.
+                        var property = element.GetType().GetProperty(propertyName + Optional);
+                        if (property != null)
+                        {
+                            property.SetValue(element, item.Value, null);
+                        }
                     }
                 }
             }
