@@ -263,11 +263,11 @@ namespace ModelManagement
                 // parents must match. Otherwise one is enough.
                 int e = 0;
                 var _e1 = Collections.TryGetElement(item.ParentElementKey1, item.ParentTypeElement1);
-                if (_e1.Visible && _e1.Selected && MaterialKeys.Contains(_e1.GetMaterialKey()))
+                if (_e1 != null && _e1.Visible && _e1.Selected && MaterialKeys.Contains(_e1.GetMaterialKey()))
                     e++;
 
                 var _e2 = Collections.TryGetElement(item.ParentElementKey2, item.ParentTypeElement2);
-                if (_e2.Visible && _e2.Selected && MaterialKeys.Contains(_e2.GetMaterialKey()))
+                if (_e2 != null && _e2.Visible && _e2.Selected && MaterialKeys.Contains(_e2.GetMaterialKey()))
                     e++;
 
                 if (BothElements)
@@ -674,6 +674,8 @@ namespace ModelManagement
 
             TryRemoveLink();
 
+            TryRemoveSteelBar();
+
             _numOfElementsSelected = _collectionsDirectSelected.NumberOfElements();
         }
         /// <summary>
@@ -743,7 +745,7 @@ namespace ModelManagement
             if (typeElement == ElementTypeEnum.All || typeElement == ElementTypeEnum.GeometryPointRestraint)
                 TryDeleteGeometryPointRestraint(Collections, TempColl);
             if (typeElement == ElementTypeEnum.All || typeElement == ElementTypeEnum.GeometryPanel)
-                TryDeleteGeometryPointRestraint(Collections, TempColl);
+                TryDeleteGeometryPanel(Collections, TempColl);
             if (typeElement == ElementTypeEnum.All || typeElement == ElementTypeEnum.Opening)
                 TryDeleteOpening(Collections, TempColl);
             if (typeElement == ElementTypeEnum.All || typeElement == ElementTypeEnum.Arch)
@@ -833,6 +835,8 @@ namespace ModelManagement
             Collections.Fibers.SetAllAsVisible();
 
             Collections.Bridges.SetAllAsVisible();
+
+            Collections.GeometryFibers.SetAllAsVisible();
         }
         public static void SetSelectedAsVisible(ModelLibrary.Collections Collections)
         {
@@ -1045,14 +1049,13 @@ namespace ModelManagement
             }
         }
         /// <summary>
-        /// For line references, showing only the selected ones works by hiding every line reference
-        /// that is not selected. Selected ones keep whatever visibility they already had.
+        /// For line references, the selected ones are set visible and every other one is hidden.
         /// </summary>
         private static void SetSelectedAsVisible(CommonObjectCollection.LineReferenceCollection myCollection)
         {
-            foreach (var item in myCollection.Collection.Values.Where(x => x.Selected == false))
+            foreach (var item in myCollection.Collection.Values)
             {
-                item.Visible = false;
+                item.Visible = item.Selected;
             }
         }
         /// <summary>
