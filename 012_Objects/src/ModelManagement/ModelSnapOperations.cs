@@ -317,6 +317,7 @@ namespace ModelManagement
             }
 
             List<SnapPoint> found = new List<SnapPoint>();  //se trovo un punto di snap su punto finale, mediano o vertice esco subito
+            SnapFound = new SnapPoint();
             SnapFound.SetSnap(SnapTypeEnum.None, point);
 
 
@@ -441,9 +442,13 @@ namespace ModelManagement
                         //prendo eventuali punti intersezioni con i riferimenti
                         if (SnapSetting.NearPoint || SnapSetting.OrthoPointX || SnapSetting.OrthoPointY || SnapSetting.OrthoPointZ || SnapSetting.Alignment || SnapSetting.OrthoAlignment)
                         {
-                            SnapFound = more;
-                            point = SnapFound.Point;
-                            return true;
+                            SnapPoint pick = snaps.FirstOrDefault(x => SnapSetting.NearPoint || x.SnapType != SnapTypeEnum.NearPoint);
+                            if (pick != null)
+                            {
+                                SnapFound = pick;
+                                point = SnapFound.Point;
+                                return true;
+                            }
                         }
                     }
                 }
