@@ -110,8 +110,8 @@ namespace ModelManagement {
                     #endregion results
                     break;
                 case WindowResponseTypeEnum.ZeroPointReactions:
-                    // Reactions are flagged as energy, so they are converted with the Energy unit.
-                    resultIsEnergy = true;
+                    // Reactions are flagged as global forces, so they are converted with the Force unit.
+                    resultIsGlobalMember = true;
                     centeredOnZeroPoint = false;
                     #region Results
                     if (grupObjs == null) {
@@ -153,9 +153,9 @@ namespace ModelManagement {
                     // on as null. It is also returned through the out parameter.
                     G = GetG(collections, grupObjs);
                     GetGroupObjectValues(collections, grupObjs, typeElem, an, st.Key, st.Combination, nSi, dir, responseType, G, out curv);
-                    // The message below reads grupObjs.Name even when grupObjs is null.
+                    // The message below names the model instead of a group when grupObjs is null.
                     if (curv == null) {
-                        ErrMsg += $"there aren't {typeElem} elements in {grupObjs.Name} group";
+                        ErrMsg += grupObjs == null ? $"there aren't {typeElem} elements in the model" : $"there aren't {typeElem} elements in {grupObjs.Name} group";
                     }
                     #endregion results
                     break;
