@@ -216,6 +216,7 @@ namespace ModelManagement
                                     if (ModelDesigner.Nodes.Count > 0)
                                     {
                                         Node In = ModelDesigner.Nodes.Collection.Last().Value.GetAs<Node>();
+                                        ModelStretching._elementNodeKey = null;
                                         if (In.BarrelVaultConnected.Contains(ElementSelected.Key))
                                         {
                                             ModelStretching._elementNodeKey = null;
