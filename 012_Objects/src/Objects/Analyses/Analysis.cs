@@ -834,11 +834,11 @@ namespace Objects.Analyses
 
             if (IntegrationMethod == IntegratorEnum.HHTmethod)
             {
-                // Worked example with the default alfa -0.33: gamma = 1.5 + 0.33 = 1.83 and beta =
-                // (2.33)^2 / 4 ≈ 1.357. Alfa is clamped first, so it is always within [-1, 1]
+                // Worked example with the default alfa -0.33: gamma = 0.5 + 0.33 = 0.83 and beta =
+                // (1.33)^2 / 4 ≈ 0.442. Alfa is clamped first, so it is always within [-1, 1]
                 // here.
-                DynamicGamma = 1.5f - DynamicAlfa;
-                DynamicBeta = (2 - DynamicAlfa) * (2 - DynamicAlfa) / 4.0f;
+                DynamicGamma = 0.5f - DynamicAlfa;
+                DynamicBeta = (1 - DynamicAlfa) * (1 - DynamicAlfa) / 4.0f;
             }
 
             if (IntegrationMethod == IntegratorEnum.WBZ)
