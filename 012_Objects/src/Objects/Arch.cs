@@ -1010,9 +1010,9 @@ namespace Objects
         public override float GetTopHeightVault()
         {
             // The crown top is the rise plus the key thickness. For example, Freccia 3 and
-            // ThicknessKey 0.5 give 3.5. Under a constant law ThicknessKey is hidden but is still
-            // added here.
-            return _freccia + ThicknessKey;
+            // ThicknessKey 0.5 give 3.5. Under a constant law ThicknessKey is hidden and
+            // ThicknessBase is added instead.
+            return _freccia + ((_thicknessLaw == Tipi.ThicknessLawEnum.Constant) ? _thicknessBase : ThicknessKey);
         }
 
         public override int[] GetGroupObjectsKeysList()
