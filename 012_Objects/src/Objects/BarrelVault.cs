@@ -851,9 +851,9 @@ namespace Objects
         {
             // This is the highest point of the vault: the larger of the two rises plus the
             // thickness at the key. For example, rises of 300 and 250 with a key thickness of 40
-            // give 340. With a constant law, ThicknessKey may be 0, so the result is just the
-            // larger rise.
-            return Math.Max(Freccia1, Freccia2) + ThicknessKey;
+            // give 340. With a constant law, ThicknessKey may be 0, so the single thickness
+            // ThicknessBase is added instead.
+            return Math.Max(Freccia1, Freccia2) + (ThicknessLaw == ThicknessLawEnum.Constant ? ThicknessBase : ThicknessKey);
         }
 
         public override float GetBotHeightVaultLoad()
