@@ -808,7 +808,7 @@ namespace Objects
                 if (newObj == null)
                 {
                     // Creo nuovo oggetto di tipo List<Spring> per il parametro in uscita
-                    newArray = oldArray.ConvertAll<Spring>(delegate (Spring p) { return p; });
+                    newArray = oldArray.ConvertAll<Spring>(delegate (Spring p) { return CopyFrom(p) as Spring; });
                 }
                 else
                 {
@@ -876,7 +876,7 @@ namespace Objects
                 if (newObj == null)
                 {
                     // Creo nuovo oggetto di tipo List<AfferenceMatrix> per il parametro in uscita
-                    newArray = oldArray.ConvertAll<AfferenceMatrix>(delegate (AfferenceMatrix p) { return p; });
+                    newArray = oldArray.ConvertAll<AfferenceMatrix>(delegate (AfferenceMatrix p) { return CopyFrom(p) as AfferenceMatrix; });
                 }
                 else
                 {
@@ -995,6 +995,12 @@ namespace Objects
                 newObj = (oldObj as Vector).theData == null ? new Vector() : new Vector(oldObj as Vector);
             }
 
+            else if (oldObj is PropertyDescriptorCollection)
+            {
+                // La collezione di proprietà dinamiche viene ricreata con gli stessi descrittori
+                PropertyDescriptorCollection oldCollection = (oldObj as PropertyDescriptorCollection);
+                newObj = new PropertyDescriptorCollection(oldCollection.Cast<PropertyDescriptor>().ToArray(), false);
+            }
             else if (oldObj.GetType().IsValueType)
             {
                 // Se è un valore semplice come double.
