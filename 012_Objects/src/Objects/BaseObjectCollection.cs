@@ -54,8 +54,10 @@ namespace Objects
             {
                 // The key is assigned before adding, so the object and its dictionary entry always
                 // carry the same number.
-                Object.Key = newKey;
-                _collection.TryAdd(Object.Key, Object);
+                do
+                {
+                    Object.Key = newKey;
+                } while (!_collection.TryAdd(Object.Key, Object));
             }
         }
         public void Insert(int key, BaseObject Object)
