@@ -994,7 +994,6 @@ namespace Objects.ComputationalElements
                     }
                 }
                 double TempIntStiffness = (Collections.Templates[sl.SectionKey] as SlabCompositeSectionTemplate).GetH();
-                TempIntStiffness = 5.0;
 
                 // K holds only this point's contribution. It is zeroed each time and then
                 // accumulated into K_temp, so K_temp is the sum over all seven points.
@@ -1058,10 +1057,9 @@ namespace Objects.ComputationalElements
             SetGeometry(p);
             n_nodi_EF = 6;
             CreaMesh();
-            // U is sized 16 here, larger than the 10 condensed dofs of a four-NodeC slab. Loops
-            // that run to U's length (UpdateDomain, SetResistingForce) therefore also depend on
-            // Aff and F having that many entries.
-            Status.U = new double[16];
+            // U is sized to the condensed dofs, 10 for a four-NodeC slab, so loops that run to
+            // U's length (UpdateDomain, SetResistingForce) match the rows of Aff and K.
+            Status.U = new double[GetDimAff()];
             return true;
         }
 
@@ -1081,11 +1079,6 @@ namespace Objects.ComputationalElements
             double Niyx = tSlab.Niyx;
             double G = tSlab.G;
             double[,] d1 = new double[3, 3];
-            Ex = 500.0;
-            Ey = 500.0;
-            G = 500.0;
-            Nixy = 0.15;
-            Niyx = 0.15;
             d1[0, 0] = Ex / (1 - Nixy * Niyx);
             d1[1, 1] = Ey / (1 - Nixy * Niyx);
             d1[2, 2] = G;
@@ -1357,7 +1350,7 @@ namespace Objects.ComputationalElements
                 if (!IsExtruded)
                 {
                     // The vertex array has its first point duplicated (see GetPatchVertices), so
-                    // vert[0..3] covers only the first three corners.
+                    // the corners are vert[1..4].
                     Vector3[] vert = GetPatchVertices(true, IsExtruded,
                       IsShrink, ModelDrawer.SlabSettings.ShrinkDistance);
                     Vector3 max = vert.First(), min = vert.First();
@@ -1369,7 +1362,7 @@ namespace Objects.ComputationalElements
                     BoundingBox s = new BoundingBox(min, max);
                     if (s.Intersects(ray) != null)
                     {
-                        PickingEngine.RayIntersectsPatch(ref ray, ref vert[0], ref vert[1], ref vert[2], ref vert[3], ref DistanceCurrent);
+                        PickingEngine.RayIntersectsPatch(ref ray, ref vert[1], ref vert[2], ref vert[3], ref vert[4], ref DistanceCurrent);
                         CheckDistance(ref Distance, DistanceCurrent);
                     }
                     vert = null;
@@ -3113,15 +3106,16 @@ namespace Objects.ComputationalElements
         #endregion
 
         /// <summary>
-        /// The four points carry no duplicated first entry, so DisplacementsCurrent pairs points 0
-        /// and 1 both with NodeC 0 and point 3 with NodeC 2.
+        /// A duplicated first entry is added so DisplacementsCurrent pairs corner i with NodeC i;
+        /// it is dropped from the returned four points.
         /// </summary>
         public Vector3[] GetNodeDisplacement(Collections collections)
         {
-            Vector3[] points = new Vector3[4];
+            Vector3[] points = new Vector3[5];
             for (int i = 0; i < 4; i++)
-                points[i] = collections.Nodes.Get(NodeKeys[i]).GetAs<Node>().Point;
-            points = DisplacementsCurrent(collections, 1f, points, true);
+                points[i + 1] = collections.Nodes.Get(NodeKeys[i]).GetAs<Node>().Point;
+            points[0] = points[1];
+            points = DisplacementsCurrent(collections, 1f, points, true).Skip(1).ToArray();
             return points;
         }
 
