@@ -1137,8 +1137,11 @@ namespace Objects
 
             // Only the listed geometry, mesh, thickness and material fields are taken from the
             // parent. Everything not assigned here keeps this element's own value.
+            _freccia = parent.Freccia;
             _freccia1 = parent.Freccia1;
             _freccia2 = parent.Freccia2;
+            _freccia3 = parent.Freccia3;
+            _freccia4 = parent.Freccia4;
             _quadLengthMax = parent.QuadLengthMax;
             _quadNumMin1 = parent.QuadNumMin1;
             _quadNumMin2 = parent.QuadNumMin2;
@@ -1172,7 +1175,8 @@ namespace Objects
         {
             // Top of the vault is the rise plus the key-section thickness. Example: rise 2.5 and
             // key thickness 0.3 give 2.8. The side rises Freccia1..Freccia4 are not used here.
-            return _freccia + ThicknessKey;
+            // Under a constant law ThicknessKey is hidden and ThicknessBase is added instead.
+            return _freccia + (_thicknessLaw == ThicknessLawEnum.Constant ? _thicknessBase : ThicknessKey);
         }
 
         public override float GetTopHeightVaultLoad()
