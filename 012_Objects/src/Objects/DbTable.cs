@@ -1776,7 +1776,7 @@ namespace Objects
 
         /// <summary>
         /// Maps a template kind to the table that holds templates of that kind. Any kind not
-        /// listed, for example DoubleTSectionTemplate, SlabLatCASectionTemplate, StageItem or
+        /// listed, for example StageItem or
         /// Vehicle, returns an empty string rather than throwing. Callers must treat an empty
         /// result as "no table".
         /// </summary>
@@ -1814,6 +1814,12 @@ namespace Objects
 
                 case PurposeTypeEnum.GeotecnicalMaterial:
                     return GeotecnicalMaterial;
+
+                case PurposeTypeEnum.Sezioni_Asta_DoppioT:
+                    return DoubleTSectionTemplate;
+
+                case PurposeTypeEnum.SlabLatCaSectionTemplate:
+                    return SlabLatCaSectionTemplate;
 
                 // All six load template kinds share one table, so rows in LoadTemplate are told
                 // apart by something other than the table name.
