@@ -319,19 +319,18 @@ namespace Objects
         /// </summary>
         public IEnumerable<ComputationalElement> Children
         {
-            // Every key getter returns null in this base class, so enumerating Children here
-            // throws NullReferenceException unless a subclass overrides the getters it uses.
+            // Every key getter returns null in this base class; a null list is treated as empty.
             get
             {
                 Collections collections = Model.GetIstance().Collections;
-                foreach (int key in GetQuadKeysList()) yield return collections.Quads[key];
-                foreach (int key in GetVertexKeysList()) yield return collections.Vertices[key];
-                foreach (int key in GetTrussKeysList()) yield return collections.Truss[key];
-                foreach (int key in GetFiberKeysList()) yield return collections.Fibers[key];
-                foreach (int key in GetSolidKeysList()) yield return collections.Solids[key];
-                foreach (int key in GetFrameKeysList()) yield return collections.Frames[key];
-                foreach (int key in GetRestraintKeysList()) yield return collections.Restraints[key];
-                foreach (int key in GetSlabKeysList()) yield return collections.Slabs[key];
+                foreach (int key in GetQuadKeysList() ?? new List<int>()) yield return collections.Quads[key];
+                foreach (int key in GetVertexKeysList() ?? new List<int>()) yield return collections.Vertices[key];
+                foreach (int key in GetTrussKeysList() ?? new List<int>()) yield return collections.Truss[key];
+                foreach (int key in GetFiberKeysList() ?? new List<int>()) yield return collections.Fibers[key];
+                foreach (int key in GetSolidKeysList() ?? new List<int>()) yield return collections.Solids[key];
+                foreach (int key in GetFrameKeysList() ?? new List<int>()) yield return collections.Frames[key];
+                foreach (int key in GetRestraintKeysList() ?? new List<int>()) yield return collections.Restraints[key];
+                foreach (int key in GetSlabKeysList() ?? new List<int>()) yield return collections.Slabs[key];
             }
         }
 
