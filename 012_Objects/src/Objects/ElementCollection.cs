@@ -136,9 +136,8 @@ namespace Objects
         /// </summary>
         public void Insert(int key, T Element, bool addEventsHandler = true)
         {
-            // The lock is on the element, not on _collection, so it does not guard the dictionary
-            // against an Insert or Update running at the same time.
-            lock (Element)
+            // The lock is on _collection, the same one Insert and Update take.
+            lock (_collection)
             {
                 _collection[key] = Element;
 
