@@ -179,11 +179,10 @@ namespace Objects
         /// </summary>
         public void SetSelectedAsVisible()
         {
-            // Selected elements are not set visible here; only the others are hidden, so selected
-            // items that were already hidden stay hidden.
-            foreach (var item in elements.Where(x => !x.Selected))
+            // Selected elements are set visible and the others are hidden.
+            foreach (var item in elements)
             {
-                item.Visible = false;
+                item.Visible = item.Selected;
             }
         }
 
