@@ -765,6 +765,7 @@ namespace Objects.ElementStates
                             spr.Fy[1] = Math.Max(spr.Fy[1], Math.Abs(_fy[1]));
 
                             //SpringCoulomb03 ----------------
+                            spr.CmomMax = Math.Max(spr.CmomMax, Math.Abs(_CmomMax));
                             spr.CmomMin = Math.Max(spr.CmomMin, Math.Abs(_CmomMin));
                             spr.CrotLimPu = Math.Max(spr.CrotLimPu, Math.Abs(_CrotLimPu));
                             spr.CrotLimNu = Math.Max(spr.CrotLimNu, Math.Abs(_CrotLimNu));
@@ -956,6 +957,7 @@ namespace Objects.ElementStates
                             spr.Fy[0] = _fy[0];
                             spr.Fy[1] = _fy[1];
                             //SpringCoulomb03 ----------------
+                            spr.CmomMax = _CmomMax;
                             spr.CmomMin = _CmomMin;
                             spr.CrotLimPu = _CrotLimPu;
                             spr.CrotLimNu = _CrotLimNu;
