@@ -150,7 +150,7 @@ namespace Objects
             if (walk == null)
             {
                 Logger.Log($"Unable to apply internal constraint for Fiber element {myFiber.Name} because it's missing master element {myFiber.MasterElementType.ToString()} {myFiber.MasterElementKey.ToString()}", DebugLevel.Serious);
-                myFiber.ComputeAff(gdl);
+                MatrixManager.AfferenceMatrix.ComputeAff(myFiber.Aff, gdl, myFiber.GetDimAffTot());
                 return myFiber.GetDimAffTot();
             }
 
