@@ -462,7 +462,7 @@ namespace Objects
                 }
 
                 //Identify the new points of the quad = the point of intersection between the rays starting from the corners bending them toward the normal of the quad - BENDING THE QUAD.
-                for (int j = 0; j < 3; j++)
+                for (int j = 0; j < 4; j++)
                 {
                      
                     tmpRay = new Ray(q.VInt[k, j], tmpN1);                              //the ray is piercing the segment...
