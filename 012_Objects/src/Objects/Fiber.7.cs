@@ -337,8 +337,8 @@ namespace Objects
                         SLpoint[i].Y = SL.F[0].Y * ((1 - GaussCoordinate[i]) / 2) + SL.F[1].Y * ((1 + GaussCoordinate[i]) / 2);
                         SLpoint[i].Z = SL.F[0].Z * ((1 - GaussCoordinate[i]) / 2) + SL.F[1].Z * ((1 + GaussCoordinate[i]) / 2);
 
-                        ShapeFnEpsilon[i] = Epsilon[0] * (1 - GaussCoordinate[i]) / 2 + Epsilon[1] * (1 - GaussCoordinate[i]) / 2;
-                        ShapeFnNu[i] = Nu[0] * (1 - GaussCoordinate[i]) / 2 + Nu[1] * (1 - GaussCoordinate[i]) / 2;
+                        ShapeFnEpsilon[i] = Epsilon[0] * (1 - GaussCoordinate[i]) / 2 + Epsilon[1] * (1 + GaussCoordinate[i]) / 2;
+                        ShapeFnNu[i] = Nu[0] * (1 - GaussCoordinate[i]) / 2 + Nu[1] * (1 + GaussCoordinate[i]) / 2;
 
                         for (int k = 0; k < 3; k++)
                         {
@@ -703,7 +703,7 @@ namespace Objects
                                + thisF.MasterElementType.ToString() + " " + thisF.MasterElementKey.ToString(),
                         DebugLevel.Minimum);
 
-                    thisF.ComputeAff(gdl);
+                    AfferenceMatrix.ComputeAff(thisF.Aff, gdl, thisF.GetDimAffTot());
                     return thisF.GetDimAffTot();
                 }
 
