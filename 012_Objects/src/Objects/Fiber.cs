@@ -769,9 +769,8 @@ namespace Objects
         [Serialize]
         public double U5
         {
-            // Only this rotation is scaled by 57.29578, the degrees-per-radian factor, so a value
-            // of 0.01 shows as about 0.573. U4 and U6 return the stored value unscaled.
-            get { return this._status.U[4] * 57.29578f; }
+            // Like U4 and U6, this rotation returns the stored value unscaled.
+            get { return this._status.U[4]; }
         }
 
         [Category("Response")]
