@@ -1798,8 +1798,8 @@ namespace Objects
             B[5] = -ComputeN(2, 2, x, _BetaStarY);
             B[6] = ComputeN(3, 2, x, _BetaStarY);
             B[7] = -ComputeN(4, 2, x, _BetaStarY);
-            B[8] = ComputeN(11, 1, x, _TbetaX);
-            B[9] = ComputeN(11, 1, x, _TbetaT);
+            B[8] = ComputeN(11, 1, x, _BetaStarX);
+            B[9] = ComputeN(11, 1, x, _BetaStarT);
             B[10] = 0;
             B[11] = 0;
             return B;
@@ -3410,7 +3410,7 @@ namespace Objects
                 }
                 else if (gdl[2] < 4)
                 {
-                    U[0] = ff.Status.dU_int_fless12[gdl[2] - 4];
+                    U[0] = ff.Status.dU_int_fless12[gdl[0] - 4];
                     U[1] = ff.Status.dU[2];
                 }
                 else
@@ -3450,7 +3450,7 @@ namespace Objects
                 }
                 else if (gdl[2] < 4)
                 {
-                    U[0] = ff.Status.dU_int_fless13[gdl[2] - 4];
+                    U[0] = ff.Status.dU_int_fless13[gdl[0] - 4];
                     U[1] = ff.Status.dU[6];
                 }
                 else
