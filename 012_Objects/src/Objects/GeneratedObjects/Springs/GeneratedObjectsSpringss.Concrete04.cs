@@ -465,9 +465,10 @@ namespace Objects.GeneratedObjects.Springs
             } //end if
 
             // Exponential softening runs from fct at cracking down to fct*beta at etu. For
-            // example, beta 0.1 leaves 10% of fct at etu. log(beta) needs beta greater than zero.
+            // example, beta 0.1 leaves 10% of fct at etu. With beta 0, log(beta) is not finite,
+            // so the tangent is set to 0.
             Tstress = fct * pow(beta, ((Tstrain - EnvelopeStrain) / (etu - EnvelopeStrain)));
-            Ttangent = fct * pow(beta, ((Tstrain - EnvelopeStrain) / (etu - EnvelopeStrain))) * log(beta) /
+            Ttangent = beta == 0 ? 0.0 : fct * pow(beta, ((Tstrain - EnvelopeStrain) / (etu - EnvelopeStrain))) * log(beta) /
                        (etu - EnvelopeStrain);
         }
 
