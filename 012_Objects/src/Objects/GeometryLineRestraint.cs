@@ -551,10 +551,11 @@ namespace Objects
             _nodeKeys[0] = n1Key;
             _nodeKeys[1] = n2Key;
 
-            // The fields are written directly, so unlike the Alignment setter no offset or refresh
-            // is applied here. Dy stays at the value _init gave it, 0.
+            // The fields are written directly, so unlike the Alignment setter no refresh is
+            // applied here. Dy is then computed from the alignment and B.
             _alignment = Align;
             _b = B;
+            this.SetAlignment(_alignment);
             this.H = H;
             // Both node normals start as the horizontal normal v2 of the edge.
             this.SetNormal(0, v2);
