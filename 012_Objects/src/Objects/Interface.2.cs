@@ -311,6 +311,7 @@ namespace Objects
                 nG = n1 + (float)lf * ReferenceSystem.e1;
             else
                 nG = n1 + (float)(Length - lf) * ReferenceSystem.e1;
+            braccio = NodeKeys[0] == JN_cg ? lf : Length - lf;
         }
 
         public virtual void GetFiberVertexesByPosition(ref Vector3[] punti_fibra, int idxSpr, int idxRow)
@@ -569,6 +570,8 @@ namespace Objects
                 else
                     ending = true;
             }
+            if (ending)
+                idx(i, ref row, ref col);
         }
 
         public override int[] GetNodeKeysList()
