@@ -242,9 +242,9 @@ namespace Objects
                         Single tau = Convert.ToSingle(Slid.GetStress()) * sgnTau;
                         Single tauOut = Convert.ToSingle(SlidOut.GetStress()) * sgnTau;
 
-                        // M13 is assigned, not accumulated, so successive calls keep only the last
-                        // interface's shear. The diagonal terms do accumulate.
-                        ret.M13 = tau * Vector3.Dot(Ri.e1, Rj.e1) + tauOut * Vector3.Dot(Ri.e3, Rj.e1) + tau * Vector3.Dot(Ri.e1, Rj.e3) + tauOut * Vector3.Dot(Ri.e3, Rj.e3);
+                        // M13 is accumulated like the diagonal terms, so successive calls sum the
+                        // shear of every interface.
+                        ret.M13 += tau * Vector3.Dot(Ri.e1, Rj.e1) + tauOut * Vector3.Dot(Ri.e3, Rj.e1) + tau * Vector3.Dot(Ri.e1, Rj.e3) + tauOut * Vector3.Dot(Ri.e3, Rj.e3);
                         ret.M31 = ret.M13;
                     }
                     break;
