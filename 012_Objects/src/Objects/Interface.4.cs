@@ -353,9 +353,11 @@ namespace Objects
                 // one, re-expressing every freedom in terms of the next level's boundary freedoms
                 // at each step; the loop relies on the interface partition being an ancestor of
                 // the parent's.
+                // Only the Aff slots this parent's ComputeInterfaceAfference fills are expanded.
+                int[] slots = index == 0 ? new int[] { 0, 1, 4, 6, 8, 9 } : new int[] { 2, 3, 5, 7, 10, 11 };
                 for (Partition adesso = parent.partition; adesso != partition; adesso = adesso.parent)
                 {
-                    foreach (var item in Aff)
+                    foreach (var item in slots.Select(s => Aff[s]))
                     {
                         int count = item.Gdl.Count;
                         // The old lists are copied before Clear so the expansion reads the
@@ -402,13 +404,13 @@ namespace Objects
             {
                 Partition adesso = parent.partition;
                 AfferenceMatrix[] listaInd;
-                // The Aff slots tied to the first parent are 0, 1, 4, 7, 8 and 9 and those tied to
-                // the second are 2, 3, 5, 6, 10 and 11, so each parent rewrites only its own
+                // The Aff slots tied to the first parent are 0, 1, 4, 6, 8 and 9 and those tied to
+                // the second are 2, 3, 5, 7, 10 and 11, so each parent rewrites only its own
                 // freedoms.
                 if (index == 0)
-                    listaInd = new AfferenceMatrix[] { Aff[0], Aff[1], Aff[4], Aff[7], Aff[8], Aff[9] };
+                    listaInd = new AfferenceMatrix[] { Aff[0], Aff[1], Aff[4], Aff[6], Aff[8], Aff[9] };
                 else
-                    listaInd = new AfferenceMatrix[] { Aff[2], Aff[3], Aff[5], Aff[6], Aff[10], Aff[11] };
+                    listaInd = new AfferenceMatrix[] { Aff[2], Aff[3], Aff[5], Aff[7], Aff[10], Aff[11] };
                 // A do-while always runs at least one level, which is correct only because the
                 // check above guarantees the two partitions differ.
                 do
