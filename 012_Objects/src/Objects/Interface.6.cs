@@ -752,6 +752,8 @@ namespace Objects
                     I.Trasv_2[index] = ObjectCopier.Clone(s1[1]);
                 }
 
+                index++;
+
             }
 
             /*********************************************************************
@@ -861,8 +863,8 @@ namespace Objects
                 I.SlidOutPlan[0].Area = polygon.Area / 2;
                 I.SlidOutPlan[1].Area = polygon.Area / 2;
 
-                SpringOperations.SetInterfaceSlidSpring(e1, I.ReferenceSystem, 0, 0, Xna.Vector3.Zero,
-                                                              Xna.Vector3.Zero, I, law1[5], s3[1], ModelOperations.CheckTorsionalModel(), indFace2, UseL_Sliding);
+                SpringOperations.SetInterfaceSlidSpring(e2, I.ReferenceSystem, 0, 0, Xna.Vector3.Zero,
+                                                              Xna.Vector3.Zero, I, law2[5], s3[1], ModelOperations.CheckTorsionalModel(), indFace2, UseL_Sliding);
                 I.SlidOutPlan[2] = ObjectCopier.Clone(s3[1]);
                 I.SlidOutPlan[3] = ObjectCopier.Clone(s3[1]);
 
