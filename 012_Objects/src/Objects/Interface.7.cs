@@ -150,7 +150,6 @@ namespace Objects
                     case 2:
                     case 3:
                         law2[5].PropOrthotropyParameter(e2, I, law2[6]);
-                        law2[5] = law2[6];
                         break;
                     case 4:
                     case 5:
@@ -689,10 +688,18 @@ namespace Objects
             }
 
             // After the displacements are accumulated, every spring group is reset to its
-            // committed state; Trasv_2 is not reset here.
+            // committed state.
             for (int ii = 0; ii < Trasv_1.Count; ii++)
             {
                 Trasv_1[ii].RevertToLastCommit();
+            }
+
+            if (Trasv_2 != null)
+            {
+                for (int ii = 0; ii < Trasv_2.Count; ii++)
+                {
+                    Trasv_2[ii].RevertToLastCommit();
+                }
             }
 
             for (int ii = 0; ii < Slid.Count; ii++)
