@@ -30,7 +30,7 @@ namespace Objects {
                 for (int i = 0; i < 6; i++)
                 {
                     vNodeList[i] = quad.GetNodeList(i, out vn1[i], out vn2[i], out vn1Key[i], out vn2Key[i]);
-                    foreach (var p in vn1)
+                    foreach (var p in vn1.Take(i + 1))
                     {
                         Pos p1 = p.ToPlot();
                         if (Defs.IsNull(pMin.x) || pMin.x > p1.x) pMin.x = p1.x;
@@ -41,7 +41,7 @@ namespace Objects {
                         if (Defs.IsNull(pMax.y) || pMax.y < p1.y) pMax.y = p1.y;
                         if (Defs.IsNull(pMax.z) || pMax.z < p1.z) pMax.z = p1.z;
                     }
-                    foreach (var p in vn2)
+                    foreach (var p in vn2.Take(i + 1))
                     {
                         Pos p1 = p.ToPlot();
                         if (Defs.IsNull(pMin.x) || pMin.x > p1.x) pMin.x = p1.x;
@@ -281,7 +281,7 @@ namespace Objects {
 				if (idx == 0) {
 					dRes = -1;
 				} else if (idx == 1) {
-					dRes = -Length / 2 + e;
+					dRes = Length / 2 - e;
 				} else if (idx == 2) {
 					dRes = e / Length;
 				}
