@@ -544,7 +544,7 @@ namespace Objects {
             // thicknesses are zero, the denominator is zero and the result is NaN.
             copyBaryCenter = (float)Length * (copyMaxTh + (2 * otherTh)) / (3 * (copyMaxTh + otherTh));
             // Offsets run from n1 along e1. When the thicker end is not NodeKeys[0], the distance
-            // is mirrored to Length minus the value. The braccio parameter is never assigned here.
+            // is mirrored to Length minus the value; braccio returns that offset.
             if (NodeKeys[0] == baryCenterNodeKey) {
                 nG = n1 + ((float)copyBaryCenter * ReferenceSystem.e1);
             }
@@ -552,6 +552,7 @@ namespace Objects {
                 nG = n1 + ((float)(Length - copyBaryCenter) * ReferenceSystem.e1);
 
             }
+            braccio = NodeKeys[0] == baryCenterNodeKey ? copyBaryCenter : Length - copyBaryCenter;
 
         }
         /// <summary>
@@ -1186,9 +1187,9 @@ namespace Objects {
             int[] idx_F_intTmp = new int[2];
 
             #region Implementation
-            // Clears only 12 + NI entries, while the loops below write up to 12 + 6*NI. Entries
+            // Clears the 12 + 6*NI entries that the loops below write. Entries
             // beyond that range keep whatever the caller left in them.
-            for (j = 0; j < 12 + f.NI; j++) {
+            for (j = 0; j < 12 + 6 * f.NI; j++) {
                 F[j] = 0d;
             }
 
@@ -1321,7 +1322,7 @@ namespace Objects {
 
             F.Zero();
             double[] F_outsideFrame = new double[6 * number];
-            double[] resForce_insideFrame = new double[18];
+            double[] resForce_insideFrame = new double[6 * frame.NI + 12];
             double[] F_intTmp = new double[12];//12 = 6 forze generalizzate * 2 nodi
 
             #region PerocLogic
@@ -1367,7 +1368,7 @@ namespace Objects {
 
             // Static condensation: resisting force -= K12 * K22^-1 * F_internal, which removes the
             // frame's internal degrees of freedom. This is O(rows * (6n)^2) per call, and the
-            // fixed 18-entry buffer assumes NI is 1.
+            // buffer holds all 6*NI + 12 rows.
             for (int i = 0; i < 6 * frame.NI + 12; i++) {
                 for (int j = 0; j < 6 * number; j++) {
                     for (int k = 0; k < 6 * number; k++) {
@@ -1409,7 +1410,7 @@ namespace Objects {
             // the first 18 entries are written.
             double[] F_tmp = new double[DimAffTot + 12 * frame.NI];
             double[] F_outsideFrame = new double[6 * number];
-            double[] resForce_insideFrame = new double[18];
+            double[] resForce_insideFrame = new double[6 * frame.NI + 12];
             double[] F_intTmp = new double[12];//12 = 6 forze generalizzate * 2 nodi
 
             #region PerocLogic
