@@ -285,14 +285,14 @@ namespace Objects
             // The twelve displacement responses are toggled together with the six resultants, so
             // they are all shown or hidden as one group.
             for (var i = 1; i <= 12; i++)
-                SetBrowsableAttribute(typeof(Interface), "U" + i, browsable);
+                SetBrowsableAttribute(typeof(InterfacePoligonal), "U" + i, browsable);
 
-            SetBrowsableAttribute(typeof(Interface), "R1", browsable);
-            SetBrowsableAttribute(typeof(Interface), "R2", browsable);
-            SetBrowsableAttribute(typeof(Interface), "R3", browsable);
-            SetBrowsableAttribute(typeof(Interface), "M1", browsable);
-            SetBrowsableAttribute(typeof(Interface), "M2", browsable);
-            SetBrowsableAttribute(typeof(Interface), "M3", browsable);
+            SetBrowsableAttribute(typeof(InterfacePoligonal), "R1", browsable);
+            SetBrowsableAttribute(typeof(InterfacePoligonal), "R2", browsable);
+            SetBrowsableAttribute(typeof(InterfacePoligonal), "R3", browsable);
+            SetBrowsableAttribute(typeof(InterfacePoligonal), "M1", browsable);
+            SetBrowsableAttribute(typeof(InterfacePoligonal), "M2", browsable);
+            SetBrowsableAttribute(typeof(InterfacePoligonal), "M3", browsable);
         }
 
         [Category("Response"),
@@ -638,6 +638,8 @@ namespace Objects
             // Altrimenti (ho scelto il nodo finale)
                 nG = n1 + (float)(Length - braccioCalcolato) * ReferenceSystem.e1;
             }
+            // braccio is nG's coordinate along e1, measured from n1.
+            braccio = NodeKeys[0] == iThick ? braccioCalcolato : Length - braccioCalcolato;
         }
 
         /// <summary>
