@@ -113,8 +113,8 @@ namespace Objects.Loads
         public void CopyFrom(LoadCombination m)
         {
             // GetFields() without binding flags returns public fields only, so this copies the
-            // public items list. Properties and their private backing fields, Coefficient
-            // included, are not copied. Values are assigned by reference.
+            // public items list. Description, LimitState and Coefficient are copied after it.
+            // Values are assigned by reference.
             FieldInfo[] _fields = m.GetType().GetFields();
             foreach (FieldInfo field in _fields)
             {
@@ -123,6 +123,9 @@ namespace Objects.Loads
                     field.SetValue(this, field.GetValue(m));
                 }
             }
+            this._description = m._description;
+            this._limitState = m._limitState;
+            this._coefficient = m._coefficient;
 
         }
         /// <summary>
@@ -166,18 +169,31 @@ namespace Objects.Loads
         public bool IsSame(LoadCombination lc)
         {
             bool _Eguale = true;
-            // Only public fields are compared, using Equals, so items matches only when both
-            // objects refer to the same list. A null field value in lc throws.
+            // Public fields are compared using Equals, so items matches only when both
+            // objects refer to the same list. Name, limit state and coefficient cells are compared too.
             FieldInfo[] _fieldsNew = lc.GetType().GetFields();
             foreach (FieldInfo field in _fieldsNew)
             {
-                if (!field.GetValue(lc).Equals(field.GetValue(this)))
+                if (!object.Equals(field.GetValue(lc), field.GetValue(this)))
                 {
                     _Eguale = false;
                 }
             }
+            if (_name != lc._name || _limitState != lc._limitState || !SameTable(_coefficient, lc._coefficient))
+            {
+                _Eguale = false;
+            }
             return _Eguale;
 
+        }
+        private static bool SameTable(DataTable a, DataTable b)
+        {
+            if (a == null || b == null) return a == b;
+            if (a.Rows.Count != b.Rows.Count || a.Columns.Count != b.Columns.Count) return false;
+            for (int r = 0; r < a.Rows.Count; r++)
+                for (int c = 0; c < a.Columns.Count; c++)
+                    if (!object.Equals(a.Rows[r][c], b.Rows[r][c])) return false;
+            return true;
         }
         /// <summary>
         /// Inizializzazioni
