@@ -146,9 +146,9 @@ namespace Objects.Loads
                     }
                     else
                     {
-                        // A non-numeric name throws here, which ends the whole conversion with
-                        // only the items gathered so far.
-                        combination = Convert.ToInt32(SubComboName);
+                        // A non-numeric name gives 0, the same default SetDataTableFromList uses.
+                        if (!int.TryParse(SubComboName, out combination))
+                            combination = 0;
                     }
 
                     // Skips column 0 and the three trailing columns, which must be present.
