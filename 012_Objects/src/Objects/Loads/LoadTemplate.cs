@@ -249,15 +249,16 @@ namespace Objects.Loads
 
         public void CopyFrom(LoadTemplate l)
         {
-            // GetFields returns only public fields; the auto-properties and private fields are not
-            // copied by this loop, and fields named Id and Name are skipped so the target keeps
-            // its own identity.
-            var fi= l.GetType().GetFields();
-            foreach (FieldInfo fieldInfo in fi)
+            // Copies the public properties with a public setter and the NameBradevia field; Key and
+            // Name are skipped so the target keeps its own identity.
+            var fi= typeof(LoadTemplate).GetProperties();
+            foreach (PropertyInfo fieldInfo in fi)
             {
-                if (fieldInfo.Name == "Id" || fieldInfo.Name == "Name") continue;
-                fieldInfo.SetValue(this, fieldInfo.GetValue(l));
+                if (fieldInfo.Name == "Key" || fieldInfo.Name == "Name") continue;
+                if (fieldInfo.GetSetMethod() == null || fieldInfo.GetIndexParameters().Length > 0) continue;
+                fieldInfo.SetValue(this, fieldInfo.GetValue(l, null), null);
             }
+            NameBradevia = l.NameBradevia;
         }
 
     }
