@@ -292,9 +292,10 @@ namespace Objects.Loads
                     Logger.Log(@"Error in LoadTemplateItem>Dir(Element el): caso non previsto", DebugLevel.Exception);
                     break;
             }
-            // Normalizing a zero vector yields NaN components in XNA, which happens for local
-            // directions with no element and for the unrecognized cases logged above.
-            directionLoad.Normalize();
+            // Normalizing a zero vector yields NaN components in XNA, so a zero vector (local
+            // directions with no element and the unrecognized cases logged above) is returned as is.
+            if (directionLoad != Vector3.Zero)
+                directionLoad.Normalize();
             return directionLoad;
         }
 
