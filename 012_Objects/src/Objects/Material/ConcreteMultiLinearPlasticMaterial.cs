@@ -227,10 +227,10 @@ namespace Objects.Material
 
         spring = sm_Concrete;
 
-        // ParentKey is set to this material's Key, and the ParentKey argument is not used.
+        // ParentKey is set from the ParentKey argument.
         spring.SpringPurpose = SpringPurpose;
         spring.Key = id;
-        spring.ParentKey = Key;
+        spring.ParentKey = ParentKey;
         spring.ParentType = ParentType;
     }
 
