@@ -159,11 +159,11 @@ public class MomentCurvature : MaterialBase
         _momentCurvatureValues.Add(_momVal);
         _momVal = new MomentCurvatureValue() { Key = 1, Curv = 0f, Mom = 264000, ParentKey = this.Key };
         _momentCurvatureValues.Add(_momVal);
-        _momVal = new MomentCurvatureValue() { Key = 1, Curv = 4.24214E-05f, Mom = 328000, ParentKey = this.Key };
+        _momVal = new MomentCurvatureValue() { Key = 2, Curv = 4.24214E-05f, Mom = 328000, ParentKey = this.Key };
         _momentCurvatureValues.Add(_momVal);
-        _momVal = new MomentCurvatureValue() { Key = 1, Curv = 9.57977E-05f, Mom = 344000, ParentKey = this.Key };
+        _momVal = new MomentCurvatureValue() { Key = 3, Curv = 9.57977E-05f, Mom = 344000, ParentKey = this.Key };
         _momentCurvatureValues.Add(_momVal);
-        _momVal = new MomentCurvatureValue() { Key = 1, Curv = 0.0001782f, Mom = 344000, ParentKey = this.Key };
+        _momVal = new MomentCurvatureValue() { Key = 4, Curv = 0.0001782f, Mom = 344000, ParentKey = this.Key };
         _momentCurvatureValues.Add(_momVal);
         // PurposeType is what marks this material as a curvature law rather than a stress–strain
         // law.
