@@ -245,7 +245,7 @@ public class SteelMaterial : MaterialBase
 
     private float _a3;
 
-    private float _a4;
+    private float _a4 = 1.0f;
 
     [SavedToDb("dbo.MaterialsSteel")]
     [Serialize]
@@ -342,7 +342,7 @@ public class SteelMaterial : MaterialBase
         {
             spring.SpringPurpose = SpringPurpose;
             spring.Key = id;
-            spring.ParentKey = this.Key;
+            spring.ParentKey = ParentKey;
             spring.ParentType = ParentType;
         }
     }
