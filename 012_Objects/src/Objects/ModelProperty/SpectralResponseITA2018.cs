@@ -554,6 +554,16 @@ namespace Objects.ModelProperty
                         f0[j] = (f0T[0, j] / dis[0] + f0T[1, j] / dis[1] + f0T[2, j] / dis[2] + f0T[3, j] / dis[3]) / (1 / dis[0] + 1 / dis[1] + 1 / dis[2] + 1 / dis[3]);
                         tc[j] = (tcT[0, j] / dis[0] + tcT[1, j] / dis[1] + tcT[2, j] / dis[2] + tcT[3, j] / dis[3]) / (1 / dis[0] + 1 / dis[1] + 1 / dis[2] + 1 / dis[3]);
                     }
+                    int exact = Array.IndexOf(dis, 0f);
+                    if (exact >= 0)
+                    {
+                        for (j = 0; j <= 8; j++)
+                        {
+                            ag[j] = agT[exact, j];
+                            f0[j] = f0T[exact, j];
+                            tc[j] = tcT[exact, j];
+                        }
+                    }
                     // The amplifier scales only ag; F0 and Tc* are left unchanged. It is applied
                     // only on the grid branch, not for island tables.
                     if (PGAAmplifier!=1)
@@ -943,7 +953,7 @@ namespace Objects.ModelProperty
 
         public override string PvrToString()
         {
-            return Operations.ArrotondaNumero(_Pvr, 0) + "%";
+            return Operations.ArrotondaNumero(_Pvr * 100, 0) + "%";
         }
 
         public override float getTr()
