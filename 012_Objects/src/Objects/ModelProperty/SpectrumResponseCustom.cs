@@ -48,7 +48,7 @@ namespace Objects.ModelProperty
         /// <summary>
         /// Tempo di ritorno del sisma di riferimento.
         /// </summary>
-        [Serialize, SavedToDb("dbo.SpectrumResponseITA2018"), Browsable(false)]
+        [Serialize, SavedToDb("dbo.SpectralResponseCustom"), Browsable(false)]
         public float Tr
         {
             get => _Tr;
