@@ -721,7 +721,7 @@ namespace Objects
         [Validation(ValidationTypeEnum.None)]
         public double U4
         {
-            get { return _status.U[3]; }
+            get { return _status.U[3] * MathHelper.ToDegrees(1); }
         }
 
         [Category("Response"), DisplayName("U5"), ReadOnly(true), Browsable(false)]
@@ -731,7 +731,7 @@ namespace Objects
         [Validation(ValidationTypeEnum.None)]
         public double U5
         {
-            // U5 and U7 are converted from radians to degrees. U4 and U6 are returned as stored.
+            // U4 to U7 are all converted from radians to degrees, the base unit of Angle.
             get { return _status.U[4] * MathHelper.ToDegrees(1); }
         }
 
@@ -742,7 +742,7 @@ namespace Objects
         [Validation(ValidationTypeEnum.None)]
         public double U6
         {
-            get { return _status.U[5]; }
+            get { return _status.U[5] * MathHelper.ToDegrees(1); }
         }
         [Category("Response"), DisplayName("U7"), ReadOnly(true), Browsable(false)]
         [Description("Rotation U7")]
@@ -1133,18 +1133,17 @@ namespace Objects
             Vector3 G1 = new Vector3(), G2 = new Vector3(), L = new Vector3(), Z = new Vector3();
             double le, lpm, beta1, alfa1;
 
-            // The spring grid maps onto the intrinsic square [-1, 1] x [-1, 1]. sr uses idxRow
-            // over nSpring and tr uses idxSpring over nRow, so the two counts are crossed.
-            // Example: idxRow=0 with nSpring=2 gives sr from -1 to 0.
-            sr[0] = 2.0 * idxRow / nSpring - 1;	tr[0] = 2.0 * idxSpring / nRow - 1;
-            sr[1] = 2.0 * (idxRow + 1) / nSpring - 1; tr[1] = 2.0 * idxSpring / nRow - 1;
-            sr[2] = 2.0 * (idxRow + 1) / nSpring - 1; tr[2] = 2.0 * (idxSpring + 1) / nRow - 1;
-            sr[3] = 2.0 * idxRow / nSpring - 1;	tr[3] = 2.0 * (idxSpring + 1) / nRow - 1;
+            // The spring grid maps onto the intrinsic square [-1, 1] x [-1, 1]. sr uses idxSpring
+            // over nSpring and tr uses idxRow over nRow.
+            // Example: idxSpring=0 with nSpring=2 gives sr from -1 to 0.
+            sr[0] = 2.0 * idxSpring / nSpring - 1;	tr[0] = 2.0 * idxRow / nRow - 1;
+            sr[1] = 2.0 * (idxSpring + 1) / nSpring - 1; tr[1] = 2.0 * idxRow / nRow - 1;
+            sr[2] = 2.0 * (idxSpring + 1) / nSpring - 1; tr[2] = 2.0 * (idxRow + 1) / nRow - 1;
+            sr[3] = 2.0 * idxSpring / nSpring - 1;	tr[3] = 2.0 * (idxRow + 1) / nRow - 1;
 
             double s2, t2;
-            // s2 and t2 are the cell centres, and they use the opposite pairing to sr and tr
-            // (idxSpring over nSpring). They only agree with the corners when the indices and
-            // counts are symmetric. Example: nSpring=2 and idxSpring=0 give s2 = -0.5.
+            // s2 and t2 are the cell centres, and they use the same pairing as sr and tr
+            // (idxSpring over nSpring). Example: nSpring=2 and idxSpring=0 give s2 = -0.5.
             s2 = -1 + 2.0 / nSpring * idxSpring + 1.0 / nSpring;	t2 = -1 + 2.0 / nRow * idxRow + 1.0 / nRow;
 
             // This is bilinear interpolation with shape functions (1±s)(1±t)/4 over the four VInt
@@ -1179,7 +1178,7 @@ namespace Objects
             // Coeff holds the A, B, C of the section area as a quadratic in the position along the
             // path. Coeff[2] is the shoelace area of the first section, written through its
             // diagonals: 0.5*(d0 x d1).
-            Coeff[0] = 0.5 * (-(g2L_r[1].X - g2L_r[3].X - g2L_s[1].X + g2L_r[3].X) * (g2L_r[0].Y - g2L_r[2].Y - g2L_s[0].Y + g2L_r[2].Y) + (g2L_r[0].X - g2L_r[2].X - g2L_s[0].X + g2L_r[2].X) * (g2L_r[1].Y - g2L_r[3].Y - g2L_s[1].Y + g2L_r[3].Y));
+            Coeff[0] = 0.5 * (-(g2L_r[1].X - g2L_r[3].X - g2L_s[1].X + g2L_s[3].X) * (g2L_r[0].Y - g2L_r[2].Y - g2L_s[0].Y + g2L_s[2].Y) + (g2L_r[0].X - g2L_r[2].X - g2L_s[0].X + g2L_s[2].X) * (g2L_r[1].Y - g2L_r[3].Y - g2L_s[1].Y + g2L_s[3].Y));
             Coeff[1] = 0.5 * (-2 * g2L_r[0].X * g2L_r[1].Y + 2 * g2L_r[2].X * g2L_r[1].Y + g2L_s[0].X * g2L_r[1].Y - g2L_s[2].X * g2L_r[1].Y - (g2L_s[1].X - g2L_s[3].X) * (g2L_r[0].Y - g2L_r[2].Y) + 2 * g2L_r[0].X * g2L_r[3].Y - 2 * g2L_r[2].X * g2L_r[3].Y - g2L_s[0].X * g2L_r[3].Y + g2L_s[2].X * g2L_r[3].Y + g2L_r[0].X * g2L_s[1].Y - g2L_r[2].X * g2L_s[1].Y + g2L_r[3].X * (-2 * g2L_r[0].Y + 2 * g2L_r[2].Y + g2L_s[0].Y - g2L_s[2].Y) - g2L_r[1].X * (-2 * g2L_r[0].Y + 2 * g2L_r[2].Y + g2L_s[0].Y - g2L_s[2].Y) - g2L_r[0].X * g2L_s[3].Y + g2L_r[2].X * g2L_s[3].Y);
             Coeff[2] = 0.5 * (-(g2L_r[1].X - g2L_r[3].X) * (g2L_r[0].Y - g2L_r[2].Y) + (g2L_r[0].X - g2L_r[2].X) * (g2L_r[1].Y - g2L_r[3].Y));
 
@@ -1407,7 +1406,7 @@ namespace Objects
                 G2L[a] = g1_r[a] + Vector3.Multiply(g2_r[a] - g1_r[a], (float)alfa1);
             }
 
-            Coeff[0] = 0.5 * (-(G1L[1].X - G1L[3].X - G2L[1].X + G1L[3].X) * (G1L[0].Y - G1L[2].Y - G2L[0].Y + G1L[2].Y) + (G1L[0].X - G1L[2].X - G2L[0].X + G1L[2].X) * (G1L[1].Y - G1L[3].Y - G2L[1].Y + G1L[3].Y));
+            Coeff[0] = 0.5 * (-(G1L[1].X - G1L[3].X - G2L[1].X + G2L[3].X) * (G1L[0].Y - G1L[2].Y - G2L[0].Y + G2L[2].Y) + (G1L[0].X - G1L[2].X - G2L[0].X + G2L[2].X) * (G1L[1].Y - G1L[3].Y - G2L[1].Y + G2L[3].Y));
             Coeff[1] = 0.5 * (-2 * G1L[0].X * G1L[1].Y + 2 * G1L[2].X * G1L[1].Y + G2L[0].X * G1L[1].Y - G2L[2].X * G1L[1].Y - (G2L[1].X - G2L[3].X) * (G1L[0].Y - G1L[2].Y) + 2 * G1L[0].X * G1L[3].Y - 2 * G1L[2].X * G1L[3].Y - G2L[0].X * G1L[3].Y + G2L[2].X * G1L[3].Y + G1L[0].X * G2L[1].Y - G1L[2].X * G2L[1].Y + G1L[3].X * (-2 * G1L[0].Y + 2 * G1L[2].Y + G2L[0].Y - G2L[2].Y) - G1L[1].X * (-2 * G1L[0].Y + 2 * G1L[2].Y + G2L[0].Y - G2L[2].Y) - G1L[0].X * G2L[3].Y + G1L[2].X * G2L[3].Y);
             Coeff[2] = 0.5 * (-(G1L[1].X - G1L[3].X) * (G1L[0].Y - G1L[2].Y) + (G1L[0].X - G1L[2].X) * (G1L[1].Y - G1L[3].Y));
 
