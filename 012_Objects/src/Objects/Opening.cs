@@ -52,13 +52,13 @@ namespace Objects
                     SetDisplayNameAttribute("Alfa1", "X1");
                     SetDisplayNameAttribute("Alfa2", "X2");
                     SetDescriptionAttribute("Alfa1", "Abscissa X of P1 in local reference system of panel (0 < X1 < X2)");
-                    // The upper bound 1.0 given to Alfa2 below is a fixed number, not the panel
-                    // length named in this description.
+                    // Alfa2 below is given no finite upper bound, not the panel length named in
+                    // this description.
                     SetDescriptionAttribute("Alfa2", "Abscissa X of P2 in local reference system of panel (X1 < X2 < L)");
                     SetDimensionAttribute("Alfa1", DimensionalFigureEnum.Len);
                     SetDimensionAttribute("Alfa2", DimensionalFigureEnum.Len);
                     SetValidateAttribute("Alfa1", ValidationTypeEnum.LargerThanMinVal, 0.0f, _alfa2);
-                    SetValidateAttribute("Alfa2", ValidationTypeEnum.Positive, _alfa1, 1.0f);
+                    SetValidateAttribute("Alfa2", ValidationTypeEnum.LargerThanMinVal, _alfa1, float.MaxValue);
                     break;
                 case ElementTypeEnum.Drum:
                     SetDisplayNameAttribute("Alfa1", "Alfa1");
