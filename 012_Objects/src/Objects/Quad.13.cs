@@ -100,9 +100,9 @@ namespace Objects
                 // f1 reads elevation 3 while the loop below reads ElevationsEnum.Impalcato; if
                 // these differ the flatness test compares against a different surface.
                 float f1 = e.GetZ(Xsection[0], 3, 0, true);
-                // The loop skips the first and last sections, so a deck whose only change is at
-                // its ends still counts as flat.
-                for (x = 1; x < Xsection.Count - 1; x++)
+                // The loop compares every later section, the last included, with the first, so
+                // any change in elevation marks the deck as not flat.
+                for (x = 1; x < Xsection.Count; x++)
                     if (!TeltaZo.MathUti.IsZero(e.GetZ(Xsection[(int)x], (int)UtilityLibrary.Tipi.ElevationsEnum.Impalcato, 0, true) - f1))
                         IsPlane = false;
                 // On a flat deck the lane is treated as one stretch from the first to the last
