@@ -360,7 +360,7 @@ namespace Objects
         Serialize("U4")]
         public double U4
         {
-            get { return _status.U[3]; }
+            get { return _status.U[3] * 57.2957763671875; }
         }
 
         [CategoryAttribute("Response"),
@@ -375,8 +375,8 @@ namespace Objects
         public double U5
         {
             // The factor 57.2957763671875 turns radians to degrees: 0.01 rad shows as about 0.573
-            // degrees. U4 and U6 are returned without it, so only U5 and U7 are scaled here even
-            // though all four carry the decimal-degrees unit attribute.
+            // degrees. U4, U6 and U7 use the same factor, as all four carry the decimal-degrees
+            // unit attribute.
             get { return _status.U[4] * 57.2957763671875; }
         }
 
@@ -391,7 +391,7 @@ namespace Objects
         Serialize("U6")]
         public double U6
         {
-            get { return _status.U[5]; }
+            get { return _status.U[5] * 57.2957763671875; }
         }
 
         [CategoryAttribute("Response"),
