@@ -53,9 +53,8 @@ namespace Objects
                 {
                     Logger.Log("Warning in QuadOperations>SetGeometry: Unable to set geometry because an edge of quad is zero length. Quad [" + this.Key.ToString() + "]", DebugLevel.Critical);
                     // Returns before any geometry is computed, so VInt, ReferenceSystem and G keep
-                    // whatever values they had. False here is the same value returned for a
-                    // non-degenerate quad.
-                    return false;
+                    // whatever values they had. True here reports the quad as degenerate.
+                    return true;
                 }
             }
 
