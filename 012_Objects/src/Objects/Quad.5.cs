@@ -376,7 +376,7 @@ namespace Objects
                     Logger.Log("Unable to apply internal constraint for Quad element " + q.Name + " because it's missing master element " + q.MasterElementType.ToString() + " " + q.MasterElementKey.ToString(), DebugLevel.Error);
 
 
-                    ComputeAff(gdl);
+                    AfferenceMatrix.ComputeAff(q.Aff, gdl, q.GetDimAffTot());
 
 
 
