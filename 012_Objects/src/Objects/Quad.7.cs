@@ -217,7 +217,7 @@ namespace Objects
             // built from the P3 corners at the near face and the P7 corners at the far face, in
             // the local v/w plane. Coeff[2] alone depends only on P3, so it is the half
             // cross-product of the diagonals of the near section.
-            Coeff[0] = 0.5 * (-(P3[1].X - P3[3].X - P7[1].X + P3[3].X) * (P3[0].Y - P3[2].Y - P7[0].Y + P3[2].Y) + (P3[0].X - P3[2].X - P7[0].X + P3[2].X) * (P3[1].Y - P3[3].Y - P7[1].Y + P3[3].Y));
+            Coeff[0] = 0.5 * (-(P3[1].X - P3[3].X - P7[1].X + P7[3].X) * (P3[0].Y - P3[2].Y - P7[0].Y + P7[2].Y) + (P3[0].X - P3[2].X - P7[0].X + P7[2].X) * (P3[1].Y - P3[3].Y - P7[1].Y + P7[3].Y));
             Coeff[1] = 0.5 * (-2 * P3[0].X * P3[1].Y + 2 * P3[2].X * P3[1].Y + P7[0].X * P3[1].Y - P7[2].X * P3[1].Y - (P7[1].X - P7[3].X) * (P3[0].Y - P3[2].Y) + 2 * P3[0].X * P3[3].Y - 2 * P3[2].X * P3[3].Y - P7[0].X * P3[3].Y + P7[2].X * P3[3].Y + P3[0].X * P7[1].Y - P3[2].X * P7[1].Y + P3[3].X * (-2 * P3[0].Y + 2 * P3[2].Y + P7[0].Y - P7[2].Y) - P3[1].X * (-2 * P3[0].Y + 2 * P3[2].Y + P7[0].Y - P7[2].Y) - P3[0].X * P7[3].Y + P3[2].X * P7[3].Y);
             Coeff[2] = 0.5 * (-(P3[1].X - P3[3].X) * (P3[0].Y - P3[2].Y) + (P3[0].X - P3[2].X) * (P3[1].Y - P3[3].Y));
             // This is the signed area of the P3 section. A negative value means clockwise winding,
