@@ -491,9 +491,9 @@ namespace Objects
                 }
                 else
                 {
-                    // In the scalar diagonal case only the first six diagonal terms are filled.
-                    // The seventh diagonal term comes only from the P increment further down.
-                    for (int i = 0; i < 6; i++)
+                    // In the scalar diagonal case only the diagonal terms are filled.
+                    // The first seven diagonal terms also receive the P increment further down.
+                    for (int i = 0; i < q.Aff.Count(); i++)
                     {
                         ret = GetMass(i, i);
                         LocalMass.SetReal(i, i, ret / Kscale);
