@@ -488,10 +488,10 @@ namespace Objects.Section
         public double GetW_pl_Z()
         {
             // This sums area times lever arm for each flange about the web's mid-depth, plus a web
-            // term built from Blat, Hsup and a quarter-depth lever arm.
+            // term built from Blat, Hlat and a quarter-depth lever arm.
             double wplz = Binf * Hinf * (0.5 * Hinf + 0.5 * Hlat) +
                           Bsup * Hsup * (0.5 * Hsup + 0.5 * Hlat) +
-                          2 * (Blat * 0.5 * Hsup) * (Hsup / 4);
+                          2 * (Blat * 0.5 * Hlat) * (Hlat / 4);
 
             return wplz;
         }
