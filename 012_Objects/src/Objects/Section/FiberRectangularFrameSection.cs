@@ -460,8 +460,8 @@ namespace Objects.Section
             RectangularSectionTemplate sec_temp = sec_temp_ as RectangularSectionTemplate;
             if (!sec_temp.IsReinforced)
             {
-                // Unreinforced sections have only a core grid over the full B by H. Cover and bar
-                // dimensions are not copied here, so the core formulas in BaricentricFiber see
+                // Unreinforced sections have only a core grid over the full B by H. Cover
+                // thicknesses are set to zero here, so the core formulas in BaricentricFiber see
                 // zero cover.
                 NfibreCore = sec_temp.Ny * sec_temp.Nz;
                 NfibreCover = 0;
@@ -471,6 +471,9 @@ namespace Objects.Section
                 _Nz = sec_temp.Nz;
                 _H = sec_temp.H;
                 _Base = sec_temp.B;
+                _Cinf = 0;
+                _Csup = 0;
+                _Clat = 0;
                 // The list is pre-filled with nulls so that slots can be assigned by index.
                 FiberX = new List<Objects.Spring>(Enumerable.Repeat<Objects.Spring>(null, NfibreCore));
                 int ii = 0;
