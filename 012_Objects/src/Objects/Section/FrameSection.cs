@@ -139,8 +139,8 @@ namespace Objects.Section
          _Nrot = new double[10];
       }
       /// <summary>
-      /// The upper triangle is filled first, because the lower entries come from GetK. GetK reads K
-      /// itself, mixed with Ko, so this order decides which values the off-diagonal terms see.
+      /// The upper triangle is filled first, because the lower entries copy the upper ones, so this
+      /// order decides which values the off-diagonal terms see.
       /// </summary>
       public void ComputeK(double alfa)
       {
@@ -149,15 +149,15 @@ namespace Objects.Section
          K.Set(0, 2, GetESz(alfa));
          K.Set(0, 3, 0.0);
 
-         // Off-diagonal lower terms are interpolated from the K and Ko entries at the mirrored
+         // Off-diagonal lower terms are copied from the K entries at the mirrored
          // position, not recomputed from the section.
-         K.Set(1, 0, GetK(0, 1, alfa));
+         K.Set(1, 0, K.Read(0, 1));
          K.Set(1, 1, GetEIy(alfa));
          K.Set(1, 2, GetEIyz());
          K.Set(1, 3, 0.0);
 
-         K.Set(2, 0, GetK(0, 2, alfa));
-         K.Set(2, 1, GetK(1, 2, alfa));
+         K.Set(2, 0, K.Read(0, 2));
+         K.Set(2, 1, K.Read(1, 2));
          K.Set(2, 2, GetEIz(alfa));
          K.Set(2, 3, 0.0);
 
