@@ -301,11 +301,11 @@ namespace Objects.Section
 
                     // In the Linear case all four components are built up as stiffness times
                     // increment. The moments use the stiffness getters exactly as written here.
-                    Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_y] = GetEIz() * Status.DeltaDeformations[(int)FrameStateIndexEnum.CurvY];
+                    Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_y] = GetEIy() * Status.DeltaDeformations[(int)FrameStateIndexEnum.CurvY];
 
                     Status.Forces[(int)FrameStateIndexEnum.Msoll_y] += Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_y];
 
-                    Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_z] = GetEIy() * Status.DeltaDeformations[(int)FrameStateIndexEnum.CurvZ];
+                    Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_z] = GetEIz() * Status.DeltaDeformations[(int)FrameStateIndexEnum.CurvZ];
 
                     Status.Forces[(int)FrameStateIndexEnum.Msoll_z] += Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_z];
 
