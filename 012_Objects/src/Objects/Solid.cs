@@ -851,8 +851,8 @@ namespace Objects
             }
 
             //4.136 36  Appendix A
-            Coeff[0] = 0.5 * (-(p2[1].X - p2[3].X - p2_int[1].X + p2[3].X) * (p2[0].Y - p2[2].Y - p2_int[0].Y + p2[2].Y) +
-                               (p2[0].X - p2[2].X - p2_int[0].X + p2[2].X) * (p2[1].Y - p2[3].Y - p2_int[1].Y + p2[3].Y));
+            Coeff[0] = 0.5 * (-(p2[1].X - p2[3].X - p2_int[1].X + p2_int[3].X) * (p2[0].Y - p2[2].Y - p2_int[0].Y + p2_int[2].Y) +
+                               (p2[0].X - p2[2].X - p2_int[0].X + p2_int[2].X) * (p2[1].Y - p2[3].Y - p2_int[1].Y + p2_int[3].Y));
 
             Coeff[1] = 0.5 * (-2 * p2[0].X * p2[1].Y + 2 * p2[2].X * p2[1].Y + p2_int[0].X * p2[1].Y - p2_int[2].X * p2[1].Y - (p2_int[1].X - p2_int[3].X) * (p2[0].Y - p2[2].Y) +
                             2 * p2[0].X * p2[3].Y - 2 * p2[2].X * p2[3].Y - p2_int[0].X * p2[3].Y + p2_int[2].X * p2[3].Y + p2[0].X * p2_int[1].Y - p2[2].X * p2_int[1].Y +
@@ -945,9 +945,9 @@ namespace Objects
             set { _g_inf = Extensions.ToXNA(value); }
         }
         /// <summary>
-        /// This property uses the same "Ginf" name as gInf, so both serialize under one key.
+        /// This property serializes the top-surface centroid under its own "Gsup" key.
         /// </summary>
-        [TeltaZo.Serialize("Ginf")]
+        [TeltaZo.Serialize("Gsup")]
         Point3d gSup
         {
             get { return Extensions.ToPlot(_g_sup); }
@@ -1058,7 +1058,7 @@ namespace Objects
                     Logger.Log("Unable to apply internal constraint for Vertex element " + elem.Name + " because it's missing master element " + elem.MasterElementType.ToString() + " " + elem.MasterElementKey.ToString(), DebugLevel.Severe);
                     // Without a master the solid falls back to its own dofs so the system can
                     // still be assembled.
-                    ComputeAff(gdl);
+                    AfferenceMatrix.ComputeAff(Aff, gdl, GetDimAffTot());
                     return elem.GetDimAffTot();
                 }
 
