@@ -288,9 +288,9 @@ namespace Objects
             U_BB[1] = Ur[1];
             F_BB[1] = 0;
             U_BB[2] = Ur[1];
-            F_BB[2] = Fy + GetK(1) * (Ur[1] - Fy / K);
-            U_BB[3] = Fy / K;
-            F_BB[3] = Fy;
+            F_BB[2] = -Fy + GetK(1) * (Ur[1] + Fy / K);
+            U_BB[3] = -Fy / K;
+            F_BB[3] = -Fy;
             U_BB[4] = 0;
             F_BB[4] = 0;
             U_BB[5] = Fy / K;
