@@ -125,9 +125,11 @@ namespace Objects
 
         public SpringElastoPlastic(SpringElastoPlastic sp)
         {
-            // H and Up stay at the zeros set by Init; only K, Fy, Ur and Beta are copied.
+            // Up stays at zero; K, H, Fy, Ur and Beta are copied.
             Init();
             K = sp.K;
+            _h[0] = sp.H[0];
+            _h[1] = sp.H[1];
             _fy[0] = sp.Fy[0];
             _fy[1] = sp.Fy[1];
             _ur[0] = sp.Ur[0];
@@ -261,7 +263,7 @@ namespace Objects
                 // and no hardening.
                 Fy[0] = MaxF;
                 Fy[1] = 0.0;
-                Ur[0] = MaxF;
+                Ur[0] = MaxF / K;
                 Ur[1] = -1.0E20;
             }
             else
