@@ -41,11 +41,17 @@ namespace Objects
         }
 
         /// <summary>
-        /// The source spring's parameters are not copied; only the initial state is set.
+        /// The source spring's parameters are copied, then the initial state is set.
         /// </summary>
         public SpringEndochronic(SpringEndochronic sp)
         {
             Init();
+            this._m0 = sp._m0;
+            this._eI0 = sp._eI0;
+            this._eI2 = sp._eI2;
+            this._beta = sp._beta;
+            this._gamma = sp._gamma;
+            this._n = sp._n;
             this.SetInitial();
         }
 
