@@ -172,6 +172,8 @@ namespace Objects
             Cstrain = 0;
             Cup = 0;
             Tup = 0;
+            Calfa = 0;
+            Talfa = 0;
             Tstrain = 0;
             Tstress = 0;
 
