@@ -161,6 +161,8 @@ namespace Objects
             Cstrain = 0;
             Cup = 0;
             Tup = 0;
+            Calfa = 0;
+            Talfa = 0;
             Tstrain = 0;
             Tstress = 0;
             // After a reset, both tangents restart at the elastic stiffness K.
