@@ -611,8 +611,8 @@ namespace Objects {
 				}
 			}
 			// Displacements are updated with the last increment while the spring goes back to its
-			// start state.
-			this.Spring.revertToStart();
+			// last committed state.
+			this.Spring.RevertToLastCommit();
 		}
 
 		public override void GetResistingForce(LinearSystem LS, int? Gdl = null) {
