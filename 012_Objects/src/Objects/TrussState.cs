@@ -75,6 +75,7 @@ namespace Objects {
 		}
 		public TrussState(Truss t) {
 			base.Init(ElementTypeEnum.TrussState);
+			this._parentKey = t.Key;
 			this.SetInitial(t);
 		}
 		# endregion // Costruttori
