@@ -335,7 +335,7 @@ namespace Objects
                 if (master == null)
                 {
                     EventLoggerAndDebug.Logger.Log("Unable to apply internal constraint for Vertex element " + _this.Name + " because it's missing master element " + _this.MasterElementType + " " + _this.MasterElementKey, EventLoggerAndDebug.DebugLevel.WARNING);
-                    ComputeAff(_this, gdl);
+                    AfferenceMatrix.ComputeAff(_this.Aff, gdl, _this.GetDimAffTot());
                     return _this.GetDimAffTot();
                 }
                 // Rows are reset before filling. A master of any type other than Quad or Vertex
