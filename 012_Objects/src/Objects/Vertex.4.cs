@@ -278,7 +278,7 @@ namespace Objects
                         Single[] Deta = new float[2];
                         Single[] Dpsi = new float[2];
                         int[] UseFormula = new int[2];
-                        // A UseFormula value of 0 means the end point still needs the quadratic
+                        // A UseFormula value of 0 means the end point still needs the bilinear
                         // inversion. A value of 1 means it matched a node at 256.
                         for (h = 0; h < 2; h++)
                         {
@@ -293,7 +293,7 @@ namespace Objects
                             {
                                 // A load end point that coincides with a vertex node, within
                                 // ToleranceNode, gets its intrinsic coordinates assigned directly.
-                                // This skips the quadratic inversion below, which can be
+                                // This skips the bilinear inversion below, which can be
                                 // ill-conditioned at corners.
                                 if (Math.Abs(CoordKorrNain[g].X - xeta[h]) < UtilityLibrary.Matematics.Operations.ToleranceNode && Math.Abs(CoordKorrNain[g].Y - yeta[h]) < UtilityLibrary.Matematics.Operations.ToleranceNode)
                                 {
@@ -349,15 +349,15 @@ namespace Objects
                                 Single r21 = h21 - (h22 * e11) / f12;
                                 Single rhr = (f12 * h12) + (f11 * r21) + (h22 * rhi * e11) / f12;
                                 Single rsr = (g11 * r21) - (h22 * h12 * e11) / f12;
-                                // This takes the first root of the quadratic in the intrinsic
-                                // coordinate. If the discriminant is negative, Math.Pow returns
-                                // NaN. Every comparison with NaN is false, so the range check
-                                // below keeps the NaN and it spreads into Peq. A zero rha divides
-                                // by zero and gives an infinity or NaN in the same way.
-                                ThePhiBekommen[g] = Convert.ToSingle(-rhr + Math.Pow(Math.Pow(rhr, 2) - 4 * rha * rsr, 0.5)) / (2 * rha);
-                                ThePsiBekommen[g] = r21 / (h12 - rhi * ThePhiBekommen[g]);
+                                // Vertex nodes 0 and 1 share the same yeta, so the Y part of the
+                                // bilinear map depends on the second intrinsic coordinate alone.
+                                // It is solved first, and the X part then gives the first
+                                // intrinsic coordinate. The quadratic roots below apply only when
+                                // rha is nonzero.
+                                ThePsiBekommen[g] = 2 * (CoordKorrNain[g].Y - yeta[0]) / (yeta[2] - yeta[0]) - 1;
+                                ThePhiBekommen[g] = (4 * CoordKorrNain[g].X - (xeta[0] + xeta[1]) * (1 - ThePsiBekommen[g]) - 2 * xeta[2] * (1 + ThePsiBekommen[g])) / ((xeta[1] - xeta[0]) * (1 - ThePsiBekommen[g]));
                                 //check that in the point of the load the local coordinates are greater the absolutes value of -1 and 1
-                                if (ThePhiBekommen[g] > 1 || ThePsiBekommen[g] > 1 || ThePhiBekommen[g] < -1 || ThePsiBekommen[g] < -1)
+                                if (rha != 0 && (ThePhiBekommen[g] > 1 || ThePsiBekommen[g] > 1 || ThePhiBekommen[g] < -1 || ThePsiBekommen[g] < -1))
                                 {
                                     ThePhiBekommen[g] = Convert.ToSingle(-rhr - Math.Pow(Math.Pow(rhr, 2) - 4 * rha * rsr, 0.5)) / (2 * rha);
                                     ThePsiBekommen[g] = r21 / (h12 - rhi * ThePhiBekommen[g]);
