@@ -447,9 +447,9 @@ namespace Objects
             c = (PivOpp - Piv) / (float)lp;
             k2 = Vector3.Distance(punti_fibra[0], Piv);
             k1 = Vector3.Dot(punti_fibra[0] - Piv, c);
-            // loc_z is the part of (corner 0 minus centre) perpendicular to c. It is divided by
-            // the full distance k2, so it is unit only when corner 0 has no component along c.
-            loc_z = (punti_fibra[0] - Piv - (float)k1 * c) / (float)k2;
+            // loc_z is the part of (corner 0 minus centre) perpendicular to c, normalised to unit
+            // length.
+            loc_z = Vector3.Normalize(punti_fibra[0] - Piv - (float)k1 * c);
             loc_y = Vector3.Cross(loc_z, c);
             for (i = 0; i < 4; i++)
             {
@@ -466,8 +466,8 @@ namespace Objects
                 VFpCx[i] = VFpLoc[i] + Vector3.Multiply(VFpOppLoc[i] - VFpLoc[i], (float)cInCl);
                 VFpCl[i] = VFpLoc[i] + Vector3.Multiply(VFpOppLoc[i] - VFpLoc[i], (float)cInCx);
             }
-            Coeff[0] = 0.5 * (-(VFpCx[1].X - VFpCx[3].X - VFpCl[1].X + VFpCx[3].X) * (VFpCx[0].Y - VFpCx[2].Y - VFpCl[0].Y + VFpCx[2].Y) +
-                (VFpCx[0].X - VFpCx[2].X - VFpCl[0].X + VFpCx[2].X) * (VFpCx[1].Y - VFpCx[3].Y - VFpCl[1].Y + VFpCx[3].Y));
+            Coeff[0] = 0.5 * (-(VFpCx[1].X - VFpCx[3].X - VFpCl[1].X + VFpCl[3].X) * (VFpCx[0].Y - VFpCx[2].Y - VFpCl[0].Y + VFpCl[2].Y) +
+                (VFpCx[0].X - VFpCx[2].X - VFpCl[0].X + VFpCl[2].X) * (VFpCx[1].Y - VFpCx[3].Y - VFpCl[1].Y + VFpCl[3].Y));
             Coeff[1] = 0.5 * (-2 * VFpCx[0].X * VFpCx[1].Y + 2 * VFpCx[2].X * VFpCx[1].Y + VFpCl[0].X * VFpCx[1].Y - VFpCl[2].X * VFpCx[1].Y
                 - (VFpCl[1].X - VFpCl[3].X) * (VFpCx[0].Y - VFpCx[2].Y) + 2 * VFpCx[0].X * VFpCx[3].Y - 2 * VFpCx[2].X * VFpCx[3].Y - VFpCl[0].X * VFpCx[3].Y
                 + VFpCl[2].X * VFpCx[3].Y + VFpCx[0].X * VFpCl[1].Y - VFpCx[2].X * VFpCl[1].Y + VFpCx[3].X * (-2 * VFpCx[0].Y + 2 * VFpCx[2].Y + VFpCl[0].Y - VFpCl[2].Y)
@@ -573,8 +573,8 @@ namespace Objects
                 VFpCx[i] = VFpLoc[i] + Vector3.Multiply(VFpOppLoc[i] - VFpLoc[i], (float)cInCl);
                 VFpCl[i] = VFpLoc[i] + Vector3.Multiply(VFpOppLoc[i] - VFpLoc[i], (float)cInCx);
             }
-            Coeff[0] = 0.5 * (-(VFpCx[1].X - VFpCx[3].X - VFpCl[1].X + VFpCx[3].X) * (VFpCx[0].Y - VFpCx[2].Y - VFpCl[0].Y + VFpCx[2].Y) +
-                (VFpCx[0].X - VFpCx[2].X - VFpCl[0].X + VFpCx[2].X) * (VFpCx[1].Y - VFpCx[3].Y - VFpCl[1].Y + VFpCx[3].Y));
+            Coeff[0] = 0.5 * (-(VFpCx[1].X - VFpCx[3].X - VFpCl[1].X + VFpCl[3].X) * (VFpCx[0].Y - VFpCx[2].Y - VFpCl[0].Y + VFpCl[2].Y) +
+                (VFpCx[0].X - VFpCx[2].X - VFpCl[0].X + VFpCl[2].X) * (VFpCx[1].Y - VFpCx[3].Y - VFpCl[1].Y + VFpCl[3].Y));
             Coeff[1] = 0.5 * (-2 * VFpCx[0].X * VFpCx[1].Y + 2 * VFpCx[2].X * VFpCx[1].Y + VFpCl[0].X * VFpCx[1].Y - VFpCl[2].X * VFpCx[1].Y
                 - (VFpCl[1].X - VFpCl[3].X) * (VFpCx[0].Y - VFpCx[2].Y) + 2 * VFpCx[0].X * VFpCx[3].Y - 2 * VFpCx[2].X * VFpCx[3].Y - VFpCl[0].X * VFpCx[3].Y
                 + VFpCl[2].X * VFpCx[3].Y + VFpCx[0].X * VFpCl[1].Y - VFpCx[2].X * VFpCl[1].Y + VFpCx[3].X * (-2 * VFpCx[0].Y + 2 * VFpCx[2].Y + VFpCl[0].Y - VFpCl[2].Y)
