@@ -351,9 +351,9 @@ namespace Objects
             // Coeff[0..2] are the coefficients of a quadratic that gives the section area as it
             // varies between the two cuts. Coeff[2] equals the signed area of the PI quad, as the
             // shoelace formula gives it.
-            Coeff[0] = 0.5 * (-(PI[1].X - PI[3].X - FT_p[1].X + PI[3].X)
-                        * (PI[0].Y - PI[2].Y - FT_p[0].Y + PI[2].Y) +
-                        (PI[0].X - PI[2].X - FT_p[0].X + PI[2].X) * (PI[1].Y - PI[3].Y - FT_p[1].Y + PI[3].Y));
+            Coeff[0] = 0.5 * (-(PI[1].X - PI[3].X - FT_p[1].X + FT_p[3].X)
+                        * (PI[0].Y - PI[2].Y - FT_p[0].Y + FT_p[2].Y) +
+                        (PI[0].X - PI[2].X - FT_p[0].X + FT_p[2].X) * (PI[1].Y - PI[3].Y - FT_p[1].Y + FT_p[3].Y));
 
             Coeff[1] = 0.5 * (-2 * PI[0].X * PI[1].Y + 2 * PI[2].X * PI[1].Y
                                 + FT_p[0].X * PI[1].Y - FT_p[2].X * PI[1].Y
