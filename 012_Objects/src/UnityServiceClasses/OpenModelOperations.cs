@@ -177,8 +177,9 @@ namespace UnityServiceClasses
 
                     return true;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    EventLoggerAndDebug.Logger.Log(ex, EventLoggerAndDebug.DebugLevel.Exception);
                 }
             }
 
