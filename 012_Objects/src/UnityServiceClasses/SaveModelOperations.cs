@@ -126,6 +126,7 @@ namespace UnityServiceClasses
             catch (Exception exc)
             {
                 EventLoggerAndDebug.Logger.Log(exc, EventLoggerAndDebug.DebugLevel.Serious);
+                MessageEventInvoke("Unable to save " + _UserFilePathAndName + ": " + exc.Message);
             }
         }
 
