@@ -240,11 +240,15 @@ namespace UnityServiceClasses
             WebClient client = new WebClient();
             byte[] downBytes = client.DownloadData(uri);
             //gestione del caso di scarico dati da Internet fallito [=0]
-            while (downBytes.Length == 0)
+            int attempts = 0;
+            while (downBytes.Length == 0 && attempts < 5)
             {
+                attempts++;
                 System.Threading.Thread.Sleep(2000);
                 downBytes = client.DownloadData(uri);
             }
+            if (downBytes.Length == 0)
+                throw new WebException("Empty response downloading " + url);
 
             // FileMode.Create truncates any existing file. The stream is not in a using block, so
             // a failed Write leaves it open.
