@@ -82,8 +82,8 @@ namespace UtilityLibrary.Tipi
 		}
 
 		/// <summary>
-		/// Body starts as the configured colour and is replaced only by the Layer, ElementReference
-		/// and LoadType modes or by selection.
+		/// Body starts as the configured colour and is replaced by any mode other than ElementType
+		/// when that mode finds a colour, or by selection.
 		/// </summary>
 		public void Draw(Objects.Element e, bool Selected,out Microsoft.Xna.Framework.Color Body, out float alpha, out Color Border, out float ThicknessBorder)
 		{
@@ -114,8 +114,8 @@ namespace UtilityLibrary.Tipi
 					int key = e.GetSectionTemplateKey();
 					if (c.Templates.ContainsKey(key))
 					{
-						Color = c.Templates[key].ColorXNA * Alpha;
-						return;
+						Body = c.Templates[key].ColorXNA * Alpha;
+						break;
 					}
 					break;
 				case ViewColorElementEnum.byMaterial:
@@ -126,13 +126,13 @@ namespace UtilityLibrary.Tipi
 
 						if (t is FrameSectionTemplateBase)
 						{
-							Color = c.Templates[((FrameSectionTemplateBase)t).GetMaterialKey()].ColorXNA * Alpha;
-							return;
+							Body = c.Templates[((FrameSectionTemplateBase)t).GetMaterialKey()].ColorXNA * Alpha;
+							break;
 						}
 						else if (t is SlabSectionTemplateBase)
 						{
-							Color = c.Templates[((SlabSectionTemplateBase)t).GetMaterialKey()].ColorXNA * Alpha;
-							return;
+							Body = c.Templates[((SlabSectionTemplateBase)t).GetMaterialKey()].ColorXNA * Alpha;
+							break;
 						}
 
 					}
