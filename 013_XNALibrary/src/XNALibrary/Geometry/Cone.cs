@@ -200,7 +200,7 @@ public static class Cone
                         _punto3.X = 0;
                         _punto3 = Operations.MatrixPerVector3(Mloc2glb, _punto3);
 
-                        if (PickingEngine.RayIntersectsPatch(ref ray, ref _punto1, ref _punto2, ref _punto3, ref _punto4, ref Distance))
+                        if (PickingEngine.RayIntersectsPatch(ref ray, ref _punto1, ref _punto2, ref _punto3, ref _punto3, ref Distance))
                             return true;
                     }
 
@@ -222,7 +222,7 @@ public static class Cone
                         _punto3 = Operations.MatrixPerVector3(Mloc2glb, _punto3);
 
 
-                        if (PickingEngine.RayIntersectsPatch(ref ray, ref _punto1, ref _punto2, ref _punto3, ref _punto4, ref Distance))
+                        if (PickingEngine.RayIntersectsPatch(ref ray, ref _punto1, ref _punto2, ref _punto3, ref _punto3, ref Distance))
                             return true;
                     }
                     _theta += _dtheta;
