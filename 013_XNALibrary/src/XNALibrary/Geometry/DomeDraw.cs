@@ -288,9 +288,9 @@ namespace XNALibrary.Geometry
                 for (int i = 0; i <= Nz; i++)
                 {
                     x += delta2;
-                    // The outer shell here starts its longitude at 0, while the inner shell and
-                    // the cut strips start at angleFirst.
-                    y = 0;
+                    // The outer shell starts its longitude at angleFirst, like the inner shell
+                    // and the cut strips.
+                    y = angleFirst;
                     for (int j = 0; j <= Np; j++)
                     {
                         V1.X = Xp(RxEst, y, x); V1.Y = Yp(RyEst, y, x); V1.Z = Zp(RzEst, x);
@@ -435,9 +435,8 @@ namespace XNALibrary.Geometry
                 double angoloMatrice1 = Math.Acos((double)e1.X);
                 if (Microsoft.Xna.Framework.Vector3.Cross(Microsoft.Xna.Framework.Vector3.UnitX, e1).Z < 0)
                 {
-                    // When e1 points to negative Y, the angle is adjusted by subtracting it from
-                    // the sector width rather than from 2π.
-                    angoloMatrice1 = angleLast - angleFirst - angoloMatrice1;
+                    // When e1 points to negative Y, the angle is mirrored to 2π minus itself.
+                    angoloMatrice1 = Math.PI * 2 - angoloMatrice1;
                 }
                 angoloMatrice1 *= 180 / Math.PI;
                 Matrix ScalingRotationTranslation = Operations.MatriceRotoTraslazioneDeformazione(0, 0, (float)angoloMatrice1, Center1.X, Center1.Y, Center1.Z, 1f, 1f, 1f);
@@ -464,9 +463,9 @@ namespace XNALibrary.Geometry
                     RzEst = ZsupEst;
 
                 delta2 = CentroTolemeo / (Nz + 1);
-                // The outer shell uses 2π/(Np + 1) for its step, while the inner shell and the
-                // strips use the sector width.
-                piastellePerDelta2 = ((float)Math.PI * 2) / (Np + 1);
+                // The outer shell uses the sector width for its step, like the inner shell and
+                // the strips.
+                piastellePerDelta2 = (angleLast - angleFirst) / (Np + 1);
                 //Nei parallelepipedi sottost. alla 1a calotta si inizia dall'Equatore
                 x = -delta2;
                 for (int i = 0; i <= Nz; i++)
