@@ -288,8 +288,8 @@ namespace XNALibrary.Geometry
                 new VertexElement[] 
                 {
  	                 new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
-                    new VertexElement(12, VertexElementFormat.Color, VertexElementUsage.Color, 0),
-                    new VertexElement(16, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+                    new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+                    new VertexElement(24, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
                 });
         }
 
