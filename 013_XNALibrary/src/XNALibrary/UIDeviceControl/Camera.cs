@@ -249,9 +249,9 @@ namespace XNALibrary.UIDeviceControl {
 
             sphere.Intersects(ref r, out Distance);
 
-            // Returns true when the ray misses the sphere; Distance holds the hit distance only on
+            // Returns true when the ray hits the sphere; Distance holds the hit distance only on
             // a hit.
-            return !Distance.HasValue;
+            return Distance.HasValue;
         }
 
         /// <summary>
