@@ -88,6 +88,9 @@ namespace ExcelLibrary.Excel
                 if (wks == null)
                     return null;
 
+                if (wks.Dimension == null)
+                    return new ExcelData();
+
                 // The used range is 1-based and starts at A1, so these are both counts and last
                 // indexes.
                 int numColumns = wks.Dimension.End.Column;
