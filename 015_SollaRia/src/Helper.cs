@@ -111,7 +111,7 @@ namespace SollaRia
                                 // Coordinates are scaled by 0.1 before matching, so a row at
                                 // (1000, 0, 0) is searched near (100, 0, 0) with a tolerance of
                                 // 0.1.
-                                var point = 0.1f * new Vector3(float.Parse(array[1]), float.Parse(array[2]), float.Parse(array[3]));
+                                var point = 0.1f * new Vector3(float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture));
                                 ModelManagement.GeometryElementsOperations.NodeOperations.CatchNodeNearAPoint(ref model.Collections, point, out node, 0.1f);
                                 if (node == null)
                                 {
