@@ -615,7 +615,7 @@ namespace SollaRia
                     // Only nodes that have a NodeC entry are written as structural nodes.
                     NodeC nc = model.Collections.NodeC.Collection.ElementAt(j).Value.GetAs<NodeC>();
                     Node n = model.Collections.Nodes.Get(nc.NodeKey).GetAs<Node>();
-                    sr.WriteLine(n.Name + " " + ConvLen(n.X) + " " + ConvLen(n.Y) + " " + ConvLen(n.Z));
+                    sr.WriteLine(n.Key + " " + ConvLen(n.X) + " " + ConvLen(n.Y) + " " + ConvLen(n.Z));
                     sr.Flush();
                     ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(j)) / (end2) * 100);
                 }
@@ -674,8 +674,8 @@ namespace SollaRia
                         Node n1 = model.Collections.Nodes.Get(f.NodeKey1).GetAs<Node>();
                         Node n2 = model.Collections.Nodes.Get(f.NodeKey2).GetAs<Node>();
                         // The frame's group name must already have been set by the groups block
-                        // above. The element name is F plus the frame name.
-                        sr.WriteLine("F" + f.Name + " " + f.GroupNameBradevia + " " + n1.Name + " " + n2.Name + " " + f.NodeNonStructuralNameBradevia());
+                        // above. The element name is F plus the frame key.
+                        sr.WriteLine("F" + f.Key.ToString() + " " + f.GroupNameBradevia + " " + n1.Key + " " + n2.Key + " " + f.NodeNonStructuralNameBradevia());
                         sr.Flush();
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(j)) / (end2) * 100);
                     }
@@ -864,6 +864,7 @@ namespace SollaRia
                                 }
                                 else
                                 {
+                                    if (typeload == "initial.loads") AddApplyLoadingLine = true;
                                     typeload = "proportional.loads";
                                 }
                             }
@@ -887,9 +888,9 @@ namespace SollaRia
                                 QxQyQz = new Vector3((float)f.Qx1, (float)f.Qy1, (float)f.Qz1);
                                 if (QxQyQz.Length() > 0)
                                 {
-                                    // The loading keyword and header are written only before the
-                                    // first loaded element in the whole file, not once per
-                                    // analysis.
+                                    // The loading keyword and header are written before the
+                                    // first loaded element, and again when the load type
+                                    // changes to proportional.
                                     if (AddApplyLoadingLine)
                                     {
                                         AddApplyLoadingLine = false;
@@ -944,7 +945,9 @@ namespace SollaRia
                                     if (AddApplyLoadingLine)
                                     {
                                         AddApplyLoadingLine = false;
+                                        AddApplyLoadingLine2 = false;
                                         sr.WriteLine(typeload);
+                                        sr.WriteLine("nod.name direction type value");
                                     }
                                     if (AddApplyLoadingLine2)
                                     {
@@ -2339,6 +2342,9 @@ namespace SollaRia
                     int start = An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ? countanalisi - 1 : 0;
                     for (int k = countanalisi - 1; k >= start; k--)
                     {
+                        // The load kind and element header are written again for each analysis
+                        // of the chain, so proportional loads get their own block.
+                        bool AddApplyLoadingStep = true;
                         int analysisKey = reStartSequence[k].AnalysisKey;
                         int combinationKey = reStartSequence[k].CombinationKey;
                         Analysis an2 = AllAnalyses[analysisKey];
@@ -2408,6 +2414,10 @@ namespace SollaRia
                                         {
                                             AddApplyLoadingLine = false;
                                             sr.WriteLine("applied.loading #2995 ");
+                                        }
+                                        if (AddApplyLoadingStep)
+                                        {
+                                            AddApplyLoadingStep = false;
                                             sr.WriteLine(typeload);
                                             sr.WriteLine("elm.name type value");
                                         }
@@ -2443,6 +2453,10 @@ namespace SollaRia
                                         {
                                             AddApplyLoadingLine = false;
                                             sr.WriteLine("applied.loading  #3035 ");
+                                        }
+                                        if (AddApplyLoadingStep)
+                                        {
+                                            AddApplyLoadingStep = false;
                                             sr.WriteLine(typeload);
                                             sr.WriteLine("elm.name type value");
                                         }
@@ -2476,6 +2490,7 @@ namespace SollaRia
                                         if (AddApplyLoadingLine)
                                         {
                                             AddApplyLoadingLine = false;
+                                            AddApplyLoadingLine2 = false;
                                             sr.WriteLine("applied.loading  # 3076 ");
                                             sr.WriteLine(typeload);
                                             sr.WriteLine("nod.name direction type value");
