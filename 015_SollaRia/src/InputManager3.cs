@@ -970,8 +970,8 @@ namespace SollaRia
                     writer.WriteLine("# ==================================");
                     writer.WriteLine("applied.loading");
 
-                    // first is shared by frames, slabs and nodes. It is never reset inside the
-                    // chain loop, so the header is written only once across all chain steps.
+                    // first is shared by frames, slabs and nodes. It is reset at each chain step,
+                    // so each step writes its own load-kind header.
                     bool first = true;
                     string exrepload = "";
                     int il = 1;
@@ -985,6 +985,7 @@ namespace SollaRia
                         var AnKey = aVettRif[i].AnalysisKey;
                         var CtsK = aVettRif[i].CombinationKey;
                         var ana = AllAnalyses[AnKey];
+                        first = true;
 
                         PrepareModelForAnalysis(model.Collections, ana, CtsK, PathSessionDir);
 
@@ -1095,12 +1096,11 @@ namespace SollaRia
                                     if (first)
                                     {
                                         first = false;
-                                        writer.WriteLine(exrepload);
                                     }
 
-                                    // Node loads get their own sub-header once per chain step,
-                                    // after the shared one. When node loads come first, the load
-                                    // kind is written twice.
+                                    // Node loads get their own load kind and sub-header once per
+                                    // chain step, so the load kind is written once even when node
+                                    // loads come first.
                                     if (first1)
                                     {
                                         first1 = false;
@@ -2370,14 +2370,13 @@ namespace SollaRia
                             }
                             foreach (int item in boundaryNodek.Distinct().ToList())
                             {
-                                cn1 += 1;
                                 Node nd = model.Collections.Nodes.Get(item).GetAs<Node>();
                                 foreach (int j in nd.NodecConnected)
                                 {
                                     NodeC nc = model.Collections.NodeC.Get(j).GetAs<NodeC>();
-                                    // The continuation test uses the node counter rather than a
-                                    // per-line counter. Several compute nodes on the first node
-                                    // are therefore written with no separator between them.
+                                    // The continuation test uses a per-line counter, so every
+                                    // compute node after the first is preceded by a separator.
+                                    cn1 += 1;
                                     if (cn1 > 1)
                                         writer.WriteLine(" &");
                                     writer.Write(nc.Key);
@@ -2750,6 +2749,7 @@ namespace SollaRia
                     }
                     for (int i = llr -1; i >= start; i--)
                     {
+                        bool vinistep = true;
                         var AnKey = aVettRif[i].AnalysisKey;
                         var CtsK = aVettRif[i].CombinationKey;
                         var ana = AllAnalyses[AnKey];
@@ -2819,6 +2819,10 @@ namespace SollaRia
                                         {
                                             viniloadadd = false;
                                             writer.WriteLine("applied.loading #2995 ");
+                                        }
+                                        if (vinistep)
+                                        {
+                                            vinistep = false;
                                             writer.WriteLine(exrepload);
                                             writer.WriteLine("elm.name type value");
                                         }
@@ -2855,6 +2859,10 @@ namespace SollaRia
                                         {
                                             viniloadadd = false;
                                             writer.WriteLine("applied.loading  #3035 ");
+                                        }
+                                        if (vinistep)
+                                        {
+                                            vinistep = false;
                                             writer.WriteLine(exrepload);
                                             writer.WriteLine("elm.name type value");
                                         }
@@ -2894,8 +2902,6 @@ namespace SollaRia
                                         {
                                             viniloadadd = false;
                                             writer.WriteLine("applied.loading");
-                                            writer.WriteLine(exrepload);
-                                            writer.WriteLine("nod.name direction type value");
                                         }
 
                                         if (viniloadeform)
