@@ -143,6 +143,8 @@ namespace SollaRia
                         dbOutputManager.ProgressAnalysisEvent += new dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
 
                         ReadFileNum(model, allAnalyses, analysis, combination, PathSessionDir, filename);
+                        dbOutputManager.LogAnalysisEvent -= new dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
+                        dbOutputManager.ProgressAnalysisEvent -= new dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
 
                         acount++;
 
@@ -1298,7 +1300,7 @@ namespace SollaRia
             #endregion
             // Half of fck/1.5; used as the strut stress term, so fck = 25 gives about 8.33.
             float gammaC = Convert.ToSingle(0.5 * fck / gammaBeta);
-            VrdVcVw = Convert.ToSingle(Math.Max((0.18F * k * Math.Pow(100 * rol * fck, 0 / 3) / gammaBeta / alphacw + 0.15 * sigmaCp) * bw * z, (vmin + 0.15 * sigmaCp) * bw * z));
+            VrdVcVw = Convert.ToSingle(Math.Max((0.18F * k * Math.Pow(100 * rol * fck, 1.0 / 3) / gammaBeta / alphacw + 0.15 * sigmaCp) * bw * z, (vmin + 0.15 * sigmaCp) * bw * z));
             //Vrdw - shear resistance thanks to iron cross
             Vrdw = 0.9F * z * (Asw / s) * (fyd / gammaS) * (kcw + together) * nu1;
 
