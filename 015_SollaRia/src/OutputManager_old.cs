@@ -116,9 +116,8 @@ namespace SollaRia
                         LogAnalysisEvent_RaiseEvent("Loading file .num, analysis: " + An.Name + " combination: " + combination.ToString());
                         ProgressAnalysisEvent_RaiseEvent(0);
 
-                        // These handlers are added once per combination and never removed, so a
-                        // static event collects one more subscription on every iteration and later
-                        // messages are relayed several times.
+                        // These handlers are added once per combination and removed after the
+                        // file is read, so messages are relayed once.
                         DBModelManager.dbOutputManager.LogAnalysisEvent += new DBModelManager.dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
                         DBModelManager.dbOutputManager.ProgressAnalysisEvent += new DBModelManager.dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
 
@@ -126,6 +125,8 @@ namespace SollaRia
                     // the same analysis reads the same .num file.
                     string filename = Path.Combine(UtilityLibrary.IO.MVCManager.GetDBresults(_UserFilePathAndName), An.Name + ".num");
                         ReadFileNum(model, AllAnalyses, An, combination, PathSessionDir, filename);
+                        DBModelManager.dbOutputManager.LogAnalysisEvent -= new DBModelManager.dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
+                        DBModelManager.dbOutputManager.ProgressAnalysisEvent -= new DBModelManager.dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
                         numAnCompleted = numAnCompleted + 1;
 
                         //Misuro il tempo occorso
