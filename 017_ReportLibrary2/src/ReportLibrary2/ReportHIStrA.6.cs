@@ -222,10 +222,9 @@ namespace ReportLibrary2
 								analysis.ActiveModelPoints.ContainsKey(point.Key) ? analysis.ActiveModelPoints[point.Key] ? "Si" : "No" : "-", point.GetElement(), point.GetPosition() + " at " + point.Point.ToString(), point.elementType == ElementTypeEnum.Node && point.Description.Length > ("Point in (" + point.Point.ToString() + "). ").Length ? point.Description.Replace("Point in (" + point.Point.ToString() + "). ", "") :"-"};
 
 					var rowStyle = SetRow(ref t, row);
-					// The analysis-name cell spans ActiveModelPoints.Count rows, although one row
-					// is written for every model point, so the span covers all of them only when
-					// the two counts are equal.
-					SetRowSpanDataRow(ref rowStyle, new[] { b ? analysis.ActiveModelPoints.Count : 1, 1, 1, 1, 1, 1 });
+					// The analysis-name cell spans one row for every model point, matching the
+					// rows written under the analysis.
+					SetRowSpanDataRow(ref rowStyle, new[] { b ? _model.Collections.ModelPoints.Collection.Count : 1, 1, 1, 1, 1, 1 });
 					b = false;
 					reportManager.OnProgressBar(false, count += 1, ModeljointCount, "");
 				}
