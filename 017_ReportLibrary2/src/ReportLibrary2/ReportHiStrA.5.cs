@@ -296,18 +296,12 @@ namespace ReportLibrary2
             if (showReportLegend == true)
             {
                 tabellaMaterialiMuratura.legend.AddField("Materiale", "nome del materiale;");
-                tabellaMaterialiMuratura.legend.AddField("G", "modulo elastico a taglio;");
-                tabellaMaterialiMuratura.legend.AddField("α", "rapporto fra le rigidezze a taglio e a scorrimento;");
                 tabellaMaterialiMuratura.legend.AddField("Claw", "legame costitutivo;");
                 tabellaMaterialiMuratura.legend.AddField("Dominio", "dominio di snervamento (Coulomb - Cacovic);");
-                tabellaMaterialiMuratura.legend.AddField("τ" + Sub("0"), "resistenza a taglio;");
-                tabellaMaterialiMuratura.legend.AddField("b", "parametro di Turnesk-Cacovic;");
+                tabellaMaterialiMuratura.legend.AddField("c", "coesione;");
                 tabellaMaterialiMuratura.legend.AddField("μ", "coefficiente di attrito per Coulomb;");
-                tabellaMaterialiMuratura.legend.AddField("κ" + Sub("rs"), "rapporto tra la rigidezza di ricarico da fase slip e la rigidezza iniziale;");
-                tabellaMaterialiMuratura.legend.AddField("σ" + Sub("t,max") + "/f" + Sub("t"), "rapporto tra la massima tensione a trazione ammissibile e la tensione limite;");
-                tabellaMaterialiMuratura.legend.AddField("γ" + Sub("u"), "deformazione angolare ultima;");
-                tabellaMaterialiMuratura.legend.AddField("γ" + Sub("p"), "deformazione angolare plastica;");
-                tabellaMaterialiMuratura.legend.AddField("E" + Sub("shear"), "energia di frattura a taglio.");
+                tabellaMaterialiMuratura.legend.AddField("κ", "rapporto tra la rigidezza plastica e la rigidezza iniziale;");
+                tabellaMaterialiMuratura.legend.AddField("G" + Sub("s"), "energia di frattura a scorrimento.");
 
                 tabellaMaterialiMuratura.legend.style = "StileLegend";
             }
