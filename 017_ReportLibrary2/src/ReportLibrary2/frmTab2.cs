@@ -1026,7 +1026,7 @@ namespace ReportLibrary2
                 }
                 else if (ComboBox2.SelectedIndex == 0 && list.Count() != 1)
                     AddTreeNode(an.Name, astate, astate.Step, "");
-                else if (list.Count() == 1)
+                else if (list.Count() == 1 && ComboBox2.SelectedItem != null)
                 {
                     // The literal "step" entry adds a custom child at the step from the spin box.
                     // Custom=true makes AddTreeNode build a synthetic limit state.
@@ -1046,7 +1046,7 @@ namespace ReportLibrary2
                         }
                     }
                 }
-                else if (list.Count() != 1 && !numericUpDown1.Visible)
+                else if ((list.Count() != 1 && !numericUpDown1.Visible) || (list.Count() == 1 && ComboBox2.SelectedItem == null))
                 {
                     AddTreeNode(an.GetName(loadCombinations, astate.Combination), astate, astate.Step, "");
                 }
