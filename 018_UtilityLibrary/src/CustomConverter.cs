@@ -100,11 +100,11 @@ namespace UtilityLibrary
                     amount = Convert.ToSingle(2 * (Value - MinValue) / (MaxValue - MinValue) - 1);
                     if (-1 <= amount && amount < 1)
                     {
-                        // The band is chosen from "below" alone. The enumeration over "above" and
-                        // First() still run, so First() throws if no sample lies above the amount.
+                        // The band is chosen from "below" alone. The enumeration over "above" still
+                        // runs, and gives the default when no sample lies above the amount.
                         var above = colors.Where(x => x.Value > amount);
                         var below = colors.Where(x => x.Value <= amount).Last();
-                        var next = above.First();
+                        var next = above.FirstOrDefault();
                         L = below.Color;
                     }
                     else if (1 <= amount)
