@@ -78,8 +78,9 @@ namespace UtilityLibrary
         public static bool TryAdd<TKey, TValue>(this Dictionary<TKey, TValue> d, TKey key, TValue value)
         {
             // An existing key keeps its current value and is not overwritten.
-            if (!d.ContainsKey(key))
-                d.Add(key, value);
+            if (d.ContainsKey(key))
+                return false;
+            d.Add(key, value);
             return true;
         }
 
