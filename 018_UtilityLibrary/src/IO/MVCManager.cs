@@ -121,18 +121,36 @@ namespace UtilityLibrary.IO
             try
             {
                 // Reads the directory ACL including inherited rules and resolves identities to
-                // NTAccount names. This throws when the path does not exist or the ACL cannot be
+                // security identifiers. This throws when the path does not exist or the ACL cannot be
                 // read.
-                var axsRules = System.IO.Directory.GetAccessControl(directoryPath).GetAccessRules(true, true, typeof(NTAccount));
+                var axsRules = System.IO.Directory.GetAccessControl(directoryPath).GetAccessRules(true, true, typeof(SecurityIdentifier));
+                WindowsIdentity currentUser = WindowsIdentity.GetCurrent();
+                bool isWriteDenied = false;
                 foreach (System.Security.AccessControl.FileSystemAccessRule rule in axsRules)
                 {
-                    // The first Allow rule of any kind sets the result to true. The rights and the
-                    // identity in the rule are not examined.
-                    if (rule.AccessControlType == AccessControlType.Allow)
+                    // Only rules granting or denying write data to the current user or one of its
+                    // groups are considered. A matching Deny rule takes precedence over any Allow.
+                    SecurityIdentifier sid = rule.IdentityReference as SecurityIdentifier;
+                    if (sid == null || (!sid.Equals(currentUser.User) && (currentUser.Groups == null || !currentUser.Groups.Contains(sid))))
+                    {
+                        continue;
+                    }
+                    if ((rule.FileSystemRights & FileSystemRights.WriteData) != FileSystemRights.WriteData)
+                    {
+                        continue;
+                    }
+                    if (rule.AccessControlType == AccessControlType.Deny)
+                    {
+                        isWriteDenied = true;
+                    }
+                    else if (rule.AccessControlType == AccessControlType.Allow)
                     {
                         isWriteAccess = true;
-                        break;
                     }
+                }
+                if (isWriteDenied)
+                {
+                    isWriteAccess = false;
                 }
             }
             catch (UnauthorizedAccessException)
