@@ -24,9 +24,9 @@ namespace UtilityLibrary
             CultureInfo[] getCultureInfo = CultureInfo.GetCultures(CultureTypes.SpecificCultures | CultureTypes.InstalledWin32Cultures);
             foreach (CultureInfo Culture in getCultureInfo)
             {
-                // Built from the culture LCID, so several cultures of one country collapse into a
+                // Built from the culture name, so several cultures of one country collapse into a
                 // single entry by the Contains check below.
-                RegionInfo GetRegionInfo = new RegionInfo(Culture.LCID);
+                RegionInfo GetRegionInfo = new RegionInfo(Culture.Name);
                 if (!CultureList.Contains(GetRegionInfo.EnglishName))
                 {
                     CultureList.Add(GetRegionInfo.EnglishName);
@@ -132,10 +132,10 @@ namespace UtilityLibrary
                 // wins.
                 foreach (System.Xml.XmlNode node in nodes)
                 {
-                    // Child 0 is read into Longitude and child 1 into Latitude; a failed parse
+                    // Child 0 is read into Latitude and child 1 into Longitude; a failed parse
                     // sets that output to 0.
-                    double.TryParse(node.ChildNodes.Item(0).InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out Longitude);
-                    double.TryParse(node.ChildNodes.Item(1).InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out Latitude);
+                    double.TryParse(node.ChildNodes.Item(0).InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out Latitude);
+                    double.TryParse(node.ChildNodes.Item(1).InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out Longitude);
                 }
             }
             catch (Exception)
