@@ -14,7 +14,7 @@ namespace UtilityLibrary.Matematics
         /// <summary>
         /// Given a plane and a ray, the function founds the intersection point
         /// </summary>
-        /// <param name="Phi">The plane is defined by the equation "Phi.X * x + Phi.Y * y + Phi.Z * z - Phi.W = 0"</param>
+        /// <param name="Phi">The plane is defined by the equation "Phi.X * x + Phi.Y * y + Phi.Z * z + Phi.W = 0", as built by GetPlane</param>
         /// <param name="Ray">Ray to intersect with the plane</param>
         /// <param name="Point">The intersection point</param>
         /// <returns>True if the intersection exists, in other case false</returns>
@@ -354,9 +354,9 @@ namespace UtilityLibrary.Matematics
         {
             ListPoints = new SortedList<float, Vector3>();
 
-            // The arc is measured only up to Xmax / 2, and numdelta is then doubled, so the
-            // spacing is chosen from half of the span.
-            float Arco = LArcoParabola(Xmin, Xmax / 2, A, B);
+            // The arc is measured over the whole span and halved, and numdelta is then doubled, so
+            // the spacing is chosen from half of the arc.
+            float Arco = LArcoParabola(Xmin, Xmax, A, B) / 2;
             float delta;
             // numdelta is always even and is at least 2 * NumMin.
             float numdelta = 2 * Math.Max(NumMin, (int)Math.Round(Arco / lmax));
@@ -1058,13 +1058,13 @@ namespace UtilityLibrary.Matematics
             double teta = Math.Atan(SegmentoGeometrico.Y / SegmentoGeometrico.X);
             if (double.IsNaN(teta))
                 teta = 0.0;
-            // Shifts the angle into [0, 360) degrees; points on the negative X axis keep teta = -0
-            // or PI only through the Atan sign.
-            if ((SegmentoGeometrico.X < 0) && (SegmentoGeometrico.Y > 0))
+            // Shifts the angle into [0, 360) degrees, including points on the negative X and
+            // negative Y axes.
+            if ((SegmentoGeometrico.X < 0) && (SegmentoGeometrico.Y >= 0))
                 teta = Math.PI + teta;
             else if ((SegmentoGeometrico.X < 0) && (SegmentoGeometrico.Y < 0))
                 teta = Math.PI + teta;
-            else if ((SegmentoGeometrico.X > 0) && (SegmentoGeometrico.Y < 0))
+            else if ((SegmentoGeometrico.X >= 0) && (SegmentoGeometrico.Y < 0))
                 teta = 2 * Math.PI + teta;
             // Y is the azimuth and Z the elevation, in degrees; X is the distance.
             PolarPosition.Y = (float)teta / (float)Math.PI * 180;
@@ -1098,10 +1098,10 @@ namespace UtilityLibrary.Matematics
         {
             float a, b, c;
 
-            // Solves y = a x^2 + b x + c through three points. It divides by x2 + x1 and by x2^2 -
-            // x1^2, so x2 = ±x1 breaks it even when the points are valid.
-            b = (float)(y3_ - y1_ - (Math.Pow((double)x3_, 2d) - Math.Pow((double)x1_, 2d)) / (Math.Pow((double)x2_, 2d) - Math.Pow((double)x1_, 2d)) * (y2_ - y1_)) / ((x3_ - x1_) * (x2_ - x3_) / (x2_ + x1_));
-            a = ((y2_ - y1_) - (b * (x2_ - x1_))) / (float)(Math.Pow((double)x2_, 2d) - Math.Pow((double)x1_, 2d));
+            // Solves y = a x^2 + b x + c through three points. It divides only by the pairwise
+            // differences of the abscissas, so any three distinct abscissas work.
+            b = (x3_ * x3_ * (y1_ - y2_) + x2_ * x2_ * (y3_ - y1_) + x1_ * x1_ * (y2_ - y3_)) / ((x1_ - x2_) * (x1_ - x3_) * (x2_ - x3_));
+            a = (x3_ * (y2_ - y1_) + x2_ * (y1_ - y3_) + x1_ * (y3_ - y2_)) / ((x1_ - x2_) * (x1_ - x3_) * (x2_ - x3_));
             c = y1_ - (a * (float)Math.Pow((double)x1_, 2d)) - (b * x1_);
 
             return new Vector3(a, b, c);
