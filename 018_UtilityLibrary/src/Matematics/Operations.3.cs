@@ -334,7 +334,9 @@ namespace UtilityLibrary.Matematics
                 x[0] = (A + B) - a;
                 x[1] = -0.5f * (A + B) - a;
                 x[2] = 0.5f * sqrt(3.0f) * (A - B);
-                if (Abs(x[2]) < float.Epsilon) { x[2] = x[1]; return 2; }
+                // Rounding moves a double root by about the cube root of the float epsilon relative
+                // to the roots, so an imaginary part below that is taken as a double real root.
+                if (Abs(x[2]) <= root3(1.1920929e-7f) * (Abs(x[0]) + Abs(x[1]))) { x[2] = x[1]; return 2; }
                 return 1;
             }
         }
