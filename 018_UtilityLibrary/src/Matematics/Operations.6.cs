@@ -387,7 +387,7 @@ namespace UtilityLibrary.Matematics
             }
 
             // Se abbiamo meno di 2 punti distinti, non c'è un segmento intero
-            if (intersections.Count < 2)
+            if (intersections.Distinct().Count() < 2)
             {
                 return null;
             }
@@ -470,6 +470,7 @@ namespace UtilityLibrary.Matematics
             // maxAbs measures how close the planes are to parallel, but nothing in this method
             // reads it afterwards.
             float maxAbs = Math.Max(Math.Abs(dir.X), Math.Max(Math.Abs(dir.Y), Math.Abs(dir.Z)));
+            if (dir.LengthSquared() == 0f) return null;
 
             // Troviamo un punto 'point0' comune ad entrambi i piani
             // Risolviamo un sistema 2×2 in forma "least squares" se dir != 0
@@ -482,8 +483,8 @@ namespace UtilityLibrary.Matematics
             // L'intersezione dei due intervalli (se non vuoto) è il segmento
             // di overlap, i cui estremi sono punti sul line di intersezione.
             // ------------------------------------------------------------------
-            var (t1min, t1max) = ComputeInterval(v0, v1, v2, point, dir);
-            var (t2min, t2max) = ComputeInterval(u0, u1, u2, point, dir);
+            var (t1min, t1max) = ComputeInterval(v0, v1, v2, point, dir / dir.LengthSquared());
+            var (t2min, t2max) = ComputeInterval(u0, u1, u2, point, dir / dir.LengthSquared());
 
             // Se l'intervallo di t1 e t2 non si intersecano, nessuna intersezione
             float tStart = Math.Max(t1min, t2min);
