@@ -122,11 +122,11 @@ namespace UtilityLibrary.Matematics
                     if (s + t > 1)
                     {
                         // Reflecting s and t keeps the weights non-negative for the far half of
-                        // the square. At the corner s = t = 1 this gives v1, which is then
+                        // the square. At the corner s = t = 1 this gives v2, which is then
                         // weighted 1.
                         s = 1 - s;
                         t = 1 - t;
-                        point = (1 - s - t) * v1 + s * v2 + t * v3;
+                        point = (1 - s - t) * v2 + t * v1 + s * v3;
                     }
                     else
                     {
@@ -376,13 +376,13 @@ namespace UtilityLibrary.Matematics
             p1 -= Center;
             double[] coefficients = new double[5];
 
-            // Both coefficients [0] and [4] use p1.Y, while the point returned is placed in X and
-            // Z, so the component of p1 used here differs from the plane of the result.
-            coefficients[0] = p1.Y * Rz;
+            // Both coefficients [0] and [4] use p1.Z, matching the XZ plane in which the
+            // returned point is placed.
+            coefficients[0] = p1.Z * Rz;
             coefficients[1] = 2 * (p1.X * Rx - (sq(Rz) - sq(Rx)));
             coefficients[2] = 0;
             coefficients[3] = 2 * (p1.X * Rx + (sq(Rz) - sq(Rx)));
-            coefficients[4] = -p1.Y * Rz;
+            coefficients[4] = -p1.Z * Rz;
 
 
             var sol = RealPolynomialRootFinder.FindRoots(coefficients);
@@ -1448,7 +1448,7 @@ namespace UtilityLibrary.Matematics
                 }
                 #endregion
             }
-            else if (NSections >= 20)
+            else if (NSections == 20)
             {
                 #region GL nodes= 20;
 
@@ -1535,6 +1535,23 @@ namespace UtilityLibrary.Matematics
                     res = 0.00526315789474;
                 }
                 #endregion
+            }
+            else if (NSections > 20)
+            {
+                // Weight 2 / (n (n + 1) P_n(x)^2), n = NSections - 1, at the node x of
+                // GaussLobattoPoint, so lengths match the abscissas for any count above twenty.
+                if (i >= 1 && i <= NSections)
+                {
+                    int n = NSections - 1;
+                    double x = GaussLobattoPoint(i, NSections), p0 = 1.0, p1 = x;
+                    for (int k = 2; k <= n; k++)
+                    {
+                        double p2 = ((2 * k - 1) * x * p1 - (k - 1) * p0) / k;
+                        p0 = p1;
+                        p1 = p2;
+                    }
+                    res = 2.0 / (n * (n + 1) * p1 * p1);
+                }
             }
             // Halving maps the reference interval of length 2 onto [0, 1] before scaling by L.
             // Example: NSections = 2, L = 10 gives 1.0 * 0.5 * 10 = 5 for each of the two
