@@ -1,3 +1,5 @@
+using System;
+
 using Microsoft.Xna.Framework;
 
 using System.Windows;
@@ -840,7 +842,7 @@ namespace UtilityLibrary.Matematics
                     xGLNode = GaussLobattoRif(L, 1.0);
                 }
             }
-            else if (NSections >= 20)
+            else if (NSections == 20)
             {
                 if (i == 1)
                 {
@@ -924,7 +926,42 @@ namespace UtilityLibrary.Matematics
                 }
             }
 
+            else if (NSections > 20)
+            {
+                if (i >= 1 && i <= NSections)
+                {
+                    xGLNode = GaussLobattoRif(L, GaussLobattoPoint(i, NSections));
+                }
+            }
+
             return xGLNode;
+        }
+
+        /// <summary>
+        /// Returns the one-based node i of NSections Gauss–Lobatto points on [-1, 1], found by
+        /// Newton iteration from the Chebyshev–Gauss–Lobatto points.
+        /// </summary>
+        private static double GaussLobattoPoint(int i, int NSections)
+        {
+            int n = NSections - 1;
+            double x = -Math.Cos(Math.PI * (i - 1) / n);
+            for (int iter = 0; iter < 100; iter++)
+            {
+                double p0 = 1.0, p1 = x;
+                for (int k = 2; k <= n; k++)
+                {
+                    double p2 = ((2 * k - 1) * x * p1 - (k - 1) * p0) / k;
+                    p0 = p1;
+                    p1 = p2;
+                }
+                double dx = (x * p1 - p0) / ((n + 1) * p1);
+                x -= dx;
+                if (Math.Abs(dx) < 1e-15)
+                {
+                    break;
+                }
+            }
+            return x;
         }
 
         /// <summary>
