@@ -604,18 +604,21 @@ namespace UtilityLibrary.Matematics
             Xa = Ya = Xb = Yb = 0.0f;
             try
             {
-                // When the centres share an X value within ToleranceNode, Xa = Xb = x1 directly
-                // and only the Y values are solved. The general formula below multiplies by
+                // When the centres share an X value within ToleranceNode, the common Y value is
+                // solved first and Xa, Xb are then placed either side of x1. The general formula below multiplies by
                 // Sign(x1 - x2), which would be zero here.
                 if (Math.Abs(x1 - x2) < ToleranceNode)// allora il calcolo delle 2 soluzioni va fatto in maniera diversa
                 {
                     Xa = Xb = x1;
                     // The repeated group (x1-x2)² + (y1-y2)² is the squared distance between
                     // centres. Coincident centres make the denominator zero. Disjoint circles make
-                    // the sqrt argument negative and give NaN without throwing, and bOk still
-                    // returns true.
+                    // the sqrt argument negative and give NaN without throwing, and bOk then
+                    // returns false.
                     Ya = -(sqrt(-sq(sq(R1)) + 2 * sq(R1) * (sq(R2) + sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) - sq(sq(R2)) + (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (2 * sq(R2) - sq(x1) + 2 * x1 * x2 - sq(x2) - sq(y1) + y2 * (2 * y1 - y2))) * (Math.Abs(x1 - x2)) + sq(R1) * (y1 - y2) + sq(R2) * (y2 - y1) - (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (y1 + y2)) / (2 * (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)));
                     Yb = (sqrt(-sq(sq(R1)) + 2 * sq(R1) * (sq(R2) + sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) - sq(sq(R2)) + (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (2 * sq(R2) - sq(x1) + 2 * x1 * x2 - sq(x2) - sq(y1) + y2 * (2 * y1 - y2))) * (Math.Abs(x1 - x2)) + sq(R1) * (y2 - y1) + sq(R2) * (y1 - y2) + (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (y1 + y2)) / (2 * (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)));
+                    float h = sqrt(sq(R1) - sq(Ya - y1));
+                    Xa = x1 - h;
+                    Xb = x1 + h;
                 }
                 else
                 {
@@ -624,7 +627,7 @@ namespace UtilityLibrary.Matematics
                     Xb = ((y1 - y2) * sqrt(-sq(sq(R1)) + 2 * sq(R1) * (sq(R2) + sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) - sq(sq(R2)) + (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (2 * sq(R2) - sq(x1) + 2 * x1 * x2 - sq(x2) - sq(y1) + y2 * (2 * y1 - y2))) * (Math.Sign(x1 - x2)) + sq(R1) * (x2 - x1) + sq(R2) * (x1 - x2) + (x1 + x2) * (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2))) / (2 * (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)));
                     Yb = -(sqrt(-sq(sq(R1)) + 2 * sq(R1) * (sq(R2) + sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) - sq(sq(R2)) + (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (2 * sq(R2) - sq(x1) + 2 * x1 * x2 - sq(x2) - sq(y1) + y2 * (2 * y1 - y2))) * (Math.Abs(x1 - x2)) + sq(R1) * (y1 - y2) + sq(R2) * (y2 - y1) - (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)) * (y1 + y2)) / (2 * (sq(x1) - 2 * x1 * x2 + sq(x2) + sq(y1) - 2 * y1 * y2 + sq(y2)));
                 }
-                bOk = true;
+                bOk = IsValid(Xa) && IsValid(Ya) && IsValid(Xb) && IsValid(Yb);
 
 
             }
@@ -701,7 +704,7 @@ namespace UtilityLibrary.Matematics
                     ok = true;
                     // Distance from P to r
                     XNA.Vector3 cp2 = XNA.Vector3.Cross(vnotmod, cp1);
-                    cp2.Normalize();
+                    if (distance > 0) cp2.Normalize();
 
                     cp2 *= distance;
                     near = p + cp2;
