@@ -176,7 +176,15 @@ namespace UtilityLibrary
             // An empty string means offline, a failed request or an unsuccessful HTTP status.
             if (CheckForInternetConnection())
             {
-                LmsSoftware software = GetSoftware();
+                LmsSoftware software;
+                try
+                {
+                    software = GetSoftware();
+                }
+                catch (AggregateException)
+                {
+                    return "";
+                }
                 return software != null ? software.UrlInfoVersionCSV : "";
             }
             else
