@@ -349,6 +349,13 @@ namespace UtilityLibrary.Tipi
                     }
                     break;
 
+                case PurposeTypeEnum.SlabCompositeSection:
+                    if ((PurposeType2 == PurposeTypeEnum.SlabCompositeSection))
+                    {
+                        r = true;
+                    }
+                    break;
+
                 case PurposeTypeEnum.AreaLoad:
                     if (PurposeType2 == PurposeTypeEnum.AreaLoad)
                     {
