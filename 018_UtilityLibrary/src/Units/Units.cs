@@ -56,11 +56,11 @@ namespace  UtilityLibrary.Units
         }
 
         /// <summary>
-        /// Multiplies by the base factor. Example: a value of 2.5 with a factor of 1000 gives 2500.
+        /// Divides by the base factor. Example: a value of 2500 with a factor of 1000 gives 2.5.
         /// </summary>
         public float ConvertValueFromBaseValue(float value)
         {
-            return value * _baseFactor;
+            return value / _baseFactor;
         }
     }
 }
