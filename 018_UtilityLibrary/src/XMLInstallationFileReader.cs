@@ -23,8 +23,7 @@ namespace UtilityLibrary
         /// <returns></returns>
         public static Tipi.GeneralInformations ReadGeneralInfo(string parentfilter, string childfilter)
         {
-            // The path built here is not the one loaded below, which is resolved against the
-            // process working directory.
+            // The path built here is the one loaded below, resolved against the base directory.
             _pathCompletoDatiXML = AppDomain.CurrentDomain.BaseDirectory + "XML\\" + _installationFilename;
             Tipi.GeneralInformations generalInformations = new Tipi.GeneralInformations();
 
@@ -32,7 +31,7 @@ namespace UtilityLibrary
             // text holds them separately.
             int giorno, mese, anno = 0;
 
-            XElement xDoc = XElement.Load(_installationFilename);
+            XElement xDoc = XElement.Load(_pathCompletoDatiXML);
 
             foreach (var element in from Tempdir in xDoc.Elements(parentfilter).Elements(childfilter)
                                     where Tempdir.Name.ToString().Equals("OperatingSystem")
@@ -77,7 +76,7 @@ namespace UtilityLibrary
             _pathCompletoDatiXML = AppDomain.CurrentDomain.BaseDirectory + "XML\\" + _installationFilename;
             Tipi.Architecture architecture = new Tipi.Architecture();
 
-            XElement xDoc = XElement.Load(_installationFilename);
+            XElement xDoc = XElement.Load(_pathCompletoDatiXML);
 
             foreach (var element in from Tempdir in xDoc.Elements(parentfilter).Elements(childfilter)
                                     where Tempdir.Name.ToString().Equals("CPUs")
@@ -122,7 +121,7 @@ namespace UtilityLibrary
 
         public static Tipi.Parameters ReadParameters(string parentfilter, string childfilter)
         {
-            // Unlike the two readers above, this one loads the full path under the base directory.
+            // Like the two readers above, this one loads the full path under the base directory.
             _pathCompletoDatiXML = AppDomain.CurrentDomain.BaseDirectory + @"\XML\" + _installationFilename;
             Tipi.Parameters parameters = new Tipi.Parameters();
 
