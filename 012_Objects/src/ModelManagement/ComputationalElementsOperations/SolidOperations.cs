@@ -1268,7 +1268,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     Logger.Log("Unable to apply internal constraint for Vertex element " + s.Name +
                         " because it's missing master element " + s.MasterElementType.ToString() + " " + s.MasterElementKey.ToString(), DebugLevel.Error);
-                    ComputeAff(s, gdl);
+                    MatrixManager.AfferenceMatrix.ComputeAff(s.Aff, gdl, s.GetDimAffTot());
                     return s.GetDimAffTot();
                 }
 
