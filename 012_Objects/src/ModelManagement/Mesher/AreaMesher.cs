@@ -571,19 +571,23 @@ namespace ModelManagement.Mesher
                         switch (face)
                         {
                             case FaceEnum.F2_A1_B1:
-                                // For F2 and F3 the entries are rewritten on every row, so the
-                                // last row (u = M-1) determines the stored keys. For F4 and F5 the
-                                // same holds for the last column, v = N-1.
+                                // F2 and F5 are rewritten on every row or column, so the last one
+                                // (the edge u = M or v = N) determines the stored keys. F3 and F4
+                                // take only the first row or column, the edge u = 0 or v = 0.
                                 pconstr.NodeKeys[v] = node3.Key;
                                 if (v == N - 1)
                                     pconstr.NodeKeys[N] = node2.Key;
                                 break;
                             case FaceEnum.F3_A2_B2:
+                                if (u > 0)
+                                    break;
                                 pconstr.NodeKeys[v] = node0.Key;
                                 if (v == N - 1)
                                     pconstr.NodeKeys[N] = node1.Key;
                                 break;
                             case FaceEnum.F4_A3_B3:
+                                if (v > 0)
+                                    break;
                                 pconstr.NodeKeys[u] = node0.Key;
                                 if (u == M - 1)
                                     pconstr.NodeKeys[M] = node3.Key;
