@@ -161,12 +161,12 @@ namespace Objects
 
         /// <summary>
         /// Top of the vault is the rise plus the key thickness, e.g. Freccia 2.0 and ThicknessKey
-        /// 0.3 give 2.3. ThicknessKey is added even under the constant law, where it is hidden in
-        /// the grid.
+        /// 0.3 give 2.3. Under the constant law, where ThicknessKey is hidden in the grid,
+        /// ThicknessBase is added instead.
         /// </summary>
         public override float GetTopHeightVault()
         {
-            return _freccia + ThicknessKey;
+            return _freccia + (ThicknessLaw == ThicknessLawEnum.Constant ? ThicknessBase : ThicknessKey);
         }
 
         public override float GetTopHeightVaultLoad()

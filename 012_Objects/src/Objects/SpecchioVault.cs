@@ -378,8 +378,8 @@ namespace Objects
             set
             {
                 _thicknessKey = value;
-                // This value is also used by GetTopHeightVault even when ThicknessKey is hidden
-                // because the law is the default.
+                // GetTopHeightVault uses this value only when the law is not the default, which is
+                // when ThicknessKey is shown.
                 IsGeometryModified = true;
             }
         }
@@ -807,9 +807,9 @@ namespace Objects
         public override float GetTopHeightVault()
         {
             // The top is the rise plus the key thickness. For example, a rise of 1.2 and a key
-            // thickness of 0.3 give 1.5. The base thickness, the piers and dR do not enter this
-            // sum.
-            return (_freccia + ThicknessKey);
+            // thickness of 0.3 give 1.5. Under the constant law, where ThicknessKey is hidden, the
+            // base thickness is added instead. The piers and dR do not enter this sum.
+            return (_freccia + (_thicknessLaw == ThicknessLawEnum.Constant ? ThicknessBase : ThicknessKey));
         }
 
         /// <summary>
