@@ -399,7 +399,7 @@ namespace Objects
                 Temp_X_Y[f].X = Vector3.Dot(Temp_X1, punti_temp1 - Coord_D1); Temp_X_Y[f].Y = Vector3.Dot(Temp_Y1, punti_temp1 - Coord_D1); Temp_X_Y[f].Z = Vector3.Dot(c, punti_temp1 - Coord_D1);
             }
 
-            Coeff[0] = 0.5 * (-(Temp_X[1].X - Temp_X[3].X - Temp_X_Y[1].X + Temp_X[3].X) * (Temp_X[0].Y - Temp_X[2].Y - Temp_X_Y[0].Y + Temp_X[2].Y) + (Temp_X[0].X - Temp_X[2].X - Temp_X_Y[0].X + Temp_X[2].X) * (Temp_X[1].Y - Temp_X[3].Y - Temp_X_Y[1].Y + Temp_X[3].Y));//areaNormalizzata di 2*Area
+            Coeff[0] = 0.5 * (-(Temp_X[1].X - Temp_X[3].X - Temp_X_Y[1].X + Temp_X_Y[3].X) * (Temp_X[0].Y - Temp_X[2].Y - Temp_X_Y[0].Y + Temp_X_Y[2].Y) + (Temp_X[0].X - Temp_X[2].X - Temp_X_Y[0].X + Temp_X_Y[2].X) * (Temp_X[1].Y - Temp_X[3].Y - Temp_X_Y[1].Y + Temp_X_Y[3].Y));//areaNormalizzata di 2*Area
             Coeff[1] = 0.5 * (-(2 * Temp_X[0].X) * Temp_X[1].Y + 2 * Temp_X[2].X * Temp_X[1].Y + Temp_X_Y[0].X * Temp_X[1].Y - Temp_X_Y[2].X * Temp_X[1].Y - (Temp_X_Y[1].X - Temp_X_Y[3].X) * (Temp_X[0].Y - Temp_X[2].Y) + 2 * Temp_X[0].X * Temp_X[3].Y - 2 * Temp_X[2].X * Temp_X[3].Y - Temp_X_Y[0].X * Temp_X[3].Y + Temp_X_Y[2].X * Temp_X[3].Y + Temp_X[0].X * Temp_X_Y[1].Y - Temp_X[2].X * Temp_X_Y[1].Y + Temp_X[3].X * (-2 * Temp_X[0].Y + 2 * Temp_X[2].Y + Temp_X_Y[0].Y - Temp_X_Y[2].Y) - Temp_X[1].X * (-2 * Temp_X[0].Y + 2 * Temp_X[2].Y + Temp_X_Y[0].Y - Temp_X_Y[2].Y) - Temp_X[0].X * Temp_X_Y[3].Y + Temp_X[2].X * Temp_X_Y[3].Y);
             Coeff[2] = 0.5 * (-(Temp_X[1].X - Temp_X[3].X) * (Temp_X[0].Y - Temp_X[2].Y) + (Temp_X[0].X - Temp_X[2].X) * (Temp_X[1].Y - Temp_X[3].Y));
             Area = Operations.Area(Temp_X[0].X, Temp_X[0].Y, Temp_X[1].X, Temp_X[1].Y, Temp_X[2].X, Temp_X[2].Y, Temp_X[3].X, Temp_X[3].Y);
