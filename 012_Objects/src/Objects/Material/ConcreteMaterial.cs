@@ -315,8 +315,8 @@ namespace Objects.Material
         {
             spring.SpringPurpose = SpringPurpose;
             spring.Key = id;
-            // ParentKey is set to this material's Key, and the ParentKey argument is not used.
-            spring.ParentKey = Key;
+            // ParentKey is set from the ParentKey argument.
+            spring.ParentKey = ParentKey;
             spring.ParentType = ParentType;
         }
     }

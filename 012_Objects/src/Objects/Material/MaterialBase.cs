@@ -134,14 +134,14 @@ public class MaterialBase : Template.TemplateBase, ICloneable
 
     /// <summary>
     /// The spring stiffness is E*A/L. For example, E=210000, A=100 and L=200 give K=105000.
-    /// ParentKey is taken from this material's Key, not from the parameter.
+    /// ParentKey is taken from the parameter.
     /// </summary>
     public virtual void SetFiberSection(SpringPurposeEnum SpringPurpose, int id, int ParentKey, ElementTypeEnum ParentType, double A, double L, out Spring spring)
     {
         spring = new SpringLinearElastic();
         spring.SpringPurpose = SpringPurpose;
         spring.Key = id;
-        spring.ParentKey = this.Key;
+        spring.ParentKey = ParentKey;
         spring.ParentType = ParentType;
         spring.Area = A;
         spring.Length = L;
