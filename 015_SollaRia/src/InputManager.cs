@@ -921,7 +921,7 @@ namespace SollaRia
 
                     {
                         // ForzaTrue makes the section header (initial/proportional loads) print
-                        // once, before the first non-zero load of any kind.
+                        // once per chain step, before the first non-zero element load.
                         Boolean ForzaTrue = true;
                         GroupNameProperties = "";
 
@@ -938,6 +938,7 @@ namespace SollaRia
                             Int32 combinationId = analysisSequence[ctr].CombinationKey;
                             Analysis analysisPushOver = AllAnalyses[analysisId];
                             PrepareModelForAnalysis(model.Collections, analysisPushOver, combinationId, PathSessionDir);
+                            ForzaTrue = true;
 
                             //Give a name and decide which data to use
                             Int32 ForzaSiNo = 1;
@@ -1029,12 +1030,11 @@ namespace SollaRia
                                         if (ForzaTrue)
                                         {
                                             ForzaTrue = false;
-                                            sw.WriteLine(GroupNameProperties);
                                         }
 
-                                        // ForzaNodT writes a second header line before the first
-                                        // nodal load, switching the column layout to
-                                        // node/direction/type/value.
+                                        // ForzaNodT writes the load kind and the
+                                        // node/direction/type/value header before the first
+                                        // nodal load.
                                         if (ForzaNodT)
                                         {
                                             ForzaNodT = false;
@@ -2355,6 +2355,9 @@ namespace SollaRia
                         var startIdx = An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ? totalcount - 1 : 0;
                         for (int ctr = totalcount - 1; ctr >= startIdx; ctr--)
                         {
+                            // The load kind and element header are written again for each step
+                            // of the chain, so proportional loads get their own block.
+                            Boolean ForzaStep = true;
                             Int32 analysisId = analysisSequence[ctr].AnalysisKey;
                             Int32 combinationId = analysisSequence[ctr].CombinationKey;
                             Analysis analysisPushOver = AllAnalyses[analysisId];
@@ -2413,6 +2416,10 @@ namespace SollaRia
                                                 // under a different tag for slabs and nodes,
                                                 // whichever comes first.
                                                 sw.WriteLine("applied.loading #2995 ");
+                                            }
+                                            if (ForzaStep)
+                                            {
+                                                ForzaStep = false;
                                                 sw.WriteLine(GroupNameProperties);
                                                 sw.WriteLine("elm.name type value");
                                             }
@@ -2444,6 +2451,10 @@ namespace SollaRia
                                             {
                                                 ForzaTrue = false;
                                                 sw.WriteLine("applied.loading  #3035 ");
+                                            }
+                                            if (ForzaStep)
+                                            {
+                                                ForzaStep = false;
                                                 sw.WriteLine(GroupNameProperties);
                                                 sw.WriteLine("elm.name type value");
                                             }
@@ -2478,6 +2489,7 @@ namespace SollaRia
                                             if (ForzaTrue)
                                             {
                                                 ForzaTrue = false;
+                                                ForzaNodT = false;
                                                 sw.WriteLine("applied.loading  # 3076 ");
                                                 sw.WriteLine(GroupNameProperties);
                                                 sw.WriteLine("nod.name direction type value");
