@@ -366,8 +366,8 @@ namespace Objects
             vertice_beta = 0;
 
             // Maps the ordered pair of vertices to the opposite vertex vertice2 and to the two
-            // side faces alpha and beta. When vertice1 is 0, all three stay 0 and the indexing
-            // below reads index -1.
+            // side faces alpha and beta. When vertice1 is 0, all three stay 0 and the method
+            // returns 0 before any indexing.
             switch (vertice1)
             {
                 case 1:
@@ -416,6 +416,8 @@ namespace Objects
                     break;
             }
 
+            if (vertice1 == 0) return 0;
+
             Vector3 pg1, pg2, pg3, pG;
             // pg1 takes n1 when vertice2's key is n1Key, otherwise n2.
             if (NodeKeys[vertice2 - 1] == n1Key)
@@ -426,7 +428,7 @@ namespace Objects
             {
                 pg1 = n2;
             }
-            if (vertice_alpha == n1Key)
+            if (NodeKeys[vertice_alpha - 1] == n1Key)
             {
                 pg2 = n1;
             }
@@ -434,7 +436,7 @@ namespace Objects
             {
                 pg2 = n2;
             }
-            if (vertice_beta == n1Key)
+            if (NodeKeys[vertice_beta - 1] == n1Key)
             {
                 pg3 = n1;
             }
@@ -467,8 +469,8 @@ namespace Objects
                                 (float)(pG.Z - (_thickness[vertice2 - 1] + _thickness[vertice_beta - 1]) / 4 * _nInt[vertice_beta - 1].Z));
             _vInt[0, 3] = vNew;
 
-            j = idxSpring;
-            i = idxRow;
+            j = idxRow;
+            i = idxSpring;
             // The patch bounds are mapped from the cell indices to the range [-1, 1]. For example,
             // nSpring = 4 and i = 2 give zeta from -0.5 to 0, and the center a = -0.25. Both
             // indices are 1-based. i runs with nSpring and j with nRow.
@@ -515,8 +517,8 @@ namespace Objects
                    + _vInt[vertice_alpha - 1, 2].Z * (1.0 + a) * (1.0 + b) / 4.0
                    + _vInt[vertice_alpha - 1, 3].Z * (1.0 - a) * (1.0 + b) / 4.0;
 
-            // A first node key that does not belong to this vertex gives zero stiffness. The
-            // interpolation above still runs before this check.
+            // A first node key that does not belong to this vertex gives zero stiffness, and the
+            // same check runs before any indexing above.
             if (vertice1 == 0) return 0;
 
             for (int k3 = 0; k3 < 4; k3++)
@@ -557,11 +559,10 @@ namespace Objects
 
             // nb is the unit vector from the fiber start toward the first corner, with its axial
             // part removed. nc = nb x na completes a right-handed local frame, so the local
-            // coordinates are (nc, nb, na). na4 is the full distance rather than the length of the
-            // projected vector, so nb is unit length only when p[0] lies in the plane normal to
-            // na.
-            na4 = Math.Pow(Math.Pow(p[0, 0] - numen1, 2.0) + Math.Pow(p[0, 1] - numen2, 2.0) + Math.Pow(p[0, 2] - numen3, 2.0), 0.5);
+            // coordinates are (nc, nb, na). na4 is the length of the projected vector, so nb is
+            // unit length.
             na12 = (p[0, 0] - numen1) * na1 + (p[0, 1] - numen2) * na2 + (p[0, 2] - numen3) * na3;
+            na4 = Math.Pow(Math.Pow(p[0, 0] - numen1 - na12 * na1, 2.0) + Math.Pow(p[0, 1] - numen2 - na12 * na2, 2.0) + Math.Pow(p[0, 2] - numen3 - na12 * na3, 2.0), 0.5);
             nb1 = (p[0, 0] - numen1 - na12 * na1) / na4;
             nb2 = (p[0, 1] - numen2 - na12 * na2) / na4;
             nb3 = (p[0, 2] - numen3 - na12 * na3) / na4;
@@ -596,8 +597,8 @@ namespace Objects
             // c, d and e are the coefficients of the section area as a quadratic in the normalized
             // position along the fiber, built from the cut points on the two end planes (pac) and
             // their counterparts (pbd).
-            c = 0.5 * (-(pac[1, 0] - pac[3, 0] - pbd[1, 0] + pac[3, 0]) * (pac[0, 1] - pac[2, 1] - pbd[0, 1] + pac[2, 1])
-               + (pac[0, 0] - pac[2, 0] - pbd[0, 0] + pac[2, 0]) * (pac[1, 1] - pac[3, 1] - pbd[1, 1] + pac[3, 1]));
+            c = 0.5 * (-(pac[1, 0] - pac[3, 0] - pbd[1, 0] + pbd[3, 0]) * (pac[0, 1] - pac[2, 1] - pbd[0, 1] + pbd[2, 1])
+               + (pac[0, 0] - pac[2, 0] - pbd[0, 0] + pbd[2, 0]) * (pac[1, 1] - pac[3, 1] - pbd[1, 1] + pbd[3, 1]));
             d = 0.5 * (-2.0 * pac[0, 0] * pac[1, 1] + 2.0 * pac[2, 0] * pac[1, 1] + pbd[0, 0] * pac[1, 1] - pbd[2, 0] * pac[1, 1]
                     - (pbd[1, 0] - pbd[3, 0]) * (pac[0, 1] - pac[2, 1]) + 2.0 * pac[0, 0] * pac[3, 1] - 2.0 * pac[2, 0] * pac[3, 1]
                     - pbd[0, 0] * pac[3, 1] + pbd[2, 0] * pac[3, 1] + pac[0, 0] * pbd[1, 1] - pac[2, 0] * pbd[1, 1]
