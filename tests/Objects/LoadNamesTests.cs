@@ -103,6 +103,31 @@ namespace Histra.Tests.LoadNames
         }
 
         [Fact]
+        public void LineLoadOnVertexBetweenItsNodesGivesTheMomentOfItsResultant()
+        {
+            Collections c = NewModel();
+            // The triangle of the point-load case, loaded along its bottom edge from x = 50 to 250.
+            Node[] n = { AddNode(c, new Vector3(0, 0, 0)), AddNode(c, new Vector3(300, 0, 0)), AddNode(c, new Vector3(0, 300, 0)) };
+            var v = new Vertex { NodeKeys = n.Select(x => x.Key).ToArray(), Thickness = new float[] { 30, 30, 30 }, MaterialKey = 1 };
+            v.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n[0].Point);
+            v.Normal = new[] { Vector3.UnitZ, Vector3.UnitZ, Vector3.UnitZ };
+            v.SetNormalUser();
+            v.ParentTypeElement = ElementTypeEnum.None;
+            Assert.True(v.Init(true, false));
+            c.Vertices.Insert(v);
+            AddTemplate(c, 21, PurposeTypeEnum.LineLoad, 2);
+            LoadElementOperations.SetLineLoadElement(c, v, 21, new Vector3(50, 0, 0), new Vector3(250, 0, 0));
+
+            GenerateLoads(c);
+
+            // 2 per unit length along -Z over 200: F = (0, 0, -400) at (150, 0, 0); about G
+            // (100, 100, 0), r = (50, -100, 0) and its moment r x F = (40000, 20000, 0).
+            Assert.Equal(40000, v.P[3], 0);
+            Assert.Equal(20000, v.P[4], 0);
+            Assert.Equal(0, v.P[5], 1);
+        }
+
+        [Fact]
         public void LineLoadOnQuadReachesItsLoadVector()
         {
             Collections c = NewModel();

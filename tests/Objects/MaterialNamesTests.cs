@@ -99,6 +99,35 @@ namespace Histra.Tests.MaterialNames
         }
 
         [Fact]
+        public void DoubleTSection_PlasticModulusZ_TakesTheWebHeight()
+        {
+            // Flanges 10 x 1, web 2 x 10: 2 * 10 * 1 * (0.5 + 5) + 2 * (2 * 0.5 * 10) * (10 / 4) = 160.
+            var sec = new DoubleTSectionTemplate("DT", 10, 10, 2, 1, 1, 10, 1);
+            Assert.Equal(160, sec.GetW_pl_Z(), 6);
+        }
+
+        [Fact]
+        public void FrameSections_HaveASymmetricStiffness_AndEachMomentTakesItsOwnBendingStiffness()
+        {
+            // Halfway (alfa 0.5) from a zero initial coupling to ESy = 10: both couplings are 5.
+            var el = new ElasticFrameSection { EA = 100, ESy = 10, ESz = 20, EIy = 30, EIz = 40, GJt = 50 };
+            el.ComputeK(0.5);
+            Assert.Equal(5, el.K.Read(0, 1), 6);
+            Assert.Equal(5, el.K.Read(1, 0), 6);
+            Assert.Equal(10, el.K.Read(2, 0), 6);
+
+            // Linear update of a plastic section: curvature 1 about Y and 2 about Z, with the Y
+            // spring 100 and the Z spring 300 stiff.
+            var pl = new PlasticFrameSection { Springs = new Spring[] { new SpringLinearElastic { K_tang = 100 }, new SpringLinearElastic { K_tang = 300 } } };
+            pl.Status.DeltaDeformations[(int)FrameStateIndexEnum.CurvY] = 1;
+            pl.Status.DeltaDeformations[(int)FrameStateIndexEnum.CurvZ] = 2;
+            var f = new Frame { FrameType = FrameTypeEnum.Elastic };
+            pl.updateDomain(ref f);
+            Assert.Equal(100, pl.Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_y], 6);
+            Assert.Equal(600, pl.Status.DeltaForces[(int)FrameStateIndexEnum.Msoll_z], 6);
+        }
+
+        [Fact]
         public void ChordRotationLimit_TakesTheStrengthOfABradeviaCon1Concrete()
         {
             // A 600 long frame of a 30 x 30 section, covers 3, no bars, of Con1 concrete fc1 = 3.

@@ -86,6 +86,109 @@ namespace Histra.Tests.TheModel
         }
 
         [Fact]
+        public void ObjectsGivenAutomaticKeysAfterOneWithItsOwnHigherKey_AreAllKept()
+        {
+            var objects = new BaseObjectCollection();
+            objects.Insert(new Node(0, Vector3.Zero));                 // key 1
+            var placed = new Node(0, Vector3.UnitX);
+            objects.Insert(2, placed);
+            var next = new Node(0, Vector3.UnitY);
+            objects.Insert(next);
+            Assert.Equal(3, objects.Count);
+            Assert.Same(placed, objects.Get(2));
+            Assert.Same(next, objects.Get(next.Key));
+        }
+
+        [Fact]
+        public void ASlaveFiberWhoseMasterIsMissing_NumbersItsOwnDofs()
+        {
+            new Model(WizardEnum.Empty);
+            var fiber = new Fiber { MasterElementType = ElementTypeEnum.Quad, MasterElementKey = 99 };
+            int n = fiber.GetDimAffTot();
+            Assert.Equal(n, fiber.ComputeAffSlaved(6));
+            Assert.Equal(7, fiber.Aff[0].Read_Gdl(0));
+            Assert.Equal(6 + n, fiber.Aff[n - 1].Read_Gdl(0));
+        }
+
+        [Fact]
+        public void TheLastBendingSegmentOfAFrame_StartsFromItsLastInternalSection()
+        {
+            // three segments: the last one runs from internal dofs 6, 7 to node 2's dofs 2, 3
+            var frame = new Frame();
+            frame.Status.dU = new double[12];
+            frame.Status.dU[2] = 9;
+            frame.Status.dU[6] = 8;
+            frame.Status.dU_int_fless12 = new double[] { 0.1, 0.2, 0.3, 0.4 };
+            frame.Status.dU_int_fless13 = new double[] { 0.5, 0.6, 0.7, 0.8 };
+            int[] gdl = new int[4];
+            frame.Computegdlsegmant(ref gdl, 2, 3);
+            Assert.Equal(new[] { 0.3, 9 }, frame.ComputeSegmentDisp(2, gdl, 4));
+            Assert.Equal(new[] { 0.7, 8 }, frame.ComputeSegmentDisp(2, gdl, 5));
+        }
+
+        [Fact]
+        public void ASlabWhoseGridPropertiesWereBuilt_Clones()
+        {
+            new Model(WizardEnum.Empty);
+            var slab = new global::Objects.ComputationalElements.Slab(0, ElementTypeEnum.GeometrySlab, 31, 1, 2, 3, 4, 0, 0, 0, 0);
+            slab.RefreshAttributeProperty();   // node tags and edge alphas become dynamic properties
+            var copy = Assert.IsType<global::Objects.ComputationalElements.Slab>(slab.Clone());
+            Assert.Equal(slab.NodeKeys, copy.NodeKeys);
+        }
+
+        [Fact]
+        public void AnArchNotYetMeshed_HasNoChildren()
+        {
+            new Model(WizardEnum.Empty);
+            Assert.Empty(new Arch().Children);
+        }
+
+        [Fact]
+        public void UnderAConstantThicknessLaw_TheTopOfAVault_IsTheRisePlusThatThickness()
+        {
+            var arch = new Arch { Freccia = 3, ThicknessLaw = ThicknessLawEnum.Constant, ThicknessBase = 0.5f };
+            Assert.Equal(3.5f, arch.GetTopHeightVault(), 4);
+            var cross = new CrossVault { Freccia = 2.5f, ThicknessLaw = ThicknessLawEnum.Constant, ThicknessBase = 0.3f };
+            Assert.Equal(2.8f, cross.GetTopHeightVault(), 4);
+        }
+
+        [Fact]
+        public void ANodeBCSpringOffTheDiagonal_TakesTheSectionOfItsOwnCell()
+        {
+            // Two trapezoidal faces (0,0) (4,0) (4,4) (0,2), the second 1 above the first. Spring 1
+            // of 2 on the single row spans x 2 to 4, heights 3 and 4: its section area is 7.
+            var v = new Vector3[4, 4];
+            var face = new[] { new Vector3(0, 0, 0), new Vector3(4, 0, 0), new Vector3(4, 4, 0), new Vector3(0, 2, 0) };
+            for (int k = 0; k < 4; k++) { v[0, k] = face[k]; v[1, k] = face[k] + Vector3.UnitZ; }
+            double lp = 0, area = 0;
+            Vector3 c = Vector3.Zero;
+            double[] coeff = new double[3], bh = new double[4];
+            new NodeBC().GetNodeBCProperties(1, 0, 2, 1, 1, 2, v, ref lp, ref c, ref coeff, ref area, ref bh, false);
+            Assert.Equal(1, lp, 4);
+            Assert.Equal(7, area, 3);
+        }
+
+        [Fact]
+        public void AQuadFiberWideningAlongItsLength_HasTheAreaOfItsFarFaceAtItsEnd()
+        {
+            // A 2 x 2 face 0 at z = 0 and the opposite face 2 a 4 x 4 square at z = 4, both
+            // centred on x = y = 1: the section is (2 + 2t)^2 = 4 + 8t + 4t^2 along the fiber.
+            var v = new Vector3[6, 4];
+            var near = new[] { new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(2, 2, 0), new Vector3(0, 2, 0) };
+            var far = new[] { new Vector3(-1, -1, 4), new Vector3(3, -1, 4), new Vector3(3, 3, 4), new Vector3(-1, 3, 4) };
+            for (int k = 0; k < 4; k++) { v[0, k] = near[k]; v[2, k] = far[k]; }
+            Interface I = null;
+            double lp = 0, area = 0;
+            Vector3 c = Vector3.Zero;
+            double[] coeff = new double[3], bh = new double[4];
+            new Quad().GetFiberProperties((Vector3[])near.Clone(), ref I, v, ref lp, ref c, ref coeff, ref area, ref bh, false, 0);
+            Assert.Equal(4, lp, 4);
+            Assert.Equal(4, coeff[2], 3);
+            Assert.Equal(8, coeff[1], 3);
+            Assert.Equal(4, coeff[0], 3);
+        }
+
+        [Fact]
         public void SparseMatrices_AddUp_AndGiveTheirCompressedColumnsInRowOrder()
         {
             var a = new global::ModelLibrary.MacroKernel.MacroMath.Matrix(3, 3, true);

@@ -29,6 +29,40 @@ namespace Histra.Tests.TheModel
         }
 
         [Fact]
+        public void ARestartedHardeningSpring_YieldsAgainAtItsOwnYieldForce()
+        {
+            // Both springs yield in tension, which moves their centre, then start again: 96% of
+            // the yield displacement in compression is elastic again.
+            var ml = new SpringMultiLinearPlastic(0, new double[] { 0, 50, 60 }, new double[] { 0, 0.5, 2.5 }, 2.5, 0, 0);
+            ml.setTrialStrain(1.5);
+            ml.Commit();
+            ml.SetInitial();
+            ml.setTrialStrain(-0.48);
+            Assert.Equal(-48, ml.GetForce(), 6);
+
+            var st = new SpringStok(1000, 10, 15, 1, 0, 0);   // yields at 10 / 1000 = 0.01
+            st.setTrialStrain(0.05);
+            st.Commit();
+            st.SetInitial();
+            st.setTrialStrain(-0.0096);
+            Assert.Equal(-9.6, st.GetForce(), 6);
+        }
+
+        [Fact]
+        public void ATrussRevertedAfterAFailedStep_KeepsItsCommittedPlasticState()
+        {
+            var s = new SpringMultiLinearPlastic(0, new double[] { 0, 50, 60 }, new double[] { 0, 0.5, 2.5 }, 2.5, 0, 0);
+            var t = new Truss { Spring = s };
+            t.Aff = new System.Collections.Generic.List<global::MatrixManager.AfferenceMatrix> { new global::MatrixManager.AfferenceMatrix(), new global::MatrixManager.AfferenceMatrix() };
+            s.setTrialStrain(1.5);                 // 55 on the backbone, committed
+            s.Commit();
+            s.setTrialStrain(2.0);                 // the step that fails
+            t.revertToLastCommit(null);            // no dofs: only the spring goes back
+            Assert.Equal(55, s.GetForce(), 6);
+            Assert.Equal(1.5, s.GetDisplacement(), 6);
+        }
+
+        [Fact]
         public void TwoTakedaSpringsInSeries_InCompression_TakeTheSlopeOfTheSpringThatYieldsFirst()
         {
             // K, Kt tension, Kt compression, Fy tension, Fy compression, Ur t/c, alfas: the first
@@ -40,6 +74,18 @@ namespace Histra.Tests.TheModel
 
             Assert.Equal(-20, s.Fy[1], 6);
             Assert.Equal(300.0 * 2 / (300 + 2), s.Kt[1], 6);   // its Kt in series with the other's elastic K
+        }
+
+        [Fact]
+        public void Concrete04_CrackedInTensionWithBetaZero_HasAZeroTangent()
+        {
+            // fc 30, epsc0 0.002, epscu 0.004, fct 3, etu 0.001; beta left at its default 0:
+            // cracking at 3 / 30000 = 0.0001, so 0.0005 lies on the softening branch.
+            var s = new global::Objects.GeneratedObjects.Springs.SpringConcrete04();
+            s.Init(30, 0.002, 0.004, 0, 3, 0.001);
+            s.setTrialStrain(0.0005);
+            Assert.Equal(0, s.GetForce(), 6);
+            Assert.Equal(0, s.GetTangent());
         }
     }
 }

@@ -153,6 +153,57 @@ namespace Histra.Tests.SollaRia
         }
 
         [Fact]
+        public void AppliedLoading_NamesEachTableOnce_AndARestartsLoadsComeUnderProportionalLoads()
+        {
+            string file = Path.Combine(_dir, "PO.dat");
+            new InputManager().MakeFileDat(_model, _c.Analyses, _c.LoadFunctions, _pushover, 1, _dir, file);
+            string[] lines = File.ReadAllLines(file);
+            // Node loads alone: the load kind once, then the node table.
+            Assert.Equal(new[] { "proportional.loads", "nod.name direction type value", _n3.Key + " x force 15000.0000000" },
+                lines.Skip(Array.IndexOf(lines, "applied.loading") + 1).Take(3));
+
+            // A live line load of 2 kN/cm along X on the beam, and a pushover restarting from the
+            // first: the first one's loads are initial, this one's proportional.
+            var line = new LoadTemplate { Key = 15, Name = "L", PurposeType = PurposeTypeEnum.LineLoad };
+            line.LoadtemplateItemList.Add(1, new LoadTemplateItem { Key = 1, IdLoadTemplate = line.Key, IdLoadCondition = 2, LoadValue = 2,
+                IdTypeLoad = TypeLoadEnum.Dead_DLoad, IdLoadDirection = (int)ElementLoadDirectionEnum.GlobalX });
+            _c.Templates.Add(line.Key, line);
+            global::ModelManagement.Load.LoadElementOperations.SetLineLoadElement(_c, _beam, line.Key, _n2.Point, _n3.Point);
+            Analysis restart = Queue(2, "PO2", 1, 20);
+            restart.InitialAnalysisKey = _pushover.Key;
+            file = Path.Combine(_dir, "PO2.dat");
+            // Frames keep their span loads for this solver only, as when the main window runs it.
+            SolverEnum solver = Software.Solver;
+            Software.Solver = SolverEnum.Bradevia;
+            try { new InputManager().MakeFileDat(_model, _c.Analyses, _c.LoadFunctions, restart, 1, _dir, file); }
+            finally { Software.Solver = solver; }
+            lines = File.ReadAllLines(file);
+            int at = Array.IndexOf(lines, "applied.loading");
+            Assert.Equal(new[] { "initial.loads", "elm.name type value" }, lines.Skip(at + 1).Take(2));
+            int beamLoad = Array.FindLastIndex(lines, l => l.StartsWith("F" + _beam.Key + " udl1 "));
+            Assert.Equal(new[] { "proportional.loads", "elm.name type value" }, lines.Skip(beamLoad - 2).Take(2));
+        }
+
+        [Fact]
+        public void ShearResistanceOfAConcreteSection_TakesTheCubeRootOfItsBarsAndConcrete()
+        {
+            var concrete = new ConcreteMaterial { Key = 16, Name = "C25", fc = 2.5f };
+            var bars = new SteelMaterial { Key = 17, Name = "B450", fydCompr = 39.1f };
+            _c.Templates.Add(concrete.Key, concrete);
+            _c.Templates.Add(bars.Key, bars);
+            // 30x50 cm, 4 cm cover, 2Ø16 + 3Ø20 (1344.6 mm²), four Ø10 stirrup legs every 5 cm.
+            var rc = new RectangularSectionTemplate { Key = 18, Name = "RC", B = 30, H = 50, Csup = 4, Nsup = 2, Dsup = 1.6f, Ninf = 3, Dinf = 2,
+                Ds = 1, Nvb = 4, Sh = 5, MaterialKey = concrete.Key, UnconfinedMaterialKey = concrete.Key, ReinforcementMaterialKey = bars.Key };
+            _c.Templates.Add(rc.Key, rc);
+            _beam.SectionTemplateKey = rc.Key;
+
+            // z = 460 mm, k = 1 + √(200/460) = 1.6594, ρ = 1344.6/(300·460) = 0.009743:
+            // 0.18·k·(100·ρ·25)^(1/3)/1.5 = 0.5772 N/mm² over 300·460 mm² = 79.66 kN, above the
+            // minimum 0.3741 N/mm² (51.62 kN); the stirrups (968.7 kN) and struts (517.5 kN) give more.
+            Assert.Equal(79.657, new OutputManager().ComputeVrd(_model, _beam, null, DirectionEnum.YLocal, "NTC"), 2);
+        }
+
+        [Fact]
         public void LoadingResults_TakesTheLastStepOfEachResultFile_AndMarksAnAnalysisWithoutOneNotStarted()
         {
             Analysis unsolved = Queue(2, "PO2", 1, 20);

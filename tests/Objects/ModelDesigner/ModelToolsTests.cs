@@ -168,6 +168,55 @@ namespace Histra.Tests.ModelTools
         }
 
         [Fact]
+        public void StretchingABarrelVaultByItsCrownAfterACornerStretchChangesOnlyItsRise()
+        {
+            Draw(ModeOfUseEnum.DesignBarrelVaultBy3Points, new Vector3(1000, 0, 0), new Vector3(1000, 400, 0), new Vector3(1300, 200, 0));
+            BarrelVault vault = Assert.Single(_c.BarrelVaults.Collection.Values);
+            // A corner stretch, then a crown stretch 50 up: the crown is picked on the camera's ray.
+            var picks = new[] { (new Vector3(1000, 400, 0), new Vector3(1000, 600, 0), false), (Vector3.Zero, 50 * Vector3.UnitZ, true) };
+            Vector3[] corners = null; float rise = 0;
+            foreach (var (from, to, crown) in picks)
+            {
+                ModelSelector.TryAddElementSelected(vault);
+                Assert.True(ModelStretching.PrepareStretching(ref _c));
+                Vector3 p = crown ? vault.NodeInKey1.Point : from;
+                corners = vault.NodeKeys.Select(k => _c.Nodes.Get(k).Point).ToArray();
+                rise = vault.Freccia1;
+                _camera.CameraRay = new Ray(p + 1000 * Vector3.UnitZ, -Vector3.UnitZ);
+                ModelSnapOperations.SnapFound.SetSnap(SnapTypeEnum.EndPoint, p);
+                Assert.True(ModelStretching.DoStretching(ref _camera, ref _c, Dir, ModeOfUseEnum.StretchingSelectingBasePoint));
+                ModelSnapOperations.SnapFound.SetSnap(SnapTypeEnum.EndPoint, crown ? p + to : to);
+                Assert.True(ModelStretching.DoStretching(ref _camera, ref _c, Dir, ModeOfUseEnum.StretchingSelectingEndPoint));
+            }
+            Assert.Equal(corners, vault.NodeKeys.Select(k => _c.Nodes.Get(k).Point).ToArray());
+            Assert.Equal(rise + 50, vault.Freccia1, 1);
+        }
+
+        [Fact]
+        public void DeletingByPanelTypeAndDeselectingLeaveOtherSelectedElementsAlone()
+        {
+            // A geometry point restraint selected while the menu deletes geometry panels stays.
+            var n = new Node(0, new Vector3(0, 0, 0));
+            n.SetAsGeometric(true);
+            _c.Nodes.Insert(n);
+            _c.GeometryPointRestraints.Insert(new GeometryPointRestraint(n.Key));
+            ModelSelector.TryAddElementSelected(_c.GeometryPointRestraints.Collection.Values.Single());
+            ModelSelector.Delete(_c, ViewTypeEnum.Geometric, ElementTypeEnum.GeometryPanel);
+            Assert.Single(_c.GeometryPointRestraints.Collection.Values);
+
+            // A selected steel bar leaves the selection on DeSelect.
+            _c.Templates.Add(6, new SteelMaterial { Name = "steel" });
+            Draw(ModeOfUseEnum.DesignSteelBar, false, new Vector3(1000, 0, 0), new Vector3(1000, 0, 200), new Vector3(1100, 0, 0), new Vector3(1100, 0, 200));
+            Assert.True(ModelDesigner.TryAddSteelBarMeshLine(ref _c, -1));
+            ModelDesigner.ClearTempNodes();
+            var bar = Assert.Single(_c.SteelBarMeshLines.Collection.Values);
+            ModelSelector.TryAddElementSelected(bar);
+            ModelSelector.DeSelect();
+            Assert.False(bar.Selected);
+            Assert.Equal(0, ModelSelector.CollectionsDirectSelected.NumberOfElements());
+        }
+
+        [Fact]
         public void MovingTakesTheSelectedNodeFromTheBasePointToTheEndPoint()
         {
             var n = new Node(0, new Vector3(10, 20, 0));

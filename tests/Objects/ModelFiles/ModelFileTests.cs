@@ -136,6 +136,30 @@ namespace Histra.Tests.ModelFiles
             }
         }
 
+        [Fact]
+        public void SavedCustomSpectrumOpensAgainWithItsReturnPeriod()
+        {
+            try
+            {
+                string file = Path.Combine(dir, "spectrum.hrs");
+                global::ModelLibrary.Model model = BuildModel(file);
+                var custom = new global::Objects.ModelProperty.SpectralResponseCustom { Key = 9, Name = "Site", Tc = 0.5f, Tr = 975f,
+                    T = new List<double> { 0, 0.5, 2 }, Acc = new List<double> { 0.2, 0.5, 0.1 } };
+                model.Collections.SpectralResponses.Add(custom.Key, custom);
+
+                SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
+                global::ModelLibrary.Model opened = Open(file, out bool ok);
+
+                Assert.True(ok);
+                var back = Assert.IsType<global::Objects.ModelProperty.SpectralResponseCustom>(opened.Collections.SpectralResponses[9]);
+                Assert.Equal(975f, back.Tr);
+            }
+            finally
+            {
+                DatabaseManager.Close();
+            }
+        }
+
         /// <summary>
         /// The same model saved as a project (.hrs), as XML (.hsx) and as binary (.hsb) opens in a
         /// new session folder, made as the main window makes one, with its elements and analyses.

@@ -171,6 +171,42 @@ namespace Histra.Tests.ModelJobs
         }
 
         [Fact]
+        public void WallPanelWithOpeningsMeshesAllOfItsSolidPart()
+        {
+            // A 1200 x 800 wall with four openings (27500 in all), meshed at 100. The segments
+            // drawn between the openings cross one another; every crossing must be split, or the
+            // quads leave a hole: they cover exactly 960000 - 27500 = 932500.
+            Collections c = NewModel();
+            var pts = new[] { new Vector3(0, 0, 0), new Vector3(1200, 0, 0), new Vector3(1200, 0, 800), new Vector3(0, 0, 800) };
+            var gp = new GeometryPanel { NodeKeys = pts.Select(p => AddNode(c, p).Key).ToArray() };
+            gp.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitZ, Vector3.Cross(Vector3.UnitX, Vector3.UnitZ), pts[0]);
+            gp.MaterialKey = 1;
+            gp.SetProperties(1, pts[0], pts[0] + Vector3.UnitX, HorizzontalAlignmentEnum.Center, HorizzontalAlignmentEnum.Center, 30, 30);
+            gp.IsGeometryCustomized = true;
+            gp.QuadLengthMax = 100;
+            Assert.False(GeometryPanelOperations.AddInCollection(ref c, gp, true));
+            foreach (var o in new[] { (350, 100, 500, 150), (400, 550, 450, 600), (950, 250, 1050, 400), (250, 200, 300, 250) })
+                OpeningOperations.AddInCollection(c, new Opening { ParentKey = gp.Key, ParentTypeElement = ElementTypeEnum.GeometryPanel, Alfa1 = o.Item1, Zbottom = o.Item2, Alfa2 = o.Item3, Ztop = o.Item4 });
+            ModelMesher.UpdateComputationalModel(c);
+
+            Assert.Equal(932500, c.Quads.Collection.Values.Cast<Quad>().Sum(q => QuadArea(c, q)), 0);
+        }
+
+        [Fact]
+        public void VaultThicknessRunsLinearlyWithTheNormalsAngle()
+        {
+            // The vault meshers' linear law (their meshing jobs need WPF, so the law is called
+            // itself): 40 at a horizontal normal, 20 at a vertical one, so a normal 45 degrees
+            // above the horizontal (here toward x = y) gets 30, from either form of the law.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            Type vm = typeof(ModelManagement.Mesher.VaultMesher);
+            Vector3 n45 = Vector3.Normalize(new Vector3(1, 1, (float)Math.Sqrt(2)));
+            Assert.Equal(30f, (float)vm.GetMethod("GetThicknessVault", flags).Invoke(null, new object[] { 40f, 20f, n45, ThicknessLawEnum.Linear }), 3);
+            var law = vm.GetMethod("GetThickness", flags, null, new[] { typeof(float), typeof(float), typeof(Vector3), typeof(Vector3), typeof(ThicknessLawEnum) }, null);
+            Assert.Equal(30f, (float)law.Invoke(null, new object[] { 40f, 20f, Vector3.UnitX, n45, ThicknessLawEnum.Linear }), 3);
+        }
+
+        [Fact]
         public void BridgeWizardSpanMeshesBetweenIntradosAndExtrados()
         {
             Collections c = NewModel(WizardEnum.RoadBridge);
