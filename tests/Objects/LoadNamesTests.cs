@@ -74,11 +74,9 @@ namespace Histra.Tests.LoadNames
             return n;
         }
 
-        [Fact]
-        public void PointLoadOnVertexReachesItsLoadVector()
+        // The triangle (0,0,0), (300,0,0), (0,300,0), 30 thick, set up as ModelDesigner.TryAddVertex does.
+        static Vertex AddTriangle(Collections c)
         {
-            Collections c = NewModel();
-            // The triangle (0,0,0), (300,0,0), (0,300,0), 30 thick, set up as ModelDesigner.TryAddVertex does.
             Node[] n = { AddNode(c, new Vector3(0, 0, 0)), AddNode(c, new Vector3(300, 0, 0)), AddNode(c, new Vector3(0, 300, 0)) };
             var v = new Vertex { NodeKeys = n.Select(x => x.Key).ToArray(), Thickness = new float[] { 30, 30, 30 }, MaterialKey = 1 };
             v.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n[0].Point);
@@ -89,6 +87,14 @@ namespace Histra.Tests.LoadNames
             // Mono: its plain path is the vertex's set-up and the insert.
             Assert.True(v.Init(true, false));
             c.Vertices.Insert(v);
+            return v;
+        }
+
+        [Fact]
+        public void PointLoadOnVertexReachesItsLoadVector()
+        {
+            Collections c = NewModel();
+            Vertex v = AddTriangle(c);
             AddTemplate(c, 20, PurposeTypeEnum.PointLoad, 10);
             LoadElementOperations.SetPointLoadElement(c, v, 20, new Vector3(0, 0, 0));
 
@@ -106,15 +112,8 @@ namespace Histra.Tests.LoadNames
         public void LineLoadOnVertexBetweenItsNodesGivesTheMomentOfItsResultant()
         {
             Collections c = NewModel();
-            // The triangle of the point-load case, loaded along its bottom edge from x = 50 to 250.
-            Node[] n = { AddNode(c, new Vector3(0, 0, 0)), AddNode(c, new Vector3(300, 0, 0)), AddNode(c, new Vector3(0, 300, 0)) };
-            var v = new Vertex { NodeKeys = n.Select(x => x.Key).ToArray(), Thickness = new float[] { 30, 30, 30 }, MaterialKey = 1 };
-            v.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n[0].Point);
-            v.Normal = new[] { Vector3.UnitZ, Vector3.UnitZ, Vector3.UnitZ };
-            v.SetNormalUser();
-            v.ParentTypeElement = ElementTypeEnum.None;
-            Assert.True(v.Init(true, false));
-            c.Vertices.Insert(v);
+            // The triangle, loaded along its bottom edge from x = 50 to 250.
+            Vertex v = AddTriangle(c);
             AddTemplate(c, 21, PurposeTypeEnum.LineLoad, 2);
             LoadElementOperations.SetLineLoadElement(c, v, 21, new Vector3(50, 0, 0), new Vector3(250, 0, 0));
 

@@ -91,24 +91,32 @@ namespace Histra.Tests.SolverRuntime
             Assert.InRange(mv.Fn / expected, 0.995, 1.001);
         }
 
-        [Fact]
-        public void DynamicAnalysisStepsThroughTheAccelerogramAndStoresEachStep()
+        /// <summary>A linear dynamic analysis of the cantilever by Newmark (average acceleration, 5% damping),
+        /// its tip node the control point (the dynamic graph follows it), under a base acceleration along Z,
+        /// 0 at t = 0 and 100 for the given steps.</summary>
+        static Analysis NewmarkUnderABaseAcceleration(Model model, NodeC tip, float stepSize, int steps)
         {
-            Model model = SolverModels.Cantilever(out NodeC tip);
             Collections c = model.Collections;
             Analysis an = SolverModels.Queue(model, TypeAnalysisEnum.DynamicLinear);
             an.IntegrationMethod = IntegratorEnum.NewmarkMethod; an.DynamicGamma = 0.5f; an.DynamicBeta = 0.25f;
-            an.AnalysisStepSize = 0.01f; an.FirstFrequency = 14.41f; an.DampingRatio1 = 0.05f;
-            // The tip node is the analysis' control point (the dynamic graph follows it).
+            an.AnalysisStepSize = stepSize; an.FirstFrequency = 14.41f; an.DampingRatio1 = 0.05f;
             Node tipNode = c.Nodes.Get(tip.NodeKey).GetAs<Node>();
             tipNode.IsModelPoint = true;
             global::ModelManagement.ComputationalElementsOperations.ModelPointOperations.NewModelPoints(ref c, tipNode, new Element.IsModelPointEventArgs(0), false, null);
             an.MasterPoint = c.ModelPoints.Collection.Keys.First();
-            // A base acceleration along Z, 0 at t = 0 and 100 from 0.01 s to 0.05 s: five steps of 0.01 s.
             var fn = new LoadDynamicFunction { Name = "acc", PurposeType = PurposeTypeEnum.LoadDynamicFunction, DirValue1 = 2 };
-            for (int i = 0; i <= 5; i++) fn.Values.Add(new LoadDynamicFunctionItem { Key = i + 1, Time = 0.01f * i, Value1 = i == 0 ? 0f : 100f });
+            for (int i = 0; i <= steps; i++) fn.Values.Add(new LoadDynamicFunctionItem { Key = i + 1, Time = stepSize * i, Value1 = i == 0 ? 0f : 100f });
             c.Templates.Add(5, fn); fn.Key = 5;
             an.DynamicLoads.Add(1, new DynamicLoad { Key = 1, ScaleFactor = 1, LoadFunctionKey = 5, LoadConditionKey = 1 });
+            return an;
+        }
+
+        [Fact]
+        public void DynamicAnalysisStepsThroughTheAccelerogramAndStoresEachStep()
+        {
+            Model model = SolverModels.Cantilever(out NodeC tip);
+            // A base acceleration along Z, 0 at t = 0 and 100 from 0.01 s to 0.05 s: five steps of 0.01 s.
+            Analysis an = NewmarkUnderABaseAcceleration(model, tip, 0.01f, 5);
             Run(model);
             Assert.Equal(AnalysisStateEnum.ExecutedCompleted, an.States[1].State);
             Assert.Equal(5, an.States[1].Step);
@@ -131,18 +139,7 @@ namespace Histra.Tests.SolverRuntime
             // reset per step, the run diverged. A base acceleration of 100 held for 1.2 s (5% damping)
             // leaves the tip mass at m a0 / k = 8.005e-4 * 100 / 6.5625 = 0.0122 from the base.
             Model model = SolverModels.Cantilever(out NodeC tip);
-            Collections c = model.Collections;
-            Analysis an = SolverModels.Queue(model, TypeAnalysisEnum.DynamicLinear);
-            an.IntegrationMethod = IntegratorEnum.NewmarkMethod; an.DynamicGamma = 0.5f; an.DynamicBeta = 0.25f;
-            an.AnalysisStepSize = 0.005f; an.FirstFrequency = 14.41f; an.DampingRatio1 = 0.05f;
-            Node tipNode = c.Nodes.Get(tip.NodeKey).GetAs<Node>();
-            tipNode.IsModelPoint = true;
-            global::ModelManagement.ComputationalElementsOperations.ModelPointOperations.NewModelPoints(ref c, tipNode, new Element.IsModelPointEventArgs(0), false, null);
-            an.MasterPoint = c.ModelPoints.Collection.Keys.First();
-            var fn = new LoadDynamicFunction { Name = "acc", PurposeType = PurposeTypeEnum.LoadDynamicFunction, DirValue1 = 2 };
-            for (int i = 0; i <= 240; i++) fn.Values.Add(new LoadDynamicFunctionItem { Key = i + 1, Time = 0.005f * i, Value1 = i == 0 ? 0f : 100f });
-            c.Templates.Add(5, fn); fn.Key = 5;
-            an.DynamicLoads.Add(1, new DynamicLoad { Key = 1, ScaleFactor = 1, LoadFunctionKey = 5, LoadConditionKey = 1 });
+            Analysis an = NewmarkUnderABaseAcceleration(model, tip, 0.005f, 240);
             Run(model);
             double k = 3 * SolverModels.E * SolverModels.B * Math.Pow(SolverModels.H, 3) / 12 / Math.Pow(SolverModels.L, 3);
             double m = SolverModels.Gamma * SolverModels.B * SolverModels.H * SolverModels.L / (2 * global::UtilityLibrary.Matematics.Operations.g);

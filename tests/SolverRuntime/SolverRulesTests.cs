@@ -90,16 +90,24 @@ namespace Histra.Tests.SolverRuntime
             internal override void formUnbalance(global::SolverRuntime.Program p, Collections Collections, Analysis an) { p.LS.SetB(0, 2 - u / 4); }
         }
 
+        /// <summary>The solver's one-dof system after the full Newton step dU = 2 from u = 0, with the
+        /// spring's residual at u = 2 in LS.b, as a line search finds them.</summary>
+        private static global::SolverRuntime.Program AfterTheFullNewtonStep(SpringIntegrator spring, Collections c)
+        {
+            var p = new global::SolverRuntime.Program();
+            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
+            p.LS.SetX(new Vector(new[] { 2.0 }));
+            spring.Update(c, p, null);
+            spring.formUnbalance(p, c, null);
+            return p;
+        }
+
         [Fact]
         public void BisectionLineSearchWithoutABracketKeepsTheFullNewtonStep()
         {
             var model = new Model(WizardEnum.Empty);
-            var p = new global::SolverRuntime.Program();
-            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
             var spring = new SoftSpringIntegrator();
-            p.LS.SetX(new Vector(new[] { 2.0 }));
-            spring.Update(model.Collections, p, null);
-            spring.formUnbalance(p, model.Collections, null);
+            var p = AfterTheFullNewtonStep(spring, model.Collections);
             // s0 = 2 * R(0) = 4, s1 = 2 * R(2) = 3; doubling eta once gives u = 4, R = 1: no sign change
             // within maxIter 1, so the step goes back to the full Newton step, u = 2.
             var ls = new BisectionLineSearch { tolerance = 1e-6, maxIter = 1 };
@@ -112,12 +120,8 @@ namespace Histra.Tests.SolverRuntime
         public void InitialInterpolatedSearchRunsThroughTheLineSearchBase()
         {
             var model = new Model(WizardEnum.Empty);
-            var p = new global::SolverRuntime.Program();
-            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
             var spring = new SpringIntegrator();
-            p.LS.SetX(new Vector(new[] { 2.0 }));
-            spring.Update(model.Collections, p, null);
-            spring.formUnbalance(p, model.Collections, null);
+            var p = AfterTheFullNewtonStep(spring, model.Collections);
             // The solver holds its line search as a LineSearch: the interpolated search must run and
             // move u off the full Newton step u = 2 (R = -8) to near the root u = 1 (it stops at 1.2).
             global::SolverRuntime.LineSearch.LineSearch ls = new InitialInterpolatedSearch { tolerance = 1e-6, maxIter = 50 };
@@ -130,13 +134,9 @@ namespace Histra.Tests.SolverRuntime
         public void SecantLineSearchScalesTheNewtonStepToTheZeroOfTheResidual()
         {
             var model = new Model(WizardEnum.Empty);
-            var p = new global::SolverRuntime.Program();
-            p.LS = new LinearSystem { K = new SparseMatrix { N = 1 }, b = new Vector(1), x = new Vector(1) };
             var spring = new SpringIntegrator();
             // Newton from u = 0 with the initial tangent k = 1: dU = P / k = 2, applied in full.
-            p.LS.SetX(new Vector(new[] { 2.0 }));
-            spring.Update(model.Collections, p, null);
-            spring.formUnbalance(p, model.Collections, null);
+            var p = AfterTheFullNewtonStep(spring, model.Collections);
             // s0 = dU R(0) = 2 * 2 = 4, s1 = dU R(2) = 2 * (2 - 2 - 8) = -16: |s1/s0| = 4 > tolerance.
             var ls = new SecantLineSearch { tolerance = 1e-6, maxIter = 50 };
             ls.newStep(p);

@@ -58,10 +58,10 @@ namespace Histra.Tests.ModelJobs
 
         static Vector3 P(Collections c, int nodeKey) => c.Nodes.Get(nodeKey).GetAs<Node>().Point;
 
-        // A 400 x 300 wall in the XZ plane, 30 thick, meshed as ModelDesigner draws it by 4 points.
-        static GeometryPanel AddWall(Collections c, float quadLengthMax)
+        // A wall in the XZ plane, 400 x 300 unless told, 30 thick, meshed as ModelDesigner draws it by 4 points.
+        static GeometryPanel AddWall(Collections c, float quadLengthMax, float width = 400, float height = 300)
         {
-            var pts = new[] { new Vector3(0, 0, 0), new Vector3(400, 0, 0), new Vector3(400, 0, 300), new Vector3(0, 0, 300) };
+            var pts = new[] { new Vector3(0, 0, 0), new Vector3(width, 0, 0), new Vector3(width, 0, height), new Vector3(0, 0, height) };
             var gp = new GeometryPanel { NodeKeys = pts.Select(p => AddNode(c, p).Key).ToArray() };
             gp.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitZ, Vector3.Cross(Vector3.UnitX, Vector3.UnitZ), pts[0]);
             gp.MaterialKey = 1;
@@ -177,14 +177,7 @@ namespace Histra.Tests.ModelJobs
             // drawn between the openings cross one another; every crossing must be split, or the
             // quads leave a hole: they cover exactly 960000 - 27500 = 932500.
             Collections c = NewModel();
-            var pts = new[] { new Vector3(0, 0, 0), new Vector3(1200, 0, 0), new Vector3(1200, 0, 800), new Vector3(0, 0, 800) };
-            var gp = new GeometryPanel { NodeKeys = pts.Select(p => AddNode(c, p).Key).ToArray() };
-            gp.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitZ, Vector3.Cross(Vector3.UnitX, Vector3.UnitZ), pts[0]);
-            gp.MaterialKey = 1;
-            gp.SetProperties(1, pts[0], pts[0] + Vector3.UnitX, HorizzontalAlignmentEnum.Center, HorizzontalAlignmentEnum.Center, 30, 30);
-            gp.IsGeometryCustomized = true;
-            gp.QuadLengthMax = 100;
-            Assert.False(GeometryPanelOperations.AddInCollection(ref c, gp, true));
+            GeometryPanel gp = AddWall(c, 100, 1200, 800);
             foreach (var o in new[] { (350, 100, 500, 150), (400, 550, 450, 600), (950, 250, 1050, 400), (250, 200, 300, 250) })
                 OpeningOperations.AddInCollection(c, new Opening { ParentKey = gp.Key, ParentTypeElement = ElementTypeEnum.GeometryPanel, Alfa1 = o.Item1, Zbottom = o.Item2, Alfa2 = o.Item3, Ztop = o.Item4 });
             ModelMesher.UpdateComputationalModel(c);
