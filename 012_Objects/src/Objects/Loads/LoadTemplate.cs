@@ -251,13 +251,7 @@ namespace Objects.Loads
         {
             // Copies the public properties with a public setter and the NameBradevia field; Key and
             // Name are skipped so the target keeps its own identity.
-            var fi= typeof(LoadTemplate).GetProperties();
-            foreach (PropertyInfo fieldInfo in fi)
-            {
-                if (fieldInfo.Name == "Key" || fieldInfo.Name == "Name") continue;
-                if (fieldInfo.GetSetMethod() == null || fieldInfo.GetIndexParameters().Length > 0) continue;
-                fieldInfo.SetValue(this, fieldInfo.GetValue(l, null), null);
-            }
+            CopyPropertiesFrom(l, typeof(LoadTemplate));
             NameBradevia = l.NameBradevia;
         }
 

@@ -117,17 +117,7 @@ namespace Objects.Object
 
                 targetPropInfo.SetValue(this, targetPropInfo.GetValue(m));
             }
-            foreach (PropertyInfo targetPropInfo in m.GetType().GetProperties())
-            {
-                if (!targetPropInfo.CanRead || targetPropInfo.GetSetMethod() == null || targetPropInfo.GetIndexParameters().Length > 0)
-                    continue;
-                if (targetPropInfo.Name == "Key")
-                    continue;
-                if (targetPropInfo.Name == "Name")
-                    continue;
-
-                targetPropInfo.SetValue(this, targetPropInfo.GetValue(m, null), null);
-            }
+            CopyPropertiesFrom(m, m.GetType());
         }
 
         public GroupObjects()

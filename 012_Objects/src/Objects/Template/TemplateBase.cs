@@ -133,6 +133,20 @@ namespace Objects.Template
             this._purposeType = t.PurposeType;
         }
 
+        /// <summary>
+        /// Copies from source every public property of the given type that can be read and has a
+        /// public setter, but Key and Name, so this template keeps its own identity.
+        /// </summary>
+        protected void CopyPropertiesFrom(TemplateBase source, Type type)
+        {
+            foreach (System.Reflection.PropertyInfo property in type.GetProperties())
+            {
+                if (property.Name == "Key" || property.Name == "Name" || !property.CanRead || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0)
+                    continue;
+                property.SetValue(this, property.GetValue(source, null), null);
+            }
+        }
+
         public override string ToString()
         {
             // Key is shown under the label "Id" to match the helper's output.
