@@ -483,8 +483,9 @@ namespace UtilityLibrary.Matematics
             // L'intersezione dei due intervalli (se non vuoto) è il segmento
             // di overlap, i cui estremi sono punti sul line di intersezione.
             // ------------------------------------------------------------------
-            var (t1min, t1max) = ComputeInterval(v0, v1, v2, point, dir / dir.LengthSquared());
-            var (t2min, t2max) = ComputeInterval(u0, u1, u2, point, dir / dir.LengthSquared());
+            var dirScaled = dir / dir.LengthSquared();
+            var (t1min, t1max) = ComputeInterval(v0, v1, v2, point, dirScaled);
+            var (t2min, t2max) = ComputeInterval(u0, u1, u2, point, dirScaled);
 
             // Se l'intervallo di t1 e t2 non si intersecano, nessuna intersezione
             float tStart = Math.Max(t1min, t2min);

@@ -1543,14 +1543,8 @@ namespace UtilityLibrary.Matematics
                 if (i >= 1 && i <= NSections)
                 {
                     int n = NSections - 1;
-                    double x = GaussLobattoPoint(i, NSections), p0 = 1.0, p1 = x;
-                    for (int k = 2; k <= n; k++)
-                    {
-                        double p2 = ((2 * k - 1) * x * p1 - (k - 1) * p0) / k;
-                        p0 = p1;
-                        p1 = p2;
-                    }
-                    res = 2.0 / (n * (n + 1) * p1 * p1);
+                    double p = Legendre(n, GaussLobattoPoint(i, NSections), out _);
+                    res = 2.0 / (n * (n + 1) * p * p);
                 }
             }
             // Halving maps the reference interval of length 2 onto [0, 1] before scaling by L.

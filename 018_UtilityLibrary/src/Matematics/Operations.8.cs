@@ -947,13 +947,7 @@ namespace UtilityLibrary.Matematics
             double x = -Math.Cos(Math.PI * (i - 1) / n);
             for (int iter = 0; iter < 100; iter++)
             {
-                double p0 = 1.0, p1 = x;
-                for (int k = 2; k <= n; k++)
-                {
-                    double p2 = ((2 * k - 1) * x * p1 - (k - 1) * p0) / k;
-                    p0 = p1;
-                    p1 = p2;
-                }
+                double p1 = Legendre(n, x, out double p0);
                 double dx = (x * p1 - p0) / ((n + 1) * p1);
                 x -= dx;
                 if (Math.Abs(dx) < 1e-15)
@@ -962,6 +956,23 @@ namespace UtilityLibrary.Matematics
                 }
             }
             return x;
+        }
+
+        /// <summary>
+        /// Returns the Legendre polynomial P_n at x by the three-term recurrence, with P_(n-1) in
+        /// previous.
+        /// </summary>
+        private static double Legendre(int n, double x, out double previous)
+        {
+            double p0 = 1.0, p1 = x;
+            for (int k = 2; k <= n; k++)
+            {
+                double p2 = ((2 * k - 1) * x * p1 - (k - 1) * p0) / k;
+                p0 = p1;
+                p1 = p2;
+            }
+            previous = p0;
+            return p1;
         }
 
         /// <summary>
