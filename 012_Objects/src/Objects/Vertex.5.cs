@@ -517,10 +517,6 @@ namespace Objects
                    + _vInt[vertice_alpha - 1, 2].Z * (1.0 + a) * (1.0 + b) / 4.0
                    + _vInt[vertice_alpha - 1, 3].Z * (1.0 - a) * (1.0 + b) / 4.0;
 
-            // A first node key that does not belong to this vertex gives zero stiffness, and the
-            // same check runs before any indexing above.
-            if (vertice1 == 0) return 0;
-
             for (int k3 = 0; k3 < 4; k3++)
             {
                 va[k3, 0] = _vInt[vertice2 - 1, 0].X * (1.0 - zeta[k3]) * (1.0 - eta[k3]) / 4.0
