@@ -12,24 +12,24 @@ namespace Plot2014
     [DebuggerTypeProxy(typeof(XmlFileInfo))]
     internal class DiskTree
     {
-        public List<OutlineResolver> generatorDisposed;
+        public List<PointList> generatorDisposed;
         public bool hd;
 
         public override string ToString()
         {
-            return DialogDesigner.ProcessPane(SolutionResolver.ProcessPane(4575), PluginManager.ProcessPane(generatorDisposed), hd);
+            return DialogDesigner.ProcessPane(SolutionResolver.ProcessPane(4575), PointListsCount.ProcessPane(generatorDisposed), hd);
         }
 
         public sealed class XmlFileInfo
         {
-            private readonly ICollection<OutlineResolver> items;
+            private readonly ICollection<PointList> items;
             public XmlFileInfo(DiskTree tree) { items = tree.generatorDisposed; }
             /// <summary>
             /// RootHidden lists the items at the top level. Each read copies them into a new array,
             /// giving a snapshot.
             /// </summary>
             [DebuggerBrowsable(DebuggerBrowsableState.RootHidden)]
-            public OutlineResolver[] ProcessPane
+            public PointList[] ProcessPane
             {
                 get
                 {

@@ -5,6 +5,6 @@ namespace Plot2014
         /// <summary>
         /// A new array of v nulls; a negative v throws OverflowException.
         /// </summary>
-        internal static ActivatorType[] ProcessPane(int v) => new ActivatorType[v];
+        internal static Segment[] ProcessPane(int v) => new Segment[v];
     }
 }

@@ -5,6 +5,6 @@ namespace Plot2014
         /// <summary>
         /// A new array of v null outlines; a negative v throws.
         /// </summary>
-        internal static OutlineResolver[] ProcessPane(int v) => new OutlineResolver[v];
+        internal static PointList[] ProcessPane(int v) => new PointList[v];
     }
 }

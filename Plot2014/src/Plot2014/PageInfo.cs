@@ -10,27 +10,27 @@ namespace Plot2014
     [DebuggerTypeProxy(typeof(DomainQueue))]
     internal class PageInfo
     {
-        public CommandScope generatorDisposed;
+        public SegmentList generatorDisposed;
         public bool he;
         public bool childId;
 
         public override string ToString()
         {
-            return BuilderList.ProcessPane(SolutionResolver.ProcessPane(4659), VectorEventArgs.ProcessPane(generatorDisposed));
+            return BuilderList.ProcessPane(SolutionResolver.ProcessPane(4659), SegmentListCount.ProcessPane(generatorDisposed));
         }
 
         public sealed class DomainQueue
         {
-            private readonly ICollection<ActivatorType> segments;
+            private readonly ICollection<Segment> segments;
             public DomainQueue(PageInfo info) { segments = info.generatorDisposed; }
             [DebuggerBrowsable(DebuggerBrowsableState.RootHidden)]
-            public ActivatorType[] ProcessPane
+            public Segment[] ProcessPane
             {
                 // RootHidden puts each segment at the top level. The array is rebuilt on every
                 // debugger read.
                 get
                 {
-                    var array = new ActivatorType[segments.Count];
+                    var array = new Segment[segments.Count];
                     segments.CopyTo(array, 0);
                     return array;
                 }

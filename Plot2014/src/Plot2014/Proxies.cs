@@ -11,42 +11,42 @@ namespace Plot2014
     internal static class BuilderList { internal static string ProcessPane(string format, object a) => string.Format(format, a); }
     internal static class DialogDesigner { internal static string ProcessPane(string format, object a, object b) => string.Format(format, a, b); }
     internal static class QueueResolver { internal static string ProcessPane(string format, object a, object b, object c) => string.Format(format, a, b, c); }
-    internal static class IconList { internal static void ProcessPane(string message) => System.Diagnostics.Debug.WriteLine(message); }
+    internal static class DebugWriteLine { internal static void ProcessPane(string message) => System.Diagnostics.Debug.WriteLine(message); }
 
-    internal static class VectorEventArgs
+    internal static class SegmentListCount
     {
-        internal static int ProcessPane(CommandScope segments) => segments.Count;
-        internal static int JoinAction(CommandScope segments) => segments.Count;
+        internal static int ProcessPane(SegmentList segments) => segments.Count;
+        internal static int JoinAction(SegmentList segments) => segments.Count;
     }
 
-    internal static class ComponentOptions
+    internal static class PointListCount
     {
-        internal static int ProcessPane(OutlineResolver points) => points.Count;
-        internal static int JoinAction(OutlineResolver points) => points.Count;
+        internal static int ProcessPane(PointList points) => points.Count;
+        internal static int JoinAction(PointList points) => points.Count;
     }
 
-    internal static class ToolbarManager { internal static List<OutlineResolver> ProcessPane() => new List<OutlineResolver>(); }
-    internal static class PluginManager { internal static int ProcessPane(List<OutlineResolver> list) => list.Count; }
-    internal static class PackageSite { internal static OutlineResolver ProcessPane(List<OutlineResolver> list, int i) => list[i]; }
-    internal static class ConnectionSet { internal static void ProcessPane(List<OutlineResolver> list, OutlineResolver item) => list.Add(item); }
-    internal static class PathCollection { internal static void ProcessPane(List<OutlineResolver> list, int i) => list.RemoveAt(i); }
-    internal static class ResourceEventArgs { internal static void ProcessPane(OutlineResolver list, Point p) => list.Add(p); }
-    internal static class FunctionSet { internal static void ProcessPane(OutlineResolver list, int i, Point p) => list.Insert(i, p); }
-    internal static class EditorTree { internal static void ProcessPane(OutlineResolver list, int i) => list.RemoveAt(i); }
-    internal static class QueueCollection { internal static Point ProcessPane(OutlineResolver list, int i) => list[i]; }
-    internal static class ComponentLoader { internal static void ProcessPane(OutlineResolver list) => list.Reverse(); }
-    internal static class ProcessSite { internal static void ProcessPane(OutlineResolver a, OutlineResolver b) => a.AddRange(b); }
+    internal static class NewPointLists { internal static List<PointList> ProcessPane() => new List<PointList>(); }
+    internal static class PointListsCount { internal static int ProcessPane(List<PointList> list) => list.Count; }
+    internal static class PointListsItem { internal static PointList ProcessPane(List<PointList> list, int i) => list[i]; }
+    internal static class PointListsAdd { internal static void ProcessPane(List<PointList> list, PointList item) => list.Add(item); }
+    internal static class PointListsRemoveAt { internal static void ProcessPane(List<PointList> list, int i) => list.RemoveAt(i); }
+    internal static class PointListAdd { internal static void ProcessPane(PointList list, Point p) => list.Add(p); }
+    internal static class PointListInsert { internal static void ProcessPane(PointList list, int i, Point p) => list.Insert(i, p); }
+    internal static class PointListRemoveAt { internal static void ProcessPane(PointList list, int i) => list.RemoveAt(i); }
+    internal static class PointListItem { internal static Point ProcessPane(PointList list, int i) => list[i]; }
+    internal static class PointListReverse { internal static void ProcessPane(PointList list) => list.Reverse(); }
+    internal static class PointListAddRange { internal static void ProcessPane(PointList a, PointList b) => a.AddRange(b); }
 
     /// <summary>Point comparisons with the tolerance of the segment chainer.</summary>
-    internal static class MenuItem
+    internal static class PointTolerance
     {
         private const double Eps = 1e-10;
 
         /// <summary>Both points coincide.</summary>
-        internal static bool DisableRegistry(Point a, Point b) => Math.Abs(a.x - b.x) < Eps && Math.Abs(a.y - b.y) < Eps;
+        internal static bool PointsSame(Point a, Point b) => Math.Abs(a.x - b.x) < Eps && Math.Abs(a.y - b.y) < Eps;
 
         /// <summary>The three points lie on one line.</summary>
-        internal static bool DisableRegistry(Point a, Point b, Point c) =>
+        internal static bool PointsCollinear(Point a, Point b, Point c) =>
             Math.Abs((a.x - b.x) * (b.y - c.y) - (b.x - c.x) * (a.y - b.y)) < Eps;
     }
 
@@ -75,7 +75,7 @@ namespace Plot2014
     internal static class PcitureQueue { internal static double ProcessPane(Defs.TNull v) => v; }
 
     /// <summary>Typed null passed as "no step log".</summary>
-    internal sealed class AssistantEventArgs { internal static readonly ResourceType generatorDisposed = null; }
+    internal sealed class AssistantEventArgs { internal static readonly BuildLog generatorDisposed = null; }
 }
 
 namespace Plot2014

@@ -166,30 +166,30 @@ namespace TeltaZo.PolygBoolean
         {
             MeshInput a = default(MeshInput);
 
-            var polys = new ActivityOptions(true, AssistantEventArgs.generatorDisposed);
+            var polys = new RegionIntersecter(true, AssistantEventArgs.generatorDisposed);
             foreach (var operand in op.Operands)
             {
                 foreach (var polyg in operand._polygons)
                 {
-                    var region = new OutlineResolver();
+                    var region = new PointList();
                     foreach (var pt in polyg)
                     {
                         region.Add(new PolyBoolCS.Point(pt.x, pt.y));
                     }
-                    polys.ProcessPane(region);
+                    polys.AddRegion(region);
                 }
             }
 
-            var gg = polys.ProcessPane(false);
+            var gg = polys.Calculate(false);
 
             // An empty result leaves vertices and triangles null.
             if (gg.Count == 0) return;
 
             a.input = new InputGeometry();
             a.points = new List<Point2d>();
-            foreach (ActivatorType seg in gg) {
-                var s = seg.gz;
-                var t = seg.childId;
+            foreach (Segment seg in gg) {
+                var s = seg.start;
+                var t = seg.end;
                 var r1 = AddPoint(s.x, s.y, ref a);
                 var r2 = AddPoint(t.x, t.y, ref a);
                 a.input.AddSegment(r1, r2);

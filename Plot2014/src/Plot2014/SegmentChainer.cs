@@ -7,13 +7,13 @@ namespace Plot2014
     /// <summary>
     /// Chains segments into outlines. Open chains stay in chains, and a chain is passed to regions
     /// only in the one-match branch. All working state lives in fields, so one instance runs one
-    /// ProcessPane at a time.
+    /// Chain at a time.
     /// </summary>
-    internal class MemoryContext
+    internal class SegmentChainer
     {
-        private List<OutlineResolver> chains;
-        private List<OutlineResolver> regions;
-        private ResourceType buildLog;
+        private List<PointList> chains;
+        private List<PointList> regions;
+        private BuildLog buildLog;
 
         /// <summary>
         /// SetMatch fills whichever slot nextMatch names. After the scan, nextMatch equal to
@@ -23,27 +23,27 @@ namespace Plot2014
         private Match firstMatch, secondMatch, nextMatch;
 
         // Chains the given segments into closed regions.
-        public List<OutlineResolver> ProcessPane(CommandScope segments, ResourceType buildLog = null)
+        public List<PointList> Chain(SegmentList segments, BuildLog buildLog = null)
         {
             this.buildLog = buildLog;
-            this.chains = ToolbarManager.ProcessPane();
-            this.regions = ToolbarManager.ProcessPane();
+            this.chains = NewPointLists.ProcessPane();
+            this.regions = NewPointLists.ProcessPane();
             // Segments are handled in input order. Each one starts a chain, extends or closes one,
             // or joins two.
-            foreach (ActivatorType segment in segments)
+            foreach (Segment segment in segments)
             {
-                Point ptKeyA = segment.gz;
-                Point ptKeyB = segment.childId;
+                Point ptKeyA = segment.start;
+                Point ptKeyB = segment.end;
 
                 // A segment whose two ends pass this test is skipped, and it never reaches chains
                 // or the step log.
-                if (MenuItem.DisableRegistry(ptKeyA, ptKeyB))
+                if (PointTolerance.PointsSame(ptKeyA, ptKeyB))
                 {
-                    IconList.ProcessPane(SolutionResolver.ProcessPane(4279));
+                    DebugWriteLine.ProcessPane(SolutionResolver.ProcessPane(4279));
                     continue;
                 }
 
-                if (buildLog != null) buildLog.SearchToolbar(segment);
+                if (buildLog != null) buildLog.ChainStart(segment);
 
                 // Both slots are rebuilt for every segment, so a match from an earlier segment
                 // cannot carry over.
@@ -63,9 +63,9 @@ namespace Plot2014
 
                 // The else-if ladder lets a chain match at most once per segment, even if both of
                 // its ends qualify. The scan stops at the second match.
-                for (var li = 0; li < PluginManager.ProcessPane(chains); li++)
+                for (var li = 0; li < PointListsCount.ProcessPane(chains); li++)
                 {
-                    OutlineResolver list_i = PackageSite.ProcessPane(chains, li);
+                    PointList list_i = PointListsItem.ProcessPane(chains, li);
 
                     // Head of this chain
                     Point hd = list_i[0];
@@ -77,28 +77,28 @@ namespace Plot2014
                     Point lastPt = list_i[list_i.Count - 1];
                     Point nxtLastPt = list_i[list_i.Count - 2];
 
-                    if (MenuItem.DisableRegistry(hd, ptKeyA))
+                    if (PointTolerance.PointsSame(hd, ptKeyA))
                     {
                         if (SetMatch(li, true, true))
                         {
                             break;
                         }
                     }
-                    else if (MenuItem.DisableRegistry(hd, ptKeyB))
+                    else if (PointTolerance.PointsSame(hd, ptKeyB))
                     {
                         if (SetMatch(li, true, false))
                         {
                             break;
                         }
                     }
-                    else if (MenuItem.DisableRegistry(lastPt, ptKeyA))
+                    else if (PointTolerance.PointsSame(lastPt, ptKeyA))
                     {
                         if (SetMatch(li, false, true))
                         {
                             break;
                         }
                     }
-                    else if (MenuItem.DisableRegistry(lastPt, ptKeyB))
+                    else if (PointTolerance.PointsSame(lastPt, ptKeyB))
                     {
                         if (SetMatch(li, false, false))
                         {
@@ -110,18 +110,17 @@ namespace Plot2014
                 // No match: start a new chain
                 if (nextMatch == ctxA)
                 {
-                    List<OutlineResolver> left = chains;
-                    OutlineResolver newPolygon = new OutlineResolver();
-                    ResourceEventArgs.ProcessPane(newPolygon, ptKeyA);
-                    ResourceEventArgs.ProcessPane(newPolygon, ptKeyB);
-                    ConnectionSet.ProcessPane(left, newPolygon);
+                    PointList newPolygon = new PointList();
+                    PointListAdd.ProcessPane(newPolygon, ptKeyA);
+                    PointListAdd.ProcessPane(newPolygon, ptKeyB);
+                    PointListsAdd.ProcessPane(chains, newPolygon);
 
-                    if (buildLog != null) buildLog.CleanServer(ptKeyA, ptKeyB);
+                    if (buildLog != null) buildLog.ChainNew(ptKeyA, ptKeyB);
                 }
                 // One match: extend the chain
                 else if (nextMatch == ctxB)
                 {
-                    if (buildLog != null) buildLog.PublishAction(ctxA.index);
+                    if (buildLog != null) buildLog.ChainMatch(ctxA.index);
 
                     int indA = ctxA.index;
 
@@ -132,7 +131,7 @@ namespace Plot2014
                     // happen at the last point.
                     bool reverse = ctxA.matchesHead;
 
-                    OutlineResolver loopA = PackageSite.ProcessPane(chains, indA);
+                    PointList loopA = PointListsItem.ProcessPane(chains, indA);
 
                     // shead and sftail are the matched end and its neighbour. slastPt and
                     // slastftail are the opposite end and its neighbour, in either orientation.
@@ -141,17 +140,17 @@ namespace Plot2014
                     Point slastPt = reverse ? loopA[loopA.Count - 1] : loopA[0];
                     Point slastftail = reverse ? loopA[loopA.Count - 2] : loopA[1];
 
-                    if (MenuItem.DisableRegistry(sftail, shead, intersect))
+                    if (PointTolerance.PointsCollinear(sftail, shead, intersect))
                     {
                         if (reverse)
                         {
-                            if (buildLog != null) buildLog.OrderIcon(ctxA.index, intersect);
-                            EditorTree.ProcessPane(loopA, 0);
+                            if (buildLog != null) buildLog.ChainRemoveHead(ctxA.index, intersect);
+                            PointListRemoveAt.ProcessPane(loopA, 0);
                         }
                         else
                         {
-                            if (buildLog != null) buildLog.HideDeployment(ctxA.index, intersect);
-                            EditorTree.ProcessPane(loopA, loopA.Count - 1);
+                            if (buildLog != null) buildLog.ChainRemoveTail(ctxA.index, intersect);
+                            PointListRemoveAt.ProcessPane(loopA, loopA.Count - 1);
                         }
                         // The neighbour now stands as the matched end, so the closing test below
                         // sees the chain after the edit.
@@ -160,30 +159,30 @@ namespace Plot2014
 
                     // When the opposite end matches the new point, the loop is closed and
                     // intersect itself is never added.
-                    if (MenuItem.DisableRegistry(slastPt, intersect))
+                    if (PointTolerance.PointsSame(slastPt, intersect))
                     {
                         // The log calls below still receive the index that indA held before this
                         // call.
-                        PathCollection.ProcessPane(chains, indA);
+                        PointListsRemoveAt.ProcessPane(chains, indA);
 
                         // Same as the previous - but from the other end.
-                        if (MenuItem.DisableRegistry(slastftail, slastPt, shead))
+                        if (PointTolerance.PointsCollinear(slastftail, slastPt, shead))
                         {
                             if (reverse)
                             {
-                                if (buildLog != null) buildLog.HideDeployment(ctxA.index, shead);
-                                EditorTree.ProcessPane(loopA, loopA.Count - 1);
+                                if (buildLog != null) buildLog.ChainRemoveTail(ctxA.index, shead);
+                                PointListRemoveAt.ProcessPane(loopA, loopA.Count - 1);
                             }
                             else
                             {
-                                if (buildLog != null) buildLog.OrderIcon(ctxA.index, shead);
-                                EditorTree.ProcessPane(loopA, 0);
+                                if (buildLog != null) buildLog.ChainRemoveHead(ctxA.index, shead);
+                                PointListRemoveAt.ProcessPane(loopA, 0);
                             }
                         }
 
                         // Closed chain goes to the output
-                        if (buildLog != null) buildLog.SaveServer(ctxA.index);
-                        ConnectionSet.ProcessPane(regions, loopA);
+                        if (buildLog != null) buildLog.ChainClose(ctxA.index);
+                        PointListsAdd.ProcessPane(regions, loopA);
                     }
                     else
                     {
@@ -191,13 +190,13 @@ namespace Plot2014
                         // the back when the tail matched.
                         if (reverse)
                         {
-                            if (buildLog != null) buildLog.DeleteBuilder(ctxA.index, intersect);
-                            FunctionSet.ProcessPane(loopA, 0, intersect);
+                            if (buildLog != null) buildLog.ChainAddHead(ctxA.index, intersect);
+                            PointListInsert.ProcessPane(loopA, 0, intersect);
                         }
                         else
                         {
-                            if (buildLog != null) buildLog.DetachIcon(ctxA.index, intersect);
-                            ResourceEventArgs.ProcessPane(loopA, intersect);
+                            if (buildLog != null) buildLog.ChainAddTail(ctxA.index, intersect);
+                            PointListAdd.ProcessPane(loopA, intersect);
                         }
                     }
                 }
@@ -207,11 +206,11 @@ namespace Plot2014
                     int indA = ctxA.index;
                     int indB = ctxB.index;
 
-                    if (buildLog != null) buildLog.SearchToolbar(indA, indB);
+                    if (buildLog != null) buildLog.ChainConnect(indA, indB);
 
                     // ordered picks which chain is turned around. In both same-end cases, the
-                    // chain with the smaller ComponentOptions value is reversed.
-                    bool ordered = ComponentOptions.ProcessPane(PackageSite.ProcessPane(chains, indA)) < ComponentOptions.ProcessPane(PackageSite.ProcessPane(chains, indB));
+                    // chain with the smaller PointListCount value is reversed.
+                    bool ordered = PointListCount.ProcessPane(PointListsItem.ProcessPane(chains, indA)) < PointListCount.ProcessPane(PointListsItem.ProcessPane(chains, indB));
 
                     // AppendChain joins index1's tail to index2's head, so the argument order
                     // follows which ends matched.
@@ -264,9 +263,9 @@ namespace Plot2014
 
         private void ReverseChain(int index)
         {
-            if (buildLog != null) buildLog.ExtractTreeNode(index);
+            if (buildLog != null) buildLog.ChainReverse(index);
 
-            ComponentLoader.ProcessPane(PackageSite.ProcessPane(this.chains, index));
+            PointListReverse.ProcessPane(PointListsItem.ProcessPane(this.chains, index));
         }
 
         /// <summary>
@@ -298,36 +297,36 @@ namespace Plot2014
         /// </summary>
         private void AppendChain(int index1, int index2)
         {
-            OutlineResolver aIndLoop = PackageSite.ProcessPane(this.chains, index1);
-            OutlineResolver bIndLoop = PackageSite.ProcessPane(this.chains, index2);
+            PointList aIndLoop = PointListsItem.ProcessPane(this.chains, index1);
+            PointList bIndLoop = PointListsItem.ProcessPane(this.chains, index2);
 
-            Point sfinalPt = QueueCollection.ProcessPane(aIndLoop, aIndLoop.Count - 1);
-            Point sftail = QueueCollection.ProcessPane(aIndLoop, aIndLoop.Count - 2);
+            Point sfinalPt = PointListItem.ProcessPane(aIndLoop, aIndLoop.Count - 1);
+            Point sftail = PointListItem.ProcessPane(aIndLoop, aIndLoop.Count - 2);
 
-            Point bhead = QueueCollection.ProcessPane(bIndLoop, 0);
-            Point bfhead = QueueCollection.ProcessPane(bIndLoop, 1);
+            Point bhead = PointListItem.ProcessPane(bIndLoop, 0);
+            Point bfhead = PointListItem.ProcessPane(bIndLoop, 1);
 
             // Each side of the seam is tested against the other chain's end before the chains are
             // joined.
-            if (MenuItem.DisableRegistry(sftail, sfinalPt, bhead))
+            if (PointTolerance.PointsCollinear(sftail, sfinalPt, bhead))
             {
-                if (buildLog != null) buildLog.HideDeployment(index1, sfinalPt);
-                EditorTree.ProcessPane(aIndLoop, aIndLoop.Count - 1);
+                if (buildLog != null) buildLog.ChainRemoveTail(index1, sfinalPt);
+                PointListRemoveAt.ProcessPane(aIndLoop, aIndLoop.Count - 1);
 
                 // The neighbour now counts as A's end, so the head-side test uses A as it stands
                 // after the first edit.
                 sfinalPt = sftail;
             }
-            if (MenuItem.DisableRegistry(sfinalPt, bhead, bfhead))
+            if (PointTolerance.PointsCollinear(sfinalPt, bhead, bfhead))
             {
-                if (buildLog != null) buildLog.OrderIcon(index2, bhead);
-                EditorTree.ProcessPane(bIndLoop, 0);
+                if (buildLog != null) buildLog.ChainRemoveHead(index2, bhead);
+                PointListRemoveAt.ProcessPane(bIndLoop, 0);
             }
-            // Logged before ProcessSite joins the chains and before index2 is handed to
-            // PathCollection.
-            if (buildLog != null) buildLog.PublishAction(index1, index2);
-            ProcessSite.ProcessPane(aIndLoop, bIndLoop);
-            PathCollection.ProcessPane(this.chains, index2);
+            // Logged before PointListAddRange joins the chains and before index2 is handed to
+            // PointListsRemoveAt.
+            if (buildLog != null) buildLog.ChainJoin(index1, index2);
+            PointListAddRange.ProcessPane(aIndLoop, bIndLoop);
+            PointListsRemoveAt.ProcessPane(this.chains, index2);
         }
 
         /// <summary>

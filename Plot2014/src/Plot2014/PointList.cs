@@ -5,25 +5,25 @@ using PolyBoolCS;
 namespace Plot2014
 {
     /// <summary>
-    /// A list of points. The debugger shows them flat through DiskScope rather than as List
+    /// A list of points. The debugger shows them flat through DebugView rather than as List
     /// internals.
     /// </summary>
-    [DebuggerTypeProxy(typeof(DiskScope))]
-    internal class OutlineResolver : List<Point>
+    [DebuggerTypeProxy(typeof(DebugView))]
+    internal class PointList : List<Point>
     {
 
-        public OutlineResolver() : base() { }
-        public OutlineResolver(int capacity) : base(capacity) { }
+        public PointList() : base() { }
+        public PointList(int capacity) : base(capacity) { }
         public override string ToString()
         {
-            return BuilderList.ProcessPane(SolutionResolver.ProcessPane(4659), ComponentOptions.JoinAction(this));
+            return BuilderList.ProcessPane(SolutionResolver.ProcessPane(4659), PointListCount.JoinAction(this));
         }
-        public sealed class DiskScope
+        public sealed class DebugView
         {
             private readonly ICollection<Point> points;
-            public DiskScope(OutlineResolver outline) { points = outline; }
+            public DebugView(PointList outline) { points = outline; }
             [DebuggerBrowsable(DebuggerBrowsableState.RootHidden)]
-            public Point[] ProcessPane
+            public Point[] Items
             {
                 // Each read by the debugger copies the points into a new array, so the view is a
                 // snapshot.
