@@ -62,7 +62,7 @@ namespace TeltaZo
         public void Triangulate(out List<Point2d> vVertices, out List<Three<int>> vTriangles) => GetTriangles(out vVertices, out vTriangles);
     }
 
-    /// <summary>Merges the triangles of a triangulation into quads (Plot2014.BookmarkEditor does the work).</summary>
+    /// <summary>Merges the triangles of a triangulation into quads (Plot2014.TriangleQuadMerger does the work).</summary>
     internal class QuadConverter
     {
         public readonly IEnumerable<Point2d> vertices;
@@ -71,9 +71,9 @@ namespace TeltaZo
 
         public QuadConverter(List<Point2d> points, List<Polyg2d.Triangle> triangles, bool splitTriangles)
         {
-            var editor = new Plot2014.BookmarkEditor(points, triangles, splitTriangles);
-            vertices = editor.TNumLstKeyPt;
-            foreach (var c in editor.TNumLstTNum) quads.Add(new Quad { i1 = c.I1, i2 = c.I2, i3 = c.I3, i4 = c.I4 });
+            var merger = new Plot2014.TriangleQuadMerger(points, triangles, splitTriangles);
+            vertices = merger.Points;
+            foreach (var c in merger.Quads) quads.Add(new Quad { i1 = c.I1, i2 = c.I2, i3 = c.I3, i4 = c.I4 });
         }
     }
 }

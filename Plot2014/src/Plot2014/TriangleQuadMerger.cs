@@ -6,14 +6,14 @@ using Polyg = TeltaZo.Polyg2d;
 
 namespace Plot2014
 {
-    class BookmarkEditor
+    class TriangleQuadMerger
     {
         IEnumerable<Point2d> extraPoints;
         List<PointNode> nodes;
         List<TriangleCell> cells;
         List<Point2d> points;
-        List<ClientSet> quads;
-        public BookmarkEditor(Polyg polygon, bool splitTriangles, IEnumerable<Point2d> extraPoints = null)
+        List<QuadCorners> quads;
+        public TriangleQuadMerger(Polyg polygon, bool splitTriangles, IEnumerable<Point2d> extraPoints = null)
         {
             this.extraPoints = extraPoints;
             points = polygon.ToList();
@@ -53,7 +53,7 @@ namespace Plot2014
 
             Generate(splitTriangles);
         }
-        public BookmarkEditor(List<Point2d> points, List<Polyg.Triangle> triangles, bool splitTriangles)
+        public TriangleQuadMerger(List<Point2d> points, List<Polyg.Triangle> triangles, bool splitTriangles)
         {
             this.points = points;
             nodes = new List<PointNode>();
@@ -79,11 +79,11 @@ namespace Plot2014
             }
             Generate(splitTriangles);
         }
-        internal IEnumerable<ClientSet> TNumLstTNum { get { return quads; } }
-        internal IEnumerable<Point2d> TNumLstKeyPt { get { return points; } }
+        internal IEnumerable<QuadCorners> Quads { get { return quads; } }
+        internal IEnumerable<Point2d> Points { get { return points; } }
         void Generate(bool splitTriangles)
         {
-            quads = new List<ClientSet>();
+            quads = new List<QuadCorners>();
 
             // This is a greedy merge. Each pass takes the single best-scoring adjacent pair,
             // removes both cells and repeats. The loop stops when fewer than two cells remain or
@@ -123,14 +123,14 @@ namespace Plot2014
                 quads.Add(MakeQuad(best1, best2));
             }
             // The remaining unpaired triangles are handled here. When splitTriangles is false,
-            // each one is kept as a ClientSet whose I4 is Defs.Null.
+            // each one is kept as a QuadCorners whose I4 is Defs.Null.
             foreach (TriangleCell tlc in cells)
             {
                 int dr = tlc.I1, dt = tlc.I2, dv = tlc.I3;
                 Point2d p1 = points[dr], p2 = points[dt], p3 = points[dv];
                 if (!splitTriangles)
                 {
-                    quads.Add(new ClientSet { I1 = dr, I2 = dt, I3 = dv });
+                    quads.Add(new QuadCorners { I1 = dr, I2 = dt, I3 = dv });
                 }
                 else
                 {
@@ -140,16 +140,16 @@ namespace Plot2014
                     int k1 = IndexOfPoint(new Point2d((p1.X + p2.X) / 2, (p1.Y + p2.Y) / 2));
                     int k2 = IndexOfPoint(new Point2d((p2.X + p3.X) / 2, (p2.Y + p3.Y) / 2));
                     int k3 = IndexOfPoint(new Point2d((p3.X + p1.X) / 2, (p3.Y + p1.Y) / 2));
-                    quads.Add(new ClientSet { I1 = k3, I2 = dr, I3 = k1, I4 = k });
-                    quads.Add(new ClientSet { I1 = k1, I2 = dt, I3 = k2, I4 = k });
-                    quads.Add(new ClientSet { I1 = k2, I2 = dv, I3 = k3, I4 = k });
+                    quads.Add(new QuadCorners { I1 = k3, I2 = dr, I3 = k1, I4 = k });
+                    quads.Add(new QuadCorners { I1 = k1, I2 = dt, I3 = k2, I4 = k });
+                    quads.Add(new QuadCorners { I1 = k2, I2 = dv, I3 = k3, I4 = k });
                 }
             }
 
         }
         /// <summary>
         /// This matches a point within 1e-8, so a midpoint on an edge shared by two split triangles
-        /// gets one index. Unmatched points are appended, which grows TNumLstKeyPt, and the
+        /// gets one index. Unmatched points are appended, which grows Points, and the
         /// returned index is the new last slot.
         /// </summary>
         int IndexOfPoint(Point2d p)
@@ -207,7 +207,7 @@ namespace Plot2014
             return false;
         }
 
-        static ClientSet MakeQuad(TriangleCell hand, TriangleCell tab)
+        static QuadCorners MakeQuad(TriangleCell hand, TriangleCell tab)
         {
             // The return value is ignored because MakeQuad is only called on pairs that PairScore
             // accepted, and PairScore already required a shared edge.
@@ -215,7 +215,7 @@ namespace Plot2014
             // The corners run around the quad: the shared vertex idx, then hand's third corner,
             // then the other shared vertex, then tab's third corner. This keeps the shared edge as
             // the inner diagonal.
-            return new ClientSet { I1 = idx, I2 = handc, I3 = handAdj, I4 = tabAdj };
+            return new QuadCorners { I1 = idx, I2 = handc, I3 = handAdj, I4 = tabAdj };
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace Plot2014
                 MinY = MathUti.Min<double>(a.P.Y, b.P.Y, c.P.Y);
             }
         }
-        public class ClientSet
+        public class QuadCorners
         {
             internal int I1, I2, I3;
             /// <summary>
