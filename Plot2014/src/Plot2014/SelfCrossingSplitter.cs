@@ -7,7 +7,7 @@ namespace Plot2014
     /// Splits an outline at its self-crossings and collects the closed loops that have non-zero
     /// area.
     /// </summary>
-    class ProjectManager
+    class SelfCrossingSplitter
     {
         Polyg2d outline;
         List<Point2d> vPoints = new List<Point2d>();
@@ -21,7 +21,7 @@ namespace Plot2014
 
         private class Crossing
         {
-            internal ProjectManager.Edge edge;
+            internal SelfCrossingSplitter.Edge edge;
             internal Line2d line;
             internal Line2d edgeLine;
             internal Point2d point;
@@ -40,7 +40,7 @@ namespace Plot2014
             }
         }
 
-        internal ProjectManager(Polyg2d outline)
+        internal SelfCrossingSplitter(Polyg2d outline)
         {
             // Works on a simplified copy, so the caller's outline is never modified.
             this.outline = outline.Copy().Simplify(true);
