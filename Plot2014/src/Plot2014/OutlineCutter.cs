@@ -3,12 +3,12 @@ using TeltaZo;
 
 namespace Plot2014
 {
-    class ActivatorInfo
+    class OutlineCutter
     {
         Polyg2d outline;
         Line2d dir;
 
-        internal ActivatorInfo(Polyg2d outline, Line2d dir)
+        internal OutlineCutter(Polyg2d outline, Line2d dir)
         {
             this.outline = outline;
             this.dir = dir;
