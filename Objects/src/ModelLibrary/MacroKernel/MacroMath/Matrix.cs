@@ -14,9 +14,9 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		public event ValueGraphErrorEventHandler ValueGraphErrorEvent;
 		internal void ValueGraphErrorEvent_RaiseEvent(double ValX, double ValY)
 		{
-			if (((ValueGraphErrorEventHandler)ValueGraphErrorEvent) != null)
+			if (ValueGraphErrorEvent != null)
 			{
-				((ValueGraphErrorEventHandler)ValueGraphErrorEvent)(ValX, ValY);
+				ValueGraphErrorEvent(ValX, ValY);
 			}
 		}
 
@@ -79,17 +79,16 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		private bool SymbolicFactorization()
 		{
 			ClearSymbolic();
-			int num = NativeMethods.umfpack_di_symbolic(N, N, Ap, Ai, Ax, out symbolic, Control, Info);
-			return num == 0;
+			return NativeMethods.umfpack_di_symbolic(N, N, Ap, Ai, Ax, out symbolic, Control, Info) == 0;
 		}
 
 		public void Set(SparseMatrix k)
 		{
 			for (int i = 0; i < N; i++)
 			{
-				int num = k.Ap[i];
-				int num2 = k.Ap[i + 1];
-				for (int j = num; j < num2; j++)
+				int columnStart = k.Ap[i];
+				int columnEnd = k.Ap[i + 1];
+				for (int j = columnStart; j < columnEnd; j++)
 				{
 					this[k.GetAi(j), i] = k.GetAx(j);
 				}
@@ -259,8 +258,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 
 		public static Matrix operator *(Matrix M, double d)
 		{
-			Matrix res = d * M;
-			return res;
+			return d * M;
 		}
 
 		public static Matrix operator /(Matrix M, double d)
@@ -1240,7 +1238,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 
 			int count = 0;
 			double[] Lam_t, Lam_t1;
-			double err998, err2, err1 = 1;
+			double swapValue, err2, err1 = 1;
 			do
 			{
 				count++;
@@ -1265,8 +1263,7 @@ namespace ModelLibrary.MacroKernel.MacroMath
 				err2 = 0;
 				for (int i = 0; i < n; i++)
 				{
-					var d = Math.Abs(Lam_t1[i] - Lam_t[i]);
-					err2 += d;
+					err2 += Math.Abs(Lam_t1[i] - Lam_t[i]);
 				}
 				// The first pass's summed change becomes the reference, so the reported error
 				// starts at 100 and falls toward zero. If that first sum is zero, the division
@@ -1286,9 +1283,9 @@ namespace ModelLibrary.MacroKernel.MacroMath
 				for (int j = i + 1; j < N; j++)
 					if (res[0][i, i] > res[0][j, j])
 					{
-						err998 = res[0][i, i];
+						swapValue = res[0][i, i];
 						res[0][i, i] = res[0][j, j];
-						res[0][j, j] = err998;
+						res[0][j, j] = swapValue;
 						WRK = res[1].Extract(0, i, R, 1);
 						res[1].SostMatrix(0, i, res[1].Extract(0, j, R, 1));
 						res[1].SostMatrix(0, j, WRK);
@@ -1716,8 +1713,8 @@ namespace ModelLibrary.MacroKernel.MacroMath
 		/// </summary>
 		private bool IsSymmetric(int n)
 		{
-			double eps = Max();
-			double D = System.Math.Pow(10, -(n - System.Math.Floor(System.Math.Log10(eps))));
+			double max = Max();
+			double D = System.Math.Pow(10, -(n - System.Math.Floor(System.Math.Log10(max))));
 			return (((this - ~this) * 0.5).Max(true) < D);
 		}
 		/// <summary>
