@@ -254,7 +254,7 @@ namespace UnityServiceClasses
             // clear folder per eliminare eventuali cartelle di modelli diversi rimaste su disco.
             string[] files2 = System.IO.Directory.GetFiles(_SessionDirPathAbsolute, "*.*");
             double count = 0;
-            double length = (double)files2.Count();
+            double length = files2.Count();
 
             // svuota cartella di sessione
             MessageEventInvoke("Deleting temp files in SessionDir");

@@ -385,7 +385,7 @@ namespace ModelLibrary.ComputationalElements
             {
                 // Tangent stiffness of each sliding spring adds to the axial diagonal of its
                 // internal node, so Nspring must not exceed NSections-1.
-                f.Status.K22_ass.Set(i, i, f.Status.K22_ass.Read(i, i) + (double)inter.Slid[i].K_tang);
+                f.Status.K22_ass.Set(i, i, f.Status.K22_ass.Read(i, i) + inter.Slid[i].K_tang);
             }
 
             return;
@@ -499,7 +499,7 @@ namespace ModelLibrary.ComputationalElements
                     // by eccentricity squared.
                     k11 += inter.Trasv[inter.idx(j,i)].K_tang;
                     k12 -= inter.Trasv[inter.idx(j, i)].K_tang * inter.EccSpring(j, i);
-                    k22 += inter.Trasv[inter.idx(j, i)].K_tang * (double)(inter.EccSpring(j, i)) * (double)inter.EccSpring(j, i);
+                    k22 += inter.Trasv[inter.idx(j, i)].K_tang * inter.EccSpring(j, i) * inter.EccSpring(j, i);
                 }
                 f.Status.K22_p2.Set(2 * i + 0, 2 * i + 0, f.Status.K22_p2.Read(2 * i + 0, 2 * i + 0) + k11);
                 f.Status.K22_p2.Set(2 * i + 0, 2 * inter.Nspring + i, f.Status.K22_p2.Read(2 * i + 0, 2 * inter.Nspring + i) + k12);
@@ -520,13 +520,13 @@ namespace ModelLibrary.ComputationalElements
             for (int i = 0; i < inter.Nspring; i++)
             {
                 f.Status.K22_p2.Set(2 * inter.Nspring + i, 2 * inter.Nspring + i, f.Status.K22_p2.Read(2 * inter.Nspring + i,
-                    2 * inter.Nspring + i) + (double)inter.SlidOutPlan[i].K_tang * (double)H * (double)H);
+                    2 * inter.Nspring + i) + inter.SlidOutPlan[i].K_tang * H * H);
             }
 
             for (int i = 0; i < inter.Nspring; i++)
             {
                 // Sliding springs at height H add K*H^2 to the rotational freedom 2i+1 of plane 0.
-                f.Status.K22_p2.Set(1 + 2 * i, 1 + 2 * i, f.Status.K22_p2.Read(1 + 2 * i, 1 + 2 * i) + (double)inter.Slid[i].K_tang * (double)H * H);
+                f.Status.K22_p2.Set(1 + 2 * i, 1 + 2 * i, f.Status.K22_p2.Read(1 + 2 * i, 1 + 2 * i) + inter.Slid[i].K_tang * H * H);
             }
 
             for (int i = 0; i < inter.Nspring; i++)
@@ -536,19 +536,19 @@ namespace ModelLibrary.ComputationalElements
 
             for (int i = 0; i < inter.Nspring; i++)
             {
-                f.Status.K22_SlidOpTor.Set(i, 0, -(double)inter.SlidOutPlan[i].K_tang * (double)H);
-                f.Status.K22_SlidFless12.Set(i, 0, inter.Slid[i].K_tang * (double)H);
+                f.Status.K22_SlidOpTor.Set(i, 0, -inter.SlidOutPlan[i].K_tang * H);
+                f.Status.K22_SlidFless12.Set(i, 0, inter.Slid[i].K_tang * H);
             }
 
             for (int i = 0; i < inter.Nspring; i++)
             {
-                f.Status.K12_SlidOpTor.Set(0, i, inter.SlidOutPlan[i].K_tang * (double)H * inter.Getdj(0, i) / inter.Length);
-                f.Status.K12_SlidOpTor.Set(1, i, inter.SlidOutPlan[i].K_tang * (double)H * inter.Getdi(0, i) / inter.Length);
+                f.Status.K12_SlidOpTor.Set(0, i, inter.SlidOutPlan[i].K_tang * H * inter.Getdj(0, i) / inter.Length);
+                f.Status.K12_SlidOpTor.Set(1, i, inter.SlidOutPlan[i].K_tang * H * inter.Getdi(0, i) / inter.Length);
             }
 
             for (int i = 0; i < inter.Nspring; i++)
             {
-                f.Status.K12_SlidFless12.Set(1 + 2 * i, 0, -(double)inter.Slid[i].K_tang * (double)H);
+                f.Status.K12_SlidFless12.Set(1 + 2 * i, 0, -inter.Slid[i].K_tang * H);
             }
 
             return;
@@ -573,9 +573,9 @@ namespace ModelLibrary.ComputationalElements
             {
                 // Terms use dj/Length and di/Length as linear interpolation weights of the two
                 // ends; for a spring at the middle both are 0.5.
-                k11 += (double)inter.SlidOutPlan[i].K_tang * (inter.Getdj(0, i) / inter.Length) * (inter.Getdj(0, i) / inter.Length);
-                k22 += (double)inter.SlidOutPlan[i].K_tang * (inter.Getdi(0, i) / inter.Length) * (inter.Getdi(0, i) / inter.Length);
-                k12 += (double)inter.SlidOutPlan[i].K_tang * (inter.Getdj(0, i) / inter.Length) * (inter.Getdi(0, i) / inter.Length);
+                k11 += inter.SlidOutPlan[i].K_tang * (inter.Getdj(0, i) / inter.Length) * (inter.Getdj(0, i) / inter.Length);
+                k22 += inter.SlidOutPlan[i].K_tang * (inter.Getdi(0, i) / inter.Length) * (inter.Getdi(0, i) / inter.Length);
+                k12 += inter.SlidOutPlan[i].K_tang * (inter.Getdj(0, i) / inter.Length) * (inter.Getdi(0, i) / inter.Length);
             }
 
             f.UpdateKOP(4, 4, index, k11);
@@ -612,14 +612,14 @@ namespace ModelLibrary.ComputationalElements
 
             for (int i = 0; i < inter.Nspring; i++)
             {
-                k += (double)inter.Slid[i].K_tang;
+                k += inter.Slid[i].K_tang;
             }
 
             f.Status.K.Set(6 * index + 3, 6 * index + 3, k);
 
             for (int i = 0; i < inter.Nspring; i++)
             {
-                f.Status.K12_ass.Set(2, i, -(double)inter.Slid[i].K_tang);
+                f.Status.K12_ass.Set(2, i, -inter.Slid[i].K_tang);
             }
 
             return;
@@ -642,12 +642,12 @@ namespace ModelLibrary.ComputationalElements
                 {
                     // k13, k23 and k33 pair the end weights with the spring eccentricity, giving
                     // the translation-rotation coupling at the interface.
-                    k11 += (double)inter.Trasv[inter.idx(j, i)].K_tang * ((double)inter.Getdj(j, i) / inter.Length) * ((double)inter.Getdj(j, i) / inter.Length);
-                    k12 += (double)inter.Trasv[inter.idx(j, i)].K_tang * ((double)inter.Getdj(j, i) / inter.Length) * ((double)inter.Getdi(j, i) / inter.Length);
-                    k13 -= (double)inter.Trasv[inter.idx(j, i)].K_tang * ((double)inter.Getdj(j, i) / inter.Length) * (double)inter.EccSpring(j, i);
-                    k22 += (double)inter.Trasv[inter.idx(j, i)].K_tang * ((double)inter.Getdi(j, i) / inter.Length) * ((double)inter.Getdi(j, i) / inter.Length);
-                    k23 -= (double)inter.Trasv[inter.idx(j, i)].K_tang * ((double)inter.Getdi(j, i) / inter.Length) * (double)inter.EccSpring(j, i);
-                    k33 += (double)inter.Trasv[inter.idx(j, i)].K_tang * (double)inter.EccSpring(j, i) * (double)inter.EccSpring(j, i);
+                    k11 += inter.Trasv[inter.idx(j, i)].K_tang * (inter.Getdj(j, i) / inter.Length) * (inter.Getdj(j, i) / inter.Length);
+                    k12 += inter.Trasv[inter.idx(j, i)].K_tang * (inter.Getdj(j, i) / inter.Length) * (inter.Getdi(j, i) / inter.Length);
+                    k13 -= inter.Trasv[inter.idx(j, i)].K_tang * (inter.Getdj(j, i) / inter.Length) * inter.EccSpring(j, i);
+                    k22 += inter.Trasv[inter.idx(j, i)].K_tang * (inter.Getdi(j, i) / inter.Length) * (inter.Getdi(j, i) / inter.Length);
+                    k23 -= inter.Trasv[inter.idx(j, i)].K_tang * (inter.Getdi(j, i) / inter.Length) * inter.EccSpring(j, i);
+                    k33 += inter.Trasv[inter.idx(j, i)].K_tang * inter.EccSpring(j, i) * inter.EccSpring(j, i);
 
                 }
             }

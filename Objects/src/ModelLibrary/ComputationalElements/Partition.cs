@@ -614,7 +614,7 @@ namespace ModelLibrary.ComputationalElements
                         {
                             foreach (var l2 in l1)
                             {
-                                var i = Model.GetIstance().Collections.Interfaces[l2] as Interface;
+                                var i = Model.GetIstance().Collections.Interfaces[l2];
                                 if (i.partition == this || !Contains(i.partition))
                                 {
                                     if (!boundaryElementsParent.Contains(item))
