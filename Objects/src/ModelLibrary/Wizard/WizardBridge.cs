@@ -2037,9 +2037,7 @@ namespace ModelLibrary.Wizard
         public float getZlevel(float x)
         {
             ModelLibrary.Wizard.Bridge.BridgeDefinition bd = GetBridgeDefinition();
-            float m = bd.Slope;
-            float z = bd.Zlevel + x * m;
-            return z;
+            return bd.Zlevel + x * bd.Slope;
         }
 
         /// <summary>
@@ -2049,17 +2047,17 @@ namespace ModelLibrary.Wizard
         public float getZlevelFromPoints(float xp)
         {
             ModelLibrary.Wizard.Bridge.BridgeDefinition Bd = GetBridgeDefinition();
-            float[] bridgeZlevelTimesX = Bd.zLevels.Values.Select(Point => (float)Point.X).ToArray();
-            float[] bridgeZlevelZpos = Bd.zLevels.Values.Select(Point => (float)Point.Z).ToArray();
-            return (float)UtilityLibrary.Matematics.Operations.Interpola(bridgeZlevelTimesX, bridgeZlevelZpos, xp);
+            float[] bridgeZlevelTimesX = Bd.zLevels.Values.Select(Point => Point.X).ToArray();
+            float[] bridgeZlevelZpos = Bd.zLevels.Values.Select(Point => Point.Z).ToArray();
+            return UtilityLibrary.Matematics.Operations.Interpola(bridgeZlevelTimesX, bridgeZlevelZpos, xp);
         }
 
         public float getBallastlevelFromPoints(float xp)
         {
             ModelLibrary.Wizard.Bridge.BridgeDefinition Bd = GetBridgeDefinition();
-            float[] bridgeZlevelTimesX = Bd.zLevels.Values.Select(Point => (float)Point.X).ToArray();
-            float[] bridgeZlevelZpos = Bd.zLevels.Values.Select(Point => (float)Point.Z).ToArray();
-            return (float)UtilityLibrary.Matematics.Operations.Interpola(bridgeZlevelTimesX, bridgeZlevelZpos, xp) - Bd.ThicknessBallast;
+            float[] bridgeZlevelTimesX = Bd.zLevels.Values.Select(Point => Point.X).ToArray();
+            float[] bridgeZlevelZpos = Bd.zLevels.Values.Select(Point => Point.Z).ToArray();
+            return UtilityLibrary.Matematics.Operations.Interpola(bridgeZlevelTimesX, bridgeZlevelZpos, xp) - Bd.ThicknessBallast;
         }
 
         public float getCenterZSpanIntradossoSX(ModelLibrary.Wizard.Bridge.Span s)
@@ -2150,8 +2148,7 @@ namespace ModelLibrary.Wizard
             float xc = getCenterXSpanSX(s);
             // This gives the height left for fill over the first span's left crown. It is measured
             // from zero, not from Origin.Y, unlike the springing levels.
-            float Zc = getZlevelFromPoints(xc) - s.f1 - bd.ThicknessBallast - s.Tt;
-            return Zc;
+            return getZlevelFromPoints(xc) - s.f1 - bd.ThicknessBallast - s.Tt;
         }
 
         /// <summary>
@@ -2667,8 +2664,7 @@ namespace ModelLibrary.Wizard
                 }
             }
 
-            float x = (q1 - q2) / (m2 - m1);
-            res.X = x;
+            res.X = (q1 - q2) / (m2 - m1);
             res.Y = m1 * res.X + q1;
             res.Z = 0;
 

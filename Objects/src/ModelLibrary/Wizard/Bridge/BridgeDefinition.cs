@@ -372,7 +372,7 @@ namespace ModelLibrary.Wizard.Bridge
         {
             var nb = Binaries.Count;
             var w = Width;
-            var wb = 150f;
+            var wb = Binary.Width;
             var dim = (w - nb * wb) / (nb + 1);
             for (int i = 0; i < nb; i++)
                 Binaries[i].Position = -w * 0.5f + (dim + wb * 0.5f) + (dim + wb) * i;
@@ -410,8 +410,7 @@ namespace ModelLibrary.Wizard.Bridge
         public float GetScaleFactorInclinationAngle()
         {
             float n = InclinationAngle * (float)Math.PI / 180.0f;
-            var cos = 1.0f / (float)Math.Cos(n);
-            return (cos);
+            return 1.0f / (float)Math.Cos(n);
         }
 
         /// <summary>
@@ -538,8 +537,7 @@ namespace ModelLibrary.Wizard.Bridge
         public Vector3 GetNormal()
         {
             float r = InclinationAngle * (float)Math.PI / 180.0f;
-            var normal = new Vector3(sin(r), cos(r), 0f);
-            return normal;
+            return new Vector3(sin(r), cos(r), 0f);
         }
 
         /// <summary>
@@ -788,7 +786,7 @@ namespace ModelLibrary.Wizard.Bridge
                 if (k + 1 < trunksX.Count())
                     x2 = trunksX[k + 1];
                 else
-                    x2 = (float)wData.getLenghtBridge() * 1.2f;
+                    x2 = wData.getLenghtBridge() * 1.2f;
 
                 //Per ogni trunk del ponte effettuo il controllo per capire su quale trunk sia stato cliccato
                 Vector2 left_ph, right_ph, ph;
@@ -836,21 +834,21 @@ namespace ModelLibrary.Wizard.Bridge
                         Ro = trunk.Ro + dn;
 
                         double alfa1, alfa2;
-                        double __aa;
+                        double cosAlfa;
                         // The cosine is clamped to [-1, 1] before Acos. Float rounding near the
                         // circle could otherwise push it slightly out of range and give NaN.
-                        __aa = (i1.Y + trunk.Ro) / trunk.Ro;
-                        if (__aa > 1)
-                            __aa = 1;
-                        else if (__aa < -1)
-                            __aa = -1;
-                        alfa1 = Math.Acos(__aa);
-                        __aa = (d.Y + trunk.Ro) / trunk.Ro;
-                        if (__aa > 1)
-                            __aa = 1;
-                        else if (__aa < -1)
-                            __aa = -1;
-                        alfa2 = Math.Acos(__aa);
+                        cosAlfa = (i1.Y + trunk.Ro) / trunk.Ro;
+                        if (cosAlfa > 1)
+                            cosAlfa = 1;
+                        else if (cosAlfa < -1)
+                            cosAlfa = -1;
+                        alfa1 = Math.Acos(cosAlfa);
+                        cosAlfa = (d.Y + trunk.Ro) / trunk.Ro;
+                        if (cosAlfa > 1)
+                            cosAlfa = 1;
+                        else if (cosAlfa < -1)
+                            cosAlfa = -1;
+                        alfa2 = Math.Acos(cosAlfa);
 
                         // The point belongs to this trunk only if its angle does not exceed the
                         // trunk's end angle. The returned x is then the arc length plus the
