@@ -65,35 +65,35 @@ namespace CommonObjectManagement
             float c = 0.0f;
             // A row or column that does not exist makes the DataTable indexer throw here. Only a
             // DBNull cell is handled.
-            var tda = combo.Coefficient.Rows[subLoadCombinationKey - 1][lc.Name] ;
-            CombinationCoefficientData tda2;
+            var cellValue = combo.Coefficient.Rows[subLoadCombinationKey - 1][lc.Name] ;
+            CombinationCoefficientData coefficientData;
 
 
             // An empty cell is logged as an error and then treated as a constant 0, so this load
             // condition adds nothing to the sub-combination.
-            if (tda == System.DBNull.Value)
+            if (cellValue == System.DBNull.Value)
             {
                 EventLoggerAndDebug.Logger.Log($"LoadCombination = {combo.Name}, subKey = {subLoadCombinationKey}, LoadCondition = {lc.Name}, LoadTemplate = {Model.GetIstance().Collections.Templates[lti.IdLoadTemplate].Name}, LoadTemplateItem = {lti.Name}: value is System.DBNull",EventLoggerAndDebug.DebugLevel.ERROR);
-                tda2 = new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
+                coefficientData = new CombinationCoefficientData(TypeDataEnum.Number, 0.0f, TypeDataEnum.Number);
 
             }
             else
             {
-                // A non-null cell that is not a CombinationCoefficientData leaves tda2 null, and
+                // A non-null cell that is not a CombinationCoefficientData leaves coefficientData null, and
                 // the switch below would then throw.
-                tda2 = combo.Coefficient.Rows[subLoadCombinationKey - 1][lc.Name] as CombinationCoefficientData;
+                coefficientData = combo.Coefficient.Rows[subLoadCombinationKey - 1][lc.Name] as CombinationCoefficientData;
             }
 
             // primo TypeData
             bool manySecondTypeData =false;
             // Psi factors come from the template item lti, and gamma factors come from the load
             // condition lc. A type not listed here leaves c at 0.
-            switch (tda2.TypeData)
+            switch (coefficientData.TypeData)
             {
                 case TypeDataEnum.Number:
                     // Value is the stored coefficient only for CONSTANT. The CHECK types use Value
                     // as the multiplier for their second stage.
-                    c = (float)tda2.Value;
+                    c = coefficientData.Value;
                     break;
                 case TypeDataEnum.Psi0:
                     c = lti.Psi0;
@@ -204,13 +204,13 @@ namespace CommonObjectManagement
             {
                 // Worked example: GAMMAUNFAVSTR_PSI0CHECK with GammaUnfavSTR 1.5 and Psi0 0.6
                 // gives 0.9. A second type of CONSTANT with Value 0.8 then gives 0.9 * 0.8 = 0.72.
-                switch (tda2.SecondTypeData)
+                switch (coefficientData.SecondTypeData)
                 {
                     case TypeDataEnum.Number:
                         // In the CHECK cases Value holds the schema coefficient that
                         // SetCombinationCoefficientDataBridge_GC stored. That coefficient can be
                         // negative, so the sign carries into c.
-                        c*= (float)tda2.Value;
+                        c*= coefficientData.Value;
                         break;
                     case TypeDataEnum.Psi0:
                         c *= lti.Psi0;
@@ -865,8 +865,7 @@ namespace CommonObjectManagement
                                             ismain = true;
                                         }
 
-                                        CombinationCoefficientData cc = SetCombinationCoefficientData(at, LoadCombo, ismain, isfavourable, isunfavourable, isBridge, l, s_current);
-                                        dr[l.Name] = cc;
+                                        dr[l.Name] = SetCombinationCoefficientData(at, LoadCombo, ismain, isfavourable, isunfavourable, isBridge, l, s_current);
 
 
                                     }
@@ -968,7 +967,7 @@ namespace CommonObjectManagement
 
                     // Only a CONSTANT 0 counts. A gamma or psi type is never counted here, even if
                     // its factor evaluates to zero later.
-                    if (cc.TypeData == TypeDataEnum.Number && (float)cc.Value == 0.0f)
+                    if (cc.TypeData == TypeDataEnum.Number && cc.Value == 0.0f)
                     {
                         // contatore di zeri
                         if (dicExclude.Where(o => o.Key == loadLoopA.Id).Count() == 0)
@@ -1823,8 +1822,7 @@ namespace CommonObjectManagement
 
             bool isVehicleOrSerpeggioOrFrenaturaOrCentrifuga = lcond.IsVehicleOrSerpeggioOrFrenaturaOrCentrifuga();
 
-            var shortName = at.ShortName;
-            switch (shortName.Trim())
+            switch (at.ShortName.Trim())
             {
                 // pesi, spostamenti forzati, sisma
 
@@ -2186,8 +2184,7 @@ namespace CommonObjectManagement
         /// </summary>
         private static CombinationCoefficientData SetCombinationCoefficientDataFull(ActionTable at, LimitStateEnum typeComb, bool ismain, bool isfavourable, bool isunfavourable)
         {
-            var shortName = at.ShortName;
-            switch (shortName.Trim())
+            switch (at.ShortName.Trim())
             {
                 // pesi, spostamenti forzati, sisma
                 case "G1":
@@ -2375,9 +2372,9 @@ namespace CommonObjectManagement
 
 
             int j = 0;
-            int favoppposite = 0;
+            int twoWayLoadsLeft = 0;
 
-            int thistypeCombinationMoving, step;
+            int mainLoadGroups, step;
 
             switch (comb.LimitState)
             {
@@ -2386,10 +2383,10 @@ namespace CommonObjectManagement
                 case LimitStateEnum.SLU_GEO:
 
                     // SUDDIVIDO I CARICHI PRINCIPALI POSSIBILI NELLE COMBINAZIONI DA FARE
-                    thistypeCombinationMoving = Math.Max(1, mainLoadCondition.Count);
+                    mainLoadGroups = Math.Max(1, mainLoadCondition.Count);
                     // For example, 2 main loads and Ncomb 8 give step 4. Rows 0 to 3 use main load
                     // 0, and rows 4 to 7 use main load 1.
-                    step = Ncomb / thistypeCombinationMoving;
+                    step = Ncomb / mainLoadGroups;
                     // When i / step runs past the list, the main load stays null. This happens
                     // when Ncomb was reduced but the list was not.
                     if (mainLoadCondition.Count() > (i / step))
@@ -2413,13 +2410,13 @@ namespace CommonObjectManagement
 
                     // QUELLE FAVOURABLE E SFAV CONSIDERO A SECONDA DI i
 
-                    favoppposite = favAndUnfavourableLoadCondition.Count;
+                    twoWayLoadsLeft = favAndUnfavourableLoadCondition.Count;
 
                     // The counter starts at the number of two-way loads and goes down by one for
                     // each load. The load at index j is favourable when bit j of i % step is set.
                     // For example, with 2 two-way loads and i % step = 1, load 0 is favourable
                     // and load 1 is unfavourable.
-                    while (favoppposite >= 1)
+                    while (twoWayLoadsLeft >= 1)
                     {
 
                         if ((((i % step) >> j) & 1) == 1)
@@ -2431,7 +2428,7 @@ namespace CommonObjectManagement
                             unfavourableLoadConditionToConsider.Insert(unfavourableLoadConditionToConsider.Count, favAndUnfavourableLoadCondition[j]);
                         }
 
-                        favoppposite -= 1;
+                        twoWayLoadsLeft -= 1;
                         j++;
                     }
 
