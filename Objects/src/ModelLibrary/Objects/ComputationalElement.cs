@@ -383,10 +383,10 @@ namespace Objects
                     foreach (int j in elem.GetInterfaces()[Interface1])
                     {
                         Interface ii = Cc.Interfaces.Get(j);
-                        for (int x3 = 0; x3 < ii.Ncol; x3++)
-                            for (int x2 = 0; x2 < ii.Nrow; x2++)
+                        for (int col = 0; col < ii.Ncol; col++)
+                            for (int row = 0; row < ii.Nrow; row++)
                             {
-                                int ni = ii.idx(x2, x3);
+                                int ni = ii.idx(row, col);
                                 if (Operations.puntoInternoAPoligono(ii.GetSpringCoordinate(ni), p1[i], -1))
                                 {
                                     // The out-of-plane spring index depends on the point, while
@@ -1061,10 +1061,10 @@ namespace Objects
                         Interface ii = Cc.Interfaces.Get(j).GetAs<Interface>();
                         // Unlike SetTensorOnEdge, the search stops at the first containing cell.
                         // This way each sample point receives the face contribution only once.
-                        for (int x3 = 0; x3 < ii.Ncol && !found; x3++)
-                            for (int x2 = 0; x2 < ii.Nrow && !found; x2++)
+                        for (int col = 0; col < ii.Ncol && !found; col++)
+                            for (int row = 0; row < ii.Nrow && !found; row++)
                             {
-                                int ni = ii.idx(x2, x3);
+                                int ni = ii.idx(row, col);
                                 if (Operations.puntoInternoAPoligono(ii.GetSpringCoordinate(ni), p1[i], -1))
                                 {
                                     int indplanout = ii.GetIndSlidOutPlane(p1[i]);
