@@ -512,8 +512,7 @@ namespace UtilityLibrary.Matematics
                             int count2 = NodeList2.Count;
                             for (int i = 0; i < count2; i++)
                             {
-                                Vector3 Vertex = NodeList2[i];
-                                outList.Add(Vertex);
+                                outList.Add(NodeList2[i]);
                             }
                             NodeListOut.Add(outList);
                             break;

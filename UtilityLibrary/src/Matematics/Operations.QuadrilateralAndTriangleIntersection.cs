@@ -218,7 +218,7 @@ namespace UtilityLibrary.Matematics
                     {
                         baricentro += mergeTrap[i];
                     }
-                    baricentro /= (float)nn;
+                    baricentro /= nn;
                     for (int i = 0; i < nn; i++)
                     {
                         ang = ComputeAzimut(baricentro, mergeTrap[i]);

@@ -191,16 +191,16 @@ namespace UtilityLibrary.Matematics
                 float s = r + sqrt(disc);
                 // The real cube root is taken by hand on |s| because Math.Pow gives NaN for a
                 // negative base with exponent 1/3.
-                s = (s < 0) ? -pow(-s, (float)(1.0f / 3.0f)) : pow(s, (float)(1.0f / 3.0f));
+                s = (s < 0) ? -pow(-s, 1.0f / 3.0f) : pow(s, 1.0f / 3.0f);
                 float t = r - sqrt(disc);
-                t = (t < 0) ? -pow(-t, (float)(1.0f / 3.0f)) : pow(t, (float)(1.0f / 3.0f));
+                t = (t < 0) ? -pow(-t, 1.0f / 3.0f) : pow(t, 1.0f / 3.0f);
                 eig[0] = -term1 + s + t;
                 return eig;
             }
             else  if (disc == 0)
             { // All roots real, at least two are equal.
                 eig = new float[3];
-                float r13 = (r < 0) ? -pow(-r, (float)(1.0f / 3.0f)) : pow(r, (float)(1.0f / 3.0f));
+                float r13 = (r < 0) ? -pow(-r, 1.0f / 3.0f) : pow(r, 1.0f / 3.0f);
                 eig[0] = -term1 + 2.0f * r13;
                 eig[1] = -(r13 + term1);
                 eig[2] = eig[1];
@@ -294,7 +294,7 @@ namespace UtilityLibrary.Matematics
         static private int SolveP3(out float[] x, float a, float b, float c)
         {// Solve cos x = (2a^3-9ab+27c)/(2 sqrt((a^2-3b)^3)
             x = new float[3];
-            float PI2 = 2.0f * (float)PI;
+            float PI2 = 2.0f * PI;
             float a2 = a * a;
             float q = (a2 - 3 * b) / 9;
             float r = (a * (2 * a2 - 9 * b) + 27 * c) / 54;
@@ -325,7 +325,7 @@ namespace UtilityLibrary.Matematics
             {
                 // Taking the cube root of |r| + sqrt(...) and then fixing the sign avoids
                 // cancellation between two nearly equal terms.
-                float A = -root3((float)(Abs(r) + sqrt(r2 - q3)));
+                float A = -root3(Abs(r) + sqrt(r2 - q3));
                 if (r < 0) A = -A;
                 // When A is 0, q is 0 as well, so B is set to 0 instead of dividing by zero.
                 float B = (A == 0 ? 0 : q / A);
@@ -363,22 +363,22 @@ namespace UtilityLibrary.Matematics
                 float c2 = (T.M11 * T.M22 + T.M22 * T.M33 + T.M33 * T.M11) - sq(T.M12) - sq(T.M13) - sq(T.M23);// (eig1 * eig2 + eig2 * eig3 + eig3 * eig1);
                 float c3 = T.Determinant();  // (eig1 * eig2 * eig3);
                 float[] eigen;
-                int nroo = SolveP3(out eigen, -c1, c2, -c3);// solve eigenvalues
-                if (nroo == 1)
+                int nroots = SolveP3(out eigen, -c1, c2, -c3);// solve eigenvalues
+                if (nroots == 1)
                 {
                     // With one real root, the second entry is 0 and not the imaginary part SolveP3
                     // computes.
                     eig = new float[] { eigen[0], 0 };
                 }
-                else if (nroo == 2)
+                else if (nroots == 2)
                 {
                     eig = new float[] { eigen[0], eigen[1] };
                 }
-                else if (nroo == 3)
+                else if (nroots == 3)
                 {
                     eig = new float[] { eigen[0], eigen[1], eigen[2] };
                 }
-                return nroo;
+                return nroots;
             }
         }
         #endregion
@@ -708,7 +708,7 @@ namespace UtilityLibrary.Matematics
             if (jj > ii)
             {
                 m = (Valori_y[jj] - Valori_y[ii]) / (Valori_x[jj] - Valori_x[ii]);//y2-y1/x2-x1
-                return Valori_y[ii] + (float)(m * (X - Valori_x[ii]));
+                return Valori_y[ii] + m * (X - Valori_x[ii]);
             }
             else
             {
@@ -774,7 +774,7 @@ namespace UtilityLibrary.Matematics
             {
                 // LogP returns log10 of the result, so it is raised back with 10^lm.
                 lm = LogP(Valori_y[ii], Valori_y[jj], Valori_x[ii], Valori_x[jj], X);
-                return (float)Pow(10, (double)lm);
+                return (float)Pow(10, lm);
             }
             else
             {

@@ -265,7 +265,7 @@ namespace UtilityLibrary.Matematics
 
             // The arc is measured from gammaMin up to PI/2. The lmax parameter is read here as the
             // maximum step and is reused below as a bisection bound.
-            gammaLimit = LArcoEllisse(gammaMin, (float)PI / 2, S, M);  // l = f(gam, S, M), arc length of pennacchio
+            gammaLimit = LArcoEllisse(gammaMin, PI / 2, S, M);  // l = f(gam, S, M), arc length of pennacchio
             // At least one segment is always used, so an arc shorter than lmax still yields its
             // two end points.
             numdelta = Math.Max(1, (int)Math.Round(gammaLimit / lmax));
@@ -283,7 +283,7 @@ namespace UtilityLibrary.Matematics
 
                 lmin = 0;
                 // Overwrites the parameter lmax, which has already been consumed to set numdelta.
-                lmax = (float)PI / 2;
+                lmax = PI / 2;
                 res = 1;
                 // Bisects on the ellipse parameter until the arc from gammaMin matches the target
                 // length l within tol_teta, or until the bracket gets narrower than tol_teta.
@@ -476,8 +476,7 @@ namespace UtilityLibrary.Matematics
             Vector3 n2 = GetNormalEllipse(RxEstradosso, RzEstradosso, p2.X, p2.Z);
             float Dz = GetThickness(ThickBase, ThicknessKey, n2, Vector3.UnitZ, n1, ThicknessLawEnum.Linear);
             // The offset goes inward along the unit normal by the interpolated thickness.
-            Vector3 p3 = p - n1 * Dz;
-            return p3;
+            return p - n1 * Dz;
         }
 
         /// <summary>
@@ -610,8 +609,7 @@ namespace UtilityLibrary.Matematics
             float Dz = GetThickness(ThickBase, ThicknessKey, n2, Vector3.UnitZ, n1, ThicknessLawEnum.Linear);
             // Here p is relative to the center, which is added back only at the end. The result is
             // therefore absolute, unlike the input.
-            Vector3 p3 = p + n1 * Dz + CentroEllisseEstradosso;
-            return p3;
+            return p + n1 * Dz + CentroEllisseEstradosso;
         }
 
         /// <summary>
@@ -841,7 +839,7 @@ namespace UtilityLibrary.Matematics
                     // second quadrant before it is converted back to a parameter.
                     if (count > (Math.PI / 2))
                     {
-                        l1 = (float)PI - l1;
+                        l1 = PI - l1;
                     }
                     l0 = GetTetaAngleEllipseFromAlfaAngle(A, B, l1);
                 }
@@ -1102,7 +1100,7 @@ namespace UtilityLibrary.Matematics
             // differences of the abscissas, so any three distinct abscissas work.
             b = (x3_ * x3_ * (y1_ - y2_) + x2_ * x2_ * (y3_ - y1_) + x1_ * x1_ * (y2_ - y3_)) / ((x1_ - x2_) * (x1_ - x3_) * (x2_ - x3_));
             a = (x3_ * (y2_ - y1_) + x2_ * (y1_ - y3_) + x1_ * (y3_ - y2_)) / ((x1_ - x2_) * (x1_ - x3_) * (x2_ - x3_));
-            c = y1_ - (a * (float)Math.Pow((double)x1_, 2d)) - (b * x1_);
+            c = y1_ - (a * (float)Math.Pow(x1_, 2d)) - (b * x1_);
 
             return new Vector3(a, b, c);
         }

@@ -164,9 +164,9 @@ namespace UtilityLibrary.Matematics
         /// </summary>
         public static int ord(Vector2 v1, Vector2 v2, Vector2 v3)
         {
-            float og = ((v3.X - v1.X) * (v2.Y - v1.Y) - (v3.Y - v1.Y) * (v2.X - v1.X));
-            if (og == 0 || float.IsNaN(og)) return 0;
-            return Convert.ToInt32(og / (System.Math.Abs(og)));
+            float cross = ((v3.X - v1.X) * (v2.Y - v1.Y) - (v3.Y - v1.Y) * (v2.X - v1.X));
+            if (cross == 0 || float.IsNaN(cross)) return 0;
+            return Convert.ToInt32(cross / (System.Math.Abs(cross)));
 
         }
 
@@ -395,8 +395,8 @@ namespace UtilityLibrary.Matematics
                 if (c.Imaginary == 0)
                 {
                     float sun = Convert.ToSingle(sq(c.Real));
-                    float X0 = (float)(Rx * (1 - sun) / (1 + sun));
-                    float y0 = (float)(Rz * (2 * Convert.ToSingle(c.Real)) / (1 + sun));
+                    float X0 = Rx * (1 - sun) / (1 + sun);
+                    float y0 = Rz * (2 * Convert.ToSingle(c.Real)) / (1 + sun);
 
 
                     if (X1 <= X0 && X0 <= X2)
