@@ -904,8 +904,7 @@ namespace UtilityLibrary
         public static System.Drawing.Color GetSystemDrawingColorFromHtmlString(string hex)
         {
 
-            System.Drawing.Color RetValue = System.Drawing.ColorTranslator.FromHtml(hex);
-            return RetValue;
+            return System.Drawing.ColorTranslator.FromHtml(hex);
 
         }
 

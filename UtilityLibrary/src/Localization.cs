@@ -217,8 +217,8 @@ namespace UtilityLibrary
             double LatRad, LonRad;
             // Degrees to radians with a single-precision pi/180; the rounding is far smaller than
             // the datum shift.
-            LatRad = lat * 0.01745329238474369;
-            LonRad = lon * 0.01745329238474369;
+            LatRad = lat * Matematics.Operations.deg2rad;
+            LonRad = lon * Matematics.Operations.deg2rad;
 
             double sinLat = Math.Sin(LatRad);
             double cosLat = Math.Cos(LatRad);
@@ -274,8 +274,8 @@ namespace UtilityLibrary
             double lambda = Math.Atan2(y2, x2);
             double height = p / Math.Cos(phi) - N;
             // Radians back to degrees with a single-precision 180/pi.
-            double latGrad = phi * 57.2957763671875;
-            double lonGrad = lambda * 57.2957763671875;
+            double latGrad = phi * Matematics.Operations.rad2deg;
+            double lonGrad = lambda * Matematics.Operations.rad2deg;
 
             lat = latGrad;
             lon = lonGrad;
@@ -289,8 +289,8 @@ namespace UtilityLibrary
         {
             double N;
             double LatRad, LonRad;
-            LatRad = lat * 0.01745329238474369;
-            LonRad = lon * 0.01745329238474369;
+            LatRad = lat * Matematics.Operations.deg2rad;
+            LonRad = lon * Matematics.Operations.deg2rad;
 
             double sinLat = Math.Sin(LatRad);
             double cosLat = Math.Cos(LatRad);
@@ -340,8 +340,8 @@ namespace UtilityLibrary
             double lambda = Math.Atan2(y2, x2);
             double height = p / Math.Cos(phi) - N;
 
-            double latGrad = phi * 57.2957763671875;
-            double lonGrad = lambda * 57.2957763671875;
+            double latGrad = phi * Matematics.Operations.rad2deg;
+            double lonGrad = lambda * Matematics.Operations.rad2deg;
 
             lat = latGrad;
             lon = lonGrad;

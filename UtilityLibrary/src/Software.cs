@@ -45,8 +45,7 @@ namespace UtilityLibrary
 
         public static string GetImage()
         {
-            string path = "splash-histra-arches-vaults.png";
-            return path;
+            return "splash-histra-arches-vaults.png";
         }
 
        

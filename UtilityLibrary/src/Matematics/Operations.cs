@@ -399,8 +399,8 @@ namespace UtilityLibrary.Matematics
 
 
                 W = W + w;
-                G.X = G.X + (float)((x1 + x2) * w);
-                G.Y = G.Y + (float)((y1 + y2) * w);
+                G.X = G.X + (x1 + x2) * w;
+                G.Y = G.Y + (y1 + y2) * w;
             }
             x1 = nv[i].X;
             y1 = nv[i].Y;
@@ -410,14 +410,14 @@ namespace UtilityLibrary.Matematics
 
 
             W = W + w;
-            G.X = G.X + (float)((x1 + x2) * w);
-            G.Y = G.Y + (float)((y1 + y2) * w);
+            G.X = G.X + (x1 + x2) * w;
+            G.Y = G.Y + (y1 + y2) * w;
             // W becomes the signed area. The centroid is then sum((xi + xi+1)·wi) / (6A). Example:
             // unit square (0,0),(1,0),(1,1),(0,1) gives A = 1 and G = (3/6, 3/6) = (0.5, 0.5).
             // Zero area divides by zero.
             W = W / 2;
-            G.X = (float)(G.X / (6.0F * W));
-            G.Y = (float)(G.Y / (6.0F * W));
+            G.X = G.X / (6.0F * W);
+            G.Y = G.Y / (6.0F * W);
 
 
 
@@ -684,26 +684,26 @@ namespace UtilityLibrary.Matematics
         {
             bool ok = false;
             near = XNA.Vector3.Zero;
-            // v keeps its length for the range check, and vnotmod is its normalized copy.
+            // v keeps its length for the range check, and vUnit is its normalized copy.
             XNA.Vector3 v = p2 - p1;                  // Vector from p1 to p2
-            XNA.Vector3 vnotmod = v;                  // Same vector, non normalized
+            XNA.Vector3 vUnit = v;                    // Same vector, normalized below
             XNA.Vector3 w = p - p1;                  // Vector from p1 to p
 
-            vnotmod.Normalize();
-            float proj = XNA.Vector3.Dot(w, vnotmod);
+            vUnit.Normalize();
+            float proj = XNA.Vector3.Dot(w, vUnit);
             // The projection must lie between p1 and p2 inclusive, so points beyond the segment
             // ends are rejected even if they are close to the line.
             if (proj >= 0 && proj <= v.Length())
             {
-                XNA.Vector3 cp1 = XNA.Vector3.Cross(vnotmod, w);
-                // Since vnotmod is a unit vector, |vnotmod × w| is the perpendicular distance from
+                XNA.Vector3 cp1 = XNA.Vector3.Cross(vUnit, w);
+                // Since vUnit is a unit vector, |vUnit × w| is the perpendicular distance from
                 // p to the line.
                 float distance = cp1.Length();
                 if (distance < toll)
                 {
                     ok = true;
                     // Distance from P to r
-                    XNA.Vector3 cp2 = XNA.Vector3.Cross(vnotmod, cp1);
+                    XNA.Vector3 cp2 = XNA.Vector3.Cross(vUnit, cp1);
                     if (distance > 0) cp2.Normalize();
 
                     cp2 *= distance;

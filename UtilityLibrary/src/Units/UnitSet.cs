@@ -31,7 +31,7 @@ namespace UtilityLibrary.Units
         {
             // Name must spell a UnitSetEnum member. Sets built by UnitsManagement carry the enum's
             // own name, so those map back.
-            return (UnitSetEnum)CustomConverter.StringToEnum<UtilityLibrary.Tipi.UnitSetEnum>(this.Name);
+            return CustomConverter.StringToEnum<UtilityLibrary.Tipi.UnitSetEnum>(this.Name);
         }
         public string Pure
         {

@@ -46,23 +46,23 @@ namespace UtilityLibrary.Units
         }
         public static UtilityLibrary.Tipi.UnitSetEnum GetUnitSetEnumFromUnitSet(UnitSet u)
         {
-            return (UnitSetEnum)CustomConverter.StringToEnum<UtilityLibrary.Tipi.UnitSetEnum>(u.Name);
+            return CustomConverter.StringToEnum<UtilityLibrary.Tipi.UnitSetEnum>(u.Name);
         }
         public static UnitSet GetUnitSetByUnitSetEnum(UnitSetEnum u)
         {
             // Enum value 0 returns the current default instance itself, not a new set.
-            if ((int)u == 0)
+            if (u == UnitSetEnum.Default)
             {
                 return UnitSetDefault;
             }
             // The enum name must be four UnitEnum names joined by "_" in the order force, length,
             // time, angle, for example kN_m_s_deg. Fewer parts throw IndexOutOfRangeException, and
             // an unknown part makes Enum.Parse throw ArgumentException.
-            string[] sk = u.ToString().Split('_');
-            UnitEnum force = (UnitEnum)Enum.Parse(typeof(UnitEnum), sk[0]);
-            UnitEnum len = (UnitEnum)Enum.Parse(typeof(UnitEnum), sk[1]);
-            UnitEnum time = (UnitEnum)Enum.Parse(typeof(UnitEnum), sk[2]);
-            UnitEnum angle = (UnitEnum)Enum.Parse(typeof(UnitEnum), sk[3]);
+            string[] parts = u.ToString().Split('_');
+            UnitEnum force = (UnitEnum)Enum.Parse(typeof(UnitEnum), parts[0]);
+            UnitEnum len = (UnitEnum)Enum.Parse(typeof(UnitEnum), parts[1]);
+            UnitEnum time = (UnitEnum)Enum.Parse(typeof(UnitEnum), parts[2]);
+            UnitEnum angle = (UnitEnum)Enum.Parse(typeof(UnitEnum), parts[3]);
             Unit u_1 = GetUnitByUnitEnum(force);
             Unit u_2 = GetUnitByUnitEnum(len);
             Unit u_3 = GetUnitByUnitEnum(time);
@@ -81,7 +81,7 @@ namespace UtilityLibrary.Units
                 case UnitEnum.deg:
                     return new Unit(UnitEnum.deg.ToString(), 1);
                 case UnitEnum.rad:
-                    return new Unit(UnitEnum.rad.ToString(), 57.2957764179f);
+                    return new Unit(UnitEnum.rad.ToString(), Matematics.Operations.rad2deg);
                 case UnitEnum.dec:
                     return new Unit(UnitEnum.dec.ToString(), 1);
                 case UnitEnum.cent:
