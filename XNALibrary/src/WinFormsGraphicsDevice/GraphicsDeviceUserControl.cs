@@ -78,8 +78,8 @@ namespace WinFormsGraphicsDevice
         public void _KeyDownEvent(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == WpfKey.Escape) { if (_inputData != null) _inputData.Visible = false; return; }
-            string ch = e.Key >= WpfKey.D0 && e.Key <= WpfKey.D9 ? ((int)(e.Key - WpfKey.D0)).ToString()
-                : e.Key >= WpfKey.NumPad0 && e.Key <= WpfKey.NumPad9 ? ((int)(e.Key - WpfKey.NumPad0)).ToString()
+            string ch = e.Key >= WpfKey.D0 && e.Key <= WpfKey.D9 ? (e.Key - WpfKey.D0).ToString()
+                : e.Key >= WpfKey.NumPad0 && e.Key <= WpfKey.NumPad9 ? (e.Key - WpfKey.NumPad0).ToString()
                 : e.Key == WpfKey.OemMinus || e.Key == WpfKey.Subtract ? "-"
                 : e.Key == WpfKey.OemPeriod || e.Key == WpfKey.Decimal || e.Key == WpfKey.OemComma ? "." : null;
             if (ch == null) return;

@@ -583,8 +583,7 @@ namespace WinFormsGraphicsDevice
         }
         private void SetCursor(WindowsFormsHost win, System.Windows.Forms.Cursor c)
         {
-            var tt = (win.Child as GraphicsDeviceUserControl);
-            tt.Cursor = c;
+            (win.Child as GraphicsDeviceUserControl).Cursor = c;
         }
 
         public void SetNumberOfView(int NumOfViews)

@@ -231,8 +231,7 @@ public static class Cone
         }
         catch (Exception ex)
         {
-            string _proc = "Error in XNALibrary.Geometry.Cone.RayIntersect";
-            Logger.Log(ex, _proc);
+            Logger.Log(ex, "Error in XNALibrary.Geometry.Cone.RayIntersect");
         }
         return false;
     }

@@ -61,7 +61,7 @@ namespace XNALibrary.Geometry
                 e1.Normalize();
                 float x, y, delta2, piastellePerDelta2;
                 // Calcolo angolo rotazione asse lungo
-                double angoloMatrice1 = Math.Acos((double)e1.X);
+                double angoloMatrice1 = Math.Acos(e1.X);
                 // The cross product with UnitX has a negative Z when e1 points to negative Y. In
                 // that case the acos angle is mirrored to 2π minus itself, so the rotation about Z
                 // covers the full 0–360° range instead of only 0–180°.
@@ -248,8 +248,8 @@ namespace XNALibrary.Geometry
             try
             {
                 // The sector limits arrive in degrees and are turned into radians here.
-                angleLast *= 0.017453292f;
-                angleFirst *= 0.017453292f;
+                angleLast *= Operations.deg2rad;
+                angleFirst *= Operations.deg2rad;
                 Microsoft.Xna.Framework.Vector3 V1 = new Microsoft.Xna.Framework.Vector3(),
                  V2 = new Microsoft.Xna.Framework.Vector3(),
                  V3 = new Microsoft.Xna.Framework.Vector3(),
@@ -257,7 +257,7 @@ namespace XNALibrary.Geometry
                 e1.Normalize();
                 float x, y, delta2, piastellePerDelta2;
                 // Calcolo angolo rotazione asse lungo
-                double angoloMatrice1 = Math.Acos((double)e1.X);
+                double angoloMatrice1 = Math.Acos(e1.X);
                 if (Microsoft.Xna.Framework.Vector3.Cross(Microsoft.Xna.Framework.Vector3.UnitX, e1).Z < 0)
                 {
                     angoloMatrice1 = Math.PI * 2 - angoloMatrice1;
@@ -423,8 +423,8 @@ namespace XNALibrary.Geometry
             try
             {
                 // These lines convert degrees to radians, as in the sector overload.
-                angleLast *= 0.017453292f;
-                angleFirst *= 0.017453292f;
+                angleLast *= Operations.deg2rad;
+                angleFirst *= Operations.deg2rad;
                 Microsoft.Xna.Framework.Vector3 V1 = new Microsoft.Xna.Framework.Vector3(),
                  V2 = new Microsoft.Xna.Framework.Vector3(),
                  V3 = new Microsoft.Xna.Framework.Vector3(),
@@ -432,7 +432,7 @@ namespace XNALibrary.Geometry
                 e1.Normalize();
                 float x, y, delta2, piastellePerDelta2;
                 // Calcolo angolo rotazione asse lungo
-                double angoloMatrice1 = Math.Acos((double)e1.X);
+                double angoloMatrice1 = Math.Acos(e1.X);
                 if (Microsoft.Xna.Framework.Vector3.Cross(Microsoft.Xna.Framework.Vector3.UnitX, e1).Z < 0)
                 {
                     // When e1 points to negative Y, the angle is mirrored to 2π minus itself.
@@ -603,7 +603,7 @@ namespace XNALibrary.Geometry
                 e1.Normalize();
                 float x, y, delta2, piastellePerDelta2;
                 // Calcolo angolo rotazione asse lungo
-                double angoloMatrice1 = Math.Acos((double)e1.X);
+                double angoloMatrice1 = Math.Acos(e1.X);
                 if (Microsoft.Xna.Framework.Vector3.Cross(Microsoft.Xna.Framework.Vector3.UnitX, e1).Z < 0)
                 {
                     angoloMatrice1 = Math.PI * 2 - angoloMatrice1;

@@ -6,7 +6,7 @@ namespace XNALibrary.Geometry
 {
     public static class Sphere
     {
-        private const float pi = 3.1415927f;
+        private const float pi = Operations.PI;
         /// <summary>
         /// Shared static radius used by Xp, Yp and Zp; it is set at the start of each Draw call.
         /// </summary>
@@ -17,15 +17,15 @@ namespace XNALibrary.Geometry
         /// </summary>
         private static float Xp(float T, float F)
         {
-            return (float)(_r * Operations.Cos(F,6) * Operations.Cos(T,6));
+            return _r * Operations.Cos(F,6) * Operations.Cos(T,6);
         }
         private static float Yp(float T, float F)
         {
-            return (float)(_r * Operations.Cos(F,6) * Operations.Sin(T,6));
+            return _r * Operations.Cos(F,6) * Operations.Sin(T,6);
         }
         private static float Zp(float F)
         {
-            return  (float)(_r * Operations.Sin(F,6));
+            return  _r * Operations.Sin(F,6);
         }
         public static void Draw(float R, int Nz, int Np, Vector3 Centro,Color Color)
         {
@@ -46,10 +46,10 @@ namespace XNALibrary.Geometry
                
                 // Nz + 1 bands of latitude span from -pi/2 to pi/2; Nz = 3 gives four bands of
                 // pi/4 each.
-                df = (float)(pi / (Nz + 1.0f));
+                df = pi / (Nz + 1.0f);
                 // Np + 1 slices span the full turn, so the last slice closes back at angle 2*pi.
-                da = (float)(2 * pi / (Np + 1.0f));
-                FIp = (float)(-pi/2 - df);
+                da = 2 * pi / (Np + 1.0f);
+                FIp = -pi/2 - df;
                
 
                 for (int nz = 0; nz <= Nz; nz++)

@@ -358,7 +358,7 @@ namespace XNALibrary.UIDeviceControl {
         /// </summary>
         void ZoomOrtho(float Width) {
             _width = Width;
-            float height = Width * (float)Viewport.Height / Viewport.Width;
+            float height = Width * Viewport.Height / Viewport.Width;
             _projectionMatrix = Matrix.CreateOrthographic(Width, height, -100000, 100000);
             _basicEffect.Projection = _projectionMatrix;
             SetCameraRay();
@@ -458,9 +458,9 @@ namespace XNALibrary.UIDeviceControl {
         /// </summary>
         public void OrbitaNonVincolata() {
             // calcolo  CameraUPvector
-            Vector3 vp1 = new Vector3((int)(Viewport.Width / 2), 0, 0);
+            Vector3 vp1 = new Vector3(Viewport.Width / 2, 0, 0);
             vp1 = Unproject(vp1);
-            Vector3 vp2 = new Vector3((int)(Viewport.Width / 2), 0, 1);
+            Vector3 vp2 = new Vector3(Viewport.Width / 2, 0, 1);
             vp2 = Unproject(vp2);
 
             Vector3 vp = new Vector3();
