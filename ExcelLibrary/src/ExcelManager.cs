@@ -541,13 +541,11 @@ namespace ExcelLibrary.Excel
             }
             else if (str is Microsoft.Xna.Framework.Vector3)
             {
-                var str2 = CustomConverter.Vector3ToString((Microsoft.Xna.Framework.Vector3)str, decimali);
-                wks.Cells[row, col].Value = str2;
+                wks.Cells[row, col].Value = CustomConverter.Vector3ToString((Microsoft.Xna.Framework.Vector3)str, decimali);
             }
             else
             {
-                var str2 = str.ToString();
-                wks.Cells[row, col].Value = str2;
+                wks.Cells[row, col].Value = str.ToString();
                 wks.Cells[row, col].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
             }
 

@@ -659,8 +659,7 @@ namespace MatrixManager
             List<List<int>> listRowColOfColumn = Mask.columnRowMatrix;
             for (int i = 0; i < this.Mask.Gdl; i++)
             {
-                List<int> listRows = listRowColOfColumn[i];
-                dimensionSparseOfColumn = dimensionSparseOfColumn + listRows.Count;
+                dimensionSparseOfColumn = dimensionSparseOfColumn + listRowColOfColumn[i].Count;
             }
 
             // n = nÂ° of rows

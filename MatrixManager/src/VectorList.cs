@@ -342,7 +342,7 @@ namespace MatrixManager
         }
 
 
-        #region pippo
+        #region Products
 
         /// <summary>
         /// Element-wise product over d.Length items. theData must be at least as long as d.
@@ -463,7 +463,7 @@ namespace MatrixManager
                     for (int i = 0; i < v.sz; i++)
                         ret += v.theData[i] * w.theData[i];
                 else
-                    ret = (Enumerable.Range(0, v.sz)).AsParallel().Sum(i => ((double)v.theData[i] * (double)w.theData[i]));
+                    ret = (Enumerable.Range(0, v.sz)).AsParallel().Sum(i => (v.theData[i] * w.theData[i]));
             }
             else
                 Logger.Log("Error in Vector.Operator+: VectorList v and w have not same size", DebugLevel.Warning);

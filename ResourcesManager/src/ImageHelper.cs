@@ -26,8 +26,7 @@ namespace ResourcesManager
         public static ImageSource doGetImageSourceFromResource(string psAssemblyName, string psResourceName) {
 
             try {
-                BitmapFrame bmp = BitmapFrame.Create(new Uri("pack://application:,,,/" + psAssemblyName + ";component/" + psResourceName, UriKind.RelativeOrAbsolute));
-                return bmp;
+                return BitmapFrame.Create(new Uri("pack://application:,,,/" + psAssemblyName + ";component/" + psResourceName, UriKind.RelativeOrAbsolute));
             } catch (Exception ex) {
                 Logger.Log(ex, DebugLevel.Error);
                 return null;

@@ -39,14 +39,14 @@ namespace ResourcesManager
 
             string image_file = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "file", fn);
             Int16 larg = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "width", fn));
-            int hal = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "height", fn));
+            int alt = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "height", fn));
             // A type other than PNG, JPG or BMP writes nothing to memStream, and FromStream then
             // fails on the empty stream.
             string type = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "/type", fn);
 
             using (System.Drawing.Image im = System.Drawing.Image.FromFile(image_file))
             // The new bitmap copies the pixels of im, scaled to the size from the XML.
-            using (System.Drawing.Bitmap bitm = new System.Drawing.Bitmap(im, larg, hal)) {
+            using (System.Drawing.Bitmap bitm = new System.Drawing.Bitmap(im, larg, alt)) {
            
             MemoryStream memStream = new MemoryStream();
 
