@@ -466,7 +466,7 @@ namespace SolverRuntime
                                 // The source is neither completed nor pending, so waiting cannot
                                 // help. The analysis is removed from the queue by reference, which
                                 // lets later passes make progress.
-                                var m = modelAn.Where(o => (Analysis)o.Value == An);
+                                var m = modelAn.Where(o => o.Value == An);
                                 if (m.Count() > 0)
                                 {
                                     modelAn.Remove(m.First().Key);
@@ -512,36 +512,36 @@ namespace SolverRuntime
                                 else
                                 {
                                     LogAnalysisEvent_RaiseEvent("Labile structure");
-                                    double zero;
-                                    var i1 = 0;
+                                    double diagonal;
+                                    var dof = 0;
                                     // The loop scans the stiffness diagonal for the first zero
-                                    // entry. After the loop, i1 is one past the index checked
+                                    // entry. After the loop, dof is one past the index checked
                                     // last, which makes it the 1-based dof number. Example: with a
-                                    // zero at index 2, i1 ends at 3 and "3 dof" is logged.
+                                    // zero at index 2, dof ends at 3 and "3 dof" is logged.
                                     do
                                     {
-                                        zero = LS.ReadK(i1, i1);
-                                        i1++;
-                                    } while (zero != 0 && i1 < LS.N);
-                                    // If no diagonal entry was zero, i1 is pushed to N+1 so that
+                                        diagonal = LS.ReadK(dof, dof);
+                                        dof++;
+                                    } while (diagonal != 0 && dof < LS.N);
+                                    // If no diagonal entry was zero, dof is pushed to N+1 so that
                                     // the report below is skipped. Example: with N=5 and no zero,
-                                    // i1 goes from 5 to 6.
-                                    if (i1 == LS.N && zero != 0)
+                                    // dof goes from 5 to 6.
+                                    if (dof == LS.N && diagonal != 0)
                                     {
-                                        i1++;
+                                        dof++;
                                     }
-                                    if (i1 <= LS.N)
+                                    if (dof <= LS.N)
                                     {
-                                        LogAnalysisEvent_RaiseEvent("Zero stiffness value at " + i1 + " dof");
-                                        foreach (var e in model.Collections.FindElementsByGDL(i1))
+                                        LogAnalysisEvent_RaiseEvent("Zero stiffness value at " + dof + " dof");
+                                        foreach (var e in model.Collections.FindElementsByGDL(dof))
                                         {
                                             if (e is NodeC)
                                             {
-                                                LogAnalysisEvent_RaiseEvent(string.Format("Check element: {0}", ((Element)model.Collections.Nodes[((NodeC)e).NodeKey]).GetName()));
+                                                LogAnalysisEvent_RaiseEvent(string.Format("Check element: {0}", model.Collections.Nodes[((NodeC)e).NodeKey].GetName()));
                                             }
                                             else
                                             {
-                                                LogAnalysisEvent_RaiseEvent(string.Format("Check element: {0}", ((Element)e).GetName()));
+                                                LogAnalysisEvent_RaiseEvent(string.Format("Check element: {0}", e.GetName()));
                                             }
                                         }
                                     }

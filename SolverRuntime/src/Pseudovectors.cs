@@ -322,7 +322,7 @@ namespace SolverRuntime
                         for (k = 0; k < o.Aff[GDL].N; k++)
                         {
                             int id = o.Aff[GDL].Read_Gdl(k) - 1;
-                            phi[id] += o.Aff[GDL].Read_Alfa(k) * phiTau(((Objects.ComputationalElements.NodeC)o).node.Point, GDL);
+                            phi[id] += o.Aff[GDL].Read_Alfa(k) * phiTau(o.node.Point, GDL);
                         }
                     }
                 }

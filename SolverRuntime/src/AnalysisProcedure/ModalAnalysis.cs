@@ -251,7 +251,7 @@ namespace SolverRuntime.AnalysisProcedure
                 Pseudovectors.ComputePseudovector(p, _collections, LS.N, out M_ex, out M_ey, out M_ez, out ex, out ey, out ez, out MasseTot);
             }
 
-            var _seismic = _collections.GetNonLinearStaticAnalyses().Where(o => (((Analysis)o).IsSeismic));
+            var _seismic = _collections.GetNonLinearStaticAnalyses().Where(o => o.IsSeismic);
 
             foreach (var sism in _seismic)
             {

@@ -138,7 +138,7 @@ namespace SolverRuntime.AnalysisProcedure
                             {
                                 // Direction X maps to component 0 and Y to 1. Any other direction
                                 // apart from Abs maps to 2.
-                                val = (double)mp.U[data.dir == UtilityLibrary.Tipi.DirectionEnum.X ? 0 : (data.dir == UtilityLibrary.Tipi.DirectionEnum.Y ? 1 : 2)];
+                                val = mp.U[data.dir == UtilityLibrary.Tipi.DirectionEnum.X ? 0 : (data.dir == UtilityLibrary.Tipi.DirectionEnum.Y ? 1 : 2)];
                             }
                             theMessages.Add(val);
                         }

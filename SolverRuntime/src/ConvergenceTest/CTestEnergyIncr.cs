@@ -97,7 +97,7 @@ namespace SolverRuntime.ConvergenceTest
         {
             double a = MaxNumIter;
             // With MaxNumIter 0 this division gives infinity or NaN.
-            return (double)CurrentIter / a;
+            return CurrentIter / a;
         }
 
         internal override double getError()

@@ -110,7 +110,7 @@ namespace SolverRuntime.ConvergenceTest
         internal override double getRatioNumToMax()
         {
             double a = MaxNumIter;
-            return (double)CurrentIter / a;
+            return CurrentIter / a;
         }
 
         internal override double getError()

@@ -448,7 +448,7 @@ namespace SolverRuntime.Integrator
 
         internal override double GetTime()
         {
-            return (double)Step;
+            return Step;
         }
     }
 }

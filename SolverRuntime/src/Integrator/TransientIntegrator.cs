@@ -207,7 +207,7 @@ namespace SolverRuntime.Integrator
          {
             quad.revertToLastCommit(LS);
          }
-         foreach (Interface interf in ((ElementCollection<Interface>)Collections.Interfaces).Collection.Values)
+         foreach (Interface interf in Collections.Interfaces.Collection.Values)
          {
             interf.revertToLastCommit(LS);
          }
@@ -499,7 +499,7 @@ namespace SolverRuntime.Integrator
 
          if (State.Analysis.DampingMatrixNonClassic)
          {
-            foreach (Interface interf in ((ElementCollection<Interface>)ModelLibrary.Model.GetIstance().Collections.Interfaces).Collection.Values)            
+            foreach (Interface interf in ModelLibrary.Model.GetIstance().Collections.Interfaces.Collection.Values)            
             {
                // Non-classic damping work is taken per interface. Computed marks the step so the
                // same interface is not counted twice for this analysis.
@@ -630,8 +630,8 @@ namespace SolverRuntime.Integrator
             {
                // A diagonal (lumped) solve: DOFs with zero diagonal mass, such as rotations, keep
                // their previous A value.
-               if (((MatrixBase)p.LS.M).Read(i, i) != 0)
-                  A[i] = Fdyn1[i] / ((MatrixBase)p.LS.M).Read(i, i);
+               if (p.LS.M.Read(i, i) != 0)
+                  A[i] = Fdyn1[i] / p.LS.M.Read(i, i);
             }
 
          } 
