@@ -297,7 +297,7 @@ namespace SollaRia
                 // before sections.
                 for (int id = 0; id < c; id++)
                 {
-                    TemplateBase g = model.Collections.Templates.ElementAt(id).Value as TemplateBase;
+                    TemplateBase g = model.Collections.Templates.ElementAt(id).Value;
 
                     // In this non-partitioned writer only steel and concrete are emitted. An
                     // ElasticIsotropicMaterial keeps its previous NameBradevia, while the
@@ -366,7 +366,7 @@ namespace SollaRia
                 for (int id = 0; id < c; id++)
                 {
 
-                    TemplateBase g = model.Collections.Templates.ElementAt(id).Value as TemplateBase;
+                    TemplateBase g = model.Collections.Templates.ElementAt(id).Value;
 
                     switch (g.PurposeType)
                     {
@@ -906,7 +906,7 @@ namespace SollaRia
                     StageItem currStage;
                     for (int id = 0; id < An.StageItems.Values.Count; id++)
                     {
-                        currStage = (StageItem)An.StageItems.Values.ElementAt(id);
+                        currStage = An.StageItems.Values.ElementAt(id);
                         sw.WriteLine(ConvPure(currStage.EndOfStages) + " " + ConvPure(currStage.Steps));
                     }
                     sw.WriteLine("#");
@@ -1219,12 +1219,12 @@ namespace SollaRia
                     switch (An.BradeviaConvergenceCriteria)
                     {
                         case ConvegenceCriteriaEnum.ForceMoment:
-                            sw.WriteLine("force.ref = " + ConvPure((float)(An.ConvergenceToleranceForce)));
-                            sw.WriteLine("moment.ref = " + ConvPure((float)(An.ConvergenceToleranceMoment)));
+                            sw.WriteLine("force.ref = " + ConvPure(An.ConvergenceToleranceForce));
+                            sw.WriteLine("moment.ref = " + ConvPure(An.ConvergenceToleranceMoment));
                             break;
                         case ConvegenceCriteriaEnum.DispRotation:
-                            sw.WriteLine("displacement.ref = " + ConvPure((float)(An.ConvergenceToleranceDisplacement)));
-                            sw.WriteLine("rotation.ref = " + ConvPure((float)(An.ConvergenceToleranceRotation)));
+                            sw.WriteLine("displacement.ref = " + ConvPure(An.ConvergenceToleranceDisplacement));
+                            sw.WriteLine("rotation.ref = " + ConvPure(An.ConvergenceToleranceRotation));
                             break;
                         case ConvegenceCriteriaEnum.Work:
                             sw.WriteLine("work.ref = " + ConvPure(An.WorkReference));
@@ -2161,7 +2161,7 @@ namespace SollaRia
                 if (An.MainGroupKey != gr.Key && model.Collections.Templates.ContainsKey(gr.ParentKey))
                 {
                     Objects.Object.GroupObjects Parent = model.Collections.Templates[gr.ParentKey] as Objects.Object.GroupObjects;
-                    Objects.Object.GroupObjects Child = gr as Objects.Object.GroupObjects;
+                    Objects.Object.GroupObjects Child = gr;
                     if (Child.NumNodesBoundary > 0)
                     {
                         sw.WriteLine("# ==================================");
@@ -2328,7 +2328,7 @@ namespace SollaRia
                     StageItem currStage;
                     for (int i = 0; i < An.StageItems.Values.Count; i++)
                     {
-                        currStage = (StageItem)An.StageItems.Values.ElementAt(i);
+                        currStage = An.StageItems.Values.ElementAt(i);
                         sw.WriteLine(ConvPure(currStage.EndOfStages) + " " + ConvPure(currStage.Steps));
                     }
                     sw.WriteLine("#");
@@ -2691,12 +2691,12 @@ namespace SollaRia
                     switch (An.BradeviaConvergenceCriteria)
                     {
                         case ConvegenceCriteriaEnum.ForceMoment:
-                            sw.WriteLine("force.ref = " + ConvPure((float)(An.ConvergenceToleranceForce)));
-                            sw.WriteLine("moment.ref = " + ConvPure((float)(An.ConvergenceToleranceMoment)));
+                            sw.WriteLine("force.ref = " + ConvPure(An.ConvergenceToleranceForce));
+                            sw.WriteLine("moment.ref = " + ConvPure(An.ConvergenceToleranceMoment));
                             break;
                         case ConvegenceCriteriaEnum.DispRotation:
-                            sw.WriteLine("displacement.ref = " + ConvPure((float)(An.ConvergenceToleranceDisplacement)));
-                            sw.WriteLine("rotation.ref = " + ConvPure((float)(An.ConvergenceToleranceRotation)));
+                            sw.WriteLine("displacement.ref = " + ConvPure(An.ConvergenceToleranceDisplacement));
+                            sw.WriteLine("rotation.ref = " + ConvPure(An.ConvergenceToleranceRotation));
                             break;
                         case ConvegenceCriteriaEnum.Work:
                             sw.WriteLine("work.ref = " + ConvPure(An.WorkReference));

@@ -591,9 +591,9 @@ namespace SollaRia
                     Slab f = slab0;
                     NomeGruppo = slabtemplate.NameBradevia + " " +
                                  slab0.GetCrossSection() + " " +
-                                 ConvPure((float)slab0.GaussX) + " " +
-                                 ConvPure((float)slab0.GaussY) + " " +
-                                 ConvPure((float)slab0.GaussZ) + " " +
+                                 ConvPure(slab0.GaussX) + " " +
+                                 ConvPure(slab0.GaussY) + " " +
+                                 ConvPure(slab0.GaussZ) + " " +
                                  ConvDensity(gamma) + " " +
                                  slab0.BradeviaType.ToString();
                     SetGroupNameSlabs(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
@@ -1033,7 +1033,7 @@ namespace SollaRia
                                     // Displacement-control rows are written only when the model
                                     // point refers to a node. Any other model point is silently
                                     // skipped.
-                                    ModelPoint mp = model.Collections.ModelPoints.Get((int)Phase.ModelPointKey) as ModelPoint;
+                                    ModelPoint mp = model.Collections.ModelPoints.Get(Phase.ModelPointKey) as ModelPoint;
                                     if (mp.ElementType == ElementTypeEnum.Node)
                                     {
                                         Node n = model.Collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
@@ -1104,12 +1104,12 @@ namespace SollaRia
                     switch (An.BradeviaConvergenceCriteria)
                     {
                         case ConvegenceCriteriaEnum.ForceMoment:
-                            sr.WriteLine("force.ref = " + ConvPure((float)An.ConvergenceToleranceForce));
-                            sr.WriteLine("moment.ref = " + ConvPure((float)An.ConvergenceToleranceMoment));
+                            sr.WriteLine("force.ref = " + ConvPure(An.ConvergenceToleranceForce));
+                            sr.WriteLine("moment.ref = " + ConvPure(An.ConvergenceToleranceMoment));
                             break;
                         case ConvegenceCriteriaEnum.DispRotation:
-                            sr.WriteLine("displacement.ref = " + ConvPure((float)An.ConvergenceToleranceDisplacement));
-                            sr.WriteLine("rotation.ref = " + ConvPure((float)An.ConvergenceToleranceRotation));
+                            sr.WriteLine("displacement.ref = " + ConvPure(An.ConvergenceToleranceDisplacement));
+                            sr.WriteLine("rotation.ref = " + ConvPure(An.ConvergenceToleranceRotation));
                             break;
                         case ConvegenceCriteriaEnum.Work:
                             sr.WriteLine("work.ref = " + ConvPure(An.WorkReference));
@@ -1820,9 +1820,9 @@ namespace SollaRia
                         Slab f = slab0;
                         NomeGruppo = slabtemplate.NameBradevia + " " +
                                      slab0.GetCrossSection() + " " +
-                                     ConvPure((float)slab0.GaussX) + " " +
-                                     ConvPure((float)slab0.GaussY) + " " +
-                                     ConvPure((float)slab0.GaussZ) + " " +
+                                     ConvPure(slab0.GaussX) + " " +
+                                     ConvPure(slab0.GaussY) + " " +
+                                     ConvPure(slab0.GaussZ) + " " +
                                      ConvDensity(gamma) + " " +
                                      slab0.BradeviaType;
                         SetGroupNameSlabs(ref GroupNames, ref f, headerTable, NomeGruppo, sr);
@@ -1956,7 +1956,7 @@ namespace SollaRia
                 // Set to false when the header is first written. It is shared by the frame and
                 // link loops, so the header appears once, and only if some element belongs to the
                 // group.
-                bool flag = true;
+                bool headerPending = true;
                 end2 = model.Collections.Frames.Count;
                 if (masterGroup.N > 0)
                 {
@@ -1967,9 +1967,9 @@ namespace SollaRia
                     Frame f = keyValPair.Value.GetAs<Frame>();
                     if (CheckInGroup(masterGroup, f))
                     {
-                        if (flag)
+                        if (headerPending)
                         {
-                            flag = false;
+                            headerPending = false;
                             sr.WriteLine("# ==================================");
                             sr.WriteLine("# Non structural nodes");
                             sr.WriteLine("# ==================================");
@@ -1993,9 +1993,9 @@ namespace SollaRia
                         Link f = keyValPair.Value.GetAs<Link>();
                         if (CheckInGroup(masterGroup, f))
                         {
-                            if (flag)
+                            if (headerPending)
                             {
-                                flag = false;
+                                headerPending = false;
                                 sr.WriteLine("# ==================================");
                                 sr.WriteLine("# Non structural nodes");
                                 sr.WriteLine("# ==================================");
@@ -2214,7 +2214,7 @@ namespace SollaRia
 
                 if (model.Collections.Restraints.Collection.Count > 0)
                 {
-                    flag = true;
+                    headerPending = true;
                     end2 = model.Collections.Restraints.Count;
                     if (masterGroup.N > 0)
                     {
@@ -2225,9 +2225,9 @@ namespace SollaRia
                             Restraint r = keyValPair.Value.GetAs<Restraint>();
                             if (CheckInGroup(masterGroup, r))
                             {
-                                if (flag)
+                                if (headerPending)
                                 {
-                                    flag = false;
+                                    headerPending = false;
                                     sr.WriteLine("# ==================================");
                                     sr.WriteLine("# RESTRAINTS ELEMENT.CONNECTIVITY");
                                     sr.WriteLine("# ==================================");
@@ -2520,7 +2520,7 @@ namespace SollaRia
                     #region dynamic load
                     if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Count > 0)
                     {
-                        flag = true;
+                        headerPending = true;
                         end2 = model.Collections.Restraints.Count;
                         for (int j = 0; j < end2; j++)
                         {
@@ -2531,9 +2531,9 @@ namespace SollaRia
                             {
                                 if (r.Type == TypeRestraintEnum.Fixed)
                                 {
-                                    if (flag)
+                                    if (headerPending)
                                     {
-                                        flag = false;
+                                        headerPending = false;
                                         sr.WriteLine("dynamic.loads");
                                         sr.WriteLine("nod.name   direction   type   crv.name   value");
                                     }
@@ -2607,7 +2607,7 @@ namespace SollaRia
                                         sr.WriteLine("displacement.control");
                                         sr.WriteLine("nod.name dire increment path steps");
                                     }
-                                    ModelPoint mp = model.Collections.ModelPoints.Get((int)Phase.ModelPointKey) as ModelPoint;
+                                    ModelPoint mp = model.Collections.ModelPoints.Get(Phase.ModelPointKey) as ModelPoint;
                                     if (mp.ElementType == ElementTypeEnum.Node)
                                     {
                                         Node n = model.Collections.Nodes.Get(mp.ElementKey).GetAs<Node>();
@@ -2669,12 +2669,12 @@ namespace SollaRia
                     switch (An.BradeviaConvergenceCriteria)
                     {
                         case ConvegenceCriteriaEnum.ForceMoment:
-                            sr.WriteLine("force.ref = " + ConvPure((float)An.ConvergenceToleranceForce));
-                            sr.WriteLine("moment.ref = " + ConvPure((float)An.ConvergenceToleranceMoment));
+                            sr.WriteLine("force.ref = " + ConvPure(An.ConvergenceToleranceForce));
+                            sr.WriteLine("moment.ref = " + ConvPure(An.ConvergenceToleranceMoment));
                             break;
                         case ConvegenceCriteriaEnum.DispRotation:
-                            sr.WriteLine("displacement.ref = " + ConvPure((float)An.ConvergenceToleranceDisplacement));
-                            sr.WriteLine("rotation.ref = " + ConvPure((float)An.ConvergenceToleranceRotation));
+                            sr.WriteLine("displacement.ref = " + ConvPure(An.ConvergenceToleranceDisplacement));
+                            sr.WriteLine("rotation.ref = " + ConvPure(An.ConvergenceToleranceRotation));
                             break;
                         case ConvegenceCriteriaEnum.Work:
                             sr.WriteLine("work.ref = " + ConvPure(An.WorkReference));

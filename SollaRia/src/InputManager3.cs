@@ -333,9 +333,9 @@ namespace SollaRia
                 // first.
                 int k = 0;
                 int len4 = model.Collections.Templates.Count;
-                for (int i8 = 0; i8 < len4; i8++)
+                for (int templateIndex = 0; templateIndex < len4; templateIndex++)
                 {
-                    TemplateBase tmpl = model.Collections.Templates.ElementAt(i8).Value;
+                    TemplateBase tmpl = model.Collections.Templates.ElementAt(templateIndex).Value;
                     if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (tmpl.PurposeType == PurposeTypeEnum.SteelMaterial)
@@ -390,9 +390,9 @@ namespace SollaRia
                 // in the groups section, so sections must come first.
                 k = 0;
                 int len6 = model.Collections.Templates.Count;
-                for (int i10 = 0; i10 < len6; i10++)
+                for (int templateIndex = 0; templateIndex < len6; templateIndex++)
                 {
-                    TemplateBase tmpl = model.Collections.Templates.ElementAt(i10).Value;
+                    TemplateBase tmpl = model.Collections.Templates.ElementAt(templateIndex).Value;
                     switch (tmpl.PurposeType)
                     {
                         //RC
@@ -636,7 +636,7 @@ namespace SollaRia
                     }
 
                     Slab sl = slb;
-                    groupNameProperties = slbSect.NameBradevia + " " + slb.GetCrossSection() + " " + ConvPure((float)slb.GaussX) + " " + ConvPure((float)slb.GaussY) + " " + ConvPure((float)slb.GaussZ) + " " + ConvDensity(density) + " " + slb.BradeviaType.ToString();
+                    groupNameProperties = slbSect.NameBradevia + " " + slb.GetCrossSection() + " " + ConvPure(slb.GaussX) + " " + ConvPure(slb.GaussY) + " " + ConvPure(slb.GaussZ) + " " + ConvDensity(density) + " " + slb.BradeviaType.ToString();
                     SetGroupNameSlabs(ref GroupNames, ref sl, headerTable, groupNameProperties, writer);
                 }
                 #endregion
@@ -1023,10 +1023,10 @@ namespace SollaRia
                         {
                             #region Frame linear loads
                             NumFrame = model.Collections.Frames.Collection.Count;
-                            for (int i1 = 0; i1 < NumFrame; i1++)
+                            for (int frameIndex = 0; frameIndex < NumFrame; frameIndex++)
                             {
-                                ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i1) / NumFrame * 100);
-                                Frame fo = model.Collections.Frames.Collection.ElementAt(i1).Value.GetAs<Frame>();
+                                ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(frameIndex) / NumFrame * 100);
+                                Frame fo = model.Collections.Frames.Collection.ElementAt(frameIndex).Value.GetAs<Frame>();
 
                                 Vector3 LL = new Vector3(Convert.ToSingle(fo.Qx1), Convert.ToSingle(fo.Qy1), Convert.ToSingle(fo.Qz1));
                                 if (LL.Length() > 0)
@@ -1051,11 +1051,11 @@ namespace SollaRia
                         {
                             #region Slab applied loads
                             NumSlabs = model.Collections.Slabs.Collection.Count;
-                            for (int i1 = 0; i1 < NumSlabs; i1++)
+                            for (int slabIndex = 0; slabIndex < NumSlabs; slabIndex++)
                             {
-                                ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i1) / NumSlabs * 100);
+                                ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(slabIndex) / NumSlabs * 100);
 
-                                KeyValuePair<int, Slab> kp = model.Collections.Slabs.Collection.ElementAt(i1);
+                                KeyValuePair<int, Slab> kp = model.Collections.Slabs.Collection.ElementAt(slabIndex);
                                 Slab fo = kp.Value.GetAs<Slab>();
 
                                 Vector3 LL = new Vector3(Convert.ToSingle(fo.Qx), Convert.ToSingle(fo.Qy), Convert.ToSingle(fo.Qz));
@@ -1081,11 +1081,11 @@ namespace SollaRia
                             bool first1 = true;
 
                             int NumNode = model.Collections.NodeC.Collection.Count;
-                            for (int i1 = 0; i1 < NumNode; i1++)
+                            for (int nodeIndex = 0; nodeIndex < NumNode; nodeIndex++)
                             {
-                                ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i1) / NumNode * 100);
+                                ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(nodeIndex) / NumNode * 100);
 
-                                KeyValuePair<int, NodeC> kp = model.Collections.NodeC.Collection.ElementAt(i1);
+                                KeyValuePair<int, NodeC> kp = model.Collections.NodeC.Collection.ElementAt(nodeIndex);
                                 NodeC fo = kp.Value.GetAs<NodeC>();
 
                                 // A node is skipped only when all six components are zero. Each
@@ -1685,10 +1685,10 @@ namespace SollaRia
                 LogAnalysisEvent_RaiseEvent("Materials..");
                 int k = 0;
                 int len4 = model.Collections.Templates.Count;
-                for (int i8 = 0; i8 < len4; i8++)
+                for (int templateIndex = 0; templateIndex < len4; templateIndex++)
                 {
-                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i8) / len4 * 100);
-                    KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(i8);
+                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(templateIndex) / len4 * 100);
+                    KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(templateIndex);
                     TemplateBase tmpl = kp.Value;
                     if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
@@ -1754,10 +1754,10 @@ namespace SollaRia
                 LogAnalysisEvent_RaiseEvent("Sections..");
                 k = 0;
                 int len6 = model.Collections.Templates.Count;
-                for (int i10 = 0; i10 < len6; i10++)
+                for (int templateIndex = 0; templateIndex < len6; templateIndex++)
                 {
-                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i10) / len6 * 100);
-                    KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(i10);
+                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(templateIndex) / len6 * 100);
+                    KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(templateIndex);
                     TemplateBase tmpl = kp.Value;
                     switch (tmpl.PurposeType)
                     {
@@ -2018,7 +2018,7 @@ namespace SollaRia
                     }
 
                     Slab sl = slb;
-                    groupNameProperties = slbSect.NameBradevia + " " + slb.GetCrossSection() + " " + ConvPure((float)slb.GaussX) + " " + ConvPure((float)slb.GaussY) + " " + ConvPure((float)slb.GaussZ) + " " + ConvDensity(density) + " " + slb.BradeviaType.ToString();
+                    groupNameProperties = slbSect.NameBradevia + " " + slb.GetCrossSection() + " " + ConvPure(slb.GaussX) + " " + ConvPure(slb.GaussY) + " " + ConvPure(slb.GaussZ) + " " + ConvDensity(density) + " " + slb.BradeviaType.ToString();
                     SetGroupNameSlabs(ref GroupNames, ref sl, headerTable, groupNameProperties, writer);
                     }
                 }
@@ -2065,11 +2065,11 @@ namespace SollaRia
                     writer.WriteLine("type = part");
                     writer.WriteLine("grp.name   \tnodes    ");
 
-                    int car = tmplGp.ChildrenKeys.Count;
-                    for (int i = 0; i < car; i++)
+                    int childCount = tmplGp.ChildrenKeys.Count;
+                    for (int i = 0; i < childCount; i++)
                     {
                         boundaryNodek = new List<int>();
-                        this.ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / car * 100);
+                        this.ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / childCount * 100);
                         KeyElementTypePair gp = tmplGp.ChildrenKeys.ElementAt(i);
                         GroupObjects name = model.Collections.Templates[gp.Key] as GroupObjects;
 
@@ -2077,10 +2077,10 @@ namespace SollaRia
                         // child's own file depends on it.
                         name.ParentKey = tmplGp.Key;
                         int Nn = 0;
-                        int ccc = tmplGp.ChildrenKeys.Count;
-                        for (int i2 = 0; i2 < ccc; i2++)
+                        int siblingCount = tmplGp.ChildrenKeys.Count;
+                        for (int siblingIndex = 0; siblingIndex < siblingCount; siblingIndex++)
                         {
-                            KeyElementTypePair gp1 = tmplGp.ChildrenKeys.ElementAt(i2);
+                            KeyElementTypePair gp1 = tmplGp.ChildrenKeys.ElementAt(siblingIndex);
                             GroupObjects name1 = model.Collections.Templates[gp1.Key] as GroupObjects;
                             if (name1.Key != name.Key)
                             {
@@ -2337,10 +2337,10 @@ namespace SollaRia
                 {
                     headerTable = "grp.name   \tnodes    symmetric.stiffness";
 
-                    int car = tmplGp.ChildrenKeys.Count;
-                    for (int i = 0; i <car; i++)
+                    int childCount = tmplGp.ChildrenKeys.Count;
+                    for (int i = 0; i <childCount; i++)
                     {
-                        ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / car * 100);
+                        ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / childCount * 100);
                         KeyElementTypePair gp = tmplGp.ChildrenKeys.ElementAt(i);
                         GroupObjects name = model.Collections.Templates[gp.Key] as GroupObjects;
 
@@ -2354,10 +2354,10 @@ namespace SollaRia
                             writer.WriteLine(name.GetGroupNameBradevia() + " " + name.GetGroupNameBradevia() + " &");
                             int cn1 = 0;
                             boundaryNodek = new List<int>();
-                            int car3 = tmplGp.ChildrenKeys.Count;
-                            for (int i2 = 0; i2 < car3; i2++)
+                            int siblingCount = tmplGp.ChildrenKeys.Count;
+                            for (int siblingIndex = 0; siblingIndex < siblingCount; siblingIndex++)
                             {
-                                KeyElementTypePair gp2 = tmplGp.ChildrenKeys.ElementAt(i2);
+                                KeyElementTypePair gp2 = tmplGp.ChildrenKeys.ElementAt(siblingIndex);
                                 GroupObjects name2 = model.Collections.Templates[gp2.Key] as GroupObjects;
                                 if (name2.Key != name.Key)
                                 {
@@ -2801,10 +2801,10 @@ namespace SollaRia
 
 
                                 NumFrame = model.Collections.Frames.Collection.Count;
-                                for (int i1 = 0; i1 < NumFrame; i1++)
+                                for (int frameIndex = 0; frameIndex < NumFrame; frameIndex++)
                                 {
-                                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i1) / NumFrame * 100);
-                                    KeyValuePair<int, Frame> kp = model.Collections.Frames.Collection.ElementAt(i1);
+                                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(frameIndex) / NumFrame * 100);
+                                    KeyValuePair<int, Frame> kp = model.Collections.Frames.Collection.ElementAt(frameIndex);
                                     Frame fo = kp.Value.GetAs<Frame>();
 
                                     if (this.CheckInGroup(tmplGp, fo) == false)
@@ -2843,11 +2843,11 @@ namespace SollaRia
                                 LogAnalysisEvent_RaiseEvent("applied.loading - slab loads");
 
                                 NumSlabs = model.Collections.Slabs.Collection.Count;
-                                for (int i1 = 0; i1 < NumSlabs; i1++)
+                                for (int slabIndex = 0; slabIndex < NumSlabs; slabIndex++)
                                 {
-                                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i1) / NumSlabs * 100);
+                                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(slabIndex) / NumSlabs * 100);
 
-                                    KeyValuePair<int, Slab> kp = model.Collections.Slabs.Collection.ElementAt(i1);
+                                    KeyValuePair<int, Slab> kp = model.Collections.Slabs.Collection.ElementAt(slabIndex);
                                     Slab fo = kp.Value.GetAs<Slab>();
 
                                     if (this.CheckInGroup(tmplGp, fo) == false)
@@ -2885,10 +2885,10 @@ namespace SollaRia
                                 bool viniloadeform = true;
 
                                 NumNCs = model.Collections.NodeC.Collection.Count;
-                                for (int i1 = 0; i1 < NumNCs; i1++)
+                                for (int nodeIndex = 0; nodeIndex < NumNCs; nodeIndex++)
                                 {
-                                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i1) / NumNCs * 100);
-                                    KeyValuePair<int, NodeC> kp = model.Collections.NodeC.Collection.ElementAt(i1);
+                                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(nodeIndex) / NumNCs * 100);
+                                    KeyValuePair<int, NodeC> kp = model.Collections.NodeC.Collection.ElementAt(nodeIndex);
                                     NodeC ld = kp.Value.GetAs<NodeC>();
 
                                     if (this.IsNodeCinGroup(model, ld, tmplGp) == false)
