@@ -61,7 +61,7 @@ namespace SollaRia
             }
             var content = 0;
             string line;
-            string[] array;
+            string[] fields;
             var step = 0;
             var readingType = FileDatEnum.none;
 
@@ -101,17 +101,17 @@ namespace SollaRia
                                 // The first four lines after the node header carry no node data.
                                 if (step <= 4)
                                     break;
-                                array = GetArray(line);
+                                fields = GetArray(line);
                                 int ncDatKey;
                                 // Rows whose first field is not an integer key are skipped.
-                                if (!int.TryParse(array[0], out ncDatKey))
+                                if (!int.TryParse(fields[0], out ncDatKey))
                                 {
                                     break;
                                 }
                                 // Coordinates are scaled by 0.1 before matching, so a row at
                                 // (1000, 0, 0) is searched near (100, 0, 0) with a tolerance of
                                 // 0.1.
-                                var point = 0.1f * new Vector3(float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture));
+                                var point = 0.1f * new Vector3(float.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(fields[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(fields[3], System.Globalization.CultureInfo.InvariantCulture));
                                 ModelManagement.GeometryElementsOperations.NodeOperations.CatchNodeNearAPoint(ref model.Collections, point, out node, 0.1f);
                                 if (node == null)
                                 {
@@ -128,7 +128,7 @@ namespace SollaRia
                                     var ncKey = ncConnected[0];
                                     if (!model.Collections.NodeC.ContainsKey(ncKey))
                                         break;
-                                    model.Collections.NodeC.Get(ncKey).GetAs<NodeC>().Name = array[0];
+                                    model.Collections.NodeC.Get(ncKey).GetAs<NodeC>().Name = fields[0];
                                 }
                                 else if (ncConnected.Count == 2)
                                 {
@@ -138,7 +138,7 @@ namespace SollaRia
                                     var nc = model.Collections.NodeC.Get(ncKey).GetAs<NodeC>();
                                     if (!nc.Status.Processed)
                                     {
-                                        nc.Name = array[0];
+                                        nc.Name = fields[0];
                                         nc.Status.Processed = true;
                                     }
                                     else
@@ -149,7 +149,7 @@ namespace SollaRia
                                         nc = model.Collections.NodeC.Get(ncKey).GetAs<NodeC>();
                                         if (!nc.Status.Processed)
                                         {
-                                            nc.Name = array[0];
+                                            nc.Name = fields[0];
                                             nc.Status.Processed = true;
                                         }
                                         else
@@ -169,43 +169,42 @@ namespace SollaRia
                                 {
                                     break;
                                 }
-                                array = GetArray(line);
+                                fields = GetArray(line);
                                 // The element name is the first field with its first character
                                 // removed. The third and fourth fields are end-node names that
                                 // pass one has already set on the NodeC.
-                                var name = array[0].Remove(0, 1);
-                                var nodeCk1 = model.Collections.NodeC.GetFirstKey(array[2]);
-                                var nodeCk2 = model.Collections.NodeC.GetFirstKey(array[3]);
+                                var name = fields[0].Remove(0, 1);
+                                var nodeCk1 = model.Collections.NodeC.GetFirstKey(fields[2]);
+                                var nodeCk2 = model.Collections.NodeC.GetFirstKey(fields[3]);
                                 // A key of 0 means no NodeC has that name; the row is then only
                                 // logged.
                                 if (nodeCk1 == 0)
                                 {
-                                    EventLoggerAndDebug.Logger.Log("Error 200: jointName = " + array[0] + ". nc1 not found. "+line,EventLoggerAndDebug.DebugLevel.Error);
+                                    EventLoggerAndDebug.Logger.Log("Error 200: jointName = " + fields[0] + ". nc1 not found. "+line,EventLoggerAndDebug.DebugLevel.Error);
                                 }
                                 if (nodeCk2 == 0)
                                 {
-                                    EventLoggerAndDebug.Logger.Log("Error 300: jointName = " + array[0] + ". nc2 not found. "+line,EventLoggerAndDebug.DebugLevel.Error);
+                                    EventLoggerAndDebug.Logger.Log("Error 300: jointName = " + fields[0] + ". nc2 not found. "+line,EventLoggerAndDebug.DebugLevel.Error);
                                 }
                                 if (nodeCk1 > 0 && nodeCk2 > 0)
                                 {
-                                    var fk1 = model.Collections.Joints.GetFirstKey(nodeCk1, nodeCk2);
-                                    if (fk1 > 0)
+                                    var jointKey = model.Collections.Joints.GetFirstKey(nodeCk1, nodeCk2);
+                                    if (jointKey > 0)
                                     {
-                                        var beam = model.Collections.Joints.Get(fk1).GetAs<Joint>();
-                                        beam.Name = name;
+                                        var joint = model.Collections.Joints.Get(jointKey).GetAs<Joint>();
+                                        joint.Name = name;
                                         // The joint was found from this pair in either order. When
                                         // its stored ends are reversed, the two NodeC swap names,
                                         // so each name follows the end it has in the model.
-                                        if (beam.NodeCKey1 != nodeCk1 || beam.NodeCKey2 != nodeCk2)
+                                        if (joint.NodeCKey1 != nodeCk1 || joint.NodeCKey2 != nodeCk2)
                                         {
-                                            if (beam.NodeCKey1 == nodeCk2 && beam.NodeCKey2 == nodeCk1)
+                                            if (joint.NodeCKey1 == nodeCk2 && joint.NodeCKey2 == nodeCk1)
                                             {
                                                 var nc1 = model.Collections.NodeC.Get(nodeCk1).GetAs<NodeC>();
                                                 var nc2 = model.Collections.NodeC.Get(nodeCk2).GetAs<NodeC>();
-                                                var str = nc1.Name;
-                                                var str2 = nc2.Name;
-                                                nc1.Name = str2;
-                                                nc2.Name = str;
+                                                var nc1Name = nc1.Name;
+                                                nc1.Name = nc2.Name;
+                                                nc2.Name = nc1Name;
                                             }
                                             else
                                             {
@@ -241,7 +240,7 @@ namespace SollaRia
             }
             var content = 0;
             string line;
-            string[] array;
+            string[] fields;
             var step = 0;
             var readingType = FileDatEnum.none;
 
@@ -272,10 +271,10 @@ namespace SollaRia
                     // The header line of the frame section is skipped.
                     if (step > 0 && line.FirstOrDefault() != '#' && readingType == FileDatEnum.frame && step > 1)
                     {
-                        array = GetArray(line);
-                        var name = array[0].Remove(0, 1);
-                        var nodeCk1 = model.Collections.NodeC.GetFirstKey(array[2]);
-                        var nodeCk2 = model.Collections.NodeC.GetFirstKey(array[3]);
+                        fields = GetArray(line);
+                        var name = fields[0].Remove(0, 1);
+                        var nodeCk1 = model.Collections.NodeC.GetFirstKey(fields[2]);
+                        var nodeCk2 = model.Collections.NodeC.GetFirstKey(fields[3]);
                         if (nodeCk1 == 0)
                         {
                             EventLoggerAndDebug.Logger.Log("Error 200: frameName = " + name + ". Nc1 not found. "+line,EventLoggerAndDebug.DebugLevel.Error);
@@ -287,10 +286,10 @@ namespace SollaRia
                         // A frame whose end names are unknown keeps its current name.
                         if (nodeCk1 > 0 && nodeCk2 > 0)
                         {
-                            var fk1 = model.Collections.Frames.GetFirstKey(nodeCk1, nodeCk2);
-                            if (fk1 > 0)
+                            var frameKey = model.Collections.Frames.GetFirstKey(nodeCk1, nodeCk2);
+                            if (frameKey > 0)
                             {
-                                var beam = model.Collections.Frames.Get(fk1).GetAs<Frame>();
+                                var beam = model.Collections.Frames.Get(frameKey).GetAs<Frame>();
                                 beam.Name = name;
                                 // Reversed ends are handled as for joints: the two NodeC swap
                                 // names.
@@ -301,10 +300,9 @@ namespace SollaRia
                                         EventLoggerAndDebug.Logger.Log("Warning 100: Sto scambiando i soprannomi dei nodeC, strano???",EventLoggerAndDebug.DebugLevel.Error);
                                         var nc1 = model.Collections.NodeC.Get(nodeCk1).GetAs<NodeC>();
                                         var nc2 = model.Collections.NodeC.Get(nodeCk2).GetAs<NodeC>();
-                                        var str = nc1.Name;
-                                        var str2 = nc2.Name;
-                                        nc1.Name = str2;
-                                        nc2.Name = str;
+                                        var nc1Name = nc1.Name;
+                                        nc1.Name = nc2.Name;
+                                        nc2.Name = nc1Name;
                                     }
                                     else
                                     {
