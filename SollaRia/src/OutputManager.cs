@@ -105,22 +105,22 @@ namespace SollaRia
             PreliminaryOperations(model.Collections);
 
             Analysis analysis; bool done = false;
-            int acount = 0;
-            int _count = 0;
+            int statesRead = 0;
+            int position = 0;
             int currentCount = 0;
             // Each outer pass works through the remaining analyses and removes each one after its
             // states are read, so the loop ends when the list is empty.
             while (analyses.Count > 0)
             {
-                _count = 0;
+                position = 0;
                 // If a whole pass removed nothing, the count is unchanged and the loop stops here
                 // instead of spinning forever.
                 if (currentCount == analyses.Count)
                     break;
                 else currentCount = analyses.Count;
-                while (_count < analyses.Count)
+                while (position < analyses.Count)
                 {
-                    analysis = analyses[analyses.Keys[_count++]];
+                    analysis = analyses[analyses.Keys[position++]];
 
                     // Only the states whose key matches this analysis are read; an analysis with
                     // no matching state is still removed below.
@@ -146,7 +146,7 @@ namespace SollaRia
                         dbOutputManager.LogAnalysisEvent -= new dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
                         dbOutputManager.ProgressAnalysisEvent -= new dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
 
-                        acount++;
+                        statesRead++;
 
                         // Copies the step and state that ReadFileNum set on this analysis object
                         // back onto the model's own analysis entry.
@@ -202,8 +202,6 @@ namespace SollaRia
 
             foreach (Vertex c in Collections.Vertices.Collection.Values)
             {
-                Vertex vertex = c;
-
                 nodes = new List<Node>();
 
                 // Vertices are read with three node keys; TryGetValue leaves n null for a missing
@@ -214,7 +212,7 @@ namespace SollaRia
                     Collections.Nodes.Collection.TryGetValue(c.NodeKeys[i], out n);
                     nodes.Add(n);
                 }
-                vertex.SetGeometry(null);
+                c.SetGeometry(null);
                 nodes = null;
                 c.Status = new VertexState(c.Key);
             }
@@ -302,7 +300,7 @@ namespace SollaRia
             FileNumEnum fnEnum = 0;
             string line;
             int i = 0;
-            int temporanea = 0;
+            int stepRead = 0;
             LogAnalysisEvent_RaiseEvent("Reading file: " + Path.GetFileName(filename));
             ProgressAnalysisEvent_RaiseEvent(0);
             using (var readFileNum = new StreamReader(filename))
@@ -331,7 +329,7 @@ namespace SollaRia
                         // its first token; the last such block in the file wins.
                         if (fnEnum == FileNumEnum.io1 && i == 2)
                         {
-                            temporanea = int.Parse(line.Trim().Split(' ')[0]);
+                            stepRead = int.Parse(line.Trim().Split(' ')[0]);
 
                         }
                         i++;
@@ -344,7 +342,7 @@ namespace SollaRia
 
             // Converged is set whenever the file exists, even if no "#io1" block was found, in
             // which case the step stays 0.
-            An.States[Combination].Step = temporanea;
+            An.States[Combination].Step = stepRead;
             An.States[Combination].State = AnalysisStateEnum.ExecutedCompleted;
 
         }
@@ -436,7 +434,7 @@ namespace SollaRia
             {
                 // A template that is not a FrameSectionTemplateBase makes the cast null and Name
                 // throws.
-                if (((TemplateBase)(model.Collections.Templates[f.SectionTemplateKey] as FrameSectionTemplateBase)).Name == "CB")
+                if ((model.Collections.Templates[f.SectionTemplateKey] as FrameSectionTemplateBase).Name == "CB")
                 {
                     var nodeC1 = model.Collections.NodeC.Get(f.NodeCKey1);
                     var nodeC2 = model.Collections.NodeC.Get(f.NodeCKey2);
@@ -480,9 +478,9 @@ namespace SollaRia
                     if (f.SectionKeys == null)
                         ModelManagement.ComputationalElementsOperations.FrameOperations.Init(model.Collections, f);
                     
-                    for (int is1 = 0; is1 < f.NSections; is1++)
+                    for (int sectionIndex = 0; sectionIndex < f.NSections; sectionIndex++)
                     {
-                        var fs = model.Collections.FrameSections.Get(f.SectionKeys[is1]) as FrameSection;
+                        var fs = model.Collections.FrameSections.Get(f.SectionKeys[sectionIndex]) as FrameSection;
                         f.ComputeShapeFunctions(fs);
 
                         // Each section value is the sum over all 12 frame entries of shape
@@ -516,10 +514,9 @@ namespace SollaRia
             GroupObjects Group = model.Collections.Templates[GroupKey] as GroupObjects;
             Group.N = Group.ElementKeys.Count;
 
-            var direc = _resultsDirectory;
             // The base file is "Name.num"; later partitions are "Name#001.num", "Name#002.num" and
             // so on, with three digits and a leading zero.
-            string filename1 = Path.Combine(direc, An.Name);
+            string filename1 = Path.Combine(_resultsDirectory, An.Name);
             if (id > 0)
                 filename1 += "#" + id.ToString("000") + ".num";
             else
@@ -529,7 +526,7 @@ namespace SollaRia
             int i = 0;
             string line;
             string[] lineSplitted;
-            int temporanea = 0;
+            int lineCount = 0;
             LogAnalysisEvent_RaiseEvent("Reading file: " + Path.GetFileName(filename1));
             ProgressAnalysisEvent_RaiseEvent(0);
             bool ok = false;
@@ -664,13 +661,13 @@ namespace SollaRia
                                                 if (i > 2)
                                                 {
                                                     lineSplitted = GetArray(line);
-                                                    int id2;
+                                                    int nodeKey;
                                                     // The Old layout gives a node key and uses the first
                                                     // NodeC linked to that node; rows with an unknown
                                                     // node or no linked NodeC are skipped.
-                                                    if (!int.TryParse(lineSplitted[0], out id2) || !model.Collections.Nodes.ContainsKey(id2))
+                                                    if (!int.TryParse(lineSplitted[0], out nodeKey) || !model.Collections.Nodes.ContainsKey(nodeKey))
                                                         break;
-                                                    var Node = model.Collections.Nodes.Get(id2).GetAs<Node>();
+                                                    var Node = model.Collections.Nodes.Get(nodeKey).GetAs<Node>();
                                                     if (Node.NodecConnected.Count() <= 0)
                                                         break;
                                                     int idNodeC = Node.NodecConnected.FirstOrDefault();
@@ -763,10 +760,10 @@ namespace SollaRia
                                                 if (i > 2)
                                                 {
                                                     lineSplitted = GetArray(line);                                                    
-                                                    int id2;
-                                                    if (!int.TryParse(lineSplitted[0], out id2) || !model.Collections.Nodes.ContainsKey(id2))
+                                                    int nodeKey;
+                                                    if (!int.TryParse(lineSplitted[0], out nodeKey) || !model.Collections.Nodes.ContainsKey(nodeKey))
                                                         break;
-                                                    var Node = model.Collections.Nodes.Get(id2).GetAs<Node>();
+                                                    var Node = model.Collections.Nodes.Get(nodeKey).GetAs<Node>();
                                                     if (Node.NodecConnected.Count() <= 0)
                                                         break;
                                                     int idNodeC = Node.NodecConnected.FirstOrDefault();
@@ -840,10 +837,10 @@ namespace SollaRia
                                                 if (i > 2)
                                                 {
                                                     lineSplitted = GetArray(line);
-                                                    int id2;
-                                                    if (!int.TryParse(lineSplitted[0], out id2) || !model.Collections.Nodes.ContainsKey(id2))
+                                                    int nodeKey;
+                                                    if (!int.TryParse(lineSplitted[0], out nodeKey) || !model.Collections.Nodes.ContainsKey(nodeKey))
                                                         break;
-                                                    var Node = model.Collections.Nodes.Get(id2).GetAs<Node>();
+                                                    var Node = model.Collections.Nodes.Get(nodeKey).GetAs<Node>();
                                                     if (Node.NodecConnected.Count() <= 0)
                                                         break;
                                                     int idNodeC = Node.NodecConnected.FirstOrDefault();
@@ -1002,10 +999,10 @@ namespace SollaRia
                             }
                         }
                     }
-                    // i and temporanea also advance on blank lines, so blank lines count toward
+                    // i and lineCount also advance on blank lines, so blank lines count toward
                     // the row offsets.
                     i++;
-                    temporanea++;
+                    lineCount++;
                 }
             }
 
@@ -1483,8 +1480,6 @@ namespace SollaRia
 
             foreach (Vertex c in Collections.Vertices.Collection.Values)
             {
-                Vertex vertex = c;
-
                 nodes = new List<Node>();
                 for (int i = 0; i < 3; i++)
                 {
@@ -1492,7 +1487,7 @@ namespace SollaRia
                     Collections.Nodes.Collection.TryGetValue(c.NodeKeys[i], out n);
                     nodes.Add(n);
                 }
-                vertex.SetGeometry(null);
+                c.SetGeometry(null);
                 nodes = null;
                 c.Status = null; c.Status = new VertexState(c.Key);
             }

@@ -153,7 +153,7 @@ namespace SollaRia
 
         internal void PreliminaryOperations(Collections Collections)
         {
-            var FrameHasProcessed = new List<Node>();
+            var elementNodes = new List<Node>();
             SortedList<int, Vector3> NodesDislOnTransTheta;
             var t = new Vector3[4];
 
@@ -166,7 +166,7 @@ namespace SollaRia
                 foreach (Quad quad in Collections.Quads.Collection.Values)
                 {
                     quad.Init(SolverCall: true);
-                    FrameHasProcessed = null;
+                    elementNodes = null;
                     quad.SetDiagonalQuad();
                     quad.Status = new Objects.ElementStates.QuadState(quad.Key);
                     // The counter is pre-incremented inside the expression, so the last quad
@@ -179,21 +179,20 @@ namespace SollaRia
             #region Init VERTEX3
 
             prog = 0;
-            foreach (Vertex Vertex3 in Collections.Vertices.Collection.Values)
+            foreach (Vertex vertex in Collections.Vertices.Collection.Values)
             {
-                var vertex3 = Vertex3;
-                FrameHasProcessed = new List<Node>();
+                elementNodes = new List<Node>();
                 for (int i = 0; i < 3; i++)
                 {
                     Node node;
                     // TryGetValue leaves node null when the key is absent, and that null is added
                     // to the list passed to SetGeometry.
-                    Collections.Nodes.Collection.TryGetValue(Vertex3.NodeKeys[i], out node);
-                    FrameHasProcessed.Add(node);
+                    Collections.Nodes.Collection.TryGetValue(vertex.NodeKeys[i], out node);
+                    elementNodes.Add(node);
                 }
-                vertex3.SetGeometry(FrameHasProcessed, ShowAlert: true, SolverCall: true);
-                FrameHasProcessed = null;
-                Vertex3.Status = new Objects.ElementStates.VertexState(Vertex3.Key);
+                vertex.SetGeometry(elementNodes, ShowAlert: true, SolverCall: true);
+                elementNodes = null;
+                vertex.Status = new Objects.ElementStates.VertexState(vertex.Key);
             }
             #endregion
 
@@ -211,18 +210,18 @@ namespace SollaRia
             prog = 0;
             foreach (Truss truss in Collections.Truss.Collection.Values)
             {
-                FrameHasProcessed = new List<Node>();
+                elementNodes = new List<Node>();
                 for (int k = 0; k < 2; k++)
                 {
                     Node node;
                     Collections.Nodes.Collection.TryGetValue(truss.NodeKeys[k], out node);
                     // A truss node key that is not found leaves node null and GetAs throws here.
-                    FrameHasProcessed.Add(node.GetAs<Node>());
+                    elementNodes.Add(node.GetAs<Node>());
                 }
                 // The collected node list is not passed to SetGeometry; it is discarded on the
                 // next line.
                 truss.SetGeometry(ShowAlert: true, SolverCall: false);
-                FrameHasProcessed = null;
+                elementNodes = null;
                 truss.Status = new TrussState(truss.Key);
                 truss.SetSpringTruss();
             }
@@ -246,7 +245,7 @@ namespace SollaRia
                 fr.L = (Collections.Nodes.Get(fr.NodeKeys[1]).GetAs<Node>().Point - Collections.Nodes.Get(fr.NodeKeys[0]).GetAs<Node>().Point).Length();
                 FrameOperations.InitFrameSectionsBradevia(Collections, fr);
             });
-            FrameHasProcessed = null;
+            elementNodes = null;
             #endregion
         }
 
@@ -984,7 +983,7 @@ namespace SollaRia
 
         internal static void PreliminaryOperations(ref Collections Collections)
         {
-            var FrameHasProcessed = new List<Node>();
+            var elementNodes = new List<Node>();
             SortedList<int, Vector3> NodesDislOnTransTheta;
             var t = new Vector3[4];
 
@@ -992,7 +991,7 @@ namespace SollaRia
             foreach (Quad quad in Collections.Quads.Collection.Values)
             {
                 quad.Init(SolverCall: true);
-                FrameHasProcessed = null;
+                elementNodes = null;
                 quad.SetDiagonalQuad();
                 quad.Status = null;
                 quad.Status = new Objects.ElementStates.QuadState(quad.Key);
@@ -1000,21 +999,20 @@ namespace SollaRia
             #endregion
 
             #region Init Vertex3
-            foreach (Vertex Vertex3 in Collections.Vertices.Collection.Values)
+            foreach (Vertex vertex in Collections.Vertices.Collection.Values)
             {
-                var vertex3 = Vertex3;
-                FrameHasProcessed = new List<Node>();
+                elementNodes = new List<Node>();
                 for (int i = 0; i < 3; i++)
                 {
                     Node n;
-                    Collections.Nodes.Collection.TryGetValue(Vertex3.NodeKeys[i], out n);
-                    FrameHasProcessed.Add(n);
+                    Collections.Nodes.Collection.TryGetValue(vertex.NodeKeys[i], out n);
+                    elementNodes.Add(n);
                 }
                 // Unlike the instance version, no node list is passed to SetGeometry.
-                vertex3.SetGeometry(null, ShowAlert: true, SolverCall: true);
-                FrameHasProcessed = null;
-                Vertex3.Status = null;
-                Vertex3.Status = new Objects.ElementStates.VertexState(Vertex3.Key);
+                vertex.SetGeometry(null, ShowAlert: true, SolverCall: true);
+                elementNodes = null;
+                vertex.Status = null;
+                vertex.Status = new Objects.ElementStates.VertexState(vertex.Key);
             }
             #endregion
 
@@ -1031,15 +1029,15 @@ namespace SollaRia
             #region Init Truss
             foreach (Truss truss in Collections.Truss.Collection.Values)
             {
-                FrameHasProcessed = new List<Node>();
+                elementNodes = new List<Node>();
                 for (int k = 0; k < 2; k++)
                 {
                     Node n;
                     Collections.Nodes.Collection.TryGetValue(truss.NodeKeys[k], out n);
-                    FrameHasProcessed.Add(n.GetAs<Node>());
+                    elementNodes.Add(n.GetAs<Node>());
                 }
                 truss.SetGeometry(ShowAlert: true, SolverCall: false);
-                FrameHasProcessed = null;
+                elementNodes = null;
                 truss.Status = null;
                 truss.Status = new TrussState(truss.Key);
                 truss.SetSpringTruss();
@@ -1058,7 +1056,7 @@ namespace SollaRia
             #endregion
 
 
-            FrameHasProcessed = null;
+            elementNodes = null;
 
         }
         internal void PrepareModelForAnalysis(Collections Collections, Analysis An, int Combination, string PathSessionDir)
