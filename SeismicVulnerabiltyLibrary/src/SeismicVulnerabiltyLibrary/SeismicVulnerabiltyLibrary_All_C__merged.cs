@@ -181,19 +181,19 @@ namespace SeismicVulnerabiltyLibrary
             checkBoxCustomModalAnalysis.IsChecked = _SeismicVulnerability.CustomModalAnalysis;
 
             checkBoxUltimateStep.IsChecked = _SeismicVulnerability.CustomUltimateStep;
-            DecimalUpDownStep.Value = (decimal)_SeismicVulnerability.UltimateStep;
-            DecimalUpDownStep.Increment = (decimal)_SeismicVulnerability.StepSave;
+            DecimalUpDownStep.Value = _SeismicVulnerability.UltimateStep;
+            DecimalUpDownStep.Increment = _SeismicVulnerability.StepSave;
             // The step spinner cannot go past the last step of the push-over state.
-            DecimalUpDownStep.Maximum = (decimal)_collections.Analyses[_SeismicVulnerability.AnalysisKey].States[_SeismicVulnerability.Combination].Step;
+            DecimalUpDownStep.Maximum = _collections.Analyses[_SeismicVulnerability.AnalysisKey].States[_SeismicVulnerability.Combination].Step;
             DecimalUpDownStep.IsReadOnly = !_SeismicVulnerability.CustomUltimateStep;
 
 
             if (_collections.Analyses.ContainsKey(_SeismicVulnerability.ModalAnalysisKey))
             {
                 checkBoxMode.IsChecked = _SeismicVulnerability.CustomMode;
-                DecimalUpDownMode.Value = (decimal)_SeismicVulnerability.Mode;
+                DecimalUpDownMode.Value = _SeismicVulnerability.Mode;
                 // The largest mode number is read from the state with key 1 of the modal analysis.
-                DecimalUpDownMode.Maximum = (decimal)_collections.Analyses[_SeismicVulnerability.ModalAnalysisKey].States[1].Step;
+                DecimalUpDownMode.Maximum = _collections.Analyses[_SeismicVulnerability.ModalAnalysisKey].States[1].Step;
                 DecimalUpDownMode.IsReadOnly = !_SeismicVulnerability.CustomMode;
             }
 
@@ -314,7 +314,7 @@ namespace SeismicVulnerabiltyLibrary
                 DataGrid1.ItemsSource = tab1;
                 if (sliDefaultSLO != null)
                 {
-                    DataGrid1.SelectedItem = (object)sliDefaultSLO;
+                    DataGrid1.SelectedItem = sliDefaultSLO;
                     DataGrid1.ScrollIntoView(DataGrid1.SelectedItem);
                 }
             }
@@ -428,12 +428,12 @@ namespace SeismicVulnerabiltyLibrary
                 float lineWitdh = 4;
                 float lineWitdhThinLine = 1;
 
-                VectorList d1 = new VectorList(_SeismicVulnerability.F1);
-                VectorList d2 = new VectorList(_SeismicVulnerability.F2);
-                VectorList d = new VectorList(_SeismicVulnerability.F);
-                VectorList d_star1 = new VectorList(_SeismicVulnerability.F_star1);
-                VectorList d_star2 = new VectorList(_SeismicVulnerability.F_star2);
-                VectorList d_star = new VectorList(_SeismicVulnerability.F_star);
+                VectorList F1 = new VectorList(_SeismicVulnerability.F1);
+                VectorList F2 = new VectorList(_SeismicVulnerability.F2);
+                VectorList F = new VectorList(_SeismicVulnerability.F);
+                VectorList F_star1 = new VectorList(_SeismicVulnerability.F_star1);
+                VectorList F_star2 = new VectorList(_SeismicVulnerability.F_star2);
+                VectorList F_star = new VectorList(_SeismicVulnerability.F_star);
 
                 VectorList F_bilinear = new VectorList(_SeismicVulnerability.SeismicVulnerabilityItems.First().Value.F_bilinear);
                 VectorList d_bilinear = new VectorList(_SeismicVulnerability.SeismicVulnerabilityItems.First().Value.D_bilinear);
@@ -443,12 +443,12 @@ namespace SeismicVulnerabiltyLibrary
                 // curve.
                 if (normalized)
                 {
-                    d1 = d1 / g;
-                    d2 = d2 / g;
-                    d = d / g;
-                    d_star1 = d_star1 / g;
-                    d_star2 = d_star2 / g;
-                    d_star = d_star / g;
+                    F1 = F1 / g;
+                    F2 = F2 / g;
+                    F = F / g;
+                    F_star1 = F_star1 / g;
+                    F_star2 = F_star2 / g;
+                    F_star = F_star / g;
                     F_bilinear = F_bilinear / g;
                 }
 
@@ -459,31 +459,31 @@ namespace SeismicVulnerabiltyLibrary
                     // label, so the legend lists it once.
                     if (_SeismicVulnerability.UltimateStep < _SeismicVulnerability.LastStep)
                     {
-                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d1.ToArray, d1.ToArray, DefaultValues.Colors[0], "(F,d)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
-                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d2.ToArray, d2.ToArray, DefaultValues.Colors[0], "", ZedGraph.SymbolType.None, null, true, lineWitdhThinLine, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
+                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d1.ToArray, F1.ToArray, DefaultValues.Colors[0], "(F,d)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
+                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d2.ToArray, F2.ToArray, DefaultValues.Colors[0], "", ZedGraph.SymbolType.None, null, true, lineWitdhThinLine, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
                     }
                     else
                     {
-                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d.ToArray, d.ToArray, DefaultValues.Colors[0], "(F,d)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
+                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d.ToArray, F.ToArray, DefaultValues.Colors[0], "(F,d)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
                     }
                     // The axis extent is read at Nstep, whichever way the curve was drawn.
                     xmax = Math.Max(xmax, _SeismicVulnerability.d[_SeismicVulnerability.Nstep]);
-                    ymax = Math.Max(ymax, d[_SeismicVulnerability.Nstep]);
+                    ymax = Math.Max(ymax, F[_SeismicVulnerability.Nstep]);
                 }
                 if (ToogleButton2.IsChecked.Value == true)
                 {
                     if (_SeismicVulnerability.UltimateStep < _SeismicVulnerability.LastStep)
                     {
-                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d_star1.ToArray, d_star1.ToArray, DefaultValues.Colors[1], "(F*,d*)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
-                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d_star2.ToArray, d_star2.ToArray, DefaultValues.Colors[1], "", ZedGraph.SymbolType.None, null, true, lineWitdhThinLine, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
+                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d_star1.ToArray, F_star1.ToArray, DefaultValues.Colors[1], "(F*,d*)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
+                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d_star2.ToArray, F_star2.ToArray, DefaultValues.Colors[1], "", ZedGraph.SymbolType.None, null, true, lineWitdhThinLine, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
                     }
                     else
                     {
-                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d_star.ToArray, d_star.ToArray, DefaultValues.Colors[1], "(F*,d*)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
+                        GrapichsUserControl1.AddCurve(_SeismicVulnerability.d_star.ToArray, F_star.ToArray, DefaultValues.Colors[1], "(F*,d*)", ZedGraph.SymbolType.None, null, true, lineWitdh, 7, false, false, 1.0, System.Drawing.Drawing2D.DashStyle.Solid);
                     }
 
                     xmax = Math.Max(xmax, _SeismicVulnerability.d_star1[_SeismicVulnerability.Nstep]);
-                    ymax = Math.Max(ymax, d_star1[_SeismicVulnerability.Nstep]);
+                    ymax = Math.Max(ymax, F_star1[_SeismicVulnerability.Nstep]);
 
                 }
                 if (ToogleButton3.IsChecked.Value == true)
