@@ -127,12 +127,12 @@ namespace ReportLibrary2
             // Every template is scanned, but only fiber-material ones make rows. The progress
             // counter moves only on those rows, so it runs from 0 up to the number of fiber
             // materials.
-            foreach (var tmp in _model.Collections.Templates.Values)
-                if (tmp.PurposeType is PurposeTypeEnum.FiberMaterial)
+            foreach (var template in _model.Collections.Templates.Values)
+                if (template.PurposeType is PurposeTypeEnum.FiberMaterial)
                 {
                     // The PurposeType check above selects which templates become rows. The fields
                     // below are then read through this cast.
-                    var mat = tmp as FiberMaterial;
+                    var mat = template as FiberMaterial;
                     SetRow(
                         ref tab,
                         mat.GetName(),
@@ -251,9 +251,9 @@ namespace ReportLibrary2
             int icount = 0;
             reportManager.OnProgressBar(true, icount, NodeCount, "");
 
-            foreach (var tmp in _model.Collections.Nodes.Collection.Values)
+            foreach (var node in _model.Collections.Nodes.Collection.Values)
             {
-                SetRow(ref tab, tmp.Name, tmp.X, tmp.Y, tmp.Z);
+                SetRow(ref tab, node.Name, node.X, node.Y, node.Z);
                 reportManager.OnProgressBar(false, ++icount, NodeCount, "");
             }
             if (showReportLegend)
@@ -298,24 +298,24 @@ namespace ReportLibrary2
             int icount = 0;
             reportManager.OnProgressBar(true, icount, QuadCount, "");
 
-            foreach (var tmp in _model.Collections.Quads.Collection.Values)
+            foreach (var quad in _model.Collections.Quads.Collection.Values)
             {
                 SetRow(
                     ref tab,
-                    tmp.Name,
-                    tmp.NodeKey1,
-                    tmp.NodeKey2,
-                    tmp.NodeKey3,
-                    tmp.NodeKey4,
-                    _model.Collections.Templates[tmp.MaterialKey].Name,
-                    tmp.Thickness1,
-                    tmp.Thickness2,
-                    tmp.Thickness3,
-                    tmp.Thickness4,
-                    tmp.Normal[0],
-                    tmp.Normal[1],
-                    tmp.Normal[2],
-                    tmp.Normal[3]);
+                    quad.Name,
+                    quad.NodeKey1,
+                    quad.NodeKey2,
+                    quad.NodeKey3,
+                    quad.NodeKey4,
+                    _model.Collections.Templates[quad.MaterialKey].Name,
+                    quad.Thickness1,
+                    quad.Thickness2,
+                    quad.Thickness3,
+                    quad.Thickness4,
+                    quad.Normal[0],
+                    quad.Normal[1],
+                    quad.Normal[2],
+                    quad.Normal[3]);
 
                 reportManager.OnProgressBar(false, ++icount, QuadCount, "");
             }
@@ -362,27 +362,27 @@ namespace ReportLibrary2
             int icount = 0;
             reportManager.OnProgressBar(true, icount, LineRestraintCount, "");
 
-            foreach (var tmp in _model.Collections.Restraints.Collection.Values)
+            foreach (var restraint in _model.Collections.Restraints.Collection.Values)
             {
                 // An empty thickness array is shown as "-" in both thickness columns. A non-empty
                 // one is read at indexes 0 and 1, so it needs at least two entries.
-                var prop = tmp.GetThickness();
+                var thickness = restraint.GetThickness();
 
                 SetRow(
                     ref tab,
-                    tmp.Name,
-                    tmp.NodeKey1,
-                    tmp.NodeKey2,
-                    prop.Length == 0 ? "-" : (object)prop[0],
-                    prop.Length == 0 ? "-" : (object)prop[1],
-                    tmp.GetNormal()[0],
-                    tmp.GetNormal()[1],
-                    tmp.K1 < 0 ? "Fixed" : (object)tmp.K1,
-                    tmp.K2 < 0 ? "Fixed" : (object)tmp.K2,
-                    tmp.K3 < 0 ? "Fixed" : (object)tmp.K3,
-                    tmp.Kr1 < 0 ? "Fixed" : (object)tmp.Kr1,
-                    tmp.Kr2 < 0 ? "Fixed" : (object)tmp.Kr2,
-                    tmp.Kr3 < 0 ? "Fixed" : (object)tmp.Kr3);
+                    restraint.Name,
+                    restraint.NodeKey1,
+                    restraint.NodeKey2,
+                    thickness.Length == 0 ? "-" : (object)thickness[0],
+                    thickness.Length == 0 ? "-" : (object)thickness[1],
+                    restraint.GetNormal()[0],
+                    restraint.GetNormal()[1],
+                    restraint.K1 < 0 ? "Fixed" : (object)restraint.K1,
+                    restraint.K2 < 0 ? "Fixed" : (object)restraint.K2,
+                    restraint.K3 < 0 ? "Fixed" : (object)restraint.K3,
+                    restraint.Kr1 < 0 ? "Fixed" : (object)restraint.Kr1,
+                    restraint.Kr2 < 0 ? "Fixed" : (object)restraint.Kr2,
+                    restraint.Kr3 < 0 ? "Fixed" : (object)restraint.Kr3);
 
                 reportManager.OnProgressBar(false, ++icount, LineRestraintCount, "");
             }
@@ -421,17 +421,17 @@ namespace ReportLibrary2
             int icount = 0;
 
             reportManager.OnProgressBar(true, icount, TrussCount, "");
-            foreach (var tmp in _model.Collections.Truss.Collection.Values)
+            foreach (var truss in _model.Collections.Truss.Collection.Values)
             {
                 SetRow(
                     ref tab,
-                    tmp.Name,
-                    tmp.NodeKey1,
-                    tmp.NodeKey2,
-                    tmp.A,
-                    tmp.Length,
-                    _model.Collections.Templates[tmp.MaterialKey].Name,
-                    tmp.ResistsCompression);
+                    truss.Name,
+                    truss.NodeKey1,
+                    truss.NodeKey2,
+                    truss.A,
+                    truss.Length,
+                    _model.Collections.Templates[truss.MaterialKey].Name,
+                    truss.ResistsCompression);
 
                 reportManager.OnProgressBar(false, ++icount, TrussCount, "");
             }
@@ -470,17 +470,17 @@ namespace ReportLibrary2
 
             int icount = 0;
             reportManager.OnProgressBar(true, icount, FiberCount, "");
-            foreach (var tmp in _model.Collections.Fibers.Collection.Values)
+            foreach (var fiber in _model.Collections.Fibers.Collection.Values)
             {
                 SetRow(
                     ref tab,
-                    tmp.Name,
-                    _model.Collections.Templates[tmp.MaterialKey].Name,
-                    tmp.Thickness,
-                    tmp.NodeKey1,
-                    tmp.NodeKey2,
-                    tmp.NodeKey3,
-                    tmp.NodeKey4);
+                    fiber.Name,
+                    _model.Collections.Templates[fiber.MaterialKey].Name,
+                    fiber.Thickness,
+                    fiber.NodeKey1,
+                    fiber.NodeKey2,
+                    fiber.NodeKey3,
+                    fiber.NodeKey4);
 
                 reportManager.OnProgressBar(false, ++icount, FiberCount, "");
             }
@@ -542,9 +542,9 @@ namespace ReportLibrary2
 
             // Each area load gives one row per load item, so one load with three items fills three
             // rows with its name and description repeated.
-            foreach (var at in AreaLoads)
+            foreach (var template in AreaLoads)
             {
-                var load = at as LoadTemplate;
+                var load = template as LoadTemplate;
 
                 foreach (var item in load.LoadtemplateItemList.Values)
                 {
@@ -604,9 +604,9 @@ namespace ReportLibrary2
             int icount = 0;
             reportManager.OnProgressBar(true, icount, LineLoadCount, "");
 
-            foreach (var at in LineLoads)
+            foreach (var template in LineLoads)
             {
-                var load = at as LoadTemplate;
+                var load = template as LoadTemplate;
 
                 foreach (var item in load.LoadtemplateItemList.Values)
                 {
@@ -666,9 +666,9 @@ namespace ReportLibrary2
             int icount = 0;
             reportManager.OnProgressBar(true, icount, PointLoadCount, "");
 
-            foreach (var at in PointLoads)
+            foreach (var template in PointLoads)
             {
-                var load = at as LoadTemplate;
+                var load = template as LoadTemplate;
 
                 foreach (var item in load.LoadtemplateItemList.Values)
                 {
@@ -737,9 +737,9 @@ namespace ReportLibrary2
             int icount = 0;
             reportManager.OnProgressBar(true, icount, VehicleLoadCount, "");
 
-            foreach (var at in VehicleLoads)
+            foreach (var template in VehicleLoads)
             {
-                var load = at as LoadTemplate;
+                var load = template as LoadTemplate;
                 // This marks the first item of each vehicle load. Only that row owns the
                 // load-level cells that span the rows below it.
                 var first = true;
@@ -748,7 +748,7 @@ namespace ReportLibrary2
                 {
                     // The name is written only on the first row of a load, and later rows leave it
                     // empty. The other load-level cells are still filled on every row.
-                    var rw = SetRow(
+                    var row = SetRow(
                         ref tab,
                         first ? load.Name : "",
                         load.Description,
@@ -779,7 +779,7 @@ namespace ReportLibrary2
                     // merges them down over the load's items. The twelve item columns always span
                     // a single row. This list must stay at 19 entries to match the columns.
                     SetRowSpanDataRow(
-                        ref rw,
+                        ref row,
                         rowcount,
                         rowcount,
                         rowcount,
