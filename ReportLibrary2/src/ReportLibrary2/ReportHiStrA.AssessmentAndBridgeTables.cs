@@ -26,7 +26,7 @@ namespace ReportLibrary2
                 "k*",
                 "T*"]);
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                 null,
                 null,
                 null,
@@ -39,8 +39,7 @@ namespace ReportLibrary2
 
             // The same unit set is repeated for every column; the dimensional figure array decides
             // which cells are converted, and null entries stay unconverted.
-            UnitSet[] unitsKNm = SetUnitSetColumn(UnitsKNm, columnCount);
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, SetUnitSetColumn(UnitsKNm, columnCount));
 
             var seismicVulnerabilities = _model.Collections.SeismicVulnerability;
 
@@ -94,7 +93,7 @@ namespace ReportLibrary2
                    "SF",
                 ]);
 
-                object[] col_widths = new object[] {
+                object[] figures = new object[] {
                 null,
                 null,
                 DimensionalFigureEnum.Len,
@@ -102,8 +101,7 @@ namespace ReportLibrary2
                 DimensionalFigureEnum.Pure,
             };
 
-            UnitSet[] unitsNmm = SetUnitSetColumn(UnitsNmm, columnCount);
-            AddUnitsColumn(ref tab, col_widths, unitsNmm);
+            AddUnitsColumn(ref tab, figures, SetUnitSetColumn(UnitsNmm, columnCount));
 
             var seismicVulnerabilities = _model.Collections.SeismicVulnerability;
 
@@ -122,16 +120,16 @@ namespace ReportLibrary2
                         // The analysis name row spans all five columns as a group header; the four
                         // empty strings keep the cell count equal to columnCount before the span
                         // is applied.
-                        SetColSpanDataRow(ref row, [5, 1, 1, 1, 1]);
+                        SetColSpanDataRow(ref row, [columnCount, 1, 1, 1, 1]);
 
-                    foreach (var points in seismicVulnerability.SeismicVulnerabilityItems.Values)
+                    foreach (var item in seismicVulnerability.SeismicVulnerabilityItems.Values)
                         {
                             SetRow(ref tab,
-                                [points.NameSmall,
-                                 points.Step,
-                                 points.d_capacity,
-                                 points.d_demand,
-                                 points.SafetyFactorDispl]);
+                                [item.NameSmall,
+                                 item.Step,
+                                 item.d_capacity,
+                                 item.d_demand,
+                                 item.SafetyFactorDispl]);
                         }
                 }
             }
@@ -162,7 +160,7 @@ namespace ReportLibrary2
                    "SF",
                 ]);
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                 null,
                 null,
                 "g",
@@ -172,8 +170,7 @@ namespace ReportLibrary2
 
             // PGA values are labelled in units of g by the string entries, so the unit set only
             // affects the safety factor column here.
-            UnitSet[] unitsKNm = SetUnitSetColumn(UnitsNm, columnCount);
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, SetUnitSetColumn(UnitsNm, columnCount));
 
             var seismicVulnerabilities = _model.Collections.SeismicVulnerability;
 
@@ -193,16 +190,16 @@ namespace ReportLibrary2
 
                     // The analysis name row spans all five columns as a group header over its
                     // limit-state rows; the placeholders keep the cell count matching columnCount.
-                    SetColSpanDataRow(ref row, [5, 1, 1, 1, 1]);
+                    SetColSpanDataRow(ref row, [columnCount, 1, 1, 1, 1]);
 
-                    foreach (var points in seismicVulnerability.SeismicVulnerabilityItems.Values)
+                    foreach (var item in seismicVulnerability.SeismicVulnerabilityItems.Values)
                     {
                         SetRow(ref tab,
-                            [points.NameSmall,
-                             points.Step,
-                             points.PGA_capacity,
-                             points.PGA_demand,
-                             points.SafetyFactorPGA]);
+                            [item.NameSmall,
+                             item.Step,
+                             item.PGA_capacity,
+                             item.PGA_demand,
+                             item.SafetyFactorPGA]);
                     }
                 }
             }
@@ -234,7 +231,7 @@ namespace ReportLibrary2
                     "SF",
                 ]);
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                 null,
                 null,
                 DimensionalFigureEnum.Pure,
@@ -242,8 +239,7 @@ namespace ReportLibrary2
                 DimensionalFigureEnum.Pure
             };
 
-            UnitSet[] unitsNmm = SetUnitSetColumn(UnitsNmm, columnCount);
-            AddUnitsColumn(ref tab, col_widths, unitsNmm);
+            AddUnitsColumn(ref tab, figures, SetUnitSetColumn(UnitsNmm, columnCount));
 
             var seismicVulnerabilities = _model.Collections.SeismicVulnerability;
 
@@ -269,9 +265,9 @@ namespace ReportLibrary2
 
                     // The analysis name row spans all five columns as a group header; it is
                     // written even when no item of the analysis passes the force check filter.
-                    SetColSpanDataRow(ref row, [5, 1, 1, 1, 1]);
+                    SetColSpanDataRow(ref row, [columnCount, 1, 1, 1, 1]);
 
-                    foreach (var seismicPoints in seismicVulnerability.SeismicVulnerabilityItems.Values)
+                    foreach (var item in seismicVulnerability.SeismicVulnerabilityItems.Values)
                     {
                         // The criteria list is reversed above, so the item's offset from the first
                         // item key picks a criterion counted from the end of the stored order.
@@ -279,14 +275,14 @@ namespace ReportLibrary2
                         // key and that there are no more items than criteria; a gap or extra item
                         // throws an index error. Items whose criterion has ForceCheckEnabled false
                         // get no row, so an analysis can show only its header row.
-                        if (seismicCriterias[seismicPoints.Key - seismicVulnerability.SeismicVulnerabilityItems.First().Key].ForceCheckEnabled)
+                        if (seismicCriterias[item.Key - seismicVulnerability.SeismicVulnerabilityItems.First().Key].ForceCheckEnabled)
                         {
                             SetRow(ref tab,
-                                [seismicPoints.NameSmall,
-                                    seismicPoints.Step,
-                                    seismicPoints.q_star,
-                                    seismicPoints.q_star_max,
-                                    seismicPoints.SafetyFactorQstar]);
+                                [item.NameSmall,
+                                    item.Step,
+                                    item.q_star,
+                                    item.q_star_max,
+                                    item.SafetyFactorQstar]);
                         }
                     }
                 }
@@ -369,7 +365,7 @@ namespace ReportLibrary2
                     "Carico",
                 ]);
 
-            object[] col_widths = [
+            object[] figures = [
                   null,
                   DimensionalFigureEnum.Len,
                   DimensionalFigureEnum.Len,
@@ -377,7 +373,7 @@ namespace ReportLibrary2
                   null
                 ];
 
-            UnitSet[] unitsKNm = [
+            UnitSet[] unitSets = [
                     UnitsNm,
                     UnitsNm,
                     UnitsNm,
@@ -385,7 +381,7 @@ namespace ReportLibrary2
                     UnitsNm,
                 ];
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             // Rows are written only when exactly two walls exist, index 0 as left and index 1 as
             // right; any other count gives a single row of dashes so the table is never empty.
@@ -441,7 +437,7 @@ namespace ReportLibrary2
                     "Carico da treno",
                 ]);
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                   null,
                   null,
                   DimensionalFigureEnum.Len,
@@ -452,7 +448,7 @@ namespace ReportLibrary2
 
             // Fewer unit sets than columns are given here; the trailing columns have null
             // dimensional figures, so they take no unit.
-            UnitSet[] unitsKNm = new UnitSet[]
+            UnitSet[] unitSets = new UnitSet[]
             {
                 UnitsNm,
                 UnitsNm,
@@ -460,16 +456,16 @@ namespace ReportLibrary2
                 UnitsNm,
             };
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             int progressCounter = 0;
             // The first call with true starts the bar at zero over the lane count; each lane then
             // advances it by one, ending at the full count.
             reportManager.OnProgressBar(true, progressCounter, _definition.wn.Count);
             
-            foreach (Corsia b in _definition.wn)
+            foreach (Corsia lane in _definition.wn)
             {
-                int templateKey = b.MaterialKey;
+                int templateKey = lane.MaterialKey;
 
                 // A material key of zero falls back to the deck material from the bridge
                 // elevations; any other key must exist in Templates, since the lookup below is not
@@ -481,12 +477,12 @@ namespace ReportLibrary2
 
                 SetRow(ref tab,
                        [
-                       b.Name,
-                       b.Description,
-                       b.Width,
-                       b.Height,
+                       lane.Name,
+                       lane.Description,
+                       lane.Width,
+                       lane.Height,
                        _model.Collections.Templates[templateKey].Name,
-                       b.AllowVehicle ? "X" : " ",
+                       lane.AllowVehicle ? "X" : " ",
                        ]);
 
                 reportManager.OnProgressBar(false, ++progressCounter, _definition.wn.Count);
@@ -522,7 +518,7 @@ namespace ReportLibrary2
                     "θ"
                 ]);
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                   null,
                   DimensionalFigureEnum.Len,
                   DimensionalFigureEnum.Len,
@@ -533,7 +529,7 @@ namespace ReportLibrary2
                   DimensionalFigureEnum.Angle,
             };
 
-            UnitSet[] unitsKNm = new UnitSet[]
+            UnitSet[] unitSets = new UnitSet[]
             {
                 UnitsNm,
                 UnitsNm,
@@ -545,7 +541,7 @@ namespace ReportLibrary2
                 UnitsNm,
             };
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             int progressCounter = 0;
             // The bar is given a total of one because this table writes a single row.
@@ -604,7 +600,7 @@ namespace ReportLibrary2
 
             // Only the first five columns carry dimensional figures; the load, typology and
             // vehicle count columns are printed as given.
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                   DimensionalFigureEnum.Len,
                   DimensionalFigureEnum.Angle,
                   DimensionalFigureEnum.Pure,
@@ -612,7 +608,7 @@ namespace ReportLibrary2
                   DimensionalFigureEnum.Len,
             };
 
-            UnitSet[] unitsKNm = new UnitSet[]
+            UnitSet[] unitSets = new UnitSet[]
             {
                 UnitsNm,
                 UnitsNcm,
@@ -621,7 +617,7 @@ namespace ReportLibrary2
                 UnitsNcm,
             };
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             int progressCounter = 0;
             reportManager.OnProgressBar(true, progressCounter, 1);
@@ -747,7 +743,7 @@ namespace ReportLibrary2
                   1, //""
             ]);
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                 null,
                 DimensionalFigureEnum.Len,
                 DimensionalFigureEnum.Len,
@@ -766,7 +762,7 @@ namespace ReportLibrary2
                 null
             };
 
-            UnitSet[] unitsKNm = new UnitSet[]
+            UnitSet[] unitSets = new UnitSet[]
             {
                 UnitsNm,
                 UnitsNm,
@@ -785,7 +781,7 @@ namespace ReportLibrary2
                 UnitsNm
             };
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             int progressCounter = 0;
             reportManager.OnProgressBar(true, progressCounter, 2);
@@ -858,7 +854,7 @@ namespace ReportLibrary2
                 ]
                 );
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
               null,
               DimensionalFigureEnum.Len,
               DimensionalFigureEnum.Len,
@@ -868,7 +864,7 @@ namespace ReportLibrary2
               null
             };
 
-            UnitSet[] unitsKNm = new UnitSet[]
+            UnitSet[] unitSets = new UnitSet[]
             {
                 UnitsNm,
                 UnitsNm,
@@ -878,7 +874,7 @@ namespace ReportLibrary2
                 UnitsNm
             };
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             int progressCounter = 0;
             reportManager.OnProgressBar(true, progressCounter, 2);
@@ -932,7 +928,7 @@ namespace ReportLibrary2
                 ]
                 );
 
-            object[] col_widths = new object[] {
+            object[] figures = new object[] {
                         null,
                         DimensionalFigureEnum.Len,
                         DimensionalFigureEnum.Len,
@@ -942,7 +938,7 @@ namespace ReportLibrary2
                         null
         };
 
-            UnitSet[] unitsKNm = new UnitSet[]
+            UnitSet[] unitSets = new UnitSet[]
             {
                 UnitsNm,
                 UnitsNm,
@@ -952,7 +948,7 @@ namespace ReportLibrary2
                 UnitsNm
             };
 
-            AddUnitsColumn(ref tab, col_widths, unitsKNm);
+            AddUnitsColumn(ref tab, figures, unitSets);
 
             int progressCounter = 0;
             reportManager.OnProgressBar(true, progressCounter, 2);

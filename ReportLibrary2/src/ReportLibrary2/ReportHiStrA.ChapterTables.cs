@@ -75,32 +75,32 @@ namespace ReportLibrary2
             SetRowSpanHeader(ref table, new int[] { 2, 2, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
             // Units are given for the first eight columns only. The flag columns carry no unit.
             AddUnitsColumn(ref table, new object[] { null, null, null, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerVolume }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsKNm });
-            foreach (TemplateBase masonryMaterial in _model.Collections.Templates.Values)
+            foreach (TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (masonryMaterial.PurposeType == PurposeTypeEnum.MasonryMaterial)
+                if (template.PurposeType == PurposeTypeEnum.MasonryMaterial)
                 {
                     // The as cast gives null for a template that is marked MasonryMaterial but is
                     // not a MasonryMaterial, and the next line would then throw.
-                    MasonryMaterial masonryMaterial2 = masonryMaterial as MasonryMaterial;
+                    MasonryMaterial masonryMaterial = template as MasonryMaterial;
                     SetRow(ref table, new object[]
                     {
-                        masonryMaterial2.GetName(),
-                        masonryMaterial2.Description,
-                        masonryMaterial2.LC,
-                        masonryMaterial2.GetFm_base(),
-                        masonryMaterial2.GetTau0_base(),
-                        masonryMaterial2.GetE_base(),
-                        masonryMaterial2.GetG_base(),
-                        masonryMaterial2.w,
-                        masonryMaterial2.Malta ? "x" : "",
-                        masonryMaterial2.Giunti ? "x" : "",
-                        masonryMaterial2.Connessioni ? "x" : "",
-                        masonryMaterial2.Ricorsi ? "x" : "",
-                        masonryMaterial2.Iniezioni ? "x" : "",
-                        masonryMaterial2.Intonaco ? "x" : "",
-                        masonryMaterial2.Diatoni ? "x" : "",
-                        masonryMaterial2.Nucleo ? "x" : "",
-                        masonryMaterial2.Ristilatura ? "x" : ""
+                        masonryMaterial.GetName(),
+                        masonryMaterial.Description,
+                        masonryMaterial.LC,
+                        masonryMaterial.GetFm_base(),
+                        masonryMaterial.GetTau0_base(),
+                        masonryMaterial.GetE_base(),
+                        masonryMaterial.GetG_base(),
+                        masonryMaterial.w,
+                        masonryMaterial.Malta ? "x" : "",
+                        masonryMaterial.Giunti ? "x" : "",
+                        masonryMaterial.Connessioni ? "x" : "",
+                        masonryMaterial.Ricorsi ? "x" : "",
+                        masonryMaterial.Iniezioni ? "x" : "",
+                        masonryMaterial.Intonaco ? "x" : "",
+                        masonryMaterial.Diatoni ? "x" : "",
+                        masonryMaterial.Nucleo ? "x" : "",
+                        masonryMaterial.Ristilatura ? "x" : ""
                     });
                 }
             }
@@ -144,18 +144,18 @@ namespace ReportLibrary2
             AddMainColumn(ref table, new string[] { "", "", "", "", "", "", "", "", "", "Coeff_Fm", "Coeff_Tau", "Coeff_E", "Coeff_G" });
             SetRowSpanHeader(ref table, new int[] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1 });
             AddUnitsColumn(ref table, new object[] { null, null, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerSurface, DimensionalFigureEnum.ForcePerLen, DimensionalFigureEnum.ForcePerLen }, new UnitSet[] { UnitsNm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm });
-            foreach (TemplateBase masonryMaterial in _model.Collections.Templates.Values)
+            foreach (TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (masonryMaterial.PurposeType == PurposeTypeEnum.MasonryMaterial)
+                if (template.PurposeType == PurposeTypeEnum.MasonryMaterial)
                 {
-                    MasonryMaterial masonryMaterial2 = masonryMaterial as MasonryMaterial;
-                    float num = 0f, num2 = 0f, num3 = 0f, num4 = 0f;
+                    MasonryMaterial masonryMaterial = template as MasonryMaterial;
+                    float coeffFm = 0f, coeffTau = 0f, coeffE = 0f, coeffG = 0f;
                     // The four correction coefficients are returned through the out arguments in
                     // the order Fm, Tau, E, G. This matches the order of the last four columns.
-                    masonryMaterial2.CoefficientiCorrettivi(out num, out num2, out num3, out num4);
+                    masonryMaterial.CoefficientiCorrettivi(out coeffFm, out coeffTau, out coeffE, out coeffG);
                     // FC is derived from the knowledge level LC, so a material's FC always follows
                     // its LC.
-                    SetRow(ref table, new object[] { masonryMaterial2.GetName(), RegulationNTC08.GetFC(masonryMaterial2.LC), masonryMaterial2.FmHor, masonryMaterial2.FtmHor, masonryMaterial2.fvk0d, masonryMaterial2.Ehor, masonryMaterial2.Gd, masonryMaterial2.Gt, masonryMaterial2.Gc, num, num2, num3, num4 });
+                    SetRow(ref table, new object[] { masonryMaterial.GetName(), RegulationNTC08.GetFC(masonryMaterial.LC), masonryMaterial.FmHor, masonryMaterial.FtmHor, masonryMaterial.fvk0d, masonryMaterial.Ehor, masonryMaterial.Gd, masonryMaterial.Gt, masonryMaterial.Gc, coeffFm, coeffTau, coeffE, coeffG });
                 }
             }
             if (this.showReportLegend)
@@ -191,13 +191,13 @@ namespace ReportLibrary2
             // Every column except the three Microzonazione ones spans both header rows.
             SetRowSpanHeader(ref table, new int[] { 2, 2, 1, 1, 1, 2, 2, 2, 2, 2 });
             AddUnitsColumn(ref table, new object[] { null, "anni", DimensionalFigureEnum.Pure, DimensionalFigureEnum.Pure, DimensionalFigureEnum.Time, null, null, DimensionalFigureEnum.Time, DimensionalFigureEnum.Time, DimensionalFigureEnum.Time }, new UnitSet[] { UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm, UnitsNm });
-            foreach (SpectralResponse value2 in _model.Collections.SpectralResponses.Values)
+            foreach (SpectralResponse spectralResponse in _model.Collections.SpectralResponses.Values)
             {
                 // Only ITA2018 spectral responses are listed, and other response types are skipped
                 // without a row.
-                if (value2 is SpectralResponseITA2018)
+                if (spectralResponse is SpectralResponseITA2018)
                 {
-                    SpectralResponseITA2018 spectralResponseITA = value2 as SpectralResponseITA2018;
+                    SpectralResponseITA2018 spectralResponseITA = spectralResponse as SpectralResponseITA2018;
                     Row row = SetRow(ref table, new object[]
                     {
                         spectralResponseITA.NameSmall,
@@ -256,7 +256,7 @@ namespace ReportLibrary2
             {
                 // The cumulative sums restart on each call and cover only the modes listed in this
                 // table.
-                double[] array = new double[3] { 0.0, 0.0, 0.0 };
+                double[] cumulativeMass = new double[3] { 0.0, 0.0, 0.0 };
                 // NumOfEigenModes is a member field, so this call overwrites whatever value it
                 // held before.
                 NumOfEigenModes = modalAnalysesExecuted.First().Value.NumberOfEigenModes;
@@ -268,10 +268,10 @@ namespace ReportLibrary2
                     DBModelManager.dbOutputManager.GetModalValues(modalAnalysesExecuted.First().Key, i, out me);
                     // The running sums give the cumulative excited-mass columns. Modes at 60%, 25%
                     // and 10% in X give ΣMx of 60, 85 and 95.
-                    array[0] += me.Mx_pcent;
-                    array[1] += me.My_pcent;
-                    array[2] += me.Mz_pcent;
-                    SetRow(ref table, new object[] { i, me.Tn, me.Fn, me.Wn, me.Gammax, me.Gammay, me.Gammaz, me.Massax, me.Mx_pcent, me.Massay, me.My_pcent, me.Massaz, me.Mz_pcent, array[0], array[1], array[2], me.MtotX, me.MtotY, me.MtotZ });
+                    cumulativeMass[0] += me.Mx_pcent;
+                    cumulativeMass[1] += me.My_pcent;
+                    cumulativeMass[2] += me.Mz_pcent;
+                    SetRow(ref table, new object[] { i, me.Tn, me.Fn, me.Wn, me.Gammax, me.Gammay, me.Gammaz, me.Massax, me.Mx_pcent, me.Massay, me.My_pcent, me.Massaz, me.Mz_pcent, cumulativeMass[0], cumulativeMass[1], cumulativeMass[2], me.MtotX, me.MtotY, me.MtotZ });
                 }
             }
             if (this.showReportLegend)
@@ -419,7 +419,7 @@ namespace ReportLibrary2
             Table table = CreateTab(cols, "Parametri del convoglio", "StileTab", "TitoloTab");
             AddMainColumn(ref table, new string[] { "Item", "Condizione", "Destinazione", "Direzione", "X", "Y", "L", "W", "Valore", "Ψ" + Sub("0"), "Ψ" + Sub("1"), "Ψ" + Sub("2") });
             AddUnitsColumn(ref table, new object[] { null, null, null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.ForcePerSurface, null, null, null }, SetUnitSetColumn(UnitsKNm, cols));
-            int num = 0;
+            int count = 0;
             // The selected vehicle load is looked up by index in the definition's list. The
             // template is then matched when its name is contained in that string, not when it is
             // equal to it.
@@ -430,19 +430,19 @@ namespace ReportLibrary2
             LoadTemplate loadTemplate = (LoadTemplate)_model.Collections.Templates.Values.Where((TemplateBase x) => x.PurposeType == PurposeTypeEnum.VehicleLoad && vehicleLoadName.Contains(x.Name)).First();
             // The progress bar is reset to zero here with the item count as its maximum. It is
             // then advanced once per item row.
-            reportManager.OnProgressBar(true, num, loadTemplate.LoadtemplateItemList.Count(), "");
+            reportManager.OnProgressBar(true, count, loadTemplate.LoadtemplateItemList.Count(), "");
             Row row = SetRow(ref table, new object[] { loadTemplate.Name + " - " + loadTemplate.Description + " - Φ = " + loadTemplate.DynamicCoefficient.ToString() });
             // The heading row names the template and its dynamic coefficient Φ and spans all 12
             // columns.
-            SetColSpanDataRow(ref row, new int[] { 12, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
-            foreach (LoadTemplateItem value in loadTemplate.LoadtemplateItemList.Values)
+            SetColSpanDataRow(ref row, new int[] { cols, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
+            foreach (LoadTemplateItem item in loadTemplate.LoadtemplateItemList.Values)
             {
                 // A destination id that is not among the combination coefficients is shown as
                 // "Custom". A negative Ψ value is printed as "-", not as a number. A load
                 // condition id missing from LoadConditions makes the indexer throw.
-                object[] data = new object[] { value.Name, _model.Collections.LoadConditions[value.IdLoadCondition].Name, _model.Collections.CombinationCoefficients.ContainsKey(value.IdUseDestination) ? _model.Collections.CombinationCoefficients[value.IdUseDestination].Name : "Custom", value.LoadDirection, value.X, value.Y, value.Length, value.Width, value.LoadValue, (value.Psi0 >= 0f) ? ((object)value.Psi0) : "-", (value.Psi1 >= 0f) ? ((object)value.Psi1) : "-", (value.Psi2 >= 0f) ? ((object)value.Psi2) : "-" };
+                object[] data = new object[] { item.Name, _model.Collections.LoadConditions[item.IdLoadCondition].Name, _model.Collections.CombinationCoefficients.ContainsKey(item.IdUseDestination) ? _model.Collections.CombinationCoefficients[item.IdUseDestination].Name : "Custom", item.LoadDirection, item.X, item.Y, item.Length, item.Width, item.LoadValue, (item.Psi0 >= 0f) ? ((object)item.Psi0) : "-", (item.Psi1 >= 0f) ? ((object)item.Psi1) : "-", (item.Psi2 >= 0f) ? ((object)item.Psi2) : "-" };
                 SetRow(ref table, data);
-                reportManager.OnProgressBar(false, ++num, loadTemplate.LoadtemplateItemList.Count(), "");
+                reportManager.OnProgressBar(false, ++count, loadTemplate.LoadtemplateItemList.Count(), "");
             }
             if (this.showReportLegend)
             {

@@ -105,42 +105,42 @@ namespace ReportLibrary2
 			reportManager.OnProgressBar(true, count, LoadCombinationCount, "");
 			foreach (var item in _model.Collections.LoadCombinations.Values)
 			{
-				// b marks the first sub-combination row of a combination. Only that row carries
+				// isFirstRow marks the first sub-combination row of a combination. Only that row carries
 				// name, description and limit state, with a row span equal to the sub-combination
 				// count, so the merged cells cover the following rows; later rows put empty cells
 				// in those positions and span 1.
-				var b = true;
+				var isFirstRow = true;
 				var subCombinationCount = item.NumSubCombination();
 				for (int i = 0; i < subCombinationCount; i++)
 				{
 					// SubCombo is numbered from 1 for display, while i indexes the coefficient
 					// rows from 0.
-					var row = new List<object>(new object[] { b ? item.Name : "", b ? item.Description : "",b? LimitStateMethods.LimitStateEnumToLimitStateString(item.LimitState) : "", i + 1 });
-					var mergedRows = new List<int>(new int[] { b ? subCombinationCount : 1, b ? subCombinationCount : 1, b ? subCombinationCount : 1, 1 });
+					var row = new List<object>(new object[] { isFirstRow ? item.Name : "", isFirstRow ? item.Description : "",isFirstRow? LimitStateMethods.LimitStateEnumToLimitStateString(item.LimitState) : "", i + 1 });
+					var mergedRows = new List<int>(new int[] { isFirstRow ? subCombinationCount : 1, isFirstRow ? subCombinationCount : 1, isFirstRow ? subCombinationCount : 1, 1 });
 
-					foreach (var LoadCondition in LoadConditions.Values)
+					foreach (var loadCondition in LoadConditions.Values)
 					{
 						// Each coefficient row is looked up by condition name, so every load
 						// condition is expected to have a column in every sub-combination row of
 						// the combination.
-						var y = (CombinationCoefficientData)item.Coefficient.Rows[i][LoadCondition.Name];
-						var x = LoadTemplateManager.GetCoefficient(LoadCondition, y);
+						var coefficientData = (CombinationCoefficientData)item.Coefficient.Rows[i][loadCondition.Name];
+						var coefficient = LoadTemplateManager.GetCoefficient(loadCondition, coefficientData);
 						// A coefficient such as "Psi2" becomes "Ψ" followed by a subscript 2: the
 						// character right after the first "i" is wrapped with Sub, and the text
 						// "Psi" is then replaced. The subscript is applied before the replacement
 						// because "Ψ" contains no "i" to search for.
-						if (x.Contains("Psi"))
+						if (coefficient.Contains("Psi"))
 						{
-							var i2 = x.IndexOf("i");
-							x = StringUti.ReplaceAt(x, i2 + 1, 1, Sub(x[i2 + 1].ToString()));
-							x = x.Replace("Psi", "Ψ");
+							var i2 = coefficient.IndexOf("i");
+							coefficient = StringUti.ReplaceAt(coefficient, i2 + 1, 1, Sub(coefficient[i2 + 1].ToString()));
+							coefficient = coefficient.Replace("Psi", "Ψ");
 						}
-						row.Add(x);
+						row.Add(coefficient);
 						mergedRows.Add(1);
 					}
 					var rowStyle = SetRow(ref t, row.ToArray());
 					SetRowSpanDataRow(ref rowStyle, mergedRows.ToArray());
-					b = false;
+					isFirstRow = false;
 				}
 				reportManager.OnProgressBar(false, count += 1, LoadCombinationCount, "");
 			}
@@ -211,21 +211,21 @@ namespace ReportLibrary2
 			{
 				int count = 0;
 				reportManager.OnProgressBar(true, count, ModeljointCount, "");
-				var b = true;
+				var isFirstRow = true;
 				foreach (ModelPoint point in _model.Collections.ModelPoints.Collection.Values)
 				{
 					// Every model point is listed under every analysis. "Attivo" shows "-" when
 					// the analysis has no entry for that point. Info is filled only for node
 					// points whose description is longer than the generated "Point in (...). "
 					// prefix, and shows the description with that prefix removed.
-					object[] row = new object[] { b ? analysis.Name : "", point.Key,
+					object[] row = new object[] { isFirstRow ? analysis.Name : "", point.Key,
 								analysis.ActiveModelPoints.ContainsKey(point.Key) ? analysis.ActiveModelPoints[point.Key] ? "Si" : "No" : "-", point.GetElement(), point.GetPosition() + " at " + point.Point.ToString(), point.elementType == ElementTypeEnum.Node && point.Description.Length > ("Point in (" + point.Point.ToString() + "). ").Length ? point.Description.Replace("Point in (" + point.Point.ToString() + "). ", "") :"-"};
 
 					var rowStyle = SetRow(ref t, row);
 					// The analysis-name cell spans one row for every model point, matching the
 					// rows written under the analysis.
-					SetRowSpanDataRow(ref rowStyle, new[] { b ? _model.Collections.ModelPoints.Collection.Count : 1, 1, 1, 1, 1, 1 });
-					b = false;
+					SetRowSpanDataRow(ref rowStyle, new[] { isFirstRow ? _model.Collections.ModelPoints.Collection.Count : 1, 1, 1, 1, 1, 1 });
+					isFirstRow = false;
 					reportManager.OnProgressBar(false, count += 1, ModeljointCount, "");
 				}
 			}
@@ -256,8 +256,7 @@ namespace ReportLibrary2
 			// Only Carico (acceleration) and the two displacement columns carry units; the null
 			// entries are dimensionless or text columns.
 			var unitNames = new object[] { null, null, DimensionalFigureEnum.Acceleration, DimensionalFigureEnum.Len, null, null, null, null, null, null, null, null, null, DimensionalFigureEnum.Len, null, null };
-			var unitSetColumn = SetUnitSetColumn(UnitsKNcm, pc);
-			AddUnitsColumn(ref t, unitNames, unitSetColumn);
+			AddUnitsColumn(ref t, unitNames, SetUnitSetColumn(UnitsKNcm, pc));
 			int count = 0;
 			reportManager.OnProgressBar(true, count, AnalysisCount, "");
 			foreach (Analysis item in _model.Collections.Analyses.Values)
@@ -265,33 +264,33 @@ namespace ReportLibrary2
 				object[] row = new object[] { item.Name, "-", "-", "-", "-", "-", "-", "-", "-", "-", "-", "-", "-", "-", "-", "-" };
 				if (item.AnalysisTypeEnum != TypeAnalysisEnum.Modal)
 				{
-					string c = "";
-					foreach (LoadFunctionItem k in _model.Collections.LoadFunctionItems.Values)
+					string loadFunction = "";
+					foreach (LoadFunctionItem loadFunctionItem in _model.Collections.LoadFunctionItems.Values)
 					{
-						if (k.loadFunctionKey == item.LoadFunctionKey)
+						if (loadFunctionItem.loadFunctionKey == item.LoadFunctionKey)
 						{
 							// The load function is listed as "(pseudoTime;multiplier) " pairs, in
 							// collection order, for every item whose key matches this analysis, so
 							// an analysis with no matching items shows an empty cell.
-							c += "(" + k.pseudoTime + ";" + k.multiplier + ") ";
+							loadFunction += "(" + loadFunctionItem.pseudoTime + ";" + loadFunctionItem.multiplier + ") ";
 						}
 					}
 
 					// Without line search the five line-search cells (method, tolerance,
 					// iterations, eta max, eta min) stay "-"; only the convergence cells and the
 					// load function are filled.
-					object[] d = new object[] { "-", "-", "-", "-", "-", item.ConvergenceTolerance, item.maxU, item.ConvergenceCriteria, c };
+					object[] trailingCells = new object[] { "-", "-", "-", "-", "-", item.ConvergenceTolerance, item.maxU, item.ConvergenceCriteria, loadFunction };
 					if (ReflectUti.ToText(item.Method).Contains("LineSearch"))
 					{
-						d = new object[] { item.GetMethodToString(false), item.LineSearchTolerance, item.LineSearchMaxIterations, item.LineSearchMaxEta, item.LineSearchMinEta, item.ConvergenceTolerance, item.maxU, item.ConvergenceCriteria, c };
+						trailingCells = new object[] { item.GetMethodToString(false), item.LineSearchTolerance, item.LineSearchMaxIterations, item.LineSearchMaxEta, item.LineSearchMinEta, item.ConvergenceTolerance, item.maxU, item.ConvergenceCriteria, loadFunction };
 
 					}
 
 					// For non-modal analyses the row is rebuilt as seven control and strategy
-					// cells plus the nine cells in d, which makes 16 cells to match pc. Force
+					// cells plus the nine cells in trailingCells, which makes 16 cells to match pc. Force
 					// control shows the load multiplier and "-" for displacement; displacement
 					// control does the reverse.
-					row = Enumerable.Concat(new object[] { item.Name, item.ForceControl ? "F" : "S", item.ForceControl ? (object)item.Mult : "-", item.ForceControl ? "-" : (object)item.TargetDisplacement, item.IntegrationMethod, ReflectUti.ToText(item.Method).Contains("Standard") ? "Standard NR" : "Modified NR", item.MaxIterations }, d).ToArray();
+					row = Enumerable.Concat(new object[] { item.Name, item.ForceControl ? "F" : "S", item.ForceControl ? (object)item.Mult : "-", item.ForceControl ? "-" : (object)item.TargetDisplacement, item.IntegrationMethod, ReflectUti.ToText(item.Method).Contains("Standard") ? "Standard NR" : "Modified NR", item.MaxIterations }, trailingCells).ToArray();
 				}
 				else
 				{
@@ -479,24 +478,22 @@ namespace ReportLibrary2
 			reportManager.OnProgressBar(true, count, _model.Collections.Quads.Count, "");
 			foreach (var q in _model.Collections.Quads.Values)
 			{
-				var ns = q.getNodes();
+				var nodes = q.getNodes();
 				// Quads that do not return exactly four nodes are skipped, with no row written,
 				// but they still advance the progress bar.
-				if (ns.Count == 4)
+				if (nodes.Count == 4)
 				{
-					Vector3[] pns = new Vector3[4], d = new Vector3[4];
+					Vector3[] nodePoints = new Vector3[4], d = new Vector3[4];
 					for (int i = 0; i < 4; i++)
 					{
-						var n = ns[i];
-
-						pns[i] = n.Point;
+						nodePoints[i] = nodes[i].Point;
 					}
 
 					// Displacements are taken at factor 1 from the current node positions, in the
-					// same order as the returned nodes, so d[i] belongs to ns[i].
-					d = q.DisplacementsCurrent(1f, pns);
+					// same order as the returned nodes, so d[i] belongs to nodes[i].
+					d = q.DisplacementsCurrent(1f, nodePoints);
 
-					SetRow(ref t, new object[] { q.Key, ns[0].Key, d[0].X, d[0].Y, d[0].Z, ns[1].Key, d[1].X, d[1].Y, d[1].Z, ns[2].Key, d[2].X, d[2].Y, d[2].Z, ns[3].Key, d[3].X, d[3].Y, d[3].Z });
+					SetRow(ref t, new object[] { q.Key, nodes[0].Key, d[0].X, d[0].Y, d[0].Z, nodes[1].Key, d[1].X, d[1].Y, d[1].Z, nodes[2].Key, d[2].X, d[2].Y, d[2].Z, nodes[3].Key, d[3].X, d[3].Y, d[3].Z });
 				}
 				reportManager.OnProgressBar(false, count += 1, _model.Collections.Quads.Count, "");
 			}

@@ -68,7 +68,7 @@ namespace ReportLibrary2
 
             foreach (Quad q in _model.Collections.Quads.Values)
             {
-                bool istrue = true;
+                bool isFirstRow = true;
 
                 // Each edge j may have several interfaces; each becomes its own row, and the edge
                 // number shown starts at 1.
@@ -78,7 +78,7 @@ namespace ReportLibrary2
                     {
 
                         // Ids that resolve to no interface produce no row.
-                        Interface inter = ((Interface)_model.Collections.Interfaces.Get(i)).GetAs<Interface>();
+                        Interface inter = _model.Collections.Interfaces.Get(i).GetAs<Interface>();
                         if (inter == null)
                             continue;
 
@@ -90,11 +90,11 @@ namespace ReportLibrary2
                         // Only the first row of a quad gets row spans; the spans are the quad's
                         // interface count on the first column and 1 elsewhere, so later rows line
                         // up under a single quad cell.
-                        if (istrue)
+                        if (isFirstRow)
                         {
                             SetRowSpanDataRow(ref row, q.GetNumOfInterfaces(), 1, 1, 1, 1, 1, 1, 1, 1);
                         }
-                        istrue = false;
+                        isFirstRow = false;
                     }
                 }
                 reportManager.OnProgressBar(false, ++count, _model.Collections.Quads.Count, "");
@@ -272,7 +272,7 @@ namespace ReportLibrary2
                         break;
                 }
 
-                var trow = SetRow(ref tab, row.ToArray());
+                SetRow(ref tab, row.ToArray());
 
                 reportManager.OnProgressBar(false, ++count, TrussCount, "");
             }
@@ -489,14 +489,12 @@ namespace ReportLibrary2
             AddMainColumn(ref tab, ColArray.ToArray());
 
             // Displacements here use kN-cm units, while the other tables use kN-m.
-            UnitSet[] ColArrayUnit = SetUnitSetColumn(UnitsKNcm, ncol);
+            AddUnitsColumn(ref tab, UolArray.ToArray(), SetUnitSetColumn(UnitsKNcm, ncol));
 
-            AddUnitsColumn(ref tab, UolArray.ToArray(), ColArrayUnit);
-
-            double[] fArray = null;
-            double[] wArray = null;
-            double[] w_oldArray = null;
-            double[,] wvArray = null;
+            double[] displacements = null;
+            double[] forces = null;
+            double[] loadMultipliers = null;
+            double[,] pointDisplacements = null;
 
             AnalysisState analisyState = ((AnalysisState)currentAn[0]);
             
@@ -514,42 +512,42 @@ namespace ReportLibrary2
             int count = 0;
             reportManager.OnProgressBar(true, count, ModeljointCount, "");
 
-            int count_i = 0;
+            int pointIndex = 0;
             bool wvEnabled = true;
 
 
             foreach (ModelPoint p in _model.Collections.ModelPoints.Collection.Values)
             {
 
-                // fArray and wArray are refreshed for each point; after the loop wArray holds the
+                // displacements and forces are refreshed for each point; after the loop forces holds the
                 // last point's series, which is reused as the load column.
                 DBModelManager.dbOutputManager.GetPushOverDataFromDB(analisyState.AnalysisKey, analisyState.Combination,
-                    p.Key, direction, out fArray, out wArray);
+                    p.Key, direction, out displacements, out forces);
 
                 // A point whose force and displacement arrays are missing, empty or of different
                 // length turns the body off for all points, since one missing column would
                 // misalign the rows.
-                if (wvEnabled && wArray != null && wArray.Length > 0 && fArray != null && wArray.Length == fArray.Length)
+                if (wvEnabled && forces != null && forces.Length > 0 && displacements != null && forces.Length == displacements.Length)
                 {
-                    if (wvArray == null)
-                        wvArray = new double[fArray.Length, _model.Collections.ModelPoints.Count];
+                    if (pointDisplacements == null)
+                        pointDisplacements = new double[displacements.Length, _model.Collections.ModelPoints.Count];
 
-                    if (w_oldArray == null)
-                        w_oldArray = new double[wArray.Length];
+                    if (loadMultipliers == null)
+                        loadMultipliers = new double[forces.Length];
 
                     // Both series are shifted so the first step is zero, giving increments from
                     // the start state, e.g. 10.5, 11.0, 12.2 become 0, 0.5, 1.7.
-                    double w_0 = fArray[0];
-                    double w_v0 = wArray[0];
+                    double displacementStart = displacements[0];
+                    double forceStart = forces[0];
 
-                    for (int i = 0; i < wArray.Length; i++)
+                    for (int i = 0; i < forces.Length; i++)
                     {
-                        wArray[i] = wArray[i] - w_v0;
-                        wvArray[i, count_i] = fArray[i] - w_0;
+                        forces[i] = forces[i] - forceStart;
+                        pointDisplacements[i, pointIndex] = displacements[i] - displacementStart;
 
                         // The multiplier is the shifted load divided by fo and rounded to 4
                         // decimals; with fo 200 and load 1.7 it is 0.0085.
-                        w_oldArray[i] = Math.Round(wArray[i] / fo, 4);
+                        loadMultipliers[i] = Math.Round(forces[i] / fo, 4);
                     }
                 }
                 else
@@ -558,7 +556,7 @@ namespace ReportLibrary2
                 }
 
                 reportManager.OnProgressBar(false, ++count, ModeljointCount, "");
-                count_i++;
+                pointIndex++;
             }
 
 
@@ -567,10 +565,10 @@ namespace ReportLibrary2
 
             // The table body is written only if every control point returned push-over data of
             // equal length; otherwise just the header and legend are emitted.
-            if (wvEnabled && wArray != null && wvArray != null)
+            if (wvEnabled && forces != null && pointDisplacements != null)
             {
                 count = 0;
-                reportManager.OnProgressBar(true, count, wArray.Length, "");
+                reportManager.OnProgressBar(true, count, forces.Length, "");
 
                 // Rows run from step 0 up to the step count held in currentAn[2], so that value
                 // must be less than the length of the push-over arrays or indexing fails.
@@ -578,18 +576,18 @@ namespace ReportLibrary2
                 {
                     // Columns per row: step, load multiplier, applied load, then one displacement
                     // per control point, matching the header built above.
-                    var row = new List<object> { i, w_oldArray[i], wArray[i] };
+                    var row = new List<object> { i, loadMultipliers[i], forces[i] };
 
-                    for (int j = 0; j < wvArray.GetLength(1); j++)
+                    for (int j = 0; j < pointDisplacements.GetLength(1); j++)
                     {
-                        row.Add(wvArray[i, j]);
+                        row.Add(pointDisplacements[i, j]);
                     }
 
 
                     SetRow(ref tab, row
                             .ToArray());
 
-                    reportManager.OnProgressBar(false, ++count, wArray.Length, "");
+                    reportManager.OnProgressBar(false, ++count, forces.Length, "");
                 }
             }
 
@@ -732,11 +730,11 @@ namespace ReportLibrary2
         // ###############################################################################
 
         // Per la creare la tabella vuota
-        private Table CreateTab(int c, string title, string tabStyle, string titleStyle)
+        private Table CreateTab(int columnCount, string title, string tabStyle, string titleStyle)
         {
 
-            Column[] cols = new Column[c];
-            for (int i = 0; i < c; i++)
+            Column[] cols = new Column[columnCount];
+            for (int i = 0; i < columnCount; i++)
                 cols[i] = new Column();
 
             return new Table(this, cols) { text = title, style = tabStyle, titleStyle = titleStyle };
@@ -807,15 +805,15 @@ namespace ReportLibrary2
         // Per appendere una o più righe
         private Row SetRow(ref Table t, params object[] colArray)
         {
-            // Decimal places per column persist in nd across calls; they are reset to 3 for every
+            // Decimal places per column persist in decimalPlaces across calls; they are reset to 3 for every
             // column whenever the row width differs from the last setting, so SetDecimalNumRow
             // only holds while rows keep the same column count.
-            if (nd == null || nd.Count() != colArray.Count())
+            if (decimalPlaces == null || decimalPlaces.Count() != colArray.Count())
             {
-                nd = new int[colArray.Count()];
-                for (int i = 0; i < nd.Count(); i++)
+                decimalPlaces = new int[colArray.Count()];
+                for (int i = 0; i < decimalPlaces.Count(); i++)
                 {
-                    nd[i] = 3;
+                    decimalPlaces[i] = 3;
                 }
             }
 
@@ -833,19 +831,19 @@ namespace ReportLibrary2
                         // before rounding, e.g. 2.34567 with factor 1 and 3 decimals becomes
                         // 2.346.
                         colArray[i] = (double)colArray[i] * (float)t.columns[i].unit;
-                        colArray[i] = Math.Round((double)colArray[i] * Math.Pow(10, nd[i])) / (Math.Pow(10, nd[i]));
+                        colArray[i] = Math.Round((double)colArray[i] * Math.Pow(10, decimalPlaces[i])) / (Math.Pow(10, decimalPlaces[i]));
                     }
                     else if (colArray[i] is float)
                     {
-                        colArray[i] = (float)((float)colArray[i] * (float)t.columns[i].unit);
-                        colArray[i] = Math.Round((float)colArray[i] * Math.Pow(10, nd[i])) / (Math.Pow(10, nd[i]));
+                        colArray[i] = (float)colArray[i] * (float)t.columns[i].unit;
+                        colArray[i] = Math.Round((float)colArray[i] * Math.Pow(10, decimalPlaces[i])) / (Math.Pow(10, decimalPlaces[i]));
                     }
                     else if (colArray[i] is int)
                     {
                         // Integers in a unit column are converted and rounded too, so they end up
                         // as double values.
-                        colArray[i] = (float)((int)colArray[i] * (float)t.columns[i].unit);
-                        colArray[i] = Math.Round((float)colArray[i] * Math.Pow(10, nd[i])) / (Math.Pow(10, nd[i]));
+                        colArray[i] = (int)colArray[i] * (float)t.columns[i].unit;
+                        colArray[i] = Math.Round((float)colArray[i] * Math.Pow(10, decimalPlaces[i])) / (Math.Pow(10, decimalPlaces[i]));
                         
                     }
                 }
@@ -864,12 +862,12 @@ namespace ReportLibrary2
             return row;
         }
 
-        private void SetDecimalNumRow(params int[] _nd)
+        private void SetDecimalNumRow(params int[] decimals)
         {
-            nd = new int[_nd.Count()];
-            for (int i = 0; i < nd.Count(); i++)
+            decimalPlaces = new int[decimals.Count()];
+            for (int i = 0; i < decimalPlaces.Count(); i++)
             {
-                nd[i] = _nd[i];
+                decimalPlaces[i] = decimals[i];
             }
         }
 
@@ -912,14 +910,14 @@ namespace ReportLibrary2
 
         private UnitSet[] SetUnitSetColumn(UnitSet unitSet, int ncol)
         {
-            var UnitSet = new List<UnitSet>();
+            var unitSets = new List<UnitSet>();
 
             for (int u = 0; u < ncol; u++)
             {
-                UnitSet.Add(unitSet);
+                unitSets.Add(unitSet);
             }
 
-            return UnitSet.ToArray();
+            return unitSets.ToArray();
         }
 
         private bool Debug()

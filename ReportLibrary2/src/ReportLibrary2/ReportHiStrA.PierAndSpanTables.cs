@@ -487,7 +487,7 @@ namespace ReportLibrary2
                 // seven compression cells. κ and μ are shown only for the Claw curve and Gt/Gc
                 // only for other curves. So within a block, κ/μ and G are mutually exclusive. μ
                 // shows "∞" when the ductility flag is set instead of a number.
-                object[] obj = {
+                object[] cells = {
                 mat.GetName(),
                 mat.w,
                 mat.Ehor,
@@ -511,7 +511,7 @@ namespace ReportLibrary2
                 // "-", and only name, weight, modulus and the two curve-type cells stay readable.
                 if (mat.TensileCurveType == HystereticTensileCurveTypeEnum.Null && mat.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Null)
                 {
-                    obj = new object[] {
+                    cells = new object[] {
                 mat.GetName(),
                 mat.w,
                 mat.Ehor,
@@ -538,7 +538,7 @@ namespace ReportLibrary2
                     // curve type itself and stays visible. These bounds must track the 17-column
                     // layout built above.
                     for (int p = 11; p <= 16; p++)
-                        obj[p] = "-";
+                        cells[p] = "-";
                 }
                 else if (mat.TensileCurveType == HystereticTensileCurveTypeEnum.Null && mat.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.Null)
                 {
@@ -546,9 +546,9 @@ namespace ReportLibrary2
                     // after the tensile curve type (σyt through βt). Index 3 keeps the curve type.
                     // A column inserted before index 10 shifts both ranges.
                     for (int p = 4; p <= 9; p++)
-                        obj[p] = "-";
+                        cells[p] = "-";
                 }
-                SetRow(ref table, obj);
+                SetRow(ref table, cells);
                 reportManager.OnProgressBar(false, ++i, MasonryMaterialCount);
             }
         }

@@ -177,7 +177,7 @@ namespace ReportLibrary2
         /// Load, after the dictionary, selected tables, wizard and unit sets are assigned, so
         /// anything Load triggers can already use them.
         /// </summary>
-        public ReportHiStrA(Model model, String template, Dictionary<string, object> dict, List<ReportTableEnum> _tableselected, ReportManager _reportManager, Boolean FirstOutputTab = false, List<object[]> EnvelopeList = null, int EnvelopIndex = -1, bool GeoAddOn = false, object[] _currentAn = null) : base((String)null)
+        public ReportHiStrA(Model model, String template, Dictionary<string, object> dict, List<ReportTableEnum> _tableselected, ReportManager _reportManager, Boolean FirstOutputTab = false, List<object[]> EnvelopeList = null, int EnvelopIndex = -1, bool GeoAddOn = false, object[] _currentAn = null) : base(null)
         {
             _model = model;
             this.dict = dict;
@@ -329,33 +329,33 @@ namespace ReportLibrary2
             NodeCount = _model.Collections.Nodes.Count;
             // One pass over all templates sorts the material counts by PurposeType; a template
             // counts for at most one material kind, since the kinds are exclusive.
-            foreach (TemplateBase in_ in _model.Collections.Templates.Values)
+            foreach (TemplateBase template in _model.Collections.Templates.Values)
             {
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.MasonryMaterial)
                 {
                     MasonryMaterialCount += 1;
                     // The cast is valid on the assumption that every Mur template is a
                     // MasonryMaterial; one masonry material with ortpf set is enough to mark the
                     // whole model.
-                    if (((MasonryMaterial)in_).ortpf) someMasonryMaterialOrto = true;
+                    if (((MasonryMaterial)template).ortpf) someMasonryMaterialOrto = true;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.SteelMaterial)
                 {
                     SteelMaterialCount += 1;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.GeotecnicalMaterial)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.GeotecnicalMaterial)
                 {
                     GeotecnicalMaterialCount += 1;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ElasticMaterial)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.ElasticMaterial)
                 {
                     ElasticMaterialCount += 1;
                 }
 
-                if (in_.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.FiberMaterial)
+                if (template.PurposeType == UtilityLibrary.Tipi.PurposeTypeEnum.FiberMaterial)
                 {
                     FiberMaterialCount += 1;
                 }
@@ -409,15 +409,15 @@ namespace ReportLibrary2
                 return null;
             }
 
-            String sturmi = valobj as String;
-            if (sturmi != null) { return sturmi; }
+            String text = valobj as String;
+            if (text != null) { return text; }
             if (valobj is int) { return ((int)valobj).ToString(); }
             if (valobj is float) { return ((float)valobj).ToString(); }
             if (valobj is double) { return ((double)valobj).ToString(); }
             return null;
         }
 
-        int[] nd;
+        int[] decimalPlaces;
 
         /// <summary>
         /// Seleziona condizione
