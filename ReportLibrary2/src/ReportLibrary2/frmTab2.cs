@@ -116,11 +116,11 @@ namespace ReportLibrary2
             // GroupObjects with at least one element key.
             foreach (TemplateBase template in _model.Collections.Templates.Values.Where(x => x.PurposeType == PurposeTypeEnum.GLOBALRIGIDSLAVECOLUMN))
             {
-                GroupObjects g = template as GroupObjects;
-                if (g.ElementKeys[0].Value == ElementTypeEnum.Node)
+                GroupObjects nodeGroup = template as GroupObjects;
+                if (nodeGroup.ElementKeys[0].Value == ElementTypeEnum.Node)
                 {
                     ToolStripItem group = this.nodiToolStripMenuItem.DropDownItems.Add(template.Name);
-                    group.Tag = g;
+                    group.Tag = nodeGroup;
                     (group as ToolStripMenuItem).CheckOnClick = true;
                     (group as ToolStripMenuItem).MouseEnter += ToolStripMenuItem_MouseEnter2;
                     (group as ToolStripMenuItem).MouseLeave += ToolStripMenuItem_MouseLeave2;
@@ -522,9 +522,9 @@ namespace ReportLibrary2
         /// </summary>
         private void PopulateComboboxAnalysis()
         {
-            CBoxItem mi = new CBoxItem("All", null);
+            CBoxItem comboItem = new CBoxItem("All", null);
             analisysCombo.Items.Clear();
-            analisysCombo.Items.Add((object)mi);
+            analisysCombo.Items.Add(comboItem);
             analisysCombo.SelectedIndex = 0;
 
             if (analysis.Count > 0)
@@ -540,8 +540,8 @@ namespace ReportLibrary2
                             string name = an.GetName(loadCombinations, state.Combination);
                             AnalysisState astate = new AnalysisState();
                             astate.CopyFrom(state);
-                            mi = new CBoxItem(name, astate);
-                            analisysCombo.Items.Add((object)mi);
+                            comboItem = new CBoxItem(name, astate);
+                            analisysCombo.Items.Add(comboItem);
                         }
                     }
                 }
@@ -712,15 +712,13 @@ namespace ReportLibrary2
             {
                 if (tn.Checked && tn.Tag != null)
                 {
-                    object[] obj = (object[])tn.Tag;
-                    AlsSteps.Add(obj);
+                    AlsSteps.Add((object[])tn.Tag);
                 }
                 foreach (TreeNode tn1 in tn.Nodes)
                 {
                     if (tn1.Checked && tn1.Tag != null)
                     {
-                        object[] obj = (object[])tn1.Tag;
-                        AlsSteps.Add(obj);
+                        AlsSteps.Add((object[])tn1.Tag);
                     }
                 }
             }
@@ -932,9 +930,9 @@ namespace ReportLibrary2
                 // The output tree's root is written separately, so the loop below starts at its
                 // children. This produces the same leading flag position the reader expects.
                 if (treeViewOutput.Nodes[0].Checked)
-                    writer.Write($"{Conversions.ToString("1")};");
+                    writer.Write("1;");
                 else
-                    writer.Write($"{Conversions.ToString("0")};");
+                    writer.Write("0;");
 
                 WriteCSVNodeChecked(this.treeViewOutput.Nodes[0].Nodes, writer);
                 writer.WriteLine("");
@@ -952,11 +950,11 @@ namespace ReportLibrary2
             {
                 if (n.Checked)
                 {
-                    writer.Write($"{Conversions.ToString("1")};");
+                    writer.Write("1;");
                 }
                 else
                 {
-                    writer.Write($"{Conversions.ToString("0")};");
+                    writer.Write("0;");
                 }
             }
             foreach (TreeNode n in Nodes)
@@ -1068,7 +1066,7 @@ namespace ReportLibrary2
         /// </summary>
         private void AddTreeNode(string AnName, AnalysisState ans, int LSstep, string lsd, SeismicVulnerabilityItem ls = null, bool Capacity = true, bool Custom = false, bool _checked = true)
         {
-            bool same = true;
+            bool isNew = true;
             // The non-short-circuit | evaluates both operands. The result is the same as with ||.
             if (lsd != "" && (ls != null | Custom))
             {
@@ -1081,12 +1079,12 @@ namespace ReportLibrary2
                 {
                     if (tn1.Text == tn.Text)
                     {
-                        same = false;
+                        isNew = false;
                         nodeIndex = tn1.Index;
                         break;
                     }
                 }
-                if (same)
+                if (isNew)
                 {
                     this.treeViewAnalysis.Nodes[0].Checked = _checked;
                     this.treeViewAnalysis.Nodes[0].Nodes.Add(tn);
@@ -1112,16 +1110,16 @@ namespace ReportLibrary2
                 else
                     tnchild.Tag = CreateDescriptorAtLimitState(ans, ls, Capacity);
                 tnchild.Checked = _checked;
-                same = true;
+                isNew = true;
                 foreach (TreeNode tn1 in this.treeViewAnalysis.Nodes[0].Nodes[nodeIndex].Nodes)
                 {
                     if (tn1.Text == tnchild.Text)
                     {
-                        same = false;
+                        isNew = false;
                         break;
                     }
                 }
-                if (same)
+                if (isNew)
                 {
                     this.treeViewAnalysis.Nodes[0].Nodes[nodeIndex].Nodes.Add(tnchild);
                     this.treeViewAnalysis.Nodes[0].Nodes[nodeIndex].Checked = _checked;
@@ -1141,16 +1139,16 @@ namespace ReportLibrary2
                 tn.Text = AnName + " (" + step + ": " + LSstep.ToString() + ")";
                 tn.Tag = CreateDescriptorAtLimitState(ans, svi, true);
                 tn.Checked = _checked;
-                same = true;
+                isNew = true;
                 foreach (TreeNode tn1 in this.treeViewAnalysis.Nodes[0].Nodes)
                 {
                     if (tn1.Text == tn.Text)
                     {
-                        same = false;
+                        isNew = false;
                         break;
                     }
                 }
-                if (same)
+                if (isNew)
                 {
                     this.treeViewAnalysis.Nodes[0].Nodes.Add(tn);
                     this.treeViewAnalysis.Nodes[0].Checked = _checked;
@@ -1218,11 +1216,11 @@ namespace ReportLibrary2
             else
             {
                 AnalysisState ans = (analisysCombo.SelectedItem as CBoxItem).Tag as AnalysisState;
-                Analysis aus = analysis[ans.AnalysisKey];
+                Analysis selectedAnalysis = analysis[ans.AnalysisKey];
 
                 // An analysis without vulnerability records gets only the step box, capped at and
                 // preset to the state's step.
-                if (_model.Collections.SeismicVulnerability.Where(x => x.Value.AnalysisKey == aus.Key).Count() == 0)
+                if (_model.Collections.SeismicVulnerability.Where(x => x.Value.AnalysisKey == selectedAnalysis.Key).Count() == 0)
                 {
                     ComboBox2.Items.Clear();
                     ComboBox2.Visible = false;
@@ -1238,7 +1236,7 @@ namespace ReportLibrary2
                     ComboBox2.Enabled = true;
                     foreach (var sv in _model.Collections.SeismicVulnerability.Values)
                     {
-                        if (sv.AnalysisKey == aus.Key)
+                        if (sv.AnalysisKey == selectedAnalysis.Key)
                         {
                             foreach (var ls in sv.SeismicVulnerabilityItems.Values)
                             {
@@ -1262,7 +1260,7 @@ namespace ReportLibrary2
                     numericUpDown1.Enabled = false;
                     // The cap comes from States[1], which assumes the analysis has a state with
                     // key 1.
-                    numericUpDown1.Maximum = aus.States[1].Step;
+                    numericUpDown1.Maximum = selectedAnalysis.States[1].Step;
                 }
             }
             Label4.Visible = ComboBox2.Visible;
@@ -1483,23 +1481,23 @@ namespace ReportLibrary2
             if (Node.Parent != null)
             {
                 _suspendEvents = true;
-                bool chechked = false;
-                bool notChecked = false;
+                bool anyChecked = false;
+                bool anyUnchecked = false;
                 foreach (TreeNode n in Node.Parent.Nodes)
                 {
                     if (n.Checked)
-                        chechked = true;
+                        anyChecked = true;
                     if (!n.Checked)
-                        notChecked = true;
+                        anyUnchecked = true;
                 }
 
                 // Applies only when the siblings agree. For three siblings checked, checked,
                 // unchecked, both flags are true, so the parent is left as it is.
-                if (!(chechked && notChecked))
+                if (!(anyChecked && anyUnchecked))
                 {
-                    if (!chechked)
+                    if (!anyChecked)
                         Node.Parent.Checked = false;
-                    if (!notChecked)
+                    if (!anyUnchecked)
                         Node.Parent.Checked = true;
                 }
                 AfterCheckParent(Node.Parent);
@@ -1516,11 +1514,11 @@ namespace ReportLibrary2
             {
                 _suspendEvents = true;
                 n.Checked = Node.Checked;
-                List<object[]> ls = ((List<object[]>)n.Tag);
-                if (n.Checked && ls != null && !EnvelopLists.Contains(ls))
-                    EnvelopLists.Add(ls);
-                if (!n.Checked && ls != null && EnvelopLists.Contains(ls))
-                    EnvelopLists.Remove(ls);
+                List<object[]> envelope = ((List<object[]>)n.Tag);
+                if (n.Checked && envelope != null && !EnvelopLists.Contains(envelope))
+                    EnvelopLists.Add(envelope);
+                if (!n.Checked && envelope != null && EnvelopLists.Contains(envelope))
+                    EnvelopLists.Remove(envelope);
 
                 if (n.Nodes != null)
                 {
@@ -1558,7 +1556,7 @@ namespace ReportLibrary2
         /// </summary>
         private int GetNumCheckedTabs(FooViewModel root)
         {
-            int num = 0;
+            int checkedCount = 0;
             List<FooViewModel> children = root.Children;
             for (int i = 0; i < children.Count; i++)
             {
@@ -1567,57 +1565,57 @@ namespace ReportLibrary2
                 {
                     if (c.IsChecked == true && children[i].Children.Count == 0)
                     {
-                        num++;
+                        checkedCount++;
                     }
                 }
                 if (children[i].Children.Count > 0)
                 {
-                    num += GetNumCheckedTabs(children[i]);
+                    checkedCount += GetNumCheckedTabs(children[i]);
                 }
             }
-            return num;
+            return checkedCount;
         }
 
         private void toolStripDropDownButton_DropDownOpened(object sender, EventArgs e)
         {
-            var x = sender as ToolStripDropDownButton;
-            x.ForeColor = bcolor;
+            var button = sender as ToolStripDropDownButton;
+            button.ForeColor = bcolor;
         }
 
         private void toolStripDropDownButton_DropDownClosed(object sender, EventArgs e)
         {
-            var x = sender as ToolStripDropDownButton;
-            x.ForeColor = fcolor;
-            x.BackColor = bcolor;
+            var button = sender as ToolStripDropDownButton;
+            button.ForeColor = fcolor;
+            button.BackColor = bcolor;
         }
 
         private void toolStripDropDownButton_MouseLeave(object sender, EventArgs e)
         {
-            var x = sender as ToolStripDropDownButton;
-            if (!x.DropDown.Visible)
+            var button = sender as ToolStripDropDownButton;
+            if (!button.DropDown.Visible)
             {
-                x.ForeColor = fcolor;
-                x.BackColor = bcolor;
+                button.ForeColor = fcolor;
+                button.BackColor = bcolor;
             }
         }
 
         private void ToolStripMenuItem_MouseEnter(object sender, EventArgs e)
         {
-            var x = sender as ToolStripMenuItem;
-            x.ForeColor = bcolor;
+            var menuItem = sender as ToolStripMenuItem;
+            menuItem.ForeColor = bcolor;
         }
         private void ToolStripMenuItem_MouseLeave(object sender, EventArgs e)
         {
-            var x = sender as ToolStripMenuItem;
-            if (x.HasDropDownItems && x.DropDownItems[0].Visible)
-                x.ForeColor = bcolor;
+            var menuItem = sender as ToolStripMenuItem;
+            if (menuItem.HasDropDownItems && menuItem.DropDownItems[0].Visible)
+                menuItem.ForeColor = bcolor;
             else
-                x.ForeColor = fcolor;
+                menuItem.ForeColor = fcolor;
         }
         private void ToolStripMenuItem_DropDownClosed(object sender, EventArgs e)
         {
-            var x = sender as ToolStripMenuItem;
-            x.ForeColor = fcolor;
+            var menuItem = sender as ToolStripMenuItem;
+            menuItem.ForeColor = fcolor;
         }
 
 
@@ -1627,18 +1625,18 @@ namespace ReportLibrary2
         /// </summary>
         private void ToolStripMenuItem_MouseEnter2(object sender, EventArgs e)
         {
-            var x = sender as ToolStripMenuItem;
-            x.ForeColor = bcolor;
-            (x.OwnerItem as ToolStripMenuItem).DropDown.AutoClose = false;
+            var menuItem = sender as ToolStripMenuItem;
+            menuItem.ForeColor = bcolor;
+            (menuItem.OwnerItem as ToolStripMenuItem).DropDown.AutoClose = false;
         }
         private void ToolStripMenuItem_MouseLeave2(object sender, EventArgs e)
         {
-            var x = sender as ToolStripMenuItem;
-            if (x.HasDropDownItems && x.DropDownItems[0].Visible)
-                x.ForeColor = bcolor;
+            var menuItem = sender as ToolStripMenuItem;
+            if (menuItem.HasDropDownItems && menuItem.DropDownItems[0].Visible)
+                menuItem.ForeColor = bcolor;
             else
-                x.ForeColor = fcolor;
-            (x.OwnerItem as ToolStripMenuItem).DropDown.AutoClose = true;
+                menuItem.ForeColor = fcolor;
+            (menuItem.OwnerItem as ToolStripMenuItem).DropDown.AutoClose = true;
         }
 
         #region Drag
@@ -1712,8 +1710,8 @@ namespace ReportLibrary2
 
         private string GetAVorBR(Model _model)
         {
-            WizardEnum wen = _model.Wizard;
-            if (wen == WizardEnum.RailBridge || wen == WizardEnum.RailBridge2 || wen == WizardEnum.RoadBridge)
+            WizardEnum wizard = _model.Wizard;
+            if (wizard == WizardEnum.RailBridge || wizard == WizardEnum.RailBridge2 || wizard == WizardEnum.RoadBridge)
                 return "BR";
             else
                 return "AV";
@@ -1726,12 +1724,12 @@ namespace ReportLibrary2
         /// </summary>
         private void viewToolStripMenuItem_CheckedChanged(object sender, EventArgs e)
         {
-            ToolStripMenuItem _this = (ToolStripMenuItem)sender;
-            ViewDirectionEnum tag = (ViewDirectionEnum)_this.Tag;
-            if (_model.ViewDirectionList.Contains((ViewDirectionEnum)tag) && !_this.Checked)
-                _model.ViewDirectionList.Remove((ViewDirectionEnum)tag);
-            else if (!_model.ViewDirectionList.Contains((ViewDirectionEnum)tag) && _this.Checked)
-                _model.ViewDirectionList.Add((ViewDirectionEnum)tag);
+            ToolStripMenuItem menuItem = (ToolStripMenuItem)sender;
+            ViewDirectionEnum tag = (ViewDirectionEnum)menuItem.Tag;
+            if (_model.ViewDirectionList.Contains(tag) && !menuItem.Checked)
+                _model.ViewDirectionList.Remove(tag);
+            else if (!_model.ViewDirectionList.Contains(tag) && menuItem.Checked)
+                _model.ViewDirectionList.Add(tag);
         }
 
         /// <summary>
