@@ -126,8 +126,8 @@ namespace ReportLibrary2.Report
                         string keyName = analysis.GetName(model.Collections.LoadCombinations, analysisState.Combination);
                         // Names like "A | B C" become "A_B_C" in the file name, while the caption
                         // keeps "A, B C".
-                        string value = keyName.Replace(" | ", "_");
-                        value = value.Replace(" ", "_");
+                        string fileKey = keyName.Replace(" | ", "_");
+                        fileKey = fileKey.Replace(" ", "_");
                         keyName = "Analisi " + keyName.Replace(" | ", ", ");
 
                         foreach (var rType in responseType)
@@ -142,7 +142,7 @@ namespace ReportLibrary2.Report
                                 info.Caption = keyName + ", step " + info.step.ToString() + ", risposta in termini di " + CustomConverter.getLabelResponse(rType) + ", vista " + CustomConverter.getLabelView(vDirection, true);
                                 // Responses times views images per state; with 2 responses and 4
                                 // views that is 8 files per state.
-                                info.filePath = path + value + "_" + info.step.ToString() + "_" + rType.ToString() + "_" + vDirection.ToString() + ".png";
+                                info.filePath = path + fileKey + "_" + info.step.ToString() + "_" + rType.ToString() + "_" + vDirection.ToString() + ".png";
                                 SaveImage(model, analysisState, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, rType, vDirection);
                                 ReturnValue.Add(info);
                             }
@@ -197,8 +197,8 @@ namespace ReportLibrary2.Report
                     {
                         // Recupero nome combinazione
                         string keyName = analysis.GetName(model.Collections.LoadCombinations, analysisState.Combination);
-                        string value = keyName.Replace(" | ", "_");
-                        value = value.Replace(" ", "_");
+                        string fileKey = keyName.Replace(" | ", "_");
+                        fileKey = fileKey.Replace(" ", "_");
                         keyName = "Analisi " + keyName.Replace(" | ", ", ");
                         int count = 0;
                         // For modal states Step holds the number of modes, used as the progress
@@ -227,7 +227,7 @@ namespace ReportLibrary2.Report
                                     info.step = newAnalysis.Step;
                                     info.analysisState = newAnalysis;
                                     info.Caption = keyName + ", modo " + info.step.ToString() + ", T = " + modalValue.Tn.ToString("F4") + " s, f = " + modalValue.Fn.ToString("F4") + " Hz, vista " + CustomConverter.getLabelView(vDirection, true);
-                                    info.filePath = path + value + "_" + info.step.ToString() + "_" + rType.ToString() + "_" + vDirection.ToString() + ".png";
+                                    info.filePath = path + fileKey + "_" + info.step.ToString() + "_" + rType.ToString() + "_" + vDirection.ToString() + ".png";
                                     // The copy is passed so the results request uses this mode's
                                     // step.
                                     SaveImage(model, newAnalysis, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, rType, vDirection, true);
@@ -268,7 +268,7 @@ namespace ReportLibrary2.Report
             {
                 System.IO.Directory.CreateDirectory(path);
             }
-            string value = "Model";
+            string fileKey = "Model";
             foreach (var rType in responseType)
             {
                 int count = 0;
@@ -282,7 +282,7 @@ namespace ReportLibrary2.Report
                     info.step = null;
                     info.analysisState = null;
                     info.Caption = "Vista " + CustomConverter.getLabelView(vDirection, true);
-                    info.filePath = path + value + "_" + vDirection.ToString() + ".png";
+                    info.filePath = path + fileKey + "_" + vDirection.ToString() + ".png";
                     SaveImage(model, null, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, rType, vDirection, true);
                     ReturnValue.Add(info);
                     report.OnProgressBar(false, count = count + 1, viewDirection.Count(), vDirection.ToString() + " captured.");
@@ -320,7 +320,7 @@ namespace ReportLibrary2.Report
             {
                 foreach (var load in loads.Values)
                 {
-                    string value = load.Name;
+                    string fileKey = load.Name;
                     // The drawer shows only this load condition; this is set before the vehicle
                     // check, so non-vehicle loads also change it.
                     ModelManagement.ModelDrawer.IdLoadConditionView = load.Id;
@@ -329,7 +329,7 @@ namespace ReportLibrary2.Report
                     {
                         foreach (var scheme in schemes.Values)
                         {
-                            string value2 = "_" + scheme.Name;
+                            string schemeSuffix = "_" + scheme.Name;
                             ModelManagement.ModelDrawer.Schema = scheme.Key;
                             // If the template is not a Schema the cast gives null and the next
                             // line throws.
@@ -344,13 +344,13 @@ namespace ReportLibrary2.Report
                                 {
                                     break;
                                 }
-                                string value3 = "_pos_" + vPos.Position.ToString();
+                                string positionSuffix = "_pos_" + vPos.Position.ToString();
                                 ModelManagement.ModelDrawer.PositionVehicle = vPos.Position;
                                 ImageInfo info = new ImageInfo();
                                 // Abscissa is divided by 100, so a value of 1250 is shown as x =
                                 // 12.5 m.
                                 info.Caption = "Condizione di carico " + load.Name + " - " + scheme.Name + " - pos " + vPos.Position.ToString() + " (x = " + (vPos.Abscissa / 100.0).ToString() + " m)";
-                                info.filePath = path + value + value2 + value3 + ".png";
+                                info.filePath = path + fileKey + schemeSuffix + positionSuffix + ".png";
                                 SaveImage(model, null, info.filePath, out info.width, out info.heigth, ScaleFactorLoad, ResponseTypeEnum.None, ViewDirectionEnum.View3D, true);
                                 ReturnValue.Add(info);
                                 // The scheme number in the message is its 1-based index in the
