@@ -185,9 +185,9 @@ namespace ReportLibrary
           // title rows.
           if (i % 10 == 0)
           {
-            var rr = t.AppendRow();
-            rr[0].text = "Intestazione";
-            rr[0].colspan = columns.Length;
+            var titleRow = t.AppendRow();
+            titleRow[0].text = "Intestazione";
+            titleRow[0].colspan = columns.Length;
           }
           var r = t.AppendRow();
           r[0].text = i.ToString() + "/0";
@@ -308,18 +308,18 @@ namespace ReportLibrary
         UnitsArray[col] = "";
       if (col == (colArray.Length - 1))
       {
-        Boolean flag = true;
+        Boolean allEmpty = true;
         // A title row is added only if at least one title is non-empty. An empty title lets the
         // first header row's cell span down over it.
         foreach (string s in colArray)
         {
           if (s != "")
           {
-            flag = false;
+            allEmpty = false;
             break;
           }
         }
-        if (flag == false)
+        if (allEmpty == false)
         {
           var header1 = t.AppendHeader();
           for (int i = 0; i < header1.count; i++)
@@ -329,17 +329,17 @@ namespace ReportLibrary
               t.rows.First()[i].rowspan = 2;
           }
         }
-        flag = true;
+        allEmpty = true;
         // The unit row is skipped when no column has a unit or text.
         foreach (string s in UnitsArray)
         {
           if (s != "")
           {
-            flag = false;
+            allEmpty = false;
             break;
           }
         }
-        if (flag == false)
+        if (allEmpty == false)
         {
           var header2 = t.AppendHeader();
           for (int i = 0; i < header2.count; i++)

@@ -239,13 +239,10 @@ namespace ReportLibrary {
             //tag of tab muratura sinistra
             dictSYMEDOR.Add("Tag1.4.1", wizSYMEDOR.MasonryBridgeWalls[0].Width + cm);
             dictSYMEDOR.Add("Tag1.4.2", wizSYMEDOR.MasonryBridgeWalls[0].Height + cm);
-            String materialTemplate1;
             // A wall material key that is not among the templates is written as "Default" instead
             // of failing.
             if (_model.Collections.Templates.ContainsKey(wizSYMEDOR.MasonryBridgeWalls[0].MaterialKey)) {
-                TemplateBase m1 = _model.Collections.Templates[wizSYMEDOR.MasonryBridgeWalls[0].MaterialKey];
-                materialTemplate1 = m1.Name;
-                dictSYMEDOR.Add("Tag1.4.3", materialTemplate1);
+                dictSYMEDOR.Add("Tag1.4.3", _model.Collections.Templates[wizSYMEDOR.MasonryBridgeWalls[0].MaterialKey].Name);
             } else dictSYMEDOR.Add("Tag1.4.3", "Default");
             dictSYMEDOR.Add("Tag1.4.4", wizSYMEDOR.MasonryBridgeWalls[0].AsLoad ? "si " : "no");
 
@@ -258,11 +255,8 @@ namespace ReportLibrary {
             //tag of tab muratura destra
             dictSYMEDOR.Add("Tag1.5.1", wizSYMEDOR.MasonryBridgeWalls[1].Width + cm);
             dictSYMEDOR.Add("Tag1.5.2", wizSYMEDOR.MasonryBridgeWalls[1].Height + cm);
-            String materialTemplate2;
             if (_model.Collections.Templates.ContainsKey(wizSYMEDOR.MasonryBridgeWalls[1].MaterialKey)) {
-                TemplateBase m2 = _model.Collections.Templates[wizSYMEDOR.MasonryBridgeWalls[1].MaterialKey];
-                materialTemplate2 = m2.Name;
-                dictSYMEDOR.Add("Tag1.5.3", materialTemplate2);
+                dictSYMEDOR.Add("Tag1.5.3", _model.Collections.Templates[wizSYMEDOR.MasonryBridgeWalls[1].MaterialKey].Name);
             } else dictSYMEDOR.Add("Tag1.5.3", "Default");
             dictSYMEDOR.Add("Tag1.5.4", wizSYMEDOR.MasonryBridgeWalls[1].AsLoad ? "si " : "no");
 
@@ -274,8 +268,7 @@ namespace ReportLibrary {
 
             
             //tag of carichi mobili ferroviari
-            TemplateBase m3 = _model.Collections.Templates[wizSYMEDOR.VehicleLoad];
-            dictSYMEDOR.Add("Tag1.7.1", m3.Name);
+            dictSYMEDOR.Add("Tag1.7.1", _model.Collections.Templates[wizSYMEDOR.VehicleLoad].Name);
             dictSYMEDOR.Add("Tag1.7.2", wizSYMEDOR.IsVehicleLoad ? "Si " : "No");
             dictSYMEDOR.Add("Tag1.7.3", wizSYMEDOR.NumVehicles.ToString());
             

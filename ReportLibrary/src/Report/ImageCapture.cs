@@ -155,7 +155,7 @@ namespace ReportLibrary.Report
 
                             // Read once per mode and shared by every response and view image of
                             // that mode.
-                            dbOutputManager.GetModalValues(state.Key, state.Step, out ModalValues g_modalValues);
+                            dbOutputManager.GetModalValues(state.Key, state.Step, out ModalValues modalValues);
 
                             foreach (var response in responseType)
                             {
@@ -164,7 +164,7 @@ namespace ReportLibrary.Report
                                     ImageInfo info = new ImageInfo();
                                     info.step = state.Step;
                                     info.analysisState = state;
-                                    info.Caption = name + ", modo " + info.step + ", T = " + g_modalValues.Tn.ToString("F4") + " s, f = " + g_modalValues.Fn.ToString("F4") + " Hz, vista " + CustomConverter.getLabelView(view, true);
+                                    info.Caption = name + ", modo " + info.step + ", T = " + modalValues.Tn.ToString("F4") + " s, f = " + modalValues.Fn.ToString("F4") + " Hz, vista " + CustomConverter.getLabelView(view, true);
 
                                     info.filePath = path + filename + "_" + info.step + "_" + response + "_" + view + ".png";
 
@@ -274,13 +274,13 @@ namespace ReportLibrary.Report
                 ModelManagement.ModelDrawer.ResponseType = ResponseTypeEnum.InPlaneStress_XX;
 
                 float max = Math.Max(Math.Abs(Patch.MapMaxValue), Math.Abs(Patch.MapMinValue));
-                float d = (float)ModelManagement.ModelDrawer.Dev.Viewport.Width;
+                float viewportWidth = ModelManagement.ModelDrawer.Dev.Viewport.Width;
 
 
                 // Scales the largest absolute map value to a fifth of the viewport width. For
                 // example, width 1000 and max 50 give 4, so the peak draws at 200. When both
                 // bounds are zero, float division yields infinity rather than throwing.
-                ScaleFactorResponse = (0.2f * d) / max;
+                ScaleFactorResponse = (0.2f * viewportWidth) / max;
 
             }
 
