@@ -147,14 +147,14 @@ namespace ModelManagement
             }
 
             var i = 0.0;
-            // Divisor that turns the running index into a percentage. With 250 quads num is 2.5,
+            // Divisor that turns the running index into a percentage. With 250 quads itemsPerPercent is 2.5,
             // so item 125 reports 50. When the count is 0 the loop never runs, so the division by
             // zero is never reached.
-            var num = collections.Quads.Count / 100.0;
+            var itemsPerPercent = collections.Quads.Count / 100.0;
             foreach (Quad quad in collections.Quads.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 // Reuses the shared four-slot array. Each pass overwrites all four entries before
                 // use.
                 for (int k = 0; k < 4; k++) nodi[k] = collections.Nodes.Get(quad.NodeKeys[k]).GetAs<Node>();
@@ -172,42 +172,42 @@ namespace ModelManagement
                         // Each mid-surface corner is pushed by ± half its own thickness along its
                         // own normal, which gives the two faces of a box. With thickness 0.2 the
                         // points lie 0.1 above and 0.1 below node 0.
-                        PuntiBassi[0] = nodi[0].Point + (float)(quad.Thickness[0] / 2) * quad.Normal[0];
-                        PuntiBassi[1] = nodi[1].Point + (float)(quad.Thickness[1] / 2) * quad.Normal[1];
-                        PuntiBassi[2] = nodi[1].Point - (float)(quad.Thickness[1] / 2) * quad.Normal[1];
-                        PuntiBassi[3] = nodi[0].Point - (float)(quad.Thickness[0] / 2) * quad.Normal[0];
+                        PuntiBassi[0] = nodi[0].Point + (quad.Thickness[0] / 2) * quad.Normal[0];
+                        PuntiBassi[1] = nodi[1].Point + (quad.Thickness[1] / 2) * quad.Normal[1];
+                        PuntiBassi[2] = nodi[1].Point - (quad.Thickness[1] / 2) * quad.Normal[1];
+                        PuntiBassi[3] = nodi[0].Point - (quad.Thickness[0] / 2) * quad.Normal[0];
 
                         // The second set uses nodes 3 and 2, in that order, so that index k of
                         // PuntiAlti sits opposite index k of PuntiBassi. The face tables in the
                         // mesh writers depend on this pairing.
-                        PuntiAlti[0] = nodi[3].Point + (float)(quad.Thickness[3] / 2) * quad.Normal[3];
-                        PuntiAlti[1] = nodi[2].Point + (float)(quad.Thickness[2] / 2) * quad.Normal[2];
-                        PuntiAlti[2] = nodi[2].Point - (float)(quad.Thickness[2] / 2) * quad.Normal[2];
-                        PuntiAlti[3] = nodi[3].Point - (float)(quad.Thickness[3] / 2) * quad.Normal[3];
+                        PuntiAlti[0] = nodi[3].Point + (quad.Thickness[3] / 2) * quad.Normal[3];
+                        PuntiAlti[1] = nodi[2].Point + (quad.Thickness[2] / 2) * quad.Normal[2];
+                        PuntiAlti[2] = nodi[2].Point - (quad.Thickness[2] / 2) * quad.Normal[2];
+                        PuntiAlti[3] = nodi[3].Point - (quad.Thickness[3] / 2) * quad.Normal[3];
 
                         SaveAsPolyfaceMesh(dxf, layer, PuntiBassi, PuntiAlti, L_EyeToolScale);
                         break;
                     case SaveQuadDxfEnum.PolygonMesh:
                         // Same eight points as the polyface case. Only the writer differs.
-                        PuntiBassi[0] = nodi[0].Point + (float)(quad.Thickness[0] / 2) * quad.Normal[0];
-                        PuntiBassi[1] = nodi[1].Point + (float)(quad.Thickness[1] / 2) * quad.Normal[1];
-                        PuntiBassi[2] = nodi[1].Point - (float)(quad.Thickness[1] / 2) * quad.Normal[1];
-                        PuntiBassi[3] = nodi[0].Point - (float)(quad.Thickness[0] / 2) * quad.Normal[0];
-                        PuntiAlti[0] = nodi[3].Point + (float)(quad.Thickness[3] / 2) * quad.Normal[3];
-                        PuntiAlti[1] = nodi[2].Point + (float)(quad.Thickness[2] / 2) * quad.Normal[2];
-                        PuntiAlti[2] = nodi[2].Point - (float)(quad.Thickness[2] / 2) * quad.Normal[2];
-                        PuntiAlti[3] = nodi[3].Point - (float)(quad.Thickness[3] / 2) * quad.Normal[3];
+                        PuntiBassi[0] = nodi[0].Point + (quad.Thickness[0] / 2) * quad.Normal[0];
+                        PuntiBassi[1] = nodi[1].Point + (quad.Thickness[1] / 2) * quad.Normal[1];
+                        PuntiBassi[2] = nodi[1].Point - (quad.Thickness[1] / 2) * quad.Normal[1];
+                        PuntiBassi[3] = nodi[0].Point - (quad.Thickness[0] / 2) * quad.Normal[0];
+                        PuntiAlti[0] = nodi[3].Point + (quad.Thickness[3] / 2) * quad.Normal[3];
+                        PuntiAlti[1] = nodi[2].Point + (quad.Thickness[2] / 2) * quad.Normal[2];
+                        PuntiAlti[2] = nodi[2].Point - (quad.Thickness[2] / 2) * quad.Normal[2];
+                        PuntiAlti[3] = nodi[3].Point - (quad.Thickness[3] / 2) * quad.Normal[3];
                         SaveAsPolygonMesh(dxf, layer, PuntiBassi, PuntiAlti, L_EyeToolScale);
                         break;
                 }
             }
 
             i = 0;
-            num = collections.Vertices.Count / 100.0;
+            itemsPerPercent = collections.Vertices.Count / 100.0;
             foreach (Vertex vertex in collections.Vertices.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 for (int k = 0; k < 3; k++)
                 {
                     nodi[k] = collections.Nodes.Get(vertex.NodeKeys[k]).GetAs<Node>();
@@ -224,29 +224,29 @@ namespace ModelManagement
                         SaveAsFace3D(dxf, layer, nodi, L_EyeToolScale);
                         break;
                     case SaveQuadDxfEnum.PolyfaceMesh:
-                        PuntiBassi[0] = nodi[0].Point + (float)(vertex.Thickness[0] / 2) * vertex.Normal[0];
-                        PuntiBassi[1] = nodi[1].Point + (float)(vertex.Thickness[1] / 2) * vertex.Normal[1];
-                        PuntiBassi[2] = nodi[1].Point - (float)(vertex.Thickness[1] / 2) * vertex.Normal[1];
-                        PuntiBassi[3] = nodi[0].Point - (float)(vertex.Thickness[0] / 2) * vertex.Normal[0];
+                        PuntiBassi[0] = nodi[0].Point + (vertex.Thickness[0] / 2) * vertex.Normal[0];
+                        PuntiBassi[1] = nodi[1].Point + (vertex.Thickness[1] / 2) * vertex.Normal[1];
+                        PuntiBassi[2] = nodi[1].Point - (vertex.Thickness[1] / 2) * vertex.Normal[1];
+                        PuntiBassi[3] = nodi[0].Point - (vertex.Thickness[0] / 2) * vertex.Normal[0];
 
                         // For a triangle the upper set collapses onto node 2, so the box becomes a
                         // wedge. Two pairs of coincident points are expected here.
-                        PuntiAlti[0] = nodi[2].Point + (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
-                        PuntiAlti[1] = nodi[2].Point + (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
-                        PuntiAlti[2] = nodi[2].Point - (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
-                        PuntiAlti[3] = nodi[2].Point - (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[0] = nodi[2].Point + (vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[1] = nodi[2].Point + (vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[2] = nodi[2].Point - (vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[3] = nodi[2].Point - (vertex.Thickness[2] / 2) * vertex.Normal[2];
 
                         SaveAsPolyfaceMesh(dxf, layer, PuntiBassi, PuntiAlti, L_EyeToolScale);
                         break;
                     case SaveQuadDxfEnum.PolygonMesh:
-                        PuntiBassi[0] = nodi[0].Point + (float)(vertex.Thickness[0] / 2) * vertex.Normal[0];
-                        PuntiBassi[1] = nodi[1].Point + (float)(vertex.Thickness[1] / 2) * vertex.Normal[1];
-                        PuntiBassi[2] = nodi[1].Point - (float)(vertex.Thickness[1] / 2) * vertex.Normal[1];
-                        PuntiBassi[3] = nodi[0].Point - (float)(vertex.Thickness[0] / 2) * vertex.Normal[0];
-                        PuntiAlti[0] = nodi[2].Point + (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
-                        PuntiAlti[1] = nodi[2].Point + (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
-                        PuntiAlti[2] = nodi[2].Point - (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
-                        PuntiAlti[3] = nodi[2].Point - (float)(vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiBassi[0] = nodi[0].Point + (vertex.Thickness[0] / 2) * vertex.Normal[0];
+                        PuntiBassi[1] = nodi[1].Point + (vertex.Thickness[1] / 2) * vertex.Normal[1];
+                        PuntiBassi[2] = nodi[1].Point - (vertex.Thickness[1] / 2) * vertex.Normal[1];
+                        PuntiBassi[3] = nodi[0].Point - (vertex.Thickness[0] / 2) * vertex.Normal[0];
+                        PuntiAlti[0] = nodi[2].Point + (vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[1] = nodi[2].Point + (vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[2] = nodi[2].Point - (vertex.Thickness[2] / 2) * vertex.Normal[2];
+                        PuntiAlti[3] = nodi[2].Point - (vertex.Thickness[2] / 2) * vertex.Normal[2];
 
 
                         SaveAsPolygonMesh(dxf, layer, PuntiBassi, PuntiAlti, L_EyeToolScale);
@@ -254,11 +254,11 @@ namespace ModelManagement
                 }
             }
             i = 0;
-            num = collections.Fibers.Count / 100.0;
+            itemsPerPercent = collections.Fibers.Count / 100.0;
             foreach (Fiber fiber in collections.Fibers.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 for (int k = 0; k < 4; k++) nodi[k] = collections.Nodes.Get(fiber.NodeKeys[k]).GetAs<Node>();
                 var layer = new Objects.Object.Layer();
                 // Fibers are always written as 3D faces, whatever _SaveAsEnum says.
@@ -268,11 +268,11 @@ namespace ModelManagement
             }
 
             i = 0;
-            num = collections.SurfaceRestraints.Count / 100.0;
+            itemsPerPercent = collections.SurfaceRestraints.Count / 100.0;
             foreach (SurfaceRestraint restraint in collections.SurfaceRestraints.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 for (int k = 0; k < 4; k++) nodi[k] = collections.Nodes.Get(restraint.NodeKeys[k]).GetAs<Node>();
                 var layer = new Objects.Object.Layer();
                 // Surface restraints may carry a material key with no template. They then go to a
@@ -293,11 +293,11 @@ namespace ModelManagement
 
 
             i = 0;
-            num = collections.GeometryLineRestraints.Count / 100.0;
+            itemsPerPercent = collections.GeometryLineRestraints.Count / 100.0;
             foreach (var restraint in collections.GeometryLineRestraints.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 var layer = new Objects.Object.Layer();
                 // All line restraints share one layer with colour 1, regardless of material.
                 layer.Name = "Restraint";
@@ -308,11 +308,11 @@ namespace ModelManagement
             }
 
             i = 0;
-            num = collections.Truss.Count / 100.0;
+            itemsPerPercent = collections.Truss.Count / 100.0;
             foreach (Truss truss in collections.Truss.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 var layer = new Objects.Object.Layer();
                 // Trusses and frames use the bare material name with no prefix, so a truss and a
                 // frame of the same material end up on the same layer.
@@ -324,11 +324,11 @@ namespace ModelManagement
 
 
             i = 0;
-            num = collections.Frames.Count / 100.0;
+            itemsPerPercent = collections.Frames.Count / 100.0;
             foreach (Frame frame in collections.Frames.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 for (int k = 0; k < 2; k++) nodi[k] = collections.Nodes.Get(frame.NodeKeys[k]).GetAs<Node>();
 
                 // Frames have no material of their own. The layer comes from the material of the
@@ -342,11 +342,11 @@ namespace ModelManagement
             }
 
             i = 0;
-            num = collections.Solids.Count / 100.0;
+            itemsPerPercent = collections.Solids.Count / 100.0;
             foreach (Solid solid in collections.Solids.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 var layer = new Objects.Object.Layer();
                 layer.Name = collections.Templates[solid.MaterialKey].Name;
                 layer.DXFindexColour = collections.Templates[solid.MaterialKey].ColorDXF;
@@ -371,11 +371,11 @@ namespace ModelManagement
 
 
             i = 0;
-            num = collections.Slabs.Count / 100.0;
+            itemsPerPercent = collections.Slabs.Count / 100.0;
             foreach (Slab element in collections.Slabs.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
                 for (int k = 0; k < 4; k++) nodi[k] = collections.Nodes.Get(element.NodeKeys[k]).GetAs<Node>();
 
                 // Slabs also take their layer from the material of their section template.
@@ -390,11 +390,11 @@ namespace ModelManagement
 
 
             i = 0;
-            num = collections.GeometryPanels.Count / 100.0;
+            itemsPerPercent = collections.GeometryPanels.Count / 100.0;
             foreach (GeometryPanel element in collections.GeometryPanels.Collection.Values)
             {
                 i++;
-                SendProgress(i / num);
+                SendProgress(i / itemsPerPercent);
 
                 for (int k = 0; k < 4; k++) nodi[k] = collections.Nodes.Get(element.NodeKeys[k]).GetAs<Node>();
 
@@ -560,17 +560,17 @@ namespace ModelManagement
                 foreach (Tables.Layer l in dxf.Layers)
                 {
                     var flagFound = false;
-                    var keyw = 0;
-                    var colorw = Microsoft.Xna.Framework.Color.Black;
+                    var existingLayerKey = 0;
+                    var layerColor = Microsoft.Xna.Framework.Color.Black;
                     foreach (Objects.Object.Layer b in collections.Layers.Collection.Values)
                     {
                         if (b.Name == l.Name)
                         {
                             flagFound = true;
-                            keyw = b.Key;
+                            existingLayerKey = b.Key;
                             // The DXF colour is taken only for layers that already exist. New
                             // layers keep the black default.
-                            colorw = CustomConverter.GetXnaColorFromSystemDrawingColor(l.Color.ToColor());
+                            layerColor = CustomConverter.GetXnaColorFromSystemDrawingColor(l.Color.ToColor());
                             break;
                         }
                     }
@@ -579,7 +579,7 @@ namespace ModelManagement
                     {
                         // New layer with the default materials: steel for lines, masonry for faces
                         // and meshes.
-                        Objects.Object.Layer layer = new Objects.Object.Layer(l.Name, colorw, true, true);
+                        Objects.Object.Layer layer = new Objects.Object.Layer(l.Name, layerColor, true, true);
                         layer.MaterialKey_Line = ModelDesigner.SteelMaterialKey;
                         layer.MaterialKey_3DFace = ModelDesigner.MasonryMaterialKey;
                         layer.MaterialKey_PolyFaceMesh = ModelDesigner.MasonryMaterialKey;
@@ -589,7 +589,7 @@ namespace ModelManagement
                     }
                     else
                     {
-                        var layer = collections.Layers.Get(keyw);
+                        var layer = collections.Layers.Get(existingLayerKey);
                         // An existing layer has its material choices overwritten with the same
                         // defaults, discarding earlier settings.
                         layer.MaterialKey_Line = ModelDesigner.SteelMaterialKey;
@@ -697,7 +697,7 @@ namespace ModelManagement
 
             var i = 0.0;
             // Lines are counted per entity type, so the progress bar restarts at 0 for every loop.
-            var num = doc.Lines.Count() / 100.0;
+            var itemsPerPercent = doc.Lines.Count() / 100.0;
             foreach (Ent.Line l in doc.Lines)
             {
                 // SingleOrDefault throws if two model layers share the name, and returns null if
@@ -721,12 +721,12 @@ namespace ModelManagement
                     AddLineObj(collections, r, l.StartPoint, l.EndPoint, Scale, mylayer.DxfLine, mylayer,
                                ref countLineReference, ref countTruss, ref countFrame, ref countLineRestraint, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages);
                 }
-                SendProgress((++i) / num);
+                SendProgress((++i) / itemsPerPercent);
             }
 
 
             i = 0.0;
-            num = doc.PolyfaceMeshes.Count() / 100.0;
+            itemsPerPercent = doc.PolyfaceMeshes.Count() / 100.0;
             foreach (PolyfaceMesh p in doc.PolyfaceMeshes)
             {
 
@@ -832,12 +832,12 @@ namespace ModelManagement
                 }
 
 
-                SendProgress((++i) / num);
+                SendProgress((++i) / itemsPerPercent);
 
             }
 
             i = 0.0;
-            num = doc.LwPolylines.Count() / 100.0;
+            itemsPerPercent = doc.LwPolylines.Count() / 100.0;
             foreach (LwPolyline p in doc.LwPolylines)
             {
 
@@ -883,12 +883,12 @@ namespace ModelManagement
                 }
 
 
-                SendProgress((++i) / num);
+                SendProgress((++i) / itemsPerPercent);
             }
 
 
             i = 0.0;
-            num = doc.Faces3d.Count() / 100.0;
+            itemsPerPercent = doc.Faces3d.Count() / 100.0;
             foreach (Face3d f in doc.Faces3d)
             {
                 var mylayer = collections.Layers.Collection.SingleOrDefault(x => x.Value.Name == f.Layer.Name).Value;
@@ -931,12 +931,12 @@ namespace ModelManagement
                 }
 
 
-                SendProgress((++i) / num);
+                SendProgress((++i) / itemsPerPercent);
             }
 
 
             i = 0.0;
-            num = doc.Polylines.Count() / 100.0;
+            itemsPerPercent = doc.Polylines.Count() / 100.0;
             foreach (Ent.Polyline f in doc.Polylines)
             {
                 var mylayer = collections.Layers.Collection.SingleOrDefault(x => x.Value.Name == f.Layer.Name).Value;
@@ -960,7 +960,7 @@ namespace ModelManagement
                                                                ref countVertex, ref countQuad, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages, true);
                 }
 
-                SendProgress((++i) / num);
+                SendProgress((++i) / itemsPerPercent);
             }
 
             SendProgress(50);

@@ -171,7 +171,7 @@ namespace ModelManagement
         /// <returns>Vector3 float</returns>
         static private Microsoft.Xna.Framework.Vector3 GetVector3(Microsoft.Xna.Framework.Vector3 p)
         {
-            return new Microsoft.Xna.Framework.Vector3((float)p.X, (float)p.Y, (float)p.Z);
+            return new Microsoft.Xna.Framework.Vector3(p.X, p.Y, p.Z);
         }
 
         public static void ReadFromFile(ModelLibrary.Collections collections, string filename, float Scale, Objects.ReferenceSystem r, DxfNormalEnum _NormalAs)
@@ -220,10 +220,10 @@ namespace ModelManagement
             */
 
             Dictionary<string, Dictionary<int, Microsoft.Xna.Framework.Vector3>> parts = new Dictionary<string, Dictionary<int, Microsoft.Xna.Framework.Vector3>>();
-            Dictionary<string, List<int[]>> parts2 = new Dictionary<string, List<int[]>>();
-            Dictionary<netDxf.Tables.Layer, string> instanzes2 = new Dictionary<netDxf.Tables.Layer, string>();
-            Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Vector3> instanzes4 = new Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Vector3>();
-            Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Matrix> instanzes5 = new Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Matrix>();
+            Dictionary<string, List<int[]>> partElements = new Dictionary<string, List<int[]>>();
+            Dictionary<netDxf.Tables.Layer, string> instanceParts = new Dictionary<netDxf.Tables.Layer, string>();
+            Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Vector3> instanceTranslations = new Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Vector3>();
+            Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Matrix> instanceRotations = new Dictionary<netDxf.Tables.Layer, Microsoft.Xna.Framework.Matrix>();
 
 
             int FirstNodeKey = -1; // inizializza l'indice del nodo precedente
@@ -233,8 +233,8 @@ namespace ModelManagement
             int countSolid = 0;
             int progress = 0;
             int total = 0;
-            int[] arr = new int[8];
-            Microsoft.Xna.Framework.Vector3[] array = new Microsoft.Xna.Framework.Vector3[8];
+            int[] cornerOrder = new int[8];
+            Microsoft.Xna.Framework.Vector3[] corners = new Microsoft.Xna.Framework.Vector3[8];
             Microsoft.Xna.Framework.Vector3 normal = new Microsoft.Xna.Framework.Vector3(0, 1, 0); // direzione desiderata
 
 
@@ -257,7 +257,7 @@ namespace ModelManagement
                         {
                             currentPart = match.Groups[1].Value.Trim();
                             parts[currentPart] = new Dictionary<int, Microsoft.Xna.Framework.Vector3>();
-                            parts2[currentPart] = new List<int[]>();
+                            partElements[currentPart] = new List<int[]>();
                             instance = null;
                         }
                     }
@@ -269,7 +269,7 @@ namespace ModelManagement
                         {
                             string[] tokens = match.Groups[1].Value.Split(',', '=');
                             instance = Instances.Find(p => p.Name.Split('@')[0] == tokens[0]);
-                            instanzes2[instance] = tokens[2];
+                            instanceParts[instance] = tokens[2];
                             isNode = isElement = false;
                             isInstanceNodServ = true;
                             currentPart = null; // otherwise in the else part the instances data will be added to the previous exported part!!!
@@ -303,7 +303,7 @@ namespace ModelManagement
                         else if (isElement)
                         {
                             int[] nodes = str.Split(',').Select(s => int.Parse(s.Trim())).ToArray();
-                            parts2[currentPart].Add(nodes);
+                            partElements[currentPart].Add(nodes);
                         }
                     }
                     else if (isInstanceNodServ)
@@ -312,14 +312,14 @@ namespace ModelManagement
                         if (instance != null)
                         {
                             Microsoft.Xna.Framework.Vector3 p = new Microsoft.Xna.Framework.Vector3(float.Parse(tokens2[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[2], System.Globalization.CultureInfo.InvariantCulture));
-                            instanzes4[instance] = p; //translation vector
+                            instanceTranslations[instance] = p; //translation vector
 
                             if (tokens2.Length >= 7)
                             {
                                 Microsoft.Xna.Framework.Vector3 u = new Microsoft.Xna.Framework.Vector3(float.Parse(tokens2[3], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[4], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[5], System.Globalization.CultureInfo.InvariantCulture));
                                 Microsoft.Xna.Framework.Vector3 axis = Microsoft.Xna.Framework.Vector3.Normalize(u - p); //rotation axis
                                 float angle = (float)(Math.PI * float.Parse(tokens2[6], System.Globalization.CultureInfo.InvariantCulture) / 180.0); //rotation angle
-                                instanzes5[instance] = CreateRotationMatrix(axis, angle); //rotation matrix
+                                instanceRotations[instance] = CreateRotationMatrix(axis, angle); //rotation matrix
                             }
                         }
                     }
@@ -333,82 +333,82 @@ namespace ModelManagement
                 var la = collections.Layers.Collection.Values.SingleOrDefault(x => x.Name == inst.Name);
                 if (la != null && la.IsEnabled)
                 {
-                    total += parts2[instanzes2[inst]].Count;
+                    total += partElements[instanceParts[inst]].Count;
                 }
             }
 
 
             foreach (var inst in Instances)
             {
-                string name = instanzes2[inst];
-                Dictionary<int, Microsoft.Xna.Framework.Vector3> parttt = parts[name];
-                foreach (int[] itemppp in parts2[name])
+                string name = instanceParts[inst];
+                Dictionary<int, Microsoft.Xna.Framework.Vector3> partNodes = parts[name];
+                foreach (int[] elementNodes in partElements[name])
                 {
                     var la = collections.Layers.Collection.Values.SingleOrDefault(x => x.Name == inst.Name);
                     if (la != null && la.IsEnabled)
                     {
                         for (int i = 0; i < 8; i++)
                         {
-                            Microsoft.Xna.Framework.Vector3 tr = parttt[itemppp[i + 1] - 1];
+                            Microsoft.Xna.Framework.Vector3 tr = partNodes[elementNodes[i + 1] - 1];
 
-                            if (instanzes5.ContainsKey(inst))
+                            if (instanceRotations.ContainsKey(inst))
                             {
-                                tr = Microsoft.Xna.Framework.Vector3.Transform(tr, instanzes5[inst]);
+                                tr = Microsoft.Xna.Framework.Vector3.Transform(tr, instanceRotations[inst]);
                             }
 
                             // an instance with no translation line (left where its part is) is not moved
-                            array[i] = tr + (instanzes4.TryGetValue(inst, out Microsoft.Xna.Framework.Vector3 move) ? move : Microsoft.Xna.Framework.Vector3.Zero);
+                            corners[i] = tr + (instanceTranslations.TryGetValue(inst, out Microsoft.Xna.Framework.Vector3 move) ? move : Microsoft.Xna.Framework.Vector3.Zero);
                         }
 
-                        var array2 = TryCollapseToPentahedron(array);
+                        var pentahedronCorners = TryCollapseToPentahedron(corners);
 
 
-                        if (!IsDegenerateToQuad(array))
+                        if (!IsDegenerateToQuad(corners))
                         {
-                            if (array2 == null)
+                            if (pentahedronCorners == null)
                             {
                                 // Riordina i nodi
-                                arr = ReorderToMatchNormal(array, normal);
+                                cornerOrder = ReorderToMatchNormal(corners, normal);
 
                                 // Calcola i punti medi per ogni lato
-                                Microsoft.Xna.Framework.Vector3 p1 = 0.5f * (array[arr[0]] + array[arr[3]]); // punto medio lato 12
-                                Microsoft.Xna.Framework.Vector3 p2 = 0.5f * (array[arr[1]] + array[arr[2]]); // punto medio lato 34
-                                Microsoft.Xna.Framework.Vector3 p3 = 0.5f * (array[arr[5]] + array[arr[6]]); // punto medio lato 56
-                                Microsoft.Xna.Framework.Vector3 p4 = 0.5f * (array[arr[4]] + array[arr[7]]); // punto medio lato 78
+                                Microsoft.Xna.Framework.Vector3 p1 = 0.5f * (corners[cornerOrder[0]] + corners[cornerOrder[3]]); // punto medio lato 12
+                                Microsoft.Xna.Framework.Vector3 p2 = 0.5f * (corners[cornerOrder[1]] + corners[cornerOrder[2]]); // punto medio lato 34
+                                Microsoft.Xna.Framework.Vector3 p3 = 0.5f * (corners[cornerOrder[5]] + corners[cornerOrder[6]]); // punto medio lato 56
+                                Microsoft.Xna.Framework.Vector3 p4 = 0.5f * (corners[cornerOrder[4]] + corners[cornerOrder[7]]); // punto medio lato 78
 
                                 // Calcola le normali per ogni lato (tra i punti medi)
-                                Microsoft.Xna.Framework.Vector3 n1 = Microsoft.Xna.Framework.Vector3.Normalize(array[arr[0]] - array[arr[3]]); // normale lato 12
-                                Microsoft.Xna.Framework.Vector3 n2 = Microsoft.Xna.Framework.Vector3.Normalize(array[arr[1]] - array[arr[2]]); // normale lato 34
-                                Microsoft.Xna.Framework.Vector3 n3 = Microsoft.Xna.Framework.Vector3.Normalize(array[arr[5]] - array[arr[6]]); // normale lato 56
-                                Microsoft.Xna.Framework.Vector3 n4 = Microsoft.Xna.Framework.Vector3.Normalize(array[arr[4]] - array[arr[7]]); // normale lato 78
+                                Microsoft.Xna.Framework.Vector3 n1 = Microsoft.Xna.Framework.Vector3.Normalize(corners[cornerOrder[0]] - corners[cornerOrder[3]]); // normale lato 12
+                                Microsoft.Xna.Framework.Vector3 n2 = Microsoft.Xna.Framework.Vector3.Normalize(corners[cornerOrder[1]] - corners[cornerOrder[2]]); // normale lato 34
+                                Microsoft.Xna.Framework.Vector3 n3 = Microsoft.Xna.Framework.Vector3.Normalize(corners[cornerOrder[5]] - corners[cornerOrder[6]]); // normale lato 56
+                                Microsoft.Xna.Framework.Vector3 n4 = Microsoft.Xna.Framework.Vector3.Normalize(corners[cornerOrder[4]] - corners[cornerOrder[7]]); // normale lato 78
 
                                 // Calcola le larghezze per ogni lato
-                                float h1 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array[arr[0]], array[arr[3]]); // larghezza lato 12
-                                float h2 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array[arr[1]], array[arr[2]]); // larghezza lato 34
-                                float h3 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array[arr[5]], array[arr[6]]); // larghezza lato 56
-                                float h4 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array[arr[4]], array[arr[7]]); // larghezza lato 78
+                                float h1 = Scale * Microsoft.Xna.Framework.Vector3.Distance(corners[cornerOrder[0]], corners[cornerOrder[3]]); // larghezza lato 12
+                                float h2 = Scale * Microsoft.Xna.Framework.Vector3.Distance(corners[cornerOrder[1]], corners[cornerOrder[2]]); // larghezza lato 34
+                                float h3 = Scale * Microsoft.Xna.Framework.Vector3.Distance(corners[cornerOrder[5]], corners[cornerOrder[6]]); // larghezza lato 56
+                                float h4 = Scale * Microsoft.Xna.Framework.Vector3.Distance(corners[cornerOrder[4]], corners[cornerOrder[7]]); // larghezza lato 78
 
                                 AddQuadOrVertex(collections, r, p1, p2, p3, p4, n1, n2, n3, n4, h1, h2, h3, h4, Scale, la, ref countVertex, ref countQuad, ref FirstNodeKey, ref LastNodeKey, ref ShowErrMessages, false);
                             }
                             else
                             {
                                 // Riordina i nodi
-                                arr = FindTriangleMidpointOrdering(array2);
+                                cornerOrder = FindTriangleMidpointOrdering(pentahedronCorners);
 
                                 // Calcola i punti medi per ogni lato
-                                Microsoft.Xna.Framework.Vector3 p1 = 0.5f * (array2[arr[0]] + array2[arr[3]]); // punto medio lato 12
-                                Microsoft.Xna.Framework.Vector3 p2 = 0.5f * (array2[arr[1]] + array2[arr[4]]); // punto medio lato 34
-                                Microsoft.Xna.Framework.Vector3 p3 = 0.5f * (array2[arr[2]] + array2[arr[5]]); // punto medio lato 56
+                                Microsoft.Xna.Framework.Vector3 p1 = 0.5f * (pentahedronCorners[cornerOrder[0]] + pentahedronCorners[cornerOrder[3]]); // punto medio lato 12
+                                Microsoft.Xna.Framework.Vector3 p2 = 0.5f * (pentahedronCorners[cornerOrder[1]] + pentahedronCorners[cornerOrder[4]]); // punto medio lato 34
+                                Microsoft.Xna.Framework.Vector3 p3 = 0.5f * (pentahedronCorners[cornerOrder[2]] + pentahedronCorners[cornerOrder[5]]); // punto medio lato 56
 
                                 // Calcola le normali per ogni lato (tra i punti medi)
-                                Microsoft.Xna.Framework.Vector3 n1 = Microsoft.Xna.Framework.Vector3.Normalize(array2[arr[0]] - array2[arr[3]]); // normale lato 12
-                                Microsoft.Xna.Framework.Vector3 n2 = Microsoft.Xna.Framework.Vector3.Normalize(array2[arr[1]] - array2[arr[4]]); // normale lato 34
-                                Microsoft.Xna.Framework.Vector3 n3 = Microsoft.Xna.Framework.Vector3.Normalize(array2[arr[2]] - array2[arr[5]]); // normale lato 56
+                                Microsoft.Xna.Framework.Vector3 n1 = Microsoft.Xna.Framework.Vector3.Normalize(pentahedronCorners[cornerOrder[0]] - pentahedronCorners[cornerOrder[3]]); // normale lato 12
+                                Microsoft.Xna.Framework.Vector3 n2 = Microsoft.Xna.Framework.Vector3.Normalize(pentahedronCorners[cornerOrder[1]] - pentahedronCorners[cornerOrder[4]]); // normale lato 34
+                                Microsoft.Xna.Framework.Vector3 n3 = Microsoft.Xna.Framework.Vector3.Normalize(pentahedronCorners[cornerOrder[2]] - pentahedronCorners[cornerOrder[5]]); // normale lato 56
 
                                 // Calcola le larghezze per ogni lato
-                                float h1 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array2[arr[0]], array2[arr[3]]); // larghezza lato 12
-                                float h2 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array2[arr[1]], array2[arr[4]]); // larghezza lato 34
-                                float h3 = Scale * Microsoft.Xna.Framework.Vector3.Distance(array2[arr[2]], array2[arr[5]]); // larghezza lato 56
+                                float h1 = Scale * Microsoft.Xna.Framework.Vector3.Distance(pentahedronCorners[cornerOrder[0]], pentahedronCorners[cornerOrder[3]]); // larghezza lato 12
+                                float h2 = Scale * Microsoft.Xna.Framework.Vector3.Distance(pentahedronCorners[cornerOrder[1]], pentahedronCorners[cornerOrder[4]]); // larghezza lato 34
+                                float h3 = Scale * Microsoft.Xna.Framework.Vector3.Distance(pentahedronCorners[cornerOrder[2]], pentahedronCorners[cornerOrder[5]]); // larghezza lato 56
 
                                 AddVertex(collections, r, Scale, p1, p2, p3, n1, n2, n3, h1, h2, h3, la.MaterialKey_PolyFaceMesh, ref FirstNodeKey, ref LastNodeKey);
                             }
