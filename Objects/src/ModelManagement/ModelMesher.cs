@@ -1288,13 +1288,13 @@ namespace ModelManagement
                                     Link frame = element as Link;
                                     Node node1 = order_Node[frame.NodeKeys[0]].GetAs<Node>();
                                     Node node2 = order_Node[frame.NodeKeys[1]].GetAs<Node>();
-                                    bool flag1 = false;
+                                    bool sharesLink = false;
                                     foreach (int k in node1.LinkConnected)
                                     {
-                                        if (node2.LinkConnected.Contains(k)) flag1 = true;
+                                        if (node2.LinkConnected.Contains(k)) sharesLink = true;
                                     }
 
-                                    if (flag1)
+                                    if (sharesLink)
                                     {
                                         for (int i1 = 0; i1 < 2; i1++)
                                         {
@@ -1346,13 +1346,13 @@ namespace ModelManagement
                                     Joint frame = element as Joint;
                                     Node node1 = order_Node[frame.NodeKeys[0]].GetAs<Node>();
                                     Node node2 = order_Node[frame.NodeKeys[1]].GetAs<Node>();
-                                    bool flag1 = false;
+                                    bool sharesJoint = false;
                                     foreach (int k in node1.JointConnected)
                                     {
-                                        if (node2.JointConnected.Contains(k)) flag1 = true;
+                                        if (node2.JointConnected.Contains(k)) sharesJoint = true;
                                     }
 
-                                    if (flag1)
+                                    if (sharesJoint)
                                     {
                                         for (int i1 = 0; i1 < 2; i1++)
                                         {
@@ -1602,23 +1602,23 @@ namespace ModelManagement
                                     NodeC nodec = element as NodeC;
                                     NodeC newnodec = null;
                                     node = order_Node[nodec.NodeKey].GetAs<Node>();
-                                    bool flag = false;
+                                    bool reusesNodeC = false;
                                     if (node.NodecConnected.Count() > 0)
                                     {
                                         if (nodec.SlaveElements.Count(x => x.Value == ElementType.Beam_Ext) == 0)
                                         {
                                             newnodec = _collections.NodeC.Get(node.NodecConnected.First()).GetAs<NodeC>();
-                                            flag = true;
+                                            reusesNodeC = true;
                                         }
                                     }
-                                    if (!flag)
+                                    if (!reusesNodeC)
                                     {
                                         newnodec = nodec.Clone() as NodeC;
                                         newnodec.NodeKey = node.Key;
                                         _collections.NodeC.Insert(newnodec);
                                     }
 
-                                    if (flag)
+                                    if (reusesNodeC)
                                     {
 
                                         foreach (KeyElementTypePair ketp in nodec.MasterElements)
@@ -1651,7 +1651,7 @@ namespace ModelManagement
                                         }
                                     }
 
-                                    if (flag)
+                                    if (reusesNodeC)
                                     {
                                         if (newnodec.MasterElements.Count == 1 && newnodec.MasterElements.First().Value == ElementType.Node)
                                         {
@@ -2143,13 +2143,13 @@ namespace ModelManagement
                                     Link frame = element as Link;
                                     Node node1 = orderedElement[frame.NodeKeys[0]].GetAs<Node>();
                                     Node node2 = orderedElement[frame.NodeKeys[1]].GetAs<Node>();
-                                    bool flag1 = false;
+                                    bool sharesLink = false;
                                     foreach (int k in node1.LinkConnected)
                                     {
-                                        if (node2.LinkConnected.Contains(k)) flag1 = true;
+                                        if (node2.LinkConnected.Contains(k)) sharesLink = true;
                                     }
 
-                                    if (flag1)
+                                    if (sharesLink)
                                     {
                                         for (int i1 = 0; i1 < 2; i1++)
                                         {
@@ -2197,13 +2197,13 @@ namespace ModelManagement
                                     Joint frame = element as Joint;
                                     Node node1 = orderedElement[frame.NodeKeys[0]].GetAs<Node>();
                                     Node node2 = orderedElement[frame.NodeKeys[1]].GetAs<Node>();
-                                    bool flag1 = false;
+                                    bool sharesJoint = false;
                                     foreach (int k in node1.JointConnected)
                                     {
-                                        if (node2.JointConnected.Contains(k)) flag1 = true;
+                                        if (node2.JointConnected.Contains(k)) sharesJoint = true;
                                     }
 
-                                    if (flag1)
+                                    if (sharesJoint)
                                     {
                                         for (int i1 = 0; i1 < 2; i1++)
                                         {
@@ -2418,23 +2418,23 @@ namespace ModelManagement
                                     NodeC nodec = element as NodeC;
                                     NodeC newnodec = null;
                                     node = orderedElement[nodec.NodeKey].GetAs<Node>();
-                                    bool flag = false;
+                                    bool reusesNodeC = false;
                                     if (node.NodecConnected.Count() > 0)
                                     {
                                         if (nodec.SlaveElements.Count(x => x.Value == ElementType.Beam_Ext) == 0)
                                         {
                                             newnodec = _collections.NodeC.Get(node.NodecConnected.First()).GetAs<NodeC>();
-                                            flag = true;
+                                            reusesNodeC = true;
                                         }
                                     }
-                                    if (!flag)
+                                    if (!reusesNodeC)
                                     {
                                         newnodec = nodec.Clone() as NodeC;
                                         newnodec.NodeKey = node.Key;
                                         _collections.NodeC.Insert(newnodec);
                                     }
 
-                                    if (flag)
+                                    if (reusesNodeC)
                                     {
 
                                         foreach (KeyElementTypePair ketp in nodec.MasterElements)
@@ -2469,7 +2469,7 @@ namespace ModelManagement
 
 
 
-                                    if (flag)
+                                    if (reusesNodeC)
                                     {
                                         foreach (KeyElementTypePair ketp in nodec.SlaveElements)
                                         {

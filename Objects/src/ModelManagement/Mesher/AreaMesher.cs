@@ -1293,14 +1293,14 @@ namespace ModelManagement.Mesher
             {
                 // Gamma blends length with off-axis drift, weighted by _a, and lower is preferred.
                 // For example, _a = 0.5 and p = (0.3, 4) give 0.5·4.011 + 0.5·0.3 ≈ 2.156.
-                Gamma = _a * p.Length() + (1 - _a) * (float)Math.Abs(p.X);
+                Gamma = _a * p.Length() + (1 - _a) * Math.Abs(p.X);
                 // 0 verticale perfetto 90 orizzontale perfetto
                 if (p.Y != 0.0f)
                 {
                     // The tilt from the axis is compared in radians against PendenzaMax, which is
                     // given in degrees. For example, atan(0.3/4) ≈ 0.075 rad ≈ 4.3°, which passes
                     // a 10° limit.
-                    if (Math.Atan((double)Math.Abs(p.X / p.Y)) > _pendenzaMax * (MathHelper.Pi / 180.0f))
+                    if (Math.Atan(Math.Abs(p.X / p.Y)) > _pendenzaMax * (MathHelper.Pi / 180.0f))
                     {
                         return false;
                     }
@@ -1317,11 +1317,11 @@ namespace ModelManagement.Mesher
             }
             else
             {
-                Gamma = _a * p.Length() + (1 - _a) * (float)Math.Abs(p.Y);
+                Gamma = _a * p.Length() + (1 - _a) * Math.Abs(p.Y);
                 // 0 orizzontale perfetto 90 verticale perfetto
                 if (p.X != 0.0f)
                 {
-                    if (Math.Atan((double)Math.Abs(p.Y / p.X)) > _pendenzaMax * (MathHelper.Pi / 180.0f))
+                    if (Math.Atan(Math.Abs(p.Y / p.X)) > _pendenzaMax * (MathHelper.Pi / 180.0f))
                     {
                         return false;
                     }
@@ -1522,18 +1522,18 @@ namespace ModelManagement.Mesher
             {
                 NodiNonAccoppiati.Add(n);
             }
-            int num = nodi.Count;
-            // New split nodes get keys from num0, which keeps key equal to position in nodi.
-            int num0 = nodi.Count - 1;
+            int nodeCount = nodi.Count;
+            // New split nodes get keys from lastNodeKey, which keeps key equal to position in nodi.
+            int lastNodeKey = nodi.Count - 1;
 
             Effettivi = new List<tratto>();
 
             int CountMax = 0;
-            // At most num+1 rounds run. Each round collects, for every node, its outgoing
+            // At most nodeCount+1 rounds run. Each round collects, for every node, its outgoing
             // candidate with the lowest Gamma.
-            while ((Potenziali.Count > 0) && (CountMax <= num))
+            while ((Potenziali.Count > 0) && (CountMax <= nodeCount))
             {
-                // al massimo avrò num iterazioni prima di avere la triangolazione già fatta
+                // al massimo avrò nodeCount iterazioni prima di avere la triangolazione già fatta
                 CountMax += 1;
                 List<tratto> TrattiMigliori = new List<tratto>();
                 TrattiMigliori.Clear();
@@ -1549,8 +1549,8 @@ namespace ModelManagement.Mesher
                 tratto tIm1 = TrattiMigliori.First();
                 int countMax = 0;
                 // The walk follows best choices from node to node until two nodes pick each other.
-                // That mutual pair is accepted, and the walk is bounded at 2·num+1 steps.
-                while (NotFound && countMax <= 2 * num)
+                // That mutual pair is accepted, and the walk is bounded at 2·nodeCount+1 steps.
+                while (NotFound && countMax <= 2 * nodeCount)
                 {
                     countMax += 1;
                     var vvn = TrattiMigliori.Where(x => x.NodeI == tIm1.NodeJ);
@@ -1575,7 +1575,7 @@ namespace ModelManagement.Mesher
                                 {
                                     // spezza un tratto ortogonale
                                     NotFound = false;
-                                    Node PuntoCentrale = new Node(++num0, PunC);
+                                    Node PuntoCentrale = new Node(++lastNodeKey, PunC);
                                     nodi.Add(PuntoCentrale);
                                     tratto PrimaParte = new tratto(tIm1.NodeI, PuntoCentrale.Key, 0);
                                     AddTratto(ref Effettivi, PrimaParte);
