@@ -82,12 +82,12 @@ namespace DBManagement
             };
             // The single-row settings are wrapped in one-item lists because the CSV writer saves
             // lists; loading takes the first row back.
-            var mimi = new List<ModelInfo>
+            var modelInfoRows = new List<ModelInfo>
             {
                 mi
             };
-            _manager.SaveListOnCSV(mimi, DbTable.ModelProperty, SessionDir);
-            mimi = null;
+            _manager.SaveListOnCSV(modelInfoRows, DbTable.ModelProperty, SessionDir);
+            modelInfoRows = null;
             mi = null;
 
             // SALVO LE PROPRIETà DEL MODELLO
@@ -324,9 +324,9 @@ namespace DBManagement
         }
         public SortedList<int, SeismicVulnerability> LoadSeismicVulnerability(string SessionDir)
         {
-            var serv = _manager.GetSortedList<SeismicVulnerability>(SessionDir, DbTable.SeismicVulnerability, "Key");
+            var vulnerabilities = _manager.GetSortedList<SeismicVulnerability>(SessionDir, DbTable.SeismicVulnerability, "Key");
             // Carico le tabelle relative ai seismicVulnerabilityItem per effettuare la corretta distribuzione nella classe
-            if (serv.Count() > 0)
+            if (vulnerabilities.Count() > 0)
             {
                 var items = _manager.GetList<SeismicVulnerabilityItem>(SessionDir, DbTable.SeismicVulnerabilityItem);
                 foreach (SeismicVulnerabilityItem svi in items)
@@ -334,10 +334,10 @@ namespace DBManagement
                     // Each item is attached to its parent through SeismicVulnerabilityKey, so an
                     // item whose parent row is missing throws KeyNotFoundException, and a
                     // duplicate item Key under the same parent throws on Add.
-                    serv[svi.SeismicVulnerabilityKey].SeismicVulnerabilityItems.Add(svi.Key, svi);
+                    vulnerabilities[svi.SeismicVulnerabilityKey].SeismicVulnerabilityItems.Add(svi.Key, svi);
                 }
             }
-            return serv;
+            return vulnerabilities;
         }
 
         public void SaveGeometryFrames(Dictionary<int, GeometryFrame> coll, string SessionDir)

@@ -1741,80 +1741,80 @@ namespace DBManagement
 
                 // Key is read from the full descriptor set, not only the saved ones, so it need
                 // not be marked SavedToDb.
-                int Number1 = (int)pdcAll["Key"].GetValue(obj);
+                int ownerKey = (int)pdcAll["Key"].GetValue(obj);
                 pdcAll = TypeDescriptor.GetProperties(type, new Attribute[] { new SavedToDbAttribute(TableName) });
 
                 for (int i = 0; i < pdcAll.Count; i++)
                 {
-                    object obj2 = pdcAll[i].GetValue(obj);
-                    if (obj2 != null)
+                    object propertyValue = pdcAll[i].GetValue(obj);
+                    if (propertyValue != null)
                     {
-                        if (obj2 is Dictionary<int, int>)
+                        if (propertyValue is Dictionary<int, int>)
                         {
-                            Dictionary<int, int> Elements = obj2 as Dictionary<int, int>;
+                            Dictionary<int, int> Elements = propertyValue as Dictionary<int, int>;
 
                             // For Dictionary<int,int> only the keys are written. The values are
                             // dropped, and on reload each key is stored as its own value.
-                            foreach (int Number2 in Elements.Keys)
+                            foreach (int entry in Elements.Keys)
                             {
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is List<int>)
+                        else if (propertyValue is List<int>)
                         {
-                            List<int> Elements = obj2 as List<int>;
+                            List<int> Elements = propertyValue as List<int>;
                             for (int j = 0; j < Elements.Count(); j++)
                             {
-                                int Number2 = Elements[j];
+                                int entry = Elements[j];
 
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is List<float>)
+                        else if (propertyValue is List<float>)
                         {
-                            List<float> Elements = obj2 as List<float>;
+                            List<float> Elements = propertyValue as List<float>;
                             for (int j = 0; j < Elements.Count(); j++)
                             {
-                                var Number2 = Elements[j];
+                                var entry = Elements[j];
 
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
                                 // Float and double list entries go into ElementKey. On reload they
                                 // are read back from that same column.
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is List<double>)
+                        else if (propertyValue is List<double>)
                         {
-                            List<double> Elements = obj2 as List<double>;
+                            List<double> Elements = propertyValue as List<double>;
                             for (int j = 0; j < Elements.Count(); j++)
                             {
-                                var Number2 = Elements[j];
+                                var entry = Elements[j];
 
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is List<KeyElementTypePair>)
+                        else if (propertyValue is List<KeyElementTypePair>)
                         {
-                            List<KeyElementTypePair> Elements = obj2 as List<KeyElementTypePair>;
+                            List<KeyElementTypePair> Elements = propertyValue as List<KeyElementTypePair>;
 
                             var q = Elements.Count();
                             for (int j = 0; j < q; j++)
@@ -1822,55 +1822,55 @@ namespace DBManagement
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
+                                Row["Key"] = ownerKey;
                                 Row["ElementKey"] = Elements[j].Key;
                                 // ElementType is written as the enum's integer value.
                                 Row["ElementType"] = (int)Elements[j].Value;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is SortedList<int, bool>)
+                        else if (propertyValue is SortedList<int, bool>)
                         {
-                            SortedList<int, bool> Elements = obj2 as SortedList<int, bool>;
+                            SortedList<int, bool> Elements = propertyValue as SortedList<int, bool>;
 
-                            foreach (KeyValuePair<int, bool> Number2 in Elements)
+                            foreach (KeyValuePair<int, bool> entry in Elements)
                             {
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2.Key;
-                                Row["ElementVal"] = Number2.Value;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry.Key;
+                                Row["ElementVal"] = entry.Value;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is SortedList<int, double>)
+                        else if (propertyValue is SortedList<int, double>)
                         {
-                            SortedList<int, double> Elements = obj2 as SortedList<int, double>;
+                            SortedList<int, double> Elements = propertyValue as SortedList<int, double>;
 
-                            foreach (KeyValuePair<int, double> Number2 in Elements)
+                            foreach (KeyValuePair<int, double> entry in Elements)
                             {
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2.Key;
-                                Row["ElementVal"] = Number2.Value;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry.Key;
+                                Row["ElementVal"] = entry.Value;
                                 worktable.Rows.Add(Row);
                             }
                         }
-                        else if (obj2 is SortedList<int, int>)
+                        else if (propertyValue is SortedList<int, int>)
                         {
-                            SortedList<int, int> Elements = obj2 as SortedList<int, int>;
+                            SortedList<int, int> Elements = propertyValue as SortedList<int, int>;
 
-                            foreach (KeyValuePair<int, int> Number2 in Elements)
+                            foreach (KeyValuePair<int, int> entry in Elements)
                             {
                                 Flush(ref worktable, path);
 
                                 DataRow Row = worktable.NewRow();
-                                Row["Key"] = Number1;
-                                Row["ElementKey"] = Number2.Key;
-                                Row["ElementVal"] = Number2.Value;
+                                Row["Key"] = ownerKey;
+                                Row["ElementKey"] = entry.Key;
+                                Row["ElementVal"] = entry.Value;
                                 worktable.Rows.Add(Row);
                             }
                         }
@@ -1912,10 +1912,10 @@ namespace DBManagement
                 {
                     try
                     {
-                        object obj2 = pdcAll[j].GetValue(obj);
-                        if (obj2 != null)
+                        object propertyValue = pdcAll[j].GetValue(obj);
+                        if (propertyValue != null)
                         {
-                            if (obj2 is List<float>)
+                            if (propertyValue is List<float>)
                             {
                                 var BaseObj = obj as BaseObject;
 
@@ -1925,7 +1925,7 @@ namespace DBManagement
                                     break;
                                 }
 
-                                var Elements = obj2 as List<float>;
+                                var Elements = propertyValue as List<float>;
 
                                 for (int i = 0; i < Elements.Count(); i++)
                                 {
@@ -1961,7 +1961,7 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (obj2 is float[])
+                            else if (propertyValue is float[])
                             {
                                 var BaseObj = obj as BaseObject;
 
@@ -1971,7 +1971,7 @@ namespace DBManagement
                                     break;
                                 }
 
-                                var Elements = obj2 as float[];
+                                var Elements = propertyValue as float[];
 
                                 for (int i = 0; i < Elements.Count(); i++)
                                 {
@@ -2005,9 +2005,9 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (obj2 is double[])
+                            else if (propertyValue is double[])
                             {
-                                var Elements = obj2 as double[];
+                                var Elements = propertyValue as double[];
 
                                 for (int i = 0; i < Elements.Length; i++)
                                 {
@@ -2038,7 +2038,7 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (obj2 is List<int>)
+                            else if (propertyValue is List<int>)
                             {
                                 var BaseObj = obj as BaseObject;
 
@@ -2048,7 +2048,7 @@ namespace DBManagement
                                     break;
                                 }
 
-                                var Elements = obj2 as List<int>;
+                                var Elements = propertyValue as List<int>;
 
                                 for (int i = 0; i < Elements.Count; i++)
                                 {
@@ -2107,7 +2107,7 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (obj2 is int[])
+                            else if (propertyValue is int[])
                             {
                                 var BaseObj = obj as BaseObject;
 
@@ -2117,7 +2117,7 @@ namespace DBManagement
                                     break;
                                 }
 
-                                var Elements = obj2 as int[];
+                                var Elements = propertyValue as int[];
 
                                 for (int i = 0; i < Elements.Length; i++)
                                 {
@@ -2176,9 +2176,9 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (obj2 is Objects.Spring[])
+                            else if (propertyValue is Objects.Spring[])
                             {
-                                var Elements = obj2 as Objects.Spring[];
+                                var Elements = propertyValue as Objects.Spring[];
 
                                 if (Elements == null)
                                 {
@@ -2205,9 +2205,9 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (obj2 is Objects.Spring)
+                            else if (propertyValue is Objects.Spring)
                             {
-                                var Elements = obj2 as Objects.Spring;
+                                var Elements = propertyValue as Objects.Spring;
 
                                 // A single spring marked DoNotSave stops processing of every
                                 // remaining property of this object. The array case above only
@@ -2225,7 +2225,7 @@ namespace DBManagement
                                 this.PopolaRigaDT(item, TableName, ref Row, false, false, false, false, false, false, false);
                                 worktable.Rows.Add(Row);
                             }
-                            else if (obj2 is List<MomentCurvatureValue>)
+                            else if (propertyValue is List<MomentCurvatureValue>)
                             {
                                 // not save into database
                             }
@@ -2318,12 +2318,12 @@ namespace DBManagement
 
                 for (int i = 0; i < pdcAll.Count; i++)
                 {
-                    object obj2 = pdcAll[i].GetValue(obj);
-                    if (obj2 != null)
+                    object propertyValue = pdcAll[i].GetValue(obj);
+                    if (propertyValue != null)
                     {
-                        if (obj2 is SortedList<int, LoadTemplateItem>)
+                        if (propertyValue is SortedList<int, LoadTemplateItem>)
                         {
-                            SortedList<int, LoadTemplateItem> Elements = obj2 as SortedList<int, LoadTemplateItem>;
+                            SortedList<int, LoadTemplateItem> Elements = propertyValue as SortedList<int, LoadTemplateItem>;
                             if (Elements == null)
                             {
                                 Logger.Log("Warn100 in dbSQLserverManager>PopolaRigheDTfromSortedListOfLoadTemplateItems: SortedList is null", DebugLevel.Error);
@@ -2515,18 +2515,18 @@ namespace DBManagement
                         colName = pdc[i].Name;
                     }
 
-                    object obj2 = pdc[i].GetValue(obj);
+                    object propertyValue = pdc[i].GetValue(obj);
 
-                    if (obj2 != null)
+                    if (propertyValue != null)
                     {
-                        if (obj2 is byte)
+                        if (propertyValue is byte)
                         {
                             colonnaAttuale = colName;
-                            row[colonnaAttuale] = (byte)obj2;
+                            row[colonnaAttuale] = (byte)propertyValue;
                         }
-                        else if (obj2 is byte[])
+                        else if (propertyValue is byte[])
                         {
-                            byte[] colonne = obj2 as byte[];
+                            byte[] colonne = propertyValue as byte[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
@@ -2541,11 +2541,11 @@ namespace DBManagement
                         else if (pdc[i].PropertyType.IsEnum)
                         {
                             colonnaAttuale = colName;
-                            row[colonnaAttuale] = (int)obj2;
+                            row[colonnaAttuale] = (int)propertyValue;
                         }
-                        else if (obj2 is MechanicalBehaviourTypeEnum[])
+                        else if (propertyValue is MechanicalBehaviourTypeEnum[])
                         {
-                            MechanicalBehaviourTypeEnum[] colonne = obj2 as MechanicalBehaviourTypeEnum[];
+                            MechanicalBehaviourTypeEnum[] colonne = propertyValue as MechanicalBehaviourTypeEnum[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
@@ -2555,81 +2555,81 @@ namespace DBManagement
                                 row[colonnaAttuale] = (int)colonne[c];
                             }
                         }
-                        else if (obj2 is short[])
+                        else if (propertyValue is short[])
                         {
-                            short[] colonne = obj2 as short[];
+                            short[] colonne = propertyValue as short[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is int[])
+                        else if (propertyValue is int[])
                         {
-                            int[] colonne = obj2 as int[];
+                            int[] colonne = propertyValue as int[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is long[])
+                        else if (propertyValue is long[])
                         {
-                            long[] colonne = obj2 as long[];
+                            long[] colonne = propertyValue as long[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is float[])
+                        else if (propertyValue is float[])
                         {
-                            float[] colonne = obj2 as float[];
+                            float[] colonne = propertyValue as float[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is double[])
+                        else if (propertyValue is double[])
                         {
-                            double[] colonne = obj2 as double[];
+                            double[] colonne = propertyValue as double[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is string[])
+                        else if (propertyValue is string[])
                         {
-                            string[] colonne = obj2 as string[];
+                            string[] colonne = propertyValue as string[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is bool[])
+                        else if (propertyValue is bool[])
                         {
-                            bool[] colonne = obj2 as bool[];
+                            bool[] colonne = propertyValue as bool[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
                                 row[colonnaAttuale] = colonne[c];
                             }
                         }
-                        else if (obj2 is Vector2)
+                        else if (propertyValue is Vector2)
                         {
-                            var colonne = (Vector2)obj2;
+                            var colonne = (Vector2)propertyValue;
                             colonnaAttuale = colName + "X";
                             row[colonnaAttuale] = colonne.X;
                             colonnaAttuale = colName + "Y";
                             row[colonnaAttuale] = colonne.Y;
                         }
 
-                        else if (obj2 is Vector2[])
+                        else if (propertyValue is Vector2[])
                         {
-                            Vector2[] colonne = obj2 as Vector2[];
+                            Vector2[] colonne = propertyValue as Vector2[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1) + "X";
@@ -2638,9 +2638,9 @@ namespace DBManagement
                                 row[colonnaAttuale] = colonne[c].Y;
                             }
                         }
-                        else if (obj2 is Vector2[,])
+                        else if (propertyValue is Vector2[,])
                         {
-                            Vector2[,] colonne = obj2 as Vector2[,];
+                            Vector2[,] colonne = propertyValue as Vector2[,];
                             for (int r = 0; r < colonne.GetLength(0); r++)
                             {
                                 for (int c = 0; c < colonne.GetLength(1); c++)
@@ -2657,9 +2657,9 @@ namespace DBManagement
                             }
                         }
 
-                        else if (obj2 is Vector3)
+                        else if (propertyValue is Vector3)
                         {
-                            var colonne = (Vector3)obj2;
+                            var colonne = (Vector3)propertyValue;
                             colonnaAttuale = colName + "X";
                             row[colonnaAttuale] = colonne.X;
                             colonnaAttuale = colName + "Y";
@@ -2668,9 +2668,9 @@ namespace DBManagement
                             row[colonnaAttuale] = colonne.Z;
                         }
 
-                        else if (obj2 is Vector3[])
+                        else if (propertyValue is Vector3[])
                         {
-                            Vector3[] colonne = obj2 as Vector3[];
+                            Vector3[] colonne = propertyValue as Vector3[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
@@ -2679,9 +2679,9 @@ namespace DBManagement
                                 row[colonnaAttuale + "Z"] = colonne[c].Z;
                             }
                         }
-                        else if (obj2 is Vector3[,])
+                        else if (propertyValue is Vector3[,])
                         {
-                            Vector3[,] colonne = obj2 as Vector3[,];
+                            Vector3[,] colonne = propertyValue as Vector3[,];
                             for (int r = 0; r < colonne.GetLength(0); r++)
                             {
                                 for (int c = 0; c < colonne.GetLength(1); c++)
@@ -2694,9 +2694,9 @@ namespace DBManagement
                             }
                         }
 
-                        else if (obj2 is Vector4)
+                        else if (propertyValue is Vector4)
                         {
-                            var colonna = (Vector4)obj2;
+                            var colonna = (Vector4)propertyValue;
                             colonnaAttuale = colName + "X";
                             row[colonnaAttuale] = colonna.X;
                             colonnaAttuale = colName + "Y";
@@ -2707,9 +2707,9 @@ namespace DBManagement
                             row[colonnaAttuale] = colonna.W;
                         }
 
-                        else if (obj2 is Vector4[])
+                        else if (propertyValue is Vector4[])
                         {
-                            Vector4[] colonne = obj2 as Vector4[];
+                            Vector4[] colonne = propertyValue as Vector4[];
                             for (int c = 0; c < colonne.Count(); c++)
                             {
                                 colonnaAttuale = colName + (c + 1);
@@ -2719,9 +2719,9 @@ namespace DBManagement
                                 row[colonnaAttuale + "W"] = colonne[c].W;
                             }
                         }
-                        else if (obj2 is Vector4[,])
+                        else if (propertyValue is Vector4[,])
                         {
-                            Vector4[,] colonne = obj2 as Vector4[,];
+                            Vector4[,] colonne = propertyValue as Vector4[,];
                             for (int r = 0; r < colonne.GetLength(0); r++)
                             {
                                 for (int c = 0; c < colonne.GetLength(1); c++)
@@ -2734,9 +2734,9 @@ namespace DBManagement
                                 }
                             }
                         }
-                        else if (obj2 is Color)
+                        else if (propertyValue is Color)
                         {
-                            var colonne = (Color)obj2;
+                            var colonne = (Color)propertyValue;
                             colonnaAttuale = colName + "R";
                             row[colonnaAttuale] = colonne.R;
                             colonnaAttuale = colName + "G";
@@ -2744,9 +2744,9 @@ namespace DBManagement
                             colonnaAttuale = colName + "B";
                             row[colonnaAttuale] = colonne.B;
                         }
-                        else if (obj2 is float)
+                        else if (propertyValue is float)
                         {
-                            var float_value = (float)obj2;
+                            var float_value = (float)propertyValue;
                             // Infinite floats are stored as ±1e30 so they survive the text round
                             // trip. SetThisElement turns exactly ±1e30 back into infinity, which
                             // means a real value of 1e30 also comes back as infinity.
@@ -2765,19 +2765,19 @@ namespace DBManagement
                         else if (pdc[i].PropertyType == typeof(string))
                         {
                             colonnaAttuale = colName;
-                            row[colonnaAttuale] = obj2;
+                            row[colonnaAttuale] = propertyValue;
                         }
 
                         else if (pdc[i].PropertyType.IsValueType)
                         {
                             colonnaAttuale = colName;
-                            row[colonnaAttuale] = obj2;
+                            row[colonnaAttuale] = propertyValue;
                         }
 
                         else if (pdc[i].PropertyType.IsPrimitive)
                         {
                             colonnaAttuale = colName;
-                            row[colonnaAttuale] = obj2;
+                            row[colonnaAttuale] = propertyValue;
                         }
 
                         else if (pdc[i].PropertyType.IsClass)
@@ -2785,7 +2785,7 @@ namespace DBManagement
                             // A nested class is flattened into this same row, using the columns
                             // that AddColumnsInDataTable added by recursion.
                             colonnaAttuale = colName;
-                            this.MethodCallerPopolaRigaDT(pdc[i].PropertyType, obj2, TableName, ref row, AddKeyProperty, AddNameProperty, AddElementProperty, AddGeometryRestraintProperty, AddObjectStateProperty, AddTemplateProperty, AddSpringProperty);
+                            this.MethodCallerPopolaRigaDT(pdc[i].PropertyType, propertyValue, TableName, ref row, AddKeyProperty, AddNameProperty, AddElementProperty, AddGeometryRestraintProperty, AddObjectStateProperty, AddTemplateProperty, AddSpringProperty);
                         }
                         else
                         {
@@ -2814,8 +2814,8 @@ namespace DBManagement
 
             for (int i = 0; i < pdc.Count; i++)
             {
-                object obj2 = pdc[i].GetValue(obj);
-                if (obj2 != null)
+                object propertyValue = pdc[i].GetValue(obj);
+                if (propertyValue != null)
                 {
                     if (pdc[i].PropertyType.IsClass)
                     {
@@ -2825,7 +2825,7 @@ namespace DBManagement
                     {
                         worktable.Columns.Add(CreaDataColumn(pdc[i].Name, typeof(int)));
                     }
-                    else if (obj2 is Vector3)
+                    else if (propertyValue is Vector3)
                     {
                         worktable.Columns.Add(CreaDataColumn(pdc[i].Name + "X", typeof(float)));
                         worktable.Columns.Add(CreaDataColumn(pdc[i].Name + "Y", typeof(float)));
@@ -2863,8 +2863,7 @@ namespace DBManagement
         {
             var ListaDT = ReadListOfDataTable(SessionDirPathAbsolute, TableName);
 
-            var t = this.GetList<tipo>(ListaDT, TableName, new string[] { PropertyKey }, new string[] { ValueKey.ToString() });
-            return t;
+            return this.GetList<tipo>(ListaDT, TableName, new string[] { PropertyKey }, new string[] { ValueKey.ToString() });
         }
 
         #region dbo.Springs
@@ -3194,13 +3193,13 @@ namespace DBManagement
 
             var numeroDataColumn = listaPD.Count;
 
-            var nPorperty = 0;
+            var propertyCount = 0;
             int[] idFilter = null;
             if (property != null)
             {
-                nPorperty = property.Count();
+                propertyCount = property.Count();
 
-                idFilter = new int[nPorperty];
+                idFilter = new int[propertyCount];
 
                 // idFilter maps each filter position to its descriptor index. A filter name with
                 // no descriptor keeps index 0 and is compared against the first property.
@@ -3234,7 +3233,7 @@ namespace DBManagement
                             if (property != null)
                             {
                                 bool filter = true;
-                                for (int i = 0; i < nPorperty; i++)
+                                for (int i = 0; i < propertyCount; i++)
                                 {
                                     // assegno id secondo l'indice della proprieta di filtro
                                     int id = idFilter[i];
@@ -3277,8 +3276,7 @@ namespace DBManagement
         {
             var ListaDT = ReadListOfDataTable(SessionDirPathAbsolute, TableName);
 
-            var _list = this.GetSortedList<tipo>(ListaDT, TableName, KeyProperty);
-            return _list;
+            return this.GetSortedList<tipo>(ListaDT, TableName, KeyProperty);
         }
 
         /// <summary>
@@ -3424,11 +3422,11 @@ namespace DBManagement
                             }
 
                             var key = CustomConverter.ConvertTo<chiave>(TypeDescriptor.GetProperties(myConstructorInfo).Find(KeyProperty, false).GetValue(obj));
-                            var plm = CustomConverter.ConvertTo<tipoBase>(obj);
+                            var converted = CustomConverter.ConvertTo<tipoBase>(obj);
 
                             if (!_list.ContainsKey(key))
                             {
-                                _list.Add(key, plm);
+                                _list.Add(key, converted);
                             }
                         }
                     }
@@ -3512,11 +3510,11 @@ namespace DBManagement
                                 }
 
                                 var key = CustomConverter.ConvertTo<chiave>(TypeDescriptor.GetProperties(myConstructorInfo).Find(KeyProperty, false).GetValue(obj));
-                                var plm = CustomConverter.ConvertTo<tipoBase>(obj);
+                                var converted = CustomConverter.ConvertTo<tipoBase>(obj);
 
                                 if (!_list.ContainsKey(key))
                                 {
-                                    _list.Add(key, plm);
+                                    _list.Add(key, converted);
                                 }
                             }
                         }
@@ -3661,17 +3659,17 @@ namespace DBManagement
                             var thisPdc = TypeDescriptor.GetProperties(myConstructorInfo);
 
                             var key = CustomConverter.ConvertTo<chiave>(thisPdc.Find(KeyProperty, false).GetValue(obj));
-                            var plm = CustomConverter.ConvertTo<tipoBase>(obj);
+                            var converted = CustomConverter.ConvertTo<tipoBase>(obj);
 
-                            if (plm is Objects.Element)
+                            if (converted is Objects.Element)
                             {
                                 // IsGeometryModified is cleared because loading is not a change.
-                                // The reflection call uses the same instance, so plm sees the new
+                                // The reflection call uses the same instance, so converted sees the new
                                 // value when tipoBase is a reference type.
                                 thisPdc.Find(nameof(Element.IsGeometryModified), false).SetValue(obj, false);
                             }
 
-                            _collection.TryAdd(key, plm);
+                            _collection.TryAdd(key, converted);
                         }
                     }
                 }
@@ -3821,14 +3819,14 @@ namespace DBManagement
                                 var thisPdc = TypeDescriptor.GetProperties(myConstructorInfo);
 
                                 var key = CustomConverter.ConvertTo<chiave>(thisPdc.Find(KeyProperty, false).GetValue(obj));
-                                var plm = CustomConverter.ConvertTo<tipoBase>(obj);
+                                var converted = CustomConverter.ConvertTo<tipoBase>(obj);
 
-                                if (plm is Objects.Element)
+                                if (converted is Objects.Element)
                                 {
                                     thisPdc.Find(nameof(Element.IsGeometryModified), false).SetValue(obj, false);
                                 }
 
-                                _collection.TryAdd(key, plm);
+                                _collection.TryAdd(key, converted);
                             }
                         }
                     }
@@ -3861,7 +3859,7 @@ namespace DBManagement
         {
             string colName;
             string colNameMulti;
-            object VarTemp = pd.GetValue(el);
+            object value = pd.GetValue(el);
             SerializeAttribute attr = (SerializeAttribute)pd.Attributes[typeof(SerializeAttribute)];
             if (attr != null && attr.name != null)
             {
@@ -3873,7 +3871,7 @@ namespace DBManagement
             }
             try
             {
-                if (VarTemp is Vector2)
+                if (value is Vector2)
                 {
                     // Vector2 and Vector4 are read without checking that the columns exist. A
                     // missing column throws and is logged here, and the property keeps its
@@ -3885,9 +3883,9 @@ namespace DBManagement
                     var propInfo = BaseObject.GetPropertyInfo(el.GetType(), pd.Name);
                     propInfo.SetValue(el, valore, null);
                 }
-                else if (VarTemp is Vector2[])
+                else if (value is Vector2[])
                 {
-                    var vect = VarTemp as Vector2[];
+                    var vect = value as Vector2[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -3900,7 +3898,7 @@ namespace DBManagement
                     }
                     pd.SetValue(el, vect);
                 }
-                else if (VarTemp is Vector3)
+                else if (value is Vector3)
                 {
                     if (dt.Columns.Contains(colName + "X"))
                     {
@@ -3916,9 +3914,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is Vector3[])
+                else if (value is Vector3[])
                 {
-                    var vect = VarTemp as Vector3[];
+                    var vect = value as Vector3[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -3935,9 +3933,9 @@ namespace DBManagement
                     }
                     pd.SetValue(el, vect);
                 }
-                else if (VarTemp is Vector3[,])
+                else if (value is Vector3[,])
                 {
-                    var vect = VarTemp as Vector3[,];
+                    var vect = value as Vector3[,];
                     for (int p = 0; p < vect.GetLength(0); p++)
                     {
                         for (int p1 = 0; p1 < vect.GetLength(1); p1++)
@@ -3957,7 +3955,7 @@ namespace DBManagement
                     }
                     pd.SetValue(el, vect);
                 }
-                else if (VarTemp is Vector4)
+                else if (value is Vector4)
                 {
                     var valore = new Vector4(
                         Convert.ToSingle(dt.Rows[i][colName + "X"]),
@@ -3968,9 +3966,9 @@ namespace DBManagement
                     var propInfo = BaseObject.GetPropertyInfo(el.GetType(), pd.Name);
                     propInfo.SetValue(el, valore, null);
                 }
-                else if (VarTemp is Vector4[])
+                else if (value is Vector4[])
                 {
-                    var vect = VarTemp as Vector4[];
+                    var vect = value as Vector4[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -3988,9 +3986,9 @@ namespace DBManagement
                     }
                     pd.SetValue(el, vect);
                 }
-                else if (VarTemp is MechanicalBehaviourTypeEnum[])
+                else if (value is MechanicalBehaviourTypeEnum[])
                 {
-                    var vect = VarTemp as MechanicalBehaviourTypeEnum[];
+                    var vect = value as MechanicalBehaviourTypeEnum[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4004,9 +4002,9 @@ namespace DBManagement
                     }
                     pd.SetValue(el, vect);
                 }
-                else if (VarTemp is bool[])
+                else if (value is bool[])
                 {
-                    var vect = VarTemp as bool[];
+                    var vect = value as bool[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4020,9 +4018,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is byte[])
+                else if (value is byte[])
                 {
-                    var vect = VarTemp as byte[];
+                    var vect = value as byte[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4036,9 +4034,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is int[])
+                else if (value is int[])
                 {
-                    var vect = VarTemp as int[];
+                    var vect = value as int[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4052,9 +4050,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is short[])
+                else if (value is short[])
                 {
-                    var vect = VarTemp as short[];
+                    var vect = value as short[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4068,9 +4066,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is long[])
+                else if (value is long[])
                 {
-                    var vect = VarTemp as long[];
+                    var vect = value as long[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4084,7 +4082,7 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is float)
+                else if (value is float)
                 {
                     if (dt.Columns.Contains(colName))
                     {
@@ -4107,9 +4105,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is float[])
+                else if (value is float[])
                 {
-                    var vect = VarTemp as float[];
+                    var vect = value as float[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4123,9 +4121,9 @@ namespace DBManagement
                         }
                     }
                 }
-                else if (VarTemp is double[])
+                else if (value is double[])
                 {
-                    var vect = VarTemp as double[];
+                    var vect = value as double[];
                     for (int p = 0; p < vect.Count(); p++)
                     {
                         colNameMulti = colName + (p + 1);
@@ -4155,9 +4153,9 @@ namespace DBManagement
                 {
                     if (dt.Rows[i][colName] != DBNull.Value && dt.Columns.Contains(colName))
                     {
-                        VarTemp = (string)dt.Rows[i][colName];
+                        value = (string)dt.Rows[i][colName];
                         var propInfo = BaseObject.GetPropertyInfo(el.GetType(), pd.Name);
-                        propInfo.SetValue(el, VarTemp, null);
+                        propInfo.SetValue(el, value, null);
                     }
                 }
                 else if (pd.PropertyType.IsValueType || pd.PropertyType.IsPrimitive)
@@ -4166,9 +4164,9 @@ namespace DBManagement
                     {
                         if (dt.Rows[i][colName] != DBNull.Value)
                         {
-                            VarTemp = dt.Rows[i][colName];
+                            value = dt.Rows[i][colName];
                             var propInfo = BaseObject.GetPropertyInfo(el.GetType(), pd.Name);
-                            propInfo.SetValue(el, VarTemp, null);
+                            propInfo.SetValue(el, value, null);
                         }
                         else
                         {
@@ -4176,10 +4174,10 @@ namespace DBManagement
 
                             if (attrDef != null && attrDef.DefaultValue != null)
                             {
-                                VarTemp = attrDef.DefaultValue;
+                                value = attrDef.DefaultValue;
 
                                 var propInfo = BaseObject.GetPropertyInfo(el.GetType(), pd.Name);
-                                propInfo.SetValue(el, VarTemp, null);
+                                propInfo.SetValue(el, value, null);
                             }
                             else
                             {
@@ -4269,9 +4267,9 @@ namespace DBManagement
                     var el = CustomConverter.ConvertTo<tipo>(_collection[key]);
                     for (int j = 0; j < pdc.Count; j++)
                     {
-                        var obj2 = pdc[j].GetValue(el);
+                        var propertyValue = pdc[j].GetValue(el);
 
-                        if (obj2 is Dictionary<int, int>)
+                        if (propertyValue is Dictionary<int, int>)
                         {
                             // Dictionary<int, int>
                             if (dt.Columns.Contains(ElementKeyColumn))
@@ -4279,14 +4277,14 @@ namespace DBManagement
                                 ElementKeyVal = Convert.ToInt32(dt.Rows[i][ElementKeyColumn]);
                             }
 
-                            Dictionary<int, int> tempvals = obj2 as Dictionary<int, int>;
+                            Dictionary<int, int> tempvals = propertyValue as Dictionary<int, int>;
                             // The element key is stored as both key and value, matching a writer
                             // that saves only the keys. A duplicate is ignored.
                             tempvals.TryAdd(ElementKeyVal, ElementKeyVal);
 
                             pdc[j].SetValue(el, tempvals);
                         }
-                        else if (obj2 is List<int>)
+                        else if (propertyValue is List<int>)
                         {
                             // List<int>
                             if (dt.Columns.Contains(ElementKeyColumn))
@@ -4294,11 +4292,11 @@ namespace DBManagement
                                 ElementKeyVal = Convert.ToInt32(dt.Rows[i][ElementKeyColumn]);
                             }
 
-                            List<int> tempvals = obj2 as List<int>;
+                            List<int> tempvals = propertyValue as List<int>;
                             tempvals.Add(ElementKeyVal);
                             pdc[j].SetValue(el, tempvals);
                         }
-                        else if (obj2 is List<float>)
+                        else if (propertyValue is List<float>)
                         {
                             // List<float>
                             if (dt.Columns.Contains(ElementKeyColumn))
@@ -4306,11 +4304,11 @@ namespace DBManagement
                                 ElementFloatVal = Convert.ToSingle(dt.Rows[i][ElementKeyColumn]);
                             }
 
-                            List<float> tempvals = obj2 as List<float>;
+                            List<float> tempvals = propertyValue as List<float>;
                             tempvals.Add(ElementFloatVal);
                             pdc[j].SetValue(el, tempvals);
                         }
-                        else if (obj2 is List<double>)
+                        else if (propertyValue is List<double>)
                         {
                             // List<double>
                             if (dt.Columns.Contains(ElementKeyColumn))
@@ -4318,12 +4316,12 @@ namespace DBManagement
                                 ElementDoubleVal = Convert.ToDouble(dt.Rows[i][ElementKeyColumn]);
                             }
 
-                            List<double> tempvals = obj2 as List<double>;
+                            List<double> tempvals = propertyValue as List<double>;
                             tempvals.Add(ElementDoubleVal);
                             pdc[j].SetValue(el, tempvals);
                         }
 
-                        else if (obj2 is List<KeyElementTypePair>)
+                        else if (propertyValue is List<KeyElementTypePair>)
                         {
                             // List<KeyElementTypeClass>
                             if (dt.Columns.Contains(ElementKeyColumn))
@@ -4336,7 +4334,7 @@ namespace DBManagement
                                 ElementTypeVal = (ElementTypeEnum)Convert.ToInt32(dt.Rows[i][ElementTypeColumn]);
                             }
 
-                            List<KeyElementTypePair> tempvals = obj2 as List<KeyElementTypePair>;
+                            List<KeyElementTypePair> tempvals = propertyValue as List<KeyElementTypePair>;
 
                             KeyElementTypePair KET = new KeyElementTypePair(ElementKeyVal, ElementTypeVal);
                             tempvals.Add(KET);
@@ -4372,27 +4370,27 @@ namespace DBManagement
 
                     for (int j = 0; j < pdc.Count; j++)
                     {
-                        var obj2 = pdc[j].GetValue(el);
+                        var propertyValue = pdc[j].GetValue(el);
 
-                        if (obj2 is SortedList<int, bool>)
+                        if (propertyValue is SortedList<int, bool>)
                         {
                             // SortedList<int, bool>
-                            bool tempBool = false;
+                            bool boolValue = false;
                             if (dt.Columns.Contains(ElementValColumn))
                             {
-                                tempBool = Convert.ToBoolean(dt.Rows[i][ElementValColumn]);
+                                boolValue = Convert.ToBoolean(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var SortedList = obj2 as SortedList<int, bool>;
+                            var SortedList = propertyValue as SortedList<int, bool>;
 
                             if (!SortedList.ContainsKey(ElementKeyVal))
                             {
-                                SortedList.Add(ElementKeyVal, tempBool);
+                                SortedList.Add(ElementKeyVal, boolValue);
                             }
 
                             pdc[j].SetValue(el, SortedList);
                         }
-                        else if (obj2 is SortedList<int, double>)
+                        else if (propertyValue is SortedList<int, double>)
                         {
                             // SortedList<int, double>
                             double Val = 0.0;
@@ -4401,7 +4399,7 @@ namespace DBManagement
                                 Val = Convert.ToDouble(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var LaCol = obj2 as SortedList<int, double>;
+                            var LaCol = propertyValue as SortedList<int, double>;
                             if (!LaCol.ContainsKey(ElementKeyVal))
                             {
                                 LaCol.Add(ElementKeyVal, Val);
@@ -4409,7 +4407,7 @@ namespace DBManagement
 
                             pdc[j].SetValue(el, LaCol);
                         }
-                        else if (obj2 is SortedList<int, float>)
+                        else if (propertyValue is SortedList<int, float>)
                         {
                             // SortedList<int, float>
                             var Val = 0.0f;
@@ -4418,7 +4416,7 @@ namespace DBManagement
                                 Val = Convert.ToSingle(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var LaCol = obj2 as SortedList<int, float>;
+                            var LaCol = propertyValue as SortedList<int, float>;
                             if (!LaCol.ContainsKey(ElementKeyVal))
                             {
                                 LaCol.Add(ElementKeyVal, Val);
@@ -4426,7 +4424,7 @@ namespace DBManagement
 
                             pdc[j].SetValue(el, LaCol);
                         }
-                        else if (obj2 is SortedList<int, int>)
+                        else if (propertyValue is SortedList<int, int>)
                         {
                             // SortedList<int, int>
                             var Val = 0;
@@ -4435,7 +4433,7 @@ namespace DBManagement
                                 Val = Convert.ToInt32(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var LaCol = obj2 as SortedList<int, int>;
+                            var LaCol = propertyValue as SortedList<int, int>;
                             if (!LaCol.ContainsKey(ElementKeyVal))
                             {
                                 LaCol.Add(ElementKeyVal, Val);
@@ -4452,26 +4450,26 @@ namespace DBManagement
                                 Val = Convert.ToDouble(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var array = obj2 as double[];
+                            var values = propertyValue as double[];
 
                             // The double[] grows to fit the index. Example: reading ElementKey 4
-                            // into a 2-slot array resizes it to 5; slots 2 and 3 stay 0 until
+                            // into a 2-slot values resizes it to 5; slots 2 and 3 stay 0 until
                             // their rows arrive.
-                            if (array == null)
+                            if (values == null)
                             {
-                                array = new double[ElementKeyVal + 1];
+                                values = new double[ElementKeyVal + 1];
                             }
-                            else if (array.Count() <= ElementKeyVal)
+                            else if (values.Count() <= ElementKeyVal)
                             {
-                                Array.Resize(ref array, ElementKeyVal + 1);
-                            }
-
-                            if (array.Count() > ElementKeyVal && ElementKeyVal >= 0)
-                            {
-                                array[ElementKeyVal] = Val;
+                                Array.Resize(ref values, ElementKeyVal + 1);
                             }
 
-                            pdc[j].SetValue(el, array);
+                            if (values.Count() > ElementKeyVal && ElementKeyVal >= 0)
+                            {
+                                values[ElementKeyVal] = Val;
+                            }
+
+                            pdc[j].SetValue(el, values);
                         }
                     }
                 }
