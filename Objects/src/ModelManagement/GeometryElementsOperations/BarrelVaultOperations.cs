@@ -546,11 +546,11 @@ namespace ModelManagement.GeometryElementsOperations
             bool isintersect = false; Distance = null;
             float? dis1 = null;
 
-            int num = myVault.NodeKeys.Length;
+            int nodeCount = myVault.NodeKeys.Length;
             Microsoft.Xna.Framework.Vector3 min = Collections.Nodes.Get(myVault.NodeKeys[0]).GetAs<Node>().Point;
             Microsoft.Xna.Framework.Vector3 max = min;
 
-            for (int i = 1; i < num; i++)
+            for (int i = 1; i < nodeCount; i++)
             {
                 min = Microsoft.Xna.Framework.Vector3.Min(min, Collections.Nodes.Get(myVault.NodeKeys[i]).GetAs<Node>().Point);
                 max = Microsoft.Xna.Framework.Vector3.Max(max, Collections.Nodes.Get(myVault.NodeKeys[i]).GetAs<Node>().Point);

@@ -464,20 +464,20 @@ namespace ModelManagement.GeometryElementsOperations
         private static void DrawLunetteCrossVault(ref GraphicsDevice _dev, ref UIDeviceControl.Camera _camera, ref Vector3[] vectemp, int NodeKeyI, int NodeKeyJ)
         {
             float l = (vectemp[NodeKeyJ] - vectemp[NodeKeyI]).Length();
-            int num = 100;
+            int stepCount = 100;
             // The edge is split into 100 steps, giving 101 points on each curve.
-            float delta = l / num;
+            float delta = l / stepCount;
             // The parabola passes through (0,0), (0.5·l, 0.1·l) and (l,0): a rise of one tenth of
             // the edge length at midspan; for l = 5 the peak is 0.5.
             Vector3 equaParabola = Operations.GetParabolaEquation(0, 0.1f * l, 0,
                 0, 0.5f * l, l);
 
-            Vector3[] vec = new Vector3[num + 1];
-            Vector3[] vec1 = new Vector3[num + 1];
+            Vector3[] vec = new Vector3[stepCount + 1];
+            Vector3[] vec1 = new Vector3[stepCount + 1];
 
 
 
-            for (int j = 0; j <= num; j++)
+            for (int j = 0; j <= stepCount; j++)
             {
                 float x = j * delta;
                 float y = equaParabola.X * (float)System.Math.Pow(x, 2) + equaParabola.Y * x + equaParabola.Z;
@@ -496,7 +496,7 @@ namespace ModelManagement.GeometryElementsOperations
             // disegno il contorno delle lunette
             Polyline.Draw(ref vec, false, Color.Black, false);
             // disegno le superfici delle lunette
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < stepCount; j++)
             {
                 // Each strip joins the flat base curve to the arched curve, filling the lunette
                 // surface.
@@ -708,8 +708,8 @@ namespace ModelManagement.GeometryElementsOperations
         internal static void DeleteComputationalElements(Collections collections, CrossVault _obj)
         {
             // cancello quad
-            int num = _obj.QuadKeys.Count;
-            for (int i = 0; i < num; i++)
+            int keyCount = _obj.QuadKeys.Count;
+            for (int i = 0; i < keyCount; i++)
             {
                 // ElementAt is used because QuadKeys is read by position and only cleared after
                 // the loop.
@@ -730,8 +730,8 @@ namespace ModelManagement.GeometryElementsOperations
             _obj.QuadKeys.Clear();
 
             // cancello vertici
-            num = _obj.VertexKeys.Count;
-            for (int i = 0; i < num; i++)
+            keyCount = _obj.VertexKeys.Count;
+            for (int i = 0; i < keyCount; i++)
             {
                 int vertexKey = _obj.VertexKeys.ElementAt(i);
                 Vertex ver = collections.Vertices.Get(vertexKey).GetAs<Vertex>();

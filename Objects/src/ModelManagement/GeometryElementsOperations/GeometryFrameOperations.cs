@@ -919,21 +919,21 @@ namespace ModelManagement.GeometryElementsOperations
                 dir2.Normalize();
                  Vector3 dir3 = Camera.CameraUPvector;
                 Vector3 v;
-                float aaaa = Vector3.Dot(dir2, dir3);
-                float aaaa1 = Vector3.Dot(dir2, Vector3.Cross(dir1, dir3));
+                float dotWithUp = Vector3.Dot(dir2, dir3);
+                float dotWithSide = Vector3.Dot(dir2, Vector3.Cross(dir1, dir3));
                 // Plane choice depends on which of the two dot products is zero. When both are
                 // zero, no usable plane exists and the member is skipped.
-                if (aaaa != 0 && aaaa1 != 0)
+                if (dotWithUp != 0 && dotWithSide != 0)
                 {
                     v = Vector3.Cross(dir2, dir3);
                 }
-                else if (aaaa != 0 && aaaa1 == 0)
+                else if (dotWithUp != 0 && dotWithSide == 0)
                 {
                     v = Vector3.Cross(dir2, Vector3.Cross(dir1, dir3));
                 }
                 else
                 {
-                    if (aaaa == 0 && aaaa1 != 0)
+                    if (dotWithUp == 0 && dotWithSide != 0)
                     {
                         v = Vector3.Cross(dir2, dir3);
                     }

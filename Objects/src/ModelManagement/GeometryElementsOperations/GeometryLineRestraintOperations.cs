@@ -459,18 +459,18 @@ namespace ModelManagement.GeometryElementsOperations
                                         out hitPointPlane))
                 {
                     Vector3 hitPoint = new Vector3();
-                    Vector3 miacrosssz = Vector3.Cross(hitPointPlane - Node1.Point, Direzione);
-                    float lenghtmiacrosssz = miacrosssz.Length();
+                    Vector3 offsetCross = Vector3.Cross(hitPointPlane - Node1.Point, Direzione);
+                    float offsetCrossLength = offsetCross.Length();
                     float dotproduct = Vector3.Dot(hitPointPlane - Node1.Point, Direzione);
-                    float myslength = (Node2.Point - Node1.Point).Length();
+                    float segmentLength = (Node2.Point - Node1.Point).Length();
                     // Keeps only hits whose projection falls on the segment itself. The projection
                     // is measured from Node1, from 0 up to the segment length. Hits further away
                     // than R from the line are also dropped.
-                    if (dotproduct < 0 || dotproduct > myslength)
+                    if (dotproduct < 0 || dotproduct > segmentLength)
                     {
                         continue;
                     }
-                    if (lenghtmiacrosssz > R)
+                    if (offsetCrossLength > R)
                     {
                         continue;
                     }

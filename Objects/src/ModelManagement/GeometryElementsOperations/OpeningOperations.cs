@@ -512,12 +512,12 @@ namespace ModelManagement.GeometryElementsOperations
             GeometryPanel gp = Collections.GeometryPanels.Get(opening.ParentKey).GetAs<GeometryPanel>();
             //preselezioniu del geometry panel:
             //metotodo partendo dal BS:
-            int num = gp.NodeKeys.Length;
+            int nodeCount = gp.NodeKeys.Length;
             // Builds an axis-aligned box from the panel nodes shifted by their DuNode offsets.
             // Nodes 1 and 2 use DuNode2 and the others use DuNode1.
             Vector3 d = Collections.Nodes.Get(gp.NodeKeys[0]).GetAs<Node>().Point + gp.DuNode1();
             Vector3 u = d;
-            for (int co1 = 1; co1 < num; co1++)
+            for (int co1 = 1; co1 < nodeCount; co1++)
             {
                 d = Vector3.Min(d, Collections.Nodes.Get(gp.NodeKeys[co1]).GetAs<Node>().Point + ((co1 < 3) ? gp.DuNode2() : gp.DuNode1()));
                 u = Vector3.Max(u, Collections.Nodes.Get(gp.NodeKeys[co1]).GetAs<Node>().Point + ((co1 < 3) ? gp.DuNode2() : gp.DuNode1()));

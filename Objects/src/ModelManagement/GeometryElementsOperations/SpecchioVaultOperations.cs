@@ -94,10 +94,10 @@ namespace ModelManagement.GeometryElementsOperations
             // Dragging right to left selects a vault that any node or quad edge touches; left to
             // right requires all four nodes inside the window.
             bool SoloSelezioneFull = mousex1 > mousex2;
-            float xmin = (float)Math.Min(mousex1, mousex2);
-            float xmax = (float)Math.Max(mousex1, mousex2);
-            float ymin = (float)Math.Min(mousey1, mousey2);
-            float ymax = (float)Math.Max(mousey1, mousey2);
+            float xmin = Math.Min(mousex1, mousex2);
+            float xmax = Math.Max(mousex1, mousex2);
+            float ymin = Math.Min(mousey1, mousey2);
+            float ymax = Math.Max(mousey1, mousey2);
 
             int nTetrNodes = 4;
             Vector3[] temp = new Vector3[nTetrNodes];
