@@ -1524,8 +1524,7 @@ namespace ModelManagement.ComputationalElementsOperations
         public static double GetArea(Collections Collections, Objects.Frame f)
         {
             var t = Collections.Templates[f.SectionTemplateKey] as FrameSectionTemplateBase;
-            var A = t.GetA();
-            return A;
+            return t.GetA();
         }
 
         public static void SetInitial(Collections Collections, Objects.Frame f)
@@ -1703,8 +1702,7 @@ namespace ModelManagement.ComputationalElementsOperations
         private static bool IsElasticOmogeneo(Collections Collections, Objects.Frame f)
         {
             var fs = Collections.FrameSections.Get(f.SectionKeys.First()) as FrameSection;
-            var retloc = fs.FrameSectionType == FrameSectionTypeEnum.Elastic_2D;
-            return retloc;
+            return fs.FrameSectionType == FrameSectionTypeEnum.Elastic_2D;
         }
 
         /// <summary>

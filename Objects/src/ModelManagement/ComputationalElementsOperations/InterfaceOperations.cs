@@ -405,11 +405,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             Vector3[] restraintBorderLine;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Fibers.Count;
             foreach (Fiber f in Collections.Fibers.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 foreach (Restraint r in Collections.Restraints.Collection.Values)
                 {
@@ -472,11 +472,11 @@ namespace ModelManagement.ComputationalElementsOperations
             List<Vector3> containerFiber = new List<Vector3>();
             List<Vector3> vInt;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Solids.Count;
             foreach (Solid v1 in Collections.Solids.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 foreach (Fiber f in Collections.Fibers.Collection.Values)
                 {
@@ -528,11 +528,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> vInt;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Fibers.Count;
             foreach (Fiber V1 in Collections.Fibers.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 containerVector3_1.Clear();
                 for (int I3 = 0; I3 < 4; I3++)
@@ -587,11 +587,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> vInt;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Fibers.Count;
             foreach (Fiber V1 in Collections.Fibers.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 // Only three-node fibers are paired with triangular elements here.
                 if (V1.NumNodes() != 3) continue;
@@ -676,11 +676,11 @@ namespace ModelManagement.ComputationalElementsOperations
             Vector3 pN1V1, pN2V1, pN3V1, pN4V1;
             Node pN1, pN2, pN3, pN4;
 
-            double iii = 0;
+            double processed = 0;
             double N1 = Collections.Fibers.Count;
             foreach (Fiber o in Collections.Fibers.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N1);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N1);
 
                 foreach (Fiber f in Collections.Fibers.Collection.Values)
                 {
@@ -989,7 +989,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // This is the cosine of 80 degrees, about 0.1736. It is used to reject sliver overlaps
             // whose plane does not face along the centroid-to-centroid direction.
             float tollCosN = UtilityLibrary.Matematics.Operations.Cosd(80f, 6);
-            double iii = 0;
+            double processed = 0;
             int N1 = model.Collections.Quads.Count;
             DateTime tUp = DateTime.Now;
 
@@ -1007,11 +1007,11 @@ namespace ModelManagement.ComputationalElementsOperations
                 lock (oLock)
                 {
                     DateTime tn = DateTime.Now;
-                    iii++;
+                    processed++;
                     if ((tn - tUp).TotalSeconds > 5)
                     {
                         tUp = tn;
-                        ProgressAnalysisEvent_RaiseEvent(iii / N1);
+                        ProgressAnalysisEvent_RaiseEvent(processed / N1);
                     }
 
                     for (int i1 = 0; i1 < 6; i1++)
@@ -1185,7 +1185,7 @@ namespace ModelManagement.ComputationalElementsOperations
             return false;
         }
 
-        private static void GIQuadQuadIteration(ModelLibrary.Collections Collections, Quad q1, ref double iii, ref DateTime dtLast, int N)
+        private static void GIQuadQuadIteration(ModelLibrary.Collections Collections, Quad q1, ref double processed, ref DateTime dtLast, int N)
         {
             // This is the cosine of 80 degrees, about 0.1736. It is used to reject sliver overlaps
             // whose plane does not face along the centroid-to-centroid direction.
@@ -1200,11 +1200,11 @@ namespace ModelManagement.ComputationalElementsOperations
             lock (oLock)
             {
                 DateTime tn = DateTime.Now;
-                iii++;
+                processed++;
                 if ((tn - dtLast).TotalSeconds > 5)
                 {
                     dtLast = tn;
-                    ProgressAnalysisEvent_RaiseEvent(iii / N);
+                    ProgressAnalysisEvent_RaiseEvent(processed / N);
                 }
 
                 for (int i = 0; i < 6; i++)
@@ -1452,11 +1452,11 @@ namespace ModelManagement.ComputationalElementsOperations
             List<Vector3> vInt;
 
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Frames.Count;
             foreach (Frame v1 in Collections.Frames.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 Collections.Nodes.Collection.TryGetValue(v1.NodeKey1, out n); fV1N1 = n.Point;
                 Collections.Nodes.Collection.TryGetValue(v1.NodeKey2, out n); fV1N2 = n.Point;
@@ -1731,11 +1731,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> containerVector3_2 = new List<Vector3>();
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Vertices.Count;
             foreach (Vertex v1 in Collections.Vertices.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 foreach (Vertex v2 in Collections.Vertices.Collection.Values)
                 {
@@ -1949,11 +1949,11 @@ namespace ModelManagement.ComputationalElementsOperations
             List<Vector3> containerVector3_2 = new List<Vector3>();
 
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Quads.Count;
             foreach (Quad v1 in Collections.Quads.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 #region Mi scorro tutti i Node
 
@@ -2113,7 +2113,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> pNode = new List<Vector3>();
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Restraints.Count;
             foreach (Restraint r in Collections.Restraints.Collection.Values)
             {
@@ -2121,7 +2121,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 // the next restraint.
                 try
                 {
-                    ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                    ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                     // The quad is looked up only after its key is confirmed, so a restraint that
                     // refers to a missing quad is skipped.
@@ -2180,13 +2180,13 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> pNode = new List<Vector3>();
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Restraints.Count;
             foreach (Restraint r in Collections.Restraints.Collection.Values)
             {
                 try
                 {
-                    ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                    ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                     if (r.Type == TypeRestraintEnum.Global && r.ComputationalElementType == ElementTypeEnum.Vertex)
                     {
@@ -2235,12 +2235,12 @@ namespace ModelManagement.ComputationalElementsOperations
             List<Vector3> vInt = new List<Vector3>();
 
             #region Mi scorro tutti i Vertex corrispondenti all'elemento
-            double iii = 0;
+            double processed = 0;
             foreach (Vertex v1 in Collections.Vertices.Collection.Values)
             {
                 // The ratio is cast to int, so the reported progress is 0 until the last vertex
                 // and then 1.
-                ProgressAnalysisEvent_RaiseEvent((int)(++iii / Collections.Vertices.Count));
+                ProgressAnalysisEvent_RaiseEvent((int)(++processed / Collections.Vertices.Count));
 
                 for (I = 0; I < 3; I++)
                 {
@@ -2288,13 +2288,13 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> pNode = new List<Vector3>();
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Restraints.Count;
             foreach (Restraint r in Collections.Restraints.Collection.Values)
             {
                 try
                 {
-                    ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                    ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                     if (r.Type == TypeRestraintEnum.Global && r.ComputationalElementType == ElementTypeEnum.Solid)
                     {
@@ -2337,12 +2337,12 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> containerVector3_1 = new List<Vector3>();
 
-            double iii = 0;
+            double processed = 0;
             foreach (Solid v1 in Collections.Solids.Collection.Values)
             {
                 // The counter is divided by the vertex count, even though the loop runs over
                 // solids.
-                ProgressAnalysisEvent_RaiseEvent((int)(++iii / Collections.Vertices.Count));
+                ProgressAnalysisEvent_RaiseEvent((int)(++processed / Collections.Vertices.Count));
 
                 foreach (Restraint r in Collections.Restraints.Collection.Values)
                 {
@@ -2383,11 +2383,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> vInt;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Solids.Count;
             foreach (Solid v1 in Collections.Solids.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 foreach (Solid v2 in Collections.Solids.Collection.Values)
                 {
@@ -2610,11 +2610,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> vInt;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Solids.Count;
             foreach (Solid v1 in Collections.Solids.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 foreach (Quad v2 in Collections.Quads.Collection.Values)
                 {
@@ -2736,11 +2736,11 @@ namespace ModelManagement.ComputationalElementsOperations
 
             List<Vector3> vInt;
 
-            double iii = 0;
+            double processed = 0;
             double N = Collections.Solids.Count;
             foreach (Solid v1 in Collections.Solids.Collection.Values)
             {
-                ProgressAnalysisEvent_RaiseEvent(++iii / N);
+                ProgressAnalysisEvent_RaiseEvent(++processed / N);
 
                 foreach (Vertex v2 in Collections.Vertices.Collection.Values)
                 {

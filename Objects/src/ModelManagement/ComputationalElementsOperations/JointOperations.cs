@@ -330,8 +330,7 @@ namespace ModelManagement.ComputationalElementsOperations
             P = new Vector3();
             P = Collections.Nodes.Collection[f.NodeKeys[0]].Point;
             P -= Collections.Nodes.Collection[f.NodeKeys[1]].Point;
-            float le = P.Length();
-            return le;
+            return P.Length();
         }
 
         /// <summary>

@@ -796,7 +796,7 @@ namespace ModelManagement.ComputationalElementsOperations
 
         public static MatrixManager.Vector GetVelocities(Solid f, Vector V)
         {
-            int num;
+            int dofIndex;
             Vector d;
             d = new Vector(6);
             for (int i = 0; i < 6; i++)
@@ -804,8 +804,8 @@ namespace ModelManagement.ComputationalElementsOperations
                 {
                     // Each component sums the DOF terms over all j, each weighted by its
                     // coefficient.
-                    num = f.Aff[i].Read_Gdl(j) - 1;
-                    d[i] += V.Get(num) * (double)f.Aff[i].Read_Alfa(j);
+                    dofIndex = f.Aff[i].Read_Gdl(j) - 1;
+                    d[i] += V.Get(dofIndex) * f.Aff[i].Read_Alfa(j);
                 }
 
             return d;
@@ -814,14 +814,14 @@ namespace ModelManagement.ComputationalElementsOperations
 
         public static MatrixManager.Vector GetAccelerations(Solid f, Vector A)
         {
-            int num;
+            int dofIndex;
             Vector d;
             d = new Vector(6);
             for (int i = 0; i < 6; i++)
                 for (int j = 0; j < f.Aff[i].N; j++)
                 {
-                    num = f.Aff[i].Read_Gdl(j) - 1;
-                    d[i] += A.Get(num) * (double)f.Aff[i].Read_Alfa(j);
+                    dofIndex = f.Aff[i].Read_Gdl(j) - 1;
+                    d[i] += A.Get(dofIndex) * f.Aff[i].Read_Alfa(j);
                 }
 
             return d;
