@@ -2268,15 +2268,15 @@ namespace ModelManagement
                 float cornice1y = Collections.Nodes.Get(v.NodeKey2).Y;
                 float cornice3x = Collections.Nodes.Get(v.NodeKey1).X;
                 float cornice3y = Collections.Nodes.Get(v.NodeKey1).Y;
-                // ccmedio is the midpoint of corner nodes 2 and 1 in plan, so nttty is half the
-                // distance between them. For example, corners 400 apart give nttty = 200.
+                // ccmedio is the midpoint of corner nodes 2 and 1 in plan, so halfSpan1 is half the
+                // distance between them. For example, corners 400 apart give halfSpan1 = 200.
                 float ccmedioy = (cornice1x + cornice3x) / 2;
                 float ccmedioz = (cornice1y + cornice3y) / 2;
-                float nttty = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice1x - ccmedioy) + Matematics.Operations.sq(cornice1y - ccmedioz));
+                float halfSpan1 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice1x - ccmedioy) + Matematics.Operations.sq(cornice1y - ccmedioz));
                 // The springing angle is atand(2·rise/half-edge), but it is never below
                 // VaultBaseAngle1. For example, with rise 200 and half-edge 200, atand(2) = 63.4°.
                 // With the default angle of 90, the result is 90.
-                float thetat1 = Math.Max(Matematics.Operations.Atand(2 * MaterialSlabThickness / nttty), _vaultBaseAngle1);
+                float thetat1 = Math.Max(Matematics.Operations.Atand(2 * MaterialSlabThickness / halfSpan1), _vaultBaseAngle1);
                 v.SetVaultProperties(_masonryMaterialKey, MaterialSlabThickness, MaterialSlabThickness, thetat1, thetat1, ThicknessLawEnum.Linear, _VaultThicknessBase, _vaultThicknessChiave);
                 Vector3 e1 = Collections.Nodes.Get(v.NodeKey2).Point - Collections.Nodes.Get(v.NodeKey1).Point;
                 e1.Normalize();
@@ -2332,14 +2332,14 @@ namespace ModelManagement
                 float cornice4y = Collections.Nodes.Get(v.NodeKey4).Y;
                 float ccmedioy = (cornice1x + cornice3x) / 2;
                 float ccmedioz = (cornice1y + cornice3y) / 2;
-                float nttty = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice1x - ccmedioy) + Matematics.Operations.sq(cornice1y - ccmedioz));
+                float halfSpan1 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice1x - ccmedioy) + Matematics.Operations.sq(cornice1y - ccmedioz));
                 float rigelmedioy1 = (cornice2x + cornice4x) / 2;
                 float rigelmedioz1 = (cornice2y + cornice4y) / 2;
-                float nttty1 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice2x - rigelmedioy1) + Matematics.Operations.sq(cornice2y - rigelmedioz1));
+                float halfSpan2 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice2x - rigelmedioy1) + Matematics.Operations.sq(cornice2y - rigelmedioz1));
                 // The two sides are handled independently. Side 1 uses corners 1 and 2 with
                 // VaultBaseAngle1, and side 2 uses corners 3 and 4 with VaultBaseAngle2.
-                theta1 = Math.Max(Matematics.Operations.Atand(2 * Cornice1 / nttty), _vaultBaseAngle1);
-                theta2 = Math.Max(Matematics.Operations.Atand(2 * Cornice2 / nttty1), _vaultBaseAngle2);
+                theta1 = Math.Max(Matematics.Operations.Atand(2 * Cornice1 / halfSpan1), _vaultBaseAngle1);
+                theta2 = Math.Max(Matematics.Operations.Atand(2 * Cornice2 / halfSpan2), _vaultBaseAngle2);
                 // A negative signed area means the corners were picked clockwise in plan.
                 // Reversing the four keys makes the order anticlockwise before the properties and
                 // reference system are read from them.
@@ -2514,13 +2514,13 @@ namespace ModelManagement
 
                 float ccmedioy = (cornice1x + cornice3x) / 2;
                 float ccmedioz = (cornice1y + cornice3y) / 2;
-                float nttty = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice1x - ccmedioy) + Matematics.Operations.sq(cornice1y - ccmedioz));
+                float halfSpan1 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice1x - ccmedioy) + Matematics.Operations.sq(cornice1y - ccmedioz));
 
                 float rigelmedioy1 = (cornice2x + cornice4x) / 2;
                 float rigelmedioz1 = (cornice2y + cornice4y) / 2;
-                float nttty1 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice2x - rigelmedioy1) + Matematics.Operations.sq(cornice2y - rigelmedioz1));
-                float thetat1 = Math.Max(Matematics.Operations.Atand(2 * theta1z / nttty), _vaultBaseAngle1);
-                float thetat2 = Math.Max(Matematics.Operations.Atand(2 * theta2z / nttty1), _vaultBaseAngle2);
+                float halfSpan2 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice2x - rigelmedioy1) + Matematics.Operations.sq(cornice2y - rigelmedioz1));
+                float thetat1 = Math.Max(Matematics.Operations.Atand(2 * theta1z / halfSpan1), _vaultBaseAngle1);
+                float thetat2 = Math.Max(Matematics.Operations.Atand(2 * theta2z / halfSpan2), _vaultBaseAngle2);
                 if (theta1x <= thetat1)
                 {
                     theta1x = thetat1 + 1;
@@ -2541,10 +2541,10 @@ namespace ModelManagement
                     v.NodeKeys[2] = copyarray[1];
                     v.NodeKeys[3] = copyarray[0];
                 }
-                // 57.295776 is 180/π, so this converts the angles from radians to degrees before
+                // Operations.rad2deg is 180/π, so this converts the angles from radians to degrees before
                 // they reach SetVaultProperties. For example, π/2 rad becomes 90.
-                theta1x = theta1x * 57.295776f;
-                theta2x = theta2x * 57.295776f;
+                theta1x = theta1x * Operations.rad2deg;
+                theta2x = theta2x * Operations.rad2deg;
                 v.SetVaultProperties(_masonryMaterialKey, theta1z, theta2z, theta1x, theta2x, ThicknessLawEnum.Linear, _VaultThicknessBase, _vaultThicknessChiave);
                 v.LayerKey = Collections.Layers.LayerCurrent;
                 Collections.BarrelVaults.Insert(v);
@@ -3201,7 +3201,7 @@ namespace ModelManagement
                 dome.QuadNumMinHorizontal = Mesher.DomeMesher.QuadNumMinHorizontal;
                 dome.QuadNumMinVertical = Mesher.DomeMesher.QuadNumMinVertical;
                 float z3 = 0;
-                float alfa = (float)0;
+                float alfa = 0;
                 float dz = (n0.Point - point2).Length();
                 // alfa = acos(H/Ray1), where H is the distance from the top centre to the fourth
                 // pick. A pick farther out than Ray1 gives π/2.

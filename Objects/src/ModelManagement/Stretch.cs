@@ -468,14 +468,14 @@ namespace ModelManagement
                     }
                 case ElementTypeEnum.GeometryFrame:
                     {
-                        GeometryFrame array = _elementSelected.GetAs<GeometryFrame>();
+                        GeometryFrame geometryFrame = _elementSelected.GetAs<GeometryFrame>();
 
-                        int index = array.NodeKeys[_elementNodeKey.Value];
+                        int index = geometryFrame.NodeKeys[_elementNodeKey.Value];
                         Node node = (collections.Nodes.Get(index).GetAs<Node>());
                         node = ModelManagement.GeometryElementsOperations.NodeOperations.TranslateNode(ref collections, node, rel);
-                        array.NodeKeys[_elementNodeKey.Value] = node.Key;
+                        geometryFrame.NodeKeys[_elementNodeKey.Value] = node.Key;
 
-                        foreach (int key in array.FrameKeys)
+                        foreach (int key in geometryFrame.FrameKeys)
                         {
                             foreach (int keynode in collections.Frames.Get(key).GetAs<Frame>().NodeKeys)
                             {
@@ -484,8 +484,8 @@ namespace ModelManagement
                             }
                             collections.Frames.RemoveByKey(key);
                         }
-                        array.FrameKeys.Clear();
-                        array.IsGeometryModified = true;
+                        geometryFrame.FrameKeys.Clear();
+                        geometryFrame.IsGeometryModified = true;
                         break;
                     }
                 case ElementTypeEnum.BarrelVault:

@@ -215,8 +215,8 @@ namespace ModelManagement.Mesher
             }
 
             // Degrees to radians conversion.
-            yi = yi * 0.017453292f;
-            ui = ui * 0.017453292f;
+            yi = yi * Operations.deg2rad;
+            ui = ui * Operations.deg2rad;
             Tf = (float)Math.Tan(yi);
             // Springing parameter angle of the front ellipse. The Asin needs ri/(Ri1*Tf - ri) in
             // [-1, 1].
