@@ -321,10 +321,10 @@ namespace ModelManagement.Mesher
         #endregion
 
         /// <summary>
-        /// Holds the state that un shares between calls. un needs Nodiquad and nodeKeys (at least 4
+        /// Holds the state that AddSpanQuad shares between calls. AddSpanQuad needs Nodiquad and nodeKeys (at least 4
         /// entries) to be allocated and points to hold four corners.
         /// </summary>
-        private struct gu
+        private struct SpanQuadState
         {
         public List<Objects.Node> Nodiquad;
         public int lastKey;
@@ -335,7 +335,7 @@ namespace ModelManagement.Mesher
         public float zTop, zBot, WidthTop, WidthBottom;
         public int indexSpan;
         }
-        private static void un(ref SortedList<int, Objects.Element> tempElements, ref List<Objects.Element> spanElements , int MaterialKey, ref gu a)
+        private static void AddSpanQuad(ref SortedList<int, Objects.Element> tempElements, ref List<Objects.Element> spanElements , int MaterialKey, ref SpanQuadState a)
         {
             // aggiorna lista nodiQuad
             a.Nodiquad.Clear();

@@ -63,7 +63,7 @@ namespace ModelManagement.Mesher
                 L = Lefficace / 2;
                 float RxIntradosso = f;
                 float RzIntradosso = 0;
-                float alfa = span.Adx * 0.017453292f;
+                float alfa = span.Adx * Operations.deg2rad;
                 float Maxalfa = 0;
                 // Only an inclination above the angular tolerance reshapes the intrados; smaller
                 // values are zeroed and the intrados stays a plain ellipse with semi-axis f and
@@ -181,7 +181,7 @@ namespace ModelManagement.Mesher
             {
                 return new Vector3(p.X, p.Y, p.Z);
             }
-            gu param = new gu();
+            SpanQuadState param = new SpanQuadState();
             param.bridge = bridge;
             param.normale = normale;
             param.zTop = zTop;
@@ -192,7 +192,7 @@ namespace ModelManagement.Mesher
             param.points = new Vector3[4];
             // The angle is mirrored to pi - teta before the intrados points are projected from the
             // extrados.
-            teta = 3.1415927f - teta;
+            teta = MathHelper.Pi - teta;
             param.Nodiquad = new List<Node>();
             param.nodeKeys = new int[4];
             for (int k = 0; k < PuntiEstradossoSpan.Count - 1; k++)
@@ -232,7 +232,7 @@ namespace ModelManagement.Mesher
                         param.points[1] = new Vector3(centroEllisseIntradosso.X - Lintradosso / 2, centroEllisseIntradosso.Y, 0);
                 }
 
-                un(ref tempSortedElements, ref SpanElements, span.MaterialKey, ref param);
+                AddSpanQuad(ref tempSortedElements, ref SpanElements, span.MaterialKey, ref param);
 
                 // A reinforcement layer of thickness Treinf is stacked under the arch quad,
                 // reusing its intrados edge as its outer edge.
@@ -258,7 +258,7 @@ namespace ModelManagement.Mesher
                         param.points[2] = ArcoMesher.GetIntradossoArchEllipse(param.points[3], centroEllisseEstradosso, RxEstradosso, RzEstradosso
                             , span.Treinf, span.Treinf, teta);
                     }
-                    un(ref tempSortedElements, ref SpanElements, span.MaterialReinforcementKey, ref param);
+                    AddSpanQuad(ref tempSortedElements, ref SpanElements, span.MaterialReinforcementKey, ref param);
 
                 }
 

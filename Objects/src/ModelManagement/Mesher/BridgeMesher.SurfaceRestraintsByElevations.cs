@@ -119,7 +119,7 @@ namespace ModelManagement.Mesher
                         // Hf) up to the soil level, capped at the foundation top (-H). With H = 5,
                         // Hf = 1 and hGz = -3, it spans the full foundation from -6 to -5. With
                         // Hsp1 = 0.5, hGz is -5.5 and the panel spans -6 to -5.5.
-                        H_empty = (float)Math.Min(hGz, -bw.H);
+                        H_empty = Math.Min(hGz, -bw.H);
 
                         if (H_empty > lGz)
                         {
@@ -156,7 +156,7 @@ namespace ModelManagement.Mesher
                         // Panel on the wall face, from the foundation top (-H) up to the soil
                         // level, capped at the top of the support (0).
                         lGz = -bw.H;
-                        H_empty = (float)Math.Min(hGz, 0);
+                        H_empty = Math.Min(hGz, 0);
                         if (H_empty > lGz)
                         {
                             // The bottom edge sits at the foot of the wall, set back by b1. The
@@ -195,7 +195,7 @@ namespace ModelManagement.Mesher
                         // Downstream ground panel, at level 0 upwards. It exists only when both
                         // the soil height and the ground elevation read at lX are positive, and it
                         // is clipped to the lower of the two.
-                        H_empty = (float)Math.Min(h_waller, minZ);
+                        H_empty = Math.Min(h_waller, minZ);
                         lGz = 0;
                         if (H_empty > lGz)
                         {
@@ -233,7 +233,7 @@ namespace ModelManagement.Mesher
                         // plus b1 and B1f.
                         lY1 = lX - bw.b2 / 2 - bw.b1 - bw.B1f;
                         lGz = -bw.H - bw.Hf;
-                        H_empty = (float)Math.Min(hGz, -bw.H);
+                        H_empty = Math.Min(hGz, -bw.H);
                         if (H_empty > lGz)
                         {
                             node[0] = new Vector3(lY1, 0, lGz)
@@ -261,7 +261,7 @@ namespace ModelManagement.Mesher
                         // Wall-face panel of the pier, trimmed to the soil level in the same way
                         // as for the abutment wall.
                         lGz = -bw.H;
-                        H_empty = (float)Math.Min(hGz, 0);
+                        H_empty = Math.Min(hGz, 0);
                         if (H_empty > lGz)
                         {
                             node[0] = new Vector3(lX - bw.b2 / 2 - bw.b1, 0, lGz)
@@ -304,7 +304,7 @@ namespace ModelManagement.Mesher
                         // Outer foundation face: b2 + b1 + B1f behind lX.
                         lY2 = lX - bw.b2 - bw.b1 - bw.B1f;
                         lGz = -bw.H - bw.Hf;
-                        H_empty = (float)Math.Min(hGz, -bw.H);
+                        H_empty = Math.Min(hGz, -bw.H);
 
                         if (H_empty > lGz)
                         {
@@ -333,7 +333,7 @@ namespace ModelManagement.Mesher
                         // Wall-face panel from -H up to the soil level, between lX - b2 - b1 at
                         // the foot and lX - b2 at the top.
                         lGz = -bw.H;
-                        H_empty = (float)Math.Min(hGz, 0);
+                        H_empty = Math.Min(hGz, 0);
                         if (H_empty > lGz)
                         {
                             node[0] = new Vector3(lX - bw.b2 - bw.b1, 0, lGz)
@@ -387,7 +387,7 @@ namespace ModelManagement.Mesher
 
                         // Foundation panel on the right, capped at the foundation top (-H). It is
                         // built only when the soil reaches above the foundation bottom.
-                        H_empty = (float)Math.Min(h_m1, -bw.H);
+                        H_empty = Math.Min(h_m1, -bw.H);
                         if (H_empty > lGz)
                         {
                             node[0] = new Vector3(y1, 0, lGz)
@@ -415,7 +415,7 @@ namespace ModelManagement.Mesher
                         lGz = -bw.H;
                         // Wall-face panel on the right, from -H up to the soil level or to level
                         // 0, whichever is lower.
-                        H_empty = (float)Math.Min(h_m1, 0);
+                        H_empty = Math.Min(h_m1, 0);
 
                         if (H_empty > lGz)
                         {
@@ -461,7 +461,7 @@ namespace ModelManagement.Mesher
                         y1 = x + (bw.b2 / 2) + bw.b3 + bw.B3f;
                         lGz = -bw.H - bw.Hf;
 
-                        H_empty = (float)Math.Min(h_m1, -bw.H);
+                        H_empty = Math.Min(h_m1, -bw.H);
                         if (H_empty > lGz)
                         {
                             node[0] = new Vector3(y1, 0, lGz)
@@ -488,7 +488,7 @@ namespace ModelManagement.Mesher
 
                         lGz = -bw.H;
                         // Wall-face panel on the right side of the pier, trimmed like the others.
-                        H_empty = (float)Math.Min(h_m1, 0);
+                        H_empty = Math.Min(h_m1, 0);
 
                         if (H_empty > lGz)
                         {
@@ -531,7 +531,7 @@ namespace ModelManagement.Mesher
                         lY1 = x + bw.b3 + bw.B3f;
                         lGz = -bw.H - bw.Hf;
 
-                        H_empty = (float)Math.Min(h_m1, -bw.H);
+                        H_empty = Math.Min(h_m1, -bw.H);
                         // The corner order here runs from the w1 side to the w3 side, mirrored
                         // compared with the other cases. AddSurfRestr receives the corners in this
                         // order.
@@ -560,7 +560,7 @@ namespace ModelManagement.Mesher
                         }
 
                         lGz = -bw.H;
-                        H_empty = (float)Math.Min(h_m1, 0);
+                        H_empty = Math.Min(h_m1, 0);
 
                         if (H_empty > lGz)
                         {
@@ -601,7 +601,7 @@ namespace ModelManagement.Mesher
                             // a positive ground elevation at x, and it is clipped to the lower of
                             // the two.
                             float minZ = elevations.GetZ(x, 3, 0);
-                            H_empty = (float)Math.Min(h_waller, minZ);
+                            H_empty = Math.Min(h_waller, minZ);
                             lGz = 0;
                             if (H_empty > lGz)
                             {
