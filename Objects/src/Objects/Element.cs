@@ -678,7 +678,7 @@ namespace Objects
             var g = new Vector3();
             var keys = GetNodeKeysList();var nn = keys.Length;
             foreach (int key in keys) g += Model.GetIstance().Collections.Nodes.Get(key).Point;
-            if (nn > 1)   g /= (float)nn;
+            if (nn > 1)   g /= nn;
             return g;
         }
 

@@ -22,7 +22,7 @@ namespace Objects
 
         public override void DrawDisplacements(GraphicsDevice device, Camera Camera, ResponseTypeEnum response, Color Colore, float Alpha, float Thickness = 0)
         {
-            var v = (Interface)this;
+            var v = this;
             Vector3 CenterRotation, TransRelative, CenterRotationAFTER, TransRelativeAFTER;
             Vector3[] vPrima = new Vector3[4];
             Vector3[] VDopo = new Vector3[4];
@@ -330,7 +330,7 @@ namespace Objects
         private int ComputeAff(int index, int gdl)
         {
             ModelLibrary.Model model = ModelLibrary.Model.GetIstance();
-            var int1 = (Interface)this;
+            var int1 = this;
             ComputationalElement parent = model.Collections.TryGetElement(int1.ParentElementKey[index], int1.ParentTypeElement[index]) as ComputationalElement;
             Node start = model.Collections.Nodes[int1.NodeKeys[0]], end = model.Collections.Nodes[int1.NodeKeys[1]];
             int result = 0;

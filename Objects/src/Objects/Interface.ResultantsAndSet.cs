@@ -321,12 +321,12 @@ namespace Objects
                 {
                     // The laws are cloned, so each interface keeps its own state and does not
                     // share it with other elements.
-                    cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cl);
+                    cllAux = ModelManagement.ObjectCopier.Clone(cl);
                     CLL1.Add(i1++, cllAux);
                 }
                 if (cl.MaterialKey == MaterialKey2)
                 {
-                    cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cl);
+                    cllAux = ModelManagement.ObjectCopier.Clone(cl);
                     CLL2.Add(i2++, cllAux);
                 }
             }
@@ -337,11 +337,11 @@ namespace Objects
                 // A rigid connection with fewer than six laws is filled with copies of the first
                 // law up to index 6, which gives seven entries; this needs the law collection to
                 // be non-empty.
-                if (i1 < 6) { for (; i1 < 7; i1++) { cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cllGlobal); CLL1.Add(i1, cllAux); } }
+                if (i1 < 6) { for (; i1 < 7; i1++) { cllAux = ModelManagement.ObjectCopier.Clone(cllGlobal); CLL1.Add(i1, cllAux); } }
             }
             if (e2.TypeElem == ElementTypeEnum.RigidConnection)
             {
-                if (i2 < 6) { for (; i2 < 7; i2++) { cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cllGlobal); CLL2.Add(i2, cllAux); } }
+                if (i2 < 6) { for (; i2 < 7; i2++) { cllAux = ModelManagement.ObjectCopier.Clone(cllGlobal); CLL2.Add(i2, cllAux); } }
             }
             #endregion
 
@@ -434,8 +434,8 @@ namespace Objects
             I.Length = Operations.DistanceBetween(N1.Point, N2.Point);
             // Spring columns and rows are an even count, at least the default; for example Length
             // = 10 with Imax = 3 gives 2*(1+1) = 4.
-            I.Ncol = Math.Max((int)UtilityLibrary.DefaultValues.InterfaceNrow, 2 * (((int)(0.5 * I.Length / I.Imax)) + 1));
-            I.Nrow = Math.Max((int)UtilityLibrary.DefaultValues.InterfaceNrow, 2 * (((int)(0.5 * I.Thickness.Max() / I.Imax)) + 1));
+            I.Ncol = Math.Max(UtilityLibrary.DefaultValues.InterfaceNrow, 2 * (((int)(0.5 * I.Length / I.Imax)) + 1));
+            I.Nrow = Math.Max(UtilityLibrary.DefaultValues.InterfaceNrow, 2 * (((int)(0.5 * I.Thickness.Max() / I.Imax)) + 1));
 
             I.ReferenceSystem.Origin = N1.Point;
 
@@ -502,13 +502,13 @@ namespace Objects
             {
                 if (cl.MaterialKey == MaterialKey1)
                 {
-                    cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cl);
+                    cllAux = ModelManagement.ObjectCopier.Clone(cl);
                     CLL1.Add(i1, cllAux);
                     i1++;
                 }
                 if (cl.MaterialKey == MaterialKey2)
                 {
-                    cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cl);
+                    cllAux = ModelManagement.ObjectCopier.Clone(cl);
                     CLL2.Add(i2, cllAux);
                     i2++;
                 }
@@ -518,11 +518,11 @@ namespace Objects
             cllGlobal = Collections.ConstitutiveLaws.First();
             if (e1.TypeElem == ElementTypeEnum.RigidConnection)
             {
-                if (i1 < 6) { for (; i1 < 7; i1++) { cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cllGlobal); CLL1.Add(i1, cllAux); } }
+                if (i1 < 6) { for (; i1 < 7; i1++) { cllAux = ModelManagement.ObjectCopier.Clone(cllGlobal); CLL1.Add(i1, cllAux); } }
             }
             if (e2.TypeElem == ElementTypeEnum.RigidConnection)
             {
-                if (i2 < 6) { for (; i2 < 7; i2++) { cllAux = (ConstitutiveLawBase)ModelManagement.ObjectCopier.Clone(cllGlobal); CLL2.Add(i2, cllAux); } }
+                if (i2 < 6) { for (; i2 < 7; i2++) { cllAux = ModelManagement.ObjectCopier.Clone(cllGlobal); CLL2.Add(i2, cllAux); } }
             }
             #endregion
             #endregion

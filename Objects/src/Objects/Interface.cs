@@ -147,7 +147,7 @@ namespace Objects
         /// Exposes the last analysis state through the base state type. It is null until a state is
         /// assigned.
         /// </summary>
-        public override BaseObjectStateDBclass state => (InterfaceState)_status;
+        public override BaseObjectStateDBclass state => _status;
 
         #endregion
 

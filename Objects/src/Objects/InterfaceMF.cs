@@ -482,8 +482,8 @@ namespace Objects {
         /// </summary>
         public double Getdi(int row, int index) {
             double xi, eta;
-            xi = -1 + (2 * (double)index / (double)Nspring) + (1d / (double)(Nspring));
-            eta = -1 + (2 * (double)row / (double)Nrow) + (1d / (double)(Nrow));
+            xi = -1 + (2 * (double)index / Nspring) + (1d / Nspring);
+            eta = -1 + (2 * (double)row / Nrow) + (1d / Nrow);
             return (_vInt2D[0].X * (1 - xi) * (1 - eta) / 4d) + (_vInt2D[1].X * (1 + xi) * (1 - eta) / 4d) + (_vInt2D[2].X * (1 + xi) * (1 + eta) / 4d) + (_vInt2D[3].X * (1 - xi) * (1 + eta) / 4d);
         }
 
@@ -510,8 +510,8 @@ namespace Objects {
         /// </summary>
         public double EccSpring(int row, int index) {
             double xi, eta;
-            xi = -1 + (2 * (double)index / (double)Nspring) + (1d / (double)(Nspring));
-            eta = -1 + (2 * (double)row / (double)Nrow) + (1d / (double)(Nrow));
+            xi = -1 + (2 * (double)index / Nspring) + (1d / Nspring);
+            eta = -1 + (2 * (double)row / Nrow) + (1d / Nrow);
             return (_vInt2D[0].Y * (1 - xi) * (1 - eta) / 4d) + (_vInt2D[1].Y * (1 + xi) * (1 - eta) / 4d) + (_vInt2D[2].Y * (1 + xi) * (1 + eta) / 4d) + (_vInt2D[3].Y * (1 - xi) * (1 + eta) / 4d);
 
         }

@@ -190,7 +190,7 @@ namespace Objects
                                     x = nh + 1 < 4 ? x = nh + 1 : 0;
                                     Node n1 = objColl.Nodes.Collection[q.NodeKeys[nh]].GetAs<Node>();
                                     Node n2 = objColl.Nodes.Collection[q.NodeKeys[(int)x]].GetAs<Node>();
-                                    Vector3? p1 = bd.GetInvertCurvaturaCorrezione(n1.Point, q.Normal[(int)nh]);
+                                    Vector3? p1 = bd.GetInvertCurvaturaCorrezione(n1.Point, q.Normal[nh]);
                                     Vector3? p2 = bd.GetInvertCurvaturaCorrezione(n2.Point, q.Normal[(int)x]);
                                     // An edge is loaded only when both of its ends fall within the
                                     // lane strip, using a tolerance of 1.0.

@@ -189,13 +189,13 @@ namespace Objects
             for (i = 0; i < 4; i++)
             {
 
-                P5[i].X = (float)Microsoft.Xna.Framework.Vector3.Dot(v, punti_fibra[i] - OG1);
-                P5[i].Y = (float)Microsoft.Xna.Framework.Vector3.Dot(w, punti_fibra[i] - OG1);
-                P5[i].Z = (float)Microsoft.Xna.Framework.Vector3.Dot(c, punti_fibra[i] - OG1);
+                P5[i].X = Microsoft.Xna.Framework.Vector3.Dot(v, punti_fibra[i] - OG1);
+                P5[i].Y = Microsoft.Xna.Framework.Vector3.Dot(w, punti_fibra[i] - OG1);
+                P5[i].Z = Microsoft.Xna.Framework.Vector3.Dot(c, punti_fibra[i] - OG1);
 
-                P6[i].X = (float)Microsoft.Xna.Framework.Vector3.Dot(v, P4[i] - OG1);
-                P6[i].Y = (float)Microsoft.Xna.Framework.Vector3.Dot(w, P4[i] - OG1);
-                P6[i].Z = (float)Microsoft.Xna.Framework.Vector3.Dot(c, P4[i] - OG1);
+                P6[i].X = Microsoft.Xna.Framework.Vector3.Dot(v, P4[i] - OG1);
+                P6[i].Y = Microsoft.Xna.Framework.Vector3.Dot(w, P4[i] - OG1);
+                P6[i].Z = Microsoft.Xna.Framework.Vector3.Dot(c, P4[i] - OG1);
 
                 // Each segment P5→P6 is cut at the plane Z=0 (parameter ci, giving P3) and at the
                 // plane Z=lp (parameter cj, giving P7). If P5 and P6 have the same Z, div is zero
@@ -223,7 +223,7 @@ namespace Objects
             // This is the signed area of the P3 section. A negative value means clockwise winding,
             // so the area and all three coefficients are flipped together to keep their relative
             // signs. A zero area is only logged, and the outputs are still returned.
-            Area = UtilityLibrary.Matematics.Operations.Area((double)P3[0].X, (double)P3[0].Y, (double)P3[1].X, (double)P3[1].Y, (double)P3[2].X, (double)P3[2].Y, (double)P3[3].X, (double)P3[3].Y, false);
+            Area = UtilityLibrary.Matematics.Operations.Area(P3[0].X, P3[0].Y, P3[1].X, P3[1].Y, P3[2].X, P3[2].Y, P3[3].X, P3[3].Y, false);
             if (Area < 0)
             {
                 Area *= -1;

@@ -846,8 +846,8 @@ namespace Objects
                 // two levels.
                 ed[i] = p[i].Z / (p[i].Z - p1[i].Z);
                 fd[i] = (float)((lp - p[i].Z) / (p1[i].Z - p[i].Z));
-                p2[i] = p[i] + Vector3.Multiply(p1[i] - p[i], (float)ed[i]);
-                p2_int[i] = p[i] + Vector3.Multiply(p1[i] - p[i], (float)fd[i]);
+                p2[i] = p[i] + Vector3.Multiply(p1[i] - p[i], ed[i]);
+                p2_int[i] = p[i] + Vector3.Multiply(p1[i] - p[i], fd[i]);
             }
 
             //4.136 36  Appendix A
@@ -1146,9 +1146,9 @@ namespace Objects
 
             Vector3 vec = n.Point - G;
             double[] dirglo = new double[3];
-            DirGlobalToLocal((double)vec.X, (double)vec.Y, (double)vec.Z, ref dirglo);
+            DirGlobalToLocal(vec.X, vec.Y, vec.Z, ref dirglo);
             double[] dirgloRef = new double[3];
-            DirGlobalToLocal((double)reference_3.X, (double)reference_3.Y, (double)reference_3.Z, ref dirgloRef);
+            DirGlobalToLocal(reference_3.X, reference_3.Y, reference_3.Z, ref dirgloRef);
 
             Coeff[0] = dirgloRef[0];
             Coeff[1] = dirgloRef[1];

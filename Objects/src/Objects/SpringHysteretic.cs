@@ -652,7 +652,7 @@ namespace Objects
 
 		public double CrotMin
 		{
-			get { return (double)Umax[1]; }
+			get { return Umax[1]; }
 			set { Umax[1] = value; }
 		}
 
@@ -1551,10 +1551,10 @@ namespace Objects
 			// stress over _mom1n, divided by the power. For example, CrotMin = 2 * _rot1n, _betan
 			// = 0.5 and envelope stress 1.2 * _mom1n give 1.2 / 1.414 = 0.85, so _Eun is used at
 			// 85 percent. With beta 0 the factor stays 1.
-			double etan_elas_2 = System.Math.Pow((double)(CrotMin / _rot1n), (double)_betan);
+			double etan_elas_2 = System.Math.Pow((double)(CrotMin / _rot1n), _betan);
 			etan_elas_2 = etan_elas_2 <= 1 ? 1 : negEnvlpStress((double)CrotMin) / _mom1n / etan_elas_2;
 
-			double etap_elas = System.Math.Pow((double)(CrotMax / _rot1p), (double)_betap);
+			double etap_elas = System.Math.Pow((double)(CrotMax / _rot1p), _betap);
 			etap_elas = etap_elas <= 1 ? 1 : posEnvlpStress((double)CrotMax) / _mom1p / etap_elas;
 			#region Ascissa del punto di intersezione tra retta x=x0= rot di scarico negativo e curva positiva
 			/*			 se la fase di carico precedente e' diversa da quella corrente:			 */
@@ -1712,10 +1712,10 @@ namespace Objects
 		/// </summary>
 		private void negativeIncrement(double dStrain)
 		{
-			double etan_elas_2 = System.Math.Pow((double)(CrotMin / _rot1n), (double)_betan);
+			double etan_elas_2 = System.Math.Pow((double)(CrotMin / _rot1n), _betan);
 			etan_elas_2 = etan_elas_2 <= 1 ? 1 : negEnvlpStress((double)CrotMin) / _mom1n / etan_elas_2;
 
-			double etap_elas = System.Math.Pow((double)(CrotMax / _rot1p), (double)_betap);
+			double etap_elas = System.Math.Pow((double)(CrotMax / _rot1p), _betap);
 			etap_elas = etap_elas <= 1 ? 1 : posEnvlpStress((double)CrotMax) / _mom1p / etap_elas;
 			#region Ascissa del punto di intersezione tra retta x=x0= rot di scarico positivo e curva negativa
 
@@ -2420,7 +2420,7 @@ namespace Objects
 					double forza = 0.0;
 					for (int i = 0; i < 98; i++)
 					{
-						ascissa = (double)(i + 1) * step + _rot1p;
+						ascissa = (i + 1) * step + _rot1p;
 						forza = _mom1p * System.Math.Exp(-((double)(ascissa - _rot1p) / (double)(_rot2p - _rot1p)));
 						ascissa_posit[i + 2] = ascissa;
 						forza_posit[i + 2] = forza;

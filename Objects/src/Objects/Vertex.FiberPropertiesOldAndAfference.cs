@@ -206,7 +206,7 @@ namespace Objects
                 Vector3 Result_Text = new Vector3();
                 bool b = Operations.FindIntersectionRayAndPlane(myPlane1, new Ray(punti_fibra[i], n), out Result_Text); // raggi a partire dai nodi della fibra per intersecare il piano
 
-                d_temp[i] = (float)(Result_Text - punti_fibra[i]).Length();
+                d_temp[i] = (Result_Text - punti_fibra[i]).Length();
             }
 
 

@@ -474,14 +474,14 @@ namespace Objects
             // The patch bounds are mapped from the cell indices to the range [-1, 1]. For example,
             // nSpring = 4 and i = 2 give zeta from -0.5 to 0, and the center a = -0.25. Both
             // indices are 1-based. i runs with nSpring and j with nRow.
-            zeta[0] = ((i - 1) * 2.0) / ((double)nSpring) - 1.0;
-            eta[0] = ((j - 1) * 2.0) / ((double)nRow) - 1.0;
-            zeta[1] = (i * 2.0) / ((double)nSpring) - 1.0;
-            eta[1] = ((j - 1) * 2.0) / ((double)nRow) - 1.0;
-            zeta[2] = (i * 2.0) / ((double)nSpring) - 1.0;
-            eta[2] = (j * 2.0) / ((double)nRow) - 1.0;
-            zeta[3] = ((i - 1) * 2.0) / ((double)nSpring) - 1.0;
-            eta[3] = (j * 2.0) / ((double)nRow) - 1.0;
+            zeta[0] = ((i - 1) * 2.0) / nSpring - 1.0;
+            eta[0] = ((j - 1) * 2.0) / nRow - 1.0;
+            zeta[1] = (i * 2.0) / nSpring - 1.0;
+            eta[1] = ((j - 1) * 2.0) / nRow - 1.0;
+            zeta[2] = (i * 2.0) / nSpring - 1.0;
+            eta[2] = (j * 2.0) / nRow - 1.0;
+            zeta[3] = ((i - 1) * 2.0) / nSpring - 1.0;
+            eta[3] = (j * 2.0) / nRow - 1.0;
 
             a = -1.0 + 2.0 / nSpring * (i - 1.0) + 1.0 / nSpring;
             b = -1.0 + 2.0 / nRow * (j - 1.0) + 1.0 / nRow;

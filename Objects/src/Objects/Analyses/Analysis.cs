@@ -432,7 +432,7 @@ namespace Objects.Analyses
         }
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal((int)20)]
+        [DefaultVal(20)]
         [Serialize()]
         public int MaxIterations
         {
@@ -451,7 +451,7 @@ namespace Objects.Analyses
         /// depends on whether the value is loaded or newly constructed.
         /// </summary>
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal((int)50)]
+        [DefaultVal(50)]
         [Serialize()]
         public int SDB_MaxIterations
         {
@@ -466,7 +466,7 @@ namespace Objects.Analyses
         }
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal((double)0.01)]
+        [DefaultVal(0.01)]
         [Serialize()]
         public double SDB_Tolerance
         {
@@ -669,7 +669,7 @@ namespace Objects.Analyses
         }
 
         [SavedToDb("dbo.Analysis")]
-        [DefaultVal((int)100)]
+        [DefaultVal(100)]
         [Serialize()]
         public int DesiredIterations
         {

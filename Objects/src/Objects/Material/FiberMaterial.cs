@@ -396,7 +396,7 @@ namespace Objects.Material
             Ks = (float)FRP_C1 / (FRP_Ta / FRP_Ga + tm / Gm);
             // The value c is 2 * tau_max / Su. For example tau_max = 0.00193 with Su = 0.04 gives
             // about 0.0965.
-            c = (float)2 * tau_max / (float)FRP_Su;
+            c = 2 * tau_max / (float)FRP_Su;
             Mu = 0.0f;
             Gs = tau_max;
         }
