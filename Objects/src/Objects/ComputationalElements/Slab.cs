@@ -221,26 +221,26 @@ namespace Objects.ComputationalElements
             // Strips the five-character prefix "Alpha" and turns the 1-based number into an index:
             // "Alpha3" gives 2. Out-of-range numbers above the edge count return 0. "Alpha0" gives
             // -1 and throws.
-            int num = Convert.ToInt32(methodName.Remove(0, 5)) - 1;
-            if (num < _SlabEdges.Length)
-                return _SlabEdges[num].Alpha;
+            int edgeIndex = Convert.ToInt32(methodName.Remove(0, 5)) - 1;
+            if (edgeIndex < _SlabEdges.Length)
+                return _SlabEdges[edgeIndex].Alpha;
             return 0.0f;
         }
         // set the alpha tag in function of the alpha coefficient
         private void setAlpha(string methodName, float value)
         {
-            int num = Convert.ToInt32(methodName.Remove(0, 5)) - 1;
-            if (num < _SlabEdges.Length)
-                _SlabEdges[num].Alpha = value;
+            int edgeIndex = Convert.ToInt32(methodName.Remove(0, 5)) - 1;
+            if (edgeIndex < _SlabEdges.Length)
+                _SlabEdges[edgeIndex].Alpha = value;
         }
 
         // get node key
         private int getNodeKey(string methodName)
         {
             // Strips "Node" (4 characters): "Node4" gives index 3.
-            int num = Convert.ToInt32(methodName.Remove(0, 4)) - 1;
-            if (num < _nodeKeys.Length)
-                return _nodeKeys[num];
+            int nodeIndex = Convert.ToInt32(methodName.Remove(0, 4)) - 1;
+            if (nodeIndex < _nodeKeys.Length)
+                return _nodeKeys[nodeIndex];
             return 0;
         }
         #region Public Properties Attriubutes
@@ -1301,32 +1301,32 @@ namespace Objects.ComputationalElements
             {
                 if (ViewDirection == ViewDirectionEnum.View3D)
                 {
-                    bool add2010 = true;
+                    bool allNodesBetweenPlanes = true;
                     int count = 0;
                     for (int i = 0; i < 4; i++)
                     {
                         if (Collections.Nodes.Collection.ContainsKey(NodeKeys[i]))
                         {
                             if (DrawingPlane.PointIsBetwenBottomAndTopDrawingPlane(Collections.Nodes.Collection[NodeKeys[i]].Point))
-                                add2010 = add2010 & true;
+                                allNodesBetweenPlanes = allNodesBetweenPlanes & true;
                             else
-                            { add2010 = add2010 & false; count++; }
+                            { allNodesBetweenPlanes = allNodesBetweenPlanes & false; count++; }
                         }
                     }
-                    if (!add2010 && count > 1) add = false;
+                    if (!allNodesBetweenPlanes && count > 1) add = false;
                 }
                 else if (!ViewDirectionManager.Is3Dview(ViewDirection))
                 {
-                    bool add2011 = true;
+                    bool allNodesBetweenPlanes = true;
                     int count = 0;
                     for (int i = 0; i < 4; i++)
                     {
                         if (DrawingPlane.PointIsBetwenBottomAndTopDrawingPlane(Collections.Nodes.Collection[NodeKeys[i]].Point))
-                            add2011 = add2011 & true;
+                            allNodesBetweenPlanes = allNodesBetweenPlanes & true;
                         else
-                        { add2011 = add2011 & false; count++; }
+                        { allNodesBetweenPlanes = allNodesBetweenPlanes & false; count++; }
                     }
-                    if (!add2011 && count > 1) add = false;
+                    if (!allNodesBetweenPlanes && count > 1) add = false;
                 }
             }
             // The geometric view shows only slabs that no parent element generated.
@@ -2029,8 +2029,8 @@ namespace Objects.ComputationalElements
                         Patch.SetMapValues(ValuesBottom[i]);
                     }
                     //
-                  ColorTop[i] = CustomConverter.GetXNAColorFromValue((double)ValuesTop[i], (double)Patch.MapMaxValue, (double)Patch.MapMinValue, ColorMode, 5);
-                  ColorBottom[i] = CustomConverter.GetXNAColorFromValue((double)ValuesBottom[i], (double)Patch.MapMaxValue, (double)Patch.MapMinValue, ColorMode, 5);
+                  ColorTop[i] = CustomConverter.GetXNAColorFromValue(ValuesTop[i], (double)Patch.MapMaxValue, (double)Patch.MapMinValue, ColorMode, 5);
+                  ColorBottom[i] = CustomConverter.GetXNAColorFromValue(ValuesBottom[i], (double)Patch.MapMaxValue, (double)Patch.MapMinValue, ColorMode, 5);
                 }
             }
             //
@@ -2185,7 +2185,7 @@ namespace Objects.ComputationalElements
                 int NumCKeys = q.NodeCKeys.Count();
                 Vector3 nodalFo = new Vector3();
                 // An empty NodeCKeys divides by zero and gives infinite nodal forces.
-                Vector3 nodalForce = force / (float)NumCKeys;
+                Vector3 nodalForce = force / NumCKeys;
                 StaticLoad nodalLoad = new StaticLoad();
                 nodalLoad.F = new Vector3[2];
                 nodalLoad.F[0] = nodalForce;
@@ -2437,7 +2437,7 @@ namespace Objects.ComputationalElements
             Slab q = this;
             int added = 0;
             Collections Collections = Model.GetIstance().Collections;
-            bool flag = true;
+            bool allNodeCsFound = true;
             List<NodeC> vc = new List<NodeC>();
             for (int i = 0; i < q.NodeCKeys.Count(); i++)
             {
@@ -2446,16 +2446,16 @@ namespace Objects.ComputationalElements
                     vc.Add(Collections.NodeC.Get(key).GetAs<NodeC>());
                 else
                 {
-                    flag = false;
+                    allNodeCsFound = false;
                     Logger.Log("Error in SlabOperations.ComputeAff: NodeC not found (Key = " + key.ToString(), DebugLevel.Error);
                 }
             }
-            if (!flag) return 0;
+            if (!allNodeCsFound) return 0;
             //
-            int v2 = q.NodeCKeys.Count();
+            int nodeCCount = q.NodeCKeys.Count();
             // nn must equal the row count of the condensed Status.K, 2 + 2*n_v, or AssembleK will
             // read past Aff.
-            int nn = v2 * 2 + 2;
+            int nn = nodeCCount * 2 + 2;
             q.DimAffTot = nn;
             AfferenceMatrix.Init(q.Aff, nn);
             double[] versor = new double[3];
@@ -2467,7 +2467,7 @@ namespace Objects.ComputationalElements
                 q.Aff[Nc].Add_Gdl(gdl_in + added);
                 q.Aff[Nc].Add_Alfa(1);
             }
-            for (int l = 0; l < v2; l++)
+            for (int l = 0; l < nodeCCount; l++)
             {
                 NodeC nc = vc[l];
                 for (int c = 0; c < 2; c++)//local direction
