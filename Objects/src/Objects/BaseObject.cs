@@ -659,7 +659,7 @@ namespace Objects
                 Vector3[,] newArray; 
                 // Tracks whether a new matrix was allocated. Only then is the result assigned to
                 // newObj; otherwise the given target is filled in place.
-                bool flag = true;
+                bool isNewArray = true;
 
                 if (newObj == null)
                 {
@@ -679,7 +679,7 @@ namespace Objects
                     }
                     else
                     {
-                        flag = false;
+                        isNewArray = false;
                     }
                 }
 
@@ -690,7 +690,7 @@ namespace Objects
                         newArray[i, j] = new Vector3(oldArray[i, j].X, oldArray[i, j].Y, oldArray[i, j].Z);
                     }
                 }
-                if (flag == true)
+                if (isNewArray == true)
                 {
                     // Se l'oggetto non è inizializzato si imposta il return pari alla variabile locale
                     newObj = newArray;

@@ -220,23 +220,23 @@ namespace Objects
             int[] keys1;
             // Node keys are sorted on both sides before comparing, so two fibers that use the same
             // four nodes in any order or direction count as the same.
-            Fiber temp4 = new Fiber();
-            temp4.NodeKeys = OrdinaVettore(Fib.NodeKeys);
+            Fiber sortedFiber = new Fiber();
+            sortedFiber.NodeKeys = OrdinaVettore(Fib.NodeKeys);
             // The collection is searched as it stands, so if this fiber has already been inserted
             // it will match itself.
             foreach (Fiber E in Cols.Fibers.Collection.Values)
             {
                 keys1 = new int[E.NodeKeys.Count()];
                 keys1 = OrdinaVettore(E.NodeKeys);
-                bool flag = true;
-                // The loop runs for E's key count and indexes temp4's keys, so both fibers must
+                bool sameKeys = true;
+                // The loop runs for E's key count and indexes sortedFiber's keys, so both fibers must
                 // have the same number of nodes.
                 for (int i = 0; i < E.NodeKeys.Count(); i++)
                 {
-                    flag = flag && (keys1[i] == temp4.NodeKeys[i]);
+                    sameKeys = sameKeys && (keys1[i] == sortedFiber.NodeKeys[i]);
                 }
 
-                if (flag)
+                if (sameKeys)
                 {
                     return true;
                 }

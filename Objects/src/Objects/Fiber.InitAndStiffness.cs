@@ -539,34 +539,34 @@ namespace Objects
         //12/4/22 inseriti con sequenza di 3 nodi sul parametro d'ingresso
         public override int FindEdge(int[] NKeys, List<Vector3> NodeList)
         {
-            int temp = -1;
+            int edge = -1;
             // With fewer than three points there is no plane test and the result stays -1 rather
             // than falling back to 4.
             if (NodeList.Count >= 3)
             {
                 for (int d = 0; d < 4; ++d)
                 {
-                    if ((NKeys[0] == NodeKeys[d] && NKeys[1] == NodeKeys[d < 3 ? d + 1 : 0]) || (NKeys[1] == NodeKeys[d] && NKeys[0] == NodeKeys[d < 3 ? d + 1 : 0])) temp = d;
-                    else if (Operations.IsPointInPlane(VInt[d, 0], VInt[d, 1], VInt[d, 2], NodeList[0]) && Operations.IsPointInPlane(VInt[d, 0], VInt[d, 1], VInt[d, 2], NodeList[1]) && Operations.IsPointInPlane(VInt[d, 0], VInt[d, 1], VInt[d, 2], NodeList[2])) temp = d;
+                    if ((NKeys[0] == NodeKeys[d] && NKeys[1] == NodeKeys[d < 3 ? d + 1 : 0]) || (NKeys[1] == NodeKeys[d] && NKeys[0] == NodeKeys[d < 3 ? d + 1 : 0])) edge = d;
+                    else if (Operations.IsPointInPlane(VInt[d, 0], VInt[d, 1], VInt[d, 2], NodeList[0]) && Operations.IsPointInPlane(VInt[d, 0], VInt[d, 1], VInt[d, 2], NodeList[1]) && Operations.IsPointInPlane(VInt[d, 0], VInt[d, 1], VInt[d, 2], NodeList[2])) edge = d;
                 }
-                if (temp == -1) temp = 4;
+                if (edge == -1) edge = 4;
             }
 
-            return temp;
+            return edge;
         }
         /// <summary>
         /// Key-only match; returns 0..3, or -1 when the pair is not a side.
         /// </summary>
         public override int FindEdge(int[] NKeys)
         {
-            int num = -1;
+            int edge = -1;
 
             for (int h = 0; h < 4; ++h)
             {
                 if ((NKeys[0] == NodeKeys[h] && NKeys[1] == NodeKeys[h < 3 ? h + 1 : 0]) || (NKeys[1] == NodeKeys[h] && NKeys[0] == NodeKeys[h < 3 ? h + 1 : 0]))
-                    num = h;
+                    edge = h;
             }
-            return num;
+            return edge;
         }
 
         public override void ClearInterfacesProperties()

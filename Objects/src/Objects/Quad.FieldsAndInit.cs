@@ -615,7 +615,7 @@ namespace Objects
             bool SolverCall = false)
         {
             Collections pool = Model.GetIstance().Collections;
-            Quad obj = this;
+            Quad quad = this;
 
             var nodes = pool.Nodes;
 
@@ -625,7 +625,7 @@ namespace Objects
             {
                 // Nodes are looked up in NodeKeys order, so the list passed to SetGeometry keeps
                 // corner order 1 to 4; reordering it changes sides, angles and normals.
-                Node cn = nodes.Get(obj.NodeKeys[i]).GetAs<Node>();
+                Node cn = nodes.Get(quad.NodeKeys[i]).GetAs<Node>();
                 nn.Add(cn);
             }
             bool toRet;
@@ -640,8 +640,8 @@ namespace Objects
             {
                 SetDiagonalQuad();
 
-                obj.Status = null;
-                obj.Status = new QuadState(obj.Key);
+                quad.Status = null;
+                quad.Status = new QuadState(quad.Key);
                 F = new Vector(1);
             }
 

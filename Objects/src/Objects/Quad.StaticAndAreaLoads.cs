@@ -23,7 +23,7 @@ namespace Objects
         /// </summary>
         public virtual double[] ComputeStaticLoadInternal(List<Node> nodes, StaticLoad SL)
         {
-            Quad obj = this;
+            Quad quad = this;
             //Equivalent forces and torque array
             double[] StaticLoad = new double[7];
             //array with corrdinates of the Integration Points
@@ -74,71 +74,71 @@ namespace Objects
             // Columns 3 to 5 hold the cross-product matrix of the node's offset from G. Multiplied
             // by a force, they give the moment r × F about G.
             ar[0, 3] = 0;
-            ar[0, 4] = (nodes[0].Z - obj.G.Z);
-            ar[0, 5] = -(nodes[0].Y - obj.G.Y);
+            ar[0, 4] = (nodes[0].Z - quad.G.Z);
+            ar[0, 5] = -(nodes[0].Y - quad.G.Y);
             ar[0, 6] = 0;
-            ar[1, 3] = -(nodes[0].Z - obj.G.Z);
+            ar[1, 3] = -(nodes[0].Z - quad.G.Z);
             ar[1, 4] = 0;
-            ar[1, 5] = (nodes[0].X - obj.G.X);
+            ar[1, 5] = (nodes[0].X - quad.G.X);
             ar[1, 6] = 0;
             
-            ar[2, 3] = (nodes[0].Y - obj.G.Y);
-            ar[2, 4] = -(nodes[0].X - obj.G.X);
+            ar[2, 3] = (nodes[0].Y - quad.G.Y);
+            ar[2, 4] = -(nodes[0].X - quad.G.X);
             ar[2, 5] = 0;
             ar[2, 6] = 0;
             a1[0, 3] = 0;
-            a1[0, 4] = (nodes[1].Z - obj.G.Z);
-            a1[0, 5] = -(nodes[1].Y - obj.G.Y);
+            a1[0, 4] = (nodes[1].Z - quad.G.Z);
+            a1[0, 5] = -(nodes[1].Y - quad.G.Y);
             a1[0, 6] = 0;
-            a1[1, 3] = -(nodes[1].Z - obj.G.Z);
+            a1[1, 3] = -(nodes[1].Z - quad.G.Z);
             a1[1, 4] = 0;
-            a1[1, 5] = (nodes[1].X - obj.G.X);
+            a1[1, 5] = (nodes[1].X - quad.G.X);
             a1[1, 6] = 0;
          
-            a1[2, 3] = (nodes[1].Y - obj.G.Y);
-            a1[2, 4] = -(nodes[1].X - obj.G.X);
+            a1[2, 3] = (nodes[1].Y - quad.G.Y);
+            a1[2, 4] = -(nodes[1].X - quad.G.X);
             a1[2, 5] = 0;
             a1[2, 6] = 0;
             a2[0, 3] = 0;
-            a2[0, 4] = (nodes[2].Z - obj.G.Z);
-            a2[0, 5] = -(nodes[2].Y - obj.G.Y);
+            a2[0, 4] = (nodes[2].Z - quad.G.Z);
+            a2[0, 5] = -(nodes[2].Y - quad.G.Y);
             // Node 2 picks up a seventh-component term built from edge 3 and the angles at corners
             // 1 to 3, written in the element's e1/e2 axes.
-            a2[0, 6] = Convert.ToSingle(-obj.Length[3] * obj.Sin[3] / obj.Sin[2] * (obj.Sin[1] * obj.ReferenceSystem.e1.X + obj.Cos[1] * obj.ReferenceSystem.e2.X));
-            a2[1, 3] = -(nodes[2].Z - obj.G.Z);
+            a2[0, 6] = Convert.ToSingle(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * quad.ReferenceSystem.e1.X + quad.Cos[1] * quad.ReferenceSystem.e2.X));
+            a2[1, 3] = -(nodes[2].Z - quad.G.Z);
             a2[1, 4] = 0;
-            a2[1, 5] = (nodes[2].X - obj.G.X);
-            a2[1, 6] = Convert.ToSingle(-obj.Length[3] * obj.Sin[3] / obj.Sin[2] * (obj.Sin[1] * obj.ReferenceSystem.e1.Y + obj.Cos[1] * obj.ReferenceSystem.e2.Y));
-            a2[2, 3] = (nodes[2].Y - obj.G.Y);
-            a2[2, 4] = -(nodes[2].X - obj.G.X);
+            a2[1, 5] = (nodes[2].X - quad.G.X);
+            a2[1, 6] = Convert.ToSingle(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * quad.ReferenceSystem.e1.Y + quad.Cos[1] * quad.ReferenceSystem.e2.Y));
+            a2[2, 3] = (nodes[2].Y - quad.G.Y);
+            a2[2, 4] = -(nodes[2].X - quad.G.X);
             a2[2, 5] = 0;
-            a2[2, 6] = Convert.ToSingle(-obj.Length[3] * obj.Sin[3] / obj.Sin[2] * (obj.Sin[1] * obj.ReferenceSystem.e1.Z + obj.Cos[1] * obj.ReferenceSystem.e2.Z));
+            a2[2, 6] = Convert.ToSingle(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * quad.ReferenceSystem.e1.Z + quad.Cos[1] * quad.ReferenceSystem.e2.Z));
             a3[0, 3] = 0;
-            a3[0, 4] = (nodes[3].Z - obj.G.Z);
-            a3[0, 5] = -(nodes[3].Y - obj.G.Y);
+            a3[0, 4] = (nodes[3].Z - quad.G.Z);
+            a3[0, 5] = -(nodes[3].Y - quad.G.Y);
             // Node 3's seventh-component term depends only on edge 3 and the angle at corner 0.
-            a3[0, 6] = Convert.ToSingle(-obj.Length[3] * (obj.Sin[0] * obj.ReferenceSystem.e1.X - obj.Cos[0] * obj.ReferenceSystem.e2.X));
-            a3[1, 3] = -(nodes[3].Z - obj.G.Z);
+            a3[0, 6] = Convert.ToSingle(-quad.Length[3] * (quad.Sin[0] * quad.ReferenceSystem.e1.X - quad.Cos[0] * quad.ReferenceSystem.e2.X));
+            a3[1, 3] = -(nodes[3].Z - quad.G.Z);
             a3[1, 4] = 0;
-            a3[1, 5] = (nodes[3].X - obj.G.X);
-            a3[1, 6] = Convert.ToSingle(-obj.Length[3] * (obj.Sin[0] * obj.ReferenceSystem.e1.Y - obj.Cos[0] * obj.ReferenceSystem.e2.Y));
-            a3[2, 3] = (nodes[3].Y - obj.G.Y);
-            a3[2, 4] = -(nodes[3].X - obj.G.X);
+            a3[1, 5] = (nodes[3].X - quad.G.X);
+            a3[1, 6] = Convert.ToSingle(-quad.Length[3] * (quad.Sin[0] * quad.ReferenceSystem.e1.Y - quad.Cos[0] * quad.ReferenceSystem.e2.Y));
+            a3[2, 3] = (nodes[3].Y - quad.G.Y);
+            a3[2, 4] = -(nodes[3].X - quad.G.X);
             a3[2, 5] = 0;
-            a3[2, 6] = Convert.ToSingle(-obj.Length[3] * (obj.Sin[0] * obj.ReferenceSystem.e1.Z - obj.Cos[0] * obj.ReferenceSystem.e2.Z));
+            a3[2, 6] = Convert.ToSingle(-quad.Length[3] * (quad.Sin[0] * quad.ReferenceSystem.e1.Z - quad.Cos[0] * quad.ReferenceSystem.e2.Z));
             var ax = new float[4];
             var ay = new float[4];
             // In-plane corner coordinates with the origin at the midpoint of edge 0-1 and x along
             // that edge. For example, Length[0] = 2 gives corners 0 and 1 at x = -1 and x = 1,
             // both at y = 0.
-            ax[0] = -Convert.ToSingle(obj.Length[0]) / 2.0f;
+            ax[0] = -Convert.ToSingle(quad.Length[0]) / 2.0f;
             ay[0] = 0;
-            ax[1] = Convert.ToSingle(obj.Length[0]) / 2.0f;
+            ax[1] = Convert.ToSingle(quad.Length[0]) / 2.0f;
             ay[1] = 0;
-            ax[2] = Convert.ToSingle(obj.Length[0]) / 2.0f - Convert.ToSingle(obj.Length[1]) * Convert.ToSingle(obj.Cos[1]);
-            ay[2] = Convert.ToSingle(obj.Length[1]) * Convert.ToSingle(obj.Sin[1]);
-            ax[3] = -Convert.ToSingle(obj.Length[0]) / 2.0f + Convert.ToSingle(obj.Length[3]) * Convert.ToSingle(obj.Cos[0]);
-            ay[3] = Convert.ToSingle(obj.Length[3]) * Convert.ToSingle(obj.Sin[0]);
+            ax[2] = Convert.ToSingle(quad.Length[0]) / 2.0f - Convert.ToSingle(quad.Length[1]) * Convert.ToSingle(quad.Cos[1]);
+            ay[2] = Convert.ToSingle(quad.Length[1]) * Convert.ToSingle(quad.Sin[1]);
+            ax[3] = -Convert.ToSingle(quad.Length[0]) / 2.0f + Convert.ToSingle(quad.Length[3]) * Convert.ToSingle(quad.Cos[0]);
+            ay[3] = Convert.ToSingle(quad.Length[3]) * Convert.ToSingle(quad.Sin[0]);
             //x,y and z coordinates of F (body and perimetral loads)
             var fx = new float[2, 2];
             var fy = new float[2, 2];
@@ -187,7 +187,7 @@ namespace Objects
                     {
                         // Each Gauss point interpolates the four corner load vectors with the
                         // bilinear shape functions.
-                        N1[k, j] = obj.Thickness[0] * ((1 - ip[k]) * (1 - ip[j]) / 4.0f) + obj.Thickness[1] * ((1 + ip[k]) * (1 - ip[j]) / 4.0f) + obj.Thickness[2] * ((1 + ip[k]) * (1 + ip[j]) / 4.0f) + obj.Thickness[3] * ((1 - ip[k]) * (1 + ip[j]) / 4.0f);
+                        N1[k, j] = quad.Thickness[0] * ((1 - ip[k]) * (1 - ip[j]) / 4.0f) + quad.Thickness[1] * ((1 + ip[k]) * (1 - ip[j]) / 4.0f) + quad.Thickness[2] * ((1 + ip[k]) * (1 + ip[j]) / 4.0f) + quad.Thickness[3] * ((1 - ip[k]) * (1 + ip[j]) / 4.0f);
                         fx[k, j] = SL.F[0].X * ((1 - ip[k]) * (1 - ip[j]) / 4.0f) + SL.F[1].X * ((1 + ip[k]) * (1 - ip[j]) / 4.0f) + SL.F[2].X * ((1 + ip[k]) * (1 + ip[j]) / 4.0f) + SL.F[3].X * ((1 - ip[k]) * (1 + ip[j]) / 4.0f);
                         fy[k, j] = SL.F[0].Y * ((1 - ip[k]) * (1 - ip[j]) / 4.0f) + SL.F[1].Y * ((1 + ip[k]) * (1 - ip[j]) / 4.0f) + SL.F[2].Y * ((1 + ip[k]) * (1 + ip[j]) / 4.0f) + SL.F[3].Y * ((1 - ip[k]) * (1 + ip[j]) / 4.0f);
                         fz[k, j] = SL.F[0].Z * ((1 - ip[k]) * (1 - ip[j]) / 4.0f) + SL.F[1].Z * ((1 + ip[k]) * (1 - ip[j]) / 4.0f) + SL.F[2].Z * ((1 + ip[k]) * (1 + ip[j]) / 4.0f) + SL.F[3].Z * ((1 - ip[k]) * (1 + ip[j]) / 4.0f);
@@ -244,7 +244,7 @@ namespace Objects
                 l = 0;
                 while (l < 2)
                 {
-                    v2[l] = obj.ReferenceSystem.GetVector3InLocalReferenceSystem(SL.Points[l]);
+                    v2[l] = quad.ReferenceSystem.GetVector3InLocalReferenceSystem(SL.Points[l]);
                     v1[l].X = v2[l].X;
                     v1[l].Y = v2[l].Y;
                     l += 1;
@@ -254,12 +254,12 @@ namespace Objects
                 {
                     // The local system has its origin where the reference system puts it. Shifting
                     // x by half of edge 0 moves the points into the same frame as ax and ay.
-                    v1[l].X -= Convert.ToSingle(obj.Length[0] / 2d);
+                    v1[l].X -= Convert.ToSingle(quad.Length[0] / 2d);
                     l += 1;
                 }
                 // This frame shares the element axes but is centred on the midpoint of edge 0-1,
                 // matching the ax/ay origin.
-                r3 = new ReferenceSystem{e1 = obj.ReferenceSystem.e1, e2 = obj.ReferenceSystem.e2, e3 = obj.ReferenceSystem.e3, Origin = (nodes[0].Point + nodes[1].Point) / 2.0f};
+                r3 = new ReferenceSystem{e1 = quad.ReferenceSystem.e1, e2 = quad.ReferenceSystem.e2, e3 = quad.ReferenceSystem.e3, Origin = (nodes[0].Point + nodes[1].Point) / 2.0f};
                 v4 = new Vector3[2];
                 l = 0;
                 while (l < 2)
@@ -396,8 +396,8 @@ namespace Objects
                 Vector2 kz;
                 // The point is projected onto e1 and e2 relative to the midpoint of edge 0-1, so
                 // it lands in the ax/ay frame.
-                kz.X = Vector3.Dot(SL.Points[0] - (nodes[0].Point + nodes[1].Point) / 2.0f, obj.ReferenceSystem.e1);
-                kz.Y = Vector3.Dot(SL.Points[0] - (nodes[0].Point + nodes[1].Point) / 2.0f, obj.ReferenceSystem.e2);
+                kz.X = Vector3.Dot(SL.Points[0] - (nodes[0].Point + nodes[1].Point) / 2.0f, quad.ReferenceSystem.e1);
+                kz.Y = Vector3.Dot(SL.Points[0] - (nodes[0].Point + nodes[1].Point) / 2.0f, quad.ReferenceSystem.e2);
                 int la = 0;
                 l = 0;
                 while (l < 4)
@@ -489,28 +489,28 @@ namespace Objects
         /// </summary>
         public virtual Element ComputeSelfWeightLoad(Vector3 dir)
         {
-            var obj = this;
+            var quad = this;
             var collection = Model.GetIstance().Collections;
             Element finalResult = null;
             // The material template for MaterialKey must be a MasonryMaterial, or the cast throws.
-            float w = ((MasonryMaterial)(object)collection.Templates[obj.MaterialKey]).w;
+            float w = ((MasonryMaterial)(object)collection.Templates[quad.MaterialKey]).w;
             if (w != 0)
             {
                 var SLF = new Vector3[4];
                 var nElementPoints = new Vector3[4];
                 for (var i = 0; i < 4; i++)
                 {
-                    nElementPoints[i] = collection.Nodes.Get(obj.NodeKeys[i]).GetAs<Node>().Point;
-                    SLF[i] += obj.Thickness[i] * w * dir;
+                    nElementPoints[i] = collection.Nodes.Get(quad.NodeKeys[i]).GetAs<Node>().Point;
+                    SLF[i] += quad.Thickness[i] * w * dir;
                 }
-                finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, SLF, null, nElementPoints);
+                finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, quad.Key, SLF, null, nElementPoints);
             }
             return finalResult;
         }
         
         public virtual Element ComputeVaultLoad(Element GE, VaultLoadElement l, Analysis an, int LoadCombinationKey, int subLoadCombinationKey, SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates, bool IsSeismic, Vector3 DirAnalysis)
         {
-            var obj = this;
+            var quad = this;
             var collection = Model.GetIstance().Collections;
             Element finalResult = null;
             var nElementPoints = new Vector3[4];
@@ -539,13 +539,13 @@ namespace Objects
             var k = 0;
             while (k < 4)
             {
-                nElementPoints[k] = collection.Nodes.Collection[obj.NodeKeys[k]].Point;
+                nElementPoints[k] = collection.Nodes.Collection[quad.NodeKeys[k]].Point;
                 // Each node is offset by half its thickness along its normal. The sign of Normal.Z
                 // makes the offset raise Z, toward the upper face. A node with Normal.Z of 0 is
                 // not offset.
                 nElementPointsProj[k] = nElementPoints[k] +
-                                        Vector3.Multiply(obj.Normal[k],
-                                            Math.Sign(obj.Normal[k].Z) * 0.5f * obj.Thickness[k]);
+                                        Vector3.Multiply(quad.Normal[k],
+                                            Math.Sign(quad.Normal[k].Z) * 0.5f * quad.Thickness[k]);
                 // The load applies only when all four nodes lie between Zb and Zt, within
                 // ToleranceNode.
                 b &= Zb - Operations.ToleranceNode <= nElementPoints[k].Z &&
@@ -573,11 +573,11 @@ namespace Objects
                                 var j = (Zt - nElementPointsProj[k].Z) * area / areaProiettata * (float)item.LoadValue;
                                 var q = LoadConditions[item.IdLoadCondition];
                                 Vector3 DirT;
-                                DirT = item.Dir(obj);
+                                DirT = item.Dir(quad);
                                 // questa riga cambia la direzione di DirAnalysis per DirT se l'analisi corrente non è sismica
                                 if (!IsSeismic)
                                     DirAnalysis = DirT;
-                                var V = LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * j * DirAnalysis * Vector3.Dot(DirT, obj.GetNormalToQuad(DirT, item.IsProjected));
+                                var V = LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * j * DirAnalysis * Vector3.Dot(DirT, quad.GetNormalToQuad(DirT, item.IsProjected));
                                 // The nodal force is adjusted in place according to the analysis
                                 // and the load condition.
                                 LoadTemplateManager.ComputeMassNodalForce(ref V, an, q);
@@ -593,7 +593,7 @@ namespace Objects
                 // load.
                 if (t)
                 {
-                    finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
+                    finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, quad.Key, staticLoad, null, nElementPoints);
                 }
             }
             return finalResult;
@@ -601,7 +601,7 @@ namespace Objects
         
         public virtual Element ComputeAreaLoad(Element GE, AreaLoadElement l, Analysis an, int LoadCombinationKey, int subLoadCombinationKey, SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates, bool IsSeismic, Vector3 DirAnalysis)
         {
-            var obj = this;
+            var quad = this;
             var collection = Model.GetIstance().Collections;
             Element finalResult = null;
             var nElementPoints = new Vector3[4];
@@ -628,10 +628,10 @@ namespace Objects
             var k = 0;
             while (k < 4)
             {
-                nElementPoints[k] = collection.Nodes.Collection[obj.NodeKeys[k]].Point;
+                nElementPoints[k] = collection.Nodes.Collection[quad.NodeKeys[k]].Point;
                 nElementPointsProj[k] = nElementPoints[k] +
-                                        Vector3.Multiply(obj.Normal[k],
-                                            Math.Sign(obj.Normal[k].Z) * 0.5f * obj.Thickness[k]);
+                                        Vector3.Multiply(quad.Normal[k],
+                                            Math.Sign(quad.Normal[k].Z) * 0.5f * quad.Thickness[k]);
                 b &= Zb - Operations.ToleranceNode <= nElementPoints[k].Z &&
                      nElementPoints[k].Z <= Zt + Operations.ToleranceNode;
                 k += 1;
@@ -650,11 +650,11 @@ namespace Objects
                         {
                             var q = LoadConditions[item.IdLoadCondition];
                             Vector3 DirT;
-                            DirT = item.Dir(obj);
+                            DirT = item.Dir(quad);
                             // questa riga cambia la direzione di DirAnalysis per DirT se l'analisi corrente non è sismica
                             if (!IsSeismic)
                                 DirAnalysis = DirT;
-                            var V = LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * item.LoadValue * DirAnalysis * Vector3.Dot(DirT, obj.GetNormalToQuad(DirT, item.IsProjected));
+                            var V = LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * item.LoadValue * DirAnalysis * Vector3.Dot(DirT, quad.GetNormalToQuad(DirT, item.IsProjected));
                             LoadTemplateManager.ComputeMassNodalForce(ref V, an, q);
                             // An area load is uniform, so it is accumulated once at node 0 and
                             // copied to the other three nodes.
@@ -673,7 +673,7 @@ namespace Objects
                         staticLoad[k] = staticLoad[0];
                         k += 1;
                     }
-                    finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
+                    finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, quad.Key, staticLoad, null, nElementPoints);
                 }
             }
             return finalResult;
@@ -681,7 +681,7 @@ namespace Objects
         
         public virtual Element ComputeAreaLoad(int LoadTemplateAreaKey, Analysis an, int LoadCombinationKey, int subLoadCombinationKey, Vector3 DirAnalisi, bool isSeismicAnalysis, SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, SortedList<int, LoadTemplate> LoadTemplates)
         {
-            var obj = this;
+            var quad = this;
             var collection = Model.GetIstance().Collections;
             Element finalResult = null;
             var staticLoad = new Vector3[4];
@@ -701,11 +701,11 @@ namespace Objects
             {
                 var q = LoadConditions[item.IdLoadCondition];
                 Vector3 DirT;
-                DirT = item.Dir(obj);
+                DirT = item.Dir(quad);
                 // questa riga cambia la direzione di DirAnalysis per DirT se l'analisi corrente non è sismica
                 if (!isSeismicAnalysis)
                     DirAnalisi = DirT;
-                var V = LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * (float)item.LoadValue * DirAnalisi * Vector3.Dot(DirT, obj.GetNormalToQuad(DirT, item.IsProjected));
+                var V = LoadTemplateManager.GetCoefficient(loadCombination, subLoadCombinationKey, q, item) * (float)item.LoadValue * DirAnalisi * Vector3.Dot(DirT, quad.GetNormalToQuad(DirT, item.IsProjected));
                 LoadTemplateManager.ComputeMassNodalForce(ref V, an, q);
                 staticLoad[0] += V;
             }
@@ -721,8 +721,8 @@ namespace Objects
                 }
                 var nElementPoints = new Vector3[4];
                 for (var i = 0; i < 4; i++)
-                    nElementPoints[i] = collection.Nodes.Get(obj.NodeKeys[i]).GetAs<Node>().Point;
-                finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, obj.Key, staticLoad, null, nElementPoints);
+                    nElementPoints[i] = collection.Nodes.Get(quad.NodeKeys[i]).GetAs<Node>().Point;
+                finalResult = new StaticLoad(LoadDistributionEnum.Area, ElementTypeEnum.Quad, quad.Key, staticLoad, null, nElementPoints);
             }
             return finalResult;
         }

@@ -21,45 +21,45 @@ namespace Objects.Others
         // Methods
         public bool Intersection(SnapPoint other, out Vector3 p, float toll)
         {
-            bool flag = false;
+            bool found = false;
             p = Vector3.Zero;
             if (this._limited && other._limited)
             {
                 Vector3 point = new Vector3();
                 if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other._Pt1, other._Pt2, out point, IntervalEnum.Closed, IntervalEnum.Closed, toll))
                 {
-                    flag = true;
+                    found = true;
                     p = point;
                 }
             }
             else if (this._limited && !other._limited)
             {
-                Vector3 vector4 = new Vector3();
-                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out vector4, IntervalEnum.Closed, IntervalEnum.Internal, toll))
+                Vector3 point = new Vector3();
+                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out point, IntervalEnum.Closed, IntervalEnum.Internal, toll))
                 {
-                    flag = true;
-                    p = vector4;
+                    found = true;
+                    p = point;
                 }
             }
             else if (!this._limited && other._limited)
             {
-                Vector3 vector5 = new Vector3();
-                if (Operations.FindIntersectionTwoLines(other._Pt1, other._Pt2, this._Pt1, this._Pt2, out vector5, IntervalEnum.Closed, IntervalEnum.Internal, toll))
+                Vector3 point = new Vector3();
+                if (Operations.FindIntersectionTwoLines(other._Pt1, other._Pt2, this._Pt1, this._Pt2, out point, IntervalEnum.Closed, IntervalEnum.Internal, toll))
                 {
-                    flag = true;
-                    p = vector5;
+                    found = true;
+                    p = point;
                 }
             }
             else
             {
-                Vector3 vector6 = new Vector3();
-                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out vector6, IntervalEnum.Internal, IntervalEnum.Internal, toll))
+                Vector3 point = new Vector3();
+                if (Operations.FindIntersectionTwoLines(this._Pt1, this._Pt2, other.Pt1, other.Pt2, out point, IntervalEnum.Internal, IntervalEnum.Internal, toll))
                 {
-                    flag = true;
-                    p = vector6;
+                    found = true;
+                    p = point;
                 }
             }
-            return flag;
+            return found;
         }
 
         public void SetSnap(UtilityLibrary.Tipi.SnapTypeEnum SnapType, Vector3 Point)
