@@ -32,7 +32,7 @@ namespace Objects
         {
             // Length, Sin and Cos are indexed per side or corner 0 to 3; Sin[2] is a divisor in
             // case 6, so a zero there gives infinities or NaN in the corner vectors.
-            var instance = this;
+            var quad = this;
             Vector3 unitx = Vector3.UnitX;
             Vector3 unity = Vector3.UnitY;
 
@@ -103,20 +103,20 @@ namespace Objects
                 case 6:
                     // Local DOF 6 couples only corners 3 and 4; corners 1 and 2 keep zero vectors,
                     // so that side carries no deformation from this mode.
-                    psi_j_3[0] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.X + instance.Cos[1] * unity.X));
-                    psi_j_3[1] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.Y + instance.Cos[1] * unity.Y));
-                    psi_j_3[2] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.Z + instance.Cos[1] * unity.Z));
-                    psi_j_4[0] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.X - instance.Cos[0] * unity.X));
-                    psi_j_4[1] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.Y - instance.Cos[0] * unity.Y));
-                    psi_j_4[2] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.Z - instance.Cos[0] * unity.Z));
+                    psi_j_3[0] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.X + quad.Cos[1] * unity.X));
+                    psi_j_3[1] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.Y + quad.Cos[1] * unity.Y));
+                    psi_j_3[2] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.Z + quad.Cos[1] * unity.Z));
+                    psi_j_4[0] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.X - quad.Cos[0] * unity.X));
+                    psi_j_4[1] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.Y - quad.Cos[0] * unity.Y));
+                    psi_j_4[2] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.Z - quad.Cos[0] * unity.Z));
                     // This block writes the same values as the three statements above, so the
                     // result matches a single evaluation of each.
-                    psi_j_3[0] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.X + instance.Cos[1] * unity.X));
-                    psi_j_3[1] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.Y + instance.Cos[1] * unity.Y));
-                    psi_j_3[2] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.Z + instance.Cos[1] * unity.Z));
-                    psi_j_4[0] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.X - instance.Cos[0] * unity.X));
-                    psi_j_4[1] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.Y - instance.Cos[0] * unity.Y));
-                    psi_j_4[2] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.Z - instance.Cos[0] * unity.Z));
+                    psi_j_3[0] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.X + quad.Cos[1] * unity.X));
+                    psi_j_3[1] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.Y + quad.Cos[1] * unity.Y));
+                    psi_j_3[2] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.Z + quad.Cos[1] * unity.Z));
+                    psi_j_4[0] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.X - quad.Cos[0] * unity.X));
+                    psi_j_4[1] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.Y - quad.Cos[0] * unity.Y));
+                    psi_j_4[2] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.Z - quad.Cos[0] * unity.Z));
                     break;
             }
 
@@ -174,12 +174,12 @@ namespace Objects
                     psi_i_4[1] = nodo[3].X - bari.X;
                     break;
                 case 6:
-                    psi_i_3[0] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.X + instance.Cos[1] * unity.X));
-                    psi_i_3[1] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.Y + instance.Cos[1] * unity.Y));
-                    psi_i_3[2] = Convert.ToDouble(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * (instance.Sin[1] * unitx.Z + instance.Cos[1] * unity.Z));
-                    psi_i_4[0] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.X - instance.Cos[0] * unity.X));
-                    psi_i_4[1] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.Y - instance.Cos[0] * unity.Y));
-                    psi_i_4[2] = Convert.ToDouble(-instance.Length[3] * (instance.Sin[0] * unitx.Z - instance.Cos[0] * unity.Z));
+                    psi_i_3[0] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.X + quad.Cos[1] * unity.X));
+                    psi_i_3[1] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.Y + quad.Cos[1] * unity.Y));
+                    psi_i_3[2] = Convert.ToDouble(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * (quad.Sin[1] * unitx.Z + quad.Cos[1] * unity.Z));
+                    psi_i_4[0] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.X - quad.Cos[0] * unity.X));
+                    psi_i_4[1] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.Y - quad.Cos[0] * unity.Y));
+                    psi_i_4[2] = Convert.ToDouble(-quad.Length[3] * (quad.Sin[0] * unitx.Z - quad.Cos[0] * unity.Z));
                     break;
             }
 
@@ -193,7 +193,7 @@ namespace Objects
         public virtual void ComputeShearDisplacement(Vector3[] nodo, Vector3 bari,
                                                     out double[] psi_7_1, out double[] psi_7_2, out double[] psi_7_3, out double[] psi_7_4)
         {
-            var instance = this;
+            var quad = this;
 
             // The mismatch is only logged; execution continues and the vectors are still computed.
             if (!Quad.newversion)
@@ -208,11 +208,11 @@ namespace Objects
 
             // C1 and C4 are the corner offsets for a unit shear DOF, the same magnitudes as case 6
             // of ShapeFunction; they are narrowed to float because Vector3 stores floats.
-            float Cx1 = Convert.ToSingle(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * instance.Sin[1]);
-            float Cy1 = Convert.ToSingle(-instance.Length[3] * instance.Sin[3] / instance.Sin[2] * instance.Cos[1]);
+            float Cx1 = Convert.ToSingle(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * quad.Sin[1]);
+            float Cy1 = Convert.ToSingle(-quad.Length[3] * quad.Sin[3] / quad.Sin[2] * quad.Cos[1]);
 
-            float Cx4 = Convert.ToSingle(-instance.Length[3] * instance.Sin[0]);
-            float Cy4 = Convert.ToSingle(+instance.Length[3] * instance.Cos[0]);
+            float Cx4 = Convert.ToSingle(-quad.Length[3] * quad.Sin[0]);
+            float Cy4 = Convert.ToSingle(+quad.Length[3] * quad.Cos[0]);
 
             // Gauss point
             Vector3[] Gp = new Vector3[4];
@@ -487,24 +487,24 @@ namespace Objects
 
         public virtual void revertToLastCommit(LinearSystem LS)
         {
-            var instance = this;
+            var quad = this;
 
             // Revert
-            for (int i = 0; i < instance.Status.U.Count(); i++)
+            for (int i = 0; i < quad.Status.U.Count(); i++)
             {
-                for (int j = 0; j < instance.Aff[i].N; j++)
+                for (int j = 0; j < quad.Aff[i].N; j++)
                 {
                     // Read_Gdl returns 1-based global DOF numbers, so subtract 1 to index the
                     // solver arrays; Read_Alfa is the weight of that global DOF in local DOF i.
-                    int index = instance.Aff[i].Read_Gdl(j) - 1;
-                    instance.Status.U[i] += LS.GetX(index) * instance.Aff[i].Read_Alfa(j);
+                    int index = quad.Aff[i].Read_Gdl(j) - 1;
+                    quad.Status.U[i] += LS.GetX(index) * quad.Aff[i].Read_Alfa(j);
                 }
             }
 
-            instance.Spring.RevertToLastCommit();
+            quad.Spring.RevertToLastCommit();
             // SpringCoulomb03 also keeps a trial normal stress that has to be rolled back apart
             // from the base spring state.
-            if (instance.Spring is SpringCoulomb03) { ((SpringCoulomb03)instance.Spring).revertToLastCommitStressNormal(); }
+            if (quad.Spring is SpringCoulomb03) { ((SpringCoulomb03)quad.Spring).revertToLastCommitStressNormal(); }
         }
 
         /// <summary>
@@ -514,13 +514,9 @@ namespace Objects
         /// </summary>
         public virtual double DAlfa2DDiag()
         {
-            var instance = this;
+            var quad = this;
 
-            double Der;
-
-            Der = instance.Length[0] * instance.Length[3] * instance.Sin[0] / instance.Diago[1];
-
-            return Der;
+            return quad.Length[0] * quad.Length[3] * quad.Sin[0] / quad.Diago[1];
         }
 
         /// <summary>
@@ -529,11 +525,7 @@ namespace Objects
         /// </summary>
         public virtual double DDiag2DAlfa()
         {
-            double Der;
-            
-            Der = 1 / this.DAlfa2DDiag();
-
-            return Der;
+            return 1 / this.DAlfa2DDiag();
         }
 
         public double ComputeDN(LinearSystem A, bool NR = false)
@@ -626,11 +618,11 @@ namespace Objects
         /// </summary>
         public virtual int GedIdxEdgeInterface(Interface I)
         {
-            var instance = this;
+            var quad = this;
 
             for (int i = 0; i < 4; i++)
             {
-                foreach (var Ikey in instance.Interfaces[i])
+                foreach (var Ikey in quad.Interfaces[i])
                 {
                     if (Ikey == I.Key) return i + 1;
                 }
@@ -641,37 +633,36 @@ namespace Objects
 
         public override void UpdateUElem(LinearSystem A)
         {
-            var instance = this;
+            var quad = this;
             // A fixed count of 7 assumes seven local DOFs; the overload UpdateDomain loops over
             // Status.U.Length instead.
             for (int i = 0; i < 7; i++)
             {
-                for (int j = 0; j < instance.Aff[i].N; j++)
+                for (int j = 0; j < quad.Aff[i].N; j++)
                 {
-                    int index = instance.Aff[i].Read_Gdl(j) - 1;
-                    instance.Status.U[i] += A.GetX(index) * instance.Aff[i].Read_Alfa(j);
+                    int index = quad.Aff[i].Read_Gdl(j) - 1;
+                    quad.Status.U[i] += A.GetX(index) * quad.Aff[i].Read_Alfa(j);
                 }
             }
         }
 
         public virtual void Commit(LinearSystem LS)
         {
-            var instance = this;
-            instance.Spring.Commit();
+            Spring.Commit();
         }
 
         public virtual Vector GetVelocities(Vector V)
         {
-            var instance = this;
+            var quad = this;
 
             Vector velocities = new Vector(7);
             for (int i = 0; i < 7; i++)
             {
-                for (int j = 0; j < instance.Aff[i].N; j++)
+                for (int j = 0; j < quad.Aff[i].N; j++)
                 {
-                    int index = instance.Aff[i].Read_Gdl(j) - 1;
+                    int index = quad.Aff[i].Read_Gdl(j) - 1;
                     // Every global DOF of a local DOF with several contributions is added.
-                    velocities[i] += V.Get(index) * instance.Aff[i].Read_Alfa(j);
+                    velocities[i] += V.Get(index) * quad.Aff[i].Read_Alfa(j);
                 }
             }
 
@@ -680,15 +671,15 @@ namespace Objects
 
         public virtual Vector GetAccelerations(Vector A)
         {
-            var instance = this;
+            var quad = this;
 
             Vector accelerations = new Vector(7);
             for (int i = 0; i < 7; i++)
             {
-                for (int j = 0; j < instance.Aff[i].N; j++)
+                for (int j = 0; j < quad.Aff[i].N; j++)
                 {
-                    int index = instance.Aff[i].Read_Gdl(j) - 1;
-                    accelerations[i] += A.Get(index) * instance.Aff[i].Read_Alfa(j);
+                    int index = quad.Aff[i].Read_Gdl(j) - 1;
+                    accelerations[i] += A.Get(index) * quad.Aff[i].Read_Alfa(j);
                 }
             }
 
@@ -753,13 +744,13 @@ namespace Objects
 
         public virtual void PrintToFileIterations(int step, double iteration)
         {
-            var instance = this;
+            var quad = this;
 
-            var spring03 = instance.Spring as SpringCoulomb03;
+            var spring03 = quad.Spring as SpringCoulomb03;
             if (spring03 != null)
             {
                 // The cast repeats the as-cast above; z and spring03 are the same object.
-                SpringCoulomb03 z = (SpringCoulomb03)instance.Spring;
+                SpringCoulomb03 z = (SpringCoulomb03)quad.Spring;
 
                 double CStrain = z.Cstrain;
                 double TStrain = z.Tstrain;
@@ -792,7 +783,7 @@ namespace Objects
 
                 // One file per quad and step in the user's Personal folder; steps that repeat
                 // overwrite at iteration 1.
-                string writepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\QuadName_" + instance.Name.ToString() + "_Step_" + step.ToString() + ".txt";
+                string writepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\QuadName_" + quad.Name.ToString() + "_Step_" + step.ToString() + ".txt";
 
                 if (append == false)
                 {
@@ -878,7 +869,7 @@ namespace Objects
                 // Select global dof
                 for (int j = 0; j < Q.Aff[i].N; j++)
                 {
-                    if ((int?)(Q.Aff[i].Read_Gdl(j) - 1) == gdl)
+                    if ((Q.Aff[i].Read_Gdl(j) - 1) == gdl)
                     {
                         // The force goes in with a negative sign because it is subtracted from the
                         // right-hand side as an internal resisting force.
