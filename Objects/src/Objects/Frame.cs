@@ -861,11 +861,11 @@ namespace Objects
             {
                 // Rotations are stored in radians and shown in degrees. The factor is computed in
                 // float, so it carries float precision.
-                return _status.U[1] * (180f / 3.1415926536f);
+                return _status.U[1] * UtilityLibrary.Matematics.Operations.rad2deg;
             }
             set
             {
-                _status.U[1] = value / (180f / 3.1415926536f);
+                _status.U[1] = value / UtilityLibrary.Matematics.Operations.rad2deg;
             }
         }
 
@@ -908,11 +908,11 @@ namespace Objects
         {
             get
             {
-                return _status.U[3] * (180f / 3.1415926536f);
+                return _status.U[3] * UtilityLibrary.Matematics.Operations.rad2deg;
             }
             set
             {
-                _status.U[3] = value / (180f / 3.1415926536f);
+                _status.U[3] = value / UtilityLibrary.Matematics.Operations.rad2deg;
             }
         }
 
@@ -955,11 +955,11 @@ namespace Objects
         {
             get
             {
-                return _status.U[5] * (180f / 3.1415926536f);
+                return _status.U[5] * UtilityLibrary.Matematics.Operations.rad2deg;
             }
             set
             {
-                _status.U[5] = value / (180f / 3.1415926536f);
+                _status.U[5] = value / UtilityLibrary.Matematics.Operations.rad2deg;
             }
         }
 
@@ -1002,11 +1002,11 @@ namespace Objects
         {
             get
             {
-                return _status.U[7] * (180f / 3.1415926536f);
+                return _status.U[7] * UtilityLibrary.Matematics.Operations.rad2deg;
             }
             set
             {
-                _status.U[7] = value / (180f / 3.1415926536f);
+                _status.U[7] = value / UtilityLibrary.Matematics.Operations.rad2deg;
             }
         }
 
@@ -1072,11 +1072,11 @@ namespace Objects
         {
             get
             {
-                return _status.U[10] * (180f / 3.1415926536f);
+                return _status.U[10] * UtilityLibrary.Matematics.Operations.rad2deg;
             }
             set
             {
-                _status.U[10] = value / (180f / 3.1415926536f);
+                _status.U[10] = value / UtilityLibrary.Matematics.Operations.rad2deg;
             }
         }
 
@@ -1096,11 +1096,11 @@ namespace Objects
         {
             get
             {
-                return _status.U[11] * (180f / 3.1415926536f);
+                return _status.U[11] * UtilityLibrary.Matematics.Operations.rad2deg;
             }
             set
             {
-                _status.U[11] = value / (180f / 3.1415926536f);
+                _status.U[11] = value / UtilityLibrary.Matematics.Operations.rad2deg;
             }
         }
 

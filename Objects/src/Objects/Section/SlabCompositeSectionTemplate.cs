@@ -157,22 +157,22 @@ namespace Objects.Section
         /// </summary>
         public float Tx1()
         {
-            return this.Nx1 * 3.14159265f * this.Fx1 * this.Fx1 / 4f / 100; // cm2/m;
+            return this.Nx1 * UtilityLibrary.Matematics.Operations.PI * this.Fx1 * this.Fx1 / 4f / 100; // cm2/m;
         }
 
         public float Tx2()
         {
-            return this.Nx2 * 3.14159265f * this.Fx2 * this.Fx2 / 4f / 100; // cm2/m;
+            return this.Nx2 * UtilityLibrary.Matematics.Operations.PI * this.Fx2 * this.Fx2 / 4f / 100; // cm2/m;
         }
 
         public float Ty1()
         {
-            return this.Ny1 * 3.14159265f * this.Fy1 * this.Fy1 / 4f / 100; // cm2/m;
+            return this.Ny1 * UtilityLibrary.Matematics.Operations.PI * this.Fy1 * this.Fy1 / 4f / 100; // cm2/m;
         }
 
         public float Ty2()
         {
-            return this.Ny2 * 3.14159265f * this.Fy2 * this.Fy2 / 4f / 100; // cm2/m;
+            return this.Ny2 * UtilityLibrary.Matematics.Operations.PI * this.Fy2 * this.Fy2 / 4f / 100; // cm2/m;
         }
 
         #endregion
