@@ -59,8 +59,8 @@ namespace CommonIDEControls
             foreach(GroupObjects gfs in  Model.GetIstance().Collections.Templates.Values.Where(o => o is GroupObjects))
             {
                 cFS = new ContentComboBox();
-                cFS.Group = ((GroupObjects)gfs).Key;
-                cFS.Content = ((GroupObjects)gfs).Name;
+                cFS.Group = gfs.Key;
+                cFS.Content = gfs.Name;
                 _comboSource.Add(cFS);
             }
             cFS = null;

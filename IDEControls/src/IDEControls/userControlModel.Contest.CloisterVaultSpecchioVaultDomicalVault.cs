@@ -232,7 +232,7 @@ namespace IDEcontrols
                 }
 
                 //trova la mininima altezza degli step
-                float minsteph = cv.QuadKeys.Min(qKey => ((Objects.Element)this.model.Collections.Quads[qKey]).getNodes().Min(o => o.Z));
+                float minsteph = cv.QuadKeys.Min(qKey => this.model.Collections.Quads[qKey].getNodes().Min(o => o.Z));
 
                 // The bottom of the load is the lowest node Z over all quads of the vault, raised
                 // by the piedritti height when present. For example, a lowest node at 120 with
@@ -518,7 +518,7 @@ namespace IDEcontrols
             foreach (Objects.SpecchioVault sv in ModelManagement.ModelSelector.CollectionsDirectSelected.SpecchioVaults.Collection.Values)
             {
                 //trova la mininima altezza degli step
-                float minsteph = sv.QuadKeys.Min(qKey => ((Objects.Element)this.model.Collections.Quads[qKey]).getNodes().Min(o => o.Z));
+                float minsteph = sv.QuadKeys.Min(qKey => this.model.Collections.Quads[qKey].getNodes().Min(o => o.Z));
 
                 // The bottom of the load is the lowest node Z, raised by the piedritti height when
                 // present. For example, 120 plus 50 gives 170.
@@ -818,7 +818,7 @@ namespace IDEcontrols
                 }
 
                 //trova la mininima altezza degli step
-                float minsteph = cv.QuadKeys.Min(qKey => ((Objects.Element)this.model.Collections.Quads[qKey]).getNodes().Min(o => o.Z));
+                float minsteph = cv.QuadKeys.Min(qKey => this.model.Collections.Quads[qKey].getNodes().Min(o => o.Z));
 
                 // The lowest node Z, plus the piedritti height when present, forms the load
                 // bottom. For example, 120 plus 50 gives 170.

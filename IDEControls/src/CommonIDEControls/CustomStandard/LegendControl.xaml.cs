@@ -146,7 +146,7 @@ namespace CommonIDEControls.CustomStandard
             {
                 // Worked example: with NumItems 6, max 12 and min 0, the values run 12, 10, 8, 6,
                 // 4, 2, 0.
-                float rapporto = (float)i / (float)NumItems;
+                float rapporto = (float)i / NumItems;
                 float val = valMin + (valMax - valMin) * rapporto;
                 val = UnitsManagement.UnitSetDefault.ConvertFromBase(val, DimensionalFigure);
                 string entry = val.ToString(formattazione);
@@ -167,7 +167,7 @@ namespace CommonIDEControls.CustomStandard
                     SkipFirstValue = false;
                     continue;
                 }
-                float rapporto = (float)i / (float)NumItems;
+                float rapporto = (float)i / NumItems;
                 float val = valMin + (valMax - valMin) * rapporto;
 
 

@@ -174,7 +174,7 @@ namespace CommonIDEControls.CustomStandard
         /// The DependencyProperty for the myBorderThickness property.
         /// </summary>
         public static readonly DependencyProperty _myBorderThickness =
-            DependencyProperty.Register("myBorderThickness", typeof(int), typeof(LegendItemControl), new FrameworkPropertyMetadata((int)1));
+            DependencyProperty.Register("myBorderThickness", typeof(int), typeof(LegendItemControl), new FrameworkPropertyMetadata(1));
 
         #endregion
 

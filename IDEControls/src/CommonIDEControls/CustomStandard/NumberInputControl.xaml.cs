@@ -1347,30 +1347,30 @@ namespace CommonIDEControls.CustomStandard
 									// For the reference unit, UP and DOWN are both 1. UP converts
 									// from the reference and DOWN converts to it. For example, 1
 									// in = 2.54 cm and 1 cm = 0.39370078 in.
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									// SortedList.Add throws ArgumentException on a duplicate key,
 									// so ids must be unique within a quantity.
 									_sortedTBconversioneLunghezza.Add(g.idUnitaMisura,conv);
 									break;
 					    case "m":
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=0.01f;
+									conv.DOWN=100f;
 									_sortedTBconversioneLunghezza.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "mm": 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneLunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "in":		 
-									conv.UP=(float)(0.39370078f);
-									conv.DOWN=(float)(2.54f);
+									conv.UP=0.39370078f;
+									conv.DOWN=2.54f;
 									_sortedTBconversioneLunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "km":		 
-									conv.UP=(float)(0.00001f);
-									conv.DOWN=(float)(100000f);
+									conv.UP=0.00001f;
+									conv.DOWN=100000f;
 									_sortedTBconversioneLunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1391,28 +1391,28 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 									break;
 					    case "N":
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)(0.001f);
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "kgf": 
-									conv.UP=(float)(101.9368f);
-									conv.DOWN=(float)0.00981f;
+									conv.UP=101.9368f;
+									conv.DOWN=0.00981f;
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Tonf":		 
-									conv.UP=(float)(0.101978384f);
-									conv.DOWN=(float)(9.806f);
+									conv.UP=0.101978384f;
+									conv.DOWN=9.806f;
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lbf":		 
-									conv.UP=(float)(224.82014f);
-									conv.DOWN=(float)(0.004448f);
+									conv.UP=224.82014f;
+									conv.DOWN=0.004448f;
 									_sortedTBconversioneForza.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1432,73 +1432,73 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN*s²/cm":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 									break;
 					    case "Kg":
-									conv.UP=(float)(100000f);
-									conv.DOWN=(float)(0.00001f);
+									conv.UP=100000f;
+									conv.DOWN=0.00001f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "N*s²/cm": 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)0.001f;
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "N*s²/mm":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*s²/mm":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*s²/km":		 
-									conv.UP=(float)(100000f);
-									conv.DOWN=(float)(0.00001f);
+									conv.UP=100000f;
+									conv.DOWN=0.00001f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*s²/m":		 
-									conv.UP=(float)(10000f);
-									conv.DOWN=(float)(0.0001f);
+									conv.UP=10000f;
+									conv.DOWN=0.0001f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*s²/cm":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*s²/mm":		 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*s²/m":		 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*s²/cm":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*s²/mm":		 
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=0.01f;
+									conv.DOWN=100f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb*s²/in":		 
-									conv.UP=(float)(558.65924f);
-									conv.DOWN=(float)(0.00179f);
+									conv.UP=558.65924f;
+									conv.DOWN=0.00179f;
 									_sortedTBconversioneMassa.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1518,33 +1518,33 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN/cm³":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 									break;
 					    case "N/m³":
-									conv.UP=(float)(1000000000f);
-									conv.DOWN=(float)(0.000000001f);
+									conv.UP=1000000000f;
+									conv.DOWN=0.000000001f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "N/cm³": 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)0.001f;
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "N/mm³":		 
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/m³":		 
-									conv.UP=(float)(1000000f);
-									conv.DOWN=(float)(0.000001f);
+									conv.UP=1000000f;
+									conv.DOWN=0.000001f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/mm³":		 
-									conv.UP=(float)(0.001f);
-									conv.DOWN=(float)(1000f);
+									conv.UP=0.001f;
+									conv.DOWN=1000f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/km³":		 
@@ -1556,38 +1556,38 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kg/m³":		 
-									conv.UP=(float)(100000000f);
-									conv.DOWN=(float)(0.00000001f);
+									conv.UP=100000000f;
+									conv.DOWN=0.00000001f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kg/cm³":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kg/mm³":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/m³":		 
-									conv.UP=(float)(100000f);
-									conv.DOWN=(float)(0.00001f);
+									conv.UP=100000f;
+									conv.DOWN=0.00001f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/cm³":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/mm³":		 
-									conv.UP=(float)(0.0001f);
-									conv.DOWN=(float)(10000f);
+									conv.UP=0.0001f;
+									conv.DOWN=10000f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb/in³":		 
-									conv.UP=(float)(3605.1497f);
-									conv.DOWN=(float)(0.000277381f);
+									conv.UP=3605.1497f;
+									conv.DOWN=0.000277381f;
 									_sortedTBconversioneDensita.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1607,73 +1607,73 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN/cm":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 									break;
 					    case "N/m":
-									conv.UP=(float)(100000f);
-									conv.DOWN=(float)(0.00001f);
+									conv.UP=100000f;
+									conv.DOWN=0.00001f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "N/cm": 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)0.001f;
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "N/mm":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/m":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/mm":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/km":		 
-									conv.UP=(float)(100000f);
-									conv.DOWN=(float)(0.00001f);
+									conv.UP=100000f;
+									conv.DOWN=0.00001f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf/m":		 
-									conv.UP=(float)(10000f);
-									conv.DOWN=(float)(0.0001f);
+									conv.UP=10000f;
+									conv.DOWN=0.0001f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf/cm":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf/mm":		 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/m":		 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/cm":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/mm":		 
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=0.01f;
+									conv.DOWN=100f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb/in":		 
-									conv.UP=(float)(558.65924f);
-									conv.DOWN=(float)(0.00179f);
+									conv.UP=558.65924f;
+									conv.DOWN=0.00179f;
 									_sortedTBconversioneForza_per_unita_di_lunghezza.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1693,32 +1693,32 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN/cm²":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 									break;
 					    case "N/m²":
-									conv.UP=(float)(10000000f);
-									conv.DOWN=(float)(0.0000001f);
+									conv.UP=10000000f;
+									conv.DOWN=0.0000001f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "N/cm²": 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)0.001f;
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Mpa":		 
 									conv.UP=10;
-									conv.DOWN=(float)(0.1f);
+									conv.DOWN=0.1f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/m²":		 
-									conv.UP=(float)(10000f);
-									conv.DOWN=(float)(0.0001f);
+									conv.UP=10000f;
+									conv.DOWN=0.0001f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN/mm²":		 
-									conv.UP=(float)(0.01f);
+									conv.UP=0.01f;
 									conv.DOWN=100;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
@@ -1728,38 +1728,38 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf/m²":		 
-									conv.UP=(float)(1000000f);
-									conv.DOWN=(float)(0.000001f);
+									conv.UP=1000000f;
+									conv.DOWN=0.000001f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf/cm²":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf/mm²":		 
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/m²":		 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)(0.001f);
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/cm²":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton/mm²":		 
-									conv.UP=(float)(0.001f);
-									conv.DOWN=(float)(1000f);
+									conv.UP=0.001f;
+									conv.DOWN=1000f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb/in²":		 
-									conv.UP=(float)(1419.3517f);
-									conv.DOWN=(float)(0.000704547f);
+									conv.UP=1419.3517f;
+									conv.DOWN=0.000704547f;
 									_sortedTBconversioneForza_per_unita_di_superficie.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1779,73 +1779,73 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN*cm":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 									break;
 					    case "N*m":
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "N*cm": 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)0.001f;
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "N*mm":		 
-									conv.UP=(float)(10000f);
-									conv.DOWN=(float)(0.0001f);
+									conv.UP=10000f;
+									conv.DOWN=0.0001f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*m":		 
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=0.01f;
+									conv.DOWN=100f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*mm":		 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*km":		 
-									conv.UP=(float)(0.00001f);
-									conv.DOWN=(float)(100000f);
+									conv.UP=0.00001f;
+									conv.DOWN=100000f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*m":		 
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*cm":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*mm":		 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)(0.001f);
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*m":		 
-									conv.UP=(float)(0.001f);
-									conv.DOWN=(float)(1000f);
+									conv.UP=0.001f;
+									conv.DOWN=1000f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*cm":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*mm":		 
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb*in":		 
-									conv.UP=(float)(86.61383f);
-									conv.DOWN=(float)(0.0115455f);
+									conv.UP=86.61383f;
+									conv.DOWN=0.0115455f;
 									_sortedTBconversioneMomento.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1865,33 +1865,33 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "kN*s²/cm³":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 									break;
 					    case "N*s²/m³":
-									conv.UP=(float)(1000000000f);
-									conv.DOWN=(float)(0.000000001f);
+									conv.UP=1000000000f;
+									conv.DOWN=0.000000001f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "N*s²/cm³": 
-									conv.UP=(float)(1000f);
-									conv.DOWN=(float)0.001f;
+									conv.UP=1000f;
+									conv.DOWN=0.001f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "N*s²/mm³":		 
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*s²/m³":		 
-									conv.UP=(float)(1000000f);
-									conv.DOWN=(float)(0.000001f);
+									conv.UP=1000000f;
+									conv.DOWN=0.000001f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*s²/mm³":		 
-									conv.UP=(float)(0.001f);
-									conv.DOWN=(float)(1000f);
+									conv.UP=0.001f;
+									conv.DOWN=1000f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kN*s²/km³":		 
@@ -1900,38 +1900,38 @@ namespace CommonIDEControls.CustomStandard
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*s²/m³":		 
-									conv.UP=(float)(100000000f);
-									conv.DOWN=(float)(0.00000001f);
+									conv.UP=100000000f;
+									conv.DOWN=0.00000001f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*s²/cm³":		 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "kgf*s²/mm³":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*s²/m³":		 
-									conv.UP=(float)(100000f);
-									conv.DOWN=(float)(0.00001f);
+									conv.UP=100000f;
+									conv.DOWN=0.00001f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*s²/cm³":		 
-									conv.UP=(float)(0.1f);
-									conv.DOWN=(float)(10f);
+									conv.UP=0.1f;
+									conv.DOWN=10f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Ton*s²/mm³":		 
-									conv.UP=(float)(0.0001f);
-									conv.DOWN=(float)(10000f);
+									conv.UP=0.0001f;
+									conv.DOWN=10000f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 						case "Lb*s²/in³":		 
-									conv.UP=(float)(3605.1497f);
-									conv.DOWN=(float)(0.000277381f);
+									conv.UP=3605.1497f;
+									conv.DOWN=0.000277381f;
 									_sortedTBconversioneGrammatura.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -1951,8 +1951,8 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "s":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneTempo.Add(g.idUnitaMisura,conv);
 									break;
 					}
@@ -1972,28 +1972,28 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "cm/s":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneVelocita.Add(g.idUnitaMisura,conv);
 									break;
 					    case "m/s":
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=0.01f;
+									conv.DOWN=100f;
 									_sortedTBconversioneVelocita.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "mm/s": 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneVelocita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "in/s":		 
-									conv.UP=(float)(0.39370078f);
-									conv.DOWN=(float)(2.54f);
+									conv.UP=0.39370078f;
+									conv.DOWN=2.54f;
 									_sortedTBconversioneVelocita.Add(g.idUnitaMisura,conv);
 								    break;
 						case "km/s":		 
-									conv.UP=(float)(0.00001f);
-									conv.DOWN=(float)(100000f);
+									conv.UP=0.00001f;
+									conv.DOWN=100000f;
 									_sortedTBconversioneVelocita.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -2013,28 +2013,28 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "cm/s²":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneAccelerazione.Add(g.idUnitaMisura,conv);
 									break;
 					    case "m/s²":
-									conv.UP=(float)(0.01f);
-									conv.DOWN=(float)(100f);
+									conv.UP=0.01f;
+									conv.DOWN=100f;
 									_sortedTBconversioneAccelerazione.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "mm/s²": 
-									conv.UP=(float)(10f);
-									conv.DOWN=(float)(0.1f);
+									conv.UP=10f;
+									conv.DOWN=0.1f;
 									_sortedTBconversioneAccelerazione.Add(g.idUnitaMisura,conv);
 								    break;
 						case "in/s²":		 
-									conv.UP=(float)(0.39370078f);
-									conv.DOWN=(float)(2.54f);
+									conv.UP=0.39370078f;
+									conv.DOWN=2.54f;
 									_sortedTBconversioneAccelerazione.Add(g.idUnitaMisura,conv);
 								    break;
 						case "km/s²":		 
-									conv.UP=(float)(0.00001f);
-									conv.DOWN=(float)(100000f);
+									conv.UP=0.00001f;
+									conv.DOWN=100000f;
 									_sortedTBconversioneAccelerazione.Add(g.idUnitaMisura,conv);
 								    break;
 					}
@@ -2054,23 +2054,23 @@ namespace CommonIDEControls.CustomStandard
 				   	switch (g.Misura)
 					{
 						case "cm²":
-									conv.UP=(float)(1f);
-									conv.DOWN=(float)(1f);
+									conv.UP=1f;
+									conv.DOWN=1f;
 									_sortedTBconversioneSuperficie.Add(g.idUnitaMisura,conv);
 									break;
 					    case "m²":
-									conv.UP=(float)(0.0001f);
-									conv.DOWN=(float)(10000f);
+									conv.UP=0.0001f;
+									conv.DOWN=10000f;
 									_sortedTBconversioneSuperficie.Add(g.idUnitaMisura,conv);
 							    	break;
 						case "mm²": 
-									conv.UP=(float)(100f);
-									conv.DOWN=(float)(0.01f);
+									conv.UP=100f;
+									conv.DOWN=0.01f;
 									_sortedTBconversioneSuperficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "in²":		 
-									conv.UP=(float)(0.155f);
-									conv.DOWN=(float)(6.4516f);
+									conv.UP=0.155f;
+									conv.DOWN=6.4516f;
 									_sortedTBconversioneSuperficie.Add(g.idUnitaMisura,conv);
 								    break;
 						case "km²":		 
@@ -2095,21 +2095,21 @@ namespace CommonIDEControls.CustomStandard
 					switch (g.Misura)
 					{
 						case "°":
-							conv.UP = (float)(1f);
-							conv.DOWN = (float)(1f);
+							conv.UP = 1f;
+							conv.DOWN = 1f;
 							_sortedTBconversioneAngolo.Add(g.idUnitaMisura, conv);
 							break;
 						case "°'\"":
 							// Both degree forms share factor 1. The stored number is treated the
 							// same for each.
-							conv.UP = (float)(1f);
-							conv.DOWN = (float)(1f);
+							conv.UP = 1f;
+							conv.DOWN = 1f;
 							_sortedTBconversioneAngolo.Add(g.idUnitaMisura, conv);
 							break;
 						case "rad":
 							// One degree is 0.017453292 rad, and one rad is 57.29578 degrees.
-							conv.UP = (float)(0.017453292f);
-							conv.DOWN = (float)(57.29578f);
+							conv.UP = 0.017453292f;
+							conv.DOWN = 57.29578f;
 							_sortedTBconversioneAngolo.Add(g.idUnitaMisura, conv);
 							break;
 					}
@@ -2344,43 +2344,43 @@ namespace CommonIDEControls.CustomStandard
 			switch ((GrandezzaMisurata)GetValue(GrandezzaM))
 			{
 				case GrandezzaMisurata.Lunghezza:
-												convertito=valoreattuale*(float)_sortedTBconversioneLunghezza[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneLunghezza[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Accelerazione:
-												convertito=valoreattuale*(float)_sortedTBconversioneAccelerazione[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneAccelerazione[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Angolo:
-												convertito=valoreattuale*(float)_sortedTBconversioneAngolo[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneAngolo[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Densità:
-												convertito=valoreattuale*(float)_sortedTBconversioneDensita[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneDensita[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Forza :
-												convertito=valoreattuale*(float)_sortedTBconversioneForza[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneForza[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Forza_per_unità_di_lunghezza :
-												convertito=valoreattuale*(float)_sortedTBconversioneForza_per_unita_di_lunghezza[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneForza_per_unita_di_lunghezza[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Forza_per_unità_di_superficie :
-												convertito=valoreattuale*(float)_sortedTBconversioneForza_per_unita_di_superficie[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneForza_per_unita_di_superficie[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Grammatura:
-												convertito=valoreattuale*(float)_sortedTBconversioneGrammatura[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneGrammatura[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Massa :
-												convertito=valoreattuale*(float)_sortedTBconversioneMassa[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneMassa[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Momento:
-												convertito=valoreattuale*(float)_sortedTBconversioneMomento[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneMomento[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Superficie:
-												convertito=valoreattuale*(float)_sortedTBconversioneSuperficie[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneSuperficie[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Tempo:
-												convertito=valoreattuale*(float)_sortedTBconversioneTempo[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneTempo[indexDa].DOWN;
 												break;
 				case GrandezzaMisurata.Velocità :
-												convertito=valoreattuale*(float)_sortedTBconversioneVelocita[indexDa].DOWN;
+												convertito=valoreattuale*_sortedTBconversioneVelocita[indexDa].DOWN;
 												break;
 				// A pure number has no table, so it is stored as typed and the index is not used.
 				case GrandezzaMisurata.NumeroPuro :

@@ -32,7 +32,7 @@ namespace IDEcontrols.CustomStandard
         /// through the CLR setter below.
         /// </summary>
         public static readonly DependencyProperty ShowToolbarProperty = DependencyProperty.Register("ShowToolbar", typeof(bool), typeof(GraphichsUserControl),
-             new FrameworkPropertyMetadata((bool)true, FrameworkPropertyMetadataOptions.Inherits, new PropertyChangedCallback(ShowToolbarPropertyChanged)));
+             new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.Inherits, new PropertyChangedCallback(ShowToolbarPropertyChanged)));
 
         [System.ComponentModel.Description("Ottiene o imposta il valore che indica se mostrare la toolbar")]
         [System.ComponentModel.Category("Special Properties")]
@@ -823,7 +823,7 @@ namespace IDEcontrols.CustomStandard
                         // becomes KeyObjectSelected.
                         TagInGraphicsWindow tag = myobj.Tag as TagInGraphicsWindow;
 
-                        Int32 k = (Int32)tag.Id;
+                        Int32 k = tag.Id;
 
                         MouseClickOnPolygonEventArgs ev = new MouseClickOnPolygonEventArgs(sender, tag.Tag, k, WC);
 

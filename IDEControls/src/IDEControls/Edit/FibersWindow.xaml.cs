@@ -121,7 +121,7 @@ namespace IDEcontrols.Edit
 
             for(int i = 0; i < l.Count; i++)
             {
-                var ll = l[i] as TemplateBase;
+                var ll = l[i];
 
                 var item = new ComboBoxItem()
                 {

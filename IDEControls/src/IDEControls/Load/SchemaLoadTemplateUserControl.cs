@@ -90,11 +90,11 @@ namespace IDEcontrols.Load
             this._model = model;
 
             // Show the name/description
-            this.tBox01.Text = ((TemplateBase)this._schema).Name;
+            this.tBox01.Text = this._schema.Name;
             // The name is always read-only here; it is changed only through ChangeNameTemplate.
             this.tBox01.IsReadOnly = true;
 
-            this.tBox02.Text = ((TemplateBase)this._schema).Description;
+            this.tBox02.Text = this._schema.Description;
             // Description, positions, coefficients and both grids follow the model lock.
             this.tBox02.IsReadOnly = this._model.IsLocked;
 
@@ -426,7 +426,7 @@ namespace IDEcontrols.Load
         /// </summary>
         public void ChangeNameTemplate(string name)
         {
-            ((TemplateBase)_schema).Name = name;
+            _schema.Name = name;
             this.tBox01.Text = name;
         }
 
@@ -444,7 +444,7 @@ namespace IDEcontrols.Load
         private void tBox02_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
             if (_suspendEvents) return;
-            ((TemplateBase)_schema).Description = this.tBox02.Text;
+            _schema.Description = this.tBox02.Text;
         }
 
         /// <summary>

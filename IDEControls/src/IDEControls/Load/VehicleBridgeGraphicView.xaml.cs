@@ -301,15 +301,15 @@ namespace IDEcontrols.Load
             float DW = Convert.ToSingle(this.GetActualWidth);
             float DH = Convert.ToSingle(this.GetActualHeight);
             dc.DrawLine(pen, xp[0], xp[1]);
-            dc.DrawLine(pen, xp[1], new System.Windows.Point((double)arrowWingLeft.X, (double)arrowWingLeft.Y));
-            dc.DrawLine(pen, xp[1], new System.Windows.Point((double)arrowWingLeft2.X, (double)arrowWingLeft2.Y));
+            dc.DrawLine(pen, xp[1], new System.Windows.Point(arrowWingLeft.X, arrowWingLeft.Y));
+            dc.DrawLine(pen, xp[1], new System.Windows.Point(arrowWingLeft2.X, arrowWingLeft2.Y));
             dc.DrawText(ft, new System.Windows.Point(PixelPoint.X + dim, PixelPoint.Y));
 
             pen = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Red, 2);
             // Starts at xp[0], which is the same origin as yp[0].
             dc.DrawLine(pen, xp[0], yp[1]);
-            dc.DrawLine(pen, yp[1], new System.Windows.Point((double)arrowWingRight.X, (double)arrowWingRight.Y));
-            dc.DrawLine(pen, yp[1], new System.Windows.Point((double)arrowWingRight2.X, (double)arrowWingRight2.Y));
+            dc.DrawLine(pen, yp[1], new System.Windows.Point(arrowWingRight.X, arrowWingRight.Y));
+            dc.DrawLine(pen, yp[1], new System.Windows.Point(arrowWingRight2.X, arrowWingRight2.Y));
             // Raised by twice the text height so the label clears the arrow tip.
             dc.DrawText(ft2, new System.Windows.Point(PixelPoint.X, PixelPoint.Y - dim - 2*ft2.Height));
         }
@@ -447,24 +447,24 @@ namespace IDEcontrols.Load
 
             if(drawlineQuote) dc.DrawLine(outline, p1m, p2m);
 
-            System.Windows.Point pp1m = scaleMisure(new System.Windows.Point((double)arrowWingLeft.X, (double)arrowWingLeft.Y));
-            System.Windows.Point pp2m = scaleMisure(new System.Windows.Point((double)arrowWingLeft2.X, (double)arrowWingLeft2.Y));
+            System.Windows.Point pp1m = scaleMisure(new System.Windows.Point(arrowWingLeft.X, arrowWingLeft.Y));
+            System.Windows.Point pp2m = scaleMisure(new System.Windows.Point(arrowWingLeft2.X, arrowWingLeft2.Y));
             System.Windows.Point pp3m, pp4m;
             if(drawlineQuote)  dc.DrawLine(outline, p1m, pp1m);
             if(drawlineQuote)  dc.DrawLine(outline, p1m, pp2m);
 
-            System.Windows.Point pp1m_2 = scaleMisure(new System.Windows.Point((double)arrowWingLeft_2.X, (double)arrowWingLeft_2.Y));
-            System.Windows.Point pp2m_2 = scaleMisure(new System.Windows.Point((double)arrowWingLeft2_2.X, (double)arrowWingLeft2_2.Y));
+            System.Windows.Point pp1m_2 = scaleMisure(new System.Windows.Point(arrowWingLeft_2.X, arrowWingLeft_2.Y));
+            System.Windows.Point pp2m_2 = scaleMisure(new System.Windows.Point(arrowWingLeft2_2.X, arrowWingLeft2_2.Y));
             if (drawlineQuote) dc.DrawLine(outline, p1m, pp1m_2);
             if (drawlineQuote) dc.DrawLine(outline, p1m, pp2m_2);
 
-            pp3m = scaleMisure(new System.Windows.Point((double)arrowWingRight.X, (double)arrowWingRight.Y));
-            pp4m = scaleMisure(new System.Windows.Point((double)arrowWingRight2.X, (double)arrowWingRight2.Y));
+            pp3m = scaleMisure(new System.Windows.Point(arrowWingRight.X, arrowWingRight.Y));
+            pp4m = scaleMisure(new System.Windows.Point(arrowWingRight2.X, arrowWingRight2.Y));
             if (drawlineQuote) dc.DrawLine(outline, p2m, pp3m);
             if (drawlineQuote) dc.DrawLine(outline, p2m, pp4m);
 
-            System.Windows.Point pp3m_3 = scaleMisure(new System.Windows.Point((double)arrowWingRight_2.X, (double)arrowWingRight_2.Y));
-            System.Windows.Point pp4m_3 = scaleMisure(new System.Windows.Point((double)arrowWingRight2_2.X, (double)arrowWingRight2_2.Y));
+            System.Windows.Point pp3m_3 = scaleMisure(new System.Windows.Point(arrowWingRight_2.X, arrowWingRight_2.Y));
+            System.Windows.Point pp4m_3 = scaleMisure(new System.Windows.Point(arrowWingRight2_2.X, arrowWingRight2_2.Y));
             if (drawlineQuote) dc.DrawLine(outline, p2m, pp3m_3);
             if (drawlineQuote) dc.DrawLine(outline, p2m, pp4m_3);
 

@@ -2465,92 +2465,92 @@ namespace IDEcontrols.Material
         {
             // The shear value handlers do not check _suspendEvents; InitPreviewShear returns early
             // while it is set.
-            _masonry.Gd = (float)e.NewValue;
+            _masonry.Gd = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlTau0_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.fvk0d = (float)e.NewValue;
+            _masonry.fvk0d = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlShearFrictionRatio_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.FrictionRatioShear = (float)e.NewValue;
+            _masonry.FrictionRatioShear = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlShearFractureEnergy_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.FractureEnergyShear = (float)e.NewValue;
+            _masonry.FractureEnergyShear = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlUltimateShear_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.ShearUltimateStrain = (float)e.NewValue;
+            _masonry.ShearUltimateStrain = e.NewValue;
             // Bilinear keeps plastic strain equal to ultimate strain, mirroring the Elastoplastic
             // rule in the law handler.
             if (_masonry.ConstitutiveLawMasonryShear == ConstitutiveLawMasonryShearEnum.Bilinear)
             {
-                _masonry.ShearPlasticStrain = (float)e.NewValue;
-                unitsControlShearPlasticStrain.Value = (float)e.NewValue;
+                _masonry.ShearPlasticStrain = e.NewValue;
+                unitsControlShearPlasticStrain.Value = e.NewValue;
             }
             InitPreviewShear();
         }
 
         private void unitsControlShearBcacovic_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.Bcacovic = (float)e.NewValue;
+            _masonry.Bcacovic = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlKinematicA_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.AkinCiclShear = (float)e.NewValue;
+            _masonry.AkinCiclShear = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlCyclicAlpha_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.AlfaCiclShear = (float)e.NewValue;
+            _masonry.AlfaCiclShear = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlPlasticStiffnessRatio_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.ShearPlasticStiffnessRatio = (float)e.NewValue;
+            _masonry.ShearPlasticStiffnessRatio = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlShearPlasticStrain_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.ShearPlasticStrain = (float)e.NewValue;
+            _masonry.ShearPlasticStrain = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlPlasticStiffnessRatio2_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.ShearPlasticStiffnessRatio2 = (float)e.NewValue;
+            _masonry.ShearPlasticStiffnessRatio2 = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlReloadStiffnessRatio_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.ShearReloadStiffnessRatio = (float)e.NewValue;
+            _masonry.ShearReloadStiffnessRatio = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlMaxTensileRatio_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.ShearMaxTensileRatio = (float)e.NewValue;
+            _masonry.ShearMaxTensileRatio = e.NewValue;
             InitPreviewShear();
         }
 
         private void unitsControlShearAlfa_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.AlfaShearUser = (float)e.NewValue;
+            _masonry.AlfaShearUser = e.NewValue;
             InitPreviewShear();
         }
 
@@ -2754,37 +2754,37 @@ namespace IDEcontrols.Material
 
         private void unitsControlCohesionHor_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.CohesionSlidingHor = (float)e.NewValue;
+            _masonry.CohesionSlidingHor = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlCohesionVer_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.CohesionSlidingVert = (float)e.NewValue;
+            _masonry.CohesionSlidingVert = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlCohesionDir3_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.CohesionSlidingDir3 = (float)e.NewValue;
+            _masonry.CohesionSlidingDir3 = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlFrictionRatioHor_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.FrictionRatioSlidingHor = (float)e.NewValue;
+            _masonry.FrictionRatioSlidingHor = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlFrictionRatioVer_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.FrictionRatioSlidingVert = (float)e.NewValue;
+            _masonry.FrictionRatioSlidingVert = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlFrictionRatioDir3_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.FrictionRatioSlidingDir3 = (float)e.NewValue;
+            _masonry.FrictionRatioSlidingDir3 = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
@@ -2867,19 +2867,19 @@ namespace IDEcontrols.Material
 
         private void unitsControlSlidingPlasticStiffnessRatioHor_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.SlidingPlasticStiffnessRatioHor = (float)e.NewValue;
+            _masonry.SlidingPlasticStiffnessRatioHor = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlSlidingPlasticStiffnessRatioVer_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.SlidingPlasticStiffnessRatioVer = (float)e.NewValue;
+            _masonry.SlidingPlasticStiffnessRatioVer = e.NewValue;
             SetControlsSlidingEnabled();
         }
 
         private void unitsControlSlidingPlasticStiffnessRatioDir3_ValueChanged(object sender, UnitsControl.ValueChangedEventArgs e)
         {
-            _masonry.SlidingPlasticStiffnessRatioDir3 = (float)e.NewValue;
+            _masonry.SlidingPlasticStiffnessRatioDir3 = e.NewValue;
             SetControlsSlidingEnabled();
         }
 

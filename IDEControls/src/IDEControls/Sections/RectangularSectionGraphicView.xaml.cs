@@ -279,7 +279,7 @@ namespace IDEcontrols.Sections
 					this.reebarDraw(drawingContext, rebarColor, esternal, zCoord[i], yCoord[i], _sec.Dlat);
 			}
 			
-			this.renderReferenceSystem(drawingContext, (float) 20);
+			this.renderReferenceSystem(drawingContext, 20);
 			
 		}
 		#endregion[ Funzioni di Disegno ]
