@@ -108,12 +108,12 @@ namespace IDEcontrols
         /// </summary>
         private void Init()
         {
-            var alllLC = ModelLibrary.Model.GetIstance().Collections.LoadConditions;
+            var loadConditions = ModelLibrary.Model.GetIstance().Collections.LoadConditions;
 
             ContComboBox con = new ContComboBox();
             // With no load conditions, LastOrDefault returns the default element and its Key is
             // used as is.
-            con.IdLoadCond = alllLC.LastOrDefault().Key;
+            con.IdLoadCond = loadConditions.LastOrDefault().Key;
             con.LoadStringa = "LoadFunction";
             _comboSource.Add(con);
             con = null;

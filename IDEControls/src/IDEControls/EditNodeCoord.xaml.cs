@@ -37,8 +37,8 @@ namespace IDEcontrols
         {
             // The window always edits the node stored under lastKey of the selected node
             // collection.
-            int temp = ModelSelector.CollectionsDirectSelected.Nodes.lastKey; //ultimo inserito;
-            _n = (ModelSelector.CollectionsDirectSelected.Nodes.Get(temp));
+            int lastKey = ModelSelector.CollectionsDirectSelected.Nodes.lastKey; //ultimo inserito;
+            _n = (ModelSelector.CollectionsDirectSelected.Nodes.Get(lastKey));
             textBoxNodoId.Text = _n.Name;
             // Shown and parsed back with the invariant culture, where '.' is
             // the decimal separator ("1.5" gives 1.5).

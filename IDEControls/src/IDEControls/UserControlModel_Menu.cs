@@ -534,7 +534,7 @@ namespace IDEcontrols
             float tol = Operations.ToleranceNode * 0.01f;
             var _nKVP = ModelManagement.ModelSelector.CollectionsDirectSelected.Nodes.Collection.First();
             Objects.Node N = _nKVP.Value.GetAs<Objects.Node>();
-            bool flagb = true;
+            bool sameNormals = true;
             Microsoft.Xna.Framework.Vector3? normale = null;
             Objects.Quad Q = null;
             Objects.Vertex V = null;
@@ -553,7 +553,7 @@ namespace IDEcontrols
                     }
                     else if ((normale.Value - Q.Normal[sp]).Length() > tol)
                     {
-                        flagb = false;
+                        sameNormals = false;
                     }
                 }
             }
@@ -569,14 +569,14 @@ namespace IDEcontrols
                     }
                     else if ((normale.Value - V.Normal[sp]).Length() > tol)
                     {
-                        flagb = false;
+                        sameNormals = false;
                     }
                 }
 
             }
             // Three outcomes: all normals agree and the normal is copied, the normals differ, or
             // no element at this node was found.
-            if (flagb && normale != null)
+            if (sameNormals && normale != null)
             {
                 sp++;
                 ModelManagement.ModelPropertiesCopying.Copy(N, ModelManagement.ModelPropertiesCopying.CopyItemTypes.Normal.ToString(), normale);

@@ -696,11 +696,11 @@ namespace IDEcontrols
                     var fb = ModelSelector.CollectionsDirectSelected.Fibers.Collection.Values.First().GetAs<Fiber>();
                     if (fb.Interfaces5.Count == 1)
                     {
-                        var int5 = model.Collections.Interfaces.Get(fb.Interfaces5.First()).GetAs<Interface>();
+                        var interface5 = model.Collections.Interfaces.Get(fb.Interfaces5.First()).GetAs<Interface>();
                         // Puts the interface into the direct selection under key 1 so the response
                         // handlers can find it, even though the user did not select it. TryAdd
                         // leaves any element already stored under key 1 unchanged.
-                        ModelSelector.CollectionsDirectSelected.Interfaces.Collection.TryAdd(1, int5);
+                        ModelSelector.CollectionsDirectSelected.Interfaces.Collection.TryAdd(1, interface5);
 
                         var mSC1 = new MenuItem();
                         mSC1.Header = "Support-Fiber Transversal links response";

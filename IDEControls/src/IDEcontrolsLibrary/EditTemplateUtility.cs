@@ -530,8 +530,8 @@ namespace IDEcontrolsLibrary
             // idAreaLoad stays 0, so the area-load block below never runs.
             int idAreaLoad = 0;
             int idLineLoad=0;
-            bool EALL = false;
-            bool ERAWP = true;
+            bool excludeAreaLoad = false;
+            bool excludeLineLoad = true;
 
             if (def.IsVehicleLoad)
             {
@@ -615,7 +615,7 @@ namespace IDEcontrolsLibrary
                                             p.LineLoadL2 = float.PositiveInfinity;
                                             p.LineLoadL1 = 0.0f;
                                         }
-                                        p.excludeLineLoadInVehicleArea = ERAWP;
+                                        p.excludeLineLoadInVehicleArea = excludeLineLoad;
                                     }
                                 }
 
@@ -637,7 +637,7 @@ namespace IDEcontrolsLibrary
                             p.AreaLoadName = loadsA.First().Name;
                             p.AreaLoadL1 = float.PositiveInfinity;
                             p.AreaLoadL2 = float.PositiveInfinity;
-                            p.excludeAreaLoadInVehicleArea = EALL;
+                            p.excludeAreaLoadInVehicleArea = excludeAreaLoad;
                         }
 
 
@@ -695,7 +695,7 @@ namespace IDEcontrolsLibrary
                 schema.NumPositions = Model.wizardBridge.getNumOfPositions(schema.SchemaPosition);
 
                 //the position on the bridge for the generously vehicles
-                bool EALL = false;
+                bool excludeAreaLoad = false;
 
                 int VehicleCount = 0;
                 schema.Paths.Clear();
@@ -717,7 +717,7 @@ namespace IDEcontrolsLibrary
                                 p.AreaLoad = def.wn[i].LaneLoadsSchema1;
                                 p.AreaLoadL1 = float.PositiveInfinity;
                                 p.AreaLoadL2 = float.PositiveInfinity;
-                                p.excludeAreaLoadInVehicleArea = EALL;
+                                p.excludeAreaLoadInVehicleArea = excludeAreaLoad;
                             }
                             if (templates.ContainsKey(def.wn[i].LaneLoadsSchema1Vehicle))
                             {
@@ -797,7 +797,7 @@ namespace IDEcontrolsLibrary
                                 p.AreaLoad = def.wn[i].LaneLoadsSchema5;
                                 p.AreaLoadL1 = float.PositiveInfinity;
                                 p.AreaLoadL2 = float.PositiveInfinity;
-                                p.excludeAreaLoadInVehicleArea = EALL;
+                                p.excludeAreaLoadInVehicleArea = excludeAreaLoad;
                             }
                             // Scheme 5 carries lane area loads only, never vehicles.
                             p.Vehicle = 0;

@@ -437,30 +437,30 @@ namespace CommonIDEControls.CustomStandard
             }
 
             // Bottom
-            int Nter = 0;
+            int visibleRulers = 0;
             if(_rulerLeftY.IsVisible)
             {
-                Nter++;
+                visibleRulers++;
             }
             if(_rulerRightY.IsVisible)
             {
-                Nter++;
+                visibleRulers++;
             }
-            _rulerTopX.SetProperties(System.Convert.ToSingle(_width - _rulerWidth * Nter));
-            _rulerBottomX.SetProperties(System.Convert.ToSingle(_width - _rulerWidth * Nter));
+            _rulerTopX.SetProperties(System.Convert.ToSingle(_width - _rulerWidth * visibleRulers));
+            _rulerBottomX.SetProperties(System.Convert.ToSingle(_width - _rulerWidth * visibleRulers));
 
             // Left
-            Nter = 0;
+            visibleRulers = 0;
             if(_rulerBottomX.IsVisible)
             {
-                Nter++;
+                visibleRulers++;
             }
             if(_rulerTopX.IsVisible)
             {
-                Nter++;
+                visibleRulers++;
             }
-            _rulerLeftY.SetProperties(System.Convert.ToSingle(_height - _rulerWidth * Nter));
-            _rulerRightY.SetProperties(System.Convert.ToSingle(_height - _rulerWidth * Nter));
+            _rulerLeftY.SetProperties(System.Convert.ToSingle(_height - _rulerWidth * visibleRulers));
+            _rulerRightY.SetProperties(System.Convert.ToSingle(_height - _rulerWidth * visibleRulers));
         }
 
         // Graphics

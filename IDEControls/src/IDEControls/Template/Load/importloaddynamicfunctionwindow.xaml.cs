@@ -331,18 +331,18 @@ namespace IDEcontrols.Template.Load
         /// </summary>
         private float GetAccelerationValue(UnitSet unitset, string txt)
         {
-            var VV = 0.0f;
+            var acceleration = 0.0f;
             txt = txt.Replace(',', '.');
-            float.TryParse(txt, NumberStyles.Any, CultureInfo.InvariantCulture, out VV);
+            float.TryParse(txt, NumberStyles.Any, CultureInfo.InvariantCulture, out acceleration);
             if (RadioButtonAdimensionalValues.IsChecked.Value)
             {
                 if (UnitsControlG.Value != 1.0f)
-                    VV = VV * UnitsControlG.Value;
+                    acceleration = acceleration * UnitsControlG.Value;
                 else
-                    VV = unitset.ConvertToBase(VV, DimensionalFigureEnum.Acceleration);
+                    acceleration = unitset.ConvertToBase(acceleration, DimensionalFigureEnum.Acceleration);
             }
 
-            return VV;
+            return acceleration;
         }
 
         /// <summary>
@@ -350,10 +350,10 @@ namespace IDEcontrols.Template.Load
         /// </summary>
         private float GetValue(string txt)
         {
-            var VV = 0.0f;
+            var value = 0.0f;
             txt = txt.Replace(',', '.');
-            float.TryParse(txt, NumberStyles.Any, CultureInfo.InvariantCulture, out VV);
-            return VV;
+            float.TryParse(txt, NumberStyles.Any, CultureInfo.InvariantCulture, out value);
+            return value;
         }
 
         private void ComboBoxColumn_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -36,12 +36,12 @@ namespace IDEcontrols.Template.Load
                 "You are modifying the load distribution of this vehicle. Are you sure to continue?",
                 Software.NameHiStrA, MessageBoxButton.YesNo, MessageBoxImage.Question,MessageBoxResult.Yes);
             if (dialogresult != MessageBoxResult.Yes) return;
-            var modb = new DBModelManager.dbModelManager();
+            var dbManager = new DBModelManager.dbModelManager();
             // New item keys continue after the highest key stored in the database, so they don't
             // collide with other templates.
-            int key = 1 + modb.GetLoadTemplateItemLastKeyInDB(ref _listOfLoadTemplates);
+            int key = 1 + dbManager.GetLoadTemplateItemLastKeyInDB(ref _listOfLoadTemplates);
 
-            modb = null;
+            dbManager = null;
 
             _loadTemplate.LoadtemplateItemList.Clear();
             // The per-template index restarts at 1 because the list was just cleared; it is the
