@@ -26,8 +26,7 @@ namespace IDEcontrols
         /// </summary>
         private void MenuContestualeGeometryLineRestraint(ref ContextMenu context)
         {
-            var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.GeometryLineRestraints;
-            int count = (elements_selected).Count;
+            int count = ModelManagement.ModelSelector.CollectionsDirectSelected.GeometryLineRestraints.Count;
             if (count > 0)
             {
                 var itemXML1 = new MenuItem();
@@ -83,8 +82,7 @@ namespace IDEcontrols
         /// </summary>
         private void MenuContestualeGeometryPointRestraint(ref ContextMenu context)
         {
-            var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.GeometryPointRestraints;
-            int count = (elements_selected).Count;
+            int count = ModelManagement.ModelSelector.CollectionsDirectSelected.GeometryPointRestraints.Count;
             if (count > 0)
             {
                 var itemXML1 = new MenuItem();
@@ -110,8 +108,7 @@ namespace IDEcontrols
         /// </summary>
         private void MenuContestualeRestraint(ref ContextMenu context)
         {
-            var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.Restraints;
-            int count = (elements_selected).Count;
+            int count = ModelManagement.ModelSelector.CollectionsDirectSelected.Restraints.Count;
             if (count > 0)
             {
                 var itemXML1 = new MenuItem();
@@ -145,8 +142,7 @@ namespace IDEcontrols
         /// </summary>
         private void MenuContestualeSurfaceRestraint(ref ContextMenu context)
         {
-            var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.SurfaceRestraints;
-            int count = (elements_selected).Count;
+            int count = ModelManagement.ModelSelector.CollectionsDirectSelected.SurfaceRestraints.Count;
             if (count > 0)
             {
                 var itemXML1 = new MenuItem();
@@ -172,8 +168,7 @@ namespace IDEcontrols
         /// </summary>
         private void MenuContestualeTruss(ref ContextMenu context, List<TemplateBase> AreaLoads, List<TemplateBase> LineLoads, List<TemplateBase> PointLoads)
         {
-            var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.Truss;
-            int count = (elements_selected).Count;
+            int count = ModelManagement.ModelSelector.CollectionsDirectSelected.Truss.Count;
             if (count > 0)
             {
                 var itemXML1 = new MenuItem();
@@ -244,8 +239,7 @@ namespace IDEcontrols
             /// </summary>
             private void MenuContestualeFrame(ref ContextMenu context, List<TemplateBase> LineLoads, List<TemplateBase> PointLoads)
             {
-                var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.Frames;
-                int count = (elements_selected).Count;
+                int count = ModelManagement.ModelSelector.CollectionsDirectSelected.Frames.Count;
                 if (count > 0)
                 {
                     var itemXML1 = new MenuItem();
@@ -494,8 +488,7 @@ namespace IDEcontrols
             /// </summary>
             private void MenuContestualeSlab(ref ContextMenu context, List<TemplateBase> AreaLoad)
             {
-                var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.Slabs;
-                int count = (elements_selected).Count;
+                int count = ModelManagement.ModelSelector.CollectionsDirectSelected.Slabs.Count;
                 if (count > 0)
                 {
                     var itemXML1 = new MenuItem();
@@ -654,9 +647,7 @@ namespace IDEcontrols
                     }
                 }
 
-                var OldsystemIn = angoloNew - angolo;
-
-                el.ReferenceSystem.RotateZ((float)OldsystemIn);
+                el.ReferenceSystem.RotateZ(angoloNew - angolo);
             }
           
             /// <summary>
@@ -703,8 +694,7 @@ namespace IDEcontrols
             /// </summary>
             private void MenuContestualeOpening(ref ContextMenu context)
             {
-                var elements_selected = ModelManagement.ModelSelector.CollectionsDirectSelected.Openings;
-                int count = (elements_selected).Count;
+                int count = ModelManagement.ModelSelector.CollectionsDirectSelected.Openings.Count;
                 if (count > 0)
                 {
                     var itemXML1 = new MenuItem();

@@ -386,8 +386,7 @@ namespace IDEcontrols.Load
 
         public bool IsValidated()
         {
-            bool area = true;
-            return area;
+            return true;
         }
 
         private void tBox02_TextChanged(object sender, TextChangedEventArgs e)

@@ -86,9 +86,7 @@ namespace IDEcontrols.Material
 		/// </summary>
 		public bool IsValidated()
 		{
-			bool valid = true;
-			
-			return valid & UnitsControlEc1.IsValidated & UnitsControlfc1.IsValidated & UnitsControlEc2.IsValidated & UnitsControlfc2.IsValidated & UnitsControlEt1.IsValidated & UnitsControlft.IsValidated & UnitsControlEt2.IsValidated & UnitsControlW.IsValidated;
+			return UnitsControlEc1.IsValidated & UnitsControlfc1.IsValidated & UnitsControlEc2.IsValidated & UnitsControlfc2.IsValidated & UnitsControlEt1.IsValidated & UnitsControlft.IsValidated & UnitsControlEt2.IsValidated & UnitsControlW.IsValidated;
 		}
 		#endregion[ Functions ]
 		
