@@ -34,7 +34,7 @@ namespace IDEcontrols
 
             if (_modeOfUseCurrent == ModeOfUseEnum.None) { return; }
 
-            XNALibrary.UIDeviceControl.Camera camera = ((sender as GraphicsDeviceUserControl) as GraphicsDeviceControl).Camera;
+            XNALibrary.UIDeviceControl.Camera camera = (sender as GraphicsDeviceUserControl).Camera;
 
             if (e.Button == MouseButtons.Left)
             {
@@ -76,8 +76,7 @@ namespace IDEcontrols
                             Redraw();
                             if (element is Quad || element is Vertex || element is Solid)
                             {
-                                Element attached = element as Element;
-                                _DefineAttachmentWindow.SetAttachment(attached);
+                                _DefineAttachmentWindow.SetAttachment(element as Element);
                                 // The attachment element is only used to fill the window; the
                                 // selection is then reset to the element that was selected before.
                                 ModelSelector.DeSelect();
@@ -151,21 +150,21 @@ namespace IDEcontrols
                             }
 
                             float? d = null;
-                            object elementFinded8 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.SelectingByClick, _viewTypeCurrent, out d);
-                            if (elementFinded8 != null && (elementFinded8 is Quad || elementFinded8 is Vertex))
+                            object firstElementFound = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.SelectingByClick, _viewTypeCurrent, out d);
+                            if (firstElementFound != null && (firstElementFound is Quad || firstElementFound is Vertex))
                             {
-                                ModelDesigner.ElementsSelected.Add((Element)elementFinded8);
-                                ModelSelector.TryAddElementSelected((Element)elementFinded8);
+                                ModelDesigner.ElementsSelected.Add((Element)firstElementFound);
+                                ModelSelector.TryAddElementSelected((Element)firstElementFound);
                             }
                         }
                         else if (ModelDesigner.ElementsSelected.Count == 1)
                         {
                             float? d2 = null;
-                            object elementFinded9 = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.SelectingByClick, _viewTypeCurrent, out d2);
-                            if (elementFinded9 != null && (elementFinded9 is Quad || elementFinded9 is Vertex))
+                            object secondElementFound = ModelOperations.FindElementSelectable(ref model.Collections, ref camera, ModeOfUseEnum.SelectingByClick, _viewTypeCurrent, out d2);
+                            if (secondElementFound != null && (secondElementFound is Quad || secondElementFound is Vertex))
                             {
-                                ModelDesigner.ElementsSelected.Add((Element)elementFinded9);
-                                ModelSelector.TryAddElementSelected((Element)elementFinded9);
+                                ModelDesigner.ElementsSelected.Add((Element)secondElementFound);
+                                ModelSelector.TryAddElementSelected((Element)secondElementFound);
                             }
                         }
                         else
@@ -508,11 +507,11 @@ namespace IDEcontrols
             if (!ModelDrawer.DrawActive) { return; }
             if (model == null) { return; }
 
-            var device = ((sender as GraphicsDeviceControl).GraphicsDevice);
+            var device = sender.GraphicsDevice;
 
             //pulisce lo schermo impostando il colore di sfondo e l'azzeramento del buffer
             if (device == null) { return; }
-            if (((sender as GraphicsDeviceControl).Camera == null)) { return; }
+            if (sender.Camera == null) { return; }
 
             try
             {
@@ -520,11 +519,11 @@ namespace IDEcontrols
                 // (the far plane), so the previous frame does not hide the new one.
                 device.Clear(Microsoft.Xna.Framework.Graphics.ClearOptions.Target | Microsoft.Xna.Framework.Graphics.ClearOptions.DepthBuffer, DefaultValues.BackgroundColor, 1.0f, 0);
 
-                ((sender as GraphicsDeviceControl).Camera).SetCamera();
+                sender.Camera.SetCamera();
 
                 // The main pass draws the snap indicator and the local axes; the overlay pass below
                 // does neither, so it only adds the preview on top of the model.
-                ModelDrawer.Draw(((sender as GraphicsDeviceControl).GraphicsDevice), (sender as GraphicsDeviceUserControl).Camera, ref model.Collections, this._viewTypeCurrent, _modeOfUseCurrent, drawOsnap: true, drawTexture: true);
+                ModelDrawer.Draw(sender.GraphicsDevice, sender.Camera, ref model.Collections, this._viewTypeCurrent, _modeOfUseCurrent, drawOsnap: true, drawTexture: true);
 
                 switch (_modeOfUseCurrent)
                 {
@@ -534,7 +533,7 @@ namespace IDEcontrols
                         // selected nodes are drawn again as a preview.
                         if (ModelSelector.CollectionsIndirectSelected.Nodes.Count > 0)
                         {
-                            ModelDrawer.Draw(((sender as GraphicsDeviceControl).GraphicsDevice), (sender as GraphicsDeviceUserControl).Camera, ref ModelSelector.CollectionsIndirectSelected, this._viewTypeCurrent, _modeOfUseCurrent, drawOsnap: false, drawTexture: false);
+                            ModelDrawer.Draw(sender.GraphicsDevice, sender.Camera, ref ModelSelector.CollectionsIndirectSelected, this._viewTypeCurrent, _modeOfUseCurrent, drawOsnap: false, drawTexture: false);
                         }
                         break;
                 }

@@ -610,8 +610,7 @@ namespace IDEcontrols.PropertyControl
 
         double GetFactorCol1()
         {
-            double f = 7;
-            return f;
+            return 7;
         }
 
         void GetAttributes(PropertyDescriptor pd, out CategoryAttribute categoryAttribute, out ReadOnlyAttribute readOnlyAttribute, out DisplayNameAttribute nameAttribute, out DescriptionAttribute descriptionAttribute, out TemplateAttribute templateAttribute, out DimensionAttribute dimensionAttribute, out ValidationAttribute validationAttribute, out StyleAttribute styleAttribute, out UnitSetAttribute unitsetAttribute, out EscludiNameAttribute escludiNameAttribute)
@@ -921,7 +920,7 @@ namespace IDEcontrols.PropertyControl
             myGrid.ColumnDefinitions.Add(col);
         }
 
-        void AddRowInGrid(ref Grid myGrid, int height = 25)
+        void AddRowInGrid(ref Grid myGrid, int height = _rowHeight)
         {
             RowDefinition row = new RowDefinition() { Height = new GridLength(height) };
             myGrid.RowDefinitions.Add(row);
@@ -1138,12 +1137,12 @@ namespace IDEcontrols.PropertyControl
                 if (EscludiNames == null || !EscludiNames.Contains(name))
                 {
                     i++;
-                    var pippo = CustomConverter.CallStringToEnum(t, name);
+                    var enumValue = CustomConverter.CallStringToEnum(t, name);
                     item = new ComboBoxItem();
                     item.Content = name;
-                    item.Tag = pippo;
+                    item.Tag = enumValue;
                     combo.Items.Add(item);
-                    if (sameValue && pippo.Equals(value))
+                    if (sameValue && enumValue.Equals(value))
                         selectedIndex = i;
                 }
             }
@@ -1353,7 +1352,7 @@ namespace IDEcontrols.PropertyControl
                         content = element.TypeElem.ToString(),
                         obj = element
                     }); ;
-                Init(ref _model, _model.IsLocked, element as object);
+                Init(ref _model, _model.IsLocked, element);
             }
         }
 
@@ -1402,29 +1401,29 @@ namespace IDEcontrols.PropertyControl
         private void checkBox_Unchecked(object sender, RoutedEventArgs e)
         {
             CheckBox cb = (CheckBox)sender;
-            PropertyDescriptorContainer pippo = (PropertyDescriptorContainer)cb.Tag;
-            PropertyDescriptor pd = pippo.PropertyDecriptor;
-            if (!pippo.previousValueIsNull)
+            PropertyDescriptorContainer descriptorContainer = (PropertyDescriptorContainer)cb.Tag;
+            PropertyDescriptor pd = descriptorContainer.PropertyDecriptor;
+            if (!descriptorContainer.previousValueIsNull)
                 PropertySetValue<bool>(pd, cb.IsChecked);
             else
                 PropertySetValue<bool>(pd, cb.IsChecked);
 
-            pippo.previousValueIsNull = false;
+            descriptorContainer.previousValueIsNull = false;
         }
 
         private void checkBox_Checked(object sender, RoutedEventArgs e)
         {
             CheckBox cb = (CheckBox)sender;
-            PropertyDescriptorContainer pippo = (PropertyDescriptorContainer)cb.Tag;
-            PropertyDescriptor pd = pippo.PropertyDecriptor;
+            PropertyDescriptorContainer descriptorContainer = (PropertyDescriptorContainer)cb.Tag;
+            PropertyDescriptor pd = descriptorContainer.PropertyDecriptor;
 
             // When the box started in the indeterminate mixed state, the first Checked event only
             // clears that flag and writes nothing. The user has to toggle again before a value is
             // applied. Unchecked has no such guard.
-            if (!pippo.previousValueIsNull)
+            if (!descriptorContainer.previousValueIsNull)
                 PropertySetValue<bool>(pd, cb.IsChecked);
 
-            pippo.previousValueIsNull = false;
+            descriptorContainer.previousValueIsNull = false;
         }
 
         private void units_ValueChanged(object sender, CommonIDEControls.CustomStandard.UnitsControl.ValueChangedEventArgs e)

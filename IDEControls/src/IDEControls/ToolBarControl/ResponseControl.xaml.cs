@@ -774,9 +774,9 @@ namespace IDEcontrols.ToolBarControl
             int Step = e.PointIndex * _analysesExecuted[_selectedAnalysisState.Key].StepSave;
 
             //check if there is a negative value
-            double valddd;
-            double.TryParse(mousePosition.X.ToString("F3"), out valddd);
-            if (valddd == 0)
+            double roundedX;
+            double.TryParse(mousePosition.X.ToString("F3"), out roundedX);
+            if (roundedX == 0)
             {
                 mousePosition.X.ToString("E");
             }
@@ -1188,7 +1188,7 @@ namespace IDEcontrols.ToolBarControl
         float _modalFactor = 0.0f;
         float _modalFactorIncr = (float)Math.PI / 10;
         private const int _timeIncrDefault = 5;
-        int _timeIncr = 5;
+        int _timeIncr = _timeIncrDefault;
         void UpdateResponseCapture()
         {
             bool saveImage = false;
