@@ -111,7 +111,7 @@ namespace ReportLibrary {
             tabsSelected = null;
         }
 
-        IDEcontrols.CustomStandard.FooViewModel root;
+        IDEcontrols.CustomStandard.ReportTreeItem root;
         private SortedList<int, Analysis> _analyses;
 
         /// <summary>
@@ -120,17 +120,17 @@ namespace ReportLibrary {
         /// OutputSelected is only ever set to true here, never reset, so the caller must pass in
         /// false.
         /// </summary>
-        private void GetTabs(List<IDEcontrols.CustomStandard.FooViewModel> Children, ref List<ReportTableEnum> tabsSelected, ref List<ReportTableEnum> tabsNotSelected, ref bool OutputSelected) {
+        private void GetTabs(List<IDEcontrols.CustomStandard.ReportTreeItem> Children, ref List<ReportTableEnum> tabsSelected, ref List<ReportTableEnum> tabsNotSelected, ref bool OutputSelected) {
             for (int i = 0; i < Children.Count; i++) {
-                IDEcontrols.CustomStandard.FooViewModel fooViewModel = Children[i];
-                if (fooViewModel.IsEnabled && fooViewModel.ReportTable != 0) {
+                IDEcontrols.CustomStandard.ReportTreeItem treeItem = Children[i];
+                if (treeItem.IsEnabled && treeItem.ReportTable != 0) {
                     // A null IsChecked (a partly ticked parent) counts as not selected, so that
                     // node goes into tabsNotSelected.
-                    if (fooViewModel.IsChecked.HasValue && (bool)fooViewModel.IsChecked) {
-                        tabsSelected.Add(fooViewModel.ReportTable);
+                    if (treeItem.IsChecked.HasValue && (bool)treeItem.IsChecked) {
+                        tabsSelected.Add(treeItem.ReportTable);
                         // These tables need analysis results. Ticking any one of them makes the
                         // caller check that analyses exist.
-                        switch (fooViewModel.ReportTable) {
+                        switch (treeItem.ReportTable) {
                             case ReportTableEnum.Report_Frames:
                             case ReportTableEnum.Report_Links:
                             case ReportTableEnum.Report_Shells:
@@ -149,7 +149,7 @@ namespace ReportLibrary {
                                 break;
                         }
                     } else {
-                        tabsNotSelected.Add(fooViewModel.ReportTable);
+                        tabsNotSelected.Add(treeItem.ReportTable);
                     }
                 }
                 // Recursion depth equals tree depth, and the same lists are filled across all
@@ -205,17 +205,17 @@ namespace ReportLibrary {
         /// root.Initialize must run after the children are attached.
         /// </summary>
         public void InitTreeView() {
-            root = new IDEcontrols.CustomStandard.FooViewModel("Report", true) {
+            root = new IDEcontrols.CustomStandard.ReportTreeItem("Report", true) {
                 IsInitiallySelected = true,
                 Children =
                 {
 
                 #region Modelling
-    new IDEcontrols.CustomStandard.FooViewModel(ReportTableEnum.Report_Modelling, true) {
+    new IDEcontrols.CustomStandard.ReportTreeItem(ReportTableEnum.Report_Modelling, true) {
                     Children =
                     {
-                        new IDEcontrols.CustomStandard.FooViewModel(ReportTableEnum.Report_Output, true),
-                        new IDEcontrols.CustomStandard.FooViewModel(ReportTableEnum.PDF, true)
+                        new IDEcontrols.CustomStandard.ReportTreeItem(ReportTableEnum.Report_Output, true),
+                        new IDEcontrols.CustomStandard.ReportTreeItem(ReportTableEnum.PDF, true)
                     }
                 },
 

@@ -53,9 +53,9 @@ namespace ReportLibrary2
         private string CSVAnalysisFileName = Model.GetPathSessionDir() + "checking_analyses.csv";
         private string CSVEnvelopesFileName = Model.GetPathSessionDir() + "checking_envelops.csv";
         private Model _model;
-        private FooViewModel rootChapter;
-        private FooViewModel rootInput;
-        private FooViewModel rootOutput;
+        private ReportTreeItem rootChapter;
+        private ReportTreeItem rootInput;
+        private ReportTreeItem rootOutput;
 
         private Control me;
         // The model control (userControlModel) and the response bar are WPF: they are held as
@@ -298,135 +298,135 @@ namespace ReportLibrary2
             // WriteCSVNodeChecked writes the flags. Reordering, adding or enabling an item shifts
             // every flag after it.
             i = 0;
-            rootChapter = new FooViewModel("Relazione Generale") { IsInitiallySelected = true };
+            rootChapter = new ReportTreeItem("Relazione Generale") { IsInitiallySelected = true };
 
-            rootChapter.Children.Add(new FooViewModel(ReportTableEnum.GeneralReport, true, LanguageManager.Language.GetFromDictionary("frmTab", "GeneralReport2", "Text", "Controls"), isCheckedChapter[i++])
+            rootChapter.Children.Add(new ReportTreeItem(ReportTableEnum.GeneralReport, true, LanguageManager.Language.GetFromDictionary("frmTab", "GeneralReport2", "Text", "Controls"), isCheckedChapter[i++])
             { Children = {
-                        new FooViewModel(ReportTableEnum.Index, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2500", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch1, true, "CAP01 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2501", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch2, true, "CAP02 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2502", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch3, true, "CAP03 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2503", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch4, true, "CAP04 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2504", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch5, true, "CAP05 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2505", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch6, true, "CAP06 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2506", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch7, true, "CAP07 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2507", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch8, true, "CAP08 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2508", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch9, true, "CAP09 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2509", "Text", "Messages"), isCheckedChapter[i++]),
-                        new FooViewModel(ReportTableEnum.Ch10, true, "CAP10 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2510", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Index, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2500", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch1, true, "CAP01 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2501", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch2, true, "CAP02 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2502", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch3, true, "CAP03 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2503", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch4, true, "CAP04 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2504", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch5, true, "CAP05 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2505", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch6, true, "CAP06 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2506", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch7, true, "CAP07 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2507", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch8, true, "CAP08 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2508", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch9, true, "CAP09 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2509", "Text", "Messages"), isCheckedChapter[i++]),
+                        new ReportTreeItem(ReportTableEnum.Ch10, true, "CAP10 - " + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2510", "Text", "Messages"), isCheckedChapter[i++]),
                     } }
                 );
             #endregion
 
             #region VedoTabINPUT
             i = 0;
-            rootInput = new FooViewModel("Tabulati di Input") { IsInitiallySelected = true };
-            rootInput.Children.Add(new FooViewModel(ReportTableEnum.Input, true, LanguageManager.Language.GetFromDictionary("frmTab", "TabulatiDiInput", "Text", "Controls"), isCheckedInput[i++])
+            rootInput = new ReportTreeItem("Tabulati di Input") { IsInitiallySelected = true };
+            rootInput.Children.Add(new ReportTreeItem(ReportTableEnum.Input, true, LanguageManager.Language.GetFromDictionary("frmTab", "TabulatiDiInput", "Text", "Controls"), isCheckedInput[i++])
             {
                 Children = {
 
-                        new FooViewModel(ReportTableEnum.INDEXIN, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2500", "Text", "Messages"),isCheckedInput[i++]),
-                        new FooViewModel(ReportTableEnum.GEOMETRIA, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg054", "Text", "Messages"),isCheckedInput[i++]),
-                        new FooViewModel(ReportTableEnum.MATERIALI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg055", "Text", "Messages"),isCheckedInput[i++]),
-                        new FooViewModel(ReportTableEnum.ELEMENTI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg057", "Text", "Messages"),isCheckedInput[i++]),
-                        new FooViewModel(ReportTableEnum.CARICHI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg058", "Text", "Messages"),isCheckedInput[i++]),
-                        new FooViewModel(ReportTableEnum.ANALISI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg059", "Text", "Messages"),isCheckedInput[i++])
+                        new ReportTreeItem(ReportTableEnum.INDEXIN, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2500", "Text", "Messages"),isCheckedInput[i++]),
+                        new ReportTreeItem(ReportTableEnum.GEOMETRIA, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg054", "Text", "Messages"),isCheckedInput[i++]),
+                        new ReportTreeItem(ReportTableEnum.MATERIALI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg055", "Text", "Messages"),isCheckedInput[i++]),
+                        new ReportTreeItem(ReportTableEnum.ELEMENTI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg057", "Text", "Messages"),isCheckedInput[i++]),
+                        new ReportTreeItem(ReportTableEnum.CARICHI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg058", "Text", "Messages"),isCheckedInput[i++]),
+                        new ReportTreeItem(ReportTableEnum.ANALISI, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg059", "Text", "Messages"),isCheckedInput[i++])
                     }
             });
 
             // Each category is reached by its position under the Input node: 1 geometry, 2
             // materials, 3 elements, 4 loads, 5 analysis. Index 0 is the index entry. The
             // positions must match the Children list above.
-            List<FooViewModel> geometria = rootInput.Children[0].Children[1].Children;
-            geometria.Add(new FooViewModel(ReportTableEnum.CrossSection, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input0", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.BridgeGeometry, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input1", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.BridgeAdvanced, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input2", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.SpalleGeom, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input3", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.SpalleFond, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input4", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.SpalleReinf, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input5", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.PileGeom, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input6", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.PileFond, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input7", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.PileReinf, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input8", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.Campate, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input9", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.Backfill, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input10", "Text", "Controls"), isCheckedInput[i++]));
-            geometria.Add(new FooViewModel(ReportTableEnum.Tronchi, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input11", "Text", "Controls"), isCheckedInput[i++]));
+            List<ReportTreeItem> geometria = rootInput.Children[0].Children[1].Children;
+            geometria.Add(new ReportTreeItem(ReportTableEnum.CrossSection, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input0", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.BridgeGeometry, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input1", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.BridgeAdvanced, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input2", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.SpalleGeom, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input3", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.SpalleFond, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input4", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.SpalleReinf, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input5", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.PileGeom, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input6", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.PileFond, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input7", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.PileReinf, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input8", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.Campate, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input9", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.Backfill, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input10", "Text", "Controls"), isCheckedInput[i++]));
+            geometria.Add(new ReportTreeItem(ReportTableEnum.Tronchi, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input11", "Text", "Controls"), isCheckedInput[i++]));
 
-            List<FooViewModel> materiali = rootInput.Children[0].Children[2].Children;
-            materiali.Add(new FooViewModel(ReportTableEnum.MasonryMaterialsFlex, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input12", "Text", "Controls"), isCheckedInput[i++]));
-            materiali.Add(new FooViewModel(ReportTableEnum.MasonryMaterialsShear, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input13", "Text", "Controls"), isCheckedInput[i++]));
-            materiali.Add(new FooViewModel(ReportTableEnum.MasonryMaterialsSliding, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input14", "Text", "Controls"), isCheckedInput[i++]));
-            materiali.Add(new FooViewModel(ReportTableEnum.SteelMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input15", "Text", "Controls"), isCheckedInput[i++]));
-            materiali.Add(new FooViewModel(ReportTableEnum.FiberMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input16", "Text", "Controls"), isCheckedInput[i++]));
-            materiali.Add(new FooViewModel(ReportTableEnum.GeotecnicalMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input17", "Text", "Controls"), isCheckedInput[i++]));
-            materiali.Add(new FooViewModel(ReportTableEnum.ElasticMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input18", "Text", "Controls"), isCheckedInput[i++]));
+            List<ReportTreeItem> materiali = rootInput.Children[0].Children[2].Children;
+            materiali.Add(new ReportTreeItem(ReportTableEnum.MasonryMaterialsFlex, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input12", "Text", "Controls"), isCheckedInput[i++]));
+            materiali.Add(new ReportTreeItem(ReportTableEnum.MasonryMaterialsShear, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input13", "Text", "Controls"), isCheckedInput[i++]));
+            materiali.Add(new ReportTreeItem(ReportTableEnum.MasonryMaterialsSliding, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input14", "Text", "Controls"), isCheckedInput[i++]));
+            materiali.Add(new ReportTreeItem(ReportTableEnum.SteelMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input15", "Text", "Controls"), isCheckedInput[i++]));
+            materiali.Add(new ReportTreeItem(ReportTableEnum.FiberMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input16", "Text", "Controls"), isCheckedInput[i++]));
+            materiali.Add(new ReportTreeItem(ReportTableEnum.GeotecnicalMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input17", "Text", "Controls"), isCheckedInput[i++]));
+            materiali.Add(new ReportTreeItem(ReportTableEnum.ElasticMaterials, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input18", "Text", "Controls"), isCheckedInput[i++]));
 
-            List<FooViewModel> elementi = rootInput.Children[0].Children[3].Children;
-            elementi.Add(new FooViewModel(ReportTableEnum.Nodes, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input19", "Text", "Controls"), isCheckedInput[i++]));
-            elementi.Add(new FooViewModel(ReportTableEnum.Quads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input20", "Text", "Controls"), isCheckedInput[i++]));
-            elementi.Add(new FooViewModel(ReportTableEnum.Vertex, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input21", "Text", "Controls"), false));
-            elementi.Add(new FooViewModel(ReportTableEnum.Solids, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input22", "Text", "Controls"), false));
-            elementi.Add(new FooViewModel(ReportTableEnum.Frames, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input23", "Text", "Controls"), false));
-            elementi.Add(new FooViewModel(ReportTableEnum.Truss, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input24", "Text", "Controls"), isCheckedInput[i++]));
-            elementi.Add(new FooViewModel(ReportTableEnum.Fibers, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input25", "Text", "Controls"), isCheckedInput[i++]));
-            elementi.Add(new FooViewModel(ReportTableEnum.LineRestraints, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input26", "Text", "Controls"), isCheckedInput[i++]));
-            elementi.Add(new FooViewModel(ReportTableEnum.PointRestraints, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input27", "Text", "Controls"), false));
+            List<ReportTreeItem> elementi = rootInput.Children[0].Children[3].Children;
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Nodes, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input19", "Text", "Controls"), isCheckedInput[i++]));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Quads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input20", "Text", "Controls"), isCheckedInput[i++]));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Vertex, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input21", "Text", "Controls"), false));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Solids, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input22", "Text", "Controls"), false));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Frames, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input23", "Text", "Controls"), false));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Truss, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input24", "Text", "Controls"), isCheckedInput[i++]));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.Fibers, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input25", "Text", "Controls"), isCheckedInput[i++]));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.LineRestraints, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input26", "Text", "Controls"), isCheckedInput[i++]));
+            elementi.Add(new ReportTreeItem(ReportTableEnum.PointRestraints, false, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input27", "Text", "Controls"), false));
 
-            List<FooViewModel> carichi = rootInput.Children[0].Children[4].Children;
-            carichi.Add(new FooViewModel(ReportTableEnum.Arealoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg087", "Text", "Messages"), isCheckedInput[i++]));
-            carichi.Add(new FooViewModel(ReportTableEnum.LineLoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg088", "Text", "Messages"), isCheckedInput[i++]));
-            carichi.Add(new FooViewModel(ReportTableEnum.PointLoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg089", "Text", "Messages"), isCheckedInput[i++]));
-            carichi.Add(new FooViewModel(ReportTableEnum.VehicleLoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input28", "Text", "Controls"), isCheckedInput[i++]));
-            carichi.Add(new FooViewModel(ReportTableEnum.LoadConditions, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input29", "Text", "Controls"), isCheckedInput[i++]));
-            carichi.Add(new FooViewModel(ReportTableEnum.LoadsCombinations, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input30", "Text", "Controls"), isCheckedInput[i++]));
+            List<ReportTreeItem> carichi = rootInput.Children[0].Children[4].Children;
+            carichi.Add(new ReportTreeItem(ReportTableEnum.Arealoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg087", "Text", "Messages"), isCheckedInput[i++]));
+            carichi.Add(new ReportTreeItem(ReportTableEnum.LineLoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg088", "Text", "Messages"), isCheckedInput[i++]));
+            carichi.Add(new ReportTreeItem(ReportTableEnum.PointLoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg089", "Text", "Messages"), isCheckedInput[i++]));
+            carichi.Add(new ReportTreeItem(ReportTableEnum.VehicleLoads, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input28", "Text", "Controls"), isCheckedInput[i++]));
+            carichi.Add(new ReportTreeItem(ReportTableEnum.LoadConditions, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input29", "Text", "Controls"), isCheckedInput[i++]));
+            carichi.Add(new ReportTreeItem(ReportTableEnum.LoadsCombinations, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input30", "Text", "Controls"), isCheckedInput[i++]));
 
-            List<FooViewModel> analisi = rootInput.Children[0].Children[5].Children;
-            analisi.Add(new FooViewModel(ReportTableEnum.AnalysisDefinition, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input31", "Text", "Controls"), isCheckedInput[i++]));
-            analisi.Add(new FooViewModel(ReportTableEnum.ModelJoint, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input32", "Text", "Controls"), isCheckedInput[i++]));
-            analisi.Add(new FooViewModel(ReportTableEnum.SolverParameters, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input33", "Text", "Controls"), isCheckedInput[i++]));
+            List<ReportTreeItem> analisi = rootInput.Children[0].Children[5].Children;
+            analisi.Add(new ReportTreeItem(ReportTableEnum.AnalysisDefinition, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input31", "Text", "Controls"), isCheckedInput[i++]));
+            analisi.Add(new ReportTreeItem(ReportTableEnum.ModelJoint, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input32", "Text", "Controls"), isCheckedInput[i++]));
+            analisi.Add(new ReportTreeItem(ReportTableEnum.SolverParameters, true, LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Input33", "Text", "Controls"), isCheckedInput[i++]));
             #endregion
 
             #region VedoOUTPUT
 
             i = 0;
-            rootOutput = new FooViewModel("Tabulati di Output") { IsInitiallySelected = true };
-            rootOutput.Children.Add(new FooViewModel(ReportTableEnum.Output, true, LanguageManager.Language.GetFromDictionary("frmTab", "Tabulatidioutput", "Text", "Controls"), isCheckedOutput[i++]) { Children = {
-                        new FooViewModel(ReportTableEnum.INDEXOUT, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2500", "Text", "Messages"),isCheckedOutput[i++]),
-                        new FooViewModel(ReportTableEnum.STRUCTURE, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output0", "Text", "Controls"),isCheckedOutput[i++]),
-                        new FooViewModel(ReportTableEnum.NODES, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output1", "Text", "Controls"),isCheckedOutput[i++]),
-                        new FooViewModel(ReportTableEnum.QUADS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output2", "Text", "Controls"),isCheckedOutput[i++]),
-                        new FooViewModel(ReportTableEnum.VERTEX, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output3", "Text", "Controls"),false ),
-                        new FooViewModel(ReportTableEnum.BEAMS, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg107", "Text", "Messages"),false ),
-                        new FooViewModel(ReportTableEnum.FIBERS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output6b", "Text", "Controls"),isCheckedOutput[i++] ),
-                        new FooViewModel(ReportTableEnum.TRUSS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output4", "Text", "Controls"),isCheckedOutput[i++]),
-                        new FooViewModel(ReportTableEnum.RESTRAINTS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output5", "Text", "Controls"),isCheckedOutput[i++]),
-                        new FooViewModel(ReportTableEnum.INTERFACES, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output6", "Text", "Controls"),false ),
+            rootOutput = new ReportTreeItem("Tabulati di Output") { IsInitiallySelected = true };
+            rootOutput.Children.Add(new ReportTreeItem(ReportTableEnum.Output, true, LanguageManager.Language.GetFromDictionary("frmTab", "Tabulatidioutput", "Text", "Controls"), isCheckedOutput[i++]) { Children = {
+                        new ReportTreeItem(ReportTableEnum.INDEXOUT, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg2500", "Text", "Messages"),isCheckedOutput[i++]),
+                        new ReportTreeItem(ReportTableEnum.STRUCTURE, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output0", "Text", "Controls"),isCheckedOutput[i++]),
+                        new ReportTreeItem(ReportTableEnum.NODES, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output1", "Text", "Controls"),isCheckedOutput[i++]),
+                        new ReportTreeItem(ReportTableEnum.QUADS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output2", "Text", "Controls"),isCheckedOutput[i++]),
+                        new ReportTreeItem(ReportTableEnum.VERTEX, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output3", "Text", "Controls"),false ),
+                        new ReportTreeItem(ReportTableEnum.BEAMS, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg107", "Text", "Messages"),false ),
+                        new ReportTreeItem(ReportTableEnum.FIBERS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output6b", "Text", "Controls"),isCheckedOutput[i++] ),
+                        new ReportTreeItem(ReportTableEnum.TRUSS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output4", "Text", "Controls"),isCheckedOutput[i++]),
+                        new ReportTreeItem(ReportTableEnum.RESTRAINTS, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output5", "Text", "Controls"),isCheckedOutput[i++]),
+                        new ReportTreeItem(ReportTableEnum.INTERFACES, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output6", "Text", "Controls"),false ),
                     } });
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.STRUCTURE).Children.Add(new FooViewModel(ReportTableEnum.PushOver, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output7", "Text", "Controls"),isCheckedOutput[i++] ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.STRUCTURE).Children.Add(new ReportTreeItem(ReportTableEnum.PushOver, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output7", "Text", "Controls"),isCheckedOutput[i++] ));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.STRUCTURE).Children.Add(new FooViewModel(ReportTableEnum.ModalResponse, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output8", "Text", "Controls"),false ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.STRUCTURE).Children.Add(new ReportTreeItem(ReportTableEnum.ModalResponse, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output8", "Text", "Controls"),false ));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.NODES).Children.Add(new FooViewModel(ReportTableEnum.NodeDispl, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output9", "Text", "Controls"),isCheckedOutput[i++] ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.NODES).Children.Add(new ReportTreeItem(ReportTableEnum.NodeDispl, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output9", "Text", "Controls"),isCheckedOutput[i++] ));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new FooViewModel(ReportTableEnum.QuadGdispl, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output10", "Text", "Controls"),isCheckedOutput[i++] ));
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new FooViewModel(ReportTableEnum.QuadNodeDispl, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output11", "Text", "Controls"),isCheckedOutput[i++]));
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new FooViewModel(ReportTableEnum.QuadStressEdges, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output12", "Text", "Controls"),isCheckedOutput[i++]));
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new FooViewModel(ReportTableEnum.QuadShear, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output13", "Text", "Controls"),isCheckedOutput[i++]));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new ReportTreeItem(ReportTableEnum.QuadGdispl, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output10", "Text", "Controls"),isCheckedOutput[i++] ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new ReportTreeItem(ReportTableEnum.QuadNodeDispl, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output11", "Text", "Controls"),isCheckedOutput[i++]));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new ReportTreeItem(ReportTableEnum.QuadStressEdges, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output12", "Text", "Controls"),isCheckedOutput[i++]));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.QUADS).Children.Add(new ReportTreeItem(ReportTableEnum.QuadShear, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output13", "Text", "Controls"),isCheckedOutput[i++]));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.VERTEX).Children.Add(new FooViewModel(ReportTableEnum.VertexGdispl, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output14", "Text", "Controls"),false ));
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.VERTEX).Children.Add(new FooViewModel(ReportTableEnum.VertexNodeDispl, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output15", "Text", "Controls"),false));
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.VERTEX).Children.Add(new FooViewModel(ReportTableEnum.VertexStressEdges, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output16", "Text", "Controls"),false));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.VERTEX).Children.Add(new ReportTreeItem(ReportTableEnum.VertexGdispl, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output14", "Text", "Controls"),false ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.VERTEX).Children.Add(new ReportTreeItem(ReportTableEnum.VertexNodeDispl, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output15", "Text", "Controls"),false));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.VERTEX).Children.Add(new ReportTreeItem(ReportTableEnum.VertexStressEdges, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output16", "Text", "Controls"),false));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.BEAMS).Children.Add(new FooViewModel(ReportTableEnum.DispAndForceNodeBeams, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg106", "Text", "Messages"),false ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.BEAMS).Children.Add(new ReportTreeItem(ReportTableEnum.DispAndForceNodeBeams, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Msg106", "Text", "Messages"),false ));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.FIBERS).Children.Add(new FooViewModel(ReportTableEnum.FiberStress, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output20", "Text", "Controls"),
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.FIBERS).Children.Add(new ReportTreeItem(ReportTableEnum.FiberStress, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output20", "Text", "Controls"),
                     isCheckedOutput[i++]));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.TRUSS).Children.Add(new FooViewModel(ReportTableEnum.TrussResponce, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output17", "Text", "Controls"),
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.TRUSS).Children.Add(new ReportTreeItem(ReportTableEnum.TrussResponce, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output17", "Text", "Controls"),
                     isCheckedOutput[i++]));
 
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.RESTRAINTS).Children.Add(new FooViewModel(ReportTableEnum.RestraintStress, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output18", "Text", "Controls"),
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.RESTRAINTS).Children.Add(new ReportTreeItem(ReportTableEnum.RestraintStress, true,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output18", "Text", "Controls"),
                     isCheckedOutput[i++]));
-            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.INTERFACES).Children.Add(new FooViewModel(ReportTableEnum.InterfaceStress, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output19", "Text", "Controls"),false ));
+            rootOutput.Children[0].Children.Find(x => x.ReportTable == ReportTableEnum.INTERFACES).Children.Add(new ReportTreeItem(ReportTableEnum.InterfaceStress, false,LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_Output19", "Text", "Controls"),false ));
             #endregion
 
 
@@ -457,7 +457,7 @@ namespace ReportLibrary2
             treeViewAnalysis.Nodes.Add(LanguageManager.Language.GetFromDictionary("frmTab", "treeViewAnalysis", "Text", "Controls"));
             treeViewAnalysis.Enabled = false;
         }
-        private void AddNodeToTreeView(ref FooViewModel _root, TreeView _treeview)
+        private void AddNodeToTreeView(ref ReportTreeItem _root, TreeView _treeview)
         {
             foreach (var _child in _root.Children)
             {
@@ -470,7 +470,7 @@ namespace ReportLibrary2
                 }
             }
         }
-        private void AddSubNodeToTreeView(FooViewModel _root, TreeNode _treenode)
+        private void AddSubNodeToTreeView(ReportTreeItem _root, TreeNode _treenode)
         {
             foreach (var _child in _root.Children)
             {
@@ -594,7 +594,7 @@ namespace ReportLibrary2
         /// false, which blocks the export and picks the "select an analysis" warning instead of the
         /// table warning.
         /// </summary>
-        private void EsportaTabulati(FooViewModel root, string filename, ReportTableEnum ReportTableType, bool OneFileForAnStep = false)
+        private void EsportaTabulati(ReportTreeItem root, string filename, ReportTableEnum ReportTableType, bool OneFileForAnStep = false)
         {
             List<ReportTableEnum> tabsSelected = new List<ReportTableEnum>();
             List<ReportTableEnum> tabsNotSelected = new List<ReportTableEnum>();
@@ -635,7 +635,7 @@ namespace ReportLibrary2
         /// Recurses through every level. Items with the default ReportTable, such as the unnamed
         /// roots, are never collected, but their children are still visited.
         /// </summary>
-        private void GetTabs(List<FooViewModel> Children, ref List<ReportTableEnum> tabsSelected, ref List<ReportTableEnum> tabsNotSelected)
+        private void GetTabs(List<ReportTreeItem> Children, ref List<ReportTableEnum> tabsSelected, ref List<ReportTableEnum> tabsNotSelected)
         {
             for (int i = 0; i < Children.Count; i++)
             {
@@ -663,9 +663,9 @@ namespace ReportLibrary2
         /// is chosen. This holds even when the root itself is partly checked and so was not
         /// collected.
         /// </summary>
-        private void GetTabsInputAndOutput(FooViewModel root, ref List<ReportTableEnum> tabsSelected, ref List<ReportTableEnum> tabsNotSelected, ReportTableEnum ReportTableType)
+        private void GetTabsInputAndOutput(ReportTreeItem root, ref List<ReportTableEnum> tabsSelected, ref List<ReportTableEnum> tabsNotSelected, ReportTableEnum ReportTableType)
         {
-            List<FooViewModel> children = root.Children;
+            List<ReportTreeItem> children = root.Children;
             for (int i = 0; i < children.Count; i++)
             {
                 var c = children[i];
@@ -1359,14 +1359,14 @@ namespace ReportLibrary2
         #region CheckedTab
 
         /// <summary>
-        /// Keeps the FooViewModel's IsChecked in step with the tree node, because export reads the
+        /// Keeps the ReportTreeItem's IsChecked in step with the tree node, because export reads the
         /// view models through GetTabs and GetTabsInputAndOutput and not the TreeNodes. The title
         /// is refreshed so the checked-table count stays current.
         /// </summary>
         private void treeView_AfterCheck(object sender, TreeViewEventArgs e)
         {
             if (_suspendEvents) return;
-            ((FooViewModel)e.Node.Tag).IsChecked = e.Node.Checked;
+            ((ReportTreeItem)e.Node.Tag).IsChecked = e.Node.Checked;
             AfterCheck(e);
             SetTitle(e.Node.TreeView);
         }
@@ -1381,7 +1381,7 @@ namespace ReportLibrary2
             if (s == "")
                 return;
             _treeview.Nodes[0].Text = LanguageManager.Language.GetFromDictionary("frmTab", s, "Text", "Controls")
-                                        + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_tabchecked", "Text", "Controls") + GetNumCheckedTabs((FooViewModel)_treeview.Nodes[0].Tag).ToString() + ")";
+                                        + LanguageManager.Language.GetFromDictionary("frmTab", "frmTab_tabchecked", "Text", "Controls") + GetNumCheckedTabs((ReportTreeItem)_treeview.Nodes[0].Tag).ToString() + ")";
         }
         /// <summary>
         /// Cancelling selection keeps clicks as check toggles only, with no highlighted node.
@@ -1437,13 +1437,13 @@ namespace ReportLibrary2
         private void treeViewInput_AfterCheck(object sender, TreeViewEventArgs e)
         {
             if (_suspendEvents) return;
-            ((FooViewModel)e.Node.Tag).IsChecked = e.Node.Checked;
+            ((ReportTreeItem)e.Node.Tag).IsChecked = e.Node.Checked;
             AfterCheck(e);
         }
         private void treeViewOutput_AfterCheck(object sender, TreeViewEventArgs e)
         {
             if (_suspendEvents) return;
-            ((FooViewModel)e.Node.Tag).IsChecked = e.Node.Checked;
+            ((ReportTreeItem)e.Node.Tag).IsChecked = e.Node.Checked;
             AfterCheck(e);
         }
 
@@ -1554,10 +1554,10 @@ namespace ReportLibrary2
         /// Counts checked leaf tables only. Category nodes with children add their children's
         /// count, and disabled items are ignored.
         /// </summary>
-        private int GetNumCheckedTabs(FooViewModel root)
+        private int GetNumCheckedTabs(ReportTreeItem root)
         {
             int checkedCount = 0;
-            List<FooViewModel> children = root.Children;
+            List<ReportTreeItem> children = root.Children;
             for (int i = 0; i < children.Count; i++)
             {
                 var c = children[i];

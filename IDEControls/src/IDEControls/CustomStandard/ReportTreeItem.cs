@@ -8,32 +8,32 @@ namespace IDEcontrols.CustomStandard
     /// This type exposes properties that facilitate data binding
     /// to a CheckBox's properties in an ItemsControl.
     /// </summary>
-    public class FooViewModel : INotifyPropertyChanged
+    public class ReportTreeItem : INotifyPropertyChanged
     {
         /// <summary>
         /// Builds a one-node tree. Initialize must run after Children are filled so that each child
         /// knows its parent.
         /// </summary>
-        public static List<FooViewModel> CreateFoos()
+        public static List<ReportTreeItem> CreateTree()
         {
-            var root = new FooViewModel("Root")
+            var root = new ReportTreeItem("Root")
             {
                 IsInitiallySelected = false
             };
             root.Initialize();
             
-            return new List<FooViewModel> { root };
+            return new List<ReportTreeItem> { root };
         }
 
         #region Data
         bool _isEnabled = true;
         bool? _isChecked = false;
-        FooViewModel _parent;
+        ReportTreeItem _parent;
 
-        public FooViewModel(String name, bool isEnabled = true)
+        public ReportTreeItem(String name, bool isEnabled = true)
         {
             this.Name = name;
-            this.Children = new List<FooViewModel>();
+            this.Children = new List<ReportTreeItem>();
 
             this.ReportTable = UtilityLibrary.Tipi.ReportTableEnum.None;
 
@@ -42,10 +42,10 @@ namespace IDEcontrols.CustomStandard
 
         }
 
-        public FooViewModel(UtilityLibrary.Tipi.ReportTableEnum ReportTable, bool isEnabled = true)
+        public ReportTreeItem(UtilityLibrary.Tipi.ReportTableEnum ReportTable, bool isEnabled = true)
         {
             this.Name = UtilityLibrary.CustomConverter.GetReportSheetName(ReportTable);
-            this.Children = new List<FooViewModel>();
+            this.Children = new List<ReportTreeItem>();
 
             this.ReportTable = ReportTable;
 
@@ -58,7 +58,7 @@ namespace IDEcontrols.CustomStandard
         /// </summary>
         public void Initialize()
         {
-            foreach (FooViewModel child in this.Children)
+            foreach (ReportTreeItem child in this.Children)
             {
                 child._parent = this;
                 child.Initialize();
@@ -67,7 +67,7 @@ namespace IDEcontrols.CustomStandard
         #endregion // Data
 
         #region Properties
-        public List<FooViewModel> Children { get; set; }
+        public List<ReportTreeItem> Children { get; set; }
 
         public bool IsInitiallySelected { get; set; }
 

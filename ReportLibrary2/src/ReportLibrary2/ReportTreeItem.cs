@@ -9,16 +9,16 @@ namespace ReportLibrary2
     /// its caption, whether it may be chosen and whether it is ticked. Ticking a node ticks its
     /// children; the parent shows the common state of its children, or null when they differ.
     /// </summary>
-    public class FooViewModel : INotifyPropertyChanged
+    public class ReportTreeItem : INotifyPropertyChanged
     {
         bool _isEnabled = true;
         bool? _isChecked = false;
-        FooViewModel _parent;
+        ReportTreeItem _parent;
 
-        public FooViewModel(String name, bool isEnabled = true)
+        public ReportTreeItem(String name, bool isEnabled = true)
         {
             this.Name = name;
-            this.Children = new List<FooViewModel>();
+            this.Children = new List<ReportTreeItem>();
             this.ReportTable = ReportTableEnum.None;
             IsEnabled = isEnabled;
         }
@@ -27,10 +27,10 @@ namespace ReportLibrary2
         /// The initial tick is stored as given, without reaching parent or children: the tree is
         /// linked later by Initialize.
         /// </summary>
-        public FooViewModel(ReportTableEnum reportTable, bool isEnabled, String name, bool? isChecked = false)
+        public ReportTreeItem(ReportTableEnum reportTable, bool isEnabled, String name, bool? isChecked = false)
         {
             this.Name = name;
-            this.Children = new List<FooViewModel>();
+            this.Children = new List<ReportTreeItem>();
             this.ReportTable = reportTable;
             IsEnabled = isEnabled;
             _isChecked = isChecked;
@@ -41,14 +41,14 @@ namespace ReportLibrary2
         /// </summary>
         public void Initialize()
         {
-            foreach (FooViewModel child in this.Children)
+            foreach (ReportTreeItem child in this.Children)
             {
                 child._parent = this;
                 child.Initialize();
             }
         }
 
-        public List<FooViewModel> Children { get; set; }
+        public List<ReportTreeItem> Children { get; set; }
 
         public bool IsInitiallySelected { get; set; }
 
@@ -56,7 +56,7 @@ namespace ReportLibrary2
 
         public ReportTableEnum ReportTable { get; set; }
 
-        public FooViewModel Parent => _parent;
+        public ReportTreeItem Parent => _parent;
 
         public bool IsEnabled
         {
