@@ -107,10 +107,10 @@ namespace TeltaZo
         public static GenericPolyg3D operator &(GenericPolyg3D gp1, GenericPolyg3D gp2)
         {
             ClipperLib.Clipper clpr = Plot2014.ConfigSettings.ProcessPane(0);
-            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.ba, ClipperLib.PolyType.ptSubject, true);
-            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.childId, ClipperLib.PolyType.ptSubject, true);
-            bool ok3 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.ba, ClipperLib.PolyType.ptClip, true);
-            bool ok4 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.childId, ClipperLib.PolyType.ptClip, true);
+            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.Outlines, ClipperLib.PolyType.ptSubject, true);
+            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.Holes, ClipperLib.PolyType.ptSubject, true);
+            bool ok3 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.Outlines, ClipperLib.PolyType.ptClip, true);
+            bool ok4 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.Holes, ClipperLib.PolyType.ptClip, true);
             System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> solution = Plot2014.ConfigTable.ProcessPane();
             System.Collections.Generic.List<bool> isolatedPolygons = Plot2014.NetworkScope.ProcessPane();
             // The success flag is not checked; on failure the result is built from whatever the
@@ -132,8 +132,8 @@ namespace TeltaZo
         public static GenericPolyg3D operator |(GenericPolyg3D gp1, GenericPolyg3D gp2)
         {
             ClipperLib.Clipper clpr = Plot2014.ConfigSettings.ProcessPane(0);
-            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.ba, ClipperLib.PolyType.ptSubject, true);
-            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.ba, ClipperLib.PolyType.ptClip, true);
+            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.Outlines, ClipperLib.PolyType.ptSubject, true);
+            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.Outlines, ClipperLib.PolyType.ptClip, true);
             System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> solution = Plot2014.ConfigTable.ProcessPane();
             System.Collections.Generic.List<bool> isolatedPolygons = Plot2014.NetworkScope.ProcessPane();
             bool succeeded = Plot2014.ClientToken.ProcessPane(clpr, ClipperLib.ClipType.ctUnion, solution, ClipperLib.PolyFillType.pftNonZero, isolatedPolygons);
@@ -151,8 +151,8 @@ namespace TeltaZo
         public static GenericPolyg3D operator ^(GenericPolyg3D gp1, GenericPolyg3D gp2)
         {
             ClipperLib.Clipper clpr = Plot2014.ConfigSettings.ProcessPane(0);
-            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.ba, ClipperLib.PolyType.ptSubject, true);
-            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.ba, ClipperLib.PolyType.ptClip, true);
+            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.Outlines, ClipperLib.PolyType.ptSubject, true);
+            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.Outlines, ClipperLib.PolyType.ptClip, true);
             System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> solution = Plot2014.ConfigTable.ProcessPane();
             System.Collections.Generic.List<bool> isolatedPolygons = Plot2014.NetworkScope.ProcessPane();
             bool succeeded = Plot2014.ClientToken.ProcessPane(clpr, ClipperLib.ClipType.ctXor, solution, ClipperLib.PolyFillType.pftNonZero, isolatedPolygons);
@@ -180,9 +180,9 @@ namespace TeltaZo
         public static GenericPolyg3D operator -(GenericPolyg3D gp1, GenericPolyg3D gp2)
         {
             ClipperLib.Clipper clpr = Plot2014.ConfigSettings.ProcessPane(0);
-            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.ba, ClipperLib.PolyType.ptSubject, true);
-            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.childId, ClipperLib.PolyType.ptClip, true);
-            bool ok3 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.ba, ClipperLib.PolyType.ptClip, true);
+            bool ok1 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.Outlines, ClipperLib.PolyType.ptSubject, true);
+            bool ok2 = Plot2014.QueueInvoker.ProcessPane(clpr, gp1.polyg2d.Holes, ClipperLib.PolyType.ptClip, true);
+            bool ok3 = Plot2014.QueueInvoker.ProcessPane(clpr, gp2.polyg2d.Outlines, ClipperLib.PolyType.ptClip, true);
             System.Collections.Generic.List<System.Collections.Generic.List<ClipperLib.IntPoint>> solution = Plot2014.ConfigTable.ProcessPane();
             System.Collections.Generic.List<bool> isolatedPolygons = Plot2014.NetworkScope.ProcessPane();
             bool succeeded = Plot2014.ClientToken.ProcessPane(clpr, ClipperLib.ClipType.ctDifference, solution, ClipperLib.PolyFillType.pftNonZero, isolatedPolygons);

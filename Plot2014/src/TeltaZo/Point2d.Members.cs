@@ -56,9 +56,9 @@ namespace TeltaZo
 
     public partial class GenericPolyg
     {
-        /// <summary>Outlines and holes under the names GenericPolyg3D uses.</summary>
-        internal List<List<IntPoint>> ba { get => outlines; set => outlines = value; }
-        internal List<List<IntPoint>> childId { get => holes; set => holes = value; }
+        /// <summary>Outlines and holes, for GenericPolyg3D.</summary>
+        internal List<List<IntPoint>> Outlines { get => outlines; set => outlines = value; }
+        internal List<List<IntPoint>> Holes { get => holes; set => holes = value; }
         public void Triangulate(out List<Point2d> vVertices, out List<Three<int>> vTriangles) => GetTriangles(out vVertices, out vTriangles);
     }
 
