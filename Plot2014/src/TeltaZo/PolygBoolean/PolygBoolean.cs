@@ -73,28 +73,28 @@ namespace TeltaZo.PolygBoolean
                 // as separate polygons, in dictionary order.
                 while (context.edges.Count > 0)
                 {
-                    var startair = context.edges.Values.First();
-                    RemoveEdge(startair.v1, startair.v2, ref context);
+                    var startEdge = context.edges.Values.First();
+                    RemoveEdge(startEdge.v1, startEdge.v2, ref context);
                     var onepolyg = new Polyg2d();
-                    onepolyg.add(vertices[startair.v1]);
-                    onepolyg.add(vertices[startair.v2]);
-                    var keyStart = startair.v1;
-                    var key = startair.v2;
+                    onepolyg.add(vertices[startEdge.v1]);
+                    onepolyg.add(vertices[startEdge.v2]);
+                    var keyStart = startEdge.v1;
+                    var key = startEdge.v2;
                     // Each step takes the first remaining neighbour and removes that edge, so no
                     // boundary edge is walked twice. A dead end before reaching the start throws.
                     while (key != keyStart)
                     {
                         var next = context.links[key];
                         if (next.Count == 0) throw new Exception("BOOLEAN OPERATION ERROR ECR8");
-                        var keych = next[0];
+                        var nextKey = next[0];
                         // The start vertex is already in the polygon; close(true) closes it
                         // instead of repeating it.
-                        if (keych != keyStart)
+                        if (nextKey != keyStart)
                         {
-                            onepolyg.add(vertices[keych]);
+                            onepolyg.add(vertices[nextKey]);
                         }
-                        RemoveEdge(key, keych, ref context);
-                        key = keych;
+                        RemoveEdge(key, nextKey, ref context);
+                        key = nextKey;
                     }
                     onepolyg.close(true);
                     onepolyg.simplify(false, 1e-8);
@@ -164,9 +164,9 @@ namespace TeltaZo.PolygBoolean
 
         void Build()
         {
-            MeshInput a = default(MeshInput);
+            MeshInput meshInput = default(MeshInput);
 
-            var polys = new RegionIntersecter(true, AssistantEventArgs.generatorDisposed);
+            var intersecter = new RegionIntersecter(true, AssistantEventArgs.generatorDisposed);
             foreach (var operand in op.Operands)
             {
                 foreach (var polyg in operand._polygons)
@@ -176,34 +176,34 @@ namespace TeltaZo.PolygBoolean
                     {
                         region.Add(new PolyBoolCS.Point(pt.x, pt.y));
                     }
-                    polys.AddRegion(region);
+                    intersecter.AddRegion(region);
                 }
             }
 
-            var gg = polys.Calculate(false);
+            var segments = intersecter.Calculate(false);
 
             // An empty result leaves vertices and triangles null.
-            if (gg.Count == 0) return;
+            if (segments.Count == 0) return;
 
-            a.input = new InputGeometry();
-            a.points = new List<Point2d>();
-            foreach (Segment seg in gg) {
+            meshInput.input = new InputGeometry();
+            meshInput.points = new List<Point2d>();
+            foreach (Segment seg in segments) {
                 var s = seg.start;
                 var t = seg.end;
-                var r1 = AddPoint(s.x, s.y, ref a);
-                var r2 = AddPoint(t.x, t.y, ref a);
-                a.input.AddSegment(r1, r2);
+                var r1 = AddPoint(s.x, s.y, ref meshInput);
+                var r2 = AddPoint(t.x, t.y, ref meshInput);
+                meshInput.input.AddSegment(r1, r2);
             }
 
             var mesh = new TriangleNet.Mesh();
-            mesh.Triangulate(a.input);
+            mesh.Triangulate(meshInput.input);
             vertices = new List<Point2d>();
             triangles = new List<Three<int>>();
 
             // Triangle corners P0..P2 index this list, so it is filled in mesh vertex order.
-            foreach (TriangleNet.Data.Vertex vat in mesh.Vertices)
+            foreach (TriangleNet.Data.Vertex vertex in mesh.Vertices)
             {
-                vertices.Add(new Point2d(vat.X, vat.Y));
+                vertices.Add(new Point2d(vertex.X, vertex.Y));
             }
 
             foreach (TriangleNet.Data.Triangle tri in mesh.Triangles)
