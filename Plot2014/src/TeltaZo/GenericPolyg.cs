@@ -140,13 +140,13 @@ namespace TeltaZo {
     /// </summary>
     public static GenericPolyg operator &( GenericPolyg gp1, GenericPolyg gp2 ) {
       Clipper c = new Clipper( 0 );
-      bool @as = c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
-      bool d = c.AddPaths( gp1.holes, PolyType.ptSubject, true );
-      bool g = c.AddPaths( gp2.outlines, PolyType.ptClip, true );
-      bool h = c.AddPaths( gp2.holes, PolyType.ptClip, true );
+      c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
+      c.AddPaths( gp1.holes, PolyType.ptSubject, true );
+      c.AddPaths( gp2.outlines, PolyType.ptClip, true );
+      c.AddPaths( gp2.holes, PolyType.ptClip, true );
       List<List<IntPoint>> paths = new List<List<IntPoint>>();
       List<bool> isHole = new List<bool>();
-      bool l = c.Execute( ClipType.ctIntersection,
+      c.Execute( ClipType.ctIntersection,
       paths, PolyFillType.pftNonZero, isHole );
       return new GenericPolyg( paths, isHole );
     }
@@ -156,22 +156,22 @@ namespace TeltaZo {
     /// </summary>
     public static GenericPolyg operator |( GenericPolyg gp1, GenericPolyg gp2 ) {
       Clipper c = new Clipper( 0 );
-      bool @as = c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
-      bool g = c.AddPaths( gp2.outlines, PolyType.ptClip, true );
+      c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
+      c.AddPaths( gp2.outlines, PolyType.ptClip, true );
       List<List<IntPoint>> paths = new List<List<IntPoint>>();
       List<bool> isHole = new List<bool>();
-      bool h = c.Execute( ClipType.ctUnion,
+      c.Execute( ClipType.ctUnion,
       paths, PolyFillType.pftNonZero, isHole );
       return new GenericPolyg( paths, isHole );
     }
 
     public static GenericPolyg operator ^( GenericPolyg gp1, GenericPolyg gp2 ) {
       Clipper c = new Clipper( 0 );
-      bool @as = c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
-      bool g = c.AddPaths( gp2.outlines, PolyType.ptClip, true );
+      c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
+      c.AddPaths( gp2.outlines, PolyType.ptClip, true );
       List<List<IntPoint>> paths = new List<List<IntPoint>>();
       List<bool> isHole = new List<bool>();
-      bool h = c.Execute( ClipType.ctXor,
+      c.Execute( ClipType.ctXor,
       paths, PolyFillType.pftNonZero, isHole );
       return new GenericPolyg( paths, isHole );
     }
@@ -186,12 +186,12 @@ namespace TeltaZo {
     /// </summary>
     public static GenericPolyg operator -( GenericPolyg gp1, GenericPolyg gp2 ) {
       Clipper c = new Clipper( 0 );
-      bool @as = c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
-      bool d = c.AddPaths( gp1.holes, PolyType.ptClip, true );
-      bool g = c.AddPaths( gp2.outlines, PolyType.ptClip, true );
+      c.AddPaths( gp1.outlines, PolyType.ptSubject, true );
+      c.AddPaths( gp1.holes, PolyType.ptClip, true );
+      c.AddPaths( gp2.outlines, PolyType.ptClip, true );
       List<List<IntPoint>> paths = new List<List<IntPoint>>();
       List<bool> isHole = new List<bool>();
-      bool h = c.Execute( ClipType.ctDifference,
+      c.Execute( ClipType.ctDifference,
       paths, PolyFillType.pftNonZero, isHole );
       return new GenericPolyg( paths, isHole );
     }
@@ -246,8 +246,8 @@ namespace TeltaZo {
       TriangleNet.Mesh mesh = new TriangleNet.Mesh();
       TriangleNet.Geometry.InputGeometry geom = new TriangleNet.Geometry.InputGeometry();
 
-      // Keep track of actual polygs
-      List<Polyg2d> actPolygs = new List<Polyg2d>();
+      // Keep track of the holes
+      List<Polyg2d> holePolygs = new List<Polyg2d>();
 
       // First, polygon vertices
       int vc = 0;
@@ -270,7 +270,7 @@ namespace TeltaZo {
           polyg.Add(
           pol.x, pol.y );
         }
-        actPolygs.Add( polyg );
+        holePolygs.Add( polyg );
       }
 
       // Outline segments
@@ -310,7 +310,7 @@ namespace TeltaZo {
         bool contained = false;
         // A triangle is dropped when its barycentre lies inside any hole; holes were added only as
         // points, not segments, so this test is what removes the triangles covering them.
-        foreach( Polyg2d w in actPolygs )
+        foreach( Polyg2d w in holePolygs )
           if( justCreated.barycenter.IsInside( w ) ) {
             contained = true;
             break;
@@ -345,12 +345,12 @@ namespace TeltaZo {
         tvt.v1, i2 = tvt.v2, i3 = tvt.v3 } );
 
       // Convert triangles to quads and return the new result
-      QuadConverter pp = new QuadConverter(tvVertices, ptris, forceQuad);
-      vVertices = pp.vertices.ToList();
+      QuadConverter converter = new QuadConverter(tvVertices, ptris, forceQuad);
+      vVertices = converter.vertices.ToList();
       vQuads = new List<Quad<int>>();
-      foreach( var cs in pp.quads ) {
-        vQuads.Add( new Quad<int>() { v1 = cs.i1,
-        v2 = cs.i2, v3 = cs.i3, v4 = cs.i4 } );
+      foreach( var quad in converter.quads ) {
+        vQuads.Add( new Quad<int>() { v1 = quad.i1,
+        v2 = quad.i2, v3 = quad.i3, v4 = quad.i4 } );
       }
     }
     #endregion
@@ -441,7 +441,7 @@ namespace TeltaZo {
 
       // Wrapping the list in a struct lets the recursive Subdivide take it by ref without copying
       // it per call.
-      var ctorProps = new FixedPointsData() { points = fixedPoints };
+      var fixedPointsData = new FixedPointsData() { points = fixedPoints };
 
       // Get the bounding rectangle
       DRect bb = bounds;
@@ -484,9 +484,9 @@ namespace TeltaZo {
           List<bool> isHole = new List<bool>();
           // Only outlines are clipped against the cell, so holes are not subtracted from this grid
           // triangulation.
-          bool @as = c.AddPaths( outlines, PolyType.ptSubject, true );
-          bool d = c.AddPath( p, PolyType.ptClip, true );
-          bool g = c.Execute( ClipType.ctIntersection,
+          c.AddPaths( outlines, PolyType.ptSubject, true );
+          c.AddPath( p, PolyType.ptClip, true );
+          c.Execute( ClipType.ctIntersection,
           paths, PolyFillType.pftNonZero, isHole );
 
           // New polyg is inside the clipping polyg
@@ -546,41 +546,38 @@ namespace TeltaZo {
         }  // y loop
       }  // x loop
 
-      SubdivisionData servProps = new SubdivisionData();
+      SubdivisionData subdivisionData = new SubdivisionData();
       // Subdivision runs only for a non-empty fixed-point list; otherwise the plain grid
       // triangulation is returned.
-      if( ctorProps.points != null ) {
-        if( ctorProps.points.Count > 0 ) {
+      if( fixedPointsData.points != null ) {
+        if( fixedPointsData.points.Count > 0 ) {
           // The vertex list is shared, not copied, so fixed points appended during subdivision
           // land in vVertices too.
-          servProps.vertices = vVertices;
-          servProps.triangles = new List<Three<int>>();
+          subdivisionData.vertices = vVertices;
+          subdivisionData.triangles = new List<Three<int>>();
 
           // Consider the set of fixed points, being careful about repetitions
           foreach( Three<int> tri in vTriangles ) {
-            int t1 = tri.v1;
-            int t2 = tri.v2;
-            int t3 =  tri.v3;
             // Add new triangulation
-            Subdivide( t1, t2, t3, ref ctorProps, ref servProps );
+            Subdivide( tri.v1, tri.v2, tri.v3, ref fixedPointsData, ref subdivisionData );
           }
 
           // New vertex and triangle lists
-          vVertices = servProps.vertices;
-          vTriangles = servProps.triangles;
+          vVertices = subdivisionData.vertices;
+          vTriangles = subdivisionData.triangles;
         }
       }  // Check valid fixed points set
     }
 
     // Perform homogeneous subdivision over a given triangle
     private static void Subdivide( int i1,
-    int i2, int i3, ref FixedPointsData ctorProps,
-    ref SubdivisionData servProps ) {
+    int i2, int i3, ref FixedPointsData fixedPointsData,
+    ref SubdivisionData subdivisionData ) {
 
       // Check if triangles are degenerated
-      Point2d p1 = new Point2d( servProps.vertices[i1] );
-      Point2d p2 = new Point2d( servProps.vertices[i2] );
-      Point2d p3 = new Point2d( servProps.vertices[i3] );
+      Point2d p1 = new Point2d( subdivisionData.vertices[i1] );
+      Point2d p2 = new Point2d( subdivisionData.vertices[i2] );
+      Point2d p3 = new Point2d( subdivisionData.vertices[i3] );
 
       // Twice the signed area of p1, p2, p3 (shoelace form); its sign depends on winding, hence
       // the absolute value below. Example: (0,0), (1,0), (0,1) gives 1.
@@ -596,7 +593,7 @@ namespace TeltaZo {
         return;
 
       // Check if there is an external fixed point in the triangle
-      foreach( Point2d p in ctorProps.points ) {
+      foreach( Point2d p in fixedPointsData.points ) {
 
         // If a point is equal to one of the vertices of the triangle
         // (or both) dont do anything
@@ -610,24 +607,23 @@ namespace TeltaZo {
                 // so a triangle holding several fixed points is split recursively until none lies
                 // strictly away from its corners.
                 int pind = AddUniqueVertex(p,
-                servProps.vertices );
+                subdivisionData.vertices );
                 Subdivide( pind, i1, i2,
-                ref ctorProps, ref servProps );
+                ref fixedPointsData, ref subdivisionData );
                 Subdivide( pind, i1, i3,
-                ref ctorProps, ref servProps );
-                Subdivide( pind, i2, i3, ref ctorProps,
-                ref servProps );
+                ref fixedPointsData, ref subdivisionData );
+                Subdivide( pind, i2, i3, ref fixedPointsData,
+                ref subdivisionData );
                 return;
               }
       }
 
       // If there is no external fixed point, then finish
-      List<Three<int>> tris = servProps.triangles;
       Three<int> toAdd = new Three<int>();
       toAdd.v1 = i1;
       toAdd.v2 = i2;
       toAdd.v3 = i3;
-      tris.Add( toAdd );
+      subdivisionData.triangles.Add( toAdd );
     }
 
     #endregion
