@@ -19,7 +19,7 @@ namespace TeltaZo
 
         public PolyTriangle(Polyg3d pol)
         {
-            this.vVertex = ReflectUti.Clone<Point3d>((List<Point3d>)pol);
+            this.vVertex = ReflectUti.Clone<Point3d>(pol);
             vTriangles = new List<ThreeInteger>();
             List<int> points = new List<int>();
             for (int i = 0; i < pol.Count; i++)
@@ -52,27 +52,27 @@ namespace TeltaZo
             // Tries each three consecutive vertices. The middle vertex is an ear when the
             // triangle's centroid lies inside the remaining polygon and no other remaining vertex
             // lies inside the triangle.
-            List<int> tind = new List<int> { 0, 0, 0 };
+            List<int> triangle = new List<int> { 0, 0, 0 };
             Point3d center = new Point3d();
             for (int i = 0; i < polIndex.Count; i++)
             {
                 int p1 = i;
                 int p2 = (i + 1) % polIndex.Count;
                 int p3 = (i + 2) % polIndex.Count;
-                tind[0] = polIndex[p1];
-                tind[1] = polIndex[p2];
-                tind[2] = polIndex[p3];
+                triangle[0] = polIndex[p1];
+                triangle[1] = polIndex[p2];
+                triangle[2] = polIndex[p3];
                 center.Set(0.0, 0.0, 0.0);
-                center = center.Add(vVertex[tind[0]]);
-                center = center.Add(vVertex[tind[1]]);
-                center = center.Add(vVertex[tind[2]]);
+                center = center.Add(vVertex[triangle[0]]);
+                center = center.Add(vVertex[triangle[1]]);
+                center = center.Add(vVertex[triangle[2]]);
                 center = center / 3.0;
                 if (this.IsInside(polIndex, center))
                 {
                     int j;
                     for (j = 0; j < polIndex.Count; j++)
                     {
-                        if (j != p1 && j != p2 && j != p3 && this.IsInside(tind, vVertex[polIndex[j]]))
+                        if (j != p1 && j != p2 && j != p3 && this.IsInside(triangle, vVertex[polIndex[j]]))
                         {
                             break;
                         }
@@ -116,10 +116,10 @@ namespace TeltaZo
 
         public PolyTriangle Copy()
         {
-            PolyTriangle newouter = new PolyTriangle();
-            newouter.vVertex = ReflectUti.Clone<Point3d>(vVertex);
-            newouter.vTriangles = ReflectUti.Clone<ThreeInteger>(vTriangles);
-            return newouter;
+            PolyTriangle copy = new PolyTriangle();
+            copy.vVertex = ReflectUti.Clone<Point3d>(vVertex);
+            copy.vTriangles = ReflectUti.Clone<ThreeInteger>(vTriangles);
+            return copy;
         }
 
         /// <summary>

@@ -62,11 +62,10 @@ namespace TeltaZo
             if (polygs1.Count == 0 || polyg2 == null)
                 return new List<Polyg2d>();
 
-            List<Polyg2d> polygs2 = polygs1;
             List<Polyg2d> polyg2s = new List<Polyg2d>();
             polyg2s.Add(polyg2);
 
-            return polygs2.And(polyg2s);
+            return polygs1.And(polyg2s);
         }
 
         /// <summary>
@@ -83,9 +82,9 @@ namespace TeltaZo
                 if (p == null || p.IsOpen)
                     throw new AreaNotClosedException();
 
-            PolyBool polygon = new PolyBool();
+            PolyBool polyBool = new PolyBool();
 
-            return ToPolyg2dList(polygon.Intersect(ToPolygon(polygs1), ToPolygon(polygs2)));
+            return ToPolyg2dList(polyBool.Intersect(ToPolygon(polygs1), ToPolygon(polygs2)));
         }
 
         public static List<Polyg2d> Or(this List<Polyg2d> polygs1, List<Polyg2d> polygs2)
@@ -98,9 +97,9 @@ namespace TeltaZo
                 if (p == null || p.IsOpen)
                     throw new AreaNotClosedException();
 
-            PolyBool polygon = new PolyBool();
+            PolyBool polyBool = new PolyBool();
 
-            return ToPolyg2dList(polygon.Union(ToPolygon(polygs1), ToPolygon(polygs2)));
+            return ToPolyg2dList(polyBool.Union(ToPolygon(polygs1), ToPolygon(polygs2)));
         }
 
         public static List<Polyg2d> Or(this List<Polyg2d> polygs1, Polyg2d polyg2)
@@ -109,11 +108,10 @@ namespace TeltaZo
             if (polyg2 == null)
                 return polygs1;
 
-            List<Polyg2d> polygs2 = polygs1;
             List<Polyg2d> polyg2s = new List<Polyg2d>();
             polyg2s.Add(polyg2);
 
-            return polygs2.Or(polyg2s);
+            return polygs1.Or(polyg2s);
         }
 
         /// <summary>
@@ -138,8 +136,8 @@ namespace TeltaZo
                 AddOuter(root.children[i], ref collector);
 
             List<Polyg2d> result = new List<Polyg2d>();
-            foreach (Region or in collector.regions)
-                result.Add(ToPolyg2d(or));
+            foreach (Region region in collector.regions)
+                result.Add(ToPolyg2d(region));
 
             return result;
         }
@@ -154,17 +152,17 @@ namespace TeltaZo
                 if (p == null || p.IsOpen)
                     throw new AreaNotClosedException();
 
-            PolyBool polygon = new PolyBool();
+            PolyBool polyBool = new PolyBool();
             Polygon region = polygs1.ToPolygon();
             foreach (Polyg2d temp in polygs2)
             {
                 // Subtracts one outline at a time, so a failure affects only that step. On any
                 // exception the outline is retried grown by 0.01 through Offset, which can remove
                 // slightly more area than was asked for.
-                try { region = polygon.Difference(region, temp.ToPolygon()); }
+                try { region = polyBool.Difference(region, temp.ToPolygon()); }
                 catch (Exception)
                 {
-                    region = polygon.Difference(region, temp.Offset(0.01, true).ToPolygon());
+                    region = polyBool.Difference(region, temp.Offset(0.01, true).ToPolygon());
                 }
             }
 
@@ -195,11 +193,10 @@ namespace TeltaZo
         {
             if (polyg2 == null)
                 return polygs1;
-            List<Polyg2d> polygs2_1 = polygs1;
             List<Polyg2d> polyg2s = new List<Polyg2d>();
             polyg2s.Add(polyg2);
             
-            return polygs2_1.Difference(polyg2s);
+            return polygs1.Difference(polyg2s);
         }
 
         /// <summary>
@@ -337,9 +334,9 @@ namespace TeltaZo
             // Tests only the midpoint of the first edge, so regions must not cross one another; a
             // region with fewer than two points would fail here, and BuildPolygs passes only
             // regions with three or more.
-            double num = (region[0].x + region[1].x) / 2.0;
-            double num2 = (region[0].y + region[1].y) / 2.0;
-            return new PolyBoolCS.Point(num, num2).IsInside(container);
+            double midX = (region[0].x + region[1].x) / 2.0;
+            double midY = (region[0].y + region[1].y) / 2.0;
+            return new PolyBoolCS.Point(midX, midY).IsInside(container);
         }
 
         private static RegionNode CreateNode(Region region)
@@ -358,32 +355,32 @@ namespace TeltaZo
         {
             for (int i = 0; i < parent.children.Count; i++)
             {
-                RegionNode result = parent.children[i];
-                if (IsRegionInside(region, result.region))
+                RegionNode child = parent.children[i];
+                if (IsRegionInside(region, child.region))
                 {
-                    InsertRegion(result, region);
+                    InsertRegion(child, region);
                     return;
                 }
             }
-            RegionNode result2 = CreateNode(region);
+            RegionNode node = CreateNode(region);
             for (int i = 0; i < parent.children.Count; i++)
             {
                 RegionNode child = parent.children[i];
                 if (IsRegionInside(child.region, region))
                 {
-                    result2.children.Add(child);
+                    node.children.Add(child);
                     parent.children.RemoveAt(i);
                     // Steps back after RemoveAt so the sibling that moved into slot i is still
                     // tested.
                     i--;
                 }
             }
-            parent.children.Add(result2);
+            parent.children.Add(node);
         }
 
         internal static Region CloseRegion(Region region, bool negative)
         {
-            double num = 0.0;
+            double shoelaceSum = 0.0;
             double x = region[region.Count - 1].x;
             double y = region[region.Count - 1].y;
             Region result = new Region();
@@ -395,14 +392,14 @@ namespace TeltaZo
                 // Accumulates the shoelace sum from the previous point to the current one. For the
                 // square (0,0),(1,0),(1,1),(0,1) it gives -2, twice the area with its sign set by
                 // the winding order.
-                num += y2 * x - x2 * y;
+                shoelaceSum += y2 * x - x2 * y;
                 x = x2;
                 y = y2;
             }
             // Reverses only when the sign of the sum disagrees with the wanted side: outers keep a
             // non-negative sum and holes a negative one, so outers and holes always wind in
             // opposite directions.
-            if (num < 0.0 != negative)
+            if (shoelaceSum < 0.0 != negative)
                 result.Reverse();
             // Appends a copy of the first point after the loop, so every region built here ends
             // where it began; ToPolyg2d relies on this repeat.
