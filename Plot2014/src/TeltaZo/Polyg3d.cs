@@ -230,8 +230,8 @@ namespace TeltaZo
 		public Polyg3d AddRandom(Point3d p, double Step, double Turbolence) {
 			if (Count == 0) return Add(p);
 			Polyg3d contour = new Polyg3d();
-			Polyg3d a = contour.Add(SirioUti.GetRight<Point3d>(this, 0));//последняя точка фигуры
-			Polyg3d b = contour.Add(p);//направление к заданной точке
+			contour.Add(SirioUti.GetRight<Point3d>(this, 0));//последняя точка фигуры
+			contour.Add(p);//направление к заданной точке
 			contour = contour.Random(Step, Turbolence);//Блужданье
 			contour.RemoveAt(0);
 			return Add(contour);//Добавляем блуждание к текущей фигуре 
@@ -343,13 +343,13 @@ namespace TeltaZo
 			if (Count > 0) 
 				{
 				p1 = this[0];
-				int min = -1, tmin = -1;
+				int p2Index = -1, p3Index = -1;
 				double max = 0;
 				for (int i = 1; i < Count; i++) {
 					Point3d p = this[i];
 					double d = Point3d.Distance(p, p1);
-					if (min < 0 || d > max + 1e-8) {
-						min = i; 
+					if (p2Index < 0 || d > max + 1e-8) {
+						p2Index = i; 
 						p2 = p;
 						max = d;
 						}
@@ -357,13 +357,13 @@ namespace TeltaZo
 				max = 0;
 				Line3d l = new Line3d(p1, p2);
 				for (int i = 1; i < Count; i++) 
-					if (i != min) 
+					if (i != p2Index) 
 						{
 						Point3d p = this[i];
 						double d = l.Distance(p);
-						if (tmin < 0 || d > max + 1e-8) 
+						if (p3Index < 0 || d > max + 1e-8) 
 							{
-							tmin = i;
+							p3Index = i;
 							p3 = p;
 							max = d;
 							}
@@ -408,11 +408,11 @@ namespace TeltaZo
 			
 			if (nc < 3) return pol;
 			//Для первого и последнего: радиус не уменьшается 
-			Polyg3d res = new Polyg3d(); Polyg3d a = res.Add(pol[0]);
+			Polyg3d res = new Polyg3d(); res.Add(pol[0]);
 			for (int i = 1; i < nc - 1; i++) {
 				Line3d l1 = new Line3d(pol[i], pol[i - 1]), l2 = new Line3d(pol[i], pol[i + 1]);
 				if (l1.length < CornerRadius || l2.length < CornerRadius) {
-					Polyg3d _QQ_ = res.Add(l1.from);
+					res.Add(l1.from);
 					continue;
 					}
 				
@@ -421,9 +421,9 @@ namespace TeltaZo
 				control.Add(l1.from);
 				control.Add(l2.PointAt(CornerRadius));
 				
-				Polyg3d minus = res.Add(Bezier(control, 10));
+				res.Add(Bezier(control, 10));
 				}
-			Polyg3d _KK_ = res.Add(pol[nc - 1]);
+			res.Add(pol[nc - 1]);
 			return res;
 			}
 		/// <summary>
@@ -606,15 +606,15 @@ namespace TeltaZo
 			
 			Point3d m1 = null;//предыдущий вектор
 			
-			foreach (var ss in this.lines) {
-				Point3d psin = (ss.to - ss.from).Normalized();//текущий вектор
+			foreach (var side in this.lines) {
+				Point3d direction = (side.to - side.from).Normalized();//текущий вектор
 				if (m1 != null) {
-					Point3d eps = Point3d.Cross(m1, psin).Normalized();//текущая нормаль
+					Point3d turnNormal = Point3d.Cross(m1, direction).Normalized();//текущая нормаль
 					if (m2 != null) 
-						if (Point3d.Distance(m2, eps) > 1e-8) return false;
-					m2 = eps;
+						if (Point3d.Distance(m2, turnNormal) > 1e-8) return false;
+					m2 = turnNormal;
 					}
-				m1 = psin;
+				m1 = direction;
 				}
 
 			return true;
@@ -724,16 +724,16 @@ namespace TeltaZo
 		/// <c>false</c> в противном случае</returns>
 		public bool IsInside(Point3d p)
 			{
-			Point3d angles_equal = new Point3d();
+			Point3d angleSum = new Point3d();
 			for (int i = 0; i < Count; i++)
 				{
 				Point3d l1p = p - this[i], l2p = p - this[(i + 1) % Count];
-				Point3d template = Point3d.Cross(l1p, l2p);
-				template.Normalize();
-				template = template * Math.Acos(Point3d.CosAngle(l1p, l2p));
-				angles_equal = angles_equal + template;
+				Point3d weightedNormal = Point3d.Cross(l1p, l2p);
+				weightedNormal.Normalize();
+				weightedNormal = weightedNormal * Math.Acos(Point3d.CosAngle(l1p, l2p));
+				angleSum = angleSum + weightedNormal;
 				}
-			return angles_equal.length > Math.PI;
+			return angleSum.length > Math.PI;
 			}
 
 		#region ISerializable
@@ -755,32 +755,32 @@ namespace TeltaZo
 		/// <summary>
 		/// Точка кривой Безье для заданного параметра
 		/// </summary>
-		private static Point3d BezierPoint(List<Point3d> Points, double res)
+		private static Point3d BezierPoint(List<Point3d> Points, double t)
 			{
 			int count = Points.Count;
-			if (res < 1e-8) return Points[0];
-			if (res >= 1 - 1e-8) return Points[count - 1];
+			if (t < 1e-8) return Points[0];
+			if (t >= 1 - 1e-8) return Points[count - 1];
 
-			double data = 1, dataCount = Math.Pow(1 - res, count - 1);
+			double tPower = 1, oneMinusTPower = Math.Pow(1 - t, count - 1);
 			Point3d v = new Point3d();
 			for (int i = 0; i < count; i++)
 				{
 				int a = count - 1;
 				int b = i, c = count - i - 1;
 
-				double data2 = data * dataCount;
-				data *= res;
-				dataCount /= 1 - res;
+				double weight = tPower * oneMinusTPower;
+				tPower *= t;
+				oneMinusTPower /= 1 - t;
 				while (a >= 1)
 					{
-					data2 *= a--;
-					if (b > 1) { data2 /= b--; }
-					if (c > 1) { data2 /= c--; }
+					weight *= a--;
+					if (b > 1) { weight /= b--; }
+					if (c > 1) { weight /= c--; }
 					}
 				Point3d pt = Points[i];
-				v.x = v.x + pt.x * data2;
-				v.y = v.y + pt.y * data2;
-				v.z = v.z + pt.z * data2;
+				v.x = v.x + pt.x * weight;
+				v.y = v.y + pt.y * weight;
+				v.z = v.z + pt.z * weight;
 				}
 
 			return v;
@@ -812,11 +812,11 @@ namespace TeltaZo
 		/// <returns>Полигон после трансформации</returns>
 		public static Polyg3d operator *(Polyg3d pol, Transform3d Transf)
 			{
-			Polyg3d _res_ = new Polyg3d();
+			Polyg3d result = new Polyg3d();
 			foreach (var v in pol) 
-					{ _res_.Add(v * Transf); 
+					{ result.Add(v * Transf); 
 					}
-			_res_.filled = pol.filled; _res_.closed = pol.closed; return _res_;
+			result.filled = pol.filled; result.closed = pol.closed; return result;
 			}
 
 		}
