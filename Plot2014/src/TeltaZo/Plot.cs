@@ -285,12 +285,11 @@ namespace TeltaZo
 
 		public void PushTexture(string name, Image image, Transform2d transf)
 		{
-			var darr = stackTexture;
 			var data = new TextureData();
 			data.name = texture;
 			data.image = textureBmp;
 			data.transf = textureTransf;
-			darr.Push(data);
+			stackTexture.Push(data);
 
 			textureBmp = image;
 			textureTransf = transf;
@@ -853,11 +852,11 @@ namespace TeltaZo
 			double tw = size.x;
 			double th = size.y;
 
-			var g = new Polyg3d();
-			g.AddVertex(0, 0, 0);
-			g.AddVertex(tw, 0, 0);
-			g.AddVertex(tw, th, 0);
-			g.AddVertex(0, th, 0);
+			var box = new Polyg3d();
+			box.AddVertex(0, 0, 0);
+			box.AddVertex(tw, 0, 0);
+			box.AddVertex(tw, th, 0);
+			box.AddVertex(0, th, 0);
 
 			var M = new Transform3d();
 
@@ -884,19 +883,19 @@ namespace TeltaZo
 			if (angle != null)
 				M = M * new Transform3d(Transform2d.Rotate((angle + Angle.D180).Normalized(Angle.NormalizationType.Pm180)));
 
-			g = g.Transformed(M * Transform3d.Translate(p));
+			box = box.Transformed(M * Transform3d.Translate(p));
 
 			// The four corners of the aligned and rotated text box are merged into the envelope in
 			// device space, so the envelope covers the text and not just its anchor point.
-			for (int i = 0; i < g.Count; ++i)
+			for (int i = 0; i < box.Count; ++i)
 			{
-				var p2 = g[i];
+				var p2 = box[i];
 				if (hasTransform)
 					Transform(ref p2);
 				m_envelope.Merge(p2);
 			}
 
-			var h1 = font.hAlignment;
+			var savedHAlignment = font.hAlignment;
 			if (s.Contains(Plot2014.SolutionResolver.ProcessPane(957)))
 			{
 				var pdim = p.Clone();
@@ -910,7 +909,7 @@ namespace TeltaZo
 						break;
 				}
 
-				// The caller's horizontal alignment is saved in h1 and restored at the end.
+				// The caller's horizontal alignment is saved in savedHAlignment and restored at the end.
 				font.hAlignment = HAlignment.Left;
 
 				bool ok;
@@ -960,7 +959,7 @@ namespace TeltaZo
 			}
 
 			DrawTextPart(s, p);
-			font.hAlignment = h1;
+			font.hAlignment = savedHAlignment;
 		}
 
 		public virtual void DoText(string s, Point3d pOriginal, Point3d p, Angle Angle)
@@ -1264,11 +1263,11 @@ namespace TeltaZo
 			{
 				// Devices that cannot fill concave shapes get the polygon split into triangles,
 				// which are then drawn as faces.
-				var df = new GenericPolyg3D(polyg.Rot.Clone(), polyg[0]);
-				df.Add(polyg, false);
+				var region = new GenericPolyg3D(polyg.Rot.Clone(), polyg[0]);
+				region.Add(polyg, false);
 				List<Point3d> v;
 				List<Three<int>> t;
-				df.GetTriangles(out v, out t);
+				region.GetTriangles(out v, out t);
 
 				var face = new List<Face>();
 				foreach (Three<int> f in t)

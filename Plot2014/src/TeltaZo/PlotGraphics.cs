@@ -144,16 +144,16 @@ namespace TeltaZo
 
     public override bool hasTransform => true;
 
-    Transform3d tt = new Transform3d ();
+    Transform3d _transf = new Transform3d ();
     public override Transform3d transf
     {
-      get => tt;
+      get => _transf;
 			set
 			{
 				// The clone keeps the caller's later edits to its instance from changing this
-				// plot. The cached total transform and texture brush depend on tt, so both are
+				// plot. The cached total transform and texture brush depend on _transf, so both are
 				// cleared here.
-				tt = value.Clone ();   // to make it immutable, must use cloned transf
+				_transf = value.Clone ();   // to make it immutable, must use cloned transf
 				_textureBrush = null;
 				_tTot = null;
 			}
@@ -178,7 +178,7 @@ namespace TeltaZo
 			{
 				// The total transform is built lazily as user transform followed by the y-flip,
 				// and reset whenever either part changes.
-				if (_tTot == null) _tTot = tt * tInvertYMatrix;
+				if (_tTot == null) _tTot = _transf * tInvertYMatrix;
 				return _tTot;
 			}
 		}
@@ -275,20 +275,20 @@ namespace TeltaZo
     {
       // Only 2D user transforms are drawn as GDI ellipses; anything else falls back to the base
       // implementation.
-      if (!tt.is2d)
+      if (!_transf.is2d)
       { base.DoCircle (p, radius, filled); return; }
 
       // Often the radius is the same along x and y, an ellipse and a line::
       // - can be painted with a simple ellipse
-      var fluidity = 1.0;
-      if (tt [0, 1].IsZero ())
+      var yToXScale = 1.0;
+      if (_transf [0, 1].IsZero ())
       {
-        if (tt [1, 0].IsZero ())
+        if (_transf [1, 0].IsZero ())
         {
-          double rX = Math.Abs (tt [0, 0]);
-          // With no shear terms, fluidity is the y/x scale ratio; for scales 2 and 3 it is 1.5, so
+          double rX = Math.Abs (_transf [0, 0]);
+          // With no shear terms, yToXScale is the y/x scale ratio; for scales 2 and 3 it is 1.5, so
           // the ellipse is 1.5 times taller than wide.
-          fluidity = Math.Abs (tt [1, 1]) / rX;
+          yToXScale = Math.Abs (_transf [1, 1]) / rX;
         }
       }
 
@@ -296,7 +296,7 @@ namespace TeltaZo
       // tInvertYMatrix.
       Point3d pTr = p.To3d (0);
       double rX1 = Math.Abs (radius * tInvertYMatrix [0, 0]);
-      double rY1 = Math.Abs (radius * tInvertYMatrix [1, 1] * fluidity);
+      double rY1 = Math.Abs (radius * tInvertYMatrix [1, 1] * yToXScale);
 
 			if (filled) g.FillEllipse (brush, (float)(pTr.x - rX1), (float)(pTr.y - rY1), (float)(2 * rX1), (float)(2 * rY1));
 			else g.DrawEllipse (gdiPen, (float)(pTr.x - rX1), (float)(pTr.y - rY1), (float)(2 * rX1), (float)(2 * rY1));
@@ -319,9 +319,9 @@ namespace TeltaZo
     #region GenTransf
     public override void GenTransf (Point3d p1, Point3d p2, double borders, bool centered)
     {
-      var pTr1 = p1.Clone () * tt;
+      var pTr1 = p1.Clone () * _transf;
       var pTr2 = p2.Clone ();
-      pTr2 = pTr2 * tt;
+      pTr2 = pTr2 * _transf;
       DRect b0 = new DRect (pTr1.To2d (), pTr2.To2d ());
       DRect b1 = new DRect (0, 0, width, height);
 
