@@ -203,14 +203,14 @@ namespace TeltaZo
             double ly1 = _p2.y - _p1.y;
             double lx2 = l2._p2.x - l2._p1.x;
             double ly2 = l2._p2.y - l2._p1.y;
-            double lxab = Math.Abs(ly1);
-            double lyab = Math.Abs(ly2);
+            double absDy1 = Math.Abs(ly1);
+            double absDy2 = Math.Abs(ly2);
             double k = 1E-4;
             // Compares the slopes as dx/dy, so vertical segments are the well-conditioned case;
             // when either dy is below 1E-4 the segments count as parallel only if both are near
             // horizontal.
-            if ((lxab > k) && (lyab > k)) return Math.Abs(lx1 / ly1 - lx2 / ly2) < k;
-            return lxab < k && lyab < k;
+            if ((absDy1 > k) && (absDy2 > k)) return Math.Abs(lx1 / ly1 - lx2 / ly2) < k;
+            return absDy1 < k && absDy2 < k;
         }
 
         public Point2d Intersect(Line2d l)
@@ -772,9 +772,8 @@ namespace TeltaZo
             double v1c = this.c;
             // Scales l2's c to this line's coefficients by whichever of a or b is larger, to avoid
             // dividing by a near-zero coefficient.
-            double neVal = Math.Abs(v1a) > Math.Abs(v1b) ? v1a / v2a * l2.c : v1b / v2b * l2.c;
-            double dist = Math.Abs(v1c - neVal) / Math.Sqrt(v1a * v1a + v1b * v1b);
-            return dist;
+            double scaledC2 = Math.Abs(v1a) > Math.Abs(v1b) ? v1a / v2a * l2.c : v1b / v2b * l2.c;
+            return Math.Abs(v1c - scaledC2) / Math.Sqrt(v1a * v1a + v1b * v1b);
         }
 
         public double ClipDist(Point2d p)

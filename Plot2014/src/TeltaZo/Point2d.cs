@@ -516,12 +516,11 @@ namespace TeltaZo
 
             if (!this)
                 return false;
-            var oTmp = r;
             // The rectangle is normalized first so pMin and pMax are ordered whichever corners it
             // was built from; the bounds are then widened by 1e-8 so border points count as
             // inside.
-            oTmp.Normalize();
-            if (_x < oTmp.pMin._x - 0.00000001 || _y < oTmp.pMin._y - 0.00000001 || _x > oTmp.pMax._x + 0.00000001 || _y > oTmp.pMax._y + 0.00000001)
+            r.Normalize();
+            if (_x < r.pMin._x - 0.00000001 || _y < r.pMin._y - 0.00000001 || _x > r.pMax._x + 0.00000001 || _y > r.pMax._y + 0.00000001)
                 return false;
             return true;
         }
@@ -722,7 +721,7 @@ namespace TeltaZo
                 var d = length;
                 // A zero-length vector cannot be scaled to unit length, so a copy of it is
                 // returned unchanged.
-                if (Defs.IsZero(d)) return (Point2d)Copy();
+                if (Defs.IsZero(d)) return Copy();
                 return this / d;
             }
         }

@@ -231,12 +231,12 @@ namespace TeltaZo
         /// </summary>
         public void Assign(Point3d p)
         {
-            Point3d dum = this.Set(p);
+            this.Set(p);
         }
 
         public void Assign(double x, double y, double z)
         {
-            Point3d dum = this.Set(x, y, z);
+            this.Set(x, y, z);
         }
 
         //isZero

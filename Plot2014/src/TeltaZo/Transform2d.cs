@@ -286,8 +286,8 @@ namespace TeltaZo
 				return new Transform2d();
 
 			double MathScale;
-			double PercAree;
-			double PercAred;
+			double widthRatio;
+			double heightRatio;
 			double Xs;
 			double Xd;
 			double Ys;
@@ -297,12 +297,12 @@ namespace TeltaZo
 
 			// Ratio of source size to usable destination size. For example, source 200 wide into a
 			// destination 120 wide with border 10 gives 200/100 = 2.
-			PercAree = SWidth / (Math.Abs(DWidth) - 2 * Border);
-			PercAred = SHeight / (Math.Abs(DHeight) - 2 * Border);
+			widthRatio = SWidth / (Math.Abs(DWidth) - 2 * Border);
+			heightRatio = SHeight / (Math.Abs(DHeight) - 2 * Border);
 
 			// The larger ratio limits the fit, so the scale is its reciprocal and both axes fit. A
 			// border of at least half the destination size makes the divisor zero or negative.
-			MathScale = PercAree > PercAred ? 1 / PercAree : 1 / PercAred;
+			MathScale = widthRatio > heightRatio ? 1 / widthRatio : 1 / heightRatio;
 
 			if (!double.IsNaN(scaleMin) && MathScale < scaleMin)
 				MathScale = scaleMin;

@@ -256,7 +256,7 @@ namespace TeltaZo
                 for (int j = 0; j < 4; j++)
                 {
                     // Key format "p{i}{j}" must stay in sync with the deserialization constructor.
-                    info.AddValue("p" + i + "" + j, (double)this[i, j]);
+                    info.AddValue("p" + i + "" + j, this[i, j]);
                 }
             }
         }
