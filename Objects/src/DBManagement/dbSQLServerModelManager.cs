@@ -377,7 +377,7 @@ namespace DBManagement
                 // Segments are reattached by ParentKey, which SaveGeometryFrames stamps on each
                 // segment before writing; a segment whose frame row is missing throws
                 // KeyNotFoundException. TryAdd silently drops a second segment with the same Key.
-                result[f.ParentKey].GetAs<GeometryFrame>().FrameSegments.Collection.TryAdd(f.Key, (BaseObject)f);
+                result[f.ParentKey].GetAs<GeometryFrame>().FrameSegments.Collection.TryAdd(f.Key, f);
             }
             return result;
         }

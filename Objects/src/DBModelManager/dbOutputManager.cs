@@ -828,18 +828,18 @@ namespace DBModelManager
             int sum = 0;
             foreach (var el in _collections.Interfaces.Collection.Values)
             {
-                sum = sum + ((Interface)el).Trasv_1.Count();
-                if (((Interface)el).Trasv_2 != null)
-                    sum = sum + ((Interface)el).Trasv_2.Count();
-                sum = sum + ((Interface)el).Slid.Count();
-                sum = sum + ((Interface)el).SlidOutPlan.Count();
+                sum = sum + el.Trasv_1.Count();
+                if (el.Trasv_2 != null)
+                    sum = sum + el.Trasv_2.Count();
+                sum = sum + el.Slid.Count();
+                sum = sum + el.SlidOutPlan.Count();
             }
 
             foreach (var el in _collections.InterfacesMF.Collection.Values)
             {
-                sum = sum + ((InterfaceMF)el).Trasv.Count();
-                sum = sum + ((InterfaceMF)el).Slid.Count();
-                sum = sum + ((InterfaceMF)el).SlidOutPlan.Count();
+                sum = sum + el.Trasv.Count();
+                sum = sum + el.Slid.Count();
+                sum = sum + el.SlidOutPlan.Count();
             }
 
             foreach (var el in _collections.FrameSections.Collection.Values)
@@ -986,7 +986,7 @@ namespace DBModelManager
         {
             try
             {
-                switch ((ElementTypeEnum)spr.ParentType)
+                switch (spr.ParentType)
                 {
                     case ElementTypeEnum.Truss://Truss
                         return _collections.Truss.Get(spr.ParentKey).GetAs<Truss>().Spring;
@@ -1114,7 +1114,7 @@ namespace DBModelManager
         {
             try
             {
-                switch ((ElementTypeEnum)spr.ParentType)
+                switch (spr.ParentType)
                 {
                     case ElementTypeEnum.Truss://Truss
                         if (el is Truss)
