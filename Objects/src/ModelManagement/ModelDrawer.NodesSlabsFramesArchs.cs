@@ -276,7 +276,7 @@ namespace ModelManagement
             #region Line Reference
             foreach (var item in Collections.LineReferences.Collection.Values)
             {
-                var lineReference = item as LineReference;
+                var lineReference = item;
 
                 if (!_lineReferenceSettings.IsExtruded && lineReference.IsGeneratedByGridCoordinate)
                     continue;

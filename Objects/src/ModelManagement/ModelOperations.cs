@@ -1952,14 +1952,14 @@ namespace ModelManagement
                             foreach (var item in ModelSelector.CollectionsDirectSelected.Nodes.Collection.Values)
                             {
                                 {
-                                    Objects.Node n = (Objects.Node)item;
+                                    Objects.Node n = item;
                                     foreach (var key in n.GeometryFrameConnected)
                                     {
                                         Objects.GeometryFrame g = Collections.GeometryFrames.Get(key).GetAs<Objects.GeometryFrame>();
                                         GeometryFrameOperations.SetGeometry(Collections, g);
                                         GeometryFrameOperations.SetRigidLink(ref Collections, g);
                                     }
-                                    NodeOperations.IsGeometryModified(Collections, (Objects.Node)item);
+                                    NodeOperations.IsGeometryModified(Collections, item);
                                 }
                             }
                             Element.SuspendEvents = false;
@@ -2011,8 +2011,8 @@ namespace ModelManagement
                             {
                                 foreach (var item in ModelSelector.CollectionsDirectSelected.GeometryFrames.Collection.Values)
                                 {
-                                    GeometryFrameOperations.SetRigidLink(ref Collections, (Objects.GeometryFrame)item);
-                                    if (((GeometryFrame)item).IsGeometryModified)
+                                    GeometryFrameOperations.SetRigidLink(ref Collections, item);
+                                    if (item.IsGeometryModified)
                                     {
                                         modified = true;
                                     }
@@ -2032,7 +2032,7 @@ namespace ModelManagement
                             }
                             foreach (var item in ModelSelector.CollectionsDirectSelected.GeometryPanels.Collection.Values)
                             {
-                                GeometryPanelOperations.SetDefaultValues(Collections, (GeometryPanel)item);
+                                GeometryPanelOperations.SetDefaultValues(Collections, item);
                             }
                             // Every point restraint in the model is flagged, not only the selected
                             // ones.

@@ -1245,7 +1245,7 @@ namespace ModelManagement
                     break;
                 case ElementTypeEnum.Opening:
                     var _opening = (Objects.Opening)_obj;
-                    OpeningOperations.Delete(Collections, (Objects.Opening)_opening);
+                    OpeningOperations.Delete(Collections, _opening);
                     TryDeleteParentElement(Collections, _opening.ParentKey, _opening.ParentTypeElement, AskIfDelete, ref delete);
                     break;
                 case ElementTypeEnum.GeometryLineRestraint:

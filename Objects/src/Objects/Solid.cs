@@ -991,11 +991,11 @@ namespace Objects
                 Partner[0] = Interface.GetFlexionalGdl() + Interface.GetSlidingInplaneGdl() + 2;
                 Partner[1] = Interface.GetFlexionalGdl() + Interface.GetSlidingInplaneGdl() + 3;
             }
-            PointAfference(myNode1, ref AffVertex_n1, I, (short)2);
-            PointAfference(myNode2, ref AffVertex_n2, I, (short)2);
+            PointAfference(myNode1, ref AffVertex_n1, I, 2);
+            PointAfference(myNode2, ref AffVertex_n2, I, 2);
             // Direction 1 (e1) gives the twisting-couple direction, while nodes 1 and 2 are taken
             // along the normal e2.
-            PointAfference(myNode2, ref TwistedCoupleDir, I, (short)1);
+            PointAfference(myNode2, ref TwistedCoupleDir, I, 1);
             I.Aff[Asup].SetThrough(Aff, AffVertex_n1, 1);
             I.Aff[Ainf].SetThrough(Aff, AffVertex_n2, 1);
             I.Aff[m].SetThrough(Aff, TwistedCoupleDir, 1);
@@ -1013,9 +1013,9 @@ namespace Objects
             }
 
             //assegnazione indice pe V_f
-            PointAfference(myNode1, ref TwistedCoupleDir, I, (short)3);
+            PointAfference(myNode1, ref TwistedCoupleDir, I, 3);
             I.Aff[Partner[0]].SetThrough(Aff, TwistedCoupleDir, 1);
-            PointAfference(myNode2, ref TwistedCoupleDir, I, (short)3);
+            PointAfference(myNode2, ref TwistedCoupleDir, I, 3);
             I.Aff[Partner[1]].SetThrough(Aff, TwistedCoupleDir, 1);
 
 

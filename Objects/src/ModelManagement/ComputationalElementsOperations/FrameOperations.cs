@@ -905,10 +905,10 @@ namespace ModelManagement.ComputationalElementsOperations
                 // members (|E1.Z| = 1) are never skipped, members with |E1.Z| < 1 always return,
                 // and sections named "NomeSezTravetto" always return.
                 if (premereBottoni == 0)
-                    if (Math.Abs((float)f.ReferenceSystemE1.Z) == 1)
+                    if (Math.Abs(f.ReferenceSystemE1.Z) == 1)
                         return;
                 if (!TransveraleCornoCA)
-                    if (Math.Abs((float)f.ReferenceSystemE1.Z) < 1)
+                    if (Math.Abs(f.ReferenceSystemE1.Z) < 1)
                         return;
 
                 if (!TransveraleCornoPC)

@@ -661,7 +661,7 @@ namespace ModelManagement.ComputationalElementsOperations
             if (dof < 8)
             {
                 double c1, c2, c3;
-                int dir = f.getDirection((int)dof);
+                int dir = f.getDirection(dof);
                 int nsec = f.NSections;
                 double[] N = new double[3];
                 double[] X = new double[3];
@@ -737,7 +737,7 @@ namespace ModelManagement.ComputationalElementsOperations
             if (dof < 8)
             {
 
-                int dir = f.getDirection((int)dof);
+                int dir = f.getDirection(dof);
                 int nsec = f.NSections - 1;
                 double c2;
                 double K0 = 0;

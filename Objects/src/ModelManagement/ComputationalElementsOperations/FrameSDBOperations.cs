@@ -1488,7 +1488,7 @@ namespace ModelManagement.ComputationalElementsOperations
                 return null;
             }
 
-            foreach (var LoadtemplateItem in ((LoadTemplate)loadtmpl).LoadtemplateItemList.Values)
+            foreach (var LoadtemplateItem in loadtmpl.LoadtemplateItemList.Values)
             {
                 var loadcnd = LoadConditions[LoadtemplateItem.IdLoadCondition];
 
@@ -2712,7 +2712,7 @@ namespace ModelManagement.ComputationalElementsOperations
         /// </summary>
         private static void InverseNew(ref Objects.Frame f)
         {
-            var M = f.Status.K22Inv.Clone() as UtilityLibrary.CSML.Matrix;
+            var M = f.Status.K22Inv.Clone();
 
 
             var W1 = new UtilityLibrary.CSML.Matrix(f.Status.K22Inv.RowCount, 1);
@@ -3515,7 +3515,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // patch tests. It assumes the section is small compared with the length.
             var bs = new BoundingSphere(center, f.L / 2);
             
-            if (bs.Intersects((Ray)ray).HasValue)
+            if (bs.Intersects(ray).HasValue)
             {
                 if (f.SectionKeys == null)
                     return found;
@@ -3682,7 +3682,7 @@ namespace ModelManagement.ComputationalElementsOperations
             var center = .5f * (P[0] + P[1]);
             var bs = new BoundingSphere(center, f.L / 2);
 
-            if (bs.Intersects((Ray)ray).HasValue)
+            if (bs.Intersects(ray).HasValue)
             {
                 if (!IsExtruded)
                 {

@@ -155,7 +155,7 @@ namespace ModelManagement.ComputationalElementsOperations
             {
                 Colore = UtilityLibrary.DefaultValues.ColorZeroValue;
             }
-            colore = System.Drawing.Color.FromArgb((int)Colore.R, (int)Colore.G, (int)Colore.B);
+            colore = System.Drawing.Color.FromArgb(Colore.R, Colore.G, Colore.B);
         }
 
 

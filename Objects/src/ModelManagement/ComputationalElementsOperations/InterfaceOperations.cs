@@ -1478,7 +1478,7 @@ namespace ModelManagement.ComputationalElementsOperations
                         var tmpPoly = (Collections.Templates[v1.SectionTemplateKey] as FrameSectionTemplateBase).Polygon(FrameSectionAlignmentEnum.TopLeft);
 
                         // x1 and x2 span the member from its start to its length along local X.
-                        float x1 = (float)0;
+                        float x1 = 0;
                         float x2 = (float)v1.L;
 
                         #region Mi scorro tutti gli spigoli della polygonale (costruita in automatico in base allalignment della FrameSection)

@@ -522,7 +522,7 @@ namespace ModelManagement.ComputationalElementsOperations
             // MinDistance and myKey need no locking.
             Parallel.ForEach(Collections.Joints.Collection.Values, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (_obj, loopState) =>
             {
-                Joint f = _obj as Joint;
+                Joint f = _obj;
                 // checkIfNotGenerated is assigned only when NotGenerated is set; otherwise it
                 // stays true and every joint qualifies.
                 if (NotGenerated)

@@ -131,11 +131,11 @@ namespace ModelManagement.ComputationalElementsOperations
                 case UtilityLibrary.Tipi.ElementTypeEnum.GeoQuadLagrangian:
                     // The sliding area comes from the element geometry and is then passed to the
                     // spring setup, so the two calls must stay in this order.
-                    AreaRif = e.GetAs<Objects.Quad>().GetSlidingStiffness((Objects.Element)eI, Law, spring, typemodel);
+                    AreaRif = e.GetAs<Objects.Quad>().GetSlidingStiffness(eI, Law, spring, typemodel);
                     spring.SetQuadSlidSpring(ReferenceSystem, AreaRif, n1Key, n2Key, n1, n2, eI, Law, spring.Key, typemodel);
                     break;
                 case UtilityLibrary.Tipi.ElementTypeEnum.GeometryFiber:
-                    AreaRif = e.GetAs<Objects.Fiber>().GetSlidingStiffness((Objects.Element)eI, Law, spring, typemodel, Usel);
+                    AreaRif = e.GetAs<Objects.Fiber>().GetSlidingStiffness(eI, Law, spring, typemodel, Usel);
                     spring.SetFiberSlidSpring(ReferenceSystem, AreaRif, n1Key, n2Key, n1, n2, eI, Law, spring.Key, typemodel, Usel);
                     break;
                 case UtilityLibrary.Tipi.ElementTypeEnum.Vertex:

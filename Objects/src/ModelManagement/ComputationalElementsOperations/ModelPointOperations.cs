@@ -1075,9 +1075,9 @@ namespace ModelManagement.ComputationalElementsOperations
                             {
                                 // The displacement, velocity and acceleration sums are all
                                 // divided by count.
-                                _ret /= (float)count;
-                                _retVel /= (float)count;
-                                _retAcc /= (float)count;
+                                _ret /= count;
+                                _retVel /= count;
+                                _retAcc /= count;
                             }
                             _mp.U[0] += _ret.X;
                             _mp.U[1] += _ret.Y;

@@ -1298,8 +1298,8 @@ namespace ModelManagement.ComputationalElementsOperations
             r = n.Point - s.G;
             double[] p_loc = new double[3];
             double[] p_glo = new double[3];
-            DirGlobalToLocal(s, (double)r.X, (double)r.Y, (double)r.Z, ref p_loc);
-            DirGlobalToLocal(s, (double)a.X, (double)a.Y, (double)a.Z, ref p_glo);
+            DirGlobalToLocal(s, r.X, r.Y, r.Z, ref p_loc);
+            DirGlobalToLocal(s, a.X, a.Y, a.Z, ref p_glo);
             Coeff[0] = p_glo[0];
             Coeff[1] = p_glo[1];
             Coeff[2] = p_glo[2];
@@ -1317,15 +1317,15 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             // dalla direzione globale p_glo alla direzione locale p_loc
             MatrixBase RotationMatrix = new MatrixBase(false, 3, 3);
-            RotationMatrix.Set(0, 0, ((Double)s.ReferenceSystemE1.X));
-            RotationMatrix.Set(1, 0, ((Double)s.ReferenceSystemE1.Y));
-            RotationMatrix.Set(2, 0, ((Double)s.ReferenceSystemE1.Z));
-            RotationMatrix.Set(0, 1, ((Double)s.ReferenceSystemE2.X));
-            RotationMatrix.Set(1, 1, ((Double)s.ReferenceSystemE2.Y));
-            RotationMatrix.Set(2, 1, ((Double)s.ReferenceSystemE2.Z));
-            RotationMatrix.Set(0, 2, ((Double)s.ReferenceSystemE3.X));
-            RotationMatrix.Set(1, 2, ((Double)s.ReferenceSystemE3.Y));
-            RotationMatrix.Set(2, 2, ((Double)s.ReferenceSystemE3.Z));
+            RotationMatrix.Set(0, 0, s.ReferenceSystemE1.X);
+            RotationMatrix.Set(1, 0, s.ReferenceSystemE1.Y);
+            RotationMatrix.Set(2, 0, s.ReferenceSystemE1.Z);
+            RotationMatrix.Set(0, 1, s.ReferenceSystemE2.X);
+            RotationMatrix.Set(1, 1, s.ReferenceSystemE2.Y);
+            RotationMatrix.Set(2, 1, s.ReferenceSystemE2.Z);
+            RotationMatrix.Set(0, 2, s.ReferenceSystemE3.X);
+            RotationMatrix.Set(1, 2, s.ReferenceSystemE3.Y);
+            RotationMatrix.Set(2, 2, s.ReferenceSystemE3.Z);
             for (int i = 0; i < 3; i++)
             {
                 p_loc[i] = 0.0;

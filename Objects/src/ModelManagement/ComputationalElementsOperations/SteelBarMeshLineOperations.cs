@@ -141,7 +141,7 @@ true)
                 new System.Threading.Tasks.ParallelOptions { MaxDegreeOfParallelism = 1 },
                 (_obj, loopState) =>
                 {
-                    SteelBarMeshLine s = (SteelBarMeshLine)_obj;
+                    SteelBarMeshLine s = _obj;
                     // When NotGenerated is false, checkIfNotGenerated stays true and every line
                     // can be picked. When it is true, only lines with a NotGenerated parent pass.
                     if (NotGenerated)

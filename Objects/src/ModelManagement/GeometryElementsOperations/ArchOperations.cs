@@ -112,7 +112,7 @@ namespace ModelManagement.GeometryElementsOperations
             // MinDistance, and each later hit replaces it only when strictly nearer.
             void In(Arch ele, ParallelLoopState loopState)
             {
-                Arch a = (Arch)ele;
+                Arch a = ele;
                 if (IsVisible(Collections, _camera, a))
                 {
                     if (IsRayIntersect(Collections, a, Ray, out DistanceCurrent))
@@ -163,7 +163,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             void In(Arch ele, ParallelLoopState loopState)
             {
-                Arch a = (Arch)ele;
+                Arch a = ele;
                 if (IsVisible(Collections, _camera, a))
                 {
                     if (IsRayIntersect(Collections, a, Ray, out DistanceCurrent))

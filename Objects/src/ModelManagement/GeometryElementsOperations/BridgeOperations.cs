@@ -257,7 +257,7 @@ namespace ModelManagement.GeometryElementsOperations
                             if (nq != null)
                             {
                                 float minZquad = n1.Z;
-                                float minZquadCorrezione = Elevations.GetZ((float)(nq.Value.X));
+                                float minZquadCorrezione = Elevations.GetZ(nq.Value.X);
                                 for (int k = 1; k < q.NodeKeys.Length; k++)
                                 {
                                     n1 = Collections.Nodes[q.NodeKeys[k]];
@@ -1163,7 +1163,7 @@ namespace ModelManagement.GeometryElementsOperations
             List<Element> StaticLoad = new List<Element>();
             int Position;
             int schemaKey = 0;
-            LoadCombination loadComb = (LoadCombinations[LoadCombinationKey] as LoadCombination);
+            LoadCombination loadComb = LoadCombinations[LoadCombinationKey];
             GetPositionVehicleLoad(Collections, loadComb, subKey, out schemaKey, out Position);
             // The guard returns only when both lookups failed. A row with a position but an
             // unknown schema goes on with a null schema, and then s.Paths throws.

@@ -121,7 +121,7 @@ namespace ModelManagement.GeometryElementsOperations
                     // is not rectangular.
                     e2 = Vector3.Cross(e3, e1);
                     e2.Normalize();
-                    (nodofibra as Fiber).ReferenceSystem.Set(e1, e2, e3, o1.Point);
+                    nodofibra.ReferenceSystem.Set(e1, e2, e3, o1.Point);
 
                     temp_collection.Add(++newKey, nodofibra);
                 }

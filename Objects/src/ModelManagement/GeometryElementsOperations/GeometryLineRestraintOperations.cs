@@ -136,7 +136,7 @@ namespace ModelManagement.GeometryElementsOperations
             Vector3 V4 = vectemp[3];
 
             // The cast is needed because e3 is not a Vector3 itself.
-            Vector3 temp = -gr.H * (Vector3)gr.ReferenceSystem.e3;
+            Vector3 temp = -gr.H * gr.ReferenceSystem.e3;
             Vector3 pl1 = V1 + temp;
             Vector3 pl2 = V2 + temp;
             Vector3 pl3 = V3 + temp;

@@ -469,7 +469,7 @@ namespace ModelManagement.GeometryElementsOperations
             // Acos alone covers only [0, π]. The sign of the cross product's Z decides whether the
             // reflex angle is taken instead.
             alfa = (float)Math.Acos(_dotProduct);
-            if (_z < 0) alfa = (float)(MathHelper.TwoPi) - alfa;
+            if (_z < 0) alfa = MathHelper.TwoPi - alfa;
             return alfa;
         }
 
@@ -631,7 +631,7 @@ namespace ModelManagement.GeometryElementsOperations
             Parallel.ForEach(Collections.GeometryPanels.Collection.Values, new ParallelOptions { MaxDegreeOfParallelism = maxDegreeOfParallelism },
                 (_obj, loopState) =>
                 {
-                    GeometryPanel g = (GeometryPanel)_obj;
+                    GeometryPanel g = _obj;
                     if (IsVisible(Collections, _camera, g) && IsRayIntersect(Collections, g, Ray, out DistanceCurrent))
                     {
                         found = true;
@@ -674,7 +674,7 @@ namespace ModelManagement.GeometryElementsOperations
                              select e, new ParallelOptions { MaxDegreeOfParallelism = maxDegreeOfParallelism },
                 (_obj, loopState) =>
                 {
-                    GeometryPanel g = (GeometryPanel)_obj;
+                    GeometryPanel g = _obj;
                     if (IsVisible(Collections, _camera, g) && IsRayIntersect(Collections, g, Ray, out DistanceCurrent))
                     {
                         found = true;

@@ -104,7 +104,7 @@ namespace ModelManagement.GeometryElementsOperations
             // consistent because of that.
             ParallelLoopResult result = Parallel.ForEach(Collections.GeometrySlabs.Collection.Values, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, (_obj, loopState) =>
             {
-                Objects.GeometrySlab q = _obj as Objects.GeometrySlab;
+                Objects.GeometrySlab q = _obj;
 
                 if (IsVisible(Collections, _viewdiretion, ViewType, q) && checkIfNotGenerated)
                 {
@@ -163,7 +163,7 @@ namespace ModelManagement.GeometryElementsOperations
             // the global visibility setting first.
             Parallel.ForEach(Collections.GeometrySlabs.Collection.Values, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, (_obj, loopState) =>
             {
-                Objects.GeometrySlab q = _obj as Objects.GeometrySlab;
+                Objects.GeometrySlab q = _obj;
 
                 if (IsVisible(Collections, _viewdiretion, ViewType, q))
                 {

@@ -1165,7 +1165,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    values[i] /= (float)numero;
+                    values[i] /= numero;
                 }
             }
         }
@@ -1299,7 +1299,7 @@ namespace ModelManagement.GeometryElementsOperations
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    values[i] /= (float)numero;
+                    values[i] /= numero;
                 }
             }
         }

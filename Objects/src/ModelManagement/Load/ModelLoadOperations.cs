@@ -252,7 +252,7 @@ namespace ModelManagement.Load
 
                         // Interface forces are stored in the interface's local system and rotated
                         // to global before the moment is taken.
-                        Vector3 ifcForce = (float)sign * ifc.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(ifc.Status.Forces);
+                        Vector3 ifcForce = sign * ifc.ReferenceSystem.GetVector3RotatedToGlobalReferenceSystem(ifc.Status.Forces);
                         moment = Vector3.Cross(Q.DisplacementsCurrent(1f, new Vector3[] { ifc.GetG() }, true)[0] - Q.DisplacementsCurrent(1f, new Vector3[] { Q.G }, true)[0], ifcForce);
                         Q.Pq[3] += moment.X;
                         Q.Pq[4] += moment.Y;
@@ -885,7 +885,7 @@ namespace ModelManagement.Load
                                         for (int j = 0; j < listArea.Count; j++)
                                         {
                                             Gload = Q.ComputeAreaLoad(
-                                                (Element)Arc, //as vault in arch
+                                                Arc, //as vault in arch
                                                 listArea[j],
                                                 an,
                                                 IdLoadCombination,
@@ -1259,7 +1259,7 @@ namespace ModelManagement.Load
                                         for (int j = 0; j < listArea.Count; j++)
                                         {
                                             Gload = Q.ComputeAreaLoad(
-                                                (Element)Arc, //as vault in arch
+                                                Arc, //as vault in arch
                                                 listArea[j],
                                                 an,
                                                 IdLoadCombination,
