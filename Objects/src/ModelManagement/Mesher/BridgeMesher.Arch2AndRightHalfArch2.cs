@@ -84,7 +84,7 @@ namespace ModelManagement.Mesher
                         IndiciNodi[k] = node2.Key;
                         nodes.Add(node2);
                     }
-                    Quad quad = (Quad)HiStrA.Plugins.Manager.Quad(bridge.Key, bridge.TypeElem, bridge.LayerKey, span.MaterialKey, IndiciNodi[0], IndiciNodi[1], IndiciNodi[2], IndiciNodi[3], normale, normale, normale, normale, ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[0].Z, zTop, zBot, WidthTop, WidthBottom), ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[1].Z, zTop, zBot, WidthTop, WidthBottom), ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[2].Z, zTop, zBot, WidthTop, WidthBottom), ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[3].Z, zTop, zBot, WidthTop, WidthBottom));
+                    Quad quad = HiStrA.Plugins.Manager.Quad(bridge.Key, bridge.TypeElem, bridge.LayerKey, span.MaterialKey, IndiciNodi[0], IndiciNodi[1], IndiciNodi[2], IndiciNodi[3], normale, normale, normale, normale, ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[0].Z, zTop, zBot, WidthTop, WidthBottom), ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[1].Z, zTop, zBot, WidthTop, WidthBottom), ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[2].Z, zTop, zBot, WidthTop, WidthBottom), ModelLibrary.Model.wizardBridge.GetQuadThickness(npe[3].Z, zTop, zBot, WidthTop, WidthBottom));
                     // A true result from SetGeometry is reported as a degenerate quad, but the
                     // quad is still added.
                     if (quad.SetGeometry(nodes))
@@ -176,14 +176,14 @@ namespace ModelManagement.Mesher
                     // right bounds and their heights. The fill surface is not used for them.
                     if (Pte != null)
                     {
-                        X1 = (float)(((Vector3)Pte).X);
-                        z1 = (float)(((Vector3)Pte).Z);
+                        X1 = ((Vector3)Pte).X;
+                        z1 = ((Vector3)Pte).Z;
                     }
 
                     if (PtIntersez != null)
                     {
-                        X2 = (float)(((Vector3)PtIntersez).X);
-                        z2 = (float)(((Vector3)PtIntersez).Z);
+                        X2 = ((Vector3)PtIntersez).X;
+                        z2 = ((Vector3)PtIntersez).Z;
                     }
 
                     punti[0] = P1e;
@@ -200,13 +200,13 @@ namespace ModelManagement.Mesher
                     // right bound for every layer.
                     if (i == 2 && Pte != null)
                     {
-                        X1 = (float)(((Vector3)Pte).X);
+                        X1 = ((Vector3)Pte).X;
                         z1 = backfill.GetZ(X1, i, Hmuro);
                     }
 
                     if (PtIntersez != null)
                     {
-                        X2 = (float)(((Vector3)PtIntersez).X);
+                        X2 = ((Vector3)PtIntersez).X;
                         z2 = backfill.GetZ(X2, i, Hmuro);
                     }
                     // The new layer's bottom edge is the previous layer's top edge, and the points

@@ -314,7 +314,7 @@ namespace ModelManagement.Mesher
 
         private static float sin(float x) { return Convert.ToSingle(Math.Sin(x)); }
         private static float cos(float x) { return Convert.ToSingle(Math.Cos(x)); }
-        private static float sign(float x) { return (float)Math.Sign(x); }
+        private static float sign(float x) { return Math.Sign(x); }
 
         internal static Vector3 um(Vector3 p) { return new Vector3(p.X, p.Y, p.Z); }
 

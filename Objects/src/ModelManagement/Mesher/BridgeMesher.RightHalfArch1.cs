@@ -197,7 +197,7 @@ namespace ModelManagement.Mesher
                                 PuntiEstradosso_RettoPrec.Add(new Vector3(Punti_1[0].X, Punti_1[0].Y, elevations.GetZ(Punti_1[0].X, i, Hmuro, false)));
 
                                 //uno alla volta visto che è rettilineo prendo le colonne direttamente e non le riga gerado
-                                Nb = (int)Math.Max(1, Operations.Arrotonda((Math.Min((PuntiEstradosso_RettoPrec[0] - PuntiEstradosso_RettoPrec[1]).Length(), (PuntiEstradosso_RettoPrec[2] - PuntiEstradosso_RettoPrec[3]).Length())) / QuadLengthMax));
+                                Nb = Math.Max(1, Operations.Arrotonda((Math.Min((PuntiEstradosso_RettoPrec[0] - PuntiEstradosso_RettoPrec[1]).Length(), (PuntiEstradosso_RettoPrec[2] - PuntiEstradosso_RettoPrec[3]).Length())) / QuadLengthMax));
 
                                 //utilizzo NURBSMesher3
                                 AddMesh3(ct, ref collections, ref tempSortedElements, PuntiEstradosso_RettoPrec, Na, Nb,
@@ -356,7 +356,7 @@ namespace ModelManagement.Mesher
                             // The row count comes from the chord between the two bottom corners.
                             // For example, a length of 3.2 with QuadLengthMax 0.8 gives 4
                             // elements. The count is never less than 1.
-                            Na = (int)Math.Max(1, Operations.Arrotonda(((Punti_1[3] - Punti_1[0]).Length()) / QuadLengthMax));
+                            Na = Math.Max(1, Operations.Arrotonda(((Punti_1[3] - Punti_1[0]).Length()) / QuadLengthMax));
                             // Once the layer line no longer meets the arch, every stored column is
                             // simply lifted one layer. Each keeps its own Nb, so vertical node
                             // counts stay consistent.

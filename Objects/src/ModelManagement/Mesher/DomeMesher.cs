@@ -155,7 +155,7 @@ namespace ModelManagement.Mesher
             int iit = 0;
             for (int i = 0; i < L; i++)
             {
-                float DL = csez[i] / (float)NELLxsez[i];
+                float DL = csez[i] / NELLxsez[i];
                 // Only j = 0 takes the sector start, so the sector end is never stored. It is the
                 // next sector's j = 0, and for the last sector it is index 0 of the whole ring.
                 for (int j = 0; j < NELLxsez[i]; j++)
@@ -168,9 +168,9 @@ namespace ModelManagement.Mesher
                     else
                     {
                         if (i == L - 1)
-                            tet_all[iit] = tprova_sez[i] + (tprova_sez[0] + 2 * (float)Math.PI - tprova_sez[i]) * j / (float)(NELLxsez[i]);
+                            tet_all[iit] = tprova_sez[i] + (tprova_sez[0] + 2 * (float)Math.PI - tprova_sez[i]) * j / NELLxsez[i];
                         else
-                            tet_all[iit] = tprova_sez[i] + (tprova_sez[i + 1] - tprova_sez[i]) * j / (float)(NELLxsez[i]);
+                            tet_all[iit] = tprova_sez[i] + (tprova_sez[i + 1] - tprova_sez[i]) * j / NELLxsez[i];
                         float tol1 = 1;
                         // Newton step on the arc length: the residual between the wanted length
                         // j*DL and the length measured from the sector start is divided by the
@@ -204,7 +204,7 @@ namespace ModelManagement.Mesher
 
             for (int i = 1; i < NumN_cupola; i++)
             {
-                PHI_REL_cupola[i] = gamma_ball + (gamma_ell - gamma_ball) * i / (float)(NumN_cupola);
+                PHI_REL_cupola[i] = gamma_ball + (gamma_ell - gamma_ball) * i / NumN_cupola;
                 float tol1 = 1;
                 while (Math.Abs(tol1) > toll)
                 {
@@ -415,7 +415,7 @@ namespace ModelManagement.Mesher
                     csez2 =  UtilityLibrary.Matematics.Operations.LArcoEllisse(tprova_sez[i], tprova_sez[0] + 2 * (float)Math.PI, mydome.Ray1, mydome.Ray2);
                 else
                     csez2 =  UtilityLibrary.Matematics.Operations.LArcoEllisse(tprova_sez[i], tprova_sez[i + 1], mydome.Ray1, mydome.Ray2);
-                NELLxsez[i] = Math.Max(NminORIZZONTALE, (int)UtilityLibrary.Matematics.Operations.Arrotonda(csez2 / (float)QuadLengthMax));
+                NELLxsez[i] = Math.Max(NminORIZZONTALE, UtilityLibrary.Matematics.Operations.Arrotonda(csez2 / (float)QuadLengthMax));
                 Ntet_sez += NELLxsez[i];
             }
 
@@ -426,7 +426,7 @@ namespace ModelManagement.Mesher
             int iit = 0;
             for (int i = 0; i < L-1; i++)
             {
-                float DL = csez[i] / (float)NELLxsez[i];
+                float DL = csez[i] / NELLxsez[i];
                 // j runs up to NELLxsez inclusive, so every sector writes its own end angle.
                 for (int j = 0; j <= NELLxsez[i]; j++)
                 {
@@ -438,9 +438,9 @@ namespace ModelManagement.Mesher
                     else if (j != 0)
                     {
                         if (i == L - 1)
-                            tet_all[iit] = tprova_sez[i] + (tprova_sez[0] + 2 * (float)Math.PI - tprova_sez[i]) * j / (float)(NELLxsez[i]);
+                            tet_all[iit] = tprova_sez[i] + (tprova_sez[0] + 2 * (float)Math.PI - tprova_sez[i]) * j / NELLxsez[i];
                         else
-                            tet_all[iit] = tprova_sez[i] + (tprova_sez[i + 1] - tprova_sez[i]) * j / (float)(NELLxsez[i]);
+                            tet_all[iit] = tprova_sez[i] + (tprova_sez[i + 1] - tprova_sez[i]) * j / NELLxsez[i];
                         float tol1 = 1;
                         while (Math.Abs(tol1) > toll)
                         {
@@ -465,7 +465,7 @@ namespace ModelManagement.Mesher
 
             for (int i = 1; i < NumN_cupola; i++)
             {
-                PHI_REL_cupola[i] = gamma_ball + (gamma_ell - gamma_ball) * i / (float)(NumN_cupola);
+                PHI_REL_cupola[i] = gamma_ball + (gamma_ell - gamma_ball) * i / NumN_cupola;
                 float tol1 = 1;
                 while (Math.Abs(tol1) > toll)
                 {
@@ -754,10 +754,10 @@ namespace ModelManagement.Mesher
             }
             for (int i = 1; i < quadNeiORIZZONTALE.Length; i++)
             {
-                float DL = Lquad[i] / ((float)quadNeiORIZZONTALE[i]);
+                float DL = Lquad[i] / quadNeiORIZZONTALE[i];
                 for (int j = 1; j <= quadNeiORIZZONTALE[i]; j++)
                 {
-                    teta_all[++itheta] = teta_gamma[i] + (teta_gamma[i + 1] - teta_gamma[i]) * j / (float)(quadNeiORIZZONTALE[i]);
+                    teta_all[++itheta] = teta_gamma[i] + (teta_gamma[i + 1] - teta_gamma[i]) * j / quadNeiORIZZONTALE[i];
                     float tol1 = 1;
                     while (Math.Abs(tol1) > toll)
                     {
@@ -774,7 +774,7 @@ namespace ModelManagement.Mesher
             itheta = 0;
             for (int j = 0; j <= quadNeiORIZZONTALE[0]; j++)
             {
-                float teta_ball = (float)teta_all[itheta];
+                float teta_ball = teta_all[itheta];
                 float zz = tt * (float)Math.Sin(teta_ball);
                 // At each row height the plane cuts the ellipsoid in two points. Their ring angles
                 // become keys, so the angles come out sorted. Two nearly equal angles (within
@@ -816,7 +816,7 @@ namespace ModelManagement.Mesher
             for (int i = L - 1; i < L; i++)
             {
                 // If L is 0, there is no last gap to mesh, and NELLxsez holds no sector to divide.
-                float DL = csez[i] / (float)NELLxsez[i];
+                float DL = csez[i] / NELLxsez[i];
                 for (int j = 0; j < NELLxsez[i]; j++)
                 {
                     if (j == 0)
@@ -827,9 +827,9 @@ namespace ModelManagement.Mesher
                     else
                     {
                         if (i == L - 1)
-                            tet_back[iit] = tpf[i] + (tpf[0] + 2 * (float)Math.PI - tpf[i]) * j / (float)(NELLxsez[i]);
+                            tet_back[iit] = tpf[i] + (tpf[0] + 2 * (float)Math.PI - tpf[i]) * j / NELLxsez[i];
                         else
-                            tet_back[iit] = tpf[i] + (tpf[i + 1] - tpf[i]) * j / (float)(NELLxsez[i]);
+                            tet_back[iit] = tpf[i] + (tpf[i + 1] - tpf[i]) * j / NELLxsez[i];
                         float tol1 = 1;
                         while (Math.Abs(tol1) > toll)
                         {
@@ -1106,10 +1106,10 @@ namespace ModelManagement.Mesher
             teta_crit = null;
             for (int i = 1; i < quadNeiORIZZONTALE.Length; i++)
             {
-                float DL = Lquad[i] / ((float)quadNeiORIZZONTALE[i]);
+                float DL = Lquad[i] / quadNeiORIZZONTALE[i];
                 for (int j = 1; j <= quadNeiORIZZONTALE[i]; j++)
                 {
-                    teta_all[++itheta] = teta_gamma[i] + (teta_gamma[i + 1] - teta_gamma[i]) * j / (float)(quadNeiORIZZONTALE[i]);
+                    teta_all[++itheta] = teta_gamma[i] + (teta_gamma[i + 1] - teta_gamma[i]) * j / quadNeiORIZZONTALE[i];
                     float tol1 = 1;
                     while (Math.Abs(tol1) > toll)
                     {
@@ -1126,7 +1126,7 @@ namespace ModelManagement.Mesher
             itheta = 0;
             for (int j = 0; j <= quadNeiORIZZONTALE[0]; j++)
             {
-                float teta_ball = (float)teta_all[itheta];
+                float teta_ball = teta_all[itheta];
                 float zz = tt * (float)Math.Sin(teta_ball);
                 UtilityLibrary.Matematics.Operations.FindIntersectionEllipsoidAndPlane_GetPointsAtZfixed(nn, p1, tt, P1, P2, P3, zz, out I_1, out I_2);
                 float aa = UtilityLibrary.Matematics.Operations.GetTetaAngleEllipseFromPoint(nn, p1, I_1, PlaneEnum.XY);

@@ -337,7 +337,7 @@ namespace ModelManagement.Mesher
                 if (indexs == NelementsRadii - 1)
                 {
                     if (IsOpening(_infoOpenings,
-                        (float)SideArcTeta[indexs], (float)(SideArcTeta[0] + (2 * Math.PI)), ZheightElements[indexv], ZheightElements[indexv + 1]))
+                        SideArcTeta[indexs], (float)(SideArcTeta[0] + (2 * Math.PI)), ZheightElements[indexv], ZheightElements[indexv + 1]))
                     {
                         continue;
                     }
@@ -345,7 +345,7 @@ namespace ModelManagement.Mesher
                 else
                 {
                     if (IsOpening(_infoOpenings,
-                        (float)SideArcTeta[indexs], (float)SideArcTeta[indexs + 1], ZheightElements[indexv], ZheightElements[indexv + 1]))
+                        SideArcTeta[indexs], SideArcTeta[indexs + 1], ZheightElements[indexv], ZheightElements[indexv + 1]))
                     {
                         continue;
                     }
@@ -355,8 +355,8 @@ namespace ModelManagement.Mesher
                 // 0 at bottom-left, 3 at top-left, 1 at bottom-right, 2 at top-right, which gives
                 // the quad the counter-clockwise order 0-1-2-3.
                 Vector3 point = new Vector3(ZheightElements[indexv],
-                                            r1 * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                            s1 * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                            r1 * (float)Math.Cos(SideArcTeta[indexs]),
+                                            s1 * (float)Math.Sin(SideArcTeta[indexs]));
                 Thickness[0] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, point.X, mydrum.ThicknessLaw);
                 normals[0] = GetNormal(mydrum, r1, s1, point);
                 globalcord[0] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
@@ -367,8 +367,8 @@ namespace ModelManagement.Mesher
                 reslt.Add(Bufferside, tmpNode);
 
                 point = new Vector3(ZheightElements[indexv + 1],
-                                            r1 * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                            s1 * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                            r1 * (float)Math.Cos(SideArcTeta[indexs]),
+                                            s1 * (float)Math.Sin(SideArcTeta[indexs]));
                 Thickness[3] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, point.X, mydrum.ThicknessLaw);
                 normals[3] = GetNormal(mydrum, r1, s1, point);
                 globalcord[3] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
@@ -391,8 +391,8 @@ namespace ModelManagement.Mesher
 
 
                 point = new Vector3(ZheightElements[indexv],
-                                            r1 * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                            s1 * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                            r1 * (float)Math.Cos(SideArcTeta[indexs]),
+                                            s1 * (float)Math.Sin(SideArcTeta[indexs]));
                 Thickness[1] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, point.X, mydrum.ThicknessLaw);
                 normals[1] = GetNormal(mydrum, r1, s1, point);
                 globalcord[1] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
@@ -403,8 +403,8 @@ namespace ModelManagement.Mesher
                 reslt.Add(Bufferside, tmpNode);
 
                 point = new Vector3(ZheightElements[indexv + 1],
-                                            r1 * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                            s1 * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                            r1 * (float)Math.Cos(SideArcTeta[indexs]),
+                                            s1 * (float)Math.Sin(SideArcTeta[indexs]));
                 Thickness[2] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, point.X, mydrum.ThicknessLaw);
                 normals[2] = GetNormal(mydrum, r1, s1, point);
                 globalcord[2] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
@@ -769,7 +769,7 @@ namespace ModelManagement.Mesher
                 int indexs = index - indexv * NelementsRadii;
 
                 if (IsOpening(_infoOpenings,
-                        (float)SideArcTeta[indexs], (float)SideArcTeta[indexs+1], ZheightElements[indexv], ZheightElements[indexv + 1]))
+                        SideArcTeta[indexs], SideArcTeta[indexs+1], ZheightElements[indexv], ZheightElements[indexv + 1]))
                 {
                     continue;
                 }
@@ -780,8 +780,8 @@ namespace ModelManagement.Mesher
                 // unshifted r1 and s1.
                 Thickness[0] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, ZheightElements[indexv], mydrum.ThicknessLaw);
                 Vector3 point = new Vector3(ZheightElements[indexv],
-                                           (r1+ Thickness[0]/2) * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                           (s1+ Thickness[0] / 2) * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                           (r1+ Thickness[0]/2) * (float)Math.Cos(SideArcTeta[indexs]),
+                                           (s1+ Thickness[0] / 2) * (float)Math.Sin(SideArcTeta[indexs]));
                 normals[0] = GetNormal(mydrum, r1, s1, point);
                 globalcord[0] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
                 Bufferside++;
@@ -792,8 +792,8 @@ namespace ModelManagement.Mesher
 
                 Thickness[3] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, ZheightElements[indexv + 1], mydrum.ThicknessLaw);
                 point = new Vector3(ZheightElements[indexv + 1],
-                                           (r1 + Thickness[3] / 2f) * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                           (s1 + Thickness[3] / 2f) * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                           (r1 + Thickness[3] / 2f) * (float)Math.Cos(SideArcTeta[indexs]),
+                                           (s1 + Thickness[3] / 2f) * (float)Math.Sin(SideArcTeta[indexs]));
                 normals[3] = GetNormal(mydrum, r1, s1, point);
                 globalcord[3] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
                 Bufferside++;
@@ -807,8 +807,8 @@ namespace ModelManagement.Mesher
 
                 Thickness[1] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, ZheightElements[indexv], mydrum.ThicknessLaw);
                 point = new Vector3(ZheightElements[indexv],
-                                           (r1 + Thickness[1]/2f) * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                           (s1 + Thickness[1] / 2f) * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                           (r1 + Thickness[1]/2f) * (float)Math.Cos(SideArcTeta[indexs]),
+                                           (s1 + Thickness[1] / 2f) * (float)Math.Sin(SideArcTeta[indexs]));
                 normals[1] = GetNormal(mydrum, r1, s1, point);
                 globalcord[1] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
                 Bufferside++;
@@ -819,8 +819,8 @@ namespace ModelManagement.Mesher
 
                 Thickness[2] = GetThickness(mydrum.ThicknessBottom, mydrum.ThicknessMidle, mydrum.ThicknessTop, H, ZheightElements[indexv + 1], mydrum.ThicknessLaw);
                 point = new Vector3(ZheightElements[indexv + 1],
-                                           (r1 + Thickness[2]/2) * (float)Math.Cos((double)SideArcTeta[indexs]),
-                                           (s1 + Thickness[2] / 2) * (float)Math.Sin((double)SideArcTeta[indexs]));
+                                           (r1 + Thickness[2]/2) * (float)Math.Cos(SideArcTeta[indexs]),
+                                           (s1 + Thickness[2] / 2) * (float)Math.Sin(SideArcTeta[indexs]));
                 normals[2] = GetNormal(mydrum, r1, s1, point);
                 globalcord[2] = mydrum.ReferenceSystem.GetVector3InGlobalReferenceSystem(point);
                 Bufferside++;

@@ -75,7 +75,7 @@ namespace ModelManagement.Mesher
             }
             // This is the plain average of the perimeter nodes, not an area centroid. Nodes added
             // along edges pull it toward the edges with more nodes.
-            center /= (float)count;
+            center /= count;
             e1.Normalize();
             e2.Normalize();
             // The cross product gives the slab normal, and e2 is then recomputed so the frame is

@@ -91,7 +91,7 @@ namespace  ModelManagement.Mesher
                 // Planes are spaced evenly from the first ray's origin along n2; plane i sits at
                 // i*Larco/NV, so plane 0 passes through the start profile and plane NV through the
                 // far end.
-                pC = myRays[0].Position + n2 * (float)i * Larco / NV;
+                pC = myRays[0].Position + n2 * i * Larco / NV;
                 PlaneZ = GetPlane(pC, pC + p1, pC + Vector3.UnitZ);
                 myPlanes.Add(i, PlaneZ);
             }

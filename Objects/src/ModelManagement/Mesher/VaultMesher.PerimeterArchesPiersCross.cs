@@ -111,10 +111,10 @@ namespace ModelManagement.Mesher
 
                 //create geometry
                 List<Node> nodesLocal = new List<Node>();
-                nodesLocal.Add(((Element)tempSortedElements[idNode[0]]) as Node);
-                nodesLocal.Add(((Element)tempSortedElements[idNode[1]]) as Node);
-                nodesLocal.Add(((Element)tempSortedElements[idNode[2]]) as Node);
-                nodesLocal.Add(((Element)tempSortedElements[idNode[3]]) as Node);
+                nodesLocal.Add(tempSortedElements[idNode[0]] as Node);
+                nodesLocal.Add(tempSortedElements[idNode[1]] as Node);
+                nodesLocal.Add(tempSortedElements[idNode[2]] as Node);
+                nodesLocal.Add(tempSortedElements[idNode[3]] as Node);
                 // SetGeometry returning true marks a degenerate quad; the quad is still added, and
                 // only a warning is shown.
                 if (quadAdded.SetGeometry(nodesLocal, false, false))

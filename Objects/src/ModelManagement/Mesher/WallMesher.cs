@@ -583,13 +583,13 @@ namespace ModelManagement.Mesher
                     Operations.GetCoordinateFromIntrinsecSystem(v, NumV, u + 1, NumU, nodes, out nt4);
 
                     Objects.Node p1 = new Objects.Node(++lastKey, nt1);
-                    tempSortedElements.Add(p1.Key, (Objects.Element)p1);
+                    tempSortedElements.Add(p1.Key, p1);
                     Objects.Node p2 = new Objects.Node(++lastKey, nt2);
-                    tempSortedElements.Add(p2.Key, (Objects.Element)p2);
+                    tempSortedElements.Add(p2.Key, p2);
                     Objects.Node p3 = new Objects.Node(++lastKey, nt3);
-                    tempSortedElements.Add(p3.Key, (Objects.Element)p3);
+                    tempSortedElements.Add(p3.Key, p3);
                     Objects.Node p4 = new Objects.Node(++lastKey, nt4);
-                    tempSortedElements.Add(p4.Key, (Objects.Element)p4);
+                    tempSortedElements.Add(p4.Key, p4);
 
                     // Nodes on the v=0 and v=NumV edges take corner normals. Those strictly inside
                     // get normalOut. Along the side edges away from the corners, the two corner
@@ -689,7 +689,7 @@ namespace ModelManagement.Mesher
                         }
                     }
 
-                    tempSortedElements.Add(++lastKey, (Objects.Element)quad);
+                    tempSortedElements.Add(++lastKey, quad);
 
                     // Nodes along the constrained face are collected in grid order. The last cell
                     // adds the closing node at index NumV or NumU.
