@@ -17,14 +17,14 @@ namespace Objects.Section
 
         public virtual FrameTypeEnum GetFrameType()
         {
-            return (FrameTypeEnum)0;
+            return FrameTypeEnum.Elastic;
         }
 
         #region MOMENT_CURVATURE
 
         public virtual FrameSectionTypeEnum GetFrameSectionType()
         {
-            return (FrameSectionTypeEnum)0;
+            return FrameSectionTypeEnum.Elastic;
         }
         
         public virtual int GetMomentCurvatureXYKey()
@@ -39,12 +39,12 @@ namespace Objects.Section
 
         public virtual ConstitutiveLawModelEnum GetConstitutiveLawModelXY()
         {
-            return (ConstitutiveLawModelEnum)0;
+            return ConstitutiveLawModelEnum.Bilinear;
         }
 
         public virtual ConstitutiveLawModelEnum GetConstitutiveLawModelXZ()
         {
-            return (ConstitutiveLawModelEnum)0;
+            return ConstitutiveLawModelEnum.Bilinear;
         }
         #endregion MOMENT_CURVATURE
 
