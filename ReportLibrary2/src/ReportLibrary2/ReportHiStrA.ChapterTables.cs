@@ -440,7 +440,7 @@ namespace ReportLibrary2
                 // A destination id that is not among the combination coefficients is shown as
                 // "Custom". A negative Ψ value is printed as "-", not as a number. A load
                 // condition id missing from LoadConditions makes the indexer throw.
-                object[] data = new object[] { item.Name, _model.Collections.LoadConditions[item.IdLoadCondition].Name, _model.Collections.CombinationCoefficients.ContainsKey(item.IdUseDestination) ? _model.Collections.CombinationCoefficients[item.IdUseDestination].Name : "Custom", item.LoadDirection, item.X, item.Y, item.Length, item.Width, item.LoadValue, (item.Psi0 >= 0f) ? ((object)item.Psi0) : "-", (item.Psi1 >= 0f) ? ((object)item.Psi1) : "-", (item.Psi2 >= 0f) ? ((object)item.Psi2) : "-" };
+                object[] data = new object[] { item.Name, _model.Collections.LoadConditions[item.IdLoadCondition].Name, _model.Collections.CombinationCoefficients.ContainsKey(item.IdUseDestination) ? _model.Collections.CombinationCoefficients[item.IdUseDestination].Name : "Custom", item.LoadDirection, item.X, item.Y, item.Length, item.Width, item.LoadValue, (item.Psi0 >= 0f) ? item.Psi0 : "-", (item.Psi1 >= 0f) ? item.Psi1 : "-", (item.Psi2 >= 0f) ? item.Psi2 : "-" };
                 SetRow(ref table, data);
                 reportManager.OnProgressBar(false, ++count, loadTemplate.LoadtemplateItemList.Count(), "");
             }

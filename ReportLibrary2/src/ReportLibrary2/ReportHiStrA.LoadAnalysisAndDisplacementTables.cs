@@ -290,7 +290,7 @@ namespace ReportLibrary2
 					// cells plus the nine cells in trailingCells, which makes 16 cells to match pc. Force
 					// control shows the load multiplier and "-" for displacement; displacement
 					// control does the reverse.
-					row = Enumerable.Concat(new object[] { item.Name, item.ForceControl ? "F" : "S", item.ForceControl ? (object)item.Mult : "-", item.ForceControl ? "-" : (object)item.TargetDisplacement, item.IntegrationMethod, ReflectUti.ToText(item.Method).Contains("Standard") ? "Standard NR" : "Modified NR", item.MaxIterations }, trailingCells).ToArray();
+					row = Enumerable.Concat(new object[] { item.Name, item.ForceControl ? "F" : "S", item.ForceControl ? item.Mult : "-", item.ForceControl ? "-" : item.TargetDisplacement, item.IntegrationMethod, ReflectUti.ToText(item.Method).Contains("Standard") ? "Standard NR" : "Modified NR", item.MaxIterations }, trailingCells).ToArray();
 				}
 				else
 				{

@@ -165,7 +165,7 @@ namespace ReportLibrary2
                 }
 
                 SetRow(ref tab,
-                    q.Key, q.U7 / q.Spring.Length, q.Spring.F, (!double.IsNaN(N)) ? (object)N : "-");
+                    q.Key, q.U7 / q.Spring.Length, q.Spring.F, (!double.IsNaN(N)) ? N : "-");
 
                 reportManager.OnProgressBar(false, ++count, _model.Collections.Quads.Count, "");
             }

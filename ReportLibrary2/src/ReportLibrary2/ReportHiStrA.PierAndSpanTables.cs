@@ -60,9 +60,9 @@ namespace ReportLibrary2
                 pier.B,
                 pier.VerticalAllignment,
                 _model.Collections.Templates[pier.MaterialKey].Name,
-                pier.SpintaPassivaSX ? (object)pier.Hsp1 : "-",
+                pier.SpintaPassivaSX ? pier.Hsp1 : "-",
                 pier.SpintaPassivaSX ? _model.Collections.Templates[pier.MaterialGeo1Key].Name : "-",
-                pier.SpintaPassivaDX ? (object)pier.Hsp2 : "-",
+                pier.SpintaPassivaDX ? pier.Hsp2 : "-",
                 pier.SpintaPassivaDX ? _model.Collections.Templates[pier.MaterialGeo2Key].Name : "-",
                 });
                 // The prefix increment reports the count of rows done, so the last call passes
@@ -172,11 +172,11 @@ namespace ReportLibrary2
             {
                 SetRow(ref table, new object[] {
                 pier.ReferenceSystemOrigin.X,
-                pier.isReinfLeft ? (object)pier.TreinfBotLeft : "-",
-                pier.isReinfLeft ? (object)pier.TreinfTopLeft : "-",
+                pier.isReinfLeft ? pier.TreinfBotLeft : "-",
+                pier.isReinfLeft ? pier.TreinfTopLeft : "-",
                 pier.isReinfLeft ? _model.Collections.Templates[pier.MaterialReinforcementLeftKey].Name : "-",
-                pier.isReinfRight ? (object)pier.TreinfBotRight : "-",
-                pier.isReinfRight ? (object)pier.TreinfTopRight : "-",
+                pier.isReinfRight ? pier.TreinfBotRight : "-",
+                pier.isReinfRight ? pier.TreinfTopRight : "-",
                 pier.isReinfRight ? _model.Collections.Templates[pier.MaterialReinforcementRightKey].Name : "-",
                 });
                 reportManager.OnProgressBar(false, ++i, piers.Count);
@@ -239,7 +239,7 @@ namespace ReportLibrary2
                 span.S2,
                 _model.Collections.Templates[span.MaterialKey].Name,
                 _model.Collections.Templates[span.MaterialPulvinoKey].Name,
-                span.Treinf == 0 ? "-" : (object)span.Treinf,
+                span.Treinf == 0 ? "-" : span.Treinf,
                 _model.Collections.Templates[span.MaterialReinforcementKey].Name,
                 });
                 reportManager.OnProgressBar(false, ++i, spans.Count);
@@ -361,7 +361,7 @@ namespace ReportLibrary2
             SetRow(ref table, new object[] {
             trunk.X,
             trunk.Trunk.ToString(),
-            trunk.Trunk == TrunkEnum.Straight ? "-" : (object)trunk.R
+            trunk.Trunk == TrunkEnum.Straight ? "-" : trunk.R
             });
             reportManager.OnProgressBar(false, ++i, _definition.Trunks.Count);
         }
@@ -493,16 +493,16 @@ namespace ReportLibrary2
                 mat.Ehor,
                 mat.TensileCurveType,
                 mat.FtmHor,
-                mat.TensileCurveType == HystereticTensileCurveTypeEnum.Claw ? (object)mat.RatioEtTraction : "-",
-                mat.TensileCurveType != HystereticTensileCurveTypeEnum.Claw ? (object)mat.Gt : "-",
-                mat.TensileCurveType == HystereticTensileCurveTypeEnum.Claw ? mat.IsDuctTraz ? "∞" : (object)mat.DuctTrazRockingHor : "-",
+                mat.TensileCurveType == HystereticTensileCurveTypeEnum.Claw ? mat.RatioEtTraction : "-",
+                mat.TensileCurveType != HystereticTensileCurveTypeEnum.Claw ? mat.Gt : "-",
+                mat.TensileCurveType == HystereticTensileCurveTypeEnum.Claw ? mat.IsDuctTraz ? "∞" : mat.DuctTrazRockingHor : "-",
                 mat.UnloadTractionRockingHor,
                 mat.BetaUnloadTractionRockingHor,
                 mat.CompressiveCurveType,
                 mat.FmHor,
-                mat.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Claw ? (object)mat.RatioEtCompression : "-",
-                mat.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.Claw ? (object)mat.Gc : "-",
-                mat.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Claw ? mat.IsDuctCompr ? "∞" : (object)mat.DuctComprRockingHor : "-",
+                mat.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Claw ? mat.RatioEtCompression : "-",
+                mat.CompressiveCurveType != HystereticCompressiveCurveTypeEnum.Claw ? mat.Gc : "-",
+                mat.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Claw ? mat.IsDuctCompr ? "∞" : mat.DuctComprRockingHor : "-",
                 mat.UnloadCompressionRockingHor,
                 mat.BetaUnloadCompressionRockingHor,
                 };

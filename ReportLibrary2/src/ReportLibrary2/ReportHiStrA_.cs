@@ -373,16 +373,16 @@ namespace ReportLibrary2
                     restraint.Name,
                     restraint.NodeKey1,
                     restraint.NodeKey2,
-                    thickness.Length == 0 ? "-" : (object)thickness[0],
-                    thickness.Length == 0 ? "-" : (object)thickness[1],
+                    thickness.Length == 0 ? "-" : thickness[0],
+                    thickness.Length == 0 ? "-" : thickness[1],
                     restraint.GetNormal()[0],
                     restraint.GetNormal()[1],
-                    restraint.K1 < 0 ? "Fixed" : (object)restraint.K1,
-                    restraint.K2 < 0 ? "Fixed" : (object)restraint.K2,
-                    restraint.K3 < 0 ? "Fixed" : (object)restraint.K3,
-                    restraint.Kr1 < 0 ? "Fixed" : (object)restraint.Kr1,
-                    restraint.Kr2 < 0 ? "Fixed" : (object)restraint.Kr2,
-                    restraint.Kr3 < 0 ? "Fixed" : (object)restraint.Kr3);
+                    restraint.K1 < 0 ? "Fixed" : restraint.K1,
+                    restraint.K2 < 0 ? "Fixed" : restraint.K2,
+                    restraint.K3 < 0 ? "Fixed" : restraint.K3,
+                    restraint.Kr1 < 0 ? "Fixed" : restraint.Kr1,
+                    restraint.Kr2 < 0 ? "Fixed" : restraint.Kr2,
+                    restraint.Kr3 < 0 ? "Fixed" : restraint.Kr3);
 
                 reportManager.OnProgressBar(false, ++icount, LineRestraintCount, "");
             }
@@ -557,9 +557,9 @@ namespace ReportLibrary2
                         _model.Collections.CombinationCoefficients.ContainsKey(item.IdUseDestination) ? _model.Collections.CombinationCoefficients[item.IdUseDestination].Name : "Custom",
                         item.LoadDirection,
                         item.LoadValue,
-                        item.Psi0 >= 0 ? (object)item.Psi0 : "-",
-                        item.Psi1 >= 0 ? (object)item.Psi1 : "-",
-                        item.Psi2 >= 0 ? (object)item.Psi2 : "-");
+                        item.Psi0 >= 0 ? item.Psi0 : "-",
+                        item.Psi1 >= 0 ? item.Psi1 : "-",
+                        item.Psi2 >= 0 ? item.Psi2 : "-");
 
                     // Progress advances once per load item, not once per load.
                     reportManager.OnProgressBar(false, ++icount, AreaLoadCount, "");
@@ -619,9 +619,9 @@ namespace ReportLibrary2
                         _model.Collections.CombinationCoefficients.ContainsKey(item.IdUseDestination) ? _model.Collections.CombinationCoefficients[item.IdUseDestination].Name : "Custom",
                         item.LoadDirection,
                         item.LoadValue,
-                        item.Psi0 >= 0 ? (object)item.Psi0 : "-",
-                        item.Psi1 >= 0 ? (object)item.Psi1 : "-",
-                        item.Psi2 >= 0 ? (object)item.Psi2 : "-");
+                        item.Psi0 >= 0 ? item.Psi0 : "-",
+                        item.Psi1 >= 0 ? item.Psi1 : "-",
+                        item.Psi2 >= 0 ? item.Psi2 : "-");
 
                     reportManager.OnProgressBar(false, ++icount, LineLoadCount, "");
                 }
@@ -681,9 +681,9 @@ namespace ReportLibrary2
                         _model.Collections.CombinationCoefficients.ContainsKey(item.IdUseDestination) ? _model.Collections.CombinationCoefficients[item.IdUseDestination].Name : "Custom",
                         item.LoadDirection,
                         item.LoadValue,
-                        item.Psi0 >= 0 ? (object)item.Psi0 : "-",
-                        item.Psi1 >= 0 ? (object)item.Psi1 : "-",
-                        item.Psi2 >= 0 ? (object)item.Psi2 : "-");
+                        item.Psi0 >= 0 ? item.Psi0 : "-",
+                        item.Psi1 >= 0 ? item.Psi1 : "-",
+                        item.Psi2 >= 0 ? item.Psi2 : "-");
 
                     reportManager.OnProgressBar(false, ++icount, PointLoadCount, "");
                 }
@@ -766,9 +766,9 @@ namespace ReportLibrary2
                         item.Length,
                         item.Width,
                         item.LoadValue,
-                        item.Psi0 >= 0 ? (object)item.Psi0 : "-",
-                        item.Psi1 >= 0 ? (object)item.Psi1 : "-",
-                        item.Psi2 >= 0 ? (object)item.Psi2 : "-");
+                        item.Psi0 >= 0 ? item.Psi0 : "-",
+                        item.Psi1 >= 0 ? item.Psi1 : "-",
+                        item.Psi2 >= 0 ? item.Psi2 : "-");
 
                     // On the first row the load-level columns span all of the load's items. For
                     // example, a vehicle with 3 items gives a span of 3 on the first row and 1 on

@@ -152,7 +152,7 @@ namespace ReportLibrary2
 		{
 			// The backfill is expected as the last entry of the wizard data list; when it is
 			// something else the elevations supply the fill and ballast materials instead.
-			BackFill backFill = ((List<object>)Model.wizardBridge.DataList).Last() as BackFill;
+			BackFill backFill = Model.wizardBridge.DataList.Last() as BackFill;
 			Elevations elevations = wizard.GetBridgeElevations();
 			MasonryMaterial fillMaterial = null;
 			MasonryMaterial ballastMaterial = null;
