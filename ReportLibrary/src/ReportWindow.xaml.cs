@@ -291,15 +291,15 @@ namespace ReportLibrary {
         /// is clamped to at least 1, so a 0 from the report can never be used as a divisor.
         /// </summary>
         void report_ProgressMax(object sender, ReportManager.ProgressEventArgs e) {
-            this.Dispatcher.Invoke((Action)(() => {
+            this.Dispatcher.Invoke(() => {
                 _progressBarMaxValue = Math.Max(1, e.Value);
-            }),
+            },
             DispatcherPriority.Normal);
         }
         void report_Progress(object sender, ReportManager.ProgressEventArgs e) {
-            this.Dispatcher.Invoke((Action)(() => {
+            this.Dispatcher.Invoke(() => {
 
-            }),
+            },
             DispatcherPriority.Normal);
         }
 
