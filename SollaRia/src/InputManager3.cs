@@ -136,22 +136,22 @@ namespace SollaRia
             
             //write analysis files in the order defined by the user
             bool Founded = false;
-            int ia = 0; int curc = 0;
+            int ia = 0; int previousPassCount = 0;
             // Analyses are removed as they are written, and the outer loop repeats while some
-            // remain. If a full pass removes nothing (curc equals the count), it stops to avoid
+            // remain. If a full pass removes nothing (previousPassCount equals the count), it stops to avoid
             // looping forever.
             while (Analyses.Count > 0)
             {
                 ia = 0;
-                // curc holds the count at the start of the previous pass. An unchanged count means
+                // previousPassCount holds the count at the start of the previous pass. An unchanged count means
                 // no progress was made.
-                if (curc == Analyses.Count)
+                if (previousPassCount == Analyses.Count)
                 {
                     break; //no more can be runned, probable problem referencement;
                 }
                 else
                 {
-                    curc = Analyses.Count;
+                    previousPassCount = Analyses.Count;
                 }
                 
                 // ia indexes Analyses while items are removed from it at the end of each
@@ -332,22 +332,22 @@ namespace SollaRia
                 // template. Sections written below read these names, so materials must be written
                 // first.
                 int k = 0;
-                int len4 = model.Collections.Templates.Count;
-                for (int templateIndex = 0; templateIndex < len4; templateIndex++)
+                int templateCount = model.Collections.Templates.Count;
+                for (int templateIndex = 0; templateIndex < templateCount; templateIndex++)
                 {
                     TemplateBase tmpl = model.Collections.Templates.ElementAt(templateIndex).Value;
                     if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (tmpl.PurposeType == PurposeTypeEnum.SteelMaterial)
                         {
-                            var ss = tmpl as SteelMaterial;
+                            var steel = tmpl as SteelMaterial;
                             k += 1;
-                            ss.NameBradevia = "MAT" + k;
-                            writer.WriteLine("#" + ss.NameBradevia + " = " + ss.Name);
-                            if (ss.ElasticTraz)
-                                writer.WriteLine(ss.NameBradevia + " stl1 " + ConvTension(ss.E) + " " + ConvTension(ss.fydTraz* 1e3f) + " " + ConvPure(ss.MuTraction));
+                            steel.NameBradevia = "MAT" + k;
+                            writer.WriteLine("#" + steel.NameBradevia + " = " + steel.Name);
+                            if (steel.ElasticTraz)
+                                writer.WriteLine(steel.NameBradevia + " stl1 " + ConvTension(steel.E) + " " + ConvTension(steel.fydTraz* 1e3f) + " " + ConvPure(steel.MuTraction));
                             else
-                                writer.WriteLine(ss.NameBradevia + " stl1 " + ConvTension(ss.E) + " " + ConvTension(ss.fydTraz)+ " " + ConvPure(ss.MuTraction));
+                                writer.WriteLine(steel.NameBradevia + " stl1 " + ConvTension(steel.E) + " " + ConvTension(steel.fydTraz)+ " " + ConvPure(steel.MuTraction));
                         }
                         if (tmpl.PurposeType == PurposeTypeEnum.ConcreteMaterial)
                         {
@@ -389,8 +389,8 @@ namespace SollaRia
                 // SEC numbering restarts here. Frames read NameBradevia from their section template
                 // in the groups section, so sections must come first.
                 k = 0;
-                int len6 = model.Collections.Templates.Count;
-                for (int templateIndex = 0; templateIndex < len6; templateIndex++)
+                int templateCountForSections = model.Collections.Templates.Count;
+                for (int templateIndex = 0; templateIndex < templateCountForSections; templateIndex++)
                 {
                     TemplateBase tmpl = model.Collections.Templates.ElementAt(templateIndex).Value;
                     switch (tmpl.PurposeType)
@@ -403,16 +403,16 @@ namespace SollaRia
                                 continue;
                             else
                             {
-                                var ss = tmpl as RectangularSectionTemplate; 
+                                var section = tmpl as RectangularSectionTemplate; 
                                 k += 1;
-                                ss.NameBradevia = "SEC" + k;
-                                writer.WriteLine("#" + ss.NameBradevia + " = " + ss.Name);
+                                section.NameBradevia = "SEC" + k;
+                                writer.WriteLine("#" + section.NameBradevia + " = " + section.Name);
                                 // A reinforced section points to three materials by their MAT
                                 // names, so those materials must already have been numbered above.
-                                if (ss.IsReinforced)
-                                    writer.WriteLine(ss.NameBradevia + " rcts " + model.Collections.Templates[ss.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.UnconfinedMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.ConfinedMaterialKey].NameBradevia + " " + ConvLen(ss.Df) + " " + ConvLen(ss.Dw) + " " + ConvLen(ss.df) + " " + ConvLen(ss.dw) + " " + ConvLen(ss.Bf) + " " + ConvLen(ss.Bw) + " " + ConvLen(ss.bf) + " " + ConvLen(ss.bw) + " " + ss.ReinforcementInfo(unit));
+                                if (section.IsReinforced)
+                                    writer.WriteLine(section.NameBradevia + " rcts " + model.Collections.Templates[section.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[section.UnconfinedMaterialKey].NameBradevia + " " + model.Collections.Templates[section.ConfinedMaterialKey].NameBradevia + " " + ConvLen(section.Df) + " " + ConvLen(section.Dw) + " " + ConvLen(section.df) + " " + ConvLen(section.dw) + " " + ConvLen(section.Bf) + " " + ConvLen(section.Bw) + " " + ConvLen(section.bf) + " " + ConvLen(section.bw) + " " + section.ReinforcementInfo(unit));
                                 else
-                                    writer.WriteLine(ss.NameBradevia + " rss " + model.Collections.Templates[ss.MaterialKey].NameBradevia + " " + ConvLen(ss.B) + " " + ConvLen(ss.H));
+                                    writer.WriteLine(section.NameBradevia + " rss " + model.Collections.Templates[section.MaterialKey].NameBradevia + " " + ConvLen(section.B) + " " + ConvLen(section.H));
 
                             }
                             break;
@@ -422,13 +422,13 @@ namespace SollaRia
                             {
                                 if (Slab.CatchIfTemplateIsUsed(tmpl, model.Collections))
                                 {
-                                    var ss = tmpl as SlabCompositeSectionTemplate;
+                                    var slabSection = tmpl as SlabCompositeSectionTemplate;
                                     k += 1;
-                                    ss.NameBradevia = "SEC" + k;
-                                    writer.WriteLine("#" + ss.NameBradevia + " = " + ss.Name);
+                                    slabSection.NameBradevia = "SEC" + k;
+                                    writer.WriteLine("#" + slabSection.NameBradevia + " = " + slabSection.Name);
                                     // Composite slab sections point to four material names. R is
                                     // divided by 10 before the length conversion.
-                                    writer.WriteLine(ss.NameBradevia + " cslb " + model.Collections.Templates[ss.DeckParallelMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.DeckOrthoMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.MaterialKey].NameBradevia + " " + ConvLen(ss.T) + " " + ConvLen(ss.H) + " " + ConvLen(ss.R / 10) + " " + ConvLen(ss.Td) + " " + ConvLen(ss.Tx1()) + " " + ConvLen(ss.Dx1) + " " + ConvLen(ss.Ty1()) + " " + ConvLen(ss.Dy1) + " " + ConvLen(ss.Tx2()) + " " + ConvLen(ss.Dx2) + " " + ConvLen(ss.Ty2()) + " " + ConvLen(ss.Dy2));
+                                    writer.WriteLine(slabSection.NameBradevia + " cslb " + model.Collections.Templates[slabSection.DeckParallelMaterialKey].NameBradevia + " " + model.Collections.Templates[slabSection.DeckOrthoMaterialKey].NameBradevia + " " + model.Collections.Templates[slabSection.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[slabSection.MaterialKey].NameBradevia + " " + ConvLen(slabSection.T) + " " + ConvLen(slabSection.H) + " " + ConvLen(slabSection.R / 10) + " " + ConvLen(slabSection.Td) + " " + ConvLen(slabSection.Tx1()) + " " + ConvLen(slabSection.Dx1) + " " + ConvLen(slabSection.Ty1()) + " " + ConvLen(slabSection.Dy1) + " " + ConvLen(slabSection.Tx2()) + " " + ConvLen(slabSection.Dx2) + " " + ConvLen(slabSection.Ty2()) + " " + ConvLen(slabSection.Dy2));
                                 }
                                 break;
                             }
@@ -464,14 +464,14 @@ namespace SollaRia
                 {
                     EventLoggerAndDebug.Logger.Log("Unable to run analysis " + An.Name + " (" + Combination.ToString() + ") because restart from more than one analysis. ", DebugLevel.NonCriticalError);
                     EventLoggerAndDebug.Logger.Log("Restart sequence of the analysis: " + An.Name + " (" + Combination.ToString() + ")", DebugLevel.Info);
-                    int cr = 1;
+                    int count = 1;
                     for (int i = aVettRif.Count - 1; i >= 0; i--)
                     {
                         var AnKey = aVettRif[i].AnalysisKey;
-                        var CtsK = aVettRif[i].CombinationKey;
+                        var combinationKey = aVettRif[i].CombinationKey;
                         var ana = AllAnalyses[AnKey];
-                        EventLoggerAndDebug.Logger.Log(cr.ToString() + ") Analyses: " + ana.Name + " (" + CtsK.ToString() + ")", DebugLevel.Info);
-                        cr = cr + 1;
+                        EventLoggerAndDebug.Logger.Log(count.ToString() + ") Analyses: " + ana.Name + " (" + combinationKey.ToString() + ")", DebugLevel.Info);
+                        count = count + 1;
                     }
                 }
 
@@ -479,10 +479,10 @@ namespace SollaRia
                 if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                 {
                     var AnKey = aVettRif[0].AnalysisKey;
-                    var CtsK = aVettRif[0].CombinationKey;
+                    var combinationKey = aVettRif[0].CombinationKey;
                     var ana = AllAnalyses[AnKey];
 
-                    ModelLoadOperations.GenerateLoadsForPushOverAnalysis(model.Collections, ana, CtsK, false);
+                    ModelLoadOperations.GenerateLoadsForPushOverAnalysis(model.Collections, ana, combinationKey, false);
                 }
                 #endregion
 
@@ -974,20 +974,20 @@ namespace SollaRia
                     // so each step writes its own load-kind header.
                     bool first = true;
                     string exrepload = "";
-                    int il = 1;
-                    int llr = aVettRif.Count;
+                    int chainStep = 1;
+                    int chainLength = aVettRif.Count;
 
                     // Loads are written from the oldest analysis in the chain to the newest. Each
                     // step first regenerates the model loads for that analysis, so the values
                     // written reflect that step.
-                    for (int i = llr - 1; i >= 0; i--)
+                    for (int i = chainLength - 1; i >= 0; i--)
                     {
                         var AnKey = aVettRif[i].AnalysisKey;
-                        var CtsK = aVettRif[i].CombinationKey;
+                        var combinationKey = aVettRif[i].CombinationKey;
                         var ana = AllAnalyses[AnKey];
                         first = true;
 
-                        PrepareModelForAnalysis(model.Collections, ana, CtsK, PathSessionDir);
+                        PrepareModelForAnalysis(model.Collections, ana, combinationKey, PathSessionDir);
 
                         // These flags are always 1, so the load kind depends only on the analysis
                         // type and position in the chain.
@@ -1001,7 +1001,7 @@ namespace SollaRia
                                 // In pushover the first step of a restart chain becomes fixed
                                 // initial loads. Later steps, or a lone analysis, become
                                 // proportional loads.
-                                if (il == 1 && llr > 1)
+                                if (chainStep == 1 && chainLength > 1)
                                 {
                                     exrepload = "initial.loads";
                                 }
@@ -1145,7 +1145,7 @@ namespace SollaRia
                             #endregion
                         }
 
-                        il += 1;
+                        chainStep += 1;
                     }
 
                     if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Collection.Count > 0)
@@ -1547,22 +1547,22 @@ namespace SollaRia
             if (aVettRif.Count == 1)
             {
                 var AnKey = aVettRif[0].AnalysisKey;
-                var CtsK = aVettRif[0].CombinationKey;
+                var combinationKey = aVettRif[0].CombinationKey;
                 var ana = AllAnalyses[AnKey];
-                this.PrepareModelForAnalysis(model.Collections, ana, CtsK, PathSessionDir);
+                this.PrepareModelForAnalysis(model.Collections, ana, combinationKey, PathSessionDir);
             }
             else if (aVettRif.Count > 2)
             {
                 EventLoggerAndDebug.Logger.Log("Unable to run analysis " + An.Name + " (" + Combination.ToString() + ") because restart from more than one analysis. ", DebugLevel.NonCriticalError);
                 EventLoggerAndDebug.Logger.Log("Restart sequence of the analysis: " + An.Name + " (" + Combination.ToString() + ")", DebugLevel.Info);
-                int cr = 1;
+                int count = 1;
                 for (int i = aVettRif.Count - 1; i >= 0; i--)
                 {
                     var AnKey = aVettRif[i].AnalysisKey;
-                    var CtsK = aVettRif[i].CombinationKey;
+                    var combinationKey = aVettRif[i].CombinationKey;
                     var ana = AllAnalyses[AnKey];
-                    EventLoggerAndDebug.Logger.Log(cr.ToString() + ") Analyses: " + ana.Name + " (" + CtsK.ToString() + ")", DebugLevel.Info);
-                    cr = cr + 1;
+                    EventLoggerAndDebug.Logger.Log(count.ToString() + ") Analyses: " + ana.Name + " (" + combinationKey.ToString() + ")", DebugLevel.Info);
+                    count = count + 1;
                 }
             }
 
@@ -1684,24 +1684,24 @@ namespace SollaRia
                 LogAnalysisEvent_RaiseEvent("Writing tables..");
                 LogAnalysisEvent_RaiseEvent("Materials..");
                 int k = 0;
-                int len4 = model.Collections.Templates.Count;
-                for (int templateIndex = 0; templateIndex < len4; templateIndex++)
+                int templateCount = model.Collections.Templates.Count;
+                for (int templateIndex = 0; templateIndex < templateCount; templateIndex++)
                 {
-                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(templateIndex) / len4 * 100);
+                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(templateIndex) / templateCount * 100);
                     KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(templateIndex);
                     TemplateBase tmpl = kp.Value;
                     if (PurposeTypeManager.SamePurposeTypeGroup(tmpl.PurposeType, PurposeTypeEnum.MasonryMaterial))
                     {
                         if (tmpl.PurposeType == PurposeTypeEnum.SteelMaterial)
                         {
-                            var ss = tmpl as SteelMaterial;
+                            var steel = tmpl as SteelMaterial;
                             k += 1;
-                            ss.NameBradevia = "MAT" + k;
-                            writer.WriteLine("#" + ss.NameBradevia + " = " + ss.Name);
-                            if (ss.ElasticTraz)
-                                writer.WriteLine(ss.NameBradevia + " stl1 " + ConvTension(ss.E) + " " + ConvTension(ss.fydTraz * 1e3f) + " " + ConvPure(ss.MuTraction));
+                            steel.NameBradevia = "MAT" + k;
+                            writer.WriteLine("#" + steel.NameBradevia + " = " + steel.Name);
+                            if (steel.ElasticTraz)
+                                writer.WriteLine(steel.NameBradevia + " stl1 " + ConvTension(steel.E) + " " + ConvTension(steel.fydTraz * 1e3f) + " " + ConvPure(steel.MuTraction));
                             else
-                                writer.WriteLine(ss.NameBradevia + " stl1 " + ConvTension(ss.E) + " " + ConvTension(ss.fydTraz) + " " + ConvPure(ss.MuTraction));
+                                writer.WriteLine(steel.NameBradevia + " stl1 " + ConvTension(steel.E) + " " + ConvTension(steel.fydTraz) + " " + ConvPure(steel.MuTraction));
                         }
                         if (tmpl.PurposeType == PurposeTypeEnum.ConcreteMaterial)
                         {
@@ -1731,11 +1731,11 @@ namespace SollaRia
                         // would print a stale or empty name.
                         if (tmpl.PurposeType == PurposeTypeEnum.MasonryMaterial)
                         {
-                            var bb = tmpl as ElasticIsotropicMaterial;
+                            var elasticMaterial = tmpl as ElasticIsotropicMaterial;
                             k += 1;
-                            bb.NameBradevia = "MAT" + k;
-                            writer.WriteLine("#" + bb.NameBradevia + " = " + bb.Name);
-                            writer.WriteLine(bb.NameBradevia + " beth " + ConvTension(bb.E) + " " + ConvPure(bb.Poisson));
+                            elasticMaterial.NameBradevia = "MAT" + k;
+                            writer.WriteLine("#" + elasticMaterial.NameBradevia + " = " + elasticMaterial.Name);
+                            writer.WriteLine(elasticMaterial.NameBradevia + " beth " + ConvTension(elasticMaterial.E) + " " + ConvPure(elasticMaterial.Poisson));
                         }
                     }
 
@@ -1753,10 +1753,10 @@ namespace SollaRia
                 writer.WriteLine("sec.name type mat.name dimensions");
                 LogAnalysisEvent_RaiseEvent("Sections..");
                 k = 0;
-                int len6 = model.Collections.Templates.Count;
-                for (int templateIndex = 0; templateIndex < len6; templateIndex++)
+                int templateCountForSections = model.Collections.Templates.Count;
+                for (int templateIndex = 0; templateIndex < templateCountForSections; templateIndex++)
                 {
-                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(templateIndex) / len6 * 100);
+                    ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(templateIndex) / templateCountForSections * 100);
                     KeyValuePair<int, TemplateBase> kp = model.Collections.Templates.ElementAt(templateIndex);
                     TemplateBase tmpl = kp.Value;
                     switch (tmpl.PurposeType)
@@ -1767,14 +1767,14 @@ namespace SollaRia
                                 continue;
                             else
                             {
-                                var ss = tmpl as RectangularSectionTemplate;
+                                var section = tmpl as RectangularSectionTemplate;
                                 k += 1;
-                                ss.NameBradevia = "SEC" + k;
-                                writer.WriteLine("#" + ss.NameBradevia + " = " + ss.Name);
-                                if (ss.IsReinforced)
-                                    writer.WriteLine(ss.NameBradevia + " rcts " + model.Collections.Templates[ss.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.UnconfinedMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.ConfinedMaterialKey].NameBradevia + " " + ConvLen(ss.Df) + " " + ConvLen(ss.Dw) + " " + ConvLen(ss.df) + " " + ConvLen(ss.dw) + " " + ConvLen(ss.Bf) + " " + ConvLen(ss.Bw) + " " + ConvLen(ss.bf) + " " + ConvLen(ss.bw) + " " + ss.ReinforcementInfo(unit));
+                                section.NameBradevia = "SEC" + k;
+                                writer.WriteLine("#" + section.NameBradevia + " = " + section.Name);
+                                if (section.IsReinforced)
+                                    writer.WriteLine(section.NameBradevia + " rcts " + model.Collections.Templates[section.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[section.UnconfinedMaterialKey].NameBradevia + " " + model.Collections.Templates[section.ConfinedMaterialKey].NameBradevia + " " + ConvLen(section.Df) + " " + ConvLen(section.Dw) + " " + ConvLen(section.df) + " " + ConvLen(section.dw) + " " + ConvLen(section.Bf) + " " + ConvLen(section.Bw) + " " + ConvLen(section.bf) + " " + ConvLen(section.bw) + " " + section.ReinforcementInfo(unit));
                                 else
-                                    writer.WriteLine(ss.NameBradevia + " rss " + model.Collections.Templates[ss.MaterialKey].NameBradevia + " " + ConvLen(ss.B) + " " + ConvLen(ss.H));
+                                    writer.WriteLine(section.NameBradevia + " rss " + model.Collections.Templates[section.MaterialKey].NameBradevia + " " + ConvLen(section.B) + " " + ConvLen(section.H));
                             }
                             break;
                         //Slab Composite
@@ -1782,14 +1782,14 @@ namespace SollaRia
                             {
                                 if (Slab.CatchIfTemplateIsUsed(tmpl, model.Collections))
                                 {
-                                    var ss = tmpl as SlabCompositeSectionTemplate;
+                                    var slabSection = tmpl as SlabCompositeSectionTemplate;
                                     k += 1;
-                                    ss.NameBradevia = "SEC" + k;
-                                    writer.WriteLine("#" + ss.NameBradevia + " = " + ss.Name);
+                                    slabSection.NameBradevia = "SEC" + k;
+                                    writer.WriteLine("#" + slabSection.NameBradevia + " = " + slabSection.Name);
                                     // Here R is written as a pure number. The single-file writer
                                     // writes R/10 as a length, so the two outputs differ for the
                                     // same slab.
-                                    writer.WriteLine(ss.NameBradevia + " cslb " + model.Collections.Templates[ss.DeckParallelMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.DeckOrthoMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[ss.MaterialKey].NameBradevia + " " + ConvLen(ss.T) + " " + ConvLen(ss.H) + " " + ConvPure(ss.R) + " " + ConvLen(ss.Td) + " " + ConvLen(ss.Tx1()) + " " + ConvLen(ss.Dx1) + " " + ConvLen(ss.Ty1()) + " " + ConvLen(ss.Dy1) + " " + ConvLen(ss.Tx2()) + " " + ConvLen(ss.Dx2) + " " + ConvLen(ss.Ty2()) + " " + ConvLen(ss.Dy2));
+                                    writer.WriteLine(slabSection.NameBradevia + " cslb " + model.Collections.Templates[slabSection.DeckParallelMaterialKey].NameBradevia + " " + model.Collections.Templates[slabSection.DeckOrthoMaterialKey].NameBradevia + " " + model.Collections.Templates[slabSection.ReinforcementMaterialKey].NameBradevia + " " + model.Collections.Templates[slabSection.MaterialKey].NameBradevia + " " + ConvLen(slabSection.T) + " " + ConvLen(slabSection.H) + " " + ConvPure(slabSection.R) + " " + ConvLen(slabSection.Td) + " " + ConvLen(slabSection.Tx1()) + " " + ConvLen(slabSection.Dx1) + " " + ConvLen(slabSection.Ty1()) + " " + ConvLen(slabSection.Dy1) + " " + ConvLen(slabSection.Tx2()) + " " + ConvLen(slabSection.Dx2) + " " + ConvLen(slabSection.Ty2()) + " " + ConvLen(slabSection.Dy2));
                                 }
                                 break;
                             }
@@ -1823,9 +1823,9 @@ namespace SollaRia
 
                     //need to recalculate always move function
                     var AnKey = aVettRif[0].AnalysisKey;
-                    var CtsK = aVettRif[0].CombinationKey;
+                    var combinationKey = aVettRif[0].CombinationKey;
                     var ana = AllAnalyses[AnKey];
-                    ModelLoadOperations.GenerateLoadsForPushOverAnalysis(model.Collections, ana, CtsK, false);
+                    ModelLoadOperations.GenerateLoadsForPushOverAnalysis(model.Collections, ana, combinationKey, false);
                 }
 
                 // check if it is a restart analysis decribed
@@ -1833,25 +1833,25 @@ namespace SollaRia
                 {
                     EventLoggerAndDebug.Logger.Log("Unable to run analysis " + An.Name + " (" + Combination.ToString() + ") because restart from more than one analysis. ", DebugLevel.NonCriticalError);
                     EventLoggerAndDebug.Logger.Log("Restart sequence of the analysis: " + An.Name + " (" + Combination.ToString() + ")", DebugLevel.Info);
-                    int cr = 1;
+                    int count = 1;
                     for (int i = aVettRif.Count - 1; i >= 0; i--)
                     {
                         var AnKey = aVettRif[i].AnalysisKey;
-                        var CtsK = aVettRif[i].CombinationKey;
+                        var combinationKey = aVettRif[i].CombinationKey;
                         var ana = AllAnalyses[AnKey];
-                        EventLoggerAndDebug.Logger.Log(cr.ToString() + ") Analyses: " + ana.Name + " (" + CtsK.ToString() + ")", DebugLevel.Info);
-                        cr = cr + 1;
+                        EventLoggerAndDebug.Logger.Log(count.ToString() + ") Analyses: " + ana.Name + " (" + combinationKey.ToString() + ")", DebugLevel.Info);
+                        count = count + 1;
                     }
 
                     //need to recalculate always move function
                     if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear || An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                     {
                         var AnKey = aVettRif[0].AnalysisKey;
-                        var CtsK = aVettRif[0].CombinationKey;
+                        var combinationKey = aVettRif[0].CombinationKey;
                         var ana = AllAnalyses[AnKey];
 
                         //Generate the static loads over ALL the structure
-                        ModelLoadOperations.GenerateLoadsForPushOverAnalysis(model.Collections, ana, CtsK, false);
+                        ModelLoadOperations.GenerateLoadsForPushOverAnalysis(model.Collections, ana, combinationKey, false);
                     }
                 }
                 #endregion
@@ -2210,7 +2210,7 @@ namespace SollaRia
 
                 // The non-structural header is written only when the first element of the group is
                 // reached, so a group with no frames, links or joints has no such section.
-                bool viniT = true;
+                bool nonStructuralHeaderPending = true;
                 LogAnalysisEvent_RaiseEvent("Non structural nodes..");
                 #region Frame
                 NumFrame = model.Collections.Frames.Collection.Count;
@@ -2224,9 +2224,9 @@ namespace SollaRia
 
                         if (this.CheckInGroup(tmplGp, fe) == false)
                             continue;
-                        if (viniT)
+                        if (nonStructuralHeaderPending)
                         {
-                            viniT = false;
+                            nonStructuralHeaderPending = false;
                             writer.WriteLine("# ==================================");
                             writer.WriteLine("# Non structural nodes");
                             writer.WriteLine("# ==================================");
@@ -2256,9 +2256,9 @@ namespace SollaRia
                         Link le = kp.Value.GetAs<Link>();
                         if (this.CheckInGroup(tmplGp, le) == false)
                             continue;
-                        if (viniT)
+                        if (nonStructuralHeaderPending)
                         {
-                            viniT = false;
+                            nonStructuralHeaderPending = false;
                             writer.WriteLine("# ==================================");
                             writer.WriteLine("# Non structural nodes");
                             writer.WriteLine("# ==================================");
@@ -2294,9 +2294,9 @@ namespace SollaRia
                         Joint le = kp.Value.GetAs<Joint>();
                         if (this.CheckInGroup(tmplGp, le) == false)
                             continue;
-                        if (viniT)
+                        if (nonStructuralHeaderPending)
                         {
-                            viniT = false;
+                            nonStructuralHeaderPending = false;
                             writer.WriteLine("# ==================================");
                             writer.WriteLine("# Non structural nodes");
                             writer.WriteLine("# ==================================");
@@ -2395,7 +2395,7 @@ namespace SollaRia
                 {
                     if (model.Collections.Frames.Collection.Count > 0)
                     {
-                        bool viniF = true;
+                        bool frameHeaderPending = true;
                         NumFrame = model.Collections.Frames.Collection.Count;
                         for (int i = 0; i < NumFrame; i++)
                         {
@@ -2405,9 +2405,9 @@ namespace SollaRia
 
                             if (this.CheckInGroup(tmplGp, fc) == false)
                                 continue;
-                            if (viniF)
+                            if (frameHeaderPending)
                             {
-                                viniF = false;
+                                frameHeaderPending = false;
                                 writer.WriteLine("# ==================================");
                                 writer.WriteLine("# FRAME ELEMENT.CONNECTIVITY");
                                 writer.WriteLine("# ==================================");
@@ -2424,7 +2424,7 @@ namespace SollaRia
                         if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear ||
                             An.AnalysisTypeEnum == TypeAnalysisEnum.Modal)
                         {
-                            viniF = true;
+                            frameHeaderPending = true;
                             for (int i = 0; i < NumFrame; i++)
                             {
                                 ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / NumFrame * 100);
@@ -2433,9 +2433,9 @@ namespace SollaRia
 
                                 if (this.CheckInGroup(tmplGp, fc) == false)
                                     continue;
-                                if (viniF)
+                                if (frameHeaderPending)
                                 {
-                                    viniF = false;
+                                    frameHeaderPending = false;
                                     writer.WriteLine("# ==================================");
                                     writer.WriteLine("# LINEAR MASS ELEMENT.CONNECTIVITY");
                                     writer.WriteLine("# ==================================");
@@ -2456,7 +2456,7 @@ namespace SollaRia
                 {
                     if (model.Collections.Links.Collection.Count > 0)
                     {
-                        bool viniL = true;
+                        bool linkHeaderPending = true;
                         int NumLink = model.Collections.Links.Collection.Count;
                         for (int i = 0; i < NumLink; i++)
                         {
@@ -2467,9 +2467,9 @@ namespace SollaRia
 
                             if (this.CheckInGroup(tmplGp, lc) == false)
                                 continue;
-                            if (viniL)
+                            if (linkHeaderPending)
                             {
-                                viniL = false;
+                                linkHeaderPending = false;
                                 writer.WriteLine("# ==================================");
                                 writer.WriteLine("# LINK ELEMENT.CONNECTIVITY");
                                 writer.WriteLine("# ==================================");
@@ -2490,7 +2490,7 @@ namespace SollaRia
                 {
                     if (model.Collections.Joints.Collection.Count > 0)
                     {
-                        bool viniL = true;
+                        bool jointHeaderPending = true;
                         int NumLink = model.Collections.Joints.Collection.Count;
                         for (int i = 0; i < NumLink; i++)
                         {
@@ -2501,9 +2501,9 @@ namespace SollaRia
 
                             if (this.CheckInGroup(tmplGp, lc) == false)
                                 continue;
-                            if (viniL)
+                            if (jointHeaderPending)
                             {
-                                viniL = false;
+                                jointHeaderPending = false;
                                 writer.WriteLine("# ==================================");
                                 writer.WriteLine("# Joint ELEMENT.CONNECTIVITY");
                                 writer.WriteLine("# ==================================");
@@ -2524,7 +2524,7 @@ namespace SollaRia
                 {
                     if (model.Collections.Slabs.Collection.Count > 0)
                     {
-                        bool viniS = true;
+                        bool slabHeaderPending = true;
                         NumSlabs = model.Collections.Slabs.Collection.Count;
                         for (int i = 0; i < NumSlabs; i++)
                         {
@@ -2534,9 +2534,9 @@ namespace SollaRia
 
                             if (this.CheckInGroup(tmplGp, fc) == false)
                                 continue;
-                            if (viniS)
+                            if (slabHeaderPending)
                             {
-                                viniS = false;
+                                slabHeaderPending = false;
                                 writer.WriteLine("# ==================================");
                                 writer.WriteLine("# SLAB ELEMENT.CONNECTIVITY");
                                 writer.WriteLine("# ==================================");
@@ -2574,11 +2574,11 @@ namespace SollaRia
                         LogAnalysisEvent_RaiseEvent("Partitioned boundary..");
 
                         int Ni = 0;
-                        int cpc = goP.ChildrenKeys.Count;
+                        int parentChildCount = goP.ChildrenKeys.Count;
                         boundaryNodek = new List<int>();
-                        for (int i = 0; i < cpc; i++)
+                        for (int i = 0; i < parentChildCount; i++)
                         {
-                            ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / cpc * 100);
+                            ProgressAnalysisEvent_RaiseEvent(Convert.ToDouble(i) / parentChildCount * 100);
                             KeyElementTypePair gp = goP.ChildrenKeys.ElementAt(i);
                             GroupObjects name = model.Collections.Templates[gp.Key] as GroupObjects;
                             if (name.Key != tmplGp.Key)
@@ -2733,32 +2733,32 @@ namespace SollaRia
 
                     viniloadadd = true;
                     string exrepload = "";
-                    int il = 1;
-                    int llr = aVettRif.Count;
+                    int chainStep = 1;
+                    int chainLength = aVettRif.Count;
                     int start;
                     // Nonlinear dynamics only visits the oldest analysis in the restart chain (i =
-                    // llr-1). Other types go through the whole chain, from the oldest back to this
+                    // chainLength-1). Other types go through the whole chain, from the oldest back to this
                     // analysis.
                     if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear)
                     {
-                        start = llr - 1;
+                        start = chainLength - 1;
                     }
                     else
                     {
                         start = 0;
                     }
-                    for (int i = llr -1; i >= start; i--)
+                    for (int i = chainLength -1; i >= start; i--)
                     {
                         bool vinistep = true;
                         var AnKey = aVettRif[i].AnalysisKey;
-                        var CtsK = aVettRif[i].CombinationKey;
+                        var combinationKey = aVettRif[i].CombinationKey;
                         var ana = AllAnalyses[AnKey];
                         
                         // A single-entry chain was already prepared by the caller before recursion
                         // began, so preparing it again for each partition is skipped.
-                        if (llr > 1)
+                        if (chainLength > 1)
                         {                            
-                            this.PrepareModelForAnalysis(model.Collections, ana, CtsK, PathSessionDir);
+                            this.PrepareModelForAnalysis(model.Collections, ana, combinationKey, PathSessionDir);
                         }
 
                         int findF = 1;
@@ -2768,7 +2768,7 @@ namespace SollaRia
                         {
                             if ((findNC + findSl + findF) > 0)
                             {
-                                if (il == 1 && llr > 1)
+                                if (chainStep == 1 && chainLength > 1)
                                 {
                                     exrepload = "initial.loads";
                                 }
@@ -2948,7 +2948,7 @@ namespace SollaRia
                         }
 
                         
-                        il += 1;
+                        chainStep += 1;
                     }
 
                     if (An.AnalysisTypeEnum == TypeAnalysisEnum.DynamicNonLinear && model.Collections.Restraints.Collection.Count > 0)
