@@ -582,8 +582,7 @@ namespace SollaRia
                 for (int id = 0; id < c; id++)
                 {
                     var kv = model.Collections.Links.Collection.ElementAt(id);
-                    var res = kv.Value.GetAs<Link>();
-                    var lnk = res;
+                    var lnk = kv.Value.GetAs<Link>();
                     GroupHeadTable = lnk.GetProperties();
                     SetGroupNameLink(ref GroupNames, ref lnk, GroupNameProperties, GroupHeadTable, sw);
                 }
@@ -660,8 +659,7 @@ namespace SollaRia
                 for (int id = 0; id < c; id++)
                 {
                     var kv = model.Collections.Frames.Collection.ElementAt(id);
-                    var res = kv.Value.GetAs<Frame>();
-                    Frame fr = res;
+                    Frame fr = kv.Value.GetAs<Frame>();
 
                     Node nd = (model.Collections.Nodes.Get(fr.NodeKey1)).GetAs<Node>();
 
@@ -677,8 +675,7 @@ namespace SollaRia
                 for (int id = 0; id < c; id++)
                 {
                     var kv = model.Collections.Links.Collection.ElementAt(id);
-                    var res = kv.Value.GetAs<Link>();
-                    var lnk = res;
+                    var lnk = kv.Value.GetAs<Link>();
 
                     Node nd = (model.Collections.Nodes.Get(lnk.NodeKey1)).GetAs<Node>();
 
@@ -712,8 +709,7 @@ namespace SollaRia
                     for (int id = 0; id < c; id++)
                     {
                         var kv = model.Collections.Frames.Collection.ElementAt(id);
-                        var res = kv.Value.GetAs<Frame>();
-                        Frame fr = res;
+                        Frame fr = kv.Value.GetAs<Frame>();
 
                         sw.WriteLine("F" + fr.Key + " " +
                                             fr.GroupNameBradevia + " " +
@@ -735,8 +731,7 @@ namespace SollaRia
                         for (int id = 0; id < c; id++)
                         {
                             var kv = model.Collections.Frames.Collection.ElementAt(id);
-                            var res = kv.Value.GetAs<Frame>();
-                            Frame fr = res;
+                            Frame fr = kv.Value.GetAs<Frame>();
 
 
                             sw.WriteLine("M" + fr.Key + " " +
@@ -761,8 +756,7 @@ namespace SollaRia
                     for (int id = 0; id < c; id++)
                     {
                         var kv = model.Collections.Links.Collection.ElementAt(id);
-                        var res = kv.Value.GetAs<Link>();
-                        var elem = res;
+                        var elem = kv.Value.GetAs<Link>();
 
 
                         sw.WriteLine("Lk" + elem.Key + " " +
@@ -786,8 +780,7 @@ namespace SollaRia
                     for (int id = 0; id < c; id++)
                     {
                         var kv = model.Collections.Slabs.Collection.ElementAt(id);
-                        var res = kv.Value.GetAs<Slab>();
-                        Slab elem = res;
+                        Slab elem = kv.Value.GetAs<Slab>();
 
                         sw.WriteLine("SL" + elem.Key + " " +
                                             elem.GroupNameBradevia + " " +
@@ -812,8 +805,7 @@ namespace SollaRia
                     for (int id = 0; id < c; id++)
                     {
                         var kv = model.Collections.Restraints.Collection.ElementAt(id);
-                        var res = kv.Value.GetAs<Restraint>();
-                        Restraint sup = res;
+                        Restraint sup = kv.Value.GetAs<Restraint>();
                         // Only node-type restraints are written. The Ax/Ay/Az flags let
                         // restrainBradevia take the excited directions into account.
                         if (sup.Type == TypeRestraintEnum.Node)
@@ -1078,8 +1070,7 @@ namespace SollaRia
                                     ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(id) / c) * 100);
 
                                     var kv = model.Collections.Restraints.Collection.ElementAt(id);
-                                    var res = kv.Value.GetAs<Restraint>();
-                                    var sup = res;
+                                    var sup = kv.Value.GetAs<Restraint>();
 
 
                                     if (sup.Type == TypeRestraintEnum.Node)
@@ -1725,8 +1716,7 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                         var kv = model.Collections.Links.Collection.ElementAt(i);
-                        var res = kv.Value.GetAs<Link>();
-                        var lnk = res;
+                        var lnk = kv.Value.GetAs<Link>();
                         if (CheckInGroup(gr, lnk))
                         {
                             GroupHeadTable = lnk.GetProperties();
@@ -1917,8 +1907,7 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                         KeyValuePair<Int32, Frame> kv = model.Collections.Frames.Collection.ElementAt(i);
-                        var res = kv.Value.GetAs<Frame>();
-                        Frame fr = res;
+                        Frame fr = kv.Value.GetAs<Frame>();
 
                         if (CheckInGroup(gr, fr))
                         {
@@ -1954,8 +1943,7 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                         KeyValuePair<Int32, Objects.ComputationalElements.Link> kv = model.Collections.Links.Collection.ElementAt(i);
-                        var res = kv.Value.GetAs<Link>();
-                        var lnk = res;
+                        var lnk = kv.Value.GetAs<Link>();
                         if (CheckInGroup(gr, lnk))
                         {
                             if (ForzaTrue)
@@ -2060,8 +2048,7 @@ namespace SollaRia
                             ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                             KeyValuePair<Int32, Frame> kv = model.Collections.Frames.Collection.ElementAt(i);
-                            var res = kv.Value.GetAs<Frame>();
-                            Frame fr = res;
+                            Frame fr = kv.Value.GetAs<Frame>();
 
                             if (CheckInGroup(gr, fr))
                             {
@@ -2088,8 +2075,7 @@ namespace SollaRia
                                 ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                                 KeyValuePair<Int32, Frame> kv = model.Collections.Frames.Collection.ElementAt(i);
-                                var res = kv.Value.GetAs<Frame>();
-                                Frame fr = res;
+                                Frame fr = kv.Value.GetAs<Frame>();
 
                                 if (CheckInGroup(gr, fr))
                                 {
@@ -2116,8 +2102,7 @@ namespace SollaRia
                             ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                             KeyValuePair<Int32, Objects.ComputationalElements.Link> kv = model.Collections.Links.Collection.ElementAt(i);
-                            var res = kv.Value.GetAs<Link>();
-                            var elem = res;
+                            var elem = kv.Value.GetAs<Link>();
 
                             if (CheckInGroup(gr, elem))
                             {
@@ -2143,8 +2128,7 @@ namespace SollaRia
                             ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                             KeyValuePair<Int32, Slab> kv = model.Collections.Slabs.Collection.ElementAt(i);
-                            var res = kv.Value.GetAs<Slab>();
-                            Slab elem = res;
+                            Slab elem = kv.Value.GetAs<Slab>();
 
                             if (CheckInGroup(gr, elem))
                             {
@@ -2219,8 +2203,7 @@ namespace SollaRia
                             ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                             var kv = model.Collections.Restraints.Collection.ElementAt(i);
-                            var res = kv.Value.GetAs<Restraint>();
-                            Restraint sup = res;
+                            Restraint sup = kv.Value.GetAs<Restraint>();
                             if (CheckInGroup(gr, sup))
                             {
                                 if (ForzaTrue)
@@ -2539,8 +2522,7 @@ namespace SollaRia
                                     ProgressAnalysisEvent_RaiseEvent((Convert.ToDouble(i) / c) * 100);
 
                                     var kv = model.Collections.Restraints.Collection.ElementAt(i);
-                                    var res = kv.Value.GetAs<Restraint>();
-                                    var sup = res;
+                                    var sup = kv.Value.GetAs<Restraint>();
                                     if (CheckInGroup(gr, sup))
                                     {
                                         if (sup.Type == TypeRestraintEnum.Node)
