@@ -335,10 +335,10 @@ namespace SolverRuntime
             {
                 // Each Quad starts three consecutive dofs. The first three columns of the matrix
                 // mark which of the three directions each dof carries.
-                int local1 = elem.Aff[0].Read_Gdl(0) - 1;
-                ret[local1, 0] = 1;
-                ret[local1 + 1, 1] = 1;
-                ret[local1 + 2, 2] = 1;
+                int firstDof = elem.Aff[0].Read_Gdl(0) - 1;
+                ret[firstDof, 0] = 1;
+                ret[firstDof + 1, 1] = 1;
+                ret[firstDof + 2, 2] = 1;
                 prog.ProgressAnalysisEvent_RaiseEvent((int)(++index / qCount));
             }
 
@@ -955,16 +955,16 @@ namespace SolverRuntime
             bool ret = true;
             if (Collections.Quads.Count > 0)
             {
-                var test = Collections.Quads.Collection.First().Value as ComputationalElement;
-                ret &= test.Aff != null && test.Aff.Count > 0 &&
-                            test.Aff.First() != null;
+                var firstElement = Collections.Quads.Collection.First().Value as ComputationalElement;
+                ret &= firstElement.Aff != null && firstElement.Aff.Count > 0 &&
+                            firstElement.Aff.First() != null;
             }
 
             if (Collections.Vertices.Count > 0)
             {
-                var test = Collections.Vertices.Collection.First().Value as ComputationalElement;
-                ret &= test.Aff != null && test.Aff.Count > 0 &&
-                            test.Aff.First() != null;
+                var firstElement = Collections.Vertices.Collection.First().Value as ComputationalElement;
+                ret &= firstElement.Aff != null && firstElement.Aff.Count > 0 &&
+                            firstElement.Aff.First() != null;
             }
 
             if (Collections.Interfaces.Count > 0)
@@ -979,30 +979,30 @@ namespace SolverRuntime
 
             if (Collections.Frames.Count > 0)
             {
-                var test = Collections.Frames.Collection.First().Value as ComputationalElement;
-                ret &= test.Aff != null && test.Aff.Count > 0 &&
-                            test.Aff.First() != null && test.Aff.First().N > 0;
+                var firstElement = Collections.Frames.Collection.First().Value as ComputationalElement;
+                ret &= firstElement.Aff != null && firstElement.Aff.Count > 0 &&
+                            firstElement.Aff.First() != null && firstElement.Aff.First().N > 0;
             }
 
             if (Collections.Truss.Count > 0)
             {
-                var test = Collections.Truss.Collection.First().Value as ComputationalElement;
-                ret &= test.Aff != null && test.Aff.Count > 0 &&
-                            test.Aff.First() != null && test.Aff.First().N > 0;
+                var firstElement = Collections.Truss.Collection.First().Value as ComputationalElement;
+                ret &= firstElement.Aff != null && firstElement.Aff.Count > 0 &&
+                            firstElement.Aff.First() != null && firstElement.Aff.First().N > 0;
             }
 
             if (Collections.Slabs.Count > 0)
             {
-                var test = Collections.Slabs.Collection.First().Value as ComputationalElement;
-                ret &= test.Aff != null && test.Aff.Count > 0 &&
-                            test.Aff.First() != null && test.Aff.First().N > 0;
+                var firstElement = Collections.Slabs.Collection.First().Value as ComputationalElement;
+                ret &= firstElement.Aff != null && firstElement.Aff.Count > 0 &&
+                            firstElement.Aff.First() != null && firstElement.Aff.First().N > 0;
             }
 
             if (Collections.Fibers.Count > 0)
             {
-                var test = Collections.Fibers.Collection.First().Value as ComputationalElement;
-                ret &= test.Aff != null && test.Aff.Count > 0 &&
-                            test.Aff.First() != null;
+                var firstElement = Collections.Fibers.Collection.First().Value as ComputationalElement;
+                ret &= firstElement.Aff != null && firstElement.Aff.Count > 0 &&
+                            firstElement.Aff.First() != null;
             }
 
             return ret;
@@ -1189,10 +1189,10 @@ namespace SolverRuntime
                 {
                     for (int k = 0; k < elem.Aff[j].N; k++)
                     {
-                        int temp;
-                        temp = elem.Aff[j].Read_Gdl(k) - 1;
+                        int globalDof;
+                        globalDof = elem.Aff[j].Read_Gdl(k) - 1;
 
-                        SetPseudoVector(j, temp);
+                        SetPseudoVector(j, globalDof);
                     }
                 }
             }
@@ -1203,10 +1203,10 @@ namespace SolverRuntime
                 {
                     for (int k = 0; k < elem.Aff[j].N; k++)
                     {
-                        int temp;
-                        temp = elem.Aff[j].Read_Gdl(k) - 1;
+                        int globalDof;
+                        globalDof = elem.Aff[j].Read_Gdl(k) - 1;
 
-                        SetPseudoVector(j, temp);
+                        SetPseudoVector(j, globalDof);
                     }
                 }
             }
@@ -1217,10 +1217,10 @@ namespace SolverRuntime
                 {
                     for (int k = 0; k < elem.Aff[j].N; k++)
                     {
-                        int temp;
-                        temp = elem.Aff[j].Read_Gdl(k) - 1;
+                        int globalDof;
+                        globalDof = elem.Aff[j].Read_Gdl(k) - 1;
 
-                        SetPseudoVector(j, temp);
+                        SetPseudoVector(j, globalDof);
                     }
                 }
             }
@@ -1231,10 +1231,10 @@ namespace SolverRuntime
                 {
                     for (int k = 0; k < elem.Aff[j].N; k++)
                     {
-                        int temp;
-                        temp = elem.Aff[j].Read_Gdl(k) - 1;
+                        int globalDof;
+                        globalDof = elem.Aff[j].Read_Gdl(k) - 1;
 
-                        SetPseudoVector(j, temp);
+                        SetPseudoVector(j, globalDof);
                     }
                 }
             }
@@ -1245,9 +1245,9 @@ namespace SolverRuntime
                 {
                     for (int k = 0; k < elem.Aff[j].N; k++)
                     {
-                        int temp;
-                        temp = elem.Aff[j].Read_Gdl(k) - 1;
-                        SetPseudoVector(j, temp);
+                        int globalDof;
+                        globalDof = elem.Aff[j].Read_Gdl(k) - 1;
+                        SetPseudoVector(j, globalDof);
                     }
                 }
             }
@@ -1261,10 +1261,10 @@ namespace SolverRuntime
                     if (elem.IsIndipendent && elem.Aff[j].N == 1)
                     {
                         int k = 0;
-                        int temp;
-                        temp = elem.Aff[j].Read_Gdl(k) - 1;
+                        int globalDof;
+                        globalDof = elem.Aff[j].Read_Gdl(k) - 1;
 
-                        SetPseudoVector(j, temp);
+                        SetPseudoVector(j, globalDof);
                     }
                 }
             }

@@ -498,13 +498,13 @@ namespace SolverRuntime.AnalysisProcedure
                     // per iteration.
                     for (int i = 0; i < LS.N; i++)
                     {
-                        double temp = 0;
+                        double residualRow = 0;
                         for (int j = 0; j < LS.N; j++)
                         {
-                            temp = temp + (LS.ReadK(i, j) * LS.GetX(j) - Traccia_Deformata_Forzata * prog.LS.M.Read(i, j) * LS.GetX(j));
+                            residualRow = residualRow + (LS.ReadK(i, j) * LS.GetX(j) - Traccia_Deformata_Forzata * prog.LS.M.Read(i, j) * LS.GetX(j));
                         }
 
-                        Max_Displacement += temp * temp;
+                        Max_Displacement += residualRow * residualRow;
                     }
 
                     Max_Displacement = Math.Pow(Max_Displacement, 0.5);

@@ -215,19 +215,19 @@ namespace SolverRuntime.Integrator
             if (an.IsMaxArcLengthRay)
             {
                 double a = an.MaxArcLengthRay;
-                double temp1 = Math.Pow(a, 2);
+                double aSquared = Math.Pow(a, 2);
 
                 if (lambda > a)
                 {
                     if (an.ArcLengthProcedure == UtilityLibrary.Tipi.ArcLengthProcedureEnum.Bhattacharyya)
                     {
                         // Resets the radius so the recomputed lambda equals the limit a exactly.
-                        arcLength2 = Math.Abs(temp1 * (((deltaUhat1 ^ deltaUhat1) / mltplier) + alpha2));
+                        arcLength2 = Math.Abs(aSquared * (((deltaUhat1 ^ deltaUhat1) / mltplier) + alpha2));
                         arcLength2 *= mltplier;
                     }
                     else
                     {
-                        arcLength2 = Math.Abs(temp1 * ((deltaUhat1 ^ deltaUhat1) + alpha2));
+                        arcLength2 = Math.Abs(aSquared * ((deltaUhat1 ^ deltaUhat1) + alpha2));
                     }
 
                     lambda = Math.Sqrt(arcLength2 / ((deltaUhat1 ^ deltaUhat1) + alpha2));
@@ -313,10 +313,10 @@ namespace SolverRuntime.Integrator
             }
             else
             {
-                double temp = b * b - 4 * a * c;
+                double discriminant = b * b - 4 * a * c;
                 // No real root: falls back to the linearised constraint, which keeps the increment
                 // orthogonal to the step so far.
-                if (temp < 0)
+                if (discriminant < 0)
                 {
                     a = deltaUstep1 ^ deltaUbar1;
                     b = (deltaUstep1 ^ deltaUhat1) + alpha2 * deltaLambdaStep;
@@ -336,17 +336,17 @@ namespace SolverRuntime.Integrator
                 else
                 {
                     double ca = 2 * a;
-                    double sqt = Math.Sqrt(temp);
+                    double sqt = Math.Sqrt(discriminant);
                     double lambda1 = (-b + sqt) / ca;
                     double lambda2 = (-b - sqt) / ca;
 
                     // lambda che mi permette di scegliere correttamente il segno corrispondente alla reale avanzata dello spostamento
                     double djdl = deltaUhat1 ^ deltaUstep1;
-                    // Chooses the root that keeps the step moving forward: dd is the projected
+                    // Chooses the root that keeps the step moving forward: projectedStep is the projected
                     // step after lambda1, and a positive value selects lambda1.
-                    double dd = (deltaUstep1 ^ deltaUstep1) + (deltaUbar1 ^ deltaUstep1) + lambda1 * djdl;
+                    double projectedStep = (deltaUstep1 ^ deltaUstep1) + (deltaUbar1 ^ deltaUstep1) + lambda1 * djdl;
 
-                    if (dd > 0.0)
+                    if (projectedStep > 0.0)
                         lambda = lambda1;
                     else
                         lambda = lambda2;
