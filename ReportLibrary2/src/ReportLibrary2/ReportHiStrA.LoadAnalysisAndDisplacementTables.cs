@@ -41,8 +41,8 @@ namespace ReportLibrary2
 		}
 		private ReportBase.Table TableLoadCondition()
 		{
-			var pc = 14; //property count
-			var t = CreateTab(pc, "Condizioni di carico", "StileTab", "TitoloTab");
+			var columnCount = 14; //property count
+			var t = CreateTab(columnCount, "Condizioni di carico", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Nome", "Descrizione", "γ" + Sub("Fav_EQU"), "γ" + Sub("Fav_GEO"), "γ" + Sub("Fav_STR"), "γ" + Sub("Unfav_EQU"), "γ" + Sub("Unfav_GEO"), "γ" + Sub("Unfav_STR"), "M" + Sub("X"), "M" + Sub("Y"), "M" + Sub("Z"), "Main", "Type", "Fav-Sfav" });
 			int count = 0;
 			reportManager.OnProgressBar(true, count, LoadConditionCount, "");
@@ -74,9 +74,9 @@ namespace ReportLibrary2
 		}
 		private ReportBase.Table TableLoadCombination()
 		{
-			var pc = 4 + LoadConditionCount;//property count
+			var columnCount = 4 + LoadConditionCount;//property count
 			SortedList<int, LoadCondition> LoadConditions = _model.Collections.LoadConditions;
-			var t = CreateTab(pc, "Combinazioni di carico", "StileTab", "TitoloTab");
+			var t = CreateTab(columnCount, "Combinazioni di carico", "StileTab", "TitoloTab");
 			List<string> columnNames1 = new List<string>(new[] { "Nome", "Descrizione", "Tipo", "SubCombo", "Condizioni di carico" });
 			// Header row one holds five labels but the table is 4 + LoadConditionCount wide, so
 			// LoadConditionCount - 1 empty cells pad it to full width. With 3 conditions that
@@ -92,10 +92,10 @@ namespace ReportLibrary2
 			SetRowSpanHeader(ref t, new[] { 2, 2, 2, 2 });
 			SetColSpanHeader(ref t, new[] { 1, 1, 1, 1, LoadConditionCount });
 			List<string> columnNames2 = new List<string>(new[] { "", "", "", "" });
-			// pc - 4 equals LoadConditionCount, so this walks the sorted conditions in key order,
+			// columnCount - 4 equals LoadConditionCount, so this walks the sorted conditions in key order,
 			// the same order the coefficient cells are added below; the two loops must stay
 			// aligned or values land under the wrong names.
-			for (int i = 0; i < pc - 4; i++)//cioè count loadcondition
+			for (int i = 0; i < columnCount - 4; i++)//cioè count loadcondition
 			{
 				columnNames2.Add(LoadConditions.Values[i].Name);
 			}
@@ -166,8 +166,8 @@ namespace ReportLibrary2
 		}
 		private ReportBase.Table TableAnalysis()
 		{
-			var pc = 9; //property count
-			var t = CreateTab(pc, "Parametri delle Analisi", "StileTab", "TitoloTab");
+			var columnCount = 9; //property count
+			var t = CreateTab(columnCount, "Parametri delle Analisi", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Nome", "Descrizione", "Base", "Combinazione", "Tipo", "Direzione", "Control point", "Distribuzione", "Stato" });
 			int count = 0;
 			reportManager.OnProgressBar(true, count, AnalysisCount, "");
@@ -202,8 +202,8 @@ namespace ReportLibrary2
 		}
 		private ReportBase.Table TableModelPoint()
 		{
-			var pc = 6; //property count
-			var t = CreateTab(pc, "Model Points", "StileTab", "TitoloTab");
+			var columnCount = 6; //property count
+			var t = CreateTab(columnCount, "Model Points", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Analisi", "Id", "Attivo", "Elemento", "Posizione", "Info"});
 			// The progress counter restarts for every analysis, so the bar runs from 0 to
 			// ModeljointCount once per analysis.
@@ -243,8 +243,8 @@ namespace ReportLibrary2
 		}
 		private ReportBase.Table TableSolverParameters()
 		{
-			var pc = 16; //property count
-			var t = CreateTab(pc, "Parametri del solutore", "StileTab", "TitoloTab");
+			var columnCount = 16; //property count
+			var t = CreateTab(columnCount, "Parametri del solutore", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Analisi", "Parametri di Controllo", "", "", "Strategia di Iterazione", "", "", "", "", "", "", "", "Criterio di convergenza", "", "", "Funzione di carico" });
 			// Header spans: "Parametri di Controllo" covers 3 columns, "Strategia di Iterazione" 8
 			// and "Criterio di convergenza" 3. The 1s after each spanned header stand for the
@@ -256,7 +256,7 @@ namespace ReportLibrary2
 			// Only Carico (acceleration) and the two displacement columns carry units; the null
 			// entries are dimensionless or text columns.
 			var unitNames = new object[] { null, null, DimensionalFigureEnum.Acceleration, DimensionalFigureEnum.Len, null, null, null, null, null, null, null, null, null, DimensionalFigureEnum.Len, null, null };
-			AddUnitsColumn(ref t, unitNames, SetUnitSetColumn(UnitsKNcm, pc));
+			AddUnitsColumn(ref t, unitNames, SetUnitSetColumn(UnitsKNcm, columnCount));
 			int count = 0;
 			reportManager.OnProgressBar(true, count, AnalysisCount, "");
 			foreach (Analysis item in _model.Collections.Analyses.Values)
@@ -287,7 +287,7 @@ namespace ReportLibrary2
 					}
 
 					// For non-modal analyses the row is rebuilt as seven control and strategy
-					// cells plus the nine cells in trailingCells, which makes 16 cells to match pc. Force
+					// cells plus the nine cells in trailingCells, which makes 16 cells to match columnCount. Force
 					// control shows the load multiplier and "-" for displacement; displacement
 					// control does the reverse.
 					row = Enumerable.Concat(new object[] { item.Name, item.ForceControl ? "F" : "S", item.ForceControl ? item.Mult : "-", item.ForceControl ? "-" : item.TargetDisplacement, item.IntegrationMethod, ReflectUti.ToText(item.Method).Contains("Standard") ? "Standard NR" : "Modified NR", item.MaxIterations }, trailingCells).ToArray();
@@ -350,8 +350,8 @@ namespace ReportLibrary2
 
         ReportBase.Table NodesDispl()
 		{
-			var pc = 4; //property count
-			var t = CreateTab(pc, "Spostamenti dei Nodi", "StileTab", "TitoloTab");
+			var columnCount = 4; //property count
+			var t = CreateTab(columnCount, "Spostamenti dei Nodi", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Nodo", "Ux", "Uy", "Uz" });
 			var unitNames = new object[] { null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len };
 			UnitSet[] unitSets = new[] { UnitsNmm, UnitsNmm, UnitsNmm, UnitsNmm };
@@ -380,8 +380,8 @@ namespace ReportLibrary2
 
 		Table NodesDisplGroup()
 		{
-			var pc = 6; //property count
-			var t = CreateTab(pc, "Spostamenti dei Nodi", "StileTab", "TitoloTab");
+			var columnCount = 6; //property count
+			var t = CreateTab(columnCount, "Spostamenti dei Nodi", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Group", "Nodo", "Coordinate", "Ux", "Uy", "Uz" });
 			var unitNames = new object[] { null, null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len };
 			UnitSet[] unitSets = new[] { UnitsNmm, UnitsNmm, UnitsNcm, UnitsNmm, UnitsNmm, UnitsNmm };
@@ -432,8 +432,8 @@ namespace ReportLibrary2
 
 		ReportBase.Table QuadsGDispl()
 		{
-			var pc = 7; //property count
-			var t = CreateTab(pc, "Spostamenti Baricentro Quad", "StileTab", "TitoloTab");
+			var columnCount = 7; //property count
+			var t = CreateTab(columnCount, "Spostamenti Baricentro Quad", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Quad", "Ux", "Uy", "Uz", "Rx", "Ry", "Rz" });
 			var unitNames = new object[] { null, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Len, DimensionalFigureEnum.Angle, DimensionalFigureEnum.Angle, DimensionalFigureEnum.Angle };
 			// The angle columns also use UnitsNmm.
@@ -465,8 +465,8 @@ namespace ReportLibrary2
 
 		ReportBase.Table QuadsNodeDispl()
 		{
-			var pc = 17; //property count
-			var t = CreateTab(pc, "Spostamenti nodi Quad", "StileTab", "TitoloTab");
+			var columnCount = 17; //property count
+			var t = CreateTab(columnCount, "Spostamenti nodi Quad", "StileTab", "TitoloTab");
 			AddMainColumn(ref t, new[] { "Quad", "Nodo 1", "", "", "", "Nodo 2", "", "", "", "Nodp 3", "", "", "", "Nodp 4", "", "", "" });
 			SetColSpanHeader(ref t, new[] { 1, 4, 1, 1, 1, 4, 1, 1, 1, 4, 1, 1, 1, 4, 1, 1, 1 });
 			AddMainColumn(ref t, new[] { "", "Id", "u", "v", "w", "Id", "u", "v", "w", "Id", "u", "v", "w", "Id", "u", "v", "w" });

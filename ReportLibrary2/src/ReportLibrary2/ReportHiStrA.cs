@@ -610,10 +610,10 @@ namespace ReportLibrary2
             SetRowSpanHeader(ref table1, new int[] { 2, 2, 1, 1, 2 });
 
             //Creazione DataRow
-            var mpc = _model.Collections.ModelProperty;
+            var modelProperty = _model.Collections.ModelProperty;
             // The ag value comes from the last spectral response; with no spectral responses
             // Last() throws InvalidOperationException.
-            Row row1 = SetRow(ref table1, new object[] { mpc.BuildingInfo.Region, mpc.BuildingInfo.Province, mpc.BuildingInfo.Latitude, mpc.BuildingInfo.Longitude, _model.Collections.SpectralResponses.Values.Last().AgToString() });
+            Row row1 = SetRow(ref table1, new object[] { modelProperty.BuildingInfo.Region, modelProperty.BuildingInfo.Province, modelProperty.BuildingInfo.Latitude, modelProperty.BuildingInfo.Longitude, _model.Collections.SpectralResponses.Values.Last().AgToString() });
             SetRowSpanDataRow(ref row1, new int[] { 1, 1, 1, 1, 1 });
             SetColSpanDataRow(ref row1, new int[] { 1, 1, 1, 1, 1 });
 
@@ -649,8 +649,8 @@ namespace ReportLibrary2
             AddUnitsColumn(ref table1, new object[] { null, null, "anni", null, "anni" }, null);
 
             //Creazione DataRow
-            var mpc = _model.Collections.ModelProperty;
-            Row row1 = SetRow(ref table1, new object[] { mpc.VitaUtile.TipoDiCostruzione, mpc.VitaUtile.ClasseDiUso, mpc.VitaUtile.VitaNominale, mpc.VitaUtile.CoefficienteUso, mpc.VitaUtile.PeriodoDiRiferimento });
+            var modelProperty = _model.Collections.ModelProperty;
+            Row row1 = SetRow(ref table1, new object[] { modelProperty.VitaUtile.TipoDiCostruzione, modelProperty.VitaUtile.ClasseDiUso, modelProperty.VitaUtile.VitaNominale, modelProperty.VitaUtile.CoefficienteUso, modelProperty.VitaUtile.PeriodoDiRiferimento });
             SetRowSpanDataRow(ref row1, new int[] { 1, 1, 1, 1, 1 });
             SetColSpanDataRow(ref row1, new int[] { 1, 1, 1, 1, 1 });
 
@@ -689,8 +689,8 @@ namespace ReportLibrary2
             SetRowSpanHeader(ref table1, new int[] { 2, 1, 1, 1, 1 });
 
             //Creazione DataRow
-            var mpc = _model.Collections.ModelProperty;
-            Row row1 = SetRow(ref table1, new object[] { mpc.Soil.CatSuolo, mpc.Soil.CatTopo, mpc.Soil.SlopeHeight, mpc.Soil.SlopeLevel, mpc.Soil.St});
+            var modelProperty = _model.Collections.ModelProperty;
+            Row row1 = SetRow(ref table1, new object[] { modelProperty.Soil.CatSuolo, modelProperty.Soil.CatTopo, modelProperty.Soil.SlopeHeight, modelProperty.Soil.SlopeLevel, modelProperty.Soil.St});
             SetRowSpanDataRow(ref row1, new int[] { 1, 1, 1, 1, 1 });
             SetColSpanDataRow(ref row1, new int[] { 1, 1, 1, 1, 1 });
 
