@@ -627,9 +627,9 @@ namespace SeismicVulnerabiltyLibrary
 
             // The change is compared before storing it, so setting the same step again does not
             // rerun the check.
-            bool next = _SeismicVulnerability.UltimateStep != Convert.ToInt32(DecimalUpDownStep.Value);
+            bool changed = _SeismicVulnerability.UltimateStep != Convert.ToInt32(DecimalUpDownStep.Value);
             _SeismicVulnerability.UltimateStep = Convert.ToInt32(DecimalUpDownStep.Value);
-            if (next)
+            if (changed)
             {
                 Run();
             }
@@ -641,9 +641,9 @@ namespace SeismicVulnerabiltyLibrary
             {
                 return;
             }
-            bool next = _SeismicVulnerability.Mode != Convert.ToInt32(DecimalUpDownMode.Value);
+            bool changed = _SeismicVulnerability.Mode != Convert.ToInt32(DecimalUpDownMode.Value);
             _SeismicVulnerability.Mode = Convert.ToInt32(DecimalUpDownMode.Value);
-            if (next)
+            if (changed)
             {
                 Run();
                 // Γ, m*, k* and T* depend on the mode, so they are shown again after the rerun.
@@ -664,9 +664,9 @@ namespace SeismicVulnerabiltyLibrary
             // The selected index is mapped through ModelPoints, which init filled in the same
             // order as the combo items.
             ModelPoint modelPoint = ModelPoints[comboBoxModelPoints.SelectedIndex];
-            bool next = _SeismicVulnerability.ControlPoint != modelPoint.Key;
+            bool changed = _SeismicVulnerability.ControlPoint != modelPoint.Key;
             _SeismicVulnerability.ControlPoint = modelPoint.Key;
-            if (next)
+            if (changed)
             {
                 Run();
             }
@@ -682,19 +682,19 @@ namespace SeismicVulnerabiltyLibrary
             {
                 if (cbi.Tag is AnalysisState analysisState)
                 {
-                    bool next = true;
+                    bool changed = true;
                     _SeismicVulnerability.ModalAnalysisKey = analysisState.AnalysisKey;
-                    if (next)
+                    if (changed)
                     {
                         Run();
                     }
                 }
                 else
                 {
-                    bool next = true;
+                    bool changed = true;
                     _SeismicVulnerability.ModalAnalysisKey = SeismicVulnerability.TriangularKey;
 
-                    if (next)
+                    if (changed)
                     {
                         Run();
                     }
@@ -760,9 +760,9 @@ namespace SeismicVulnerabiltyLibrary
                 {
                     // IsChecked is read with .Value. The box has no third state, so it is never
                     // null.
-                    bool next = item.IsEnabled != checkBox.IsChecked.Value;
+                    bool changed = item.IsEnabled != checkBox.IsChecked.Value;
                     item.IsEnabled = checkBox.IsChecked.Value;
-                    if (next)
+                    if (changed)
                     {
                         Run();
                     }
@@ -780,9 +780,9 @@ namespace SeismicVulnerabiltyLibrary
             Xceed.Wpf.Toolkit.DecimalUpDown decimalUpDown = (Xceed.Wpf.Toolkit.DecimalUpDown)sender;
             if (decimalUpDown.Tag is SeismicVulnerabilityItem item)
             {
-                bool next = item.Step != Convert.ToInt32(decimalUpDown.Value);
+                bool changed = item.Step != Convert.ToInt32(decimalUpDown.Value);
                 item.Step = Convert.ToInt32(decimalUpDown.Value);
-                if (next)
+                if (changed)
                 {
                     Run();
                 }
@@ -801,9 +801,9 @@ namespace SeismicVulnerabiltyLibrary
             {
                 if (checkBox.Tag is SeismicVulnerabilityItem item)
                 {
-                    bool next = item.CustomizeStepCapacity != checkBox.IsChecked.Value;
+                    bool changed = item.CustomizeStepCapacity != checkBox.IsChecked.Value;
                     item.CustomizeStepCapacity = checkBox.IsChecked.Value;
-                    if (next)
+                    if (changed)
                     {
                         Run();
                         // The tables are rebuilt with the edited row selected again.
@@ -820,11 +820,11 @@ namespace SeismicVulnerabiltyLibrary
                 return;
             }
 
-            bool next = _SeismicVulnerability.CustomModalAnalysis != checkBoxCustomModalAnalysis.IsChecked.Value;
+            bool changed = _SeismicVulnerability.CustomModalAnalysis != checkBoxCustomModalAnalysis.IsChecked.Value;
             // Only the custom flag makes the modal analysis choice editable.
             comboBoxModalAnalysis.IsReadOnly = !checkBoxCustomModalAnalysis.IsChecked.Value;
             _SeismicVulnerability.CustomModalAnalysis = checkBoxCustomModalAnalysis.IsChecked.Value;
-            if (next)
+            if (changed)
             {
                 Run();
                 Update(_SeismicVulnerability.Key);
@@ -843,10 +843,10 @@ namespace SeismicVulnerabiltyLibrary
 
             // The previous value is compared with the sender's state, and Run is called only if it
             // changed.
-            bool next = _SeismicVulnerability.CustomUltimateStep != ((CheckBox)sender).IsChecked.Value;
+            bool changed = _SeismicVulnerability.CustomUltimateStep != ((CheckBox)sender).IsChecked.Value;
             DecimalUpDownStep.IsReadOnly = !checkBoxUltimateStep.IsChecked.Value;
             _SeismicVulnerability.CustomUltimateStep = checkBoxUltimateStep.IsChecked.Value;
-            if (next)
+            if (changed)
             {
                 Run();
                 Update(_SeismicVulnerability.Key);
@@ -860,10 +860,10 @@ namespace SeismicVulnerabiltyLibrary
                 return;
             }
 
-            bool next = _SeismicVulnerability.CustomMode != ((CheckBox)sender).IsChecked.Value;
+            bool changed = _SeismicVulnerability.CustomMode != ((CheckBox)sender).IsChecked.Value;
             DecimalUpDownMode.IsReadOnly = !checkBoxMode.IsChecked.Value;
             _SeismicVulnerability.CustomMode = checkBoxMode.IsChecked.Value;
-            if (next)
+            if (changed)
             {
                 Run();
                 Update(_SeismicVulnerability.Key);
