@@ -23,7 +23,7 @@ namespace Objects
         {
             Fiber q = this;
 
-            var tmpNewP = new Vector3[4];
+            var displacedPoints = new Vector3[4];
 
             Vector3 V1;
             V1 = new Vector3(Convert.ToSingle(q.Status.U[0]), Convert.ToSingle(q.Status.U[1]), Convert.ToSingle(q.Status.U[2]));
@@ -40,25 +40,25 @@ namespace Objects
                 // four points.
                 for (int j = 0; j <= 3; j++)
                 {
-                    tmpNewP[j] = vectemp[j];
+                    displacedPoints[j] = vectemp[j];
                 }
             }
 
             for (int j = 0; j <= 3; j++)
             {
-                Vector3 tmpV;
+                Vector3 offsetFromG;
                 // The arm is taken from the undeformed point, so the shape is accurate only while
                 // the rotations stay small.
-                tmpV = vectemp[j] - q.G; //getting distance form G
+                offsetFromG = vectemp[j] - q.G; //getting distance form G
 
                 // Small-rotation rigid motion about G: translation U[0..2] plus the rotation
                 // vector U[3..5] crossed with the arm from G. For example, with U =
                 // (0,0,0,0,0,0.01), a point 2 along x from G moves 0.02 along y. When OnlyDispl is
                 // true the slots start at zero, so only the offset is returned.
-                tmpNewP[j] += V1 + Vector3.Cross(V2, tmpV);
+                displacedPoints[j] += V1 + Vector3.Cross(V2, offsetFromG);
             }
 
-            return tmpNewP;
+            return displacedPoints;
         }
 
         /// <summary>
@@ -75,8 +75,8 @@ namespace Objects
 
         public Vector3 DisplacementsCurrent(FiberState Status, float ScaleFactor, Vector3 vectemp, bool OnlyDispl = false)
         {
-            var tmpFiberCenter = this;
-            Vector3 tmpNewP = new Vector3();
+            var fiber = this;
+            Vector3 displacedPoint = new Vector3();
 
             Vector3 V1;
             V1 = new Vector3(Convert.ToSingle(Status.U[0]), Convert.ToSingle(Status.U[1]), Convert.ToSingle(Status.U[2]));
@@ -88,16 +88,16 @@ namespace Objects
 
             if (OnlyDispl == false)
             {
-                tmpNewP = vectemp;
+                displacedPoint = vectemp;
             }
 
 
             // Unlike the array overload, the scale multiplies the rotation term as well as the
             // translation, and the lever arm is measured from the point passed in, whatever
             // OnlyDispl is.
-            tmpNewP += ScaleFactor * (V1 + Vector3.Cross(V2, vectemp - tmpFiberCenter.G));
+            displacedPoint += ScaleFactor * (V1 + Vector3.Cross(V2, vectemp - fiber.G));
 
-            return tmpNewP;
+            return displacedPoint;
         }
 
         public Vector3[] VelocitiesCurrent(float ScaleFactor, Vector3[] vectemp, Vector V)
@@ -105,7 +105,7 @@ namespace Objects
             Fiber q = this;
             var TmpVelocities = q.GetVelocities(V);
 
-            var tmpNewP = new Vector3[4];
+            var pointVelocities = new Vector3[4];
 
             Vector3 V1;
             V1 = new Vector3(Convert.ToSingle(TmpVelocities[0]), Convert.ToSingle(TmpVelocities[1]), Convert.ToSingle(TmpVelocities[2]));
@@ -119,15 +119,15 @@ namespace Objects
 
             for (int j = 0; j <= 3; j++)
             {
-                Vector3 tmpV;
-                tmpV = vectemp[j] - q.G; //getting distance form G
+                Vector3 offsetFromG;
+                offsetFromG = vectemp[j] - q.G; //getting distance form G
 
                 // The same rigid-body field as for displacements, using velocity components; the
                 // value is the point's velocity, not a new position.
-                tmpNewP[j] = V1 + Vector3.Cross(V2, tmpV);
+                pointVelocities[j] = V1 + Vector3.Cross(V2, offsetFromG);
             }
 
-            return tmpNewP;
+            return pointVelocities;
         }
 
         public Vector3[] AccelerationsCurrent(float ScaleFactor, Vector3[] vectemp, Vector A)
@@ -135,7 +135,7 @@ namespace Objects
             Fiber q = this;
             var TmpAccelerations = q.GetAccelerations(A);
 
-            var tmpNewP = new Vector3[4];
+            var pointAccelerations = new Vector3[4];
 
             Vector3 V1;
             V1 = new Vector3(Convert.ToSingle(TmpAccelerations[0]), Convert.ToSingle(TmpAccelerations[1]), Convert.ToSingle(TmpAccelerations[2]));
@@ -149,49 +149,49 @@ namespace Objects
 
             for (int j = 0; j <= 3; j++)
             {
-                Vector3 tmpV;
-                tmpV = vectemp[j] - q.G; //getting distance form G
+                Vector3 offsetFromG;
+                offsetFromG = vectemp[j] - q.G; //getting distance form G
 
                 // Same field built from the accelerations; the angular-acceleration cross the arm
                 // is included, but no centripetal term from the angular velocity is added.
-                tmpNewP[j] = V1 + Vector3.Cross(V2, tmpV);
+                pointAccelerations[j] = V1 + Vector3.Cross(V2, offsetFromG);
             }
 
-            return tmpNewP;
+            return pointAccelerations;
         }
 
         public Vector3 DisplacementsCurrent(float ScaleFactor, Vector3 vectemp, int IndPoint , bool OnlyDispl = false)
         {
-            var tmpFiberCenter = this;
-            Vector3 tmpNewP = new Vector3();
+            var fiber = this;
+            Vector3 displacedPoint = new Vector3();
 
             Vector3 V1;
-            V1 = new Vector3(Convert.ToSingle(tmpFiberCenter.Status.U[0]), Convert.ToSingle(tmpFiberCenter.Status.U[1]), Convert.ToSingle(tmpFiberCenter.Status.U[2]));
+            V1 = new Vector3(Convert.ToSingle(fiber.Status.U[0]), Convert.ToSingle(fiber.Status.U[1]), Convert.ToSingle(fiber.Status.U[2]));
 
             Vector3 V2;
-            V2 = new Vector3(Convert.ToSingle(tmpFiberCenter.Status.U[3]), Convert.ToSingle(tmpFiberCenter.Status.U[4]), Convert.ToSingle(tmpFiberCenter.Status.U[5]));
+            V2 = new Vector3(Convert.ToSingle(fiber.Status.U[3]), Convert.ToSingle(fiber.Status.U[4]), Convert.ToSingle(fiber.Status.U[5]));
                        
            
             if(OnlyDispl == false)
             {
-                tmpNewP = vectemp;
+                displacedPoint = vectemp;
             }
 
 
             // IndPoint is not used; the result depends only on vectemp and the stored state.
-            tmpNewP += ScaleFactor * (V1 + Vector3.Cross(V2, vectemp - tmpFiberCenter.G));
+            displacedPoint += ScaleFactor * (V1 + Vector3.Cross(V2, vectemp - fiber.G));
 
-            return tmpNewP;
+            return displacedPoint;
         }
 
         public Vector3 VelocitiesCurrent(float ScaleFactor, Vector3 vectemp, int IndPoint)
         {
-            var tmpFiberCenter = this;
-            Vector3 V1 = new Vector3(Convert.ToSingle(tmpFiberCenter.Status.V[0]), Convert.ToSingle(tmpFiberCenter.Status.V[1]), Convert.ToSingle(tmpFiberCenter.Status.V[2]));
-            Vector3 V2 = new Vector3(Convert.ToSingle(tmpFiberCenter.Status.V[3]), Convert.ToSingle(tmpFiberCenter.Status.V[4]), Convert.ToSingle(tmpFiberCenter.Status.V[5]));
+            var fiber = this;
+            Vector3 V1 = new Vector3(Convert.ToSingle(fiber.Status.V[0]), Convert.ToSingle(fiber.Status.V[1]), Convert.ToSingle(fiber.Status.V[2]));
+            Vector3 V2 = new Vector3(Convert.ToSingle(fiber.Status.V[3]), Convert.ToSingle(fiber.Status.V[4]), Convert.ToSingle(fiber.Status.V[5]));
             // Reads Status.V directly rather than going through GetVelocities, so it reflects
             // whatever velocity the state last held.
-            return ScaleFactor * (V1 + Vector3.Cross(V2, vectemp - tmpFiberCenter.G));
+            return ScaleFactor * (V1 + Vector3.Cross(V2, vectemp - fiber.G));
         }
 
         public bool SetGeometry4(ref SortedList<int, Node> Nodi, bool ShowAlert = true)

@@ -35,12 +35,12 @@ namespace Objects
         public void RiconosciNormale(Node p1, Node p2, ref Vector3 n, SortedList<int, Node> NodeList)
         {
             Fiber Fib = this;
-            Vector3 tt = new Vector3();
+            Vector3 edgeDirection = new Vector3();
             int c1 = Fib.RiconosciVertice(p1.Key);
             int c2 = Fib.RiconosciVertice(p2.Key);
             int n1 = 0;
             int n2 = 0;
-            int vv = 0;
+            int edgeNumber = 0;
             Vector3 Nv = new Vector3();
             // prodotto vettore
             Nv.X = (NodeList[1].Y - NodeList[0].Y) * (NodeList[3].Z - NodeList[0].Z) - (NodeList[3].Y - NodeList[0].Y) * (NodeList[1].Z - NodeList[0].Z);
@@ -48,7 +48,7 @@ namespace Objects
             Nv.Z = (NodeList[1].X - NodeList[0].X) * (NodeList[3].Y - NodeList[0].Y) - (NodeList[3].X - NodeList[0].X) * (NodeList[1].Y - NodeList[0].Y);
 
             // Maps the pair of one-based vertex indices from RiconosciVertice to a directed edge
-            // from n1 to n2, so either order of p1 and p2 picks the same edge. vv records which
+            // from n1 to n2, so either order of p1 and p2 picks the same edge. edgeNumber records which
             // edge was found, 1 to 4.
             switch (c1)
             {
@@ -57,13 +57,13 @@ namespace Objects
                     {
                         n1 = 1;
                         n2 = 2;
-                        vv = 1;
+                        edgeNumber = 1;
                     }
                     else
                     {
                         n1 = 4;
                         n2 = 1;
-                        vv = 4;
+                        edgeNumber = 4;
                     }
                     break;
                 case 2:
@@ -71,13 +71,13 @@ namespace Objects
                     {
                         n1 = 1;
                         n2 = 2;
-                        vv = 1;
+                        edgeNumber = 1;
                     }
                     else
                     {
                         n1 = 3;
                         n2 = 2;
-                        vv = 2;
+                        edgeNumber = 2;
                     }
                     break;
                 case 3:
@@ -85,25 +85,25 @@ namespace Objects
                     {
                         n1 = 3;
                         n2 = 2;
-                        vv = 2;
+                        edgeNumber = 2;
                     }
                     else
                     {
                         n1 = 4;
                         n2 = 3;
-                        vv = 3;
+                        edgeNumber = 3;
                     }
                     break;
                 case 4:
                     if (c2 == 1)
                     {
                         n2 = 1;
-                        vv = 4;
+                        edgeNumber = 4;
                     }
                     else
                     {
                         n2 = 3;
-                        vv = 3;
+                        edgeNumber = 3;
                     }
                     n1 = 4;
                     break;
@@ -111,19 +111,19 @@ namespace Objects
 
             // For edges 2 and 3 the stored direction runs against the 1-2-3-4 loop (3→2 and 4→3),
             // so the face normal is flipped to keep the in-plane result on the same side.
-            if (vv == 2) Nv = -Nv;
-            if (vv == 3) Nv = -Nv;
+            if (edgeNumber == 2) Nv = -Nv;
+            if (edgeNumber == 3) Nv = -Nv;
 
-            // tt is the edge direction from vertex n1 to vertex n2, using zero-based list indices.
-            tt.X = NodeList[n2 - 1].X - NodeList[n1 - 1].X;
-            tt.Y = NodeList[n2 - 1].Y - NodeList[n1 - 1].Y;
-            tt.Z = NodeList[n2 - 1].Z - NodeList[n1 - 1].Z;
+            // edgeDirection runs from vertex n1 to vertex n2, using zero-based list indices.
+            edgeDirection.X = NodeList[n2 - 1].X - NodeList[n1 - 1].X;
+            edgeDirection.Y = NodeList[n2 - 1].Y - NodeList[n1 - 1].Y;
+            edgeDirection.Z = NodeList[n2 - 1].Z - NodeList[n1 - 1].Z;
 
-            // n = tt × Nv is a vector in the face plane, perpendicular to the edge. For example,
-            // tt = (1,0,0) and Nv = (0,0,1) give n = (0,-1,0).
-            n.X = tt.Y * Nv.Z - tt.Z * Nv.Y;
-            n.Y = tt.Z * Nv.X - tt.X * Nv.Z;
-            n.Z = tt.X * Nv.Y - tt.Y * Nv.X;
+            // n = edgeDirection × Nv is a vector in the face plane, perpendicular to the edge. For example,
+            // edgeDirection = (1,0,0) and Nv = (0,0,1) give n = (0,-1,0).
+            n.X = edgeDirection.Y * Nv.Z - edgeDirection.Z * Nv.Y;
+            n.Y = edgeDirection.Z * Nv.X - edgeDirection.X * Nv.Z;
+            n.Z = edgeDirection.X * Nv.Y - edgeDirection.Y * Nv.X;
             // Dividing by the length gives a unit normal. If the edge is parallel to Nv or has
             // zero length, the length is zero and the components become NaN or infinity.
             n = n / n.Length();
@@ -417,26 +417,26 @@ namespace Objects
             // matching corners.
             if (ModelDrawer.FiberSettings.IsExtruded)
             {
-                Vector3[] vTemp = Fib.GetPatchVertices(0, 1, 2, 3, false);
-                if (ModelSnapOperations.FindSnap(ref found, vTemp, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true))
+                Vector3[] firstPatch = Fib.GetPatchVertices(0, 1, 2, 3, false);
+                if (ModelSnapOperations.FindSnap(ref found, firstPatch, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true))
                 {
                     return true;
                 }
 
-                Vector3[] vTemp2 = Fib.GetPatchVertices(3, 2, 1, 0, false);
-                if (ModelSnapOperations.FindSnap(ref found, vTemp2, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true))
+                Vector3[] secondPatch = Fib.GetPatchVertices(3, 2, 1, 0, false);
+                if (ModelSnapOperations.FindSnap(ref found, secondPatch, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true))
                 {
                     return true;
                 }
 
-                Vector3[] vTemp1 = new Vector3[2];
+                Vector3[] cornerSegment = new Vector3[2];
                 for (int i = 0; i < 4; i++)
                 {
-                    vTemp1[0] = vTemp[i];
+                    cornerSegment[0] = firstPatch[i];
                     // The second patch was requested in reverse order (3,2,1,0), so index 3−i is
-                    // the corner that matches vTemp[i].
-                    vTemp1[1] = vTemp2[3 - i];
-                    if (ModelSnapOperations.FindSnap(ref found, vTemp1, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true))
+                    // the corner that matches firstPatch[i].
+                    cornerSegment[1] = secondPatch[3 - i];
+                    if (ModelSnapOperations.FindSnap(ref found, cornerSegment, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true))
                     {
                         return true;
                     }
@@ -445,8 +445,8 @@ namespace Objects
             }
             else
             {
-                Vector3[] vTemp = Fib.GetPatchVertices(0, 1, 2, 3, false);
-                return ModelSnapOperations.FindSnap(ref found, vTemp, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true);
+                Vector3[] firstPatch = Fib.GetPatchVertices(0, 1, 2, 3, false);
+                return ModelSnapOperations.FindSnap(ref found, firstPatch, ray, toll, PointIsInTopPlane, PointIsInBottomPlane, true, true);
             }
         }
 

@@ -279,7 +279,7 @@ namespace Objects
             //controllo se nel caso ci siano punti fibra non coincidenza fra direzioni interfaccia e fibra
 
             float[] tot = new float[4];
-            float tyt;
+            float minPairSum;
             Vector3 actual_dir_fiber;
             // When edge 0-3 of the face has collapsed (a triangular face), point 2 stands in for
             // point 3 when building the normal. The direction is the in-plane perpendicular to
@@ -301,21 +301,21 @@ namespace Objects
 
             // Starts from the wrap-around pair 3-0, then looks for the adjacent pair with the
             // smallest summed distance, i.e. the fibre edge lying along face edge 0-1.
-            int dum1 = 3, dum2 = 0;
-            tyt = tot[dum1] + tot[dum2];
+            int pairStart = 3, pairEnd = 0;
+            minPairSum = tot[pairStart] + tot[pairEnd];
             i = 0;
             for (; i < 3; ++i)
             {
-                if (tot[i] + tot[i + 1] < tyt)
+                if (tot[i] + tot[i + 1] < minPairSum)
                 {
-                    dum1 = i; dum2 = i + 1;
-                    tyt = tot[dum1] + tot[dum2];
+                    pairStart = i; pairEnd = i + 1;
+                    minPairSum = tot[pairStart] + tot[pairEnd];
                 }
             }
-            int index1 = dum1;
+            int index1 = pairStart;
             // The start of that pair is the point whose direction to the other agrees with face
             // edge 0-1.
-            if (Vector3.Dot(VInt_Edge[1] - VInt_Edge[0], punti_fibra[dum2] - punti_fibra[dum1]) < 0) index1 = dum2;
+            if (Vector3.Dot(VInt_Edge[1] - VInt_Edge[0], punti_fibra[pairEnd] - punti_fibra[pairStart]) < 0) index1 = pairEnd;
 
             // Rotating every point by 4 - index1 moves index1 to slot 0. For example, index1=1
             // gives index2=3, so point 1 goes to slot 0 and point 0 goes to slot 3.
@@ -333,9 +333,9 @@ namespace Objects
                 i = 0;
                 for (; i < 4; ++i)
                 {
-                    int dummy = i + index2;
-                    if (dummy >= 4) dummy -= 4;
-                    punti_fibra[dummy] = check[i];
+                    int shiftedIndex = i + index2;
+                    if (shiftedIndex >= 4) shiftedIndex -= 4;
+                    punti_fibra[shiftedIndex] = check[i];
                 }
             }
             return resp;
@@ -349,7 +349,7 @@ namespace Objects
             Vector3[] temp_fiber = new Vector3[4];
             Vector3[] temp_fiber2 = new Vector3[4];
             int index = -1, index2 = -1;
-            float xtemp = 0, ytemp = 0;
+            float centreU = 0, centreV = 0;
             Vector3[] intersection = new Vector3[4];
             Vector3[] VInt_Edge, VInt_Edge2;
             Vector3[] proj_plane_temp = new Vector3[4], proj_plane = new Vector3[4], Temp_X = new Vector3[4], Temp_Y = new Vector3[4], Temp_X_Y = new Vector3[4];
@@ -367,15 +367,15 @@ namespace Objects
             // The average of the four intrinsic coordinates gives the fibre centroid on the face.
             // Mapping it onto both faces gives D1 and D2, whose distance is lp and whose direction
             // is the fibre axis c.
-            xtemp = (tdu[0] + tdu[1] + tdu[2] + tdu[3]) / 4f; ytemp = (tdv[0] + tdv[1] + tdv[2] + tdv[3]) / 4f;
+            centreU = (tdu[0] + tdu[1] + tdu[2] + tdu[3]) / 4f; centreV = (tdv[0] + tdv[1] + tdv[2] + tdv[3]) / 4f;
             for (int f = 0; f < 4; ++f)
             {
                 Operations.GetCoordinateFromIntrinsecSystem(tdu[f], tdv[f], VInt_Edge2, out proj_plane[f]);
             }
             Vector3 Coord_D1 = new Vector3();
-            Operations.GetCoordinateFromIntrinsecSystem(xtemp, ytemp, VInt_Edge, out Coord_D1);
+            Operations.GetCoordinateFromIntrinsecSystem(centreU, centreV, VInt_Edge, out Coord_D1);
             Vector3 Coord_D2 = new Vector3();
-            Operations.GetCoordinateFromIntrinsecSystem(xtemp, ytemp, VInt_Edge2, out Coord_D2);
+            Operations.GetCoordinateFromIntrinsecSystem(centreU, centreV, VInt_Edge2, out Coord_D2);
             lp = Vector3.Distance(Coord_D1, Coord_D2);
             c = Vector3.Normalize(Coord_D2 - Coord_D1);
 

@@ -261,10 +261,10 @@ namespace Objects
                     // located on the quad.
                     SL_System.Origin = (nodes[0].Point + nodes[1].Point) / 2;
 
-                    Vector3[] test1 = new Vector3[2];
+                    Vector3[] segmentEnds = new Vector3[2];
                     for (i = 0; i < 2; i++)
                     {
-                        test1[i] = SL_System.GetVector3InGlobalReferenceSystem(new Vector3(PointLoc[i], 0));
+                        segmentEnds[i] = SL_System.GetVector3InGlobalReferenceSystem(new Vector3(PointLoc[i], 0));
                     }
 
                     Vector3[] FibrePoint = new Vector3[4];
@@ -287,7 +287,7 @@ namespace Objects
 
                     for (i = 0; i < 2; i++)
                     {
-                        Operations.GetIntrinsecCoordinates(out xi[i].X, out xi[i].Y, FibrePoint, test1[i], (float)0.001);
+                        Operations.GetIntrinsecCoordinates(out xi[i].X, out xi[i].Y, FibrePoint, segmentEnds[i], (float)0.001);
 
                         for (j = 0; j < 4; j++)
                         {
@@ -315,10 +315,9 @@ namespace Objects
                         xi[i].Y = PointLoc[0].Y * (1 - GaussCoordinate[i]) / 2 + PointLoc[1].Y * (1 + GaussCoordinate[i]) / 2;
                     }
 
-                    // temp2 is the segment length. The factor temp2/2 below is the 1-D Jacobian
+                    // The factor segmentLength/2 below is the 1-D Jacobian
                     // from the parameter range [-1,1] to the segment.
-                    Vector3 temp3 = test1[1] - test1[0];
-                    float temp2 = temp3.Length();
+                    float segmentLength = (segmentEnds[1] - segmentEnds[0]).Length();
 
                     for (i = 0; i < 2; i++)
                     {
@@ -353,7 +352,7 @@ namespace Objects
 
                         for (int k = 0; k < 6; k++)
                         {
-                            P_Temp[k] = P_Temp[k] + temp2 / 2 * (SLpoint[i].X * ForceMatrix[0, k] + SLpoint[i].Y * ForceMatrix[1, k] + SLpoint[i].Z * ForceMatrix[2, k]);
+                            P_Temp[k] = P_Temp[k] + segmentLength / 2 * (SLpoint[i].X * ForceMatrix[0, k] + SLpoint[i].Y * ForceMatrix[1, k] + SLpoint[i].Z * ForceMatrix[2, k]);
                         }
                     }
 
@@ -366,11 +365,11 @@ namespace Objects
                     // The resultant is the mean end value times the segment length. It is placed
                     // at VecPointG, and its moment about G is added to the rotational components.
                     Vector3 VecForce = (SL.F[0] + SL.F[1])/2*Vector3.Distance(PointG[0], PointG[1]);
-                    Vector3 temp0 = Vector3.Cross(VecPointG - G, VecForce);
+                    Vector3 momentAboutG = Vector3.Cross(VecPointG - G, VecForce);
                     
-                    P_Temp[3] = P_Temp[3] + temp0.X;
-                    P_Temp[4] = P_Temp[4] + temp0.Y;
-                    P_Temp[5] = P_Temp[5] + temp0.Z;
+                    P_Temp[3] = P_Temp[3] + momentAboutG.X;
+                    P_Temp[4] = P_Temp[4] + momentAboutG.Y;
+                    P_Temp[5] = P_Temp[5] + momentAboutG.Z;
                 }
 
                 else if (SL.Distribution == LoadDistributionEnum.Punctual_UserDefined)
@@ -568,8 +567,6 @@ namespace Objects
 
             Element Load = null;
 
-            var temp = new Vector2[2];
-            var temp1 = new Vector3[2];
 
             var ForceVettor = new Vector3[2];
 
