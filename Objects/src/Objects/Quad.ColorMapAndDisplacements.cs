@@ -589,8 +589,8 @@ namespace Objects
         private Vector3[] DisplacementsCurrent_newVersion(float ScaleFactor, Vector3[] vectemp, bool OnlyDispl = false)
         {
             Quad q = this;
-            int nemp = vectemp.Count();
-            Vector3[] retVal = new Vector3[nemp];
+            int pointCount = vectemp.Count();
+            Vector3[] retVal = new Vector3[pointCount];
             Vector3 T = new Vector3(Convert.ToSingle(q.Status.U[0]),
                                     Convert.ToSingle(q.Status.U[1]),
                                     Convert.ToSingle(q.Status.U[2]));
@@ -602,11 +602,11 @@ namespace Objects
             // When OnlyDispl is set, retVal starts at zero, so the sum below is the pure
             // displacement.
             if (!OnlyDispl)
-                for (int i = 0; i < nemp; i++)
+                for (int i = 0; i < pointCount; i++)
                 {
                     retVal[i] = vectemp[i];
                 }
-            for (int i = 0; i < nemp; i++)
+            for (int i = 0; i < pointCount; i++)
             {
                 Vector3 dg = vectemp[i] - q.G;
                 // Small-rotation motion about G: u = T + alpha x (p - G). Example: alpha =
@@ -617,7 +617,7 @@ namespace Objects
 
             // The U[6] term applies only to four-point input; any other count gets rigid-body
             // motion only. U must have at least 7 entries in every case.
-            if (nemp == 4)
+            if (pointCount == 4)
             {
                 double[] teta1;
                 double[] teta2;
@@ -684,8 +684,8 @@ namespace Objects
         public Vector3[] DisplacementsCurrentDefault(float ScaleFactor, Vector3[] vectemp, bool OnlyDispl = false)
         {
             Quad q = this;
-            int nemp = vectemp.Count();
-            Vector3[] retVal = new Vector3[nemp];
+            int pointCount = vectemp.Count();
+            Vector3[] retVal = new Vector3[pointCount];
             Vector3 T = new Vector3(Convert.ToSingle(q.Status.U[0]),
                                     Convert.ToSingle(q.Status.U[1]),
                                     Convert.ToSingle(q.Status.U[2]));
@@ -695,18 +695,18 @@ namespace Objects
             T *= ScaleFactor;
             AlphaX *= ScaleFactor;
             if (!OnlyDispl)
-                for (int i = 0; i < nemp; i++)
+                for (int i = 0; i < pointCount; i++)
                 {
                     retVal[i] = vectemp[i];
                 }
-            for (int i = 0; i < nemp; i++)
+            for (int i = 0; i < pointCount; i++)
             {
                 Vector3 dg = vectemp[i] - q.G;
                 retVal[i] += T + Vector3.Cross(AlphaX, dg);
             }
 
 
-            if (nemp == 4)
+            if (pointCount == 4)
             {
                 // Only corners 2 and 3 get the seventh-component term; corners 0 and 1 keep rigid
                 // motion. Sin[2] = 0 would divide by zero.

@@ -163,10 +163,10 @@ namespace Objects
             SortedList<int, LoadTemplateItem> loadTemplateItemList = curLoadTemplate.LoadtemplateItemList;
 
             int linePointCounter = 0;
-            Vector3 temp = q.ReferenceSystem.GetVector3InLocalReferenceSystem(LoadTemplateLinePoints[0]);
-            Vector3 temp2 = q.ReferenceSystem.GetVector3InLocalReferenceSystem(LoadTemplateLinePoints[1]);
-            Vector2 pointLine0 = new Vector2(temp.X, temp.Y);
-            Vector2 pointLine1 = new Vector2(temp2.X, temp2.Y);
+            Vector3 linePoint0Local = q.ReferenceSystem.GetVector3InLocalReferenceSystem(LoadTemplateLinePoints[0]);
+            Vector3 linePoint1Local = q.ReferenceSystem.GetVector3InLocalReferenceSystem(LoadTemplateLinePoints[1]);
+            Vector2 pointLine0 = new Vector2(linePoint0Local.X, linePoint0Local.Y);
+            Vector2 pointLine1 = new Vector2(linePoint1Local.X, linePoint1Local.Y);
 
             for (int i = 0; i < 4; i++)
             {
@@ -181,10 +181,10 @@ namespace Objects
                     a = i+1;
                 }
                 
-                Vector3 temp3 = q.ReferenceSystem.GetVector3InLocalReferenceSystem(worldPosition[i]);
-                Vector3 temp4 = q.ReferenceSystem.GetVector3InLocalReferenceSystem(worldPosition[a]);
-                Vector2 geometryEdgePoint0 = new Vector2(temp3.X, temp3.Y);
-                Vector2 geometryEdgePoint1 = new Vector2(temp4.X, temp4.Y);
+                Vector3 edgePoint0Local = q.ReferenceSystem.GetVector3InLocalReferenceSystem(worldPosition[i]);
+                Vector3 edgePoint1Local = q.ReferenceSystem.GetVector3InLocalReferenceSystem(worldPosition[a]);
+                Vector2 geometryEdgePoint0 = new Vector2(edgePoint0Local.X, edgePoint0Local.Y);
+                Vector2 geometryEdgePoint1 = new Vector2(edgePoint1Local.X, edgePoint1Local.Y);
 
                 // Each of the four edges, taken as node i to node i+1 and closing from node 3 back
                 // to node 0, is tested against the load line in the element's local XY plane; at
@@ -690,21 +690,21 @@ namespace Objects
                 // The rotation contribution is the cross product of the unit axis with the offset
                 // from the centroid G. For example, a point 2 along X from G under a rotation
                 // about Z moves by (0, 2, 0), which adds weight 2 when Dir is UnitY.
-                Vector3 temp = Vector3.Cross(a, _n.Point - q.G);
-                if (Dir.X * temp.X != 0.0)
+                Vector3 rotationDisplacement = Vector3.Cross(a, _n.Point - q.G);
+                if (Dir.X * rotationDisplacement.X != 0.0)
                 {
                     Aff.Add_Gdl(q.Aff[3 + i].Read_Gdl(0));
-                    Aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.X * temp.X));
+                    Aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.X * rotationDisplacement.X));
                 }
-                if (Dir.Y * temp.Y != 0.0)
+                if (Dir.Y * rotationDisplacement.Y != 0.0)
                 {
                     Aff.Add_Gdl(q.Aff[3 + i].Read_Gdl(0));
-                    Aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Y * temp.Y));
+                    Aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Y * rotationDisplacement.Y));
                 }
-                if (Dir.Z * temp.Z != 0.0)
+                if (Dir.Z * rotationDisplacement.Z != 0.0)
                 {
                     Aff.Add_Gdl(q.Aff[3 + i].Read_Gdl(0));
-                    Aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Z * temp.Z));
+                    Aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Z * rotationDisplacement.Z));
                 }
 
             }
@@ -754,21 +754,21 @@ namespace Objects
                         a = Vector3.UnitZ;
                     }
 
-                    Vector3 temp = Vector3.Cross(a, _n.Point - q.G);
-                    if (Dir.X * temp.X != 0.0)
+                    Vector3 rotationDisplacement = Vector3.Cross(a, _n.Point - q.G);
+                    if (Dir.X * rotationDisplacement.X != 0.0)
                     {
                         aff.Add_Gdl(q.Aff[3 + i].Read_Gdl(0));
-                        aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.X * temp.X));
+                        aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.X * rotationDisplacement.X));
                     }
-                    if (Dir.Y * temp.Y != 0.0)
+                    if (Dir.Y * rotationDisplacement.Y != 0.0)
                     {
                         aff.Add_Gdl(q.Aff[3 + i].Read_Gdl(0));
-                        aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Y * temp.Y));
+                        aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Y * rotationDisplacement.Y));
                     }
-                    if (Dir.Z * temp.Z != 0.0)
+                    if (Dir.Z * rotationDisplacement.Z != 0.0)
                     {
                         aff.Add_Gdl(q.Aff[3 + i].Read_Gdl(0));
-                        aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Z * temp.Z));
+                        aff.Add_Alfa(q.Aff[3 + i].Read_Alfa(0) * (Dir.Z * rotationDisplacement.Z));
                     }
                 }
 

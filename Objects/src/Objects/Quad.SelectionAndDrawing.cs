@@ -334,7 +334,7 @@ namespace Objects
 
             // Each arrow tail is moved back against the load direction by the load value, so the
             // arrow points along the load.
-            Vector3 tmp = Vector3.Multiply(LoadDir, k * -LoadValue);
+            Vector3 tailOffset = Vector3.Multiply(LoadDir, k * -LoadValue);
 
             Vector3[] p1 = new Vector3[4];
             Vector3[] p2 = new Vector3[4];
@@ -342,13 +342,13 @@ namespace Objects
             // p1 holds the arrow tails, offset by the load, and p2 holds the heads on the lifted
             // plate.
             p1[0] = CollectionElements.Nodes.Collection[nodeList[NodeKey1]].Point;
-            p1[0] += tmp + delta[NodeKey1];
+            p1[0] += tailOffset + delta[NodeKey1];
             p1[1] = CollectionElements.Nodes.Collection[nodeList[NodeKey2]].Point;
-            p1[1] += tmp + delta[NodeKey2];
+            p1[1] += tailOffset + delta[NodeKey2];
             p1[2] = CollectionElements.Nodes.Collection[nodeList[NodeKey3]].Point;
-            p1[2] += tmp + delta[NodeKey3];
+            p1[2] += tailOffset + delta[NodeKey3];
             p1[3] = CollectionElements.Nodes.Collection[nodeList[NodeKey4]].Point;
-            p1[3] += tmp + delta[NodeKey4];
+            p1[3] += tailOffset + delta[NodeKey4];
 
             p2[0] = CollectionElements.Nodes.Collection[nodeList[NodeKey1]].Point;
             p2[0] += delta[NodeKey1];
