@@ -917,14 +917,14 @@ namespace Objects
             }
             else
             {
-                double val1 = UtilityLibrary.Matematics.Operations.Min(I.Thickness[0], I.Length),
-                        val2 = UtilityLibrary.Matematics.Operations.Max(I.Thickness[0], I.Length);
-                // With val2 ≥ val1 the ratio val2/val1 is at least 1, so the bracket is at least
-                // 0.37 and stays positive. Example: thickness 0.3, length 1.2 gives val1 0.3, val2
+                double shortSide = UtilityLibrary.Matematics.Operations.Min(I.Thickness[0], I.Length),
+                        longSide = UtilityLibrary.Matematics.Operations.Max(I.Thickness[0], I.Length);
+                // With longSide ≥ shortSide the ratio longSide/shortSide is at least 1, so the bracket is at least
+                // 0.37 and stays positive. Example: thickness 0.3, length 1.2 gives shortSide 0.3, longSide
                 // 1.2, ratio 4, ksi = 3·1.2/(0.3·3.37) ≈ 3.56, then about 1.89 after the root.
-                float ksi = (float)(3 * val2 / (val1 * (val2 / val1 - 0.63)));
+                float ksi = (float)(3 * longSide / (shortSide * (longSide / shortSide - 0.63)));
                 ksi = UtilityLibrary.Matematics.Operations.sqrt(ksi);
-                double cc = 2 * val1 / ksi;
+                double cc = 2 * shortSide / ksi;
                 // Continuing the example, cc = 2·0.3/1.89 ≈ 0.32, so di = 0.5 − 0.5·0.32/1.2 ≈
                 // 0.37 and dj ≈ 0.63; di is a fraction of the length measured from the centre.
                 di = 0.5 - 0.5 * cc / I.Length;

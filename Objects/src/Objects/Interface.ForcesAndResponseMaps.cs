@@ -275,15 +275,15 @@ namespace Objects
         {
             Interface SpringSet = this;
             Vector2[] Area = GetAreaTrasvSpringIntrinsicCoordinates(p, ResponseTypeEnum.Tau);
-            Vector2 temp1;
+            Vector2 areaCorner;
             Vector3[] Vertici = new Vector3[4];
 
             for (Int32 j = 0; j < 4; j++)
             {
                 // The area corners are mapped into the local x–z plane (y = 0, the e2 direction)
                 // and then rotated to global coordinates.
-                temp1 = GetAreaTrasvSpringCoordinate(j, Area);
-                Vertici[j] = new Vector3(temp1.X, 0, temp1.Y);
+                areaCorner = GetAreaTrasvSpringCoordinate(j, Area);
+                Vertici[j] = new Vector3(areaCorner.X, 0, areaCorner.Y);
                 Vertici[j] = SpringSet.ReferenceSystem.GetVector3InGlobalReferenceSystem(Vertici[j]);
             }
             return Vertici;

@@ -539,15 +539,15 @@ namespace Objects
             Interface I = this;
 
             Vector2[] Vv = GetAreaTrasvSpringIntrinsicCoordinates(p, response);
-            Vector2 vtmp = new Vector2();
+            Vector2 areaCorner = new Vector2();
             Vector3[] vout = new Vector3[4];
             for (int t = 0; t < 4; t++)
             {
-                vtmp = GetAreaTrasvSpringCoordinate(t, Vv);
+                areaCorner = GetAreaTrasvSpringCoordinate(t, Vv);
 
                 // The intrinsic Y maps to the local third axis, with local Y = 0, before the
                 // conversion to global coordinates.
-                vout[t] = new Vector3(vtmp.X, 0, vtmp.Y);
+                vout[t] = new Vector3(areaCorner.X, 0, areaCorner.Y);
                 vout[t] = I.ReferenceSystem.GetVector3InGlobalReferenceSystem(vout[t]);
             }
 

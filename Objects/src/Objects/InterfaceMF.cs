@@ -1180,7 +1180,6 @@ namespace Objects {
             I.idx(id, ref iRow, ref iSpr);
             int Lambda = 0;
 
-            double[] tmp;
             int[] indexByPositionAndResponse = new int[2];
 
             double[] F_intTmp = new double[2];
