@@ -3987,7 +3987,7 @@ namespace Objects
         {
             double[] B = new double[Status.K22Inv.RowCount];
             UtilityLibrary.CSML.Matrix A = Status.K22Inv.Clone();
-            UtilityLibrary.CSML.Matrix tmp = new UtilityLibrary.CSML.Matrix(Status.K22Inv.RowCount, 1);
+            UtilityLibrary.CSML.Matrix columnVector = new UtilityLibrary.CSML.Matrix(Status.K22Inv.RowCount, 1);
             int n = A.RowCount;
 
             for (int i = 0; i < Status.K22Inv.RowCount; i++)
@@ -4009,19 +4009,19 @@ namespace Objects
                         B[r] = 1;
                     else
                         B[r] = 0;
-                    tmp.Set(r, 0, B[r]);
+                    columnVector.Set(r, 0, B[r]);
                 }
-                tmp = U * tmp;
+                columnVector = U * columnVector;
                 // The lower factor is rebuilt from A on every column. It depends only on A, so its
                 // result is the same for each column.
                 UtilityLibrary.CSML.Matrix L = A.ExtractLowerTrapeze() - UtilityLibrary.CSML.Matrix.Diag(A.DiagVector()) + UtilityLibrary.CSML.Matrix.Identity(n);
-                L.ForwardInsertion(tmp);
+                L.ForwardInsertion(columnVector);
                 UtilityLibrary.CSML.Matrix R = A.ExtractUpperTrapeze();
-                R.BackwardInsertion(tmp);
+                R.BackwardInsertion(columnVector);
                 // Column c is written only after its own solve has finished. The next column's
                 // solve reads A and not K22Inv, so writing into K22Inv here does not disturb it.
                 for (int r = 0; r < Status.K22Inv.RowCount; r++)
-                    Status.K22Inv.Set(r, c, tmp.Read(r, 0));
+                    Status.K22Inv.Set(r, c, columnVector.Read(r, 0));
             }
 
         }

@@ -528,8 +528,8 @@ namespace Objects
             {
                 Vector3FCollection vectemp1;
                 Vector3FCollection vectemp2;
-                float X1Temp;
-                float X2Temp;
+                float sectionStartX;
+                float sectionEndX;
                 // With a single segment, the one section covers the whole member from 0 to Length,
                 // and i advances. With more than one segment, i is never incremented, so every
                 // segment uses Sezioni[0] between its own X1 and X2.
@@ -537,15 +537,15 @@ namespace Objects
                 {
                     vectemp1 = Sezioni[i++].Polygon(_align, _dy, _dz);
                     vectemp2 = vectemp1;
-                    X1Temp = 0.0f;
-                    X2Temp = Length;
+                    sectionStartX = 0.0f;
+                    sectionEndX = Length;
                 }
                 else
                 {
                     vectemp1 = Sezioni[i].Polygon(_align, _dy, _dz);
                     vectemp2 = Sezioni[i].Polygon(_align, _dy, _dz);
-                    X1Temp = Tratto.X1;
-                    X2Temp = Tratto.X2;
+                    sectionStartX = Tratto.X1;
+                    sectionEndX = Tratto.X2;
                 }
 
                 // Both ends must have the same vertex count, because side quads pair vertex k at
@@ -561,10 +561,10 @@ namespace Objects
                         // Overwriting X places the local section point at its abscissa along the
                         // member axis before it is mapped to global space through the two node
                         // points and the local axes angle.
-                        v1.X = X1Temp;
-                        v2.X = X1Temp;
-                        v3.X = X2Temp;
-                        v4.X = X2Temp;
+                        v1.X = sectionStartX;
+                        v2.X = sectionStartX;
+                        v3.X = sectionEndX;
+                        v4.X = sectionEndX;
                         v1 = Operations.FramePolygonLocalToGlobal(vectemp[0], vectemp[1], v1, _localAxesAngle);
                         v2 = Operations.FramePolygonLocalToGlobal(vectemp[0], vectemp[1], v2, _localAxesAngle);
                         v3 = Operations.FramePolygonLocalToGlobal(vectemp[0], vectemp[1], v3, _localAxesAngle);
@@ -581,10 +581,10 @@ namespace Objects
                     Vector3 vo2 = vectemp1.Collection[1].Point;
                     Vector3 vo3 = vectemp2.Collection[1].Point;
                     Vector3 vo4 = vectemp2.Collection[vectemp2.Collection.Count].Point;
-                    vo1.X = X1Temp;
-                    vo2.X = X1Temp;
-                    vo3.X = X2Temp;
-                    vo4.X = X2Temp;
+                    vo1.X = sectionStartX;
+                    vo2.X = sectionStartX;
+                    vo3.X = sectionEndX;
+                    vo4.X = sectionEndX;
                     vo1 = Operations.FramePolygonLocalToGlobal(vectemp[0], vectemp[1], vo1, _localAxesAngle);
                     vo2 = Operations.FramePolygonLocalToGlobal(vectemp[0], vectemp[1], vo2, _localAxesAngle);
                     vo3 = Operations.FramePolygonLocalToGlobal(vectemp[0], vectemp[1], vo3, _localAxesAngle);

@@ -203,10 +203,10 @@ namespace Objects
             // d_temp[i] is the distance from each fiber corner to that plane, measured along n.
             for (i = 0; i < 4; i++)
             {
-                Vector3 Result_Text = new Vector3();
-                bool b = Operations.FindIntersectionRayAndPlane(myPlane1, new Ray(punti_fibra[i], n), out Result_Text); // raggi a partire dai nodi della fibra per intersecare il piano
+                Vector3 planeIntersection = new Vector3();
+                bool b = Operations.FindIntersectionRayAndPlane(myPlane1, new Ray(punti_fibra[i], n), out planeIntersection); // raggi a partire dai nodi della fibra per intersecare il piano
 
-                d_temp[i] = (Result_Text - punti_fibra[i]).Length();
+                d_temp[i] = (planeIntersection - punti_fibra[i]).Length();
             }
 
 
@@ -216,17 +216,17 @@ namespace Objects
             // found first.
             int ind_min = 3;
             int ind_min2 = 0;
-            float temp1 = d_temp[3] + d_temp[0];
+            float minPairSum = d_temp[3] + d_temp[0];
 
             for (i = 0; i < 3; i++)
             {
 
 
-                if ((d_temp[i] + d_temp[i + 1]) < (temp1))
+                if ((d_temp[i] + d_temp[i + 1]) < (minPairSum))
                 {
                     ind_min = i;      //salvo gli indici delle due fibre per le quali la somma della distanza dal quad è minima
                     ind_min2 = i + 1;
-                    temp1 = d_temp[i] + d_temp[i + 1];
+                    minPairSum = d_temp[i] + d_temp[i + 1];
 
                 }
 

@@ -2618,31 +2618,31 @@ namespace Objects.ComputationalElements
             Delta[NodeKey4] = new Vector3(0, 0, zMax - Collections.Nodes.Collection[nodes[NodeKey4]].Point.Z);
             // A reversed node order flips the load offset so the box sits on the matching side.
             float sgn = 1; if (NodeKey1 > NodeKey2) sgn = -1;
-            Vector3 loaddir = Vector3.Multiply(LoadDir, sgn * -LoadValue);
-            Vector3[] ponp = new Vector3[4];
-            Vector3[] pp2 = new Vector3[4];
+            Vector3 tailOffset = Vector3.Multiply(LoadDir, sgn * -LoadValue);
+            Vector3[] arrowTails = new Vector3[4];
+            Vector3[] arrowHeads = new Vector3[4];
             //
-            ponp[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; ponp[0] += loaddir + Delta[NodeKey1];
-            ponp[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; ponp[1] += loaddir + Delta[NodeKey2];
-            ponp[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; ponp[2] += loaddir + Delta[NodeKey3];
-            ponp[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; ponp[3] += loaddir + Delta[NodeKey4];
+            arrowTails[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; arrowTails[0] += tailOffset + Delta[NodeKey1];
+            arrowTails[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; arrowTails[1] += tailOffset + Delta[NodeKey2];
+            arrowTails[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; arrowTails[2] += tailOffset + Delta[NodeKey3];
+            arrowTails[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; arrowTails[3] += tailOffset + Delta[NodeKey4];
             //
-            pp2[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; pp2[0] += Delta[NodeKey1];
-            pp2[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; pp2[1] += Delta[NodeKey2];
-            pp2[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; pp2[2] += Delta[NodeKey3];
-            pp2[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; pp2[3] += Delta[NodeKey4];
+            arrowHeads[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; arrowHeads[0] += Delta[NodeKey1];
+            arrowHeads[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; arrowHeads[1] += Delta[NodeKey2];
+            arrowHeads[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; arrowHeads[2] += Delta[NodeKey3];
+            arrowHeads[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; arrowHeads[3] += Delta[NodeKey4];
             //
-            ModelDrawer.DrawArrow(ponp[0], pp2[0], ColorBorder, 1);
-            ModelDrawer.DrawArrow(ponp[1], pp2[1], ColorBorder, 1);
-            ModelDrawer.DrawArrow(ponp[2], pp2[2], ColorBorder, 1);
-            ModelDrawer.DrawArrow(ponp[3], pp2[3], ColorBorder, 1);
-            Patch.Draw(ponp[3], ponp[2], ponp[1], ponp[0], BodyColor, Alpha);
-            Polyline.Draw(ref ponp, true, ColorBorder, false);
-            Patch.Draw(pp2[0], ponp[0], ponp[1], pp2[1], BodyColor, Alpha);
-            Patch.Draw(pp2[1], ponp[1], ponp[2], pp2[2], BodyColor, Alpha);
-            Patch.Draw(pp2[2], ponp[2], ponp[3], pp2[3], BodyColor, Alpha);
-            Patch.Draw(pp2[3], ponp[3], ponp[0], pp2[0], BodyColor, Alpha);
-            ponp = null; pp2 = null;
+            ModelDrawer.DrawArrow(arrowTails[0], arrowHeads[0], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[1], arrowHeads[1], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[2], arrowHeads[2], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[3], arrowHeads[3], ColorBorder, 1);
+            Patch.Draw(arrowTails[3], arrowTails[2], arrowTails[1], arrowTails[0], BodyColor, Alpha);
+            Polyline.Draw(ref arrowTails, true, ColorBorder, false);
+            Patch.Draw(arrowHeads[0], arrowTails[0], arrowTails[1], arrowHeads[1], BodyColor, Alpha);
+            Patch.Draw(arrowHeads[1], arrowTails[1], arrowTails[2], arrowHeads[2], BodyColor, Alpha);
+            Patch.Draw(arrowHeads[2], arrowTails[2], arrowTails[3], arrowHeads[3], BodyColor, Alpha);
+            Patch.Draw(arrowHeads[3], arrowTails[3], arrowTails[0], arrowHeads[0], BodyColor, Alpha);
+            arrowTails = null; arrowHeads = null;
         }
 
         internal static void DrawLoadAreaPatch(ref GraphicsDevice _dev, ref Camera _camera, ref Collections Collections, Slab s
@@ -2680,32 +2680,32 @@ namespace Objects.ComputationalElements
                 Delta[3] = new Vector3(0, 0, zMax);
             }
             float sgn = 1; if (NodeKey1 > NodeKey2) sgn = -1;
-            Vector3 loaddir = Vector3.Multiply(LoadDir, sgn * -LoadValue);
-            Vector3[] ponp = new Vector3[4];
-            Vector3[] pp2 = new Vector3[4];
+            Vector3 tailOffset = Vector3.Multiply(LoadDir, sgn * -LoadValue);
+            Vector3[] arrowTails = new Vector3[4];
+            Vector3[] arrowHeads = new Vector3[4];
             //
-            ponp[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; ponp[0] += loaddir + Delta[NodeKey1];
-            ponp[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; ponp[1] += loaddir + Delta[NodeKey2];
-            ponp[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; ponp[2] += loaddir + Delta[NodeKey3];
-            ponp[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; ponp[3] += loaddir + Delta[NodeKey4];
+            arrowTails[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; arrowTails[0] += tailOffset + Delta[NodeKey1];
+            arrowTails[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; arrowTails[1] += tailOffset + Delta[NodeKey2];
+            arrowTails[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; arrowTails[2] += tailOffset + Delta[NodeKey3];
+            arrowTails[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; arrowTails[3] += tailOffset + Delta[NodeKey4];
             //
-            pp2[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; pp2[0] += Delta[NodeKey1];
-            pp2[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; pp2[1] += Delta[NodeKey2];
-            pp2[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; pp2[2] += Delta[NodeKey3];
-            pp2[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; pp2[3] += Delta[NodeKey4];
+            arrowHeads[0] = Collections.Nodes.Collection[nodes[NodeKey1]].Point; arrowHeads[0] += Delta[NodeKey1];
+            arrowHeads[1] = Collections.Nodes.Collection[nodes[NodeKey2]].Point; arrowHeads[1] += Delta[NodeKey2];
+            arrowHeads[2] = Collections.Nodes.Collection[nodes[NodeKey3]].Point; arrowHeads[2] += Delta[NodeKey3];
+            arrowHeads[3] = Collections.Nodes.Collection[nodes[NodeKey4]].Point; arrowHeads[3] += Delta[NodeKey4];
             //
-            ModelDrawer.DrawArrow(ponp[0], pp2[0], ColorBorder, 1);
-            ModelDrawer.DrawArrow(ponp[1], pp2[1], ColorBorder, 1);
-            ModelDrawer.DrawArrow(ponp[2], pp2[2], ColorBorder, 1);
-            ModelDrawer.DrawArrow(ponp[3], pp2[3], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[0], arrowHeads[0], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[1], arrowHeads[1], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[2], arrowHeads[2], ColorBorder, 1);
+            ModelDrawer.DrawArrow(arrowTails[3], arrowHeads[3], ColorBorder, 1);
 
-            Patch.Draw(ponp[3], ponp[2], ponp[1], ponp[0], BodyColor, Alpha);
-            Polyline.Draw(ref ponp, true, ColorBorder, false);
-            Patch.Draw(pp2[0], ponp[0], ponp[1], pp2[1], BodyColor, Alpha);
-            Patch.Draw(pp2[1], ponp[1], ponp[2], pp2[2], BodyColor, Alpha);
-            Patch.Draw(pp2[2], ponp[2], ponp[3], pp2[3], BodyColor, Alpha);
-            Patch.Draw(pp2[3], ponp[3], ponp[0], pp2[0], BodyColor, Alpha);
-            ponp = null; pp2 = null;
+            Patch.Draw(arrowTails[3], arrowTails[2], arrowTails[1], arrowTails[0], BodyColor, Alpha);
+            Polyline.Draw(ref arrowTails, true, ColorBorder, false);
+            Patch.Draw(arrowHeads[0], arrowTails[0], arrowTails[1], arrowHeads[1], BodyColor, Alpha);
+            Patch.Draw(arrowHeads[1], arrowTails[1], arrowTails[2], arrowHeads[2], BodyColor, Alpha);
+            Patch.Draw(arrowHeads[2], arrowTails[2], arrowTails[3], arrowHeads[3], BodyColor, Alpha);
+            Patch.Draw(arrowHeads[3], arrowTails[3], arrowTails[0], arrowHeads[0], BodyColor, Alpha);
+            arrowTails = null; arrowHeads = null;
         }
 
         /// <summary>
