@@ -353,11 +353,11 @@ namespace ModelLibrary.Wizard.Bridge
                 float c2 = f + Tt;
                 float x2 = L + 2 * Tb + S1 + S2;
                 float x = RzEstradosso;
-                float xx = x * x;
+                float xSquared = x * x;
                 float d = x - c2;
                 // When RzEstradosso equals c2 then d = 0 and the result is x2 / 2; when |d|
                 // reaches |x| the denominator is zero or negative and the root is infinite or NaN.
-                return UtilityLibrary.Matematics.Operations.sqrt(x2 * x2 / 4 * xx / (xx - d * d));
+                return UtilityLibrary.Matematics.Operations.sqrt(x2 * x2 / 4 * xSquared / (xSquared - d * d));
             }
         }
 
@@ -707,15 +707,15 @@ namespace ModelLibrary.Wizard.Bridge
             float x1 = RzEstradosso;
             float x2 = RxEstradosso;
 
-            float xx = x2 * x2;
-            float zz = x1 * x1;
-            float zzz = Operations.pow(x1, 4);
+            float x2Squared = x2 * x2;
+            float x1Squared = x1 * x1;
+            float x1Fourth = Operations.pow(x1, 4);
 
             float t = x1 - c1;
-            float tt = t * t;
+            float tSquared = t * t;
 
-            // When zzz equals tt·zz (Rz = 0 or |t| = |Rz|) the root divides by zero.
-            float Phia = (float)Math.PI / 2 - Operations.Atan(Operations.sqrt(tt * xx / (zzz - tt * zz)));
+            // When x1Fourth equals tSquared·x1Squared (Rz = 0 or |t| = |Rz|) the root divides by zero.
+            float Phia = (float)Math.PI / 2 - Operations.Atan(Operations.sqrt(tSquared * x2Squared / (x1Fourth - tSquared * x1Squared)));
             Phia = Phia * 180 / (float)Math.PI;
             beta = Math.Min(beta, Phia);
             return beta;
