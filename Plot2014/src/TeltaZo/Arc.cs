@@ -110,10 +110,10 @@ namespace TeltaZo
             // lie on the circle.
             radius = p1.GetModule(Center);
             startAng = new Line2d(Center, p1).GetAngle();
-            Angle temp = new Line2d(Center, p2).GetAngle();
+            Angle endAng = new Line2d(Center, p2).GetAngle();
             // The sweep is the counterclockwise turn from p1 to p2, kept in [0, 2π). For example,
             // a start of 300° and an end of 30° give -270°, which becomes 90°.
-            deltaAng = temp - startAng;
+            deltaAng = endAng - startAng;
             if (deltaAng < new Angle())
                 deltaAng = deltaAng + Angle.TWO_PI;
         }

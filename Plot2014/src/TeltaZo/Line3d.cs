@@ -125,10 +125,10 @@ namespace TeltaZo
             {
                 return l;
             }
-            Line3d ll = l.Copy();
-            ll.p1 = ll.p1 * t;
-            ll.p2 = ll.p2 * t;
-            return ll;
+            Line3d transformed = l.Copy();
+            transformed.p1 = transformed.p1 * t;
+            transformed.p2 = transformed.p2 * t;
+            return transformed;
         }
         /// <summary>
         /// A line counts as valid only when both endpoints are valid. The operator, +, -, * and /

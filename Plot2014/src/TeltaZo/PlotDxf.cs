@@ -279,11 +279,11 @@ namespace TeltaZo
 			// Separate hatch object to fill the polygon on a DXF file.
 			if (fillPolygs)
 			{	if (op.filled && result != null)
-				{	List<EntityObject> temp = new List<EntityObject>();
-					temp.Add(result);
+				{	List<EntityObject> boundaryEntities = new List<EntityObject>();
+					boundaryEntities.Add(result);
 					// The solid hatch is a separate entity whose boundary is the polyline just
 					// added, so the outline and the fill both appear in the file.
-					HatchBoundaryPath boundary = new HatchBoundaryPath(temp);
+					HatchBoundaryPath boundary = new HatchBoundaryPath(boundaryEntities);
 					Hatch h = new Hatch(HatchPattern.Solid, true);
 					h.BoundaryPaths.Add(boundary);
 					Color col = pen.color;

@@ -80,14 +80,14 @@ namespace TeltaZo
 
     public override void DoText (string s, Point3d pOriginal, Point3d p, Angle Angle)
     {
-      var tmp = new Polyg3d ();
+      var textBox = new Polyg3d ();
       var sz = MeasureText (s);
       double dx = sz.x;
       double dy = sz.y;
-      tmp.Add (0, 0, 0);
-      tmp.Add (dx, 0, 0);
-      tmp.Add (dx, dy, 0);
-      tmp.Add (0, dy, 0);
+      textBox.Add (0, 0, 0);
+      textBox.Add (dx, 0, 0);
+      textBox.Add (dx, dy, 0);
+      textBox.Add (0, dy, 0);
 
       var ct = new Transform3d ();
       // The box is shifted so its origin matches the alignment anchor. Left and Down need no
@@ -107,8 +107,8 @@ namespace TeltaZo
 
       // The box is placed at pOriginal, not the already transformed p, so transf is applied
       // exactly once.
-      tmp = tmp * (ct * Transform3d.Translation (pOriginal) * transf);
-      foreach (var p_ in tmp)
+      textBox = textBox * (ct * Transform3d.Translation (pOriginal) * transf);
+      foreach (var p_ in textBox)
         DoMoveTo (p_.x, p_.y, p_.z);
     }
 

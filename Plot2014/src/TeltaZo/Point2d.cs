@@ -549,8 +549,8 @@ namespace TeltaZo
                 return false;
             if (!isInfinite)
             {
-                var tmp = l.Abscissa(this);
-                if (tmp < -0.00000001 || tmp > 1 + 0.00000001)
+                var abscissa = l.Abscissa(this);
+                if (abscissa < -0.00000001 || abscissa > 1 + 0.00000001)
                     return false;
             }
             return true;

@@ -42,12 +42,12 @@ namespace TeltaZo
             }
             if (polIndex.Count == 3)
             {
-                ThreeInteger newt = new ThreeInteger();
-                newt.i1 = polIndex[0];
-                newt.i2 = polIndex[1];
-                newt.i3 = polIndex[2];
+                ThreeInteger ear = new ThreeInteger();
+                ear.i1 = polIndex[0];
+                ear.i2 = polIndex[1];
+                ear.i3 = polIndex[2];
                 polIndex.Clear();
-                return newt;
+                return ear;
             }
             // Tries each three consecutive vertices. The middle vertex is an ear when the
             // triangle's centroid lies inside the remaining polygon and no other remaining vertex
@@ -79,14 +79,14 @@ namespace TeltaZo
                     }
                     if (j >= polIndex.Count)
                     {
-                        ThreeInteger newt = new ThreeInteger();
-                        newt.i1 = polIndex[p1];
-                        newt.i2 = polIndex[p2];
-                        newt.i3 = polIndex[p3];
+                        ThreeInteger ear = new ThreeInteger();
+                        ear.i1 = polIndex[p1];
+                        ear.i2 = polIndex[p2];
+                        ear.i3 = polIndex[p3];
                         // Removing the middle index cuts off the ear. The outer vertices stay, so
                         // the next triangle can use them.
                         polIndex.RemoveAt(p2);
-                        return newt;
+                        return ear;
                     }
                 }
             }

@@ -37,8 +37,8 @@ namespace TeltaZo
                 p.Normalize(true, 1e-08);
 
                 Region region = new Region();
-                foreach (Point2d temp in p)
-                    region.Add(new PolyBoolCS.Point(temp.X, temp.Y));
+                foreach (Point2d point in p)
+                    region.Add(new PolyBoolCS.Point(point.X, point.Y));
 
                 result.regions.Add(region);
             }
@@ -154,15 +154,15 @@ namespace TeltaZo
 
             PolyBool polyBool = new PolyBool();
             Polygon region = polygs1.ToPolygon();
-            foreach (Polyg2d temp in polygs2)
+            foreach (Polyg2d polyg in polygs2)
             {
                 // Subtracts one outline at a time, so a failure affects only that step. On any
                 // exception the outline is retried grown by 0.01 through Offset, which can remove
                 // slightly more area than was asked for.
-                try { region = polyBool.Difference(region, temp.ToPolygon()); }
+                try { region = polyBool.Difference(region, polyg.ToPolygon()); }
                 catch (Exception)
                 {
-                    region = polyBool.Difference(region, temp.Offset(0.01, true).ToPolygon());
+                    region = polyBool.Difference(region, polyg.Offset(0.01, true).ToPolygon());
                 }
             }
 
@@ -216,11 +216,11 @@ namespace TeltaZo
             int lowestIndex = -1;
             for (int i = 0; i < vPoints.Count; i++)
             {
-                Point2d temp = vPoints[i];
-                if (lowestIndex < 0 || temp.Y < lowest.Y)
+                Point2d point = vPoints[i];
+                if (lowestIndex < 0 || point.Y < lowest.Y)
                 {
                     lowestIndex = i;
-                    lowest = temp;
+                    lowest = point;
                 }
             }
 
@@ -237,9 +237,9 @@ namespace TeltaZo
                 Angle nextDirection = new Angle();
                 for (int i = 0; i < vPoints.Count; i++)
                 {
-                    Point2d temp = vPoints[i];
-                    if (temp.Dist(current) < 1e-8) continue;
-                    Angle angle = (new Vector2d(current, temp).Angle - direction).Normalized(Angle.NormalizationType.V0_360);
+                    Point2d point = vPoints[i];
+                    if (point.Dist(current) < 1e-8) continue;
+                    Angle angle = (new Vector2d(current, point).Angle - direction).Normalized(Angle.NormalizationType.V0_360);
                     if (next < 0 || angle.rad < minAngle)
                     {
                         next = i;
@@ -285,8 +285,8 @@ namespace TeltaZo
         {
             double result = 0.0;
 
-            foreach (Polyg2d temp in polygs)
-                result = result + temp.Area;
+            foreach (Polyg2d polyg in polygs)
+                result = result + polyg.Area;
             
             return result;
         }

@@ -658,13 +658,13 @@ namespace TeltaZo
 					}
 			foreach (var triangle in data) 
 					{ 
-						Polyg3d temp = new Polyg3d();
-						temp.Add(points[triangle.v1]);
-						temp.Add(points[triangle.v2]);
-						temp.Add(points[triangle.v3]);
-						temp.filled = this.filled;
-						temp.closed = true;
-						yield return temp;
+						Polyg3d trianglePolyg = new Polyg3d();
+						trianglePolyg.Add(points[triangle.v1]);
+						trianglePolyg.Add(points[triangle.v2]);
+						trianglePolyg.Add(points[triangle.v3]);
+						trianglePolyg.filled = this.filled;
+						trianglePolyg.closed = true;
+						yield return trianglePolyg;
 				}
 			}}
 		/// <summary>

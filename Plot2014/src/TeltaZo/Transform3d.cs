@@ -102,7 +102,7 @@ namespace TeltaZo
         {
             get
             {
-                var mtri = new Transform3d();
+                var inverse = new Transform3d();
                 
                 double a11 = this[0, 0], a12 = this[0, 1], a13 = this[0, 2], a14 = this[0, 3];
                 double a21 = this[1, 0], a22 = this[1, 1], a23 = this[1, 2], a24 = this[1, 3];
@@ -118,23 +118,23 @@ namespace TeltaZo
                 // cutoff is |d| < 1e-11, not 1e-8. Any matrix whose determinant is within that
                 // range throws instead of returning a result.
                 if (Math.Abs(1000 * d) < 1E-8) throw new Exception(Properties.Resources.PrSingularMatrix);
-                mtri[0, 0] = ( +a22*a33*a44 -a22*a34*a43 -a32*a23*a44 +a32*a24*a43 +a42*a23*a34 -a42*a24*a33) / d;
-                mtri[0, 1] = -(a12*a33*a44 -a12*a34*a43 -a32*a13*a44 +a32*a14*a43 +a42*a13*a34 -a42*a14*a33) / d;
-                mtri[0, 2] = ( +a12*a23*a44 -a12*a24*a43 -a22*a13*a44 +a22*a14*a43 +a42*a13*a24 -a42*a14*a23) / d;
-                mtri[0, 3] = -(a12*a23*a34 -a12*a24*a33 -a22*a13*a34 +a22*a14*a33 +a32*a13*a24 -a32*a14*a23) / d;
-                mtri[1, 0] = -(a21*a33*a44 -a21*a34*a43 -a31*a23*a44 +a31*a24*a43 +a41*a23*a34 -a41*a24*a33) / d;
-                mtri[1, 1] = ( +a11*a33*a44 -a11*a34*a43 -a31*a13*a44 +a31*a14*a43 +a41*a13*a34 -a41*a14*a33) / d;
-                mtri[1, 2] = -(a11*a23*a44 -a11*a24*a43 -a21*a13*a44 +a21*a14*a43 +a41*a13*a24 -a41*a14*a23) / d;
-                mtri[1, 3] = ( +a11*a23*a34 -a11*a24*a33 -a21*a13*a34 +a21*a14*a33 +a31*a13*a24 -a31*a14*a23) / d;
-                mtri[2, 0] = ( +a21*a32*a44 -a21*a34*a42 -a31*a22*a44 +a31*a24*a42 +a41*a22*a34 -a41*a24*a32) / d;
-                mtri[2, 1] = -(a11*a32*a44 -a11*a34*a42 -a31*a12*a44 +a31*a14*a42 +a41*a12*a34 -a41*a14*a32) / d;
-                mtri[2, 2] = ( +a11*a22*a44 -a11*a24*a42 -a21*a12*a44 +a21*a14*a42 +a41*a12*a24 -a41*a14*a22) / d;
-                mtri[2, 3] = -(a11*a22*a34 -a11*a24*a32 -a21*a12*a34 +a21*a14*a32 +a31*a12*a24 -a31*a14*a22) / d;
-                mtri[3, 0] = -(a21*a32*a43 -a21*a33*a42 -a31*a22*a43 +a31*a23*a42 +a41*a22*a33 -a41*a23*a32) / d;
-                mtri[3, 1] = ( +a11*a32*a43 -a11*a33*a42 -a31*a12*a43 +a31*a13*a42 +a41*a12*a33 -a41*a13*a32) / d;
-                mtri[3, 2] = -(a11*a22*a43 -a11*a23*a42 -a21*a12*a43 +a21*a13*a42 +a41*a12*a23 -a41*a13*a22) / d;
-                mtri[3, 3] = ( +a11*a22*a33 -a11*a23*a32 -a21*a12*a33 +a21*a13*a32 +a31*a12*a23 -a31*a13*a22) / d;
-                return mtri;
+                inverse[0, 0] = ( +a22*a33*a44 -a22*a34*a43 -a32*a23*a44 +a32*a24*a43 +a42*a23*a34 -a42*a24*a33) / d;
+                inverse[0, 1] = -(a12*a33*a44 -a12*a34*a43 -a32*a13*a44 +a32*a14*a43 +a42*a13*a34 -a42*a14*a33) / d;
+                inverse[0, 2] = ( +a12*a23*a44 -a12*a24*a43 -a22*a13*a44 +a22*a14*a43 +a42*a13*a24 -a42*a14*a23) / d;
+                inverse[0, 3] = -(a12*a23*a34 -a12*a24*a33 -a22*a13*a34 +a22*a14*a33 +a32*a13*a24 -a32*a14*a23) / d;
+                inverse[1, 0] = -(a21*a33*a44 -a21*a34*a43 -a31*a23*a44 +a31*a24*a43 +a41*a23*a34 -a41*a24*a33) / d;
+                inverse[1, 1] = ( +a11*a33*a44 -a11*a34*a43 -a31*a13*a44 +a31*a14*a43 +a41*a13*a34 -a41*a14*a33) / d;
+                inverse[1, 2] = -(a11*a23*a44 -a11*a24*a43 -a21*a13*a44 +a21*a14*a43 +a41*a13*a24 -a41*a14*a23) / d;
+                inverse[1, 3] = ( +a11*a23*a34 -a11*a24*a33 -a21*a13*a34 +a21*a14*a33 +a31*a13*a24 -a31*a14*a23) / d;
+                inverse[2, 0] = ( +a21*a32*a44 -a21*a34*a42 -a31*a22*a44 +a31*a24*a42 +a41*a22*a34 -a41*a24*a32) / d;
+                inverse[2, 1] = -(a11*a32*a44 -a11*a34*a42 -a31*a12*a44 +a31*a14*a42 +a41*a12*a34 -a41*a14*a32) / d;
+                inverse[2, 2] = ( +a11*a22*a44 -a11*a24*a42 -a21*a12*a44 +a21*a14*a42 +a41*a12*a24 -a41*a14*a22) / d;
+                inverse[2, 3] = -(a11*a22*a34 -a11*a24*a32 -a21*a12*a34 +a21*a14*a32 +a31*a12*a24 -a31*a14*a22) / d;
+                inverse[3, 0] = -(a21*a32*a43 -a21*a33*a42 -a31*a22*a43 +a31*a23*a42 +a41*a22*a33 -a41*a23*a32) / d;
+                inverse[3, 1] = ( +a11*a32*a43 -a11*a33*a42 -a31*a12*a43 +a31*a13*a42 +a41*a12*a33 -a41*a13*a32) / d;
+                inverse[3, 2] = -(a11*a22*a43 -a11*a23*a42 -a21*a12*a43 +a21*a13*a42 +a41*a12*a23 -a41*a13*a22) / d;
+                inverse[3, 3] = ( +a11*a22*a33 -a11*a23*a32 -a21*a12*a33 +a21*a13*a32 +a31*a12*a23 -a31*a13*a22) / d;
+                return inverse;
             }
         }
 
@@ -149,13 +149,13 @@ namespace TeltaZo
         {
             get
             {
-                var mtri = new Transform3d();
+                var transpose = new Transform3d();
                 for (int i = 0; i < 4; i++)
                 {
                     for (int j = 0; j < 4; j++)
-                        mtri[i, j] = this[j, i];
+                        transpose[i, j] = this[j, i];
                 }
-                return mtri;
+                return transpose;
             }
         }
 
