@@ -1269,16 +1269,16 @@ namespace TeltaZo
 				List<Three<int>> t;
 				region.GetTriangles(out v, out t);
 
-				var face = new List<Face>();
+				var faces = new List<Face>();
 				foreach (Three<int> f in t)
 				{
-					var ff = new Face();
-					ff.vertex[0] = (short)f.v1;
-					ff.vertex[1] = (short)f.v2;
-					ff.vertex[2] = (short)f.v3;
-					face.Add(ff);
+					var face = new Face();
+					face.vertex[0] = (short)f.v1;
+					face.vertex[1] = (short)f.v2;
+					face.vertex[2] = (short)f.v3;
+					faces.Add(face);
 				}
-				this.PolyFace(v, face, false);
+				this.PolyFace(v, faces, false);
 			}
 		}
 
