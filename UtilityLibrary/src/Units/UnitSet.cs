@@ -368,17 +368,17 @@ namespace UtilityLibrary.Units
             float res;
             if (val < Math.Pow(10, -15))
             {
-                double a1 = Convert.ToDouble(val);
+                double converted = Convert.ToDouble(val);
                 // Example: Len exponent 2 with m (BaseFactor 100) gives 100² = 10000, so 1.5
                 // becomes 15000.
-                double b1 = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
-                a1 *= b1;
+                double factor = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
+                converted *= factor;
                 if (OverallMultiplier != Tipi.OverallMultiplierEnum.Unit)
                 {
-                    a1 /= (int)OverallMultiplier;
+                    converted /= (int)OverallMultiplier;
 
                 }
-                res =(float) a1;
+                res =(float) converted;
             }
             else
             {
@@ -386,21 +386,21 @@ namespace UtilityLibrary.Units
                 // Rounding at one place more than the text shows strips the noise of widening
                 // float to double. For example, 0.1f widens to 0.100000001490116, and its text
                 // "0.1" gives n = 2, so it rounds back to 0.1.
-                double arrV = Math.Round(Convert.ToDouble(val), n);
-                double molt = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
-                n = GetNumeroCifreSignificative(Convert.ToSingle(molt));
+                double converted = Math.Round(Convert.ToDouble(val), n);
+                double factor = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
+                n = GetNumeroCifreSignificative(Convert.ToSingle(factor));
                 // The factor is treated the same way. 2.54f (inch) widens to 2.53999996185303 and
                 // is rounded back to 2.54. Whole multiples of ten, such as 100, get 0 decimals and
                 // stay unchanged.
-                molt = Math.Round(molt, n);
-                arrV *= molt;
+                factor = Math.Round(factor, n);
+                converted *= factor;
                 if (OverallMultiplier != Tipi.OverallMultiplierEnum.Unit)
                 {
                     // The overall multiplier is undone by dividing by its integer enum value.
                     // ConvertFromBase multiplies by it instead.
-                    arrV /=(int) OverallMultiplier;
+                    converted /=(int) OverallMultiplier;
                 }
-                res =(float) arrV;
+                res =(float) converted;
             }
             return res;
         }
@@ -410,43 +410,43 @@ namespace UtilityLibrary.Units
             // rounding.
             if (val < Math.Pow(10, -15))
             {
-                double a3 = Convert.ToDouble(val);
-                double b3 = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
-                if (b3 < 1)
+                double converted = Convert.ToDouble(val);
+                double factor = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
+                if (factor < 1)
                 {
-                    a3 *= 1 / b3;
+                    converted *= 1 / factor;
                 }
                 else
                 {
-                    a3 /= b3;
+                    converted /= factor;
                 }
                 if (OverallMultiplier != Tipi.OverallMultiplierEnum.Unit)
                 {
-                    a3 *=(int) OverallMultiplier;
+                    converted *=(int) OverallMultiplier;
                 }
-                return (float)a3;
+                return (float)converted;
 
             }
             else
             {
                 int n = GetNumeroCifreSignificative(val);
-                double arrV = Math.Round(Convert.ToDouble(val), n);
-                double molt = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
-                n = GetNumeroCifreSignificative(Convert.ToSingle(molt));
-                molt = Math.Round(molt, n);
-                if (molt < 1)
+                double converted = Math.Round(Convert.ToDouble(val), n);
+                double factor = Math.Pow(Force.BaseFactor, f) * Math.Pow(Len.BaseFactor, l) * Math.Pow(Time.BaseFactor, t) * Math.Pow(Angle.BaseFactor, a);
+                n = GetNumeroCifreSignificative(Convert.ToSingle(factor));
+                factor = Math.Round(factor, n);
+                if (factor < 1)
                 {
-                    arrV *= 1 / molt;
+                    converted *= 1 / factor;
                 }
                 else
                 {
-                    arrV /= molt;
+                    converted /= factor;
                 }
                 if (OverallMultiplier != Tipi.OverallMultiplierEnum.Unit)
                 {
-                    arrV *=(int) OverallMultiplier;
+                    converted *=(int) OverallMultiplier;
                 }
-                return (float)arrV;
+                return (float)converted;
             }
         }
         private float ConvertToBase(float val, DimensionalFigure figure)
