@@ -71,10 +71,10 @@ namespace UtilityLibrary
             };
             var serviceProvider = new GoogleLocationService(false);
             int counter = 0;
-            bool doHere = true;
+            bool retry = true;
             // Retries only on WebException, up to 20 attempts with no delay; any other exception
             // leaves the loop and propagates to the caller.
-            while (doHere)
+            while (retry)
             {
                 try
                 {
@@ -82,14 +82,14 @@ namespace UtilityLibrary
                     var point = serviceProvider.GetLatLongFromAddress(res);
                     Latitude = point.Latitude;
                     Longitude = point.Longitude;
-                    doHere = false;
+                    retry = false;
                 }
                 catch (WebException ex)
                 {
                     // After the twentieth failure the error is logged and the outputs stay at 0,0.
                     if (counter == 20)
                     {
-                        doHere = false;
+                        retry = false;
                         Logger.Log("Google Maps API Error " + ex.Message);
                     }
                 }
@@ -357,8 +357,8 @@ namespace UtilityLibrary
             // WebExceptions all outputs remain null.
             var serviceProvider = new GoogleLocationService(true);
             int counter = 0;
-            bool doHere = true;
-            while (doHere)
+            bool retry = true;
+            while (retry)
             {
                 try
                 {
@@ -368,13 +368,13 @@ namespace UtilityLibrary
                     State = point.State;
                     City = point.City;
                     Address = point.Address;
-                    doHere = false;
+                    retry = false;
                 }
                 catch (WebException ex)
                 {
                     if (counter == 20)
                     {
-                        doHere = false;
+                        retry = false;
                         Logger.Log("Google Maps API Error " + ex.Message);
                     }
                 }

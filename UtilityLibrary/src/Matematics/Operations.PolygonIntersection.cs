@@ -496,8 +496,8 @@ namespace UtilityLibrary.Matematics
                     case 3:
                         {
                             outList = new List<Vector3>();
-                            int count2 = NodeList1.Count;
-                            for (int i = 0; i < count2; i++)
+                            int nodeCount = NodeList1.Count;
+                            for (int i = 0; i < nodeCount; i++)
                             {
                                 Vector3 Vertex = NodeList1[i];
                                 outList.Add(Vertex);
@@ -509,8 +509,8 @@ namespace UtilityLibrary.Matematics
                     case 2:
                         {
                             outList = new List<Vector3>();
-                            int count2 = NodeList2.Count;
-                            for (int i = 0; i < count2; i++)
+                            int nodeCount = NodeList2.Count;
+                            for (int i = 0; i < nodeCount; i++)
                             {
                                 outList.Add(NodeList2[i]);
                             }
