@@ -309,39 +309,39 @@ namespace ExcelLibrary.Excel
         /// </summary>
         static string ParseString(string val)
         {
-            string val2;
+            string parsed;
 
             if (val == "λ = F/W")
-                val2 = "λ";
+                parsed = "λ";
             else if (val == "Time")
-                val2 = "T_s";
+                parsed = "T_s";
             else
             {
-                val2 = val.Replace(' ', '_');
-                val2 = val2.Replace(":", "_");
-                val2 = val2.Replace("=", "");
-                val2 = val2.Replace("+", "_plus_");
-                val2 = val2.Replace("-", "_neg_");
-                val2 = val2.Replace("/", "_over_");
-                val2 = val2.Replace("*", "_x_");
-                val2 = val2.Replace("(", "_");
-                val2 = val2.Replace(")", "");
-                val2 = val2.Replace("[", "_");
-                val2 = val2.Replace("]", "");
-                val2 = val2.Replace("%", "_perc_");
+                parsed = val.Replace(' ', '_');
+                parsed = parsed.Replace(":", "_");
+                parsed = parsed.Replace("=", "");
+                parsed = parsed.Replace("+", "_plus_");
+                parsed = parsed.Replace("-", "_neg_");
+                parsed = parsed.Replace("/", "_over_");
+                parsed = parsed.Replace("*", "_x_");
+                parsed = parsed.Replace("(", "_");
+                parsed = parsed.Replace(")", "");
+                parsed = parsed.Replace("[", "_");
+                parsed = parsed.Replace("]", "");
+                parsed = parsed.Replace("%", "_perc_");
 
                 // Each pass halves runs of underscores, so four passes collapse up to 16
                 // underscores into one. For example, "a (b)" becomes "a__b" and then "a_b".
-                val2 = val2.Replace("__", "_");
-                val2 = val2.Replace("__", "_");
-                val2 = val2.Replace("__", "_");
-                val2 = val2.Replace("__", "_");
+                parsed = parsed.Replace("__", "_");
+                parsed = parsed.Replace("__", "_");
+                parsed = parsed.Replace("__", "_");
+                parsed = parsed.Replace("__", "_");
 
                 // Commas are dropped last, so they produce no underscores to collapse.
-                val2 = val2.Replace(",", "");
+                parsed = parsed.Replace(",", "");
             }
 
-            return val2;
+            return parsed;
         }
 
         /// <summary>
@@ -517,8 +517,7 @@ namespace ExcelLibrary.Excel
         {
             if (str == null)
             {
-                var str2 = "-";
-                wks.Cells[row, col].Value = str2;
+                wks.Cells[row, col].Value = "-";
                 wks.Cells[row, col].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
             }
             else if (str is float)
