@@ -471,8 +471,8 @@ namespace EventLoggerAndDebug
                         RegistryKey subkey in
                             key.GetSubKeyNames().Select(subKeyName => key.OpenSubKey(subKeyName)))
                     {
-                        string temp = subkey.GetValue("DisplayName") as string;
-                        if (temp != null && temp.Equals(c_name, StringComparison.OrdinalIgnoreCase))
+                        string displayName = subkey.GetValue("DisplayName") as string;
+                        if (displayName != null && displayName.Equals(c_name, StringComparison.OrdinalIgnoreCase))
                             return subkey.GetValue("DisplayVersion") as string;
                     }
                     key.Close();
@@ -488,8 +488,8 @@ namespace EventLoggerAndDebug
                         RegistryKey subkey in
                             key.GetSubKeyNames().Select(subKeyName => key.OpenSubKey(subKeyName)))
                     {
-                        string temp = subkey.GetValue("DisplayName") as string;
-                        if (temp != null && temp.Equals(c_name, StringComparison.OrdinalIgnoreCase))
+                        string displayName = subkey.GetValue("DisplayName") as string;
+                        if (displayName != null && displayName.Equals(c_name, StringComparison.OrdinalIgnoreCase))
                             return subkey.GetValue("DisplayVersion") as string;
                     }
                     key.Close();

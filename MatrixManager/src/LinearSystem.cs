@@ -995,11 +995,11 @@ namespace MatrixManager
 
         public double GetxMaxAbsValue()
         {
-            double val0 = 0;
+            double maxAbs = 0;
             for (int i = 0; i < N; i++)
-                if (Math.Abs(GetX(i)) > val0)
-                    val0 = Math.Abs(GetX(i));
-            return val0;
+                if (Math.Abs(GetX(i)) > maxAbs)
+                    maxAbs = Math.Abs(GetX(i));
+            return maxAbs;
         }
         /// <summary>
         /// A p of zero or less gives the infinity norm (the largest absolute value). For example, x

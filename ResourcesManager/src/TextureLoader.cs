@@ -33,16 +33,16 @@ namespace ResourcesManager
         public static Texture2D GetTexture(GraphicsDevice dev, int id) {
             _rootTemplate = "Textures/";
 
-            string temp1 = "TextureCa01/";
+            string textureNode = "TextureCa01/";
             string fn = "Resource.xml";
           
 
-            string image_file = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "file", fn);
-            Int16 larg = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "width", fn));
-            int alt = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "height", fn));
+            string image_file = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + textureNode + "file", fn);
+            Int16 larg = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + textureNode + "width", fn));
+            int alt = Convert.ToInt16(XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + textureNode + "height", fn));
             // A type other than PNG, JPG or BMP writes nothing to memStream, and FromStream then
             // fails on the empty stream.
-            string type = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + temp1 + "/type", fn);
+            string type = XmlReaderUtility.ReadXMLvaluetag(_rootTemplate + textureNode + "/type", fn);
 
             using (System.Drawing.Image im = System.Drawing.Image.FromFile(image_file))
             // The new bitmap copies the pixels of im, scaled to the size from the XML.

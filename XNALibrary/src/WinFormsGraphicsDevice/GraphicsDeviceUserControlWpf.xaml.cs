@@ -473,10 +473,10 @@ namespace WinFormsGraphicsDevice
         }
         private void AutoZoom(WindowsFormsHost win, ViewDirectionEnum ViewDirection, Microsoft.Xna.Framework.Vector3 CenterModel, Microsoft.Xna.Framework.Vector2 min, Microsoft.Xna.Framework.Vector2 max)
         {
-            var tt = (win.Child as GraphicsDeviceUserControl);
+            var control = (win.Child as GraphicsDeviceUserControl);
             // Unboxing fails if InitGraphicsDeviceUserControl did not set the Tag.
-            idGraphEnum idGraph = (idGraphEnum)tt.Tag;
-            Camera cameraview = tt.Camera;
+            idGraphEnum idGraph = (idGraphEnum)control.Tag;
+            Camera cameraview = control.Camera;
 
             if (cameraview != null)
             {
@@ -552,9 +552,9 @@ namespace WinFormsGraphicsDevice
 
         private void Resize(WindowsFormsHost win)
         {
-            var tt = (win.Child as GraphicsDeviceUserControl);
-            Camera cameraview = tt.Camera;
-            tt.ResizeControl();
+            var control = (win.Child as GraphicsDeviceUserControl);
+            Camera cameraview = control.Camera;
+            control.ResizeControl();
         }
         /// <summary>
         /// Imposta il cursore su tutte le viste.
