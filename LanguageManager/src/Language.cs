@@ -64,13 +64,13 @@ namespace LanguageManager
                                             // Element names are matched against x:Name in the
                                             // control's name scope. Names that are not found are
                                             // skipped.
-                                            object fobj = uc.FindName(uiElement.Name);
-                                            if (fobj != null)
+                                            object control = uc.FindName(uiElement.Name);
+                                            if (control != null)
                                             {
-                                                var combo = fobj as ComboBox;
-                                                var listview = fobj as ListView;
-                                                var tabControl = fobj as TabControl;
-                                                var dataGrid = fobj as DataGrid;
+                                                var combo = control as ComboBox;
+                                                var listview = control as ListView;
+                                                var tabControl = control as TabControl;
+                                                var dataGrid = control as DataGrid;
                                                 // Items are matched by XML child position, so a
                                                 // non-ComboBoxItem child still uses up an index.
                                                 // Existing items are relabelled and extra entries
@@ -155,57 +155,57 @@ namespace LanguageManager
                                                 // is simply assigned again.
                                                 foreach (XmlNode item in uiElement.ChildNodes)
                                                 {
-                                                    var label = fobj as Label;
+                                                    var label = control as Label;
                                                     if (label != null)
                                                     {
                                                         if (item.Name == "Content") label.Content = item.InnerText;
                                                         if (item.Name == "ToolTip") label.ToolTip = item.InnerText;
                                                     }
-                                                    var button = fobj as Button;
+                                                    var button = control as Button;
                                                     if (button != null)
                                                     {
                                                         if (item.Name == "Content") button.Content = item.InnerText;
                                                         if (item.Name == "ToolTip") button.ToolTip = item.InnerText;
                                                     }
-                                                    var radioButton = fobj as RadioButton;
+                                                    var radioButton = control as RadioButton;
                                                     if (radioButton != null)
                                                     {
                                                         if (item.Name == "Content") radioButton.Content = item.InnerText;
                                                         if (item.Name == "ToolTip") radioButton.ToolTip = item.InnerText;
                                                     }
-                                                    var textBlock = fobj as TextBlock;
+                                                    var textBlock = control as TextBlock;
                                                     if (textBlock != null)
                                                     {
                                                         if (item.Name == "Text") textBlock.Text = item.InnerText;
                                                         if (item.Name == "ToolTip") textBlock.ToolTip = item.InnerText;
                                                     }
-                                                    var tabItem = fobj as TabItem;
+                                                    var tabItem = control as TabItem;
                                                     if (tabItem != null)
                                                     {
                                                         if (item.Name == "Header") tabItem.Header = item.InnerText;
                                                         if (item.Name == "ToolTip") tabItem.ToolTip = item.InnerText;
                                                     }
-                                                    var checkBox = fobj as CheckBox;
+                                                    var checkBox = control as CheckBox;
                                                     if (checkBox != null)
                                                     {
                                                         if (item.Name == "Content") checkBox.Content = item.InnerText;
                                                         if (item.Name == "ToolTip") checkBox.ToolTip = item.InnerText;
                                                     }
-                                                    var groupBox = fobj as GroupBox;
+                                                    var groupBox = control as GroupBox;
                                                     if (groupBox != null)
                                                     {
                                                         if (item.Name == "Header") groupBox.Header = item.InnerText;
                                                         if (item.Name == "ToolTip") groupBox.ToolTip = item.InnerText;
                                                     }
-                                                    var image = fobj as Image;
+                                                    var image = control as Image;
                                                     if (image != null && item.Name == "ToolTip") image.ToolTip = item.InnerText;
-                                                    var menuItem = fobj as MenuItem;
+                                                    var menuItem = control as MenuItem;
                                                     if (menuItem != null && item.Name == "Header") menuItem.Header = item.InnerText;
-                                                    var sender = fobj as FrameworkElement;
+                                                    var sender = control as FrameworkElement;
                                                     // Any FrameworkElement takes ToolTip, so tooltips
                                                     // also work for control types not listed here.
                                                     if (sender != null && item.Name == "ToolTip") sender.ToolTip = item.InnerText;
-                                                    var expander = fobj as Expander;
+                                                    var expander = control as Expander;
                                                     if (expander != null)
                                                     {
                                                         if (item.Name == "Header") expander.Header = item.InnerText;
@@ -264,24 +264,24 @@ namespace LanguageManager
                                 // occurrence wins and later ones are ignored.
                                 if (xmlNode != null && xmlNode.ChildNodes.Count > 0 && !moduleNodes.ContainsKey(xmlNode.Name))
                                 {
-                                    SortedList<string, SortedList<string, string>> w1 = new SortedList<string, SortedList<string, string>>();
+                                    SortedList<string, SortedList<string, string>> moduleControls = new SortedList<string, SortedList<string, string>>();
                                     foreach (XmlNode uiElement in xmlNode.ChildNodes)
                                     {
-                                        if (uiElement != null && uiElement.ChildNodes.Count > 0 && !w1.ContainsKey(uiElement.Name))
+                                        if (uiElement != null && uiElement.ChildNodes.Count > 0 && !moduleControls.ContainsKey(uiElement.Name))
                                         {
-                                            SortedList<string, string> w2 = new SortedList<string, string>();
+                                            SortedList<string, string> controlProperties = new SortedList<string, string>();
                                             foreach (XmlNode item in uiElement.ChildNodes)
                                             {
                                                 // InnerText flattens any nested markup into one
                                                 // string.
                                                 string _value = item.InnerText;
-                                                if (!w2.ContainsKey(item.Name)) w2.Add(item.Name, _value);
+                                                if (!controlProperties.ContainsKey(item.Name)) controlProperties.Add(item.Name, _value);
                                             }
-                                            if (!w1.ContainsKey(uiElement.Name)) w1.Add(uiElement.Name, w2);
+                                            if (!moduleControls.ContainsKey(uiElement.Name)) moduleControls.Add(uiElement.Name, controlProperties);
                                         }
                                     }
-                                    if (!w1.ContainsKey(xmlNode.Name))
-                                        moduleNodes.Add(xmlNode.Name, w1);
+                                    if (!moduleControls.ContainsKey(xmlNode.Name))
+                                        moduleNodes.Add(xmlNode.Name, moduleControls);
                                 }
                             }
                             if (!dictn.ContainsKey(name))
@@ -340,18 +340,18 @@ namespace LanguageManager
                                 {
                                     if (xmlNode != null && xmlNode.ChildNodes.Count > 0 && !moduleNodes.ContainsKey(xmlNode.Name))
                                     {
-                                        SortedList<string, SortedList<string, string>> w1 = new SortedList<string, SortedList<string, string>>();
+                                        SortedList<string, SortedList<string, string>> moduleControls = new SortedList<string, SortedList<string, string>>();
                                         foreach (XmlNode uiElement in xmlNode.ChildNodes)
                                         {
-                                            if (uiElement != null && uiElement.ChildNodes.Count > 0 && !w1.ContainsKey(uiElement.Name))
+                                            if (uiElement != null && uiElement.ChildNodes.Count > 0 && !moduleControls.ContainsKey(uiElement.Name))
                                             {
-                                                SortedList<string, string> w2 = new SortedList<string, string>();
+                                                SortedList<string, string> controlProperties = new SortedList<string, string>();
                                                 foreach (XmlNode item in uiElement.ChildNodes)
                                                 {
                                                     string _value = item.InnerText;
-                                                    if (!w2.ContainsKey(item.Name))
+                                                    if (!controlProperties.ContainsKey(item.Name))
                                                     {
-                                                        w2.Add(item.Name, _value);
+                                                        controlProperties.Add(item.Name, _value);
                                                         // Only the first value per property name is counted,
                                                         // in UTF-16 chars including spaces. Counting happens
                                                         // before the cache check below, so every non-empty
@@ -359,11 +359,11 @@ namespace LanguageManager
                                                         chars_num += _value.Length;
                                                     }
                                                 }
-                                                if (!w1.ContainsKey(uiElement.Name)) w1.Add(uiElement.Name, w2);
+                                                if (!moduleControls.ContainsKey(uiElement.Name)) moduleControls.Add(uiElement.Name, controlProperties);
                                             }
                                         }
-                                        if (!w1.ContainsKey(xmlNode.Name))
-                                            moduleNodes.Add(xmlNode.Name, w1);
+                                        if (!moduleControls.ContainsKey(xmlNode.Name))
+                                            moduleNodes.Add(xmlNode.Name, moduleControls);
                                     }
                                 }
                                 if (!dictn.ContainsKey(name))
