@@ -450,16 +450,16 @@ namespace ModelManagement.Mesher
                             newNodes.Add(n);
 
                             //RIMETTO APPOSTO LE NORMALI
-                            Vector3 tmp = new Vector3(n.X, n.Y, 0);
+                            Vector3 planePoint = new Vector3(n.X, n.Y, 0);
                             // Only nodes that match a panel end corner within tolerance take the
                             // end normals. Every other node gets the panel normal with its
                             // thickness unchanged.
-                            if (Vector3.Distance(NodiGP[0], tmp) < _tollerance)
+                            if (Vector3.Distance(NodiGP[0], planePoint) < _tollerance)
                             {
                                 quad.SetNormal(i, GP.Normals[0]);
                                 quad.Thickness[i] = quad.Thickness[i] / dot[0];
                             }
-                            else if (Vector3.Distance(NodiGP[1], tmp) < _tollerance)
+                            else if (Vector3.Distance(NodiGP[1], planePoint) < _tollerance)
                             {
                                 quad.SetNormal(i, GP.Normals[1]);
                                 quad.Thickness[i] = quad.Thickness[i] / dot[1];
@@ -676,14 +676,14 @@ namespace ModelManagement.Mesher
 
                     if (SetGeometryQuad)
                     {
-                        List<Objects.Node> tmp = new List<Objects.Node>();
-                        tmp.Add(p1);
-                        tmp.Add(p2);
-                        tmp.Add(p3);
-                        tmp.Add(p4);
+                        List<Objects.Node> quadNodes = new List<Objects.Node>();
+                        quadNodes.Add(p1);
+                        quadNodes.Add(p2);
+                        quadNodes.Add(p3);
+                        quadNodes.Add(p4);
                         // A true result from SetGeometry is treated as a degenerate quad and
                         // reported to the user. The quad is still added.
-                        if (quad.SetGeometry(tmp, false, false))
+                        if (quad.SetGeometry(quadNodes, false, false))
                         {
                             JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA));
                         }
@@ -822,12 +822,12 @@ namespace ModelManagement.Mesher
 
                     if (SetGeometryQuad)
                     {
-                        List<Objects.Node> tmp = new List<Objects.Node>();
-                        tmp.Add(p1);
-                        tmp.Add(p2);
-                        tmp.Add(p3);
-                        tmp.Add(p4);
-                        if (quad.SetGeometry(tmp, false, false))
+                        List<Objects.Node> quadNodes = new List<Objects.Node>();
+                        quadNodes.Add(p1);
+                        quadNodes.Add(p2);
+                        quadNodes.Add(p3);
+                        quadNodes.Add(p4);
+                        if (quad.SetGeometry(quadNodes, false, false))
                         {
                             JobDialogs.Show(() => EventLoggerAndDebug.MessageBoxWindow.Show("Warning: Quad is degenerated! Check geometry of cross vault " + parentKey.ToString() + ".", UtilityLibrary.Software.NameHiStrA));
                         }
@@ -849,16 +849,16 @@ namespace ModelManagement.Mesher
             // controllo se vi sono nodi di tratto ortogonale condiviso tra più di due tratti paralleli, in caso aggiungo il Node a NodiVerticaliNonValidiPerESN
             foreach (var n in nodi)
             {
-                var test = verticali.Where(x => x.NodeI == n.Key || x.NodeJ == n.Key);
-                if (test.Count() > 2)
+                var verticalsAtNode = verticali.Where(x => x.NodeI == n.Key || x.NodeJ == n.Key);
+                if (verticalsAtNode.Count() > 2)
                 {
                     if (!NodiDaEscludereVerticalmente.Contains(n))
                     {
                         NodiDaEscludereVerticalmente.Add(n);
                         EventLoggerAndDebug.Logger.Log(
                             "Warn100 in WallMesher>IsValidMesh: GeometryPanel{" + GP.ToString() + "}, è necessario ripetere la generazione della mesh NodeKey=" + n.Key.ToString() + ", Point=" + n.Point.ToString() +
-                            ", NumTrattiVerticali=" + test.Count().ToString(), DebugLevel.Error);
-                        foreach (var item in test)
+                            ", NumTrattiVerticali=" + verticalsAtNode.Count().ToString(), DebugLevel.Error);
+                        foreach (var item in verticalsAtNode)
                         {
                             // Segment ends are looked up by index in nodi. This relies on node key
                             // equal to list index.
@@ -869,17 +869,17 @@ namespace ModelManagement.Mesher
                     }
                     isInvalid = true;
                 }
-                var test2 = orizzontali.Where(x => x.NodeI == n.Key || x.NodeJ == n.Key);
-                if (test2.Count() > 2)
+                var horizontalsAtNode = orizzontali.Where(x => x.NodeI == n.Key || x.NodeJ == n.Key);
+                if (horizontalsAtNode.Count() > 2)
                 {
                     if (!NodiDaEscludereOrizzontalmente.Contains(n))
                     {
                         NodiDaEscludereOrizzontalmente.Add(n);
                         EventLoggerAndDebug.Logger.Log(
                             "Warn200 in WallMesher>IsValidMesh: GeometryPanel{" + GP.ToString() + "}, è necessario ripetere la generazione della mesh NodeKey=" + n.Key.ToString() + ", Point=" + n.Point.ToString() +
-                            ", NumTrattiOrizzontali=" + test2.Count().ToString(), DebugLevel.Error);
+                            ", NumTrattiOrizzontali=" + horizontalsAtNode.Count().ToString(), DebugLevel.Error);
 
-                        foreach (var item in test2)
+                        foreach (var item in horizontalsAtNode)
                         {
                             EventLoggerAndDebug.Logger.Log(
                                                     "Warn201 in WallMesher>IsValidMesh: GeometryPanel{" + GP.ToString() + "}, Tratto NodoI=" + nodi[item.NodeI].ToString() + ", NodoJ=" + nodi[item.NodeJ].ToString() + ", IsLimit=" + item.IsLimit.ToString() +
@@ -1015,26 +1015,26 @@ namespace ModelManagement.Mesher
         {
             IsOpening = false;
 
-            var aa = Tratti.Where(x => x.NodeI == n.Key || x.NodeJ == n.Key);
-            if (aa.Count() == 0)
+            var segmentsAtNode = Tratti.Where(x => x.NodeI == n.Key || x.NodeJ == n.Key);
+            if (segmentsAtNode.Count() == 0)
             {
                 EventLoggerAndDebug.Logger.Log(
                             "Err1 in WallMesher>FindNode>NodeKey=" + n.Key.ToString() + "; Location=" + location.ToString() + "; Tratti non individuati", DebugLevel.Error);
                 return null;
             }
-            foreach (tratto tr in aa)
+            foreach (tratto tr in segmentsAtNode)
             {
-                Node temp = null;
+                Node neighbour = null;
                 if (tr.NodeI == n.Key)
                 {
                     // A segment's node keys are used as indexes into nodi.
-                    temp = nodi[tr.NodeJ];
+                    neighbour = nodi[tr.NodeJ];
                 }
                 else
                 {
-                    temp = nodi[tr.NodeI];
+                    neighbour = nodi[tr.NodeI];
                 }
-                if (temp == null)
+                if (neighbour == null)
                 {
                     EventLoggerAndDebug.Logger.Log(
                             "Err2 in WallMesher>FindNode>NodeKey=" + n.Key.ToString() + "; Location=" + location.ToString() + "; tratto[" + tr.NodeI.ToString() + "; " + tr.NodeJ.ToString() + "]", DebugLevel.Error);
@@ -1044,31 +1044,31 @@ namespace ModelManagement.Mesher
                 switch (location)
                 {
                     case LocationEnum.right:
-                        if (temp.X > n.X)
+                        if (neighbour.X > n.X)
                         {
                             IsOpening = tr.IsOpening;
-                            return temp;
+                            return neighbour;
                         }
                         break;
                     case LocationEnum.left:
-                        if (temp.X < n.X)
+                        if (neighbour.X < n.X)
                         {
                             IsOpening = tr.IsOpening;
-                            return temp;
+                            return neighbour;
                         }
                         break;
                     case LocationEnum.top:
-                        if (temp.Y > n.Y)
+                        if (neighbour.Y > n.Y)
                         {
                             IsOpening = tr.IsOpening;
-                            return temp;
+                            return neighbour;
                         }
                         break;
                     case LocationEnum.bottom:
-                        if (temp.Y < n.Y)
+                        if (neighbour.Y < n.Y)
                         {
                             IsOpening = tr.IsOpening;
-                            return temp;
+                            return neighbour;
                         }
                         break;
                 }
@@ -1105,10 +1105,10 @@ namespace ModelManagement.Mesher
                 var p = n.Point;
                 foreach (var tr in TrattiParalleli)
                 {
-                    var tmp1 = nodi[tr.NodeI];
-                    var tmp2 = nodi[tr.NodeJ];
-                    var n1 = tmp1.Point;
-                    var n2 = tmp2.Point;
+                    var nodeI = nodi[tr.NodeI];
+                    var nodeJ = nodi[tr.NodeJ];
+                    var n1 = nodeI.Point;
+                    var n2 = nodeJ.Point;
                     Vector3 pOut;
                     pOut = new Vector3();
                     // Parallel segments are treated as lines X = m*Y + q through n1. Perfectly
@@ -1156,10 +1156,10 @@ namespace ModelManagement.Mesher
                     }
                     else
                     {
-                        var tmp1 = nodi[tr.NodeI];
-                        var tmp2 = nodi[tr.NodeJ];
-                        var n1 = tmp1.Point;
-                        var n2 = tmp2.Point;
+                        var nodeI = nodi[tr.NodeI];
+                        var nodeJ = nodi[tr.NodeJ];
+                        var n1 = nodeI.Point;
+                        var n2 = nodeJ.Point;
                         Vector3 pOut;
                         pOut = new Vector3();
                         if (IsVert)
@@ -1489,22 +1489,22 @@ namespace ModelManagement.Mesher
 
             if (IsVert)
             {
-                var temp = n2 - n1;
+                var delta = n2 - n1;
                 // Gamma blends length and sideways deviation. For example, a = 0.5, dx = 0.3 and
                 // dy = 0.4 give 0.5*0.5 + 0.5*0.3 = 0.4. Lower gamma is preferred.
-                Gamma = a * temp.Length() + (1 - a) * Math.Abs(temp.X);
-                if (temp.Y != 0)
+                Gamma = a * delta.Length() + (1 - a) * Math.Abs(delta.X);
+                if (delta.Y != 0)
                 {
                     // Rejects a vertical candidate leaning more than PendenzaMax degrees from
                     // vertical. Zero height with any width is rejected outright.
-                    if (Math.Atan(Math.Abs(temp.X / temp.Y)) > PendenzaMax * Operations.deg2rad)
+                    if (Math.Atan(Math.Abs(delta.X / delta.Y)) > PendenzaMax * Operations.deg2rad)
                     {
                         return false;
                     }
                 }
                 else
                 {
-                    if (temp.X != 0)
+                    if (delta.X != 0)
                     {
                         return false;
                     }
@@ -1512,18 +1512,18 @@ namespace ModelManagement.Mesher
             }
             else
             {
-                var temp = n2 - n1;
-                Gamma = a * temp.Length() + (1 - a) * Math.Abs(temp.Y);
-                if (temp.X != 0)
+                var delta = n2 - n1;
+                Gamma = a * delta.Length() + (1 - a) * Math.Abs(delta.Y);
+                if (delta.X != 0)
                 {
-                    if (Math.Atan(Math.Abs(temp.Y / temp.X)) > PendenzaMax * Operations.deg2rad)
+                    if (Math.Atan(Math.Abs(delta.Y / delta.X)) > PendenzaMax * Operations.deg2rad)
                     {
                         return false;
                     }
                 }
                 else
                 {
-                    if (temp.Y != 0)
+                    if (delta.Y != 0)
                     {
                         return false;
                     }
@@ -1533,35 +1533,35 @@ namespace ModelManagement.Mesher
             // All four edges of every opening are tested, including the openings the two nodes
             // belong to. Whether touching an edge at the node itself counts as a crossing depends
             // on FindIntersectionTwoLines.
-            foreach (var tmp1 in openings)
+            foreach (var opening in openings)
             {
                 //BOTTOM
-                var min1_1 = new Vector3(tmp1.Alfa1, tmp1.Zbottom, 0f);
-                var max1_1 = new Vector3(tmp1.Alfa2, tmp1.Zbottom, 0f);
+                var min1_1 = new Vector3(opening.Alfa1, opening.Zbottom, 0f);
+                var max1_1 = new Vector3(opening.Alfa2, opening.Zbottom, 0f);
                 if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
 
                 //RIGHT
-                min1_1 = new Vector3(tmp1.Alfa2, tmp1.Zbottom, 0f);
-                max1_1 = new Vector3(tmp1.Alfa2, tmp1.Ztop, 0f);
+                min1_1 = new Vector3(opening.Alfa2, opening.Zbottom, 0f);
+                max1_1 = new Vector3(opening.Alfa2, opening.Ztop, 0f);
                 if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
 
                 //TOP
-                min1_1 = new Vector3(tmp1.Alfa2, tmp1.Ztop, 0f);
-                max1_1 = new Vector3(tmp1.Alfa1, tmp1.Ztop, 0f);
+                min1_1 = new Vector3(opening.Alfa2, opening.Ztop, 0f);
+                max1_1 = new Vector3(opening.Alfa1, opening.Ztop, 0f);
                 if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
                 }
 
                 //LEFT
-                min1_1 = new Vector3(tmp1.Alfa1, tmp1.Ztop, 0f);
-                max1_1 = new Vector3(tmp1.Alfa1, tmp1.Zbottom, 0f);
+                min1_1 = new Vector3(opening.Alfa1, opening.Ztop, 0f);
+                max1_1 = new Vector3(opening.Alfa1, opening.Zbottom, 0f);
                 if (Operations.FindIntersectionTwoLines(n1, n2, min1_1, max1_1, out pOut))
                 {
                     return false;
@@ -1584,13 +1584,13 @@ namespace ModelManagement.Mesher
             var n1 = A.Point;
             var n2 = B.Point;
 
-            foreach (var tmp1 in effettivi)
+            foreach (var segment in effettivi)
             {
-                var A1 = nodi[tmp1.NodeI];
-                var B1 = nodi[tmp1.NodeJ];
+                var A1 = nodi[segment.NodeI];
+                var B1 = nodi[segment.NodeJ];
                 if (UtilityLibrary.Matematics.Operations.FindIntersectionTwoLines(n1, n2, A1.Point, B1.Point, out pOut))
                 {
-                    TrattoDaSpezzare = tmp1;
+                    TrattoDaSpezzare = segment;
                     return false;
                 }
             }
@@ -1983,11 +1983,11 @@ namespace ModelManagement.Mesher
                 var WiPotenziali = new List<tratto>();
                 foreach (var n in nodi)
                 {
-                    var tmp = Potenziali.Where(x => x.NodeI == n.Key).OrderBy(x => x.Gamma);
+                    var candidatesFromNode = Potenziali.Where(x => x.NodeI == n.Key).OrderBy(x => x.Gamma);
 
-                    if (tmp.Count() > 0)
+                    if (candidatesFromNode.Count() > 0)
                     {
-                        WiPotenziali.Add(tmp.First());
+                        WiPotenziali.Add(candidatesFromNode.First());
                     }
                 }
 
