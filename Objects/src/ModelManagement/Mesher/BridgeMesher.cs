@@ -628,14 +628,14 @@ namespace ModelManagement.Mesher
 				{
 					for (int i4 = j1 + 1; i4 <= j2; i4++)
 					{
-						Element item2 = tempSortedElements[i4];
-						if (item2 is Node)
+						Element item = tempSortedElements[i4];
+						if (item is Node)
 						{
-							Node node2 = item2 as Node;
-							Vector3 vertice = node2.Point;
-							float DeltaY2 = vertice.Y * Pendenza;
-							vertice.X += DeltaY2;
-							node2.Point = vertice;
+							Node node = item as Node;
+							Vector3 vertice = node.Point;
+							float DeltaY = vertice.Y * Pendenza;
+							vertice.X += DeltaY;
+							node.Point = vertice;
 						}
 					}
 				}
@@ -644,14 +644,14 @@ namespace ModelManagement.Mesher
 			{
 				for (int i5 = j1 + 1; i5 <= j2; i5++)
 				{
-					Element item3 = tempSortedElements[i5];
-					if (item3 is Node)
+					Element item = tempSortedElements[i5];
+					if (item is Node)
 					{
-						Node node3 = item3 as Node;
-						Vector3 vertice2 = node3.Point;
-						float DeltaY3 = vertice2.Y * Pendenza;
-						vertice2.X += DeltaY3;
-						node3.Point = vertice2;
+						Node node = item as Node;
+						Vector3 vertice = node.Point;
+						float DeltaY = vertice.Y * Pendenza;
+						vertice.X += DeltaY;
+						node.Point = vertice;
 					}
 				}
 			}

@@ -535,8 +535,8 @@ namespace ModelManagement.Mesher
                 refSys.Set(f1, f2, uF, CprimoVolta);
                 Vector3 vueX = refSys.GetVector3InLocalReferenceSystem(CprimoUnghiaSx);
                 float rx;
-                Vector3 temp = P[i1] - CprimoVolta;
-                float LL = temp.Length();
+                Vector3 radial = P[i1] - CprimoVolta;
+                float LL = radial.Length();
                 rx = LL - vueX.X;
                 // Rise of an ellipse through the springing whose crown lies rx short of the full
                 // half-diagonal LL: fc / sqrt(1 − (rx/LL)²). Example: rx/LL = 0.6 gives fc / 0.8 =
@@ -549,8 +549,8 @@ namespace ModelManagement.Mesher
                 refSys.Set(f1, f2, uF, CprimoVolta);
                 Vector3 vueX2 = refSys.GetVector3InLocalReferenceSystem(CprimoUnghiaDx);
                 float rx2;
-                temp = P[i2] - CprimoVolta;
-                float LL2 = temp.Length();
+                radial = P[i2] - CprimoVolta;
+                float LL2 = radial.Length();
                 rx2 = LL2 - vueX2.X;
                 fcUnghiaDx = fc * sqrt(1 / (1 - sq(rx2 / LL2)));
                 // Exact float inequality is only logged; execution continues.
@@ -562,8 +562,8 @@ namespace ModelManagement.Mesher
                 }
                 fcUnghia = Max(fcUnghiaSx, fcUnghiaDx);
                 ///questi fcUnghiaSx e fcUnghiaDx non servono
-                temp = Q[i1] - CprimoUnghia;
-                float LL3 = temp.Length();
+                radial = Q[i1] - CprimoUnghia;
+                float LL3 = radial.Length();
                 // The left and right values are replaced by one common rise, computed from the
                 // shifted half-diagonal Q[i1] to CprimoUnghia. This keeps both halves of the web
                 // at the same crown height.
@@ -594,8 +594,8 @@ namespace ModelManagement.Mesher
                 refSys.Set(f1, f2, uF, CprimoVolta);
                 Vector3 vueX = refSys.GetVector3InLocalReferenceSystem(CprimoUnghia);
                 float rx;
-                Vector3 temp = P[i1] - CprimoVolta;
-                float LL = temp.Length();
+                Vector3 radial = P[i1] - CprimoVolta;
+                float LL = radial.Length();
                 rx = LL - vueX.X;
                 fcUnghiaSx = fc * sqrt(1 / (1 - sq(rx / LL)));
 

@@ -632,9 +632,9 @@ namespace ModelManagement.Mesher
             SortedList<float, Vector3> pointsInArchIndex = [];
             for (int i = 0; i < pointsInArchIndexTemp.Values.Count; i++)
             {
-                Vector3 temp = pointsInArchIndexTemp.Values[i];
-                temp += w;
-                pointsInArchIndex.Add(temp.Z, temp);
+                Vector3 shifted = pointsInArchIndexTemp.Values[i];
+                shifted += w;
+                pointsInArchIndex.Add(shifted.Z, shifted);
             }
 
             // C is the crown point. Its height follows the ellipse z = fc·sqrt(1-(x/L)²); at x =

@@ -256,14 +256,14 @@ namespace ModelManagement.Mesher
 
                         // The nodes are read back from the list so that SetGeometry receives the
                         // same instances that were stored under the vertex keys.
-                        tempSortedElements.TryGetValue(verticesKeys[0], out var temp);
-                        nodes.Add(temp.GetAs<Node>());
-                        tempSortedElements.TryGetValue(verticesKeys[1], out temp);
-                        nodes.Add(temp.GetAs<Node>());
-                        tempSortedElements.TryGetValue(verticesKeys[2], out temp);
-                        nodes.Add(temp.GetAs<Node>());
-                        tempSortedElements.TryGetValue(verticesKeys[3], out temp);
-                        nodes.Add(temp.GetAs<Node>());
+                        tempSortedElements.TryGetValue(verticesKeys[0], out var element);
+                        nodes.Add(element.GetAs<Node>());
+                        tempSortedElements.TryGetValue(verticesKeys[1], out element);
+                        nodes.Add(element.GetAs<Node>());
+                        tempSortedElements.TryGetValue(verticesKeys[2], out element);
+                        nodes.Add(element.GetAs<Node>());
+                        tempSortedElements.TryGetValue(verticesKeys[3], out element);
+                        nodes.Add(element.GetAs<Node>());
 
                         // A true result from SetGeometry is reported as a degenerate quad. The
                         // quad is still added to the mesh after the warning.
@@ -375,12 +375,12 @@ namespace ModelManagement.Mesher
 
                             var nodes = new List<Node>();
 
-                            tempSortedElements.TryGetValue(verticesKeys[0], out var temp);
-                            nodes.Add(temp.GetAs<Node>());
-                            tempSortedElements.TryGetValue(verticesKeys[1], out temp);
-                            nodes.Add(temp.GetAs<Node>());
-                            tempSortedElements.TryGetValue(verticesKeys[2], out temp);
-                            nodes.Add(temp.GetAs<Node>());
+                            tempSortedElements.TryGetValue(verticesKeys[0], out var element);
+                            nodes.Add(element.GetAs<Node>());
+                            tempSortedElements.TryGetValue(verticesKeys[1], out element);
+                            nodes.Add(element.GetAs<Node>());
+                            tempSortedElements.TryGetValue(verticesKeys[2], out element);
+                            nodes.Add(element.GetAs<Node>());
 
                             // Unlike the quads, the vertex element's geometry is set with alerts
                             // shown.
