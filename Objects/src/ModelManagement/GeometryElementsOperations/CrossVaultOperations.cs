@@ -233,7 +233,7 @@ namespace ModelManagement.GeometryElementsOperations
 
             // Ray is a struct passed by value, so normalizing it changes only this method's copy.
             Ray.Direction.Normalize();
-            float? _dist = null, temp;
+            float? _dist = null, hitDistance;
 
             int keyDist = 0;
             foreach (CrossVault g in Collections.CrossVaults.Collection.Values)
@@ -242,18 +242,18 @@ namespace ModelManagement.GeometryElementsOperations
                     continue;
 
                 // verifico se il ray interseca i quad
-                if (IsRayIntersect(Collections, g, Ray, out temp) == false) continue;
+                if (IsRayIntersect(Collections, g, Ray, out hitDistance) == false) continue;
 
                 // se sono qui, allora ho trovato un quad intersecato dal raggio
                 ret = true;
 
                 // verifico se questo quad è più vicino all'osservatore
-                if (_dist.HasValue && !(temp < _dist))
+                if (_dist.HasValue && !(hitDistance < _dist))
                 {
                     continue;
                 }
                 // se è più vicino, lo salvo
-                _dist = temp;
+                _dist = hitDistance;
                 keyDist = g.Key;
 
             }

@@ -360,14 +360,14 @@ namespace ModelManagement.GeometryElementsOperations
 
                 // The polygon collection is indexed from 1. Each face joins vertex i to vertex
                 // i+1, and the last face closes back to vertex 1.
-                int temp1 = v.Count;
+                int vertexCount = v.Count;
                 // Distance on entry acts as an upper bound. It is lowered only by a hit that is
                 // strictly closer, so the caller's starting value decides the cut-off.
                 float? Distance1 = Distance;
-                for (int i = 1; i <= temp1; i++)
+                for (int i = 1; i <= vertexCount; i++)
                 {
                     int k = 1;
-                    if (i == temp1)
+                    if (i == vertexCount)
                     {
                         k = 1;
                     }
@@ -1084,8 +1084,8 @@ namespace ModelManagement.GeometryElementsOperations
 
                     if (v1.Collection.Count == v2.Collection.Count)
                     {
-                        TemplateBase tmp = collections.Templates[sb.GetMaterialKey()];
-                        TextureF TextureF = collections.Textures.Collection[tmp.IdTexture];
+                        TemplateBase materialTemplate = collections.Templates[sb.GetMaterialKey()];
+                        TextureF TextureF = collections.Textures.Collection[materialTemplate.IdTexture];
                         // One face per polygon edge, for the 1-based vertices i-1 and i. The
                         // closing face from the last vertex back to the first is drawn after the
                         // loop.
@@ -1422,10 +1422,10 @@ namespace ModelManagement.GeometryElementsOperations
                 // on the original member's node positions.
                 SetFrameSegments(collections, newGF);
                 int i = -1;
-                foreach (var item1 in item.NodeKeys)
+                foreach (var nodeKey in item.NodeKeys)
                 {
                     i++;
-                    Node node = collections.Nodes.Get(item1).GetAs<Node>();
+                    Node node = collections.Nodes.Get(nodeKey).GetAs<Node>();
                     node = NodeOperations.TranslateNode(ref collections, node, dx);
                     newGF.NodeKeys[i] = node.Key;
                 }

@@ -136,11 +136,11 @@ namespace ModelManagement.GeometryElementsOperations
             Vector3 V4 = vectemp[3];
 
             // The cast is needed because e3 is not a Vector3 itself.
-            Vector3 temp = -gr.H * gr.ReferenceSystem.e3;
-            Vector3 pl1 = V1 + temp;
-            Vector3 pl2 = V2 + temp;
-            Vector3 pl3 = V3 + temp;
-            Vector3 pl4 = V4 + temp;
+            Vector3 depthOffset = -gr.H * gr.ReferenceSystem.e3;
+            Vector3 pl1 = V1 + depthOffset;
+            Vector3 pl2 = V2 + depthOffset;
+            Vector3 pl3 = V3 + depthOffset;
+            Vector3 pl4 = V4 + depthOffset;
 
             if (PickingEngine.RayIntersectsPatch(ref ray, ref V1, ref V2, ref V3, ref V4, ref distancetemp))
             {
@@ -545,11 +545,11 @@ namespace ModelManagement.GeometryElementsOperations
                 Vector3 p01 = Collections.Nodes.Collection[gr.NodeKeys[0]].GetAs<Node>().Point + gr.Normal[0] * (gr.B / 2f + gr.Dy);
 
 
-                Vector3 temp = -gr.H * gr.ReferenceSystem.e2;
-                Vector3 pl00 = P00 + temp;
-                Vector3 pl10 = p10 + temp;
-                Vector3 pl11 = p11 + temp;
-                Vector3 pl01 = p01 + temp;
+                Vector3 depthOffset = -gr.H * gr.ReferenceSystem.e2;
+                Vector3 pl00 = P00 + depthOffset;
+                Vector3 pl10 = p10 + depthOffset;
+                Vector3 pl11 = p11 + depthOffset;
+                Vector3 pl01 = p01 + depthOffset;
 
 
                 Vector3[] PL = new Vector3[4];
@@ -669,11 +669,11 @@ namespace ModelManagement.GeometryElementsOperations
 
             // The depth offset is applied after mapping, along global -Z, not along the support's
             // local axis.
-            Vector3 temp = new Vector3(0, 0, -gr.H);
-            Vector3 pl00 = p00 + temp;
-            Vector3 pl10 = p10 + temp;
-            Vector3 pl11 = p11 + temp;
-            Vector3 pl01 = p01 + temp;
+            Vector3 depthOffset = new Vector3(0, 0, -gr.H);
+            Vector3 pl00 = p00 + depthOffset;
+            Vector3 pl10 = p10 + depthOffset;
+            Vector3 pl11 = p11 + depthOffset;
+            Vector3 pl01 = p01 + depthOffset;
 
 
             Vector3[] PL = new Vector3[4];

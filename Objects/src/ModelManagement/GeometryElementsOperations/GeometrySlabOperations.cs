@@ -58,8 +58,8 @@ namespace ModelManagement.GeometryElementsOperations
                 {
                     VertListNodeProjected.Add(Camera.Project2(Collections.Nodes.Get(q.NodeKeys[j]).Point));
                 }
-                bool test = UtilityLibrary.Matematics.Operations.IntersectionTestForGUI(reverse, rectangleSelection, VertListNodeProjected);
-                if (test == true)
+                bool intersects = UtilityLibrary.Matematics.Operations.IntersectionTestForGUI(reverse, rectangleSelection, VertListNodeProjected);
+                if (intersects == true)
                 {
                     Found = true;
                     GeometrySlabs.Add(q);

@@ -58,24 +58,24 @@ namespace ModelManagement.GeometryElementsOperations
         {
             // With an empty collection nothing can coincide.
             if (Collections.SpecchioVaults.Count == 0) return false;
-            int[] temp1;
-            SpecchioVault temp2 = new SpecchioVault();
-            temp2.NodeKeys = Matematics.Operations.OrdinaVettore(Vault.NodeKeys);
+            int[] sortedKeys;
+            SpecchioVault sortedVault = new SpecchioVault();
+            sortedVault.NodeKeys = Matematics.Operations.OrdinaVettore(Vault.NodeKeys);
             foreach (SpecchioVault sv in Collections.SpecchioVaults.Collection.Values)
             {
-                temp1 = new int[sv.NodeKeys.Length];
-                temp1 = Matematics.Operations.OrdinaVettore(sv.NodeKeys);
+                sortedKeys = new int[sv.NodeKeys.Length];
+                sortedKeys = Matematics.Operations.OrdinaVettore(sv.NodeKeys);
 
                 bool IsCoincide = true;
                 // The loop runs over the length of the existing vault. If the new vault has fewer
-                // node keys, indexing temp2 throws; if it has more, the extra keys are not
+                // node keys, indexing sortedVault throws; if it has more, the extra keys are not
                 // compared.
                 for (int i = 0; i < sv.NodeKeys.Length; i++)
                 {
-                    IsCoincide = IsCoincide && temp1[i] == temp2.NodeKeys[i];
+                    IsCoincide = IsCoincide && sortedKeys[i] == sortedVault.NodeKeys[i];
                 }
                 if (IsCoincide) return true;
-                temp1 = null;
+                sortedKeys = null;
             }
             return false;
         }
