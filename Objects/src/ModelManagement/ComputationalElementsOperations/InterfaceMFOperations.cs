@@ -1563,8 +1563,8 @@ namespace ModelManagement.ComputationalElementsOperations
                     // Afference gdl indices are 1-based, so one is subtracted before addressing
                     // the global system. The minus sign moves the internal force increment to the
                     // right-hand side.
-                    var temp = I.Aff[i].Read_Gdl(j) - 1;
-                    A.Sumb(temp, -F[i] * I.Aff[i].Read_Alfa(j));
+                    var gdlIndex = I.Aff[i].Read_Gdl(j) - 1;
+                    A.Sumb(gdlIndex, -F[i] * I.Aff[i].Read_Alfa(j));
                 }
             }
 

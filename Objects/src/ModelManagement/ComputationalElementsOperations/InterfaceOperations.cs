@@ -885,24 +885,24 @@ namespace ModelManagement.ComputationalElementsOperations
                                         }
                                         else
                                         {
-                                            var tmp = Math.Min((n2 - n1).Length(), Math.Max(q1.Thickness.Max(), q2.Thickness.Max()));
-                                            // The threshold is (tmp / 20)², a small fraction of a
+                                            var cappedEdge = Math.Min((n2 - n1).Length(), Math.Max(q1.Thickness.Max(), q2.Thickness.Max()));
+                                            // The threshold is (cappedEdge / 20)², a small fraction of a
                                             // square whose side is the edge length capped by the
                                             // larger thickness. With an edge of 2.0 and
-                                            // thicknesses 0.3 and 0.25, tmp = 0.3 and wTmp = 0.09
+                                            // thicknesses 0.3 and 0.25, cappedEdge = 0.3 and sliverArea = 0.09
                                             // / 400 = 0.000225. Overlaps with less area than this
                                             // are treated as sliver contacts and must pass the
                                             // orientation test below.
-                                            var wTmp = tmp * tmp / 4 / 1E2f;
+                                            var sliverArea = cappedEdge * cappedEdge / 4 / 1E2f;
 
-                                            if (UtilityLibrary.Matematics.Operations.Area(vInt.ToArray(), true) < wTmp)
+                                            if (UtilityLibrary.Matematics.Operations.Area(vInt.ToArray(), true) < sliverArea)
                                             {
-                                                var tmp_plane = UtilityLibrary.Matematics.Operations.GetPlane(vInt[0], vInt[1], vInt[2]);
+                                                var sliverPlane = UtilityLibrary.Matematics.Operations.GetPlane(vInt[0], vInt[1], vInt[2]);
                                                 // The plane's normal components are compared with
                                                 // the unit centroid direction v. If |cos| is below
                                                 // cos 80°, the normal is almost perpendicular to v
                                                 // and the overlap is skipped.
-                                                if (Math.Abs(Vector3.Dot(new Vector3(tmp_plane.X, tmp_plane.Y, tmp_plane.Z), v)) < tollCosN)
+                                                if (Math.Abs(Vector3.Dot(new Vector3(sliverPlane.X, sliverPlane.Y, sliverPlane.Z), v)) < tollCosN)
                                                 {
                                                     continue;
                                                 }
@@ -1087,20 +1087,20 @@ namespace ModelManagement.ComputationalElementsOperations
                                     }
                                     else
                                     {
-                                        var tmp = Math.Min((n2 - n1).Length(), Math.Max(v1.Thickness.Max(), v2.Thickness.Max()));
-                                        // The threshold is (tmp / 20)². For example, tmp = 0.3
-                                        // gives wTmp = 0.000225. Smaller overlaps are treated as
+                                        var cappedEdge = Math.Min((n2 - n1).Length(), Math.Max(v1.Thickness.Max(), v2.Thickness.Max()));
+                                        // The threshold is (cappedEdge / 20)². For example, cappedEdge = 0.3
+                                        // gives sliverArea = 0.000225. Smaller overlaps are treated as
                                         // sliver contacts and are only kept if they pass the plane
                                         // orientation test below.
-                                        var wTmp = tmp * tmp / 4 / 1E2f;
+                                        var sliverArea = cappedEdge * cappedEdge / 4 / 1E2f;
 
-                                        if (UtilityLibrary.Matematics.Operations.Area(vInt.ToArray(), true) < wTmp)
+                                        if (UtilityLibrary.Matematics.Operations.Area(vInt.ToArray(), true) < sliverArea)
                                         {
-                                            var tmp_plane = UtilityLibrary.Matematics.Operations.GetPlane(vInt[0], vInt[1], vInt[2]);
+                                            var sliverPlane = UtilityLibrary.Matematics.Operations.GetPlane(vInt[0], vInt[1], vInt[2]);
                                             // If the sliver's plane normal makes more than 80
                                             // degrees with the centroid direction v, the face pair
                                             // is skipped and no interface is built.
-                                            if (Math.Abs(Vector3.Dot(new Vector3(tmp_plane.X, tmp_plane.Y, tmp_plane.Z), v)) < tollCosN)
+                                            if (Math.Abs(Vector3.Dot(new Vector3(sliverPlane.X, sliverPlane.Y, sliverPlane.Z), v)) < tollCosN)
                                             {
                                                 continue;
                                             }
@@ -1276,16 +1276,16 @@ namespace ModelManagement.ComputationalElementsOperations
                                 }
                                 else
                                 {
-                                    var tmp = Math.Min((n2 - n1).Length(), Math.Max(q1.Thickness.Max(), q2.Thickness.Max()));
-                                    // The threshold is (tmp / 20)². For example, tmp = 0.3 gives
-                                    // wTmp = 0.000225. Smaller overlaps are slivers that must also
+                                    var cappedEdge = Math.Min((n2 - n1).Length(), Math.Max(q1.Thickness.Max(), q2.Thickness.Max()));
+                                    // The threshold is (cappedEdge / 20)². For example, cappedEdge = 0.3 gives
+                                    // sliverArea = 0.000225. Smaller overlaps are slivers that must also
                                     // pass the plane orientation test.
-                                    var wTmp = tmp * tmp / 4 / 1E2f;
+                                    var sliverArea = cappedEdge * cappedEdge / 4 / 1E2f;
 
-                                    if (UtilityLibrary.Matematics.Operations.Area(vInt.ToArray(), true) < wTmp)
+                                    if (UtilityLibrary.Matematics.Operations.Area(vInt.ToArray(), true) < sliverArea)
                                     {
-                                        var tmp_plane = UtilityLibrary.Matematics.Operations.GetPlane(vInt[0], vInt[1], vInt[2]);
-                                        if (Math.Abs(Vector3.Dot(new Vector3(tmp_plane.X, tmp_plane.Y, tmp_plane.Z), v)) < tollCosN)
+                                        var sliverPlane = UtilityLibrary.Matematics.Operations.GetPlane(vInt[0], vInt[1], vInt[2]);
+                                        if (Math.Abs(Vector3.Dot(new Vector3(sliverPlane.X, sliverPlane.Y, sliverPlane.Z), v)) < tollCosN)
                                         {
                                             continue;
                                         }
@@ -1637,21 +1637,21 @@ namespace ModelManagement.ComputationalElementsOperations
         {
             // A user interaction defined between groups containing both elements, in either order,
             // overrides the material.
-            var tmp = Collections.Interactions.FirstOrDefault(o =>
+            var interaction = Collections.Interactions.FirstOrDefault(o =>
                                 (o.group1.FindElement(e1) && o.group2.FindElement(e2)) ||
                                 (o.group1.FindElement(e2) && o.group2.FindElement(e1))
                                 );
-            if (tmp != null)
+            if (interaction != null)
             {
                 // A restraint keeps its own material on side 1, and only the element side takes
                 // the interaction material.
                 if (e1 is Restraint)
                 {
-                    MaterialKey2 = tmp.idMaterial;
+                    MaterialKey2 = interaction.idMaterial;
                 }
                 else
                 {
-                    MaterialKey1 = MaterialKey2 = tmp.idMaterial;
+                    MaterialKey1 = MaterialKey2 = interaction.idMaterial;
                 }
             }
 
