@@ -59,13 +59,13 @@ namespace ModelManagement
                 vertexPath[index] = nodeTemp.Point;
                 // Only the first four points, at most, form the closed outline. Later points shape
                 // the arcs instead of extending the outline.
-                var num = Math.Min(index + 1, 4);
-                var pp = new Vector3[num];
-                for (int i = 0; i < num; i++)
-                    pp[i] = vertexPath[i];
+                var outlineCount = Math.Min(index + 1, 4);
+                var outline = new Vector3[outlineCount];
+                for (int i = 0; i < outlineCount; i++)
+                    outline[i] = vertexPath[i];
 
-                Polyline.Draw(ref pp, true, _colorNodeSelected, false);
-                pp = null;
+                Polyline.Draw(ref outline, true, _colorNodeSelected, false);
+                outline = null;
                 // Four nodes are placed and the mouse is the fifth point. The first span runs from
                 // node 1 to node 3, and the rise follows the mouse height above node 1.
                 if (index == 4)

@@ -542,12 +542,12 @@ namespace ModelManagement
                 if (ModeOfUse == UtilityLibrary.Tipi.ModeOfUseEnum.MCSelectWorkPlane)
                 {
                     //piano di lavoro
-                    var pp = _camera.CameraTarget;
-                    pp = _camera.Project(pp);
-                    pp.Z = 0.5f;
-                    pp = _camera.Unproject(pp);
-                    XNALibrary.Geometry.Sphere.Draw(_ThicknessBold * 4, 20, 20, pp, Microsoft.Xna.Framework.Color.SteelBlue);
-                    XNALibrary.Geometry.Sphere.Draw(_ThicknessBold * 8, 20, 20, pp, Microsoft.Xna.Framework.Color.SteelBlue * 0.3f);
+                    var marker = _camera.CameraTarget;
+                    marker = _camera.Project(marker);
+                    marker.Z = 0.5f;
+                    marker = _camera.Unproject(marker);
+                    XNALibrary.Geometry.Sphere.Draw(_ThicknessBold * 4, 20, 20, marker, Microsoft.Xna.Framework.Color.SteelBlue);
+                    XNALibrary.Geometry.Sphere.Draw(_ThicknessBold * 8, 20, 20, marker, Microsoft.Xna.Framework.Color.SteelBlue * 0.3f);
                     // The distance indicator is turned off while a work plane is being picked, so
                     // it does not draw over the marker.
                     drawOsnap = false;
@@ -555,21 +555,21 @@ namespace ModelManagement
                 else if (ModeOfUse == UtilityLibrary.Tipi.ModeOfUseEnum.MCSelectLocalAxisOrig)
                 {
                     //assi locali
-                    var pp = _camera.CameraTarget;
-                    pp = _camera.Project(pp);
-                    pp.Z = 0.5f;
-                    pp = _camera.Unproject(pp);
+                    var marker = _camera.CameraTarget;
+                    marker = _camera.Project(marker);
+                    marker.Z = 0.5f;
+                    marker = _camera.Unproject(marker);
                     // Arrow length follows the bold thickness, so the axes keep a similar
                     // on-screen size as the thickness changes. For example, a thickness of 0.05
                     // gives arrows 1.0 long.
                     var len = 20 * _ThicknessBold;
-                    DrawArrow(pp, pp + Microsoft.Xna.Framework.Vector3.UnitX * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
-                    DrawArrow(pp, pp - Microsoft.Xna.Framework.Vector3.UnitX * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
-                    DrawArrow(pp, pp + Microsoft.Xna.Framework.Vector3.UnitY * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
-                    DrawArrow(pp, pp - Microsoft.Xna.Framework.Vector3.UnitY * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
-                    DrawArrow(pp, pp + Microsoft.Xna.Framework.Vector3.UnitZ * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
-                    DrawArrow(pp, pp - Microsoft.Xna.Framework.Vector3.UnitZ * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
-                    XNALibrary.Geometry.Sphere.Draw(_ThicknessBold * 8, 20, 20, pp, Microsoft.Xna.Framework.Color.SteelBlue * 0.3f);
+                    DrawArrow(marker, marker + Microsoft.Xna.Framework.Vector3.UnitX * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
+                    DrawArrow(marker, marker - Microsoft.Xna.Framework.Vector3.UnitX * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
+                    DrawArrow(marker, marker + Microsoft.Xna.Framework.Vector3.UnitY * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
+                    DrawArrow(marker, marker - Microsoft.Xna.Framework.Vector3.UnitY * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
+                    DrawArrow(marker, marker + Microsoft.Xna.Framework.Vector3.UnitZ * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
+                    DrawArrow(marker, marker - Microsoft.Xna.Framework.Vector3.UnitZ * len, Microsoft.Xna.Framework.Color.SteelBlue, 1);
+                    XNALibrary.Geometry.Sphere.Draw(_ThicknessBold * 8, 20, 20, marker, Microsoft.Xna.Framework.Color.SteelBlue * 0.3f);
                     // The distance indicator is also turned off while a local-axis origin is being
                     // picked.
                     drawOsnap = false;

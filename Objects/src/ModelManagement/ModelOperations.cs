@@ -428,7 +428,7 @@ namespace ModelManagement
             {
                 Microsoft.Xna.Framework.Ray ray = camera.CameraRay;
 
-                float? tmp;
+                float? hitDistance;
 
                 SortedList<float, object> _elementsSelectable = new SortedList<float, object>();
                 // Original-geometry view tests geometric elements. Any other view tests
@@ -462,165 +462,165 @@ namespace ModelManagement
                     Node temp_node;
                     // Nodes are picked only when the model is not extruded, within a radius of R
                     // thick-line widths around the ray.
-                    if (!ModelDrawer.IsExtruded && NodeOperations.CatchNodeNearARayAndAlmostNearAPoint(collections, camera, ViewType, ray, ModelDesigner.R * ModelDrawer.ThicknessFine(), out temp_node, out tmp))
+                    if (!ModelDrawer.IsExtruded && NodeOperations.CatchNodeNearARayAndAlmostNearAPoint(collections, camera, ViewType, ray, ModelDesigner.R * ModelDrawer.ThicknessFine(), out temp_node, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_node);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_node);
                         }
                     }
                     //cerco un'apertura
                     temp_op = null;
-                    if (OpeningOperations.CatchNearRayIntersected(collections, camera, ray, out temp_op, out tmp))
+                    if (OpeningOperations.CatchNearRayIntersected(collections, camera, ray, out temp_op, out hitDistance))
 
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_op);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_op);
                         }
                     }
                     temp_gf = null;
-                    if (GeometryFiberOperations.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, false, out temp_gf, out tmp))
+                    if (GeometryFiberOperations.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, false, out temp_gf, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_gf);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_gf);
                         }
                     }
                     temp_do = null;
-                    if (DomeOperations.CatchNearRayIntersected(collections, camera, ray, out temp_do, out tmp))
+                    if (DomeOperations.CatchNearRayIntersected(collections, camera, ray, out temp_do, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_do);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_do);
                         }
                     }
                     temp_dr = null;
-                    if (DrumOperations.CatchNearRayIntersected(collections, camera, ray, out temp_dr, out tmp))
+                    if (DrumOperations.CatchNearRayIntersected(collections, camera, ray, out temp_dr, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_dr);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_dr);
                         }
                     }
 
                     temp_bv = null;
-                    if (BarrelVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_bv, out tmp))
+                    if (BarrelVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_bv, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_bv);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_bv);
                         }
                     }
                     temp_cv = null;
                     //cerco volta a crociera
-                    if (CrossVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_cv, out tmp))
+                    if (CrossVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_cv, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_cv);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_cv);
                         }
                     }
 
                     temp_sp = null;
                     //cerco volta a vela
-                    if (SpecchioVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_sp, out tmp))
+                    if (SpecchioVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_sp, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_sp);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_sp);
                         }
                     }
 
                     temp_dom = null;
                     //cerco volta a doppia vela
-                    if (DomicalVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_dom, out tmp))
+                    if (DomicalVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_dom, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_dom);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_dom);
                         }
                     }
 
                     temp_cl = null;
                     //cerco volta a vela lunettata
-                    if (CloisterVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_cl, out tmp))
+                    if (CloisterVaultOperations.CatchNearRayIntersected(collections, camera, ray, out temp_cl, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_cl);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_cl);
                         }
                     }
 
                     temp_bridge = null;
-                    if (BridgeOperations.CatchNearRayIntersected(collections, camera, ray, out temp_bridge, out tmp))
+                    if (BridgeOperations.CatchNearRayIntersected(collections, camera, ray, out temp_bridge, out hitDistance))
                     {
-                        if (tmp.HasValue)
-                        { ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_bridge); }
+                        if (hitDistance.HasValue)
+                        { ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_bridge); }
                     }
                     temp_gframe = null;
-                    if (GeometryFrameOperations.CatchNearRayIntersected(collections, camera, ray, out temp_gframe, out tmp))
+                    if (GeometryFrameOperations.CatchNearRayIntersected(collections, camera, ray, out temp_gframe, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_gframe);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_gframe);
                         }
                     }
                     temp_gslab = null;
-                    if (GeometrySlabOperations.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, false, out temp_gslab, out tmp))
+                    if (GeometrySlabOperations.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, false, out temp_gslab, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_gslab);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_gslab);
                         }
                     }
                     temp_srestr = null;
-                    if (SurfaceRestraintOperations.CatchNearRayIntersected(collections, camera, ray, out temp_srestr, out tmp))
+                    if (SurfaceRestraintOperations.CatchNearRayIntersected(collections, camera, ray, out temp_srestr, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_srestr);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_srestr);
                         }
                     }
                     temp_restr = null;
                     //cerco vincolo di linea
-                    if (GeometryLineRestraintOperations.CatchNearRayIntersected(collections, camera, ray, out temp_restr, out tmp))
+                    if (GeometryLineRestraintOperations.CatchNearRayIntersected(collections, camera, ray, out temp_restr, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_restr);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_restr);
                         }
                     }
 
                     temp_pr = null;
-                    if (GeometryPointRestraintOperations.CatchNearRayIntersected(collections, camera, ray, out temp_pr, out tmp))
+                    if (GeometryPointRestraintOperations.CatchNearRayIntersected(collections, camera, ray, out temp_pr, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_pr);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_pr);
                         }
                     }
                     temp_ar = null;
-                    if (ArchOperations.CatchNearRayIntersected(collections, camera, ray, out temp_ar, out tmp))
+                    if (ArchOperations.CatchNearRayIntersected(collections, camera, ray, out temp_ar, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_ar);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_ar);
                         }
                     }
                     temp_gp = null;
-                    if (GeometryPanelOperations.CatchNearRayIntersected(collections, camera, ray, out temp_gp, out tmp))
+                    if (GeometryPanelOperations.CatchNearRayIntersected(collections, camera, ray, out temp_gp, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_gp);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_gp);
                         }
                     }
                     temp_tr = null;
                     {
-                        if (TrussOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, true, out temp_tr, out tmp))
+                        if (TrussOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, true, out temp_tr, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
                                 // In original-geometry view, trusses, frames, fibers, quads and
                                 // vertices are offered only when they are standalone (parent type
@@ -628,69 +628,69 @@ namespace ModelManagement
                                 // parent instead.
                                 if (temp_tr.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                                 {
-                                    ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_tr);
+                                    ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_tr);
                                 }
                             }
                         }
                     }
                     temp_frame = null;
                     {
-                        if (FrameOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, true, out temp_frame, out tmp))
+                        if (FrameOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, true, out temp_frame, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
                                 if (temp_frame.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                                 {
-                                    ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_frame);
+                                    ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_frame);
                                 }
                             }
                         }
                     }
                     temp_slab = null;
                     {
-                        if (Slab.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, true, out temp_slab, out tmp))
+                        if (Slab.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, true, out temp_slab, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_slab);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_slab);
                             }
                         }
                     }
                     temp_fb = null;
-                    if (Fiber.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, true, out temp_fb, out tmp))
+                    if (Fiber.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, true, out temp_fb, out hitDistance))
                     {
-                        if (tmp.HasValue && temp_fb.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
+                        if (hitDistance.HasValue && temp_fb.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_fb);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_fb);
                         }
                     }
                     temp_q = null;
                     {
-                        if (Objects.Quad.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, true, out temp_q, out tmp))
+                        if (Objects.Quad.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, true, out temp_q, out hitDistance))
                         {
-                            if (tmp.HasValue && temp_q.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
+                            if (hitDistance.HasValue && temp_q.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_q);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_q);
                             }
                         }
                     }
                     temp_v = null;
                     {
-                        if (VertexOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_v, out tmp))
+                        if (VertexOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_v, out hitDistance))
                         {
-                            if (tmp.HasValue && temp_v.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
+                            if (hitDistance.HasValue && temp_v.ParentTypeElement == UtilityLibrary.Tipi.ElementTypeEnum.None)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_v);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_v);
                             }
                         }
                     }
                     temp_solid = null;
                     {
-                        if (SolidOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_solid, out tmp))
+                        if (SolidOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_solid, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_solid);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_solid);
                             }
                         }
                     }
@@ -699,11 +699,11 @@ namespace ModelManagement
                     {
                         Objects.LineReference temp_lr = null;
                         if (CommonObjectManagement.LineReferenceOperations.CatchNearRayIntersected(collections.LineReferences,
-                            ModelDesigner.R * ModelDrawer.ThicknessFine(), camera, ray, out temp_lr, out tmp))
+                            ModelDesigner.R * ModelDrawer.ThicknessFine(), camera, ray, out temp_lr, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_lr);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_lr);
                             }
                         }
                     }
@@ -713,27 +713,27 @@ namespace ModelManagement
                     Element temp_Inter;
                     InterfaceMF temp_InterMF;
                     Node temp_node;
-                    if (!ModelDrawer.IsExtruded && NodeOperations.CatchNodeNearARayAndAlmostNearAPoint(collections, camera, ViewType, ray, ModelDesigner.R * ModelDrawer.ThicknessFine(), out temp_node, out tmp))
+                    if (!ModelDrawer.IsExtruded && NodeOperations.CatchNodeNearARayAndAlmostNearAPoint(collections, camera, ViewType, ray, ModelDesigner.R * ModelDrawer.ThicknessFine(), out temp_node, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_node);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_node);
                         }
                     }
                     temp_Inter = null;
-                    if (CatchNearRayIntersected(collections, collections.Interfaces.elements, camera, ray, out temp_Inter, out tmp))
+                    if (CatchNearRayIntersected(collections, collections.Interfaces.elements, camera, ray, out temp_Inter, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_Inter);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_Inter);
                         }
                     }
                     temp_InterMF = null;
-                    if (InterfaceMFOperations.CatchNearRayIntersected(collections, camera, ray, out temp_InterMF, out tmp))
+                    if (InterfaceMFOperations.CatchNearRayIntersected(collections, camera, ray, out temp_InterMF, out hitDistance))
                     {
-                        if (tmp.HasValue)
+                        if (hitDistance.HasValue)
                         {
-                            ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_InterMF);
+                            ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_InterMF);
                         }
                     }
                     // When the response type name contains "Interface", only interfaces and nodes
@@ -742,73 +742,73 @@ namespace ModelManagement
                     if (!ModelDrawer.ResponseType.ToString().Contains("Interface"))
                     {
                         Fiber temp_fb = null;
-                        if (Fiber.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, false, out temp_fb, out tmp))
+                        if (Fiber.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, false, out temp_fb, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_fb);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_fb);
                             }
                         }
 
                         var temp_q = default(Quad);
-                        if (Objects.Quad.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, false, out temp_q, out tmp))
+                        if (Objects.Quad.CatchNearRayIntersected(camera.ViewDirection, ViewType, ray, false, out temp_q, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_q);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_q);
                             }
                         }
 
 
                         Vertex temp_v = null;
-                        if (VertexOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_v, out tmp))
+                        if (VertexOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_v, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_v);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_v);
                             }
                         }
 
                         Solid temp_solid = null;
-                        if (SolidOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_solid, out tmp))
+                        if (SolidOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, out temp_solid, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_solid);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_solid);
                             }
                         }
 
                         Restraint temp_restr = null;
-                        if (Restraint.CatchNearRayIntersected(ViewType, ray, false, out temp_restr, out tmp))
+                        if (Restraint.CatchNearRayIntersected(ViewType, ray, false, out temp_restr, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_restr);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_restr);
                             }
                         }
                         Truss temp_tr = null;
-                        if (TrussOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, false, out temp_tr, out tmp))
+                        if (TrussOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, false, out temp_tr, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_tr);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_tr);
                             }
                         }
                         Frame temp_frame = null;
-                        if (FrameOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, false, out temp_frame, out tmp))
+                        if (FrameOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, false, out temp_frame, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_frame);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_frame);
                             }
                         }
 
                         Slab temp_slab = null;
-                        if (Slab.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, false, out temp_slab, out tmp))
+                        if (Slab.CatchNearRayIntersected(collections, camera.ViewDirection, ViewType, ray, false, out temp_slab, out hitDistance))
                         {
-                            if (tmp.HasValue)
+                            if (hitDistance.HasValue)
                             {
-                                ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_slab);
+                                ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_slab);
                             }
                         }
 
@@ -817,11 +817,11 @@ namespace ModelManagement
                         {
                             Objects.LineReference temp_lr = null;
                             if (CommonObjectManagement.LineReferenceOperations.CatchNearRayIntersected(collections.LineReferences,
-                                ModelDesigner.R * ModelDrawer.ThicknessFine(), camera, ray, out temp_lr, out tmp))
+                                ModelDesigner.R * ModelDrawer.ThicknessFine(), camera, ray, out temp_lr, out hitDistance))
                             {
-                                if (tmp.HasValue)
+                                if (hitDistance.HasValue)
                                 {
-                                    ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_lr);
+                                    ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_lr);
                                 }
                             }
                         }
@@ -829,11 +829,11 @@ namespace ModelManagement
                         if (ModelDrawer.LinkSettings.IsVisible)
                         {
                             Objects.ComputationalElements.Link temp_link = null;
-                            if (LinkOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, false, out temp_link, out tmp))
+                            if (LinkOperations.CatchNearRayIntersected(collections, camera, ViewType, ray, false, out temp_link, out hitDistance))
                             {
-                                if (tmp.HasValue)
+                                if (hitDistance.HasValue)
                                 {
-                                    ElementsSelectableTryAdd(ref _elementsSelectable, tmp.Value, temp_link);
+                                    ElementsSelectableTryAdd(ref _elementsSelectable, hitDistance.Value, temp_link);
                                 }
                             }
                         }

@@ -301,9 +301,9 @@ namespace ModelManagement
             foreach (var item in g.ChildrenKeys)
             {
                 var group = _model.Collections.Templates[item.Key] as Objects.Object.GroupObjects;
-                foreach (var item1 in group.ElementKeys)
+                foreach (var elementKey in group.ElementKeys)
                 {
-                    var obj = _model.Collections.TryGetElement(item1.Key, item1.Value);
+                    var obj = _model.Collections.TryGetElement(elementKey.Key, elementKey.Value);
                     // A key whose element no longer exists in the model gives null, and that key
                     // is skipped.
                     if (obj != null && obj.Visible)
