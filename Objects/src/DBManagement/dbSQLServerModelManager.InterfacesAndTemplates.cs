@@ -71,8 +71,8 @@ namespace DBManagement
                 {
                     // Springs are ordered by Key, so list position follows key order, not file
                     // order. Group keys with no interface in coll are skipped silently.
-                    List<Spring> tmp = groupsByParentKeys[i].OrderBy(x => x.Key).ToList();
-                    int parentKey = tmp[0].ParentKey;
+                    List<Spring> parentSprings = groupsByParentKeys[i].OrderBy(x => x.Key).ToList();
+                    int parentKey = parentSprings[0].ParentKey;
                     if (coll.ContainsKey(parentKey))
                     {
                         Objects.Interface myInterface = coll[parentKey];
@@ -84,16 +84,16 @@ namespace DBManagement
                                 // switch in the loop body.
                                 continue;
                             case SpringPurposeEnum.Transversal1:
-                                myInterface.Trasv_1 = tmp.ConvertAll(p => p);
+                                myInterface.Trasv_1 = parentSprings.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.Transversal2:
-                                myInterface.Trasv_2 = tmp.ConvertAll(p => p);
+                                myInterface.Trasv_2 = parentSprings.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.Slid:
-                                myInterface.Slid = tmp.ConvertAll(p => p);
+                                myInterface.Slid = parentSprings.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.SlidOutOfPlan:
-                                myInterface.SlidOutPlan = tmp.ConvertAll(p => p);
+                                myInterface.SlidOutPlan = parentSprings.ConvertAll(p => p);
                                 break;
                             default:
                                 continue;
@@ -141,8 +141,8 @@ namespace DBManagement
             {
                 if (groupsByParentKeys[i].Count() > 0)
                 {
-                    List<Spring> tmp = groupsByParentKeys[i].OrderBy(x => x.Key).ToList();
-                    int parentKey = tmp[0].ParentKey;
+                    List<Spring> parentSprings = groupsByParentKeys[i].OrderBy(x => x.Key).ToList();
+                    int parentKey = parentSprings[0].ParentKey;
                     if (coll.ContainsKey(parentKey))
                     {
                         InterfaceMF myInterface = coll[parentKey];
@@ -151,13 +151,13 @@ namespace DBManagement
                             case SpringPurposeEnum.Nothing:
                                 continue;
                             case SpringPurposeEnum.Transversal1:
-                                myInterface.Trasv = tmp.ConvertAll(p => p);
+                                myInterface.Trasv = parentSprings.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.Slid:
-                                myInterface.Slid = tmp.ConvertAll(p => p);
+                                myInterface.Slid = parentSprings.ConvertAll(p => p);
                                 break;
                             case SpringPurposeEnum.SlidOutOfPlan:
-                                myInterface.SlidOutPlan = tmp.ConvertAll(p => p);
+                                myInterface.SlidOutPlan = parentSprings.ConvertAll(p => p);
                                 break;
                             default:
                                 continue;
@@ -461,9 +461,9 @@ namespace DBManagement
         {
             Dictionary<int, object> coll = new Dictionary<int, object>();
             _manager.GetDictionary<int, object, Objects.Loads.LoadDynamicFunction>(SessionDir, ref coll, "dbo.LoadDynamicFunction", "Key");
-            var temp = _manager.GetList<Objects.Loads.LoadDynamicFunctionItem>(SessionDir, "dbo.LoadDynamicFunctionItem");
+            var functionItems = _manager.GetList<Objects.Loads.LoadDynamicFunctionItem>(SessionDir, "dbo.LoadDynamicFunctionItem");
             var t = coll[Id] as Objects.Loads.LoadDynamicFunction;
-            foreach (var item in temp)
+            foreach (var item in functionItems)
             {
                 if (item.ParentKey == Id)
                 {

@@ -164,10 +164,8 @@ namespace DBManagement
 
         public BeamColumnTemplate GetBeamColumnTemplate(string SessionDir, int Key)
         {
-            Objects.Section.BeamColumnTemplate tmp;
             // Throws KeyNotFoundException when Key is absent.
-            tmp = GetBeamColumnTemplates(SessionDir)[Key];
-            return tmp;
+            return GetBeamColumnTemplates(SessionDir)[Key];
         }
 
         public System.Collections.Generic.SortedList<int, Objects.Section.BeamColumnTemplate> GetBeamColumnTemplates(string SessionDir)
@@ -194,10 +192,8 @@ namespace DBManagement
 
         public object GetRectangularSectionTemplate(string SessionDir, int Key)
         {
-            RectangularSectionTemplate tmp;
             // Throws KeyNotFoundException when Key is absent.
-            tmp = GetRectangularSectionTemplates(SessionDir)[Key];
-            return tmp;
+            return GetRectangularSectionTemplates(SessionDir)[Key];
         }
 
         public System.Collections.Generic.SortedList<int, Objects.Section.RectangularSectionTemplate> GetRectangularSectionTemplates(string SessionDir)
@@ -207,10 +203,8 @@ namespace DBManagement
 
         public object GetSlabCompositeSectionTemplate(string SessionDir, int Key)
         {
-            SlabCompositeSectionTemplate tmp;
             // Throws KeyNotFoundException when Key is absent.
-            tmp = GetSlabCompositeSectionTemplates(SessionDir)[Key];
-            return tmp;
+            return GetSlabCompositeSectionTemplates(SessionDir)[Key];
         }
 
         public System.Collections.Generic.SortedList<int, Objects.Section.SlabCompositeSectionTemplate> GetSlabCompositeSectionTemplates(string SessionDir)
@@ -445,11 +439,11 @@ namespace DBManagement
                 tb.Name = pName.GetValue(o).ToString();
                 tb.PurposeType = p;
                 tb.Color = randomIntColor;
-                var tmp = GetTagInTemplate(tb, SessionDir, myinteger, p);
+                var tag = GetTagInTemplate(tb, SessionDir, myinteger, p);
                 lastColor = randomIntColor;
                 // Add throws on a duplicate Id, but Ids come from the keys of a sorted list, so
                 // they are unique.
-                tmplist.Add(tb.Id, tmp);
+                tmplist.Add(tb.Id, tag);
             }
 
             return tmplist;

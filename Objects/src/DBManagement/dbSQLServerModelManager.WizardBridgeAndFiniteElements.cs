@@ -90,10 +90,10 @@ namespace DBManagement
                     // 7, ...), so DataList gets span, pier, span, pier in key order. With index 0
                     // this looks for span key 2 and pier key 3; with index 1, span key 4 and pier
                     // key 5. A span or pier whose key is off this pattern is never added.
-                    IEnumerable<ModelLibrary.Wizard.Bridge.Span> test = spanList.Where(x => x.Key == 2 + 2 * index);
-                    if (test.Count() == 1 )
+                    IEnumerable<ModelLibrary.Wizard.Bridge.Span> matchingSpans = spanList.Where(x => x.Key == 2 + 2 * index);
+                    if (matchingSpans.Count() == 1 )
                     {                    
-                        WizBridge.DataList.Add(test.First());                    
+                        WizBridge.DataList.Add(matchingSpans.First());                    
                     }
                     if (pierCount > 0)
                     {
