@@ -34,8 +34,8 @@ namespace Histra.Tests.ReportLibrary2
                 var combo = (ComboBox)form.Controls.Find("analisysCombo", true).Single();
                 // "All", then one item per executed state, named after the analysis and its combination.
                 Assert.Equal(2, combo.Items.Count);
-                Assert.Null(((Report_ParetoRWUQueue.CBoxItem)combo.Items[0]).Tag);
-                var state = (AnalysisState)((Report_ParetoRWUQueue.CBoxItem)combo.Items[1]).Tag;
+                Assert.Null(((ReportListItems.CBoxItem)combo.Items[0]).Tag);
+                var state = (AnalysisState)((ReportListItems.CBoxItem)combo.Items[1]).Tag;
                 Assert.Equal(an.Key, state.Key);
                 Assert.Contains(an.Name, combo.Items[1].ToString());
                 // The input tables tree: under its root the index and the five groups of tables.

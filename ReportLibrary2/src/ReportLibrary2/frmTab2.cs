@@ -9,7 +9,7 @@ using ModelLibrary;
 using IDEcontrols;
 using ReportLibrary2.Report;
 using LanguageManager;
-using static ReportBase.Report_ParetoRWUQueue;
+using static ReportBase.ReportListItems;
 using UtilityLibrary;
 using UtilityLibrary.Tipi;
 using System.Data;

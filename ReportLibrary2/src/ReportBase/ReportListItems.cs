@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 namespace ReportBase
 {
-    public partial class Report_ParetoRWUQueue
+    public partial class ReportListItems
     {
         /// <summary>
         /// List item pairing display text with an attached value; ToString returns Content so list
