@@ -330,33 +330,33 @@ namespace IDEcontrols
             Microsoft.Xna.Framework.Vector3 v;
             Objects.Quad Q = null;
             Objects.Vertex V = null;
-            int sp = -1;
+            int cornerIndex = -1;
             foreach (Objects.Node n in ModelManagement.ModelSelector.CollectionsDirectSelected.Nodes.Collection.Values)
             {
                 foreach (int key in n.QuadConnected)
                 {
                     Q = model.Collections.Quads.Get(key).GetAs<Objects.Quad>();
-                    // sp is the node's corner index inside the element. A node missing from the
+                    // cornerIndex is the node's corner index inside the element. A node missing from the
                     // element's key list gives -1 and is skipped.
-                    sp = Array.IndexOf(Q.NodeKeys, n.Key);
-                    if (sp >= 0)
+                    cornerIndex = Array.IndexOf(Q.NodeKeys, n.Key);
+                    if (cornerIndex >= 0)
                     {
-                        v = Q.NormalUser[sp];
+                        v = Q.NormalUser[cornerIndex];
                         // The vector is passed on without renormalizing, so a tilted normal comes
                         // out shorter. For example, (0.6,0,0.8) becomes (0.6,0,0).
                         v.Z = 0;
-                        Q.SetNormal(sp, v);
+                        Q.SetNormal(cornerIndex, v);
                     }
                 }
                 foreach (int key in n.VertexConnected)
                 {
                     V = model.Collections.Vertices.Get(key).GetAs<Objects.Vertex>();
-                    sp = Array.IndexOf(V.NodeKeys, n.Key);
-                    if (sp >= 0)
+                    cornerIndex = Array.IndexOf(V.NodeKeys, n.Key);
+                    if (cornerIndex >= 0)
                     {
-                        v = V.NormalUser[sp];
+                        v = V.NormalUser[cornerIndex];
                         v.Z = 0;
-                        V.SetNormal(sp, v);
+                        V.SetNormal(cornerIndex, v);
                     }
                 }
             }
@@ -442,7 +442,7 @@ namespace IDEcontrols
             Microsoft.Xna.Framework.Vector3 v;
             Objects.Quad Q = null;
             Objects.Vertex V = null;
-            int sp = -1;
+            int cornerIndex = -1;
             var N = new Microsoft.Xna.Framework.Vector3(planex.X, planex.Y, planex.Z);
             // N must be unit length for the projection below to remove exactly the out-of-plane
             // part.
@@ -458,27 +458,27 @@ namespace IDEcontrols
                     foreach (int key in n.QuadConnected)
                     {
                         Q = model.Collections.Quads.Get(key).GetAs<Objects.Quad>();
-                        sp = Array.IndexOf(Q.NodeKeys, n.Key);
-                        if (sp >= 0)
+                        cornerIndex = Array.IndexOf(Q.NodeKeys, n.Key);
+                        if (cornerIndex >= 0)
                         {
-                            v = Q.NormalUser[sp];
+                            v = Q.NormalUser[cornerIndex];
                             float d = Microsoft.Xna.Framework.Vector3.Dot(v, N);
                             // Subtracting the component along N keeps only the in-plane part. With
                             // N=(0,0,1), v=(1,0,1) becomes (1,0,0).
                             v -= d * N;
-                            Q.SetNormal(sp, v);
+                            Q.SetNormal(cornerIndex, v);
                         }
                     }
                     foreach (int key in n.VertexConnected)
                     {
                         V = model.Collections.Vertices.Get(key).GetAs<Objects.Vertex>();
-                        sp = Array.IndexOf(V.NodeKeys, n.Key);
-                        if (sp >= 0)
+                        cornerIndex = Array.IndexOf(V.NodeKeys, n.Key);
+                        if (cornerIndex >= 0)
                         {
-                            v = V.NormalUser[sp];
+                            v = V.NormalUser[cornerIndex];
                             float d = Microsoft.Xna.Framework.Vector3.Dot(v, N);
                             v -= d * N;
-                            V.SetNormal(sp, v);
+                            V.SetNormal(cornerIndex, v);
                         }
                     }
                 }
@@ -500,25 +500,25 @@ namespace IDEcontrols
             Objects.Quad Q = null;
             Objects.Vertex V = null;
             Objects.Node N = (Objects.Node)CI.Element;
-            int sp = -1;
+            int cornerIndex = -1;
             foreach (Objects.Node n in ModelManagement.ModelSelector.CollectionsDirectSelected.Nodes.Collection.Values)
             {
                 foreach (int key in n.QuadConnected)
                 {
                     Q = model.Collections.Quads.Get(key).GetAs<Objects.Quad>();
-                    sp = Array.IndexOf(Q.NodeKeys, n.Key);
-                    if (sp >= 0)
+                    cornerIndex = Array.IndexOf(Q.NodeKeys, n.Key);
+                    if (cornerIndex >= 0)
                     {
-                        Q.SetNormal(sp, normale);
+                        Q.SetNormal(cornerIndex, normale);
                     }
                 }
                 foreach (int key in n.VertexConnected)
                 {
                     V = model.Collections.Vertices.Get(key).GetAs<Objects.Vertex>();
-                    sp = Array.IndexOf(V.NodeKeys, n.Key);
-                    if (sp >= 0)
+                    cornerIndex = Array.IndexOf(V.NodeKeys, n.Key);
+                    if (cornerIndex >= 0)
                     {
-                        V.SetNormal(sp, normale);
+                        V.SetNormal(cornerIndex, normale);
                     }
                 }
             }
@@ -538,20 +538,20 @@ namespace IDEcontrols
             Microsoft.Xna.Framework.Vector3? normale = null;
             Objects.Quad Q = null;
             Objects.Vertex V = null;
-            int sp = -1;
+            int cornerIndex = -1;
             foreach (int key in N.QuadConnected)
             {
                 Q = model.Collections.Quads.Get(key).GetAs<Objects.Quad>();
-                sp = Array.IndexOf(Q.NodeKeys, N.Key);
-                if (sp >= 0)
+                cornerIndex = Array.IndexOf(Q.NodeKeys, N.Key);
+                if (cornerIndex >= 0)
                 {
                     // The first connected corner sets the reference normal, and every later corner
                     // is compared with it.
                     if (normale == null)
                     {
-                        normale = Q.Normal[sp];
+                        normale = Q.Normal[cornerIndex];
                     }
-                    else if ((normale.Value - Q.Normal[sp]).Length() > tol)
+                    else if ((normale.Value - Q.Normal[cornerIndex]).Length() > tol)
                     {
                         sameNormals = false;
                     }
@@ -560,14 +560,14 @@ namespace IDEcontrols
             foreach (int key in N.VertexConnected)
             {
                 V = model.Collections.Vertices.Get(key).GetAs<Objects.Vertex>();
-                sp = Array.IndexOf(V.NodeKeys, N.Key);
-                if (sp >= 0)
+                cornerIndex = Array.IndexOf(V.NodeKeys, N.Key);
+                if (cornerIndex >= 0)
                 {
                     if (normale == null)
                     {
-                        normale = V.Normal[sp];
+                        normale = V.Normal[cornerIndex];
                     }
-                    else if ((normale.Value - V.Normal[sp]).Length() > tol)
+                    else if ((normale.Value - V.Normal[cornerIndex]).Length() > tol)
                     {
                         sameNormals = false;
                     }
@@ -578,7 +578,7 @@ namespace IDEcontrols
             // no element at this node was found.
             if (sameNormals && normale != null)
             {
-                sp++;
+                cornerIndex++;
                 ModelManagement.ModelPropertiesCopying.Copy(N, ModelManagement.ModelPropertiesCopying.CopyItemTypes.Normal.ToString(), normale);
             }
             else if (normale != null)

@@ -51,8 +51,8 @@ namespace IDEcontrols
 
                     //calcolo se girano caratteristiche uguali su tutti gli oggetti (settaggio variabili)
                     bool first = true;
-                    bool ckd = false;
-                    bool ckd_valid = false;
+                    bool loadSelected = false;
+                    bool allSameKey = false;
                     int finalkey_vl = -1;
 
                     foreach (Objects.Template.TemplateBase x in VaultLoads)
@@ -64,9 +64,9 @@ namespace IDEcontrols
                         subitem.Tag = x.Key; //setto la chiave dell'opzione
                         subitem.Click += new RoutedEventHandler(AssegnaVaultLoadSuCloisterVaultItem_Click);
 
-                        if (ckd_valid && x.Key == finalkey_vl)
+                        if (allSameKey && x.Key == finalkey_vl)
                         {
-                            ckd = true;
+                            loadSelected = true;
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
 
@@ -79,7 +79,7 @@ namespace IDEcontrols
                     // The vault unload handler ignores the tag and clears every vault load of the
                     // selection.
                     subitembis.Tag = 0;
-                    if (!ckd)
+                    if (!loadSelected)
                         subitembis.FontWeight = System.Windows.FontWeights.Bold;
                     subitembis.Click += new RoutedEventHandler(AssegnaNessunVaultLoadSuCloisterVaultItem_Click);
                     item.Items.Add(subitembis);
@@ -93,9 +93,9 @@ namespace IDEcontrols
                     item = new MenuItem();
                     item.Header = "_Apply area load";
 
-                    ckd = false;
+                    loadSelected = false;
                     first = true;
-                    ckd_valid = false;
+                    allSameKey = false;
                     finalkey_vl = -1;
 
                     foreach (Objects.Template.TemplateBase x in AreaLoads)
@@ -105,9 +105,9 @@ namespace IDEcontrols
                         subitem.Tag = x.Key; //setto la chiave dell'opzione
                         subitem.Click += new RoutedEventHandler(AssegnaAreaLoadSuCloisterVaultItem_Click);
 
-                        if (ckd_valid && x.Key == finalkey_vl)
+                        if (allSameKey && x.Key == finalkey_vl)
                         {
-                            ckd = true;
+                            loadSelected = true;
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
 
@@ -120,7 +120,7 @@ namespace IDEcontrols
                     // This entry has Tag 0 and shares the area-load handler, so key 0 goes through
                     // SetAreaLoadElement like any chosen load.
                     subitembis.Tag = 0;
-                    if (!ckd)
+                    if (!loadSelected)
                         subitembis.FontWeight = System.Windows.FontWeights.Bold;
                     subitembis.Click +=
                         new RoutedEventHandler(AssegnaAreaLoadSuCloisterVaultItem_Click);
@@ -135,13 +135,13 @@ namespace IDEcontrols
 
                     //calcolo se girano caratteristiche uguali su tutti gli oggetti (settaggio variabili)
                     first = true;
-                    ckd_valid = true;
+                    allSameKey = true;
                     int finalkeymat = -1;
                     foreach (Objects.CloisterVault varObject in
                        ModelManagement.ModelSelector.CollectionsDirectSelected.CloisterVaults.Collection.Values)
                     {
                         // The first selected vault sets the reference material. Every other vault
-                        // only narrows ckd_valid, so one differing key clears it for good. For
+                        // only narrows allSameKey, so one differing key clears it for good. For
                         // example, keys 3, 3, 5 give false. The selection holds at least one vault
                         // here because n > 0.
                         if (first)
@@ -151,7 +151,7 @@ namespace IDEcontrols
                         }
                         else
                         {
-                            ckd_valid &= varObject.MaterialKey == finalkeymat;
+                            allSameKey &= varObject.MaterialKey == finalkeymat;
                         }
                     }
 
@@ -163,7 +163,7 @@ namespace IDEcontrols
                         subitem.Click += new RoutedEventHandler(AssegnaMaterialeCloisterVaultItem_Click);
 
                         // A material is shown in bold only when all selected vaults share it.
-                        if (ckd_valid && x.Key == finalkeymat)
+                        if (allSameKey && x.Key == finalkeymat)
                         {
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
@@ -368,8 +368,8 @@ namespace IDEcontrols
 
                     //calcolo se girano caratteristiche uguali su tutti gli oggetti (settaggio variabili)
                     bool first = true;
-                    bool ckd = false;
-                    bool ckd_valid = false;
+                    bool loadSelected = false;
+                    bool allSameKey = false;
                     int finalkey_vl = -1;
 
                     foreach (Objects.Template.TemplateBase x in VaultLoads)
@@ -379,9 +379,9 @@ namespace IDEcontrols
                         subitem.Tag = x.Key; //setto la chiave dell'opzione
                         subitem.Click += new RoutedEventHandler(AssegnaVaultLoadSuSpecchioVaultItem_Click);
 
-                        if (ckd_valid && x.Key == finalkey_vl)
+                        if (allSameKey && x.Key == finalkey_vl)
                         {
-                            ckd = true;
+                            loadSelected = true;
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
 
@@ -392,7 +392,7 @@ namespace IDEcontrols
                     MenuItem subitembis = new MenuItem();
                     subitembis.Header = "_Unload elements";
                     subitembis.Tag = 0;
-                    if (!ckd)
+                    if (!loadSelected)
                         subitembis.FontWeight = System.Windows.FontWeights.Bold;
                     subitembis.Click += new RoutedEventHandler(AssegnaNessunVaultLoadSuSpecchioVaultItem_Click);
                     item.Items.Add(subitembis);
@@ -404,9 +404,9 @@ namespace IDEcontrols
                     item = new MenuItem();
                     item.Header = "_Apply area load";
 
-                    ckd = false;
+                    loadSelected = false;
                     first = true;
-                    ckd_valid = false;
+                    allSameKey = false;
                     finalkey_vl = -1;
 
                     foreach (Objects.Template.TemplateBase x in AreaLoads)
@@ -416,9 +416,9 @@ namespace IDEcontrols
                         subitem.Tag = x.Key; //setto la chiave dell'opzione
                         subitem.Click += new RoutedEventHandler(AssegnaAreaLoadSuSpecchioVaultItem_Click);
 
-                        if (ckd_valid && x.Key == finalkey_vl)
+                        if (allSameKey && x.Key == finalkey_vl)
                         {
-                            ckd = true;
+                            loadSelected = true;
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
 
@@ -430,7 +430,7 @@ namespace IDEcontrols
                     subitembis.Header = "_Unload elements";
                     // Tag 0 reaches the area-load handler as key 0.
                     subitembis.Tag = 0;
-                    if (!ckd)
+                    if (!loadSelected)
                         subitembis.FontWeight = System.Windows.FontWeights.Bold;
                     subitembis.Click +=
                         new RoutedEventHandler(AssegnaAreaLoadSuSpecchioVaultItem_Click);
@@ -445,13 +445,13 @@ namespace IDEcontrols
 
                     //calcolo se girano caratteristiche uguali su tutti gli oggetti (settaggio variabili)
                     first = true;
-                    ckd_valid = true;
+                    allSameKey = true;
                     int finalkeymat = -1;
                     foreach (Objects.SpecchioVault varObject in
                        ModelManagement.ModelSelector.CollectionsDirectSelected.SpecchioVaults.Collection.Values)
                     {
                         // The first vault sets the reference material, and any later difference
-                        // clears ckd_valid.
+                        // clears allSameKey.
                         if (first)
                         {
                             finalkeymat = varObject.MaterialKey;
@@ -459,7 +459,7 @@ namespace IDEcontrols
                         }
                         else
                         {
-                            ckd_valid &= varObject.MaterialKey == finalkeymat;
+                            allSameKey &= varObject.MaterialKey == finalkeymat;
                         }
                     }
 
@@ -471,7 +471,7 @@ namespace IDEcontrols
                         subitem.Click += new RoutedEventHandler(AssegnaMaterialeSpecchioVaultItem_Click);
 
                         // Bold appears only when every selected vault shares this material.
-                        if (ckd_valid && x.Key == finalkeymat)
+                        if (allSameKey && x.Key == finalkeymat)
                         {
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
@@ -650,8 +650,8 @@ namespace IDEcontrols
 
                     //calcolo se girano caratteristiche uguali su tutti gli oggetti (settaggio variabili)
                     bool first = true;
-                    bool ckd = false;
-                    bool ckd_valid = false;
+                    bool loadSelected = false;
+                    bool allSameKey = false;
                     int finalkey_vl = -1;
 
                     foreach (Objects.Template.TemplateBase x in VaultLoads)
@@ -661,9 +661,9 @@ namespace IDEcontrols
                         subitem.Tag = x.Key; //setto la chiave dell'opzione
                         subitem.Click += new RoutedEventHandler(AssegnaVaultLoadSuDomicalVaultItem_Click);
 
-                        if (ckd_valid && x.Key == finalkey_vl)
+                        if (allSameKey && x.Key == finalkey_vl)
                         {
-                            ckd = true;
+                            loadSelected = true;
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
 
@@ -674,7 +674,7 @@ namespace IDEcontrols
                     MenuItem subitembis = new MenuItem();
                     subitembis.Header = "_Unload elements";
                     subitembis.Tag = 0;
-                    if (!ckd)
+                    if (!loadSelected)
                         subitembis.FontWeight = System.Windows.FontWeights.Bold;
                     subitembis.Click += new RoutedEventHandler(AssegnaNessunVaultLoadSuDomicalVaultItem_Click);
                     item.Items.Add(subitembis);
@@ -686,9 +686,9 @@ namespace IDEcontrols
                     item = new MenuItem();
                     item.Header = "_Apply area load";
 
-                    ckd = false;
+                    loadSelected = false;
                     first = true;
-                    ckd_valid = false;
+                    allSameKey = false;
                     finalkey_vl = -1;
 
                     foreach (Objects.Template.TemplateBase x in AreaLoads)
@@ -698,9 +698,9 @@ namespace IDEcontrols
                         subitem.Tag = x.Key; //setto la chiave dell'opzione
                         subitem.Click += new RoutedEventHandler(AssegnaAreaLoadSuDomicalVaultItem_Click);
 
-                        if (ckd_valid && x.Key == finalkey_vl)
+                        if (allSameKey && x.Key == finalkey_vl)
                         {
-                            ckd = true;
+                            loadSelected = true;
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }
 
@@ -712,7 +712,7 @@ namespace IDEcontrols
                     subitembis.Header = "_Unload elements";
                     // Tag 0 is passed through the area-load handler as key 0.
                     subitembis.Tag = 0;
-                    if (!ckd)
+                    if (!loadSelected)
                         subitembis.FontWeight = System.Windows.FontWeights.Bold;
                     subitembis.Click +=
                         new RoutedEventHandler(AssegnaAreaLoadSuDomicalVaultItem_Click);
@@ -727,13 +727,13 @@ namespace IDEcontrols
 
                     //calcolo se girano caratteristiche uguali su tutti gli oggetti (settaggio variabili)
                     first = true;
-                    ckd_valid = true;
+                    allSameKey = true;
                     int finalkeymat = -1;
                     foreach (Objects.DomicalVault varObject in
                        ModelManagement.ModelSelector.CollectionsDirectSelected.DomicalVaults.Collection.Values)
                     {
                         // The first vault sets the reference material, and one mismatch clears
-                        // ckd_valid.
+                        // allSameKey.
                         if (first)
                         {
                             finalkeymat = varObject.MaterialKey;
@@ -741,7 +741,7 @@ namespace IDEcontrols
                         }
                         else
                         {
-                            ckd_valid &= varObject.MaterialKey == finalkeymat;
+                            allSameKey &= varObject.MaterialKey == finalkeymat;
                         }
                     }
 
@@ -753,7 +753,7 @@ namespace IDEcontrols
                         subitem.Click += new RoutedEventHandler(AssegnaMaterialeDomicalVaultItem_Click);
 
                         // Bold only when all selected vaults share this material.
-                        if (ckd_valid && x.Key == finalkeymat)
+                        if (allSameKey && x.Key == finalkeymat)
                         {
                             subitem.FontWeight = System.Windows.FontWeights.Bold;
                         }

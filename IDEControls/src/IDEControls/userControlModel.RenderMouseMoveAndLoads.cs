@@ -29,7 +29,7 @@ namespace IDEcontrols
             if (_suspendEvents)
                 return;
 
-            var ic = controlloXNA.getCamera();
+            var camera = controlloXNA.getCamera();
 
             switch (this._modeOfUseCurrent)
             {
@@ -47,18 +47,18 @@ namespace IDEcontrols
                     if (ModelDesigner.Nodes.Count == 0)
                     {
                         if (ModelDesigner.ElementsSelected.Count == 1)
-                            ModelSnapOperations.FindSnap(model.Collections, _viewTypeCurrent, ic.ViewDirection, _modeOfUseCurrent, ic.CameraRay, ic.MousePositionCurrentNear, ic.MousePositionCurrentFar, ref newPosition);
+                            ModelSnapOperations.FindSnap(model.Collections, _viewTypeCurrent, camera.ViewDirection, _modeOfUseCurrent, camera.CameraRay, camera.MousePositionCurrentNear, camera.MousePositionCurrentFar, ref newPosition);
                     }
                     else
                     {
                         if (ModelDesigner.ElementsSelected.Count == 2)
-                            ModelSnapOperations.FindSnap(model.Collections, _viewTypeCurrent, ic.ViewDirection, _modeOfUseCurrent, ic.CameraRay, ic.MousePositionCurrentNear, ic.MousePositionCurrentFar, ref newPosition);
+                            ModelSnapOperations.FindSnap(model.Collections, _viewTypeCurrent, camera.ViewDirection, _modeOfUseCurrent, camera.CameraRay, camera.MousePositionCurrentNear, camera.MousePositionCurrentFar, ref newPosition);
                     }
 
 
                     break;
                 default:
-                    ModelSnapOperations.FindSnap(model.Collections, _viewTypeCurrent, ic.ViewDirection, _modeOfUseCurrent, ic.CameraRay, ic.MousePositionCurrentNear, ic.MousePositionCurrentFar, ref newPosition);
+                    ModelSnapOperations.FindSnap(model.Collections, _viewTypeCurrent, camera.ViewDirection, _modeOfUseCurrent, camera.CameraRay, camera.MousePositionCurrentNear, camera.MousePositionCurrentFar, ref newPosition);
                     break;
             }
 
@@ -177,7 +177,7 @@ namespace IDEcontrols
             if (device.Camera == null)
                 return;
 
-            Camera ic = device.Camera;
+            Camera camera = device.Camera;
             // The cursor position is updated on every move, before any button handling, so
             // snapping follows the mouse even while panning or orbiting.
             NewMousePositionChangeEvent(device.Camera.MousePositionInDrawingPlane(true));
@@ -225,8 +225,8 @@ namespace IDEcontrols
                 device.Camera.SetMousePositionInitial(e.X, e.Y);
                 switch (this._modeOfUseCurrent)
                 {
-                    case ModeOfUseEnum.LineLoadElement: ModelSelector.CollectionsInEditing(ref ic, _viewTypeCurrent, _modeOfUseCurrent, ref model.Collections, ModelMoving.BasePoint); break;
-                    case ModeOfUseEnum.DefineArea: ModelSelector.CollectionsInEditing(ref ic, _viewTypeCurrent, _modeOfUseCurrent, ref model.Collections, ModelCopying.BasePoint); break;
+                    case ModeOfUseEnum.LineLoadElement: ModelSelector.CollectionsInEditing(ref camera, _viewTypeCurrent, _modeOfUseCurrent, ref model.Collections, ModelMoving.BasePoint); break;
+                    case ModeOfUseEnum.DefineArea: ModelSelector.CollectionsInEditing(ref camera, _viewTypeCurrent, _modeOfUseCurrent, ref model.Collections, ModelCopying.BasePoint); break;
                     default:
                         break;
                 }
@@ -505,7 +505,7 @@ namespace IDEcontrols
 
         void SetModeOfUse(bool ChangeModeOfUse)
         {
-            Camera ic = controlloXNA.getCamera();
+            Camera camera = controlloXNA.getCamera();
 
             if (ChangeModeOfUse)
             {
@@ -546,9 +546,9 @@ namespace IDEcontrols
                         // every element is shown again.
                         _modeOfUsePrevious = ModeOfUseEnum.DefineLevel1;
                         ModelDrawer.GeometryPanelSettings.IsExtruded = true;
-                        if (ic.ViewDirection != ViewDirectionEnum.Unknow)
+                        if (camera.ViewDirection != ViewDirectionEnum.Unknow)
                         {
-                            ic.SetView(ic.ViewDirectionPrevious, GetCenterModel());
+                            camera.SetView(camera.ViewDirectionPrevious, GetCenterModel());
                             AutoZoom(ViewDirectionEnum.ShowAll);
                             ModelSelector.SetAllAsVisible(model.Collections);
                         }
@@ -564,7 +564,7 @@ namespace IDEcontrols
 
                 // The current level follows the view direction before the mode goes back to idle,
                 // and listeners are then told about the change.
-                ModelGridOperations.SetCurrentLevel(ic.ViewDirection);
+                ModelGridOperations.SetCurrentLevel(camera.ViewDirection);
                 this._modeOfUseCurrent = ModeOfUseEnum.unknwon;
                 NewModeOfUseChangeEvent();
             }

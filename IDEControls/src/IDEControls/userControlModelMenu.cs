@@ -40,15 +40,15 @@ namespace IDEcontrols
         {
             var NElements = ModelSelector.CollectionsDirectSelected.Quads.Count;
             if (NElements <= 0) return;
-            var MM10 = new MenuItem();
+            var menuQuad = new MenuItem();
 
 
             // The header shows the count with singular or plural wording, e.g. "_Quad (3 objects
             // selected)".
             if (NElements > 1)
-                MM10.Header = "_Quad (" + NElements + " objects selected)";
+                menuQuad.Header = "_Quad (" + NElements + " objects selected)";
             else
-                MM10.Header = "_Quad (" + NElements + " object selected)";
+                menuQuad.Header = "_Quad (" + NElements + " object selected)";
 
             // A locked model holds analysis results, so only response views are offered here and
             // the editing entries below are left out.
@@ -58,16 +58,16 @@ namespace IDEcontrols
                 // see it in a normal run.
                 if (Debugger.IsAttached)
                 {
-                    var mSC = new MenuItem();
-                    mSC.Header = "_Displacements";
-                    mSC.Click += QuadDisplacementsMenuItem_Click;
-                    MM10.Items.Add(mSC);
+                    var mDisplacements = new MenuItem();
+                    mDisplacements.Header = "_Displacements";
+                    mDisplacements.Click += QuadDisplacementsMenuItem_Click;
+                    menuQuad.Items.Add(mDisplacements);
                 }
 
-                var mQTR = new MenuItem();
-                mQTR.Header = "_Diagonal link response";
-                mQTR.Click += QuadDiagResponseMenuItem_Click;
-                MM10.Items.Add(mQTR);
+                var mDiagResponse = new MenuItem();
+                mDiagResponse.Header = "_Diagonal link response";
+                mDiagResponse.Click += QuadDiagResponseMenuItem_Click;
+                menuQuad.Items.Add(mDiagResponse);
             }
 
             // Editing entries appear only on an unlocked model, which keeps loads and geometry
@@ -109,7 +109,7 @@ namespace IDEcontrols
                 mNoneVaultLoad.Click += AssegnaNessunVaultLoadSuQuadItem_Click;
                 mVaultLoad.Items.Add(mNoneVaultLoad);
 
-                MM10.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mVaultLoad);
 
                 // The same variables are reused for the area submenu, so each flag is reset before
                 // its loop.
@@ -143,7 +143,7 @@ namespace IDEcontrols
                 mNoneVaultLoad.Click += AssegnaCaricoAreaSuQuadItem_Click;
                 mVaultLoad.Items.Add(mNoneVaultLoad);
 
-                MM10.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mVaultLoad);
 
                 mVaultLoad = new MenuItem();
                 mVaultLoad.Header = "_Apply line load";
@@ -175,7 +175,7 @@ namespace IDEcontrols
                 mNoneVaultLoad.Click += AssegnaCaricoLineaSuQuadItem_Click;
                 mVaultLoad.Items.Add(mNoneVaultLoad);
 
-                MM10.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mVaultLoad);
 
                 mVaultLoad = new MenuItem();
                 mVaultLoad.Header = "_Apply point load";
@@ -208,17 +208,17 @@ namespace IDEcontrols
                 mNoneVaultLoad.Click += AssegnaCaricoConcentratoSuQuadItem_Click;
                 mVaultLoad.Items.Add(mNoneVaultLoad);
 
-                MM10.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mVaultLoad);
 
                 var mCancel = new MenuItem();
                 mCancel.Header = "_Delete selected objects";
                 // The Tag tells the shared delete handler which element type to remove.
                 mCancel.Tag = Tipi.ElementTypeEnum.Quad;
                 mCancel.Click += CancellaElementiSelezionatiItem_Click;
-                MM10.Items.Add(mCancel);
+                menuQuad.Items.Add(mCancel);
             }
 
-            context.Items.Add(MM10);
+            context.Items.Add(menuQuad);
         }
 
 
@@ -305,9 +305,9 @@ namespace IDEcontrols
             // unselected element.
             el.Selected = false;
             ModelSelector.TryAddQuadByClick(el);
-            var wn = new InfoQuadStateWindow();
-            wn.Init(ref model.Collections, el);
-            wn.Show();
+            var infoWindow = new InfoQuadStateWindow();
+            infoWindow.Init(ref model.Collections, el);
+            infoWindow.Show();
         }
         /// <summary>
         /// Assigns an area load template to each selected quad, or passes key 0 when the unload
@@ -429,12 +429,12 @@ namespace IDEcontrols
 
                 if (NElements > 0)
                 {
-                    MenuItem MM10 = new MenuItem();
+                    MenuItem menuConstraint = new MenuItem();
 
                     if (NElements > 1)
-                        MM10.Header = "Internal constraint (" + NElements + " objects selected)";
+                        menuConstraint.Header = "Internal constraint (" + NElements + " objects selected)";
                     else
-                        MM10.Header = "Internal constraint (" + NElements + " object selected)";
+                        menuConstraint.Header = "Internal constraint (" + NElements + " object selected)";
 
                     var mApplyConstraint = new MenuItem();
 
@@ -442,7 +442,7 @@ namespace IDEcontrols
 
                     mApplyConstraint.Click += ApplyConstraintMenuItem_Click;
 
-                    MM10.Items.Add(mApplyConstraint);
+                    menuConstraint.Items.Add(mApplyConstraint);
 
 
                     var mRemoveConstraint = new MenuItem();
@@ -451,9 +451,9 @@ namespace IDEcontrols
 
                     mRemoveConstraint.Click += RemoveConstraintMenuItem_Click;
 
-                    MM10.Items.Add(mRemoveConstraint);
+                    menuConstraint.Items.Add(mRemoveConstraint);
 
-                    context.Items.Add(MM10);
+                    context.Items.Add(menuConstraint);
                 }
             }
         }
@@ -545,124 +545,124 @@ namespace IDEcontrols
             var NElements = ModelSelector.CollectionsDirectSelected.GeometryFibers.Count;
             if (NElements <= 0) return;
 
-            MenuItem MM10 = new MenuItem();
+            MenuItem menuGeometryFiber = new MenuItem();
 
             if (NElements > 1)
-                MM10.Header = "GeometryFiber (" + NElements + " objects selected)";
+                menuGeometryFiber.Header = "GeometryFiber (" + NElements + " objects selected)";
             else
-                MM10.Header = "GeometryFiber (" + NElements + " object selected)";
+                menuGeometryFiber.Header = "GeometryFiber (" + NElements + " object selected)";
 
 
             if (!model.IsLocked)
             {
-                MenuItem mSA = new MenuItem();
-                mSA.Header = "_Apply area load";
+                MenuItem mLoad = new MenuItem();
+                mLoad.Header = "_Apply area load";
 
-                MenuItem mSN = new MenuItem();
-                bool mSS = false;
-                bool sfi = false;
-                int mSK = -1;
+                MenuItem mNoLoad = new MenuItem();
+                bool LoadSelected = false;
+                bool firstItem = false;
+                int KeyFirstItem = -1;
 
                 foreach (var item in AreaLoads)
                 {
-                    MenuItem mSI = new MenuItem();
+                    MenuItem mItem = new MenuItem();
 
-                    mSI.Header = "_" + item.Name;
-                    mSI.Tag = item.Key;
-                    mSI.Click += AssegnaCaricoAreaSuFiberItem_Click;
+                    mItem.Header = "_" + item.Name;
+                    mItem.Tag = item.Key;
+                    mItem.Click += AssegnaCaricoAreaSuFiberItem_Click;
 
-                    if (sfi && item.Key == mSK)
+                    if (firstItem && item.Key == KeyFirstItem)
                     {
-                        mSS = true;
-                        mSI.FontWeight = FontWeights.Bold;
+                        LoadSelected = true;
+                        mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mSA.Items.Add(mSI);
+                    mLoad.Items.Add(mItem);
                 }
 
-                mSN.Header = "_Unload elements";
-                mSN.Tag = 0;
-                if (!mSS) mSN.FontWeight = FontWeights.Bold;
-                mSN.Click += AssegnaCaricoAreaSuFiberItem_Click;
-                mSA.Items.Add(mSN);
+                mNoLoad.Header = "_Unload elements";
+                mNoLoad.Tag = 0;
+                if (!LoadSelected) mNoLoad.FontWeight = FontWeights.Bold;
+                mNoLoad.Click += AssegnaCaricoAreaSuFiberItem_Click;
+                mLoad.Items.Add(mNoLoad);
 
-                MM10.Items.Add(mSA);
+                menuGeometryFiber.Items.Add(mLoad);
 
-                mSA = new MenuItem();
-                mSA.Header = "_Apply line load";
+                mLoad = new MenuItem();
+                mLoad.Header = "_Apply line load";
 
-                mSN = new MenuItem();
-                mSS = false;
-                sfi = false;
-                mSK = -1;
+                mNoLoad = new MenuItem();
+                LoadSelected = false;
+                firstItem = false;
+                KeyFirstItem = -1;
 
                 foreach (var item in LineLoads)
                 {
-                    MenuItem mSI = new MenuItem();
-                    mSI.Header = "_" + item.Name;
-                    mSI.Tag = item.Key;
-                    mSI.Click += AssegnaCaricoLineaSuFiberItem_Click;
+                    MenuItem mItem = new MenuItem();
+                    mItem.Header = "_" + item.Name;
+                    mItem.Tag = item.Key;
+                    mItem.Click += AssegnaCaricoLineaSuFiberItem_Click;
 
-                    if (sfi && item.Key == mSK)
+                    if (firstItem && item.Key == KeyFirstItem)
                     {
-                        mSS = true;
-                        mSI.FontWeight = FontWeights.Bold;
+                        LoadSelected = true;
+                        mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mSA.Items.Add(mSI);
+                    mLoad.Items.Add(mItem);
                 }
 
-                mSN.Header = "_Unload elements";
-                mSN.Tag = 0;
-                if (!mSS) mSN.FontWeight = FontWeights.Bold;
-                mSN.Click += AssegnaCaricoLineaSuFiberItem_Click;
-                mSA.Items.Add(mSN);
+                mNoLoad.Header = "_Unload elements";
+                mNoLoad.Tag = 0;
+                if (!LoadSelected) mNoLoad.FontWeight = FontWeights.Bold;
+                mNoLoad.Click += AssegnaCaricoLineaSuFiberItem_Click;
+                mLoad.Items.Add(mNoLoad);
 
-                MM10.Items.Add(mSA);
+                menuGeometryFiber.Items.Add(mLoad);
 
-                mSA = new MenuItem();
-                mSA.Header = "_Apply point load";
+                mLoad = new MenuItem();
+                mLoad.Header = "_Apply point load";
 
-                mSN = new MenuItem();
-                mSS = false;
-                sfi = false;
-                mSK = -1;
+                mNoLoad = new MenuItem();
+                LoadSelected = false;
+                firstItem = false;
+                KeyFirstItem = -1;
 
                 foreach (var item in PointLoads)
                 {
-                    MenuItem mSI = new MenuItem();
+                    MenuItem mItem = new MenuItem();
 
-                    mSI.Header = "_" + item.Name;
-                    mSI.Tag = item.Key;
-                    mSI.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
+                    mItem.Header = "_" + item.Name;
+                    mItem.Tag = item.Key;
+                    mItem.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
 
-                    if (sfi && item.Key == mSK)
+                    if (firstItem && item.Key == KeyFirstItem)
                     {
-                        mSS = true;
-                        mSI.FontWeight = FontWeights.Bold;
+                        LoadSelected = true;
+                        mItem.FontWeight = FontWeights.Bold;
                     }
 
 
-                    mSA.Items.Add(mSI);
+                    mLoad.Items.Add(mItem);
                 }
 
-                mSN.Header = "_Unload elements";
-                mSN.Tag = 0;
-                if (!mSS) mSN.FontWeight = FontWeights.Bold;
-                mSN.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
-                mSA.Items.Add(mSN);
+                mNoLoad.Header = "_Unload elements";
+                mNoLoad.Tag = 0;
+                if (!LoadSelected) mNoLoad.FontWeight = FontWeights.Bold;
+                mNoLoad.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
+                mLoad.Items.Add(mNoLoad);
 
-                MM10.Items.Add(mSA);
+                menuGeometryFiber.Items.Add(mLoad);
 
                 MenuItem mCancel = new MenuItem();
                 mCancel.Header = "_Delete selected objects";
                 // Geometry fibers are deleted under the Fiber element type.
                 mCancel.Tag = Tipi.ElementTypeEnum.Fiber;
                 mCancel.Click += CancellaElementiSelezionatiItem_Click;
-                MM10.Items.Add(mCancel);
+                menuGeometryFiber.Items.Add(mCancel);
             }
 
-            context.Items.Add(MM10);
+            context.Items.Add(menuGeometryFiber);
         }
         #endregion
 
@@ -675,47 +675,47 @@ namespace IDEcontrols
         {
             var NElements = ModelSelector.CollectionsDirectSelected.Fibers.Count;
             if (NElements <= 0) return;
-            var MM10 = new MenuItem();
+            var menuFiber = new MenuItem();
 
             if (NElements > 1)
-                MM10.Header = "_Fiber (" + NElements + " objects selected)";
+                menuFiber.Header = "_Fiber (" + NElements + " objects selected)";
             else
-                MM10.Header = "_Fiber (" + NElements + " object selected)";
+                menuFiber.Header = "_Fiber (" + NElements + " object selected)";
 
             if (model.IsLocked)
             {
-                var mSC = new MenuItem();
-                mSC.Header = "_Displacements";
-                mSC.Click += FiberDisplacementsMenuItem_Click;
-                MM10.Items.Add(mSC);
+                var mDisplacements = new MenuItem();
+                mDisplacements.Header = "_Displacements";
+                mDisplacements.Click += FiberDisplacementsMenuItem_Click;
+                menuFiber.Items.Add(mDisplacements);
 
                 // Link responses are offered only for exactly one selected fiber that has exactly
                 // one Interfaces5 entry.
                 if (ModelSelector.CollectionsDirectSelected.Fibers.Count == 1)//devo poter vedere le interfacce anche se l'elemento 
                 {//non appartiene alla selezione
-                    var fb = ModelSelector.CollectionsDirectSelected.Fibers.Collection.Values.First().GetAs<Fiber>();
-                    if (fb.Interfaces5.Count == 1)
+                    var fiber = ModelSelector.CollectionsDirectSelected.Fibers.Collection.Values.First().GetAs<Fiber>();
+                    if (fiber.Interfaces5.Count == 1)
                     {
-                        var interface5 = model.Collections.Interfaces.Get(fb.Interfaces5.First()).GetAs<Interface>();
+                        var interface5 = model.Collections.Interfaces.Get(fiber.Interfaces5.First()).GetAs<Interface>();
                         // Puts the interface into the direct selection under key 1 so the response
                         // handlers can find it, even though the user did not select it. TryAdd
                         // leaves any element already stored under key 1 unchanged.
                         ModelSelector.CollectionsDirectSelected.Interfaces.Collection.TryAdd(1, interface5);
 
-                        var mSC1 = new MenuItem();
-                        mSC1.Header = "Support-Fiber Transversal links response";
-                        mSC1.Click += InterfaceTrasv1MenuItem_Click;
-                        MM10.Items.Add(mSC1);
+                        var mTransversalLinks = new MenuItem();
+                        mTransversalLinks.Header = "Support-Fiber Transversal links response";
+                        mTransversalLinks.Click += InterfaceTrasv1MenuItem_Click;
+                        menuFiber.Items.Add(mTransversalLinks);
 
-                        var mSC2 = new MenuItem();
-                        mSC2.Header = "Support-Fiber Sliding link response";
-                        mSC2.Click += InterfaceSlidMenuItem_Click;
-                        MM10.Items.Add(mSC2);
+                        var mSlidingLink = new MenuItem();
+                        mSlidingLink.Header = "Support-Fiber Sliding link response";
+                        mSlidingLink.Click += InterfaceSlidMenuItem_Click;
+                        menuFiber.Items.Add(mSlidingLink);
 
-                        var mSC3 = new MenuItem();
-                        mSC3.Header = "Support-Fiber Out of plane sliding links response";
-                        mSC3.Click += InterfaceSlidOutPlaneMenuItem_Click;
-                        MM10.Items.Add(mSC3);
+                        var mOutOfPlaneSlidingLinks = new MenuItem();
+                        mOutOfPlaneSlidingLinks.Header = "Support-Fiber Out of plane sliding links response";
+                        mOutOfPlaneSlidingLinks.Click += InterfaceSlidOutPlaneMenuItem_Click;
+                        menuFiber.Items.Add(mOutOfPlaneSlidingLinks);
                     }
                 }
 
@@ -725,113 +725,113 @@ namespace IDEcontrols
             // has no vault load submenu.
             if (!model.IsLocked)
             {
-                var mSA = new MenuItem();
-                mSA.Header = "_Apply area load";
+                var mLoad = new MenuItem();
+                mLoad.Header = "_Apply area load";
 
-                var mSN = new MenuItem();
-                var mSS = false;
-                var sfi = false;
-                var mSK = -1;
+                var mNoLoad = new MenuItem();
+                var LoadSelected = false;
+                var firstItem = false;
+                var KeyFirstItem = -1;
 
                 foreach (var item in AreaLoads)
                 {
-                    var mSI = new MenuItem();
+                    var mItem = new MenuItem();
 
-                    mSI.Header = "_" + item.Name;
-                    mSI.Tag = item.Key;
-                    mSI.Click += AssegnaCaricoAreaSuFiberItem_Click;
+                    mItem.Header = "_" + item.Name;
+                    mItem.Tag = item.Key;
+                    mItem.Click += AssegnaCaricoAreaSuFiberItem_Click;
 
-                    if (sfi && item.Key == mSK)
+                    if (firstItem && item.Key == KeyFirstItem)
                     {
-                        mSS = true;
-                        mSI.FontWeight = FontWeights.Bold;
+                        LoadSelected = true;
+                        mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mSA.Items.Add(mSI);
+                    mLoad.Items.Add(mItem);
                 }
 
-                mSN.Header = "_Unload elements";
-                mSN.Tag = 0;
-                if (!mSS) mSN.FontWeight = FontWeights.Bold;
-                mSN.Click += AssegnaCaricoAreaSuFiberItem_Click;
-                mSA.Items.Add(mSN);
+                mNoLoad.Header = "_Unload elements";
+                mNoLoad.Tag = 0;
+                if (!LoadSelected) mNoLoad.FontWeight = FontWeights.Bold;
+                mNoLoad.Click += AssegnaCaricoAreaSuFiberItem_Click;
+                mLoad.Items.Add(mNoLoad);
 
-                MM10.Items.Add(mSA);
+                menuFiber.Items.Add(mLoad);
 
-                mSA = new MenuItem();
-                mSA.Header = "_Apply line load";
+                mLoad = new MenuItem();
+                mLoad.Header = "_Apply line load";
 
-                mSN = new MenuItem();
-                mSS = false;
-                sfi = false;
-                mSK = -1;
+                mNoLoad = new MenuItem();
+                LoadSelected = false;
+                firstItem = false;
+                KeyFirstItem = -1;
 
                 foreach (var item in LineLoads)
                 {
-                    MenuItem mSI = new MenuItem();
-                    mSI.Header = "_" + item.Name;
-                    mSI.Tag = item.Key;
-                    mSI.Click += AssegnaCaricoLineaSuFiberItem_Click;
+                    MenuItem mItem = new MenuItem();
+                    mItem.Header = "_" + item.Name;
+                    mItem.Tag = item.Key;
+                    mItem.Click += AssegnaCaricoLineaSuFiberItem_Click;
 
-                    if (sfi && item.Key == mSK)
+                    if (firstItem && item.Key == KeyFirstItem)
                     {
-                        mSS = true;
-                        mSI.FontWeight = FontWeights.Bold;
+                        LoadSelected = true;
+                        mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mSA.Items.Add(mSI);
+                    mLoad.Items.Add(mItem);
                 }
-                mSN.Header = "_Unload elements";
-                mSN.Tag = 0;
-                if (!mSS) mSN.FontWeight = FontWeights.Bold;
-                mSN.Click += AssegnaCaricoLineaSuFiberItem_Click;
-                mSA.Items.Add(mSN);
+                mNoLoad.Header = "_Unload elements";
+                mNoLoad.Tag = 0;
+                if (!LoadSelected) mNoLoad.FontWeight = FontWeights.Bold;
+                mNoLoad.Click += AssegnaCaricoLineaSuFiberItem_Click;
+                mLoad.Items.Add(mNoLoad);
 
-                MM10.Items.Add(mSA);
+                menuFiber.Items.Add(mLoad);
 
-                mSA = new MenuItem();
-                mSA.Header = "_Apply point load";
+                mLoad = new MenuItem();
+                mLoad.Header = "_Apply point load";
 
-                mSN = new MenuItem();
-                mSS = false;
-                sfi = false;
-                mSK = -1;
+                mNoLoad = new MenuItem();
+                LoadSelected = false;
+                firstItem = false;
+                KeyFirstItem = -1;
 
                 foreach (var item in PointLoads)
                 {
-                    MenuItem mSI = new MenuItem();
+                    MenuItem mItem = new MenuItem();
 
-                    mSI.Header = "_" + item.Name;
-                    mSI.Tag = item.Key;
-                    mSI.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
+                    mItem.Header = "_" + item.Name;
+                    mItem.Tag = item.Key;
+                    mItem.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
 
-                    if (sfi && item.Key == mSK)
+                    if (firstItem && item.Key == KeyFirstItem)
                     {
-                        mSS = true;
-                        mSI.FontWeight = FontWeights.Bold;
+                        LoadSelected = true;
+                        mItem.FontWeight = FontWeights.Bold;
                     }
 
 
-                    mSA.Items.Add(mSI);
+                    mLoad.Items.Add(mItem);
                 }
 
-                mSN.Header = "_Unload elements";
-                mSN.Tag = 0;
-                if (!mSS) mSN.FontWeight = FontWeights.Bold;
-                mSN.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
-                mSA.Items.Add(mSN);
+                mNoLoad.Header = "_Unload elements";
+                mNoLoad.Tag = 0;
+                if (!LoadSelected) mNoLoad.FontWeight = FontWeights.Bold;
+                mNoLoad.Click += AssegnaCaricoConcentratoSuFiberItem_Click;
+                mLoad.Items.Add(mNoLoad);
 
-                MM10.Items.Add(mSA);
+                menuFiber.Items.Add(mLoad);
 
-                var mSN3 = new MenuItem();
-                mSN3.Header = "_Delete selected objects";
+                var mCancel = new MenuItem();
+                mCancel.Header = "_Delete selected objects";
                 // The Tag tells the shared delete handler to remove fibers.
-                mSN3.Tag = ElementTypeEnum.Fiber;
-                mSN3.Click += CancellaElementiSelezionatiItem_Click;
-                MM10.Items.Add(mSN3);
+                mCancel.Tag = ElementTypeEnum.Fiber;
+                mCancel.Click += CancellaElementiSelezionatiItem_Click;
+                menuFiber.Items.Add(mCancel);
             }
 
-            context.Items.Add(MM10);
+            context.Items.Add(menuFiber);
         }
         #endregion
     }
