@@ -42,13 +42,13 @@ namespace IDEcontrols
         /// </summary>
         public void Add(string nomeLC, int chiaveLC)
         {
-            ContentComboBox neo = new ContentComboBox();
-            neo.ChiaveLoadCondition = chiaveLC;
-            neo.StringaLoaConditionName = nomeLC;
+            ContentComboBox entry = new ContentComboBox();
+            entry.ChiaveLoadCondition = chiaveLC;
+            entry.StringaLoaConditionName = nomeLC;
 
-            _comboSource.Add(neo);
+            _comboSource.Add(entry);
             this.combocondizionecarico.Items.Refresh();
-            neo = null;
+            entry = null;
         }
         #endregion METHOD
 

@@ -54,23 +54,23 @@ namespace IDEcontrols
         {
             var gruppi = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.GroupObjects);
             {
-                var neo = new ContComboBox();
+                var entry = new ContComboBox();
                 // The id 0 marks "no group", so a template whose Key is also 0 cannot be told
                 // apart by id.
-                neo.id = 0;
-                neo.name = "nothing";
-                _comboSource.Add(neo);
-                neo = null;
+                entry.id = 0;
+                entry.name = "nothing";
+                _comboSource.Add(entry);
+                entry = null;
             }
 
             // Even with no group templates, the list still holds the single "nothing" entry.
             foreach (var item in gruppi.Values)
             {
-                var neo = new ContComboBox();
-                neo.id = item.Key;
-                neo.name = item.Name;
-                _comboSource.Add(neo);
-                neo = null;
+                var entry = new ContComboBox();
+                entry.id = item.Key;
+                entry.name = item.Name;
+                _comboSource.Add(entry);
+                entry = null;
             }
         }
         #endregion

@@ -57,11 +57,11 @@ namespace IDEcontrols
             SortedList<int, TemplateBase> materiali = Model.GetIstance().Collections.GetTemplates(PurposeTypeEnum.MasonryMaterial);
             foreach (var item in materiali.Values)
             {
-                ContComboBox neo = new ContComboBox();
-                neo.id = item.Key;
-                neo.name = item.Name;
-                _comboSource.Add(neo);
-                neo = null;
+                ContComboBox entry = new ContComboBox();
+                entry.id = item.Key;
+                entry.name = item.Name;
+                _comboSource.Add(entry);
+                entry = null;
             }
         }
         #endregion

@@ -54,13 +54,13 @@ namespace IDEcontrols
         {
             foreach (OperationEnum item in Enum.GetValues(typeof(OperationEnum)))
             {
-                var neo = new ContComboBox();
-                neo.Operation = item;
+                var entry = new ContComboBox();
+                entry.Operation = item;
                 // The display text is the enum name, so renaming a member changes what the user
                 // sees.
-                neo.name = item.ToString();
-                _comboSource.Add(neo);
-                neo = null;
+                entry.name = item.ToString();
+                _comboSource.Add(entry);
+                entry = null;
             }
         }
         #endregion

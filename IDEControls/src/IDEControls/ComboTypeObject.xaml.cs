@@ -54,13 +54,13 @@ namespace IDEcontrols
         {
             foreach (TypeObjectEnum item in Enum.GetValues(typeof(TypeObjectEnum)))
             {
-                var neo = new ContComboBox();
-                neo.TypeObject = item;
+                var entry = new ContComboBox();
+                entry.TypeObject = item;
                 // The display text is the enum name, so renaming a member changes what the user
                 // sees.
-                neo.name = item.ToString();
-                _comboSource.Add(neo);
-                neo = null;
+                entry.name = item.ToString();
+                _comboSource.Add(entry);
+                entry = null;
             }
         }
         #endregion
