@@ -43,11 +43,11 @@ namespace IDEcontrols
 
             if (_itemList != null)
             {
-                foreach (BeamColumnTemplateItem tmp in _itemList.Values)
+                foreach (BeamColumnTemplateItem segment in _itemList.Values)
                 {
                     // Every SectionKey must map in _Templates to a FrameSectionTemplateBase.
                     // Otherwise t is null and GetH throws.
-                    FrameSectionTemplateBase t = _Templates[tmp.SectionKey] as FrameSectionTemplateBase;
+                    FrameSectionTemplateBase t = _Templates[segment.SectionKey] as FrameSectionTemplateBase;
 
                     // Returns 0 for an empty or null list. The scaling code divides by this value.
                     if (max < t.GetH()) max = t.GetH();
@@ -198,21 +198,21 @@ namespace IDEcontrols
             if (_itemList != null)
             {
                 float totL = 0;
-                foreach (BeamColumnTemplateItem tmp in _itemList.Values)
+                foreach (BeamColumnTemplateItem segment in _itemList.Values)
                 {
-                    totL += tmp.L;
+                    totL += segment.L;
                 }
 
 
-                foreach (BeamColumnTemplateItem tmp in _itemList.Values)
+                foreach (BeamColumnTemplateItem segment in _itemList.Values)
                 {
                     xMin = xMax;
-                    xMax = xMax + maxL * tmp.L / totL;
+                    xMax = xMax + maxL * segment.L / totL;
 
-                    FrameSectionTemplateBase t = _Templates[tmp.SectionKey] as FrameSectionTemplateBase;
+                    FrameSectionTemplateBase t = _Templates[segment.SectionKey] as FrameSectionTemplateBase;
                     // The fill always comes from the section template's Brush, so the fillColor
                     // argument is overridden.
-                    fillColor = _Templates[tmp.SectionKey].Brush;
+                    fillColor = _Templates[segment.SectionKey].Brush;
 
                     float H = maxSectionH > 0 ? t.GetH() / maxSectionH * maxH * 0.8f : 0;
 
@@ -234,7 +234,7 @@ namespace IDEcontrols
                     draw.Update(dc, fillColor, outline);
 
                     // writing
-                    FormattedText formattedText = new FormattedText(tmp.Name,
+                    FormattedText formattedText = new FormattedText(segment.Name,
                                                                     System.Globalization.CultureInfo.CurrentCulture,
                                                                     FlowDirection.LeftToRight,
                                                                     new Typeface("Calibri"),

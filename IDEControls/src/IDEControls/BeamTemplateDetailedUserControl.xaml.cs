@@ -384,7 +384,7 @@ namespace IDEcontrols
             ComboBoxItem selectItem = (ComboBoxItem)ComboBoxSectionDefault.SelectedItem;
             // A combo selection is required here. With no item selected, selectItem is null and
             // reading Tag throws.
-            TemplateBase tmp = (TemplateBase)selectItem.Tag;
+            TemplateBase defaultSection = (TemplateBase)selectItem.Tag;
 
             for (int i = 1; i <= _beamTemplate.Nsegments; i++)
             {
@@ -399,8 +399,8 @@ namespace IDEcontrols
                 // template.
                 item.Chiave = i;
                 item.Name = i.ToString();
-                item.SectionKey = tmp.Key;
-                item.SectionName = tmp.Name;
+                item.SectionKey = defaultSection.Key;
+                item.SectionName = defaultSection.Name;
                 item.ParentKey = _beamTemplate.Key;
                 _beamTemplate.ItemList.Add(item.Chiave, item);
             }

@@ -60,10 +60,10 @@ namespace CommonIDEControls.CoordinatePoint
             {
                 // CartesianoToPolare(first, second) gives the second point in polar form measured
                 // from the first: R in X, φ in Y, θ in Z.
-                Vector3 tmp = Operations.CartesianoToPolare(_firstPosition,_secondPosition);
-                unitsControlDr.Value = tmp.X;
-                unitsControlDf.Value = tmp.Y;
-                unitsControlDt.Value = tmp.Z;
+                Vector3 polar = Operations.CartesianoToPolare(_firstPosition,_secondPosition);
+                unitsControlDr.Value = polar.X;
+                unitsControlDf.Value = polar.Y;
+                unitsControlDt.Value = polar.Z;
                 // Hidden still reserves layout space, while the cartesian control uses Collapsed,
                 // so the two controls can size differently.
                 groupBoxAbsolutePolar.Visibility = Visibility.Hidden;
@@ -75,10 +75,10 @@ namespace CommonIDEControls.CoordinatePoint
                 // polar value for a zero-length vector.
                 if (_secondPosition != Vector3.Zero)
                 {
-                    Vector3 tmp = Operations.CartesianoToPolare(Vector3.Zero, _secondPosition);
-                    unitsControlR.Value = tmp.X;
-                    unitsControlF.Value = tmp.Y;
-                    unitsControlT.Value = tmp.Z;
+                    Vector3 polar = Operations.CartesianoToPolare(Vector3.Zero, _secondPosition);
+                    unitsControlR.Value = polar.X;
+                    unitsControlF.Value = polar.Y;
+                    unitsControlT.Value = polar.Z;
                 }
                 groupBoxAbsolutePolar.Visibility = Visibility.Visible;
                 groupBoxRelativePolar.Visibility = Visibility.Hidden;
@@ -94,10 +94,10 @@ namespace CommonIDEControls.CoordinatePoint
             float dt = unitsControlDt.Value;
             // Reads the vector as X=R, Y=φ, Z=θ, the same order CartesianoToPolare returns, so a
             // point shown by SetPoint turns back into the same cartesian point.
-            Vector3 tmp = Operations.PolareToCartesiano(new Vector3() { X = dr, Y = df, Z = dt });
+            Vector3 offset = Operations.PolareToCartesiano(new Vector3() { X = dr, Y = df, Z = dt });
             // The polar offset is converted to cartesian before the first point is added; adding
             // dR, dφ and dθ straight to the first point would be wrong.
-            Vector3 position = _firstPosition + tmp;
+            Vector3 position = _firstPosition + offset;
             PointCoordEventArgs eventArgs = new PointCoordEventArgs();
             eventArgs.V = position;
             if (PointCoord != null)
@@ -109,9 +109,9 @@ namespace CommonIDEControls.CoordinatePoint
             float r = unitsControlR.Value;
             float f = unitsControlF.Value;
             float t = unitsControlT.Value;
-            Vector3 tmp = Operations.PolareToCartesiano(new Vector3() { X = r, Y = f, Z = t});
+            Vector3 cartesianPoint = Operations.PolareToCartesiano(new Vector3() { X = r, Y = f, Z = t});
             PointCoordEventArgs eventArgs = new PointCoordEventArgs();
-            eventArgs.V = tmp;
+            eventArgs.V = cartesianPoint;
             if (PointCoord != null)
                 PointCoord(this, eventArgs);
         }
@@ -129,17 +129,17 @@ namespace CommonIDEControls.CoordinatePoint
             {
                 if (_relative)
                 {
-                    Vector3 tmp = Operations.CartesianoToPolare(_firstPosition,_secondPosition);
-                    unitsControlDr.Value = tmp.X;
-                    unitsControlDf.Value = tmp.Y;
-                    unitsControlDt.Value = tmp.Z;
+                    Vector3 polar = Operations.CartesianoToPolare(_firstPosition,_secondPosition);
+                    unitsControlDr.Value = polar.X;
+                    unitsControlDf.Value = polar.Y;
+                    unitsControlDt.Value = polar.Z;
                 }
                 else
                 {
-                    Vector3 tmp = Operations.CartesianoToPolare(Vector3.Zero, _secondPosition);
-                    unitsControlR.Value = tmp.X;
-                    unitsControlF.Value = tmp.Y;
-                    unitsControlT.Value = tmp.Z;
+                    Vector3 polar = Operations.CartesianoToPolare(Vector3.Zero, _secondPosition);
+                    unitsControlR.Value = polar.X;
+                    unitsControlF.Value = polar.Y;
+                    unitsControlT.Value = polar.Z;
                 }
             }
             suspendEvents = false;

@@ -2632,18 +2632,18 @@ namespace CommonIDEControls.CustomStandard
 		private void ImpostaValoriDopoVirgola(double valore)
 		{
 			// The part after the separator is taken from the culture-formatted text of the value.
-			string temp=valore.ToString();
+			string text=valore.ToString();
 			string dopovirgola="";
 			// Both separators are checked because double.ToString uses the current culture, which
 			// may write a comma.
-			if (temp.Contains('.'))
+			if (text.Contains('.'))
 			{
-				dopovirgola=temp.Split('.')[1];
+				dopovirgola=text.Split('.')[1];
 			}
 
-			if (temp.Contains(','))
+			if (text.Contains(','))
 			{
-				dopovirgola=temp.Split(',')[1];
+				dopovirgola=text.Split(',')[1];
 			}
 
 			if (dopovirgola.Length==0)

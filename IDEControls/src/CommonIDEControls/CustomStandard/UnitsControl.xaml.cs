@@ -818,9 +818,9 @@ namespace CommonIDEControls.CustomStandard
                         // compare against MinValue alone and never read MaxValue.
                         if (min > max)
                         {
-                            float s1 = max;
+                            float swap = max;
                             max = min;
-                            min = s1;
+                            min = swap;
                         }
                     }
                     // n1 and n2 are only for the message, in the displayed unit set. The

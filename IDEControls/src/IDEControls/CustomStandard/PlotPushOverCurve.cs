@@ -21,11 +21,11 @@ namespace IDEcontrols.CustomStandard {
             if (SelectedAnalysis != null) {
                 if (Step != -1) Step /= SelectedAnalysis.StepSave;
                 int i;
-                int num = SelectedAnalysis.GetControlPoint();
+                int controlPointKey = SelectedAnalysis.GetControlPoint();
                 string s = UnitsManagement.UnitSetDefault.GetSymbol(DimensionalFigureEnum.Len);
                 
                 // Falls back to the first model point when the control point is not found.
-                var mainNode = _collections.ModelPoints.Get(num) as ModelPoint 
+                var mainNode = _collections.ModelPoints.Get(controlPointKey) as ModelPoint 
                     ?? _collections.ModelPoints.Collection.First().Value as ModelPoint;
                 Symbol shapeOld = null;
                 Line lineOld = null;
@@ -39,7 +39,7 @@ namespace IDEcontrols.CustomStandard {
                 GrapichsUserControl1.Clear();
                 if (mainNode != null)  {
                     GrapichsUserControl1.Visibility = Visibility.Visible;
-                    int key2 = mainNode.Key;
+                    int nodeKey = mainNode.Key;
                     double[] xData, yData;
                     double? W  = SelectedAnalysis.States[CombinationKey].Fo;
                     // A zero or NaN Fo falls back to GetW_OldWay; a null result sets W to 0 and
@@ -66,7 +66,7 @@ namespace IDEcontrols.CustomStandard {
                     GrapichsUserControl1.ShowLegend(false);
 
 
-                    DBModelManager.dbOutputManager.GetPushOverDataFromDB(SelectedAnalysis.Key, CombinationKey, key2, SelectedAnalysis.GetDirection(), out xData, out yData);
+                    DBModelManager.dbOutputManager.GetPushOverDataFromDB(SelectedAnalysis.Key, CombinationKey, nodeKey, SelectedAnalysis.GetDirection(), out xData, out yData);
 
                     // Shifts the curve so the first point is at the origin, then converts to
                     // display units. For example, x = {2, 5} becomes {0, 3} before conversion.

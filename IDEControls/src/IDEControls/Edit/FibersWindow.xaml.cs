@@ -53,8 +53,8 @@ namespace IDEcontrols.Edit
         {
             get 
             {
-                var pp = ComboBoxFiber.SelectedItem as ComboBoxItem;
-                if (pp != null && pp.Tag != null) return (pp.Tag as TemplateBase).Key;
+                var selectedItem = ComboBoxFiber.SelectedItem as ComboBoxItem;
+                if (selectedItem != null && selectedItem.Tag != null) return (selectedItem.Tag as TemplateBase).Key;
                 else return 0;
             }
         }
@@ -121,12 +121,12 @@ namespace IDEcontrols.Edit
 
             for(int i = 0; i < l.Count; i++)
             {
-                var ll = l[i];
+                var template = l[i];
 
                 var item = new ComboBoxItem()
                 {
-                    Content = ll.Name,
-                    Tag = ll
+                    Content = template.Name,
+                    Tag = template
                 };
 
                 this.ComboBoxFiber.Items.Add(item);

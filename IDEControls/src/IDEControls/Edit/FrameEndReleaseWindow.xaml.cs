@@ -55,8 +55,8 @@ namespace IDEcontrols.Edit
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
             if (this.suspendEvents) return;
-            var cc = sender as CheckBox;
-            if(cc.Name == this.CheckBoxMyNode1.Name)
+            var checkBox = sender as CheckBox;
+            if(checkBox.Name == this.CheckBoxMyNode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -64,7 +64,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMyNode2.Name)
+            if (checkBox.Name == this.CheckBoxMyNode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -73,7 +73,7 @@ namespace IDEcontrols.Edit
 
                 return;
             }
-            if (cc.Name == this.CheckBoxMzNode1.Name)
+            if (checkBox.Name == this.CheckBoxMzNode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -81,7 +81,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMzNode2.Name)
+            if (checkBox.Name == this.CheckBoxMzNode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -89,7 +89,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMtNode1.Name)
+            if (checkBox.Name == this.CheckBoxMtNode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -108,7 +108,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMtNode2.Name)
+            if (checkBox.Name == this.CheckBoxMtNode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -126,7 +126,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxNnode1.Name)
+            if (checkBox.Name == this.CheckBoxNnode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -145,7 +145,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            else if (cc.Name == this.CheckBoxNnode2.Name)
+            else if (checkBox.Name == this.CheckBoxNnode2.Name)
             {
                 for (int k = 0; k < this._f.Count; k++)
                 {
@@ -172,8 +172,8 @@ namespace IDEcontrols.Edit
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
             if (this.suspendEvents) return;
-            var cc = sender as CheckBox;
-            if (cc.Name == this.CheckBoxMyNode1.Name)
+            var checkBox = sender as CheckBox;
+            if (checkBox.Name == this.CheckBoxMyNode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -181,7 +181,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMyNode2.Name)
+            if (checkBox.Name == this.CheckBoxMyNode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -190,7 +190,7 @@ namespace IDEcontrols.Edit
 
                 return;
             }
-            if (cc.Name == this.CheckBoxMzNode1.Name)
+            if (checkBox.Name == this.CheckBoxMzNode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -198,7 +198,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMzNode2.Name)
+            if (checkBox.Name == this.CheckBoxMzNode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -206,7 +206,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMtNode1.Name)
+            if (checkBox.Name == this.CheckBoxMtNode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -214,7 +214,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxMtNode2.Name)
+            if (checkBox.Name == this.CheckBoxMtNode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -222,7 +222,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxNnode1.Name)
+            if (checkBox.Name == this.CheckBoxNnode1.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {
@@ -230,7 +230,7 @@ namespace IDEcontrols.Edit
                 }
                 return;
             }
-            if (cc.Name == this.CheckBoxNnode2.Name)
+            if (checkBox.Name == this.CheckBoxNnode2.Name)
             {
                 for (int i = 0; i < this._f.Count; i++)
                 {

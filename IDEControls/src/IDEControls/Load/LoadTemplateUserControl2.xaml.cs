@@ -948,9 +948,9 @@ namespace IDEcontrols.Load
                 _currentGridItemEditing = (GridLoadTemplateItem)dataGrid.CurrentItem;
                 if (_currentGridItemEditing != null && _sortedElementSource.ContainsKey(_currentGridItemEditing.Chiave))
                 {
-                    bool ip = ((CheckBox)sender).IsChecked.Value;
-                    _sortedElementSource[_currentGridItemEditing.Chiave].IsProjected = ip;
-                    _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IsProjected = ip;
+                    bool isProjected = ((CheckBox)sender).IsChecked.Value;
+                    _sortedElementSource[_currentGridItemEditing.Chiave].IsProjected = isProjected;
+                    _loadTemplate.LoadtemplateItemList[_currentGridItemEditing.Chiave].IsProjected = isProjected;
                 }
             }
             catch (Exception ex)

@@ -2921,10 +2921,10 @@ namespace IDEcontrols.Material
             double eu_temp = 100;
 
             // apre la finestra
-            PreviewConstitutiveLawWindow temp = new PreviewConstitutiveLawWindow("Fractural energy fixed constitutive law", "Displacement [cm]", "Stress [kN/cmq]", DimensionalFigureEnum.Len, DimensionalFigureEnum.Tension, System.Drawing.Color.Black);
-            temp.SetMasonryMaterialPropertiesElastoPlasticFracturalEnergyFixed(fyt, fyc, E, Gt, Gc, eu_temp);
+            PreviewConstitutiveLawWindow previewWindow = new PreviewConstitutiveLawWindow("Fractural energy fixed constitutive law", "Displacement [cm]", "Stress [kN/cmq]", DimensionalFigureEnum.Len, DimensionalFigureEnum.Tension, System.Drawing.Color.Black);
+            previewWindow.SetMasonryMaterialPropertiesElastoPlasticFracturalEnergyFixed(fyt, fyc, E, Gt, Gc, eu_temp);
             // ShowDialog blocks until the window closes.
-            temp.ShowDialog();
+            previewWindow.ShowDialog();
         }
 
         private void tBox02_TextChanged(object sender, TextChangedEventArgs e)

@@ -742,10 +742,10 @@ namespace IDEcontrols.PropertyControl
                         string[] keyeltype = ((string)myValue).Split(':');
                         if (keyeltype.Length == 2)
                         {
-                            string s1 = keyeltype[0].Trim();
-                            string s2 = keyeltype[1].Trim();
-                            eltype = CustomConverter.StringToEnum<ElementTypeEnum>(s1);
-                            key = Convert.ToInt32(s2);
+                            string typeText = keyeltype[0].Trim();
+                            string keyText = keyeltype[1].Trim();
+                            eltype = CustomConverter.StringToEnum<ElementTypeEnum>(typeText);
+                            key = Convert.ToInt32(keyText);
                         }
                     }
 

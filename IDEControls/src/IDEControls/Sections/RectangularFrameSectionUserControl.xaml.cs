@@ -224,26 +224,26 @@ namespace IDEcontrols.Sections
 
                 // The same moment-curvature templates fill both planes with separate ComboBoxItem
                 // instances, because one WPF item cannot belong to two ItemsControls.
-                foreach (var temp in model.Collections.Templates.Values.Where(x => (x.PurposeType == PurposeTypeEnum.MomentCurvature)))
+                foreach (var template in model.Collections.Templates.Values.Where(x => (x.PurposeType == PurposeTypeEnum.MomentCurvature)))
                 {
                     item = new System.Windows.Controls.ComboBoxItem();
 
-                    item.Content = temp.Name;
-                    item.Tag = temp;
+                    item.Content = template.Name;
+                    item.Tag = template;
                     comboBoxMomentCurvatureXY.Items.Add(item);
 
                     item = new System.Windows.Controls.ComboBoxItem();
 
-                    item.Content = temp.Name;
-                    item.Tag = temp;
+                    item.Content = template.Name;
+                    item.Tag = template;
                     comboBoxMomentCurvatureXZ.Items.Add(item);
 
 
                     // The key test runs after both adds, so Items.Count - 1 points at this
                     // template in both combos.
-                    if (temp.Key == _sec.MomentCurvatureXYKey) comboBoxMomentCurvatureXY.SelectedIndex = comboBoxMomentCurvatureXY.Items.Count - 1;
+                    if (template.Key == _sec.MomentCurvatureXYKey) comboBoxMomentCurvatureXY.SelectedIndex = comboBoxMomentCurvatureXY.Items.Count - 1;
 
-                    if (temp.Key == _sec.MomentCurvatureXZKey) comboBoxMomentCurvatureXZ.SelectedIndex = comboBoxMomentCurvatureXZ.Items.Count - 1;
+                    if (template.Key == _sec.MomentCurvatureXZKey) comboBoxMomentCurvatureXZ.SelectedIndex = comboBoxMomentCurvatureXZ.Items.Count - 1;
 
 
                 }
