@@ -1684,61 +1684,61 @@ namespace Objects.ComputationalElements
           bool ShowOnlyTopBottomContour = true)
         {
             Slab slabTemp = this;
-            Vector3[] pptemp = new Vector3[4];
+            Vector3[] vertices = new Vector3[4];
             Collections Collections = Model.GetIstance().Collections;
             SlabCompositeSectionTemplate objSlabSecTemplate = Collections.Templates[slabTemp.SectionKey] as SlabCompositeSectionTemplate;
             if (IsShrink)
             {
-                pptemp[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point +
+                vertices[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point +
                   ShrinkDistance * (slabTemp.G - Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point)
                   - 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
-                pptemp[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point +
+                vertices[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point +
                   ShrinkDistance * (slabTemp.G - Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point)
                   - 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
-                pptemp[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point +
+                vertices[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point +
                   ShrinkDistance * (slabTemp.G - Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point)
                   + 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
-                pptemp[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point +
+                vertices[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point +
                   ShrinkDistance * (slabTemp.G - Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point)
                   + 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
 
             }
             else
             {
-                pptemp[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point - 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
-                pptemp[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point - 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
-                pptemp[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point + 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
-                pptemp[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point + 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
+                vertices[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point - 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
+                vertices[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point - 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
+                vertices[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point + 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
+                vertices[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point + 0.5f * objSlabSecTemplate.T * slabTemp.ReferenceSystemE3;
             }
-            Patch.Draw(ref pptemp, BodyColor, 1f, true);
+            Patch.Draw(ref vertices, BodyColor, 1f, true);
             if (ShowContour)
                 if (this.Selected)
                 {
-                    Polyline.Draw(ref pptemp, true, BorderColor, ThicknessBorder);
+                    Polyline.Draw(ref vertices, true, BorderColor, ThicknessBorder);
                 }
                 else
-                    Polyline.Draw(ref pptemp, true, BorderColor, ThicknessBorder);
+                    Polyline.Draw(ref vertices, true, BorderColor, ThicknessBorder);
             else if (ShowOnlyTopBottomContour)
             {
-                Polyline.Draw(pptemp[0], pptemp[1],
+                Polyline.Draw(vertices[0], vertices[1],
                   BorderColor, ThicknessBorder, false);
-                Polyline.Draw(pptemp[2], pptemp[3],
+                Polyline.Draw(vertices[2], vertices[3],
                   BorderColor, ThicknessBorder, false);
             }
-            pptemp = null;
+            vertices = null;
         }
 
         private void DrawPatch(Texture2D texture, float scaleFactor, int NodeKey1, int NodeKey2)
         {
             Slab slabTemp = this;
-            Vector3[] pptemp = new Vector3[4];
+            Vector3[] vertices = new Vector3[4];
             Collections Collections = Model.GetIstance().Collections;
-            pptemp[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point;
-            pptemp[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point;
-            pptemp[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point;
-            pptemp[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point;
-            Patch.Draw(ref pptemp, texture, scaleFactor, true);
-            pptemp = null;
+            vertices[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point;
+            vertices[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point;
+            vertices[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point;
+            vertices[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point;
+            Patch.Draw(ref vertices, texture, scaleFactor, true);
+            vertices = null;
         }
         /// <summary>
         /// Draws the patch.
@@ -1783,7 +1783,7 @@ namespace Objects.ComputationalElements
             Slab q = this;
             float factor = 0.5f; if (!TopFace) factor = -0.5f;
             int numNode = NodeKeys.Count();
-            Vector3[] pptemp = new Vector3[numNode + 1];//+1 per il template
+            Vector3[] vertices = new Vector3[numNode + 1];//+1 per il template
             SlabSectionTemplateBase SlabSecTemplate = Collections.Templates[q.SectionKey] as SlabSectionTemplateBase;
             float H = (float)SlabSecTemplate.GetH();
             //========== Create Patch ==========
@@ -1792,31 +1792,31 @@ namespace Objects.ComputationalElements
                 {
                     //Top Vertices
                     for (int j = 0; j < numNode; j++)
-                        pptemp[j + 1] = Collections.Nodes.Collection[q.NodeKeys[j]].Point +
+                        vertices[j + 1] = Collections.Nodes.Collection[q.NodeKeys[j]].Point +
                           ShrinkDistance * (q.G - Collections.Nodes[q.NodeKeys[j]].Point)
                           + factor * H * q.ReferenceSystemE3;
                 }
                 else
                     //Top Vertices NO Shrink
                     for (int j = 0; j < numNode; j++)
-                        pptemp[j + 1] = Collections.Nodes[q.NodeKeys[j]].Point
+                        vertices[j + 1] = Collections.Nodes[q.NodeKeys[j]].Point
                           + factor * H * q.ReferenceSystemE3;
             else
             if (IsShrink)
                 for (int j = 0; j < numNode; j++)
-                    pptemp[j + 1] = Collections.Nodes[q.NodeKeys[j]].Point
+                    vertices[j + 1] = Collections.Nodes[q.NodeKeys[j]].Point
                       + ShrinkDistance * (q.G - Collections.Nodes.Collection[q.NodeKeys[j]].Point);
             else//Top Vertices NO Shrink
                 for (int j = 0; j < numNode; j++)
-                    pptemp[j + 1] = Collections.Nodes[q.NodeKeys[j]].Point;
+                    vertices[j + 1] = Collections.Nodes[q.NodeKeys[j]].Point;
             // The duplicated first vertex keeps index i aligned with NodeCKeys[i-1] in
             // DisplacementsCurrent.
-            pptemp[0] = pptemp[1];
+            vertices[0] = vertices[1];
             // Whenever a response is shown, the returned points are already displaced by the
             // scaled NodeC displacements.
             if (ModelDrawer.ResponseType != ResponseTypeEnum.None)
-                pptemp = DisplacementsCurrent(Collections, ModelDrawer.ScaleFactorResponse, pptemp, false);
-            return pptemp;
+                vertices = DisplacementsCurrent(Collections, ModelDrawer.ScaleFactorResponse, vertices, false);
+            return vertices;
         }
 
         /// <summary>
@@ -1909,10 +1909,10 @@ namespace Objects.ComputationalElements
         private void DrawPatch(Texture2D texture, float scaleFactor, int NodeKey1, int NodeKey2, int NodeKey3, int NodeKey4)
         {
             Collections Collections = Model.GetIstance().Collections;
-            Vector3[] pptemp = new Vector3[4];
-            pptemp = GetPatchVertices(NodeKey1, NodeKey2, NodeKey3, NodeKey4, true);
-            Patch.Draw(ref pptemp, texture, scaleFactor, true);
-            pptemp = null;
+            Vector3[] vertices = new Vector3[4];
+            vertices = GetPatchVertices(NodeKey1, NodeKey2, NodeKey3, NodeKey4, true);
+            Patch.Draw(ref vertices, texture, scaleFactor, true);
+            vertices = null;
         }
         /// <summary>
         /// Gets a vertices of patch for drawing.
@@ -1929,28 +1929,28 @@ namespace Objects.ComputationalElements
             Slab slabTemp = this;
             float sgn = 1;
             if (NodeKey1 > NodeKey4) sgn = -1;
-            Vector3[] pptemp = new Vector3[4];
+            Vector3[] vertices = new Vector3[4];
             if (ModelDrawer.SlabSettings.IsExtruded)
             {
                 SlabCompositeSectionTemplate objSlabSecTemplate = Collections.Templates[slabTemp.SectionKey] as SlabCompositeSectionTemplate;
                 //the vertices are oriented or inverted according to the calling order.
-                pptemp[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point + slabTemp.ReferenceSystemE3 
+                vertices[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point + slabTemp.ReferenceSystemE3 
                             * sgn * 0.5f * objSlabSecTemplate.T;
-                pptemp[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point + slabTemp.ReferenceSystemE3
+                vertices[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point + slabTemp.ReferenceSystemE3
                              * sgn * 0.5f * objSlabSecTemplate.T;
-                pptemp[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey3]].Point + slabTemp.ReferenceSystemE3
+                vertices[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey3]].Point + slabTemp.ReferenceSystemE3
                             * sgn * 0.5f * objSlabSecTemplate.T;
-                pptemp[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey4]].Point + slabTemp.ReferenceSystemE3 
+                vertices[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey4]].Point + slabTemp.ReferenceSystemE3 
                             * sgn * 0.5f * objSlabSecTemplate.T;
             }
             else
             {
-                pptemp[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point;
-                pptemp[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point;
-                pptemp[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey3]].Point;
-                pptemp[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey4]].Point;
+                vertices[0] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey1]].Point;
+                vertices[1] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey2]].Point;
+                vertices[2] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey3]].Point;
+                vertices[3] = Collections.Nodes.Collection[slabTemp.NodeKeys[NodeKey4]].Point;
             }
-            return pptemp;
+            return vertices;
         }
 
         public void DrawDisplacements(ref GraphicsDevice dev, ref Camera camera, ref Collections collections, Color color,
@@ -2103,25 +2103,25 @@ namespace Objects.ComputationalElements
         {
             Slab q = this;
             int numPtrPolyline = vectemp.Count();
-            Vector3[] pptemp = new Vector3[numPtrPolyline];
+            Vector3[] points = new Vector3[numPtrPolyline];
             for (int i = 0; i < numPtrPolyline; i++)
             {
                 if(!OnlyDispl)
-                   pptemp[i] = vectemp[i];
+                   points[i] = vectemp[i];
                 if (i>0)
                 {
                     NodeC nc = Collections.NodeC.Get(q.NodeCKeys[i - 1]).GetAs<NodeC>();
                     Vector3 delta = GetVector3(nc.Status.U) * ScaleFactor;
-                    pptemp[i] += delta;
+                    points[i] += delta;
                 }
                 else
                 {
                     NodeC nc = Collections.NodeC.Get(q.NodeCKeys[i]).GetAs<NodeC>();
                     Vector3 delta = GetVector3(nc.Status.U) * ScaleFactor;
-                    pptemp[i] += delta;
+                    points[i] += delta;
                 }
             }
-            return pptemp;
+            return points;
         }
         Vector3 GetVector3(double[] U)
         {
