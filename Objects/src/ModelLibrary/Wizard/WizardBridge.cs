@@ -1875,10 +1875,10 @@ namespace ModelLibrary.Wizard
                     }
                 }
 
-                object o1 = DataList[index];
-                if (o1 is ModelLibrary.Wizard.Bridge.Span)
+                object current = DataList[index];
+                if (current is ModelLibrary.Wizard.Bridge.Span)
                 {
-                    ModelLibrary.Wizard.Bridge.Span s1 = o1 as ModelLibrary.Wizard.Bridge.Span;
+                    ModelLibrary.Wizard.Bridge.Span s1 = current as ModelLibrary.Wizard.Bridge.Span;
                     v = v + offset + s1.L1;
                 }
             }
@@ -1934,10 +1934,10 @@ namespace ModelLibrary.Wizard
                     }
                 }
 
-                object o1 = DataList[index];
-                if (o1 is ModelLibrary.Wizard.Bridge.Span)
+                object current = DataList[index];
+                if (current is ModelLibrary.Wizard.Bridge.Span)
                 {
-                    ModelLibrary.Wizard.Bridge.Span s1 = o1 as ModelLibrary.Wizard.Bridge.Span;
+                    ModelLibrary.Wizard.Bridge.Span s1 = current as ModelLibrary.Wizard.Bridge.Span;
                     v = v + offset + s1.L - s1.L2;
                 }
             }
@@ -2982,7 +2982,7 @@ namespace ModelLibrary.Wizard
                             z0 = getAppoggioZSpanSX(sRigth);
                             Vector3 PointRigthArc = CalcolaPuntoDiTangenzaSemiarcoConRettaInclinata(x0, z0, sRigth.f1e, incRigthArc, Rx, Rz, true);
 
-                            Vector3 PtIntersezTmp = getIntersezioneRinfiancoTwoLines(PointLeftArc.X, PointLeftArc.Y, incLeftArc, PointRigthArc.X, PointRigthArc.Y, incRigthArc);
+                            Vector3 PtIntersezXY = getIntersezioneRinfiancoTwoLines(PointLeftArc.X, PointLeftArc.Y, incLeftArc, PointRigthArc.X, PointRigthArc.Y, incRigthArc);
 
                             if (isLeft)
                             {
@@ -2992,7 +2992,7 @@ namespace ModelLibrary.Wizard
                             {
                                 pta = new Vector3(PointLeftArc.X, 0, PointLeftArc.Y);
                             }
-                            PtIntersez = new Vector3(PtIntersezTmp.X, 0, PtIntersezTmp.Y);
+                            PtIntersez = new Vector3(PtIntersezXY.X, 0, PtIntersezXY.Y);
                         }
                         break;
                     case UtilityLibrary.Tipi.PierRimpimentoEnum.FORM_TO_PERPENDICULAR:
