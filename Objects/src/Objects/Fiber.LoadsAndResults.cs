@@ -448,11 +448,10 @@ namespace Objects
         public Element ComputeSelfWeightLoad(Vector3 dir)
         {
             var c = Model.GetIstance().Collections;
-            var thisF = this;
 
             Element selfWeightLoad = null;
 
-            float gamma = ((Material.FiberMaterial)c.Templates[thisF.MaterialKey]).Gamma;
+            float gamma = ((Material.FiberMaterial)c.Templates[MaterialKey]).Gamma;
 
             if (gamma != 0)
             {
@@ -461,11 +460,11 @@ namespace Objects
                 
                 for (int i = 0; i < 4; i++)
                 {
-                    tempNodesPoint[i] = c.Nodes.Get(thisF.NodeKeys[i]).GetAs<Node>().Point;
+                    tempNodesPoint[i] = c.Nodes.Get(NodeKeys[i]).GetAs<Node>().Point;
                     // forceVettor starts as zero vectors, so += here amounts to assignment.
-                    forceVettor[i] += thisF.Thickness * (float)gamma * dir; 
+                    forceVettor[i] += Thickness * gamma * dir; 
                 }
-                selfWeightLoad = new Loads.StaticLoad(LoadDistributionEnum.Trapezoidal_UserDefined, ElementTypeEnum.Fiber, thisF.Key,
+                selfWeightLoad = new Loads.StaticLoad(LoadDistributionEnum.Trapezoidal_UserDefined, ElementTypeEnum.Fiber, Key,
                                                       forceVettor, null, tempNodesPoint);
             }
 
@@ -484,7 +483,6 @@ namespace Objects
             // coefficient. It returns null if the combination is missing or the resulting load is
             // zero.
             var c = Model.GetIstance().Collections;
-            var thisF = this;
 
             Element Load = null;
 
@@ -525,7 +523,7 @@ namespace Objects
                     Loads.LoadCondition LC = LoadConditions[LoadtemplateItem.IdLoadCondition];
                     
                     //Get force direction
-                    Vector3 dir = LoadtemplateItem.Dir(thisF);
+                    Vector3 dir = LoadtemplateItem.Dir(this);
                     // Outside seismic analysis the item's own direction replaces DirAnalisi. In
                     // seismic analysis DirAnalisi also carries a magnitude, because it is not
                     // unitary.
@@ -536,7 +534,7 @@ namespace Objects
                             LoadtemplateItem) *
                             (float)LoadtemplateItem.LoadValue *
                             DirAnalisi *
-                            Vector3.Dot(dir, thisF.Normal);
+                            Vector3.Dot(dir, Normal);
 
                     // Compute in case an IAnalysable
                     CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref loadValue, an, LC);
@@ -548,7 +546,7 @@ namespace Objects
             // Carico significativo per la creazione del LoadDistribution
             if (ForceVettor[0].Length() + ForceVettor[1].Length() + ForceVettor[2].Length() + ForceVettor[3].Length() > 0)
             {
-                Load = new Loads.StaticLoad(LoadDistributionEnum.Trapezoidal_UserDefined, ElementTypeEnum.Fiber, thisF.Key, ForceVettor, null, TempNodesPoint);
+                Load = new Loads.StaticLoad(LoadDistributionEnum.Trapezoidal_UserDefined, ElementTypeEnum.Fiber, Key, ForceVettor, null, TempNodesPoint);
             }
 
             return Load;
@@ -563,7 +561,6 @@ namespace Objects
             SortedList<int, Loads.LoadCombination> LoadCombinations,
             SortedList<int, Loads.LoadCondition> LoadConditions, SortedList<int, Loads.LoadTemplate> LoadTemplates)
         {
-            var thisF = this;
 
             Element Load = null;
 
@@ -590,7 +587,7 @@ namespace Objects
                     Loads.LoadCondition LC = LoadConditions[LoadtemplateItem.IdLoadCondition];
 
                     // Adesso moltiplico per il carico significativo
-                    Vector3 dir = LoadtemplateItem.Dir(thisF);
+                    Vector3 dir = LoadtemplateItem.Dir(this);
                     if (!isSeismicAnalysis) dirAnalisi = dir;
 
                     Vector3 loadValue = CommonObjectManagement.LoadTemplateManager.GetCoefficient(loadComb, subLoadCombinationKey, LC,
@@ -606,7 +603,7 @@ namespace Objects
             // Carico significativo per la creazione del LoadDistribution
             if (ForceVettor[0].Length() + ForceVettor[1].Length() > 0)
             {
-                Load = new Loads.StaticLoad(LoadDistributionEnum.Linear_UserDefined, ElementTypeEnum.Fiber, thisF.Key, ForceVettor,
+                Load = new Loads.StaticLoad(LoadDistributionEnum.Linear_UserDefined, ElementTypeEnum.Fiber, Key, ForceVettor,
                     null, LoadTemplateLinePoints);
             }
 
@@ -624,7 +621,6 @@ namespace Objects
             SortedList<int, Loads.LoadCombination> LoadCombinations, SortedList<int, Loads.LoadCondition> LoadConditions, SortedList<int,
             Loads.LoadTemplate> LoadTemplates)
         {
-            var thisF = this;
 
             Element Load = null;
 
@@ -659,7 +655,7 @@ namespace Objects
                 // Find the load condition
                 Loads.LoadCondition LC = LoadConditions[LoadtemplateItem.IdLoadCondition];
 
-                Vector3 dir = LoadtemplateItem.Dir(thisF);
+                Vector3 dir = LoadtemplateItem.Dir(this);
                 if (!isSeismicAnalysis) dirAnalisi = dir;
 
                 Vector3 loadValue = CommonObjectManagement.LoadTemplateManager.GetCoefficient(LoadCombination, subKey, LC, LoadtemplateItem) *
@@ -672,7 +668,7 @@ namespace Objects
             }
 
             //Creation of Loadistribution
-            Load = new Loads.StaticLoad(LoadDistributionEnum.Punctual_UserDefined, ElementTypeEnum.Fiber, thisF.Key, ForceVettor, null, TempPt);
+            Load = new Loads.StaticLoad(LoadDistributionEnum.Punctual_UserDefined, ElementTypeEnum.Fiber, Key, ForceVettor, null, TempPt);
 
             //return the pointer to the Loaddistribution
             return Load;
@@ -686,31 +682,30 @@ namespace Objects
         public override int ComputeAffSlaved(int gdl)
         {
             var c = Model.GetIstance().Collections;
-            var thisF = this;
 
             // Io devo eliminare le afferenze secondarie e pongo uguali alle principali parallelamente a tutte le afferenze relative a tutti i gradi di libertà
-            if (thisF.IsSlave())
+            if (IsSlave())
             {
                 // The master is found by key and type. A master that is not a ComputationalElement
                 // is treated the same as a missing one.
-                var MasterElement = c.TryGetElement(thisF.MasterElementKey, thisF.MasterElementType) as ComputationalElement;
+                var MasterElement = c.TryGetElement(MasterElementKey, MasterElementType) as ComputationalElement;
                 if (MasterElement == null)
                 {
-                    Logger.Log("Unable to apply internal constraint for Fiber element " + thisF.Name + " because it's missing master element "
-                               + thisF.MasterElementType.ToString() + " " + thisF.MasterElementKey.ToString(),
+                    Logger.Log("Unable to apply internal constraint for Fiber element " + Name + " because it's missing master element "
+                               + MasterElementType.ToString() + " " + MasterElementKey.ToString(),
                         DebugLevel.Minimum);
 
-                    AfferenceMatrix.ComputeAff(thisF.Aff, gdl, thisF.GetDimAffTot());
-                    return thisF.GetDimAffTot();
+                    AfferenceMatrix.ComputeAff(Aff, gdl, GetDimAffTot());
+                    return GetDimAffTot();
                 }
 
                 // The Aff rows are reset before the master's values are copied in, so old entries
                 // are never kept.
-                AfferenceMatrix.Init(thisF.Aff, thisF.GetDimAffTot());
-                for (int i = 0; i < thisF.GetDimAffTot(); i++)
+                AfferenceMatrix.Init(Aff, GetDimAffTot());
+                for (int i = 0; i < GetDimAffTot(); i++)
                 {
-                    thisF.Aff[i].Add_Gdl(MasterElement.Aff[i].Read_Gdl(0));
-                    thisF.Aff[i].Add_Alfa(MasterElement.Aff[i].Read_Alfa(0));
+                    Aff[i].Add_Gdl(MasterElement.Aff[i].Read_Gdl(0));
+                    Aff[i].Add_Alfa(MasterElement.Aff[i].Read_Alfa(0));
                 }
             }
 
