@@ -380,10 +380,10 @@ namespace Objects
             c = Vector3.Normalize(Coord_D2 - Coord_D1);
 
             double const_term = Vector3.Dot(punti_fibra[0] - Coord_D1, c);
-            // A local frame: Temp_Y1 is the part of point 0's offset that is perpendicular to c,
-            // and Temp_X1 completes a right-handed basis with c.
-            Vector3 Temp_Y1 = Vector3.Normalize(punti_fibra[0] - Coord_D1 - (float)const_term * c);
-            Vector3 Temp_X1 = Vector3.Cross(Temp_Y1, c);
+            // A local frame: axisY is the part of point 0's offset that is perpendicular to c,
+            // and axisX completes a right-handed basis with c.
+            Vector3 axisY = Vector3.Normalize(punti_fibra[0] - Coord_D1 - (float)const_term * c);
+            Vector3 axisX = Vector3.Cross(axisY, c);
             for (int f = 0; f < 4; ++f)
             {
                 // Each fibre point is moved along its own line toward its projected point until it
@@ -394,9 +394,9 @@ namespace Objects
                 float xxp = ((c.X) * (Coord_D1.X - punti_fibra[f].X) + (c.Y) * (Coord_D1.Y - punti_fibra[f].Y) + (c.Z) * (Coord_D1.Z - punti_fibra[f].Z)) / aa;
                 float xxp1 = ((c.X) * (Coord_D2.X - punti_fibra[f].X) + (c.Y) * (Coord_D2.Y - punti_fibra[f].Y) + (c.Z) * (Coord_D2.Z - punti_fibra[f].Z)) / aa;
                 Vector3 punti_temp = punti_fibra[f] + xxp * dd;
-                Temp_X[f].X = Vector3.Dot(Temp_X1, punti_temp - Coord_D1); Temp_X[f].Y = Vector3.Dot(Temp_Y1, punti_temp - Coord_D1); Temp_X[f].Z = Vector3.Dot(c, punti_temp - Coord_D1);
+                Temp_X[f].X = Vector3.Dot(axisX, punti_temp - Coord_D1); Temp_X[f].Y = Vector3.Dot(axisY, punti_temp - Coord_D1); Temp_X[f].Z = Vector3.Dot(c, punti_temp - Coord_D1);
                 Vector3 punti_temp1 = punti_fibra[f] + xxp1 * dd;
-                Temp_X_Y[f].X = Vector3.Dot(Temp_X1, punti_temp1 - Coord_D1); Temp_X_Y[f].Y = Vector3.Dot(Temp_Y1, punti_temp1 - Coord_D1); Temp_X_Y[f].Z = Vector3.Dot(c, punti_temp1 - Coord_D1);
+                Temp_X_Y[f].X = Vector3.Dot(axisX, punti_temp1 - Coord_D1); Temp_X_Y[f].Y = Vector3.Dot(axisY, punti_temp1 - Coord_D1); Temp_X_Y[f].Z = Vector3.Dot(c, punti_temp1 - Coord_D1);
             }
 
             Coeff[0] = 0.5 * (-(Temp_X[1].X - Temp_X[3].X - Temp_X_Y[1].X + Temp_X_Y[3].X) * (Temp_X[0].Y - Temp_X[2].Y - Temp_X_Y[0].Y + Temp_X_Y[2].Y) + (Temp_X[0].X - Temp_X[2].X - Temp_X_Y[0].X + Temp_X_Y[2].X) * (Temp_X[1].Y - Temp_X[3].Y - Temp_X_Y[1].Y + Temp_X_Y[3].Y));//areaNormalizzata di 2*Area
