@@ -211,15 +211,15 @@ namespace Objects
             bool retVal = false;
             int i = 0;
             {
-                Vector3 interm = new Vector3();
+                Vector3 swap = new Vector3();
                 // If the fibre quad's normal points against the face normal, corners 1 and 3 are
                 // swapped so that both quads have the same winding.
                 if(Vector3.Dot(Vector3.Cross(VInt_Edge[1] - VInt_Edge[0], VInt_Edge[3] - VInt_Edge[0]), Vector3.Cross(punti_fibra[1] - punti_fibra[0], punti_fibra[3] - punti_fibra[0]))<0)
                 {
                     retVal = true;
-                    interm = punti_fibra[1];
+                    swap = punti_fibra[1];
                     punti_fibra[1] = punti_fibra[3];
-                    punti_fibra[3] = interm;
+                    punti_fibra[3] = swap;
                 }
             }
             {
@@ -389,14 +389,14 @@ namespace Objects
 
                 // On ties, the first rotation reaching the minimum is taken.
                 i = TeltaZo.ReflectUti.IndexOf(alliciner, alliciner.Min());
-                Vector3[] interm = new Vector3[4];
+                Vector3[] originalPoints = new Vector3[4];
                 for (int j = 0; j < 4; j++)
                 {
-                    interm[j] = punti_fibra[j];
+                    originalPoints[j] = punti_fibra[j];
                 }
                 for(int j = 0; j < 4; j++)
                 {
-                    punti_fibra[j] = interm[(i+j)%4];
+                    punti_fibra[j] = originalPoints[(i+j)%4];
                 }
             }
 
