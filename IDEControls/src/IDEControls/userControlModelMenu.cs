@@ -74,11 +74,11 @@ namespace IDEcontrols
             // fixed once results exist.
             if (!model.IsLocked)
             {
-                var mVaultLoad = new MenuItem();
-                mVaultLoad.Header = "_Apply vault load";
+                var mLoadSubmenu = new MenuItem();
+                mLoadSubmenu.Header = "_Apply vault load";
 
-                var mNoneVaultLoad = new MenuItem();
-                var VaultLoadSelected = false;
+                var mUnloadItem = new MenuItem();
+                var loadSelected = false;
                 var firstItem = false;
                 var KeyFirstItemFlat = -1;
 
@@ -93,31 +93,31 @@ namespace IDEcontrols
 
                     if (firstItem && item.Key == KeyFirstItemFlat)
                     {
-                        VaultLoadSelected = true;
+                        loadSelected = true;
                         mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mVaultLoad.Items.Add(mItem);
+                    mLoadSubmenu.Items.Add(mItem);
                 }
 
-                mNoneVaultLoad.Header = "_Unload elements";
+                mUnloadItem.Header = "_Unload elements";
                 // Tag 0 marks the unload entry. The shared area, line and point handlers read 0
                 // from the Tag and take their removal path.
-                mNoneVaultLoad.Tag = 0;
+                mUnloadItem.Tag = 0;
                 // The unload entry is drawn bold whenever no template entry was marked as current.
-                if (!VaultLoadSelected) mNoneVaultLoad.FontWeight = FontWeights.Bold;
-                mNoneVaultLoad.Click += AssegnaNessunVaultLoadSuQuadItem_Click;
-                mVaultLoad.Items.Add(mNoneVaultLoad);
+                if (!loadSelected) mUnloadItem.FontWeight = FontWeights.Bold;
+                mUnloadItem.Click += AssegnaNessunVaultLoadSuQuadItem_Click;
+                mLoadSubmenu.Items.Add(mUnloadItem);
 
-                menuQuad.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mLoadSubmenu);
 
                 // The same variables are reused for the area submenu, so each flag is reset before
                 // its loop.
-                mVaultLoad = new MenuItem();
-                mVaultLoad.Header = "_Apply area load";
+                mLoadSubmenu = new MenuItem();
+                mLoadSubmenu.Header = "_Apply area load";
 
-                mNoneVaultLoad = new MenuItem();
-                VaultLoadSelected = false;
+                mUnloadItem = new MenuItem();
+                loadSelected = false;
                 firstItem = false;
                 KeyFirstItemFlat = -1;
 
@@ -130,26 +130,26 @@ namespace IDEcontrols
 
                     if (firstItem && item.Key == KeyFirstItemFlat)
                     {
-                        VaultLoadSelected = true;
+                        loadSelected = true;
                         mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mVaultLoad.Items.Add(mItem);
+                    mLoadSubmenu.Items.Add(mItem);
                 }
 
-                mNoneVaultLoad.Header = "_Unload elements";
-                mNoneVaultLoad.Tag = 0;
-                if (!VaultLoadSelected) mNoneVaultLoad.FontWeight = FontWeights.Bold;
-                mNoneVaultLoad.Click += AssegnaCaricoAreaSuQuadItem_Click;
-                mVaultLoad.Items.Add(mNoneVaultLoad);
+                mUnloadItem.Header = "_Unload elements";
+                mUnloadItem.Tag = 0;
+                if (!loadSelected) mUnloadItem.FontWeight = FontWeights.Bold;
+                mUnloadItem.Click += AssegnaCaricoAreaSuQuadItem_Click;
+                mLoadSubmenu.Items.Add(mUnloadItem);
 
-                menuQuad.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mLoadSubmenu);
 
-                mVaultLoad = new MenuItem();
-                mVaultLoad.Header = "_Apply line load";
+                mLoadSubmenu = new MenuItem();
+                mLoadSubmenu.Header = "_Apply line load";
 
-                mNoneVaultLoad = new MenuItem();
-                VaultLoadSelected = false;
+                mUnloadItem = new MenuItem();
+                loadSelected = false;
                 firstItem = false;
                 KeyFirstItemFlat = -1;
 
@@ -162,26 +162,26 @@ namespace IDEcontrols
 
                     if (firstItem && item.Key == KeyFirstItemFlat)
                     {
-                        VaultLoadSelected = true;
+                        loadSelected = true;
                         mItem.FontWeight = FontWeights.Bold;
                     }
 
-                    mVaultLoad.Items.Add(mItem);
+                    mLoadSubmenu.Items.Add(mItem);
                 }
 
-                mNoneVaultLoad.Header = "_Unload elements";
-                mNoneVaultLoad.Tag = 0;
-                if (!VaultLoadSelected) mNoneVaultLoad.FontWeight = FontWeights.Bold;
-                mNoneVaultLoad.Click += AssegnaCaricoLineaSuQuadItem_Click;
-                mVaultLoad.Items.Add(mNoneVaultLoad);
+                mUnloadItem.Header = "_Unload elements";
+                mUnloadItem.Tag = 0;
+                if (!loadSelected) mUnloadItem.FontWeight = FontWeights.Bold;
+                mUnloadItem.Click += AssegnaCaricoLineaSuQuadItem_Click;
+                mLoadSubmenu.Items.Add(mUnloadItem);
 
-                menuQuad.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mLoadSubmenu);
 
-                mVaultLoad = new MenuItem();
-                mVaultLoad.Header = "_Apply point load";
+                mLoadSubmenu = new MenuItem();
+                mLoadSubmenu.Header = "_Apply point load";
 
-                mNoneVaultLoad = new MenuItem();
-                VaultLoadSelected = false;
+                mUnloadItem = new MenuItem();
+                loadSelected = false;
                 firstItem = false;
                 KeyFirstItemFlat = -1;
 
@@ -194,21 +194,21 @@ namespace IDEcontrols
 
                     if (firstItem && item.Key == KeyFirstItemFlat)
                     {
-                        VaultLoadSelected = true;
+                        loadSelected = true;
                         mItem.FontWeight = FontWeights.Bold;
                     }
 
 
-                    mVaultLoad.Items.Add(mItem);
+                    mLoadSubmenu.Items.Add(mItem);
                 }
 
-                mNoneVaultLoad.Header = "_Unload elements";
-                mNoneVaultLoad.Tag = 0;
-                if (!VaultLoadSelected) mNoneVaultLoad.FontWeight = FontWeights.Bold;
-                mNoneVaultLoad.Click += AssegnaCaricoConcentratoSuQuadItem_Click;
-                mVaultLoad.Items.Add(mNoneVaultLoad);
+                mUnloadItem.Header = "_Unload elements";
+                mUnloadItem.Tag = 0;
+                if (!loadSelected) mUnloadItem.FontWeight = FontWeights.Bold;
+                mUnloadItem.Click += AssegnaCaricoConcentratoSuQuadItem_Click;
+                mLoadSubmenu.Items.Add(mUnloadItem);
 
-                menuQuad.Items.Add(mVaultLoad);
+                menuQuad.Items.Add(mLoadSubmenu);
 
                 var mCancel = new MenuItem();
                 mCancel.Header = "_Delete selected objects";
