@@ -413,9 +413,9 @@ namespace EventLoggerAndDebug
             {
 
                 System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
-                smtp.Port = 25;//port 25 classic ,587 SSL
+                smtp.Port = 587;//port 25 classic ,587 SSL
                 smtp.Host = "smtp.mailhost.example";
-                smtp.EnableSsl = false;
+                smtp.EnableSsl = true;
                 smtp.Timeout = 20000;
                 smtp.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
                 smtp.UseDefaultCredentials=false;
