@@ -1022,7 +1022,7 @@ namespace IDEcontrols.Material
 
                 isvalidate &= unitsControlG.IsValidated;
                 isvalidate &= unitsControlShearAlfa.IsValidated;
-                if (_masonry.ShearYieldingDomain == ShearYieldingDomainEnum.NotDefined)
+                if (_masonry.ShearYieldingDomain != ShearYieldingDomainEnum.NotDefined)
                 {
                     isvalidate &= unitsControlShearFrictionRatio.IsValidated;
                     isvalidate &= unitsControlShearTau0.IsValidated;
