@@ -70,7 +70,7 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Category("Geometry")]
         [DisplayName("Area")]
         [Description("Area of Truss Cross Section")]
-        [Dimension(DimensionalFigureEnum.Len)]
+        [Dimension(DimensionalFigureEnum.Len2)]
         [Validation(ValidationTypeEnum.Positive)]
         [ReadOnly(false)]
         [Browsable(true)]
@@ -326,9 +326,9 @@ namespace IDEControls.PropertyControl.ModelDesignerElement
         [Browsable(true)]
         public float TrussArea
         {
-            // This property uses the Surface dimension and has no validation attribute, while
-            // DesignArch shows the same TrussArea setting with its own attributes. Which sheet
-            // edits the value decides which unit and check apply.
+            // This property has no validation attribute, while DesignArch shows the same
+            // TrussArea setting, also as an area, with a Positive validation. Which sheet edits
+            // the value decides which check applies.
             get { return ModelManagement.ModelDesigner.TrussArea; }
             set { ModelManagement.ModelDesigner.TrussArea = value; }
         }
