@@ -1535,7 +1535,7 @@ namespace IDEcontrols.PropertyControl
                     // Element events are suspended while the multi-selection is written, so each
                     // object does not raise its own change notifications. The computational model
                     // is then updated once for the whole set. An exception inside the loop goes to
-                    // the catch, so SuspendEvents stays true.
+                    // the catch, which clears SuspendEvents again.
                     Element.SuspendEvents = true;
                     for (int j = 0; j < _selectedObjects.Length; j++)
                     {
@@ -1553,6 +1553,7 @@ namespace IDEcontrols.PropertyControl
             }
             catch (Exception f)
             {
+                Element.SuspendEvents = false;
                 Logger.Log("Error in PropertyControl>PropertySetValue(): " + f.Message, DebugLevel.FolderFailed);
             }
 
