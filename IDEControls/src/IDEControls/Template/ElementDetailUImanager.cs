@@ -256,19 +256,19 @@ namespace IDEcontrols.Template
                         break;
 
                     case PurposeTypeEnum.GeotecnicalMaterial:
-                        ((GeotecnicalMaterialsUserControl)uc).IsValidated();
+                        ret = ((GeotecnicalMaterialsUserControl)uc).IsValidated();
                         break;
 
                     case PurposeTypeEnum.ConcreteMaterial:
-                        ((ConcreteMaterialsUserControl)uc).IsValidated();
+                        ret = ((ConcreteMaterialsUserControl)uc).IsValidated();
                         break;
 
                     case PurposeTypeEnum.BeamColumn:
-                        ((BeamTemplateDetailedUserControl)uc).IsValidated();
+                        ret = ((BeamTemplateDetailedUserControl)uc).IsValidated();
                         break;
 
                     case PurposeTypeEnum.LoadDynamicFunction:
-                        ((LoadDynamicFunctionUserControl)uc).IsValidated();
+                        ret = ((LoadDynamicFunctionUserControl)uc).IsValidated();
                         break;
 
                     default:
