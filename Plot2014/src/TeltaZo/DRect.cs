@@ -468,9 +468,9 @@ namespace TeltaZo {
         }
 
         public static DRect operator | (DRect r, Point2d p) {
-            // An empty rectangle is treated as having no content yet, so a first point replaces it
-            // instead of being joined with the origin.
-            if (!r || r.isEmpty) return new DRect(p);
+            // A null rectangle has no content yet, so a first point replaces it; an empty one is
+            // already a point and is joined with p.
+            if (!r) return new DRect(p);
             // With a null point the same instance r is returned, not a copy.
             if (!p) return r;
 

@@ -171,8 +171,8 @@ public partial class Plane: ICopyable<Plane>, System.Runtime.Serialization.ISeri
 
 	// - - - - - - - - - -
 	public void Normalize() {
-		// Only an all-zero plane is left unchanged.
-		double len = a * a + b * b + c * c + d * d;
+		// The normal is scaled to unit length; a plane with a zero normal is left unchanged.
+		double len = Math.Sqrt(a * a + b * b + c * c);
 		if (len != 0) {
 			a /= len;
 			b /= len;
