@@ -78,11 +78,12 @@ namespace DBManagement {
             XDocument xdoc = XDocument.Parse(dsd.DataXML);
             foreach (System.Data.DataTable dt in res.Tables) {
                 // Elements are matched to rows by position, so the nth element named after the
-                // table sets the state of row n; an element without a RowState attribute throws.
+                // table sets the state of row n; an element without a RowState attribute, as
+                // FromDataSet writes them, leaves its row Unchanged.
                 IEnumerable<XElement> lxe = xdoc.Descendants(dt.TableName).Select(row => row);
                 int iRow = 0;
                 foreach (XElement xe in lxe) {
-                    DataRowState rs = (DataRowState)Enum.Parse(typeof(DataRowState), xe.Attribute("RowState").Value);
+                    DataRowState rs = (DataRowState)Enum.Parse(typeof(DataRowState), (string)xe.Attribute("RowState") ?? nameof(DataRowState.Unchanged));
                     
                     var dr = dt.Rows[iRow];
                     // AcceptChanges first puts every row into Unchanged, which SetAdded and
