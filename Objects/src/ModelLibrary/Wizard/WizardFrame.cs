@@ -18,6 +18,7 @@ namespace ModelLibrary.Wizard
         /// Each of these setters calls SetAdvancedParameters. While IsAdvanced is false, any change
         /// rebuilds all three lists and discards per-item edits.
         /// </summary>
+        [Serialize("nFloors", null, true, int.MaxValue, false, 0, false, false, false)]
         public int nFloors
         {
             get { return this._nFloors; }
@@ -27,6 +28,7 @@ namespace ModelLibrary.Wizard
                 this.SetAdvancedParameters();
             }
         }
+        [Serialize("nSpanX", null, true, int.MaxValue, false, 0, false, false, false)]
         public int nSpanX
         {
             get { return this._nSpanX; }
@@ -36,6 +38,7 @@ namespace ModelLibrary.Wizard
                 this.SetAdvancedParameters();
             }
         }
+        [Serialize("nSpanY", null, true, int.MaxValue, false, 0, false, false, false)]
         public int nSpanY
         {
             get { return this._nSpanY; }
@@ -45,6 +48,7 @@ namespace ModelLibrary.Wizard
                 this.SetAdvancedParameters();
             }
         }
+        [Serialize("HFloors", null, true, int.MaxValue, false, 0, false, false, false)]
         public float HFloors
         {
             get { return this._HFloors; }
@@ -54,6 +58,7 @@ namespace ModelLibrary.Wizard
                 this.SetAdvancedParameters();
             }
         }
+        [Serialize("LenSpanX", null, true, int.MaxValue, false, 0, false, false, false)]
         public float LenSpanX
         {
             get { return this._LenSpanX; }
@@ -63,6 +68,7 @@ namespace ModelLibrary.Wizard
                 this.SetAdvancedParameters();
             }
         }
+        [Serialize("LenSpanY", null, true, int.MaxValue, false, 0, false, false, false)]
         public float LenSpanY
         {
             get { return this._LenSpanY; }
@@ -128,7 +134,6 @@ namespace ModelLibrary.Wizard
         /// While true, setters stop regenerating the lists, so floors and spans edited one by one
         /// are preserved.
         /// </summary>
-        [Serialize("IsAdvanced", null, true, int.MaxValue, false, 0, false, false, false)]
         public bool IsAdvanced
         {
             get { return this._isAdvanced; }
@@ -221,6 +226,9 @@ namespace ModelLibrary.Wizard
 
         private bool _hasSlab;
 
+        // Saved on the field, which is read back before the properties, so their setters find
+        // the mode in place and keep the per-item lists of an advanced frame.
+        [Serialize("IsAdvanced", null, true, int.MaxValue, false, 0, false, false, false)]
         private bool _isAdvanced;
         #endregion
         #region Costruttori

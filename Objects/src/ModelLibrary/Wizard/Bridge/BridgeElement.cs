@@ -505,6 +505,8 @@ namespace ModelLibrary.Wizard.Bridge
             {
                 case CutWaterTypeEnum.Straight:
                     {
+                        // A point on the axis (yp = 0) is not moved, so x stays xp.
+                        if (segno == 0) break;
                         //--ptA
                         var largh = _B_ + (_b2_ - _B_) * zp / _H_;
                         // Half-angle of a wedge that narrows from largh to cutWaterDelta over
