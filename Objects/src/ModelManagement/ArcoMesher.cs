@@ -252,6 +252,13 @@ namespace ModelManagement
                             }
                             puntipernormali.Add(ptemp);
                             normaliarco.Add(normtemp);
+                            // With a tie, its ends are the first extrados points at or above the
+                            // tie level on each side, mirrored about the key.
+                            if (_arco.HasTruss && incVert == 0 && j > 0 && ptemp.Z + normtemp.Z * GeometryElementsOperations.ArchOperations.GetThickness(_arco.ThicknessBase, _arco.ThicknessKey, normaliarco[0], Vector3.UnitZ, normtemp, _arco.ThicknessLaw) >= _arco.TrussZLevel)
+                            {
+                                incVert = j;
+                                incEst = Np - j;
+                            }
                         }
                         break;
                     }
@@ -748,8 +755,9 @@ namespace ModelManagement
                                 }
                             }
 
-                            // For the parabola, incVert and incEst are never set, so they stay 0
-                            // and the tie searches only match the first segments.
+                            // The tie ends are the nodes at points incVert and incEst, which here
+                            // are the second corners of the quads that start there; the quads on
+                            // both sides of each point are its masters.
                             if (_arco.HasTruss)
                             {
                                 if (i == incVert - 1)
@@ -758,7 +766,7 @@ namespace ModelManagement
                                 }
                                 else if (i == incVert)
                                 {
-                                    kx1 = listTempNodes[2];    // ultimo quad del bordo inf il cui bordo sup e' orizzontale
+                                    kx1 = listTempNodes[1];    // ultimo quad del bordo inf il cui bordo sup e' orizzontale
                                     quadratitrave.Add(tempQuad);
                                 }
                             }
@@ -767,7 +775,7 @@ namespace ModelManagement
                             {
                                 if (i == incEst)
                                 {
-                                    kx2 = listTempNodes[2]; // quad variabile il cui bordo orizzontale ha coordinata z minore (nodo i-esimo a estradoso Sud dell'arco)
+                                    kx2 = listTempNodes[1]; // quad variabile il cui bordo orizzontale ha coordinata z minore (nodo i-esimo a estradoso Sud dell'arco)
                                     quadrativertice.Add(tempQuad);
                                 }
                                 if (i == incEst - 1)
