@@ -192,10 +192,10 @@ namespace ModelManagement.Mesher
                         Points1.Add(new Microsoft.Xna.Framework.Vector3(Ptot[1].X, Ptot[1].Y, Backfill.GetZ(Ptot[1].X, i, Hmuro)));
                         Points1.Add(new Microsoft.Xna.Framework.Vector3(Ptot[0].X, Ptot[0].Y, Backfill.GetZ(Ptot[0].X, i, Hmuro)));
 
-                        // Number of vertical divisions for the band between the arch outline and
-                        // the layer-1 surface, from the shorter of its two side edges, never below
-                        // 1. Example: sides of 2.5 and 3.0 with QuadLengthMax 0.5 give 2.5 / 0.5 =
-                        // 5 divisions.
+                        // Number of horizontal divisions for the band between the arch outline and
+                        // the layer-1 surface (its side edges take the N rows of the arch mesh),
+                        // from the shorter of its bottom and top edges, never below 1. Example:
+                        // edges of 2.5 and 3.0 with QuadLengthMax 0.5 give 2.5 / 0.5 = 5 divisions.
                         M = Math.Max(1, Operations.Arrotonda((double)(Math.Min((Points1[0] - Points1[1]).Length(), (Points1[2] - Points1[3]).Length()) / QuadLengthMax)));
                         AddMesh3(ct, ref Modello, ref TempSortedElements, Points1, N, M, Bridge.Key, Bridge.TypeElem, zTop, zBot, WidthTop, WidthBottom, Infill, NaturalMaterial, KeyWrapper, Backfill.isBridgeModelingExplicit(i), false);
 
