@@ -165,7 +165,7 @@ namespace ModelManagement.Mesher
 
             AddCloisterFuso1(ct, ref tempSortedElements, parentKey, parentTypeElem, KeyGroup,
                 MaterialVaultKey, MaterialKey, myReferenceSystem,
-                P1, P2, Cprimo, w1, w2, uf, fc, quadLengthMax, Zlevels, ThicknessLawEnum.Constant, ThicknessBase,
+                P1, P2, Cprimo, w1, w2, uf, fc, quadLengthMax, Zlevels, ThicknessLaw, ThicknessBase,
                 ThicknessKey, IsRestrained, HasPiedritti, PiedrittiT, PiedrittiH, ParentEdge1,
                 ParentEdge2, true);
         }
