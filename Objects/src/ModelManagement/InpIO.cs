@@ -312,14 +312,18 @@ namespace ModelManagement
                         if (instance != null)
                         {
                             Microsoft.Xna.Framework.Vector3 p = new Microsoft.Xna.Framework.Vector3(float.Parse(tokens2[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[2], System.Globalization.CultureInfo.InvariantCulture));
-                            instanceTranslations[instance] = p; //translation vector
+                            if (tokens2.Length < 7)
+                                instanceTranslations[instance] = p; //translation vector (first line)
 
                             if (tokens2.Length >= 7)
                             {
                                 Microsoft.Xna.Framework.Vector3 u = new Microsoft.Xna.Framework.Vector3(float.Parse(tokens2[3], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[4], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tokens2[5], System.Globalization.CultureInfo.InvariantCulture));
                                 Microsoft.Xna.Framework.Vector3 axis = Microsoft.Xna.Framework.Vector3.Normalize(u - p); //rotation axis
                                 float angle = (float)(Math.PI * float.Parse(tokens2[6], System.Globalization.CultureInfo.InvariantCulture) / 180.0); //rotation angle
-                                instanceRotations[instance] = CreateRotationMatrix(axis, angle); //rotation matrix
+                                Microsoft.Xna.Framework.Matrix rotation = CreateRotationMatrix(axis, angle); //rotation matrix
+                                Microsoft.Xna.Framework.Vector3 shift = p - Microsoft.Xna.Framework.Vector3.Transform(p, rotation);
+                                rotation.M41 = shift.X; rotation.M42 = shift.Y; rotation.M43 = shift.Z; // about the axis through p, not the origin
+                                instanceRotations[instance] = rotation;
                             }
                         }
                     }
@@ -349,15 +353,16 @@ namespace ModelManagement
                     {
                         for (int i = 0; i < 8; i++)
                         {
-                            Microsoft.Xna.Framework.Vector3 tr = partNodes[elementNodes[i + 1] - 1];
+                            // an instance with no translation line (left where its part is) is not moved;
+                            // the translation comes first, then the rotation, as Abaqus applies them
+                            Microsoft.Xna.Framework.Vector3 tr = partNodes[elementNodes[i + 1] - 1] + (instanceTranslations.TryGetValue(inst, out Microsoft.Xna.Framework.Vector3 move) ? move : Microsoft.Xna.Framework.Vector3.Zero);
 
                             if (instanceRotations.ContainsKey(inst))
                             {
                                 tr = Microsoft.Xna.Framework.Vector3.Transform(tr, instanceRotations[inst]);
                             }
 
-                            // an instance with no translation line (left where its part is) is not moved
-                            corners[i] = tr + (instanceTranslations.TryGetValue(inst, out Microsoft.Xna.Framework.Vector3 move) ? move : Microsoft.Xna.Framework.Vector3.Zero);
+                            corners[i] = tr;
                         }
 
                         var pentahedronCorners = TryCollapseToPentahedron(corners);
@@ -612,10 +617,12 @@ namespace ModelManagement
             float sinTheta = (float)Math.Sin(angle);
             float oneMinusCosTheta = 1 - cosTheta;
 
+            // Vector3.Transform multiplies the row vector by the matrix, so the rows hold the
+            // transpose of the usual axis-angle form: a positive angle turns by the right-hand rule.
             Microsoft.Xna.Framework.Matrix rotationMatrix = new Microsoft.Xna.Framework.Matrix(
-                oneMinusCosTheta * u * u + cosTheta, oneMinusCosTheta * u * v - w * sinTheta, oneMinusCosTheta * u * w + v * sinTheta, 0,
-                oneMinusCosTheta * u * v + w * sinTheta, oneMinusCosTheta * v * v + cosTheta, oneMinusCosTheta * v * w - u * sinTheta, 0,
-                oneMinusCosTheta * u * w - v * sinTheta, oneMinusCosTheta * v * w + u * sinTheta, oneMinusCosTheta * w * w + cosTheta, 0,
+                oneMinusCosTheta * u * u + cosTheta, oneMinusCosTheta * u * v + w * sinTheta, oneMinusCosTheta * u * w - v * sinTheta, 0,
+                oneMinusCosTheta * u * v - w * sinTheta, oneMinusCosTheta * v * v + cosTheta, oneMinusCosTheta * v * w + u * sinTheta, 0,
+                oneMinusCosTheta * u * w + v * sinTheta, oneMinusCosTheta * v * w - u * sinTheta, oneMinusCosTheta * w * w + cosTheta, 0,
                 0, 0, 0, 1);
 
             return rotationMatrix;

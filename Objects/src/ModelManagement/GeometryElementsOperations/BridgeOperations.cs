@@ -1154,8 +1154,8 @@ namespace ModelManagement.GeometryElementsOperations
 
         /// <summary>
         /// Builds the concentrated loads that the vehicles of the combination row's schema put on
-        /// the deck quads. It returns an empty list when the row names no schema and no positive
-        /// position. Each vehicle path is replicated either a fixed number of times or, when
+        /// the deck quads. It returns an empty list when no template carries the row's schema.
+        /// Each vehicle path is replicated either a fixed number of times or, when
         /// NumVehicles is -1, until a replica leaves the deck.
         /// </summary>
         public static List<Element> ComputePointLoadVehichle(Collections Collections, Analysis an, int LoadCombinationKey, int subKey, Vector3 dirAnalisi, bool isSeismicAnalysis, SortedList<int, LoadCombination> LoadCombinations, SortedList<int, LoadCondition> LoadConditions, float? Xdyn, bool plotLoads)
@@ -1165,9 +1165,8 @@ namespace ModelManagement.GeometryElementsOperations
             int schemaKey = 0;
             LoadCombination loadComb = LoadCombinations[LoadCombinationKey];
             GetPositionVehicleLoad(Collections, loadComb, subKey, out schemaKey, out Position);
-            // The guard returns only when both lookups failed. A row with a position but an
-            // unknown schema goes on with a null schema, and then s.Paths throws.
-            if (schemaKey == -1 && Position <= 0)
+            // With no schema there is no vehicle to place, whatever the position.
+            if (schemaKey == -1)
                 return StaticLoad;
             
             if (plotLoads)

@@ -86,9 +86,9 @@ namespace ModelManagement.Material
                     {
                         excel.Add(concreteMaterial.Name);
                         excel.Add(concreteMaterial.Description);
-                        // Gamma goes under the "W" header and is converted as a force in the
-                        // kN-based set, giving a kN/m³ figure.
-                        excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.Force));
+                        // Gamma goes under the "W" header and is converted as a force per volume
+                        // in the kN-based set, giving a kN/m³ figure.
+                        excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.ForcePerVolume));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1, DimensionalFigureEnum.ForcePerSurface));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec2, DimensionalFigureEnum.ForcePerSurface));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.Ec1t, DimensionalFigureEnum.ForcePerSurface));
@@ -118,15 +118,43 @@ namespace ModelManagement.Material
                 new ExcelHeader("Name", ExcelHeaderTypeEnum.String),
                 new ExcelHeader("Description", ExcelHeaderTypeEnum.String),
                 new ExcelHeader("W", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("Ec1", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("Ec2", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("Ec1t", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("Alpha", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("fc1", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("fc2", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("Et1", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("Et2", ExcelHeaderTypeEnum.String),
-                new ExcelHeader("ft", ExcelHeaderTypeEnum.String)
+                new ExcelHeader("E", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("E_r2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("E_T1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("E_T2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("E_T3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Poisson", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Poisson_r2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Poisson_T1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Poisson_T2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Poisson_T3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft_r2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft_T1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft_T2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("ft_T3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("a", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("a_r2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("a_T1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("a_T2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("a_T3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("EpsTh", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("EpsTh_r2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("EpsTh_T1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("EpsTh_T2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("EpsTh_T3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc_r2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc_T1", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc_T2", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("fc_T3", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Sc", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Rc", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Mc", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Bc", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("Bs", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("PhiS", ExcelHeaderTypeEnum.String),
+                new ExcelHeader("GammaS", ExcelHeaderTypeEnum.String)
             };
         }
         /// <summary>
@@ -141,14 +169,42 @@ namespace ModelManagement.Material
                 "",
                 "kNm" + UnitSet.GetApex(-3),
                 "Nmm" + UnitSet.GetApex(-2),
-                "Nmm" + UnitSet.GetApex(-2),
-                "Nmm" + UnitSet.GetApex(-2),
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
                 "",
                 "Nmm" + UnitSet.GetApex(-2),
+                "",
+                "",
+                "",
+                "",
                 "Nmm" + UnitSet.GetApex(-2),
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
                 "Nmm" + UnitSet.GetApex(-2),
-                "Nmm" + UnitSet.GetApex(-2),
-                "Nmm" + UnitSet.GetApex(-2)
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                "",
+                ""
             };
         }
 
@@ -172,8 +228,8 @@ namespace ModelManagement.Material
                     {
                         excel.Add(concreteMaterial.Name);
                         excel.Add(concreteMaterial.Description);
-                        // Unit weight converted as a force in the kN-based set.
-                        excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.Force));
+                        // Unit weight converted as a force per volume in the kN-based set.
+                        excel.Add(usFo.ConvertFromBase(concreteMaterial.Gamma, DimensionalFigureEnum.ForcePerVolume));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.E, DimensionalFigureEnum.ForcePerSurface));                 
 
                         // Each base property is followed by its _r2 and _T1 to _T3 companions, all
@@ -189,7 +245,7 @@ namespace ModelManagement.Material
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T1, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T2, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.Poisson_T3, DimensionalFigureEnum.Pure));
 
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.ft, DimensionalFigureEnum.ForcePerSurface));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_r2, DimensionalFigureEnum.Pure));
@@ -197,7 +253,7 @@ namespace ModelManagement.Material
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T2, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.ft_T3, DimensionalFigureEnum.Pure));
 
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.a, DimensionalFigureEnum.ForcePerSurface));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.a_r2, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T1, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.a_T2, DimensionalFigureEnum.Pure));
@@ -209,7 +265,7 @@ namespace ModelManagement.Material
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T2, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.EpsTh_T3, DimensionalFigureEnum.Pure));
                                                                   
-                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc, DimensionalFigureEnum.Pure));
+                        excel.Add(usOn.ConvertFromBase(concreteMaterial.fc, DimensionalFigureEnum.ForcePerSurface));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_r2, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T1, DimensionalFigureEnum.Pure));
                         excel.Add(usOn.ConvertFromBase(concreteMaterial.fc_T2, DimensionalFigureEnum.Pure));

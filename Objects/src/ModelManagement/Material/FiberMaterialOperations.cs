@@ -140,7 +140,7 @@ namespace ModelManagement.Material
                     excel.Add(fiberMaterial.ConstitutiveLawFiber);
                     excel.Add(fiberMaterial.ConstitutiveLawDebonding);
                     excel.Add(fiberMaterial.ConstitutiveLawDelamination);
-                    excel.Add(usFo.ConvertFromBase(fiberMaterial.Gamma, DimensionalFigureEnum.Force));
+                    excel.Add(usFo.ConvertFromBase(fiberMaterial.Gamma, DimensionalFigureEnum.ForcePerVolume));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.E, DimensionalFigureEnum.ForcePerSurface));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.SigmaF, DimensionalFigureEnum.ForcePerSurface));
                     excel.Add(usOn.ConvertFromBase(fiberMaterial.Ductility, DimensionalFigureEnum.Pure));
