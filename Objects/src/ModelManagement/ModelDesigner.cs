@@ -2494,7 +2494,7 @@ namespace ModelManagement
                         {
                             if (vec.Z > 0)
                             {
-                                theta2x = 90;
+                                theta2x = (float)(Math.PI * 0.5);
                             }
                             else
                             {
@@ -2521,14 +2521,15 @@ namespace ModelManagement
                 float halfSpan2 = Matematics.Operations.sqrt(Matematics.Operations.sq(cornice2x - rigelmedioy1) + Matematics.Operations.sq(cornice2y - rigelmedioz1));
                 float thetat1 = Math.Max(Matematics.Operations.Atand(2 * theta1z / halfSpan1), _vaultBaseAngle1);
                 float thetat2 = Math.Max(Matematics.Operations.Atand(2 * theta2z / halfSpan2), _vaultBaseAngle2);
-                if (theta1x <= thetat1)
+                // thetat1 and thetat2 are in degrees and theta1x and theta2x still in radians.
+                if (theta1x * Operations.rad2deg <= thetat1)
                 {
-                    theta1x = thetat1 + 1;
+                    theta1x = (thetat1 + 1) * Operations.deg2rad;
                 }
 
-                if (theta2x <= thetat2)
+                if (theta2x * Operations.rad2deg <= thetat2)
                 {
-                    theta2x = thetat2 + 1;
+                    theta2x = (thetat2 + 1) * Operations.deg2rad;
                 }
 
                 // The same winding rule applies as in the four-point vault, once the picks have

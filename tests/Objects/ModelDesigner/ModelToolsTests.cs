@@ -217,6 +217,25 @@ namespace Histra.Tests.ModelTools
         }
 
         [Fact]
+        public void BarrelVaultBy8PointsTakesItsSpringingAnglesInDegreesFromThePicks()
+        {
+            // Corners 400 x 300, rises 100 on both sides; with base angles of 0 the least springing
+            // angle is atan(2 * 100 / 200) = 45 degrees. Pick 6 rises at 60 degrees in front of
+            // node 1; pick 8 is behind node 4 and above it: a vertical springing, 90 degrees.
+            float base1 = ModelDesigner.VaultBaseAngle1, base2 = ModelDesigner.VaultBaseAngle2;
+            ModelDesigner.VaultBaseAngle1 = ModelDesigner.VaultBaseAngle2 = 0;
+            try
+            {
+                Assert.True(Draw(ModeOfUseEnum.DesignBarrelVaultBy8Points, new Vector3(0, 0, 0), new Vector3(400, 0, 0), new Vector3(400, 300, 0), new Vector3(0, 300, 0),
+                                 new Vector3(200, 0, 100), new Vector3(100, 0, 173.205f), new Vector3(200, 300, 100), new Vector3(-50, 300, 100)));
+            }
+            finally { ModelDesigner.VaultBaseAngle1 = base1; ModelDesigner.VaultBaseAngle2 = base2; }
+            BarrelVault vault = Assert.Single(_c.BarrelVaults.Collection.Values);
+            Assert.Equal(60, vault.Angolo1, 1);
+            Assert.Equal(90, vault.Angolo2, 1);
+        }
+
+        [Fact]
         public void MovingTakesTheSelectedNodeFromTheBasePointToTheEndPoint()
         {
             var n = new Node(0, new Vector3(10, 20, 0));
