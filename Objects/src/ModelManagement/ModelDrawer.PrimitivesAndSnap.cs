@@ -64,6 +64,11 @@ namespace ModelManagement
                 DrawLinkDisplacements(Collections);
             }
 
+            if (_steelBarMeshLineSettings.IsVisible)
+            {
+                DrawSteelBarDisplacements(Collections);
+            }
+
             if (_solidSettings.IsVisible)
             {
                 DrawSolidsDisplacements(Collections);

@@ -353,23 +353,23 @@ namespace ModelManagement
 
         private static void DrawSteelBarDisplacements(Collections Collections)
         {
-            // This draws the displaced Links collection, using the link settings and
+            // This draws the displaced steel bar mesh lines, using the steel bar settings and
             // ScaleFactorResponse.
-            IEnumerable<Link> myQuery = from q in Collections.Links.Collection.Values.Cast<Link>()
-                                          where LinkOperations.IsVisible(Collections, _camera, _viewType, q)
+            IEnumerable<SteelBarMeshLine> myQuery = from q in Collections.SteelBarMeshLines.Collection.Values.Cast<SteelBarMeshLine>()
+                                          where SteelBarMeshLineOperations.IsVisible(Collections, _camera, _viewType, q)
                                           select q;
             if (myQuery.Count() == 0) return;
 
             // disegna
-            Color color = _linkSettings.Color;
-            foreach (Link l in myQuery)
+            Color color = _steelBarMeshLineSettings.Color;
+            foreach (SteelBarMeshLine l in myQuery)
             {
                 // Both branches are assigned on every iteration, so one selected element does not
                 // colour the elements after it.
                 if (l.Selected) color = _colorSelected;
-                else color = _linkSettings.Color;
+                else color = _steelBarMeshLineSettings.Color;
 
-                LinkOperations.DrawDisplacements(ref _dev, ref _camera, ref Collections, l, color, _linkSettings.Alpha, ScaleFactorResponse);
+                SteelBarMeshLineOperations.DrawDisplacements(ref _dev, ref _camera, ref Collections, l, color, _steelBarMeshLineSettings.Alpha, ScaleFactorResponse);
             }
         }
         private static void DrawLink(Collections Collections)
