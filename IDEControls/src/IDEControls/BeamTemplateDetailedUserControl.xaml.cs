@@ -364,7 +364,7 @@ namespace IDEcontrols
                     BeamColumnTemplate BeamColTmp = (BeamColumnTemplate)t;
 
                     if (BeamColTmp.ItemList.Count > 0)
-                        maxKey = Math.Max(maxKey, BeamColTmp.ItemList.Keys.Max());
+                        maxKey = Math.Max(maxKey, BeamColTmp.ItemList.Values.Max(o => o.Key));
                 }
 
             }
@@ -375,7 +375,7 @@ namespace IDEcontrols
                     BeamColumnTemplate BeamColTmp = (BeamColumnTemplate)t;
 
                     if (BeamColTmp.ItemList.Count > 0)
-                        maxKey = Math.Max(maxKey, BeamColTmp.ItemList.Keys.Max());
+                        maxKey = Math.Max(maxKey, BeamColTmp.ItemList.Values.Max(o => o.Key));
                 }
 
             }

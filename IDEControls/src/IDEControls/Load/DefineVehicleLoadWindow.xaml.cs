@@ -1114,6 +1114,8 @@ namespace IDEcontrols.Load
 
                 if (dlgSaveXls.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
+                    // The items before the import, put back by the catch below.
+                    var oldItems = new SortedList<int, LoadTemplateItem>(_loadTemplate.LoadtemplateItemList);
                     try
                     {
 
@@ -1127,8 +1129,7 @@ namespace IDEcontrols.Load
                         int totals = 1;
 
                         // Both collections are emptied before any row is read. If a numeric cell
-                        // fails to convert, the catch below runs, and the template keeps only the
-                        // rows added before that point.
+                        // fails to convert, the catch below runs and puts the earlier items back.
                         _loadTemplate.LoadtemplateItemList.Clear();
                         _sortedElementSource.Clear();
 
@@ -1213,6 +1214,15 @@ namespace IDEcontrols.Load
                     }
                     catch (Exception ex)
                     {
+                        _loadTemplate.LoadtemplateItemList.Clear();
+                        _sortedElementSource.Clear();
+                        foreach (var it in oldItems)
+                        {
+                            _loadTemplate.LoadtemplateItemList.Add(it.Key, it.Value);
+                            Add_GridLoadTemplateItem_In_SortedElementSource(it.Value);
+                        }
+                        RefreshBinding();
+
                         string msgE = "Error! The file is in use by another process";
                         EventLoggerAndDebug.MessageBoxWindow.Show(msgE, Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, 0, 0);
                         EventLoggerAndDebug.Logger.Log("Error in GrapichsUserControl>SaveAsXls: " + msgE + ", " + ex.Message,

@@ -1421,6 +1421,8 @@ namespace IDEcontrols.Load
 
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
+                    // The items before the import, put back by the catch below.
+                    var oldItems = new SortedList<int, LoadTemplateItem>(_loadTemplate.LoadtemplateItemList);
                     try
                     {
                         // Passing null to readXLS reads the whole workbook without naming a sheet.
@@ -1433,10 +1435,10 @@ namespace IDEcontrols.Load
 
                         int key_new = 1;//Key that the program use to manage records 
 
-                        // The existing items are cleared before any row is read. An exception
-                        // partway through the file leaves the template holding only the rows read
-                        // so far. This list is not re-cleared before the rows are added again.
+                        // The existing items and grid rows are cleared before any row is read. An
+                        // exception partway through the file makes the catch put the earlier items back.
                         _loadTemplate.LoadtemplateItemList.Clear();
+                        _sortedElementSource.Clear();
 
                         int rowIdx = 0;
                         StringBuilder ErrorBuilder = new StringBuilder();
@@ -1472,8 +1474,7 @@ namespace IDEcontrols.Load
                                 }
 
                                 // Convert.ToSingle throws on a blank or non-numeric cell. The
-                                // catch then ends the whole import, after the item list has
-                                // already been cleared.
+                                // catch then ends the whole import and puts the earlier items back.
                                 float loadValue = Convert.ToSingle(row[4]);
                                 float Psi0 = Convert.ToSingle(row[5]);
                                 float Psi1 = Convert.ToSingle(row[6]);
@@ -1568,6 +1569,15 @@ namespace IDEcontrols.Load
                     }
                     catch (Exception er)
                     {
+                        _loadTemplate.LoadtemplateItemList.Clear();
+                        _sortedElementSource.Clear();
+                        foreach (var it in oldItems)
+                        {
+                            _loadTemplate.LoadtemplateItemList.Add(it.Key, it.Value);
+                            Add_GridLoadTemplateItem_In_SortedElementSource(it.Value);
+                        }
+                        RefreshBinding();
+
                         // As in export, every failure is reported as a file-in-use error, and the
                         // details go only to the log.
                         string error = "Error! The file is in use by another process";

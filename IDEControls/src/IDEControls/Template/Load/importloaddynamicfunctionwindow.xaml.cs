@@ -149,8 +149,8 @@ namespace IDEcontrols.Template.Load
 
 
         /// <summary>
-        /// Reads the whole file into the function, then closes the window. Any exception is only
-        /// logged, and the window stays open with whatever rows were already written.
+        /// Reads the whole file into the function, then closes the window. Any exception is logged
+        /// and shown, and the window stays open with whatever rows were already written.
         /// </summary>
         private void ButtonImport_Click(object sender, RoutedEventArgs e)
         {
@@ -162,12 +162,6 @@ namespace IDEcontrols.Template.Load
 
                     float DeltaTime = UnitsControlTimeStepSize.Value;
                     float actualTime = 0F;                                               // tempo
-
-                    // When existing data is kept, the first file rows overwrite existing items by
-                    // position, and any further rows are appended.
-                    if (CheckBoxDelete.IsChecked.Value) _loadDynamicFunction.Values.Clear();    // clears the data
-                    int indCountExtDataArray = _loadDynamicFunction.Values.Count;                // index for update data
-                    bool UpdateData          = (indCountExtDataArray > 0);                       // true if it is necessary to update, false is all data and added
 
 
                     // Combo index is cast straight to the enum, so the item order in the XAML
@@ -185,10 +179,15 @@ namespace IDEcontrols.Template.Load
            
                     using (var file = new StreamReader(_filename))
                     {
-                        // Only the first character of the separator box is used; an empty box
-                        // makes Convert.ToChar throw, and the import is only logged.
+                        // The separator box must hold exactly one character, or Convert.ToChar
+                        // throws and the import stops before the function is changed.
                         char separator = Convert.ToChar(TextBoxColSeparator.Text);
 
+                        // When existing data is kept, the first file rows overwrite existing items by
+                        // position, and any further rows are appended.
+                        if (CheckBoxDelete.IsChecked.Value) _loadDynamicFunction.Values.Clear();    // clears the data
+                        int indCountExtDataArray = _loadDynamicFunction.Values.Count;                // index for update data
+                        bool UpdateData          = (indCountExtDataArray > 0);                       // true if it is necessary to update, false is all data and added
      
                         string lineText;
                         int ind = 0;
@@ -303,6 +302,7 @@ namespace IDEcontrols.Template.Load
             catch (Exception exception)
             {
                 Logger.Log(exception, DebugLevel.Error);
+                MessageBoxWindow.Show("Error: " + exception.Message, UtilityLibrary.Software.NameHiStrA, MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
             }
         }
 
