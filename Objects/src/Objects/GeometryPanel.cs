@@ -777,11 +777,11 @@ namespace Objects
                     break;
             }
 
-            // Only node 1 with an alignment other than Custom takes -DeltaEx1. Every other case
-            // takes DeltaEx2, including node 1 with Custom alignment.
+            // Node 1 with an alignment other than Custom takes -DeltaEx1, and node 2 takes DeltaEx2.
+            // Node 1 with Custom alignment keeps the dx passed in, which is the user's offset.
             if (Align != HorizzontalAlignmentEnum.User && IsNodo1)
                 dx = -DeltaEx1; // restituisco lo spostamento sul nodo1 in caso di allineamento interno / esterno                            
-            else
+            else if (!IsNodo1)
                 dx = DeltaEx2;// restituisco lo spostamento sul nodo2 in caso di allineamento interno / esterno
         }
 

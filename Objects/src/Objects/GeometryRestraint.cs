@@ -154,8 +154,8 @@ namespace Objects
 		}
 
         /// <summary>
-        /// Writes the K value for behaviour m at index i and marks the geometry modified. Because m
-        /// is passed by ref, the behaviour field itself can change here.
+        /// Writes the K value for behaviour m at index i and marks the geometry modified. An elastic
+        /// direction stays elastic, with K at 0 until its stiffness is typed.
         /// </summary>
         void SetRestraintK(int i, ref MechanicalBehaviourTypeEnum m)
         {
@@ -170,7 +170,6 @@ namespace Objects
                     K[i] = 0.0;
                     break;
                 case MechanicalBehaviourTypeEnum.Elastic:
-                    m = MechanicalBehaviourTypeEnum.Fixed;
                     K[i] = 0.0;
                     break;
             }

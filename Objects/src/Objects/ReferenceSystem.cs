@@ -160,9 +160,10 @@ namespace Objects
         public void RotateX(float alfa)
         {
             // The angle is negated before the matrix is built. The files' own comments call the
-            // frame rotation anti-clockwise, so the sign sets the direction. Only e2 and e3 are
-            // rotated, and e1 is left unchanged even when it has Y or Z components.
+            // frame rotation anti-clockwise, so the sign sets the direction. All three axes are
+            // rotated, so the frame stays orthogonal whatever way it points.
             var rotation = Matrix.CreateRotationX(-alfa * 0.017453292f);
+            _e1 = Operations.MatrixPerVector3(rotation, _e1);
             _e2 = Operations.MatrixPerVector3(rotation, _e2);
             _e3 = Operations.MatrixPerVector3(rotation, _e3);
         }
@@ -173,10 +174,10 @@ namespace Objects
         /// <param name="alfa">rotation angle in degrees</param>
         public void RotateY(float alfa)
         {
-            // As in RotateX, only the two axes other than the one named are turned. e2 is left as
-            // it is.
+            // As in RotateX, all three axes are turned.
             var rotation = Matrix.CreateRotationY(-alfa * 0.017453292f);
             _e1 = Operations.MatrixPerVector3(rotation, _e1);
+            _e2 = Operations.MatrixPerVector3(rotation, _e2);
             _e3 = Operations.MatrixPerVector3(rotation, _e3);
         }
 

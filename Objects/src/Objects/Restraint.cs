@@ -484,8 +484,7 @@ namespace Objects {
         /// <summary>
         /// Maps a direction's behaviour onto the encoding the solver reads from K: -1 means fixed,
         /// 0 means free, and a positive value is an elastic stiffness. For ELASTIC, K is left as it
-        /// is and the behaviour passed by reference is rewritten to COMPLETELY_FIXED, so after this
-        /// call the field reads COMPLETELY_FIXED.
+        /// is, to hold the stiffness entered through K1..Kr3, and the behaviour stays ELASTIC.
         /// </summary>
         private void SetRestraintK(int i, ref MechanicalBehaviourTypeEnum m, bool setElasticZeroStiffness = true) {
             switch (m) {
@@ -495,8 +494,7 @@ namespace Objects {
                 case MechanicalBehaviourTypeEnum.Free:
                     K[i] = 0; //gdl libero
                     break;
-                case MechanicalBehaviourTypeEnum.Elastic:
-                    m = MechanicalBehaviourTypeEnum.Fixed; //devo settare un valore nonnullo di stiffness
+                case MechanicalBehaviourTypeEnum.Elastic: //devo settare un valore nonnullo di stiffness
                     break;
                 default:
                     break;

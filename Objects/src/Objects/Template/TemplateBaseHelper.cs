@@ -181,14 +181,14 @@ namespace Objects.Template
         }
 
         /// <summary>
-        /// Returns the stored name unless the purpose is one of the three material kinds, where the
-        /// name comes from the material object held in Tag.
+        /// Returns the stored name unless the purpose is one of the three material kinds and Tag
+        /// holds that material, where the name comes from the material object.
         /// </summary>
         public string NameBradevia()
         {
             string output = this._name;
-            // For these purposes Tag must hold a material of the matching class; otherwise the
-            // "as" cast gives null and reading NameBradevia throws.
+            // For these purposes the name is read from Tag when it holds a material of the matching
+            // class; otherwise the stored name is kept.
             switch (this._purposeType)
             {
                 case PurposeTypeEnum.Shell:
@@ -207,15 +207,15 @@ namespace Objects.Template
                     break;
 
                 case PurposeTypeEnum.ElasticMaterial:
-                    output = (this.Tag as Objects.Material.ElasticIsotropicMaterial).NameBradevia;
+                    if (this.Tag is Objects.Material.ElasticIsotropicMaterial elastic) output = elastic.NameBradevia;
                     break;
 
                 case PurposeTypeEnum.SteelMaterial:
-                    output = (this.Tag as Objects.Material.SteelMaterial).NameBradevia;
+                    if (this.Tag is Objects.Material.SteelMaterial steel) output = steel.NameBradevia;
                     break;
 
                 case PurposeTypeEnum.ConcreteMaterial:
-                    output = (this.Tag as Objects.Material.ConcreteMaterial).NameBradevia;
+                    if (this.Tag is Objects.Material.ConcreteMaterial concrete) output = concrete.NameBradevia;
                     break;
 
                 default:
