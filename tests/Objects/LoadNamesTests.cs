@@ -61,8 +61,8 @@ namespace Histra.Tests.LoadNames
             var an = new Analysis { Key = 1, Name = "static", AnalysisTypeEnum = TypeAnalysisEnum.StaticLinear, LoadCombinationKey = 1 };
             an.States.Add(1, new AnalysisState { Key = 1, Combination = 1 });
             c.Analyses.Add(1, an);
-            // It returns false after generating the loads (true only when the combination is
-            // missing), so only the element loads are checked.
+            // It returns false after generating the loads (true when the combination is
+            // missing or an error stops it), so only the element loads are checked.
             ModelLoadOperations.GenerateLoadsForceAnalysis(c, an, 1, null, false);
         }
 

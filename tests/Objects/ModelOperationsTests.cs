@@ -8,8 +8,10 @@ using System.Threading;
 using EventLoggerAndDebug;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
+using ModelLibrary.Wizard.Bridge;
 using ModelManagement;
 using ModelManagement.GeometryElementsOperations;
+using ModelManagement.Load;
 using ModelManagement.Material;
 using Objects;
 using Objects.Loads;
@@ -21,7 +23,8 @@ namespace Histra.Tests.ModelJobs
 {
     /// <summary>
     /// ModelManagement's operations on small inputs: the bridge's vehicle loads, the Abaqus
-    /// instance placement and the concrete export rows. They share the model singleton.
+    /// instance placement, the concrete export rows and the analysis loads. They share the model
+    /// singleton.
     /// </summary>
     [Collection("Model")]
     public class ModelOperationsTests
@@ -113,6 +116,62 @@ namespace Histra.Tests.ModelJobs
             Assert.Equal("GammaS", headers.Last());
             m.ConstitutiveLaw = ConstitutiveLawConcreteEnum.BradeviaCon1;
             Assert.Equal(25f, (float)ConcreteMaterialOperations.GetExcelCon1InputValues(null, m)[2], 3);
+        }
+
+        [Fact]
+        public void EachVehicleOnTheDeckKeepsItsOwnForce()
+        {
+            Collections c = new Model(WizardEnum.RoadBridge).Collections;
+            foreach (var f in typeof(LayerSetting).GetFields())
+                c.Layers.Insert(new global::Objects.Object.Layer((string)f.GetValue(null), Color.Black));
+            c.Templates.Add(17, new MasonryMaterial { Name = "Abutment" });
+            c.LoadConditions.Add(1, new LoadCondition { Id = 1, Name = "G1" });
+            Model.wizardBridge.Init(c.Templates, WizardEnum.RoadBridge);
+            var bridge = new Bridge();
+            bridge.InitFromWizard();
+            c.Bridges.Insert(bridge);
+            ModelMesher.UpdateComputationalModel(c);
+
+            // two vehicles of one item each, 10 and 20, on one lane at x = 600 and x = 800 of the span
+            var schema = new Schema { Key = 30, Name = "Two", PurposeType = PurposeTypeEnum.Schema };
+            var templates = new SortedList<int, LoadTemplate>();
+            for (int i = 0; i < 2; i++)
+            {
+                var v = new LoadTemplate { Key = 31 + i, Name = "V" + i, PurposeType = PurposeTypeEnum.VehicleLoad };
+                v.LoadtemplateItemList.Add(1, new LoadTemplateItem { Key = 1, IdLoadTemplate = v.Key, IdLoadCondition = 1, LoadValue = 10 * (i + 1) });
+                c.Templates.Add(v.Key, v);
+                templates.Add(v.Key, v);
+                schema.Paths.Add(i + 1, new VehiclePath { Key = i + 1, Corsia = 1, Vehicle = v.Key });
+                schema.Positions.Add(i + 1, new VehiclePosition { Key = i + 1, Position = 1, Corsia = i, Abscissa = 600 + 200 * i });
+            }
+            c.Templates.Add(30, schema);
+            var combo = new LoadCombination("C1", "", LimitStateEnum.Custom) { Key = 1 };
+            combo.Coefficient = new DataTable();
+            combo.Coefficient.Columns.Add("Schema", typeof(string));
+            combo.Coefficient.Columns.Add("Position", typeof(int));
+            combo.Coefficient.Columns.Add("G1", typeof(object));
+            combo.Coefficient.Rows.Add("Two", 1, new CombinationCoefficientData(TypeDataEnum.Number, 1));
+            c.LoadCombinations.Add(1, combo);
+
+            var loads = Quad.ComputePointLoadVehicle(new global::Objects.Analyses.Analysis(), 1, 1, -Vector3.UnitZ, true, c.LoadCombinations, c.LoadConditions, templates, null);
+            Assert.Equal(new[] { -10f, -20f }, loads.Cast<StaticLoad>().Select(l => l.F[0].Z));
+        }
+
+        [Fact]
+        public void LoadGenerationStoppedByAnErrorSaysSo()
+        {
+            Model model = Histra.Tests.SolverRuntime.SolverModels.Cantilever(out _);
+            Collections c = model.Collections;
+            // the tip load's item is put in a condition added after the combination, which has no column for it
+            c.LoadConditions.Add(3, new LoadCondition { Id = 3, Name = "W" });
+            ((LoadTemplate)c.Templates[4]).LoadtemplateItemList[1].IdLoadCondition = 3;
+            var an = Histra.Tests.SolverRuntime.SolverModels.Queue(model, TypeAnalysisEnum.StaticLinear);
+            var log = new List<string>();
+            ModelLoadOperations.LogAnalysisEventHandler h = log.Add;
+            ModelLoadOperations.LogAnalysisEvent += h;
+            try { Assert.True(ModelLoadOperations.GenerateLoadsForceAnalysis(c, an, 1, null, false)); }
+            finally { ModelLoadOperations.LogAnalysisEvent -= h; }
+            Assert.Contains(log, m => m.StartsWith("Error"));
         }
     }
 }

@@ -345,6 +345,27 @@ namespace Histra.Tests.ReportLibrary2
         }
 
         [Fact]
+        public void BridgeWithNeitherBackfillNorElevations_GetsTheBallastOfItsDefinition()
+        {
+            NewDir();
+            var model = new Model(WizardEnum.RoadBridge);
+            model.Collections.CheckSpectralResponseDefinition();
+            var wizard = Model.wizardBridge;
+            wizard.Init(model.Collections.Templates, WizardEnum.RoadBridge);
+            // the wizard data ends at the right abutment, with no backfill or elevations after it
+            wizard.DataList.RemoveAt(wizard.DataList.Count - 1);
+            // The manager's dictionary, as its constructor makes it for a bridge.
+            var manager = Manager();
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(global::ReportLibrary2.ReportManager).GetField("_model", flags).SetValue(manager, model);
+            typeof(global::ReportLibrary2.ReportManager).GetField("wizard", flags).SetValue(manager, wizard);
+            typeof(global::ReportLibrary2.ReportManager).GetField("_definition", flags).SetValue(manager, wizard.GetBridgeDefinition());
+            var dict = (Dictionary<string, object>)typeof(global::ReportLibrary2.ReportManager).GetMethod("GetDictionary", flags).Invoke(manager, null);
+            Assert.Equal(global::UtilityLibrary.Units.UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_cm_s_deg)
+                         .ConvertFromBase(wizard.GetBridgeDefinition().ThicknessBallast, DimensionalFigureEnum.Len).ToString(), dict["thmass"]);
+        }
+
+        [Fact]
         public void AcademyPdf_CarriesTheWatermarkOnEveryPage()
         {
             string dir = NewDir();

@@ -25,6 +25,15 @@ namespace Histra.Tests.UtilityLibrary
         }
 
         [Fact]
+        public void UnitSet_ValueTakenToBaseIsLabelledWithTheBaseUnit()
+        {
+            UnitSet set = UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_m_s_deg);
+            // 2.5 m is 250 cm, 10000 kN/m² is 1 kN/cm²
+            Assert.Equal("250 cm", set.ConvertToBaseToString(2.5f, DimensionalFigureEnum.Len, true, 0));
+            Assert.Equal("1 kN/cm²", set.ConvertToBaseToString(10000f, DimensionalFigureEnum.Tension, true, 0));
+        }
+
+        [Fact]
         public void Interpola_IsLinearBetweenTablePoints()
         {
             Assert.Equal(25f, Operations.Interpola(new[] { 0f, 1f, 2f }, new[] { 0f, 10f, 40f }, 1.5f), 4);

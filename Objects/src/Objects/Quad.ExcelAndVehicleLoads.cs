@@ -357,8 +357,8 @@ namespace Objects
             float? tt;
 
            
-            // A single array is reused for every vehicle, which is why the reference passed to
-            // each load matters.
+            // A single array is reused for every vehicle, so each load is given its own copy of
+            // the value.
             Microsoft.Xna.Framework.Vector3[] values = new Microsoft.Xna.Framework.Vector3[1];
             
 
@@ -434,11 +434,10 @@ namespace Objects
                         // The nodal force is changed in place through ref before the load is
                         // built.
                         CommonObjectManagement.LoadTemplateManager.ComputeMassNodalForce(ref values[0], an, lc);
-                        // The same one-element array is passed to every load built in the loop and
-                        // is overwritten on the next hit, so each load keeps a reference to it and
-                        // not a snapshot. Every load would then show the last value written.
+                        // StaticLoad keeps the array it is given, and values is overwritten on the
+                        // next hit, so each load gets a snapshot of it.
                         returnValue.Add(new StaticLoad(LoadDistributionEnum.Point,
-                              ElementTypeEnum.Quad, q.Key, values, null, p0_dyn));
+                              ElementTypeEnum.Quad, q.Key, new Microsoft.Xna.Framework.Vector3[] { values[0] }, null, p0_dyn));
                     }
                 }
                 index++;

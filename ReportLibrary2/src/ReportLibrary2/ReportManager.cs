@@ -195,9 +195,9 @@ namespace ReportLibrary2
 			// report.
 			dict.Add("catconv", _definition.VehicleLoads != null ? _definition.VehicleLoads[_definition.VehicleLoad].ToString() : "Not Defined!");
 			dict.Add("velocity", UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_km_h_dec).ConvertFromBase(_definition.Velocity, DimensionalFigureEnum.Velocity).ToString());
-			// The ballast thickness comes from the bridge definition when a backfill exists,
-			// otherwise from the highest layer 3 level of the elevations.
-			dict.Add("thmass", backFill != null
+			// The ballast thickness comes from the bridge definition when a backfill exists or no
+			// elevations are defined, otherwise from the highest layer 3 level of the elevations.
+			dict.Add("thmass", backFill != null || elevations == null
 				? UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_cm_s_deg).ConvertFromBase(_definition.ThicknessBallast, DimensionalFigureEnum.Len).ToString()
 				: UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.N_cm_s_deg).ConvertFromBase(elevations.getMaxH3(), DimensionalFigureEnum.Len).ToString());
 			return dict;

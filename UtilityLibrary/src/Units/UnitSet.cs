@@ -196,7 +196,7 @@ namespace UtilityLibrary.Units
         }
         public string ConvertToBaseToString(float val, UtilityLibrary.Tipi.DimensionalFigureEnum Dimensional, bool HasDimensionString = true, int MaxDecimal = 2, string format = "F")
         {
-            return ArrotondaValore(ConvertToBase(val, Dimensional), Dimensional, MaxDecimal, HasDimensionString, format);
+            return UnitsManagement.GetUnitSetByUnitSetEnum(UnitSetEnum.kN_cm_s_deg).ArrotondaValore(ConvertToBase(val, Dimensional), Dimensional, MaxDecimal, HasDimensionString, format);
         }
         public string ConvertFromBaseToString(float val, UtilityLibrary.Tipi.DimensionalFigureEnum Dimensional, bool HasDimensionString = true,int MaxDecimal=2,string format="F")
         {
@@ -204,8 +204,8 @@ namespace UtilityLibrary.Units
         }
         private string ArrotondaValore(float val, UtilityLibrary.Tipi.DimensionalFigureEnum Dimensional, int MaxDecimal, bool HasDimensionString,string format= "F")
         {
-            // The symbol always uses this set's units, even for a value that ConvertToBaseToString
-            // has already taken to base.
+            // The symbol uses the units of the set it is called on: ConvertToBaseToString calls it
+            // on the base set (kN, cm, s, deg), as its value is in base units.
             String str=UtilityLibrary.Matematics.Operations.ArrotondaNumero(val, MaxDecimal,format);
             if (HasDimensionString)
             {

@@ -626,8 +626,8 @@ namespace ModelManagement.Load
         /// Rebuilds the load vectors of all element types for one analysis and combination state
         /// (subKey). Every element's P is cleared before loads are added again, so repeated calls
         /// do not accumulate. The sum of all applied forces is collected in Fo and stored as
-        /// AnSt.Fo. Every path returns false, and any exception aborts the remaining sections
-        /// silently.
+        /// AnSt.Fo. It returns false when the loads are generated, and true when the combination
+        /// is missing or an exception aborts the remaining sections, which is logged.
         /// </summary>
         public static bool GenerateLoadsForceAnalysis(Collections Collections, Analysis an, int subKey, float? Xdyn, bool plotLoads)
         {
@@ -1952,8 +1952,10 @@ namespace ModelManagement.Load
                     LogAnalysisEvent_RaiseEvent("Warning Fo = 0! Check the load combination '" + Collections.LoadCombinations[an.LoadCombinationKey].Name + "' and the direction of the analysis");
                 }
             }
-            catch (Exception)
+            catch (Exception err)
             {
+                LogAnalysisEvent_RaiseEvent("Error in GenerateLoadsForAnalysis, the loads are not complete: " + err.Message);
+                return true;
             }
             return false;
         }
