@@ -278,11 +278,11 @@ namespace Objects.Material
             case ConstitutiveLawConcreteEnum.Concrete04:
                 if (_IsMander)
                 {
-                    // Converts fc1 to psi by multiplying by 1450.377, so fc1 is expected in MPa.
-                    // For example 30 MPa becomes about 43511 psi.
+                    // Converts fc1 to psi by multiplying by 1450.377, so fc1 is expected in kN/cm2,
+                    // the model's stress unit. For example 3 kN/cm2 (30 MPa) becomes about 4351 psi.
                     double Ec = _fc1 * 1450.377;
-                    // Modulus is 57000*sqrt(psi), converted back to MPa. For 30 MPa:
-                    // 57000*208.6/1450.377 gives about 8198. Ec1 is left unchanged when IsMander
+                    // Modulus is 57000*sqrt(psi), converted back to kN/cm2. For 3 kN/cm2:
+                    // 57000*65.96/1450.377 gives about 2592. Ec1 is left unchanged when IsMander
                     // is false.
                     _Ec1 = 57000f * (Single)Math.Sqrt(Ec) / 1450.377f;
                 }

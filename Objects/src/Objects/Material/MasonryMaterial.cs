@@ -766,6 +766,13 @@ namespace Objects.Material
                 Coeff_E = Coeff_E * NucleoValue;
                 Coeff_G = Coeff_G * NucleoValue;
             }
+            if (Ristilatura && RistilaturaValue > 0)
+            {
+                Coeff_Fm = Coeff_Fm * RistilaturaValue;
+                Coeff_Tau = Coeff_Tau * RistilaturaValue;
+                Coeff_E = Coeff_E * RistilaturaValue;
+                Coeff_G = Coeff_G * RistilaturaValue;
+            }
 
             // A cap of 0 means no limit for that typology.
             if (_maxCoefficient != 0)

@@ -89,7 +89,7 @@ namespace Objects.Section
         {
         }
 
-        [SavedToDb("dbo.RectangularSectionTemplate")]
+        [SavedToDb("dbo.DoubleTSectionTemplate")]
         [Serialize()]
         public Int32 ReinforcementMaterialKey { get => _reinforcementMaterialKey; set => _reinforcementMaterialKey = value; }
 

@@ -200,9 +200,12 @@ namespace Objects.Section
             else if (idx < NfibreCore + NfibreCover)
             {
                 // Cover layout: Ny bottom strips, Ny top strips, Nz on the +y side, Nz on the -y
-                // side, then 4 corners. The ranges assume every cover region was created, that is,
-                // all cover thicknesses are nonzero.
+                // side, then 4 corners. A region of zero thickness was not created, so its range
+                // is skipped; with no side cover the indices end before the side strips.
                 idxi = idx - NfibreCore;
+                if (_Cinf <= 0) idxi = idxi + _Ny;
+                if (_Csup <= 0 && idxi >= _Ny) idxi = idxi + _Ny;
+                if (_Cinf <= 0 && idxi >= 2 * _Ny + 2 * _Nz) idxi = idxi + 2;
                 if (idxi < _Ny)
                 {
                     double dy = (_Base - 2 * _Clat) / _Ny;
@@ -493,9 +496,9 @@ namespace Objects.Section
             else
             {
                 NfibreCore = sec_temp.Ny * sec_temp.Nz;
-                // The 4 corner fibres are always counted. The cover loops below skip any region
-                // whose area is zero, so fewer fibres may be created than counted.
-                NfibreCover = 4 /*Agli spigoli*/;
+                // The cover loops below skip any region whose area is zero, so each count here
+                // includes only the regions they create: a corner pair needs both its covers.
+                NfibreCover = (sec_temp.Cinf * sec_temp.Clat > 0 ? 2 : 0) + (sec_temp.Csup * sec_temp.Clat > 0 ? 2 : 0) /*Agli spigoli*/;
                 if (sec_temp.Cinf > 0)
                 {
                     NfibreCover = NfibreCover + sec_temp.Ny;

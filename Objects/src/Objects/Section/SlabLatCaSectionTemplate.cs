@@ -100,7 +100,7 @@ namespace Objects.Section
         /// <summary>
         /// peso da assegnare alla sezione
         /// </summary>
-        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.Len), Serialize("Pignatte", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
+        [SavedToDb("dbo.SlabLatCaSectionTemplate"), UtilityLibrary.Tipi.Dimension(UtilityLibrary.Tipi.DimensionalFigureEnum.ForcePerSurface), Serialize("Pignatte", standardValue: null, isToSerialize: true, maxLenght: int.MaxValue, isDynamic: false, orderProgressive: 0, isNullable: false, observableCollection: false, resetDerivedProperty: false)]
         public float LaCe_pignatte
         {
             get { return _LaCe_pignatte; }
