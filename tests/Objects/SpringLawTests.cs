@@ -87,5 +87,36 @@ namespace Histra.Tests.TheModel
             Assert.Equal(0, s.GetForce(), 6);
             Assert.Equal(0, s.GetTangent());
         }
+
+        [Fact]
+        public void AHystereticLawWithTooSmallAnUltimateDisplacement_BreaksJustPastYield()
+        {
+            // K 1000, Fy 10 / -10: yield at 0.01, but Ur 0.005 in tension lies before it and is
+            // raised to 0.01, so the force drops from 10 to zero between 0.01 and 0.0101.
+            new global::ModelLibrary.Model(global::UtilityLibrary.Tipi.WizardEnum.Empty);   // the spring reads the current model
+            var s = new SpringHysteretic(1000, 100, 100, 10, -10, 0.005, -0.05, 0, 0, 0, 0);
+            s.setTrialStrain(0.01005);
+            Assert.Equal(5, s.GetForce(), 6);
+        }
+
+        [Fact]
+        public void AMasonryWithoutShearFriction_GetsAHystereticShearSpring()
+        {
+            // A Coulomb domain with zero friction takes the hysteretic shear law.
+            var m = new global::Objects.Material.MasonryMaterial { CriterioSnervamento = global::UtilityLibrary.Tipi.ShearYieldingDomainEnum.Coulomb,
+                FrictionRatioShear = 0, Gd = 100, AlfaShearUser = 0.5f, fvk0d = 0.1f, FmHor = 2, DuctilityShear = 0.03f };
+            Spring s = null;
+            m.SetShearFiberSection(1, 1, ref s);
+            Assert.IsType<SpringHysteretic>(s);
+        }
+
+        [Fact]
+        public void ASteel02SpringSavedAndReloaded_KeepsItsHardeningRatioAndInitialStress()
+        {
+            var s = new SpringSteel02(400, 200000, 0.01, 20, 0.925, 0.15, 0, 1, 0, 1, 50);
+            var db = global::Objects.GeneratedObjects.Springs.SpringDBclass.GetSpringDBclassFromSpring(s);
+            var r = Assert.IsType<SpringSteel02>(global::Objects.GeneratedObjects.Springs.SpringDBclass.GetSpringFromSpringDBclass(db));
+            Assert.Equal((0.01, 50.0), (r.b, r.sigini));
+        }
     }
 }

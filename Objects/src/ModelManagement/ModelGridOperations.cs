@@ -123,9 +123,9 @@ namespace ModelManagement
             _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.Y);
             // IsBottomPlane is true here, so the top is searched above the bottom plane just set
             // for this axis rather than above a previous top.
-            _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, true);
+            _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, true, true);
             _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateLowest(Collections, DirectionEnum.X);
-            _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, true);
+            _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, true, true);
         }
 
         /// <summary>

@@ -743,7 +743,6 @@ namespace Objects
 
 			_tensileCurveType = HystereticTensileCurveTypeEnum.LinearHardening;
 			_compressiveCurveType = HystereticCompressiveCurveTypeEnum.LinearHardening;
-			initialize();
 			// The ultimate displacement is kept no closer to the origin than the yield
 			// displacement. Compression values are negative, hence the reversed test.
 			if (Ur[0] < Fy[0] / K)
@@ -754,6 +753,7 @@ namespace Objects
 			{
 				Ur[1] = Fy[1] / K;
 			}
+			initialize();
 		}
 
 		public SpringHysteretic(double m1p, double r1p, double m2p, double r2p, double m3p, double r3p,

@@ -189,8 +189,7 @@ namespace Objects.ConstitutiveLaw
                     _eps_u_t = (DuttTr * _fy_t) / E;
                 }
             }
-            // The reported spring type here is GeotechSpring, the same value the soil law uses.
-            Type = SpringTypeEnum.GeotechSpring;
+            Type = SpringTypeEnum.Hysteretic;
             Alfa_r[0] = alfa_r_t;
             Alfa_r[1] = alfa_r_c;
             Alfa_u[0] = alfa_u_t;

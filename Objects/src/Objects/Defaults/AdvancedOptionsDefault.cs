@@ -246,11 +246,8 @@ namespace Objects.Defaults
             set { _solver = value; }
         }
 
-        /// <summary>
-        /// Its DefaultVal is a SolverEnum value though the property is MethodSVSenum.
-        /// </summary>
         [SavedToDb("dbo.AdvancedOptionsDefault")]
-        [DefaultVal(SolverEnum.BandStatic)]
+        [DefaultVal(MethodSVSenum.MethodA)]
         [Serialize]
         public MethodSVSenum MethodSVS
         {

@@ -518,7 +518,7 @@ namespace Objects.GeneratedObjects.Springs
                         mySpring = new SpringSteel01() { fy = sp.Fy[0], b = sp._Mu, a1 = sp.AlfaU[0], a2 = sp.AlfaU[1], a3 = sp.AlfaR[0], a4 = sp.AlfaR[1] };
                         break;
                     case SpringTypeEnum.Steel02:
-                        mySpring = new SpringSteel02() { Fy = sp.Fy[0], b = sp._Mu, R0 = sp._Pinch[0], cR1 = sp._h[0], cR2 = sp._h[1], a1 = sp.AlfaU[0], a2 = sp.AlfaU[1], a3 = sp.AlfaR[0], a4 = sp.AlfaR[1], sigini = sp._Mu};
+                        mySpring = new SpringSteel02() { Fy = sp.Fy[0], b = sp._Mu, R0 = sp._Pinch[0], cR1 = sp._h[0], cR2 = sp._h[1], a1 = sp.AlfaU[0], a2 = sp.AlfaU[1], a3 = sp.AlfaR[0], a4 = sp.AlfaR[1], sigini = sp.Fy[1]};
                         break;
                     case SpringTypeEnum.ElastoPlasticTakeda:
                         SpringElastoPlasticTakeda ss2 = new SpringElastoPlasticTakeda();
@@ -959,7 +959,7 @@ namespace Objects.GeneratedObjects.Springs
                         myspdb.AlfaU[1] = ss14.a2;
                         myspdb.AlfaR[0] = ss14.a3;
                         myspdb.AlfaR[1] = ss14.a4;
-                        myspdb.Mu = ss14.sigini;
+                        myspdb.Fy[1] = ss14.sigini;
 
                         break;
                 }

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using EventLoggerAndDebug;
+using ModelManagement;
+using Objects;
+using UtilityLibrary;
+using UtilityLibrary.Tipi;
+using Xunit;
+
+namespace Histra.Tests.TheModel
+{
+    /// <summary>The grid levels and the defaults are static: these tests run in the model's collection.</summary>
+    [Collection("Model")]
+    public class GridAndOptionsTests
+    {
+        [Fact]
+        public void ANewModelsDefaultBox_StartsWithABandOneStoreyHighOnEveryAxis()
+        {
+            // The default box: X and Y levels at 0 and 400, Z levels at 0 and 300.
+            var c = new global::ModelLibrary.Model(WizardEnum.Empty).Collections;
+            c.GridCoordinates.Collection.Clear();
+            ModelGridOperations.Init(c);
+            Assert.Equal(300, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, false).Coordinate);
+            Assert.Equal(400, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Y, false).Coordinate);
+            Assert.Equal(400, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.X, false).Coordinate);
+        }
+
+        [Fact]
+        public void AStoredOptionsTableWithoutTheSvsMethod_LoadsItsDefaultMethod()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "histra_options_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Logger.CreateInstance(Path.Combine(dir, "log.txt"));
+            Logger.ShowMessage = false;
+            var before = new global::Objects.Defaults.AdvancedOptionsDefault();
+            before.SetFromDefault();
+            try
+            {
+                // A table saved before the SVS method was stored: the method takes its default.
+                File.WriteAllText(Path.Combine(dir, "dbo.AdvancedOptionsDefault.csv"),
+                    "InterfaceNrow;ToleranceNode;TolerancePlane\n3;0.01;0.01\n");
+                DefaultValues.methodSVS = MethodSVSenum.MethodB;
+                new DBManagement.dbSQLServerModelManager().GetAdvancedOptionsDefault(dir);
+                Assert.Equal(MethodSVSenum.MethodA, DefaultValues.methodSVS);
+            }
+            finally
+            {
+                before.SetToDefault();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+    }
+}
