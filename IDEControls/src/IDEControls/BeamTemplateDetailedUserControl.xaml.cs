@@ -343,8 +343,10 @@ namespace IDEcontrols
         private void UpdateBeamColumnTemplateItemList()
         {
             // This guard keeps the combo and spacing handlers from regenerating items while Init
-            // fills the controls.
+            // fills the controls. With no default section selected there is nothing to build the
+            // items from, so they are kept until a section is chosen.
             if (_suspendEvents) return;
+            if (ComboBoxSectionDefault.SelectedItem == null) return;
 
             KeyValuePair<int, BeamColumnTemplateItem> firstElem = _beamTemplate.ItemList.FirstOrDefault();
 
@@ -382,8 +384,7 @@ namespace IDEcontrols
 
             // generate new items
             ComboBoxItem selectItem = (ComboBoxItem)ComboBoxSectionDefault.SelectedItem;
-            // A combo selection is required here. With no item selected, selectItem is null and
-            // reading Tag throws.
+            // A combo selection is present here, as checked at the start.
             TemplateBase defaultSection = (TemplateBase)selectItem.Tag;
 
             for (int i = 1; i <= _beamTemplate.Nsegments; i++)

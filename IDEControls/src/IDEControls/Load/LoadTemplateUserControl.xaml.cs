@@ -1301,6 +1301,11 @@ namespace IDEcontrols.Load
                         {
                             row.Add("Value [kN/m³]");
                         }
+                        else
+                        {
+                            // Import always reads the value from the fifth column.
+                            row.Add("Value");
+                        }
 
                         row.Add("Psi0");
                         row.Add("Psi1");
@@ -1359,6 +1364,12 @@ namespace IDEcontrols.Load
                                 // example, a stored 0.000025 is written as 25 under the kN/m³
                                 // header.
                                 row.Add(item.LoadValue * 1000000);
+                            }
+                            else
+                            {
+                                // Other purposes, such as vault loads, are not scaled in either
+                                // direction.
+                                row.Add(item.LoadValue);
                             }
 
                             // A negative psi means "not set". It is exported as 1.0, so on

@@ -984,7 +984,7 @@ namespace IDEcontrols.Material
             {
 
                 isvalidate &= unitsControlEhor.IsValidated;
-                if (!_masonry.ortpf)
+                if (_masonry.ortpf)
                 {
                     isvalidate &= unitsControlEver.IsValidated;
                 }
@@ -1514,10 +1514,10 @@ namespace IDEcontrols.Material
                 }
             }
 
-            if ((((_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastic) ||
+            if (((_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastic) ||
                 (_masonry.TensileCurveTypeVertical == HystereticTensileCurveTypeEnum.Elastoplastic)) &&
-                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastic) ||
-                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastoplastic)
+                (_masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastic ||
+                _masonry.TensileCurveType == HystereticTensileCurveTypeEnum.Elastoplastic))
             {
                 labelGt.Visibility = Visibility.Collapsed;
                 unitsControlGt.Visibility = Visibility.Collapsed;
@@ -1634,10 +1634,10 @@ namespace IDEcontrols.Material
                 }
             }
 
-            if ((((_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastic) ||
+            if (((_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastic) ||
                 (_masonry.CompressiveCurveTypeVertical == HystereticCompressiveCurveTypeEnum.Elastoplastic)) &&
-                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastic) ||
-                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastoplastic)
+                (_masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastic ||
+                _masonry.CompressiveCurveType == HystereticCompressiveCurveTypeEnum.Elastoplastic))
             {
                 labelGc.Visibility = Visibility.Collapsed;
                 unitsControlGc.Visibility = Visibility.Collapsed;

@@ -1464,11 +1464,10 @@ namespace IDEcontrols.PropertyControl
             {
                 PropertyDescriptor pd = (PropertyDescriptor)textbox.Tag;
                 int key;
-                // Text that parses as an integer is written as Int32, except for the Name
-                // property, which always stays a string. This way a name such as "12" is not
-                // converted. Any other string property that receives numeric text is also sent as
-                // Int32.
-                if (((pd.Name != "Name") && (Int32.TryParse(textbox.Text, out key))))
+                // Text that parses as an integer is written as Int32 only to a property that is
+                // not a string. A string property, such as Name, always stays a string, so a
+                // value such as "12" is not converted.
+                if (((pd.PropertyType != typeof(string)) && (Int32.TryParse(textbox.Text, out key))))
                     PropertySetValue<Int32>(pd, key);
                 else
                     PropertySetValue<string>(pd, textbox.Text);
