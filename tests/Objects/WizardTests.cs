@@ -20,6 +20,22 @@ namespace Histra.Tests.TheModel
             Assert.Equal(0f, y);
         }
 
+        [Fact]
+        public void StraightCutwaterThicknessGoesFromBottomToTopLikeItsLength()
+        {
+            // thicknesses 20 at the base and 40 at the top are 30 halfway up, as a pier of 30 throughout
+            var tapered = new BridgeElement { CutWaterType = CutWaterTypeEnum.Straight, b1 = 20, b2 = 130, b3 = 20, H = 500,
+                CutWaterTick1BotDx = 20, CutWaterTick2BotDx = 20, CutWaterTick3BotDx = 20 };
+            var even = new BridgeElement { CutWaterType = CutWaterTypeEnum.Straight, b1 = 20, b2 = 130, b3 = 20, H = 500,
+                CutWaterTick1TopDx = 30, CutWaterTick2TopDx = 30, CutWaterTick3TopDx = 30,
+                CutWaterTick1BotDx = 30, CutWaterTick2BotDx = 30, CutWaterTick3BotDx = 30 };
+
+            tapered.getAbscissa(20f, -100f, 250f, 50f, out float x, out _, out _);
+            even.getAbscissa(20f, -100f, 250f, 50f, out float xEven, out _, out _);
+
+            Assert.Equal(xEven, x, 3);
+        }
+
         /// <summary>
         /// The frame wizard is written with the model (its WizardData) and read back into a new one.
         /// </summary>
@@ -56,6 +72,31 @@ namespace Histra.Tests.TheModel
 
             Assert.True(back.IsAdvanced);
             Assert.Equal(new[] { 300f, 300f, 350f }, back.Floors.ConvertAll(f => f.Length));
+        }
+    }
+
+    /// <summary>
+    /// The bridge wizard reads the model singleton, so it runs in the "Model" collection.
+    /// </summary>
+    [Collection("Model")]
+    public class BridgeWizardTests
+    {
+        [Fact]
+        public void HorizontalFillOfAPierTakesTheTangentPointOnTheSpanBesideIt()
+        {
+            var model = new global::ModelLibrary.Model(WizardEnum.RoadBridge);
+            model.Collections.Templates.Add(17, new global::Objects.Material.MasonryMaterial { Name = "Abutment" });
+            WizardBridge wb = global::ModelLibrary.Model.wizardBridge;
+            wb.Init(model.Collections.Templates, WizardEnum.RoadBridge);
+            Span first = wb.GetBridgeFirstSpan();
+            // a pier and a second span after the first: abutment, span, pier, span, abutment
+            wb.InsertElementAfterIndex(3, new Pier(null) { PierRimpimentoCriterion = PierRimpimentoEnum.FORM_TO_ORIZONTAL_PERPENDICULAR, Tr1 = 50, Tr2 = 50 });
+            wb.InsertElementAfterIndex(4, new Span(first));
+
+            wb.GetPuntoTangenza(first, false, out var pta, out _);
+
+            // the fill line lies Tr1 below the crown of the first span's right half-arch
+            Assert.Equal(wb.getAppoggioZSpanDX(first) + first.f2e - 50, pta.Value.Z, 1);
         }
     }
 }

@@ -3044,10 +3044,8 @@ namespace ModelLibrary.Wizard
                         break;
                     case UtilityLibrary.Tipi.PierRimpimentoEnum.FORM_TO_ORIZONTAL_PERPENDICULAR:
                         {
-                            // This case takes the spans around ix itself, not around the pier as
-                            // the cases above do.
-                            ModelLibrary.Wizard.Bridge.Span sLeft = DataList[ix - 1] as ModelLibrary.Wizard.Bridge.Span;
-                            ModelLibrary.Wizard.Bridge.Span sRigth = DataList[ix + 1] as ModelLibrary.Wizard.Bridge.Span;
+                            ModelLibrary.Wizard.Bridge.Span sLeft = isLeft ? DataList[ix - 2] as ModelLibrary.Wizard.Bridge.Span : s;
+                            ModelLibrary.Wizard.Bridge.Span sRigth = isLeft ? s : DataList[ix + 2] as ModelLibrary.Wizard.Bridge.Span;
 
                             float Tr1 = p.Tr1;
                             float Tr2 = p.Tr2;

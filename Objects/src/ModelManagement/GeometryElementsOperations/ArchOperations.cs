@@ -576,14 +576,18 @@ namespace ModelManagement.GeometryElementsOperations
             float Length = (p0 - p1).Length();
 
             // The box runs from the springing minus half the base thickness to the crown plus half
-            // the key thickness. Min/Max are taken after transforming because the rotation can
-            // swap the corners.
+            // the key thickness. Min/Max are taken over all eight corners after transforming,
+            // because a rotated box reaches past the two corners that bound it locally.
             Vector3 p0Bot = new Vector3(-_arco.ThicknessBase / 2, -_arco.Length / 2, 0);
             Vector3 p1Top = new Vector3(Length + _arco.ThicknessBase / 2, _arco.Length / 2, _arco.Freccia + _arco.ThicknessKey / 2);
-            p0Bot = _arco.ReferenceSystemAlignment.GetVector3InGlobalReferenceSystem(p0Bot);
-            p1Top = _arco.ReferenceSystemAlignment.GetVector3InGlobalReferenceSystem(p1Top);
-            Vector3 pp0Bot = Vector3.Min(p0Bot, p1Top);
-            Vector3 pp1Top = Vector3.Max(p0Bot, p1Top);
+            Vector3 pp0Bot = new Vector3(float.MaxValue);
+            Vector3 pp1Top = new Vector3(float.MinValue);
+            for (int ic = 0; ic < 8; ic++)
+            {
+                Vector3 corner = _arco.ReferenceSystemAlignment.GetVector3InGlobalReferenceSystem(new Vector3((ic & 1) == 0 ? p0Bot.X : p1Top.X, (ic & 2) == 0 ? p0Bot.Y : p1Top.Y, (ic & 4) == 0 ? p0Bot.Z : p1Top.Z));
+                pp0Bot = Vector3.Min(pp0Bot, corner);
+                pp1Top = Vector3.Max(pp1Top, corner);
+            }
 
             BoundingBox boundingBoxElement = new BoundingBox(pp0Bot, pp1Top);
             bool itc = (boundingBoxElement.Intersects(ray)) != null;

@@ -493,13 +493,13 @@ namespace ModelLibrary.Wizard.Bridge
 
             //-------calculating dimension of slab projectile crossing with 3dpoint
             var LenghtBot = yp > 0 ? cutWaterLengthBotSx + (cutWaterLengthTopSx - cutWaterLengthBotSx) * zp / H : cutWaterLengthBotDx + (cutWaterLengthTopDx - cutWaterLengthBotDx) * zp / _H_;
-            // At zp = 0 each thickness equals its Top value and then changes by (Top - Bot) * zp /
-            // H. With equal Top and Bot, as in the defaults of 40, it stays constant. t1Top is
+            // Like the length, each thickness goes from its Bot value at zp = 0 to its Top value at
+            // zp = H. With equal Top and Bot, as in the defaults of 40, it stays constant. t1Top is
             // taken from Tick1, t3Top from Tick2 and t1Bot from Tick3.
-            var t1Top = yp > 0 ? cutWaterTick1TopSx + (cutWaterTick1TopSx - cutWaterTick1BotSx) * zp / H : cutWaterTick1TopDx + (cutWaterTick1TopDx - cutWaterTick1BotDx) * zp / _H_;
-            var t3Top = yp > 0 ? cutWaterTick2TopSx + (cutWaterTick2TopSx - cutWaterTick2BotSx) * zp / H : cutWaterTick2TopDx + (cutWaterTick2TopDx - cutWaterTick2BotDx) * zp / _H_;
+            var t1Top = yp > 0 ? cutWaterTick1BotSx + (cutWaterTick1TopSx - cutWaterTick1BotSx) * zp / H : cutWaterTick1BotDx + (cutWaterTick1TopDx - cutWaterTick1BotDx) * zp / _H_;
+            var t3Top = yp > 0 ? cutWaterTick2BotSx + (cutWaterTick2TopSx - cutWaterTick2BotSx) * zp / H : cutWaterTick2BotDx + (cutWaterTick2TopDx - cutWaterTick2BotDx) * zp / _H_;
 
-            var t1Bot = yp > 0 ? cutWaterTick3TopSx + (cutWaterTick3TopSx - cutWaterTick3BotSx) * zp / H : cutWaterTick3TopDx + (cutWaterTick3TopDx - cutWaterTick3BotDx) * zp / _H_;
+            var t1Bot = yp > 0 ? cutWaterTick3BotSx + (cutWaterTick3TopSx - cutWaterTick3BotSx) * zp / H : cutWaterTick3BotDx + (cutWaterTick3TopDx - cutWaterTick3BotDx) * zp / _H_;
 
             switch (cutWaterType)
             {
