@@ -47,6 +47,16 @@ namespace Histra.Tests.MaterialAndSection
         }
 
         [Fact]
+        public void RoughAshlarMasonry_AtMaximumStrength_TakesTheTopOfItsRange()
+        {
+            // NTC18 C8.5.I, roughly hewn ashlar: fm 2.0 - 3.0 MPa, i.e. 0.2 - 0.3 kN/cm2.
+            var m = new MasonryMaterial { existentMasonryMaterial = ExistentMasonryTypology.MuraturaConciSbozzatiNTC18,
+                                          ValueSetting = ValueSettingEnum.Max, ValueSettingStrength = ValueSettingEnum.Max, LC_ = LivelloConoscenza.LC3 };
+            m.SetValuesInSimpleMode();
+            Assert.Equal(0.3f, m.GetFm_base(), 5);
+        }
+
+        [Fact]
         public void DoubleTTemplate_WritesItsReinforcementMaterialToItsOwnTable()
         {
             var sec = new DoubleTSectionTemplate("DT", 10, 10, 2, 1, 1, 10, 1) { Key = 3, ReinforcementMaterialKey = 7, IsReinforced = true };

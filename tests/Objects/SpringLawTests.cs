@@ -100,6 +100,18 @@ namespace Histra.Tests.TheModel
         }
 
         [Fact]
+        public void ARigidTrussSpring_IsRigidInCompressionToo()
+        {
+            new global::ModelLibrary.Model(global::UtilityLibrary.Tipi.WizardEnum.Empty);   // the spring reads the current model
+            var law = new global::Objects.ConstitutiveLaw.ConstitutiveLawHysteretic { Type = global::UtilityLibrary.Tipi.SpringTypeEnum.Rigid };
+            var s = new SpringHysteretic();
+            s.SetTrussSpring(1000, law, true);
+            s.setTrialStrain(-0.001);
+            Assert.Equal(-1, s.GetForce(), 6);
+            Assert.Equal(1000, s.GetTangent(), 6);
+        }
+
+        [Fact]
         public void AMasonryWithoutShearFriction_GetsAHystereticShearSpring()
         {
             // A Coulomb domain with zero friction takes the hysteretic shear law.

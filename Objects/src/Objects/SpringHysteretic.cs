@@ -1281,7 +1281,7 @@ namespace Objects
 				Kt[0] = 0;
 				Kt[1] = 0;
 				Fy[0] = MaxF;
-				Fy[1] = 0;
+				Fy[1] = -MaxF;
 				Ur[0] = MaxU;
 				Ur[1] = -100000;
 			}

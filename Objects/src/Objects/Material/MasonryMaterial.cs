@@ -530,7 +530,7 @@ namespace Objects.Material
                     break;
                 case UtilityLibrary.Tipi.ExistentMasonryTypology.MuraturaConciSbozzatiNTC18:
                     fm_min = 0.2f;
-                    fm_max = 0.2f;
+                    fm_max = 0.3f;
                     fvk0_min = 0.0035f;
                     fvk0_max = 0.0051f;
 
