@@ -104,12 +104,12 @@ namespace WindowsHistra
       UndoRedoOperations.AddUndoEvent += (key, text) => UndoRedoStates();
       UndoRedoOperations.AddRedoEvent += (key, text) => UndoRedoStates();
 
-      // the external solver's step reaches the model from its result file, the analysis name + ".num"
-      // in the results directory, as OutputManager.LoadResultAnalyses names it
+      // the external solver's step reaches the model from its result file, the analysis name (+ "_" and the
+      // combination from combination 2 on) + ".num" in the results directory, as OutputManager.LoadResultAnalyses names it
       dbOutputManager.LoadResultsBradeviaAnalysisRequestEvent += (analysisKey, combination, step) =>
       {
         SollaRia.OutputManager._resultsDirectory = MVCManager.CreateResultsDirectory(model.UserFilePathAndName);
-        string file = Path.Combine(SollaRia.OutputManager._resultsDirectory, model.Collections.Analyses[analysisKey].Name + ".num");
+        string file = Path.Combine(SollaRia.OutputManager._resultsDirectory, model.Collections.Analyses[analysisKey].Name + (combination > 1 ? "_" + combination : "") + ".num");
         new SollaRia.OutputManager().ReadFileNumPartition(model, analysisKey, combination, ucm.SessionDirPathAbsolute, file, step);
         Redraw();
       };

@@ -121,9 +121,9 @@ namespace SollaRia
                         ProgressAnalysisEvent_RaiseEvent(0);
                         dbOutputManager.LogAnalysisEvent += new dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
                         dbOutputManager.ProgressAnalysisEvent += new dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
-                        // The file is named after the analysis only, so each combination of the
-                        // same analysis writes over the previous one at the same path.
-                        string filename = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), an.Name + ".dat");
+                        // The file is named after the analysis, with "_" and the combination from
+                        // combination 2 on, so each combination keeps its own file.
+                        string filename = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), an.Name + (Combination > 1 ? "_" + Combination : "") + ".dat");
                         // Partition mode splits the model into one file per group in the analysis
                         // group tree. Otherwise the whole model goes into one file.
                         if (an.UsePartitionModeling)

@@ -176,10 +176,9 @@ namespace SollaRia
                         // across combinations.
                         DBModelManager.dbOutputManager.LogAnalysisEvent += dbOutputManager_LogAnalysisEvent;
                         DBModelManager.dbOutputManager.ProgressAnalysisEvent += dbOutputManager_ProgressAnalysisEvent; ;
-                        // The file is named after the analysis, so every combination of one
-                        // analysis writes to the same .dat file, and each later combination
-                        // overwrites the earlier one.
-                        string FilePathNameExt = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), An.Name + ".dat");
+                        // The file is named after the analysis, with "_" and the combination from
+                        // combination 2 on, so each combination keeps its own .dat file.
+                        string FilePathNameExt = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), An.Name + (Combination > 1 ? "_" + Combination : "") + ".dat");
 
                         if (An.UsePartitionModeling)
                             this.MakeFileDatPartition(model, AllAnalyses, LoadFunctions, An, Combination, PathSessionDir, FilePathNameExt);

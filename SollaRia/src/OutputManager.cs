@@ -131,9 +131,10 @@ namespace SollaRia
                         int combination = state.Combination;
 
                         DateTime timeAnalysisStart = System.DateTime.Now;
-                        // The file name is the analysis name plus ".num" inside the shared results
-                        // directory, so two analyses with the same name would read the same file.
-                        string filename = Path.Combine(_resultsDirectory, analysis.Name + ".num");
+                        // The file name is the analysis name, with "_" and the combination from
+                        // combination 2 on, plus ".num" inside the shared results directory, so
+                        // two analyses with the same name would read the same file.
+                        string filename = Path.Combine(_resultsDirectory, analysis.Name + (combination > 1 ? "_" + combination : "") + ".num");
                         LogAnalysisEvent_RaiseEvent(" ");
                         LogAnalysisEvent_RaiseEvent("#######################################################");
                         LogAnalysisEvent_RaiseEvent("Loading file .num, analysis: " + analysis.Name + " in: " + filename);
@@ -514,9 +515,9 @@ namespace SollaRia
             GroupObjects Group = model.Collections.Templates[GroupKey] as GroupObjects;
             Group.N = Group.ElementKeys.Count;
 
-            // The base file is "Name.num"; later partitions are "Name#001.num", "Name#002.num" and
-            // so on, with three digits and a leading zero.
-            string filename1 = Path.Combine(_resultsDirectory, An.Name);
+            // The base file is "Name.num" ("Name_2.num" for combination 2); later partitions are
+            // "Name#001.num", "Name#002.num" and so on, with three digits and a leading zero.
+            string filename1 = Path.Combine(_resultsDirectory, An.Name + (Combination > 1 ? "_" + Combination : ""));
             if (id > 0)
                 filename1 += "#" + id.ToString("000") + ".num";
             else

@@ -121,9 +121,9 @@ namespace SollaRia
                         DBModelManager.dbOutputManager.LogAnalysisEvent += new DBModelManager.dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
                         DBModelManager.dbOutputManager.ProgressAnalysisEvent += new DBModelManager.dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
 
-                    // The result file is named after the analysis only, so every combination of
-                    // the same analysis reads the same .num file.
-                    string filename = Path.Combine(UtilityLibrary.IO.MVCManager.GetDBresults(_UserFilePathAndName), An.Name + ".num");
+                    // The result file is named after the analysis, with "_" and the combination
+                    // from combination 2 on, so each combination reads its own .num file.
+                    string filename = Path.Combine(UtilityLibrary.IO.MVCManager.GetDBresults(_UserFilePathAndName), An.Name + (combination > 1 ? "_" + combination : "") + ".num");
                         ReadFileNum(model, AllAnalyses, An, combination, PathSessionDir, filename);
                         DBModelManager.dbOutputManager.LogAnalysisEvent -= new DBModelManager.dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
                         DBModelManager.dbOutputManager.ProgressAnalysisEvent -= new DBModelManager.dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
@@ -445,9 +445,10 @@ namespace SollaRia
         {
             GroupObjects CurrentGroup = model.Collections.Templates[GroupKey] as GroupObjects;
             CurrentGroup.N = CurrentGroup.ElementKeys.Count;
-            // Sub-model files are the analysis name plus "#" and a three-digit index: with id 0
-            // the file is "Name.num", with id 3 "Name#003.num".
-            var _UserFilePathAndName = UtilityLibrary.IO.MVCManager.GetDBresults(filename)+"\\"+An.Name;
+            // Sub-model files are the analysis name (with "_" and the combination from combination
+            // 2 on) plus "#" and a three-digit index: with id 0 the file is "Name.num", with id 3
+            // "Name#003.num".
+            var _UserFilePathAndName = UtilityLibrary.IO.MVCManager.GetDBresults(filename)+"\\"+An.Name + (Combination > 1 ? "_" + Combination : "");
             if (id > 0)
             {
                 _UserFilePathAndName = _UserFilePathAndName + "#" + id.ToString("000") + ".num";

@@ -153,6 +153,20 @@ namespace Histra.Tests.SollaRia
         }
 
         [Fact]
+        public void EachCombinationOfAnAnalysis_GetsItsOwnInputFile()
+        {
+            // A second combination taking the live condition 3 times: PO.dat keeps the first
+            // combination's 15000 N, PO_2.dat holds the second's 30000 N.
+            _c.LoadCombinations[1].Coefficient.Rows.Add(new CombinationCoefficientData(TypeDataEnum.Number, 0), new CombinationCoefficientData(TypeDataEnum.Number, 3f));
+            _pushover.States.Add(2, new AnalysisState { Key = 1, Combination = 2, State = AnalysisStateEnum.NotExecutedToBeExecute });
+
+            new InputManager3().RunAnalyses(ref _model, _dir, Path.Combine(_dir, "m.hst"));
+
+            Assert.Contains(_n3.Key + " x force 15000.0000000", File.ReadAllLines(Path.Combine(_dir, "m.Results", "PO.dat")));
+            Assert.Contains(_n3.Key + " x force 30000.0000000", File.ReadAllLines(Path.Combine(_dir, "m.Results", "PO_2.dat")));
+        }
+
+        [Fact]
         public void AppliedLoading_NamesEachTableOnce_AndARestartsLoadsComeUnderProportionalLoads()
         {
             string file = Path.Combine(_dir, "PO.dat");

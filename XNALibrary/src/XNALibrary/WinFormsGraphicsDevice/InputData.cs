@@ -27,12 +27,12 @@ namespace XNALibrary.WinFormsGraphicsDevice {
       string[] coord = txt.Replace("@", "").Split('<');
       suspendEvents = true;
       if (coord.Length==1) {
-        SetCartesian(txt, true, false);
+        SetCartesian(setRelative ? txt.Replace("@", "") : txt, true, false);
         if(setRelative) { SetRelative(txt); }
         textBoxX.Select(1, 0);
         radioButtonCartesian.Checked = true;
       } else {
-        SetPolar(txt, true, false);
+        SetPolar(setRelative ? txt.Replace("@", "") : txt, true, false);
         if(setRelative) { SetRelative(txt); }
         textBoxL.Select(1, 0);
       }
@@ -41,8 +41,8 @@ namespace XNALibrary.WinFormsGraphicsDevice {
     }
 
     /// <summary>
-    /// Both branches flip the marker: a Text starting with '@' loses it, any other Text gains it.
-    /// An empty Text is left unchanged.
+    /// A txt with '@' flips the marker: a Text starting with '@' loses it, any other Text gains it.
+    /// Any other txt removes the marker. An empty Text is left unchanged.
     /// </summary>
     public void SetRelative(string txt) {
       if (Text.Length == 0) { return; }
@@ -53,7 +53,7 @@ namespace XNALibrary.WinFormsGraphicsDevice {
       } else {
         if (Text[0] == '@') {
           Text = Text.Replace("@", "");
-        } else { Text = "@" + Text; }
+        }
       }
       SetVisible();
     }
