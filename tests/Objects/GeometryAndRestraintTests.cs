@@ -51,6 +51,16 @@ namespace Histra.Tests.TheModel
         }
 
         [Fact]
+        public void RotatingAboutZAfterX_KeepsTheFrameOrthogonal()
+        {
+            var rs = new ReferenceSystem();
+            rs.RotateX(90);
+            rs.RotateZ(90);
+            Assert.Equal(0, Vector3.Dot(rs.e1, rs.e3), 4);
+            Assert.Equal(0, Vector3.Dot(rs.e2, rs.e3), 4);
+        }
+
+        [Fact]
         public void AMaterialHelperWithoutItsMaterial_GivesItsOwnName()
         {
             var helper = new TemplateBaseHelper(new SteelMaterial { Key = 3, Name = "S275", PurposeType = PurposeTypeEnum.SteelMaterial });

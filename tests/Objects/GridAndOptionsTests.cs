@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using EventLoggerAndDebug;
 using ModelManagement;
@@ -23,6 +24,16 @@ namespace Histra.Tests.TheModel
             Assert.Equal(300, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Z, false).Coordinate);
             Assert.Equal(400, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Y, false).Coordinate);
             Assert.Equal(400, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.X, false).Coordinate);
+        }
+
+        [Fact]
+        public void ATabulatedSpectrumAddedToAnEmptyList_LeavesKeys1To4ToTheStandardSpectra()
+        {
+            var property = new global::Objects.ModelProperty.ModelPropertyClass();
+            var spectra = new SortedList<int, global::Objects.ModelProperty.SpectralResponse>();
+            property.AddSpectralResponse(ref spectra, "Site", new SortedList<double, double> { { 0, 0.2 }, { 0.5, 0.5 }, { 2, 0.1 } }, 0.5f, 975f);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, spectra.Keys);
+            Assert.IsType<global::Objects.ModelProperty.SpectralResponseCustom>(spectra[5]);
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using EventLoggerAndDebug;
 using Microsoft.Xna.Framework;
 using ModelLibrary;
@@ -45,6 +48,25 @@ namespace Histra.Tests.ModelJobs
         }
 
         static Vector3 P(Collections c, int nodeKey) => c.Nodes.Get(nodeKey).GetAs<Node>().Point;
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AnUnpairedNodeIsForcedWhereItsLineMeetsASlopedSegmentAwayFromTheOrigin(bool isVert)
+        {
+            // The node (0,15) and the segment (0,10)-(10,20), which it meets at (5,15); X and Y
+            // swap for the other direction.
+            Func<float, float, Vector3> p = (a, b) => isVert ? new Vector3(a, b, 0) : new Vector3(b, a, 0);
+            Type tratto = typeof(ModelManagement.Mesher.AreaMesher).GetNestedType("tratto", BindingFlags.NonPublic);
+            Type list = typeof(List<>).MakeGenericType(tratto);
+            var parallel = (IList)Activator.CreateInstance(list);
+            parallel.Add(Activator.CreateInstance(tratto, 0, 1, 0f, false, false));
+            var node = new Node(0, p(0, 15));
+            var args = new object[] { new Vector3[4], isVert, Activator.CreateInstance(list), parallel, new List<Node> { node },
+                                      new List<Node> { new Node(0, p(0, 10)), new Node(0, p(10, 20)) }, null };
+            Assert.False((bool)typeof(ModelManagement.Mesher.AreaMesher).GetMethod("CheckIntersection", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args));
+            Assert.Same(node, Assert.Single((List<Node>)args[6]));
+        }
 
         [Theory]
         [InlineData(true)]

@@ -119,6 +119,21 @@ namespace Histra.Tests.ModelJobs
         }
 
         [Fact]
+        public void QuadShearRowGivesTheSpringForceInTheHeadersUnit()
+        {
+            var before = global::UtilityLibrary.Units.UnitsManagement.UnitSetDefault;
+            global::UtilityLibrary.Units.UnitsManagement.SetUnitSetDefaultByUnitSetEnum(UnitSetEnum.N_m_s_deg);
+            try
+            {
+                // a spring force of 2 kN (base) under a header in N
+                var q = new Quad { Name = "Q", Spring = new SpringCoulomb02 { F = 2, Length = 1 } };
+                Assert.Equal("N", Quad.GetExcelHeadersDimensionQuadShear()[3]);
+                Assert.Equal(2000f, Convert.ToSingle(Quad.GetExcelValuesQuadShear("A", q)[3]), 3);
+            }
+            finally { global::UtilityLibrary.Units.UnitsManagement.UnitSetDefault = before; }
+        }
+
+        [Fact]
         public void EachVehicleOnTheDeckKeepsItsOwnForce()
         {
             Collections c = new Model(WizardEnum.RoadBridge).Collections;

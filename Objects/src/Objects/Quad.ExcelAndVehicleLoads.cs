@@ -225,10 +225,10 @@ namespace Objects
             ll.Add(analysis);
             ll.Add(n.Name);
             // Shear strain is U7 divided by the spring length. A zero length gives infinity or
-            // NaN, since this is not guarded. This value and F are written without unit
-            // conversion, while N below is converted.
+            // NaN, since this is not guarded. This value is written as it is; F, like N below, is
+            // converted to the header's force unit.
             ll.Add(n.U7/n.Spring.Length);
-            ll.Add(n.Spring.F);
+            ll.Add(UnitSetDefault.ConvertFromBase(n.Spring.F, DimensionalFigureEnum.Force));
             // Only the two Coulomb spring types carry an N value. Every other type writes "-", so
             // the row always has five cells to match the headers.
             switch (n.Spring.Type)

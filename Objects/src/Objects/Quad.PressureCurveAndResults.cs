@@ -399,7 +399,7 @@ namespace Objects
 
         /// <summary>
         /// Copies the directly selected quads, shifted by dx, onto translated nodes. It returns
-        /// true as soon as one copy is added, and any quads after it are then not copied.
+        /// true as soon as one copy fails to be added, and any quads after it are then not copied.
         /// </summary>
         internal static bool DoCopy(Microsoft.Xna.Framework.Vector3 dx)
         {

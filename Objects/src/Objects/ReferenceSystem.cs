@@ -187,10 +187,11 @@ namespace Objects
         /// <param name="alfa">rotation angle in degrees</param>
         public void RotateZ(float alfa)
         {
-            // Only e1 and e2 are turned. e3 and the origin are left unchanged.
+            // As in RotateX, all three axes are turned. The origin is left unchanged.
             var rotation = Matrix.CreateRotationZ(-alfa * 0.017453292f);
             _e1 = Operations.MatrixPerVector3(rotation, _e1);
             _e2 = Operations.MatrixPerVector3(rotation, _e2);
+            _e3 = Operations.MatrixPerVector3(rotation, _e3);
         }
 
         /// <summary>

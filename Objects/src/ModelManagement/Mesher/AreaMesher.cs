@@ -1015,7 +1015,7 @@ namespace ModelManagement.Mesher
                         {
                             float q = p1.X;
                             float m = ((p2.X - p1.X) / (p2.Y - p1.Y));
-                            pp.X = m * pc.Y + q;
+                            pp.X = m * (pc.Y - p1.Y) + q;
                             pp.Y = pc.Y;
                             // il proiettato deinve essere interno al Tratto (p1-p2), ho quindi un tratto m - pp ortogonale all'originale
                             if (Operations.AlignNodes(pp, p1, p2) == 1)
@@ -1032,7 +1032,7 @@ namespace ModelManagement.Mesher
                             float q = p1.Y;
                             float m = ((p2.Y - p1.Y) / (p2.X - p1.X));
                             pp.X = pc.X;
-                            pp.Y = m * pp.X + q;
+                            pp.Y = m * (pc.X - p1.X) + q;
                             // il proiettato deinve essere interno al Tratto (p1-p2), ho quindi un tratto m - pp ortogonale all'originale
                             if (Operations.AlignNodes(pp, p1, p2) == 1)
                             {

@@ -226,8 +226,10 @@ namespace Objects.ModelProperty
         private void AddSpectralResponseInner(ref SortedList<int, SpectralResponse> _spectralResponses, string name, SortedList<double, double> CustomValues = null, float Tc = 0.0f, float Tr = 0.0f) {
             bool Add = false;
             // The new key is the highest existing key plus one, so keys of deleted spectra are not
-            // reused. An empty list gives key 1.
+            // reused. Under NTC2018 keys 1 to 4 stay free for the standard spectra that the update
+            // rebuilds, so an empty list gives key 5 there and key 1 otherwise.
             int key = _spectralResponses.Count > 0 ? _spectralResponses.Keys.Max() : 0;
+            if (BuildingInfo.Regulation == RegulationEnum.ITA_NTC2018 && key < 4) key = 4;
             key++;
 
             // A name clash is resolved by appending the key, for example "Spectrum" becomes
