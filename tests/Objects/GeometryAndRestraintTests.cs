@@ -41,19 +41,15 @@ namespace Histra.Tests.TheModel
         }
 
         [Fact]
-        public void RotatingAboutXAfterY_KeepsTheFrameOrthogonal()
+        public void RotatingAboutOneAxisAfterAnother_KeepsTheFrameOrthogonal()
         {
             var rs = new ReferenceSystem();
             rs.RotateY(90);
             rs.RotateX(90);
             Assert.Equal(0, Vector3.Dot(rs.e1, rs.e2), 4);
             Assert.Equal(0, Vector3.Dot(rs.e1, rs.e3), 4);
-        }
 
-        [Fact]
-        public void RotatingAboutZAfterX_KeepsTheFrameOrthogonal()
-        {
-            var rs = new ReferenceSystem();
+            rs = new ReferenceSystem();
             rs.RotateX(90);
             rs.RotateZ(90);
             Assert.Equal(0, Vector3.Dot(rs.e1, rs.e3), 4);
