@@ -185,5 +185,34 @@ namespace Histra.Tests.LoadNames
             Assert.Equal(LoadDistributionEnum.Area, sl.Distribution);
             Assert.All(sl.F, f => Assert.Equal(new Vector3(0, 0, -5), f));
         }
+
+        [Fact]
+        public void VaultLoadOfACircularArchWithVerticalQuadsLiesOnItsExtrados()
+        {
+            Collections c = NewModel();
+            // The arch above with vertical quads, which ModelLoadOperations loads through
+            // ArchOperations.
+            Node n1 = AddNode(c, new Vector3(0, 0, 0)), n2 = AddNode(c, new Vector3(600, 0, 0));
+            var arc = new Arch { NodeKeys = new[] { n1.Key, n2.Key }, IsQuadPlaneVertical = true };
+            arc.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n1.Point);
+            arc.SetProperties(1, n1.Point, n2.Point, FrameSectionAlignmentEnum.MidleCenter, FrameSectionAlignmentEnum.MidleCenter,
+                              ShapeArchEnum.CircularArc, 300, 100, ThicknessLawEnum.Linear, 50, 50);
+            arc.IsGeometryCustomized = true;
+            arc.QuadLengthMax = 100;
+            Assert.False(ArchOperations.AddInCollection(ref c, arc));
+            ModelMesher.UpdateComputationalModel(c);
+            arc.HeightTopVaultLoad = 1000;
+            AddTemplate(c, 23, PurposeTypeEnum.VaultLoad, 5);
+            LoadElementOperations.SetVaultLoadElement(c, arc, 23);
+            VaultLoadElement load = Assert.Single(LoadElementOperations.GetVaultLoadElements(c, arc));
+            Quad q = c.Quads.Collection.Values.Cast<Quad>().First();
+            var an = new Analysis { Key = 1, AnalysisTypeEnum = TypeAnalysisEnum.StaticLinear, LoadCombinationKey = 1 };
+            var templates = new System.Collections.Generic.SortedList<int, LoadTemplate> { { 23, (LoadTemplate)c.Templates[23] } };
+
+            StaticLoad sl = Assert.IsType<StaticLoad>(ArchOperations.ComputeVaultLoad(ref c, arc, q, load, an, c.LoadCombinations[1], 1, Vector3.Zero,
+                                                                                      c.LoadCombinations, c.LoadConditions, templates));
+            // The edge is the quad's extrados, its nodes 2 and 3.
+            Assert.Equal(new[] { c.Nodes.Get(q.NodeKey2).GetAs<Node>().Point, c.Nodes.Get(q.NodeKey3).GetAs<Node>().Point }, sl.Points);
+        }
     }
 }

@@ -608,6 +608,7 @@ namespace ModelManagement.GeometryElementsOperations
                 switch (_arco.ShapeArch)
                 {
                     case ShapeArchEnum.Ellipse:
+                    case ShapeArchEnum.CircularArc:
                         for (int i = 0; i <= NumSteps; i++)
                         {
                             theta = theta1 * i / NumSteps;
@@ -623,6 +624,7 @@ namespace ModelManagement.GeometryElementsOperations
                         }
                         break;
                     case ShapeArchEnum.Spezzata:
+                    case ShapeArchEnum.Parabolic:
                         // z = a·x² + b·x passes through 0 at x = 0 and at x = 2·dx and peaks at
                         // Freccia at x = dx. Example: dx = 2, Freccia = 1 gives a = -0.25, b = 1,
                         // and z(2) = 1.
@@ -786,6 +788,7 @@ namespace ModelManagement.GeometryElementsOperations
                     switch (_arco.ShapeArch)
                     {
                         case ShapeArchEnum.Ellipse:
+                        case ShapeArchEnum.CircularArc:
                             for (int i = 0; i <= NumSteps; i++)
                             {
                                 theta = theta1 * i / NumSteps;
@@ -795,6 +798,7 @@ namespace ModelManagement.GeometryElementsOperations
                             }
                             break;
                         case ShapeArchEnum.Spezzata:
+                        case ShapeArchEnum.Parabolic:
                             float aa = -4 * _arco.Freccia / Matematics.Operations.sq(2 * dx);
                             float bb = 4 * _arco.Freccia / (2 * dx);
                             for (int i = 0; i <= NumSteps; i++)
@@ -898,6 +902,7 @@ namespace ModelManagement.GeometryElementsOperations
                 switch (_arco.ShapeArch)
                 {
                     case ShapeArchEnum.Ellipse:
+                    case ShapeArchEnum.CircularArc:
                         for (int i = 0; i <= NumSteps; i++)
                         {
                             theta = theta1 * i / NumSteps;
@@ -909,6 +914,7 @@ namespace ModelManagement.GeometryElementsOperations
                         }
                         break;
                     case ShapeArchEnum.Spezzata:
+                    case ShapeArchEnum.Parabolic:
                         a = -4 * _arco.Freccia / Matematics.Operations.sq(2 * dx);
                         b = 4 * _arco.Freccia / (2 * dx);
                         for (int i = 0; i <= NumSteps; i++)
@@ -1074,6 +1080,7 @@ namespace ModelManagement.GeometryElementsOperations
                 switch (_arco.ShapeArch)
                 {
                     case ShapeArchEnum.Ellipse:
+                    case ShapeArchEnum.CircularArc:
                         for (int i = 0; i <= NumSteps; i++)
                         {
                             theta = theta1 * i / NumSteps;
@@ -1083,6 +1090,7 @@ namespace ModelManagement.GeometryElementsOperations
                         }
                         break;
                     case ShapeArchEnum.Spezzata:
+                    case ShapeArchEnum.Parabolic:
                         float aa = -4 * _arco.Freccia / Matematics.Operations.sq(2 * dx);
                         float bb = 4 * _arco.Freccia / (2 * dx);
                         for (int i = 0; i <= NumSteps; i++)
@@ -1252,7 +1260,7 @@ namespace ModelManagement.GeometryElementsOperations
             bool InTopPlane = true;
             Vector3[] pointsVaultLoad = new Vector3[2];
             // With a truss, the extrados edge is nodes 1-2. Otherwise it is nodes 2-3, and
-            // Sagomata always uses 2-3.
+            // Sagomata, CircularArc and Parabolic always use 2-3.
             switch (arch.ShapeArch)
             {
                 case ShapeArchEnum.Ellipse:
@@ -1269,6 +1277,8 @@ namespace ModelManagement.GeometryElementsOperations
 
                     break;
                 case ShapeArchEnum.Sagomata:
+                case ShapeArchEnum.CircularArc:
+                case ShapeArchEnum.Parabolic:
                     pointsVaultLoad[0] = Collections.Nodes.Get(q.NodeKey2).GetAs<Node>().Point;
                     pointsVaultLoad[1] = Collections.Nodes.Get(q.NodeKey3).GetAs<Node>().Point;
                     break;
@@ -1379,6 +1389,8 @@ namespace ModelManagement.GeometryElementsOperations
 
                     break;
                 case ShapeArchEnum.Sagomata:
+                case ShapeArchEnum.CircularArc:
+                case ShapeArchEnum.Parabolic:
                     pointsVaultLoad[0] = Collections.Nodes.Get(q.NodeKey2).GetAs<Node>().Point;
                     pointsVaultLoad[1] = Collections.Nodes.Get(q.NodeKey3).GetAs<Node>().Point;
                     break;
