@@ -109,7 +109,7 @@ namespace WindowsHistra
       dbOutputManager.LoadResultsBradeviaAnalysisRequestEvent += (analysisKey, combination, step) =>
       {
         SollaRia.OutputManager._resultsDirectory = MVCManager.CreateResultsDirectory(model.UserFilePathAndName);
-        string file = Path.Combine(SollaRia.OutputManager._resultsDirectory, model.Collections.Analyses[analysisKey].Name + (combination > 1 ? "_" + combination : "") + ".num");
+        string file = Path.Combine(SollaRia.OutputManager._resultsDirectory, SollaRia.Helper.AnalysisFileName(model.Collections.Analyses[analysisKey].Name, combination) + ".num");
         new SollaRia.OutputManager().ReadFileNumPartition(model, analysisKey, combination, ucm.SessionDirPathAbsolute, file, step);
         Redraw();
       };

@@ -12,6 +12,15 @@ namespace SollaRia
     public class Helper
     {
         /// <summary>
+        /// The solver files of one analysis combination, without extension: the analysis name, and
+        /// from combination 2 on "_" and the combination, so each combination keeps its own files.
+        /// </summary>
+        public static string AnalysisFileName(string analysisName, int combination)
+        {
+            return analysisName + (combination > 1 ? "_" + combination : "");
+        }
+
+        /// <summary>
         ///     Ricostruzione dei nomi nodi a partire da Datfile
         /// </summary>
         /// <param name="model">Modello del progetto da aggiornare</param>

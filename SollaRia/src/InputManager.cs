@@ -164,7 +164,7 @@ namespace SollaRia
                         // Cartella dell'analisi
                         // -----------------------------
 
-                        string strFileName = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), An.Name + (Combination > 1 ? "_" + Combination : "") + ".dat");
+                        string strFileName = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), Helper.AnalysisFileName(An.Name, Combination) + ".dat");
 
                         if (An.UsePartitionModeling)
                         {

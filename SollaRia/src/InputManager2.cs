@@ -123,7 +123,7 @@ namespace SollaRia
                         dbOutputManager.ProgressAnalysisEvent += new dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
                         // The file is named after the analysis, with "_" and the combination from
                         // combination 2 on, so each combination keeps its own file.
-                        string filename = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), an.Name + (Combination > 1 ? "_" + Combination : "") + ".dat");
+                        string filename = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), Helper.AnalysisFileName(an.Name, Combination) + ".dat");
                         // Partition mode splits the model into one file per group in the analysis
                         // group tree. Otherwise the whole model goes into one file.
                         if (an.UsePartitionModeling)

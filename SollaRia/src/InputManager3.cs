@@ -178,7 +178,7 @@ namespace SollaRia
                         DBModelManager.dbOutputManager.ProgressAnalysisEvent += dbOutputManager_ProgressAnalysisEvent; ;
                         // The file is named after the analysis, with "_" and the combination from
                         // combination 2 on, so each combination keeps its own .dat file.
-                        string FilePathNameExt = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), An.Name + (Combination > 1 ? "_" + Combination : "") + ".dat");
+                        string FilePathNameExt = Path.Combine(MVCManager.CreateResultsDirectory(_UserFilePathAndName), Helper.AnalysisFileName(An.Name, Combination) + ".dat");
 
                         if (An.UsePartitionModeling)
                             this.MakeFileDatPartition(model, AllAnalyses, LoadFunctions, An, Combination, PathSessionDir, FilePathNameExt);

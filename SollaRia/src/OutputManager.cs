@@ -134,7 +134,7 @@ namespace SollaRia
                         // The file name is the analysis name, with "_" and the combination from
                         // combination 2 on, plus ".num" inside the shared results directory, so
                         // two analyses with the same name would read the same file.
-                        string filename = Path.Combine(_resultsDirectory, analysis.Name + (combination > 1 ? "_" + combination : "") + ".num");
+                        string filename = Path.Combine(_resultsDirectory, Helper.AnalysisFileName(analysis.Name, combination) + ".num");
                         LogAnalysisEvent_RaiseEvent(" ");
                         LogAnalysisEvent_RaiseEvent("#######################################################");
                         LogAnalysisEvent_RaiseEvent("Loading file .num, analysis: " + analysis.Name + " in: " + filename);
@@ -517,7 +517,7 @@ namespace SollaRia
 
             // The base file is "Name.num" ("Name_2.num" for combination 2); later partitions are
             // "Name#001.num", "Name#002.num" and so on, with three digits and a leading zero.
-            string filename1 = Path.Combine(_resultsDirectory, An.Name + (Combination > 1 ? "_" + Combination : ""));
+            string filename1 = Path.Combine(_resultsDirectory, Helper.AnalysisFileName(An.Name, Combination));
             if (id > 0)
                 filename1 += "#" + id.ToString("000") + ".num";
             else

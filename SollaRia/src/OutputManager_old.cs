@@ -123,7 +123,7 @@ namespace SollaRia
 
                     // The result file is named after the analysis, with "_" and the combination
                     // from combination 2 on, so each combination reads its own .num file.
-                    string filename = Path.Combine(UtilityLibrary.IO.MVCManager.GetDBresults(_UserFilePathAndName), An.Name + (combination > 1 ? "_" + combination : "") + ".num");
+                    string filename = Path.Combine(UtilityLibrary.IO.MVCManager.GetDBresults(_UserFilePathAndName), Helper.AnalysisFileName(An.Name, combination) + ".num");
                         ReadFileNum(model, AllAnalyses, An, combination, PathSessionDir, filename);
                         DBModelManager.dbOutputManager.LogAnalysisEvent -= new DBModelManager.dbOutputManager.LogAnalysisEventHandler(dbOutputManager_LogAnalysisEvent);
                         DBModelManager.dbOutputManager.ProgressAnalysisEvent -= new DBModelManager.dbOutputManager.ProgressAnalysisEventHandler(dbOutputManager_ProgressAnalysisEvent);
@@ -448,7 +448,7 @@ namespace SollaRia
             // Sub-model files are the analysis name (with "_" and the combination from combination
             // 2 on) plus "#" and a three-digit index: with id 0 the file is "Name.num", with id 3
             // "Name#003.num".
-            var _UserFilePathAndName = UtilityLibrary.IO.MVCManager.GetDBresults(filename)+"\\"+An.Name + (Combination > 1 ? "_" + Combination : "");
+            var _UserFilePathAndName = UtilityLibrary.IO.MVCManager.GetDBresults(filename)+"\\"+Helper.AnalysisFileName(An.Name, Combination);
             if (id > 0)
             {
                 _UserFilePathAndName = _UserFilePathAndName + "#" + id.ToString("000") + ".num";
