@@ -158,18 +158,7 @@ namespace Histra.Tests.LoadNames
         public void AreaLoadOfForceItemsReachesArchQuad()
         {
             Collections c = NewModel();
-            // A semicircular arch between (0,0,0) and (600,0,0), loaded up to z = 1000 so that all
-            // its quads lie within the load's height.
-            Node n1 = AddNode(c, new Vector3(0, 0, 0)), n2 = AddNode(c, new Vector3(600, 0, 0));
-            var arc = new Arch { NodeKeys = new[] { n1.Key, n2.Key } };
-            arc.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n1.Point);
-            arc.SetProperties(1, n1.Point, n2.Point, FrameSectionAlignmentEnum.MidleCenter, FrameSectionAlignmentEnum.MidleCenter,
-                              ShapeArchEnum.CircularArc, 300, 100, ThicknessLawEnum.Linear, 50, 50);
-            arc.IsGeometryCustomized = true;
-            arc.QuadLengthMax = 100;
-            Assert.False(ArchOperations.AddInCollection(ref c, arc));
-            ModelMesher.UpdateComputationalModel(c);
-            arc.HeightTopVaultLoad = 1000;
+            Arch arc = MeshedArch(c, false);
             // The template's item is a force per surface, as the load template editor sets it.
             AddTemplate(c, 22, PurposeTypeEnum.AreaLoad, 5);
             LoadElementOperations.SetAreaLoadElement(c, arc, 22);
@@ -190,18 +179,8 @@ namespace Histra.Tests.LoadNames
         public void VaultLoadOfACircularArchWithVerticalQuadsLiesOnItsExtrados()
         {
             Collections c = NewModel();
-            // The arch above with vertical quads, which ModelLoadOperations loads through
-            // ArchOperations.
-            Node n1 = AddNode(c, new Vector3(0, 0, 0)), n2 = AddNode(c, new Vector3(600, 0, 0));
-            var arc = new Arch { NodeKeys = new[] { n1.Key, n2.Key }, IsQuadPlaneVertical = true };
-            arc.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n1.Point);
-            arc.SetProperties(1, n1.Point, n2.Point, FrameSectionAlignmentEnum.MidleCenter, FrameSectionAlignmentEnum.MidleCenter,
-                              ShapeArchEnum.CircularArc, 300, 100, ThicknessLawEnum.Linear, 50, 50);
-            arc.IsGeometryCustomized = true;
-            arc.QuadLengthMax = 100;
-            Assert.False(ArchOperations.AddInCollection(ref c, arc));
-            ModelMesher.UpdateComputationalModel(c);
-            arc.HeightTopVaultLoad = 1000;
+            // With vertical quads, which ModelLoadOperations loads through ArchOperations.
+            Arch arc = MeshedArch(c, true);
             AddTemplate(c, 23, PurposeTypeEnum.VaultLoad, 5);
             LoadElementOperations.SetVaultLoadElement(c, arc, 23);
             VaultLoadElement load = Assert.Single(LoadElementOperations.GetVaultLoadElements(c, arc));
@@ -213,6 +192,25 @@ namespace Histra.Tests.LoadNames
                                                                                       c.LoadCombinations, c.LoadConditions, templates));
             // The edge is the quad's extrados, its nodes 2 and 3.
             Assert.Equal(new[] { c.Nodes.Get(q.NodeKey2).GetAs<Node>().Point, c.Nodes.Get(q.NodeKey3).GetAs<Node>().Point }, sl.Points);
+        }
+
+        /// <summary>
+        /// A semicircular arch between (0,0,0) and (600,0,0), meshed and loaded up to z = 1000 so
+        /// that all its quads lie within the load's height.
+        /// </summary>
+        static Arch MeshedArch(Collections c, bool quadPlaneVertical)
+        {
+            Node n1 = AddNode(c, new Vector3(0, 0, 0)), n2 = AddNode(c, new Vector3(600, 0, 0));
+            var arc = new Arch { NodeKeys = new[] { n1.Key, n2.Key }, IsQuadPlaneVertical = quadPlaneVertical };
+            arc.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n1.Point);
+            arc.SetProperties(1, n1.Point, n2.Point, FrameSectionAlignmentEnum.MidleCenter, FrameSectionAlignmentEnum.MidleCenter,
+                              ShapeArchEnum.CircularArc, 300, 100, ThicknessLawEnum.Linear, 50, 50);
+            arc.IsGeometryCustomized = true;
+            arc.QuadLengthMax = 100;
+            Assert.False(ArchOperations.AddInCollection(ref c, arc));
+            ModelMesher.UpdateComputationalModel(c);
+            arc.HeightTopVaultLoad = 1000;
+            return arc;
         }
     }
 }

@@ -238,39 +238,34 @@ namespace Histra.Tests.ModelTools
         [Fact]
         public void AnArchRunningDiagonallyInPlanIsPickedNearItsSpringing()
         {
-            // An elliptic arch from (0,0,0) to (300,300,0): rise 100, 100 wide, 40 thick. A
-            // vertical ray 10 along the span and 40 to its side from the first springing hits it.
-            var n1 = new Node(0, new Vector3(0, 0, 0)); var n2 = new Node(0, new Vector3(300, 300, 0));
+            AssertArchIsPickedNearItsSpringing(new Vector3(300, 300, 0), ShapeArchEnum.Ellipse);
+        }
+
+        [Fact]
+        public void ACircularArchIsPickedNearItsSpringing()
+        {
+            // the designer's default shape
+            AssertArchIsPickedNearItsSpringing(new Vector3(300, 0, 0), ShapeArchEnum.CircularArc);
+        }
+
+        /// <summary>
+        /// An arch from (0,0,0) to end: rise 100, 100 wide, 40 thick. A vertical ray 10 along the
+        /// span and 40 to its side from the first springing hits it.
+        /// </summary>
+        void AssertArchIsPickedNearItsSpringing(Vector3 end, ShapeArchEnum shape)
+        {
+            var n1 = new Node(0, new Vector3(0, 0, 0)); var n2 = new Node(0, end);
             n1.SetAsGeometric(true); n2.SetAsGeometric(true);
             _c.Nodes.Insert(n1); _c.Nodes.Insert(n2);
             var arc = new Arch { NodeKeys = new[] { n1.Key, n2.Key } };
             Vector3 e1 = Vector3.Normalize(n2.Point - n1.Point), e2 = Vector3.Cross(Vector3.UnitZ, e1);
             arc.ReferenceSystem.Set(e1, e2, Vector3.UnitZ, n1.Point);
             arc.SetProperties(1, n1.Point, n2.Point, FrameSectionAlignmentEnum.MidleCenter, FrameSectionAlignmentEnum.MidleCenter,
-                              ShapeArchEnum.Ellipse, 100, 100, ThicknessLawEnum.Linear, 40, 40);
+                              shape, 100, 100, ThicknessLawEnum.Linear, 40, 40);
             _c.Archs.Insert(arc);
 
             DrawingPlane.Set(Vector3.Zero, 300 * Vector3.UnitZ, Vector3.UnitZ); // the storey's band, as the level tools set it
             var ray = new Ray(10 * e1 + 40 * e2 + 1000 * Vector3.UnitZ, -Vector3.UnitZ);
-            Assert.True(ModelManagement.GeometryElementsOperations.ArchOperations.CatchNearRayIntersected(_c, _camera, ray, out Arch hit, out _));
-            Assert.Same(arc, hit);
-        }
-
-        [Fact]
-        public void ACircularArchIsPickedNearItsSpringing()
-        {
-            // The designer's default shape, from (0,0,0) to (300,0,0), otherwise as above.
-            var n1 = new Node(0, new Vector3(0, 0, 0)); var n2 = new Node(0, new Vector3(300, 0, 0));
-            n1.SetAsGeometric(true); n2.SetAsGeometric(true);
-            _c.Nodes.Insert(n1); _c.Nodes.Insert(n2);
-            var arc = new Arch { NodeKeys = new[] { n1.Key, n2.Key } };
-            arc.ReferenceSystem.Set(Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ, n1.Point);
-            arc.SetProperties(1, n1.Point, n2.Point, FrameSectionAlignmentEnum.MidleCenter, FrameSectionAlignmentEnum.MidleCenter,
-                              ShapeArchEnum.CircularArc, 100, 100, ThicknessLawEnum.Linear, 40, 40);
-            _c.Archs.Insert(arc);
-
-            DrawingPlane.Set(Vector3.Zero, 300 * Vector3.UnitZ, Vector3.UnitZ); // the storey's band, as the level tools set it
-            var ray = new Ray(new Vector3(10, 40, 1000), -Vector3.UnitZ);
             Assert.True(ModelManagement.GeometryElementsOperations.ArchOperations.CatchNearRayIntersected(_c, _camera, ray, out Arch hit, out _));
             Assert.Same(arc, hit);
         }
