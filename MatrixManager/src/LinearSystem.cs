@@ -773,12 +773,10 @@ namespace MatrixManager
                 int last = GetAp(j + 1);
                 for (int el = first; el < last; el++)
                 {
-                    // Scales and adds Ki in place, then K.SumMatrixKi is called with the same
-                    // arguments.
+                    // Scales and adds Ki in place.
                     SetAx(el, GetAx(el) + value * Ki[el]);
                 }
             }
-            K.SumMatrixKi(Ki, value);
         }
 
         public void SumMatrix(SparseMatrix SM, double value)

@@ -50,6 +50,17 @@ namespace Histra.Tests.MatrixManager
         }
 
         [Fact]
+        public void SumMatrixKi_AddsTheScaledInitialStiffnessOnce()
+        {
+            var ls = Build(new double[,] { { 4, 1, 0 }, { 1, 3, 1 }, { 0, 1, 2 } });
+            ls.TransientInitialize();
+            ls.SumMatrixKi(2);
+            // K + 2 Ki = 3 K.
+            Assert.Equal(12, ls.ReadK(0, 0), 10);
+            Assert.Equal(3, ls.ReadK(1, 0), 10);
+        }
+
+        [Fact]
         public void MultiplyVector_GivesTheProduct()
         {
             var ls = Build(new double[,] { { 4, 1, 0 }, { 1, 3, 1 }, { 0, 1, 2 } });
