@@ -75,6 +75,20 @@ namespace Histra.Tests.SolverRuntime
             return lc;
         }
 
+        [Fact]
+        public void WilsonCommitsTheDisplacementInterpolatedBackToTheEndOfTheStep()
+        {
+            // theta 2, dt 1, from rest: the solve at t + 2 dt gives A = 12 and U = (2^2 / 6) * 12 = 8.
+            var w = new Wilson { _deltaTime = 1 };
+            w.domainChanged(null, new Analysis { DynamicTheta = 2f }, 1);
+            w.U = new Vector(new[] { 8.0 }); w.V = new Vector(1); w.U_commited = new Vector(1);
+            w.A.Set(0, 12);
+            w.Commit(null, null, null, null, 1);
+            // Back at t + dt: A = 12 / 2 = 6 and U = 6 / 6 = 1, which is the committed displacement.
+            Assert.Equal(1.0, w.U.Get(0), 10);
+            Assert.Equal(1.0, w.U_commited.Get(0), 10);
+        }
+
         /// <summary>One dof, a stiffening spring R(u) = P - k u - c u^3: Update adds LS.x to u,
         /// formUnbalance puts R(u) in LS.b, as the solver's integrators do on the model.</summary>
         private class SpringIntegrator : IncrementalIntegrator

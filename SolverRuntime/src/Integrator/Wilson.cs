@@ -118,8 +118,6 @@ namespace SolverRuntime.Integrator
         /// </summary>
         internal override bool Commit(Program prog, Collections Collections, Analysis an, double[] point0, int step)
         {
-            U_commited.CopyFrom(U);
-
             // Computes A(t+dt) = Utdotdot + (A_theta - Utdotdot)/theta. This must run before V and
             // U use A.
             A.addVector(1 / theta, Utdotdot, (theta - 1) / theta);
@@ -131,6 +129,7 @@ namespace SolverRuntime.Integrator
             double c = _deltaTime * _deltaTime / 6;
             U.addVector(1, A, c);
             U.addVector(1, Utdotdot, 2 * c);
+            U_commited.CopyFrom(U);
 
             // theta*dt + (1 - theta)*dt gives exactly one full dt for the step.
             _CurrentTime += (1.0 - theta) * _deltaTime;
