@@ -458,14 +458,14 @@ namespace TeltaZo
 		{
 			Box3d thisb = this.Normalized();
 			Box3d rb = r.Normalized();
-			// Same tolerance as IsInside but with this as the container: true when this lies
-			// within r, e.g. this [2;3] and r [0;10] gives true.
-			if (thisb.pMin.x - rb.pMin.x >= -1e-08
-			 && thisb.pMin.y - rb.pMin.y >= -1e-08
-			 && thisb.pMin.z - rb.pMin.z >= -1e-08
-			 && thisb.pMax.x - rb.pMax.x <= 1e-08
-			 && thisb.pMax.y - rb.pMax.y <= 1e-08
-			 && thisb.pMax.z - rb.pMax.z <= 1e-08
+			// Same tolerance as IsInside but with this as the container: true when r lies
+			// within this, e.g. this [0;10] and r [2;3] gives true.
+			if (rb.pMin.x - thisb.pMin.x >= -1e-08
+			 && rb.pMin.y - thisb.pMin.y >= -1e-08
+			 && rb.pMin.z - thisb.pMin.z >= -1e-08
+			 && rb.pMax.x - thisb.pMax.x <= 1e-08
+			 && rb.pMax.y - thisb.pMax.y <= 1e-08
+			 && rb.pMax.z - thisb.pMax.z <= 1e-08
 				)
 				return true;
 			else

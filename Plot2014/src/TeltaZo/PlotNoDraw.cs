@@ -104,6 +104,8 @@ namespace TeltaZo
         // coordinates.
         case VAlignment.Up: ct = ct * Transform2d.Translation (0, -dy).ToTransform3d (); break;
       }
+      if (!(Angle is null))
+        ct = ct * Transform3d.RotateZ (Angle);
 
       // The box is placed at pOriginal, not the already transformed p, so transf is applied
       // exactly once.
