@@ -133,9 +133,9 @@ namespace LanguageManager
         }
 
         /// <summary>
-        /// Only the first key named upName starts the subkey search, and that search runs on
-        /// through the rest of the document, not only inside that key. The first subkey named
-        /// subname decides the result at once, so a later subkey with the same name is never seen.
+        /// The subkey search runs only inside a key named upName, not through the rest of the
+        /// document. The first subkey named subname decides the result at once, so a later subkey
+        /// with the same name is never seen.
         /// </summary>
         public Boolean GetCanIUseValueFromSubKey(String upName, String subname)
         {
@@ -146,13 +146,15 @@ namespace LanguageManager
                 reader.MoveToAttribute("name");
                 if (reader.Value.Equals(upName))
                 {
-                    while (reader.ReadToFollowing("subkey"))
+                    reader.MoveToElement();
+                    using (XmlReader key = reader.ReadSubtree())
+                    while (key.ReadToFollowing("subkey"))
                     {
-                        reader.MoveToAttribute("name");
-                        if (reader.Value.Equals(subname))
+                        key.MoveToAttribute("name");
+                        if (key.Value.Equals(subname))
                         {
-                            reader.MoveToAttribute("canIUse");
-                            if (reader.Value.Equals("true"))
+                            key.MoveToAttribute("canIUse");
+                            if (key.Value.Equals("true"))
                             {
                                 canIUse = true;
                                 return canIUse;
@@ -171,7 +173,7 @@ namespace LanguageManager
         /// <summary>
         /// The subkey named subname must have canIUse "true" before subname2 is looked for, and
         /// subname2 is searched only among the elements nested inside it. If subname is not "true", the scan
-        /// moves on to the next subkey named subname.
+        /// moves on to the next subkey named subname inside the same key named upName.
         /// </summary>
         public Boolean GetCanIUseValueFromSubKey(String upName, String subname, String subname2)
         {
@@ -182,16 +184,18 @@ namespace LanguageManager
                 reader.MoveToAttribute("name");
                 if (reader.Value.Equals(upName))
                 {
-                    while (reader.ReadToFollowing("subkey"))
+                    reader.MoveToElement();
+                    using (XmlReader key = reader.ReadSubtree())
+                    while (key.ReadToFollowing("subkey"))
                     {
-                        reader.MoveToAttribute("name");
-                        if (reader.Value.Equals(subname))
+                        key.MoveToAttribute("name");
+                        if (key.Value.Equals(subname))
                         {
-                            reader.MoveToAttribute("canIUse");
-                            if (reader.Value.Equals("true"))
+                            key.MoveToAttribute("canIUse");
+                            if (key.Value.Equals("true"))
                             {
-                                reader.MoveToElement();
-                                using (XmlReader sub = reader.ReadSubtree())
+                                key.MoveToElement();
+                                using (XmlReader sub = key.ReadSubtree())
                                 {
                                     sub.Read();
                                     while (sub.ReadToFollowing("subkey"))

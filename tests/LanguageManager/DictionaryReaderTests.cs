@@ -44,6 +44,19 @@ namespace Histra.Tests.LanguageManager
         }
 
         [Fact]
+        public void SubKeyPermissionComesOnlyFromTheNamedKey()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "histra_dict_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path,
+                "<Root><key name='open' canIUse='true'/>" +
+                "<key name='save' canIUse='true'><subkey name='tip' canIUse='true'/></key></Root>");
+            DictionaryReader dr = DictionaryReader.GetInstance();
+            dr.SetDictionary(path);
+            Assert.False(dr.GetCanIUseValueFromSubKey("open", "tip"));
+            Assert.True(dr.GetCanIUseValueFromSubKey("save", "tip"));
+        }
+
+        [Fact]
         public void MissingWindowDictionaryGivesNotFoundText()
         {
             Assert.Null(global::LanguageManager.Language.GetFromDictionary("NoSuchWindow", "Btn", retNull: true));
