@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using EventLoggerAndDebug;
@@ -112,7 +113,7 @@ namespace ExcelLibrary.Excel
                         float vf;
                         // Any text that parses as a number comes back as a float. For example, "
                         // 3.5 " becomes 3.5f, and other text stays as a trimmed string.
-                        if (float.TryParse(val, out vf))
+                        if (float.TryParse(val, NumberStyles.Float, CultureInfo.CurrentCulture, out vf) || float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out vf))
                         {
                             list.Add(vf);
                         }

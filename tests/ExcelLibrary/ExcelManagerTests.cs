@@ -34,6 +34,28 @@ namespace Histra.Tests.ExcelLibrary
         }
 
         [Fact]
+        public void TextCellWithDotDecimals_ReadsAsSameNumberUnderCommaCulture()
+        {
+            string path = NewFile();
+            var xl = new ExcelManager();
+            xl.OpenConnection(path, ExtensionFilesEnum.xlsx);
+            xl.NewSheet("Loads", new List<ExcelHeader> { new ExcelHeader("Text"), new ExcelHeader("Number") });
+            xl.InsertDataInCurrentSheet(new List<object> { "3.5", 2.25 });
+            xl.CloseConnection();
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("it-IT");
+                Assert.Equal(new object[] { 3.5f, 2.25f }, ExcelManager.readXLS(path, "Loads").row(1));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void NewSheet_WithInvalidName_FallsBackToNumberedTab()
         {
             var xl = new ExcelManager();
