@@ -134,6 +134,77 @@ namespace Histra.Tests.ModelJobs
         }
 
         [Fact]
+        public void QuadMainCompressionRowGivesTheCoordinatesInTheHeadersUnit()
+        {
+            var before = global::UtilityLibrary.Units.UnitsManagement.UnitSetDefault;
+            global::UtilityLibrary.Units.UnitsManagement.SetUnitSetDefaultByUnitSetEnum(UnitSetEnum.N_m_s_deg);
+            try
+            {
+                // a point at x = 250 cm (base) under a header in m
+                var row = Quad.GetExcelValuesQuadMainCompression("A", new Quad { Name = "Q" }, new[] { 1f }, new[] { new Vector3(250, 0, 0) }, 0);
+                Assert.Equal("m", Quad.GetExcelHeadersDimensionQuadMainCompression()[2]);
+                Assert.Equal(2.5f, Convert.ToSingle(row[2]), 3);
+            }
+            finally { global::UtilityLibrary.Units.UnitsManagement.UnitSetDefault = before; }
+        }
+
+        [Fact]
+        public void VaultLoadRowGivesTheValueInTheUnitsRowsForcePerVolume()
+        {
+            var lt = new LoadTemplate { Name = "Fill" };
+            var item = new LoadTemplateItem { Name = "I", IdLoadCondition = 1, LoadValue = 0.000018f };
+            var conditions = new SortedList<int, LoadCondition> { { 1, new LoadCondition { Id = 1, Name = "G2" } } };
+            List<object> values = VaultLoadOperations.GetExcelInputValues(null, lt, item, new SortedList<int, CombinationCoefficient>(), conditions);
+
+            // 0.000018 kN/cm3 (base) is 18 kN/m3, the unit of the Val column
+            Assert.Equal("kNm" + global::UtilityLibrary.Units.UnitSet.GetApex(-3), VaultLoadOperations.GetExcelHeadersDimensionInput()[6]);
+            Assert.Equal(18f, Convert.ToSingle(values[6]), 3);
+        }
+
+        [Fact]
+        public void DoubleDotGivesTheUpperTriangleOfBtABForAnyCoefficient()
+        {
+            // A = I, B = [1 2; 0 1]: B'AB = [1 2; 2 5], its upper triangle kept
+            var a = new global::ModelLibrary.MacroKernel.MacroMath.Matrix(new double[,] { { 1, 0 }, { 0, 1 } });
+            var b = new global::ModelLibrary.MacroKernel.MacroMath.Matrix(2, 2, true);
+            b[0, 0] = 1; b[0, 1] = 2; b[1, 1] = 1;
+            var r = global::ModelLibrary.MacroKernel.MacroMath.Matrix.DoubleDot(a, b);
+            Assert.Equal(new[] { 1.0, 2.0, 0.0, 5.0 }, new[] { r[0, 0], r[0, 1], r[1, 0], r[1, 1] });
+        }
+
+        [Fact]
+        public void APlasticFrameSectionTakesItsYCurveFromTheMomentCurvatureTemplate()
+        {
+            Collections c = new Model(WizardEnum.Empty).Collections;
+            c.Templates.Add(1, new MasonryMaterial { Name = "M", Key = 1 });
+            foreach (int k in new[] { 5, 6 })
+            {
+                // the curve (0,0) (0.001,100) (0.01,120): elastic slope 100000
+                var mc = new MomentCurvature { Name = "MC" + k, Key = k };
+                mc.MomentCurvatureValues = new List<MomentCurvatureValue> {
+                    new MomentCurvatureValue { Key = 0, Curv = 0, Mom = 0 },
+                    new MomentCurvatureValue { Key = 1, Curv = 0.001f, Mom = 100 },
+                    new MomentCurvatureValue { Key = 2, Curv = 0.01f, Mom = 120 } };
+                c.Templates.Add(k, mc);
+            }
+            c.Templates.Add(2, new global::Objects.Section.RectangularSectionTemplate { Name = "S", Key = 2, B = 10, H = 10, MaterialKey = 1,
+                FrameSectionType = FrameSectionTypeEnum.Plastic, FrameType = FrameTypeEnum.BilinearPlasticBeamColumn,
+                MaterialTypeXY = FrameSectionTemplateMaterialTypeEnum.MomentCurvaure_MultilinearPlasticEllipticINT, MomentCurvatureXYKey = 5,
+                MaterialTypeXZ = FrameSectionTemplateMaterialTypeEnum.MomentCurvaure_MultilinearPlasticEllipticINT, MomentCurvatureXZKey = 6 });
+            var f = new Frame { SectionTemplateKey = 2, NSections = 2, L = 100, BeamTheory = TypeBeamEnum.Gauss };
+
+            global::ModelManagement.ComputationalElementsOperations.FrameSDBHOperations.InitFrameSections(c, f);
+
+            // half the yield curvature gives half the yield moment, in y as in z
+            foreach (int i in new[] { 0, 1 })
+            {
+                var s = ((global::Objects.Section.PlasticFrameSection)c.FrameSections.Get(f.SectionKeys[0])).Springs[i];
+                s.setTrialStrain(0.0005);
+                Assert.Equal(50, s.GetForce(), 3);
+            }
+        }
+
+        [Fact]
         public void EachVehicleOnTheDeckKeepsItsOwnForce()
         {
             Collections c = new Model(WizardEnum.RoadBridge).Collections;

@@ -285,8 +285,8 @@ namespace Objects
             return ll;
         }
         /// <summary>
-        /// Coordinates are written in base units without conversion, even though the header gives
-        /// them length units. Index i must be valid in both arrays.
+        /// Coordinates are converted to the header's length units. Index i must be valid in both
+        /// arrays.
         /// </summary>
         public static List<object> GetExcelValuesQuadMainCompression(string analysis, Quad q, float[] value, Vector3[] vectemp, int i)
         {
@@ -294,9 +294,9 @@ namespace Objects
             List<object> ll = new List<object>
                 {
                     analysis, q.Name,
-                    vectemp[i].X,
-                    vectemp[i].Y,
-                   vectemp[i].Z,
+                    UnitSetDefault.ConvertFromBase(vectemp[i].X, DimensionalFigureEnum.Len),
+                    UnitSetDefault.ConvertFromBase(vectemp[i].Y, DimensionalFigureEnum.Len),
+                   UnitSetDefault.ConvertFromBase(vectemp[i].Z, DimensionalFigureEnum.Len),
 
                     value[i]
 

@@ -425,15 +425,8 @@ namespace ModelManagement.ComputationalElementsOperations
                                     MomentCurvature M_chi_z = null;
                                     if (sectemp.GetMaterialTypeXY() == FrameSectionTemplateMaterialTypeEnum.MomentCurvaure_MultilinearPlasticEllipticINT)
                                     {
-                                        double[] S1 = new double[3];
-                                        double[] S2 = new double[3];
-                                        S1[0] = 0;
-                                        S2[0] = 0;
-                                        S1[1] = 4.66019417475731E-5;
-                                        S2[1] = 50;
-                                        S1[2] = 0.000885436893203889;
-                                        S2[2] = 500;
-                                        sepl.Springs[0] = new SpringMultiLinearPlastic(0, S2, S1, 0, 0, 0);
+                                        M_chi_y = collections.Templates[sectemp.GetMomentCurvatureXYKey()] as MomentCurvature;
+                                        sepl.Springs[0] = new SpringMultiLinearPlastic(0, M_chi_y.Mom, M_chi_y.Chi, 0, 0, 0);
                                     }
                                     else
                                     {

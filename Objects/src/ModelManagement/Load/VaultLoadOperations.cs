@@ -7,8 +7,8 @@ using UtilityLibrary.Units;
 namespace ModelManagement.Load
 {
     /// <summary>
-    /// Same row layout as point loads, but the value is converted as a moment and labelled per
-    /// area.
+    /// Same row layout as point loads, but the value is converted and labelled as a force per
+    /// volume.
     /// </summary>
     public static class VaultLoadOperations
     {
@@ -71,7 +71,7 @@ namespace ModelManagement.Load
             values.Add($"{item.LoadDirection.ToString()}");
 
             //feature:#430: scrittura del valore.
-            values.Add($"{forceUnit.ConvertFromBaseToString(item.LoadValue, DimensionalFigureEnum.Moment, false, 2,"F")}");
+            values.Add($"{forceUnit.ConvertFromBaseToString(item.LoadValue, DimensionalFigureEnum.ForcePerVolume, false, 2,"F")}");
 
             // A negative coefficient is written as "-"; zero and positive values are written as
             // numbers.

@@ -778,13 +778,12 @@ namespace ModelLibrary.MacroKernel.MacroMath
 						{
 							if (a[k, 0] != 0)
 							{
-								// With sym set, a unit coefficient is written to (k, j) but any
-								// other value to (j, k). Callers rely on this placement as it
-								// stands.
+								// With sym set, every coefficient is written to (k, j), so only
+								// the upper triangle is filled.
 								if (i.Value == 1)
 									res[k, j.Key] += a[k, 0];
 								else
-									res[j.Key, k] += i.Value * a[k, 0];
+									res[k, j.Key] += i.Value * a[k, 0];
 							}
 						}
 					}
