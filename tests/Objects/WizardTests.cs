@@ -98,5 +98,26 @@ namespace Histra.Tests.TheModel
             // the fill line lies Tr1 below the crown of the first span's right half-arch
             Assert.Equal(wb.getAppoggioZSpanDX(first) + first.f2e - 50, pta.Value.Z, 1);
         }
+
+        [Fact]
+        public void BackfillSectionOfAPierTakesTheHigherOfTheTwoSpansBesideIt()
+        {
+            var model = new global::ModelLibrary.Model(WizardEnum.RoadBridge);
+            model.Collections.Templates.Add(17, new global::Objects.Material.MasonryMaterial { Name = "Abutment" });
+            WizardBridge wb = global::ModelLibrary.Model.wizardBridge;
+            wb.Init(model.Collections.Templates, WizardEnum.RoadBridge);
+            Span first = wb.GetBridgeFirstSpan();
+            // abutment, span, pier, span, abutment: the second span rises 500 more than the first
+            var pier = new Pier(null);
+            var second = new Span(first);
+            second.f = first.f + 500;
+            wb.InsertElementAfterIndex(3, pier);
+            wb.InsertElementAfterIndex(4, second);
+
+            wb.getAbscissaBackfillSections(out _, out var z);
+
+            // sections: left abutment, two for the first span, the pier, two for the second span, right abutment
+            Assert.Equal(second.Zt(pier.beta2, pier.b2 / 2 - second.L / 2), z[3], 1);
+        }
     }
 }

@@ -2390,7 +2390,7 @@ namespace ModelLibrary.Wizard
 
                     quota1 = s1.Zt(Pi.beta1, Pi.b2 / 2 - s1.L / 2);
 
-                    quota1 = Math.Max(quota1, s1.Zt(Pi.beta1, Pi.b2 / 2 - s1.L / 2));
+                    quota1 = Math.Max(quota1, s2.Zt(Pi.beta2, Pi.b2 / 2 - s2.L / 2));
                     Z.Add(quota1);
                 }
 
