@@ -415,7 +415,7 @@ namespace ModelManagement
                                 float h2 = Scale * Microsoft.Xna.Framework.Vector3.Distance(pentahedronCorners[cornerOrder[1]], pentahedronCorners[cornerOrder[4]]); // larghezza lato 34
                                 float h3 = Scale * Microsoft.Xna.Framework.Vector3.Distance(pentahedronCorners[cornerOrder[2]], pentahedronCorners[cornerOrder[5]]); // larghezza lato 56
 
-                                AddVertex(collections, r, Scale, p1, p2, p3, n1, n2, n3, h1, h2, h3, la.MaterialKey_PolyFaceMesh, ref FirstNodeKey, ref LastNodeKey);
+                                AddVertex(collections, r, Scale, p1 * Scale, p2 * Scale, p3 * Scale, n1, n2, n3, h1, h2, h3, la.MaterialKey_PolyFaceMesh, ref FirstNodeKey, ref LastNodeKey);
                             }
                         }
                         SendProgress(++progress * 100 / total);
