@@ -27,6 +27,20 @@ namespace Histra.Tests.TheModel
         }
 
         [Fact]
+        public void SteppingAWallXViewUp_MovesItsBandOneLevel()
+        {
+            // Y levels 0, 400 (the default box), 800 and 1200; the band starts at 0 - 400.
+            var c = new global::ModelLibrary.Model(WizardEnum.Empty).Collections;
+            c.GridCoordinates.Collection.Clear();
+            ModelGridOperations.Init(c);
+            c.GridCoordinates.Insert(new global::Objects.Object.GridCoordinate { Coordinate = 800, Direction = DirectionEnum.Y, Visible = true });
+            c.GridCoordinates.Insert(new global::Objects.Object.GridCoordinate { Coordinate = 1200, Direction = DirectionEnum.Y, Visible = true });
+            ModelGridOperations.SetUpperLevel(c, ViewDirectionEnum.XZ);
+            Assert.Equal(400, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Y, true).Coordinate);
+            Assert.Equal(800, ModelGridOperations.GetCurrentGridCoordinate(DirectionEnum.Y, false).Coordinate);
+        }
+
+        [Fact]
         public void ATabulatedSpectrumAddedToAnEmptyList_LeavesKeys1To4ToTheStandardSpectra()
         {
             var property = new global::Objects.ModelProperty.ModelPropertyClass();

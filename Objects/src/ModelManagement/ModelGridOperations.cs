@@ -183,12 +183,12 @@ namespace ModelManagement
             switch (ViewDirection)
             {
                 case ViewDirectionEnum.XZ:
-                    _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, false);
+                    _gridCoordinateBottomPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, true);
                     _gridCoordinateTopPlaneY = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.Y, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneY, _gridCoordinateTopPlaneY);
                     break;
                 case ViewDirectionEnum.YZ:
-                    _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, false);
+                    _gridCoordinateBottomPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, true);
                     _gridCoordinateTopPlaneX = ModelGridOperations.GetGridCoordinateUpper(Collections, DirectionEnum.X, false);
                     SetDrawingPlane(_gridCoordinateBottomPlaneX, _gridCoordinateTopPlaneX);
                     break;
