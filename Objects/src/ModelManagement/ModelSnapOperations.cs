@@ -803,7 +803,7 @@ namespace ModelManagement
             Vector3 p2 = p1 + 2 * toll * dir;
 
 
-            if (Operations.FindIntersectionTwoLines(p1, p2, _near, _far, out near, IntervalEnum.Closed, IntervalEnum.Closed, toll))
+            if (Operations.FindIntersectionTwoLines(p1, p2, _near, _far, out near, IntervalEnum.None, IntervalEnum.Closed, toll))
             {
                 Vector3 direction = Vector3.Normalize(p2 - p1);
                 Vector3 ortho = Vector3.Cross(near - p1, direction);

@@ -289,5 +289,22 @@ namespace Histra.Tests.ModelTools
             Assert.Equal(0, ModelDesigner.Nodes.Count);
             ModelSelector.DeSelect();
         }
+
+        [Fact]
+        public void AnOrthoGuideSnapsWhereTheCursorCrossesItFarFromItsPoint()
+        {
+            // The X guide through the origin, snap tolerance 1, and a vertical cursor line at x = 100
+            // passing 0.5 beside the guide: it snaps to (100,0,0).
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            typeof(ModelSnapOperations).GetField("_near", Private).SetValue(null, new Vector3(100, 0.5f, 50));
+            typeof(ModelSnapOperations).GetField("_far", Private).SetValue(null, new Vector3(100, 0.5f, -50));
+            var args = new object[] { new System.Collections.Generic.List<global::Objects.Others.SnapPoint>(), new Ray(new Vector3(100, 0.5f, 50), -Vector3.UnitZ),
+                                      Vector3.Zero, Vector3.UnitX, SnapTypeEnum.OrthoPoint, false, false, 1f };
+            typeof(ModelSnapOperations).GetMethod("FindSnapDir", Private).Invoke(null, args);
+            var snap = Assert.Single((System.Collections.Generic.List<global::Objects.Others.SnapPoint>)args[0]);
+            Assert.Equal(100, snap.Point.X, 3);
+            Assert.Equal(0, snap.Point.Y, 3);
+            Assert.Equal(0, snap.Point.Z, 3);
+        }
     }
 }
