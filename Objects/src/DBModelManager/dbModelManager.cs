@@ -165,8 +165,8 @@ namespace DBModelManager
         {
             // Writes every collection to the session database in a fixed order and reports each
             // step through MessageEvent and ValueEvent. Any exception stops the remaining steps,
-            // is logged, and is not passed to the caller, so from outside a failed save ends like
-            // a finished one. _dbSQLserver must be set, which after OpenModel means calling
+            // is logged, and is passed to the caller, so a failed save does not end like a
+            // finished one. _dbSQLserver must be set, which after OpenModel means calling
             // OpenConnection first.
             try
             {
@@ -479,8 +479,8 @@ namespace DBModelManager
 
                 SaveTemplatesOnDB(_sessionDir, Collections.Templates);
 
-                // SaveTemplatesOnDB catches its own exceptions, so a template failure does not
-                // stop this final progress step.
+                // SaveTemplatesOnDB passes a template failure on, so this final progress step
+                // follows only a complete save.
                 ValueEventInvoke((count += 1.0) / stepMax);
                 Logger.Log(("in dbModelManager>SaveModelOnDBsqlServer>End saving file"), DebugLevel.Low);
                 
@@ -489,7 +489,7 @@ namespace DBModelManager
             catch (Exception ex)
             {
                 Logger.Log(ex, DebugLevel.Critical);
-
+                throw;
             }
 
         }
@@ -503,7 +503,7 @@ namespace DBModelManager
             try
             {
                 // Templates are replaced as a whole: all are deleted, then the full list is
-                // written under PurposeTypeEnum.All. An exception is logged and not rethrown,
+                // written under PurposeTypeEnum.All. An exception is logged and rethrown,
                 // and the end message is logged either way.
                 _dbSQLserver.DeleteAllTemplates(SessionDirPathAbsolute);
                 _dbSQLserver.SaveTemplatesOnDB(SessionDirPathAbsolute, PurposeTypeEnum.All,templates);
@@ -511,6 +511,7 @@ namespace DBModelManager
             catch (Exception ex)
             {
                 Logger.Log(ex, DebugLevel.Critical);
+                throw;
             }
             finally
             {

@@ -161,6 +161,57 @@ namespace Histra.Tests.ModelFiles
         }
 
         /// <summary>
+        /// A frame's afference matrix that holds the same degree of freedom twice (terms are added
+        /// without merging) is saved as two identical rows, and both are read back.
+        /// </summary>
+        [Fact]
+        public void SavedAfferenceMatrixKeepsARepeatedTerm()
+        {
+            try
+            {
+                string file = Path.Combine(dir, "aff.hrs");
+                global::ModelLibrary.Model model = BuildModel(file);
+                var term = new global::MatrixManager.AfferenceMatrix();
+                term.AddSingle(0.5, 7);
+                term.AddSingle(0.5, 7);
+                model.Collections.Frames.Collection.Values.Single().Aff = new List<global::MatrixManager.AfferenceMatrix> { term };
+
+                SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
+                var rows = new dbSQLServerModelManager().LoadAfferenceMatrix(model.PathSessionDir, global::Objects.DbTable.AfferenceMatrixItem);
+
+                Assert.Equal(new[] { 7, 7 }, rows.Select(r => r.gdl));
+                Assert.Equal(new[] { 0.5, 0.5 }, rows.Select(r => r.alfa));
+            }
+            finally
+            {
+                DatabaseManager.Close();
+            }
+        }
+
+        /// <summary>
+        /// A save that fails, here through a manager whose connection an earlier open dropped,
+        /// reaches the caller instead of ending as if the model were saved.
+        /// </summary>
+        [Fact]
+        public void SaveThatFailsReachesTheCaller()
+        {
+            try
+            {
+                string file = Path.Combine(dir, "portal.hrs");
+                global::ModelLibrary.Model model = BuildModel(file);
+                SaveModelOperations.SaveModel(model, model.PathSessionDir, file);
+                var db = new dbModelManager();
+                db.OpenModel(model);
+
+                Assert.ThrowsAny<Exception>(() => db.SaveModel(model.Collections, model.IsLocked, model.GDL, model.Wizard, model.Collections.ModelProperty, model.PathSessionDir));
+            }
+            finally
+            {
+                DatabaseManager.Close();
+            }
+        }
+
+        /// <summary>
         /// The same model saved as a project (.hrs), as XML (.hsx) and as binary (.hsb) opens in a
         /// new session folder, made as the main window makes one, with its elements and analyses.
         /// </summary>
