@@ -544,11 +544,11 @@ namespace DBManagement
                         prog += 1;
                         SendProgress(prog / progTot);
 
-                        // A line identical to the previous one is skipped, so repeated consecutive
-                        // rows (for example a header written again at the start of each appended
-                        // chunk) are read only once. Non-adjacent duplicates are still read.
+                        // A line identical to the header is skipped, so a header written again
+                        // (for example by a retried write) is read only once. Identical data
+                        // rows are all read.
                         if (readedLine == OldReadedLine) continue;
-                        OldReadedLine = readedLine;
+                        if (firstline) OldReadedLine = readedLine;
 
                         string[] WordsInLine = readedLine.Split(';');
                         //read header
