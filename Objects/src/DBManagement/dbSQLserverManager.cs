@@ -2005,9 +2005,9 @@ namespace DBManagement
                                     worktable.Rows.Add(Row);
                                 }
                             }
-                            else if (propertyValue is double[])
+                            else if (propertyValue is double[] || propertyValue is List<double>)
                             {
-                                var Elements = propertyValue as double[];
+                                var Elements = (propertyValue as IEnumerable<double>).ToArray();
 
                                 for (int i = 0; i < Elements.Length; i++)
                                 {
@@ -4441,16 +4441,16 @@ namespace DBManagement
 
                             pdc[j].SetValue(el, LaCol);
                         }
-                        else if (pdc[j].PropertyType == typeof(double[]))
+                        else if (pdc[j].PropertyType == typeof(double[]) || pdc[j].PropertyType == typeof(List<double>))
                         {
-                            // double[]
+                            // double[], or List<double> (a custom spectrum's T and Acc)
                             var Val = 0.0;
                             if (dt.Columns.Contains(ElementValColumn))
                             {
                                 Val = Convert.ToDouble(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var values = propertyValue as double[];
+                            var values = (propertyValue as IEnumerable<double>)?.ToArray();
 
                             // The double[] grows to fit the index. Example: reading ElementKey 4
                             // into a 2-slot values resizes it to 5; slots 2 and 3 stay 0 until
@@ -4469,7 +4469,7 @@ namespace DBManagement
                                 values[ElementKeyVal] = Val;
                             }
 
-                            pdc[j].SetValue(el, values);
+                            pdc[j].SetValue(el, pdc[j].PropertyType == typeof(double[]) ? (object)values : values.ToList());
                         }
                     }
                 }

@@ -137,7 +137,7 @@ namespace Histra.Tests.ModelFiles
         }
 
         [Fact]
-        public void SavedCustomSpectrumOpensAgainWithItsReturnPeriod()
+        public void SavedCustomSpectrumOpensAgainWithItsReturnPeriodAndPoints()
         {
             try
             {
@@ -153,6 +153,8 @@ namespace Histra.Tests.ModelFiles
                 Assert.True(ok);
                 var back = Assert.IsType<global::Objects.ModelProperty.SpectralResponseCustom>(opened.Collections.SpectralResponses[9]);
                 Assert.Equal(975f, back.Tr);
+                Assert.Equal(new[] { 0, 0.5, 2 }, back.T);
+                Assert.Equal(new[] { 0.2, 0.5, 0.1 }, back.Acc);
             }
             finally
             {
