@@ -81,13 +81,20 @@ namespace Histra.Tests.TheModel
     [Collection("Model")]
     public class BridgeWizardTests
     {
-        [Fact]
-        public void HorizontalFillOfAPierTakesTheTangentPointOnTheSpanBesideIt()
+        /// <summary>A road bridge's wizard, inited on a new model with an abutment material.</summary>
+        private static WizardBridge RoadBridgeWizard()
         {
             var model = new global::ModelLibrary.Model(WizardEnum.RoadBridge);
             model.Collections.Templates.Add(17, new global::Objects.Material.MasonryMaterial { Name = "Abutment" });
             WizardBridge wb = global::ModelLibrary.Model.wizardBridge;
             wb.Init(model.Collections.Templates, WizardEnum.RoadBridge);
+            return wb;
+        }
+
+        [Fact]
+        public void HorizontalFillOfAPierTakesTheTangentPointOnTheSpanBesideIt()
+        {
+            WizardBridge wb = RoadBridgeWizard();
             Span first = wb.GetBridgeFirstSpan();
             // a pier and a second span after the first: abutment, span, pier, span, abutment
             wb.InsertElementAfterIndex(3, new Pier(null) { PierRimpimentoCriterion = PierRimpimentoEnum.FORM_TO_ORIZONTAL_PERPENDICULAR, Tr1 = 50, Tr2 = 50 });
@@ -102,10 +109,7 @@ namespace Histra.Tests.TheModel
         [Fact]
         public void BackfillSectionOfAPierTakesTheHigherOfTheTwoSpansBesideIt()
         {
-            var model = new global::ModelLibrary.Model(WizardEnum.RoadBridge);
-            model.Collections.Templates.Add(17, new global::Objects.Material.MasonryMaterial { Name = "Abutment" });
-            WizardBridge wb = global::ModelLibrary.Model.wizardBridge;
-            wb.Init(model.Collections.Templates, WizardEnum.RoadBridge);
+            WizardBridge wb = RoadBridgeWizard();
             Span first = wb.GetBridgeFirstSpan();
             // abutment, span, pier, span, abutment: the second span rises 500 more than the first
             var pier = new Pier(null);
