@@ -2007,7 +2007,7 @@ namespace DBManagement
                             }
                             else if (propertyValue is double[] || propertyValue is List<double>)
                             {
-                                var Elements = (propertyValue as IEnumerable<double>).ToArray();
+                                var Elements = propertyValue as double[] ?? (propertyValue as List<double>).ToArray();
 
                                 for (int i = 0; i < Elements.Length; i++)
                                 {
@@ -4450,7 +4450,7 @@ namespace DBManagement
                                 Val = Convert.ToDouble(dt.Rows[i][ElementValColumn]);
                             }
 
-                            var values = (propertyValue as IEnumerable<double>)?.ToArray();
+                            var values = propertyValue as double[] ?? (propertyValue as List<double>)?.ToArray();
 
                             // The double[] grows to fit the index. Example: reading ElementKey 4
                             // into a 2-slot values resizes it to 5; slots 2 and 3 stay 0 until
